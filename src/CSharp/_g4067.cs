@@ -1,0 +1,1233 @@
+internal sealed class _g4067
+{
+    public const string _g4068 = "ConverterTempAmpersand";
+    public const string _g4069 = "InstantVBTempAddition";
+    public const string _g4070 = "InstantVBTempAdditionEquals";
+    private readonly Copyright_LorriVik_g4116 _typeNameConverter;
+    private readonly bool _isReferenceType;
+    private readonly bool _hasEqualityOperator;
+    private readonly bool _needsEqualsComparison;
+    private readonly bool _isInterface;
+    private readonly bool _needsTempAddition;
+    private readonly bool _needsToStringInConcatenation;
+    private readonly bool _isString;
+    private readonly bool _isChar;
+    private readonly bool _isNumericType;
+    private readonly bool _isULong;
+    private readonly bool _isUInt;
+    private readonly bool _isNullable;
+    private readonly System.Collections.Generic.HashSet<string> _flaggedMemberNames;
+    private readonly int _arrayDepth;
+    private readonly int _genericArity;
+    private readonly _g4067 _elementType;
+    private bool _isIndexedCollection;
+    private _g4067 _collectionItemType;
+    private _g4067 _indexerType;
+    private bool _isEnumerable;
+    private static bool _resolvingIndexer;
+
+    public bool _g4090 { get; }
+
+    public bool Copyright_LorriVik_g4091 { get; }
+
+    public System.Collections.Generic.IReadOnlyList<_g1068> _g1090 { get; }
+
+    public Copyright_LorriVik_g2181 _g3742 { get; }
+
+    public bool _g4092 { get; private set; }
+
+    public string Copyright_LorriVik_g566 { get; } = "";
+
+    public string _g564 { get; private set; } = "";
+
+    public string _g3744 { get; private set; } = "";
+
+    public _g4067(string name, string generics, string arrayDimensions, Copyright_LorriVik_g2181 context, bool isSystemType)
+    {
+        _g564 = name;
+        _g3742 = context;
+        if (generics.Length > 0)
+        {
+            _g3744 = generics;
+            string adjustedGenerics = _g3744;
+            _g3530._g3538(ref adjustedGenerics);
+            _g3744 = adjustedGenerics;
+            _genericArity = _g2163._g2172(_g3744);
+        }
+        if (arrayDimensions.Length > 0)
+        {
+            Copyright_LorriVik_g566 = arrayDimensions;
+            _arrayDepth = _g2590._g2653(Copyright_LorriVik_g566, '(');
+        }
+        _g4038 projectType;
+        _g304 dotNetType;
+        string dotNetTypeName;
+        string importedTypeName;
+        ResolveType(isSystemType, out projectType, out dotNetType, out dotNetTypeName, out importedTypeName);
+        _g567 baseType;
+        if (projectType != null)
+        {
+            baseType = projectType._g310;
+        }
+        else
+        {
+            baseType = null;
+        }
+        if (Copyright_LorriVik_g566.Length == 0)
+        {
+            _g418 builtInType;
+            if (projectType != null)
+            {
+                builtInType = _g418.None;
+            }
+            else if (Copyright_LorriVik_g566.Length > 0 || _g3744.Length > 0)
+            {
+                builtInType = _g418.None;
+            }
+            else if (dotNetTypeName.Length > 0)
+            {
+                builtInType = Copyright_LorriVik_g3076._g3140(dotNetTypeName);
+            }
+            else
+            {
+                builtInType = Copyright_LorriVik_g3076._g3139(_g564);
+            }
+            if (builtInType != _g418.None)
+            {
+                _isNumericType = Copyright_LorriVik_g3076._g3130(builtInType);
+                switch (builtInType)
+                {
+                    case _g418.Char:
+                        _isChar = true;
+                        break;
+                    case _g418.String:
+                        _isString = true;
+                        break;
+                    case _g418.UnsignedInt:
+                        _isUInt = true;
+                        break;
+                    case _g418.UnsignedLong:
+                        _isULong = true;
+                        break;
+                }
+            }
+            if (!_isNumericType && !_isChar && !_isString && dotNetTypeName.Length > 0 && dotNetTypeName == "System.Nullable")
+            {
+                _isNullable = true;
+            }
+            bool isStruct = false;
+            if (builtInType == _g418.Object)
+            {
+                _isReferenceType = true;
+            }
+            else if (builtInType == _g418.None)
+            {
+                if (_isNullable)
+                {
+                    _isReferenceType = false;
+                }
+                else if (dotNetType != null)
+                {
+                    switch (dotNetType._g308)
+                    {
+                        case _g419.ClassType:
+                            _isReferenceType = true;
+                            break;
+                        case _g419.EnumType:
+                            Copyright_LorriVik_g4091 = true;
+                            break;
+                        case _g419.DotNetStructType:
+                            isStruct = true;
+                            break;
+                        case _g419.InterfaceType:
+                            _isInterface = true;
+                            _isReferenceType = true;
+                            break;
+                        case _g419._g985:
+                            _g4090 = true;
+                            _isReferenceType = true;
+                            break;
+                    }
+                    if (_isReferenceType)
+                    {
+                        if (dotNetTypeName.Length > 0)
+                        {
+                            _hasEqualityOperator = _g3615.Copyright_LorriVik_g3616._g3624(dotNetTypeName, _genericArity);
+                        }
+                        else if (importedTypeName.Length > 0)
+                        {
+                            _hasEqualityOperator = _g3615.Copyright_LorriVik_g3616._g3625(importedTypeName, _genericArity);
+                        }
+                    }
+                }
+                else if (projectType != null)
+                {
+                    switch (projectType._g308)
+                    {
+                        case _g419.ClassType:
+                            _isReferenceType = true;
+                            break;
+                        case _g419.EnumType:
+                            Copyright_LorriVik_g4091 = true;
+                            break;
+                        case _g419.DotNetStructType:
+                            isStruct = true;
+                            break;
+                        case _g419.InterfaceType:
+                            _isInterface = true;
+                            _isReferenceType = true;
+                            break;
+                        case _g419._g985:
+                            _g4090 = true;
+                            _isReferenceType = true;
+                            break;
+                    }
+                    if (_isReferenceType)
+                    {
+                        _hasEqualityOperator = _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4191(projectType._g2202);
+                    }
+                }
+                else
+                {
+                    if (_g650._g717(_g564, _genericArity))
+                    {
+                        _isInterface = true;
+                    }
+                    else if (_g4198._g228(_g564, _genericArity))
+                    {
+                        _g4090 = true;
+                    }
+                    if (_isInterface || _g4090)
+                    {
+                        _isReferenceType = true;
+                        _hasEqualityOperator = _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4191(_g564);
+                    }
+                }
+                if (Copyright_LorriVik_g4091)
+                {
+                    _needsToStringInConcatenation = true;
+                }
+                else if (!_g4090 && !_isNullable && builtInType == _g418.None)
+                {
+                    _needsTempAddition = _g4198._g4210(_g564);
+                    _needsEqualsComparison = _g4198._g4212(_g564);
+                    _needsToStringInConcatenation = isStruct || _g4198.Copyright_LorriVik_g4211(_g564);
+                    if (dotNetTypeName.Length > 0)
+                    {
+                        _flaggedMemberNames = _g3615.Copyright_LorriVik_g3616._g3622(dotNetTypeName, _genericArity);
+                    }
+                    else if (importedTypeName.Length > 0)
+                    {
+                        _flaggedMemberNames = _g3615.Copyright_LorriVik_g3616._g3623(importedTypeName, _genericArity);
+                    }
+                    else if (projectType == null)
+                    {
+                        _flaggedMemberNames = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g3621(_g564, _genericArity);
+                    }
+                    if (dotNetTypeName.Length > 0)
+                    {
+                        _g1090 = _g3615.Copyright_LorriVik_g3616._g125(dotNetTypeName, _genericArity);
+                    }
+                    else if (importedTypeName.Length > 0)
+                    {
+                        _g1090 = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g126(importedTypeName, _genericArity);
+                    }
+                    else if (projectType != null)
+                    {
+                        _g1090 = _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g216(projectType._g309, _genericArity);
+                    }
+                    _g4092 = _g1090 != null && _g1090.Count > 0;
+                    CheckEnumerable(_g564, _genericArity, true, projectType != null ? projectType._g309 : "", dotNetTypeName, importedTypeName);
+                    if (dotNetTypeName.Length == 0)
+                    {
+                        CheckBaseTypes(baseType, _g564, _genericArity, projectType != null);
+                    }
+                    ResolveIndexedTypes(isSystemType);
+                }
+            }
+        }
+        _typeNameConverter = new Copyright_LorriVik_g4116(_g564, _g3744, Copyright_LorriVik_g566);
+        if (Copyright_LorriVik_g566.Length > 0)
+        {
+            _elementType = new _g4067(_g564, _g3744, "", _g3742, isSystemType);
+        }
+    }
+
+    private void ResolveType(bool isSystemType, out _g4038 projectType, out _g304 dotNetType, out string dotNetTypeName, out string importedTypeName)
+    {
+        projectType = null;
+        dotNetType = null;
+        dotNetTypeName = "";
+        importedTypeName = "";
+
+        string typeName = _g564;
+        if (isSystemType || Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(typeName, "System."))
+        {
+            dotNetTypeName = typeName;
+            dotNetType = _g3615.Copyright_LorriVik_g3616._g113(dotNetTypeName, _genericArity);
+        }
+        else
+        {
+            string aliasedName = Copyright_LorriVik_g3076._g3132(typeName);
+            if (aliasedName.Length > 0)
+            {
+                dotNetTypeName = aliasedName;
+                dotNetType = _g3615.Copyright_LorriVik_g3616._g113(dotNetTypeName, _genericArity);
+            }
+            else if (!_g4130.Copyright_LorriVik_g3616._g2688(typeName, _genericArity, out projectType))
+            {
+                dotNetType = _g3615.Copyright_LorriVik_g3616._g115(typeName, _genericArity);
+                if (dotNetType != null)
+                {
+                    importedTypeName = dotNetType._g309;
+                }
+                else
+                {
+                    dotNetType = _g3615.Copyright_LorriVik_g3616._g114(typeName, _genericArity);
+                    if (dotNetType != null)
+                    {
+                        dotNetTypeName = dotNetType._g309;
+                    }
+                }
+            }
+        }
+        if (!isSystemType)
+        {
+            if (projectType != null)
+            {
+                _g564 = projectType._g309;
+            }
+            else if (dotNetTypeName.Length == 0 && importedTypeName.Length == 0)
+            {
+                ApplyTypeAlias();
+            }
+        }
+    }
+
+    private bool ApplyTypeAlias()
+    {
+        string aliasTarget = _g3748.Copyright_LorriVik_g3616._g2507(_g564);
+        if (aliasTarget.Length > 0)
+        {
+            string targetName;
+            string targetGenerics;
+            string targetArray;
+            _g2753._g2790(aliasTarget, out targetName, out targetGenerics, out targetArray);
+            if (targetGenerics.Length > 0 && _g564 == _g2163._g2178(targetGenerics))
+            {
+                return false;
+            }
+            else
+            {
+                _g564 = _g4198._g4213(targetName);
+                if (targetGenerics.Length > 0)
+                {
+                    _g3744 = _g2163.Copyright_LorriVik_g2176(targetGenerics);
+                }
+                return true;
+            }
+        }
+        else
+        {
+            return false;
+        }
+    }
+
+    private void CheckBaseTypes(_g567 baseType, string typeName, int arity, bool isProjectType)
+    {
+        if (baseType != null)
+        {
+            string baseTypeName = _g4198._g4213(baseType._g570);
+            CheckEnumerable(baseTypeName, baseType._g232, false);
+            if (!Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(baseTypeName, "System."))
+            {
+                _g4038 baseProjectType;
+                if (_g4130.Copyright_LorriVik_g3616._g2688(baseType._g570, baseType._g232, out baseProjectType))
+                {
+                    System.Collections.Generic.HashSet<_g567> implementedTypes = new System.Collections.Generic.HashSet<_g567>();
+                    _g4130.Copyright_LorriVik_g3616._g2693(baseProjectType._g309, baseProjectType._g232, implementedTypes);
+                    foreach (_g567 implementedType in implementedTypes)
+                    {
+                        string implementedName = _g4198._g4213(implementedType._g570);
+                        CheckEnumerable(implementedName, implementedType._g232, false);
+                    }
+                    if (App.Copyright_LorriVik_g46)
+                    {
+                        return;
+                    }
+                    CheckBaseTypes(baseProjectType._g310, baseProjectType._g309, baseProjectType._g232, true);
+                }
+                else
+                {
+                    System.Collections.Generic.HashSet<_g1092> baseInterfaces = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g136(baseType._g570, baseType._g232);
+                    if (baseInterfaces != null)
+                    {
+                        foreach (_g1092 baseInterface in baseInterfaces)
+                        {
+                            string interfaceName = _g4198._g4213(baseInterface._g309);
+                            CheckEnumerable(interfaceName, baseInterface._g232, false);
+                        }
+                    }
+                }
+            }
+        }
+        if (isProjectType)
+        {
+            System.Collections.Generic.HashSet<_g567> implementedTypes = new System.Collections.Generic.HashSet<_g567>();
+            _g4130.Copyright_LorriVik_g3616._g2692(typeName, arity, implementedTypes);
+            foreach (_g567 implementedType in implementedTypes)
+            {
+                string implementedName = _g4198._g4213(implementedType._g570);
+                CheckEnumerable(implementedName, implementedType._g232, false);
+                if (!Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(implementedName, "System."))
+                {
+                    System.Collections.Generic.HashSet<_g1092> inheritedInterfaces = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g136(implementedName, implementedType._g232);
+                    if (inheritedInterfaces != null)
+                    {
+                        foreach (_g1092 inheritedInterface in inheritedInterfaces)
+                        {
+                            string interfaceName = _g4198._g4213(inheritedInterface._g309);
+                            CheckEnumerable(interfaceName, inheritedInterface._g232, false);
+                        }
+                    }
+                }
+            }
+        }
+        else if (!Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(typeName, "System."))
+        {
+            System.Collections.Generic.HashSet<_g1092> typeInterfaces = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g136(typeName, arity);
+            if (typeInterfaces != null)
+            {
+                foreach (_g1092 typeInterface in typeInterfaces)
+                {
+                    string interfaceName = _g4198._g4213(typeInterface._g309);
+                    CheckEnumerable(interfaceName, typeInterface._g232, false);
+                }
+            }
+        }
+    }
+
+    private void CheckEnumerable(string typeName, int arity, bool isDeclaredType = false, string projectTypeName = "", string dotNetTypeName = "", string importedTypeName = "")
+    {
+        if (!_isEnumerable)
+        {
+            if (isDeclaredType)
+            {
+                if (projectTypeName.Length > 0)
+                {
+                    _isEnumerable = _g4130.Copyright_LorriVik_g3616._g137(projectTypeName, arity, "IEnumerable");
+                }
+                else if (dotNetTypeName.Length > 0)
+                {
+                    _isEnumerable = (arity == 1 && dotNetTypeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && dotNetTypeName == "System.Collections.IEnumerable") || _g3615.Copyright_LorriVik_g3616._g3619(dotNetTypeName));
+                }
+                else if (importedTypeName.Length > 0)
+                {
+                    _isEnumerable = _g3615.Copyright_LorriVik_g3616._g3620(importedTypeName);
+                }
+                else if (arity < 2 && typeName == "IEnumerable")
+                {
+                    _isEnumerable = true;
+                }
+            }
+            else if (arity == 1 && typeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && typeName == "System.Collections.IEnumerable") || (_g3615.Copyright_LorriVik_g3616._g995(typeName, arity) || _g4130.Copyright_LorriVik_g3616._g137(typeName, arity, "IEnumerable") || (arity < 2 && typeName == "IEnumerable")))
+            {
+                _isEnumerable = true;
+            }
+        }
+    }
+
+    public bool _g4097
+    {
+        get
+        {
+            return _isString || Copyright_LorriVik_g566.Length > 0 || _g4092;
+        }
+    }
+
+    public bool _g4098
+    {
+        get
+        {
+            return _collectionItemType != null && _collectionItemType.Copyright_LorriVik_g4091;
+        }
+    }
+
+    public bool _g4099(bool nested, out string typeName, out string generics, out string arrayDimensions)
+    {
+        if (_indexerType != null)
+        {
+            if (nested && _indexerType._indexerType != null)
+            {
+                typeName = _indexerType._indexerType._g564;
+                generics = _indexerType._indexerType._g3744;
+                arrayDimensions = "";
+            }
+            else
+            {
+                typeName = _indexerType._g564;
+                generics = _indexerType._g3744;
+                arrayDimensions = "";
+            }
+            return true;
+        }
+        typeName = "";
+        generics = "";
+        arrayDimensions = "";
+        return false;
+    }
+
+    private void ResolveIndexedTypes(bool isSystemType)
+    {
+        if (_g3744.Length > 0)
+        {
+            _isIndexedCollection = _g2753._g2773(_g564);
+            if (_isIndexedCollection)
+            {
+                if (Copyright_LorriVik_g2566._g2574(_g3744, ".Enumerator") || Copyright_LorriVik_g2566._g2574(_g3744, ".KeyCollection") || Copyright_LorriVik_g2566._g2574(_g3744, ".ValueCollection"))
+                {
+                    _isIndexedCollection = false;
+                    return;
+                }
+                string itemTypeText = _g2163._g2178(_g3744);
+                if (itemTypeText.Length == 0)
+                {
+                    _isIndexedCollection = false;
+                    return;
+                }
+                if (Copyright_LorriVik_g2566._g2570(itemTypeText, '('))
+                {
+                    _isIndexedCollection = false;
+                    return;
+                }
+                _g4092 = true;
+                string itemName;
+                string itemGenerics;
+                string itemArray;
+                _g2753._g2790(itemTypeText, out itemName, out itemGenerics, out itemArray);
+                _collectionItemType = new _g4067(itemName, itemGenerics, itemArray, new Copyright_LorriVik_g2181(), isSystemType);
+            }
+        }
+        else if (_g4092 && !_resolvingIndexer && _g1090 != null)
+        {
+            string indexerTypeName;
+            string indexerGenerics;
+            string indexerArray;
+            _g2753._g2790(_g1090[0].Copyright_LorriVik_g1071, out indexerTypeName, out indexerGenerics, out indexerArray);
+            string shortName = _g2753._g2797(indexerTypeName);
+            _resolvingIndexer = _g564 == shortName || Copyright_LorriVik_g2566._g2574(_g564, '.' + shortName);
+            try
+            {
+                _g3497._g3504(ref indexerGenerics, ref indexerArray);
+                string resolvedName = _g4198._g4213(indexerTypeName);
+                _indexerType = new _g4067(resolvedName, indexerGenerics, indexerArray, new Copyright_LorriVik_g2181(), isSystemType);
+            }
+            finally
+            {
+                _resolvingIndexer = false;
+            }
+        }
+    }
+
+    private _g4067 GetIndexedType(ref string line, ref string expression, ref int index, out _g414 exprType)
+    {
+        exprType = _g414.None;
+        if (Copyright_LorriVik_g566.Length > 0)
+        {
+            if (index < line.Length && _g2590._g2655(line, index) == '[')
+            {
+                int openBracketIndex = line.IndexOf('[', index);
+                char firstChar = _g2590._g2655(line, openBracketIndex + 1);
+                if (firstChar != ']' && firstChar != ',' && firstChar != '[')
+                {
+                    int closeBracketIndex;
+                    int depthFound;
+                    closeBracketIndex = _g372._g399(line, openBracketIndex, _arrayDepth, out depthFound);
+                    if (closeBracketIndex > -1)
+                    {
+                        index = closeBracketIndex + 1;
+                        if (depthFound == _arrayDepth)
+                        {
+                            expression = expression + line.Substring(openBracketIndex, 1 + closeBracketIndex - openBracketIndex);
+                            if (_elementType != null)
+                            {
+                                exprType = _g414.ArrayObjectType;
+                                return _elementType;
+                            }
+                            return null;
+                        }
+                    }
+                }
+            }
+        }
+        else if (_isIndexedCollection)
+        {
+            if (_collectionItemType == null)
+            {
+                return null;
+            }
+            if (index < line.Length && _g2590._g2655(line, index) == '[')
+            {
+                int openBracketIndex = line.IndexOf('[', index);
+                int closeBracketIndex = _g372._g380(line, openBracketIndex);
+                if (closeBracketIndex > -1)
+                {
+                    expression = expression + line.Substring(index, 1 + closeBracketIndex - index);
+                    index = closeBracketIndex + 1;
+                    exprType = _g414._g2763;
+                    return _collectionItemType;
+                }
+            }
+        }
+        else if (_indexerType != null && index < line.Length && _g2590._g2655(line, index) == '[')
+        {
+            int openBracketIndex = line.IndexOf('[', index);
+            if (_g2590._g2655(line, openBracketIndex + 1) != ']')
+            {
+                int closeBracketIndex = _g372._g380(line, openBracketIndex);
+                if (closeBracketIndex > -1)
+                {
+                    expression = expression + line.Substring(index, 1 + closeBracketIndex - index);
+                    index = closeBracketIndex + 1;
+                    exprType = _g414.NonGenericTypeWithIndexer;
+                    return _indexerType;
+                }
+            }
+        }
+        return null;
+    }
+
+    public static void _g4103(_g4067 type, ref string line, ref int start, ref int end, string context)
+    {
+        bool isWrapped = _g2753.Copyright_LorriVik_g2786(line, start, end);
+        if (isWrapped)
+        {
+            end = end + 1;
+            start = start - 1;
+        }
+        try
+        {
+            string expression = line.Substring(start, end - start);
+            bool isFirst = true;
+            while (isFirst || type._isIndexedCollection || type._indexerType != null || type.Copyright_LorriVik_g566.Length > 0)
+            {
+                if (isFirst)
+                {
+                    isFirst = false;
+                }
+                else
+                {
+                    _g414 exprType;
+                    type = type.GetIndexedType(ref line, ref expression, ref end, out exprType);
+                    if (type == null)
+                    {
+                        return;
+                    }
+                }
+
+                if (type._isChar && type.Copyright_LorriVik_g566.Length == 0)
+                {
+                    _g3530._g3550(ref line, expression, ref start, ref end);
+                }
+                type._typeNameConverter._g4127(ref line, ref start, ref end);
+                if (type.Copyright_LorriVik_g566.Length > 0)
+                {
+                    if (end < line.Length && _g2590._g2655(line, end) != '[')
+                    {
+                        _g3530._g3552(ref line, expression, context, ref start, ref end);
+                        return;
+                    }
+                }
+                else
+                {
+                    if (type._isInterface)
+                    {
+                        ConvertInterfaceObjectCalls(ref line, expression, ref start, ref end);
+                    }
+                    // string type
+                    if (type._isString)
+                    {
+                        ConvertStringUsage(ref line, expression, ref start, ref end);
+                    }
+                    else if (type._g4090)
+                    {
+                        ConvertDelegateAssignment(ref line, expression, type._g564, type._g3744, ref start, ref end);
+                    }
+                    else if (type._isNumericType)
+                    {
+                        // uint or ulong type
+                        if (type._isUInt)
+                        {
+                            WrapIntLiteralForUInt(ref line, expression, ref start, ref end);
+                        }
+                        else if (type._isULong)
+                        {
+                            WrapLiteralForULong(ref line, expression, ref start, ref end);
+                        }
+                    }
+                    else if (type._isNullable)
+                    {
+                        ConvertNullableComparison(ref line, expression, ref start, ref end);
+                    }
+                    else if (type._isEnumerable)
+                    {
+                        if (end < line.Length && _g2590._g2618(line, end, ".Count(", false, true))
+                        {
+                            int openParenIndex = line.IndexOf('(', end);
+                            int closeParenIndex = _g372._g380(line, openParenIndex);
+                            if (closeParenIndex > -1 && _g372._g378(line, openParenIndex, closeParenIndex).Length > 0)
+                            {
+                                line = line.Insert(end, ".AsEnumerable()");
+                            }
+                        }
+                    }
+                    if (type._needsTempAddition)
+                    {
+                        MarkTempAddition(ref line, ref start, ref end);
+                    }
+                    if (type._needsToStringInConcatenation)
+                    {
+                        AppendToStringForConcatenation(ref line, ref start, ref end);
+                    }
+                    if (type._needsEqualsComparison)
+                    {
+                        ConvertEqualityToEquals(ref line, expression, context, ref start, ref end);
+                    }
+                    if (type._isReferenceType)
+                    {
+                        if (!type._hasEqualityOperator)
+                        {
+                            _g3530._g3552(ref line, expression, context, ref start, ref end);
+                        }
+                    }
+                    else if (!type._isNullable && !type._isString)
+                    {
+                        if (ConvertValueTypeNothingComparison(ref line, ref start, ref end))
+                        {
+                            return;
+                        }
+                    }
+                    if (end < line.Length && line[end] == '.' && type._flaggedMemberNames != null && type._flaggedMemberNames.Count > 0 && !Copyright_LorriVik_g2566._g2570(expression, '(') && start > 0 && line.Substring(0, start).Trim().Length > 0)
+                    {
+                        string nameAfterPeriod = _g2189._g2198(line, end + 1);
+                        if (nameAfterPeriod.Length > 0)
+                        {
+                            int exprEndIndex = end + 1 + nameAfterPeriod.Length;
+                            bool appendMe = false;
+                            if (exprEndIndex == line.Length)
+                            {
+                                appendMe = true;
+                            }
+                            else if (_g2590._g2655(line, exprEndIndex) != '(')
+                            {
+                                appendMe = true;
+                            }
+                            if (appendMe && type._flaggedMemberNames.Contains(nameAfterPeriod) && !_g2590._g2619(line, start - 1, _g3367._g3369, true, true))
+                            {
+                                line = line.Insert(start, _g3367._g3369 + " ");
+                                int insertedLength = _g3367._g3369.Length + 1;
+                                start = start + insertedLength;
+                                end = end + insertedLength;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        finally
+        {
+            if (isWrapped)
+            {
+                start = start + 1;
+                end = end - 1;
+            }
+        }
+    }
+
+    private static void WrapIntLiteralForUInt(ref string line, string expression, ref int start, ref int end)
+    {
+        if (end < line.Length && line[end] == '.')
+        {
+            return;
+        }
+        if (start > 0)
+        {
+            char previousOperator = _g2590._g2657(line, start - 1);
+            switch (previousOperator)
+            {
+                case '+':
+                case '-':
+                case '*':
+                case '/':
+                case '%':
+                    int operatorIndex = line.LastIndexOf(previousOperator, start - 1);
+                    string literal = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None).Trim();
+                    _g418 literalTypeSuffix;
+                    if (_g2369._g2374(literal, out literalTypeSuffix) && literalTypeSuffix == _g418.Int)
+                    {
+                        int literalIndex = Copyright_LorriVik_g2566._g2579(line, literal, operatorIndex - 1);
+                        int literalEnd = literalIndex + literal.Length;
+                        line = line.Insert(literalEnd, ")");
+                        line = line.Insert(literalIndex, "CUInt(");
+                        start = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, expression, literalIndex + "CUInt(".Length);
+                        end = start + expression.Length;
+                        return;
+                    }
+                    break;
+            }
+        }
+        if (end < line.Length)
+        {
+            char nextOperator = _g2590._g2655(line, end);
+            switch (nextOperator)
+            {
+                case '+':
+                case '-':
+                case '*':
+                case '/':
+                case '%':
+                    int nextOperatorIndex = line.IndexOf(nextOperator, end);
+                    if (_g2590._g2655(line, nextOperatorIndex + 1) != '=')
+                    {
+                        string nextLiteral = _g2753._g2812(line, nextOperatorIndex, Copyright_LorriVik_g2751.None).Trim();
+                        _g418 nextLiteralTypeSuffix;
+                        if (_g2369._g2374(nextLiteral, out nextLiteralTypeSuffix) && nextLiteralTypeSuffix == _g418.Int)
+                        {
+                            int nextLiteralIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, nextLiteral, nextOperatorIndex + 1);
+                            int nextLiteralEnd = nextLiteralIndex + nextLiteral.Length;
+                            line = line.Insert(nextLiteralEnd, ")");
+                            line = line.Insert(nextLiteralIndex, "CUInt(");
+                            return;
+                        }
+                    }
+                    break;
+            }
+        }
+    }
+
+    private static void WrapLiteralForULong(ref string line, string expression, ref int start, ref int end)
+    {
+        if (end < line.Length && line[end] == '.')
+        {
+            return;
+        }
+        if (start > 0)
+        {
+            char previousOperator = _g2590._g2657(line, start - 1);
+            switch (previousOperator)
+            {
+                case '+':
+                case '-':
+                case '*':
+                case '/':
+                case '%':
+                    int operatorIndex = line.LastIndexOf(previousOperator, start - 1);
+                    string literal = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None).Trim();
+                    _g418 literalTypeSuffix;
+                    bool hasU;
+                    if (_g2369._g2374(literal, out literalTypeSuffix, out hasU))
+                    {
+                        if (literalTypeSuffix == _g418.Int || literalTypeSuffix == _g418.Long || (literalTypeSuffix == _g418.UnsignedInt && !hasU))
+                        {
+                            int literalIndex = Copyright_LorriVik_g2566._g2579(line, literal, operatorIndex - 1);
+                            int literalEnd = literalIndex + literal.Length;
+                            line = line.Insert(literalEnd, ")");
+                            line = line.Insert(literalIndex, "CULng(");
+                            start = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, expression, literalIndex + "CULng(".Length);
+                            end = start + expression.Length;
+                            return;
+                        }
+                    }
+                    break;
+            }
+        }
+        if (end < line.Length)
+        {
+            char nextOperator = _g2590._g2655(line, end);
+            switch (nextOperator)
+            {
+                case '+':
+                case '-':
+                case '*':
+                case '/':
+                case '%':
+                    int nextOperatorIndex = line.IndexOf(nextOperator, end);
+                    if (_g2590._g2655(line, nextOperatorIndex + 1) != '=')
+                    {
+                        string nextLiteral = _g2753._g2812(line, nextOperatorIndex, Copyright_LorriVik_g2751.None).Trim();
+                        _g418 nextLiteralTypeSuffix;
+                        bool nextHasU;
+                        if (_g2369._g2374(nextLiteral, out nextLiteralTypeSuffix, out nextHasU))
+                        {
+                            if (nextLiteralTypeSuffix == _g418.Int || nextLiteralTypeSuffix == _g418.Long || (nextLiteralTypeSuffix == _g418.UnsignedInt && !nextHasU))
+                            {
+                                int nextLiteralIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, nextLiteral, nextOperatorIndex + 1);
+                                int nextLiteralEnd = nextLiteralIndex + nextLiteral.Length;
+                                line = line.Insert(nextLiteralEnd, ")");
+                                line = line.Insert(nextLiteralIndex, "CULng(");
+                                return;
+                            }
+                        }
+                    }
+                    break;
+            }
+        }
+    }
+
+    private static void ConvertStringUsage(ref string line, string expression, ref int start, ref int end)
+    {
+        line = _g2590._g2633(line, expression + " [", expression + '[', true, true);
+        line = _g2590._g2633(line, expression + "+", expression + " +", true, true);
+        if (end < line.Length && _g2590._g2618(line, end, '[', true))
+        {
+            int bracketIndex = end;
+            if (line[bracketIndex + 1] != '\"')
+            {
+                int closeBracketIndex = _g372._g380(line, bracketIndex);
+                if (closeBracketIndex > -1)
+                {
+                    int indexedEnd = closeBracketIndex + 1;
+                    int originalStart = start;
+                    _g3530._g3550(ref line, line.Substring(start, 1 + closeBracketIndex - start), ref start, ref indexedEnd);
+                    if (originalStart != start)
+                    {
+                        end = end + (start - originalStart);
+                    }
+                    bracketIndex = end;
+                    string indexContents = _g372._g378(line, bracketIndex);
+                    if (indexContents.Length > 0 && _g2590.Copyright_LorriVik_g2636(indexContents, ',', false).Length == 1)
+                    {
+                        line = Copyright_LorriVik_g2566._g2569(line, bracketIndex, ".Chars[");
+                    }
+                }
+            }
+        }
+        ConvertStringConcatenation(ref line, expression, ref start, ref end);
+    }
+
+    private static void ConvertStringConcatenation(ref string line, string expression, ref int start, ref int end)
+    {
+        if (end < line.Length && _g2590._g2618(line, end, " +", false, true))
+        {
+            if (line.Substring(0, start).Trim() != _g3367._g872)
+            {
+                int plusIndex = line.IndexOf('+', end);
+                line = Copyright_LorriVik_g2566._g2568(line, plusIndex, 1, _g4068);
+            }
+        }
+        if (_g2590._g2657(line, start - 1) == '+')
+        {
+            if (end == line.Length || !_g2590._g2618(line, end, '.', true))
+            {
+                int plusIndex = line.LastIndexOf('+', start);
+                line = Copyright_LorriVik_g2566._g2569(line, plusIndex, " ConverterTempAmpersand ");
+                _g2590._g2642(ref line);
+                _g2590._g2642(ref line);
+                start = _g2590.Copyright_LorriVik_g2641(line, expression, plusIndex, true);
+                end = start + expression.Length;
+            }
+        }
+    }
+
+    private static void ConvertNullableComparison(ref string line, string expression, ref int start, ref int end)
+    {
+        Copyright_LorriVik_g3076._g3184(line, start, end);
+        if (end < line.Length && _g2590._g2618(line, end, "!=", true, true))
+        {
+            int operatorIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "!=", end);
+            string rightSide = _g2753._g2812(line, operatorIndex + 1, Copyright_LorriVik_g2751.None);
+            int rightSideIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, rightSide, operatorIndex + 1);
+            line = Copyright_LorriVik_g2566._g2568(line, start, rightSideIndex + rightSide.Length - start, "Not " + expression + ".Equals(" + rightSide.Trim() + ")");
+            start = start + "Not ".Length;
+            end = start + expression.Length;
+        }
+        else if (end < line.Length && _g2590._g2618(line, end, "==", true, true))
+        {
+            int operatorIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "==", end);
+            string rightSide = _g2753._g2812(line, operatorIndex + 1, Copyright_LorriVik_g2751.None);
+            int rightSideIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, rightSide, operatorIndex + 1);
+            line = Copyright_LorriVik_g2566._g2568(line, start, rightSideIndex + rightSide.Length - start, expression + ".Equals(" + rightSide.Trim() + ")");
+        }
+        else if (_g2590._g2619(line, start - 1, "!=", true, true))
+        {
+            int operatorIndex = Copyright_LorriVik_g2566._g2579(line, "!=", start);
+            string leftSide = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None);
+            if (leftSide.Length > 0)
+            {
+                int leftSideIndex = Copyright_LorriVik_g2566._g2579(line, leftSide, operatorIndex);
+                line = Copyright_LorriVik_g2566._g2568(line, leftSideIndex, end - leftSideIndex, "Not " + expression + ".Equals(" + leftSide.Trim() + ")");
+                start = _g2590.Copyright_LorriVik_g2641(line, expression, leftSideIndex, true);
+                end = start + expression.Length;
+            }
+        }
+        else if (_g2590._g2619(line, start - 1, "==", true, true))
+        {
+            int operatorIndex = Copyright_LorriVik_g2566._g2579(line, "==", start);
+            string leftSide = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None);
+            if (leftSide.Length > 0)
+            {
+                int leftSideIndex = Copyright_LorriVik_g2566._g2579(line, leftSide, operatorIndex);
+                line = Copyright_LorriVik_g2566._g2568(line, leftSideIndex, end - leftSideIndex, expression + ".Equals(" + leftSide.Trim() + ")");
+            }
+        }
+    }
+
+    private static void ConvertDelegateAssignment(ref string line, string expression, string typeName, string generics, ref int start, ref int end)
+    {
+        if (_g2590._g2639(line, "+=", 0, true) == -1 && _g2590._g2639(line, "-=", 0, true) == -1)
+        {
+            return;
+        }
+        bool isAdditionAssignment = _g2590._g2618(line, end, "+=", true, true);
+        bool isSubtractionAssignment = !isAdditionAssignment && _g2590._g2618(line, end, "-=", true, true);
+        if (isAdditionAssignment || isSubtractionAssignment)
+        {
+            int statementEnd = line.IndexOf('=', end);
+            string rightSide = line.Substring(statementEnd + 1).TrimStart();
+            string delegateMethod;
+            if (isAdditionAssignment)
+            {
+                delegateMethod = "Combine";
+            }
+            else
+            {
+                delegateMethod = "Remove";
+            }
+            line = _g2590.Copyright_LorriVik_g2611(line) + expression + " = DirectCast(System.Delegate." + delegateMethod + "(" + expression + ", DirectCast(" + rightSide + ", " + typeName + generics + ")), " + typeName + generics + ')';
+            return;
+        }
+        bool isAddition = false;
+        bool isSubtraction = false;
+        int assignmentIndex = -1;
+        if (_g2590._g2619(line, start - 1, "+=", true, true) || _g2590._g2619(line, start - 1, "+= CType(", true, true))
+        {
+            isAddition = true;
+            assignmentIndex = Copyright_LorriVik_g2566._g2579(line, "+=", start);
+        }
+        else if (_g2590._g2619(line, start - 1, "-=", true, true) || _g2590._g2619(line, start - 1, "-= CType(", true, true))
+        {
+            isSubtraction = true;
+            assignmentIndex = Copyright_LorriVik_g2566._g2579(line, "-=", start);
+        }
+        if (!isAddition && !isSubtraction)
+        {
+            return;
+        }
+        string objectExpr = _g2753.Copyright_LorriVik_g2811(line, assignmentIndex, Copyright_LorriVik_g2751.None).Trim();
+        if (objectExpr.Length == 0)
+        {
+            return;
+        }
+        int statementStart = Copyright_LorriVik_g2566._g2579(line, objectExpr, assignmentIndex);
+        string value = line.Substring(assignmentIndex + 2).Trim();
+        if (isAddition)
+        {
+            line = line.Substring(0, statementStart) + _g3367._g3368 + ' ' + objectExpr + ", " + value;
+        }
+        else if (isSubtraction)
+        {
+            line = line.Substring(0, statementStart) + _g3367.Copyright_LorriVik_g3451 + ' ' + objectExpr + ", " + value;
+        }
+        start = _g2590.Copyright_LorriVik_g2641(line, expression, 0, true);
+        end = start + expression.Length;
+    }
+
+    private static readonly System.Collections.Generic.IReadOnlyList<string> ObjectMethodNames = new System.Collections.Generic.List<string>() { "GetType", "GetHashCode", "ToString", "MemberwiseClone" };
+
+    private static void ConvertInterfaceObjectCalls(ref string line, string expression, ref int start, ref int end)
+    {
+        if (end < line.Length && _g2590._g2618(line, end, ".Equals(", false, true))
+        {
+            if (start > 0 && line[start - 1] == ')')
+            {
+                return;
+            }
+            int openParenIndex = line.IndexOf('(', end);
+            if (_g372._g377(line, openParenIndex).Length > 0 && _g2590.Copyright_LorriVik_g2636(line, ',', false).Length == 1)
+            {
+                line = Copyright_LorriVik_g2566._g2568(line, start, expression.Length, "DirectCast(" + expression + ", Object)");
+                start = start + "DirectCast(".Length;
+                end = end + "DirectCast(".Length;
+                return;
+            }
+        }
+        else
+        {
+            foreach (string objectMethod in ObjectMethodNames)
+            {
+                if (end < line.Length && _g2590._g2618(line, end, '.' + objectMethod + "()", false, true))
+                {
+                    line = Copyright_LorriVik_g2566._g2568(line, start, expression.Length + ".".Length + objectMethod.Length + "()".Length, "DirectCast(" + expression + ", Object)." + objectMethod + "()");
+                    start = start + "DirectCast(".Length;
+                    end = end + "DirectCast(".Length;
+                }
+            }
+        }
+    }
+
+    private static void MarkTempAddition(ref string line, ref int start, ref int end)
+    {
+        if (line.IndexOf('+') == -1)
+        {
+            return;
+        }
+        if (_g2590._g2655(line, end) == '+')
+        {
+            int plusIndex = line.IndexOf('+', start);
+            if (line[plusIndex - 1] != ' ')
+            {
+                line = line.Insert(plusIndex, " ");
+                plusIndex++;
+            }
+            int startingIndex;
+            bool isAssignment;
+            if (_g2590._g2618(line, end, "+=", true, true))
+            {
+                startingIndex = line.IndexOf('=', end);
+                isAssignment = true;
+            }
+            else
+            {
+                if (plusIndex + 1 < line.Length && line[plusIndex + 1] != ' ')
+                {
+                    line = line.Insert(plusIndex + 1, " ");
+                }
+                startingIndex = line.IndexOf('+');
+                isAssignment = false;
+            }
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753._g2812(line, startingIndex, Copyright_LorriVik_g2751.None).Trim()))
+            {
+                if (isAssignment)
+                {
+                    int assignmentIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "+=", end);
+                    line = Copyright_LorriVik_g2566._g2568(line, assignmentIndex, "+=".Length, _g4070);
+                }
+                else
+                {
+                    int additionIndex = line.IndexOf('+', end);
+                    line = Copyright_LorriVik_g2566._g2568(line, additionIndex, 1, _g4069);
+                }
+            }
+        }
+        if (start > 0 && _g2590._g2657(line, start - 1) == '+')
+        {
+            int plusIndex = line.LastIndexOf('+', start);
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753.Copyright_LorriVik_g2811(line, plusIndex, Copyright_LorriVik_g2751.None).Trim()))
+            {
+                if (plusIndex > 0 && line[plusIndex - 1] != ' ')
+                {
+                    line = line.Insert(plusIndex, " ");
+                    plusIndex++;
+                    start = start + 1;
+                    end = end + 1;
+                }
+                if (plusIndex + 1 < line.Length && line[plusIndex + 1] != ' ')
+                {
+                    line = line.Insert(plusIndex + 1, " ");
+                    start = start + 1;
+                    end = end + 1;
+                }
+                line = Copyright_LorriVik_g2566._g2568(line, plusIndex, 1, _g4069);
+            }
+        }
+    }
+
+    private static void ConvertEqualityToEquals(ref string line, string expression, string context, ref int start, ref int end)
+    {
+        if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "==") == -1 && Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "!=") == -1)
+        {
+            return;
+        }
+        _g3530.Copyright_LorriVik_g3551(ref line, expression, "Is", "", "Equals", context, ref start, ref end);
+        _g3530.Copyright_LorriVik_g3551(ref line, expression, "==", "", "Equals", context, ref start, ref end);
+        _g3530.Copyright_LorriVik_g3551(ref line, expression, "!=", "", "Equals", context, ref start, ref end);
+    }
+
+    private static void AppendToStringForConcatenation(ref string line, ref int start, ref int end)
+    {
+        if (line.IndexOf('+') == -1)
+        {
+            return;
+        }
+        if (end < line.Length && _g2590._g2655(line, end) == '+')
+        {
+            int plusIndex = line.IndexOf('+', start);
+            if (line[plusIndex - 1] != ' ')
+            {
+                line = line.Insert(plusIndex, " ");
+                plusIndex++;
+            }
+            int startingIndex;
+            if (_g2590._g2618(line, end, "+=", true, true))
+            {
+                startingIndex = line.IndexOf('=', end);
+            }
+            else
+            {
+                if (plusIndex + 1 < line.Length && line[plusIndex + 1] != ' ')
+                {
+                    line = line.Insert(plusIndex + 1, " ");
+                }
+                startingIndex = line.IndexOf('+');
+            }
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753._g2812(line, startingIndex, Copyright_LorriVik_g2751.None).Trim()))
+            {
+                line = line.Insert(end, ".ToString()");
+            }
+        }
+        if (start > 0 && _g2590._g2657(line, start - 1) == '+')
+        {
+            if (end == line.Length || _g2590._g2655(line, end) != '.')
+            {
+                int plusIndex = line.LastIndexOf('+', start);
+                if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753.Copyright_LorriVik_g2811(line, plusIndex, Copyright_LorriVik_g2751.None).Trim()))
+                {
+                    if (plusIndex > 0 && line[plusIndex - 1] != ' ')
+                    {
+                        line = line.Insert(plusIndex, " ");
+                        plusIndex++;
+                        start = start + 1;
+                        end = end + 1;
+                    }
+                    if (plusIndex + 1 < line.Length && line[plusIndex + 1] != ' ')
+                    {
+                        line = line.Insert(plusIndex + 1, " ");
+                        start = start + 1;
+                        end = end + 1;
+                    }
+                    if (end == line.Length)
+                    {
+                        line = line + ".ToString()";
+                    }
+                    else
+                    {
+                        line = line.Insert(end, ".ToString()");
+                    }
+                }
+            }
+        }
+    }
+
+    private static bool ConvertValueTypeNothingComparison(ref string line, ref int start, ref int end)
+    {
+        if (end < line.Length)
+        {
+            string rest = line.Substring(end).TrimStart();
+            if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(rest, "== Nothing"))
+            {
+                int endIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "Nothing", end) + "Nothing".Length;
+                line = Copyright_LorriVik_g2566._g2568(line, start, endIndex - start, "False");
+                _g2293.Copyright_LorriVik_g2316(_g573.ValueTypeComparedWithNull);
+                return true;
+            }
+            else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(rest, "!= Nothing"))
+            {
+                int endIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "Nothing", end) + "Nothing".Length;
+                line = Copyright_LorriVik_g2566._g2568(line, start, endIndex - start, "True");
+                _g2293.Copyright_LorriVik_g2316(_g573.ValueTypeComparedWithNull);
+                return true;
+            }
+        }
+        return false;
+    }
+}

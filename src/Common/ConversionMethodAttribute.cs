@@ -1,0 +1,234 @@
+using System.Collections.Generic;
+using System;
+
+internal static class ConversionMethodAttribute
+{
+	public const string DEFAULT_DELIM = "foo = New ";
+
+	public static void SetAttributesProperty(ref string attribute, out string attributesProperty, out string attributesAssembly, out bool hasAssembly, out string convertedAttributeProperty)
+	{
+		hasAssembly = false;
+		attributesAssembly = "";
+		attributesProperty = "";
+		convertedAttributeProperty = "";
+        List<string> attributes;
+        AttributeText.RemoveAttributeCarrots(ref attribute, out attributes);
+		foreach (string attr in attributes)
+		{
+			string content = attr.Substring(1, attr.Length - 2).Trim();
+			if (content.Length == 0)
+			{
+				continue;
+			}
+			convertedAttributeProperty += "[" + content + "]";
+			content = Conversion.ConvertCode(content, "assembly:", "Assembly:", true, true);
+			string convertedReturnParamAttributes = "";
+			string convertedAttributes = "";
+
+            string[] data = Conversion.SplitText(content, ',', false);
+            foreach (string item in data)
+			{
+				string newAttrProp = item.Trim();
+				string checkFor = CsVb_clsText.NormalizeText(newAttrProp);
+				bool blnIsReturnParam = false;
+				if (Conversion.IsTextAtPosition(checkFor, 0, "return:", false, false))
+				{
+					blnIsReturnParam = true;
+                    int pos = newAttrProp.IndexOf(':');
+                    if (attributesAssembly.Length == 0)
+                    {
+                        newAttrProp = newAttrProp.Substring(pos + 1).Trim();
+                    }
+                    else
+                    {
+                        newAttrProp = newAttrProp.Substring(pos + 1).Trim();
+                    }
+				}
+				else if (checkFor == "DefaultValue(Nothing)" ||
+					checkFor == "System.ComponentModel.DefaultValue(Nothing)")
+				{
+					newAttrProp = "System.ComponentModel.DefaultValue(CType(Nothing, Object))";
+				}
+				else if (newAttrProp == "Out")
+				{
+					newAttrProp = "Out()";
+				}
+                if (ProjectOptions.ConvertedLines.IntelliSense3 == false)
+                {
+                    AttributeParameter(ref newAttrProp);
+                    if (CsVb_clsText.GetPositionOfTextInVBWithoutComments(CsVb_clsText.NormalizeText(newAttrProp), "Target:=") > -1)
+                    {
+                        newAttrProp = newAttrProp.Replace(".Properties.Settings", ".Settings");
+                        int pos;
+                        while ((pos = CsVb_clsText.IndexOfText(newAttrProp, "Properties.Resources")) > -1)
+                        {
+                            if (App.AppAbortConversion)
+							{
+								return;
+							}
+							if (newAttrProp[pos - 1] == '.')
+                            {
+                                int quotePos = CsVb_clsText.GetPreviousPositionOfTextInVBWithoutComments(newAttrProp, "\"", pos);
+                                if (quotePos > -1)
+                                {
+                                    newAttrProp = CsVb_clsText.ReplaceAt(newAttrProp, quotePos + 1, pos - quotePos - 1 + "Properties.Resources".Length, "My.Resources.Resources");
+                                }
+                            }
+                            else
+                            {
+                                newAttrProp = CsVb_clsText.ReplaceAt(newAttrProp, pos, "Properties.Resources".Length, "My.Resources.Resources");
+                            }
+                        }
+                    }
+				}
+				if (blnIsReturnParam)
+				{
+					if (convertedReturnParamAttributes.Length > 0)
+					{
+						convertedReturnParamAttributes += ", ";
+					}
+					convertedReturnParamAttributes += newAttrProp;
+				}
+				else
+				{
+					if (convertedAttributes.Length > 0)
+					{
+						convertedAttributes += ", ";
+					}
+					convertedAttributes += newAttrProp;
+				}
+			}
+            if (convertedReturnParamAttributes.Length > 0)
+            {
+                attributesAssembly += "<" + convertedReturnParamAttributes + ">";
+            }
+            if (convertedAttributes.Length > 0)
+            {
+                attributesProperty += "<" + convertedAttributes + ">";
+            }
+		}
+		hasAssembly = attributesProperty.Length > 0;
+	}
+
+    private static void AttributeParameter(ref string attrProp)
+    {
+        string addedName = "";
+        int pos = attrProp.IndexOf('(');
+        int posEndParenthesis;
+        if (pos > -1)
+        {
+            posEndParenthesis = ParenthesisText.GetMatchingClosingParenthesisPos(attrProp, pos);
+            if (posEndParenthesis > -1)
+            {
+                string c = ParenthesisText.GetHandleThisPosition(attrProp, pos, posEndParenthesis);
+                if (c.Length > 0)
+                {
+                    string[] items = Conversion.SplitText(c, ',', false);
+                    attrProp = attrProp.Substring(0, pos);
+                    string normalItems = "";
+                    bool hasEqual = false;
+                    for (int i = 0; i < items.Length; i++)
+                    {
+                        string item = items[i].Trim();
+                        if (hasEqual || Conversion.CharPositionInCode(item, '=', 0) > -1)
+                        {
+                            if (addedName.Length > 0)
+                            {
+                                addedName += ", ";
+                            }
+                            item = CsToVbTranslator.TranslateStatementFromCsharpToVb(item + ";", true, null, false);
+                            item = Conversion.ReplaceText(item, "=", ":=", false, true);
+                            addedName += item;
+                            hasEqual = true;
+                        }
+                        else
+                        {
+                            if (normalItems.Length > 0)
+                            {
+                                normalItems += ", ";
+                            }
+                            normalItems += item;
+                        }
+                    }
+                    attrProp = attrProp + "(" + normalItems + ")";
+                }
+            }
+            else
+            {
+                return;
+            }
+        }
+        string delimIndex = "";
+        if (CsVb_clsText.StartsWithText(attrProp, "Assembly:"))
+        {
+            int posColon = attrProp.IndexOf(':');
+            delimIndex = attrProp.Substring(0, posColon);
+            attrProp = attrProp.Substring(posColon + 1).TrimStart(new char[] { });
+        }
+        bool hasAttribute = false;
+        pos = attrProp.IndexOf('(');
+        bool addedOutMethod;
+        if (pos == -1)
+        {
+            addedOutMethod = true;
+            if (!CsVb_clsText.EndsWithText(attrProp, "Attribute"))
+            {
+                hasAttribute = true;
+                attrProp = attrProp + "Attribute";
+            }
+            attrProp = attrProp + "()";
+        }
+        else
+        {
+            addedOutMethod = false;
+            string attribute = attrProp.Substring(0, pos).TrimEnd(new char[] { });
+            if (!CsVb_clsText.EndsWithText(attribute, "Attribute"))
+            {
+                hasAttribute = true;
+                attrProp = attribute + "Attribute" + attrProp.Substring(pos);
+            }
+        }
+        attrProp = CsToVbTranslator.TranslateStatementFromCsharpToVb(DEFAULT_DELIM + attrProp + ";", true, null, false);
+        if (CsVb_clsText.StartsWithText(attrProp, DEFAULT_DELIM))
+        {
+            attrProp = attrProp.Substring(DEFAULT_DELIM.Length);
+        }
+        pos = attrProp.IndexOf('(');
+        if (pos > -1)
+        {
+            if (hasAttribute)
+            {
+                string sub = attrProp.Substring(0, pos).TrimEnd(new char[] { });
+                if (CsVb_clsText.EndsWithText(sub, "Attribute"))
+                {
+                    attrProp = sub.Substring(0, sub.Length - "Attribute".Length) +
+                        attrProp.Substring(pos);
+                }
+            }
+            if (addedOutMethod)
+            {
+                if (CsVb_clsText.EndsWithText(attrProp, "()"))
+                {
+                    attrProp = attrProp.Substring(0, attrProp.Length - "()".Length);
+                }
+            }
+            if (addedName.Length > 0)
+            {
+                pos = attrProp.IndexOf('(');
+                posEndParenthesis = ParenthesisText.GetMatchingClosingParenthesisPos(attrProp, pos);
+                if (posEndParenthesis > -1)
+                {
+                    if (Conversion.GetCharAtPosition(attrProp, posEndParenthesis - 1) == '(')
+                    {
+                        attrProp = attrProp.Insert(posEndParenthesis, addedName);
+                    }
+                    else
+                    {
+                        attrProp = attrProp.Insert(posEndParenthesis, ", " + addedName);
+                    }
+                }
+            }
+        }
+        attrProp = ((delimIndex.Length > 0) ? delimIndex + ": " : "") + attrProp;
+    }
+}

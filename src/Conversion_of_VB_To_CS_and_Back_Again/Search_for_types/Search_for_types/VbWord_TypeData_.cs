@@ -1,0 +1,1470 @@
+internal sealed class _g3784 : _g168
+{
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>> interfacesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> classFullNamesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TypeEntry>> typeEntriesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TypeEntry>>();
+	private readonly System.Collections.Generic.Dictionary<string, TypeEntry> typeEntriesByFullName = new System.Collections.Generic.Dictionary<string, TypeEntry>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>> fieldsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>> propertiesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>> methodsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>>();
+	private readonly System.Collections.Generic.HashSet<string> typesWithCount = new System.Collections.Generic.HashSet<string>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g1084>> eventsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g1084>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>> overridableMethodsByType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>> overridablePropertiesByType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>>();
+	private readonly System.Collections.Generic.HashSet<string> typesWithEqualityOperator = new System.Collections.Generic.HashSet<string>();
+	private readonly System.Collections.Generic.Dictionary<string, int> indexedGetterParameterCounts = new System.Collections.Generic.Dictionary<string, int>();
+	private readonly System.Collections.Generic.Dictionary<string, int> indexedSetterParameterCounts = new System.Collections.Generic.Dictionary<string, int>();
+	private readonly System.Collections.Generic.Dictionary<Mono.Cecil.TypeDefinition, System.Collections.Generic.List<_g3878>> membersByType = new System.Collections.Generic.Dictionary<Mono.Cecil.TypeDefinition, System.Collections.Generic.List<_g3878>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>> simpleValueMembersByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>>();
+	public _g3784(string path) : base(path)
+	{
+	}
+
+	public _g3784(string path, bool option, out bool success, ref string message) : base(path, option, out success, ref message)
+	{
+	}
+	public bool _g719(string fullName, string name)
+	{
+		System.Collections.Generic.List<string> fullNames;
+		if (classFullNamesByName.TryGetValue(name, out fullNames))
+		{
+			foreach (string candidate in fullNames)
+			{
+				if (fullName == candidate)
+				{
+					return true;
+				}
+				if (Copyright_LorriVik_g3076._g3179(fullName, candidate))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	private void AddClassFullName(string fullName, string name)
+	{
+		System.Collections.Generic.List<string> fullNames;
+		if (classFullNamesByName.TryGetValue(name, out fullNames))
+		{
+			fullNames.Add(fullName);
+			return;
+		}
+		classFullNamesByName.Add(name, new System.Collections.Generic.List<string>() { fullName });
+	}
+
+	private void AddOverridableMethod(string fullName, string memberName, int arity)
+	{
+		if (!overridableMethodsByType.ContainsKey(fullName))
+		{
+			overridableMethodsByType.Add(fullName, new System.Collections.Generic.HashSet<string>());
+		}
+		overridableMethodsByType[fullName].Add(memberName);
+	}
+
+	private void AddOverridableProperty(string fullName, string memberName, int arity)
+	{
+		if (!overridablePropertiesByType.ContainsKey(fullName))
+		{
+			overridablePropertiesByType.Add(fullName, new System.Collections.Generic.HashSet<string>());
+		}
+		overridablePropertiesByType[fullName].Add(memberName);
+	}
+
+	public bool _g3642(string fullName, string memberName, int arity)
+	{
+		System.Collections.Generic.HashSet<string> methods = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
+		if (methods != null)
+		{
+			return methods.Contains(memberName);
+		}
+		System.Collections.Generic.HashSet<string> properties = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridablePropertiesByType);
+		return properties != null && properties.Contains(memberName);
+	}
+
+	public System.Collections.Generic.HashSet<string> Copyright_LorriVik_g3621(string fullName, int arity)
+	{
+		System.Collections.Generic.HashSet<string> methods = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
+		if (methods != null)
+		{
+			System.Collections.Generic.HashSet<string> properties = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridablePropertiesByType);
+			if (properties != null)
+			{
+				System.Collections.Generic.HashSet<string> result = new System.Collections.Generic.HashSet<string>();
+				foreach (string method in methods)
+				{
+					if (!properties.Contains(method))
+					{
+						result.Add(method);
+					}
+				}
+				return result;
+			}
+			return methods;
+		}
+		return null;
+	}
+
+	public System.Collections.Generic.HashSet<string> _g3802(string fullName, int arity)
+	{
+		System.Collections.Generic.HashSet<string> methods;
+		if (overridableMethodsByType.TryGetValue(fullName, out methods))
+		{
+			System.Collections.Generic.HashSet<string> properties;
+			if (overridablePropertiesByType.TryGetValue(fullName, out properties))
+			{
+				System.Collections.Generic.HashSet<string> result = new System.Collections.Generic.HashSet<string>();
+				foreach (string method in methods)
+				{
+					if (!properties.Contains(method))
+					{
+						result.Add(method);
+					}
+				}
+				return result;
+			}
+			return methods;
+		}
+		return null;
+	}
+
+	public string _g3643(string fullName, string eventName, int arity)
+	{
+		System.Collections.Generic.List<_g1084> events;
+		if (eventsByName.TryGetValue(eventName, out events))
+		{
+			foreach (_g1084 eventEntry in events)
+			{
+				if (Copyright_LorriVik_g3076._g3179(fullName, eventEntry._g1085))
+				{
+					return eventEntry.Copyright_LorriVik_g1086 + eventEntry._g1087;
+				}
+			}
+		}
+		return "";
+	}
+
+	public bool _g3644(string text, string qualifier, string name)
+	{
+		System.Collections.Generic.List<_g3878> methods;
+		if (methodsByName.TryGetValue(name, out methods))
+		{
+			int position = _g2590._g2639(text, name, 0, true);
+			foreach (_g3878 method in methods)
+			{
+				string arguments;
+				int start, end;
+				string rest;
+				if (method._g3884 && _g2260._g2268(text, method._g149, position, method._g157, out arguments, out start, out end, out rest))
+				{
+					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
+					{
+						return true;
+					}
+				}
+			}
+		}
+		return false;
+	}
+
+	public void _g3647(ref string code)
+	{
+		foreach (string property in indexedGetterParameterCounts.Keys)
+		{
+			int index = -1;
+			while ((index = _g2590._g2639(code, ".get_" + property, index + 1, true)) > -1)
+			{
+				if (App.Copyright_LorriVik_g46)
+				{
+					return;
+				}
+				int parameterCount = indexedGetterParameterCounts[property];
+				int open = _g2590._g2639(code, '(', index);
+				if (open > -1)
+				{
+					string arguments = _g372._g377(code, open);
+					if (arguments.Length > 0 && _g2590.Copyright_LorriVik_g2636(arguments, ',', false).Length == parameterCount)
+					{
+						code = code.Remove(index + 1, 4);
+					}
+				}
+			}
+		}
+		foreach (string property in indexedSetterParameterCounts.Keys)
+		{
+			int index = _g2590._g2639(code, ".set_" + property, 0, true);
+			if (index > -1)
+			{
+				int open = _g2590._g2639(code, '(', index);
+				if (open > -1)
+				{
+					int close = _g372._g380(code, open);
+					if (close == code.Length - 1)
+					{
+						int parameterCount = indexedSetterParameterCounts[property];
+						string arguments = _g372._g377(code, open, close);
+						if (arguments.Length > 0)
+						{
+							string[] parts = _g2590.Copyright_LorriVik_g2636(arguments, ',', false);
+							if (parts.Length == parameterCount)
+							{
+								string indexes = "(";
+								string value;
+								for (int part = 0; part < parts.Length - 1; part++)
+								{
+									if (part > 0)
+									{
+										indexes += ", ";
+									}
+									indexes += parts[part].Trim();
+								}
+								indexes += ")";
+								value = parts[parts.Length - 1].Trim();
+								code = Copyright_LorriVik_g2566._g2568(code, open, arguments.Length + 2, indexes + " = " + value);
+								code = code.Remove(index + 1, 4);
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public System.Collections.Generic.IReadOnlyDictionary<string, _g3595> _g3637(string name, int arity)
+	{
+		_g3609 interfaceEntry = _g4198.Copyright_LorriVik_g4221(name, arity, interfacesByName);
+		if (interfaceEntry != null)
+		{
+			return interfaceEntry._g2674;
+		}
+		return null;
+	}
+
+	public bool _g3803(string interfaceName, string memberName, int arity, string text, int position, System.Collections.Generic.IReadOnlyList<string> arguments, string qualifier, out bool found, out string returnType, out bool isProperty, out string returnTypeArguments, out System.Collections.Generic.List<string> parameterTypes, out string returnArraySuffix, bool option)
+	{
+		return _g4198._g3803(false, interfaceName, memberName, arity, text, position, arguments, qualifier, out found, out returnType, out isProperty, out returnTypeArguments, out parameterTypes, out returnArraySuffix, option, interfacesByName);
+	}
+
+	public bool _g3804(string interfaceName, string memberName, int arity, out string returnType, bool option)
+	{
+		return _g4198._g3804(false, interfaceName, memberName, arity, out returnType, option, interfacesByName);
+	}
+
+	public bool _g3805(ref string text, bool flag, string qualifier, string name, ref int position)
+	{
+		System.Collections.Generic.List<_g3878> methods;
+		if (methodsByName.TryGetValue(name, out methods))
+		{
+			foreach (_g3878 method in methods)
+			{
+				if (method._g3805(ref text, flag, _g180, qualifier, ref position))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public bool Copyright_LorriVik_g3806(ref string text, bool flag, string qualifier, string name, ref int position)
+	{
+		System.Collections.Generic.List<_g3878> properties;
+		if (propertiesByName.TryGetValue(name, out properties))
+		{
+			foreach (_g3878 property in properties)
+			{
+				if (property.Copyright_LorriVik_g3806(ref text, flag, _g180, qualifier, ref position))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public bool _g3807(ref string text, bool flag, string qualifier, string name, ref int position)
+	{
+		System.Collections.Generic.List<_g3878> fields;
+		if (fieldsByName.TryGetValue(name, out fields))
+		{
+			foreach (_g3878 field in fields)
+			{
+				if (field._g3807(ref text, flag, _g180, qualifier, ref position))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public bool Copyright_LorriVik_g3641(string text, string qualifier, string name, int position)
+	{
+		System.Collections.Generic.List<_g3878> members;
+		if (simpleValueMembersByName.TryGetValue(name, out members))
+		{
+			foreach (_g3878 member in members)
+			{
+				if (member._g147 == _g417.Methods)
+				{
+					string arguments;
+					int start, end;
+					string rest;
+					if (!_g2260._g2268(text, member._g149, position, member._g157, out arguments, out start, out end, out rest))
+					{
+						continue;
+					}
+					if (!_g2260._g2272(text, member._g149, position, Scope.Global, member._g150, member._g152, member._g153, null, arguments, qualifier, member._g157, false, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, null, false, false, false, false))
+					{
+						continue;
+					}
+					return true;
+				}
+				else
+				{
+					string memberArguments;
+					int memberStart, memberEnd;
+					if (_g2260._g2267(text, member._g149, position, out memberArguments, out memberStart, out memberEnd))
+					{
+						if (_g2260._g2273(text, member._g149, position, Scope.Global, member._g150, member._g152, member._g153, null, memberArguments, qualifier, false, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, false) && memberEnd == text.Length)
+						{
+							return true;
+						}
+					}
+				}
+			}
+		}
+		return false;
+	}
+
+	public bool _g717(string name, int arity)
+	{
+		return _g650._g654(name, arity, interfacesByName);
+	}
+
+	public bool _g3808(string name, int arity)
+	{
+		return _g4198._g4222(name, arity, interfacesByName);
+	}
+
+	protected override void _g192(Mono.Cecil.TypeDefinition type, string name, string fullName, int arity)
+	{
+		if (type.IsEnum)
+		{
+			_g219(fullName, name);
+		}
+		else if (type.IsValueType)
+		{
+			if (!type.IsPrimitive)
+			{
+				_g217(fullName, name);
+				_g214(type, name, fullName);
+			}
+		}
+		else if (type.IsInterface || type.IsClass)
+		{
+			if (!_g180 || !(fullName == "System.String"))
+			{
+				AddClassFullName(fullName, name);
+				_g214(type, name, fullName);
+				if (type.IsClass)
+				{
+					Copyright_LorriVik_g236._g249(this, type, _g180);
+					Mono.Collections.Generic.Collection<Mono.Cecil.TypeDefinition> nestedTypes = type.NestedTypes;
+					if (nestedTypes != null)
+					{
+						_g304 container;
+						if (type.IsGenericInstance)
+						{
+							container = _g210(fullName, arity);
+						}
+						else if (type.HasGenericParameters)
+						{
+							container = _g210(fullName, arity);
+						}
+						else
+						{
+							container = _g210(fullName, 0);
+						}
+						foreach (Mono.Cecil.TypeDefinition nestedType in nestedTypes)
+						{
+							container._g313(nestedType.Name);
+						}
+					}
+				}
+				System.Collections.Generic.List<Mono.Cecil.EventDefinition> events = _g927._g1003(type);
+				if (events != null && events.Count > 0)
+				{
+					foreach (Mono.Cecil.EventDefinition eventDefinition in events)
+					{
+						string eventTypeName, eventTypeArguments, eventArraySuffix;
+						_g927._g988(eventDefinition.EventType, out eventTypeName, out eventTypeArguments, out eventArraySuffix);
+						bool eventHasReturn = false;
+						int eventParameterCount = 0;
+						int eventRequiredCount = 0;
+						try
+						{
+							Mono.Cecil.TypeDefinition delegateType = _g927._g999(eventDefinition.EventType);
+							if (delegateType != null)
+							{
+								if (_g927._g985(delegateType, name))
+								{
+									Mono.Cecil.MethodDefinition eventInvoke = null;
+									foreach (Mono.Cecil.MethodDefinition delegateMethod in delegateType.Methods)
+									{
+										if (delegateMethod.Name == "Invoke")
+										{
+											eventInvoke = delegateMethod;
+											break;
+										}
+									}
+									if (eventInvoke != null)
+									{
+										Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> eventParameters = eventInvoke.Parameters;
+										eventParameterCount = eventParameters != null ? eventParameters.Count : 0;
+										if (eventParameters != null)
+										{
+											foreach (Mono.Cecil.ParameterDefinition eventParameter in eventParameters)
+											{
+												if (!eventParameter.IsOptional)
+												{
+													eventRequiredCount++;
+												}
+											}
+										}
+										eventHasReturn = eventInvoke.ReturnType.Name != "Void";
+									}
+								}
+								_g549 signature = new _g549(eventDefinition.Name, eventHasReturn, false, false, eventParameterCount, eventRequiredCount, false, false, false);
+								_g1084 eventEntry = new _g1084(eventDefinition.Name, fullName, eventTypeName, eventTypeArguments, signature);
+								_g207(name, eventEntry);
+								System.Collections.Generic.List<_g1084> eventEntries;
+								if (eventsByName.TryGetValue(eventDefinition.Name, out eventEntries))
+								{
+									eventEntries.Add(eventEntry);
+								}
+								else
+								{
+									eventsByName.Add(eventDefinition.Name, new System.Collections.Generic.List<_g1084>() { eventEntry });
+								}
+							}
+						}
+						catch
+						{
+						}
+					}
+				}
+			}
+		}
+		if (_g927._g985(type, name))
+		{
+			string parameterList = "";
+			bool hasReturn = false;
+			int parameterCount = 0;
+			int requiredCount = 0;
+			System.Collections.Generic.List<_g3740> parameterEntries = new System.Collections.Generic.List<_g3740>();
+			System.Collections.Generic.List<string> parameterTypes = null;
+			Mono.Cecil.MethodDefinition invoke = null;
+			foreach (Mono.Cecil.MethodDefinition method in type.Methods)
+			{
+				if (method.Name == "Invoke")
+				{
+					invoke = method;
+					break;
+				}
+			}
+			if (invoke != null)
+			{
+				Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> parameters = invoke.Parameters;
+				parameterCount = parameters != null ? parameters.Count : 0;
+				if (parameters != null)
+				{
+					parameterTypes = GetParameterTypeNames(parameters, false, null, null);
+					bool hasPrevious = false;
+					foreach (Mono.Cecil.ParameterDefinition parameter in parameters)
+					{
+						if (!parameter.IsOptional)
+						{
+							requiredCount++;
+						}
+						string parameterTypeName, typeArguments, arraySuffix;
+						_g927._g988(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
+						int genericIndex = _g927._g992(parameter.ParameterType, invoke);
+						parameterEntries.Add(new _g3740(parameter.Name, _g4198._g4213(parameterTypeName), arraySuffix, typeArguments, "", false, false, new Copyright_LorriVik_g2181(-1, genericIndex), false));
+						string declaration = "ByVal " + parameter.Name + " As " + parameterTypeName + _g2163.Copyright_LorriVik_g2176(typeArguments) + _g2753._g2824(arraySuffix);
+						if (hasPrevious)
+						{
+							parameterList = parameterList + ", " + declaration;
+						}
+						else
+						{
+							parameterList += declaration;
+							hasPrevious = true;
+						}
+					}
+				}
+				hasReturn = invoke.ReturnType.Name != "Void";
+			}
+			_g224(name, new _g3592(fullName, hasReturn, parameterList, arity, parameterCount, requiredCount, parameterEntries, parameterTypes));
+		}
+	}
+
+	protected override void _g193(Mono.Cecil.TypeDefinition type, _g304 container, string name, string fullName, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, int arity, bool skipInterface)
+	{
+		if (!_g180 || !type.HasGenericParameters || !(type.FullName == "System.Collections.Generic.IEnumerable`1"))
+		{
+			if (_g927._g995(type))
+			{
+				AddTypeEntry(fullName, name, arity);
+			}
+		}
+		if (!type.IsEnum)
+		{
+			System.Collections.Generic.List<Mono.Cecil.MethodDefinition> methods = _g927.Copyright_LorriVik_g1001(type);
+			for (int index = 0; index < methods.Count; index++)
+			{
+				RegisterMethod(type, false, methods[index], fullName, name, arity, container, typeGenericParameters, false);
+			}
+		}
+		if (!type.IsInterface && !type.IsEnum)
+		{
+			try
+			{
+				System.Collections.Generic.List<_g3878> constructors = new System.Collections.Generic.List<_g3878>();
+				System.Collections.Generic.List<Mono.Cecil.MethodDefinition> allMethods = new System.Collections.Generic.List<Mono.Cecil.MethodDefinition>(System.Linq.Enumerable.Select<Mono.Cecil.MethodDefinition, Mono.Cecil.MethodDefinition>(System.Linq.Enumerable.Cast<Mono.Cecil.MethodDefinition>(type.Methods), (Mono.Cecil.MethodDefinition method) => { return method; } ));
+				for (int index = 0; index < allMethods.Count; index++)
+				{
+					try
+					{
+						if (!allMethods[index].IsConstructor)
+						{
+							continue;
+						}
+						if (!allMethods[index].IsPublic && !allMethods[index].IsFamily && !allMethods[index].IsFamilyOrAssembly)
+						{
+							continue;
+						}
+						Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> parameters = allMethods[index].Parameters;
+						if (parameters.Count == 0)
+						{
+							continue;
+						}
+						System.Collections.Generic.IReadOnlyList<_g3740> parameterEntries;
+						int requiredCount;
+						bool hasParamArray;
+						parameterEntries = _g927._g1017(parameters, typeGenericParameters, null, out requiredCount, out hasParamArray);
+						_g3878 constructor = new _g3878(_g417.Methods, name, name, false, allMethods[index].IsStatic, type, name, fullName, arity, false, false, "", "", parameterEntries, requiredCount, null, false, _g180, GetParameterTypeNames(parameters, false, typeGenericParameters, null), false, false, false, false);
+						constructor._g164(constructors);
+						constructors.Add(constructor);
+						System.Collections.Generic.List<_g3878> constructorEntries;
+						if (_g188.TryGetValue(name, out constructorEntries))
+						{
+							constructorEntries.Add(constructor);
+						}
+						else
+						{
+							_g188.Add(name, new System.Collections.Generic.List<_g3878>() { constructor });
+						}
+					}
+					catch
+					{
+					}
+				}
+			}
+			catch
+			{
+			}
+		}
+		if (!type.IsEnum)
+		{
+			System.Collections.Generic.List<string> excludedNames = _g927.Copyright_LorriVik_g1006(type);
+			foreach (Mono.Cecil.PropertyDefinition property in _g927._g1000(type))
+			{
+				if (!excludedNames.Contains(property.Name) || !property.HasParameters)
+				{
+					if (_g180 || !_g168.Copyright_LorriVik_g221(property.Name))
+					{
+						Mono.Cecil.MethodDefinition accessor;
+						bool hasGetter, hasSetter;
+						accessor = _g927._g990(property, out hasGetter, out hasSetter);
+						if (accessor != null)
+						{
+							if (accessor.IsPublic || accessor.IsFamily || accessor.IsFamilyOrAssembly)
+							{
+								string propertyName;
+								if (_g2217.Copyright_LorriVik_g2246(property.Name) || _g2217._g2247(property.Name))
+								{
+									propertyName = "@" + property.Name;
+								}
+								else
+								{
+									propertyName = property.Name;
+								}
+								if (propertyName == "Count")
+								{
+									typesWithCount.Add(fullName);
+								}
+								bool isStatic = false;
+								bool isProtected = false;
+								bool getterUsed = false;
+								bool isAbstract = false;
+								bool isInherited = false;
+								string propertyTypeName, typeArguments, arraySuffix;
+								Copyright_LorriVik_g2181 genericInfo;
+								_g3878 entry;
+								System.Collections.Generic.List<_g3878> entries;
+								if (hasGetter)
+								{
+									Mono.Cecil.MethodDefinition getter = property.GetMethod;
+									if (getter != null)
+									{
+										if (getter.IsPublic || getter.IsFamily || getter.IsFamilyOrAssembly)
+										{
+											isProtected = getter.IsFamily;
+											isStatic = getter.IsStatic;
+											isAbstract = getter.IsAbstract;
+											isInherited = getter.DeclaringType.FullName != fullName;
+											getterUsed = true;
+											if (!_g180 && !Copyright_LorriVik_g181)
+											{
+												Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> getterParameters = getter.Parameters;
+												if (getterParameters != null && getterParameters.Count > 0 && !indexedGetterParameterCounts.ContainsKey(propertyName))
+												{
+													indexedGetterParameterCounts.Add(propertyName, getterParameters.Count);
+												}
+											}
+										}
+									}
+								}
+								if (hasSetter)
+								{
+									if (!getterUsed || !_g180)
+									{
+										Mono.Cecil.MethodDefinition setter = property.SetMethod;
+										if (setter != null)
+										{
+											if (setter.IsPublic || setter.IsFamily || setter.IsFamilyOrAssembly)
+											{
+												isProtected = setter.IsFamily;
+												isStatic = setter.IsStatic;
+												isAbstract = setter.IsAbstract;
+												isInherited = setter.DeclaringType.FullName != fullName;
+												if (!_g180 && !Copyright_LorriVik_g181)
+												{
+													Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> setterParameters = setter.Parameters;
+													if (setterParameters != null && setterParameters.Count > 1 && !indexedSetterParameterCounts.ContainsKey(propertyName))
+													{
+														indexedSetterParameterCounts.Add(propertyName, setterParameters.Count);
+													}
+												}
+											}
+										}
+									}
+								}
+								if (type.IsClass && !type.IsSealed && !isStatic)
+								{
+									AddOverridableProperty(fullName, propertyName, arity);
+								}
+								_g927._g988(property.PropertyType, out propertyTypeName, out typeArguments, out arraySuffix);
+								genericInfo = new Copyright_LorriVik_g2181(_g927.Copyright_LorriVik_g991(property.PropertyType, type), -1);
+								entry = new _g3878(_g417.Properties, propertyName, propertyTypeName, isProtected, isStatic, type, name, fullName, arity, hasGetter, hasSetter, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, isInherited, isAbstract, false, false);
+								_g203(name, entry, isAbstract);
+								if (!isProtected)
+								{
+									Copyright_LorriVik_g201(entry);
+									if (isStatic)
+									{
+										container._g315(propertyName, arraySuffix, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB);
+									}
+									if (property.PropertyType.ToString() == "System.String" || property.PropertyType.IsValueType || property.PropertyType.IsPrimitive)
+									{
+										System.Collections.Generic.List<_g3878> simpleEntries;
+										if (simpleValueMembersByName.TryGetValue(propertyName, out simpleEntries))
+										{
+											simpleEntries.Add(entry);
+										}
+										else
+										{
+											simpleValueMembersByName.Add(propertyName, new System.Collections.Generic.List<_g3878>() { entry });
+										}
+									}
+									if (propertiesByName.TryGetValue(propertyName, out entries))
+									{
+										entries.Add(entry);
+									}
+									else
+									{
+										propertiesByName.Add(propertyName, new System.Collections.Generic.List<_g3878>() { entry });
+									}
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+		if (!type.IsInterface)
+		{
+			foreach (Mono.Cecil.FieldDefinition field in _g927._g1002(type))
+			{
+				if (!field.IsSpecialName)
+				{
+					if (field.IsPublic || field.IsFamily || field.IsFamilyOrAssembly)
+					{
+						if (_g180 || !_g168.Copyright_LorriVik_g221(field.Name))
+						{
+							string fieldName;
+							if (_g2217.Copyright_LorriVik_g2246(field.Name) || _g2217._g2247(field.Name))
+							{
+								fieldName = "@" + field.Name;
+							}
+							else
+							{
+								fieldName = field.Name;
+							}
+							string fieldTypeName, typeArguments, arraySuffix;
+							_g927._g988(field.FieldType, out fieldTypeName, out typeArguments, out arraySuffix);
+							bool isProtected = field.IsFamily;
+							Copyright_LorriVik_g2181 genericInfo = new Copyright_LorriVik_g2181(_g927.Copyright_LorriVik_g991(field.FieldType, type), -1);
+							_g3878 entry = new _g3878(_g417.Fields, fieldName, fieldTypeName, isProtected, field.IsStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, false, false, false, false);
+							_g202(name, entry);
+							if (!isProtected)
+							{
+								Copyright_LorriVik_g201(entry);
+								if (entry._g150)
+								{
+									container.Copyright_LorriVik_g316(fieldName, arraySuffix, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB);
+								}
+								System.Collections.Generic.List<_g3878> entries;
+								if (field.FieldType.ToString() == "System.String" || field.FieldType.IsValueType || field.FieldType.IsPrimitive)
+								{
+									System.Collections.Generic.List<_g3878> simpleEntries;
+									if (simpleValueMembersByName.TryGetValue(fieldName, out simpleEntries))
+									{
+										simpleEntries.Add(entry);
+									}
+									else
+									{
+										simpleValueMembersByName.Add(fieldName, new System.Collections.Generic.List<_g3878>() { entry });
+									}
+								}
+								if (fieldsByName.TryGetValue(fieldName, out entries))
+								{
+									entries.Add(entry);
+								}
+								else
+								{
+									fieldsByName.Add(fieldName, new System.Collections.Generic.List<_g3878>() { entry });
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+		if (type.IsInterface && !skipInterface)
+		{
+			System.Collections.Generic.List<Copyright_LorriVik_g3606> baseInterfaces = new System.Collections.Generic.List<Copyright_LorriVik_g3606>();
+			foreach (Mono.Cecil.InterfaceImplementation implementation in _g927._g1004(type))
+			{
+				string typeArgumentList, interfaceTypeName, typeArguments, arraySuffix;
+				_g927._g988(implementation.InterfaceType, out interfaceTypeName, out typeArguments, out arraySuffix);
+				if (typeArguments.Length > 0)
+				{
+					typeArgumentList = _g2163._g2178(typeArguments);
+				}
+				else
+				{
+					typeArgumentList = "";
+				}
+				string baseName;
+				if (implementation.InterfaceType.HasGenericParameters)
+				{
+					baseName = _g927._g984(interfaceTypeName);
+				}
+				else
+				{
+					baseName = interfaceTypeName;
+				}
+				int typeArgumentCount = typeArguments.Length > 0 ? _g2163._g2172(typeArguments) : 0;
+				baseInterfaces.Add(new Copyright_LorriVik_g3606(baseName, typeArgumentList, typeArgumentCount));
+			}
+			_g3609 interfaceEntry = new _g3609(fullName, baseInterfaces, arity);
+			foreach (Mono.Cecil.EventDefinition eventDefinition in type.Events)
+			{
+				if (eventDefinition.AddMethod == null || eventDefinition.AddMethod.IsPublic || eventDefinition.AddMethod.IsFamily || eventDefinition.AddMethod.IsFamilyOrAssembly)
+				{
+					interfaceEntry.Copyright_LorriVik_g3611(eventDefinition.Name);
+				}
+			}
+			foreach (Mono.Cecil.MethodDefinition method in type.Methods)
+			{
+				if (method.IsPublic || method.IsFamily || method.IsFamilyOrAssembly)
+				{
+					if (!method.IsSpecialName || !(method.Name != "get_Item"))
+					{
+						string methodName;
+						if (_g2217.Copyright_LorriVik_g2246(method.Name) || _g2217._g2247(method.Name))
+						{
+							methodName = "@" + method.Name;
+						}
+						else
+						{
+							methodName = method.Name;
+						}
+						int parameterCount;
+						System.Collections.Generic.List<string> parameterTypes = null;
+						Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> parameters = method.Parameters;
+						System.Collections.Generic.List<_g3740> parameterEntries = new System.Collections.Generic.List<_g3740>();
+						string returnTypeName;
+						if (parameters == null)
+						{
+							parameterCount = 0;
+						}
+						else
+						{
+							Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> methodGenericParameters = method.GenericParameters;
+							parameterTypes = GetParameterTypeNames(parameters, false, typeGenericParameters, methodGenericParameters);
+							parameterCount = parameters.Count;
+							for (int index = 0; index < parameters.Count; index++)
+							{
+								string parameterTypeName, parameterTypeArguments, parameterArraySuffix;
+								_g927._g988(parameters[index].ParameterType, out parameterTypeName, out parameterTypeArguments, out parameterArraySuffix);
+								string typeArgumentText = _g2163.Copyright_LorriVik_g2176(parameterTypeArguments);
+								string arraySuffixText = _g2753._g2824(parameterArraySuffix);
+								int first, second, third, fourth;
+								_g927._g998(parameters[index], parameterTypeName, parameterTypeArguments, parameterArraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
+								Copyright_LorriVik_g2181 genericInfo = new Copyright_LorriVik_g2181(first, second, third, fourth);
+								bool isParamArray = _g927._g972(parameters[index]);
+								bool isByRef, isOut;
+								_g927._g997(parameters[index], out isByRef, out isOut);
+								_g3740 parameterEntry = new _g3740(parameters[index].Name, _g4198._g4213(parameterTypeName), arraySuffixText, typeArgumentText, parameters[index].IsOptional ? _g927._g989(parameters[index]) : "", isByRef, isOut, genericInfo, isParamArray);
+								parameterEntries.Add(parameterEntry);
+							}
+						}
+						if (method.ReturnType.IsGenericParameter)
+						{
+							int genericIndex = _g927.Copyright_LorriVik_g991(method.ReturnType, type);
+							if (genericIndex > -1)
+							{
+								returnTypeName = "T" + genericIndex.ToString();
+							}
+							else
+							{
+								returnTypeName = method.ReturnType.Name;
+							}
+						}
+						else
+						{
+							returnTypeName = method.ReturnType.Name;
+							int tick = returnTypeName.IndexOf('`');
+							if (tick > -1 && tick != returnTypeName.Length - 1)
+							{
+								returnTypeName = returnTypeName.Substring(0, tick).Trim() + "`";
+							}
+						}
+						interfaceEntry.AddMethod(methodName, parameterCount, parameterTypes, returnTypeName, parameterEntries, false, false, false, "");
+					}
+				}
+			}
+			foreach (Mono.Cecil.PropertyDefinition property in type.Properties)
+			{
+				Mono.Cecil.MethodDefinition accessor;
+				bool hasGetter, hasSetter;
+				accessor = _g927._g990(property, out hasGetter, out hasSetter);
+				if (accessor != null)
+				{
+					if (accessor.IsPublic || accessor.IsFamily || accessor.IsFamilyOrAssembly)
+					{
+						string propertyName;
+						if (_g2217.Copyright_LorriVik_g2246(property.Name) || _g2217._g2247(property.Name))
+						{
+							propertyName = "@" + property.Name;
+						}
+						else
+						{
+							propertyName = property.Name;
+						}
+						string propertyTypeName;
+						if (property.PropertyType.IsGenericParameter)
+						{
+							int genericIndex = _g927.Copyright_LorriVik_g991(property.PropertyType, type);
+							if (genericIndex > -1)
+							{
+								propertyTypeName = "T" + genericIndex.ToString();
+							}
+							else
+							{
+								propertyTypeName = property.PropertyType.Name;
+							}
+						}
+						else
+						{
+							propertyTypeName = property.PropertyType.Name;
+							int tick = propertyTypeName.IndexOf('`');
+							if (tick > -1 && tick != propertyTypeName.Length - 1)
+							{
+								propertyTypeName = propertyTypeName.Substring(0, tick).Trim() + "`";
+							}
+						}
+						interfaceEntry.AddMethod(propertyName, 0, null, propertyTypeName, null, true, hasGetter, hasSetter, "");
+					}
+				}
+			}
+			if (!interfacesByName.ContainsKey(name))
+			{
+				interfacesByName.Add(name, new System.Collections.Generic.List<_g3609>());
+			}
+			interfacesByName[name].Add(interfaceEntry);
+		}
+	}
+
+	private void RegisterMethod(Mono.Cecil.TypeDefinition type, bool isExtension, Mono.Cecil.MethodDefinition method, string fullName, string name, int arity, _g304 container, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, bool option)
+	{
+		if (!method.IsPublic && !method.IsFamily && !method.IsFamilyOrAssembly)
+		{
+			return;
+		}
+		if (method.IsConstructor)
+		{
+			return;
+		}
+		if (_g1020._g1029(method.Name))
+		{
+			if (!_g180 || !(fullName == "System.Convert") || !(method.Name == "ToString"))
+			{
+				if (method.Name != "GetType")
+				{
+					return;
+				}
+			}
+		}
+		if (!_g180 && _g168.Copyright_LorriVik_g221(method.Name))
+		{
+			return;
+		}
+		if (method.IsSpecialName)
+		{
+			if (type.IsClass && method.Name == "op_Equality" && _g927._g985(type, name) && !typesWithEqualityOperator.Contains(fullName))
+			{
+				typesWithEqualityOperator.Add(fullName);
+			}
+			return;
+		}
+		string methodName;
+		if (_g2217.Copyright_LorriVik_g2246(method.Name) || _g2217._g2247(method.Name))
+		{
+			methodName = "@" + method.Name;
+		}
+		else
+		{
+			methodName = method.Name;
+		}
+		bool isProtected = method.IsFamily;
+		bool hasReturn = method.ReturnType.Name != "Void";
+		string returnTypeName, typeArguments, arraySuffix;
+		if (hasReturn)
+		{
+			_g927._g988(method.ReturnType, out returnTypeName, out typeArguments, out arraySuffix);
+		}
+		else
+		{
+			returnTypeName = "";
+			typeArguments = "";
+			arraySuffix = "";
+		}
+		Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> parameters = method.Parameters;
+		Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> methodGenericParameters;
+		if (isExtension)
+		{
+			if (returnTypeName == "TSource")
+			{
+				methodGenericParameters = null;
+				returnTypeName = _g2590._g2635(returnTypeName, "TSource", "T", true, true);
+				typeArguments = _g2590._g2635(typeArguments, "TSource", "T", true, true);
+				arraySuffix = _g2590._g2635(arraySuffix, "TSource", "T", true, true);
+			}
+			else
+			{
+				methodGenericParameters = method.GenericParameters;
+			}
+		}
+		else
+		{
+			methodGenericParameters = method.GenericParameters;
+		}
+		Copyright_LorriVik_g2181 genericInfo;
+		if (hasReturn)
+		{
+			genericInfo = _g3615.Copyright_LorriVik_g3616._g138(typeGenericParameters, methodGenericParameters, returnTypeName, typeArguments, arraySuffix);
+		}
+		else
+		{
+			genericInfo = null;
+		}
+		System.Collections.Generic.List<_g3740> parameterEntries;
+		int requiredCount;
+		bool hasParamArray;
+		parameterEntries = _g927._g1017(parameters, methodGenericParameters, typeGenericParameters, out requiredCount, out hasParamArray);
+		int parameterCount = parameterEntries != null ? parameterEntries.Count : 0;
+		bool isStatic;
+		if (isExtension)
+		{
+			isStatic = false;
+			parameterCount -= 1;
+			requiredCount -= 1;
+			parameterEntries.RemoveAt(0);
+		}
+		else
+		{
+			isStatic = method.IsStatic;
+		}
+		if (type.IsClass && !type.IsSealed && !isStatic)
+		{
+			AddOverridableMethod(fullName, methodName, arity);
+		}
+		bool isGeneric = methodGenericParameters != null && methodGenericParameters.Count > 0;
+		_g3878 entry = new _g3878(_g417.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, _g180, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType.FullName != fullName, method.IsAbstract, option, isGeneric);
+		System.Collections.Generic.List<_g3878> typeMembers;
+		if (membersByType.TryGetValue(type, out typeMembers))
+		{
+			entry._g164(typeMembers);
+			typeMembers.Add(entry);
+		}
+		else
+		{
+			typeMembers = new System.Collections.Generic.List<_g3878>() { entry };
+			membersByType.Add(type, typeMembers);
+		}
+		_g204(name, entry, method.IsAbstract);
+		if (isProtected)
+		{
+			return;
+		}
+		if (hasReturn && methodName != "ToString")
+		{
+			Copyright_LorriVik_g201(entry);
+		}
+		if (hasReturn)
+		{
+			if (method.ReturnType.ToString() == "System.String" || method.ReturnType.IsValueType || method.ReturnType.IsPrimitive)
+			{
+				System.Collections.Generic.List<_g3878> simpleEntries;
+				if (simpleValueMembersByName.TryGetValue(methodName, out simpleEntries))
+				{
+					simpleEntries.Add(entry);
+				}
+				else
+				{
+					simpleValueMembersByName.Add(methodName, new System.Collections.Generic.List<_g3878>() { entry });
+				}
+			}
+		}
+		System.Collections.Generic.List<_g3878> entries;
+		if (methodsByName.TryGetValue(methodName, out entries))
+		{
+			entries.Add(entry);
+		}
+		else
+		{
+			methodsByName.Add(methodName, new System.Collections.Generic.List<_g3878>() { entry });
+		}
+		if (entry._g150 && container != null)
+		{
+			container._g314(methodName, hasReturn, parameterCount, requiredCount, arraySuffix, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, isGeneric);
+		}
+		if (parameterCount > 0)
+		{
+			if (!_g180 || !(fullName == "System.Convert") || !Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(methodName, "To"))
+			{
+				System.Collections.Generic.List<_g3878> callEntries;
+				if (_g187.TryGetValue(methodName, out callEntries))
+				{
+					callEntries.Add(entry);
+					return;
+				}
+				_g187.Add(methodName, new System.Collections.Generic.List<_g3878>() { entry });
+			}
+		}
+	}
+
+	public void _g3810()
+	{
+		System.Collections.Generic.HashSet<Mono.Cecil.TypeDefinition> changedTypes = new System.Collections.Generic.HashSet<Mono.Cecil.TypeDefinition>();
+		foreach (string key in _g184.Keys)
+		{
+			for (int index = 0; index < _g184[key].Count; index++)
+			{
+				if (_g184[key][index]._g3885)
+				{
+					Mono.Cecil.TypeDefinition owner = _g184[key][index].Copyright_LorriVik_g3886;
+					changedTypes.Add(owner);
+					System.Collections.Generic.List<_g3878> members;
+					if (membersByType.TryGetValue(owner, out members))
+					{
+						members.Remove(_g184[key][index]);
+					}
+					_g184[key].RemoveAt(index);
+					index--;
+				}
+			}
+		}
+		foreach (string key in Copyright_LorriVik_g191.Keys)
+		{
+			for (int index = 0; index < Copyright_LorriVik_g191[key].Count; index++)
+			{
+				if (Copyright_LorriVik_g191[key][index]._g3885)
+				{
+					Mono.Cecil.TypeDefinition owner = Copyright_LorriVik_g191[key][index].Copyright_LorriVik_g3886;
+					changedTypes.Add(owner);
+					System.Collections.Generic.List<_g3878> members;
+					if (membersByType.TryGetValue(owner, out members))
+					{
+						members.Remove(Copyright_LorriVik_g191[key][index]);
+					}
+					Copyright_LorriVik_g191[key].RemoveAt(index);
+					index--;
+				}
+			}
+		}
+		foreach (string key in methodsByName.Keys)
+		{
+			for (int index = 0; index < methodsByName[key].Count; index++)
+			{
+				if (methodsByName[key][index]._g3885)
+				{
+					Mono.Cecil.TypeDefinition owner = methodsByName[key][index].Copyright_LorriVik_g3886;
+					changedTypes.Add(owner);
+					System.Collections.Generic.List<_g3878> members;
+					if (membersByType.TryGetValue(owner, out members))
+					{
+						members.Remove(methodsByName[key][index]);
+					}
+					methodsByName[key].RemoveAt(index);
+					index--;
+				}
+			}
+		}
+		foreach (string key in _g187.Keys)
+		{
+			for (int index = 0; index < _g187[key].Count; index++)
+			{
+				if (_g187[key][index]._g3885)
+				{
+					Mono.Cecil.TypeDefinition owner = _g187[key][index].Copyright_LorriVik_g3886;
+					changedTypes.Add(owner);
+					System.Collections.Generic.List<_g3878> members;
+					if (membersByType.TryGetValue(owner, out members))
+					{
+						members.Remove(_g187[key][index]);
+					}
+					_g187[key].RemoveAt(index);
+					index--;
+				}
+			}
+		}
+		foreach (Mono.Cecil.TypeDefinition changedType in changedTypes)
+		{
+			System.Collections.Generic.List<_g3878> members;
+			if (membersByType.TryGetValue(changedType, out members))
+			{
+				System.Collections.Generic.List<_g3878> previous = new System.Collections.Generic.List<_g3878>();
+				foreach (_g3878 member in members)
+				{
+					if (member.Copyright_LorriVik_g161)
+					{
+						member._g163();
+					}
+					if (previous.Count > 0)
+					{
+						member._g164(previous);
+					}
+					previous.Add(member);
+				}
+			}
+		}
+	}
+
+	public void Copyright_LorriVik_g3811()
+	{
+		if (_g183 == null)
+		{
+			return;
+		}
+		if (App.Copyright_LorriVik_g46)
+		{
+			return;
+		}
+		if (!_g180)
+		{
+			return;
+		}
+		foreach (Mono.Cecil.TypeDefinition type in _g927._g1008(_g183))
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+			System.Collections.Generic.IReadOnlyList<_g229> extensions = Copyright_LorriVik_g236.Copyright_LorriVik_g251(type);
+			if (extensions != null)
+			{
+				foreach (_g229 extension in extensions)
+				{
+					RegisterExtensionMethods(type, extension);
+				}
+			}
+		}
+	}
+
+	public void _g3812()
+	{
+		if (_g183 == null)
+		{
+			return;
+		}
+		if (App.Copyright_LorriVik_g46)
+		{
+			return;
+		}
+		foreach (Mono.Cecil.TypeDefinition type in _g927._g1008(_g183))
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+			System.Collections.Generic.IReadOnlyList<_g229> extensions = Copyright_LorriVik_g236._g250(type);
+			if (extensions != null)
+			{
+				foreach (_g229 extension in extensions)
+				{
+					RegisterExtensionMethods(type, extension);
+				}
+			}
+		}
+	}
+
+	private void RegisterExtensionMethods(Mono.Cecil.TypeDefinition type, _g229 extension)
+	{
+		bool hasCount = typesWithCount.Contains(type.FullName);
+		for (int index = 0; index < extension._g235.Length; index++)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+			if (!hasCount || !(extension._g235[index].Name == "Count"))
+			{
+				RegisterMethod(type, true, extension._g235[index], extension._g230, extension.Copyright_LorriVik_g231, extension._g232, null, extension._g233, extension._g234);
+			}
+		}
+	}
+
+	private System.Collections.Generic.List<string> GetParameterTypeNames(Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> parameters, bool skipFirst, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> methodGenericParameters)
+	{
+		if (parameters == null)
+		{
+			return null;
+		}
+		System.Collections.Generic.List<string> typeNames = null;
+		for (int index = 0; index < parameters.Count; index++)
+		{
+			if (!skipFirst || index != 0)
+			{
+				Mono.Cecil.ParameterDefinition parameter = parameters[index];
+				string parameterTypeName, typeArguments, arraySuffix;
+				_g927._g988(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
+				bool isGeneric;
+				int first, second, third, fourth;
+				isGeneric = _g927._g998(parameter, parameterTypeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
+				int firstIndex = -1;
+				int secondIndex = -1;
+				if (isGeneric)
+				{
+					if (first > -1)
+					{
+						firstIndex = first;
+					}
+					else if (second > -1)
+					{
+						secondIndex = second;
+					}
+					else if (third > -1)
+					{
+						firstIndex = third;
+					}
+					else if (fourth > -1)
+					{
+						secondIndex = fourth;
+					}
+				}
+				if (typeNames == null)
+				{
+					typeNames = new System.Collections.Generic.List<string>();
+				}
+				typeNames.Add(_g650._g709(parameterTypeName, typeArguments, arraySuffix, isGeneric, firstIndex, secondIndex));
+			}
+		}
+		return typeNames;
+	}
+
+	public bool _g3815(ref string text, System.Collections.Generic.List<string> namespaces, int depth, Copyright_LorriVik_g3891 options, string name, System.Text.StringBuilder builder, string qualifier, int position, _g2537 state)
+	{
+		System.Collections.Generic.List<_g3878> constructors;
+		if (_g188.TryGetValue(name, out constructors))
+		{
+			foreach (_g3878 constructor in constructors)
+			{
+				int start = Copyright_LorriVik_g2566._g2579(text, name, position);
+				if (constructor._g3888(ref text, start, qualifier, position, builder, namespaces, depth, options, state))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public bool Copyright_LorriVik_g3816(ref string text, bool flag, string qualifier, string name, int position, System.Text.StringBuilder builder, System.Collections.Generic.List<string> namespaces, int depth, Copyright_LorriVik_g3891 options, _g2537 state)
+	{
+		System.Collections.Generic.List<_g3878> methods;
+		if (_g187.TryGetValue(name, out methods))
+		{
+			foreach (_g3878 method in methods)
+			{
+				if (method._g3889(ref text, position, qualifier, flag, builder, namespaces, depth, _g180, options, state))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	public bool _g3817(ref string text, bool flag, System.Collections.Generic.List<string> namespaces, int depth, string name, int position)
+	{
+		System.Collections.Generic.List<_g1084> events;
+		if (eventsByName.TryGetValue(name, out events))
+		{
+			foreach (_g1084 eventEntry in events)
+			{
+				string arguments;
+				int start, end;
+				if (_g2260._g2267(text, name, position, out arguments, out start, out end))
+				{
+					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, _g3748.Copyright_LorriVik_g3616._g2493(), flag, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, false))
+					{
+						bool changed;
+						_g3530._g3539(ref text, name, name, arguments, ref position, namespaces, depth, out changed);
+						return true;
+					}
+				}
+			}
+		}
+		return false;
+	}
+
+	public bool _g3818(string fullName)
+	{
+		return typesWithEqualityOperator.Contains(fullName);
+	}
+
+	private void AddTypeEntry(string fullName, string name, int arity)
+	{
+		TypeEntry entry = new TypeEntry(fullName, arity);
+		System.Collections.Generic.List<TypeEntry> entries;
+		if (typeEntriesByName.TryGetValue(name, out entries))
+		{
+			entries.Add(entry);
+		}
+		else
+		{
+			typeEntriesByName.Add(name, new System.Collections.Generic.List<TypeEntry>());
+			typeEntriesByName[name].Add(entry);
+		}
+		if (!typeEntriesByFullName.ContainsKey(fullName))
+		{
+			typeEntriesByFullName.Add(fullName, entry);
+		}
+	}
+
+	public bool _g995(string fullName, string name, int arity)
+	{
+		System.Collections.Generic.List<TypeEntry> entries;
+		return typeEntriesByName.TryGetValue(name, out entries) && Copyright_LorriVik_g3076._g3175<TypeEntry>(fullName, arity, entries) != null;
+	}
+
+	public bool _g3820(string fullName)
+	{
+		return typeEntriesByFullName.ContainsKey(fullName);
+	}
+
+	public bool _g3630(string name, int arity)
+	{
+		_g3592 delegateEntry = Copyright_LorriVik_g226(name, arity);
+		return delegateEntry != null && !delegateEntry.Copyright_LorriVik_g551;
+	}
+
+	public bool Copyright_LorriVik_g3631(string text, int parameterIndex, string qualifier)
+	{
+		System.Collections.Generic.List<_g3878> methods;
+		if (methodsByName.TryGetValue(text, out methods))
+		{
+			int position = _g2590._g2639(text, text, 0, true);
+			foreach (_g3878 method in methods)
+			{
+				string arguments;
+				int start, end;
+				string rest;
+				if (method._g158 != null && method._g158.Count > parameterIndex && _g4198._g3630(method._g158[parameterIndex]._g564, _g2163._g2172(method._g158[parameterIndex]._g3744)) && _g2260._g2268(text, method._g149, position, method._g157, out arguments, out start, out end, out rest))
+				{
+					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
+					{
+						return true;
+					}
+				}
+			}
+		}
+		return false;
+	}
+
+	public string _g3632(string name, int arity)
+	{
+		_g3592 delegateEntry = Copyright_LorriVik_g226(name, arity);
+		if (delegateEntry != null)
+		{
+			return delegateEntry._g3594;
+		}
+		return null;
+	}
+
+	public bool _g3640(string text, string name, string qualifier)
+	{
+		string typeName = null;
+		string typeArguments = null;
+		string arraySuffix = null;
+		_g3878 member;
+		bool found;
+		member = _g222(text, _g417.Fields, name, ref typeName, ref typeArguments, ref arraySuffix, qualifier, false, out found);
+		return member != null && (member._g147 == _g417.Fields && member._g162._g4090);
+	}
+
+	private sealed class TypeEntry : _g3067
+	{
+		public string _g309
+		{
+			get;
+		}
+
+		public int _g232
+		{
+			get;
+		}
+
+		public TypeEntry(string fullName, int arity)
+		{
+			_g309 = fullName;
+			_g232 = arity;
+		}
+	}
+}

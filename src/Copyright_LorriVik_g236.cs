@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace LorriVik
+{
+internal static class ExtensionMethodRegistry
+{
+	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> sharedCoreMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
+	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> coreMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
+	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> sharedFrameworkMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
+	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> frameworkMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
+
+	private static readonly Dictionary<string, HashSet<string>> sharedCoreMatched = new Dictionary<string, HashSet<string>>();
+	private static readonly Dictionary<string, HashSet<string>> coreMatched = new Dictionary<string, HashSet<string>>();
+	private static readonly Dictionary<string, HashSet<string>> sharedFrameworkMatched = new Dictionary<string, HashSet<string>>();
+	private static readonly Dictionary<string, HashSet<string>> frameworkMatched = new Dictionary<string, HashSet<string>>();
+
+	public static void Clear()
+	{
+		coreMethods.Clear();
+		frameworkMethods.Clear();
+		coreMatched.Clear();
+		frameworkMatched.Clear();
+	}
+
+	private static string MakeKey(string name, int typeParameterCount) // name of the class and the number of type parameters it has
+	{
+		return name + "-" + typeParameterCount.ToString();
+	}
+
+	private static void ParseKey(string key, out string name, out int typeParameterCount) // name, number of type parameters
+	{
+		int separator = key.IndexOf('-');
+		if (separator > -1)
+		{
+			name = key.Substring(0, separator);
+			typeParameterCount = int.Parse(key.Substring(separator + 1));
+		}
+		else
+		{
+			name = key;
+			typeParameterCount = 0;
+		}
+	}
+
+	private static bool IsExtensionContainer(Mono.Cecil.TypeDefinition type)
+	{
+		return _g927._g968(type) && !type.HasGenericParameters && !type.IsNested;
+	}
+
+	public static void AddExtensionMethods(_g3784 assembly, Mono.Cecil.TypeDefinition type, bool isShared)
+	{
+		if (!IsExtensionContainer(type))
+			return;
+		if (!_g927._g970(type))
+			return;
+
+		List<Mono.Cecil.MethodDefinition> methods = _g927.Copyright_LorriVik_g1001(type);
+		for (int i = 0; i < methods.Count; i++)
+		{
+			if (methods[i].IsPublic || methods[i].IsFamily || methods[i].IsFamilyOrAssembly)
+			{
+				if ( !methods[i].IsConstructor && methods[i].IsStatic && _g927.Copyright_LorriVik_g971(methods[i]))
+				{
+					Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> parameters = methods[i].Parameters;
+					if (parameters == null || parameters.Count == 0)
+						break;
+
+					string targetName, typeArguments, remainder;
+					_g927._g988(parameters[0].ParameterType, out targetName, out typeArguments, out remainder);
+					int targetTypeParameterCount = typeArguments.Length > 0 ? _g2163._g2172(typeArguments) : 0;
+					string key = MakeKey(targetName, targetTypeParameterCount);
+
+					if (_g927._g962)
+					{
+						if (isShared)
+						{
+							if (!sharedFrameworkMethods.ContainsKey(assembly))
+								sharedFrameworkMethods.Add(assembly, new Dictionary<string, List<Mono.Cecil.MethodDefinition>>());
+							if (!sharedFrameworkMethods[assembly].ContainsKey(key))
+								sharedFrameworkMethods[assembly].Add(key, new List<Mono.Cecil.MethodDefinition>());
+							sharedFrameworkMethods[assembly][key].Add(methods[i]);
+						}
+						else
+						{
+							if (!frameworkMethods.ContainsKey(assembly))
+								frameworkMethods.Add(assembly, new Dictionary<string, List<Mono.Cecil.MethodDefinition>>());
+							if (!frameworkMethods[assembly].ContainsKey(key))
+								frameworkMethods[assembly].Add(key, new List<Mono.Cecil.MethodDefinition>());
+							frameworkMethods[assembly][key].Add(methods[i]);
+						}
+					}
+					else if (_g927.ConvertingDotNetCoreCode)
+					{
+						if (isShared)
+						{
+							if (!sharedCoreMethods.ContainsKey(assembly))
+								sharedCoreMethods.Add(assembly, new Dictionary<string, List<Mono.Cecil.MethodDefinition>>());
+							if (!sharedCoreMethods[assembly].ContainsKey(key))
+								sharedCoreMethods[assembly].Add(key, new List<Mono.Cecil.MethodDefinition>());
+							sharedCoreMethods[assembly][key].Add(methods[i]);
+						}
+						else
+						{
+							if (!coreMethods.ContainsKey(assembly))
+								coreMethods.Add(assembly, new Dictionary<string, List<Mono.Cecil.MethodDefinition>>());
+							if (!coreMethods[assembly].ContainsKey(key))
+								coreMethods[assembly].Add(key, new List<Mono.Cecil.MethodDefinition>());
+							coreMethods[assembly][key].Add(methods[i]);
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public static IReadOnlyList<ExtensionMethodMatch> GetExtensionMethods(Mono.Cecil.TypeDefinition type)
+	{
+		Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source;
+		if (_g927._g962)
+			source = frameworkMethods;
+		else if (_g927.ConvertingDotNetCoreCode)
+			source = coreMethods;
+		else
+			return null;
+		return FindExtensionMethods(type, source, false);
+	}
+
+	public static IReadOnlyList<ExtensionMethodMatch> GetSharedExtensionMethods(Mono.Cecil.TypeDefinition type)
+	{
+		Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source;
+		if (_g927._g962)
+			source = sharedFrameworkMethods;
+		else if (_g927.ConvertingDotNetCoreCode)
+			source = sharedCoreMethods;
+		else
+			return null;
+		return FindExtensionMethods(type, source, true);
+	}
+
+	private static IReadOnlyList<ExtensionMethodMatch> FindExtensionMethods(Mono.Cecil.TypeDefinition type, Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source, bool isShared)
+	{
+		if (_g927._g968(type))
+			return null;
+
+		string fullTypeName, typeName;
+		_g927._g993(type, out fullTypeName, out typeName);
+
+		if (typeName.Length == 0)
+			return null;
+		Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeParameters;
+		int typeParameterCount;
+		if (type.HasGenericParameters)
+		{
+			typeParameters = type.GenericParameters;
+			typeParameterCount = typeParameters.Count;
+		}
+		else
+		{
+			typeParameters = null;
+			typeParameterCount = 0;
+		}
+
+		string typeKey = null;
+		List<ExtensionMethodMatch> matches = new List<ExtensionMethodMatch>();
+
+		foreach (_g3784 assembly in source.Keys)
+		{
+			if (App.Copyright_LorriVik_g46)
+				return null;
+
+			if (_g3615.Copyright_LorriVik_g3616._g110(assembly))
+			{
+				foreach (string key in source[assembly].Keys)
+				{
+					if (App.Copyright_LorriVik_g46)
+						return null;
+
+					if (typeKey == null)
+						typeKey = MakeKey(typeName, typeParameterCount);
+
+					HashSet<string> checkedTypes = null;
+
+					if (_g927._g962)
+					{
+						if (isShared)
+						{
+							if (!sharedFrameworkMatched.TryGetValue(key, out checkedTypes))
+							{
+								checkedTypes = new HashSet<string>();
+								sharedFrameworkMatched.Add(key, checkedTypes);
+							}
+							else if (checkedTypes.Contains(typeKey))
+								continue;
+						}
+						else
+						{
+							if (!frameworkMatched.TryGetValue(key, out checkedTypes))
+							{
+								checkedTypes = new HashSet<string>();
+								frameworkMatched.Add(key, checkedTypes);
+							}
+							else if (checkedTypes.Contains(typeKey))
+								continue;
+						}
+					}
+					else if (_g927.ConvertingDotNetCoreCode)
+					{
+						if (isShared)
+						{
+							if (!sharedCoreMatched.TryGetValue(key, out checkedTypes))
+							{
+								checkedTypes = new HashSet<string>();
+								sharedCoreMatched.Add(key, checkedTypes);
+							}
+							else if (checkedTypes.Contains(typeKey))
+								continue;
+						}
+						else
+						{
+							if (!coreMatched.TryGetValue(key, out checkedTypes))
+							{
+								checkedTypes = new HashSet<string>();
+								coreMatched.Add(key, checkedTypes);
+							}
+							else if (checkedTypes.Contains(typeKey))
+								continue;
+						}
+					}
+
+					checkedTypes.Add(typeKey);
+
+					ParseKey(key, out var targetName, out var targetTypeParameterCount);
+					if (_g927._g969(type, typeName, typeParameterCount, targetName, targetTypeParameterCount))
+					{
+
+						var methods = source[assembly][key].ToArray();
+						matches.Add(new ExtensionMethodMatch(typeName, fullTypeName, typeParameterCount, typeParameters, methods, !assembly.Copyright_LorriVik_g196));
+
+						break;
+					}
+				}
+			}
+		}
+
+		return matches;
+	}
+}
+
+}

@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+
+internal sealed partial class ConversionContext
+{
+    public const string ConditionalFlagPrefix = "TangibleTempConditionalFlag_";
+
+    public const string UnderscorePlaceholder = "TangibleTempUnderscore";
+
+    private int _currentIndex, _currentCount;
+
+    private string _pendingText = "";
+
+    private HashSet<string> _declaredNames = new HashSet<string>();
+
+    public bool WasModified {get;private set;}
+
+    public bool HasWarnings {get;private set;}
+
+    private bool _isInsideBlock, _isAfterHeader;
+
+    private string _currentLine = "";
+
+    private Copyright_LorriVik_g4116 _helper;
+
+    private List<string> _outputLines = new List<string>();
+
+    private bool _hasPendingLine, _isContinuation, _isStatementStart;
+
+    private bool _isSingleLine, _isLambdaBody;
+
+    private string _prefixText = "";
+
+    private string _suffixText = "";
+
+    private string _indentText = "";
+
+    public Stack<Copyright_LorriVik_g3656> BlockStack {get;private set;} = new Stack<Copyright_LorriVik_g3656>();
+
+    public Dictionary<string, string> Replacements {get;private set;} = new Dictionary<string, string>();
+
+    public Dictionary<string, string> TypeMappings {get;private set;} = new Dictionary<string, string>();
+
+    public string CurrentNamespace {get;private set;} = "";
+
+    public string CurrentTypeName {get;private set;} = "";
+
+    public Dictionary<string, string> Aliases {get;private set;} = new Dictionary<string, string>();
+
+    private static ConversionContext _current;
+
+    private ConversionContext()
+    {
+    }
+
+    public ConversionContext Clone
+    {
+        get
+        {
+            ConversionContext result = (ConversionContext)this.MemberwiseClone();
+
+            result.Replacements = _g412._g413(Replacements);
+            result.TypeMappings = _g412._g413(TypeMappings);
+
+            result.BlockStack = _g412._g413(BlockStack, c => c._g413);
+
+            result.Aliases = _g412._g413(Aliases);
+
+            result._declaredNames = _g412._g413(_declaredNames, (Func<string, string>)null);
+            result._outputLines = _g412._g413(_outputLines, (Func<string, string>)null);
+            return result;
+        }
+    }
+
+    private static readonly HashSet<string> _processedNames = new HashSet<string>();
+    public static void ResetProcessedNames()
+    {
+        _processedNames.Clear();
+    }
+
+    public static string Convert(string source, bool includeHeader = true, ConversionContext state = null, bool isFragment = false)
+    {
+        try
+        {
+            _current = state == null ? null : state.Clone;
+            return _g1217(source, true, isFragment, includeHeader, "");
+        }
+        finally
+        {
+            _current = null;
+        }
+    }
+
+    public static string ConvertLambdaBody(string source, ConversionContext state, bool isFunction, string lambdaText)
+    {
+        if (state == null)
+        {
+            return source;
+        }
+
+        try
+        {
+            _current = state.Clone;
+            _current._isLambdaBody = true;
+            if (isFunction)
+            {
+                _current.BlockStack.Push(new Copyright_LorriVik_g3656(_g3655.FunctionLambdaBlock, _g777.HeaderState, lambdaText));
+            }
+            else
+            {
+                _current.BlockStack.Push(new Copyright_LorriVik_g3656(_g3655.SubLambdaBlock, _g777.HeaderState, lambdaText));
+            }
+            return _g1217(source, true, true, true, "");
+        }
+        finally
+        {
+            _current = null;
+        }
+    }
+}

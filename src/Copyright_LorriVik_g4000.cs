@@ -1,0 +1,618 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+internal sealed class MemberConversionInfo
+{
+	private readonly bool suppressConversion;
+
+	private readonly string qualifier;
+
+	private readonly string qualifierReplacement;
+
+	public bool ForceNotAppendageOp { get; }
+
+	public bool ForceIntegerAppendage { get; }
+
+	public bool HandlesMethodEventArgument { get; }
+
+	public bool SkipLocalsCheck { get; }
+
+	public bool VarsBecomeLocal { get; }
+
+	public bool FormControlsUsed { get; }
+
+	public string SimpleAssignExpression { get; }
+
+	public string SimpleAssignCurrExpression { get; }
+
+	public bool NoAllowNumericTypeArgumentsOmit { get; }
+
+	public string NamespacePrefix { get; }
+
+	public bool IsModuleLevel { get; }
+
+	public bool IsGlobalLevel { get; }
+
+	public _g549 Signature { get; }
+
+	public IReadOnlyList<_g3740> Parameters { get; private set; }
+
+	public bool IsHidden { get; private set; }
+
+	public bool IsShadowed { get; private set; }
+
+	public _g4067 ResultType { get; private set; }
+
+	public string ScopeName { get; private set; }
+
+	public string DeclaringTypeName { get; private set; }
+
+	public int TypeArgumentCount { get; private set; }
+
+	public _g4129 ExtensionKind { get; private set; }
+
+	public string ReplacementName { get; private set; }
+
+	public IReadOnlyList<string> TypeParameters { get; private set; }
+
+	public List<string> QualifyingTypeNames { get; private set; } = new List<string>();
+
+	public MemberConversionInfo(string pName, string pScopeName, string pDeclaringTypeName, bool pIsModuleLevel, bool pIsGlobalLevel, string pResultValue, string pResultDerivation, string pResultValueStringExtensionEnclosure, bool pIsMethod, bool pIsField, bool pNoAllowNumericTypeArgumentsOmit, bool pInIterator, bool pForceNotAppendageOp, bool pForceIntegerAppendage, bool pSuppressConversion, bool pIsOperator, bool pFormControlsUsed, string pSimpleAssignExpression, string pSimpleAssignCurrExpression, int pParameterCount, int pParamArrayIndex, IReadOnlyList<string> pTypeParameters, IReadOnlyList<_g3740> pParameters, bool pSkipFullParameterizedTest, bool pSuppressStringExtensionEnclosure, bool pVarsBecomeLocal, string pQualifier, string pQualifierReplacement, string pReplacementName, _g4129 pExtensionKind, bool pHandlesMethodEventArgument, bool pSkipLocalsCheck, bool pNoNamespace, bool pIgnoreExpressionOnNoDefaultMember)
+	{
+		Parameters = pParameters;
+		Signature = new _g549(pName, pIsMethod, pIsField, pInIterator, pParameterCount, pParamArrayIndex, pSkipFullParameterizedTest, pIsOperator, pIgnoreExpressionOnNoDefaultMember);
+		NamespacePrefix = (pNoNamespace ? "" : _g83._g85.Trim());
+		IsModuleLevel = pIsModuleLevel;
+		IsGlobalLevel = pIsGlobalLevel;
+		TypeArgumentCount = _g3748.Copyright_LorriVik_g3616._g2484;
+		ScopeName = pScopeName;
+		DeclaringTypeName = pDeclaringTypeName;
+		suppressConversion = pSuppressConversion;
+		VarsBecomeLocal = pVarsBecomeLocal;
+		HandlesMethodEventArgument = pHandlesMethodEventArgument;
+		SkipLocalsCheck = pSkipLocalsCheck;
+		if (pInIterator)
+		{
+			ForceIntegerAppendage = pForceIntegerAppendage;
+			ForceNotAppendageOp = pForceNotAppendageOp;
+		}
+		FormControlsUsed = pFormControlsUsed;
+		SimpleAssignExpression = pSimpleAssignExpression;
+		SimpleAssignCurrExpression = pSimpleAssignCurrExpression;
+		SetExtension(pExtensionKind, pReplacementName);
+		NoAllowNumericTypeArgumentsOmit = pNoAllowNumericTypeArgumentsOmit;
+		TypeParameters = pTypeParameters;
+		qualifier = pQualifier;
+		qualifierReplacement = pQualifierReplacement;
+		if (pResultValue.Length > 0)
+		{
+			string typeName = _g4198._g4213(pResultValue);
+			string derivation = _g2163.Copyright_LorriVik_g2176(pResultDerivation);
+			string enclosure = _g2753._g2824(pResultValueStringExtensionEnclosure);
+			ResultType = new _g4067(typeName, derivation, enclosure, new Copyright_LorriVik_g2181(typeName, derivation), pSuppressStringExtensionEnclosure);
+		}
+	}
+
+	public MemberConversionInfo Copy
+	{
+		get
+		{
+			MemberConversionInfo copy = (MemberConversionInfo)MemberwiseClone();
+			copy.Parameters = _g412._g413<_g3740>(Parameters, (_g3740 c) => c._g413);
+			copy.QualifyingTypeNames = _g412._g413<string>(QualifyingTypeNames, (Func<string, string>)null);
+			copy.TypeParameters = _g412._g413<string>(TypeParameters, (Func<string, string>)null);
+			return copy;
+		}
+	}
+
+	public bool HasResultType
+	{
+		get { return (ResultType != null); }
+	}
+
+	public void MarkHidden()
+	{
+		IsHidden = true;
+		IsShadowed = false;
+	}
+
+	public void MarkShadowed()
+	{
+		IsShadowed = true;
+	}
+
+	public static MemberConversionInfo CreateCopy(MemberConversionInfo pSource, string pScopeName, int pTypeArgumentCount, string pDeclaringTypeName, string pCall)
+	{
+		MemberConversionInfo copy = pSource.Copy;
+		copy.QualifyingTypeNames.Add(pCall);
+		copy.ScopeName = pScopeName;
+		copy.DeclaringTypeName = pDeclaringTypeName;
+		copy.TypeArgumentCount = pTypeArgumentCount;
+		return copy;
+	}
+
+	public static MemberConversionInfo CreateFromMember(_g3878 pDeclaration, string pScopeName, bool pSuppressStringExtensionEnclosure)
+	{
+		string resultValue;
+		string resultDerivation;
+		string resultEnclosure;
+		bool resetSuppression;
+		pDeclaration.Copyright_LorriVik_g166(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
+		if (resetSuppression)
+		{
+			pSuppressStringExtensionEnclosure = false;
+		}
+		string qualifierName;
+		string replacement = _g4130.Copyright_LorriVik_g3616._g4189(pDeclaration._g149, out qualifierName);
+		return new MemberConversionInfo(pDeclaration._g149, pScopeName, _g3748.Copyright_LorriVik_g3616._g2502, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration._g159, pDeclaration._g160, false, pDeclaration._g150, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, qualifierName, replacement, "", _g4129.None, false, false, true, false)
+		{
+			QualifyingTypeNames = 
+			{
+				pDeclaration._g152
+			}
+		};
+	}
+
+	public static MemberConversionInfo CreateFromMethod(_g3878 pDeclaration, string pScopeName, bool pSuppressStringExtensionEnclosure)
+	{
+		string resultValue;
+		string resultDerivation;
+		string resultEnclosure;
+		List<_g3740> parameters;
+		if (pDeclaration._g157.Copyright_LorriVik_g551)
+		{
+			bool resetSuppression;
+			pDeclaration.Copyright_LorriVik_g166(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
+			if (resetSuppression)
+			{
+				pSuppressStringExtensionEnclosure = false;
+			}
+		}
+		else
+		{
+			resultValue = "";
+			resultDerivation = "";
+			resultEnclosure = "";
+		}
+		if (pDeclaration._g158 == null)
+		{
+			parameters = null;
+		}
+		else
+		{
+			parameters = new List<_g3740>();
+			foreach (_g3740 item in pDeclaration._g158)
+			{
+				_g3740 parameter = item._g413;
+				parameters.Add(parameter);
+				parameter.Copyright_LorriVik_g3746();
+			}
+		}
+		return new MemberConversionInfo(pDeclaration._g149, pScopeName, _g3748.Copyright_LorriVik_g3616._g2502, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration._g157.Copyright_LorriVik_g551, false, false, false, false, false, false, pDeclaration._g150, false, "", "", pDeclaration._g157.Copyright_LorriVik_g556, pDeclaration._g157._g557, pDeclaration._g3593, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", _g4129.None, false, false, true, pDeclaration._g157._g559)
+		{
+			QualifyingTypeNames = 
+			{
+				pDeclaration._g152
+			}
+		};
+	}
+
+	public void SetLocalType(string pLocalName, string pTypeName, string pSourceCorrespondingTypeName)
+	{
+		TypeArgumentCount = _g2163._g2172(pSourceCorrespondingTypeName);
+		Signature._g562(pLocalName, pTypeName);
+	}
+
+	public void SetExtension(_g4129 pExtensionKind, string pReplacementName)
+	{
+		ExtensionKind = pExtensionKind;
+		ReplacementName = pReplacementName;
+	}
+
+	public bool ConvertGlobalReference(ref string text, ref int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	{
+		if (Signature._g552 || suppressConversion || ScopeName.Length <= 0)
+		{
+			return false;
+		}
+		if (Signature._g553 && ResultType._g4090)
+		{
+			AddEmptyArgumentList(ref text, pSearchStartPos, Scope.Global);
+		}
+		if (_g2260._g2268(text, Signature._g550, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature._g550, pSearchStartPos, Scope.Global, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, _g3748.Copyright_LorriVik_g3616._g2493(), Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, _g3748.Copyright_LorriVik_g3616._g2493(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		{
+			return true;
+		}
+		if (!Signature._g552 && !Signature._g553 && (TypeArgumentCount <= 0 || !(Signature._g550 == "Count")) && _g3530._g3540(ref text, ref pSearchStartPos, Signature._g550, Scope.Global, Signature._g554, DeclaringTypeName))
+		{
+			if (ReplacementName.Length > 0)
+			{
+				text = Copyright_LorriVik_g2566._g2568(text, pSearchStartPos, Signature._g550.Length, ReplacementName);
+			}
+			return true;
+		}
+		return false;
+	}
+
+	private void AddEmptyArgumentList(ref string text, int pSearchStartPos, Scope pScope)
+	{
+		string memberName = "";
+		if (_g2189._g2197(text, pSearchStartPos))
+		{
+			memberName = _g2260.Copyright_LorriVik_g2271(text, pSearchStartPos);
+		}
+		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature._g554, memberName, _g3748.Copyright_LorriVik_g3616._g2493(), Copyright_LorriVik_g416.UserCode, null))
+		{
+			int afterName = pSearchStartPos + Signature._g550.Length;
+			if (afterName < text.Length && text[afterName] == '(')
+			{
+				int openParen = text.IndexOf('(', afterName);
+				int closeParen = _g372._g380(text, openParen);
+				if (closeParen > -1 && (closeParen == text.Length - 1 || _g2590._g2655(text, closeParen + 1) != '(') && _g2590.Copyright_LorriVik_g2641(text, "Property", 0, true) == -1)
+				{
+					text = text.Insert(afterName, "()");
+				}
+			}
+		}
+	}
+
+	public void ConvertQualifiedReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	{
+		if (qualifierReplacement.Length > 0)
+		{
+			int position = -1;
+			while ((position = _g2590.Copyright_LorriVik_g2641(text, qualifier + ".", position + 1, true)) > -1)
+			{
+				if (App.Copyright_LorriVik_g46)
+				{
+					return;
+				}
+				if (!_g4130.Copyright_LorriVik_g3616._g2710(qualifier))
+				{
+					text = Copyright_LorriVik_g2566._g2568(text, position, qualifier.Length, qualifierReplacement);
+					position += qualifierReplacement.Length - qualifier.Length;
+				}
+			}
+		}
+		if (_g2590._g2639(text, Signature._g550, 0, true) > -1)
+		{
+			ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.ClassLevel, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
+		}
+	}
+
+	public void ConvertReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	{
+		if (Signature._g552)
+		{
+			return;
+		}
+		if (Signature._g554)
+		{
+			if (_g2590._g2639(text, Signature._g550, 0, true) > -1)
+			{
+				ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.ClassLevel, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
+			}
+		}
+		else if ((IsModuleLevel || IsGlobalLevel) && _g2590._g2639(text, Signature._g550, 0, true) > -1)
+		{
+			ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.Global, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
+		}
+	}
+
+	public bool ConvertMeNewCall(ref string text, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	{
+		if (_g2260._g2268(text, "Me.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "Me.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "Me.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public bool ConvertMyBaseNewCall(ref string text, ref int pSearchStartPos, string pBaseName, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	{
+		if (DeclaringTypeName == pBaseName && _g2260._g2268(text, "MyBase.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "MyBase.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "MyBase.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public bool ConvertClassLevelCall(ref string text, string pSearchFor, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	{
+		if (Signature._g552 && ScopeName.Length > 0)
+		{
+			int foundPos = _g2590._g2639(text, pSearchFor, pSearchStartPos, true);
+			if (_g2260._g2268(text, pSearchFor, foundPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, foundPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, pSearchFor, leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref foundPos, ref statementEnd, pCurrNodeScope))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public bool ConvertCall(ref string text, string pSearchFor, string pLeftHandSide, string pStatementAppend, Scope pScope, Copyright_LorriVik_g3891 pLoopParserInfo, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, ref int pStatementStartPos, ref int pSearchStartPos, ref int pStatementEndPos, _g2537 pCurrNodeScope)
+	{
+		if (ResultType != null && (!Signature._g553 || ForceNotAppendageOp))
+		{
+			if (Signature.Copyright_LorriVik_g551 && pStatementAppend.Length == 0 && Signature.Copyright_LorriVik_g556 > 0)
+			{
+				pStatementAppend = _g2163.Copyright_LorriVik_g2166(text, pSearchStartPos, pStatementEndPos, Parameters);
+			}
+			_g4067 resultType = ResultType;
+			string resultValue = resultType._g564;
+			string resultDerivation = resultType._g3744;
+			string resultEnclosure = resultType.Copyright_LorriVik_g566;
+			if (_g2163._g2167(pStatementAppend, resultType._g3742, pLeftHandSide, ref resultValue, ref resultDerivation, ref resultEnclosure, false))
+			{
+				resultType = new _g4067(resultValue, resultDerivation, resultEnclosure, new Copyright_LorriVik_g2181(), false);
+			}
+			int previousStatementStart = pStatementStartPos;
+			_g4067._g4103(resultType, ref text, ref pStatementStartPos, ref pStatementEndPos, pTargetExpression);
+			pSearchStartPos += pStatementStartPos - previousStatementStart;
+		}
+		if (Parameters != null && pSearchStartPos < text.Length && _g2590._g2618(text, pSearchStartPos, pSearchFor, false, true))
+		{
+			int openParen = _g2753._g2788(text, pSearchStartPos, pSearchFor, out pStatementAppend);
+			if (openParen == -1)
+			{
+				if (!ResultType._g4090)
+				{
+					return false;
+				}
+				if (!_g2590._g2618(text, pStatementStartPos, pSearchFor + ".Invoke(", false, true))
+				{
+					return false;
+				}
+				openParen = text.IndexOf('(', pStatementStartPos);
+			}
+			string argumentList = _g372._g378(text, openParen);
+			if (argumentList.Length > 0)
+			{
+				List<int> newArgIndexes;
+				bool nameColonMissing;
+				bool reordered = _g624.Copyright_LorriVik_g641(ref argumentList, Signature.Copyright_LorriVik_g556, Parameters, out newArgIndexes, out nameColonMissing);
+				if (nameColonMissing)
+				{
+					return false;
+				}
+				string[] arguments = _g2590.Copyright_LorriVik_g2636(argumentList, ',', false);
+				string newArgumentList = "";
+				bool changed = false;
+				for (int i = 0; i < arguments.Length; i++)
+				{
+					if (i > 0)
+					{
+						newArgumentList += ", ";
+					}
+					string argument = arguments[i].Trim();
+					Copyright_LorriVik_g4116 argumentConversion;
+					if (Signature._g558)
+					{
+						bool hasEnclosure = false;
+						string argValue;
+						string argDerivation;
+						string argEnclosure;
+						if (i == Signature._g557 && i == arguments.Length - 1 && Copyright_LorriVik_g3076._g143(argument, out argValue, out argDerivation, out argEnclosure, false, false) && argEnclosure.Length > 0)
+						{
+							hasEnclosure = true;
+						}
+						if (i >= Signature._g557)
+						{
+							if (!hasEnclosure)
+							{
+								new Copyright_LorriVik_g4116(Parameters[Signature._g557]._g564, Parameters[Signature._g557]._g3744, "")._g4124(ref argument);
+							}
+							newArgumentList += argument;
+							continue;
+						}
+					}
+					string parameterType = Parameters[i]._g564;
+					string parameterDerivation = Parameters[i]._g3744;
+					string parameterEnclosure = Parameters[i].Copyright_LorriVik_g566;
+					if (_g2163._g2167(pStatementAppend, Parameters[i]._g3742, pLeftHandSide, ref parameterType, ref parameterDerivation, ref parameterEnclosure, false))
+					{
+						argumentConversion = new Copyright_LorriVik_g4116(parameterType, parameterDerivation, parameterEnclosure);
+					}
+					else
+					{
+						argumentConversion = Parameters[i]._g3745;
+					}
+					if (pTrailingComments != null && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(argument, _g832._g865 + " "))
+					{
+						string[] argumentParts = _g2590.Copyright_LorriVik_g2636(argument, ' ', false);
+						if (argumentParts.Length == 3)
+						{
+							changed = true;
+							string declaredType = argumentParts[1].Trim();
+							string typeName;
+							string typeCharPunctuation;
+							string typeCharTrailingIdChar;
+							if (declaredType == "var")
+							{
+								declaredType = parameterType + parameterDerivation + parameterEnclosure;
+								typeName = parameterType;
+								typeCharPunctuation = parameterDerivation;
+								typeCharTrailingIdChar = parameterEnclosure;
+							}
+							else
+							{
+								_g2753._g2790(declaredType, out typeName, out typeCharPunctuation, out typeCharTrailingIdChar);
+							}
+							string variableName = argumentParts[2].Trim();
+							argument = _g832._g865 + " " + variableName;
+							arguments[i] = argument;
+							_g2752 lineState = _g2753._g2830(text);
+							string insertText = Copyright_LorriVik_g3891._g3920(declaredType + " " + variableName + ";", true, pLoopParserInfo, false);
+							bool patternFoundMultipleTimes;
+							_g2753.Copyright_LorriVik_g2831(ref text, lineState, pTrailingComments, insertText, pSourceLines, pFullSourceLineNum, out patternFoundMultipleTimes, pLoopParserInfo, "", pCurrNodeScope);
+							if (patternFoundMultipleTimes)
+							{
+								pSearchStartPos = _g2590._g2643(text, pSearchFor, pSearchStartPos + pSearchFor.Length, true);
+								if (pSearchStartPos == -1)
+								{
+									return false;
+								}
+								string unusedArguments;
+								openParen = _g2753._g2788(text, pSearchStartPos, pSearchFor, out unusedArguments);
+								pStatementEndPos = _g372._g380(text, openParen) + 1;
+							}
+							int scopeDepth = ((!_g650._g695(text)) ? pLoopParserInfo._g3912.Count : (pLoopParserInfo._g3912.Count - 1));
+							_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(variableName, false, typeName, scopeDepth, false, typeCharPunctuation, typeCharTrailingIdChar, true, pLoopParserInfo.Copyright_LorriVik_g3596, pLoopParserInfo.Copyright_LorriVik_g3916.Length > 0, false);
+						}
+					}
+					if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(argument, "in "))
+					{
+						argument = argument.Substring("in ".Length);
+						changed = true;
+					}
+					if (argumentConversion != null && argumentConversion._g4124(ref argument))
+					{
+						changed = true;
+					}
+					newArgumentList += argument;
+				}
+				if (reordered && newArgIndexes != null)
+				{
+					string[] convertedArguments = _g2590.Copyright_LorriVik_g2636(newArgumentList, ',', false);
+					newArgumentList = "";
+					for (int j = 0; j < newArgIndexes.Count; j++)
+					{
+						int newIndex = newArgIndexes[j];
+						bool isNamed = newIndex != -1;
+						if (j > 0)
+						{
+							newArgumentList += ", ";
+						}
+						if (isNamed)
+						{
+							newArgumentList = newArgumentList + Parameters[newIndex]._g550 + ":=" + convertedArguments[newIndex].Trim();
+						}
+						else
+						{
+							newArgumentList += convertedArguments[j].Trim();
+						}
+					}
+				}
+				if (changed)
+				{
+					int closeParen = _g372._g380(text, openParen);
+					if (closeParen > -1)
+					{
+						text = Copyright_LorriVik_g2566._g2568(text, openParen + 1, closeParen - openParen - 1, newArgumentList);
+					}
+				}
+			}
+		}
+		if (!Signature._g552 && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == _g3748.Copyright_LorriVik_g3616._g2522)))
+		{
+			string newLeftHandSide;
+			if (pSearchStartPos < text.Length && _g2590._g2618(text, pSearchStartPos, pSearchFor, false, true) && _g3530._g3555(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature._g554, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
+			{
+				pLeftHandSide = newLeftHandSide;
+			}
+		}
+		if (!Signature._g552 && ReplacementName.Length > 0 && pSearchStartPos < text.Length && _g2590._g2618(text, pSearchStartPos, pSearchFor, false, true))
+		{
+			text = Copyright_LorriVik_g2566._g2568(text, pSearchStartPos, pSearchFor.Length, ReplacementName);
+		}
+		return true;
+	}
+
+	public void ConvertAllReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pSearchFor, Scope pScope, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, bool pIsAltResultValue, _g2537 pCurrNodeScope)
+	{
+		if (suppressConversion)
+		{
+			return;
+		}
+		if (Signature._g553 && ResultType._g4090)
+		{
+			int position = -1;
+			while ((position = _g2590._g2639(text, pSearchFor, position + 1, true)) > -1)
+			{
+				if (App.Copyright_LorriVik_g46)
+				{
+					return;
+				}
+				AddEmptyArgumentList(ref text, position, pScope);
+			}
+		}
+		int searchPosition = -1;
+		while ((searchPosition = _g2590._g2639(text, pSearchFor, searchPosition + 1, true)) > -1)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, _g3748.Copyright_LorriVik_g3616._g2493(), Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false))
+			{
+				ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, pScope, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, _g3748.Copyright_LorriVik_g3616._g2493(), ref statementStart, ref searchPosition, ref statementEnd, pCurrNodeScope);
+			}
+		}
+		if (Signature._g552 || Signature._g553 || pIsAltResultValue || (TypeArgumentCount > 0 && pSearchFor == "Count"))
+		{
+			return;
+		}
+		bool isAssignedAtClassLevel = false;
+		text = _g2590._g2633(text, "=" + pSearchFor, "= " + pSearchFor, false, true);
+		text = _g2590._g2633(text, "=" + _g3367._g3429 + "." + pSearchFor, "= " + _g3367._g3429 + "." + pSearchFor, false, true);
+		if (pScope == Scope.ClassLevel && (Copyright_LorriVik_g2566._g2574(text, "= " + pSearchFor) || Copyright_LorriVik_g2566._g2574(text, "= " + _g3367._g3429 + "." + pSearchFor)))
+		{
+			if (!_g4130.Copyright_LorriVik_g3616._g2704(pSearchFor))
+			{
+				int equalsPos = text.LastIndexOf('=');
+				text = text.Insert(equalsPos + 2, _g3367._g3369 + " ");
+			}
+			isAssignedAtClassLevel = true;
+		}
+		if (!isAssignedAtClassLevel)
+		{
+			int referencePos = -1;
+			while ((referencePos = _g2590._g2639(text, pSearchFor, referencePos + 1, true)) > -1)
+			{
+				if (App.Copyright_LorriVik_g46)
+				{
+					break;
+				}
+				if (!_g2590._g2619(text, referencePos - 1, "To", true, true))
+				{
+					_g3530._g3540(ref text, ref referencePos, pSearchFor, pScope, Signature._g554, DeclaringTypeName);
+				}
+			}
+		}
+		if (ReplacementName.Length > 0)
+		{
+			text = _g2590._g2633(text, _g3367._g3369 + " " + pSearchFor, _g3367._g3369 + " " + ReplacementName, false, true);
+		}
+	}
+
+	public void ResetParameters()
+	{
+		if (Parameters == null || Parameters.Count == 0)
+		{
+			return;
+		}
+		for (int i = 0; i < Parameters.Count; i++)
+		{
+			Parameters[i].Copyright_LorriVik_g3746();
+		}
+	}
+
+	public void ResolveResultType()
+	{
+		if (ResultType._g3742._g1069 > -1)
+		{
+			string associatedValueExpression = _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2526(ResultType._g3742._g1069);
+			if (associatedValueExpression.Length > 0)
+			{
+				string exprTypeName;
+				string exprTypeCharPunctuation;
+				string exprTypeCharTrailingIdChar;
+				_g2753._g2790(associatedValueExpression, out exprTypeName, out exprTypeCharPunctuation, out exprTypeCharTrailingIdChar);
+				string resultValue = _g4198._g4213(exprTypeName);
+				_g3497._g3504(ref exprTypeCharPunctuation, ref exprTypeCharTrailingIdChar);
+				ResultType = new _g4067(resultValue, exprTypeCharPunctuation, exprTypeCharTrailingIdChar, new Copyright_LorriVik_g2181(), false);
+			}
+		}
+	}
+}

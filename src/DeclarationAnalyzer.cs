@@ -1,0 +1,3756 @@
+using System;
+using System.Collections.Generic;
+
+internal static class DeclarationAnalyzer
+{
+	public static void ParseParameter(string parameter, out string name, out string typeArguments, out string typeName, out string arraySuffix, out string modifier, out bool isVoidPointer, out string defaultValue, out bool isArgList, out bool isInParameter)
+	{
+		isInParameter = false;
+		var equalSignPosition = parameter.IndexOf('=');
+
+		if (equalSignPosition > -1 && !BracketMatcher.IsInsideBrackets(parameter, equalSignPosition, BracketKind.Round))
+		{
+			defaultValue = parameter.Substring(equalSignPosition + 1).Trim();
+			parameter = parameter.Substring(0, equalSignPosition).TrimEnd(Array.Empty<char>());
+		}
+		else
+		{
+			defaultValue = "";
+		}
+
+		var nameToEOL = Words.GetQualifiedWordBefore(parameter, -1);
+
+		if (nameToEOL == "__arglist")
+		{
+			isArgList = true;
+			name = nameToEOL;
+			typeName = "__arglist";
+			typeArguments = "";
+			arraySuffix = "";
+			modifier = "";
+			isVoidPointer = false;
+			return;
+		}
+
+		isArgList = false;
+		var prefix = parameter.Substring(0, parameter.Length - nameToEOL.Length).Trim();
+
+		if (prefix.Length == 0)
+		{
+			name = "";
+			prefix = parameter;
+		}
+		else
+		{
+			name = nameToEOL;
+		}
+
+		var isReferenceParameter = TextSearch.EndsWithChar(prefix, '*');
+
+		if (isReferenceParameter)
+		{
+			prefix = prefix.TrimEnd('*', ' ');
+		}
+
+		if (TextSearch.StartsWithChar(prefix, '('))
+		{
+			typeArguments = "";
+		}
+		else
+		{
+			int openAngleBracketPosition;
+
+			if (App.SourceIsVB)
+			{
+				openAngleBracketPosition = CodeText.IndexOfCode(prefix, "(Of ", 0, true);
+			}
+			else
+			{
+				openAngleBracketPosition = CodeText.IndexOfCode(prefix, '<', 0);
+			}
+
+			if (openAngleBracketPosition > -1)
+			{
+				int closeAngleBracketPosition;
+
+				if (App.SourceIsVB)
+				{
+					closeAngleBracketPosition = BracketMatcher.FindClosingBracket(prefix, openAngleBracketPosition);
+				}
+				else
+				{
+					closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(prefix, openAngleBracketPosition);
+				}
+
+				if (closeAngleBracketPosition > -1)
+				{
+					if (closeAngleBracketPosition + 1 < prefix.Length && (CodeText.NextChar(prefix, closeAngleBracketPosition + 1) == '.'))
+					{
+						typeArguments = "";
+					}
+					else
+					{
+						typeArguments = prefix.Substring(openAngleBracketPosition, 1 + closeAngleBracketPosition - openAngleBracketPosition);
+
+						if (closeAngleBracketPosition != prefix.Length - 1)
+						{
+							prefix = prefix.Substring(0, openAngleBracketPosition) + prefix.Substring(closeAngleBracketPosition + 1);
+						}
+						else
+						{
+							prefix = prefix.Substring(0, openAngleBracketPosition);
+						}
+					}
+				}
+				else
+				{
+					typeArguments = "";
+				}
+			}
+			else
+			{
+				typeArguments = "";
+			}
+		}
+
+		if (isReferenceParameter && prefix == CSharpKeywords.Void)
+		{
+			isReferenceParameter = false;
+			typeName = "Object";
+			arraySuffix = "";
+			isVoidPointer = true;
+			modifier = "";
+		}
+		else
+		{
+			var typeToEOL = TypeExtractor.GetTrailingType(prefix);
+			var index = typeToEOL.IndexOf('[');
+
+			if (index > -1)
+			{
+				arraySuffix = typeToEOL.Substring(index); // array symbol
+				typeName = typeToEOL.Substring(0, index).Trim();
+			}
+			else
+			{
+				arraySuffix = "";
+				typeName = typeToEOL;
+			}
+
+			isVoidPointer = false;
+			modifier = prefix.Substring(0, prefix.Length - typeToEOL.Length).Trim();
+
+			if (modifier == "in")
+			{
+				modifier = "";
+				isInParameter = true;
+				FeatureTracker.Record(LanguageFeature.InParameter);
+			}
+			else if (modifier == "ref readonly")
+			{
+				modifier = "";
+				FeatureTracker.Record(LanguageFeature.RefReadOnlyParameter);
+			}
+		}
+
+		if (isReferenceParameter)
+		{
+			typeName += "*";
+		}
+	}
+
+	public static void CheckPrimaryConstructor(string line, string typeName) // record, tuple, anonymous type
+	{
+		var nameStart = CodeText.IndexOfWord(line, typeName, 0, true);
+
+		if (CodeText.NextChar(line, nameStart + typeName.Length) == '(')
+		{
+			if (App.SourceIsVB)
+			{
+				var startOfArguments = line.IndexOf('(', nameStart + typeName.Length);
+
+				if (App.SourceIsVB && !CodeText.StartsWithAt(line, startOfArguments, "(Of ", true, true))
+				{
+					FeatureTracker.Record(LanguageFeature.PrimaryConstructors);
+					return;
+				}
+			}
+			else
+			{
+				FeatureTracker.Record(LanguageFeature.PrimaryConstructors);
+			}
+		}
+	}
+
+	public static void ParseObjectCreation(string line, int newKeywordPosition, out string arguments, out bool isUserMethodArgument, out int openParenthesisPosition, out int closeParenthesisPosition, out bool hasLambda)
+	{
+		arguments = "";
+		isUserMethodArgument = false;
+		openParenthesisPosition = -1;
+		closeParenthesisPosition = -1;
+		hasLambda = false;
+
+		var objectTypeStart = newKeywordPosition + "new".Length;
+		var objectType = Words.GetWordAfter(line, objectTypeStart);
+		var position = TextSearch.IndexOfWholeWord(line, objectType, objectTypeStart) + objectType.Length;
+
+		if (position == -1 || position == line.Length - 1)
+		{
+			return;
+		}
+
+		var ch = CodeText.NextChar(line, position);
+
+		if (ch == '<')
+		{
+			var openAngleBracketPosition = line.IndexOf('<', position);
+			var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(line, openAngleBracketPosition);
+
+			if (closeAngleBracketPosition == -1 || closeAngleBracketPosition == line.Length - 1)
+			{
+				return;
+			}
+
+			if (CodeText.NextChar(line, closeAngleBracketPosition + 1) == '(') // start of argument list
+			{
+				openParenthesisPosition = line.IndexOf('(', closeAngleBracketPosition + 1);
+			}
+		}
+		else if (ch == '(') // argument list
+		{
+			openParenthesisPosition = line.IndexOf('(', position);
+		}
+
+		if (openParenthesisPosition > -1) // there is an argument list
+		{
+			closeParenthesisPosition = BracketMatcher.FindClosingBracket(line, openParenthesisPosition);
+
+			if (closeParenthesisPosition == -1 && CodeText.IndexOfCode(line.Substring(openParenthesisPosition + 1), "=>", 0, true) > -1)
+			{
+				hasLambda = true;
+				return;
+			}
+
+			var argumentText = BracketMatcher.GetContents(line, openParenthesisPosition, closeParenthesisPosition);
+
+			if (argumentText.Length == 0)
+			{
+				return;
+			}
+			else if (argumentText.Contains("=>"))
+			{
+				hasLambda = true;
+				return;
+			}
+
+			arguments = argumentText;
+			isUserMethodArgument = UserTypeRegistry.Current.IsUserMethod(arguments);
+		}
+	}
+
+	public static bool IsUserBaseClassAt(string typeName, int position, IReadOnlyDictionary<string, List<UserBaseClassPosition>> userBaseClassPositions)
+	{
+		var baseName = TypeNames.RemoveTypeArguments(typeName);
+
+		if (userBaseClassPositions.ContainsKey(baseName))
+		{
+			foreach (var baseClassPosition in userBaseClassPositions[baseName])
+			{
+				if ((baseClassPosition.Position == position) &&
+					((baseClassPosition.Name == typeName) || TypeNameMangler.AreEquivalent(typeName, baseClassPosition.Name)))
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public static bool IsDesignerCodeUnmodified(string code)
+	{
+		var lines = new List<string>(CodeText.GetLines(code));
+
+		for (int J = 0; J < lines.Count; J++)
+		{
+			var line = lines[J].TrimEnd('\r').Trim();
+
+			if (line.Length > 1)
+			{
+				if (line[0] == '#')
+				{
+					if (App.SourceIsVB)
+					{
+						if (TextSearch.StartsWithText(line, "#Const"))
+						{
+							return false;
+						}
+					}
+					else if (TextSearch.StartsWithText(line, "#define"))
+					{
+						return false;
+					}
+				}
+				else if (line[0] == '[')
+				{
+					return false;
+				}
+				else if (!TextSearch.StartsWithText(line, Comments.CommentMarker))
+				{
+					if (HasAccessModifier(line))
+					{
+						return false;
+					}
+					else if (IsControlStatement(line))
+					{
+						return true;
+					}
+					else if (TextSearch.StartsWithText(line, "var "))
+					{
+						return true;
+					}
+
+					Comments.RemoveComment(ref line, out _);
+
+					var type = GetDeclarationType(line, BlockScanner.IsBlockStart(line, lines, J), "", out _);
+
+					if (type == DeclarationType.FieldDeclaration)
+					{
+						if (CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1)
+						{
+							return false;
+						}
+
+						if (CodeText.IndexOfWord(line, CSharpKeywords.Readonly, 0, true) > -1 && CodeText.IndexOfWord(line, CSharpKeywords.Const + " " + CSharpKeywords.Readonly, 0, true) == -1)
+						{
+							return false;
+						}
+
+						if (CodeText.IndexOfWord(line, "volatile", 0, true) > -1)
+						{
+							return false;
+						}
+					}
+					else if (type != DeclarationType.Other)
+					{
+						return false;
+					}
+				}
+			}
+		}
+
+		return true;
+	}
+
+	public static void AcquireSourceData(string source, ScanType scanType, bool startInsideMethodBody, string outputFileName, string sluggedOutputFileName = "")
+	{
+		var profileCode = Profiler.IsEnabled;
+		var startTime = Environment.TickCount;
+
+		var sourceLines = new List<string>(CodeText.GetLines(source));
+
+		TypeScope.Current.Reset(true, outputFileName);
+
+		var isInInitializeComponent = false;
+		var isInMethodBody = startInsideMethodBody;
+		var methodBodyDepth = startInsideMethodBody ? 1 : 0;
+		var delegateSignatures = new Dictionary<string, string>();
+		var enumVariables = new Dictionary<string, string>();
+		var structVariables = new Dictionary<string, string>();
+		var apiVariables = new Dictionary<string, string>();
+		var aliasVariables = new Dictionary<string, string>();
+		var isEnumType = false;
+		var enumTypeName = "";
+		var typeDepth = new DepthCounter();
+		var functionDepth = new DepthCounter();
+
+		var conditionalTypeScopes = new Stack<TypeScope>();
+
+		var isInterfaceType = false;
+		var currentInterfaceSource = "";
+		var currentInterface = "";
+
+		UsingTracker.Clear();
+
+		try
+		{
+			LineJoiner.JoinContinuationLines(sourceLines);
+
+			for (var I = 0; I < sourceLines.Count; I++)
+			{
+				if (App.CancelRequested)
+				{
+					return;
+				}
+
+				var line = sourceLines[I].TrimEnd('\r');
+
+				try
+				{
+					if (line == "ignore")
+					{
+						continue;
+					}
+
+					ConversionState.CurrentLine = line;
+
+					if (profileCode)
+					{
+						Profiler.AddItem(line, "AcquireSourceData(" + scanType.ToString() + ")", outputFileName, false);
+					}
+
+					if (App.SourceIsVB)
+					{
+						line = line.TrimEnd(';', ' ');
+					}
+
+					if ((line.Trim().Length == 0) || CodeText.StartsWithAt(line, 0, Comments.IgnoredLineMarker, true, true))
+					{
+						continue;
+					}
+
+					StatementState.Reset();
+
+					Comments.RemoveComment(ref line, out var linePostscript);
+
+					ConversionState.CurrentCodeLine = line;
+					var trimmedLine = line.Trim();
+
+					if (App.SourceIsVB)
+					{
+						if (trimmedLine.Trim(')').Length == 0)
+						{
+							continue; // no more useful information is located on this line
+						}
+					}
+					else
+					{
+						if (trimmedLine.Trim(')', ';').Length == 0)
+						{
+							continue; // no more useful information is located on this line
+						}
+					}
+
+					if (TextSearch.StartsWithChar(trimmedLine, '[')) // attribute
+					{
+						LinePreprocessor.RemoveAttributes(ref line);
+						trimmedLine = line.Trim();
+
+						if (trimmedLine.Length == 0)
+						{
+							continue; // no more useful information is located on this line
+						}
+					}
+					else if (TextSearch.StartsWithChar(trimmedLine, '#'))
+					{
+						if ((App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#If")) ||
+							(!App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#if")))
+						{
+							if (TypeNames.IsTypeDeclarationAhead(sourceLines, I + 1))
+							{
+								conditionalTypeScopes.Push(TypeScope.Current.Snapshot);
+							}
+							else
+							{
+								conditionalTypeScopes.Push(null);
+							}
+						}
+						else if ((App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#Else")) ||
+							(!App.SourceIsVB && (TextSearch.StartsWithText(trimmedLine, "#else") || TextSearch.StartsWithText(trimmedLine, "#elif"))))
+						{
+							if ((conditionalTypeScopes.Count > 0) && (conditionalTypeScopes.Peek() != null))
+							{
+								TypeScope.RestoreTypes(conditionalTypeScopes);
+							}
+						}
+						else if ((App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#End If")) ||
+							(!App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#endif")))
+						{
+							if (conditionalTypeScopes.Count > 0)
+							{
+								conditionalTypeScopes.Pop();
+							}
+						}
+
+						continue;
+					}
+
+					if (trimmedLine == "{")
+					{
+						typeDepth.Increment();
+
+						if (isInMethodBody)
+						{
+							methodBodyDepth++;
+						}
+
+						functionDepth.Increment();
+
+						continue;
+					}
+
+					if (TextSearch.StartsWithChar(trimmedLine, '}'))
+					{
+						if (isEnumType)
+						{
+							isEnumType = false;
+							enumTypeName = "";
+						}
+
+						typeDepth.Decrement();
+
+						if (typeDepth.Depth == 0)
+						{
+							typeDepth.Stop();
+
+							// close the class or struct or enum or interface
+							TypeScope.Current.CloseType();
+
+							if (TypeScope.Current.CurrentKind == TypeOrNamespaceType.InterfaceType)
+							{
+								isInterfaceType = true;
+								currentInterfaceSource = TypeScope.Current.GetTypeName();
+								currentInterface = TypeScope.Current.CurrentNamespace;
+							}
+							else
+							{
+								isInterfaceType = false;
+								currentInterfaceSource = "";
+								currentInterface = "";
+							}
+						}
+
+						if (isInMethodBody)
+						{
+							methodBodyDepth--;
+
+							if (methodBodyDepth == 0)
+							{
+								isInMethodBody = false;
+								isInInitializeComponent = false;
+							}
+						}
+
+						if (TypeScope.Current.OpenFunctionCount > 0)
+						{
+							functionDepth.Decrement();
+
+							if (functionDepth.Depth == 0)
+							{
+								// close any function or event
+								TypeScope.Current.CloseFunction();
+
+								functionDepth.Stop();
+							}
+						}
+
+						continue;
+					}
+
+					LinePreprocessor.NormalizeLine(ref line);
+
+					if (App.SourceIsVB)
+					{
+						LinePreprocessor.ReplaceTrackedVariables(ref line, aliasVariables);
+					}
+					else if (App.SourceIsCpp)
+					{
+						LinePreprocessor.ReplaceTrackedVariables(ref line, enumVariables);
+						LinePreprocessor.ReplaceTrackedVariables(ref line, structVariables);
+						LinePreprocessor.ReplaceTrackedVariables(ref line, apiVariables);
+					}
+
+					if (App.SourceIsVB || App.SourceIsJava || App.SourceIsPython)
+					{
+						LinePreprocessor.ReplaceTrackedVariables(ref line, delegateSignatures);
+					}
+
+					LinePreprocessor.AppendContinuation(ref line, sourceLines, I, ref linePostscript);
+
+					if (isEnumType)
+					{
+						if ((scanType == ScanType.Members) &&
+							(enumTypeName.Length > 0) && (line.Trim().Length > 0) && (line.Trim() != "{"))
+						{
+							LinePreprocessor.RemoveEnumAttributes(ref line, out _);
+
+							var pairs = CodeText.Split(line.TrimEnd(',', ' '), ',', false);
+
+							foreach (var pair in pairs)
+							{
+								var assignmentStatement = pair.Trim();
+
+								if (assignmentStatement.Length > 0)
+								{
+									if (TextSearch.StartsWithChar(assignmentStatement, '['))
+									{
+										AttributeParser.ExtractAttribute(ref assignmentStatement, out _, out _, out _, out _);
+									}
+
+									if (!App.SourceIsJava)
+									{
+										string typeMemberKey;
+										string memberName;
+
+										if (TypeScope.Current.CurrentNamespace.Length > 0)
+										{
+											typeMemberKey = TypeScope.Current.CurrentNamespace + "." + enumTypeName;
+										}
+										else
+										{
+											typeMemberKey = enumTypeName;
+										}
+
+										var pos = assignmentStatement.IndexOf('='); // equal sign
+
+										if (pos > -1)
+										{
+											memberName = assignmentStatement.Substring(0, pos).Trim();
+										}
+										else
+										{
+											memberName = assignmentStatement;
+										}
+
+										UserTypeRegistry.Current.AddEnumMember(memberName, enumTypeName, typeMemberKey);
+									}
+								}
+							}
+						}
+
+						continue;
+					}
+
+					var isMethod = false;
+					var isEvent = false;
+
+					if (isInterfaceType)
+					{
+						if (IsEventDeclaration(line))
+						{
+							isEvent = true;
+
+							if (scanType == ScanType.UserTypes)
+							{
+								UserTypeRegistry.Current.AddInterfaceEvent(line, currentInterface, TypeScope.Current.ParameterNames == null ? 0 : TypeScope.Current.ParameterNames.Count);
+								continue;
+							}
+						}
+						else
+						{
+							var typeOfDeclaration = GetDeclarationType(line, BlockScanner.IsBlockStart(line, sourceLines, I), "", out _);
+
+							if (typeOfDeclaration == DeclarationType.MethodHeader)
+							{
+								BlockScanner.MarkMethodBody(sourceLines, I);
+							}
+
+							if ((typeOfDeclaration == DeclarationType.Other) || (typeOfDeclaration == DeclarationType.AutomaticProperty) || (typeOfDeclaration == DeclarationType.MethodHeader))
+							{
+								isMethod = true;
+
+								if (scanType == ScanType.UserTypes)
+								{
+									if (!IsConstMember(line) && !HasSecondParameterList(line))
+									{
+										TypeScope.Current.BeginFunction(line);
+
+										UserTypeRegistry.Current.AddInterfaceMethod(line, currentInterface, TypeScope.Current.ParameterNames != null ? TypeScope.Current.ParameterNames : new List<string>());
+										TypeScope.Current.EndFunction();
+									}
+
+									continue;
+								}
+							}
+						}
+					}
+
+					var isBlockStart = false;
+					DeclarationType type;
+
+					if (isInMethodBody)
+					{
+						type = DeclarationType.Other;
+					}
+					else if (isMethod)
+					{
+						type = DeclarationType.MethodHeader;
+					}
+					else if (isEvent)
+					{
+						type = DeclarationType.EventDeclaration;
+					}
+					else
+					{
+						isBlockStart = BlockScanner.IsBlockStart(line, sourceLines, I);
+
+						if (isBlockStart && TextSearch.EndsWithText(line, "=>"))
+						{
+							if (IsEventDeclaration(line))
+							{
+								type = DeclarationType.EventDeclaration;
+							}
+							else
+							{
+								type = DeclarationType.FieldDeclaration;
+							}
+
+							isInMethodBody = true;
+							methodBodyDepth = 0;
+						}
+						else
+						{
+							type = GetDeclarationType(line, isBlockStart, TypeScope.Current.GetTypeName(), out _);
+
+							if (type == DeclarationType.AutomaticProperty)
+							{
+								line = CodeText.ReplaceWord(line, "readonly ", "", false, true);
+							}
+						}
+					}
+
+					switch (type)
+					{
+						case DeclarationType.AutomaticProperty:
+							if (scanType == ScanType.Members)
+							{
+								UserTypeRegistry.Current.AddMember(line, sourceLines, I, DeclarationType.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
+							}
+							break;
+
+						case DeclarationType.DelegateDeclaration:
+							{
+								var associatedDelegateType = GetDelegateName(line);
+
+								if ((associatedDelegateType.Length > 0) && (scanType == ScanType.UserTypes))
+								{
+									if (ConversionState.RecordTypeNames)
+									{
+										TypeRecorder.Record(associatedDelegateType);
+									}
+
+									TypeScope.Current.BeginFunction(line);
+									UserTypeRegistry.Current.AddDelegate(line, associatedDelegateType);
+									TypeScope.Current.EndFunction();
+								}
+								break;
+							}
+
+						case DeclarationType.AbstractMethodHeader:
+						case DeclarationType.MethodHeader:
+							if (CodeText.StartsWithAt(line, 0, '~', true))
+							{
+								isInMethodBody = true;
+							}
+							else if (HasSecondParameterList(line) || IsConstMember(line))
+							{
+								if (type == DeclarationType.MethodHeader)
+								{
+									if (isBlockStart)
+									{
+										BlockScanner.SkipBlock(ref line, sourceLines, I);
+									}
+									else
+									{
+										line = Comments.StripBody(line);
+									}
+								}
+							}
+							else
+							{
+								TypeScope.Current.BeginFunction(line);
+
+								if ((type == DeclarationType.MethodHeader) && (!isInterfaceType))
+								{
+									isInMethodBody = true;
+									methodBodyDepth = 0;
+								}
+
+								if (scanType == ScanType.UserTypes)
+								{
+									var name = GetMemberName(line);
+
+									if (isInterfaceType || !IsPrivate(line))
+									{
+										if (IsIndexerDeclaration(line))
+										{
+											var closeSquareBracket = line.LastIndexOf(']');
+
+											if (closeSquareBracket > -1 && BracketMatcher.FindOpeningBracket(line, closeSquareBracket) > -1)
+											{
+												if (App.SourceIsJava || App.SourceIsPython)
+												{
+													if (name == CSharpKeywords.This)
+													{
+														name = "Item";
+													}
+												}
+
+												CountParameters(line, true, out var parameterCount, out var requiredParameterCount);
+												var returnType = GetReturnType(line);
+
+												UserTypeRegistry.Current.AddIndexer(parameterCount, requiredParameterCount, name, returnType, false);
+											}
+										}
+									}
+
+									if (CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1 && name != TypeScope.Current.GetTypeName())
+									{
+										var currentType = UserTypeRegistry.Current.CurrentType;
+
+										if (currentType != null)
+										{
+											var returnType = GetReturnType(line);
+											CountParameters(line, false, out var parameterCount, out var requiredParameterCount);
+
+											currentType.AddFunction(name, (returnType.Length > 0), parameterCount, requiredParameterCount, TextSearch.EndsWithChar(returnType, ']'), CodeOrigin.UserCode, IsPrivate(line), TypeScope.Current.IsStaticType);
+										}
+									}
+								}
+								else if ((scanType != ScanType.BaseClasses) && (scanType == ScanType.Members))
+								{
+									trimmedLine = line.Trim();
+
+									if ((type == DeclarationType.MethodHeader) && TextSearch.EndsWithText(trimmedLine, "InitializeComponent()") && CodeText.IndexOfWord(trimmedLine, CSharpKeywords.Void, 0, true) > -1)
+									{
+										isInInitializeComponent = true;
+									}
+
+									if (isInterfaceType)
+									{
+										UserTypeRegistry.Current.AddMember(line, sourceLines, I, type, currentInterfaceSource, true, TypeScope.Current.IsStaticType);
+									}
+									else
+									{
+										UserTypeRegistry.Current.AddMember(line, sourceLines, I, type, "", false, TypeScope.Current.IsStaticType);
+									}
+								}
+
+								TypeScope.Current.EndFunction();
+							}
+							break;
+
+						case DeclarationType.ClassHeader:
+							{
+								var currentType = GetClassName(line);
+								GetTypeParameters(line, out var templateTypeNames, out var templateConstraints);
+
+								if ((scanType == ScanType.UserTypes) && (TypeScope.Current.CurrentUsingName.Length > 0))
+								{
+									UserTypeRegistry.Current.AddTypeAccessibleThroughUsing(currentType);
+								}
+
+								typeDepth.Start();
+
+								AnalyzeBaseTypes(line, TypeOrNamespaceType.ClassType, out var baseClass, out var interfaces, out var inheritsArguments, out var baseClassTypeParameters, out var nameSpaceDeclaredInterfaces);
+
+								TypeScope.Current.OpenType(currentType, templateTypeNames, templateConstraints, TypeOrNamespaceType.ClassType, nameSpaceDeclaredInterfaces);
+								TypeScope.Current.SetBaseClass(baseClass, inheritsArguments);
+
+								if (currentType.Length > 0)
+								{
+									if (nameSpaceDeclaredInterfaces != null)
+									{
+										TypeScope.Current.AddInterfaces(nameSpaceDeclaredInterfaces);
+									}
+
+									if (baseClass.Length > 0)
+									{
+										var baseClassParameterCount = SyntaxHelper.CountTypeArguments(inheritsArguments);
+
+										TypeScope.Current.AddBaseClass(baseClass, baseClassParameterCount);
+
+										var baseClassNoParameters = TypeNames.RemoveTypeArguments(baseClass);
+
+										if (scanType == ScanType.UserBaseClassMembers)
+										{
+											try
+											{
+												BaseClassMembers.AddFromType(UserTypeRegistry.Current.CurrentType);
+											}
+											catch { }
+										}
+										else if (scanType == ScanType.UserTypes)
+										{
+											try
+											{
+												LibraryTypes.Current.AddTypeDependency(baseClass, baseClassNoParameters, currentType, baseClassParameterCount);
+											}
+											catch { }
+										}
+										else if ((scanType == ScanType.BaseClasses) && baseClass.Length > 0)
+										{
+											var type2 = UserTypeRegistry.Current.CurrentType;
+
+											if (type2 != null && type2.Kind == TypeOrNamespaceType.ClassType)
+											{
+												BaseClassMembers.AddBaseClass(baseClass, inheritsArguments, baseClassParameterCount);
+												type2.MarkBaseClassResolved();
+											}
+										}
+									}
+
+									var @namespace = TypeScope.Current.CurrentNamespace;
+
+									if (scanType == ScanType.UserTypes)
+									{
+										if (ConversionState.RecordTypeNames)
+										{
+											TypeRecorder.Record(currentType);
+										}
+
+										var type2 = UserTypeRegistry.Current.CurrentType;
+
+										var isPartial = CodeText.IndexOfWord(line, "partial ", 0, true) > -1;
+
+										var isStatic = CodeText.IndexOfWord(line, CSharpKeywords.Static + " ", 0, true) > -1;
+
+										var modifier = GetAccessModifier(line);
+
+										bool isClassAs;
+										var classAsClassName = "";
+
+										if (ClassAsMappings.Current.IsEnabled && ClassAsMappings.Current.TryGetClassAs(@namespace, out var fileName, out classAsClassName))
+										{
+											isPartial = true;
+
+											if ((modifier.Length == 0) && (fileName.Length > 0))
+											{
+												modifier = fileName;
+											}
+
+											isClassAs = true;
+										}
+										else
+										{
+											isClassAs = false;
+										}
+
+										if (type2 == null)
+										{
+											type2 = new UserTypeData(currentType, @namespace, TypeOrNamespaceType.ClassType, isPartial, modifier, isStatic, GetTypeParameterList(line));
+											UserTypeRegistry.Current.Add(currentType, type2);
+										}
+										else
+										{
+											type2.SetModifier(modifier);
+										}
+
+										if (isClassAs && (classAsClassName.Length > 0))
+										{
+											type2.SetBaseClass(classAsClassName, classAsClassName, "");
+											var classAsBaseName = TypeNames.RemoveTypeArguments(classAsClassName);
+
+											LibraryTypes.Current.AddTypeDependency(classAsClassName, classAsBaseName, currentType, 0);
+										}
+
+										UsingTracker.AddToUsingEntry(TypeScope.Current.NamespaceStack, currentType, "");
+									}
+									else if (scanType == ScanType.BaseClasses)
+									{
+										var type2 = UserTypeRegistry.Current.CurrentType;
+
+										if (type2 != null)
+										{
+											if (interfaces != null)
+											{
+												foreach (var interfaceWithType in interfaces)
+												{
+													type2.AddInterface(interfaceWithType);
+												}
+											}
+
+											if (baseClass.Length > 0)
+											{
+												string mangledName;
+
+												if (baseClassTypeParameters != null)
+												{
+													mangledName = TypeNameMangler.GetMangledName(baseClass, baseClassTypeParameters.Count); // C# class name
+												}
+												else
+												{
+													mangledName = TypeNameMangler.GetMangledName(baseClass, 0); // C# class name
+												}
+
+												type2.SetBaseClass(baseClass, mangledName, inheritsArguments);
+
+												if (ConversionState.RecordTypeNames)
+												{
+													TypeRecorder.Record(baseClass);
+
+													if (interfaces != null)
+													{
+														foreach (var interfaceWithType in interfaces)
+														{
+															TypeRecorder.Record(interfaceWithType.BaseName);
+														}
+													}
+												}
+											}
+										}
+									}
+									else if ((scanType == ScanType.Members) && !(CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1))
+									{
+										UserTypeRegistry.Current.AddVariable(Keywords.This, true, currentType, currentType, false, false, "", "", false, false, false);
+
+										if (baseClass.Length > 0)
+										{
+											UserTypeRegistry.Current.AddVariable(Keywords.Base, true, currentType, baseClass, false, false, "", "", false, false, false);
+										}
+									}
+								}
+								break;
+							}
+
+						case DeclarationType.StructureHeader:
+							{
+								var structName = GetStructName(line);
+
+								if (structName.Length > 0)
+								{
+									GetTypeParameters(line, out var templateTypeNames, out var templateConstraints);
+
+									if (scanType == ScanType.UserTypes)
+									{
+										if (ConversionState.RecordTypeNames)
+										{
+											TypeRecorder.Record(structName);
+										}
+
+										var @namespace = TypeScope.Current.CurrentNamespace;
+										var declaredNamespaceAndType = (@namespace.Length > 0 ? @namespace + "." : "") + structName;
+
+										var templateTypeNamesCount = templateTypeNames == null ? 0 : templateTypeNames.Count;
+										var structType = UserTypeRegistry.Current.Find(declaredNamespaceAndType, templateTypeNamesCount);
+
+										if (structType == null)
+										{
+											var isPartial = CodeText.IndexOfWord(line, "partial ", 0, true) > -1;
+											var isStatic = CodeText.IndexOfWord(line, CSharpKeywords.Static + " ", 0, true) > -1;
+
+											structType = new UserTypeData(structName, declaredNamespaceAndType, TypeOrNamespaceType.DotNetStructType, isPartial, GetAccessModifier(line), isStatic, GetTypeParameterList(line));
+
+											UserTypeRegistry.Current.Add(structName, structType);
+										}
+										else
+										{
+											structType.SetModifier(GetAccessModifier(line));
+										}
+
+										UsingTracker.AddToUsingEntry(TypeScope.Current.NamespaceStack, structName, "");
+
+										if (TypeScope.Current.CurrentUsingName.Length > 0)
+										{
+											UserTypeRegistry.Current.AddTypeAccessibleThroughUsing(structName);
+										}
+									}
+
+									typeDepth.Start();
+
+									AnalyzeBaseTypes(line, TypeOrNamespaceType.DotNetStructType, out _, out var interfaces, out _, out _, out var nameSpaceDeclaredInterfaces);
+
+									TypeScope.Current.OpenType(structName, templateTypeNames, templateConstraints, TypeOrNamespaceType.DotNetStructType, nameSpaceDeclaredInterfaces);
+
+									if (nameSpaceDeclaredInterfaces != null)
+									{
+										TypeScope.Current.AddInterfaces(nameSpaceDeclaredInterfaces);
+									}
+
+									if (scanType == ScanType.Members)
+									{
+										UserTypeRegistry.Current.AddVariable(Keywords.This, false, structName, structName, false, false, "", "", false, false, false);
+									}
+									else if (scanType == ScanType.BaseClasses)
+									{
+										var currentType = UserTypeRegistry.Current.CurrentType;
+
+										if ((currentType != null) && (interfaces != null))
+										{
+											foreach (var interfaceWithType in interfaces)
+											{
+												currentType.AddInterface(interfaceWithType);
+											}
+										}
+									}
+								}
+								break;
+							}
+
+						case DeclarationType.InterfaceHeader:
+							{
+								isInterfaceType = true;
+
+								typeDepth.Start();
+
+								currentInterfaceSource = GetInterfaceName(line);
+
+								if (currentInterfaceSource.Length > 0)
+								{
+									var @namespace = TypeScope.Current.CurrentNamespace;
+									currentInterface = (@namespace.Length > 0 ? @namespace + "." : "") + currentInterfaceSource;
+
+									GetTypeParameters(line, out var templateTypeNames, out var templateConstraints);
+
+									if (scanType == ScanType.UserTypes)
+									{
+										if (ConversionState.RecordTypeNames)
+										{
+											TypeRecorder.Record(currentInterfaceSource);
+										}
+
+										var templateTypeNamesCount = templateTypeNames == null ? 0 : templateTypeNames.Count;
+
+										UserTypeRegistry.Current.AddInterfaceType(line, currentInterfaceSource, currentInterface, templateTypeNamesCount, templateTypeNames);
+
+										if (TypeScope.Current.CurrentUsingName.Length > 0)
+										{
+											UserTypeRegistry.Current.AddTypeAccessibleThroughUsing(currentInterfaceSource);
+										}
+									}
+
+									AnalyzeBaseTypes(line, TypeOrNamespaceType.InterfaceType, out _, out var interfaces, out _, out _, out var nameSpaceDeclaredInterfaces);
+
+									TypeScope.Current.OpenType(currentInterfaceSource, templateTypeNames, templateConstraints, TypeOrNamespaceType.InterfaceType, nameSpaceDeclaredInterfaces);
+
+									if ((scanType == ScanType.UserBaseClassMembers) || (scanType == ScanType.UserTypes) || (scanType == ScanType.BaseClasses))
+									{
+										if (interfaces != null)
+										{
+											foreach (var interfaceWithType in interfaces)
+											{
+												if (scanType == ScanType.UserBaseClassMembers)
+												{
+													try
+													{
+														BaseClassMembers.AddInterface(interfaceWithType.Name, interfaceWithType.BaseName, interfaceWithType.TypeArguments);
+													}
+													catch { }
+												}
+												else if (scanType == ScanType.UserTypes)
+												{
+													try
+													{
+														LibraryTypes.Current.AddTypeDependency(interfaceWithType.Name, interfaceWithType.BaseName, currentInterfaceSource, interfaceWithType.TypeArgumentCount);
+													}
+													catch { }
+												}
+												else if (scanType == ScanType.BaseClasses)
+												{
+													var curInterfaceWithType = new InterfaceWithType(interfaceWithType.BaseName, interfaceWithType.Name, interfaceWithType.MangledName, interfaceWithType.TypeArguments);
+													var currentType = UserTypeRegistry.Current.CurrentType;
+
+													if (currentType != null)
+													{
+														currentType.AddInterface(curInterfaceWithType);
+													}
+
+													if (ConversionState.RecordTypeNames)
+													{
+														TypeRecorder.Record(interfaceWithType.BaseName);
+													}
+												}
+											}
+										}
+									}
+								}
+								break;
+							}
+
+						case DeclarationType.RecordHeader:
+							if (isBlockStart)
+							{
+								BlockScanner.SkipBlock(ref line, sourceLines, I);
+							}
+							else
+							{
+								line = Comments.StripBody(line);
+							}
+							break;
+
+						case DeclarationType.EnumHeader:
+							{
+								isEnumType = true;
+								enumTypeName = GetEnumName(line);
+
+								if ((enumTypeName.Length > 0) && (scanType == ScanType.UserTypes))
+								{
+									if (ConversionState.RecordTypeNames)
+									{
+										TypeRecorder.Record(enumTypeName);
+									}
+
+									var @namespace = TypeScope.Current.CurrentNamespace;
+
+									string declaredNamespaceAndType;
+
+									if (@namespace.Length > 0)
+									{
+										declaredNamespaceAndType = @namespace + "." + enumTypeName;
+									}
+									else
+									{
+										declaredNamespaceAndType = enumTypeName;
+									}
+
+									var enumType = new UserTypeData(enumTypeName, declaredNamespaceAndType, TypeOrNamespaceType.EnumType, false, GetAccessModifier(line), false, null);
+
+									UserTypeRegistry.Current.Add(enumTypeName, enumType);
+
+									if (App.SourceIsJava && (enumType != null))
+									{
+										enumType.AddFunction("forValue", true, 1, 1, false, CodeOrigin.UserCode, false, false);
+										enumType.AddFunction("getValue", true, 0, 0, false, CodeOrigin.UserCode, false, false);
+										enumType.AddFunction("values", true, 0, 0, false, CodeOrigin.UserCode, false, false);
+										enumType.AddFunction("valueOf", true, 1, 1, false, CodeOrigin.UserCode, false, false);
+									}
+
+									if (TypeScope.Current.CurrentUsingName.Length > 0)
+									{
+										UserTypeRegistry.Current.AddTypeAccessibleThroughUsing(enumTypeName);
+									}
+
+									UsingTracker.AddToUsingEntry(TypeScope.Current.NamespaceStack, enumTypeName, "");
+								}
+								break;
+							}
+
+						case DeclarationType.EventDeclaration:
+						case DeclarationType.CustomEventHeader:
+							if (type == DeclarationType.CustomEventHeader)
+							{
+								isInMethodBody = true;
+								methodBodyDepth = 0;
+							}
+							else
+							{
+								LinePreprocessor.NormalizeEvent(ref line, sourceLines, I);
+							}
+
+							if (scanType == ScanType.Members)
+							{
+								GetEventNameAndType(line, out var eventName, out var eventType);
+
+								if (eventName.Length > 0)
+								{
+									var modifier = GetAccessModifier(line);
+
+									UserTypeRegistry.Current.AddEvent(line, eventName, eventType, TypeScope.Current.CurrentNamespace, CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1, modifier == CSharpKeywords.Private || modifier.Length == 0, modifier == CSharpKeywords.Protected);
+								}
+							}
+							break;
+
+						case DeclarationType.FieldDeclaration:
+							if (scanType == ScanType.Members)
+							{
+								ArrayBounds.RemoveBounds(ref line); // possible array bounds ()
+
+								FieldInitializers.Process(ref line, true);
+							}
+							break;
+
+						case DeclarationType.UsingDirective:
+							UsingDirectives.Process(ref line, delegateSignatures, aliasVariables, out _, out _, out _);
+							break;
+
+						case DeclarationType.NamespaceStatement:
+							{
+								var namespaceName = GetNamespaceName(line);
+								TypeScope.Current.OpenNamespace(namespaceName);
+								functionDepth.Start();
+								break;
+							}
+
+						case DeclarationType.Other:
+							if (scanType == ScanType.Members)
+							{
+								if (isInInitializeComponent && EventHandlers.IsHandlerStatement(line, HandlerStatementType.AddHandlerStatement, true, null))
+								{
+									UserTypeRegistry.Current.AddEventHandler(line, TypeScope.Current.Variables);
+								}
+							}
+							break;
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+		}
+		finally
+		{
+			if (profileCode)
+			{
+				Profiler.Record(outputFileName, (Environment.TickCount - startTime), "ASD");
+			}
+		}
+	}
+
+	public static bool IsUnsupportedIsPattern(string pattern)
+	{
+		if (TextSearch.StartsWithChar(pattern, '{'))
+		{
+			FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+			return true;
+		}
+
+		if (TextSearch.StartsWithChar(pattern, '['))
+		{
+			FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+			return true;
+		}
+
+		if (TextSearch.StartsWithChar(pattern, '('))
+		{
+			var closeParenthesisPosition = BracketMatcher.FindClosingBracket(pattern, 0);
+
+			if (closeParenthesisPosition > -1)
+			{
+				var paren = BracketMatcher.GetContents(pattern, 0, closeParenthesisPosition);
+
+				if (paren.Length > 0)
+				{
+					if (CodeText.Split(paren, ',', false).Length > 1)
+					{
+						FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+						return true;
+					}
+
+					if (App.SourceIsVB || App.SourceIsPython)
+					{
+						if (CodeText.IndexOfWord(paren, "@and", 0, true) > -1 || CodeText.IndexOfWord(paren, "@or", 0, true) > -1)
+						{
+							FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+							return true;
+						}
+					}
+					else
+					{
+						if (CodeText.IndexOfWord(paren, "and", 0, true) > -1 || CodeText.IndexOfWord(paren, "or", 0, true) > -1)
+						{
+							FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+							return true;
+						}
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public static void AnalyzeCasePattern(string line, out bool isDeclarationPattern, out bool isTuplePattern)
+	{
+		isDeclarationPattern = false;
+		isTuplePattern = false;
+		var f = TextSearch.IndexOfWholeWord(line, CSharpKeywords.Case, 0);
+		var test = line.Substring(f + CSharpKeywords.Case.Length).TrimStart(Array.Empty<char>()).TrimEnd(':', ' ');
+
+		if (TextSearch.StartsWithChar(test, '('))
+		{
+			var closeParenthesisPosition = BracketMatcher.FindClosingBracket(test, 0);
+
+			if (closeParenthesisPosition > -1)
+			{
+				var parenString = BracketMatcher.GetContents(test, 0, closeParenthesisPosition);
+
+				if ((parenString.Length > 0) && (CodeText.Split(parenString, ',', false).Length > 1))
+				{
+					isTuplePattern = true;
+					return;
+				}
+			}
+		}
+
+		string when;
+
+		if (App.SourceIsVB)
+		{
+			when = "@when";
+		}
+		else
+		{
+			when = "when";
+		}
+
+		var p2 = CodeText.IndexOfWord(test, when, 0, true);
+
+		if (p2 > -1 && (test.Substring(p2 + when.Length).TrimStart(Array.Empty<char>()).TrimEnd(':', ' ').Length > 0))
+		{
+			test = test.Substring(0, p2).TrimEnd(Array.Empty<char>());
+		}
+
+		if (test.IndexOf(' ') > -1 && TypeNames.IsDeclaration(test + ";", out _))
+		{
+			var name = TypeNames.GetTypeName(test, -1, ParseOptions.None);
+
+			if (name.Length > 0 && (test.Substring(name.Length).TrimStart(Array.Empty<char>()).Length > 0))
+			{
+				isDeclarationPattern = true;
+			}
+		}
+	}
+
+	public static bool IsEventHandlerStatement(string line, HandlerStatementType handlerType, bool isLenient)
+	{
+		string op;
+
+		if (handlerType == HandlerStatementType.AddHandlerStatement)
+		{
+			op = "+=";
+		}
+		else
+		{
+			op = "-=";
+		}
+
+		if (CodeText.IndexOfCode(line, op, 0, true) == -1)
+		{
+			return false;
+		}
+
+		var singleHandler = CodeText.IndexOfCode(line, op + " " + Keywords.New, 0, true);
+
+		if (singleHandler == -1)
+		{
+			singleHandler = CodeText.IndexOfCode(line, op + Keywords.New, 0, true);
+		}
+
+		if (singleHandler == -1)
+		{
+			singleHandler = CodeText.IndexOfCode(line, op + " (" + Keywords.New, 0, true);
+		}
+
+		if (singleHandler == -1)
+		{
+			singleHandler = CodeText.IndexOfCode(line, op + "(" + Keywords.New, 0, true);
+		}
+
+		if (singleHandler > -1) // there is a single handler
+		{
+			var positionOfNew = CodeText.IndexOfWord(line, Keywords.New, singleHandler, true);
+			var p = line.IndexOf('(', positionOfNew);
+
+			if (p > -1) // there is a parameter list
+			{
+				var closeParenthesisPosition = BracketMatcher.FindClosingBracket(line, p);
+
+				if (closeParenthesisPosition == -1)
+				{
+					return true;
+				}
+
+				var parenthesisContents = BracketMatcher.GetContents(line, p, closeParenthesisPosition);
+
+				if (parenthesisContents.Length > 0)
+				{
+					var stringToTheLeftOfOperator = line.Substring(0, singleHandler).Trim();
+
+					TypeNameMangler.ParseQualifiedName(stringToTheLeftOfOperator, out _, out _, out _, false, false);
+
+					if (isLenient && (CodeText.Split(parenthesisContents, ',', false).Length == 1))
+					{
+						return true;
+					}
+
+					var p4 = positionOfNew + CSharpKeywords.New.Length;
+					var e = Words.GetWordAfter(line, p4);
+					var position = TextSearch.IndexOfWholeWord(line, e, p4) + e.Length;
+
+					if (CodeText.NextChar(line, position) == '<')
+					{
+						var openAngleBracketPosition = line.IndexOf('<', position);
+						var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(line, openAngleBracketPosition);
+
+						if (closeAngleBracketPosition == -1)
+						{
+							return false;
+						}
+					}
+					else
+					{
+						if (UserTypeRegistry.Current.IsUserMethod(parenthesisContents))
+						{
+							return true;
+						}
+
+						var f2 = Words.GetWordBefore(stringToTheLeftOfOperator, -1);
+
+						if (TextSearch.EndsWithText(parenthesisContents, f2))
+						{
+							return true;
+						}
+
+						if (TextSearch.EndsWithText(f2, "ed") && f2.Length > 2 &&
+							(TextSearch.EndsWithText(parenthesisContents, f2.Substring(0, f2.Length - 2)) ||
+							TextSearch.EndsWithText(parenthesisContents, f2.Substring(0, f2.Length - 1))))
+						{
+							return true;
+						}
+					}
+				}
+			}
+		}
+		else
+		{
+			singleHandler = CodeText.IndexOfCode(line, op, 0, true);
+
+			if (singleHandler > -1 && (singleHandler + op.Length < line.Length) && !BracketMatcher.IsInsideBrackets(line, singleHandler, BracketKind.Round))
+			{
+				if (line.IndexOf('=') < singleHandler + 1)
+				{
+					return false;
+				}
+
+				var stringToTheRightOfOperator = line.Substring(singleHandler + op.Length).Trim();
+
+				if (isLenient && Words.IsIdentifier(stringToTheRightOfOperator))
+				{
+					return true;
+				}
+
+				var nameToEOL = Words.GetWordAfter(stringToTheRightOfOperator, 0);
+
+				if (nameToEOL.Length > 0 && nameToEOL == stringToTheRightOfOperator.TrimEnd(';', ' ', ')') &&
+					UserTypeRegistry.Current.IsUserMethod(nameToEOL) && !IsDelegateVariable(nameToEOL))
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public static bool IsDeconstruction(string line)
+	{
+		if (CodeText.StartsWithAt(line, 0, '(', true))
+		{
+			var leftParen = line.IndexOf('(');
+			var rightParen = BracketMatcher.FindClosingBracket(line, leftParen);
+
+			if ((rightParen > -1) && (rightParen + 1 < line.Length) &&
+				CodeText.NextChar(line, rightParen + 1) == '=' &&
+				!CodeText.StartsWithAt(line, rightParen + 1, "=>", true, true))
+			{
+				var content = BracketMatcher.GetContents(line, leftParen, rightParen);
+
+				if (content.Length > 0)
+				{
+					if (CodeText.Split(content, ',', false)[0].Trim().Contains(" "))
+					{
+						FeatureTracker.Record(LanguageFeature.DeconstructionDeclarations);
+					}
+					else
+					{
+						FeatureTracker.Record(LanguageFeature.DeconstructionAssignments);
+					}
+
+					return true;
+				}
+			}
+		}
+		else if (CodeText.StartsWithAt(line, 0, "var", true, true) &&
+			(CodeText.NextChar(line.TrimStart(Array.Empty<char>()), "var".Length) == '('))
+		{
+			var leftParen = line.IndexOf('(');
+			var rightParen = BracketMatcher.FindClosingBracket(line, leftParen);
+
+			if ((rightParen > -1) && (rightParen + 1 < line.Length) &&
+				CodeText.NextChar(line, rightParen + 1) == '=' &&
+				!CodeText.StartsWithAt(line, rightParen + 1, "=>", true, true))
+			{
+				FeatureTracker.Record(LanguageFeature.DeconstructionDeclarations);
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public static void AnalyzeStatement(string line, bool isFileConversion, out bool isKeywordStatement, out bool isDefault, out bool isDo, out bool isElse, out bool isBreak, out bool isFor, out bool isChecked, out bool isUnchecked, out bool isUnsafe, out bool isOpenBrace, out bool isCloseBrace, out bool isLock, out bool isGoto)
+	{
+		var trimmedLine = line.TrimEnd(';', ' ').Trim();
+
+		isKeywordStatement = true;
+		isDefault = false;
+		isDo = false;
+		isElse = false;
+		isBreak = false;
+		isFor = false;
+		isChecked = false;
+		isUnchecked = false;
+		isUnsafe = false;
+		isOpenBrace = false;
+		isCloseBrace = false;
+		isLock = false;
+		isGoto = false;
+
+		if (trimmedLine == "{")
+		{
+			isOpenBrace = true;
+			return;
+		}
+
+		if (TextSearch.StartsWithChar(trimmedLine, '}'))
+		{
+			if (trimmedLine.Length == 1)
+			{
+				isCloseBrace = true;
+				return;
+			}
+
+			if (!isFileConversion)
+			{
+				var index = trimmedLine.IndexOf('}');
+				var remainder = trimmedLine.Substring(index + 1).TrimStart(Array.Empty<char>());
+
+				if (!CodeText.StartsWithAt(remainder, 0, "while", false, true))
+				{
+					isCloseBrace = true;
+					return;
+				}
+			}
+		}
+
+		if (isFileConversion)
+		{
+			isKeywordStatement = false;
+			return;
+		}
+
+		if (trimmedLine == CSharpKeywords.Break)
+		{
+			isBreak = true;
+		}
+		else if (trimmedLine == CSharpKeywords.Continue)
+		{
+			return;
+		}
+		else if (trimmedLine == CSharpKeywords.Default)
+		{
+			isDefault = true;
+		}
+		else if (trimmedLine == CSharpKeywords.Do)
+		{
+			isDo = true;
+		}
+		else if (trimmedLine == CSharpKeywords.Else)
+		{
+			isElse = true;
+		}
+		else if (trimmedLine == CSharpKeywords.For)
+		{
+			isFor = true;
+		}
+		else if (trimmedLine == CSharpKeywords.Lock)
+		{
+			isLock = true;
+		}
+		else if (trimmedLine == CSharpKeywords.Goto)
+		{
+			isGoto = true;
+		}
+		else if (trimmedLine == CSharpKeywords.Throw)
+		{
+			return;
+		}
+		else if (trimmedLine == "checked")
+		{
+			isChecked = true;
+		}
+		else if (trimmedLine == "unchecked")
+		{
+			isUnchecked = true;
+		}
+		else if (trimmedLine == "unsafe")
+		{
+			isUnsafe = true;
+		}
+		else
+		{
+			isKeywordStatement = false;
+		}
+	}
+
+	public static DeclarationType GetDeclarationType(string line, bool isBlockStart, string currentTypeName, out bool hasTupleType)
+	{
+		hasTupleType = false;
+		SyntaxHelper.NormalizeSpacing(ref line);
+
+		if (App.SourceIsVB)
+		{
+			SyntaxHelper.NormalizeVBSyntax(ref line);
+		}
+
+		if (IsRecordHeader(line, isBlockStart))
+		{
+			return DeclarationType.RecordHeader;
+		}
+
+		if (isBlockStart)
+		{
+			if (IsClassHeader(line))
+			{
+				return DeclarationType.ClassHeader;
+			}
+
+			if (IsStructHeader(line))
+			{
+				return DeclarationType.StructureHeader;
+			}
+
+			if (IsInterfaceHeader(line))
+			{
+				return DeclarationType.InterfaceHeader;
+			}
+
+			if (IsEventDeclaration(line))
+			{
+				return DeclarationType.CustomEventHeader;
+			}
+
+			if (IsEnumHeader(line))
+			{
+				return DeclarationType.EnumHeader;
+			}
+
+			if (CodeText.StartsWithAt(line, 0, CSharpKeywords.Namespace + " ", true, true))
+			{
+				return DeclarationType.NamespaceStatement;
+			}
+
+			if (IsMethodHeader(line, currentTypeName))
+			{
+				return DeclarationType.MethodHeader;
+			}
+		}
+		else
+		{
+			if (IsEventDeclaration(line))
+			{
+				return DeclarationType.EventDeclaration;
+			}
+
+			if (IsAbstractMethod(line))
+			{
+				return DeclarationType.AbstractMethodHeader;
+			}
+
+			if (IsPartialMethod(line))
+			{
+				return DeclarationType.PartialMethodDefinition;
+			}
+
+			if (IsAutomaticProperty(line))
+			{
+				return DeclarationType.AutomaticProperty;
+			}
+
+			if (IsExternDeclaration(line))
+			{
+				return DeclarationType.APIDeclaration;
+			}
+
+			if (IsDelegateDeclaration(line))
+			{
+				return DeclarationType.DelegateDeclaration;
+			}
+
+			if (CodeText.StartsWithAt(line, 0, "using ", true, true) && !CodeText.StartsWithAt(TextSearch.RemoveWhitespace(line), 0, "using(", true, true))
+			{
+				return DeclarationType.UsingDirective;
+			}
+
+			line = line.Trim().TrimEnd(';', ' ');
+			var index = CodeText.IndexOfCode(line, '=', 0);
+
+			string word;
+			int position = -1;
+
+			if (index > -1)
+			{
+				word = Words.GetQualifiedWordBefore(line, index - 1);
+
+				if (word == line.Substring(0, index).Trim())
+				{
+					return DeclarationType.Other;
+				}
+
+				if (word.Length > 0)
+				{
+					position = TextSearch.LastIndexOfWholeWord(line, word, index - 1);
+				}
+			}
+			else
+			{
+				word = Words.GetQualifiedWordBefore(line, -1);
+
+				if (word.Length > 0)
+				{
+					position = TextSearch.LastIndexOfWholeWord(line, word);
+				}
+			}
+
+			var parenthesisPosition = CodeText.IndexOfCode(line, '(', 0);
+
+			if (parenthesisPosition == -1)
+			{
+				if (Words.GetQualifiedWordBefore(line, -1) == line)
+				{
+					return DeclarationType.Other;
+				}
+				else
+				{
+					return DeclarationType.FieldDeclaration;
+				}
+			}
+
+			if (position > 0)
+			{
+				var characterLeftOfWord = CodeText.PreviousChar(line, position - 1);
+
+				if (characterLeftOfWord == ')')
+				{
+					hasTupleType = true;
+
+					return DeclarationType.FieldDeclaration;
+				}
+				else if (characterLeftOfWord == ']')
+				{
+					var squareBracket = line.LastIndexOf(']', position - 1);
+					var indexOfOpenSquareBracket = BracketMatcher.FindOpeningSquareBracket(line, squareBracket);
+
+					if (indexOfOpenSquareBracket > 0)
+					{
+						characterLeftOfWord = CodeText.PreviousChar(line, indexOfOpenSquareBracket - 1);
+
+						if (characterLeftOfWord == ')')
+						{
+							hasTupleType = true;
+
+							return DeclarationType.FieldDeclaration;
+						}
+					}
+				}
+			}
+
+			if ((index > -1) && (index < parenthesisPosition))
+			{
+				return DeclarationType.FieldDeclaration;
+			}
+		}
+
+		return DeclarationType.Other;
+	}
+
+	public static bool IsMethodDeclarationType(DeclarationType declarationType)
+	{
+		if (declarationType == DeclarationType.MethodHeader || declarationType == DeclarationType.AbstractMethodHeader ||
+			declarationType == DeclarationType.PartialMethodDefinition || declarationType == DeclarationType.APIDeclaration)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public static bool IsTypeDeclarationType(DeclarationType declarationType)
+	{
+		if (declarationType == DeclarationType.ClassHeader || declarationType == DeclarationType.StructureHeader ||
+			declarationType == DeclarationType.InterfaceHeader || declarationType == DeclarationType.RecordHeader ||
+			declarationType == DeclarationType.EnumHeader)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public static bool IsClassHeader(string line)
+	{
+		var index = CodeText.IndexOfWord(line, CSharpKeywords.Class, 0, true);
+
+		if (index > -1)
+		{
+			if (index == 0 || CodeText.PreviousChar(line, index - 1) != ':')
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public static bool IsStructHeader(string line)
+	{
+		var index = CodeText.IndexOfWord(line, CSharpKeywords.Struct, 0, true);
+
+		if (index > -1)
+		{
+			if (index == 0 || CodeText.PreviousChar(line, index - 1) != ':')
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public static bool IsRecordHeader(string line, bool isBlockStart)
+	{
+		var index = CodeText.IndexOfWord(line, "record", 0, true);
+
+		if (index > -1)
+		{
+			if (CodeText.IndexOfWord(line, "class record", 0, true) == -1 &&
+				CodeText.IndexOfWord(line, "struct record", 0, true) == -1 &&
+				CodeText.IndexOfWord(line, "enum record", 0, true) == -1 &&
+				CodeText.IndexOfWord(line, "interface record", 0, true) == -1)
+			{
+				if (isBlockStart)
+				{
+					var declarationPosition = index + "record".Length;
+					var record = Words.GetWordAfter(line, declarationPosition);
+
+					return (record.Length > 0);
+				}
+				else if (App.SourceIsVB)
+				{
+					if (TextSearch.EndsWithChar(line.TrimEnd(';'), ')'))
+					{
+						return true;
+					}
+				}
+				else
+				{
+					if (TextSearch.EndsWithText(line, ");"))
+					{
+						return true;
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public static bool IsInterfaceHeader(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Interface, 0, true) > -1)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public static bool IsEnumHeader(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Enum, 0, true) > -1)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public static bool IsEventDeclaration(string line)
+	{
+		if (CodeText.IndexOfWord(line, "event", 0, true) > -1)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public static bool IsDelegateDeclaration(string line)
+	{
+		if (CodeText.IndexOfWord(line, "delegate", 0, true) > -1)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	private static bool IsAbstractMethod(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Abstract, 0, true) > -1)
+		{
+			var classPosition = CodeText.IndexOfWord(line, CSharpKeywords.Class, 0, true);
+
+			if (classPosition == -1 || CodeText.PreviousChar(line, classPosition - 1) == ':')
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	private static bool IsPartialMethod(string line)
+	{
+		var finderPos = CodeText.IndexOfWord(line, "partial", 0, true);
+
+		if (finderPos > -1)
+		{
+			var pos0 = finderPos + "partial".Length;
+
+			if (pos0 == line.Length || CodeText.NextChar(line, pos0) == ';')
+			{
+				return false;
+			}
+			if (CodeText.NextChar(line, pos0) == '=')
+			{
+				return false;
+			}
+			if (CodeText.IndexOfWord(line, CSharpKeywords.Class, 0, true) == -1)
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	private static bool IsExternDeclaration(string line)
+	{
+		var position = CodeText.IndexOfWord(line, CSharpKeywords.Extern, 0, true);
+
+		if (position > -1 && CodeText.IndexOfCode(line, '(', position) > position)
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public static bool IsMethodHeader(string line, string currentTypeName)
+	{
+		var index = CodeText.IndexOfCode(line, '(', 0);
+
+		if (index > -1)
+		{
+			if (BracketMatcher.FindClosingBracket(line, index) == -1)
+			{
+				return false;
+			}
+
+			var parsedWord = line.Substring(0, index).Trim();
+
+			if (parsedWord.IndexOf(' ') == -1)
+			{
+				if (currentTypeName.Length > 0) // test the constructor name
+				{
+					if (parsedWord == currentTypeName)
+					{
+						return true; // constructor
+					}
+					else if ((parsedWord == "~" + currentTypeName) || (parsedWord == "~ " + currentTypeName))
+					{
+						return true; // destructor
+					}
+				}
+				else
+				{
+					if (TextSearch.StartsWithChar(parsedWord, '~'))
+					{
+						// destructor name unknown
+						return true;
+					}
+					else if (IsControlStatement(line))
+					{
+						return false;
+					}
+				}
+
+				if (TextSearch.EndsWithChar(line, ';'))
+				{
+					return false;
+				}
+
+				return true;
+			}
+			else
+			{
+				if (parsedWord == CSharpKeywords.YieldReturn)
+				{
+					return false;
+				}
+				else if (parsedWord == "await foreach")
+				{
+					return false;
+				}
+				else if (parsedWord.IndexOf('=') > -1 && TextSearch.IndexOfWholeWord(parsedWord, CSharpKeywords.Operator) == -1)
+				{
+					return false;
+				}
+
+				return true;
+			}
+		}
+		else
+		{
+			if (line.Trim().IndexOf(' ') == -1)
+			{
+				return false;
+			}
+
+			return true;
+		}
+	}
+
+	public static bool HasSecondParameterList(string line)
+	{
+		var openParenthesisPosition = line.IndexOf('(');
+
+		if (openParenthesisPosition > -1)
+		{
+			if (App.SourceIsVB && CodeText.StartsWithAt(line, openParenthesisPosition, "(Of ", false, true))
+			{
+				return false;
+			}
+
+			var closeParenthesisPosition = BracketMatcher.FindClosingBracket(line, openParenthesisPosition);
+
+			if ((closeParenthesisPosition > -1) && closeParenthesisPosition + 1 < line.Length)
+			{
+				if (CodeText.NextChar(line, closeParenthesisPosition + 1) == ':')
+				{
+					return false;
+				}
+				else
+				{
+					var constructorPosition = line.IndexOf('(', closeParenthesisPosition + 1);
+
+					if (constructorPosition > -1) // has parameter list
+					{
+						var whereKeywordPosition = CodeText.IndexOfWord(line, "where", closeParenthesisPosition + 1, true);
+
+						if (whereKeywordPosition == -1 || whereKeywordPosition > constructorPosition)
+						{
+							return true;
+						}
+					}
+					else
+					{
+						var className = line.Substring(0, openParenthesisPosition).Trim();
+
+						if (Keywords.IsBuiltInType(className) || Keywords.IsReservedWord(className))
+						{
+							return true;
+						}
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public static bool IsConstMember(string line)
+	{
+		var openParenthesisPosition = line.IndexOf('(');
+
+		if (openParenthesisPosition > -1)
+		{
+			if (CodeText.IndexOfWord(line.Substring(0, openParenthesisPosition), CSharpKeywords.Const, 0, true) > -1)
+			{
+				return true;
+			}
+		}
+		else
+		{
+			if (CodeText.IndexOfWord(line, CSharpKeywords.Const, 0, true) > -1)
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public static List<string> GetTypeParameterNames(string @namespace, int typeParameterCount, string typeName)
+	{
+		List<string> includeTypeNames;
+		var data = (@namespace.Length > 0 ? @namespace + "." : "") + typeName;
+
+		if (UserTypeRegistry.Current.TryGetTypeParameterNames(data, out includeTypeNames))
+		{
+			return includeTypeNames;
+		}
+		else if (LibraryTypes.Current.TryGetTypeParameterNames(data, typeParameterCount, out includeTypeNames))
+		{
+			return includeTypeNames;
+		}
+		else if (LibraryTypes.Current.TryGetInterfaceTypeParameterNames(data, typeParameterCount, out includeTypeNames))
+		{
+			return includeTypeNames;
+		}
+
+		return null;
+	}
+
+	public static void CheckThrowExpression(string line)
+	{
+		var position = CodeText.IndexOfWord(line, CSharpKeywords.Throw, 0, true);
+
+		if (position > -1 && line.Substring(0, position).Trim().Length > 0)
+		{
+			FeatureTracker.Record(LanguageFeature.ThrowExpression);
+		}
+	}
+
+	public static bool IsIndexerDeclaration(string line)
+	{
+		var isIndexer = CodeText.IndexOfWord(line, "this[", 0, true) > -1;
+
+		if (!isIndexer && App.SourceIsVB)
+		{
+			isIndexer = CodeText.IndexOfWord(line, "Me[", 0, true) > -1;
+		}
+
+		return isIndexer;
+	}
+
+	public static bool HasReturnType(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Void, 0, true) > -1)
+		{
+			return false;
+		}
+
+		SyntaxHelper.NormalizeSpacing(ref line);
+		var name = GetMemberName(line);
+
+		if (name.Length == 0)
+		{
+			return false;
+		}
+
+		var modifier = GetAccessModifier(line);
+
+		if (modifier.Length > 0)
+		{
+			line = line.Replace(modifier, "");
+		}
+
+		var tokenIndex = FindParameterListStart(line);
+
+		if (tokenIndex == -1)
+		{
+			return false;
+		}
+
+		var index = TextSearch.LastIndexOfWholeWord(line, name, tokenIndex);
+
+		if (index == 0)
+		{
+			return false;
+		}
+
+		var typeOrInterface = line.Substring(0, index).Trim();
+
+		if (typeOrInterface.Length > 0 && typeOrInterface != "~")
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	private static bool IsAutomaticProperty(string line)
+	{
+		if ((CodeText.IndexOfWord(line, CSharpKeywords.Abstract, 0, true) == -1) && line.IndexOf(';') > -1)
+		{
+			var sourceReordered = TextSearch.RemoveWhitespace(line);
+
+			if (TextSearch.EndsWithText(sourceReordered, CSharpKeywords.Get + ";}") || TextSearch.EndsWithText(sourceReordered, CSharpKeywords.Set + ";}"))
+			{
+				return true;
+			}
+
+			if (TextSearch.IndexOfWholeWord(sourceReordered, CSharpKeywords.Get + ";}=") > -1 || TextSearch.IndexOfWholeWord(sourceReordered, CSharpKeywords.Set + ";}=") > -1)
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public static bool IsOperatorDeclaration(string line)
+	{
+		return (CodeText.IndexOfWord(line, CSharpKeywords.Operator, 0, true) > -1);
+	}
+
+	public static string GetAccessModifier(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Public, 0, true) > -1)
+		{
+			return CSharpKeywords.Public;
+		}
+
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Protected + " " + CSharpKeywords.Internal, 0, true) > -1)
+		{
+			return CSharpKeywords.Protected + " " + CSharpKeywords.Internal;
+		}
+
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Private + " " + CSharpKeywords.Protected, 0, true) > -1)
+		{
+			return CSharpKeywords.Private + " " + CSharpKeywords.Protected;
+		}
+
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Protected, 0, true) > -1)
+		{
+			return CSharpKeywords.Protected;
+		}
+
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Internal, 0, true) > -1)
+		{
+			return CSharpKeywords.Internal;
+		}
+
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Private, 0, true) > -1)
+		{
+			return CSharpKeywords.Private;
+		}
+
+		return "";
+	}
+
+	public static bool HasAccessModifier(string line)
+	{
+		return CodeText.IndexOfWord(line, CSharpKeywords.Public, 0, true) > -1 ||
+			CodeText.IndexOfWord(line, CSharpKeywords.Protected, 0, true) > -1 ||
+			CodeText.IndexOfWord(line, CSharpKeywords.Internal, 0, true) > -1 ||
+			CodeText.IndexOfWord(line, CSharpKeywords.Private, 0, true) > -1;
+	}
+
+	public static bool IsPrivate(string line)
+	{
+		var modifier = GetAccessModifier(line);
+
+		if (modifier.Length == 0)
+		{
+			return true;
+		}
+
+		if (modifier == CSharpKeywords.Private)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	public static int FindBaseListColon(string declaration)
+	{
+		var lastPosition = -1;
+
+		while ((lastPosition = CodeText.IndexOfCode(declaration, ':', lastPosition + 1)) > -1)
+		{
+			var d = Words.GetQualifiedWordBefore(declaration, lastPosition - 1);
+
+			if (d.IndexOf('.') == -1 && Words.GetWordBefore(declaration, lastPosition - d.Length - 1 - 1) != "where")
+			{
+				break;
+			}
+		}
+
+		return lastPosition;
+	}
+
+	public static string GetDeclaredName(string declaration)
+	{
+		var index = CodeText.IndexOfCode(declaration, '=', 0);
+
+		if (index > -1)
+		{
+			return Words.GetWordBefore(declaration, index - 1);
+		}
+
+		declaration = declaration.TrimEnd(';');
+		return Words.GetWordBefore(declaration, -1);
+	}
+
+	public static string GetClassName(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Class + " ", 0, true) > -1)
+		{
+			var i = CodeText.IndexOfWord(line, CSharpKeywords.Class + " ", 0, true) + CSharpKeywords.Class.Length + 1;
+
+			return Words.GetIdentifierAt(line, i);
+		}
+
+		return "";
+	}
+
+	public static string GetStructName(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Struct + " ", 0, true) > -1)
+		{
+			var k = CodeText.IndexOfWord(line, CSharpKeywords.Struct + " ", 0, true) + CSharpKeywords.Struct.Length + 1;
+
+			return Words.GetIdentifierAt(line, k);
+		}
+
+		return "";
+	}
+
+	public static string GetInterfaceName(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) > -1)
+		{
+			var pos = CodeText.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) + CSharpKeywords.Interface.Length + 1;
+
+			return Words.GetIdentifierAt(line, pos);
+		}
+
+		return "";
+	}
+
+	public static string GetInterfaceName(string line, out bool hasTypeParameters)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) > -1)
+		{
+			var pos = CodeText.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) + CSharpKeywords.Interface.Length + 1;
+			var interfaceName = Words.GetIdentifierAt(line, pos);
+
+			if (CodeText.NextChar(line, pos + interfaceName.Length) == '<')
+			{
+				hasTypeParameters = true;
+			}
+			else
+			{
+				hasTypeParameters = false;
+			}
+
+			return interfaceName;
+		}
+
+		hasTypeParameters = false;
+		return "";
+	}
+
+	public static string GetEnumName(string line)
+	{
+		var index = CodeText.IndexOfCode(line, ':', 0);
+
+		if (index > -1)
+		{
+			return Words.GetWordBefore(line, index - 1);
+		}
+
+		return Words.GetWordBefore(line, -1);
+	}
+
+	public static string GetDelegateName(string line)
+	{
+		var lastCloseParenthesis = line.LastIndexOf(')');
+
+		if (lastCloseParenthesis == -1)
+		{
+			return "";
+		}
+
+		var lastOpenParenthesis = BracketMatcher.FindOpeningBracket(line, lastCloseParenthesis);
+
+		var character = CodeText.PreviousChar(line, lastOpenParenthesis - 1);
+
+		if (character == '>')
+		{
+			var lastCloseAngleBracket = line.LastIndexOf('>', lastOpenParenthesis - 1);
+			var lastOpenAngleBracket = BracketMatcher.FindOpeningBracket(line, lastCloseAngleBracket);
+
+			return Words.GetQualifiedWordBefore(line, lastOpenAngleBracket - 1);
+		}
+		else
+		{
+			return Words.GetQualifiedWordBefore(line, lastOpenParenthesis - 1);
+		}
+	}
+
+	public static string GetDelegateTypeParameters(string line)
+	{
+		var lastCloseParenthesis = line.LastIndexOf(')');
+
+		if (lastCloseParenthesis == -1)
+		{
+			return "";
+		}
+
+		var lastOpenParenthesis = BracketMatcher.FindOpeningBracket(line, lastCloseParenthesis);
+
+		var character = CodeText.PreviousChar(line, lastOpenParenthesis - 1);
+
+		if (character == '>')
+		{
+			var lastCloseAngleBracket = line.LastIndexOf('>', lastOpenParenthesis - 1);
+			var lastOpenAngleBracket = BracketMatcher.FindOpeningBracket(line, lastCloseAngleBracket);
+
+			return line.Substring(lastOpenAngleBracket, lastCloseAngleBracket - lastOpenAngleBracket + 1);
+		}
+		else
+		{
+			return "";
+		}
+	}
+
+	public static bool IsControlStatement(string line)
+	{
+		var parenthesisIndex = line.IndexOf('(');
+
+		if (parenthesisIndex > -1)
+		{
+			switch (line.Substring(0, parenthesisIndex).Trim())
+			{
+				case "if":
+				case "else if":
+				case "foreach":
+				case "for":
+				case "while":
+				case "catch":
+				case "using":
+				case "fixed":
+				case "switch":
+				case "lock":
+					return true;
+			}
+		}
+
+		var sourceTrimmed = line.Trim();
+
+		if (sourceTrimmed.Length < 2)
+		{
+			return false;
+		}
+
+		if (CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Get, false, true))
+		{
+			return !CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Get + ";", false, true);
+		}
+
+		if (CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Set, false, true))
+		{
+			return !CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Set + ";", false, true);
+		}
+
+		if (CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.For, false, true) || CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Break, false, true) ||
+			CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Default, false, true) || CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Do, false, true) ||
+			CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Else, false, true) || sourceTrimmed == "checked" ||
+			sourceTrimmed == "unchecked" || sourceTrimmed == "unsafe" || CodeText.StartsWithAt(sourceTrimmed, 0, "add", false, true) || CodeText.StartsWithAt(sourceTrimmed, 0, "remove", false, true))
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public static void AnalyzeIndexer(string line, out bool isProperty, out bool isIndexer)
+	{
+		if (CodeText.IndexOfCode(line, Keywords.This + "[", 0, true) > -1)
+		{
+			isIndexer = true;
+			isProperty = true;
+			return;
+		}
+
+		if (FindParameterListStart(line) == -1)
+		{
+			isProperty = true;
+			isIndexer = false;
+			return;
+		}
+
+		isProperty = false;
+		isIndexer = false;
+	}
+
+	public static int FindParameterListStart(string line)
+	{
+		if (IsAutomaticProperty(line))
+		{
+			var x = line.IndexOf('=');
+
+			if (x > -1)
+			{
+				line = line.Substring(0, x).TrimEnd(Array.Empty<char>());
+			}
+		}
+
+		var parenthesisPosition = -1;
+
+		while ((parenthesisPosition = CodeText.IndexOfCode(line, '(', parenthesisPosition + 1)) > -1)
+		{
+			if (App.CancelRequested)
+			{
+				return -1;
+			}
+
+			if (App.SourceIsVB)
+			{
+				if (CodeText.StartsWithAt(line, parenthesisPosition, "(Of ", false, true))
+				{
+					parenthesisPosition = BracketMatcher.FindClosingBracket(line, parenthesisPosition);
+					continue;
+				}
+
+				var closeParenthesisPosition = BracketMatcher.FindClosingBracket(line, parenthesisPosition);
+
+				if (closeParenthesisPosition == -1)
+				{
+					return -1;
+				}
+
+				if ((closeParenthesisPosition < line.Length - 1) && HasSecondParameterList(line))
+				{
+					return line.IndexOf('(', closeParenthesisPosition + 1);
+				}
+			}
+
+			if (!BracketMatcher.IsInsideBrackets(line, parenthesisPosition, BracketKind.Curly))
+			{
+				break;
+			}
+		}
+
+		return parenthesisPosition;
+	}
+
+	public static string GetParameterList(string line)
+	{
+		var parenthesisPosition = FindParameterListStart(line);
+
+		if (parenthesisPosition > -1)
+		{
+			var index = BracketMatcher.FindClosingBracket(line, parenthesisPosition);
+
+			if (index > -1)
+			{
+				var parameterString = BracketMatcher.GetContents(line, parenthesisPosition, index);
+
+				return parameterString;
+			}
+		}
+
+		return "";
+	}
+
+	public static void CountParameters(string line, bool isIndexer, out int parameterCount, out int requiredParameterCount)
+	{
+		parameterCount = 0;
+		requiredParameterCount = 0;
+
+		string foundStatement = "";
+
+		if (isIndexer)
+		{
+			if (TextSearch.IndexOfWholeWord(line, Keywords.This + "[") > -1)
+			{
+				foundStatement = BracketMatcher.GetContents(line, line.IndexOf('['));
+			}
+		}
+		else
+		{
+			var position = FindParameterListStart(line);
+
+			if (position > -1)
+			{
+				foundStatement = BracketMatcher.GetContents(line, position);
+			}
+		}
+
+		if (foundStatement.Length > 0)
+		{
+			if (foundStatement == "__arglist")
+			{
+				parameterCount = 1;
+				requiredParameterCount = 1;
+				return;
+			}
+
+			if (CodeText.ContainsCode(foundStatement, ","))
+			{
+				var parameters = CodeText.Split(foundStatement, ',', false);
+
+				parameterCount = parameters.Length;
+
+				for (var index = 0; index < parameters.Length; index++)
+				{
+					if (CodeText.StartsWithAt(parameters[index], 0, '[', true))
+					{
+						LinePreprocessor.RemoveAttributes(ref parameters[index]);
+					}
+
+					if (parameters[index].IndexOf('=') == -1) // not an optional parameter
+					{
+						requiredParameterCount++;
+					}
+				}
+			}
+		}
+	}
+
+	public static void FindAccessors(IReadOnlyList<string> lines, int index, out bool hasGetter, out bool hasSetter, out int getterIndex, out int setterIndex)
+	{
+		hasGetter = BlockScanner.FindInBlock(lines, CSharpKeywords.Get, index + 1, false, false, out getterIndex, "", false);
+		hasSetter = BlockScanner.FindInBlock(lines, CSharpKeywords.Set, index + 1, false, false, out setterIndex, "", false);
+	}
+
+	public static void HasAccessors(string line, out bool hasGetter, out bool hasSetter)
+	{
+		var reordered = TextSearch.RemoveWhitespace(line);
+
+		hasGetter = reordered.Contains(CSharpKeywords.Get + ";");
+		hasSetter = reordered.Contains(CSharpKeywords.Set + ";");
+	}
+
+	public static bool IsStatic(string line)
+	{
+		return CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1;
+	}
+
+	public static string GetReturnType(string line)
+	{
+		if (CodeText.IndexOfWord(line, CSharpKeywords.Void, 0, true) > -1)
+		{
+			return "";
+		}
+
+		var goLoop = true;
+		string[] keywordsNotPartOfTypeName = new string[] { CSharpKeywords.Public, CSharpKeywords.Private, CSharpKeywords.Internal, CSharpKeywords.Protected, CSharpKeywords.Static, CSharpKeywords.Virtual, CSharpKeywords.Override, CSharpKeywords.Abstract, CSharpKeywords.Sealed, "async", Keywords.New, "required" };
+		var iterPos = CodeText.GetIndentation(line).Length;
+		int typeNamePosition;
+		string typeName;
+		bool existsKeyWord;
+		while (goLoop)
+		{
+			if (App.CancelRequested)
+			{
+				return "";
+			}
+
+			existsKeyWord = false;
+
+			for (var index = 0; index < keywordsNotPartOfTypeName.Length; index++)
+			{
+				if (CodeText.StartsWithAt(line, iterPos, keywordsNotPartOfTypeName[index], false, true))
+				{
+					iterPos += keywordsNotPartOfTypeName[index].Length + 1;
+					existsKeyWord = true;
+				}
+			}
+
+			if (!existsKeyWord)
+			{
+				goLoop = false;
+			}
+		}
+
+		if (CodeText.NextChar(line, iterPos) == '~')
+		{
+			return "";
+		}
+
+		var firstTypeNamePosition = -1;
+		while (true)
+		{
+			typeName = Words.GetWordAfter(line, iterPos);
+			typeNamePosition = TextSearch.IndexOfWholeWord(line, typeName, iterPos);
+
+			iterPos = typeNamePosition + typeName.Length;
+
+			if (firstTypeNamePosition == -1)
+			{
+				firstTypeNamePosition = typeNamePosition;
+			}
+
+			var ch = CodeText.NextChar(line, iterPos);
+
+			if (ch == '.')
+			{
+				iterPos++;
+			}
+			else if (ch == '<')
+			{
+				var openAngleBracketPosition = line.IndexOf('<', typeNamePosition);
+				var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(line, openAngleBracketPosition);
+
+				if (closeAngleBracketPosition > -1)
+				{
+					iterPos = closeAngleBracketPosition + 1;
+
+					if (line[iterPos] != '.')
+					{
+						break;
+					}
+
+					iterPos++;
+				}
+				else
+				{
+					return line.Substring(typeNamePosition, iterPos - typeNamePosition).Trim();
+				}
+			}
+			else if (ch == '(')
+			{
+				if (!App.SourceIsVB || !CodeText.StartsWithAt(line, iterPos, "(Of ", true, true))
+				{
+					return "";
+				}
+
+				var ofPos = TextSearch.IndexOfWholeWord(line, "(Of ", iterPos);
+				var ofCloseParenthesisPosition = BracketMatcher.FindClosingBracket(line, ofPos);
+
+				if (ofCloseParenthesisPosition <= -1)
+				{
+					return line.Substring(typeNamePosition, iterPos - typeNamePosition).Trim();
+				}
+
+				iterPos = ofCloseParenthesisPosition + 1;
+
+				if (line[iterPos] != '.')
+				{
+					break;
+				}
+
+				iterPos++;
+			}
+			else
+			{
+				break;
+			}
+		}
+
+		if (CodeText.StartsWithAt(line, iterPos, '[', true))
+		{
+			var openSquareBracket = line.IndexOf('[', iterPos);
+			var closeSquareBracket = BracketMatcher.FindClosingSquareBracket(line, openSquareBracket);
+
+			if (closeSquareBracket > -1)
+			{
+				iterPos = closeSquareBracket + 1;
+			}
+			else
+			{
+				return line.Substring(firstTypeNamePosition, iterPos - firstTypeNamePosition).Trim();
+			}
+		}
+
+		var typeStr = line.Substring(firstTypeNamePosition, iterPos - firstTypeNamePosition).Trim();
+
+		if (App.SourceIsVB)
+		{
+			typeStr = SyntaxHelper.ConvertVBTypeArguments(typeStr);
+		}
+
+		return typeStr;
+	}
+
+	public static string GetNamespaceName(string line)
+	{
+		return line.Trim().Substring(CSharpKeywords.Namespace.Length).Trim();
+	}
+
+	public static string GetMemberName(string declaration)
+	{
+		bool isQualified;
+		string qualifier;
+		return GetMemberName(declaration, out isQualified, out qualifier);
+	}
+
+	public static string GetMemberName(string declaration, out bool isQualified)
+	{
+		string qualifier;
+		return GetMemberName(declaration, out isQualified, out qualifier);
+	}
+
+	public static string GetMemberName(string declaration, out bool isQualified, out string qualifier)
+	{
+		isQualified = false;
+		qualifier = "";
+
+		if (App.SourceIsVB)
+		{
+			SyntaxHelper.NormalizeVBSyntax(ref declaration);
+		}
+		else
+		{
+			SyntaxHelper.NormalizeSpacing(ref declaration);
+		}
+
+		var parenthesisPosition = FindParameterListStart(declaration);
+		var curlyBracketPosition = declaration.IndexOf('{');
+
+		if (parenthesisPosition > -1)
+		{
+			if (curlyBracketPosition == -1 || parenthesisPosition < curlyBracketPosition)
+			{
+				var signature = Words.GetWordBefore(declaration, parenthesisPosition - 1);
+				var signatureWithScope = Words.GetQualifiedWordBefore(declaration, parenthesisPosition - 1);
+
+				isQualified = (signature != signatureWithScope);
+
+				if (isQualified)
+				{
+					qualifier = signatureWithScope.Substring(0, signatureWithScope.Length - signature.Length).TrimEnd('.');
+				}
+
+				return signature;
+			}
+		}
+
+		if (TextSearch.EndsWithChar(declaration, '}'))
+		{
+			curlyBracketPosition = BracketMatcher.FindOpeningBracket(declaration, declaration.Length - 1);
+
+			var w = declaration.Substring(0, curlyBracketPosition);
+			var x = Words.GetWordBefore(w, -1);
+			var y = Words.GetQualifiedWordBefore(w, -1);
+
+			isQualified = (x != y);
+
+			if (CodeText.IsCharAt(w, w.Length - 1, ']', true))
+			{
+				if (App.SourceIsVB)
+				{
+					return "get_Item";
+				}
+				else
+				{
+					return CSharpKeywords.This;
+				}
+			}
+
+			if (isQualified)
+			{
+				qualifier = y.Substring(0, y.Length - x.Length).TrimEnd('.');
+			}
+
+			return x;
+		}
+
+		if (IsAutomaticProperty(declaration))
+		{
+			curlyBracketPosition = declaration.IndexOf('{');
+			var propertyDeclaration = declaration.Substring(0, curlyBracketPosition);
+			var signature = Words.GetWordBefore(propertyDeclaration, -1);
+			var signatureWithNamespace = Words.GetQualifiedWordBefore(propertyDeclaration, -1);
+
+			isQualified = (signature != signatureWithNamespace);
+
+			if (isQualified)
+			{
+				qualifier = signatureWithNamespace.Substring(0, signatureWithNamespace.Length - signature.Length).TrimEnd('.');
+			}
+
+			return signature;
+		}
+
+		if (TextSearch.EndsWithChar(declaration, ']'))
+		{
+			// test for indexer
+			var indexerBracket = CodeText.IndexOfCode(declaration, ".this[", 0, true);
+
+			isQualified = (indexerBracket > -1);
+
+			if (isQualified)
+			{
+				qualifier = Words.GetQualifiedWordBefore(declaration, indexerBracket - 1);
+			}
+
+			if (App.SourceIsVB)
+			{
+				return "get_Item";
+			}
+			else
+			{
+				return CSharpKeywords.This;
+			}
+		}
+		else
+		{
+			var field = Words.GetWordBefore(declaration, -1);
+			var fieldWithScope = Words.GetQualifiedWordBefore(declaration, -1);
+
+			isQualified = (field != fieldWithScope);
+
+			if (isQualified)
+			{
+				qualifier = fieldWithScope.Substring(0, fieldWithScope.Length - field.Length).TrimEnd('.');
+			}
+
+			return field;
+		}
+	}
+
+	public static void SplitBaseList(string declaration, out string declarationWithoutTypeParameters, out string typeParameters, out string baseList, out string constraints)
+	{
+		declarationWithoutTypeParameters = declaration;
+		typeParameters = "";
+		baseList = "";
+		constraints = "";
+		var baseListPosition = FindBaseListColon(declaration);
+
+		if (baseListPosition > -1)
+		{
+			var whereClausePosition = CodeText.IndexOfWord(declaration, "where", baseListPosition, true);
+
+			if (whereClausePosition > -1) // generic type parameter(s) where clause
+			{
+				baseList = declaration.Substring(baseListPosition + 1, whereClausePosition - baseListPosition - 1).Trim();
+				constraints = declaration.Substring(whereClausePosition).Trim();
+			}
+			else
+			{
+				baseList = declaration.Substring(baseListPosition + 1).Trim();
+			}
+			if (CodeText.PreviousChar(declaration, baseListPosition - 1) == '>')
+			{
+				var lastCloseAngleBracket = declaration.LastIndexOf('>', baseListPosition);
+				var lastOpenAngleBracket = BracketMatcher.FindOpeningBracket(declaration, lastCloseAngleBracket);
+
+				if (lastOpenAngleBracket > -1)
+				{
+					typeParameters = declaration.Substring(lastOpenAngleBracket, lastCloseAngleBracket - lastOpenAngleBracket + 1);
+					declarationWithoutTypeParameters = declaration.Substring(0, lastOpenAngleBracket).TrimEnd(Array.Empty<char>());
+				}
+			}
+			else
+			{
+				declarationWithoutTypeParameters = declaration.Substring(0, baseListPosition).TrimEnd(Array.Empty<char>());
+			}
+		}
+		else
+		{
+			var templateTypesOpenAngleBracket = declaration.IndexOf('<');
+
+			if (templateTypesOpenAngleBracket > -1)
+			{
+				var templateTypesCloseAngleBracket = BracketMatcher.FindClosingAngleBracket(declaration, templateTypesOpenAngleBracket);
+
+				if (templateTypesCloseAngleBracket > -1)
+				{
+					typeParameters = declaration.Substring(templateTypesOpenAngleBracket, templateTypesCloseAngleBracket - templateTypesOpenAngleBracket + 1);
+
+					if (templateTypesCloseAngleBracket < declaration.Length - 1)
+					{
+						declarationWithoutTypeParameters = declaration.Substring(0, templateTypesOpenAngleBracket).TrimEnd(Array.Empty<char>());
+						constraints = declaration.Substring(templateTypesCloseAngleBracket + 1).Trim();
+						return;
+					}
+					else
+					{
+						declarationWithoutTypeParameters = declaration.Substring(0, templateTypesOpenAngleBracket);
+					}
+				}
+			}
+		}
+	}
+
+	public static void AnalyzeBaseTypes(string declaration, TypeOrNamespaceType typeKind, out string baseClass, out List<InterfaceWithType> interfaces, out string baseTypeArguments, out List<string> baseTypeParameterNames, out List<string> declaredTypes)
+	{
+		baseClass = "";
+		interfaces = null;
+		baseTypeArguments = "";
+		baseTypeParameterNames = null;
+		declaredTypes = null;
+
+		SplitBaseList(declaration, out _, out _, out var typeList, out _);
+
+		if (typeList.Length > 0)
+		{
+			interfaces = new List<InterfaceWithType>();
+			declaredTypes = new List<string>();
+
+			var baseTypes = CodeText.Split(typeList, ',', false);
+			var firstEntryChecked = false;
+
+			foreach (var baseType in baseTypes)
+			{
+				var name = baseType.Trim();
+
+				if ((typeKind == TypeOrNamespaceType.ClassType) && !firstEntryChecked)
+				{
+					firstEntryChecked = true;
+
+					var typeArgumentList = "";
+					var typeNameWithoutArguments = name;
+
+					if (TextSearch.EndsWithChar(typeNameWithoutArguments, '>'))
+					{
+						var openAngleBracketPosition = BracketMatcher.FindOpeningBracket(typeNameWithoutArguments, typeNameWithoutArguments.Length - 1);
+
+						if (openAngleBracketPosition > -1)
+						{
+							typeArgumentList = typeNameWithoutArguments.Substring(openAngleBracketPosition);
+							typeNameWithoutArguments = typeNameWithoutArguments.Substring(0, openAngleBracketPosition);
+						}
+					}
+
+					var typeArgumentCount = SyntaxHelper.CountTypeArguments(typeArgumentList);
+
+					if (!IsInterface(typeNameWithoutArguments, typeArgumentCount))
+					{
+						baseTypeArguments = typeArgumentList;
+						var start = name.IndexOf('<');
+
+						if (start > -1)
+						{
+							baseTypeParameterNames = GetTypeParameterList(name);
+							baseClass = name.Substring(0, start).TrimEnd(Array.Empty<char>());
+						}
+						else
+						{
+							baseClass = name;
+						}
+
+						continue;
+					}
+				}
+
+				TypeNames.SplitTypeArguments(name, out var interfaceName, out var interfaceTypeArguments);
+
+				var interfaceBaseName = TypeNames.RemoveTypeArguments(interfaceName);
+				var mangledName = TypeNameMangler.GetMangledName(interfaceName, SyntaxHelper.CountTypeArguments(interfaceTypeArguments));
+
+				var interfaceWithType = new InterfaceWithType(interfaceBaseName, interfaceName, mangledName, interfaceTypeArguments);
+				interfaces.Add(interfaceWithType);
+				declaredTypes.Add(name);
+			}
+		}
+	}
+
+	public static string GetFrameworkTypeName(string typeName)
+	{
+		if (App.SourceIsCpp)
+		{
+			typeName = typeName.Replace("::", ".");
+		}
+
+		switch (typeName)
+		{
+			case "void":
+				return "Void";
+			case "string":
+				return "String";
+			case "float":
+				return "Single";
+			case "bool":
+				return "Boolean";
+			case "double":
+				return "Double";
+			case "byte":
+				return "Byte";
+			case "sbyte":
+				return "SByte";
+			case "char":
+				return "Char";
+			case "decimal":
+				return "Decimal";
+			case "object":
+				return "Object";
+			case "short":
+				return "Int16";
+			case "int":
+				return "Int32";
+			case "long":
+				return "Int64";
+			case "ushort":
+				return "UInt16";
+			case "uint":
+				return "UInt32";
+			case "ulong":
+				return "UInt64";
+			default:
+				return TypeNames.RemoveTypeArguments(typeName);
+		}
+	}
+
+	public static string GetTypeKey(string typeName, string typeArguments, string suffix, bool isTypeParameter, int typeParameterIndex, int methodTypeParameterIndex)
+	{
+		if (isTypeParameter)
+		{
+			if (typeParameterIndex > -1 && typeArguments.Length == 0)
+			{
+				return "T" + typeParameterIndex.ToString() + suffix;
+			}
+			else if (methodTypeParameterIndex > -1 && typeArguments.Length > 0)
+			{
+				return typeName + "<T" + typeParameterIndex.ToString() + ">" + suffix;
+			}
+		}
+
+		var key = GetFrameworkTypeName(typeName);
+		if (typeArguments.Length > 0)
+		{
+			key += "`";
+		}
+
+		key += suffix;
+		return key;
+	}
+
+	public static int FindClosingQuote(string text, int start)
+	{
+		for (var i = start; i < text.Length; i++)
+		{
+			if (text[i] == '"')
+			{
+				if (i < text.Length - 1 && text[i + 1] == '"')
+				{
+					// Escaped quote character, skip over
+					i++;
+				}
+				else
+				{
+					return i;
+				}
+			}
+		}
+
+		return -1;
+	}
+
+	public static bool AnalyzeSwitchExpression(string line, List<string> lines, int startIndex, out int endIndex, out int switchPosition, out string governingExpression)
+	{
+		endIndex = -1;
+
+		var verified = true;
+
+		switchPosition = TextSearch.LastIndexOfWholeWord(line, CSharpKeywords.Switch);
+		governingExpression = TypeNames.GetExpressionBefore(line, switchPosition, ParseOptions.None);
+
+		if (governingExpression.Trim().Length == 0)
+		{
+			verified = false;
+		}
+		else
+		{
+			var saveStatement = "";
+
+			for (var i = startIndex; i < lines.Count; i++)
+			{
+				var curStatement = lines[i].TrimEnd(Array.Empty<char>());
+
+				if (!CodeText.StartsWithAt(curStatement, 0, Comments.LineCommentMarker, true, true) && (curStatement.TrimStart(Array.Empty<char>()).Length != 0))
+				{
+					Comments.RemoveComment(ref curStatement, out var commentStr);
+
+					if (verified)
+					{
+						if (i == startIndex)
+						{
+							if (curStatement.TrimStart(Array.Empty<char>()) != "{")
+							{
+								var curlyPosition = curStatement.IndexOf('{');
+
+								var curlyRest = curStatement.Substring(curlyPosition + 1).TrimStart(Array.Empty<char>());
+
+								curStatement = curStatement.Substring(0, curlyPosition + 1);
+
+								if (commentStr.Length > 0)
+								{
+									curStatement = curStatement + " " + Comments.LineCommentMarker + commentStr;
+								}
+
+								lines[i] = curStatement;
+								lines.Insert(i + 1, CodeText.GetIndentation(curStatement) + Indentation.Unit + curlyRest);
+							}
+
+							saveStatement += curStatement;
+							continue;
+						}
+
+						// join lines continued with the 'or' pattern combinator
+						var offset = 1;
+
+						while (TextSearch.EndsWithText(curStatement, " or") ||
+							(i + offset < lines.Count && TextSearch.StartsWithText(lines[i + offset].TrimStart(Array.Empty<char>()), "or ")))
+						{
+							curStatement = curStatement + " " + lines[i + offset].TrimStart(Array.Empty<char>());
+							lines[i + offset] = "ignore";
+							offset++;
+						}
+
+						int indexOfArrowOperator;
+
+						while ((indexOfArrowOperator = CodeText.IndexOfCode(curStatement, "=>", 0, true)) == -1)
+						{
+							var nextIndex = TypeNames.FindNextNonBlankLine(lines, i + 1, true);
+
+							if (nextIndex <= -1)
+							{
+								break;
+							}
+
+							if (TextSearch.EndsWithChar(curStatement, ','))
+							{
+								curStatement = curStatement + " " + lines[nextIndex].Trim();
+								lines.RemoveAt(nextIndex);
+							}
+							else if (CodeText.StartsWithAt(lines[nextIndex], 0, "=>", true, true))
+							{
+								curStatement = curStatement + " " + lines[nextIndex].Trim();
+								lines.RemoveAt(nextIndex);
+							}
+							else
+							{
+								break;
+							}
+						}
+
+						if (indexOfArrowOperator > -1)
+						{
+							if (TextSearch.EndsWithText(curStatement, "};") || TextSearch.EndsWithChar(curStatement, '}'))
+							{
+								var curlyPosition = curStatement.LastIndexOf('}');
+								lines.Insert(i + 1, CodeText.GetIndentation(curStatement) + curStatement.Substring(curlyPosition));
+
+								curStatement = curStatement.Substring(0, curlyPosition).TrimEnd(Array.Empty<char>());
+							}
+
+							foreach (var pattern in CodeText.Split(CodeText.ReplaceOutsideStrings(curStatement.Substring(0, indexOfArrowOperator).Trim(), " or ", ", ", true, true), ',', false))
+							{
+								var trimmedPattern = pattern.Trim();
+
+								if (TextSearch.EndsWithChar(trimmedPattern, '_') && trimmedPattern != "_")
+								{
+									verified = false;
+									break;
+								}
+
+								if (trimmedPattern != "_" && !Words.IsIdentifier(trimmedPattern) && !QualifiedNames.IsQualifiedName(trimmedPattern) && !CodeText.IsStringLiteral(trimmedPattern) && !CodeText.IsCharLiteral(trimmedPattern) && !CodeText.IsNumber(trimmedPattern))
+								{
+									verified = false;
+									break;
+								}
+							}
+
+							var argumentsAfterArrow = curStatement.Substring(indexOfArrowOperator + "=>".Length);
+
+							if (argumentsAfterArrow.Trim().Length == 0)
+							{
+								var nextIndex = TypeNames.FindNextNonBlankLine(lines, i + 1, true);
+								curStatement = curStatement + " " + lines[nextIndex].Trim();
+
+								lines.RemoveAt(nextIndex);
+								argumentsAfterArrow = curStatement.Substring(indexOfArrowOperator + "=>".Length);
+							}
+
+							var commaPosition = -1;
+
+							while ((commaPosition = CodeText.IndexOfCode(argumentsAfterArrow, ',', commaPosition + 1)) > -1)
+							{
+								if (commaPosition == argumentsAfterArrow.TrimEnd(Array.Empty<char>()).Length - 1)
+								{
+									break;
+								}
+
+								if (BracketMatcher.GetNestingLevel(argumentsAfterArrow, commaPosition) == 0)
+								{
+									curStatement = curStatement.Substring(0, indexOfArrowOperator + "=>".Length) + argumentsAfterArrow.Substring(0, commaPosition + 1);
+									var remainder = argumentsAfterArrow.Substring(commaPosition + 1).TrimStart(Array.Empty<char>());
+
+									lines.Insert(i + 1, CodeText.GetIndentation(curStatement) + remainder);
+
+									break;
+								}
+							}
+						}
+					}
+
+					if (commentStr.Length > 0)
+					{
+						curStatement = curStatement + " " + Comments.LineCommentMarker + commentStr;
+					}
+
+					lines[i] = curStatement;
+					saveStatement += curStatement;
+
+					if (BracketMatcher.FindClosingBracket(saveStatement, saveStatement.IndexOf('{')) > -1)
+					{
+						endIndex = i;
+						break;
+					}
+				}
+			}
+		}
+
+		return verified;
+	}
+
+	public static bool IsAwaitExpressionStart(string line, int awaitPosition)
+	{
+		var positionOfContinued = awaitPosition + "await".Length;
+
+		if (positionOfContinued < line.Length)
+		{
+			var characterFollowing = CodeText.NextChar(line, positionOfContinued);
+
+			if (characterFollowing == '(')
+			{
+				var openParenthesisPosition = line.IndexOf('(', positionOfContinued);
+
+				if (openParenthesisPosition + 1 < line.Length)
+				{
+					if (CodeText.StartsWithAt(line, openParenthesisPosition + 1, "from ", true, true))
+					{
+						return true;
+					}
+
+					if (App.SourceIsVB)
+					{
+						if (CodeText.StartsWithAt(line, openParenthesisPosition + 1, "New ", true, true))
+						{
+							// constructed object; for example: await (new ChunkList()).loadModel().ConfigureAwait(false);
+							return true;
+						}
+					}
+					else
+					{
+						if (CodeText.StartsWithAt(line, openParenthesisPosition + 1, "new ", true, true))
+						{
+							// constructed object; for example: await (new ChunkList()).loadModel().ConfigureAwait(false);
+							return true;
+						}
+					}
+				}
+			}
+			else if (Words.IsIdentifierChar(characterFollowing))
+			{
+				if (App.SourceIsVB && CodeText.StartsWithAt(line, positionOfContinued, " As", false, true))
+				{
+					return false;
+				}
+
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public static string GetForeachVariable(string line, int start, out int inKeywordPosition)
+	{
+		inKeywordPosition = CodeText.IndexOfWord(line, "in", start, true);
+
+		var j = start + 1;
+		return line.Substring(j, inKeywordPosition - j).Trim();
+	}
+
+	public static bool IsUnsafe(string line)
+	{
+		if (CodeText.IndexOfWord(line, "unsafe", 0, true) > -1)
+		{
+			FeatureTracker.Record(LanguageFeature.CSharpUnsafeCode);
+			return true;
+		}
+
+		return false;
+	}
+
+	public static bool IsUsingStatement(string line, out bool isAwaitUsing)
+	{
+		isAwaitUsing = false;
+		var source = line.TrimStart(Array.Empty<char>());
+
+		if (TextSearch.StartsWithText(source, CSharpKeywords.Using + " (") || TextSearch.StartsWithText(source, CSharpKeywords.Using + "("))
+		{
+			return true;
+		}
+
+		if (TextSearch.StartsWithText(source, "await " + CSharpKeywords.Using + " (") || TextSearch.StartsWithText(source, "await " + CSharpKeywords.Using + "("))
+		{
+			isAwaitUsing = true;
+			return true;
+		}
+
+		return false;
+	}
+
+	public static void GetEventNameAndType(string declaration, out string eventName, out string eventType)
+	{
+		eventName = GetDeclaredName(declaration);
+		eventType = "";
+
+		if (eventName.Length > 0)
+		{
+			var eventKeywordPos = CodeText.IndexOfWord(declaration, "event", 0, true);
+
+			if (eventKeywordPos > -1)
+			{
+				var index = TextSearch.LastIndexOfWholeWord(declaration, eventName);
+				var j = eventKeywordPos + "event".Length;
+				eventType = declaration.Substring(j, index - j).Trim();
+			}
+		}
+	}
+
+	public static bool IsInterface(string typeName, int typeArgumentCount)
+	{
+		if (UserTypeRegistry.Current.IsInterface(typeName, typeArgumentCount))
+		{
+			return true;
+		}
+
+		if (UserTypeRegistry.Current.IsKnownType(typeName, typeArgumentCount))
+		{
+			return false;
+		}
+
+		if (LibraryTypes.Current.IsGenericInterface(typeName, typeArgumentCount))
+		{
+			return true;
+		}
+
+		if (LibraryTypes.Current.IsInterface(typeName, typeArgumentCount))
+		{
+			return true;
+		}
+
+		var commonTypeName = TypeNames.RemoveTypeArguments(typeName);
+
+		if ((commonTypeName.Length > 2) && TextSearch.StartsWithChar(commonTypeName, 'I') && char.IsUpper(commonTypeName[1]) && !char.IsUpper(commonTypeName[2]))
+		{
+			return true;
+		}
+
+		return false;
+	}
+
+	public static int FindBlockEnd(IReadOnlyList<string> lines, int startIndex)
+	{
+		var braceLevel = 0;
+
+		for (var i = startIndex + 1; i < lines.Count; i++)
+		{
+			var curStatement = lines[i].TrimStart(Array.Empty<char>());
+
+			if (curStatement.Length > 0)
+			{
+				if (curStatement[0] == '{')
+				{
+					braceLevel++;
+				}
+				else if (curStatement[0] == '}')
+				{
+					braceLevel--;
+
+					if (braceLevel == -1)
+					{
+						return i;
+					}
+				}
+			}
+		}
+
+		return lines.Count - 1; // not found, take last line
+	}
+
+	public static bool IsClassOrInterface(string typeName)
+	{
+		if (!Words.IsIdentifier(typeName))
+		{
+			return false;
+		}
+
+		UserTypeData type;
+		return UserTypeRegistry.Current.IsKnownType(typeName, out type) &&
+			(type.Kind == TypeOrNamespaceType.ClassType || type.Kind == TypeOrNamespaceType.InterfaceType);
+	}
+
+	public static bool IsDelegateVariable(string name)
+	{
+		var variable = UserTypeRegistry.Current.FindVariable(name, false, out var isExtension, out var isStructure);
+
+		if (isExtension || isStructure)
+		{
+			return false;
+		}
+
+		return variable != null && variable.Type.IsDelegate;
+	}
+
+	public static string GetFullTypeName(string typeName)
+	{
+		if (UserTypeRegistry.Current.TryGetFullTypeName(typeName, out var name, out var b3, out var b4))
+		{
+			return (name + b3 + b4);
+		}
+
+		return "";
+	}
+
+	private static void AddTypeConstraints(string declaration, IReadOnlyList<string> typeParameterNames, Dictionary<string, List<string>> constraints)
+	{
+		foreach (var templateParameter in typeParameterNames)
+		{
+			var a = CodeText.IndexOfWord(declaration, "where " + templateParameter, 0, true);
+
+			if (a > -1)
+			{
+				var pos1 = declaration.IndexOf(':', a);
+				if (pos1 > -1)
+				{
+					string constraintList;
+					var pos2 = CodeText.IndexOfWord(declaration, "where", pos1, true);
+					if (pos2 > -1)
+					{
+						constraintList = declaration.Substring(pos1 + 1, pos2 - pos1 - 1).Trim();
+					}
+					else
+					{
+						constraintList = declaration.Substring(pos1 + 1).Trim();
+					}
+
+					if (constraintList.Length > 0)
+					{
+						foreach (var templateConstraint in CodeText.Split(constraintList, ',', false))
+						{
+							var item = templateConstraint.Trim();
+
+							if ((item != "class") && (item != "new()") &&
+								(!App.SourceIsVB || item != "New()") && (item != "struct"))
+							{
+								if (!constraints.ContainsKey(templateParameter))
+								{
+									constraints.Add(templateParameter, new List<string>());
+								}
+
+								constraints[templateParameter].Add(item);
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public static void GetTypeParameters(string declaration, out List<string> typeParameterNames, out Dictionary<string, List<string>> constraints)
+	{
+		typeParameterNames = GetTypeParameterList(declaration); // type parameter names
+		if (typeParameterNames == null)
+		{
+			constraints = null;
+			return;
+		}
+
+		constraints = new Dictionary<string, List<string>>(); // type parameter to constraints mapping
+
+		AddTypeConstraints(declaration, typeParameterNames, constraints);
+	}
+
+	public static void GetMethodTypeParameters(string declaration, out List<string> typeParameterNames, out Dictionary<string, List<string>> constraints)
+	{
+		typeParameterNames = GetMethodTypeParameterList(declaration); // type parameter names
+
+		if (typeParameterNames == null)
+		{
+			constraints = null;
+		}
+		else
+		{
+			constraints = new Dictionary<string, List<string>>(); // type parameter to constraints mapping
+			AddTypeConstraints(declaration, typeParameterNames, constraints);
+		}
+	}
+
+	private static List<string> GetTypeParameterList(string declaration) // type parameter names
+	{
+		var openAngleBracketPosition = CodeText.IndexOfCode(declaration, '<', 0);
+
+		if (openAngleBracketPosition == -1)
+		{
+			return null;
+		}
+		else
+		{
+			var sourceColonPos = declaration.IndexOf(':');
+
+			if (sourceColonPos > -1 && (openAngleBracketPosition > sourceColonPos))
+			{
+				return null;
+			}
+		}
+
+		var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(declaration, openAngleBracketPosition);
+
+		if (closeAngleBracketPosition == -1)
+		{
+			return null;
+		}
+
+		var a = BracketMatcher.GetAngleBracketContents(declaration, openAngleBracketPosition, closeAngleBracketPosition);
+		var tg = CodeText.Split(a, ',', false);
+		var templateArguments = new List<string>();
+
+		foreach (var element in tg)
+		{
+			var trimmed = element.Trim();
+
+			if (TextSearch.StartsWithText(trimmed, "out "))
+			{
+				trimmed = trimmed.Substring("out ".Length);
+			}
+			else if (TextSearch.StartsWithText(trimmed, "in "))
+			{
+				trimmed = trimmed.Substring("in ".Length);
+			}
+
+			templateArguments.Add(trimmed);
+		}
+
+		return templateArguments;
+	}
+
+	private static List<string> GetMethodTypeParameterList(string declaration) // type parameter names
+	{
+		var openAngleBracketPosition = -1;
+
+		while ((openAngleBracketPosition = CodeText.IndexOfCode(declaration, '<', openAngleBracketPosition + 1)) > -1)
+		{
+			if (App.CancelRequested)
+			{
+				return null;
+			}
+
+			var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(declaration, openAngleBracketPosition);
+
+			if (closeAngleBracketPosition == -1)
+			{
+				return null;
+			}
+
+			if (((closeAngleBracketPosition + 1) >= declaration.Length) || (CodeText.NextChar(declaration, closeAngleBracketPosition + 1) == '('))
+			{
+				var a = BracketMatcher.GetAngleBracketContents(declaration, openAngleBracketPosition, closeAngleBracketPosition);
+				var tg = CodeText.Split(a, ',', false);
+
+				var templateArguments = new List<string>();
+
+				foreach (var element in tg)
+				{
+					var trimmed = element.Trim();
+
+					if (TextSearch.StartsWithText(trimmed, "out "))
+					{
+						trimmed = trimmed.Substring("out ".Length);
+					}
+					else if (TextSearch.StartsWithText(trimmed, "in "))
+					{
+						trimmed = trimmed.Substring("in ".Length);
+					}
+
+					templateArguments.Add(trimmed);
+				}
+
+				return templateArguments;
+			}
+		}
+
+		return null;
+	}
+}

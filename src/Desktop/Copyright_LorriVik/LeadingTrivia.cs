@@ -1,0 +1,258 @@
+sealed class Copyright_LorriVik_g3656
+{
+    private bool includeClosingLine;
+    private _g2537 directiveState;
+    public _g3655 _g3662 { get; private set; }
+    public _g777 _g3663 { get; private set; }
+    private readonly string leadingTrivia = "";
+    private string customClosingLine = "";
+    private string closingLine = "";
+    public string _g3664 { get; private set; } = "";
+    public Copyright_LorriVik_g3656(_g3655 p,
+        string leadingTrivia, _g2537 directiveState)
+    {
+        _g3662 = p;
+        _g3663 = _g777.HeaderState;
+        this.leadingTrivia = leadingTrivia;
+        if (directiveState != null)
+            if (p == _g3655.IfBlock || p == _g3655.ElseIfBlock)
+                this.directiveState = directiveState._g413;
+    }
+    public Copyright_LorriVik_g3656(_g3655 p, _g777 s, string leadingTrivia)
+    {
+        _g3662 = p;
+        _g3663 = s;
+        this.leadingTrivia = leadingTrivia;
+    }
+
+    public void _g3665()
+    {
+        _g3663 = _g777.WaitingForClosingBrace;
+    }
+
+    public void Copyright_LorriVik_g3666()
+    {
+        if (_g3662 == _g3655.ElseIfBlock)
+            _g3662 = _g3655.ElseBlock;
+    }
+
+    public Copyright_LorriVik_g3656 _g413
+    {
+        get
+        {
+            Copyright_LorriVik_g3656 clone = (Copyright_LorriVik_g3656)MemberwiseClone();
+            if (directiveState != null)
+                clone.directiveState = directiveState._g413;
+            return clone;
+        }
+    }
+
+    public void _g3667(bool includeClosingLine)
+    {
+        this.includeClosingLine = includeClosingLine;
+        if (this.includeClosingLine)
+        {
+            string blockHeader;
+            if (customClosingLine.Length > 0)
+                blockHeader = customClosingLine;
+            else
+                blockHeader = GetClosingKeyword(_g3662);
+            if (blockHeader.Length > 0)
+                closingLine = leadingTrivia + blockHeader;
+            else
+                closingLine = "";
+        }
+        else
+            closingLine = "";
+    }
+
+    private static string GetClosingKeyword(_g3655 blockType)
+    {
+        switch (blockType)
+        {
+            case _g3655.IfBlock:
+            case _g3655.ElseIfBlock:
+            case _g3655.ElseBlock:
+                return _g3367.Copyright_LorriVik_g3391;
+            case _g3655.SwitchBlock:
+                return _g3367._g3397;
+            case _g3655.ForBlock:
+            case _g3655.ForEachBlock:
+                return _g3367._g3435;
+            case _g3655.WhileBlock:
+                return _g3367.Copyright_LorriVik_g3426;
+            case _g3655.SubBlock:
+                return _g3367._g3399;
+            case _g3655.FunctionBlock:
+                return _g3367._g3388;
+            case _g3655.PropertyBlock:
+                return _g3367.Copyright_LorriVik_g3396;
+            case _g3655.OperatorBlock:
+                return _g3367._g3395;
+            case _g3655.GetBlock:
+                return _g3367._g3390;
+            case _g3655.SetBlock:
+                return _g3367._g3398;
+            case _g3655.CustomEventBlock:
+                return _g3367._g3387;
+            case _g3655.EventAddHandlerBlock:
+                return _g3367._g3389 + " " + _g3367._g3368;
+            case _g3655.EventRemoveHandlerBlock:
+                return _g3367._g3389 + " " + _g3367.Copyright_LorriVik_g3451;
+            case _g3655.TryBlock:
+            case _g3655.CatchBlock:
+            case _g3655.FinallyBlock:
+                return _g3367._g3402;
+            case _g3655.NamespaceBlock:
+                return _g3367._g3394;
+            case _g3655.ClassBlock:
+                return _g3367._g3385;
+            case _g3655.ModuleBlock:
+                return _g3367._g3393;
+            case _g3655.StructBlock:
+                return _g3367._g3400;
+            case _g3655.EnumBlock:
+                return _g3367.Copyright_LorriVik_g3386;
+            case _g3655.InterfaceBlock:
+                return _g3367._g3392;
+            case _g3655.FunctionLambdaBlock:
+                return _g3367._g3388;
+            case _g3655.SubLambdaBlock:
+                return _g3367._g3399;
+            case _g3655.LockBlock:
+                return _g3367.Copyright_LorriVik_g3401;
+            case _g3655.UsingBlock:
+                return _g3367._g3403;
+            default:
+                return "";
+        }
+    }
+
+    public void _g3669(string variableName, string defaultName, string whileFooter)
+    {
+        if (_g3662 == _g3655.WhileBlock)
+            this._g3664 = whileFooter;
+        else if (Options.Copyright_LorriVik_g3821._g3832)
+        {
+            if (variableName.Length > 0)
+                customClosingLine = $"{_g3367._g3435} {variableName}";
+            else
+                customClosingLine = $"{_g3367._g3435} {defaultName}";
+        }
+        else
+            customClosingLine = $"{_g3367._g3435}";
+    }
+
+    public void _g3670(string blockVariableName, string defaultName)
+    {
+        if (Options.Copyright_LorriVik_g3821._g3832)
+        {
+            if (blockVariableName.Length > 0)
+                customClosingLine = $"{_g3367._g3435} {blockVariableName}";
+            else
+                customClosingLine = $"{_g3367._g3435} {defaultName}";
+        }
+        else
+            customClosingLine = $"{_g3367._g3435}";
+    }
+
+    public void Copyright_LorriVik_g3671(System.Collections.Generic.List<string> lines,
+        int lineIndex, System.Text.StringBuilder output,
+        _g2537 currentDirectiveState, ref string trailingComment)
+    {
+        int recentIfIndex;
+        if (closingLine.Trim() == "End If"
+            && FindRecentEndIfDirective(lines, lineIndex,
+            out recentIfIndex))
+        {
+            output.Append("\r\n" + lines[recentIfIndex]);
+            if (lines[recentIfIndex].Trim() == "#End If")
+            {
+                currentDirectiveState._g2548(lines[recentIfIndex].Trim());
+                directiveState = null;
+            }
+            lines[recentIfIndex] = "ignore";
+        }
+
+        if (_g3664.Length > 0)
+            output.Append(_g3664);
+
+        if (includeClosingLine
+            && closingLine.Length > 0)
+        {
+            if (Options.Copyright_LorriVik_g3821._g3834)
+                output.Append("\r\n");
+            bool lastDirectiveIsDifferent = currentDirectiveState != null
+                && directiveState != null
+                && closingLine.TrimStart() == "End If"
+                && directiveState._g2547.Length > 0
+                && currentDirectiveState._g2547 != directiveState._g2547;
+            if (lastDirectiveIsDifferent)
+                output.Append("\r\n#If " + directiveState._g2547 + " Then");
+            output.Append("\r\n" + closingLine);
+            if (lastDirectiveIsDifferent)
+                output.Append("\r\n#End If");
+        }
+
+        if (trailingComment.Length > 0)
+        {
+            output.Append(" "
+                + _g334.Copyright_LorriVik_g336 + trailingComment);
+            trailingComment = "";
+        }
+    }
+
+    private static bool FindRecentEndIfDirective(System.Collections.Generic.List<string> lines,
+        int lineIndex, out int recentIfIndex)
+    {
+        recentIfIndex = _g2753.Copyright_LorriVik_g2801(lines,
+            lineIndex + 1);
+        if (recentIfIndex > -1 && _g2590._g2618(lines[recentIfIndex], 0, "#End If", true, true))
+        {
+            int previousOpenBraceIndex = FindPreviousOpenBraceIndex(lines, lineIndex);
+            if (previousOpenBraceIndex > -1)
+            {
+                int previousCloseBraceIndex = _g2753._g2804(lines, previousOpenBraceIndex - 1);
+                if (previousCloseBraceIndex > -1 && _g2590._g2618(lines[previousCloseBraceIndex], 0, _g832._g844, true, false))
+                {
+                    int previousElseDirectiveIndex = _g2753._g2804(lines, previousCloseBraceIndex - 1);
+                    if (previousElseDirectiveIndex > -1 && (_g2590._g2618(lines[previousElseDirectiveIndex], 0, "#If", true, true)
+                        || _g2590._g2618(lines[previousElseDirectiveIndex], 0, "#Else", true, true)))
+                    {
+                        return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    private static int FindPreviousOpenBraceIndex(
+        System.Collections.Generic.IReadOnlyList<string> lines,
+        int lineIndex)
+    {
+        int I = lineIndex - 1;
+        bool foundClosingBrace = false;
+        int unmatchedOpenBraceCount = 1;
+        for (; I >= 0; I--)
+        {
+            if (App.Copyright_LorriVik_g46)
+                return -1;
+            if (lines[I].IndexOf('{') > -1 && _g2590._g2618(lines[I], 0, '{', true))
+                unmatchedOpenBraceCount -= 1;
+            else if (lines[I].IndexOf('}') > -1 && _g2590._g2618(lines[I], 0, '}', true))
+                unmatchedOpenBraceCount += 1;
+
+            if (unmatchedOpenBraceCount == 0)
+            {
+                foundClosingBrace = true;
+                break;
+            }
+        }
+        
+        if (foundClosingBrace)
+            return I;
+        else
+            return -1;
+    }
+}

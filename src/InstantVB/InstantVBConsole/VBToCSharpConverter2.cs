@@ -1,0 +1,456 @@
+internal static class LoopConverter
+{
+    public static void ConvertForToWhile(ref string line, System.Text.StringBuilder output, BlockContext context, out string iteratorStatements)
+    {
+        string initializer;
+        string condition;
+        string iterator;
+        ForStatementParser.SplitForHeader(line, out initializer, out condition, out iterator);
+        string indent = StringSearch.GetIndentation(line);
+        if (initializer.Length > 0)
+        {
+            string initializerCode = "";
+            string declaredType = "";
+            string[] declarations = StringSearch.SplitTopLevel(initializer, ',', false);
+            for (int index = 0; index < declarations.Length; index++)
+            {
+                string name;
+                string type;
+                string value;
+                ForStatementParser.ParseDeclaration(declarations[index], index == 0, out name, out type, out value);
+                if (index == 0 && type.Length > 0)
+                    declaredType = type;
+                if (declaredType.Length > 0 && VariableTable.Instance.IsDeclared(name))
+                    initializerCode = initializerCode + "\r\n" + indent + name + " = " + value + ";";
+				else
+                {
+	                if (declaredType.Length > 0)
+	                {
+		                string baseType;
+		                string typeArguments;
+		                int ofIndex = StringUtil.IndexOfText(declaredType, "(Of ");
+		                if (ofIndex > -1)
+		                {
+			                typeArguments = declaredType.Substring(ofIndex);
+			                baseType = declaredType.Substring(0, ofIndex).TrimEnd();
+		                }
+		                else
+		                {
+			                typeArguments = "";
+			                baseType = declaredType;
+		                }
+		                string vbType = TypeConversion.ConvertTypeName(baseType);
+		                VariableTable.Instance.AddVariable(name, false, vbType, context.Blocks.Count, false, typeArguments, "", true, "", false, false);
+	                }
+                    if (declaredType.Length > 0 && index > 0)
+                        initializerCode = initializerCode + "\r\n" + indent + declaredType + " " + declarations[index].Trim();
+                    else
+                        initializerCode = initializerCode + "\r\n" + indent + declarations[index].Trim();
+                }
+            }
+            output.Append("\r\n" + BlockContext.ConvertCode(initializerCode, true, null, false));
+        }
+        iteratorStatements = "";
+        if (iterator.Length > 0)
+        {
+            foreach (string part in StringSearch.SplitTopLevel(iterator, ',', false))
+            {
+                string statement = part.Trim();
+                iteratorStatements = iteratorStatements + "\r\n" + indent + LoopMarkers.IteratorPrefix + BlockContext.ConvertCode(statement, true, null, false);
+            }
+        }
+        if (condition.Length == 0)
+            line = indent + VBKeywords.While + " True";
+        else
+            line = indent + VBKeywords.While + " " + condition;
+    }
+
+    public static void ConvertForToForNext(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, int depth, bool checkLimit, out string loopVariable, out bool cannotConvert, out string variableNote)
+    {
+        loopVariable = "";
+        cannotConvert = false;
+        variableNote = "";
+        string initializer;
+        string condition;
+        string iterator;
+        ForStatementParser.SplitForHeader(line, out initializer, out condition, out iterator);
+        if (initializer.Length == 0)
+        {
+            cannotConvert = true;
+            return;
+        }
+        char[] comparisonChars = new char[] {'<', '>'};
+        char[] logicalChars = new char[] {'&', '|', '^'};
+        if (condition.Length == 0 || condition.IndexOfAny(logicalChars) > -1 || condition.IndexOfAny(comparisonChars) == -1)
+        {
+            cannotConvert = true;
+            return;
+        }
+        if (checkLimit)
+        {
+            string limit = "";
+            int operatorIndex = StringSearch.IndexOfCode(condition, "<=", 0, true);
+            if (operatorIndex > -1)
+                limit = condition.Substring(operatorIndex + 2).Trim();
+            else
+            {
+                operatorIndex = StringSearch.IndexOfCode(condition, '<', 0);
+                if (operatorIndex > -1)
+                    limit = condition.Substring(operatorIndex + 1).Trim();
+                else
+                {
+                    operatorIndex = StringSearch.IndexOfCode(condition, ">=", 0, true);
+                    if (operatorIndex > -1)
+                        limit = condition.Substring(operatorIndex + 2).Trim();
+                    else
+                    {
+                        operatorIndex = StringSearch.IndexOfCode(condition, '>', 0);
+                        if (operatorIndex > -1)
+                            limit = condition.Substring(operatorIndex + 1).Trim();
+                    }
+                }
+            }
+            if (limit.Length > 0 && IsLimitChangedInLoop(lines, limit, lineIndex))
+            {
+                cannotConvert = true;
+                return;
+            }
+        }
+        string variableType;
+        string startValue;
+        if (StringSearch.SplitTopLevel(initializer, ',', false).Length > 1 || StringSearch.CountCode(initializer, '=') > 1)
+        {
+            cannotConvert = true;
+            return;
+        }
+        else if (initializer.IndexOf('=') == -1)
+        {
+            cannotConvert = true;
+            return;
+        }
+        else
+        {
+            ForStatementParser.ParseDeclaration(initializer, true, out loopVariable, out variableType, out startValue);
+            if (TypeInference.GetBuiltInType(variableType) == BuiltInType.Date)
+            {
+                cannotConvert = true;
+                return;
+            }
+        }
+        bool ascending = true;
+        string endValue = "";
+        if (StringSearch.MatchesAt(condition, 0, loopVariable + " <", false, true) || StringSearch.MatchesAt(condition, 0, loopVariable + "<", false, true))
+        {
+            ascending = true;
+            int lessIndex = condition.IndexOf('<');
+            if (condition[lessIndex + 1] == '=')
+                endValue = condition.Substring(lessIndex + 2).Trim();
+            else
+                endValue = ExpressionHelper.SubtractOne(condition.Substring(lessIndex + 1).Trim());
+        }
+        else if (StringSearch.MatchesAt(condition, 0, loopVariable + " >", false, true) || StringSearch.MatchesAt(condition, 0, loopVariable + ">", false, true))
+        {
+            ascending = false;
+            int greaterIndex = condition.IndexOf('>');
+            if (condition[greaterIndex + 1] == '=')
+                endValue = condition.Substring(greaterIndex + 2).Trim();
+            else
+                endValue = ExpressionHelper.AddOne(condition.Substring(greaterIndex + 1).Trim());
+        }
+        else
+        {
+            cannotConvert = true;
+            return;
+        }
+        string stepValue = "";
+        string compactIterator = StringUtil.RemoveWhitespace(iterator);
+        if (iterator.Length == 0)
+        {
+            cannotConvert = true;
+            return;
+        }
+        else if (StringSearch.SplitTopLevel(iterator, ',', false).Length > 1)
+        {
+            cannotConvert = true;
+            return;
+        }
+        if (ascending && (compactIterator == loopVariable + "++" || compactIterator == "++" + loopVariable || compactIterator == loopVariable + "=" + loopVariable + "+1" || compactIterator == loopVariable + "+=1"))
+            stepValue = "+1";
+        else if (! ascending && (compactIterator == loopVariable + "--" || compactIterator == "--" + loopVariable || compactIterator == loopVariable + "=" + loopVariable + "-1" || compactIterator == loopVariable + "-=1"))
+            stepValue = "-1";
+        else if (ascending && StringSearch.MatchesAt(compactIterator, 0, loopVariable + "+=", false, true))
+        {
+            int plusIndex = StringUtil.IndexOfText(iterator, "+=");
+            stepValue = iterator.Substring(plusIndex + 2).Trim();
+        }
+        else if (ascending && StringSearch.MatchesAt(compactIterator, 0, loopVariable + "=" + loopVariable + "+", false, true))
+        {
+            int plusSign = iterator.IndexOf('+');
+            stepValue = iterator.Substring(plusSign + 1).Trim();
+        }
+        else if (! ascending && StringSearch.MatchesAt(compactIterator, 0, loopVariable + "-=", false, true))
+        {
+            int minusIndex = StringUtil.IndexOfText(iterator, "-=");
+            stepValue = "-" + iterator.Substring(minusIndex + 2).Trim();
+        }
+        else if (! ascending && StringSearch.MatchesAt(compactIterator, 0, loopVariable + "=" + loopVariable + "-", false, true))
+        {
+            int minusSign = iterator.IndexOf('-');
+            stepValue = "-" + iterator.Substring(minusSign + 1).Trim();
+        }
+        else
+        {
+            cannotConvert = true;
+            return;
+        }
+        if (StringUtil.StartsWithChar(stepValue, '-') && TypeInference.IsUnsignedType(variableType))
+        {
+            cannotConvert = true;
+            return;
+        }
+        string forStatement;
+        if (variableType.Length > 0)
+        {
+            variableType = variableType.Replace('[', '(').Replace(']', ')');
+            string baseType;
+            string typeArguments;
+            string arraySuffix;
+            TypeNameParser.SplitTypeName(variableType, out baseType, out typeArguments, out arraySuffix);
+            string vbType = TypeConversion.ConvertTypeName(baseType);
+            if (! VariableTable.Instance.IsDeclared(loopVariable))
+            {
+                VariableInfo variable = VariableTable.Instance.AddVariable(loopVariable, false, vbType, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
+                if (variable != null && variable.Note.Length > 0)
+                    variableNote = variable.Note;
+            }
+            forStatement = VBKeywords.For + " " + loopVariable + " " + VBKeywords.As + " " + vbType + typeArguments + arraySuffix + " = " + startValue + " " + VBKeywords.To + " " + endValue;
+        }
+        else
+            forStatement = VBKeywords.For + " " + loopVariable + " = " + startValue + " " + VBKeywords.To + " " + endValue;
+        if (stepValue != "+1")
+            forStatement = forStatement + " " + VBKeywords.Step + " " + stepValue;
+        line = StringSearch.GetIndentation(line) + forStatement;
+    }
+
+    public static void ConvertForEach(ref string line, int depth, out string loopVariable, out string variableNote)
+    {
+        variableNote = "";
+        int foreachIndex = StringSearch.IndexOfCode(line, CSharpKeywords.ForEach, 0, true);
+        int openIndex = line.IndexOf('(');
+        int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
+        line = line.Remove(closeIndex, 1);
+        if (line[openIndex - 1] == ' ')
+            line = line.Remove(openIndex, 1);
+        else
+            line = StringSearch.ReplaceCode(line, "(", " ", false, true);
+        int inIndex = StringSearch.IndexOfWholeWord(line, "in", foreachIndex, true);
+        line = StringUtil.ReplaceRange(line, inIndex, 2, VBKeywords.In);
+        int declarationStart = foreachIndex + CSharpKeywords.ForEach.Length + 1;
+        string declaration = line.Substring(declarationStart, inIndex - declarationStart).Trim();
+        if (StatementParser.IsAssignment(declaration + "=foo;"))
+        {
+            line = StringSearch.ReplaceWholeWord(line, CSharpKeywords.ForEach, VBKeywords.ForEach, false, true);
+            loopVariable = declaration;
+            return;
+        }
+        string declarationPrefix;
+        string type;
+        string arraySuffix;
+        System.Collections.Generic.List<string> names;
+        bool isMultiple;
+        System.Collections.Generic.List<string> initializers;
+        bool appendTypeArguments;
+        string typeArguments;
+        if (DeclarationParser.TryParse(declaration, false, out declarationPrefix, out type, out arraySuffix, out names, out isMultiple, out initializers, out appendTypeArguments, out typeArguments))
+            loopVariable = names[0];
+        else
+        {
+            loopVariable = "";
+            return;
+        }
+        int collectionStart = inIndex + "in".Length;
+        string collection = line.Substring(collectionStart).Trim();
+        if (StringUtil.StartsWithText(collection, "from "))
+        {
+            collection = StringSearch.ReplaceWholeWord(collection, loopVariable, Options.Identifiers.Adjust(loopVariable, NameAdjustment.None), true, true);
+            line = line.Substring(0, collectionStart) + " " + collection;
+        }
+        bool isImplicit = type == CSharpKeywords.Var;
+        if (! isImplicit && arraySuffix.Length == 0 && typeArguments.Length == 0 && TypeInference.GetBuiltInType(type) == BuiltInType.Char)
+        {
+            string collectionType;
+            string collectionTypeArguments;
+            string collectionArraySuffix;
+            if (TypeInference.TryInferExpressionType(collection, out collectionType, out collectionTypeArguments, out collectionArraySuffix, false, false))
+            {
+                if (collectionTypeArguments.Length > 0)
+                {
+                    if (collectionTypeArguments == "(Of Byte)" || collectionTypeArguments == "(Of System.Byte)")
+                        type = "Byte";
+                }
+                else if (collectionArraySuffix.Length > 0 && TypeInference.GetBuiltInType(collectionType) == BuiltInType.Byte)
+                    type = "Byte";
+            }
+        }
+        if (! VariableTable.Instance.IsDeclared(loopVariable))
+        {
+            string inferredType;
+            string inferredTypeArguments;
+            string inferredArraySuffix;
+            if (isImplicit && TypeInference.TryInferExpressionType(collection, out inferredType, out inferredTypeArguments, out inferredArraySuffix, false, false))
+            {
+                if (inferredArraySuffix.Length > 0)
+                {
+                    type = inferredType;
+                    typeArguments = inferredTypeArguments;
+                }
+                else if (inferredTypeArguments.Length > 0)
+                {
+                    if (DictionaryTypes.IsDictionaryType(inferredType))
+                    {
+                        type = "KeyValuePair";
+                        typeArguments = inferredTypeArguments;
+                    }
+                    else if (StringUtil.StartsWithChar(inferredTypeArguments, '(') && StringUtil.EndsWithChar(inferredTypeArguments, ')') && GenericArguments.Count(inferredTypeArguments) == 1)
+                    {
+                        string itemType;
+                        string itemTypeArguments;
+                        string itemArraySuffix;
+                        TypeNameParser.SplitTypeName(GenericArguments.GetFirst(inferredTypeArguments), out itemType, out itemTypeArguments, out itemArraySuffix);
+                        if (Identifier.IsValidIdentifier(itemType))
+                        {
+                            type = itemType;
+                            typeArguments = itemTypeArguments;
+                            arraySuffix = itemArraySuffix;
+                        }
+                    }
+                }
+                else if (TypeInference.GetBuiltInType(inferredType) == BuiltInType.String)
+                    type = "Char";
+                else
+                {
+                    string elementType;
+                    string elementTypeArguments;
+                    string elementArraySuffix;
+                    if (TypeInference.TryInferExpressionType(collection + "[0]", out elementType, out elementTypeArguments, out elementArraySuffix, false, false))
+                    {
+                        type = elementType;
+                        typeArguments = elementTypeArguments;
+                        arraySuffix = elementArraySuffix;
+                    }
+                }
+            }
+            VariableInfo variable = VariableTable.Instance.AddVariable(loopVariable, false, type, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
+            if (variable != null && variable.Note.Length > 0)
+                variableNote = variable.Note;
+        }
+        bool declareType;
+        if (isImplicit)
+        {
+            string memberName = MemberContext.Instance.MemberName;
+            if (string.Equals(memberName, loopVariable, System.StringComparison.OrdinalIgnoreCase) || StringUtil.EndsWithText(memberName, "." + loopVariable))
+                declareType = true;
+            else if (VisualBasicFunctions.Contains(loopVariable))
+                declareType = true;
+            else
+                declareType = false;
+        }
+        else
+            declareType = true;
+        if (declareType)
+        {
+            string declarationText = loopVariable + " " + VBKeywords.As + " " + type + arraySuffix;
+            if (appendTypeArguments)
+                declarationText += typeArguments;
+            line = StringUtil.ReplaceRange(line, declarationStart, declaration.Length, declarationText);
+        }
+        else
+            line = StringUtil.ReplaceRange(line, declarationStart, declaration.Length, loopVariable);
+        line = StringSearch.ReplaceCode(line, CSharpKeywords.ForEach, VBKeywords.ForEach, false, true);
+    }
+
+    public static void ConvertLoopWhile(ref string line, bool followsClosingBrace, string pending, System.Text.StringBuilder output)
+    {
+        if (followsClosingBrace)
+        {
+            line = StringSearch.ReplaceCode(line, "} " + CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
+            line = StringSearch.ReplaceCode(line, "}" + CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
+        }
+        else
+            line = StringSearch.ReplaceCode(line, CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
+        int openIndex = line.IndexOf('(');
+        if (line[openIndex - 1] != ' ')
+        {
+            line = line.Insert(openIndex, " ");
+            openIndex++;
+        }
+        int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
+        line = line.Remove(closeIndex, 1);
+        line = line.Remove(openIndex, 1);
+        if (pending.Length > 0)
+            output.Append(pending);
+        if (Options.Formatting.BlankLineAfterLoop)
+            output.Append("\r\n");
+    }
+
+    private static bool IsLimitChangedInLoop(System.Collections.Generic.List<string> lines, string limit, int lineIndex)
+    {
+        if (TypeNameParser.IsLiteral(limit))
+            return false;
+        int memberIndex = StringSearch.IndexOfCode(limit, ".Count", 0, true);
+        if (memberIndex == -1)
+            memberIndex = StringSearch.IndexOfCode(limit, ".Length", 0, true);
+        if (memberIndex == -1)
+            memberIndex = StringSearch.IndexOfCode(limit, ".GetUpperBound", 0, true);
+        if (memberIndex == -1)
+            memberIndex = StringSearch.IndexOfCode(limit, ".GetLength", 0, true);
+        string limitVariable;
+        if (memberIndex > -1)
+            limitVariable = TypeNameParser.GetExpressionBefore(limit, memberIndex, ExpressionOptions.None).Trim();
+        else
+            limitVariable = limit;
+        if (! Identifier.IsValidIdentifier(limitVariable))
+            return true;
+        BlockTracker tracker = new BlockTracker();
+        for (int index = lineIndex + 1; index < lines.Count; index++)
+        {
+            string codeLine = lines[index].Trim();
+            if (codeLine.Length != 0 && ! StringUtil.StartsWithText(codeLine, Comments.LinePrefix))
+            {
+                string comment;
+                Comments.StripTrailing(ref codeLine, out comment);
+                bool blockEnded;
+                if (tracker.Track(codeLine, out blockEnded))
+                {
+                    if (blockEnded)
+                        break;
+                }
+                int position = StringSearch.IndexOfWholeWord(codeLine, limitVariable, 0, true);
+                if (position > -1)
+                {
+                    if (StringUtil.StartsWithText(codeLine, limitVariable + "."))
+                        return true;
+                    else if (BracketHelper.IsInsideBrackets(codeLine, position, BracketKind.Round))
+                    {
+                        char before = StringSearch.PreviousNonBlank(codeLine, position - 1);
+                        if (before == '(' || before == ',')
+                        {
+                            char after = StringSearch.NextNonBlank(codeLine, position + limitVariable.Length);
+                            if (after == ',' || after == ')')
+                                return true;
+                        }
+                    }
+                    else if (codeLine.IndexOf('=') > -1)
+                    {
+                        string compactLine = StringUtil.RemoveWhitespace(codeLine);
+                        if (StringSearch.MatchesAt(compactLine, 0, limitVariable + "=", false, true) || StringSearch.MatchesAt(compactLine, 0, limitVariable + "+=", false, true) || StringSearch.MatchesAt(compactLine, 0, limitVariable + "-=", false, true) || StringSearch.MatchesAt(compactLine, 0, limitVariable + "*=", false, true) || StringSearch.MatchesAt(compactLine, 0, limitVariable + "/=", false, true))
+                            return true;
+                    }
+                }
+            }
+        }
+        return false;
+    }
+
+    private static readonly System.Collections.Generic.HashSet<string> VisualBasicFunctions = new System.Collections.Generic.HashSet<string>(System.StringComparer.OrdinalIgnoreCase) { "Asc", "AscW", "Chr", "ChrW", "Filter", "Format", "FormatCurrency", "FormatDateTime", "FormatNumber", "FormatPercent", "GetChar", "InStr", "InStrRev", "Join", "LCase", "Left", "Len", "LSet", "LTrim", "Mid", "Replace", "Right", "RSet", "RTrim", "Space", "Split", "StrComp", "StrConv", "StrDup", "StrReverse", "Trim", "UCase", "AppActivate", "Beep", "DeleteSetting", "SaveSetting", "CallByName", "Choose", "Command", "CreateObject", "Environ", "GetAllSettings", "GetObject", "GetSetting", "IIf", "InputBox", "MsgBox", "Partition", "Shell", "Switch", "Err", "IsArray", "IsDate", "IsError", "IsNumeric", "IsReference", "QBColor", "RGB", "SystemTypeName", "TypeName", "VarType", "VbTypeName", "UBound", "LBound", "IsNothing", "IsDBNull", "DDB", "FV", "IPmt", "IRR", "MIRR", "NPer", "NPV", "Pmt", "PPmt", "PV", "Rate", "SLN", "SYD", "ChDir", "ChDrive", "CurDir", "Dir", "EOF", "FileAttr", "FileClose", "FileCopy", "FileDateTime", "FileGet", "FileGetObject", "FileLen", "FileOpen", "FilePut", "FilePutObject", "FileWidth", "FreeFile", "GetAttr", "InputString", "LineInput", "Loc", "LOF", "Input", "Kill", "MkDir", "Print", "PrintLine", "Rename", "Reset", "RmDir", "Seek", "SetAttr", "SPC", "TAB", "Unlock", "Write", "WriteLine", "DateAdd", "DateDiff", "DatePart", "DateSerial", "DateValue", "Day", "Hour", "Minute", "Month", "MonthName", "Second", "TimeSerial", "TimeValue", "Weekday", "WeekdayName", "Year", "ErrorToString", "Val", "Hex", "Oct", "Str", "Int", "Fix", "CTypeDynamic", "Randomize", "Rnd", "DateString", "Now", "TimeOfDay", "TimeString", "Today" };
+}

@@ -1,0 +1,757 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+using static InstantVB.Copyright_LorriVik_g91;
+using static InstantVB.Copyright_LorriVik_g91.Copyright_LorriVik_g2537;
+namespace InstantVB;
+internal sealed partial class Copyright_LorriVik_g3891
+{
+	private static void _g3957(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
+	{
+		bool reportUnconverted = false;
+		if (line.IndexOf('=') > -1 && _g2590._g2618(line, 0, '(', true))
+		{
+			int openParen = line.IndexOf('(');
+			int closeParen = _g372._g380(line, openParen);
+			if (closeParen > -1 && closeParen < line.Length - 1)
+			{
+				char nextChar = _g2590._g2655(line, closeParen + 1);
+				if (nextChar == '.' || nextChar == '[')
+				{
+					int equalsIndex = line.IndexOf('=');
+					if (equalsIndex < closeParen && line[equalsIndex + 1] != '=' && line[equalsIndex - 1] != '!')
+					{
+						string target = line.Substring(openParen + 1, equalsIndex - openParen - 1).Trim();
+						string value = line.Substring(equalsIndex + 1, closeParen - equalsIndex - 1).Trim();
+						if (_g2189._g2194(target) && _g2189._g2194(value))
+						{
+							string assignment = target + " = " + value;
+							_g2752 blockType = _g2753._g2830(line);
+							assignment = _g3920(assignment, true, null, false);
+							_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
+							line = _g2590.Copyright_LorriVik_g2611(line) + value + line.Substring(closeParen + 1);
+							_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+							return;
+						}
+					}
+				}
+			}
+		}
+		bool assignmentFound = false;
+		int equalsPos = line.Length;
+		int assignmentPos = -1;
+		while (equalsPos > 0 && (equalsPos = _g2590._g2643(line, '=', equalsPos - 1)) > -1)
+		{
+			char previousChar = '\0';
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+			if (equalsPos > 0)
+			{
+				if (line.Substring(equalsPos - 1, 2) == "==")
+				{
+					equalsPos--;
+					continue;
+				}
+				previousChar = _g2590._g2657(line, equalsPos - 1);
+				switch (previousChar)
+				{
+				case ':':
+				case '<':
+				case '>':
+					continue;
+				}
+				if (previousChar == '!')
+				{
+					continue;
+				}
+			}
+			if (line.Length > equalsPos + 1 && line[equalsPos + 1] == '>')
+			{
+				continue;
+			}
+			if (!_g372.Copyright_LorriVik_g391(line, equalsPos, _g370.Curly))
+			{
+				int keywordCallPos = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g551 + "(", 0, true);
+				int otherKeywordCallPos = _g2590.Copyright_LorriVik_g2641(line, _g3367._g3457 + "(", 0, true);
+				if (keywordCallPos > -1 && keywordCallPos < equalsPos)
+				{
+					continue;
+				}
+				if (otherKeywordCallPos > -1 && otherKeywordCallPos < equalsPos)
+				{
+					continue;
+				}
+				if (_g2590.Copyright_LorriVik_g2641(line, "From", 0, true) > -1 && !_g2590._g2618(line, 0, "From", true, true))
+				{
+					if (!_g2590._g2618(line, equalsPos + 1, "(From", true, true))
+					{
+						string nextWord = _g2189._g2199(line, equalsPos + 1);
+						if (!(nextWord == "Group") && !(nextWord == "From"))
+						{
+							int fromPos = _g2590.Copyright_LorriVik_g2641(line, "From", 0, true);
+							if (_g2590._g2655(line, fromPos + "From".Length) != '{')
+							{
+								string previousWord = _g2189.Copyright_LorriVik_g2196(line, equalsPos - 1);
+								int previousWordPos;
+								if (previousWord.Length > 0)
+								{
+									previousWordPos = Copyright_LorriVik_g2566._g2579(line, previousWord, equalsPos);
+									if (_g2189.Copyright_LorriVik_g2196(line, previousWordPos - 1) != "Let")
+									{
+										if (assignmentFound)
+										{
+											reportUnconverted = true;
+										}
+									}
+								}
+								else if (assignmentFound)
+								{
+									reportUnconverted = true;
+								}
+							}
+						}
+					}
+				}
+				else if (_g372.Copyright_LorriVik_g391(line, equalsPos, _g370.Square))
+				{
+					reportUnconverted = true;
+				}
+				else if (_g372.Copyright_LorriVik_g391(line, equalsPos, _g370.Round))
+				{
+					int openPos = _g372._g379(line, equalsPos, _g370.Round);
+					if (openPos > -1)
+					{
+						int closePos = _g372._g380(line, openPos);
+						if (closePos > -1)
+						{
+							string leftText = line.Substring(openPos + 1, equalsPos - openPos - 1).Trim();
+							string target;
+							string assignmentOperator;
+							if (Copyright_LorriVik_g2566._g2573(leftText, '/') || Copyright_LorriVik_g2566._g2573(leftText, '*') || Copyright_LorriVik_g2566._g2573(leftText, '+') || Copyright_LorriVik_g2566._g2573(leftText, '-') || Copyright_LorriVik_g2566._g2573(leftText, '%') || Copyright_LorriVik_g2566._g2573(leftText, '&') || Copyright_LorriVik_g2566._g2573(leftText, '|') || Copyright_LorriVik_g2566._g2573(leftText, '^'))
+							{
+								target = _g2753.Copyright_LorriVik_g2811(line, equalsPos - 1, Copyright_LorriVik_g2751.None).Trim();
+								assignmentOperator = line.Substring(equalsPos - 1, 2);
+							}
+							else
+							{
+								target = _g2753.Copyright_LorriVik_g2811(line, equalsPos, Copyright_LorriVik_g2751.None).Trim();
+								assignmentOperator = "=";
+							}
+							if (!_g2753._g2823(target))
+							{
+								string value = _g2753._g2812(line, equalsPos, Copyright_LorriVik_g2751.None).Trim();
+								int targetPos = Copyright_LorriVik_g2566._g2579(line, target, equalsPos - 1);
+								string prefix;
+								if (openPos + 1 < targetPos)
+								{
+									prefix = line.Substring(openPos + 1, targetPos - openPos - 1);
+								}
+								else
+								{
+									prefix = "";
+								}
+								int valueEnd = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, value, equalsPos + 1) + value.Length;
+								string suffix;
+								if (valueEnd < closePos)
+								{
+									suffix = line.Substring(valueEnd, closePos - valueEnd);
+								}
+								else
+								{
+									suffix = "";
+								}
+								string wordBefore = _g2189.Copyright_LorriVik_g2196(line, openPos - 1);
+								if (_g2590._g2657(line, openPos - 1) == ')' || (wordBefore.Length > 0 && !_g2217._g2235(wordBefore)))
+								{
+									if (closePos + 1 < line.Length)
+									{
+										line = line.Substring(0, openPos) + "(" + prefix + target + suffix + ")" + line.Substring(closePos + 1);
+									}
+									else
+									{
+										line = line.Substring(0, openPos) + "(" + prefix + target + suffix + ")";
+									}
+								}
+								else if (closePos + 1 < line.Length)
+								{
+									line = line.Substring(0, openPos) + prefix + target + suffix + line.Substring(closePos + 1);
+								}
+								else
+								{
+									line = line.Substring(0, openPos) + prefix + target + suffix;
+								}
+								string extracted = target + " " + assignmentOperator + " " + value + ";";
+								extracted = _g3920(extracted, true, null, false);
+								_g2752 blockType = _g2753._g2830(line);
+								foreach (string extractedLine in new System.Collections.Generic.List<string>(_g2590._g2615(extracted)))
+								{
+									string trimmed = extractedLine.TrimEnd('\r');
+									if (trimmed.Length > 0)
+									{
+										_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, trimmed, lines, lineIndex, out var _, converter, extracted, context);
+									}
+								}
+								if (App.Copyright_LorriVik_g46)
+								{
+									return;
+								}
+								_g3957(ref line, output, lines, ref lineIndex, converter, context);
+								_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+								return;
+							}
+						}
+					}
+					reportUnconverted = true;
+				}
+				else if (_g2590._g2618(line, 0, _g3367._g3452, true, true))
+				{
+					string switchExpression = line.Substring(0, equalsPos).Trim().Substring(_g3367._g3452.Length)
+						.Trim();
+					if (!_g2753._g2823(switchExpression))
+					{
+						string assignment = switchExpression + " = " + line.Substring(equalsPos + 1).TrimStart();
+						_g2752 blockType = _g2753._g2830(line);
+						assignment = _g3920(assignment, true, null, false);
+						_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
+						line = _g2590.Copyright_LorriVik_g2611(line) + "Select Case " + switchExpression;
+						_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+						return;
+					}
+					reportUnconverted = true;
+				}
+				else if (assignmentFound)
+				{
+					string firstWord = _g2189._g2198(line, 0);
+					if (!(firstWord == _g3367._g3382 || firstWord == _g3367._g554 || firstWord == _g3367._g3454 || firstWord == _g3367._g840 || firstWord == _g3367._g868 || firstWord == _g3367._g869 || firstWord == _g3367._g3418 || firstWord == _g3367._g154 || firstWord == _g3367._g870) || _g2590.Copyright_LorriVik_g2636(line, ',', false).Length <= 1)
+					{
+						if (lines != null)
+						{
+							string value = _g2753._g2812(line, equalsPos, Copyright_LorriVik_g2751.None);
+							if (value.Length > 0)
+							{
+								int valuePos = _g2590._g2639(line, value, equalsPos, true);
+								if (valuePos > -1)
+								{
+									string firstAssignment = line.Substring(0, assignmentPos).Trim();
+									string remainder = line.Substring(valuePos).Trim();
+									line = _g2590.Copyright_LorriVik_g2611(line) + remainder;
+									int firstEquals = firstAssignment.IndexOf('=');
+									if (firstEquals > -1 && firstAssignment.Substring(0, firstEquals).Trim() != firstAssignment.Substring(firstEquals + 1).Trim())
+									{
+										bool handled = false;
+										_g2752 blockType = _g2753._g2830(line);
+										_g2753._g2832(ref line, blockType, lines, lineIndex, firstAssignment, ref handled, true);
+									}
+									_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+									return;
+								}
+							}
+						}
+						reportUnconverted = true;
+					}
+				}
+				else if (_g2590._g2639(line, "Operator", 0, true) == -1)
+				{
+					assignmentFound = true;
+					switch (previousChar)
+					{
+					case '+':
+					case '-':
+					case '%':
+					case '&':
+					case '*':
+					case '/':
+					case '|':
+						break;
+					default:
+						assignmentPos = equalsPos;
+						continue;
+					}
+					assignmentPos = equalsPos - 1;
+				}
+			}
+		}
+		if (assignmentPos > -1 && _g2590._g2618(line, 0, _g3367._g872 + " ", true, true))
+		{
+			string declaration = line.Substring(0, assignmentPos).TrimEnd();
+			string remaining = _g2590.Copyright_LorriVik_g2611(line) + line.TrimStart().Substring(_g832._g872.Length).TrimStart();
+			lineIndex++;
+			lines.Insert(lineIndex, remaining);
+			lineIndex++;
+			lines.Insert(lineIndex, declaration);
+			line = "ignore";
+		}
+		else if (reportUnconverted)
+		{
+			_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+		}
+	}
+
+	private static void _g3958(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
+	{
+		int isPos = line.Length;
+		while (isPos > 0 && (isPos = _g2590._g2643(line, "is", isPos - 1, true)) > -1)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				break;
+			}
+			int afterIs = isPos + "is".Length;
+			bool negated;
+			if (_g2590._g2618(line, afterIs, " @not", false, true))
+			{
+				negated = true;
+				line = line.Remove(afterIs, " @not".Length);
+			}
+			else
+			{
+				negated = false;
+			}
+			if (line[afterIs] != ' ')
+			{
+				line = line.Insert(afterIs, " ");
+			}
+			string typeName = _g2753._g2812(line, afterIs, Copyright_LorriVik_g2751.None);
+			if (typeName.Length == 0)
+			{
+				if (negated)
+				{
+					line = line.Insert(afterIs, " @not");
+				}
+			}
+			else if (_g4130.Copyright_LorriVik_g3616._g1039(typeName))
+			{
+				if (negated)
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, "!=");
+				}
+				else
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, "==");
+				}
+			}
+			else if (_g650._g657(typeName))
+			{
+				if (negated)
+				{
+					line = line.Insert(afterIs, " not");
+				}
+			}
+			else if (typeName == _g3367._g3437)
+			{
+				if (negated)
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, _g3367._g3424);
+				}
+				else
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, _g3367._g3423);
+				}
+			}
+			else
+			{
+				string patternType = typeName;
+				if (_g83._g87)
+				{
+					Copyright_LorriVik_g326._g329(patternType.Trim());
+				}
+				int typePos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, patternType, afterIs);
+				string operand = _g2753.Copyright_LorriVik_g2811(line, isPos, Copyright_LorriVik_g2751.None);
+				int afterType = typePos + patternType.Length;
+				if (afterType < line.Length)
+				{
+					string variableName = _g2189._g2199(line, afterType);
+					if (variableName.Length > 0 && !_g2217.Copyright_LorriVik_g2246(variableName))
+					{
+						bool declared = false;
+						if (converter != null && lines != null && lineIndex > -1)
+						{
+							string trimmedOperand = _g2753.Copyright_LorriVik_g2811(line, isPos, Copyright_LorriVik_g2751.None).Trim();
+							if (trimmedOperand.Length > 0 && !_g2590._g2618(line, 0, _g3367._g3384, true, true))
+							{
+								_g2752 blockType = _g2753._g2830(line);
+								int variablePos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, variableName, afterType);
+								int afterVariable = variablePos + variableName.Length;
+								if (blockType == _g2752.None && _g2590.Copyright_LorriVik_g2641(line, variableName, afterVariable, true) == -1 && !_g2590._g2618(line, 0, "Return", true, true))
+								{
+									line = line.Remove(variablePos, variableName.Length);
+									string declaration = patternType + " " + variableName + " = (" + patternType + ")" + trimmedOperand + ";";
+									bool handled = false;
+									_g2753._g2832(ref line, blockType, lines, lineIndex, declaration, ref handled, false);
+									declared = true;
+								}
+								else
+								{
+									string tempName = _g3332.Copyright_LorriVik_g3356;
+									string testDeclaration;
+									if (negated)
+									{
+										testDeclaration = "bool " + tempName + " = ! (" + operand.Trim() + " is " + patternType.Trim() + ")";
+									}
+									else
+									{
+										testDeclaration = "bool " + tempName + " = " + operand.Trim() + " is " + patternType.Trim();
+									}
+									string convertedTest = _g3920(testDeclaration, true, converter, false);
+									_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, convertedTest, lines, lineIndex, out var insertedIf, converter, "", context);
+									if (insertedIf)
+									{
+										blockType = _g2752.IfBlock;
+									}
+									string variableDeclaration;
+									if (negated)
+									{
+										variableDeclaration = patternType + " " + variableName + " = " + tempName + " ? Nothing : (" + patternType.Trim() + ")" + trimmedOperand + ";";
+									}
+									else
+									{
+										variableDeclaration = patternType + " " + variableName + " = " + tempName + " ? (" + patternType.Trim() + ")" + trimmedOperand + " : Nothing;";
+									}
+									string convertedDeclaration = _g3920(variableDeclaration, true, converter, false);
+									_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, convertedDeclaration, lines, lineIndex, out insertedIf, converter, "", context);
+									int operandPos = Copyright_LorriVik_g2566._g2579(line, operand.Trim(), isPos);
+									variablePos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, variableName, afterType);
+									afterVariable = variablePos + variableName.Length;
+									line = Copyright_LorriVik_g2566._g2568(line, operandPos, afterVariable - operandPos, tempName);
+									_g2753._g2790(patternType, out var typePart, out var boundsPart, out var extraPart);
+									string convertedType = _g4198._g4213(typePart);
+									string lowerBoundLeftExpr = _g2163.Copyright_LorriVik_g2176(boundsPart);
+									_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(variableName, false, convertedType, converter._g3912.Count, false, lowerBoundLeftExpr, extraPart, true, converter.Copyright_LorriVik_g3596, converter.Copyright_LorriVik_g3916.Length > 0, false);
+									continue;
+								}
+							}
+						}
+						if (!declared)
+						{
+							_g2293.Copyright_LorriVik_g2316(_g573.IsOperatorPatternVariable);
+						}
+					}
+				}
+				if (negated)
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, "IsNot");
+				}
+				else
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, "Is");
+				}
+				line = line.Insert(isPos - operand.Length, _g3367.Copyright_LorriVik_g3461 + " ");
+			}
+		}
+	}
+
+	private static void _g3959(string line, System.Text.StringBuilder output, ref string pendingComment, bool writeHeader, string header, out bool converted)
+	{
+		converted = false;
+		if (line.Trim().Length <= 0 || !(line.Trim() != "{") || !(line.Trim() != "}"))
+		{
+			return;
+		}
+		string indent = _g2590.Copyright_LorriVik_g2611(line);
+		if (writeHeader)
+		{
+			if (Options.Copyright_LorriVik_g3821._g3830)
+			{
+				output.Append("\r\n" + indent + header);
+			}
+			else
+			{
+				output.Append("\r\n" + indent + header + " _");
+			}
+		}
+		_g624._g639(ref line, out var lineFlag);
+		_g3964(ref line, lineFlag);
+		string[] members = _g2590.Copyright_LorriVik_g2636(line.TrimEnd(',', ' '), ',', false);
+		foreach (string member in members)
+		{
+			string memberText = member.Trim();
+			string attributes;
+			if (Copyright_LorriVik_g2566._g2570(memberText, '['))
+			{
+				_g1199.Copyright_LorriVik_g1201(ref memberText, out attributes, out var _, out var _, out var _);
+			}
+			else
+			{
+				attributes = "";
+			}
+			Copyright_LorriVik_g3991(ref memberText);
+			_g1203._g1204(ref memberText, null, -1, true);
+			int equalsPos = memberText.IndexOf('=');
+			string memberName;
+			if (equalsPos > -1)
+			{
+				memberName = memberText.Substring(0, equalsPos).Trim();
+				string value = memberText.Substring(equalsPos + 1).Trim();
+				if (_g2590.Copyright_LorriVik_g2621(value))
+				{
+					memberText = memberText.Substring(0, equalsPos) + "= AscW(" + value + ")";
+				}
+			}
+			else
+			{
+				memberName = memberText;
+			}
+			if (_g2217._g2235(memberName))
+			{
+				memberText = _g2590._g2635(memberText, memberName, "@" + memberName, false, true);
+			}
+			if (attributes.Length > 0)
+			{
+				output.Append("\r\n" + indent + attributes + (Options.Copyright_LorriVik_g3821._g3830 ? "" : " _"));
+			}
+			output.Append("\r\n" + indent + memberText);
+		}
+		if (pendingComment.Length > 0)
+		{
+			output.Append(" " + _g334.Copyright_LorriVik_g336 + pendingComment);
+			pendingComment = "";
+		}
+		converted = true;
+	}
+
+	private static void _g3960(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, Copyright_LorriVik_g3891 converter, _g2537 context)
+	{
+		string[] operators = new string[2] { "+", "-" };
+		foreach (string op in operators)
+		{
+			int compoundPos = -1;
+			while ((compoundPos = _g2590._g2639(line, op + "=", compoundPos + 1, true)) > -1)
+			{
+				if (App.Copyright_LorriVik_g46)
+				{
+					return;
+				}
+				int valuePos = compoundPos + (op + "=").Length;
+				if (valuePos >= line.Length || _g2590._g2655(line, valuePos) != '1')
+				{
+					continue;
+				}
+				int onePos = line.IndexOf('1', compoundPos);
+				if (onePos + 1 < line.Length && _g2590._g2655(line, onePos + 1) == ')')
+				{
+					int closeParen = line.IndexOf(')', compoundPos);
+					int openParen = _g372._g385(line, closeParen);
+					if (openParen <= -1)
+					{
+						continue;
+					}
+					string target = line.Substring(openParen + 1, compoundPos - openParen - 1).Trim();
+					if (_g2189._g2194(target))
+					{
+						if (openParen > 0 && _g2189.Copyright_LorriVik_g2191(line[openParen - 1]))
+						{
+							line = Copyright_LorriVik_g2566._g2568(line, openParen + 1, closeParen - openParen - 1, op + op + target);
+							continue;
+						}
+						line = Copyright_LorriVik_g2566._g2568(line, openParen, 1 + closeParen - openParen, op + op + target);
+					}
+				}
+			}
+		}
+		int incrementPos = -1;
+		while ((incrementPos = _g2590._g2639(line, "++", incrementPos + 1, true)) > -1)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+			Copyright_LorriVik_g3961(line, incrementPos, out var isPrefix, out var isPostfix);
+			if (isPrefix)
+			{
+				_g3962(ref line, incrementPos, '+', lines, lineIndex, output, converter, context);
+			}
+			else if (isPostfix)
+			{
+				_g3963(ref line, incrementPos, '+', lines, lineIndex);
+			}
+		}
+		line = _g2590._g2633(line, "  += 1", " += 1", true, true);
+		int decrementPos = -1;
+		while ((decrementPos = _g2590._g2639(line, "--", decrementPos + 1, true)) > -1)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+			Copyright_LorriVik_g3961(line, decrementPos, out var isPrefix, out var isPostfix);
+			if (isPrefix)
+			{
+				_g3962(ref line, decrementPos, '-', lines, lineIndex, output, converter, context);
+			}
+			else if (isPostfix)
+			{
+				_g3963(ref line, decrementPos, '-', lines, lineIndex);
+			}
+		}
+		line = _g2590._g2633(line, "  -= 1", " -= 1", true, true);
+	}
+	private static void Copyright_LorriVik_g3961(string line, int operatorPos, out bool isPrefix, out bool isPostfix)
+	{
+		if (operatorPos + 2 >= line.Length)
+		{
+			isPostfix = true;
+			isPrefix = false;
+			return;
+		}
+		string following = line.Substring(operatorPos + 2).Trim();
+		if (following.Length > 0 && _g2189._g2190(following[0]))
+		{
+			if (_g2217.Copyright_LorriVik_g2236(_g2189._g2199(following, 0)))
+			{
+				isPrefix = false;
+				isPostfix = true;
+			}
+			else
+			{
+				isPrefix = true;
+				isPostfix = false;
+			}
+		}
+		else
+		{
+			isPostfix = true;
+			isPrefix = false;
+		}
+	}
+
+	private static void _g3962(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, Copyright_LorriVik_g3891 converter, _g2537 context)
+	{
+		if (operatorPos > 0)
+		{
+			string before = line.Substring(0, operatorPos).TrimEnd();
+			if (before.Contains("&&") || before.Contains("||"))
+			{
+				_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+				return;
+			}
+			if (_g2590._g2619(before, before.Length - 1, "select", true, true))
+			{
+				_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+				return;
+			}
+		}
+		string operand = _g2753._g2812(line, operatorPos + 1, Copyright_LorriVik_g2751.None).Trim();
+		if (operand.Length <= 0)
+		{
+			return;
+		}
+		string trimmedLine = line.TrimStart();
+		string doubledOperator = $"{op}{op}";
+		if (doubledOperator + Copyright_LorriVik_g2566._g2567(operand) == Copyright_LorriVik_g2566._g2567(trimmedLine))
+		{
+			line = _g2590.Copyright_LorriVik_g2611(line) + operand + " " + op + "= 1";
+		}
+		else if (_g2590._g2618(trimmedLine, 0, _g3367._g852, false, true))
+		{
+			int operandPos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, operand, operatorPos);
+			if (operandPos > -1)
+			{
+				line = line.Insert(operandPos + operand.Length, $" {op}= 1");
+				line = line.Remove(operatorPos, 2);
+			}
+		}
+		else
+		{
+			bool extract = false;
+			if (Copyright_LorriVik_g2566._g2574(Copyright_LorriVik_g2566._g2567(trimmedLine), doubledOperator + operand) && _g2590._g2657(line, operatorPos - 1) == '=')
+			{
+				extract = true;
+			}
+			else
+			{
+				int operandPos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, operand, operatorPos);
+				if (operandPos > -1)
+				{
+					if (_g2590.Copyright_LorriVik_g2641(line, operand, 0, true) == operandPos)
+					{
+						extract = true;
+					}
+					else
+					{
+						_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+					}
+				}
+			}
+			if (extract)
+			{
+				line = line.Remove(operatorPos, 2);
+				string statement = $"{operand} {op}= 1";
+				_g2752 blockType = _g2753._g2830(line);
+				statement = _g3920(statement, true, null, false);
+				_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, statement, lines, lineIndex, out var _, converter, statement, context);
+				_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+			}
+		}
+	}
+	private static void _g3963(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex)
+	{
+		if (operatorPos > 0)
+		{
+			string before = line.Substring(0, operatorPos).TrimEnd();
+			if (before.Contains("&&") || before.Contains("||"))
+			{
+				_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+				return;
+			}
+		}
+		string operand = _g2753.Copyright_LorriVik_g2811(line, operatorPos, Copyright_LorriVik_g2751.None).Trim();
+		if (operand.Length <= 0)
+		{
+			return;
+		}
+		int operandPos = _g2590._g2643(line, operand, operatorPos, true);
+		if (_g2590._g2619(line, operandPos - 1, "select", true, true))
+		{
+			_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+			return;
+		}
+		string trimmedLine = line.TrimStart();
+		string doubledOperator = $"{op}{op}";
+		if (Copyright_LorriVik_g2566._g2567(operand) + doubledOperator == Copyright_LorriVik_g2566._g2567(trimmedLine))
+		{
+			line = Copyright_LorriVik_g2566._g2568(line, operatorPos, 2, $" {op}= 1");
+		}
+		else if (_g2590._g2618(trimmedLine, 0, _g3367._g852, false, true))
+		{
+			line = Copyright_LorriVik_g2566._g2568(line, operatorPos, 2, $" {op}= 1");
+		}
+		else
+		{
+			if (lines == null)
+			{
+				return;
+			}
+			bool extract = false;
+			if (operandPos > 0 && Copyright_LorriVik_g2566._g2574(Copyright_LorriVik_g2566._g2567(trimmedLine), operand + doubledOperator) && _g2590._g2657(line, operandPos - 1) == '=')
+			{
+				extract = true;
+			}
+			else if (_g2590._g2618(trimmedLine, 0, _g3367._g3428, false, true) || _g2590._g2618(trimmedLine, 0, _g3367._g3452, false, true))
+			{
+				_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+			}
+			else if (operandPos > -1)
+			{
+				if (_g2590.Copyright_LorriVik_g2641(line, operand, operandPos + operand.Length, true) == -1)
+				{
+					extract = true;
+				}
+				else
+				{
+					_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+				}
+			}
+			if (extract)
+			{
+				line = line.Remove(operatorPos, 2);
+				bool handled = false;
+				_g2752 blockType = _g2753._g2830(line);
+				_g2753._g2832(ref line, blockType, lines, lineIndex, $"{operand} {op}= 1;", ref handled, true);
+				_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+			}
+		}
+	}
+}

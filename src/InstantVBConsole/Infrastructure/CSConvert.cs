@@ -1,0 +1,691 @@
+using System.Collections.Generic;
+using System.Text;
+
+public sealed class CSConvert : _g90
+{
+    private CSConvert()
+    {
+    }
+
+    internal bool IsKnownType(string typeName)
+    {
+        string source = _g2753._g2797(typeName);
+        foreach (var item in _g91._g268)
+            if (item._g719(typeName, source))
+                return true;
+
+        foreach (var item in _g92._g268)
+            if (item._g719(typeName, source))
+                return true;
+
+        return false;
+    }
+
+    internal bool TryGetConvertedType(string name, string typeName, out string convertedType)
+    {
+        string source = _g2753._g2797(typeName);
+        foreach (var item in _g92._g268)
+            if (item._g223(name, source, out convertedType))
+                return true;
+
+        foreach (var item in _g91._g268)
+            if (item._g223(name, source, out convertedType))
+                return true;
+
+        convertedType = "";
+        return false;
+    }
+
+    internal bool TryGetPrimaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g3804(name, typeName, lineIndex, out typeInfo, exactMatch))
+                return true;
+
+        typeInfo = "";
+        return false;
+    }
+
+    internal bool TryGetSecondaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
+    {
+        foreach (var item in _g92._g268)
+            if (item._g3804(name, typeName, lineIndex, out typeInfo, exactMatch))
+                return true;
+
+        typeInfo = "";
+        return false;
+    }
+
+    internal bool IsKnownTypeAt(string typeName, int lineIndex)
+    {
+        string source = _g2753._g2797(typeName);
+        foreach (var item in _g91._g268)
+            if (item._g995(typeName, source, lineIndex))
+                return true;
+
+        foreach (var item in _g92._g268)
+            if (item._g995(typeName, source, lineIndex))
+                return true;
+
+        return false;
+    }
+
+    internal bool MatchesSecondaryName(string name)
+    {
+        foreach (var item in _g92._g268)
+            if (item._g3820(name))
+                return true;
+
+        return false;
+    }
+
+    internal bool MatchesPrimaryName(string name)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g3820(name))
+                return true;
+
+        return false;
+    }
+
+    internal HashSet<string> GetTypes(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+        {
+            var types = item._g3621(name, lineIndex);
+            if (types != null)
+                return types;
+        }
+
+        foreach (var item in _g92._g268)
+        {
+            var types = item._g3621(name, lineIndex);
+            if (types != null)
+                return types;
+        }
+
+        return null;
+    }
+
+    internal HashSet<string> GetSecondaryRelatedTypes(string name, int lineIndex)
+    {
+        foreach (var item in _g92._g268)
+        {
+            var types = item._g3802(name, lineIndex);
+            if (types != null)
+                return types;
+        }
+
+        return null;
+    }
+
+    internal HashSet<string> GetPrimaryRelatedTypes(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+        {
+            var types = item._g3802(name, lineIndex);
+            if (types != null)
+                return types;
+        }
+
+        return null;
+    }
+
+    internal bool HasSecondaryMatch(string name, int lineIndex)
+    {
+        foreach (var item in _g92._g268)
+            if (item._g3818(name))
+                return true;
+
+        return false;
+    }
+
+    internal bool HasPrimaryMatch(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g3818(name))
+                return true;
+
+        return false;
+    }
+
+    internal _g3592 GetExtensionMethods(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+        {
+            var extensionMethods = item._g226(name, lineIndex);
+            if (extensionMethods != null)
+                return extensionMethods;
+        }
+
+        foreach (var item in _g92._g268)
+        {
+            var extensionMethods = item._g226(name, lineIndex);
+            if (extensionMethods != null)
+                return extensionMethods;
+        }
+
+        return null;
+    }
+
+    internal _g3592 GetSecondaryExtensionMethods(string name, int lineIndex)
+    {
+        foreach (var item in _g92._g268)
+        {
+            var extensionMethods = item._g226(name, lineIndex);
+            if (extensionMethods != null)
+                return extensionMethods;
+        }
+
+        return null;
+    }
+
+    internal _g3592 GetPrimaryExtensionMethods(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+        {
+            var extensionMethods = item._g226(name, lineIndex);
+            if (extensionMethods != null)
+                return extensionMethods;
+        }
+
+        return null;
+    }
+
+    internal bool HasExtensionMethod(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g228(name, lineIndex))
+                return true;
+
+        foreach (var item in _g92._g268)
+            if (item._g228(name, lineIndex))
+                return true;
+
+        return false;
+    }
+
+    internal bool HasSecondaryExtension(string name)
+    {
+        foreach (var item in _g92._g268)
+            if (item._g227(name))
+                return true;
+
+        return false;
+    }
+
+    internal bool HasPrimaryExtension(string name)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g227(name))
+                return true;
+
+        return false;
+    }
+
+    internal bool HasIndexer(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g3630(name, lineIndex))
+                return true;
+
+        foreach (var item in _g92._g268)
+            if (item._g3630(name, lineIndex))
+                return true;
+
+        return false;
+    }
+
+    internal bool HasMember(string name, int lineIndex, string memberName)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g3631(name, lineIndex, memberName))
+                return true;
+
+        foreach (var item in _g92._g268)
+            if (item._g3631(name, lineIndex, memberName))
+                return true;
+
+        return false;
+    }
+
+    internal string GetLookupKey(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+        {
+            string key = item._g3632(name, lineIndex);
+            if (key != null && key.Length > 0)
+                return key;
+        }
+
+        foreach (var item in _g92._g268)
+        {
+            string key = item._g3632(name, lineIndex);
+            if (key != null && key.Length > 0)
+                return key;
+        }
+
+        return null;
+    }
+
+    internal bool IsSecondaryStaticMember(string name, int lineIndex)
+    {
+        foreach (var item in _g92._g268)
+            if (item._g717(name, lineIndex))
+                return true;
+
+        return false;
+    }
+
+    internal bool IsPrimaryStaticMember(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g717(name, lineIndex))
+                return true;
+
+        return false;
+    }
+
+    internal bool HasSecondaryField(string name, int lineIndex)
+    {
+        foreach (var item in _g92._g268)
+            if (item._g3808(name, lineIndex))
+                return true;
+
+        return false;
+    }
+
+    internal bool HasPrimaryField(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+            if (item._g3808(name, lineIndex))
+                return true;
+
+        return false;
+    }
+
+    internal IReadOnlyDictionary<string, _g3595> GetMemberNames(string name, int lineIndex)
+    {
+        foreach (var item in _g91._g268)
+        {
+            IReadOnlyDictionary<string, _g3595> names = item._g3637(name, lineIndex);
+            if (names != null)
+                return names;
+        }
+
+        foreach (var item in _g92._g268)
+        {
+            IReadOnlyDictionary<string, _g3595> names = item._g3637(name, lineIndex);
+            if (names != null)
+                return names;
+        }
+
+        return null;
+    }
+
+    internal bool TryResolveSecondaryIdentifier(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
+    {
+        foreach (var item in _g92._g268)
+        {
+            if (item._g3803(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
+                return true;
+        }
+
+        nameIsType = false;
+        identifierConversion = "";
+        isProperty = false;
+        equivalentTypeName = "";
+        arguments = null;
+        heritageClauses = "";
+        return false;
+    }
+
+    internal bool TryResolvePrimaryIdentifier(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
+    {
+        foreach (var item in _g91._g268)
+        {
+            if (item._g3803(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
+                return true;
+        }
+
+        nameIsType = false;
+        identifierConversion = "";
+        isProperty = false;
+        equivalentTypeName = "";
+        arguments = null;
+        heritageClauses = "";
+        return false;
+    }
+
+    internal bool IsKnownMemberAccess(string identifier)
+    {
+        _g2260._g2283(ref identifier, out string beforeDot, out string lastTryWord, out bool direct, out bool isConverted);
+        if (!direct || "" == beforeDot)
+            return false;
+
+        if (isConverted)
+            return false;
+
+        foreach (var item in _g91._g268)
+            if (item._g3640(identifier, lastTryWord, beforeDot))
+                return true;
+
+        foreach (var item in _g92._g268)
+            if (item._g3640(identifier, lastTryWord, beforeDot))
+                return true;
+
+        return false;
+    }
+
+    internal bool HasKnownMemberAfterDot(string expression, string typeName)
+    {
+        int dotIndex = -1;
+        while ((dotIndex = _g2590._g2639(expression, '.', dotIndex + 1)) > -1)
+        {
+            if (App.Cancelling)
+                return false;
+
+            if (dotIndex == expression.Length - 1)
+                break;
+
+            string afterDot = _g2189._g2198(expression, dotIndex + 1);
+            if ("" != afterDot)
+            {
+                int index = dotIndex + 1;
+                foreach (var item in _g92._g268)
+                    if (item._g3641(expression, typeName, afterDot, index))
+                        return true;
+
+                foreach (var item in _g91._g268)
+                    if (item._g3641(expression, typeName, afterDot, index))
+                        return true;
+            }
+        }
+
+        return false;
+    }
+
+    internal bool IsKnownMember(string name, string typeName, int lineIndex)
+    {
+        foreach (var item in _g92._g268)
+            if (item._g3642(name, typeName, lineIndex))
+                return true;
+
+        foreach (var item in _g91._g268)
+            if (item._g3642(name, typeName, lineIndex))
+                return true;
+
+        return false;
+    }
+
+    internal string GetTargetMember(string name, string typeName, int lineIndex)
+    {
+        foreach (var item in _g92._g268)
+        {
+            var targetMember = item._g3643(name, typeName, lineIndex);
+            if (targetMember.Length > 0)
+                return targetMember;
+        }
+
+        foreach (var item in _g91._g268)
+        {
+            var targetMember = item._g3643(name, typeName, lineIndex);
+            if (targetMember.Length > 0)
+                return targetMember;
+        }
+
+        return "";
+    }
+
+    internal bool IsKnownQualifiedMember(string expression, string typeName)
+    {
+        if (expression.IndexOf('.') == -1)
+            return false;
+
+        _g2260._g2283(ref expression, out string beforeDot, out string lastTryWord, out bool direct, out _);
+        if (!direct || "" == beforeDot)
+            return false;
+
+        foreach (var item in _g92._g268)
+            if (item._g3644(expression, typeName, beforeDot))
+                return true;
+
+        foreach (var item in _g91._g268)
+            if (item._g3644(expression, typeName, beforeDot))
+                return true;
+
+        return false;
+    }
+
+    internal void ConvertObjectCreations(ref string line, List<string> lines, int lineIndex, StringBuilder output, _g3891 converter, _g2537 context)
+    {
+        int openingParenIndex = -1;
+        while ((openingParenIndex = _g2590._g2639(line, '(', openingParenIndex + 1)) > -1)
+        {
+            if (App.Cancelling)
+                return;
+
+            string identifier = _g2189.Word(line, openingParenIndex - 1);
+            if ("" != identifier)
+            {
+                int startOfExpression = _g2566._g2579(line, identifier, openingParenIndex);
+                if (_g2590._g2619(line, startOfExpression - 1, "New", true, true))
+                {
+                    if (_g2590._g2618(line, openingParenIndex, "(Of ", false, true))
+                    {
+                        int closingParenIndex = _g372._g380(line, openingParenIndex);
+                        if (closingParenIndex == -1)
+                            break;
+
+                        if (closingParenIndex >= line.Length - 1 || _g2590._g2655(line, closingParenIndex + 1) != '(')
+                            continue;
+
+                        openingParenIndex = line.IndexOf('(', closingParenIndex + 1);
+                    }
+
+                    if (!(openingParenIndex + 1 < line.Length && _g2590._g2655(line, openingParenIndex + 1) == ')'))
+                    {
+                        string safeSource = _g2753._g2797(identifier);
+                        bool found = false;
+                        foreach (var item in _g91._g268)
+                        {
+                            if (item._g3815(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
+                            {
+                                found = true;
+                                break;
+                            }
+                        }
+
+                        if (!found)
+                        {
+                            foreach (var item in _g92._g268)
+                            {
+                                if (item._g3815(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
+                                    break;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    internal void ConvertMethodCalls(ref string line, bool inStaticContext, string typeName, StringBuilder output, List<string> lines, int lineIndex, _g3891 converter, _g2537 context)
+    {
+        if (line.IndexOf('(') == -1)
+            return;
+
+        int indexBeforeDot = -1;
+        while ((indexBeforeDot = _g2590._g2639(line, '.', indexBeforeDot + 1)) > -1)
+        {
+            if (App.Cancelling)
+                return;
+
+            int startOfName = indexBeforeDot + 1;
+            string name = _g2189._g2198(line, startOfName);
+            if ("" != name)
+            {
+                int indexAfterName = startOfName + name.Length;
+                if (indexAfterName != line.Length && _g2590._g2655(line, indexAfterName) == '(')
+                {
+                    int parenIndex = line.IndexOf('(', indexAfterName);
+                    if (!(parenIndex + 1 < line.Length && _g2590._g2655(line, parenIndex + 1) == ')'))
+                    {
+                        bool didSubstitution = false;
+                        foreach (var item in _g91._g268)
+                        {
+                            if (item._g3816(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
+                            {
+                                indexBeforeDot++;
+                                didSubstitution = true;
+                                break;
+                            }
+                        }
+
+                        if (!didSubstitution)
+                        {
+                            foreach (var item in _g92._g268)
+                            {
+                                if (item._g3816(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
+                                {
+                                    indexBeforeDot++;
+                                    break;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    internal void AdjustMethodCalls(ref string line)
+    {
+        if (line.IndexOf('(') == -1)
+            return;
+
+        if (line.IndexOf('.') == -1)
+            return;
+
+        foreach (var item in _g91._g268)
+            item._g3647(ref line);
+
+        foreach (var item in _g92._g268)
+            item._g3647(ref line);
+    }
+
+    internal void ConvertMemberReferences(ref string line, bool inStaticContext, List<string> lines, int lineIndex)
+    {
+        int dotIndex = -1;
+        while ((dotIndex = _g2590._g2639(line, '.', dotIndex + 1)) > -1)
+        {
+            if (App.Cancelling)
+                return;
+
+            string member = _g2189._g2198(line, dotIndex + 1);
+            if ("" != member)
+            {
+                bool found = false;
+                foreach (var item in _g91._g268)
+                {
+                    if (item._g3817(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
+                    {
+                        found = true;
+                        break;
+                    }
+                }
+
+                if (!found)
+                {
+                    foreach (var item in _g92._g268)
+                    {
+                        if (item._g3817(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
+                            break;
+                    }
+                }
+            }
+        }
+    }
+
+    internal void MemberAccess(ref string line, string typeName, bool inStaticContext)
+    {
+        int indexBeforeDot = line.Length;
+        while ((indexBeforeDot = _g2590._g2643(line, '.', indexBeforeDot - 1)) > -1)
+        {
+            if (App.Cancelling)
+                return;
+
+            int startOfName = indexBeforeDot + 1;
+            string name = _g2189._g2198(line, startOfName);
+            if ("" != name)
+            {
+                int indexAfterName = startOfName + name.Length;
+                bool directlyFollowedByOpeningParenthesis = indexAfterName < line.Length && _g2590._g2655(line, indexAfterName) == '(';
+                bool substitutionDone = false;
+                foreach (var item in _g91._g268)
+                {
+                    if (item._g3805(ref line, inStaticContext, typeName, name, ref startOfName))
+                    {
+                        if (startOfName > indexBeforeDot)
+                            indexBeforeDot = startOfName - 1;
+                        else
+                            indexBeforeDot = line.Length;
+                        substitutionDone = true;
+                        break;
+                    }
+                    else if (item._g3806(ref line, inStaticContext, typeName, name, ref startOfName))
+                    {
+                        if (startOfName > indexBeforeDot)
+                            indexBeforeDot = startOfName - 1;
+                        else
+                            indexBeforeDot = line.Length;
+                        substitutionDone = true;
+                        break;
+                    }
+                    else if (!directlyFollowedByOpeningParenthesis && item._g3807(ref line, inStaticContext, typeName, name, ref startOfName))
+                    {
+                        if (startOfName > indexBeforeDot)
+                            indexBeforeDot = startOfName - 1;
+                        else
+                            indexBeforeDot = line.Length;
+                        substitutionDone = true;
+                        break;
+                    }
+                }
+
+                if (!substitutionDone)
+                {
+                    foreach (var item in _g92._g268)
+                    {
+                        if (item._g3805(ref line, inStaticContext, typeName, name, ref startOfName))
+                        {
+                            if (startOfName > indexBeforeDot)
+                                indexBeforeDot = startOfName - 1;
+                            else
+                                indexBeforeDot = line.Length;
+                            break;
+                        }
+                        else if (item._g3806(ref line, inStaticContext, typeName, name, ref startOfName))
+                        {
+                            if (startOfName > indexBeforeDot)
+                                indexBeforeDot = startOfName - 1;
+                            else
+                                indexBeforeDot = line.Length;
+                            break;
+                        }
+                        else if (!directlyFollowedByOpeningParenthesis && item._g3807(ref line, inStaticContext, typeName, name, ref startOfName))
+                        {
+                            if (startOfName > indexBeforeDot)
+                                indexBeforeDot = startOfName - 1;
+                            else
+                                indexBeforeDot = line.Length;
+                            break;
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    public static CSConvert Converter { get; } = new CSConvert();
+}

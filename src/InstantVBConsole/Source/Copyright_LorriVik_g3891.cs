@@ -1,0 +1,618 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+internal sealed partial class Copyright_LorriVik_g3891
+{
+	private static void _g3930(ref string line, Copyright_LorriVik_g3891 state, out bool isBraceLine, out bool skipLine, bool suppressFlush, StringBuilder output, List<string> lines, int lineIndex, ref int position, ref string pendingComment, ref bool modified, _g2537 context)
+	{
+		skipLine = false;
+		bool isTry, isCatch, isFinally, isGet, isSet, isElse, isDoWhile, isChecked, isUnchecked, isUnsafe, isOpeningBrace, isClosingBrace, needsKeywordRewrite, emitsPendingText, isEventAdd, isEventRemove;
+		_g3984(ref line, state, out isBraceLine, out isTry, out isCatch, out isFinally, out isGet, out isSet, out isElse, out isDoWhile, out isChecked, out isUnchecked, out isUnsafe, out isOpeningBrace, out isClosingBrace, out needsKeywordRewrite, out emitsPendingText, out isEventAdd, out isEventRemove);
+		if (!(isBraceLine))
+		{
+			return;
+		}
+
+		line = line.TrimEnd(new char[] {';', ' '});
+		if (isOpeningBrace)
+		{
+			Copyright_LorriVik_g3656 topBlock;
+			if (state._g3912.Count > 0)
+			{
+				topBlock = state._g3912.Peek();
+			}
+			else
+			{
+				topBlock = new Copyright_LorriVik_g3656(_g3655.UnknownBlock, "", null);
+			}
+
+			if (state._g3912.Count > 0 && topBlock._g3663 != _g777.WaitingForClosingBrace && (topBlock._g3662 == _g3655.CheckedBlock || topBlock._g3662 == _g3655.UncheckedBlock || topBlock._g3662 == _g3655.FixedBlock))
+			{
+				topBlock._g3665();
+			}
+			else if (state._g3912.Count == 0 || topBlock._g3663 != _g777.WaitingForOpeningBrace)
+			{
+				if (!state._g3908 || (state._g3912.Count > 0 && topBlock._g3662 == _g3655.SwitchBlock))
+				{
+					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.UnknownBlock, _g777.WaitingForClosingBrace, _g2590.Copyright_LorriVik_g2611(line)));
+				}
+				else if (state._g3908)
+				{
+					string indent = _g2590.Copyright_LorriVik_g2611(line);
+					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.IfBlock, _g777.WaitingForClosingBrace, indent));
+					output.Append("\r\n" + indent + _g3367.Copyright_LorriVik_g856 + " True " + _g3367._g3459);
+				}
+			}
+			else if (topBlock._g3663 == _g777.WaitingForOpeningBrace)
+			{
+				topBlock._g3665();
+			}
+
+			if (pendingComment.Length > 0)
+			{
+				output.Append(" " + _g334.Copyright_LorriVik_g336 + pendingComment);
+				pendingComment = "";
+			}
+			skipLine = true;
+		}
+		else if (isClosingBrace)
+		{
+			if (state._g3912.Count > 0)
+			{
+				bool closedClass, closedStruct, closedModule, closedMember, closedInterface, closedEventBlock, closedNamespace, needsRaiseMethod;
+				Copyright_LorriVik_g3656 closedBlock = Copyright_LorriVik_g3891._g3992(state, lines, lineIndex, true, out closedClass, out closedStruct, out closedModule, out closedMember, out closedInterface, out closedEventBlock, out closedNamespace, out needsRaiseMethod);
+				if (closedEventBlock)
+				{
+					Copyright_LorriVik_g3891._g3922(state);
+
+					if (needsRaiseMethod)
+					{
+						string parameterList;
+						int ofIndex = _g2590._g2639(state._g3909, "(Of ", 0, true);
+						string typeArguments;
+						if (ofIndex > -1)
+						{
+							typeArguments = state._g3909.Substring(ofIndex);
+							parameterList = _g3632(state._g3909.Substring(0, ofIndex), _g2163._g2172(typeArguments));
+						}
+						else
+						{
+							typeArguments = "";
+							parameterList = _g3632(state._g3909, 0);
+						}
+
+						string bodyIndent = _g2590.Copyright_LorriVik_g2611(line) + _g3332._g3343;
+						if (parameterList == null)
+						{
+							parameterList = "ByVal sender As Object, ByVal e As EventArgs";
+						}
+						else
+						{
+							bool replacedType = false;
+							if (typeArguments.Length > 0 && Copyright_LorriVik_g2566._g2574(typeArguments, "Args)"))
+							{
+								string argsType = _g2189.Copyright_LorriVik_g2196(typeArguments.Substring(0, typeArguments.Length - 1), -1);
+								int asIndex = Copyright_LorriVik_g2566._g2579(parameterList, " As ");
+								if (asIndex > -1)
+								{
+									replacedType = true;
+									parameterList = parameterList.Substring(0, asIndex) + " As " + argsType;
+								}
+							}
+
+							if (!replacedType)
+							{
+								parameterList += typeArguments;
+							}
+						}
+
+						output.Append("\r\n" + bodyIndent + _g3367._g3448 + "(" + parameterList + ")");
+						if (state._g3910.Length > 0 || state.Copyright_LorriVik_g3911.Length > 0)
+						{
+							string[] parameters = _g2590.Copyright_LorriVik_g2636(parameterList, ',', false);
+							string allArgumentNames = "";
+							string forwardedArgumentNames = "";
+							for (int index = 0; index < parameters.Length; index++)
+							{
+								if (index > 0)
+								{
+									allArgumentNames += ", ";
+								}
+								if (index > 1)
+								{
+									forwardedArgumentNames += ", ";
+								}
+
+								int asPosition = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(parameters[index], " As ");
+								if (asPosition > -1)
+								{
+									string argumentName = _g2189._g2195(parameters[index].Substring(0, asPosition), -1);
+									allArgumentNames += argumentName;
+									if (index > 0)
+									{
+										forwardedArgumentNames += argumentName;
+									}
+								}
+							}
+
+							if (state._g3910.Length > 0)
+							{
+								if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(state._g3910, _g3367._g3433 + "."))
+								{
+									int dotIndex = state._g3910.IndexOf('.');
+									string baseCall = _g3367._g3433 + ".On" + state._g3910.Substring(dotIndex + 1);
+									output.Append("\r\n" + bodyIndent + _g3332._g3343 + baseCall + "(" + forwardedArgumentNames + ")");
+								}
+								else if (state._g3910.IndexOf('.') == -1 || Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(state._g3910, _g3367._g3429 + "."))
+								{
+									string raisedEvent = _g2189._g2195(state._g3910, -1);
+									output.Append("\r\n" + bodyIndent + _g3332._g3343 + _g3367._g3448 + " " + raisedEvent + "(" + allArgumentNames + ")");
+								}
+							}
+							else if (state.Copyright_LorriVik_g3911.Length > 0)
+							{
+								string delegateName = _g2189._g2195(state.Copyright_LorriVik_g3911, -1);
+								_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4196(true, delegateName, true, state.Copyright_LorriVik_g3596, false, 0, out var itemKind);
+								string invokeTarget;
+								if (itemKind != _g4129.FieldItem)
+								{
+									int lastDot = state.Copyright_LorriVik_g3911.LastIndexOf('.');
+									if (lastDot > -1)
+									{
+										invokeTarget = state.Copyright_LorriVik_g3911.Substring(0, lastDot) + "." + Options._g443._g472(delegateName, _g420.None);
+									}
+									else
+									{
+										invokeTarget = Options._g443._g472(delegateName, _g420.None);
+									}
+								}
+								else
+								{
+									invokeTarget = state.Copyright_LorriVik_g3911;
+								}
+
+								output.Append("\r\n" + bodyIndent + _g3332._g3343 + "If " + invokeTarget + " IsNot Nothing Then");
+								output.Append("\r\n" + bodyIndent + _g3332._g3343 + _g3332._g3343 + invokeTarget + ".Invoke(" + allArgumentNames + ")");
+								output.Append("\r\n" + bodyIndent + _g3332._g3343 + "End If");
+							}
+						}
+
+						output.Append("\r\n" + bodyIndent + "End " + _g3367._g3448);
+						state._g3909 = "";
+						state._g3910 = "";
+						state.Copyright_LorriVik_g3911 = "";
+					}
+				}
+
+				if (closedInterface)
+				{
+					state.Copyright_LorriVik_g3901 = "";
+				}
+				else if (closedMember)
+				{
+					state._g3905 = false;
+				}
+
+				if (closedClass || closedStruct || closedModule || closedInterface)
+				{
+					_g3748.Copyright_LorriVik_g3616._g2488();
+				}
+
+				if (closedClass || closedStruct || closedModule)
+				{
+					_g405._g105();
+				}
+				else if (closedNamespace && _g3748.Copyright_LorriVik_g3616._g2489 > 0)
+				{
+					string closedNamespaceName = _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2491();
+					if (!_g83._g87 && _g3748.Copyright_LorriVik_g3616._g2499.Length == 0 && state._g3900)
+					{
+						state._g3900 = false;
+						if (closedNamespaceName == _g3762.Copyright_LorriVik_g3616._g3767 && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
+						{
+							skipLine = true;
+							return;
+						}
+					}
+				}
+
+				if (!suppressFlush)
+				{
+					_g2293._g2308(output);
+				}
+
+				if (closedBlock != null)
+				{
+					closedBlock.Copyright_LorriVik_g3671(lines, lineIndex, output, context, ref pendingComment);
+				}
+
+				_g4130.Copyright_LorriVik_g3616._g817(state._g3912.Count + 1);
+				skipLine = true;
+			}
+			else
+			{
+				_g4130.Copyright_LorriVik_g3616._g817(state._g3912.Count + 1);
+			}
+		}
+		else
+		{
+			if (state._g3912.Count > 0)
+			{
+				if (emitsPendingText)
+				{
+					Copyright_LorriVik_g3656 pendingBlock = _g3993(state._g3912);
+					if (pendingBlock != null && pendingBlock._g3664.Length > 0)
+					{
+						output.Append("\r\n" + _g2590.Copyright_LorriVik_g2611(line) + pendingBlock._g3664.TrimStart());
+					}
+				}
+
+				if (needsKeywordRewrite)
+				{
+					int nextIndex = _g2753._g2803(lines, lineIndex + 1, true);
+					if (nextIndex > -1)
+					{
+						if (_g2590._g2618(lines[nextIndex], 0, _g832._g837, true, true) || _g2590._g2618(lines[nextIndex], 0, _g832._g842, true, true))
+						{
+							skipLine = true;
+							return;
+						}
+
+						Copyright_LorriVik_g3656[] openBlocks = state._g3912.ToArray();
+						Copyright_LorriVik_g3656 innerBlock = openBlocks[0];
+						Copyright_LorriVik_g3656 outerBlock;
+						if (state._g3912.Count > 1)
+						{
+							outerBlock = openBlocks[1];
+						}
+						else
+						{
+							outerBlock = null;
+						}
+
+						if (innerBlock._g3662 == _g3655.SwitchBlock && innerBlock._g3663 == _g777.WaitingForClosingBrace && _g2590._g2618(lines[nextIndex], 0, '}', true))
+						{
+							skipLine = true;
+							return;
+						}
+
+						if (outerBlock != null && outerBlock._g3662 == _g3655.SwitchBlock && outerBlock._g3663 == _g777.WaitingForClosingBrace && innerBlock._g3662 == _g3655.UnknownBlock && innerBlock._g3663 == _g777.WaitingForClosingBrace && _g2590._g2618(lines[nextIndex], 0, '}', true))
+						{
+							skipLine = true;
+							return;
+						}
+
+						line = _g2590._g2635(line, _g832.Copyright_LorriVik_g836, _g3367._g3414, false, true);
+					}
+				}
+			}
+
+			if (isElse)
+			{
+				int previousIndex = _g2753._g2804(lines, lineIndex - 1);
+				if (previousIndex > -1 && _g2590._g2618(lines[previousIndex], 0, "#If ", true, true))
+				{
+					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.ElseBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+					return;
+				}
+
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.ElseBlock, _g2590.Copyright_LorriVik_g2611(line), context));
+			}
+			else if (isTry)
+			{
+				state._g3908 = true;
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.TryBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+			}
+			else if (isCatch)
+			{
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.CatchBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+			}
+			else if (isFinally)
+			{
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.FinallyBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+			}
+			else if (isGet)
+			{
+				state._g3908 = true;
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.GetBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+			}
+			else if (isSet)
+			{
+				state._g3908 = true;
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.SetBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				string propertyType;
+				string arraySuffix = "";
+				if (Copyright_LorriVik_g2566._g2573(state.Copyright_LorriVik_g3916, ']'))
+				{
+					int bracketIndex = _g372._g390(state.Copyright_LorriVik_g3916, state.Copyright_LorriVik_g3916.Length - 1);
+					if (bracketIndex > -1)
+					{
+						arraySuffix = state.Copyright_LorriVik_g3916.Substring(bracketIndex);
+						propertyType = state.Copyright_LorriVik_g3916.Substring(0, bracketIndex).TrimEnd();
+					}
+					else
+					{
+						propertyType = state.Copyright_LorriVik_g3916;
+					}
+				}
+				else
+				{
+					propertyType = state.Copyright_LorriVik_g3916;
+				}
+
+				string typeArguments = "";
+				string baseTypeName;
+				int ofIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(propertyType, "(Of ");
+				if (ofIndex > -1)
+				{
+					baseTypeName = propertyType.Substring(0, ofIndex).TrimEnd();
+					int closeIndex = _g372._g380(propertyType, ofIndex);
+					if (closeIndex > -1)
+					{
+						typeArguments = propertyType.Substring(ofIndex, 1 + closeIndex - ofIndex);
+					}
+				}
+				else
+				{
+					baseTypeName = propertyType;
+				}
+
+				_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(_g832._g884, true, baseTypeName, state._g3912.Count, false, typeArguments, arraySuffix, false, "", false, false);
+				if (state.Copyright_LorriVik_g3916.Length > 0)
+				{
+					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
+					{
+						line = line + "(" + _g832._g884 + " " + _g3367._g3372 + " " + state.Copyright_LorriVik_g3916 + ")";
+					}
+					else
+					{
+						line = line + "(" + _g3367._g3374 + " " + _g832._g884 + " " + _g3367._g3372 + " " + state.Copyright_LorriVik_g3916 + ")";
+					}
+				}
+			}
+			else if (isDoWhile)
+			{
+				state._g3908 = true;
+				Copyright_LorriVik_g816.Copyright_LorriVik_g831(lines, lineIndex);
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.DoWhileBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+			}
+			else if (isChecked)
+			{
+				state._g3908 = true;
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.CheckedBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				_g2293.Copyright_LorriVik_g2316(_g573.CheckedBlock);
+				line = _g334._g345(line);
+			}
+			else if (isUnchecked)
+			{
+				state._g3908 = true;
+				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.UncheckedBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				_g2293.Copyright_LorriVik_g2316(_g573.UncheckedBlock);
+				line = _g334._g345(line);
+			}
+			else if (isUnsafe)
+			{
+				state._g3908 = true;
+				_g2293.Copyright_LorriVik_g2316(_g573.CSharpUnsafeCode);
+				Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			}
+			else if (isEventAdd || isEventRemove)
+			{
+				state._g3908 = true;
+				string parameterClause;
+				if (state._g3909.Length > 0)
+				{
+					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
+					{
+						parameterClause = "(" + _g832._g884 + " " + _g3367._g3372 + " " + state._g3909 + ")";
+					}
+					else
+					{
+						parameterClause = "(" + _g3367._g3374 + " " + _g832._g884 + " " + _g3367._g3372 + " " + state._g3909 + ")";
+					}
+					_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(_g832._g884, true, state._g3909, 0, false, "", "", false, "", false, false);
+				}
+				else
+				{
+					parameterClause = "";
+				}
+
+				if (isEventAdd)
+				{
+					line = _g2590._g2633(line, "add", _g3367._g3368 + parameterClause, false, true);
+					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.EventAddHandlerBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				}
+				else if (isEventRemove)
+				{
+					line = _g2590._g2633(line, "remove", _g3367.Copyright_LorriVik_g3451 + parameterClause, false, true);
+					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.EventRemoveHandlerBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				}
+			}
+		}
+	}
+
+	private static string _g3632(string delegateName, int typeParameterCount)
+	{
+		if (_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4181(delegateName, typeParameterCount))
+		{
+			return _g4130.Copyright_LorriVik_g3616._g3632(delegateName, typeParameterCount);
+		}
+
+		if (_g3615.Copyright_LorriVik_g3616._g228(delegateName, typeParameterCount))
+		{
+			return _g3615.Copyright_LorriVik_g3616._g3632(delegateName, typeParameterCount);
+		}
+
+		return null;
+	}
+
+	private static void Copyright_LorriVik_g3931(ref string line, Copyright_LorriVik_g3891 state, StringBuilder output, out bool skipLine)
+	{
+		skipLine = false;
+		state.Copyright_LorriVik_g3906 = true;
+		line = _g2590._g2633(line, "namespace", "Namespace", false, true);
+		state._g3897 = line.Trim().Substring("namespace".Length).Trim();
+		_g3748.Copyright_LorriVik_g3616._g2490(state._g3897);
+		state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.NamespaceBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+		if (!_g83._g87 && state._g3907 && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851 && _g3762.Copyright_LorriVik_g3616._g3767.Length > 0)
+		{
+			output.Append("\r\nEnd Namespace\r\n");
+		}
+
+        state._g3907 = false;
+		if (!_g83._g87 && _g3762.Copyright_LorriVik_g3616._g3767.Length > 0)
+		{
+			if (_g3748.Copyright_LorriVik_g3616._g2499 == _g3762.Copyright_LorriVik_g3616._g3767)
+			{
+				state._g3900 = true;
+				if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
+				{
+					skipLine = true;
+					return;
+				}
+			}
+			else
+			{
+				if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(_g3748.Copyright_LorriVik_g3616._g2499, _g3762.Copyright_LorriVik_g3616._g3767 + ".") && state._g3897 == _g3748.Copyright_LorriVik_g3616._g2499)
+				{
+					state._g3900 = true;
+					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
+					{
+						line = _g2590._g2635(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".", "", false, true);
+					}
+				}
+			}
+		}
+	}
+
+	private static void _g3932(ref string line, Copyright_LorriVik_g3891 state, StringBuilder output, out bool skipLine)
+	{
+		skipLine = false;
+		int previousImportCount = state._g3913.Count;
+		bool isIgnored;
+		string importedNamespace, extraText;
+		_g3530._g3535(ref line, state._g3914, state._g3913, out isIgnored, out importedNamespace, out extraText);
+		if (_g3762.Copyright_LorriVik_g3616._g3767.Length > 0 && importedNamespace == _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties")
+		{
+			state._g3899 = true;
+			skipLine = true;
+			return;
+		}
+
+        if (isIgnored)
+		{
+			line = "ignore";
+			skipLine = true;
+			return;
+		}
+
+		bool addedImport = state._g3913.Count > previousImportCount;
+		if (state._g3898.Contains(importedNamespace) && line.IndexOf('=') == -1)
+		{
+			skipLine = true;
+			return;
+		}
+
+		if (!state._g3898.Contains(importedNamespace))
+		{
+			state._g3898.Add(importedNamespace);
+		}
+
+		if (state.Copyright_LorriVik_g3906)
+		{
+			_g2293._g2308(output);
+			if (addedImport)
+			{
+				output.Append("\r\n" + line);
+			}
+			else
+			{
+				if (!addedImport && !_g753._g772(importedNamespace))
+				{
+					string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2499;
+					bool found = false;
+					string candidatePrefix = currentNamespace;
+					while (!found)
+					{
+						if (App.Copyright_LorriVik_g46)
+						{
+							return;
+						}
+
+						string qualifiedName = candidatePrefix + "." + importedNamespace;
+						if (_g753._g772(qualifiedName))
+						{
+							line = _g2590._g2635(line, importedNamespace, qualifiedName, false, true);
+							_g753._g774(importedNamespace);
+							_g753._g765(qualifiedName);
+							found = true;
+						}
+						else
+						{
+							int dotIndex = candidatePrefix.LastIndexOf('.');
+							if (dotIndex > -1)
+							{
+								candidatePrefix = candidatePrefix.Substring(0, dotIndex);
+							}
+							else
+							{
+								break;
+							}
+						}
+					}
+				}
+
+				if (_g2590._g2618(output.ToString(), 0, "Imports ", true, true))
+				{
+					output.Insert(0, line.TrimStart() + "\r\n");
+				}
+				else
+				{
+					output.Insert(0, line.TrimStart() + "\r\n\r\n");
+				}
+			}
+
+			skipLine = true;
+		}
+		else
+		{
+			if (extraText.Length > 0)
+			{
+				output.Append("\r\n" + extraText);
+			}
+		}
+	}
+
+	private static void _g3933(ref string line, Copyright_LorriVik_g3891 state, List<string> lines, int lineIndex, ref string trailingText, out bool skipLine)
+	{
+		skipLine = false;
+		state.Copyright_LorriVik_g3906 = true;
+
+		if (_g650._g714(line))
+		{
+			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			skipLine = true;
+			return;
+		}
+
+		List<string> typeParameters;
+		Dictionary<string, List<string>> constraints;
+		_g650._g723(_g2163._g2177(line), out typeParameters, out constraints);
+
+		state.Copyright_LorriVik_g3901 = _g650.Copyright_LorriVik_g691(line);
+		_g4038 typeInfo = _g3935(state.Copyright_LorriVik_g3901, typeParameters);
+
+		string extraText;
+		_g1250._g1253(ref line, typeInfo, out extraText);
+
+		state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.InterfaceBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+		if (extraText.Length > 0)
+		{
+			trailingText = trailingText + "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3332._g3343 + extraText;
+		}
+
+		_g3748.Copyright_LorriVik_g3616._g3755(state.Copyright_LorriVik_g3901, typeParameters, constraints, _g419.InterfaceType, false, new List<string>(), false, _g2590.Copyright_LorriVik_g2611(line), false);
+	}
+}

@@ -1,0 +1,1035 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+namespace Options
+{
+    public static class ConversionOptions
+    {
+        public static string AddToTopOfHeaderFiles
+        {
+            get { return SettingsStore.GetString(AddToTopOfHeaderFilesKey, ""); }
+            set  { if (((value.Length == 0) || StringUtil.EndsWithString(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfHeaderFilesKey, value); } else { SettingsStore.SetString(AddToTopOfHeaderFilesKey, (value + "\r\n")); } }
+        }
+        private const string AddToTopOfHeaderFilesKey = "add_to_top_of_header_files";
+        
+        public static string AddToTopOfCppFiles
+        {
+            get { return SettingsStore.GetString(AddToTopOfCppFilesKey, ""); }
+            set  { if (((value.Length == 0) || StringUtil.EndsWithString(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfCppFilesKey, value); } else { SettingsStore.SetString(AddToTopOfCppFilesKey, (value + "\r\n")); } }
+        }
+        private const string AddToTopOfCppFilesKey = "add_to_top_of_.cpp_files";
+        
+        public static string AddToTopOfFiles
+        {
+            get { return SettingsStore.GetString(AddToTopOfFilesKey, ""); }
+            set  { if (((value.Length == 0) || StringUtil.EndsWithString(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfFilesKey, value); } else { SettingsStore.SetString(AddToTopOfFilesKey, (value + "\r\n")); } }
+        }
+        private const string AddToTopOfFilesKey = "add_to_top_of_files";
+        
+        public static bool UseSlashNLineEndings
+        {
+            get { return SettingsStore.GetBool(SlashNLineEndingsKey, false); }
+            set  { SettingsStore.SetBool(SlashNLineEndingsKey, value); }
+        }
+        private const string SlashNLineEndingsKey = "slash_n_line_endings";
+        
+        public static bool CopyNonCodeFilesInFolderConversion
+        {
+            get { return SettingsStore.GetBool(CopyNonCodeFilesKey, false); }
+            set  { SettingsStore.SetBool(CopyNonCodeFilesKey, value); }
+        }
+        private const string CopyNonCodeFilesKey = "copy_non_code_files_in_folder_conversion";
+        
+        public static string NoteMessage
+        {
+            get { return SettingsStore.GetString(NoteMessageKey, DefaultNoteMessage); }
+            set  { if (((value.Length > 0))) { SettingsStore.SetString(NoteMessageKey, value); } else { SettingsStore.SetString(NoteMessageKey, DefaultNoteMessage); } }
+        }
+        private const string NoteMessageKey = "note_message";
+        
+        public static string WarningMessage
+        {
+            get { return SettingsStore.GetString(WarningMessageKey, DefaultWarningMessage); }
+            set  { if (((value.Length > 0))) { SettingsStore.SetString(WarningMessageKey, value); } else { SettingsStore.SetString(WarningMessageKey, DefaultWarningMessage); } }
+        }
+        private const string WarningMessageKey = "warning_message";
+        
+        public static string TaskMessage
+        {
+            get { return SettingsStore.GetString(TaskMessageKey, DefaultTaskMessage); }
+            set  { if (((value.Length > 0))) { SettingsStore.SetString(TaskMessageKey, value); } else { SettingsStore.SetString(TaskMessageKey, DefaultTaskMessage); } }
+        }
+        private const string TaskMessageKey = "task_message";
+        
+        public static string OmitFromConversionTag
+        {
+            get { return SettingsStore.GetString(OmitFromConversionTagKey, ""); }
+            set  { var tags = value; tags = StringUtil.Normalize(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } SettingsStore.SetString(OmitFromConversionTagKey, tags); }
+        }
+        private const string OmitFromConversionTagKey = "omit_from_conversion_tag";
+        
+        public static string CopyUnconverted
+        {
+            get { return SettingsStore.GetString(CopyUnconvertedKey, ""); }
+            set  { var tags = value; tags = StringUtil.Normalize(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } SettingsStore.SetString(CopyUnconvertedKey, tags); }
+        }
+        private const string CopyUnconvertedKey = "copy_unconverted";
+        
+        public static int TabSize
+        {
+            get { return SettingsStore.GetInt(TabSizeKey, 4); }
+            set  { SettingsStore.SetInt(TabSizeKey, value); Indentation.SetTabSize(value); }
+        }
+        private const string TabSizeKey = "tab_size";
+        
+        public static bool LeadingWhiteSpaceTabs
+        {
+            get
+            {
+                if (App.IsPythonOutput)
+                    return SettingsStore.GetBool(LeadingWhiteSpaceTabsKey, false);
+                return SettingsStore.GetBool(LeadingWhiteSpaceTabsKey, true);
+            }
+            set  { SettingsStore.SetBool(LeadingWhiteSpaceTabsKey, value); }
+        }
+        private const string LeadingWhiteSpaceTabsKey = "leading_white_space_tabs";
+        
+        public static bool IsValidIdentifier(string name)
+        {
+            if (((name.Length == 0) || !IdentifierUtil.IsIdentifier(name)))
+            {
+                return false;
+            }
+            return true;
+        }
+        internal static string ApplyRenamingToken(string name, RenameKind kind = RenameKind.None)
+        {
+            string renamed;
+            if (RenamingTokenIsSuffix)
+            {
+                renamed = (name + RenamingToken);
+                if (StringUtil.StartsWithChar(renamed, '@'))
+                {
+                    renamed = renamed.Substring(1);
+                }
+            }
+            else if (StringUtil.StartsWithChar(name, '@'))
+            {
+                renamed = (RenamingToken + name.Substring(1));
+            }
+            else
+            {
+                renamed = (RenamingToken + name);
+            }
+            return renamed;
+        }
+        public static string RenamingToken
+        {
+            get { return SettingsStore.GetString(RenamingTokenKey, DefaultRenamingToken); }
+            set  { var token = value; if (((token.Length == 0))) { token = DefaultRenamingToken; } SettingsStore.SetString(RenamingTokenKey, token); }
+        }
+        private const string RenamingTokenKey = "renaming_token";
+        
+        private const string DefaultRenamingToken = "_Conflict";
+        
+        public static bool RenamingTokenIsSuffix
+        {
+            get { return SettingsStore.GetBool(RenamingSuffixKey, true); }
+            set  { SettingsStore.SetBool(RenamingSuffixKey, value); }
+        }
+        private const string RenamingSuffixKey = "renaming_suffix";
+        
+        public static string GetMethodRename(string originalName, string newName, bool rename)
+        {
+            if (rename)
+            {
+                if (((newName.Length > 0)))
+                {
+                    return ApplyRenamingToken(newName, RenameKind.Method);
+                }
+                return ApplyRenamingToken(originalName, RenameKind.Method);
+            }
+            if (((newName.Length > 0)))
+            {
+                return newName;
+            }
+            return "";
+        }
+        
+        public static string GetLocalRename(string originalName, string newName, bool rename)
+        {
+            if (rename)
+            {
+                if (((newName.Length > 0)))
+                {
+                    return ApplyRenamingToken(newName, RenameKind.Local);
+                }
+                return ApplyRenamingToken(originalName, RenameKind.Local);
+            }
+            if (((newName.Length > 0)))
+            {
+                return newName;
+            }
+            return "";
+        }
+        
+        public static string GetFieldRename(string originalName, string newName, bool rename)
+        {
+            if (rename)
+            {
+                if (((newName.Length > 0)))
+                {
+                    return ApplyRenamingToken(newName, RenameKind.Field);
+                }
+                return ApplyRenamingToken(originalName, RenameKind.Field);
+            }
+            if (((newName.Length > 0)))
+            {
+                return newName;
+            }
+            return "";
+        }
+        
+        public static bool BreakStringConcatenation
+        {
+            get { return SettingsStore.GetBool(BreakStringConcatenationKey, false); }
+            set  { SettingsStore.SetBool(BreakStringConcatenationKey, value); }
+        }
+        private const string BreakStringConcatenationKey = "break_string_concatenation";
+        
+        public static bool BreakStringConcatenationOperatorAtStart
+        {
+            get { return SettingsStore.GetBool(BreakStringConcatenationOperatorAtStartKey, true); }
+            set  { SettingsStore.SetBool(BreakStringConcatenationOperatorAtStartKey, value); }
+        }
+        private const string BreakStringConcatenationOperatorAtStartKey = "break_string_concatenation_with_operator_at_start";
+        
+        public static int BreakStringConcatenationMinimumLineLength
+        {
+            get { return SettingsStore.GetInt(BreakStringConcatenationMinimumLineLengthKey, 30); }
+            set  { SettingsStore.SetInt(BreakStringConcatenationMinimumLineLengthKey, value); }
+        }
+        private const string BreakStringConcatenationMinimumLineLengthKey = "break_string_concatenation_minimum_line_length";
+        
+        public static string PreviewStringConcatenation(bool breakConcatenation, bool operatorAtStart, int minimumLineLength)
+        {
+            string sample;
+            if (App.IsVbOutput)
+            {
+                sample = "test = \"literal1\" & \"literal2\" & \"literal3\" & \"literal4\" & \"literal5\"";
+            }
+            else if (App.IsPythonOutput)
+            {
+                sample = "test = \"literal1\" + \"literal2\" + \"literal3\" + \"literal4\" + \"literal5\"";
+            }
+            else
+            {
+                sample = "test = \"literal1\" + \"literal2\" + \"literal3\" + \"literal4\" + \"literal5\";";
+            }
+            List<string> lines = new List<string>() { sample };
+            var savedBreak = BreakStringConcatenation;
+            var savedOperatorAtStart = BreakStringConcatenationOperatorAtStart;
+            var savedMinimumLineLength = BreakStringConcatenationMinimumLineLength;
+            BreakStringConcatenation = breakConcatenation;
+            BreakStringConcatenationOperatorAtStart = operatorAtStart;
+            BreakStringConcatenationMinimumLineLength = minimumLineLength;
+            BreakLongLine(ref sample, lines, 0);
+            string result = sample;
+            for (int i = 1; (i < lines.Count); i += 1)
+            {
+                result += ("\r\n" + lines[i]);
+            }
+            BreakStringConcatenation = savedBreak;
+            BreakStringConcatenationOperatorAtStart = savedOperatorAtStart;
+            BreakStringConcatenationMinimumLineLength = savedMinimumLineLength;
+            return result;
+        }
+        public static bool BreakControlStructures
+        {
+            get { return SettingsStore.GetBool(BreakControlStructuresKey, false); }
+            set  { SettingsStore.SetBool(BreakControlStructuresKey, value); }
+        }
+        private const string BreakControlStructuresKey = "break_control_structures";
+        
+        public static bool BreakControlStructuresLogicalOpsAtStart
+        {
+            get { return SettingsStore.GetBool(BreakControlStructuresLogicalOpsAtStartKey, true); }
+            set  { SettingsStore.SetBool(BreakControlStructuresLogicalOpsAtStartKey, value); }
+        }
+        private const string BreakControlStructuresLogicalOpsAtStartKey = "break_control_structures_logical_ops_at_start";
+        
+        public static bool BreakControlStructuresFirstConditionOnNewLine
+        {
+            get { return SettingsStore.GetBool(BreakControlStructuresFirstConditionOnNewLineKey, false); }
+            set  { SettingsStore.SetBool(BreakControlStructuresFirstConditionOnNewLineKey, value); }
+        }
+        private const string BreakControlStructuresFirstConditionOnNewLineKey = "break_control_structures_first_condition_on_new_line";
+        
+        public static bool BreakControlStructuresClosingParenthesisOnNewLine
+        {
+            get { return SettingsStore.GetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, false); }
+            set  { SettingsStore.SetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, value); }
+        }
+        private const string BreakControlStructuresClosingParenthesisOnNewLineKey = "break_control_structures_closing_parenthesis_on_new_line";
+        
+        public static bool BreakControlStructuresIndentClosingParenthesis
+        {
+            get { return SettingsStore.GetBool(BreakControlStructuresIndentClosingParenthesisKey, true); }
+            set  { SettingsStore.SetBool(BreakControlStructuresIndentClosingParenthesisKey, value); }
+        }
+        private const string BreakControlStructuresIndentClosingParenthesisKey = "break_control_structures_indent_closing_parenthesis";
+        
+        public static int BreakControlStructuresMinimumConditions
+        {
+            get { return SettingsStore.GetInt(BreakControlStructuresMinimumConditionsKey, 2); }
+            set  { SettingsStore.SetInt(BreakControlStructuresMinimumConditionsKey, value); }
+        }
+        private const string BreakControlStructuresMinimumConditionsKey = "break_control_structures_minimum_conditions";
+        
+        public static int BreakControlStructuresMinimumLineLength
+        {
+            get { return SettingsStore.GetInt(BreakControlStructuresMinimumLineLengthKey, 20); }
+            set  { SettingsStore.SetInt(BreakControlStructuresMinimumLineLengthKey, value); }
+        }
+        private const string BreakControlStructuresMinimumLineLengthKey = "break_control_structures_minimum_line_length";
+        
+        public static bool BreakControlStructuresRequireBothConditions
+        {
+            get { return SettingsStore.GetBool(BreakControlStructuresRequireBothConditionsKey, true); }
+            set  { SettingsStore.SetBool(BreakControlStructuresRequireBothConditionsKey, value); }
+        }
+        private const string BreakControlStructuresRequireBothConditionsKey = "break_control_structures_require_both_conditions";
+        public static string PreviewVbControlStructure(bool breakControlStructures, bool logicalOpsAtStart, int minimumConditions, int minimumLineLength)
+        {
+            string sample = "If One AndAlso Two Then";
+            List<string> lines = new List<string>() { sample };
+            var savedBreak = BreakControlStructures;
+            var savedLogicalOpsAtStart = BreakControlStructuresLogicalOpsAtStart;
+            var savedMinimumConditions = BreakControlStructuresMinimumConditions;
+            var savedMinimumLineLength = BreakControlStructuresMinimumLineLength;
+            BreakControlStructures = breakControlStructures;
+            BreakControlStructuresLogicalOpsAtStart = logicalOpsAtStart;
+            BreakControlStructuresMinimumConditions = minimumConditions;
+            BreakControlStructuresMinimumLineLength = minimumLineLength;
+            BreakLongLine(ref sample, lines, 0);
+            string result = sample;
+            for (int i = 1; (i < lines.Count); i += 1)
+            {
+                result += ("\r\n" + lines[i]);
+            }
+            BreakControlStructures = savedBreak;
+            BreakControlStructuresLogicalOpsAtStart = savedLogicalOpsAtStart;
+            BreakControlStructuresMinimumConditions = savedMinimumConditions;
+            BreakControlStructuresMinimumLineLength = savedMinimumLineLength;
+            return result;
+        }
+        public static string PreviewPythonControlStructure(bool breakControlStructures, bool logicalOpsAtStart, bool firstConditionOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumConditions, int minimumLineLength)
+        {
+            string sample = "if condition1 and condition2:";
+            List<string> lines = new List<string>() { sample };
+            var savedBreak = BreakControlStructures;
+            var savedLogicalOpsAtStart = BreakControlStructuresLogicalOpsAtStart;
+            var savedFirstConditionOnNewLine = BreakControlStructuresFirstConditionOnNewLine;
+            var savedClosingParenthesisOnNewLine = BreakControlStructuresClosingParenthesisOnNewLine;
+            var savedIndentClosingParenthesis = BreakControlStructuresIndentClosingParenthesis;
+            var savedMinimumConditions = BreakControlStructuresMinimumConditions;
+            var savedMinimumLineLength = BreakControlStructuresMinimumLineLength;
+            BreakControlStructures = breakControlStructures;
+            BreakControlStructuresLogicalOpsAtStart = logicalOpsAtStart;
+            BreakControlStructuresFirstConditionOnNewLine = firstConditionOnNewLine;
+            BreakControlStructuresClosingParenthesisOnNewLine = closingParenthesisOnNewLine;
+            BreakControlStructuresIndentClosingParenthesis = indentClosingParenthesis;
+            BreakControlStructuresMinimumConditions = minimumConditions;
+            BreakControlStructuresMinimumLineLength = minimumLineLength;
+            BreakLongLine(ref sample, lines, 0);
+            string result = sample;
+            for (int i = 1; (i < lines.Count); i += 1)
+            {
+                result += ("\r\n" + lines[i]);
+            }
+            BreakControlStructures = savedBreak;
+            BreakControlStructuresLogicalOpsAtStart = savedLogicalOpsAtStart;
+            BreakControlStructuresFirstConditionOnNewLine = savedFirstConditionOnNewLine;
+            BreakControlStructuresClosingParenthesisOnNewLine = savedClosingParenthesisOnNewLine;
+            BreakControlStructuresIndentClosingParenthesis = savedIndentClosingParenthesis;
+            BreakControlStructuresMinimumConditions = savedMinimumConditions;
+            BreakControlStructuresMinimumLineLength = savedMinimumLineLength;
+            return result;
+        }
+        public static string PreviewBraceControlStructure(bool breakControlStructures, bool logicalOpsAtStart, bool firstConditionOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumConditions, int minimumLineLength)
+        {
+            string sample = "if (condition1 && condition2)";
+            List<string> lines = new List<string>() { sample };
+            var savedBreak = BreakControlStructures;
+            var savedLogicalOpsAtStart = BreakControlStructuresLogicalOpsAtStart;
+            var savedFirstConditionOnNewLine = BreakControlStructuresFirstConditionOnNewLine;
+            var savedClosingParenthesisOnNewLine = BreakControlStructuresClosingParenthesisOnNewLine;
+            var savedIndentClosingParenthesis = BreakControlStructuresIndentClosingParenthesis;
+            var savedMinimumConditions = BreakControlStructuresMinimumConditions;
+            var savedMinimumLineLength = BreakControlStructuresMinimumLineLength;
+            BreakControlStructures = breakControlStructures;
+            BreakControlStructuresLogicalOpsAtStart = logicalOpsAtStart;
+            BreakControlStructuresFirstConditionOnNewLine = firstConditionOnNewLine;
+            BreakControlStructuresClosingParenthesisOnNewLine = closingParenthesisOnNewLine;
+            BreakControlStructuresIndentClosingParenthesis = indentClosingParenthesis;
+            BreakControlStructuresMinimumConditions = minimumConditions;
+            BreakControlStructuresMinimumLineLength = minimumLineLength;
+            BreakLongLine(ref sample, lines, 0);
+            string result = sample;
+            for (int i = 1; (i < lines.Count); i += 1)
+            {
+                result += ("\r\n" + lines[i]);
+            }
+            BreakControlStructures = savedBreak;
+            BreakControlStructuresLogicalOpsAtStart = savedLogicalOpsAtStart;
+            BreakControlStructuresFirstConditionOnNewLine = savedFirstConditionOnNewLine;
+            BreakControlStructuresClosingParenthesisOnNewLine = savedClosingParenthesisOnNewLine;
+            BreakControlStructuresIndentClosingParenthesis = savedIndentClosingParenthesis;
+            BreakControlStructuresMinimumConditions = savedMinimumConditions;
+            BreakControlStructuresMinimumLineLength = savedMinimumLineLength;
+            return result;
+        }
+        public static bool BreakMethodDeclarationsOnParameters
+        {
+            get { return SettingsStore.GetBool(BreakMethodDeclarationsOnParametersKey, false); }
+            set  { SettingsStore.SetBool(BreakMethodDeclarationsOnParametersKey, value); }
+        }
+        private const string BreakMethodDeclarationsOnParametersKey = "break_method_declarations_on_parameters";
+        
+        public static bool BreakMethodDeclarationsFirstItemOnNewLine
+        {
+            get { return SettingsStore.GetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, false); }
+            set  { SettingsStore.SetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, value); }
+        }
+        private const string BreakMethodDeclarationsFirstItemOnNewLineKey = "break_method_declarations_first_item_on_new_line";
+        
+        public static bool BreakMethodDeclarationsClosingParenthesisOnNewLine
+        {
+            get { return SettingsStore.GetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, false); }
+            set  { SettingsStore.SetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, value); }
+        }
+        private const string BreakMethodDeclarationsClosingParenthesisOnNewLineKey = "break_method_declarations_closing_parenthesis_on_new_line";
+        
+        public static bool BreakMethodDeclarationsIndentClosingParenthesis
+        {
+            get { return SettingsStore.GetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, true); }
+            set  { SettingsStore.SetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, value); }
+        }
+        private const string BreakMethodDeclarationsIndentClosingParenthesisKey = "break_method_declarations_indent_closing_parenthesis";
+        
+        public static int BreakMethodDeclarationsMaximumCharactersPerLine
+        {
+            get
+            {
+                if (App.IsPythonOutput)
+                    return SettingsStore.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 20);
+                return SettingsStore.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 30);
+            }
+            set  { SettingsStore.SetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, value); }
+        }
+        private const string BreakMethodDeclarationsMaximumCharactersPerLineKey = "break_method_declarations_maximum_characters_per_line";
+        
+        public static int BreakMethodDeclarationsMinimumItems
+        {
+            get { return SettingsStore.GetInt(BreakMethodDeclarationsMinimumItemsKey, 2); }
+            set  { SettingsStore.SetInt(BreakMethodDeclarationsMinimumItemsKey, value); }
+        }
+        private const string BreakMethodDeclarationsMinimumItemsKey = "break_method_declarations_minimum_items";
+        public static string PreviewMethodDeclaration(bool breakOnParameters, bool firstItemOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumItems, int maximumCharactersPerLine)
+        {
+            string sample;
+            if (App.IsVbOutput)
+            {
+                sample = "Sub method(parameterOne As Foo, parameterTwo As Bar)";
+            }
+            else if (App.IsPythonOutput)
+            {
+                sample = "def method(parameterOne, parameterTwo):";
+            }
+            else
+            {
+                sample = "void method(Foo parameterOne, Bar parameterTwo)";
+            }
+            List<string> lines = new List<string>() { sample };
+            var savedBreak = BreakMethodDeclarationsOnParameters;
+            var savedFirstItemOnNewLine = BreakMethodDeclarationsFirstItemOnNewLine;
+            var savedClosingParenthesisOnNewLine = BreakMethodDeclarationsClosingParenthesisOnNewLine;
+            var savedIndentClosingParenthesis = BreakMethodDeclarationsIndentClosingParenthesis;
+            var savedMinimumItems = BreakMethodDeclarationsMinimumItems;
+            var savedMaximumCharactersPerLine = BreakMethodDeclarationsMaximumCharactersPerLine;
+            BreakMethodDeclarationsOnParameters = breakOnParameters;
+            BreakMethodDeclarationsFirstItemOnNewLine = firstItemOnNewLine;
+            BreakMethodDeclarationsClosingParenthesisOnNewLine = closingParenthesisOnNewLine;
+            BreakMethodDeclarationsIndentClosingParenthesis = indentClosingParenthesis;
+            BreakMethodDeclarationsMinimumItems = minimumItems;
+            BreakMethodDeclarationsMaximumCharactersPerLine = maximumCharactersPerLine;
+            BreakLongLine(ref sample, lines, 0);
+            string result = sample;
+            for (int i = 1; (i < lines.Count); i += 1)
+            {
+                result += ("\r\n" + lines[i]);
+            }
+            BreakMethodDeclarationsOnParameters = savedBreak;
+            BreakMethodDeclarationsFirstItemOnNewLine = savedFirstItemOnNewLine;
+            BreakMethodDeclarationsClosingParenthesisOnNewLine = savedClosingParenthesisOnNewLine;
+            BreakMethodDeclarationsIndentClosingParenthesis = savedIndentClosingParenthesis;
+            BreakMethodDeclarationsMinimumItems = savedMinimumItems;
+            BreakMethodDeclarationsMaximumCharactersPerLine = savedMaximumCharactersPerLine;
+            return result;
+        }
+        public static bool BreakMethodCallsOnArguments
+        {
+            get { return SettingsStore.GetBool(BreakMethodCallsOnArgumentsKey, false); }
+            set  { SettingsStore.SetBool(BreakMethodCallsOnArgumentsKey, value); }
+        }
+        private const string BreakMethodCallsOnArgumentsKey = "break_method_calls_on_arguments";
+        
+        public static bool BreakMethodCallsFirstItemOnNewLine
+        {
+            get { return SettingsStore.GetBool(BreakMethodCallsFirstItemOnNewLineKey, false); }
+            set  { SettingsStore.SetBool(BreakMethodCallsFirstItemOnNewLineKey, value); }
+        }
+        private const string BreakMethodCallsFirstItemOnNewLineKey = "break_method_calls_first_item_on_new_line";
+        
+        public static bool BreakMethodCallsClosingParenthesisOnNewLine
+        {
+            get { return SettingsStore.GetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, false); }
+            set  { SettingsStore.SetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, value); }
+        }
+        private const string BreakMethodCallsClosingParenthesisOnNewLineKey = "break_method_calls_closing_parenthesis_on_new_line";
+        
+        public static bool BreakMethodCallsIndentClosingParenthesis
+        {
+            get { return SettingsStore.GetBool(BreakMethodCallsIndentClosingParenthesisKey, true); }
+            set  { SettingsStore.SetBool(BreakMethodCallsIndentClosingParenthesisKey, value); }
+        }
+        private const string BreakMethodCallsIndentClosingParenthesisKey = "break_method_calls_indent_closing_parenthesis";
+        
+        public static int BreakMethodCallsMaximumCharactersPerLine
+        {
+            get { return SettingsStore.GetInt(BreakMethodCallsMaximumCharactersPerLineKey, 30); }
+            set  { SettingsStore.SetInt(BreakMethodCallsMaximumCharactersPerLineKey, value); }
+        }
+        private const string BreakMethodCallsMaximumCharactersPerLineKey = "break_method_calls_maximum_characters_per_line";
+        
+        public static int BreakMethodCallsMinimumItems
+        {
+            get { return SettingsStore.GetInt(BreakMethodCallsMinimumItemsKey, 2); }
+            set  { SettingsStore.SetInt(BreakMethodCallsMinimumItemsKey, value); }
+        }
+        private const string BreakMethodCallsMinimumItemsKey = "break_method_calls_minimum_items";
+        public static string PreviewMethodCall(bool breakOnArguments, bool firstItemOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumItems, int maximumCharactersPerLine)
+        {
+            string sample;
+            if (App.IsVbOutput || App.IsPythonOutput)
+            {
+                sample = "method(methodArgumentOne, methodArgumentTwo)";
+            }
+            else
+            {
+                sample = "method(methodArgumentOne, methodArgumentTwo);";
+            }
+            List<string> lines = new List<string>() { sample };
+            var savedBreak = BreakMethodCallsOnArguments;
+            var savedFirstItemOnNewLine = BreakMethodCallsFirstItemOnNewLine;
+            var savedClosingParenthesisOnNewLine = BreakMethodCallsClosingParenthesisOnNewLine;
+            var savedIndentClosingParenthesis = BreakMethodCallsIndentClosingParenthesis;
+            var savedMinimumItems = BreakMethodCallsMinimumItems;
+            var savedMaximumCharactersPerLine = BreakMethodCallsMaximumCharactersPerLine;
+            BreakMethodCallsOnArguments = breakOnArguments;
+            BreakMethodCallsFirstItemOnNewLine = firstItemOnNewLine;
+            BreakMethodCallsClosingParenthesisOnNewLine = closingParenthesisOnNewLine;
+            BreakMethodCallsIndentClosingParenthesis = indentClosingParenthesis;
+            BreakMethodCallsMinimumItems = minimumItems;
+            BreakMethodCallsMaximumCharactersPerLine = maximumCharactersPerLine;
+            BreakLongLine(ref sample, lines, 0);
+            string result = sample;
+            for (int i = 1; (i < lines.Count); i += 1)
+            {
+                result += ("\r\n" + lines[i]);
+            }
+            BreakMethodCallsOnArguments = savedBreak;
+            BreakMethodCallsFirstItemOnNewLine = savedFirstItemOnNewLine;
+            BreakMethodCallsClosingParenthesisOnNewLine = savedClosingParenthesisOnNewLine;
+            BreakMethodCallsIndentClosingParenthesis = savedIndentClosingParenthesis;
+            BreakMethodCallsMinimumItems = savedMinimumItems;
+            BreakMethodCallsMaximumCharactersPerLine = savedMaximumCharactersPerLine;
+            return result;
+        }
+        internal static void BreakLongLine(ref string line, List<string> lines, int lineIndex)
+        {
+            bool isPythonDefinition = (App.IsPythonOutput && StringUtil.StartsWithString(line.TrimStart(), "def "));
+            BreakControlStructureLine(ref line, lines, lineIndex);
+            BreakMethodDeclarationLine(ref line, lines, lineIndex, isPythonDefinition);
+            BreakMethodCallLine(ref line, lines, lineIndex, isPythonDefinition);
+            BreakStringConcatenationLine(ref line, lines, lineIndex);
+        }
+        private static void BreakControlStructureLine(ref string line, List<string> lines, int lineIndex)
+        {
+            int insertIndex = lineIndex;
+            if (BreakControlStructures)
+            {
+                bool isLongLine = (line.Length >= BreakControlStructuresMinimumLineLength);
+                if (((!BreakControlStructuresRequireBothConditions || isLongLine)))
+                {
+                    if ((line.Contains(VbKeywords.AndAlso) || line.Contains(VbKeywords.OrElse)))
+                    {
+                        bool isIfStatement = ((CodeText.StartsWithKeyword(line, 0, "If ", true, true) && StringUtil.EndsWithString(line, (" " + VbKeywords.Then))) || (CodeText.StartsWithKeyword(line, 0, "ElseIf ", true, true) && StringUtil.EndsWithString(line, (" " + VbKeywords.Then))));
+                        if (isIfStatement)
+                        {
+                            line = line.Substring(0, (line.Length - (" " + VbKeywords.Then).Length));
+                        }
+                        bool isDoWhile = (!isIfStatement && CodeText.StartsWithKeyword(line, 0, "Do While ", true, true));
+                        bool isLoopWhile = (!isIfStatement && !isDoWhile && CodeText.StartsWithKeyword(line, 0, "Loop While ", true, true));
+                        if ((isIfStatement || isDoWhile || isLoopWhile))
+                        {
+                            List<string> continuationLines = new List<string>();
+                            int previousPosition = 0;
+                            string previousOperator = "";
+                            int conditionCount = 1;
+                            string firstLine = "";
+                            string indent = CodeText.LeadingWhitespace(line);
+                            int position = 0;
+                            string foundOperator = "";
+                            while (true)
+                            {
+                                if (App.CancelRequested)
+                                    return;
+                                int andAlsoPosition = CodeText.IndexOfWord(line, VbKeywords.AndAlso, (position + 1), true);
+                                int orElsePosition = CodeText.IndexOfWord(line, VbKeywords.OrElse, (position + 1), true);
+                                if (((andAlsoPosition > -1) && ((((orElsePosition == -1)) || ((andAlsoPosition < orElsePosition))))))
+                                {
+                                    position = andAlsoPosition;
+                                    foundOperator = VbKeywords.AndAlso;
+                                }
+                                else if (((orElsePosition > -1) && ((((andAlsoPosition == -1)) || ((orElsePosition < andAlsoPosition))))))
+                                {
+                                    position = orElsePosition;
+                                    foundOperator = VbKeywords.OrElse;
+                                }
+                                else
+                                {
+                                    break;
+                                }
+                                if (Brackets.Depth(line, position) <= 0)
+                                {
+                                    conditionCount += 1;
+                                    if (conditionCount == 2)
+                                    {
+                                        if (BreakControlStructuresLogicalOpsAtStart)
+                                        {
+                                            firstLine = line.Substring(0, position).TrimEnd() + " _";
+                                        }
+                                        else
+                                        {
+                                            firstLine = line.Substring(0, (position + foundOperator.Length)) + (VbSettings.ImplicitLineContinuation ? "" : " _");
+                                        }
+                                    }
+                                    else if (BreakControlStructuresLogicalOpsAtStart)
+                                    {
+                                        continuationLines.Add(indent + Indentation.IndentString + line.Substring(previousPosition, position - previousPosition - 1).TrimEnd() + " _");
+                                    }
+                                    else
+                                    {
+                                        continuationLines.Add(indent + Indentation.IndentString + line.Substring((previousPosition + previousOperator.Length), (1 + position + foundOperator.Length) - (previousPosition + previousOperator.Length)).TrimStart().TrimEnd() + (VbSettings.ImplicitLineContinuation ? "" : " _"));
+                                    }
+                                    previousPosition = position;
+                                    previousOperator = foundOperator;
+                                }
+                            }
+                            if (((BreakControlStructuresRequireBothConditions && isLongLine && (conditionCount >= BreakControlStructuresMinimumConditions)) || (!BreakControlStructuresRequireBothConditions && ((isLongLine && (conditionCount > 1)) || (conditionCount >= BreakControlStructuresMinimumConditions)))))
+                            {
+                                foreach (string continuationLine in continuationLines)
+                                {
+                                    insertIndex += 1;
+                                    lines.Insert(insertIndex, continuationLine);
+                                }
+                                string lastLine;
+                                if (BreakControlStructuresLogicalOpsAtStart)
+                                {
+                                    lastLine = (indent + Indentation.IndentString + line.Substring(previousPosition));
+                                }
+                                else
+                                {
+                                    lastLine = (indent + Indentation.IndentString + line.Substring((previousPosition + foundOperator.Length)).TrimStart().TrimEnd());
+                                }
+                                if (isIfStatement)
+                                {
+                                    lastLine = (lastLine + " " + VbKeywords.Then);
+                                }
+                                line = firstLine;
+                                insertIndex += 1;
+                                lines.Insert(insertIndex, lastLine);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        private static void BreakMethodDeclarationLine(ref string line, List<string> lines, int lineIndex, bool isPythonDefinition)
+        {
+            if (((BreakMethodDeclarationsOnParameters && ((line.Length > BreakMethodDeclarationsMaximumCharactersPerLine)))))
+            {
+                int openPosition = -1;
+                while ((openPosition = CodeText.IndexOfChar(line, '(', (openPosition + 1))) > -1)
+                {
+                    if (App.CancelRequested)
+                        return;
+                    int insertIndex = lineIndex;
+                    int closePosition = Brackets.FindClosing(line, openPosition);
+                    if (closePosition > -1)
+                    {
+                        string parameterText = Brackets.Between(line, openPosition, closePosition);
+                        if (parameterText.Length > 0)
+                        {
+                            string[] parameters = CodeText.SplitTopLevel(parameterText, ',', false);
+                            if ((isPythonDefinition || (!App.IsPythonOutput && IsParameterDeclaration(parameters[0]))))
+                            {
+                                if (((parameters.Length > 1) && ((parameters.Length >= BreakMethodDeclarationsMinimumItems))))
+                                {
+                                    string indent = CodeText.LeadingWhitespace(line);
+                                    string remainder = line.Substring((closePosition + 1));
+                                    if (BreakMethodDeclarationsFirstItemOnNewLine)
+                                    {
+                                        line = line.Substring(0, (openPosition + 1));
+                                        string currentLine = "";
+                                        for (int i = 0; (i < parameters.Length); i += 1)
+                                        {
+                                            if (((currentLine.Length > 0)))
+                                            {
+                                                currentLine += ", ";
+                                            }
+                                            currentLine += parameters[i].Trim();
+                                            if ((((i + 1) >= parameters.Length) || (((currentLine + ", " + parameters[(i + 1)].Trim()).Length) > BreakMethodDeclarationsMaximumCharactersPerLine)))
+                                            {
+                                                insertIndex += 1;
+                                                if (((i == (parameters.Length - 1))))
+                                                {
+                                                    if (BreakMethodDeclarationsClosingParenthesisOnNewLine)
+                                                    {
+                                                        if (App.IsPythonOutput)
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + Indentation.IndentString + currentLine));
+                                                        }
+                                                        else
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine));
+                                                        }
+                                                        insertIndex += 1;
+                                                        if (BreakMethodDeclarationsIndentClosingParenthesis)
+                                                        {
+                                                            if (App.IsPythonOutput)
+                                                            {
+                                                                lines.Insert(insertIndex, (indent + Indentation.IndentString + Indentation.IndentString + ")" + remainder));
+                                                            }
+                                                            else
+                                                            {
+                                                                lines.Insert(insertIndex, (indent + Indentation.IndentString + ")" + remainder));
+                                                            }
+                                                        }
+                                                        else
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + ")" + remainder));
+                                                        }
+                                                    }
+                                                    else if (App.IsPythonOutput)
+                                                    {
+                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + Indentation.IndentString + currentLine + ")" + remainder));
+                                                    }
+                                                    else
+                                                    {
+                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ")" + remainder));
+                                                    }
+                                                }
+                                                else if (App.IsPythonOutput)
+                                                {
+                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + Indentation.IndentString + currentLine + ","));
+                                                }
+                                                else
+                                                {
+                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ","));
+                                                }
+                                                if (((i + 1) < parameters.Length))
+                                                {
+                                                    currentLine = "";
+                                                }
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        string alignment;
+                                        if (App.IsPythonOutput)
+                                        {
+                                            alignment = CodeText.Repeat(line.Substring(0, (openPosition + 1)).Length, " ");
+                                        }
+                                        else
+                                        {
+                                            alignment = "";
+                                        }
+                                        line = (line.Substring(0, (openPosition + 1)) + parameters[0].Trim() + ",");
+                                        string currentLine = "";
+                                        for (int i = 1; (i < parameters.Length); i += 1)
+                                        {
+                                            if (((currentLine.Length > 0)))
+                                            {
+                                                currentLine += ", ";
+                                            }
+                                            currentLine += parameters[i].Trim();
+                                            if ((((i + 1) >= parameters.Length) || (((currentLine + ", " + parameters[(i + 1)].Trim()).Length) > BreakMethodDeclarationsMaximumCharactersPerLine)))
+                                            {
+                                                insertIndex += 1;
+                                                if (((i == (parameters.Length - 1))))
+                                                {
+                                                    if (BreakMethodDeclarationsClosingParenthesisOnNewLine)
+                                                    {
+                                                        if (App.IsPythonOutput)
+                                                        {
+                                                            lines.Insert(insertIndex, (alignment + currentLine));
+                                                        }
+                                                        else
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine));
+                                                        }
+                                                        insertIndex += 1;
+                                                        if (BreakMethodDeclarationsIndentClosingParenthesis)
+                                                        {
+                                                            if (App.IsPythonOutput)
+                                                            {
+                                                                lines.Insert(insertIndex, (alignment + ")" + remainder));
+                                                            }
+                                                            else
+                                                            {
+                                                                lines.Insert(insertIndex, (indent + Indentation.IndentString + ")" + remainder));
+                                                            }
+                                                        }
+                                                        else
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + ")" + remainder));
+                                                        }
+                                                    }
+                                                    else if (App.IsPythonOutput)
+                                                    {
+                                                        lines.Insert(insertIndex, (alignment + currentLine + ")" + remainder));
+                                                    }
+                                                    else
+                                                    {
+                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ")" + remainder));
+                                                    }
+                                                }
+                                                else if (App.IsPythonOutput)
+                                                {
+                                                    lines.Insert(insertIndex, (alignment + currentLine + ","));
+                                                }
+                                                else
+                                                {
+                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ","));
+                                                }
+                                                if (((i + 1) < parameters.Length))
+                                                {
+                                                    currentLine = "";
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        private static void BreakMethodCallLine(ref string line, List<string> lines, int lineIndex, bool isPythonDefinition)
+        {
+            if (((BreakMethodCallsOnArguments && ((line.Length > BreakMethodCallsMaximumCharactersPerLine)))))
+            {
+                int openPosition = -1;
+                while ((openPosition = CodeText.IndexOfChar(line, '(', (openPosition + 1))) > -1)
+                {
+                    if (App.CancelRequested)
+                        return;
+                    int insertIndex = lineIndex;
+                    int closePosition = Brackets.FindClosing(line, openPosition);
+                    if (closePosition > -1)
+                    {
+                        string argumentText = Brackets.Between(line, openPosition, closePosition);
+                        if (argumentText.Length > 0)
+                        {
+                            string[] arguments = CodeText.SplitTopLevel(argumentText, ',', false);
+                            if (((App.IsPythonOutput && !isPythonDefinition || !App.IsPythonOutput && !IsParameterDeclaration(arguments[0]))))
+                            {
+                                if (((arguments.Length > 1) && ((arguments.Length >= BreakMethodCallsMinimumItems))))
+                                {
+                                    string indent = CodeText.LeadingWhitespace(line);
+                                    string remainder = line.Substring((closePosition + 1));
+                                    if (BreakMethodCallsFirstItemOnNewLine)
+                                    {
+                                        line = line.Substring(0, (openPosition + 1));
+                                        string currentLine = "";
+                                        for (int i = 0; (i < arguments.Length); i += 1)
+                                        {
+                                            if (((currentLine.Length > 0)))
+                                            {
+                                                currentLine += ", ";
+                                            }
+                                            currentLine += arguments[i].Trim();
+                                            if ((((i + 1) >= arguments.Length) || (((currentLine + ", " + arguments[(i + 1)].Trim()).Length) > BreakMethodCallsMaximumCharactersPerLine)))
+                                            {
+                                                insertIndex += 1;
+                                                if (((i == (arguments.Length - 1))))
+                                                {
+                                                    if (BreakMethodCallsClosingParenthesisOnNewLine)
+                                                    {
+                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine));
+                                                        insertIndex += 1;
+                                                        if (BreakMethodCallsIndentClosingParenthesis)
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + ")" + remainder));
+                                                        }
+                                                        else
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + ")" + remainder));
+                                                        }
+                                                    }
+                                                    else
+                                                    {
+                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ")" + remainder));
+                                                    }
+                                                }
+                                                else
+                                                {
+                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ","));
+                                                }
+                                                if (((i + 1) < arguments.Length))
+                                                {
+                                                    currentLine = "";
+                                                }
+                                            }
+                                        }
+                                    }
+                                    else
+                                    {
+                                        line = (line.Substring(0, (openPosition + 1)) + arguments[0].Trim() + ",");
+                                        string currentLine = "";
+                                        for (int i = 1; (i < arguments.Length); i += 1)
+                                        {
+                                            if (((currentLine.Length > 0)))
+                                            {
+                                                currentLine += ", ";
+                                            }
+                                            currentLine += arguments[i].Trim();
+                                            if ((((i + 1) >= arguments.Length) || (((currentLine + ", " + arguments[(i + 1)].Trim()).Length) > BreakMethodCallsMaximumCharactersPerLine)))
+                                            {
+                                                insertIndex += 1;
+                                                if (((i == (arguments.Length - 1))))
+                                                {
+                                                    if (BreakMethodCallsClosingParenthesisOnNewLine)
+                                                    {
+                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine));
+                                                        insertIndex += 1;
+                                                        if (BreakMethodCallsIndentClosingParenthesis)
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + ")" + remainder));
+                                                        }
+                                                        else
+                                                        {
+                                                            lines.Insert(insertIndex, (indent + ")" + remainder));
+                                                        }
+                                                    }
+                                                    else
+                                                    {
+                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ")" + remainder));
+                                                    }
+                                                }
+                                                else
+                                                {
+                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ","));
+                                                }
+                                                if (((i + 1) < arguments.Length))
+                                                {
+                                                    currentLine = "";
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        private static void BreakStringConcatenationLine(ref string line, List<string> lines, int lineIndex)
+        {
+            if (((BreakStringConcatenation && ((line.Length >= BreakStringConcatenationMinimumLineLength)))))
+            {
+                int ampersandPosition = 0;
+                while ((ampersandPosition = CodeText.IndexOfChar(line, '&', (ampersandPosition + 1))) > 0)
+                {
+                    if (App.CancelRequested)
+                        return;
+                    if (((ampersandPosition + 1) >= line.Length))
+                    {
+                        break;
+                    }
+                    if (((CodeText.NextNonSpaceChar(line, (ampersandPosition + 1)) == '"') && ((CodeText.PreviousNonSpaceChar(line, (ampersandPosition - 1)) == '"'))))
+                    {
+                        string rest;
+                        if (BreakStringConcatenationOperatorAtStart)
+                        {
+                            rest = line.Substring(ampersandPosition);
+                            line = line.Substring(0, ampersandPosition).TrimEnd();
+                            line += " _";
+                        }
+                        else
+                        {
+                            rest = line.Substring((ampersandPosition + 1)).TrimStart();
+                            line = line.Substring(0, (ampersandPosition + 1));
+                        }
+                        string indent = CodeText.LeadingWhitespace(line);
+                        line = (line + "\r\n" + CodeText.CleanLine((indent + Indentation.IndentString + rest)));
+                        ampersandPosition = line.IndexOf('&', ampersandPosition);
+                    }
+                }
+            }
+        }
+        private static bool IsParameterDeclaration(string text)
+        {
+            if (App.IsVbOutput)
+            {
+                return ((StringUtil.IndexOfIgnoreCase(text, " As ") > -1));
+            }
+            string lastIdentifier = IdentifierUtil.GetLastIdentifier(text, -1);
+            if (lastIdentifier.Length > 0 && lastIdentifier.Length < text.Length && lastIdentifier == IdentifierUtil.GetLastWord(text, -1))
+            {
+                int position = StringUtil.IndexOfWord(text, lastIdentifier);
+                string typeText = text.Substring(0, position).TrimEnd();
+                if (App.IsCppOutput)
+                {
+                    typeText = typeText.TrimEnd(new char[] { '*', '&', ' ' });
+                }
+                if (StringUtil.EndsWithChar(typeText, ']'))
+                {
+                    int openPosition = Brackets.FindOpeningSquare(typeText, (typeText.Length - 1));
+                    if (openPosition > 0)
+                    {
+                        typeText = typeText.Substring(0, openPosition).TrimEnd();
+                    }
+                }
+                if (StringUtil.EndsWithChar(typeText, '>'))
+                {
+                    int openPosition = Brackets.FindOpeningAngle(typeText, (typeText.Length - 1));
+                    if (openPosition > 0)
+                    {
+                        typeText = typeText.Substring(0, openPosition).TrimEnd();
+                    }
+                }
+                return IdentifierUtil.IsIdentifier(typeText);
+            }
+            return false;
+        }
+        private static readonly string DefaultNoteMessage = (string.Concat(App.ProductName.ToUpper(), " NOTE: "));
+        private static readonly string DefaultWarningMessage = (string.Concat(App.ProductName.ToUpper(), " WARNING: "));
+        private static readonly string DefaultTaskMessage = (string.Concat(App.ProductName.ToUpper(), " TASK: "));
+    }
+}

@@ -1,0 +1,1224 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+
+internal sealed partial class MainPass
+{
+	public static string Execute(string code, bool isNested, bool trackIndent, bool startInCodeBlock, string fileName)
+	{
+		int TickCount = Environment.TickCount;
+		StringBuilder Converted = new StringBuilder();
+		MainPass cvm;
+		if (isNested && Shared != null)
+		{
+			cvm = Shared;
+		}
+		else
+		{
+			cvm = new MainPass();
+			cvm.InCodeBlock = startInCodeBlock;
+		}
+		Stack<MainPass> CVMs = new Stack<MainPass>();
+		Stack<ScopeTracker> Visiting = new Stack<ScopeTracker>();
+
+		List<string> Lines = new List<string>(LineUtils.SplitLines(code));
+		CSharpCommentStateMachine CommentTracker = new CSharpCommentStateMachine();
+
+		bool TrackVariables;
+		int line;
+
+		if (!isNested) // not reusing it.
+		{
+			ScopeTracker.Instance.Reset(false, fileName);
+			cvm.KeepGetItem = CustomRules.Instance.KeepGetItem;
+			ConversionState.Initialize();
+			ConversionState.ClearTypes();
+			ConversionState.LoadDefaults();
+			if (ProjectSettings.Instance.RulesLoaded)
+			{
+				foreach (ReplacementRule rule in ReplacementRules.Rules)
+				{
+					string pattern = rule.Pattern;
+					HandleComments.Preprocess(ref pattern, cvm.Replacements, cvm.PreReplacements, out _, out _, out _);
+				}
+			}
+			else
+			{
+				ReplacementRules.Load(Lines);
+			}
+		}
+
+		TrackVariables = Timing.Enabled;
+
+		line = -1;
+		while (line < Lines.Count - 1)
+		{
+			if (App.Cancelled)
+			{
+				return "";
+			}
+			if (!isNested)
+			{
+				Notes.UpdateProgress();
+			}
+
+			string TagPlusParams = "";
+			bool inUncheckedRange = false;
+			bool hasAttributes = false;
+			string attributeLines = "";
+			string attributeComment = "";
+			string attribute = "";
+			bool inExtension = false;
+			string constraint = "";
+			bool isClassLevel = false;
+			string partialMethodText = "";
+			string declareText = "";
+			bool processed = false;
+			bool isDeclaration = false;
+			bool isExpandableProp = false;
+			bool changedToEndIf = false;
+
+			try
+			{
+				line++;
+				int originalLine = line;
+				string theLine = Lines[line].TrimEnd('\r');
+
+				if (theLine == "ignore")
+				{
+					continue;
+				}
+
+				if (!isNested)
+				{
+					CurrentLine.Original = theLine;
+				}
+
+				// Returns false when the line produces no output of its own.
+				bool ConvertLine()
+				{
+					if (LineUtils.StartsWith(theLine, 0, "Dim ", true, true))
+					{
+						return true;
+					}
+
+					HandleComments.Normalize(ref theLine);
+
+					if (TrackVariables)
+					{
+						Timing.TrackLine(theLine, "MainPass.Execute", fileName, isNested);
+					}
+
+					if (!isNested | trackIndent)
+					{
+						LineUtils.CurrentIndent = LineUtils.GetIndent(theLine);
+					}
+
+					if (!CurrentLine.IsSnippet && Options.Current.UseRootNamespace && ProjectSettings.Instance.RootNamespace.Length > 0)
+					{
+						if (cvm.RemoveNamespaceIndent)
+						{
+							if (ScopeTracker.Instance.CurrentNamespace == ProjectSettings.Instance.RootNamespace
+							    && CodeText.StartsWith(theLine, Indentation.Unit))
+							{
+								theLine = theLine.Substring(Indentation.Unit.Length);
+							}
+						}
+						else if (theLine.Length > 0 && cvm.AddNamespace && !LineUtils.StartsWith(theLine, 0, "namespace ", true, true))
+						{
+							theLine = Indentation.Unit + theLine;
+						}
+					}
+
+					cvm.PendingLines.Clear();
+
+					if (LineUtils.StartsWith(theLine, 0, Comments.Marker, true, true))
+					{
+						return true;
+					}
+
+					if (theLine.IndexOf('#') > -1 && LineUtils.StartsWith(theLine, 0, '#', true))
+					{
+						CommentTracker.Track(theLine);
+						if (LineUtils.StartsWith(theLine, 0, "#Region", true, true) || LineUtils.StartsWith(theLine, 0, "#End Region", true, true))
+						{
+							if (cvm.InCodeBlock)
+							{
+								theLine = Comments.CommentOut(theLine);
+							}
+						}
+						else
+						{
+							ConvertPreprocessorDirective(ref theLine);
+						}
+
+						Indentation.ProcessDirective(theLine.TrimStart(), Lines, line, CVMs, ref cvm, Visiting);
+						return true;
+					}
+
+					if (theLine.Trim().Length == 0)
+					{
+						return true;
+					}
+
+					if (theLine.IndexOf('(') > -1 && CodeText.StartsWith(CodeText.RemoveWhitespace(theLine), "fixed("))
+					{
+						cvm.InCodeBlock = true;
+						cvm.Blocks.Push(new CVMStackContainer(BlockKind.FixedBlock, LineUtils.GetIndent(theLine), null));
+						Notes.Add(WarningType.FixedBlock);
+						theLine = Comments.CommentOut(theLine);
+						return true;
+					}
+
+					if (LineUtils.StartsWith(theLine, 0, "extern alias", true, true))
+					{
+						Notes.Add(WarningType.ExternAlias);
+						return true;
+					}
+
+					Comments.SplitTrailingComment(ref theLine, out TagPlusParams);
+
+					ConversionState.ResetLine();
+
+					if (Options.Current.JoinContinuedLines)
+					{
+						Options.Current.JoinLines(theLine, Lines, line, ref originalLine);
+					}
+
+					ConvertTuplesStructureToArray(ref theLine);
+					ConversionHelpers.ApplyReplacements(ref theLine, cvm.PreReplacements);
+					ConversionHelpers.ApplyReplacements(ref theLine, cvm.Replacements);
+					ConversionHelpers.JoinContinuation(ref theLine, Lines, line, ref TagPlusParams);
+
+					Interpolation.Convert(ref theLine);
+
+					PatternMatching.Prepare(ref theLine, Lines, line, ref originalLine, cvm, Converted);
+
+					ConditionConverter.Prepare(ref theLine, out _);
+
+					if (theLine.IndexOf('[') > -1 && LineUtils.StartsWith(theLine, 0, '[', true))
+					{
+						ConvertAttributes(ref theLine, Lines, line, out hasAttributes, out attributeLines, out attribute, out bool doneStructToArray, out attributeComment);
+
+						if (doneStructToArray)
+						{
+							return true;
+						}
+					}
+
+					if (!isNested)
+					{
+						CurrentLine.Text = theLine;
+					}
+
+					ConversionHelpers.PrepareLine(ref theLine);
+
+					ProcessDotNetApiLines(ref theLine, cvm, out bool handledMethod, out bool noReplacementCSharpCode, isNested, Converted, Lines, line, ref originalLine, ref TagPlusParams,
+						ref changedToEndIf, CommentTracker);
+
+					if (noReplacementCSharpCode)
+					{
+						return false;
+					}
+
+					if (handledMethod)
+					{
+						return true;
+					}
+
+					bool isSub = false;
+					bool isFunction = false;
+					if (cvm.InEnumBlock)
+					{
+						ConvertEnumMember(theLine, Converted, ref TagPlusParams, hasAttributes, attributeLines, out bool enumHandled);
+
+						if (enumHandled)
+						{
+							return false;
+						}
+					}
+					else if (ScopeTracker.Instance.CurrentTypeKind == TypeKind.InterfaceType)
+					{
+						theLine = theLine.TrimEnd(';', ' ');
+						if (theLine.Length == 0)
+						{
+							return true;
+						}
+						StatementType ACVMSC = StatementClassifier.Classify(theLine, BlockBraces.HasBody(theLine, Lines, line), "", out _);
+						if (ACVMSC == StatementType.FieldDeclaration)
+						{
+							theLine = Comments.CommentOut(theLine);
+							Notes.Add(WarningType.NoEquivalentToInterfaceFields);
+							return true;
+						}
+						if (ACVMSC == StatementType.MethodHeader)
+						{
+							BlockBraces.CommentOutBlock(ref theLine, Lines, line);
+							if (LineUtils.IndexOfWord(theLine, CSharpKeywords.Static, 0, true) > -1)
+							{
+								Notes.Add(WarningType.NoEquivalentToInterfaceStaticMethods);
+							}
+							else if (LineUtils.IndexOfWord(theLine, CSharpKeywords.Private, 0, true) > -1)
+							{
+								Notes.Add(WarningType.NoEquivalentToInterfacePrivateMethods);
+							}
+							else
+							{
+								Notes.Add(WarningType.NoEquivalentToInterfaceDefaultMethods);
+							}
+							return true;
+						}
+						if (StatementClassifier.ShouldCommentOut(theLine))
+						{
+							theLine = Comments.CommentOut(theLine);
+							return true;
+						}
+						if (ACVMSC == StatementType.EventDeclaration)
+						{
+							ConvertEventDeclaration(ref theLine, cvm, true, false, Lines, line);
+							ConversionHelpers.ApplyFinalReplacements(ref theLine, cvm.Replacements);
+							FinalReplacements.Apply(ref theLine);
+							return true;
+						}
+						if (!StatementClassifier.IsBlockHeader(ACVMSC))
+						{
+							if (StatementClassifier.IsInterfaceNestedType(theLine))
+							{
+								Notes.Add(WarningType.InterfaceNestedTypes);
+								theLine = Comments.CommentOut(theLine);
+								return true;
+							}
+
+							ScopeTracker.Instance.PushMember(LineUtils.GetFullStatement(Lines, line));
+
+							ConversionHelpers.ConvertAbstract(ref theLine, out bool isAbstract);
+							if (isAbstract)
+							{
+								return true;
+							}
+
+							MethodConverter.ConvertHeader(ref theLine, Lines, line, Converted, out _, "", false, ACVMSC == StatementType.AutomaticProperty, true, out _, attribute, null, "", 0, out _, false, null, out _, out inExtension, false, null, out _, out _);
+
+							ScopeTracker.Instance.PopMember();
+							attribute = "";
+							if (ACVMSC == StatementType.AutomaticProperty)
+							{
+								isFunction = true;
+							}
+							else
+							{
+								isSub = true;
+							}
+						}
+					}
+
+					bool endsWithSemicolon;
+					if (isSub | isFunction)
+					{
+						endsWithSemicolon = false;
+					}
+					else
+					{
+						endsWithSemicolon = CodeText.EndsWith(theLine, ';');
+						if (endsWithSemicolon)
+						{
+							theLine = theLine.TrimEnd(';', ' ');
+						}
+						if (theLine.Trim().Length == 0)
+						{
+							return true;
+						}
+					}
+
+					StatementType CSharpStatement;
+					if (cvm.InCodeBlock)
+					{
+						CSharpStatement = StatementType.Other;
+					}
+					else if (isSub)
+					{
+						CSharpStatement = StatementType.MethodHeader;
+					}
+					else if (isFunction)
+					{
+						CSharpStatement = StatementType.AutomaticProperty;
+					}
+					else
+					{
+						bool hasBody = BlockBraces.HasBody(theLine, Lines, line);
+						CSharpStatement = StatementClassifier.Classify(theLine, hasBody, ScopeTracker.Instance.GetCurrentMember(), out bool isShared);
+
+						switch (CSharpStatement)
+						{
+							case StatementType.PartialMethodDefinition:
+								ProccessPartialMethodDefinition(ref theLine, Lines, line, Converted, ref attribute, out inExtension, out partialMethodText, out bool partialDone);
+
+								if (partialDone)
+								{
+									return true;
+								}
+
+								break;
+							case StatementType.AbstractMethodHeader:
+								ProccessAbstractAndInterfaceMethodHeader(ref theLine, Lines, line, Converted, ref attribute, out inExtension, out bool abstractDone);
+
+								if (abstractDone)
+								{
+									return true;
+								}
+
+								break;
+							case StatementType.AutomaticProperty:
+								DoAutomaticAndExpandaleProperty(ref theLine, cvm, Converted, Lines, line, hasAttributes, attributeLines, ref attribute, out inExtension, out bool propertyHandled, out bool propertyDone, CommentTracker);
+
+								if (propertyDone)
+								{
+									return true;
+								}
+
+								if (propertyHandled)
+								{
+									Notes.AppendPending(Converted);
+									return false;
+								}
+
+								break;
+							case StatementType.APIDeclaration:
+								DoAPIDeclaration(ref theLine, Lines, line, Converted, attributeComment, ref hasAttributes, ref attributeLines, ref attribute, out inExtension, out declareText, out bool declareDone);
+
+								if (declareDone)
+								{
+									return true;
+								}
+
+								break;
+							case StatementType.DelegateDeclaration:
+								InsertTypeSeparator(ref theLine, cvm, Converted);
+								ProcessDelegateDeclaration(ref theLine, cvm, Lines, line, Converted, ref attribute, out inExtension, out bool delegateDone);
+
+								if (delegateDone)
+								{
+									return true;
+								}
+
+								break;
+							case StatementType.MethodHeader:
+								ProcessMethods(ref theLine, cvm, hasBody, Converted, Lines, line, out inExtension, ref hasAttributes, ref attributeLines, ref attribute, out bool methodSkipped, out bool methodDone);
+
+								if (methodSkipped)
+								{
+									return false;
+								}
+								else if (methodDone)
+								{
+									return true;
+								}
+
+								break;
+							case StatementType.ClassHeader:
+								InsertTypeSeparator(ref theLine, cvm, Converted);
+								ProcessClass(ref theLine, cvm, Lines, line, ref constraint, ref isClassLevel, out bool classDone);
+
+								if (classDone)
+								{
+									return true;
+								}
+
+								break;
+							case StatementType.StructureHeader:
+								InsertTypeSeparator(ref theLine, cvm, Converted);
+								ProcessStructure(ref theLine, cvm, Lines, line, ref constraint, out bool doConvertStructToTuple);
+
+								if (doConvertStructToTuple)
+								{
+									return true;
+								}
+
+								break;
+							case StatementType.InterfaceHeader:
+								InsertTypeSeparator(ref theLine, cvm, Converted);
+								ProcessInterface(ref theLine, cvm, Lines, line, ref constraint, out bool interfaceDone);
+
+								if (interfaceDone)
+								{
+									return true;
+								}
+								break;
+							case StatementType.RecordHeader:
+								Notes.Add(WarningType.RecordsNotConverted);
+								if (hasBody)
+								{
+									BlockBraces.CommentOutBlock(ref theLine, Lines, line);
+								}
+								else
+								{
+									theLine = Comments.CommentOut(theLine);
+								}
+								return true;
+							case StatementType.EnumHeader:
+								InsertTypeSeparator(ref theLine, cvm, Converted);
+								cvm.InEnumBody = true;
+								cvm.InEnumBlock = true;
+								EnumConverter.ConvertHeader(ref theLine);
+								cvm.Blocks.Push(new CVMStackContainer(BlockKind.EnumBlock, LineUtils.GetIndent(theLine), null));
+								break;
+							case StatementType.EventDeclaration:
+								ConversionHelpers.ConvertEventAccessors(ref theLine, Lines, line);
+								if (CodeText.EndsWith(theLine, ';'))
+								{
+									theLine = theLine.TrimEnd(';');
+								}
+
+								if (StatementClassifier.ShouldCommentOut(theLine))
+								{
+									theLine = Comments.CommentOut(theLine);
+									return true;
+								}
+
+								ConvertEventDeclaration(ref theLine, cvm, false, false, Lines, line);
+
+								RegisterIdentifiers(theLine);
+								isDeclaration = true;
+
+								if (hasAttributes && attributeLines.Contains("NonSerialized"))
+								{
+									Notes.AddComment(Converted, WarningType.NonSerializedAttributeOnEvents);
+									Converted.Append("\r\n" + Comments.CommentOut(LineUtils.GetIndent(theLine) + attributeComment));
+									hasAttributes = false;
+									attributeLines = "";
+								}
+
+								break;
+							case StatementType.CustomEventHeader:
+
+								if (StatementClassifier.ShouldCommentOut(theLine))
+								{
+									BlockBraces.CommentOutBlock(ref theLine, Lines, line);
+									return true;
+								}
+
+								cvm.InCodeBlock = true;
+								cvm.AccessorCount = 0;
+								cvm.SwitchCaseCount = 0;
+
+								ConvertEventDeclaration(ref theLine, cvm, false, true, Lines, line);
+
+								cvm.Blocks.Push(new CVMStackContainer(BlockKind.CustomEventBlock, LineUtils.GetIndent(theLine), null));
+
+								break;
+							case StatementType.FieldDeclaration:
+
+								if (StatementClassifier.ShouldCommentOut(theLine))
+								{
+									theLine = Comments.CommentOut(theLine);
+									return true;
+								}
+
+								if (LineUtils.IndexOfWord(theLine, "fixed", 0, true) > -1 && CodeText.EndsWith(theLine.TrimEnd(';', ' '), ']'))
+								{
+									Notes.Add(WarningType.FixedSizeBuffers);
+									return true;
+								}
+
+								ConversionHelpers.ConvertChecked(ref theLine, out inUncheckedRange);
+
+								if (isShared)
+								{
+									FieldConverter.ConvertDeclaration(ref theLine, true);
+								}
+								else
+								{
+									FieldConverter.ConvertField(ref theLine, false);
+								}
+
+								isDeclaration = true;
+
+								break;
+							case StatementType.UsingDirective:
+								ConvertUsing(ref theLine, cvm, Converted, out bool usingHandled);
+
+								if (usingHandled == false)
+								{
+									return true;
+								}
+
+								return false;
+							case StatementType.NamespaceStatement:
+								ConvertNamespaceStatement(ref theLine, cvm, Converted, out bool namespaceHandled);
+
+								if (namespaceHandled == false)
+								{
+									return true;
+								}
+
+								return false;
+						}
+					}
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
+					{
+						ConvertTypeReferences(ref theLine, cvm);
+					}
+
+					if (CSharpStatement == StatementType.Other)
+					{
+						ConversionHelpers.ConvertObjectInitializers(ref theLine);
+
+						if (LineUtils.IndexOfWord(theLine, "@with {", 0, true) > -1 || LineUtils.IndexOfWord(theLine, "@with{", 0, true) > -1)
+						{
+							Notes.Add(WarningType.WithExpressions);
+							theLine = theLine.Replace("@with", "with");
+
+							theLine = Comments.CommentOut(theLine);
+
+							return true;
+						}
+					}
+
+					bool doNothing = false;
+					isExpandableProp = CSharpStatement == StatementType.Other && Lookahead.IsLocalDeclaration(theLine, out doNothing);
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty)
+					{
+						ConversionHelpers.ConvertDeclarationPatterns(ref theLine);
+						PatternMatching.Convert(ref theLine, isExpandableProp, cvm);
+						ConversionHelpers.ConvertNullables(ref theLine);
+						if (CurrentLine.IsSnippet)
+						{
+							SnippetConverter.Register(theLine);
+						}
+					}
+
+					if (CSharpStatement == StatementType.Other)
+					{
+						cvm.InCodeBlock = true;
+
+						ConversionHelpers.ConvertChecked(ref theLine, out inUncheckedRange);
+
+						if (isExpandableProp)
+						{
+							if (doNothing)
+							{
+								FieldConverter.ConvertDeclaration(ref theLine, false);
+							}
+							else
+							{
+								FieldConverter.ConvertLocalDeclaration(ref theLine, cvm, Lines, ref originalLine);
+							}
+						}
+						else if (ConditionConverter.IsIf(theLine))
+						{
+							BlockBraces.RemoveOpeningBrace(Lines, line);
+							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.If + " (", VBKeywords.If + " ", false, true);
+							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.If + "(", VBKeywords.If + " ", false, true);
+
+							theLine = theLine.Remove(theLine.Length - 1, 1);
+							theLine = theLine + " " + VBKeywords.Then;
+							int ifPos = Lookahead.FindPreviousCodeLine(Lines, line - 1);
+							if (ifPos > -1 && LineUtils.StartsWith(Lines[ifPos], 0, "#Else", true, true))
+							{
+								cvm.Blocks.Push(new CVMStackContainer(BlockKind.IfBlock, LineUtils.GetIndent(theLine), null));
+							}
+							else
+							{
+								cvm.Blocks.Push(new CVMStackContainer(BlockKind.IfBlock, LineUtils.GetIndent(theLine), CommentTracker));
+							}
+						}
+						else if (ConditionConverter.IsElseIf(theLine))
+						{
+							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.ElseIf + " (", VBKeywords.ElseIf + " ", false, true);
+							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.ElseIf + "(", VBKeywords.ElseIf + " ", false, true);
+
+							theLine = theLine.Remove(theLine.Length - 1, 1);
+							theLine = theLine + " " + VBKeywords.Then;
+							int ifPos = Lookahead.FindPreviousCodeLine(Lines, line - 1);
+							if (ifPos > -1 && LineUtils.StartsWith(Lines[ifPos], 0, "#If ", true, true))
+							{
+								cvm.Blocks.Push(new CVMStackContainer(BlockKind.ElseIfBlock, LineUtils.GetIndent(theLine), null));
+							}
+							else
+							{
+								cvm.Blocks.Push(new CVMStackContainer(BlockKind.ElseIfBlock, LineUtils.GetIndent(theLine), CommentTracker));
+							}
+						}
+						else if (ConditionConverter.IsElse(theLine))
+						{
+							BlockBraces.RemoveOpeningBrace(Lines, line);
+							ConvertElse(ref theLine, cvm, Converted, Lines, line);
+						}
+						else if (StatementClassifier.IsForEach(theLine, out bool awaitForEach))
+						{
+							if (awaitForEach)
+							{
+								theLine = LineUtils.ReplaceAll(theLine, "await ", "", false, true);
+								Notes.Add(WarningType.NoEquivalentToAwaitForEach);
+							}
+
+							BlockBraces.RemoveOpeningBrace(Lines, line);
+							LoopConverter.ConvertForEach(ref theLine, cvm.Blocks.Count, out string GetKeyword, out string SetKeyword);
+
+							CVMStackContainer cvmsc = new CVMStackContainer(BlockKind.ForEachBlock, LineUtils.GetIndent(theLine), null);
+
+							cvmsc.SetLoopVariables(SetKeyword, GetKeyword);
+							cvm.Blocks.Push(cvmsc);
+							if (awaitForEach)
+							{
+								theLine = LineUtils.GetIndent(theLine) + "await " + theLine.TrimStart();
+							}
+						}
+						else if (ConditionConverter.IsWhile(theLine, out bool isWhileStart, out bool isDoWhileEnd))
+						{
+							if (isWhileStart)
+							{
+								if (endsWithSemicolon)
+								{
+									Lines.Insert(line + 1, LineUtils.GetIndent(theLine) + Indentation.Unit + ";");
+									endsWithSemicolon = false;
+								}
+
+								BlockBraces.RemoveOpeningBrace(Lines, line);
+								string rep = VBKeywords.While + " ";
+								theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.While + " (", rep, false, true);
+								theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.While + "(", rep, false, true);
+								theLine = theLine.Remove(theLine.Length - 1, 1);
+								CVMStackContainer cvmsc = new CVMStackContainer(BlockKind.WhileBlock, LineUtils.GetIndent(theLine), null);
+								cvm.Blocks.Push(cvmsc);
+							}
+							else if (isDoWhileEnd && cvm.Blocks.Count > 0)
+							{
+								CVMStackContainer MyCVMStackContainer = cvm.Blocks.Peek();
+								if (MyCVMStackContainer.Kind == BlockKind.DoWhileBlock)
+								{
+									changedToEndIf = true;
+									LoopConverter.ConvertDoWhileEnd(ref theLine, CodeText.StartsWith(CodeText.RemoveWhitespace(theLine.TrimStart()), "}while"), MyCVMStackContainer.Header, Converted);
+								}
+							}
+						}
+						else if (LineUtils.StartsWith(theLine, 0, VBKeywords.Return, true, true))
+						{
+							if (cvm.ReturnConverter != null)
+							{
+								int index = CodeText.IndexOfCode(theLine, VBKeywords.Return);
+								if (index > -1)
+								{
+									string exprssn = theLine.Substring(index + VBKeywords.Return.Length).TrimStart().TrimEnd(';', ' ');
+
+									bool removeParens = cvm.ReturnConverter.RemoveParentheses(ref exprssn);
+									if (removeParens)
+									{
+										theLine = LineUtils.GetIndent(theLine) + VBKeywords.Return + " " + exprssn;
+									}
+								}
+							}
+						}
+						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Catch, true, true))
+						{
+							ConvertCatch(ref theLine, cvm, Lines, line);
+							cvm.Blocks.Push(new CVMStackContainer(BlockKind.CatchBlock, LineUtils.GetIndent(theLine), null));
+						}
+						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Finally, true, true))
+						{
+							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.Finally, VBKeywords.Finally, false, true);
+						}
+						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Try, true, true))
+						{
+							ConvertTry(ref theLine, cvm, Lines, line, out bool tryHandled);
+
+							if (tryHandled)
+							{
+								return false;
+							}
+						}
+						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Switch, true, true))
+						{
+							int parenIndex = theLine.IndexOf('(');
+
+							if (LineUtils.SplitOutside(Parentheses.GetContents(theLine, parenIndex), ',', false).Length > 1)
+							{
+								Notes.Add(WarningType.SwitchOnTuplePattern);
+								theLine = Comments.CommentOut(CurrentLine.Text);
+								BlockBraces.CommentOutFollowingBlock(Lines, line);
+								return true;
+							}
+
+							ConvertSwitch(ref theLine);
+							cvm.Blocks.Push(new CVMStackContainer(BlockKind.SwitchBlock, LineUtils.GetIndent(theLine), null));
+
+							ConversionHelpers.CountCases(Lines, line, ref cvm.SwitchCaseCount);
+						}
+						else if (CodeText.RemoveWhitespace(theLine) == CSharpKeywords.Default + ":")
+						{
+							PrepareDefaultCase(Lines, line);
+							if (IsEmptyDefaultCase(Lines, line))
+							{
+								line -= 1;
+								return false;
+							}
+
+							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.Default, VBKeywords.CaseElse, false, true);
+							theLine = theLine.TrimEnd(':');
+							CustomRules.Instance.SetIndentLevel(cvm.Blocks.Count);
+						}
+						else if (LineUtils.StartsWith(theLine, 0, "yield", true, true))
+						{
+							theLine = LineUtils.ReplaceAll(theLine, "yield Return", VBKeywords.Yield, false, true);
+							theLine = LineUtils.ReplaceAll(theLine, "yield break", VBKeywords.Return, false, true);
+						}
+						else if (LineUtils.StartsWith(theLine, 0, "lock", true, true))
+						{
+							BlockBraces.RemoveOpeningBrace(Lines, line);
+							ConvertLock(ref theLine);
+							cvm.Blocks.Push(new CVMStackContainer(BlockKind.LockBlock, LineUtils.GetIndent(theLine), null));
+						}
+						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Using, true, true))
+						{
+							ConversionHelpers.ConvertUsingDeclaration(ref theLine, Lines, line);
+
+							bool noChange = false;
+							BlockBraces.RemoveOpeningBrace(Lines, line);
+							if (CodeText.RemoveWhitespace(theLine) == "using(Nothing)")
+							{
+								if (BlockBraces.HasBody(theLine, Lines, line))
+								{
+									int pos = Lookahead.FindNextCodeLine(Lines, line + 1, true);
+									int epos = BlockBraces.FindClosingBrace(Lines, pos);
+									if (epos > -1)
+									{
+										Lines[pos] = "ignore";
+										Lines[epos] = "ignore";
+									}
+								}
+								noChange = true;
+							}
+							else
+							{
+								ConvertUsingStatement(ref theLine, out string usingPrefix);
+
+								if (usingPrefix.Length > 0)
+								{
+									Converted.Append(usingPrefix);
+								}
+
+								CVMStackContainer MyCVMStackContainer = new CVMStackContainer(BlockKind.UsingBlock, LineUtils.GetIndent(theLine), null);
+								cvm.Blocks.Push(MyCVMStackContainer);
+							}
+
+							if (noChange)
+							{
+								return false;
+							}
+							else
+							{
+								return true;
+							}
+						}
+						else if (BlockBraces.HasBody(theLine, Lines, line) && StatementClassifier.IsMethodHeader(theLine, ""))
+						{
+							Notes.Add(WarningType.LocalFunction);
+							BlockBraces.CommentOutBlock(ref theLine, Lines, line);
+							processed = true;
+							return true;
+						}
+
+						if (StatementClassifier.IsBlockEnd(theLine))
+						{
+							return true;
+						}
+
+						ConvertMethodCalls(ref theLine, Lines, line, Converted, cvm, CommentTracker);
+
+						theLine = LineUtils.ReplaceAll(theLine, VBKeywords.Beep + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Beep + "(", true, true);
+						theLine = LineUtils.ReplaceAll(theLine, VBKeywords.Shell + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Shell + "(", true, true);
+						theLine = LineUtils.ReplaceAll(theLine, VBKeywords.Environ + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Environ + "(", true, true);
+
+						theLine = LineUtils.ReplaceAll(theLine, "Stop(", VBKeywords.Me + ".Stop(", true, true);
+
+						if (!cvm.KeepGetItem)
+						{
+							theLine = LineUtils.ReplaceKeyword(theLine, "get_Item", "Item", true, true);
+						}
+
+						ConvertMyObject(ref theLine);
+
+						ConvertCompoundAssignment(ref theLine);
+
+						int zeqpos = theLine.IndexOf('=');
+						if (zeqpos > -1)
+						{
+							string left = theLine.Substring(0, zeqpos).Trim();
+
+							if (Identifiers.IsIdentifier(left) && CustomRules.Instance.IsEvent(left))
+							{
+								theLine = theLine.Insert(zeqpos, "+");
+							}
+						}
+
+						if (EventHandlers.IsStatement(theLine, HandlerStatement.AddHandlerStatement, cvm.HandlesEvents, Converted))
+						{
+							EventHandlers.ConvertAddHandler(ref theLine, cvm, Converted, out bool handlerDone);
+
+							if (handlerDone)
+							{
+								return false;
+							}
+						}
+						else if (EventHandlers.IsStatement(theLine, HandlerStatement.RemoveHandlerStatement, false, Converted))
+						{
+							EventHandlers.ConvertRemoveHandler(ref theLine);
+						}
+
+						RegisterIdentifiers(theLine);
+						ConvertOperators(ref theLine);
+
+						// register the variable for later reference.
+						RegisterVariable(ref theLine, CSharpStatement);
+					}
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AbstractMethodHeader || CSharpStatement == StatementType.MethodHeader || CSharpStatement == StatementType.DelegateDeclaration)
+					{
+						ParameterConverter.Convert(ref theLine, isDeclaration || isExpandableProp);
+					}
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty)
+					{
+						ConvertLiterals(ref theLine);
+						StatementClassifier.Inspect(theLine);
+						ConvertNullChecks(ref theLine);
+
+						ConvertIndexers(ref theLine);
+					}
+
+					if (CSharpStatement == StatementType.Other)
+					{
+						ExpressionConverter.ConvertStatement(ref theLine);
+					}
+
+					ConvertKeywords(ref theLine);
+
+					if (LineUtils.IndexOfText(theLine, "Assembly.GetManifestResourceNames", 0, true) > -1)
+					{
+						Notes.Add(WarningType.DifferentFormatsForEmbeddedResourceNames);
+					}
+
+					if (LineUtils.IndexOfWord(theLine, "stackalloc", 0, true) > -1)
+					{
+						Notes.Add(WarningType.StackAlloc);
+					}
+
+					if (CSharpStatement == StatementType.Other)
+					{
+						QueryConverter.Instance.ConvertLocalStatement(ref theLine, isDeclaration || isExpandableProp, Lines, line);
+					}
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.EventDeclaration)
+					{
+						CustomRules.Instance.ApplyStatementRules(ref theLine, CSharpStatement, Lines, line);
+						if (theLine == "ignore")
+						{
+							if (cvm.Blocks.Count > 0 && cvm.Blocks.Peek().Kind == BlockKind.IfBlock)
+							{
+								cvm.Blocks.Pop();
+							}
+							return false;
+						}
+					}
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
+					{
+						ConvertTypeOf(ref theLine);
+
+						theLine = LineUtils.ReplaceAll(theLine, "GetType(", "Me.GetType(", true, true);
+
+						ConvertLambdas(ref theLine, Converted, Lines, line, cvm, CommentTracker);
+
+						ConvertStringConcatenation(ref theLine);
+
+						string Identifier = ScopeTracker.Instance.GetCurrentMember();
+						if (CodeText.IndexOfCode(theLine, "==") > -1 || CodeText.IndexOfCode(theLine, "!=") > -1)
+						{
+							ConvertComparisons(ref theLine, Identifier);
+						}
+
+						ConvertCharLiterals(ref theLine);
+
+						NullableConverter.ConvertNullConditional(ref theLine, Lines, line, false);
+
+						QueryConverter.Instance.ConvertQueries(ref theLine, Lines, line, Converted, cvm, CommentTracker);
+
+						QueryConverter.Instance.ConvertQueryVariables(ref theLine, isDeclaration || isExpandableProp, Identifier, Converted, Lines, line, cvm, CommentTracker);
+
+						QueryConverter.Instance.ConvertQueryIdentifiers(ref theLine, Identifier, isDeclaration || isExpandableProp);
+
+						ConvertIsOperator(ref theLine, Identifier);
+
+						NullableConverter.ConvertNullCoalescing(ref theLine, Identifier);
+					}
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
+					{
+						ConvertSetProperty(ref theLine, Converted, Lines, line, cvm, out bool setPropertyDone, CommentTracker);
+						if (setPropertyDone)
+						{
+							return false;
+						}
+					}
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.MethodHeader)
+					{
+						CustomRules.Instance.ApplyMethodRules(ref theLine, isDeclaration || isExpandableProp, cvm);
+					}
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
+					{
+						CustomRules.Instance.ApplyExpressionRules(ref theLine, isDeclaration || isExpandableProp, cvm);
+						CustomRules.Instance.ApplyMemberRules(ref theLine, isDeclaration || isExpandableProp, cvm);
+
+						if (CSharpStatement == StatementType.Other)
+						{
+							CustomRules.Instance.ApplyLocalRules(ref theLine, isExpandableProp, cvm);
+						}
+						CustomRules.Instance.ApplyLineRules(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
+						CustomRules.Instance.ApplyBlockRules(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
+						CustomRules.Instance.ApplyCallRules(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
+						CustomRules.Instance.ApplyTypeRules(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
+
+						QueryConverter.Instance.FinishQueries(ref theLine);
+
+						List<string> idents = null;
+						string theCopy = theLine;
+
+						ExtractIdentifiers(ref theLine, ref idents, isDeclaration);
+						if (idents != null)
+						{
+							ExpandIdentifiers(ref theLine, theCopy, idents, isExpandableProp, Lines, ref originalLine);
+
+							if (!isExpandableProp)
+							{
+								return false;
+							}
+						}
+					}
+
+					if (CSharpStatement != StatementType.Other)
+					{
+						if (ScopeTracker.Instance.IsModule || CurrentLine.IsSnippet && inExtension)
+						{
+							theLine = LineUtils.ReplaceAll(theLine, VBKeywords.Public + " ", "", false, true);
+						}
+					}
+
+					ConvertStatementEnd(ref theLine, CSharpStatement, Converted, Lines, ref originalLine, cvm, CommentTracker);
+
+					if (theLine == "ignore")
+					{
+						return false;
+					}
+
+					if (CSharpStatement != StatementType.MethodHeader)
+					{
+						ConvertGenerics(ref theLine);
+					}
+
+					theLine = theLine.Replace("ConverterTempAmpersand", "&");
+					ConvertEscapes(ref theLine);
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
+					{
+						ConvertArrayInitializers(ref theLine);
+					}
+
+					bool inUnchecked = inUncheckedRange || cvm.Blocks.Count > 0 && cvm.Blocks.Peek().Kind == BlockKind.UncheckedBlock;
+
+					ConvertOverflowChecks(ref theLine, inUnchecked);
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
+					{
+						ConvertIncrements(ref theLine);
+
+						ConversionHelpers.ConvertShifts(ref theLine);
+					}
+
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AbstractMethodHeader || CSharpStatement == StatementType.MethodHeader || CSharpStatement == StatementType.DelegateDeclaration)
+					{
+						ParameterConverter.Finish(ref theLine);
+					}
+
+					if (!isNested && CSharpStatement == StatementType.Other)
+					{
+						CustomRules.Instance.EndStatement();
+					}
+
+					if (CSharpStatement == StatementType.Other)
+					{
+						ConvertReferredVariables(ref theLine, Converted, Lines, line, cvm, CommentTracker);
+					}
+
+					if (LineUtils.IndexOfWord(theLine, UnderscorePlaceholder, 0, true) > -1)
+					{
+						CurrentLine.Text = LineUtils.ReplaceAll(CurrentLine.Text, UnderscorePlaceholder, "_", true, true);
+						theLine = LineUtils.ReplaceAll(theLine, UnderscorePlaceholder, "underscore", true, true);
+						if (CustomRules.Instance.IsKnownIdentifier(UnderscorePlaceholder) || CustomRules.Instance.IsKnownMember(UnderscorePlaceholder))
+						{
+							Notes.Add(WarningType.UnderscoreIdentifier);
+						}
+						else if (CSharpStatement == StatementType.Other)
+						{
+							Notes.Add(WarningType.UnderscoreDiscard);
+						}
+					}
+
+					TrimStatement(ref theLine);
+
+					if (Options.Current.SimplifyNames)
+					{
+						SimplifyNames(ref theLine);
+					}
+					if (Options.Current.RemoveThisQualifier)
+					{
+						RemoveThisQualifier(ref theLine);
+					}
+					if (Options.Current.UseShortCircuitOperators)
+					{
+						UseShortCircuitOperators(ref theLine);
+					}
+					if (Options.Current.UseTypeInference)
+					{
+						UseTypeInference(ref theLine);
+					}
+
+					ConversionHelpers.ApplyFinalReplacements(ref theLine, cvm.Replacements);
+					FinalReplacements.Apply(ref theLine);
+
+					return true;
+				}
+
+				if (!ConvertLine())
+				{
+					continue;
+				}
+
+				if (!isClassLevel && !ScopeTracker.Instance.TopLevelHandled)
+				{
+					if (ScopeTracker.Instance.NeedsMain && !ScopeTracker.Instance.IsModule)
+					{
+						string namespaceTab = ScopeTracker.Instance.NamespaceIndent + Indentation.Unit;
+						Converted.Append("\r\n\r\n" + namespaceTab + VBKeywords.Private + " " + VBKeywords.Sub + " " + VBKeywords.Main + "()\r\n" + namespaceTab + VBKeywords.EndSub);
+						if (line + 1 < Lines.Count && Lines[line + 1].Trim().Length > 0)
+						{
+							Converted.Append("\r\n");
+						}
+					}
+					ScopeTracker.Instance.MarkTopLevelHandled();
+				}
+
+				if (!isNested)
+				{
+					Notes.AppendPending(Converted);
+				}
+
+				if (hasAttributes)
+				{
+					if (processed)
+					{
+						Converted.Append("\r\n" + Comments.CommentOut(LineUtils.GetIndent(CurrentLine.Text) + attributeComment));
+					}
+					else
+					{
+						foreach (string param in SplitAttributes(attributeLines))
+						{
+							if (Options.Current.OmitLineContinuations)
+							{
+								Converted.Append("\r\n" + LineUtils.GetIndent(theLine) + param);
+							}
+							else
+							{
+								Converted.Append("\r\n" + LineUtils.GetIndent(theLine) + param + " _");
+							}
+						}
+					}
+				}
+
+				if (inExtension)
+				{
+					Converted.Append("\r\n" + LineUtils.GetIndent(theLine) + "<System.Runtime.CompilerServices.Extension> _");
+				}
+
+				if (!PatternMatching.TryAppend(ref theLine, Converted, cvm))
+				{
+					if (Converted.Length == 0)
+					{
+						Converted.Append(theLine);
+					}
+					else
+					{
+						Converted.Append("\r\n" + theLine);
+					}
+				}
+
+				if (TagPlusParams.Length > 0)
+				{
+					Converted.Append(" " + Comments.Marker + TagPlusParams);
+				}
+
+				if (declareText.Length > 0)
+				{
+					Converted.Append(declareText);
+				}
+				else if (partialMethodText.Length > 0)
+				{
+					Converted.Append(partialMethodText);
+				}
+
+				if (changedToEndIf && cvm.Blocks.Count > 0)
+				{
+					CloseBlocks(cvm, Lines, line, false, out _, out _, out _, out _, out _, out _, out _, out _);
+					CustomRules.Instance.SetIndentLevel(cvm.Blocks.Count + 1);
+				}
+
+				if (constraint.Length > 0)
+				{
+					bool extraNewLine = false;
+
+					if (line + 2 < Lines.Count && LineUtils.StartsWith(Lines[line + 1], 0, '{', true) && Lines[line + 2].Trim().Length > 0)
+					{
+						extraNewLine = true;
+					}
+
+					if (extraNewLine)
+					{
+						Converted.Append(constraint + "\r\n");
+					}
+					else
+					{
+						Converted.Append(constraint);
+					}
+				}
+
+				if (cvm.PendingLines.Count > 0)
+				{
+					foreach (string pending in cvm.PendingLines)
+					{
+						Converted.Append(pending);
+					}
+
+					Converted.Append("\r\n");
+					cvm.PendingLines.Clear();
+				}
+			}
+			catch (Exception ex)
+			{
+				Notes.ReportException(Converted, isNested, ex);
+			}
+		}
+
+		if (TrackVariables)
+		{
+			Timing.Record(fileName, Environment.TickCount - TickCount, "MP");
+		}
+
+		if (!CurrentLine.IsSnippet && cvm.AddNamespace && Options.Current.UseRootNamespace && ProjectSettings.Instance.RootNamespace.Length > 0)
+		{
+			Converted.Append("\r\nEnd Namespace");
+		}
+
+		return Converted.ToString();
+	}
+}

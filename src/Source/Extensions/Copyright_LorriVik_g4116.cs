@@ -1,0 +1,373 @@
+using System;
+using System.Collections.Generic;
+
+internal sealed class Copyright_LorriVik_g4116
+{
+	private readonly string _typeName;
+	private readonly string _arraySuffix;
+	private readonly string _genericArguments;
+	private readonly bool _isNumeric;
+	private readonly bool _isList;
+	private readonly bool _isDictionary;
+	private readonly bool _isEnumerable;
+	private readonly bool _isSpan;
+	private readonly int _arrayRank;
+	private readonly bool _isNullable;
+
+	public _g418 _g4123 {get;}
+
+	public Copyright_LorriVik_g4116(string typeName, string genericArguments, string arraySuffix)
+	{
+		this._typeName = typeName;
+		this._genericArguments = genericArguments;
+		this._arraySuffix = arraySuffix;
+
+		if (this._arraySuffix.Length > 0 || this._genericArguments.Length > 0 || Copyright_LorriVik_g2566._g2573(this._typeName, ')'))
+			this._g4123 = _g418.None;
+		else
+			this._g4123 = Copyright_LorriVik_g3076._g3139(this._typeName);
+
+		if (this._arraySuffix.Length == 0 && this._g4123 == _g418.None && this._genericArguments.Length > 0)
+			this._isNullable = Copyright_LorriVik_g3076._g3185(this._typeName);
+
+		if (this._isNullable)
+		{
+			string underlyingType = _g2163._g2178(_genericArguments);
+			this._g4123 = Copyright_LorriVik_g3076._g3139(underlyingType);
+			if (this._g4123 != _g418.None)
+			{
+				this._typeName = underlyingType;
+				this._genericArguments = "";
+			}
+		}
+
+		if (this._arraySuffix.Length == 0)
+		{
+			if (this._g4123 == _g418.None)
+			{
+				if (this._genericArguments.Length > 0)
+				{
+					if (this._typeName == "System.Collections.Generic.List" || this._typeName == "List")
+					{
+						this._isList = true;
+						return;
+					}
+					if (this._typeName == "System.Collections.Generic.Dictionary" || this._typeName == "Dictionary")
+					{
+						this._isDictionary = true;
+						return;
+					}
+					if (this._typeName == "System.Collections.Generic.IEnumerable" || this._typeName == "IEnumerable")
+					{
+						this._isEnumerable = true;
+						return;
+					}
+					if (this._typeName == "System.Span" || this._typeName == "Span")
+					{
+						this._isSpan = true;
+						return;
+					}
+				}
+			}
+			else if (Copyright_LorriVik_g3076._g3130(this._g4123))
+			{
+				this._isNumeric = true;
+				return;
+			}
+		}
+		else
+		{
+			this._arrayRank = _g2590._g2653(this._arraySuffix, '(');
+			return;
+		}
+	}
+
+	public bool _g4124(ref string value)
+	{
+		if (this.TryConvertConditional(ref value))
+			return true;
+
+		if (value == _g2217._g2253 + "()")
+		{
+			value = _g2217._g2253 + " " + this._typeName + this._genericArguments + this._arraySuffix + "()";
+			return true;
+		}
+
+		if (Copyright_LorriVik_g2566._g2570(value, '[') && Copyright_LorriVik_g2566._g2573(value, ']'))
+		{
+			if (this._isList)
+			{
+				string innerTypeName = _g2163._g2179(_genericArguments);
+				if (value == "[]")
+					value = "New List(Of " + innerTypeName + ")()";
+				else
+					value = "New List(Of " + innerTypeName + ")() From { " + _g372._g378(value, 0) + " }";
+				return true;
+			}
+			if (this._isDictionary)
+			{
+				if (value == "[]")
+				{
+					value = "New Dictionary" + this._genericArguments + "()";
+					return true;
+				}
+			}
+			else if (this._isEnumerable || this._isSpan)
+			{
+				string innerTypeName = _g2163._g2179(_genericArguments);
+				value = "New " + innerTypeName + "[] { " + _g372._g378(value, 0) + " }";
+				return true;
+			}
+			else if (this._arraySuffix.Length > 0)
+			{
+				if (this._arrayRank == 1)
+				{
+					value = _g2590._g2633(value, "[", "{", true, true);
+					value = _g2590._g2633(value, "]", "}", true, true);
+					return true;
+				}
+				else if (this._arrayRank > 1)
+				{
+					if (value == "[]")
+					{
+						value = "{}";
+						return true;
+					}
+
+					bool replaced = false;
+					string result = value;
+					int openIndex = -1;
+					while ((openIndex = _g2590._g2639(result, "[", (openIndex + 1), true)) > -1)
+					{
+						if (_g2590._g2655(result, (openIndex + 1)) != ']')
+						{
+							int closeIndex = _g372._g380(result, openIndex);
+							if (closeIndex > -1)
+							{
+								replaced = true;
+								int position = openIndex + "[".Length;
+								int rankCount = 1;
+								while (position < result.Length - 1 && result.Substring(position, "[".Length) == "[")
+								{
+									rankCount++;
+									position += "[".Length;
+								}
+								result = Copyright_LorriVik_g2566._g2569(result, closeIndex, "}");
+								result = Copyright_LorriVik_g2566._g2568(result, openIndex, 1, "New " + this._typeName + this._genericArguments + _g2590.Copyright_LorriVik_g2661(rankCount, "[]") + " {");
+							}
+						}
+					}
+					if (replaced)
+					{
+						value = result;
+						return true;
+					}
+				}
+			}
+		}
+
+		if (value == _g832._g842)
+		{
+			string defaultValue;
+			if (this._isNullable)
+				defaultValue = _g2217._g2259;
+			else
+				defaultValue = GetDefaultValue(this._g4123);
+			if (defaultValue.Length > 0)
+			{
+				value = defaultValue;
+				return true;
+			}
+		}
+
+		if (this._isNumeric)
+		{
+			if (Copyright_LorriVik_g4116._g4128(ref value))
+				return true;
+
+			if (this._g4123 == _g418.UnsignedLong && _g2369.Copyright_LorriVik_g2371(value) && _g2369._g2399(value) > 9223372036854775807ul)
+			{
+				value = value + "UL";
+				return true;
+			}
+		}
+		else if (this._g4123 == _g418.Object && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(value, "JsonConvert.DeserializeObject(") && !Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(value, "JsonConvert.DeserializeObject(Of "))
+		{
+			int parenIndex = value.IndexOf('(');
+			value = value.Insert(parenIndex, "(Of System.Dynamic.ExpandoObject)");
+			return true;
+		}
+
+		return false;
+	}
+
+	private static string GetDefaultValue(_g418 type)
+	{
+		switch (type)
+		{
+			case _g418.Boolean:
+				return "False";
+			case _g418.Char:
+				return "Microsoft.VisualBasic.ControlChars.NullChar";
+			case _g418.Int:
+			case _g418.Long:
+			case _g418.Short:
+			case _g418.Byte:
+			case _g418.SByte:
+			case _g418.UnsignedInt:
+			case _g418.UnsignedLong:
+			case _g418.UnsignedShort:
+				return "0";
+			case _g418.Decimal:
+				return "0D";
+			case _g418.Double:
+				return "0R";
+			case _g418.Float:
+				return "0F";
+			case _g418.Date:
+				return "System.DateTime.MinValue";
+			default:
+				return _g3367._g3437;
+		}
+	}
+
+	private bool TryConvertConditional(ref string value)
+	{
+		int firstStart;
+		string firstPart, secondPart;
+		int secondStart;
+		if (_g2753._g2785(value, out firstStart, out firstPart, out secondStart, out secondPart))
+		{
+			bool secondChanged = false;
+			if (!_g2753._g2798(secondPart))
+			{
+				int secondLength = secondPart.Length;
+				if (this._g4124(ref secondPart))
+				{
+					secondChanged = true;
+					value = Copyright_LorriVik_g2566._g2568(value, secondStart, secondLength, secondPart);
+				}
+			}
+			
+			bool firstChanged = false;
+			if (!_g2753._g2798(firstPart))
+			{
+				int firstLength = firstPart.Length;
+				if (this._g4124(ref firstPart))
+				{
+					firstChanged = true;
+					value = Copyright_LorriVik_g2566._g2568(value, firstStart, firstLength, firstPart);
+				}
+			}
+			
+			if (firstChanged || secondChanged)
+				return true;
+		}
+		else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(value, "If(") || Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(value, "IIf("))
+		{
+			int openParen = value.IndexOf('(');
+			int closeParen = _g372._g380(value, openParen);
+			if (closeParen > -1 && closeParen == value.Length - 1)
+			{
+				string arguments = _g372._g378(value, openParen, closeParen);
+				if (arguments.Length > 0)
+				{
+					string[] parts = _g2590.Copyright_LorriVik_g2636(arguments, ',', false);
+					if (parts.Length == 2)
+					{
+						firstPart = parts[0].Trim();
+						secondPart = parts[1].Trim();
+						bool firstChanged = false;
+						if (!_g2753._g2798(firstPart) && this._g4124(ref firstPart))
+							firstChanged = true;
+						bool secondChanged = false;
+						if (!_g2753._g2798(secondPart) && this._g4124(ref secondPart))
+							secondChanged = true;
+						if (firstChanged || secondChanged)
+						{
+							value = Copyright_LorriVik_g2566._g2568(value, openParen + 1, closeParen - openParen - 1, firstPart + ", " + secondPart);
+							return true;
+						}
+					}
+					else if (parts.Length == 3)
+					{
+						string condition = parts[0].Trim();
+						firstPart = parts[1].Trim();
+						secondPart = parts[2].Trim();
+						bool firstChanged = false;
+						if (!_g2753._g2798(firstPart) && this._g4124(ref firstPart))
+							firstChanged = true;
+						bool secondChanged = false;
+						if (!_g2753._g2798(secondPart) && this._g4124(ref secondPart))
+							secondChanged = true;
+						if (firstChanged || secondChanged)
+						{
+							value = Copyright_LorriVik_g2566._g2568(value, openParen + 1, closeParen - openParen - 1, condition + ", " + firstPart + ", " + secondPart);
+							return true;
+						}
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public void _g4127(ref string line, ref int start, ref int end)
+	{
+		if (start > 0 && _g2590._g2657(line, start - 1) == ')')
+			return;
+
+		if (end < line.Length)
+		{
+			bool isCompound;
+			string operatorText = _g2753._g2809(line, end, out isCompound);
+			if (operatorText.Length > 0)
+			{
+				int valueStart = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, operatorText, end) + operatorText.Length;
+				string valueText = _g2753._g2812(line, valueStart - 1, Copyright_LorriVik_g2751.None).Trim();
+				int valueLength = valueText.Length;
+				if (valueLength == 0)
+					return;
+				int valueIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, valueText, valueStart);
+				if (this._g4124(ref valueText))
+					line = Copyright_LorriVik_g2566._g2568(line, valueIndex, valueLength, valueText);
+				return;
+			}
+		}
+
+		if (start > 0)
+		{
+			if (end < line.Length && _g2590._g2655(line, end) == '.')
+				return;
+
+			string precedingOperator = _g2753._g2808(line, start);
+			if (precedingOperator.Length > 0)
+			{
+				int operatorIndex = Copyright_LorriVik_g2566._g2579(line, precedingOperator, start - 1);
+				string precedingValue = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None).Trim();
+				int precedingLength = precedingValue.Length;
+				if (precedingLength == 0)
+					return;
+				int precedingIndex = Copyright_LorriVik_g2566._g2579(line, precedingValue, operatorIndex);
+				if (this._g4124(ref precedingValue))
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, precedingIndex, precedingLength, precedingValue);
+					start += precedingValue.Length - precedingLength;
+					end += precedingValue.Length - precedingLength;
+				}
+			}
+		}
+	}
+
+	public static bool _g4128(ref string value)
+	{
+		if (value.Length > 0 && Copyright_LorriVik_g3076.Copyright_LorriVik_g3116(value))
+		{
+			value = "AscW(" + value + ")";
+			return true;
+		}
+	
+		return false;
+	}
+}

@@ -1,0 +1,286 @@
+using System.Collections.Generic;
+
+internal sealed class _g4053 {
+	public string _g550 {
+		get;
+	}
+	public bool _g554 {
+		get;
+	}
+	public bool _g4057 {
+		get;
+	}
+	public int _g4058 {
+		get;
+	}
+	public bool _g868 {
+		get;
+	}
+	public bool Copyright_LorriVik_g4011 {
+		get;
+	}
+	public _g4067 _g4013 {
+		get;
+		private set;
+	}
+	public string _g2202 {
+		get;
+		private set;
+	}
+	public string _g152 {
+		get;
+		private set;
+	}
+	public int _g153 {
+		get;
+		private set;
+	}
+	public List<string> _g4014 {
+		get;
+		private set;
+	} = new List<string>();
+
+	public _g4129 _g4015 {
+		get;
+		private set;
+	}
+
+	public string Copyright_LorriVik_g4016 {
+		get;
+		private set;
+	}
+	private readonly string oldQualifier;
+	private readonly string newQualifier;
+
+	private _g4000 delegateMember;
+
+	public _g4053(string name, bool isExplicit, string containerName, string location, string typeName, string replacementName, _g4129 replacementKind, int index, bool flag, bool isMember, string typeArguments, string typeSuffix, bool isGlobal, bool isShared, bool typeFlag, string qualifierToReplace, string qualifierReplacement) {
+		_g4024(replacementKind, replacementName);
+
+		_g550 = name;
+		_g554 = isMember;
+		_g4057 = flag;
+		_g4058 = index;
+		_g868 = isGlobal;
+		Copyright_LorriVik_g4011 = isShared;
+		_g153 = _g3748.Copyright_LorriVik_g3616._g2484;
+		_g2202 = containerName;
+		_g152 = location;
+		oldQualifier = qualifierToReplace;
+		newQualifier = qualifierReplacement;
+
+		_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new Copyright_LorriVik_g2181(typeName, typeArguments), typeFlag);
+
+		if (_g4013._g4090) {
+			int typeArgCount = typeArguments.Length > 0 ? _g2163._g2172(typeArguments) : 0;
+			_g3592 knownType = _g4130.Copyright_LorriVik_g3616._g4182(typeName, typeArgCount);
+
+			if (knownType != null) {
+				delegateMember = new _g4000(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, knownType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", knownType.Copyright_LorriVik_g556, knownType.Copyright_LorriVik_g556, knownType._g3593, knownType._g158, false, typeFlag, false, "", "", replacementName, _g4129.None, false, false, false, (knownType._g232 > 0));
+			}
+			else {
+				_g3592 libraryType = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g226(typeName, typeArgCount);
+
+				if (libraryType != null) {
+					delegateMember = new _g4000(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, libraryType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", libraryType.Copyright_LorriVik_g556, libraryType.Copyright_LorriVik_g556, libraryType._g3593, libraryType._g158, false, typeFlag, false, "", "", replacementName, _g4129.None, false, false, false, (libraryType._g232 > 0));
+				}
+			}
+		}
+	}
+
+	public _g4053 _g413 {
+		get {
+			_g4053 clone = (_g4053)MemberwiseClone();
+			if (delegateMember != null) {
+				clone.delegateMember = delegateMember._g413;
+			}
+			clone._g4014 = _g412._g413(_g4014, null);
+			return clone;
+		}
+	}
+	public static _g4053 _g4059(_g4053 source, string containerName, int position, string location, string extraLocation) {
+		_g4053 result = source._g413;
+		result._g4014.Add(extraLocation);
+		result._g2202 = containerName;
+		result._g152 = location;
+		result._g153 = position;
+		return result;
+	}
+	public static _g4053 _g4060(_g3878 symbol, string containerName, bool typeFlag) {
+		symbol.Copyright_LorriVik_g166(out string typeText, out string typeArgText, out string typeSuffix, out bool clearTypeFlag);
+
+		if (clearTypeFlag) {
+			typeFlag = false;
+		}
+
+		string typeArguments;
+		if (typeArgText.Length > 0) {
+			typeArguments = _g2163.Copyright_LorriVik_g2176(typeArgText);
+		}
+		else {
+			typeArguments = "";
+		}
+
+		string typeName = _g4198._g4213(typeText);
+
+		return new _g4053(symbol._g149, true, containerName, _g3748.Copyright_LorriVik_g3616._g2502, typeName, "", _g4129.None, 0, false, symbol._g150, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
+		{
+			_g4014 = { symbol._g152 }
+		};
+	}
+	public void _g4024(_g4129 kind, string replacementName) {
+		_g4015 = kind;
+		Copyright_LorriVik_g4016 = replacementName;
+	}
+	public bool Copyright_LorriVik_g4061(ref string line, ref int position, bool allowChange, Copyright_LorriVik_g3891 context) {
+		if (_g2202.Length > 0) {
+			if (_g2260._g2267(line, _g550, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, _g550, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, Copyright_LorriVik_g416.UserCode, false)) {
+				ConvertOccurrence(ref line, Scope.Global, context, _g3748.Copyright_LorriVik_g3616._g2493(), scopeText, ref start, ref position, ref end);
+
+				return true;
+			}
+			else if (delegateMember != null && ConvertDelegateInvocation(ref line, context, Scope.Global, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, ref position)) {
+				return true;
+			}
+		}
+
+		return false;
+	}
+	private bool ConvertDelegateInvocation(ref string line, Copyright_LorriVik_g3891 context, Scope scope, string currentName, bool allowChange, ref int position) {
+		if (delegateMember != null) {
+			if (_g2260._g2268(line, _g550 + ".Invoke", position, delegateMember._g157, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, _g550 + ".Invoke", position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember._g157, allowChange, Copyright_LorriVik_g416.UserCode, null, false, false, false, false)) {
+				if (delegateMember._g4032(ref line, _g550 + ".Invoke", scopeText, suffix, scope, context, null, -1, null, currentName, ref start, ref position, ref end, null)) {
+					return true;
+				}
+			}
+			else if (_g2260._g2268(line, _g550, position, delegateMember._g157, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, _g550, position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember._g157, allowChange, Copyright_LorriVik_g416.UserCode, null, false, false, false, false) && delegateMember._g4032(ref line, _g550, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
+				return true;
+			}
+		}
+
+		return false;
+	}
+	public void _g4063(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
+		ReplaceQualifier(ref line, false);
+
+		if (_g2590._g2639(line, _g550, 0, true) > -1) {
+			ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
+		}
+	}
+	public void _g4064(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
+		if (_g554) {
+			if (_g2590._g2639(line, _g550, 0, true) > -1) {
+				ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
+			}
+		}
+		else if (_g868 || Copyright_LorriVik_g4011) {
+			if (_g2590._g2639(line, _g550, 0, true) > -1) {
+				ConvertOccurrences(ref line, Scope.Global, allowChange, context);
+			}
+		}
+	}
+	public void _g4065(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
+		ReplaceQualifier(ref line, true);
+
+		if (_g2590.Copyright_LorriVik_g2641(line, _g550, 0, true) == -1) {
+			return;
+		}
+
+		ConvertOccurrences(ref line, Scope.Local, allowChange, context);
+	}
+	private void ReplaceQualifier(ref string line, bool isLocal) {
+		if (newQualifier.Length > 0) {
+			int index = -1;
+			while ((index = _g2590.Copyright_LorriVik_g2641(line, oldQualifier + ".", index + 1, true)) > -1) {
+				if (App.Copyright_LorriVik_g46) {
+					return;
+				}
+
+				if (!_g4130.Copyright_LorriVik_g3616._g1040(oldQualifier)) {
+					if (!isLocal || !_g4130.Copyright_LorriVik_g3616._g2710(oldQualifier)) {
+						line = Copyright_LorriVik_g2566._g2568(line, index, oldQualifier.Length, newQualifier);
+						index += newQualifier.Length - oldQualifier.Length;
+					}
+				}
+			}
+		}
+	}
+	private void ConvertOccurrence(ref string line, Scope scope, Copyright_LorriVik_g3891 context, string currentName, string scopeText, ref int start, ref int position, ref int end) {
+		_g4067 typeInfo = _g4013;
+		string newName = typeInfo._g564;
+		string newScopeName1 = typeInfo._g3744;
+		string newScopeName2 = typeInfo.Copyright_LorriVik_g566;
+
+		if (_g2163._g2167("", typeInfo._g3742, scopeText, ref newName, ref newScopeName1, ref newScopeName2, false)) {
+			typeInfo = new _g4067(newName, newScopeName1, newScopeName2, new Copyright_LorriVik_g2181(), false);
+		}
+
+		int originalStart = start;
+		_g4067._g4103(typeInfo, ref line, ref start, ref end, currentName);
+		position = position + (start - originalStart);
+
+		if (scopeText.Length == 0) {
+			if (scope == Scope.ClassLevel || _g2202.Length > 0 && _g2202 == _g3748.Copyright_LorriVik_g3616._g2522) {
+				if (position < line.Length && _g2590._g2618(line, position, _g550, false, true) && _g3530._g3555(ref line, _g550, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
+					scopeText = _rhsScopeText;
+				}
+			}
+		}
+
+		if (Copyright_LorriVik_g4016.Length > 0 && position < line.Length && _g2590._g2618(line, position, _g550, false, true)) {
+			if (_g4015 == _g4129.KeywordFieldNameInDesignerFile) {
+				line = line.Replace(_g550 + ".Name = \"" + _g550.TrimStart(new char[]{'@'}) + "\"", _g550 + ".Name = \"" + Options._g443._g472(_g550.TrimStart(new char[]{'@'}), _g420.None) + "\"");
+			}
+
+			line = Copyright_LorriVik_g2566._g2568(line, position, _g550.Length, Copyright_LorriVik_g4016);
+		}
+	}
+	private void ConvertOccurrences(ref string line, Scope scope, bool allowChange, Copyright_LorriVik_g3891 context) {
+		int index = -1;
+
+		if (scope == Scope.Global) {
+			while ((index = _g2590.Copyright_LorriVik_g2641(line, _g550, index + 1, true)) > -1) {
+				if (App.Copyright_LorriVik_g46) {
+					return;
+				}
+
+				int start = index;
+				int newEnd = index + _g550.Length;
+
+				if (_g2260._g2274(line, _g550, index, allowChange, false)) {
+					ConvertOccurrence(ref line, scope, context, _g3748.Copyright_LorriVik_g3616._g2493(), "", ref start, ref index, ref newEnd);
+				}
+			}
+		}
+		else {
+			while ((index = _g2590._g2639(line, _g550, index + 1, true)) > -1) {
+				if (App.Copyright_LorriVik_g46) {
+					return;
+				}
+
+				if (_g2260._g2267(line, _g550, index, out string scopeText, out int start, out int end)) {
+					if (_g2260._g2273(line, _g550, index, scope, _g554, _g152, _g153, _g4014, scopeText, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, Copyright_LorriVik_g416.UserCode, false)) {
+						ConvertOccurrence(ref line, scope, context, _g3748.Copyright_LorriVik_g3616._g2493(), scopeText, ref start, ref index, ref end);
+					}
+				}
+			}
+		}
+
+		if (delegateMember != null) {
+			delegateMember._g4033(ref line, null, -1, null, delegateMember._g157._g550 + ".Invoke", scope, allowChange, context, true, null);
+			delegateMember._g4033(ref line, null, -1, null, delegateMember._g157._g550, scope, allowChange, context, true, null);
+		}
+	}
+	public void _g4035() {
+		if (_g4013._g3742._g1069 > -1) {
+			string fullName = _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2526(_g4013._g3742._g1069);
+
+			if (fullName.Length > 0) {
+				_g2753._g2790(fullName, out string baseName, out string typeArguments, out string typeSuffix);
+				string typeName = _g4198._g4213(baseName);
+				_g3497._g3504(ref typeArguments, ref typeSuffix);
+				_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new Copyright_LorriVik_g2181(), false);
+			}
+		}
+	}
+}

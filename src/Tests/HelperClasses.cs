@@ -1,0 +1,411 @@
+using System;
+using System.Collections.Generic;
+
+sealed class DeclarationInfo
+{
+    private readonly string _dataType;
+    private readonly int _declaratorCount;
+    private readonly bool _isField;
+    private readonly int _initializerMatch;
+    private readonly bool _isConstant;
+    public string Initializer
+    {
+        get;
+    }
+    private readonly bool _initializerIsObject;
+    private readonly int _match;
+    public DeclarationInfo(string dataType, int match, int declaratorCount, string intializer, int initializerMatch, bool field, bool constant)
+    {
+        _dataType = dataType;
+        _match = match;
+        _declaratorCount = declaratorCount;
+        Initializer = intializer;
+        _initializerMatch = initializerMatch;
+        _isField = field;
+        _isConstant = constant;
+        if (App._g14)
+        {
+            if (!Copyright_LorriVik_g2566._g2573(Initializer, ')'))
+            {
+                _initializerIsObject = Copyright_LorriVik_g3076._g3139(Initializer) == _g418.Object;
+            }
+        }
+        else
+        {
+            if (!Copyright_LorriVik_g2566._g2573(Initializer, '>') && !Copyright_LorriVik_g2566._g2573(Initializer, ']'))
+            {
+                _initializerIsObject = Copyright_LorriVik_g3076._g3139(Initializer) == _g418.Object;
+            }
+        }
+    }
+    public void Register(string argumentString)
+    {
+        string actualValue = Initializer;
+        if (_initializerMatch > -1 && argumentString.Length > 0)
+        {
+            var arguments = _g2163._g2180(argumentString);
+            if (arguments.Count > _initializerMatch)
+                actualValue = arguments[_initializerMatch];
+        }
+        _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g1041(_match, _declaratorCount, _dataType, actualValue, _isField);
+    }
+
+    public bool IsMatch(int match)
+    {
+        return match == _match;
+    }
+
+    public bool HasDataType(string dataType)
+    {
+        return _dataType == dataType;
+    }
+
+    public void UpdateSource(ref string sourceString, string updatedCode, ref int _i, ref int _j)
+    {
+    }
+    public void ConvertDeclaration(ref string sourceString, bool declaredInNamespaceOrModule = false)
+    {
+    }
+}
+sealed class TypeDeclarationInfo
+{
+    public string DataType
+    {
+        get;
+    }
+    public string Name
+    {
+        get;
+    }
+    public string DataTypeAndGenerics
+    {
+        get;
+    }
+    public string BaseTypes
+    {
+        get;
+    }
+    public _g549 AccessModifier
+    {
+        get;
+    }
+    public TypeDeclarationInfo(string dataType, string name, string dataTypeAndGenerics, string baseTypes, _g549 accessModifierName)
+    {
+        DataType = dataType;
+        Name = name;
+        DataTypeAndGenerics = dataTypeAndGenerics;
+        BaseTypes = baseTypes;
+        AccessModifier = accessModifierName;
+    }
+}
+sealed class LambdaInfo : _g3067
+{
+    public int Match
+    {
+        get;
+    }
+    public string Parameters
+    {
+        get;
+    }
+    public List<DeclarationInfo> Declarations
+    {
+        get;
+    } = new List<DeclarationInfo>();
+    public LambdaInfo(string parameters, int match)
+    {
+        Parameters = parameters;
+        Match = match;
+    }
+    public void AddDeclaration(DeclarationInfo match)
+    {
+        Declarations.Add(match);
+    }
+}
+sealed class AnonymousDelegateInfo
+{
+    public string Parameters
+    {
+        get;
+    }
+    public int Match
+    {
+        get;
+    }
+    public AnonymousDelegateInfo(string parameters, int anonymousDelegateStartMatch)
+    {
+        Parameters = parameters;
+        Match = anonymousDelegateStartMatch;
+    }
+}
+static class StringInterpolation
+{
+    public const string Marker = "TangibleStringInterpolationMarker";
+    public static void ToStringFormat(ref string line, List<string> lines, int lineIndex)
+    {
+        if (line.IndexOf('$') == -1)
+            return;
+        if (line.IndexOf('"') == -1)
+            return;
+        int index = -1;
+        while ((index = _g2590._g2639(line, "$\"", index + 1, true)) > -1)
+        {
+            if (App.Copyright_LorriVik_g46)
+                return;
+            int endingIndex = index + 1;
+            int _i = lineIndex;
+            while (FindStringEnd(line, endingIndex) == -1)
+            {
+                if (App.Copyright_LorriVik_g46)
+                    return;
+                _i += 1;
+                line += lines[_i].TrimStart();
+                lines[_i] = "ignore";
+            }
+            int _index = -1;
+            List<string> parameters = new List<string>();
+            int braceIndex = index;
+            while ((braceIndex = line.IndexOf('{', braceIndex + 1)) > -1 && braceIndex < FindStringEnd(line, endingIndex))
+            {
+                if (App.Copyright_LorriVik_g46)
+                    return;
+                if (line[braceIndex + 1] == '{')
+                {
+                    braceIndex += 1;
+                }
+                else
+                {
+                    int stringEndPos = FindClosingBrace(line, braceIndex);
+                    if (stringEndPos == -1)
+                        return;
+                    _index += 1;
+                    string argument = _g372._g378(line, braceIndex, stringEndPos);
+                    string param, indexString;
+                    string[] colonParts = _g2590.Copyright_LorriVik_g2636(argument, ':', false);
+                    if (colonParts.Length == 1)
+                    {
+                        string[] commaParts = _g2590.Copyright_LorriVik_g2636(argument, ',', false);
+                        if (commaParts.Length == 1)
+                        {
+                            param = argument;
+                            indexString = Convert.ToString(_index);
+                        }
+                        else
+                        {
+                            param = commaParts[0].Trim();
+                            indexString = _index + argument.Substring(param.Length).TrimStart();
+                        }
+                    }
+                    else
+                    {
+                        param = colonParts[0].Trim();
+                        indexString = _index + argument.Substring(param.Length).TrimStart();
+                    }
+                    line = Copyright_LorriVik_g2566._g2568(line, braceIndex + 1, stringEndPos - braceIndex - 1, indexString);
+                    stringEndPos = FindClosingBrace(line, braceIndex);
+                    braceIndex = stringEndPos;
+                    parameters.Add(param);
+                }
+            }
+            string argumentsToAdd = "";
+            foreach (string param in parameters)
+            {
+                argumentsToAdd += ", " + param;
+            }
+            if (App._g3 || App._g4)
+                argumentsToAdd += ", " + Marker;
+            int matchingParenIndex = FindStringEnd(line, endingIndex);
+            line = line.Insert(matchingParenIndex + 1, argumentsToAdd + ")");
+            if (App._g17)
+                line = line.Insert(endingIndex, "string.Format(");
+            else
+                line = line.Insert(endingIndex, "String.Format(");
+            line = line.Remove(index, 1);
+        }
+    }
+    private static int FindStringEnd(string line, int startingIndex)
+    {
+        int index = startingIndex;
+        while ((index = line.IndexOfAny(new char[] { '"', '{' }, index + 1)) > -1)
+        {
+            if (line[index] == '{')
+            {
+                if (index + 1 < line.Length && line[index + 1] == '{')
+                {
+                    index += 1;
+                }
+                else
+                {
+                    while ((index = line.IndexOf('}', index + 1)) > -1)
+                    {
+                        if (index + 1 >= line.Length || line[index + 1] != '}')
+                        {
+                            break;
+                        }
+                    }
+                    if (index == -1)
+                        return -1;
+                }
+            }
+            else if (line[index] == '"')
+            {
+                if (App._g14)
+                {
+                    if (index < line.Length - 1 && line[index + 1] == '"')
+                    {
+                        index += 1;
+                    }
+                    else
+                    {
+                        return index;
+                    }
+                }
+                else if (App._g17)
+                {
+                    if (!_g2590._g2630(line, index))
+                    {
+                        return index;
+                    }
+                }
+            }
+        }
+        return -1;
+    }
+    public static int FindClosingBrace(string line, int startingIndex)
+    {
+        int index = startingIndex;
+        while ((index = line.IndexOfAny(new char[] { '{', '}' }, index + 1)) > -1)
+        {
+            if (line[index] == '{')
+            {
+                if (index + 1 < line.Length && line[index + 1] == '{')
+                {
+                    index += 1;
+                }
+                else
+                {
+                    while ((index = line.IndexOf('}', index + 1)) > -1)
+                    {
+                        if (index + 1 >= line.Length || line[index + 1] != '}')
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+            else if (line[index] == '}')
+            {
+                return index;
+            }
+        }
+        return -1;
+    }
+    public static void FromStringFormat(ref string code)
+    {
+        string separator;
+        if (App._g3)
+        {
+            separator = "string.Format";
+        }
+        else if (App._g4)
+        {
+            separator = "String.Format";
+        }
+        else
+            return;
+
+        int index = -1;
+        while ((index = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(code, separator, index + 1)) > -1)
+        {
+            if (App.Copyright_LorriVik_g46)
+                return;
+            if (_g2590._g2655(code, index + separator.Length) == '(')
+            {
+                if (index <= 0 || code[index - 1] != '.')
+                {
+                    int startingIndex = code.IndexOf('(', index);
+                    int matchingParenIndex = _g372._g380(code, startingIndex);
+                    if (matchingParenIndex == -1)
+                        break;
+                    string arguments = _g372._g378(code, startingIndex, matchingParenIndex);
+                    if (arguments.Trim().Length > 0)
+                    {
+                        string[] parameters = _g2590.Copyright_LorriVik_g2636(arguments, ',', false);
+                        if (parameters.Length > 1 && parameters[parameters.Length - 1].Trim() == Marker)
+                        {
+                            string argument = parameters[0].Trim();
+                            if (App._g4 && !_g2590._g2623(argument))
+                            {
+                                string newArguments = "";
+                                for (int i = 0; i < parameters.Length - 1; i++)
+                                {
+                                    if (i > 0)
+                                        newArguments += ",";
+                                    newArguments += parameters[i].Trim();
+                                }
+                                code = Copyright_LorriVik_g2566._g2568(code, startingIndex + 1, matchingParenIndex - startingIndex - 1, newArguments);
+                            }
+                            else
+                            {
+                                int firstIndex = -1;
+                                while ((firstIndex = argument.IndexOf('{', firstIndex + 1)) > -1)
+                                {
+                                    if (App.Copyright_LorriVik_g46)
+                                        return;
+                                    if (argument[firstIndex + 1] == '{')
+                                    {
+                                        firstIndex += 1;
+                                    }
+                                    else
+                                    {
+                                        int lastIndex = argument.IndexOf('}', firstIndex + 1);
+                                        if (lastIndex == -1)
+                                            break;
+                                        int commaIndex;
+                                        string parameter;
+                                        string parameter2 = _g372._g378(argument, firstIndex, lastIndex);
+                                        string[] parameters2 = _g2590.Copyright_LorriVik_g2636(parameter2, ':', false);
+                                        if (parameters2.Length == 1)
+                                        {
+                                            string[] parameters3 = _g2590.Copyright_LorriVik_g2636(parameter2, ',', false);
+                                            parameter = parameters3[0].Trim();
+                                            if (parameters3.Length > 1)
+                                                commaIndex = parameter2.IndexOf(',');
+                                            else
+                                                commaIndex = -1;
+                                        }
+                                        else
+                                        {
+                                            parameter = parameters2[0].Trim();
+                                            commaIndex = parameter2.IndexOf(':');
+                                        }
+                                        try
+                                        {
+                                            int paramNumber = _g2369.Copyright_LorriVik_g2396(parameter);
+                                            if (parameters.Length > paramNumber + 1)
+                                            {
+                                                string parameter3 = parameters[paramNumber + 1].Trim();
+                                                string finalParameter;
+                                                if (commaIndex > -1)
+                                                    finalParameter = parameter3 + parameter2.Substring(commaIndex);
+                                                else
+                                                    finalParameter = parameter3;
+                                                argument = Copyright_LorriVik_g2566._g2568(argument, firstIndex + 1, lastIndex - firstIndex - 1, finalParameter);
+                                                firstIndex += finalParameter.Length;
+                                            }
+                                        }
+                                        catch
+                                        {
+                                            break;
+                                        }
+                                    }
+                                }
+                                code = Copyright_LorriVik_g2566._g2568(code, index, 1 + matchingParenIndex - index, "$" + argument);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,787 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+internal sealed partial class Copyright_LorriVik_g3891
+{
+	private static void _g3922(Copyright_LorriVik_g3891 context)
+	{
+		context._g3908 = false;
+		context._g3915 = false;
+		context._g3917 = false;
+		context.Copyright_LorriVik_g3596 = "";
+		context.Copyright_LorriVik_g3916 = "";
+		context._g3902 = null;
+		context._g3918.Clear();
+
+		_g3748.Copyright_LorriVik_g3616._g2470();
+		_g405.Copyright_LorriVik_g411();
+	}
+
+	private static void _g3923(ref string line, Copyright_LorriVik_g3891 context, bool keepOriginal, StringBuilder output, List<string> lines, int lineIndex, out bool declarationFlag, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool removeLine, out bool handled)
+	{
+		removeLine = false;
+		handled = false;
+		declarationFlag = false;
+
+		if (_g650._g677(line))
+		{
+			if (keepOriginal)
+			{
+				Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			}
+			else
+			{
+				line = _g334._g345(line);
+			}
+
+			_g2293.Copyright_LorriVik_g2316(_g573._g677);
+			handled = true;
+			return;
+		}
+		else if (_g650._g714(line))
+		{
+			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			handled = true;
+			return;
+		}
+
+		line = _g2590._g2635(line, _g832._g848 + " ", "", false, true);
+		context._g3908 = true;
+		context._g3915 = _g2590.Copyright_LorriVik_g2641(line, _g832._g554, 0, true) > -1;
+		context.Copyright_LorriVik_g3896 = 0;
+		context._g3895 = 0;
+
+		int pos = _g2590.Copyright_LorriVik_g2641(line, "partial ", 0, true);
+		if (pos > -1)
+		{
+			if (line.LastIndexOf('(', pos) == -1)
+			{
+				line = line.Remove(pos, "partial ".Length);
+			}
+		}
+
+		_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2506(_g2590._g2629(lines, lineIndex));
+
+
+
+		int i;
+		int j;
+		_g650._g699(line, _g650._g680(line), out i, out j);
+
+		List<string> usedRemarkNames = new List<string>();
+
+		_g3655 objectType;
+		string returnType;
+		bool isArray;
+
+		string rowColumnExpressions;
+
+		string outCommentParams;
+		_g563 lastAttribute;
+
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, _g3748.Copyright_LorriVik_g3616._g2493(), false, false, false, out returnType, pendingText, _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2516, _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2521, _g3748.Copyright_LorriVik_g3616._g2525, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context._g3918, out outCommentParams, out lastAttribute);
+
+		context.Copyright_LorriVik_g3916 = returnType;
+		context.Copyright_LorriVik_g3596 = rowColumnExpressions;
+
+
+		string singleDimensionName;
+		_g4129 whichType;
+		if (isArray == false && _g4130.Copyright_LorriVik_g3616._g2717(out singleDimensionName, out whichType))
+		{
+			if (whichType != _g4129._g4131)
+			{
+				_g4130.Copyright_LorriVik_g3616._g4195(context.Copyright_LorriVik_g3596, objectType == _g3655.PropertyBlock, false, whichType);
+			}
+
+			line = _g2590._g2635(line, context.Copyright_LorriVik_g3596, singleDimensionName, false, true);
+			context.Copyright_LorriVik_g3596 = singleDimensionName;
+		}
+
+
+		if (lastAttribute != null)
+		{
+			context._g3902 = new Copyright_LorriVik_g4116(lastAttribute._g564, lastAttribute._g565, lastAttribute.Copyright_LorriVik_g566);
+		}
+		else
+		{
+			context._g3902 = null;
+		}
+
+		foreach (string commentName in usedRemarkNames)
+		{
+			output.Replace("param name=\"" + commentName + "\"", "param name=\"" + Options._g443._g472(commentName, _g420.None) + "\"");
+		}
+
+
+		if (isArray && _g3748.Copyright_LorriVik_g3616._g2485 > 0 && _g3748.Copyright_LorriVik_g3616._g3758 && !context._g3915)
+		{
+			line = _g83._g84;
+
+			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+
+			pendingAttribute = "";
+			hasPendingAttribute = false;
+
+			context._g3908 = false;
+
+			handled = true;
+			return;
+		}
+		else if (_g2590._g2619(line, line.Length - 1, "InitializeComponent()", true, true) && _g2590.Copyright_LorriVik_g2641(line.Trim(), _g3367._g3457, 0, true) > -1)
+		{
+			context._g3917 = true;
+		}
+
+
+		pendingText = "";
+		context._g3912.Push(new Copyright_LorriVik_g3656(objectType, _g2590.Copyright_LorriVik_g2611(line)));
+	}
+
+	private static void _g3924(ref string line, List<string> lines, int lineIndex, out bool hasPendingAttribute, out string pendingAttribute, out string trailingText, out bool attributeOnly, out string extraText)
+	{
+		attributeOnly = false;
+
+		_g83._g84 = line;
+
+		_g1199.Copyright_LorriVik_g1201(ref line, out pendingAttribute, out trailingText, out hasPendingAttribute, out extraText);
+
+		if (line.Trim().Length == 0)
+		{
+			if (_g2590._g2618(Copyright_LorriVik_g2566._g2567(pendingAttribute), 0, "<Assembly:", false, false))
+			{
+				line = pendingAttribute;
+			}
+			else
+			{
+				// check the next line if it is a pre-compiler directive to preserve line continuation
+				int index = _g2753.Copyright_LorriVik_g2801(lines, lineIndex + 1);
+				if (index > -1 && _g2590._g2618(lines[index], 0, "#", true, true) && !_g2590._g2618(lines[index], 0, "#Region", true, false))
+				{
+					line = pendingAttribute + (Options.Copyright_LorriVik_g3821._g3830 ? "" : " _");
+				}
+			}
+
+			pendingAttribute = "";
+			hasPendingAttribute = false;
+			attributeOnly = true;
+		}
+	}
+
+	private static void _g3925(ref string line, Copyright_LorriVik_g3891 context, List<string> lines, int lineIndex, StringBuilder output, ref string pendingText, out bool declarationFlag, out bool removeLine)
+	{
+		declarationFlag = false;
+		removeLine = false;
+
+		if (_g650._g714(line))
+		{
+			line = _g334._g345(line);
+			removeLine = true;
+			return;
+		}
+
+
+		_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2506(_g2590._g2629(lines, lineIndex));
+
+
+		context.Copyright_LorriVik_g3906 = true;
+
+		_g3655 objectType;
+		string returnType;
+		bool isArray;
+
+		string rowColumnExpressions;
+
+		string outCommentParams;
+		_g563 lastAttribute;
+
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, _g3748.Copyright_LorriVik_g3616._g2493(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, true, null, out outCommentParams, out lastAttribute);
+
+		_g3748.Copyright_LorriVik_g3616._g2470();
+
+		pendingText = "";
+
+		line = _g2590._g2633(line, "delegate", _g3367.Copyright_LorriVik_g3381, false, true);
+		line = _g2590._g2635(line, _g3367.Copyright_LorriVik_g3446, "<@ParamArray>", false, true);
+	}
+
+	private static void Copyright_LorriVik_g3926(ref string line, List<string> lines, int lineIndex, StringBuilder output, string prefix, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool declarationFlag, out string blockEnd, out bool removeLine)
+	{
+		declarationFlag = false;
+		blockEnd = "";
+		removeLine = false;
+
+		if (_g650._g714(line))
+		{
+			line = _g334._g345(_g2590.Copyright_LorriVik_g2611(line) + prefix + " " + line.TrimStart(null) + ";");
+			hasPendingAttribute = false;
+			pendingAttribute = "";
+			removeLine = true;
+			return;
+		}
+
+
+		_g3655 objectType;
+		string returnType;
+		bool isArray;
+
+		string rowColumnExpressions;
+
+		string outCommentParams;
+		_g563 lastAttribute;
+
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, _g3748.Copyright_LorriVik_g3616._g2493(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
+
+		pendingText = "";
+
+		line = _g2590._g2633(line, _g832._g848 + " ", "", false, true);
+
+		switch (objectType)
+		{
+			case _g3655.SubBlock:
+				blockEnd = "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3367._g3399;
+				break;
+			case _g3655.FunctionBlock:
+				blockEnd = "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3367._g3388;
+				break;
+			case _g3655.PropertyBlock:
+				blockEnd = "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3367.Copyright_LorriVik_g3396;
+				break;
+		}
+	}
+
+	private static void _g3927(ref string line, Copyright_LorriVik_g3891 context, StringBuilder output, List<string> lines, int lineIndex, bool hasPendingAttribute, string pendingAttribute, ref string pendingText, out bool declarationFlag, out bool expanded, out bool removeLine, _g2537 blockInfo)
+	{
+		declarationFlag = false;
+		expanded = false;
+		removeLine = false;
+
+		if (_g650._g714(line))
+		{
+			line = _g334._g345(line);
+			removeLine = true;
+			return;
+		}
+
+		int firstBracePos = line.IndexOf('{');
+		string propertyModifiers = _g372._g377(line, firstBracePos);
+
+		bool hasGetter = propertyModifiers.Contains("get;");
+		bool hasSetter = propertyModifiers.Contains("set;");
+
+		string getModifier = "";
+		string setModifier = "";
+
+		if (hasGetter)
+		{
+			if (propertyModifiers.Contains(_g832._g868 + " get;"))
+			{
+				getModifier = _g3367._g868;
+			}
+			else if (propertyModifiers.Contains(_g832._g869 + " get;"))
+			{
+				getModifier = _g3367._g869;
+			}
+			else if (propertyModifiers.Contains(_g832._g154 + " " + _g832._g859 + " get;"))
+			{
+				getModifier = _g3367._g154 + " " + _g3367._g3418;
+			}
+			else if (propertyModifiers.Contains(_g832._g154 + " get;"))
+			{
+				getModifier = _g3367._g154;
+			}
+			else if (propertyModifiers.Contains(_g832._g859 + " get;"))
+			{
+				getModifier = _g3367._g3418;
+			}
+		}
+
+		if (hasSetter)
+		{
+			if (propertyModifiers.Contains(_g832._g868 + " set;"))
+			{
+				setModifier = _g3367._g868;
+			}
+			else if (propertyModifiers.Contains(_g832._g869 + " set;"))
+			{
+				setModifier = _g3367._g869;
+			}
+			else if (propertyModifiers.Contains(_g832._g154 + " " + _g832._g859 + " set;"))
+			{
+				setModifier = _g3367._g154 + " " + _g3367._g3418;
+			}
+			else if (propertyModifiers.Contains(_g832._g154 + " set;"))
+			{
+				setModifier = _g3367._g154;
+			}
+			else if (propertyModifiers.Contains(_g832._g859 + " set;"))
+			{
+				setModifier = _g3367._g3418;
+			}
+		}
+
+		bool isPublicOverride = _g2590.Copyright_LorriVik_g2641(line, _g832._g554, 0, true) > -1;
+
+		_g3655 objectType;
+		string returnType;
+		bool isArray;
+
+		string rowColumnExpressions;
+
+		string outCommentParams;
+		_g563 lastAttribute;
+
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, _g3748.Copyright_LorriVik_g3616._g2493(), false, true, false, out returnType, pendingText, _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2516, _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2521, _g3748.Copyright_LorriVik_g3616._g2525, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
+
+		_g4130.Copyright_LorriVik_g3616._g4027(ref line, lines, lineIndex, output, false, context, blockInfo);
+
+
+		if (getModifier.Length == 0 && setModifier.Length == 0)
+		{
+			if (outCommentParams.Length > 0)
+			{
+				line = line + outCommentParams;
+			}
+
+			_g4130.Copyright_LorriVik_g3616._g4063(ref line, false, context);
+
+			return;
+		}
+
+		expanded = true;
+		pendingText = "";
+
+
+		string newIndent = _g2590.Copyright_LorriVik_g2611(line);
+
+		string privatePropertyName = "private" + rowColumnExpressions.TrimStart('@');
+
+		if (isPublicOverride && !_g3748.Copyright_LorriVik_g3616._g3758)
+		{
+			output.Append("\r\n" + newIndent + "Private " + (isPublicOverride ? _g3367._g3454 + " " : "") + privatePropertyName + " As " + returnType + outCommentParams);
+		}
+		else
+		{
+			output.Append("\r\n" + newIndent + "Private " + privatePropertyName + " As " + returnType + outCommentParams);
+		}
+
+		if (_g3748.Copyright_LorriVik_g3616._g3758)
+		{
+			line = _g2590._g2635(line, _g3367._g3454 + " ", "", false, true);
+		}
+
+
+		if (hasPendingAttribute)
+		{
+			if (Options.Copyright_LorriVik_g3821._g3830)
+			{
+				output.Append("\r\n" + newIndent + pendingAttribute);
+			}
+			else
+			{
+				output.Append("\r\n" + newIndent + pendingAttribute + " _");
+			}
+		}
+
+
+		output.Append("\r\n" + line); // The property declaration
+
+		if (hasGetter)
+		{
+			output.Append("\r\n" + newIndent + _g3332._g3343 + (getModifier.Length > 0 ? getModifier + " " : "") + "Get");
+			output.Append("\r\n" + newIndent + _g3332._g3343 + _g3332._g3343 + "Return " + privatePropertyName);
+			output.Append("\r\n" + newIndent + _g3332._g3343 + "End Get");
+		}
+
+		if (hasSetter)
+		{
+			output.Append("\r\n" + newIndent + _g3332._g3343 + (setModifier.Length > 0 ? setModifier + " " : "") + "Set(ByVal value As " + returnType + ")");
+			output.Append("\r\n" + newIndent + _g3332._g3343 + _g3332._g3343 + privatePropertyName + " = value");
+			output.Append("\r\n" + newIndent + _g3332._g3343 + "End Set");
+		}
+
+		output.Append("\r\n" + newIndent + _g3367.Copyright_LorriVik_g3396);
+	}
+
+	private static void _g3928(ref string line, Copyright_LorriVik_g3891 context, List<string> lines, int lineIndex, ref string trailingDeclarations, ref bool typeStarted, out bool handled)
+	{
+		handled = false;
+
+		_g405._g105();
+
+		context.Copyright_LorriVik_g3906 = true;
+
+		if (_g650._g714(line))
+		{
+			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			handled = true;
+			return;
+		}
+
+		typeStarted = true;
+
+		List<string> typeParameterNames;
+		Dictionary<string, List<string>> typeParameterStringsByName;
+		_g650._g723(_g2163._g2177(line), out typeParameterNames, out typeParameterStringsByName);
+
+
+		List<_g3612> interfaceNames = new List<_g3612>();
+
+		List<string> usedRemarkNames = new List<string>();
+
+		string className = _g650._g689(line);
+		_g650._g652(line, className);
+
+		_g4038 baseInfo = _g3935(className, typeParameterNames);
+		int baseDepth = baseInfo == null ? 0 : baseInfo._g232;
+
+		string rowColumnExpressions;
+		string visibility;
+		bool isPartialType;
+
+		_g1250.Copyright_LorriVik_g1251(ref line, className, baseDepth, usedRemarkNames, interfaceNames, baseInfo, out visibility, out rowColumnExpressions, out isPartialType);
+
+		bool isPreviouslyAmbiguous = false;
+		if (_g3748.Copyright_LorriVik_g3616._g2485 == 0 && baseDepth == 0 && ((Options.Copyright_LorriVik_g3821._g3877 && baseInfo != null && baseInfo.Copyright_LorriVik_g4041 && !baseInfo._g4042) || (baseInfo != null && baseInfo.Copyright_LorriVik_g4051)))
+		{
+			line = _g2590._g2635(line, _g3367._g3438 + " " + _g3367._g839, _g3367._g3430, false, true);
+
+			if (baseInfo._g4042 && className != "Partial")
+			{
+				line = _g2590._g2635(line, "Partial ", "", false, true);
+			}
+
+			isPreviouslyAmbiguous = true;
+			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(_g3655.ModuleBlock, _g2590.Copyright_LorriVik_g2611(line));
+			context._g3912.Push(blockType);
+		}
+		else
+		{
+			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(_g3655.ClassBlock, _g2590.Copyright_LorriVik_g2611(line));
+			context._g3912.Push(blockType);
+		}
+
+
+
+		List<string> interfaceNameStrings = new List<string>();
+		foreach (_g3612 interfaceNameAndTypeArg in interfaceNames)
+		{
+			interfaceNameStrings.Add(interfaceNameAndTypeArg._g3613);
+		}
+
+		_g3748.Copyright_LorriVik_g3616._g3755(className, typeParameterNames, typeParameterStringsByName, _g419.ClassType, isPartialType, interfaceNameStrings, false, _g2590.Copyright_LorriVik_g2611(line), isPreviouslyAmbiguous);
+		_g3748.Copyright_LorriVik_g3616._g2520(visibility, rowColumnExpressions);
+
+		_g3748.Copyright_LorriVik_g3616._g2529(visibility, _g2163._g2172(rowColumnExpressions));
+		_g3748.Copyright_LorriVik_g3616._g2527(interfaceNameStrings);
+
+		if (visibility.Length > 0)
+		{
+			if (_g83._g84.IndexOf(':') > -1)
+			{
+				trailingDeclarations = trailingDeclarations + "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3332._g3343 + _g3367._g3422 + " " + visibility + rowColumnExpressions;
+			}
+
+			if (interfaceNames.Count > 0 && _g3894.Contains(_g3748.Copyright_LorriVik_g3616._g2502) == false)
+			{
+				_g3894.Add(_g3748.Copyright_LorriVik_g3616._g2502);
+
+				int classDimensions = rowColumnExpressions.Length > 0 ? _g2163._g2172(rowColumnExpressions) : 0;
+
+				HashSet<string> outputEvents = new HashSet<string>();
+				for (int interfaceNameIndex = 0; interfaceNameIndex < interfaceNames.Count; interfaceNameIndex++)
+				{
+					string interfaceName = interfaceNames[interfaceNameIndex]._g3614;
+					int interfaceTypeArgsCount = interfaceNames[interfaceNameIndex]._g232;
+
+					HashSet<string> interfaceEventNames = _g4130.Copyright_LorriVik_g3616._g4155(interfaceName, interfaceTypeArgsCount);
+					if (interfaceEventNames != null)
+					{
+						foreach (string eventName_Raw in interfaceEventNames)
+						{
+							string implementedInterface;
+							string declarationArgs;
+							if (_g4130.Copyright_LorriVik_g3616._g4165(eventName_Raw) == 0 && _g3939(visibility, eventName_Raw, classDimensions, out implementedInterface, out declarationArgs))
+							{
+								string simpleInterfaceName = _g2753._g2797(interfaceName);
+								if (implementedInterface.Length > 0)
+								{
+									if (implementedInterface == simpleInterfaceName || implementedInterface == interfaceName)
+									{
+										continue;
+									}
+									if (Copyright_LorriVik_g3076._g3179(implementedInterface, interfaceName))
+									{
+										continue;
+									}
+								}
+								else if (_g4130.Copyright_LorriVik_g3616._g137(visibility, classDimensions, interfaceName))
+								{
+									continue;
+								}
+
+								string fullInterfaceName;
+								if (interfaceName.IndexOf('.') == -1)
+								{
+									fullInterfaceName = interfaceName;
+								}
+								else if (Copyright_LorriVik_g3076._g3179(simpleInterfaceName, interfaceName))
+								{
+									fullInterfaceName = simpleInterfaceName;
+								}
+								else
+								{
+									fullInterfaceName = interfaceName;
+								}
+
+								string memberInterfaceName = fullInterfaceName + "." + eventName_Raw;
+
+								string eventName = memberInterfaceName + eventName_Raw;
+								if (outputEvents.Contains(eventName) == false)
+								{
+									outputEvents.Add(eventName);
+									string eventIndent = _g2590.Copyright_LorriVik_g2611(line);
+
+									if (context._g3903.Count > 0)
+									{
+										context._g3903.Add("\r\n");
+									}
+
+									context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " Event " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + " " + _g3367._g3372 + " " + declarationArgs + " " + _g3367._g857 + " " + memberInterfaceName);
+								}
+							}
+						}
+					}
+
+					IReadOnlyDictionary<string, _g3595> interfaceMembersByName = _g3615.Copyright_LorriVik_g3616._g3637(interfaceName, interfaceTypeArgsCount);
+					if (interfaceMembersByName == null)
+					{
+						interfaceMembersByName = _g4130.Copyright_LorriVik_g3616._g3637(interfaceName, interfaceTypeArgsCount);
+					}
+
+					if (interfaceMembersByName != null)
+					{
+						foreach (_g3595 member in interfaceMembersByName.Values)
+						{
+							string eventName_Raw = member.Copyright_LorriVik_g3596;
+
+							if (_g4130.Copyright_LorriVik_g3616._g4162(eventName_Raw).Count > 0)
+							{
+								continue;
+							}
+
+							string implementedInterface;
+							if (_g4130.Copyright_LorriVik_g3616._g3642(visibility, eventName_Raw, out implementedInterface) || _g3615.Copyright_LorriVik_g3616._g3642(visibility, eventName_Raw, classDimensions))
+							{
+								string simpleInterfaceName = _g2753._g2797(interfaceName);
+								if (implementedInterface.Length > 0)
+								{
+									if (implementedInterface == simpleInterfaceName || implementedInterface == interfaceName)
+									{
+										continue;
+									}
+									if (Copyright_LorriVik_g3076._g3179(implementedInterface, interfaceName))
+									{
+										continue;
+									}
+								}
+								else if (_g4130.Copyright_LorriVik_g3616._g137(visibility, classDimensions, interfaceName))
+								{
+									continue;
+								}
+
+								string fullInterfaceName;
+								if (interfaceName.IndexOf('.') == -1)
+								{
+									fullInterfaceName = interfaceName;
+								}
+								else if (Copyright_LorriVik_g3076._g3179(simpleInterfaceName, interfaceName))
+								{
+									fullInterfaceName = simpleInterfaceName;
+								}
+								else
+								{
+									fullInterfaceName = interfaceName;
+								}
+
+								string memberInterfaceName = fullInterfaceName + "." + eventName_Raw;
+
+								string eventName = memberInterfaceName + member._g3604;
+								if (outputEvents.Contains(eventName) == false)
+								{
+									outputEvents.Add(eventName);
+									string eventIndent = _g2590.Copyright_LorriVik_g2611(line);
+
+									if (context._g3903.Count > 0)
+									{
+										context._g3903.Add("\r\n");
+									}
+
+									string methodOrPropertyType;
+									if (member.Copyright_LorriVik_g551)
+									{
+										methodOrPropertyType = _g3367.Copyright_LorriVik_g551;
+									}
+									else if (member._g553)
+									{
+										methodOrPropertyType = _g3367._g553;
+									}
+									else
+									{
+										methodOrPropertyType = _g3367._g3457;
+									}
+
+									if (member._g553)
+									{
+										string accessorCharacteristics = "";
+										if (member._g3600 == false)
+										{
+											accessorCharacteristics = _g3367._g3465;
+										}
+										else if (member.Copyright_LorriVik_g3601 == false)
+										{
+											accessorCharacteristics = _g3367._g870;
+										}
+
+										if (member._g3602)
+										{
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member._g3604 + ") " + _g3367._g3372 + " " + member._g3599 + " " + _g3367._g857 + " " + fullInterfaceName + ".Item");
+										}
+										else
+										{
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + _g3367._g3372 + " " + member._g3599 + " " + _g3367._g857 + " " + memberInterfaceName);
+										}
+									}
+									else if (member.Copyright_LorriVik_g551)
+									{
+										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + _g3367._g3372 + " " + member._g3599 + " " + _g3367._g857 + " " + memberInterfaceName);
+									}
+									else
+									{
+										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + _g3367._g857 + " " + memberInterfaceName);
+									}
+
+									if (member.Copyright_LorriVik_g551)
+									{
+										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g872 + " " + _g3367._g3433 + "." + eventName_Raw + "(" + member._g3605 + ")");
+									}
+									else if (member._g553)
+									{
+										if (member._g3600)
+										{
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g854);
+
+											if (member._g3602)
+											{
+												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + _g3367._g872 + " " + _g3367._g3433 + ".Item(" + member._g3605 + ")");
+											}
+											else
+											{
+												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + _g3367._g872 + " " + _g3367._g3433 + "." + eventName_Raw);
+											}
+
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g3390);
+										}
+
+										if (member.Copyright_LorriVik_g3601)
+										{
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g874);
+
+											if (member._g3602)
+											{
+												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + _g3367._g3433 + ".Item(" + member._g3605 + ") = " + _g832._g884);
+											}
+											else
+											{
+												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + _g3367._g3433 + "." + eventName_Raw + " = " + _g832._g884);
+											}
+
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g3398);
+										}
+									}
+									else
+									{
+										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g3433 + "." + eventName_Raw + "(" + member._g3605 + ")");
+									}
+
+									context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + "End " + methodOrPropertyType);
+								}
+							}
+						}
+					}
+				}
+			}
+		}
+
+		if (usedRemarkNames.Count > 0)
+		{
+			if (_g83._g84.IndexOf(':') > -1)
+			{
+				string paramNames = "";
+				foreach (string name in usedRemarkNames)
+				{
+					if (paramNames.Length == 0)
+					{
+						paramNames = name;
+					}
+					else
+					{
+						paramNames = paramNames + ", " + name;
+					}
+				}
+				trailingDeclarations = trailingDeclarations + "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3332._g3343 + _g3367._g857 + " " + paramNames;
+			}
+		}
+	}
+
+	private static void _g3929(ref string line, Copyright_LorriVik_g3891 context, StringBuilder output, List<string> lines, int lineIndex)
+	{
+		bool bracketOpen = false;
+		bool atEndOfStatement = false;
+
+		// check the next line for a bracket or for the end of the statement
+		int index = _g2753._g2803(lines, lineIndex + 1, true);
+		if (index > -1)
+		{
+			string temp = lines[index].Trim();
+			string bracketComment;
+			_g334._g343(ref temp, out bracketComment);
+
+			if (temp == "{")
+			{
+				bracketOpen = true;
+			}
+			else if (Copyright_LorriVik_g2566._g2573(temp, ';'))
+			{
+				atEndOfStatement = true;
+			}
+		}
+
+		string forCommentIntro;
+		bool isWhileBlock;
+		string trailingComment;
+		_g1235._g1238(ref line, lines, lineIndex, context._g3912.Count, bracketOpen || atEndOfStatement, out forCommentIntro, out isWhileBlock, out trailingComment);
+
+
+		string rect;
+
+		Copyright_LorriVik_g3656 blockType;
+		if (isWhileBlock)
+		{
+			blockType = new Copyright_LorriVik_g3656(_g3655.WhileBlock, _g2590.Copyright_LorriVik_g2611(line));
+
+			_g1235._g1237(ref line, output, context, out rect);
+		}
+		else
+		{
+			rect = "";
+			blockType = new Copyright_LorriVik_g3656(_g3655.ForBlock, _g2590.Copyright_LorriVik_g2611(line));
+		}
+
+
+		blockType._g3669(trailingComment, forCommentIntro, rect);
+		context._g3912.Push(blockType);
+	}
+}

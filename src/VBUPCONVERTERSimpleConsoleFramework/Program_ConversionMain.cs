@@ -1,0 +1,798 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+internal static class ConsoleConversion
+{
+	public static void Run(string[] arguments, bool hasTrailingOption)
+	{
+		int count;
+		if (hasTrailingOption)
+		{
+			count = arguments.Length - 1;
+		}
+		else
+		{
+			count = arguments.Length;
+		}
+
+		if (count == 2) // convert from source to destination, which can be projet, sln, folder or file
+		{
+			if (_g2590._g2619(arguments[0], arguments[0].Length - 1, App._g79, true, false))
+			{
+				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
+				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
+				_g1043._g1045(source, dest, false);
+				return;
+			}
+			else if (_g2590._g2619(arguments[0], arguments[0].Length - 1, ".sln", true, false))
+			{
+				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
+				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
+				ConvertSolution(source, dest, false);
+				return;
+			}
+			else if (System.IO.Directory.Exists(arguments[0].Trim()))
+			{
+				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
+				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
+				ConvertFolder(source, dest, false);
+				return;
+			}
+			else if (System.IO.File.Exists(arguments[0].Trim()))
+			{
+				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
+				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
+				Copyright_LorriVik_g426._g430 = System.IO.Path.GetDirectoryName(source);
+				string text;
+				_g1099._g1112(source, out text);
+
+				string csOrVBResult;
+				string messages;
+				bool stopForError;
+				_g422._g424(text, System.IO.Path.GetFileName(source), System.IO.Path.GetDirectoryName(source), RunConversion, out csOrVBResult, out messages, out stopForError);
+
+				if (messages.Length > 0)
+				{
+					Console.WriteLine(messages);
+				}
+
+				if (csOrVBResult.Trim().Length == 0)
+				{
+					Console.WriteLine("There are no conversion results to save at this time.");
+					return;
+				}
+
+				_g422._g425(dest, csOrVBResult);
+				Console.WriteLine(_g2293._g2324);
+				return;
+			}
+		}
+		else if (count == 1) // a project group is passed in
+		{
+			string projectGroup = arguments[0].Trim();
+			if (_g2944._g3010(projectGroup))
+			{
+				_g1043._g1050(projectGroup);
+			}
+			else
+			{
+				Console.WriteLine("The project group specified does not exist.");
+			}
+		}
+	}
+
+	private static void RunConversion(_g3650 conversion)
+	{
+		conversion._g3589();
+	}
+
+	public static void ConvertSolution(string solutionPath, string destinationFolder, bool option)
+	{
+		if (solutionPath.Length == 0)
+		{
+			Console.WriteLine("Select a solution to convert.");
+			return;
+		}
+
+		if (!System.IO.File.Exists(solutionPath))
+		{
+			Console.WriteLine("The solution specified does not exist.");
+			return;
+		}
+
+		System.IO.FileInfo fileInfo = new System.IO.FileInfo(solutionPath);
+		string sourceFolder = fileInfo.DirectoryName; // SourceFolder is the folder containing the solution file
+		string destFileFullName = destinationFolder + System.IO.Path.DirectorySeparatorChar + fileInfo.Name; // where converted solutions is written
+
+		string convertFileErrorMessage;
+		if (!_g1099._g1100(destinationFolder, sourceFolder, out convertFileErrorMessage))
+		{
+			Console.WriteLine(convertFileErrorMessage);
+			return;
+		}
+
+		// convert the solution file and write it to the Destination folder
+		string startingFileContents;
+		System.Text.Encoding encoding;
+		_g1099._g1112(solutionPath, out startingFileContents, out encoding);
+
+		List<string> projectPaths = new List<string>();
+		List<string> projectSubFolders = new List<string>();
+		_g3557._g3565(ref startingFileContents, projectPaths, projectSubFolders);
+
+		List<string> projectNames = new List<string>();
+		foreach (string path in projectPaths)
+		{
+			string projectName;
+			int slashIndex = path.LastIndexOf('\\');
+			if (slashIndex == -1)
+			{
+				slashIndex = path.LastIndexOf('/');
+			}
+			if (slashIndex > -1)
+			{
+				projectName = path.Substring(slashIndex + 1);
+			}
+			else
+			{
+				projectName = path;
+			}
+			projectNames.Add(projectName);
+		}
+
+		_g1099._g1113(destFileFullName, startingFileContents, encoding);
+
+		_g3762.Copyright_LorriVik_g3616._g3770();
+		_g2293.Copyright_LorriVik_g2306();
+
+		for (int i = 0; i < projectPaths.Count; i++)
+		{
+			string sourceProjectPath = sourceFolder + System.IO.Path.DirectorySeparatorChar + projectPaths[i];
+			if (System.IO.File.Exists(sourceProjectPath))
+			{
+				string destinationProjectFolder = destinationFolder + System.IO.Path.DirectorySeparatorChar + (projectSubFolders[i].Length > 0 ? projectSubFolders[i] + System.IO.Path.DirectorySeparatorChar : "");
+
+				System.IO.FileInfo fInfo = new System.IO.FileInfo(sourceProjectPath);
+				string destProjectPath = destinationProjectFolder + _g2590._g2633(fInfo.Name, App._g79, App._g80, false, false);
+				if (App._g4)
+				{
+					destProjectPath = _g2590._g2633(destProjectPath, ".csdproj", ".vbdproj", false, false);
+				}
+				else
+				{
+					destProjectPath = _g2590._g2633(destProjectPath, ".vbdproj", ".csdproj", false, false);
+				}
+
+				_g405._g53();
+
+				if (!System.IO.Directory.Exists(destinationProjectFolder))
+				{
+					System.IO.Directory.CreateDirectory(destinationProjectFolder);
+				}
+				int linesConverted;
+				string msg;
+				bool stopForError;
+				Copyright_LorriVik_g4036._g4037(fInfo.DirectoryName, sourceProjectPath, destinationProjectFolder, destProjectPath, false, true, out linesConverted, out msg, true, out stopForError, projectNames);
+				if (stopForError)
+				{
+					Console.WriteLine(_g1043._g1052);
+					return;
+				}
+
+				if (App.Copyright_LorriVik_g46)
+				{
+					Console.WriteLine("The project conversion was cancelled.");
+					return;
+				}
+
+				string miFileFullname;
+				if (App._g4 && _g3332.Copyright_LorriVik_g3341(out miFileFullname))
+				{
+					Console.WriteLine(miFileFullname);
+				}
+			}
+			else
+			{
+				Console.WriteLine("The project file " + sourceProjectPath + " was not found.");
+			}
+		}
+
+		Console.WriteLine(_g2293._g2324);
+	}
+
+	public static bool ConvertFolder(string sourceFolder, string destinationFolder, bool option)
+	{
+		if (!System.IO.Directory.Exists(sourceFolder))
+		{
+			Console.WriteLine("The source folder specified does not exist.");
+			return false;
+		}
+
+		string convertedPath;
+		if (!_g1099._g1100(destinationFolder, sourceFolder, out convertedPath))
+		{
+			Console.WriteLine(convertedPath);
+			return false;
+		}
+
+		Copyright_LorriVik_g426._g434 = sourceFolder;
+		Copyright_LorriVik_g426.Copyright_LorriVik_g436 = destinationFolder;
+
+		int totalLinesConverted = 0;
+		_g405._g53();
+		_g3762.Copyright_LorriVik_g3616._g3770();
+		_g2293.Copyright_LorriVik_g2306();
+
+		int totalItemsToConvert = 0;
+		PrepareFolders(sourceFolder, destinationFolder, sourceFolder, destinationFolder, ref totalItemsToConvert);
+		if (App.Copyright_LorriVik_g46)
+		{
+			Console.WriteLine("The folder conversion was cancelled.");
+			return false;
+		}
+
+		int projectCount = 0;
+		ConvertSolutionsAndProjects(sourceFolder, destinationFolder, sourceFolder, destinationFolder, ref totalLinesConverted, option, ref projectCount);
+		if (App.Copyright_LorriVik_g46)
+		{
+			Console.WriteLine("The folder conversion was cancelled.");
+			return false;
+		}
+
+		_g3615.Copyright_LorriVik_g3616._g109();
+		_g3762.Copyright_LorriVik_g3616.Copyright_LorriVik_g731.Clear();
+
+		List<string> settingsInfo;
+		bool settingsFolderFound = _g3557._g3572(sourceFolder, out settingsInfo);
+
+		if (settingsFolderFound)
+		{
+			foreach (string info in settingsInfo)
+			{
+				Console.WriteLine(info);
+			}
+		}
+
+		if (settingsFolderFound || _g1099._g1119(sourceFolder, "*.aspx"))
+		{
+			_g3762.Copyright_LorriVik_g3616._g3773();
+		}
+
+		string updateInfo;
+		_g3615.Copyright_LorriVik_g3616._g108._g289(out updateInfo);
+		if (updateInfo.Length > 0)
+		{
+			Console.WriteLine(updateInfo);
+		}
+		_g1043._g1048();
+
+		_g3615.Copyright_LorriVik_g3616._g107._g273();
+		_g1043._g1049();
+
+		bool insideAppCode = false;
+		ConvertAppCodeFolders(sourceFolder, destinationFolder, sourceFolder, destinationFolder, ref totalLinesConverted, ref insideAppCode, new List<string>(), new List<string>());
+		if (App.Copyright_LorriVik_g46)
+		{
+			Console.WriteLine("The folder conversion was cancelled.");
+			return false;
+		}
+
+		List<string> webFilePaths = new List<string>();
+		_g1099._g1117(sourceFolder, "*" + App._g77, webFilePaths);
+		for (int index = 0; index < webFilePaths.Count; index++)
+		{
+			if (_g3762.Copyright_LorriVik_g3616._g3769(webFilePaths[index]))
+			{
+				webFilePaths.RemoveAt(index);
+			}
+		}
+
+		ConvertWebFilesInFolder(sourceFolder, destinationFolder, sourceFolder, destinationFolder);
+		if (App.Copyright_LorriVik_g46)
+		{
+			Console.WriteLine("The folder conversion was cancelled.");
+			return false;
+		}
+
+		string miFileFullname;
+		if (App._g4 && _g3332.Copyright_LorriVik_g3341(out miFileFullname))
+		{
+			Console.WriteLine(miFileFullname);
+		}
+
+		int linesConverted, projsConverted, filesConverted;
+		_g2293._g2303(out linesConverted, out projsConverted, out filesConverted);
+		_g2882._g2930(sourceFolder, destinationFolder, linesConverted, projsConverted, filesConverted);
+
+		Console.WriteLine(_g2293._g2324);
+
+		return true;
+	}
+
+	private static void PrepareFolders(string sourceFolder, string destinationFolder, string rootSourceFolder, string rootDestinationFolder, ref int lineCount)
+	{
+		if (!System.IO.Directory.Exists(destinationFolder))
+		{
+			System.IO.Directory.CreateDirectory(destinationFolder);
+		}
+
+		if (_g83.Copyright_LorriVik_g86)
+		{
+			string[] files = System.IO.Directory.GetFiles(sourceFolder, "*.*");
+			if (files != null && files.Length > 0)
+			{
+				for (int index = 0; index < files.Length; index++)
+				{
+					bool isAspcx = Copyright_LorriVik_g2566._g2575(files[index], "." + App._g77);
+					if (isAspcx)
+					{
+						string fileContent;
+						_g1099._g1112(files[index], out fileContent);
+						string[] lineMatches = _g2590._g2615(fileContent);
+						int aspxTagCount = 0;
+						for (int aspIndex = 0; aspIndex < lineMatches.Length; aspIndex++)
+						{
+							if (lineMatches[aspIndex].Trim().Length > 0)
+							{
+								if (!_g2590._g2618(lineMatches[aspIndex], 0, _g334._g335, true, true))
+								{
+									aspxTagCount++;
+								}
+							}
+						}
+						if (isAspcx)
+						{
+							lineCount = lineCount + aspxTagCount;
+						}
+					}
+				}
+			}
+		}
+
+		string[] folders = System.IO.Directory.GetDirectories(sourceFolder);
+		for (int f = 0; f < folders.Length; f++)
+		{
+			string folderDest = folders[f].Replace(rootSourceFolder, rootDestinationFolder);
+			PrepareFolders(folders[f], folderDest, rootSourceFolder, rootDestinationFolder, ref lineCount);
+		}
+	}
+
+	private static void ConvertAppCodeFolders(string sourceFolder, string destinationFolder, string rootSourceFolder, string rootDestinationFolder, ref int convertedCount, ref bool insideAppCode, List<string> codeFileFullpaths, List<string> extraPaths)
+	{
+		bool isAppCodeFolder = false;
+
+		if (Copyright_LorriVik_g2566._g2575(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code"))
+		{
+			insideAppCode = true;
+			isAppCodeFolder = true;
+		}
+		else if (_g2590._g2639(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code", 0, false) == -1) // not anywhere inside this path
+		{
+			insideAppCode = false;
+		}
+
+		if (insideAppCode)
+		{
+			string[] files = System.IO.Directory.GetFiles(sourceFolder, "*.*");
+			for (int f = 0; f < files.Length; f++)
+			{
+				string filename = System.IO.Path.GetFileName(files[f]);
+				if (!Copyright_LorriVik_g2566._g2575(filename, App._g77))
+				{
+					_g1099._g1115(files[f], destinationFolder + System.IO.Path.DirectorySeparatorChar + filename);
+				}
+			}
+
+			string[] sourceCodeFiles = System.IO.Directory.GetFiles(sourceFolder, "*" + App._g77);
+			if (sourceCodeFiles.Length > 0)
+			{
+				codeFileFullpaths.AddRange(sourceCodeFiles);
+
+				string subpath = "";
+				if (isAppCodeFolder)
+				{
+					subpath = "";
+				}
+				else
+				{
+					int appPathIndex = Copyright_LorriVik_g2566._g2579(sourceFolder.ToUpper(), System.IO.Path.DirectorySeparatorChar + "APP_CODE" + System.IO.Path.DirectorySeparatorChar);
+					if (appPathIndex > -1)
+					{
+						subpath = sourceFolder.Substring(appPathIndex + (System.IO.Path.DirectorySeparatorChar + "App_Code" + System.IO.Path.DirectorySeparatorChar).Length);
+					}
+				}
+
+				string[] subpaths = new string[sourceCodeFiles.Length];
+				for (int index = 0; index < subpaths.Length; index++)
+				{
+					subpaths[index] = subpath;
+				}
+				extraPaths.AddRange(subpaths);
+			}
+		}
+
+		string[] folders = System.IO.Directory.GetDirectories(sourceFolder);
+		for (int f = 0; f < folders.Length; f++)
+		{
+			string folderDest = folders[f].Replace(rootSourceFolder, rootDestinationFolder);
+			ConvertAppCodeFolders(folders[f], folderDest, rootSourceFolder, rootDestinationFolder, ref convertedCount, ref insideAppCode, codeFileFullpaths, extraPaths);
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+		}
+
+		if (isAppCodeFolder)
+		{
+			if (codeFileFullpaths.Count > 0)
+			{
+				Copyright_LorriVik_g3576 conv = new Copyright_LorriVik_g3576(true, codeFileFullpaths, destinationFolder, extraPaths);
+				conv.Copyright_LorriVik_g3586(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
+				conv._g3589();
+
+				int numConvSourceCodeFiles = conv._g3585;
+				if (App.Copyright_LorriVik_g46)
+				{
+					return;
+				}
+
+				codeFileFullpaths.Clear();
+				extraPaths.Clear();
+
+				convertedCount = convertedCount + numConvSourceCodeFiles;
+			}
+		}
+	}
+
+	private static void ConvertWebFilesInFolder(string sourceFolder, string destinationFolder, string rootSourceFolder, string rootDestinationFolder)
+	{
+		if (!System.IO.Directory.Exists(destinationFolder))
+		{
+			return;
+		}
+
+		if (Copyright_LorriVik_g2566._g2574(sourceFolder, System.IO.Path.DirectorySeparatorChar + "bin") || Copyright_LorriVik_g2566._g2574(sourceFolder, System.IO.Path.DirectorySeparatorChar + "obj"))
+		{
+			return;
+		}
+
+		if (Copyright_LorriVik_g2566._g2574(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code"))
+		{
+			return;
+		}
+
+		string[] files = System.IO.Directory.GetFiles(sourceFolder, "*.*");
+		if (files != null && files.Length > 0)
+		{
+			List<string> codebehindFilePaths = new List<string>();
+			List<string> extraPaths = new List<string>();
+			for (int index = 0; index < files.Length; index++)
+			{
+				if (_g3762.Copyright_LorriVik_g3616._g3769(files[index]))
+				{
+					files[index] = "";
+				}
+				else
+				{
+					bool isCodebehind = Copyright_LorriVik_g2566._g2575(files[index], App._g77);
+					if (isCodebehind)
+					{
+						codebehindFilePaths.Add(files[index]);
+						extraPaths.Add("");
+
+						string designerCodeFilePath = files[index].Substring(0, files[index].Length - App._g77.Length);
+						if (System.IO.File.Exists(designerCodeFilePath))
+						{
+							string codeContent;
+							_g1099._g1112(designerCodeFilePath, out codeContent);
+							int inheritsNameStart = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(codeContent, "Inherits=\"");
+							if (inheritsNameStart > -1)
+							{
+								int startQuote = codeContent.IndexOf('"', inheritsNameStart);
+								int endQuote = codeContent.IndexOf('"', startQuote + 1);
+								if (endQuote > -1)
+								{
+									string className = codeContent.Substring(startQuote + 1, endQuote - startQuote - 1).Trim();
+
+									int foundIndex = -1;
+									while ((foundIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(codeContent, "<asp:", foundIndex + 1)) > -1)
+									{
+										int controlTypeStart = foundIndex + "<asp:".Length;
+										string controlType = _g2189._g2199(codeContent, controlTypeStart);
+										if (controlType.Length > 0)
+										{
+											string systemControlTypeName;
+											if (controlType.IndexOf('.') > -1)
+											{
+												systemControlTypeName = controlType;
+											}
+											else
+											{
+												systemControlTypeName = "System.Web.UI.WebControls." + controlType;
+											}
+
+											int idStart = _g2590.Copyright_LorriVik_g2641(codeContent, "id=\"", controlTypeStart + controlType.Length, false);
+											if (idStart > -1)
+											{
+												int startQuote0 = codeContent.IndexOf('"', idStart);
+												int endQuote0 = codeContent.IndexOf('"', startQuote0 + 1);
+												if (endQuote0 > -1)
+												{
+													string controlName = codeContent.Substring(startQuote0 + 1, endQuote0 - startQuote0 - 1).Trim();
+													_g3332.Copyright_LorriVik_g3346(controlName, className, systemControlTypeName);
+												}
+											}
+										}
+									}
+								}
+							}
+						}
+					}
+				}
+			} // end of for loop through files in this folder
+
+			if (codebehindFilePaths.Count > 0)
+			{
+				Copyright_LorriVik_g3576 conv = new Copyright_LorriVik_g3576(true, codebehindFilePaths, destinationFolder, extraPaths);
+				conv.Copyright_LorriVik_g3586(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
+				conv._g3589();
+
+				if (App.Copyright_LorriVik_g46)
+				{
+					return;
+				}
+			}
+
+			// Convert all other files in this folder
+			for (int index = 0; index < files.Length; index++)
+			{
+				if (files[index].Length > 0)
+				{
+					if (Copyright_LorriVik_g2566._g2574(files[index], ".config") || Copyright_LorriVik_g2566._g2574(files[index], ".webinfo")) // whether .config or .webinfo
+					{
+						System.Text.Encoding encoding;
+						string text0 = "";
+						try
+						{
+							_g1099._g1112(files[index], out text0, out encoding);
+						}
+						catch
+						{
+							Console.WriteLine("The file " + files[index] + " could not be accessed. You'll have to copy and modify this file manually.");
+							continue;
+						}
+
+						if (Copyright_LorriVik_g2566._g2574(files[index], "web.config"))
+						{
+							_g3762.Copyright_LorriVik_g3616._g3782(ref text0);
+						}
+						else if (Copyright_LorriVik_g2566._g2574(files[index], ".config")) // .config
+						{
+							_g3557.Copyright_LorriVik_g3571(ref text0);
+						}
+						else if (Copyright_LorriVik_g2566._g2574(files[index], ".webinfo"))
+						{
+							string rootedDestFolder;
+							_g3557._g3569(ref text0, out rootedDestFolder, ref files[index], sourceFolder, destinationFolder);
+						}
+
+						string destinationFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(files[index]);
+						try
+						{
+							// if the dest file exists and it's read-only, we'll get an exception, so just set the attributes to normal
+							if (System.IO.File.Exists(destinationFile))
+							{
+								System.IO.File.SetAttributes(destinationFile, System.IO.FileAttributes.Normal);
+							}
+							_g1099._g1113(destinationFile, text0, encoding);
+						}
+						catch
+						{
+							Console.WriteLine("The file " + files[index] + " could not be converted. You'll have to copy and modify this file manually.");
+						}
+					}
+					else if (!(Copyright_LorriVik_g2566._g2574(files[index], ".sln") || Copyright_LorriVik_g2566._g2574(files[index], App._g77) || Copyright_LorriVik_g2566._g2574(files[index], ".user") || Copyright_LorriVik_g2566._g2574(files[index], App._g79) || Copyright_LorriVik_g2566._g2574(files[index], ".vbdproj") || Copyright_LorriVik_g2566._g2574(files[index], ".csdproj")))
+					{
+						_g1099._g1115(files[index], destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(files[index]));
+					}
+				}
+			}
+		} // end of if files not null
+
+		string[] folders = System.IO.Directory.GetDirectories(sourceFolder);
+		for (int f = 0; f < folders.Length; f++)
+		{
+			string folderDest = folders[f].Replace(rootSourceFolder, rootDestinationFolder);
+			ConvertWebFilesInFolder(folders[f], folderDest, rootSourceFolder, rootDestinationFolder);
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+		}
+	}
+
+	private static void ConvertSolutionsAndProjects(string sourceFolder, string destinationFolder, string rootSourceFolder, string rootDestinationFolder, ref int totalLinesConverted, bool option, ref int projectCount)
+	{
+		string[] solutions = System.IO.Directory.GetFiles(sourceFolder, "*.sln");
+		for (int index = 0; index < solutions.Length; index++)
+		{
+			string text;
+			System.Text.Encoding encoding;
+			try
+			{
+				_g1099._g1112(solutions[index], out text, out encoding);
+			}
+			catch
+			{
+				Console.WriteLine("The file " + solutions[index] + " could not be accessed. You'll have to copy and modify this file manually.");
+				continue;
+			}
+
+			string sourcePath, destPath;
+			_g1099._g1129(rootSourceFolder, rootDestinationFolder, out sourcePath, out destPath);
+			if (sourcePath.Length > 1)
+			{
+				text = text.Replace("localhost" + sourcePath.Replace("\\", "/"), "localhost" + destPath.Replace("\\", "/"));
+				text = text.Replace("localhost" + sourcePath.Replace("\\", "/").TrimEnd(new char[] {'/'}) + "\"", "localhost" + destPath.Replace("\\", "/").TrimEnd(new char[] {'/'}) + "\"");
+			}
+			text = text.Replace(App._g79 + "\"", App._g80 + "\"");
+
+			_g3557._g3570(ref text);
+
+			if (App._g3)
+			{
+				text = text.Replace("DefaultWebSiteLanguage = \"Visual Basic\"", "DefaultWebSiteLanguage = \"Visual C#\"");
+			}
+			else
+			{
+				text = text.Replace("DefaultWebSiteLanguage = \"Visual C#\"", "DefaultWebSiteLanguage = \"Visual Basic\"");
+			}
+			text = text.TrimStart();
+
+			try
+			{
+				string destFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(solutions[index]);
+				// if the dest file exists and it's read-only, we'll get an exception, so just set the attributes to normal
+				if (System.IO.File.Exists(destFile))
+				{
+					System.IO.File.SetAttributes(destFile, System.IO.FileAttributes.Normal);
+				}
+				_g1099._g1113(destFile, text, encoding);
+			}
+			catch
+			{
+				Console.WriteLine("The file " + solutions[index] + " could not be converted. You'll have to copy and modify this file manually.");
+			}
+		}
+
+		string[] projItemsFilesInFolder = System.IO.Directory.GetFiles(sourceFolder, "*.projitems");
+		for (int index = 0; index < projItemsFilesInFolder.Length; index++)
+		{
+			string text;
+			System.Text.Encoding encoding;
+			_g1099._g1112(projItemsFilesInFolder[index], out text, out encoding);
+
+			_g3557._g3568(ref text);
+
+			string destFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(projItemsFilesInFolder[index]);
+			// if the dest file exists and it's read-only, we'll get an exception, so just set the attributes to normal
+			if (System.IO.File.Exists(destFile))
+			{
+				System.IO.File.SetAttributes(destFile, System.IO.FileAttributes.Normal);
+			}
+			_g1099._g1113(destFile, text, encoding);
+		}
+
+		string[] sharedProjFilesInFolder = System.IO.Directory.GetFiles(sourceFolder, "*.shproj");
+		for (int index = 0; index < sharedProjFilesInFolder.Length; index++)
+		{
+			string text;
+			System.Text.Encoding encoding;
+			_g1099._g1112(sharedProjFilesInFolder[index], out text, out encoding);
+
+			_g3557._g3567(ref text);
+
+			string destFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(sharedProjFilesInFolder[index]);
+			// if the dest file exists and it's read-only, we'll get an exception, so just set the attributes to normal
+			if (System.IO.File.Exists(destFile))
+			{
+				System.IO.File.SetAttributes(destFile, System.IO.FileAttributes.Normal);
+			}
+			_g1099._g1113(destFile, text, encoding);
+		}
+
+		string[] projFilesInFolder = System.IO.Directory.GetFiles(sourceFolder, "*.cs*proj");
+		projectCount = projectCount + projFilesInFolder.Length;
+		for (int index = 0; index < projFilesInFolder.Length; index++)
+		{
+			string destFile = System.IO.Path.GetFileName(projFilesInFolder[index]);
+			destFile = _g2590._g2633(destFile, App._g79, App._g80, false, false);
+			destFile = _g2590._g2633(destFile, ".csdproj", ".vbdproj", false, false);
+			string newDestFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + destFile;
+
+			int linesConverted;
+			string errorMessage;
+			bool stopForError;
+			Copyright_LorriVik_g4036._g4037(sourceFolder, projFilesInFolder[index], destinationFolder, newDestFile, true, false, out linesConverted, out errorMessage, true, out stopForError, null);
+			if (stopForError)
+			{
+				Console.WriteLine(_g1043._g1052);
+				return;
+			}
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+
+			totalLinesConverted = totalLinesConverted + linesConverted;
+		}
+
+		string[] folders = System.IO.Directory.GetDirectories(sourceFolder);
+		for (int f = 0; f < folders.Length; f++)
+		{
+			string folderDest = folders[f].Replace(rootSourceFolder, rootDestinationFolder);
+			ConvertSolutionsAndProjects(folders[f], folderDest, rootSourceFolder, rootDestinationFolder, ref totalLinesConverted, option, ref projectCount);
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+		}
+	}
+
+	public static void CopyCodeFiles(List<string> cbFilepaths, string destinationFolder, List<string> pathVals)
+	{
+		if (cbFilepaths.Count > 0)
+		{
+			for (int index = 0; index < cbFilepaths.Count; index++)
+			{
+				string cbFilepath = cbFilepaths[index];
+				System.IO.FileInfo fi = new System.IO.FileInfo(cbFilepath);
+				string destFullPath;
+
+				string pathVal = pathVals[index];
+				if(pathVal == null || pathVal.Length == 0)
+				{
+					destFullPath = destinationFolder + System.IO.Path.DirectorySeparatorChar + fi.Name;
+				}
+				else
+				{
+					string parentFolderOfSourceFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + pathVal;
+					destFullPath = parentFolderOfSourceFile + System.IO.Path.DirectorySeparatorChar + fi.Name;
+					if (!System.IO.Directory.Exists(parentFolderOfSourceFile))
+					{
+						System.IO.Directory.CreateDirectory(parentFolderOfSourceFile);
+					}
+				}
+				_g1099._g1115(cbFilepath, destFullPath);
+			}
+		}
+	}
+
+	public static void CopyOtherFiles(string sourceFolder, string destinationFolder, List<string> firstExcludedFiles, List<string> secondExcludedFiles, List<string> thirdExcludedFiles)
+	{
+		List<string> otherFiles = new List<string>();
+		_g1099._g1117(sourceFolder, "*.*", otherFiles);
+
+		for (int index = 0; index < otherFiles.Count; index++)
+		{
+			string fileName = otherFiles[index];
+			if (!_g1099._g1128(firstExcludedFiles, fileName) && !_g1099._g1128(secondExcludedFiles, fileName) && !_g1099._g1128(thirdExcludedFiles, fileName) && !_g1020._g1024(fileName))
+			{
+				string destFileName;
+				int s = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(fileName, sourceFolder);
+				if (s > -1)
+				{
+					destFileName = Copyright_LorriVik_g2566._g2568(fileName, s, sourceFolder.Length, destinationFolder);
+					if (!string.Equals(destFileName, otherFiles[index], StringComparison.OrdinalIgnoreCase))
+					{
+						System.IO.FileInfo fi = new System.IO.FileInfo(destFileName);
+						fi.Directory.Create();
+						_g1099._g1115(fileName, destFileName);
+					}
+				}
+			}
+		}
+	}
+}

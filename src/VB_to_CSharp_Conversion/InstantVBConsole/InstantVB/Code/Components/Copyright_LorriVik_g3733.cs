@@ -1,0 +1,848 @@
+using System;
+
+internal sealed partial class StatementConverter
+{
+    private static void ConvertStructHeader(ref string line, StatementConverter converter, System.Collections.Generic.List<string> lines, int index, ref string pendingText, out bool handled)
+    {
+        handled = false;
+        TypeCounter.Increment();
+        converter.Copyright_LorriVik_g3906 = true;
+        if (DeclarationParser.IsPointerDeclaration(line))
+        {
+            PointerConverter.ConvertBlock(ref line, lines, index);
+            handled = true;
+            return;
+        }
+        System.Collections.Generic.List<string> typeParameters;
+        System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> constraints;
+        DeclarationParser.ParseGenericParameters(line.Replace("(Of ", "<").Replace(')', '>'), out typeParameters, out constraints);
+        System.Collections.Generic.List<string> implementedInterfaces = new System.Collections.Generic.List<string>();
+        System.Collections.Generic.List<string> baseTypes = new System.Collections.Generic.List<string>();
+        string typeName = DeclarationParser.GetTypeName(line);
+        DeclarationParser.RegisterTypeName(line, typeName);
+        TypeInfo typeInfo = FindStructType(typeName, typeParameters);
+        InheritanceConverter.ConvertBaseTypes(ref line, typeInfo, implementedInterfaces, baseTypes);
+        converter.BlockStack.Push(new BlockInfo(BlockType.StructBlock, StringHelper.GetIndent(line), null));
+        TypeContext.Instance.AddType(typeName, typeParameters, constraints, TypeCategory.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
+        TypeContext.Instance.RegisterBaseTypes(baseTypes);
+        if (implementedInterfaces.Count > 0)
+        {
+            string interfaceList = "";
+            foreach (string implementedInterface in implementedInterfaces)
+            {
+                if (interfaceList.Length == 0)
+                {
+                    interfaceList = implementedInterface;
+                }
+                else
+                {
+                    interfaceList = interfaceList + ", " + implementedInterface;
+                }
+            }
+            pendingText = pendingText + "\r\n" + StringHelper.GetIndent(line) + Formatting.IndentUnit + VBKeywords.Implements + " " + interfaceList;
+        }
+    }
+
+    private static TypeInfo FindStructType(string typeName, System.Collections.Generic.List<string> typeParameters)
+    {
+        int parameterCount;
+        string fullName;
+        if (typeName.Length > 0)
+        {
+            if (typeParameters != null)
+            {
+                parameterCount = typeParameters.Count;
+            }
+            else
+            {
+                parameterCount = 0;
+            }
+            fullName = TypeContext.Instance.CurrentScopeName;
+            if (fullName.Length > 0)
+            {
+                if (fullName == TypeContext.Instance.CurrentNamespace)
+                {
+                    fullName = fullName + "." + typeName;
+                }
+                else if (fullName != typeName && !TextUtil.EndsWith(fullName, "." + typeName))
+                {
+                    fullName = fullName + "." + typeName;
+                }
+            }
+            else
+            {
+                fullName = typeName;
+            }
+            return SymbolTable.Instance.FindType(fullName, parameterCount);
+        }
+        return null;
+    }
+
+    private static void ConvertMethodHeader(ref string line, System.Collections.Generic.List<string> lines, int index, System.Text.StringBuilder output, ref string pendingText, out bool handled, out bool skipped)
+    {
+        handled = false;
+        skipped = false;
+        if (DeclarationParser.IsUnsafeDeclaration(line))
+        {
+            Warnings.Add(WarningType.UnsafeCode);
+            line = CommentHelper.CommentOut(line);
+            skipped = true;
+            return;
+        }
+        if (DeclarationParser.IsPointerDeclaration(line))
+        {
+            line = CommentHelper.CommentOut(line);
+            skipped = true;
+            return;
+        }
+        TypeContext.Instance.SetLeadingAttributes(StringHelper.GetLeadingAttributes(lines, index));
+        BlockType blockType;
+        string headerName;
+        bool headerFlag;
+        string extraDeclarations;
+        string returnTypeName;
+        HeaderDetails details;
+        MethodHeaderConverter.Convert(ref line, lines, index, output, out blockType, TypeContext.Instance.GetCurrentTypeName(), true, false, false, out headerName, pendingText, TypeContext.Instance.CurrentTypeInfo, TypeContext.Instance.CurrentTypeKeyword, TypeContext.Instance.CurrentTypeKind, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
+        TypeContext.Instance.ClearLeadingAttributes();
+        pendingText = "";
+    }
+
+    private static void ConvertMethodSignature(ref string line, System.Collections.Generic.List<string> lines, int index, System.Text.StringBuilder output, ref string pendingText, out bool handled, out string endText, out bool skipped)
+    {
+        handled = false;
+        endText = "";
+        skipped = false;
+        if (DeclarationParser.IsUnsafeDeclaration(line))
+        {
+            Warnings.Add(WarningType.UnsafeCode);
+            line = CommentHelper.CommentOut(line);
+            skipped = true;
+            return;
+        }
+        if (DeclarationParser.IsPointerDeclaration(line))
+        {
+            line = CommentHelper.CommentOut(line);
+            skipped = true;
+            return;
+        }
+        TypeContext.Instance.SetLeadingAttributes(StringHelper.GetLeadingAttributes(lines, index));
+        BlockType blockType;
+        string headerName;
+        bool headerFlag;
+        string extraDeclarations;
+        string returnTypeName;
+        HeaderDetails details;
+        MethodHeaderConverter.Convert(ref line, lines, index, output, out blockType, "", false, false, false, out headerName, pendingText, null, "", 0, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
+        TypeContext.Instance.ClearLeadingAttributes();
+        pendingText = "";
+        line = StringHelper.ReplaceText(line, "partial", VBKeywords.Partial + " " + VBKeywords.Private, false, true);
+        switch (blockType)
+        {
+            case BlockType.SubBlock:
+                endText = "\r\n" + StringHelper.GetIndent(line) + VBKeywords.EndSub;
+                break;
+            case BlockType.FunctionBlock:
+                endText = "\r\n" + StringHelper.GetIndent(line) + VBKeywords.EndFunction;
+                break;
+            case BlockType.PropertyBlock:
+                endText = "\r\n" + StringHelper.GetIndent(line) + VBKeywords.EndProperty;
+                break;
+        }
+    }
+
+    private static void ConvertCaseLabel(ref string line, StatementConverter converter, System.Collections.Generic.List<string> lines, int index, out bool defaultFollows)
+    {
+        defaultFollows = false;
+        bool hasPatternVariable;
+        bool hasPositionalPattern;
+        DeclarationParser.AnalyzeCasePattern(line, out hasPatternVariable, out hasPositionalPattern);
+        if (hasPatternVariable)
+        {
+            Warnings.Add(WarningType.CasePatternVariable);
+        }
+        else if (hasPositionalPattern)
+        {
+            Warnings.Add(WarningType.CasePositionalPattern);
+        }
+        else if (StringHelper.IndexOfWord(line, "@when", 0, true) > -1)
+        {
+            Warnings.Add(WarningType.CaseWhenKeyword);
+        }
+        SymbolTable.Instance.RegisterSwitchLevel(converter.BlockStack.Count);
+        line = StringHelper.ReplaceKeyword(line, CSharpKeywords.Case, VBKeywords.Case, false, true);
+        line = line.TrimEnd(':');
+        for (int i = index + 1; i < lines.Count; i++)
+        {
+            string nextLine = lines[i].Trim();
+            if (StringHelper.StartsWithAt(nextLine, 0, CSharpKeywords.Case, false, true))
+            {
+                string comment;
+                CommentHelper.RemoveTrailingComment(ref nextLine, out comment);
+                line = line + ", " + nextLine.Substring(CSharpKeywords.Case.Length).Trim().TrimEnd(':');
+                lines[i] = "ignore";
+            }
+            else
+            {
+                if (TextUtil.RemoveSpaces(nextLine) == CSharpKeywords.Default + ":")
+                {
+                    defaultFollows = true;
+                    return;
+                }
+                if (nextLine.Length > 0 && !TextUtil.StartsWith(nextLine, CommentHelper.VBCommentMarker))
+                {
+                    break;
+                }
+            }
+        }
+    }
+
+    private static bool TryResolveMember(string expression, string memberName, int position, out string declaringType, out string resolvedName)
+    {
+        declaringType = "";
+        resolvedName = "";
+        MemberInfo member = SymbolTable.Instance.FindMember(expression, memberName);
+        if (member != null)
+        {
+            declaringType = member.DeclaringType;
+            resolvedName = member.FullName;
+            return true;
+        }
+        string referencedName = ReferenceCatalog.Instance.ResolveMember(expression, memberName, position);
+        if (referencedName.Length > 0)
+        {
+            resolvedName = referencedName;
+            return true;
+        }
+        return false;
+    }
+
+    private static void BeginGlobalNamespace(ref string line, StatementConverter converter, System.Text.StringBuilder output)
+    {
+        if (TypeContext.Instance.NestingDepth == 0)
+        {
+            converter._g3907 = true;
+            if (!ConversionSettings.IsSnippet && Options.Current.UseGlobalNamespace && ProjectSettings.Instance.RootNamespace.Length > 0)
+            {
+                if (output.Length == 0)
+                {
+                    output.Append("Namespace Global");
+                }
+                else
+                {
+                    output.Append("\r\nNamespace Global");
+                }
+                line = Formatting.IndentUnit + line;
+            }
+        }
+    }
+
+    private static bool WarnOnLambda(string line)
+    {
+        if (StringHelper.IndexOfOutsideStrings(line, "=>", 0, true) > -1)
+        {
+            Warnings.Add(WarningType.LambdaExpressionsNotConvertedIfLocalsReferenced);
+            return true;
+        }
+        return false;
+    }
+
+    private static void QualifyDialogResult(ref string line)
+    {
+        string baseTypeName = TypeContext.Instance.CurrentBaseTypeName;
+        if (baseTypeName == "Form" || TextUtil.EndsWith(baseTypeName, ".Form"))
+        {
+            if (line.Contains("DialogResult") && !SymbolTable.Instance.ContainsMember("DialogResult") && !ReferenceCatalog.Instance.ContainsType("DialogResult"))
+            {
+                line = StringHelper.ReplaceText(line, "DialogResult.", "System.Windows.Forms.DialogResult.", true, true);
+            }
+        }
+    }
+
+    private static void ConvertCharToString(ref string line)
+    {
+        if (line.IndexOf('(') == -1 || line.IndexOf('.') == -1)
+        {
+            return;
+        }
+        foreach (string conversion in _g3943)
+        {
+            int position = -1;
+            while ((position = StringHelper.IndexOfWord(line, conversion, position + 1, true)) > -1)
+            {
+                if (App.CancelRequested)
+                {
+                    return;
+                }
+                if (StringHelper.CharAtSkippingSpaces(line, position + conversion.Length) == '(')
+                {
+                    int openParen = line.IndexOf('(', position);
+                    int closeParen = BracketHelper.FindClosingBracket(line, openParen);
+                    if (closeParen > -1)
+                    {
+                        string argument = BracketHelper.GetContents(line, openParen, closeParen);
+                        string argumentType;
+                        string genericArguments;
+                        string extra;
+                        if (ExpressionTyper.TryGetType(argument, out argumentType, out genericArguments, out extra, false, false))
+                        {
+                            if (ExpressionTyper.GetBuiltInType(argumentType) == BuiltInType.Char && extra.Length > 0)
+                            {
+                                line = TextUtil.ReplaceRange(line, position, 1 + closeParen - position, "(" + argument + ").ToString()");
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    private static System.Collections.Generic.List<string> GetAttributeBlocks(string line)
+    {
+        System.Collections.Generic.List<string> blocks = new System.Collections.Generic.List<string>();
+        int start = -1;
+        int end;
+        for (; (start = line.IndexOf('<', start + 1)) > -1 ; start = end)
+        {
+            if (App.CancelRequested)
+            {
+                return null;
+            }
+            end = BracketHelper.FindClosingBracket(line, start);
+            if (end == -1)
+            {
+                return null;
+            }
+            blocks.Add(line.Substring(start, 1 + end - start));
+            if (end + 1 == line.Length || StringHelper.CharAtSkippingSpaces(line, end + 1) != '<')
+            {
+                break;
+            }
+        }
+        return blocks;
+    }
+
+    private static void InsertAdditionalDeclarations(ref string line, string declaration, System.Collections.Generic.List<string> extraLines, bool assignToVariable, System.Collections.Generic.List<string> lines, ref int index)
+    {
+        if (extraLines == null)
+        {
+            return;
+        }
+        string variableName = "";
+        if (assignToVariable)
+        {
+            int equalsPosition = declaration.IndexOf('=');
+            if (equalsPosition > -1)
+            {
+                line = declaration.Substring(0, equalsPosition).TrimEnd();
+                int asPosition = TextUtil.IndexOf(line, " As ");
+                variableName = IdentifierHelper.GetWordBefore(line, asPosition - 1);
+            }
+        }
+        for (int i = 0; i < extraLines.Count; i++)
+        {
+            if (assignToVariable)
+            {
+                int assignPosition = extraLines[i].IndexOf('=');
+                if (assignPosition > -1 && !BracketHelper.IsInsideBrackets(extraLines[i], assignPosition, BracketKind.Round))
+                {
+                    extraLines[i] = StringHelper.GetIndent(extraLines[i]) + variableName + " = " + extraLines[i].Substring(assignPosition + 1).TrimStart();
+                }
+            }
+            index = index + 1;
+            lines.Insert(index, extraLines[i]);
+        }
+    }
+
+    private static void ConvertConditionalOperators(ref string line, ref System.Collections.Generic.List<string> replacementLines, bool allowInline)
+    {
+        if (StringHelper.IndexOfOutsideStrings(line, '?', 0) == -1)
+        {
+            return;
+        }
+        bool needsStatement = false;
+        string originalLine = ConversionSettings.OriginalLine;
+        int position = line.Length;
+        while (position > 0 && (position = StringHelper.LastIndexOfOutsideStrings(line, '?', position - 1)) > -1)
+        {
+            if (App.CancelRequested)
+            {
+                return;
+            }
+            if (position + 1 >= line.Length || StringHelper.CharAtSkippingSpaces(line, position + 1) != ')')
+            {
+                int start;
+                ExpressionHelper.FindExpressionStart(line, position, true, out start);
+                if (!StringHelper.StartsWithAt(line, start, "New ", true, true))
+                {
+                    if (start >= position)
+                    {
+                        return;
+                    }
+                    int colon = ExpressionHelper.FindColon(line, position);
+                    if (colon > -1)
+                    {
+                        int end;
+                        ExpressionHelper.FindExpressionEnd(line, colon, out end);
+                        if (end > colon)
+                        {
+                            string condition = line.Substring(start, position - start).Trim();
+                            condition = ExpressionHelper.RemoveOuterParentheses(condition);
+                            string truePart = line.Substring(position + 1, colon - position - 1).Trim();
+                            string falsePart = line.Substring(colon + 1, end - colon).Trim();
+                            if (ExpressionHelper.RequiresStatement(truePart) || ExpressionHelper.RequiresStatement(falsePart))
+                            {
+                                needsStatement = true;
+                                if (!allowInline)
+                                {
+                                    line = originalLine;
+                                    break;
+                                }
+                            }
+                            line = TextUtil.ReplaceRange(line, start, 1 + end - start, VBKeywords.If + "(" + condition + ", " + truePart + ", " + falsePart + ")");
+                        }
+                    }
+                    else
+                    {
+                        return;
+                    }
+                }
+            }
+        }
+        if (needsStatement && !allowInline)
+        {
+            string indent = StringHelper.GetIndent(originalLine);
+            position = originalLine.Length;
+            while (position > 0 && (position = StringHelper.LastIndexOfOutsideStrings(originalLine, '?', position - 1)) > -1)
+            {
+                if (App.CancelRequested)
+                {
+                    return;
+                }
+                int expressionStart;
+                ExpressionHelper.FindExpressionStart(originalLine, position, true, out expressionStart);
+                int colonPosition;
+                if (StringHelper.StartsWithAt(originalLine, expressionStart, "New ", true, true))
+                {
+                    string typeName = IdentifierHelper.GetWordAt(originalLine.Substring(expressionStart).TrimStart(), 0);
+                    int typePosition = TextUtil.IndexOf(originalLine, typeName, expressionStart);
+                    if (StringHelper.CharAtSkippingSpaces(originalLine, typePosition + typeName.Length) == '?' && originalLine.IndexOf('?', typePosition) == position)
+                    {
+                        continue;
+                    }
+                }
+                if (expressionStart >= position)
+                {
+                    return;
+                }
+                colonPosition = ExpressionHelper.FindColon(originalLine, position);
+                if (colonPosition > -1)
+                {
+                    int expressionEnd;
+                    ExpressionHelper.FindExpressionEnd(originalLine, colonPosition, out expressionEnd);
+                    if (expressionEnd > colonPosition)
+                    {
+                        if (position > 0 && StringHelper.LastIndexOfOutsideStrings(originalLine, '?', position - 1) == -1)
+                        {
+                            string conditionText = originalLine.Substring(expressionStart, position - expressionStart).Trim();
+                            conditionText = ExpressionHelper.RemoveOuterParentheses(conditionText);
+                            string trueText = originalLine.Substring(position + 1, colonPosition - position - 1).Trim();
+                            trueText = ExpressionHelper.RemoveOuterParentheses(trueText);
+                            string falseText = originalLine.Substring(colonPosition + 1, expressionEnd - colonPosition).Trim();
+                            falseText = ExpressionHelper.RemoveOuterParentheses(falseText);
+                            string trueLine = originalLine;
+                            string falseLine = originalLine;
+                            trueLine = TextUtil.ReplaceRange(trueLine, expressionStart, 1 + expressionEnd - expressionStart, trueText);
+                            falseLine = TextUtil.ReplaceRange(falseLine, expressionStart, 1 + expressionEnd - expressionStart, falseText);
+                            trueLine = StringHelper.ReplaceAll(trueLine, _g3892, ":", true, true);
+                            falseLine = StringHelper.ReplaceAll(falseLine, _g3892, ":", true, true);
+                            if (!TextUtil.EndsWithChar(falseLine, ';'))
+                            {
+                                falseLine += ";";
+                            }
+                            replacementLines = new System.Collections.Generic.List<string>();
+                            replacementLines.Insert(0, Formatting.IndentUnit + falseLine);
+                            replacementLines.Insert(0, indent + CSharpKeywords.Else);
+                            if (!TextUtil.EndsWithChar(trueLine, ';'))
+                            {
+                                trueLine += ";";
+                            }
+                            replacementLines.Insert(0, Formatting.IndentUnit + trueLine);
+                            replacementLines.Insert(0, indent + CSharpKeywords.If + " (" + conditionText + ")");
+                            return;
+                        }
+                        originalLine = TextUtil.ReplaceRange(originalLine, colonPosition, 1, _g3892);
+                    }
+                }
+            }
+        }
+    }
+
+    private static void ConvertIntegerDivision(ref string line)
+    {
+        int position = -1;
+        while ((position = StringHelper.IndexOfOutsideStrings(line, '/', position + 1)) > -1)
+        {
+            if (App.CancelRequested)
+            {
+                return;
+            }
+            string leftOperand = ExpressionHelper.GetLeftOperand(line, position, OperandOptions.None).Trim();
+            if (leftOperand.Length != 0)
+            {
+                string leftType;
+                string leftGenericArguments;
+                string leftExtra;
+                if (ExpressionTyper.TryGetType(leftOperand, out leftType, out leftGenericArguments, out leftExtra, false, false))
+                {
+                    if (!ExpressionTyper.IsIntegerType(leftType))
+                    {
+                        continue;
+                    }
+                }
+                else
+                {
+                    Warnings.Add(WarningType.PossibleIntegerDivision);
+                    continue;
+                }
+                string rightOperand;
+                if (line[position + 1] == '=')
+                {
+                    rightOperand = ExpressionHelper.GetRightOperand(line, position + 1, OperandOptions.None).Trim();
+                }
+                else
+                {
+                    rightOperand = ExpressionHelper.GetRightOperand(line, position, OperandOptions.None).Trim();
+                }
+                if (rightOperand.Length != 0)
+                {
+                    string rightType;
+                    string rightGenericArguments;
+                    string rightExtra;
+                    if (ExpressionTyper.TryGetType(rightOperand, out rightType, out rightGenericArguments, out rightExtra, false, false))
+                    {
+                        if (!ExpressionTyper.IsIntegerType(rightType))
+                        {
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        Warnings.Add(WarningType.PossibleIntegerDivision);
+                        continue;
+                    }
+                    line = TextUtil.ReplaceChar(line, position, '\\');
+                }
+            }
+        }
+    }
+
+    private static void ConvertStringEscapes(ref string line)
+    {
+        int position = -1;
+        while ((position = StringHelper.IndexOfOutsideStrings(line, "\"", position + 1, true)) > -1)
+        {
+            if (App.CancelRequested)
+            {
+                return;
+            }
+            if (line.Length <= position + 3)
+            {
+                break;
+            }
+            if (StringHelper.IsEscapedQuoteSequence(line.Substring(position, 4)))
+            {
+                string sequence = line.Substring(position, 4);
+                int sequenceEnd = position + sequence.Length;
+                StringLiteralConverter.Convert(ref line, sequence, ref position, ref sequenceEnd);
+            }
+            position = StringHelper.SkipStringLiteral(line, position);
+            if (position == -1)
+            {
+                break;
+            }
+        }
+    }
+
+    private static void ConvertIndexers(ref string line)
+    {
+        int openBracket = -1;
+        while ((openBracket = StringHelper.IndexOfOutsideStrings(line, '[', openBracket + 1)) > -1)
+        {
+            if (App.CancelRequested)
+            {
+                return;
+            }
+            int closeBracket = BracketHelper.FindClosingBracket(line, openBracket);
+            string contents = BracketHelper.GetContents(line, openBracket, closeBracket);
+            if (contents.Length != 0)
+            {
+                string target = IdentifierHelper.GetExpressionBefore(line, openBracket - 1);
+                if (target.Length != 0)
+                {
+                    string targetType;
+                    string genericArguments;
+                    string extra;
+                    if (!ExpressionTyper.TryGetType(target, out targetType, out genericArguments, out extra, false, false) || genericArguments.Length <= 0 || !TextUtil.StartsWith(genericArguments, "(Of Char") && !TextUtil.StartsWith(genericArguments, "(Of System.Char"))
+                    {
+                        string[] parts = StringHelper.SplitOutsideBrackets(contents, ',', false);
+                        string converted = "";
+                        bool changed = false;
+                        for (int i = 0; i < parts.Length; i++)
+                        {
+                            if (i > 0)
+                            {
+                                converted += ", ";
+                            }
+                            string part = parts[i].Trim();
+                            if (IndexConverter.AdjustIndex(ref part))
+                            {
+                                changed = true;
+                            }
+                            converted += part;
+                        }
+                        if (changed)
+                        {
+                            line = TextUtil.ReplaceRange(line, openBracket + 1, closeBracket - openBracket - 1, converted);
+                        }
+                    }
+                }
+            }
+        }
+    }
+
+    private static void ConvertUsingStatement(ref string line, out string extraDeclarations)
+    {
+        extraDeclarations = "";
+        line = StringHelper.ReplaceKeyword(line, "using", "Using", false, true);
+        int openParen = line.IndexOf('(');
+        if (openParen > -1)
+        {
+            int closeParen = BracketHelper.FindClosingBracket(line, openParen);
+            if (closeParen > -1)
+            {
+                string converted = "";
+                string[] parts = StringHelper.SplitOutsideBrackets(BracketHelper.GetTrimmedContents(line, openParen, closeParen), ',', false);
+                string previousType = "";
+                for (int i = 0; i < parts.Length; i++)
+                {
+                    string part = parts[i].Trim();
+                    string declaration = "";
+                    string firstWord = IdentifierHelper.GetWordAt(part, 0);
+                    if (part == firstWord)
+                    {
+                        declaration = part;
+                    }
+                    else
+                    {
+                        if (previousType.Length > 0)
+                        {
+                            part = previousType + " " + part;
+                        }
+                        declaration = ConvertDeclaration(part, true, null, false).TrimStart();
+                        if (StringHelper.StartsWithAt(declaration, 0, VBKeywords.Dim, false, true))
+                        {
+                            declaration = declaration.Substring(4);
+                            if (TextUtil.StartsWith(part, firstWord + "(Of "))
+                            {
+                                int genericOpen = part.IndexOf('(');
+                                int genericClose = BracketHelper.FindClosingBracket(part, genericOpen);
+                                if (genericClose > -1)
+                                {
+                                    previousType = firstWord + part.Substring(genericOpen, 1 + genericClose - genericOpen);
+                                }
+                                else
+                                {
+                                    previousType = firstWord;
+                                }
+                            }
+                            else
+                            {
+                                previousType = firstWord;
+                            }
+                        }
+                        else if (TextUtil.StartsWith(TextUtil.RemoveSpaces(part), firstWord + "="))
+                        {
+                            extraDeclarations = extraDeclarations + "\r\n" + StringHelper.GetIndent(line) + declaration;
+                            int equalsPosition = declaration.IndexOf('=');
+                            declaration = declaration.Substring(0, equalsPosition).Trim();
+                        }
+                    }
+                    if (i == 0)
+                    {
+                        converted = declaration;
+                    }
+                    else
+                    {
+                        converted = converted + ", " + declaration;
+                    }
+                }
+                line = TextUtil.ReplaceRange(line, openParen, 1 + closeParen - openParen, converted);
+                if (line[openParen - 1] != ' ')
+                {
+                    line = line.Insert(openParen, " ");
+                }
+            }
+        }
+    }
+
+    private static void ConvertNewStatement(ref string line)
+    {
+        if (StringHelper.StartsWithAt(line, 0, "(" + VBKeywords.New + " ", true, true) || StringHelper.StartsWithAt(line, 0, VBKeywords.New + " ", true, true))
+        {
+            int newPosition = StringHelper.IndexOfOutsideStrings(line, VBKeywords.New, 0, true);
+            switch (StringHelper.CharAtSkippingSpaces(line, newPosition + VBKeywords.New.Length))
+            {
+                case '(':
+                case '=':
+                    break;
+                default:
+                    string typeName = IdentifierHelper.GetWordAt(line, newPosition + VBKeywords.New.Length + 1);
+                    if (typeName.Length == 0)
+                    {
+                        break;
+                    }
+                    int typePosition = TextUtil.IndexOf(line, typeName, newPosition + VBKeywords.New.Length + 1);
+                    char nextChar;
+                    if ((nextChar = StringHelper.CharAtSkippingSpaces(line, typePosition + typeName.Length)) == '{')
+                    {
+                        line = StringHelper.GetIndent(line) + "Call " + line.TrimStart();
+                    }
+                    if (nextChar != '(')
+                    {
+                        break;
+                    }
+                    int openParen = line.IndexOf('(', newPosition);
+                    if (openParen == -1)
+                    {
+                        break;
+                    }
+                    int argumentsOpen;
+                    int argumentsClose;
+                    if (StringHelper.StartsWithAt(line, openParen, "(Of ", false, true))
+                    {
+                        int genericClose = BracketHelper.FindClosingBracket(line, openParen);
+                        if (StringHelper.CharAtSkippingSpaces(line, genericClose + 1) != '(')
+                        {
+                            line = line.Insert(genericClose + 1, "()");
+                        }
+                        argumentsOpen = line.IndexOf('(', genericClose + 1);
+                        typeName = typeName + line.Substring(openParen, 1 + genericClose - openParen);
+                    }
+                    else
+                    {
+                        argumentsOpen = openParen;
+                    }
+                    argumentsClose = BracketHelper.FindClosingBracket(line, argumentsOpen);
+                    if (argumentsClose == line.Length - 1 || StringHelper.CharAtSkippingSpaces(line, argumentsClose + 1) == ';')
+                    {
+                        string variableName = Formatting.TempVariableName;
+                        line = StringHelper.GetIndent(line) + VBKeywords.Dim + " " + variableName + " " + VBKeywords.As + " " + typeName + " = " + line.TrimStart();
+                    }
+                    else
+                    {
+                        line = StringHelper.GetIndent(line) + "Call " + line.TrimStart();
+                    }
+                    break;
+            }
+        }
+    }
+
+    private static void ConvertKeywordCall(ref string line)
+    {
+        line = StringHelper.ReplaceKeyword(line, CSharpKeywords.Await, VBKeywords.Await, false, true);
+        int openParen = line.IndexOf('(');
+        if (line[openParen - 1] != ' ')
+        {
+            line = line.Insert(openParen, " ");
+            openParen++;
+        }
+        int closeParen = BracketHelper.FindClosingBracket(line, openParen);
+        line = line.Remove(closeParen, 1);
+        if (line[openParen - 1] == ' ')
+        {
+            line = line.Remove(openParen, 1);
+        }
+        else
+        {
+            line = TextUtil.ReplaceChar(line, openParen, ' ');
+        }
+    }
+
+    private static bool MoveCaseLabels(System.Collections.Generic.List<string> lines, int index)
+    {
+        BlockCounter counter = new BlockCounter(1);
+        System.Collections.Generic.List<string> movedLines = new System.Collections.Generic.List<string>();
+        bool collecting = false;
+        for (int i = index + 1; i < lines.Count; i++)
+        {
+            string trimmed = lines[i].Trim();
+            if (trimmed.Length != 0 && !TextUtil.StartsWith(trimmed, CommentHelper.CommentMarker))
+            {
+                string comment;
+                CommentHelper.RemoveTrailingComment(ref trimmed, out comment);
+                bool blockClosed;
+                if (counter.CheckBlockEnd(trimmed, out blockClosed))
+                {
+                    if (blockClosed)
+                    {
+                        break;
+                    }
+                }
+                if (counter.Depth == 1 && StringHelper.StartsWithAt(trimmed, 0, CSharpKeywords.Case, false, true))
+                {
+                    collecting = true;
+                }
+                if (collecting)
+                {
+                    movedLines.Add(lines[i]);
+                    lines[i] = "ignore";
+                }
+            }
+        }
+        if (movedLines.Count > 0)
+        {
+            int insertPosition = index - 1;
+            for (int j = 0; j < movedLines.Count; j++)
+            {
+                insertPosition = insertPosition + 1;
+                lines.Insert(insertPosition, movedLines[j]);
+            }
+            return true;
+        }
+        return false;
+    }
+
+    private static void IgnoreFollowingCaseLabels(System.Collections.Generic.List<string> lines, int index)
+    {
+        for (int i = index + 1; i < lines.Count; i++)
+        {
+            string trimmed = lines[i].Trim();
+            if (trimmed.Length != 0 && !TextUtil.StartsWith(trimmed, CommentHelper.CommentMarker))
+            {
+                if (!StringHelper.StartsWithAt(trimmed, 0, CSharpKeywords.Case, false, true))
+                {
+                    break;
+                }
+                lines[i] = "ignore";
+            }
+        }
+    }
+
+    private static void ConvertExpressionLine(ref string line, LineKind lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, StatementConverter converter, BlockContext context)
+    {
+        if (!TextUtil.StartsWith(line, "foo = New "))
+        {
+            if (lineKind != LineKind.MethodHeader && lineKind != LineKind.AbstractMethodHeader && lineKind != LineKind.DelegateDeclaration)
+            {
+                ConvertStatement(ref line, output, lines, ref index, converter, context);
+                if (line == "ignore")
+                {
+                    return;
+                }
+            }
+            line = StringHelper.ReplaceKeyword(line, "!=", "<>", true, true);
+            line = StringHelper.ReplaceKeyword(line, "==", "=", true, true);
+        }
+        ConvertOperators(ref line);
+    }
+}

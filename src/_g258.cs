@@ -1,0 +1,113 @@
+#pragma warning disable 1591
+
+using System;
+using System.Collections.Generic;
+
+namespace LorriVik
+{
+public static class GlobalUsings
+{
+	private static readonly List<UsingDirective> usings = new List<UsingDirective>();
+
+	internal static void Clear()
+	{
+		usings.Clear();
+	}
+
+	internal static void Add(string namespaceName, bool isStatic, string alias)
+	{
+		bool exists = false;
+		foreach (var directive in usings)
+		{
+			if (directive.NamespaceName == namespaceName && directive.IsStatic == isStatic && directive.Alias == alias)
+			{
+				exists = true;
+				break;
+			}
+		}
+		if (!exists)
+			usings.Add(new UsingDirective(namespaceName, isStatic, alias));
+	}
+
+	internal static bool HasUsings { get { return usings.Count > 0; } }
+	internal static IReadOnlyList<UsingDirective> Usings { get { return usings; } }
+
+	internal static void InsertUsings(List<string> lines)
+	{
+		if (usings.Count > 0)
+		{
+			int index = 0;
+			foreach (var directive in usings)
+			{
+				lines.Insert(index, directive.Text);
+				index++;
+			}
+
+			if (!Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(lines[index], "using "))
+				lines.Insert(index, "");
+		}
+	}
+
+	public static void ReadProjectFile(string projectText)
+	{
+		int position = -1;
+		while ((position = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<Using Include=", position + 1)) > -1)
+		{
+			string namespaceName = _g3762.Copyright_LorriVik_g3616.Copyright_LorriVik_g741(projectText, "<Using Include", position);
+
+			int lineEnd = projectText.IndexOf('\n', position);
+			int staticPosition = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "Static=\"True\"", position);
+			bool isStatic;
+			if (staticPosition > -1 && staticPosition < lineEnd)
+				isStatic = true;
+			else
+				isStatic = false;
+
+			string alias;
+			int aliasPosition = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "Alias=", position);
+			if (aliasPosition > -1 && aliasPosition < lineEnd)
+				alias = _g3762.Copyright_LorriVik_g3616.Copyright_LorriVik_g741(projectText, "Alias", aliasPosition);
+			else
+				alias = "";
+
+			Add(namespaceName, isStatic, alias);
+		}
+
+		if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<ImplicitUsings>enable</ImplicitUsings>") > -1 || Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<ImplicitUsings>true</ImplicitUsings>") > -1)
+		{
+			if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "Microsoft.NET.Sdk.Worker") > -1)
+			{
+				Add("Microsoft.Extensions.Configuration", false, "");
+				Add("Microsoft.Extensions.DependencyInjection", false, "");
+				Add("Microsoft.Extensions.Hosting", false, "");
+				Add("Microsoft.Extensions.Logging", false, "");
+			}
+			else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "Microsoft.NET.Sdk.Web") > -1)
+			{
+				Add("System.Net.Http.Json", false, "");
+				Add("Microsoft.AspNetCore.Builder", false, "");
+				Add("Microsoft.AspNetCore.Hosting", false, "");
+				Add("Microsoft.AspNetCore.Http", false, "");
+				Add("Microsoft.AspNetCore.Routing", false, "");
+				Add("Microsoft.Extensions.Configuration", false, "");
+				Add("Microsoft.Extensions.DependencyInjection", false, "");
+				Add("Microsoft.Extensions.Hosting", false, "");
+				Add("Microsoft.Extensions.Logging", false, "");
+			}
+
+			Add("System", false, "");
+			Add("System.Collections.Generic", false, "");
+			Add("System.IO", false, "");
+			Add("System.Linq", false, "");
+			Add("System.Net.Http", false, "");
+			Add("System.Threading", false, "");
+			Add("System.Threading.Tasks", false, "");
+			if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<UseWindowsForms>true</UseWindowsForms>") > -1 || Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<UseWinForms>true</UseWinForms>") > -1)
+			{
+				Add("System.Drawing", false, "");
+				Add("System.Windows.Forms", false, "");
+			}
+		}
+	}
+}
+}

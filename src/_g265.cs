@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using Cecil = Mono.Cecil;
+using System.IO;
+using System.Threading;
+
+#pragma warning disable 1591
+
+namespace LorriVik
+{
+public sealed class AssemblyReferences
+{
+	public AssemblyReferences()
+	{
+	}
+
+	public bool TryAddAssembly(string path, bool isShared, ref string error, bool option = true)
+	{
+		_g3784 assembly;
+		bool loaded;
+		assembly = new _g3784(path, isShared, out loaded, ref error);
+		if (loaded && assembly != null)
+		{
+			if (!assemblies.Contains(assembly))
+				assemblies.Add(assembly);
+			return true;
+		}
+		return false;
+	}
+
+	private readonly List<_g3784> assemblies = new List<_g3784>();
+
+	internal IReadOnlyList<_g3784> Assemblies { get { return assemblies;} }
+
+	internal bool ContainsAssembly(_g3784 assembly)
+	{
+		foreach (var existing in assemblies)
+		{
+			if (existing._g198 == assembly._g198)
+				return true;
+		}
+		return false;
+	}
+
+	public bool AddAssembly(string path, bool isShared, ref string error)
+	{
+		if (TryAddAssembly(path, isShared, ref error, true))
+			return true;
+		return false;
+	}
+
+	public void AddAssemblyFile(string path, string displayName, List<_g298> messages, out bool fileExists, bool isShared, ref string error, bool reportFailure = true)
+	{
+		if (File.Exists(path))
+		{
+			fileExists = true;
+			if (!TryAddAssembly(path, isShared, ref error, true))
+			{
+				if (reportFailure && messages != null)
+					_g298._g303(messages, displayName, "", false);
+			}
+		}
+		else
+			fileExists = false;
+	}
+
+	private bool loadingComplete;
+
+	public bool IsLoadingComplete()
+	{
+		return loadingComplete;
+	}
+
+	public void StartLoading()
+	{
+		System.Threading.Thread loader = new System.Threading.Thread(LoadAll);
+		loader.Start();
+	}
+
+	private void LoadAll()
+	{
+		loadingComplete = false;
+		try
+		{
+			if (assemblies == null || assemblies.Count == 0)
+				return;
+
+			foreach (var assembly in assemblies)
+			{
+				assembly._g199();
+			}
+			foreach (var assembly in assemblies)
+			{
+				assembly._g200();
+			}
+			foreach (var assembly in assemblies)
+			{
+				assembly._g3812();
+			}
+
+			foreach (var assembly in _g3615.Copyright_LorriVik_g3616._g108.Assemblies)
+			{
+				assembly._g3812();
+			}
+		}
+		catch (Exception)
+		{
+		}
+		finally
+		{
+			loadingComplete = true;
+		}
+	}
+}
+}

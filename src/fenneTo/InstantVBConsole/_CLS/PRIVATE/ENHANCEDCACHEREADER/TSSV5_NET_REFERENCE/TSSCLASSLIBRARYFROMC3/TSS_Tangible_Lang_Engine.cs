@@ -1,0 +1,2753 @@
+internal sealed class UserSymbolTracker : _g1035
+{
+	private bool trackingProjectField;
+
+	#region User Symbols
+
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3592>> delegateTypeMappings = [];
+
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g4224>> eventsByNamespace = [];
+
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>> externalTypesByName = [];
+
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> addHandlerStatements = [];
+
+	private readonly System.Collections.Generic.Dictionary<string, string> handlerReceivers = [];
+
+	private readonly System.Collections.Generic.List<string> typesWithEqualityOperator = [];
+
+	#endregion
+	#region Constructor
+
+	private UserSymbolTracker()
+	{
+	}
+
+	#endregion
+
+	public void Reset()
+	{
+		delegateTypeMappings.Clear();
+		eventsByNamespace.Clear();
+		externalTypesByName.Clear();
+		typesWithEqualityOperator.Clear();
+		handlerReceivers.Clear();
+		addHandlerStatements.Clear();
+		Copyright_LorriVik_g1036();
+	}
+
+	public void RemoveOutOfScopeLocals()
+	{
+		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
+		{
+			if (Copyright_LorriVik_g2671[i]._g4058 == -1)
+			{
+				Copyright_LorriVik_g2671.RemoveAt(i);
+				i--;
+			}
+		}
+	}
+
+	public void TrimLocals(int scopeDepth)
+	{
+		Copyright_LorriVik_g816._g817(scopeDepth, Copyright_LorriVik_g2671);
+	}
+
+	public void ClearLocals()
+	{
+		Copyright_LorriVik_g2671.Clear();
+	}
+
+	public void ImportAliasedEvents(string sourceNamespace, string aliasQualifier, string aliasName, string typeName)
+	{
+		if (eventsByNamespace.TryGetValue(sourceNamespace, out System.Collections.Generic.List<_g4224> listVBSymbols))
+		{
+			string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+			foreach (_g4224 eventSymbol in listVBSymbols)
+			{
+				if (!eventSymbol._g868)
+				{
+					string sSymbolName = (aliasQualifier.Length > 0 ? aliasQualifier + "." : "") + (aliasName.Length > 0 ? aliasName + "." : "") + typeName;
+					_g4224 sSymbol = _g4224._g4229(eventSymbol, sSymbolName, sourceNamespace);
+					if (!eventsByNamespace.ContainsKey(currentNamespace))
+					{
+						eventsByNamespace.Add(currentNamespace, []);
+					}
+
+					if (!eventsByNamespace[currentNamespace].Contains(sSymbol))
+					{
+						eventsByNamespace[currentNamespace].Add(sSymbol);
+					}
+				}
+			}
+		}
+	}
+
+	public bool IsEventInCurrentNamespace(string name)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (eventsByNamespace.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.IReadOnlyList<_g4224> lstEvents = eventsByNamespace[currentNamespace];
+
+			for (int i = 0; i < lstEvents.Count; i++)
+			{
+				if (lstEvents[i]._g550 == name)
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool IsEventInAnyEnclosingNamespace(string name)
+	{
+		foreach (string sCurrentNS in _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2501)
+		{
+			if (eventsByNamespace.ContainsKey(sCurrentNS))
+			{
+				System.Collections.Generic.IReadOnlyList<_g4224> lstEvents = eventsByNamespace[sCurrentNS];
+
+				for (int i = 0; i < lstEvents.Count; i++)
+				{
+					if (lstEvents[i]._g550 == name)
+					{
+						return true;
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasInstanceIndexer
+	{
+		get
+		{
+			if (_g2674.Count > 0)
+			{
+				foreach (string namespaceKey in _g2674.Keys)
+				{
+					foreach (_g4000 method in _g2674[namespaceKey])
+					{
+						if (!method._g868 && !method._g157._g552 && method._g157._g550 == "get_Item")
+						{
+							return true;
+						}
+					}
+				}
+			}
+
+			return false;
+		}
+	}
+
+	public bool HasImplicitMethod(string name, int parameterCount)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2674.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+
+			for (int i = 0; i < methodSymbols.Count; i++)
+			{
+				if (methodSymbols[i]._g157._g550 == name && !methodSymbols[i].Copyright_LorriVik_g4006 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount)
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasExplicitMethodImplementation(string name, string interfaceName, string returnType, int parameterCount, System.Collections.Generic.List<string> parameterTypes)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2674.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+
+			for (int i = 0; i < methodSymbols.Count; i++)
+			{
+				if (methodSymbols[i]._g157._g550 == name && methodSymbols[i].Copyright_LorriVik_g4006 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount && _g3332._g3363<string>(methodSymbols[i]._g3593, parameterTypes))
+				{
+					if (methodSymbols[i]._g4007 == interfaceName || Copyright_LorriVik_g2566._g2574(methodSymbols[i]._g4007, "." + interfaceName) || Copyright_LorriVik_g2566._g2574(interfaceName, "." + methodSymbols[i]._g4007))
+					{
+						if (Copyright_LorriVik_g2566._g2567(methodSymbols[i]._g4008) == Copyright_LorriVik_g2566._g2567(returnType))
+						{
+							return true;
+						}
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasExplicitEventImplementation(string name, string interfaceName)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (eventsByNamespace.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.IReadOnlyList<_g4224> eventSymbols = eventsByNamespace[currentNamespace];
+
+			for (int i = 0; i < eventSymbols.Count; i++)
+			{
+				if (eventSymbols[i]._g550 == name && eventSymbols[i].Copyright_LorriVik_g4006)
+				{
+					if (eventSymbols[i]._g4007 == interfaceName || Copyright_LorriVik_g2566._g2574(eventSymbols[i]._g4007, "." + interfaceName) || Copyright_LorriVik_g2566._g2574(interfaceName, "." + eventSymbols[i]._g4007))
+					{
+						return true;
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasInstanceMethodNamed(string name)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2674.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+
+			for (int i = 0; i < methodSymbols.Count; i++)
+			{
+				if (!methodSymbols[i]._g157._g552 && _g2590._g2617(methodSymbols[i]._g157._g550, name))
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	private bool HasInstanceMethodNamed(string name, int parameterCount)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2674.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+
+			for (int i = 0; i < methodSymbols.Count; i++)
+			{
+				if (!methodSymbols[i]._g157._g552 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount && _g2590._g2617(methodSymbols[i]._g157._g550, name))
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasPropertyNamed(string name)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2674.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+
+			for (int i = 0; i < methodSymbols.Count; i++)
+			{
+				if (methodSymbols[i]._g157._g553 && _g2590._g2617(methodSymbols[i]._g157._g550, name))
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	private bool HasFieldNamed(string name, out _g4053 field)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2672.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.List<_g4053> typeSymbols = _g2672[currentNamespace];
+
+			for (int i = 0; i < typeSymbols.Count; i++)
+			{
+				if (_g2590._g2617(typeSymbols[i]._g550, name))
+				{
+					field = typeSymbols[i];
+					return true;
+				}
+			}
+		}
+
+		field = null;
+		return false;
+	}
+
+	public bool HasFieldNamed(string name)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2672.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.List<_g4053> typeSymbols = _g2672[currentNamespace];
+
+			for (int i = 0; i < typeSymbols.Count; i++)
+			{
+				if (_g2590._g2617(typeSymbols[i]._g550, name))
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool IsLocalName(string name)
+	{
+		if (!_g2189._g2194(name))
+		{
+			return false;
+		}
+
+		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
+		{
+			if (_g2590._g2617(Copyright_LorriVik_g2671[i]._g550, name))
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public bool IsOuterLocalName(string name)
+	{
+		if (!_g2189._g2194(name))
+		{
+			return false;
+		}
+
+		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
+		{
+			if (Copyright_LorriVik_g2671[i]._g4058 == 0 && _g2590._g2617(Copyright_LorriVik_g2671[i]._g550, name))
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasEventNamed(string name)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (eventsByNamespace.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.IReadOnlyList<_g4224> eventSymbols = eventsByNamespace[currentNamespace];
+
+			for (int i = 0; i < eventSymbols.Count; i++)
+			{
+				if (_g2590._g2617(eventSymbols[i]._g550, name))
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public void TrackEvent(string declaration, string eventName, string eventType, string modifiers, bool isStatic, bool checkQualifier, bool isCustom)
+	{
+		bool hasNameConflict = false;
+
+		if (_g2590._g2619(declaration.TrimEnd(';'), declaration.TrimEnd(';').Length - 1, eventName + " " + eventName, false, false))
+		{
+			hasNameConflict = true;
+		}
+		else if (HasInstanceMethodNamed(eventName))
+		{
+			hasNameConflict = true;
+		}
+
+		if (HasFieldNamed(eventName, out _g4053 field))
+		{
+			field._g4024(_g4129.FieldSameNameAsOtherClassMember, Options._g443._g472(field._g550, _g420.None));
+		}
+
+		int index = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(declaration, "." + eventName);
+		bool isQualified = checkQualifier && index > -1 && index == _g2590._g2639(declaration, eventName, 0, true) - 1;
+
+		string prefix;
+		if (isQualified)
+		{
+			int period = Copyright_LorriVik_g2566._g2579(declaration, "." + eventName);
+
+			if (_g2590._g2657(declaration, period - 1) == ')')
+			{
+				int parenthesisLastIndexOfQualifier = declaration.LastIndexOf(')', period);
+				int matchingOpenParenthesisIndex = _g372._g385(declaration, parenthesisLastIndexOfQualifier);
+
+				if (matchingOpenParenthesisIndex > -1 && _g2590._g2618(declaration, matchingOpenParenthesisIndex + 1, "Of ", true, true))
+				{
+					prefix = _g2189.Copyright_LorriVik_g2196(declaration, matchingOpenParenthesisIndex - 1);
+				}
+				else
+				{
+					prefix = "";
+				}
+			}
+			else
+			{
+				prefix = _g2189.Copyright_LorriVik_g2196(declaration, period - 1);
+			}
+		}
+		else
+		{
+			prefix = "";
+		}
+
+		_g2753._g2789(eventType, out string sReturnType, out string sReturnTypeRankSpecifier);
+
+		int rank = sReturnTypeRankSpecifier.Length > 0 ? _g2163._g2172(sReturnTypeRankSpecifier) : 0;
+
+		_g3592 delegateMapping = FindDelegateMapping(sReturnType, rank);
+
+		_g549 delegateInfo;
+
+		if (delegateMapping != null)
+		{
+			delegateInfo = new _g549(eventName, delegateMapping.Copyright_LorriVik_g551, false, false, delegateMapping.Copyright_LorriVik_g556, delegateMapping._g557, false, isStatic, false);
+		}
+		else if (_g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g226(sReturnType, rank) is _g3592 libraryMapping)
+		{
+			delegateInfo = new _g549(eventName, libraryMapping.Copyright_LorriVik_g551, false, false, libraryMapping.Copyright_LorriVik_g556, libraryMapping._g557, false, isStatic, false);
+		}
+		else
+		{
+			delegateInfo = null;
+		}
+
+		_g4224 eventSymbol = new _g4224(eventName, eventType, hasNameConflict, modifiers, isStatic, prefix, checkQualifier, isCustom, delegateInfo);
+
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (!eventsByNamespace.ContainsKey(currentNamespace))
+		{
+			eventsByNamespace.Add(currentNamespace, []);
+		}
+
+		eventsByNamespace[currentNamespace].Add(eventSymbol);
+	}
+
+	public void TrackProjectField(string name, string namespaceName, string typeName)
+	{
+		trackingProjectField = true;
+
+		try
+		{
+			TrackField(name, true, namespaceName, typeName, false, false, "", "", false, false, false);
+		}
+		finally
+		{
+			trackingProjectField = false;
+		}
+	}
+
+	public _g4053 TrackLocal(string name, bool isParameter, string typeName, int scopeDepth, bool isConstant, string initializer, string declaredType, bool checkConflicts, string enclosingMemberName, bool inNamedMember, bool isImplicitlyTyped)
+	{
+		if (name.Length == 0)
+		{
+			return null;
+		}
+
+		if (_g2704(name))
+		{
+			return null;
+		}
+
+		string sPostConversionName = "";
+
+		GetRenameReason(checkConflicts, name, false, enclosingMemberName, inNamedMember, scopeDepth, out _g4129 result);
+
+		if (result != _g4129.None)
+		{
+			sPostConversionName = Options._g443._g472(name, _g420.None);
+			AddRenameNote(name, false, isParameter, result);
+		}
+
+		string cbsAnnotation = _g2753._g2824(declaredType);
+
+		string matchedTypeName = GetPascalTypeName(name, out string pascalName);
+
+		_g4053 symbol = new _g4053(name, false, "", "", typeName, sPostConversionName, result, scopeDepth, isConstant, false, initializer, cbsAnnotation, false, false, isImplicitlyTyped, pascalName, matchedTypeName);
+
+		if (_g2704(name))
+		{
+			_g778._g804(name, Copyright_LorriVik_g2671);
+		}
+
+		Copyright_LorriVik_g2671.Add(symbol);
+
+		return symbol;
+	}
+
+	public _g4053 TrackField(string name, bool isExternal, string namespaceName, string typeName, bool isStatic, bool isConstant, string initializer, string declaredType, bool checkConflicts, bool isEvent, bool isReadOnly)
+	{
+		if (name.Length == 0)
+		{
+			return null;
+		}
+
+		string sPostConversionName = "";
+
+		GetRenameReason(checkConflicts, name, true, "", false, 0, out _g4129 result);
+
+		if (result != _g4129.None)
+		{
+			sPostConversionName = Options._g443._g472(name, _g420.None);
+		}
+
+		string cbsAnnotation = _g2753._g2824(declaredType);
+
+		string pascalName, matchedTypeName;
+
+		if (isExternal || isEvent)
+		{
+			matchedTypeName = GetPascalTypeName(name, out pascalName);
+		}
+		else
+		{
+			pascalName = "";
+			matchedTypeName = "";
+		}
+
+		_g4053 symbol = new _g4053(name, true, namespaceName, _g3748.Copyright_LorriVik_g3616._g2502, typeName, sPostConversionName, result, 0, isStatic, isConstant, initializer, cbsAnnotation, isExternal, isEvent, isReadOnly, pascalName, matchedTypeName);
+
+		string namespaceKey;
+		int expectedTypeParamCount;
+
+		if (trackingProjectField)
+		{
+			namespaceKey = namespaceName;
+			expectedTypeParamCount = 0;
+		}
+		else
+		{
+			namespaceKey = _g3748.Copyright_LorriVik_g3616._g2502;
+			expectedTypeParamCount = _g3748.Copyright_LorriVik_g3616._g2484;
+		}
+
+		if (_g2672.TryGetValue(namespaceKey, out System.Collections.Generic.List<_g4053> typeSymbols))
+		{
+			typeSymbols.Add(symbol);
+		}
+		else
+		{
+			_g2672.Add(namespaceKey, [symbol]);
+		}
+
+		if (!isExternal && !isEvent)
+		{
+			if (_g2673.TryGetValue(name, out System.Collections.Generic.List<_g4053> shortNameTypeSymbols))
+			{
+				shortNameTypeSymbols.Add(symbol);
+			}
+			else
+			{
+				_g2673.Add(name, [symbol]);
+			}
+		}
+
+		_g4038 typeSymbol = Copyright_LorriVik_g2686(namespaceKey, expectedTypeParamCount);
+
+		if (typeSymbol != null)
+		{
+			typeSymbol._g4050(isConstant, isExternal);
+		}
+
+		return symbol;
+	}
+
+	public void TrackTypeMember(string name, string declaringNamespace, string typeName)
+	{
+		if (name.Length == 0)
+		{
+			return;
+		}
+
+		_g4038 typeInfo = _g2687(typeName, 0);
+
+		if (typeInfo != null)
+		{
+			typeInfo.Copyright_LorriVik_g316(name, false, Copyright_LorriVik_g416.UserCode, false);
+		}
+
+		_g4053 memberSymbol = new _g4053(name, true, declaringNamespace, typeName, typeName, "", _g4129.None, 0, true, true, "", "", false, false, false, "", "");
+
+		if (_g2672.TryGetValue(typeName, out System.Collections.Generic.List<_g4053> typeSymbols))
+		{
+			typeSymbols.Add(memberSymbol);
+		}
+		else
+		{
+			_g2672.Add(typeName, [memberSymbol]);
+		}
+
+		if (_g2673.TryGetValue(name, out System.Collections.Generic.List<_g4053> shortNameTypeSymbols))
+		{
+			shortNameTypeSymbols.Add(memberSymbol);
+		}
+		else
+		{
+			_g2673.Add(name, [memberSymbol]);
+		}
+	}
+
+	public _g4000 TrackMethod(string header, System.Collections.Generic.List<string> accessors, int accessorCount, _g648 mode, string declaringType, bool isExternal, bool isGenerated)
+	{
+		if (mode == _g648.MethodHeader && _g650._g683(header))
+		{
+			if (_g2590.Copyright_LorriVik_g2641(header, _g832._g864 + " ==", 0, true) > -1 && _g3748.Copyright_LorriVik_g3616._g2485 > 0)
+			{
+				typesWithEqualityOperator.Add(_g3748.Copyright_LorriVik_g3616._g2493());
+			}
+
+			return null;
+		}
+
+		_g1230._g1232(ref header);
+
+		if (mode != _g648.AutomaticProperty)
+		{
+			header = _g2590._g2633(header, "." + _g832._g878, "." + _g3367._g3429, false, true);
+			int headerNameIndex = _g650._g697(header);
+			_g1230._g1234(ref header, ref headerNameIndex, null, out string _);
+		}
+
+		string name = _g650._g705(header);
+
+		if (name.Length == 0)
+		{
+			return null;
+		}
+
+		bool noAccessModifier = !isExternal && _g650.Copyright_LorriVik_g686(header);
+		bool isOverride = !noAccessModifier && !isExternal && _g2590.Copyright_LorriVik_g2641(header, _g832._g154, 0, true) > -1 && _g2590.Copyright_LorriVik_g2641(header, _g832._g859, 0, true) == -1;
+		bool isStatic = !isExternal && _g2590.Copyright_LorriVik_g2641(header, _g832._g554, 0, true) > -1;
+		bool isExtension = isStatic && _g2590._g2639(header, "(" + _g3367._g3429 + " ", 0, true) > -1;
+		bool isVirtual = !noAccessModifier && !isStatic && !isExternal && _g2590.Copyright_LorriVik_g2641(header, _g832.Copyright_LorriVik_g866, 0, true) > -1;
+		bool isNew = !noAccessModifier && !isStatic && !isVirtual && _g2590.Copyright_LorriVik_g2641(header, _g832.Copyright_LorriVik_g886, 0, true) > -1;
+
+		bool isAbstract;
+
+		if (noAccessModifier || isStatic || isVirtual || isNew)
+		{
+			isAbstract = false;
+		}
+		else if (mode == _g648.AutomaticProperty)
+		{
+			isAbstract = _g2590.Copyright_LorriVik_g2641(header, _g832._g833, 0, true) > -1;
+		}
+		else if (isExternal)
+		{
+			isAbstract = false;
+		}
+		else
+		{
+			isAbstract = mode == _g648.AbstractMethodHeader;
+		}
+
+		_g650.Copyright_LorriVik_g696(header, out bool isProperty, out bool isIndexer);
+
+		bool hasInlineAccessors;
+
+		if (isExternal)
+		{
+			hasInlineAccessors = isProperty;
+		}
+		else
+		{
+			hasInlineAccessors = mode == _g648.AutomaticProperty;
+		}
+
+		string receiverType = "";
+		string receiverSuffix = "";
+		string receiverRank = "";
+
+		int parameterCount;
+		int requiredParameterCount;
+		bool hasParamArray;
+		System.Collections.Generic.List<string> parameterTypes;
+		System.Collections.Generic.List<_g3740> parameters;
+
+		if (isProperty && !isIndexer)
+		{
+			parameterCount = 0;
+			requiredParameterCount = 0;
+			hasParamArray = false;
+			parameterTypes = null;
+			parameters = null;
+		}
+		else
+		{
+			ParseParameters(header, isIndexer, out parameterCount, out requiredParameterCount, out hasParamArray, out parameterTypes, null, out parameters);
+		}
+
+		string ownerType;
+
+		if (isExtension)
+		{
+			receiverType = parameters[0]._g564;
+			receiverSuffix = parameters[0].Copyright_LorriVik_g566;
+			receiverRank = parameters[0]._g3744;
+			ownerType = receiverType;
+			isStatic = false;
+			parameters.RemoveAt(0);
+			parameterCount--;
+			requiredParameterCount--;
+		}
+		else if (isExternal)
+		{
+			ownerType = declaringType;
+		}
+		else
+		{
+			ownerType = _g3748.Copyright_LorriVik_g3616._g2493();
+		}
+
+		bool isConstructor;
+
+		if (ownerType.Length > 0)
+		{
+			isConstructor = name == ownerType;
+		}
+		else
+		{
+			string modifiers = _g650._g684(header);
+			isConstructor = _g2590._g2618(header, 0, modifiers + " " + name + "(", true, true) || _g2590._g2618(header, 0, _g832._g554 + " " + name + "(", true, true);
+		}
+
+		if (isConstructor && isStatic)
+		{
+			return null;
+		}
+
+		string memberName;
+
+		if (isIndexer)
+		{
+			memberName = _g3367._g3429;
+		}
+		else
+		{
+			memberName = name;
+		}
+
+		int qualifiedIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(header, "." + memberName);
+		bool isQualified = noAccessModifier && qualifiedIndex > -1 && qualifiedIndex == _g2590._g2639(header, memberName, 0, true) - 1;
+
+		string qualifier = "";
+		string qualifierTypeArguments = "";
+
+		if (isQualified)
+		{
+			int period;
+			int nameIndex = _g650._g697(header);
+
+			if (nameIndex > -1)
+			{
+				period = Copyright_LorriVik_g2566._g2579(header.Substring(0, nameIndex), "." + memberName);
+			}
+			else
+			{
+				period = Copyright_LorriVik_g2566._g2579(header, "." + memberName);
+			}
+
+			if (_g2590._g2657(header, period - 1) == ')')
+			{
+				int closeParenthesisIndex = header.LastIndexOf(')', period);
+				int openParenthesisIndex = _g372._g385(header, closeParenthesisIndex);
+
+				if (openParenthesisIndex > -1 && _g2590._g2618(header, openParenthesisIndex + 1, "Of ", true, true))
+				{
+					qualifier = _g2189.Copyright_LorriVik_g2196(header, openParenthesisIndex - 1);
+					qualifierTypeArguments = header.Substring(openParenthesisIndex, 1 + closeParenthesisIndex - openParenthesisIndex);
+					_g3530._g3538(ref qualifierTypeArguments);
+				}
+			}
+			else
+			{
+				qualifier = _g2189.Copyright_LorriVik_g2196(header, period - 1);
+			}
+		}
+
+		bool isFunction = false;
+		bool isOperator = false;
+
+		if (!isConstructor && Copyright_LorriVik_g2566._g2573(header.TrimEnd(';'), ')') && _g2590.Copyright_LorriVik_g2641(header, _g832._g887, 0, true) == -1)
+		{
+			if (_g2590.Copyright_LorriVik_g2641(header, _g832._g864, 0, true) > -1)
+			{
+				isOperator = true;
+			}
+			else
+			{
+				isFunction = true;
+			}
+		}
+
+		string returnType, returnTypeRank, returnTypeSuffix;
+
+		if (isFunction || isProperty || isOperator)
+		{
+			_g2753._g2790(_g650._g703(header), out returnType, out returnTypeRank, out returnTypeSuffix);
+		}
+		else
+		{
+			returnType = "";
+			returnTypeRank = "";
+			returnTypeSuffix = "";
+		}
+
+		bool hasGetter = false;
+		bool hasSetter = false;
+
+		if (isProperty)
+		{
+			if (hasInlineAccessors)
+			{
+				int openBraceIndex = header.IndexOf('{');
+				int closeBraceIndex = _g372._g380(header, openBraceIndex);
+				_g650.Copyright_LorriVik_g701(header.Substring(openBraceIndex, 1 + closeBraceIndex - openBraceIndex), out hasGetter, out hasSetter);
+			}
+			else
+			{
+				_g650._g700(accessors, accessorCount, out hasGetter, out hasSetter, out int _, out int _);
+			}
+		}
+
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string convertedName = "";
+		bool matchesTypeName = false;
+		string pascalName, matchedTypeName;
+
+		if (isProperty && (noAccessModifier || isOverride))
+		{
+			matchedTypeName = GetTypeNameForIdentifier(name, out pascalName);
+
+			if (_g2590._g2617(matchedTypeName, currentNamespace + "." + name))
+			{
+				matchesTypeName = true;
+				convertedName = Options.Copyright_LorriVik_g3821._g3847(name);
+			}
+		}
+		else
+		{
+			pascalName = "";
+			matchedTypeName = "";
+		}
+
+		_g4129 renameReason = _g4129.None;
+
+		string declaringNamespace;
+
+		if (isExtension)
+		{
+			declaringNamespace = ownerType;
+		}
+		else
+		{
+			declaringNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		}
+
+		_g4000 newMethod = new _g4000(memberName, ownerType, declaringNamespace, noAccessModifier, isOverride, returnType, returnTypeRank, returnTypeSuffix, isFunction, isConstructor, matchesTypeName, isProperty, hasGetter, hasSetter, isIndexer, isStatic, isQualified, qualifier, qualifierTypeArguments, parameterCount, requiredParameterCount, parameterTypes, parameters, hasParamArray, false, isVirtual, pascalName, matchedTypeName, convertedName, renameReason, isNew, isAbstract, false, isGenerated);
+
+		if (isExtension)
+		{
+			newMethod._g4023(receiverType, receiverSuffix, receiverRank);
+		}
+
+		_g2440.Copyright_LorriVik_g2441(newMethod, _g2674);
+
+		if (!_g2674.ContainsKey(currentNamespace))
+		{
+			_g2674.Add(currentNamespace, []);
+		}
+
+		_g2674[currentNamespace].Add(newMethod);
+
+		if (!noAccessModifier && !isOverride)
+		{
+			if (_g2675.TryGetValue(name, out System.Collections.Generic.List<_g4000> namedMethods))
+			{
+				namedMethods.Add(newMethod);
+			}
+			else
+			{
+				_g2675.Add(name, [newMethod]);
+			}
+		}
+
+		_g4224.Copyright_LorriVik_g4231(name, eventsByNamespace);
+
+		if (HasFieldNamed(name, out _g4053 field))
+		{
+			field._g4024(_g4129.FieldSameNameAsOtherClassMember, Options._g443._g472(field._g550, _g420.None));
+		}
+
+		if (!isConstructor && HasInstanceMethodNamed(name, parameterCount))
+		{
+			newMethod._g4024(_g4129.SameSignatureMethods, Options._g443._g472(newMethod._g157._g550, _g420.None));
+		}
+
+		if (_g3748.Copyright_LorriVik_g3616._g2502.Length > 0)
+		{
+			if (mode == _g648.MethodHeader || mode == _g648.AutomaticProperty)
+			{
+				_g4038 typeInfo = _g2685;
+
+				if (typeInfo != null)
+				{
+					bool isPartialWithNoParameters = !isExternal && _g1242.Copyright_LorriVik_g1246(header, out int _);
+
+					typeInfo._g4049(name, isStatic, noAccessModifier, isPartialWithNoParameters, isExtension);
+				}
+			}
+		}
+
+		return newMethod;
+	}
+
+	public System.Collections.Generic.IReadOnlyDictionary<string, _g3595> GetExternalMethods(string typeName, int typeParameterCount)
+	{
+		_g3609 externalType = _g4198.Copyright_LorriVik_g4221(typeName, typeParameterCount, externalTypesByName);
+
+		if (externalType != null)
+		{
+			return externalType._g2674;
+		}
+
+		return null;
+	}
+
+	public System.Collections.Generic.HashSet<string> GetExternalMemberNames(string typeName, int typeParameterCount)
+	{
+		_g3609 externalType = _g4198.Copyright_LorriVik_g4221(typeName, typeParameterCount, externalTypesByName);
+
+		if (externalType != null)
+		{
+			return externalType._g3610;
+		}
+
+		return null;
+	}
+
+	public bool TryGetExternalMethod(string typeName, string memberName, int typeParameterCount, string argumentList, int argumentCount, System.Collections.Generic.IReadOnlyList<string> argumentTypes, string receiver, out bool isProperty, out string returnType, out bool hasParamArray, out string convertedName, out System.Collections.Generic.List<string> parameterTypes, out string key, bool searchBaseTypes)
+	{
+		return _g4198._g3803(true, typeName, memberName, typeParameterCount, argumentList, argumentCount, argumentTypes, receiver, out isProperty, out returnType, out hasParamArray, out convertedName, out parameterTypes, out key, searchBaseTypes, externalTypesByName);
+	}
+
+	public bool TryGetExternalProperty(string typeName, string memberName, int typeParameterCount, out string returnType, bool searchBaseTypes)
+	{
+		return _g4198._g3804(true, typeName, memberName, typeParameterCount, out returnType, searchBaseTypes, externalTypesByName);
+	}
+
+	public bool HasAddHandlerStatements(string handlerKey)
+	{
+		if (handlerKey.Length > 0)
+		{
+			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + handlerKey;
+			return addHandlerStatements.ContainsKey(allNamespacesQualifiedName);
+		}
+
+		return false;
+	}
+
+	public System.Collections.Generic.IReadOnlyList<string> GetAddHandlerStatements(string handlerKey)
+	{
+		if (handlerKey.Length > 0)
+		{
+			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + handlerKey;
+
+			if (addHandlerStatements.ContainsKey(allNamespacesQualifiedName))
+			{
+				return addHandlerStatements[allNamespacesQualifiedName];
+			}
+		}
+
+		return new System.Collections.Generic.List<string>();
+	}
+
+	public void RemoveAddHandlerStatements(string handlerKey)
+	{
+		if (handlerKey.Length > 0)
+		{
+			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + handlerKey;
+
+			if (addHandlerStatements.ContainsKey(allNamespacesQualifiedName))
+			{
+				addHandlerStatements.Remove(allNamespacesQualifiedName);
+			}
+		}
+	}
+
+	public bool HasHandlerReceiver(string receiver)
+	{
+		if (receiver.Length > 0)
+		{
+			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + receiver;
+			return handlerReceivers.ContainsKey(allNamespacesQualifiedName);
+		}
+
+		return false;
+	}
+
+	public void RemoveHandlerReceiver(string receiver)
+	{
+		if (receiver.Length > 0)
+		{
+			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + receiver;
+
+			if (handlerReceivers.ContainsKey(allNamespacesQualifiedName))
+			{
+				handlerReceivers.Remove(allNamespacesQualifiedName);
+			}
+		}
+	}
+
+	public bool IsExternalMethod(string name, int parameterCount)
+	{
+		return _g650._g654(name, parameterCount, externalTypesByName);
+	}
+
+	public bool TryGetMethod(string namespaceName, string name, out string interfaceName)
+	{
+		interfaceName = "";
+
+		System.Collections.Generic.List<_g4000> methodList = null;
+
+		if (_g2674.ContainsKey(namespaceName))
+		{
+			methodList = _g2674[namespaceName];
+		}
+		else
+		{
+			foreach (string partialVariationNamespace in _g2674.Keys)
+			{
+				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				{
+					methodList = _g2674[partialVariationNamespace];
+
+					break;
+				}
+			}
+		}
+
+		if (methodList != null)
+		{
+			for (int i = 0; i < methodList.Count; ++i)
+			{
+				if (!methodList[i]._g868 && !methodList[i]._g157._g554)
+				{
+					if (methodList[i]._g157._g550 == name || (methodList[i]._g157._g550 == "Me" && name == "get_Item"))
+					{
+						if (methodList[i].Copyright_LorriVik_g4006)
+						{
+							interfaceName = methodList[i]._g4007;
+						}
+
+						return true;
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasSharedMethod(string namespaceName, string name)
+	{
+		System.Collections.Generic.List<_g4000> methodList = null;
+
+		if (_g2674.ContainsKey(namespaceName))
+		{
+			methodList = _g2674[namespaceName];
+		}
+		else
+		{
+			foreach (string partialVariationNamespace in _g2674.Keys)
+			{
+				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				{
+					methodList = _g2674[partialVariationNamespace];
+
+					break;
+				}
+			}
+		}
+
+		if (methodList != null)
+		{
+			for (int i = 0; i < methodList.Count; ++i)
+			{
+				if (methodList[i]._g157._g554 && !methodList[i]._g868 && methodList[i]._g157._g550 == name)
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public System.Collections.Generic.IReadOnlyList<_g4000> GetMethodsNamed(string name)
+	{
+		System.Collections.Generic.List<_g4000> returnList = [];
+
+		System.Collections.Generic.List<_g4000> invocables = null;
+
+		if (_g2674.ContainsKey(_g3748.Copyright_LorriVik_g3616._g2502))
+		{
+			invocables = _g2674[_g3748.Copyright_LorriVik_g3616._g2502];
+		}
+		else
+		{
+			foreach (string partialVariationNamespace in _g2674.Keys)
+			{
+				if (Copyright_LorriVik_g3076._g3179(_g3748.Copyright_LorriVik_g3616._g2502, partialVariationNamespace))
+				{
+					invocables = _g2674[partialVariationNamespace];
+
+					break;
+				}
+			}
+		}
+
+		if (invocables != null)
+		{
+			for (int i = 0; i < invocables.Count; ++i)
+			{
+				if (invocables[i]._g4014.Count == 0)
+				{
+					if (invocables[i]._g157._g550 == name || (invocables[i]._g157._g550 == "Me" && name == "get_Item"))
+					{
+						returnList.Add(invocables[i]);
+					}
+				}
+			}
+		}
+
+		return returnList;
+	}
+
+	public bool HasOverloadsDifferingOnlyByRef(string name, int parameterCount)
+	{
+		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2674.ContainsKey(currentNamespace))
+		{
+			System.Collections.Generic.List<_g4000> invocables = _g2674[currentNamespace];
+
+			for (int i = 0; i < invocables.Count; i++)
+			{
+				if (invocables[i]._g157.Copyright_LorriVik_g556 == parameterCount && invocables[i]._g157._g550 == name)
+				{
+					for (int j = 0; j < invocables.Count; j++)
+					{
+						if (j != i && invocables[j]._g157.Copyright_LorriVik_g556 == parameterCount && invocables[j]._g157._g550 == name)
+						{
+							bool bAllPairwiseMatchParamTypes = true;
+							bool bAnyParamModifierDifferents = false;
+
+							for (int k = 0; k < invocables[i]._g157.Copyright_LorriVik_g556; k++)
+							{
+								if (invocables[i]._g158[k]._g564 == invocables[j]._g158[k]._g564)
+								{
+									if (invocables[i]._g158[k]._g3373 != invocables[j]._g158[k]._g3373)
+									{
+										bAnyParamModifierDifferents = true;
+									}
+								}
+								else
+								{
+									bAllPairwiseMatchParamTypes = false;
+
+									break;
+								}
+							}
+
+							if (bAllPairwiseMatchParamTypes && bAnyParamModifierDifferents)
+							{
+								return true;
+							}
+						}
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public _g4224 FindEvent(string namespaceName, string name)
+	{
+		System.Collections.Generic.List<_g4224> matchingEvents = null;
+
+		if (eventsByNamespace.ContainsKey(namespaceName))
+		{
+			matchingEvents = eventsByNamespace[namespaceName];
+		}
+		else
+		{
+			foreach (string partialVariationNamespace in eventsByNamespace.Keys)
+			{
+				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				{
+					matchingEvents = eventsByNamespace[partialVariationNamespace];
+
+					break;
+				}
+			}
+		}
+
+		if (matchingEvents != null)
+		{
+			for (int i = 0; i < matchingEvents.Count; ++i)
+			{
+				if (matchingEvents[i]._g550 == name)
+				{
+					return matchingEvents[i];
+				}
+			}
+		}
+
+		return null;
+	}
+
+	public int CountEventsNamed(string name)
+	{
+		int cMatchingEvents = 0;
+
+		System.Collections.Generic.List<_g4224> matchingEvents = null;
+
+		if (eventsByNamespace.ContainsKey(_g3748.Copyright_LorriVik_g3616._g2502))
+		{
+			matchingEvents = eventsByNamespace[_g3748.Copyright_LorriVik_g3616._g2502];
+		}
+		else
+		{
+			foreach (string partialVariationNamespace in eventsByNamespace.Keys)
+			{
+				if (Copyright_LorriVik_g3076._g3179(_g3748.Copyright_LorriVik_g3616._g2502, partialVariationNamespace))
+				{
+					matchingEvents = eventsByNamespace[partialVariationNamespace];
+
+					break;
+				}
+			}
+		}
+
+		if (matchingEvents != null)
+		{
+			for (int i = 0; i < matchingEvents.Count; ++i)
+			{
+				if (matchingEvents[i]._g4014.Count == 0 && matchingEvents[i]._g550 == name)
+				{
+					cMatchingEvents++;
+				}
+			}
+		}
+
+		return cMatchingEvents;
+	}
+
+	public void TrackAddHandlerStatement(string statement, string receiverType)
+	{
+		_g1209._g1213(statement, _g647.AddHandlerStatement, out string sStatementParsedVb, out string sHandlerKey, out bool bIgnoreElement, out int _, out int _);
+
+		if (sHandlerKey != null && sHandlerKey.Length > 0 && !bIgnoreElement)
+		{
+			string sCurrentType = _g3748.Copyright_LorriVik_g3616._g2493();
+
+			string sRemoteKey = _g3748.Copyright_LorriVik_g3616._g2502 + sHandlerKey;
+
+			if (addHandlerStatements.ContainsKey(sRemoteKey))
+			{
+				addHandlerStatements[sRemoteKey].Add(sStatementParsedVb);
+			}
+			else
+			{
+				addHandlerStatements.Add(sRemoteKey, [sStatementParsedVb]);
+			}
+
+			if (sStatementParsedVb.IndexOf('.') > -1)
+			{
+				string sReceiver = _g2189._g2198(sStatementParsedVb, 0);
+				string sReceiverMappingKey = _g3748.Copyright_LorriVik_g3616._g2502 + sReceiver;
+
+				if (!handlerReceivers.ContainsKey(sReceiverMappingKey))
+				{
+					handlerReceivers.Add(sReceiverMappingKey, sCurrentType);
+				}
+
+				if (receiverType.Length > 0)
+				{
+					string typeArgLevelIfGeneric;
+
+					if (_g3748.Copyright_LorriVik_g3616._g2524 != null)
+					{
+						typeArgLevelIfGeneric = Copyright_LorriVik_g3076._g3174(receiverType, _g3748.Copyright_LorriVik_g3616._g2524.Count);
+					}
+					else
+					{
+						typeArgLevelIfGeneric = Copyright_LorriVik_g3076._g3174(receiverType, 0);
+					}
+
+					string sReceiverTypeLocalKey = _g3748.Copyright_LorriVik_g3616._g2503 + typeArgLevelIfGeneric + sReceiver;
+
+					if (!handlerReceivers.ContainsKey(sReceiverTypeLocalKey))
+					{
+						handlerReceivers.Add(sReceiverTypeLocalKey, _g2753._g2797(receiverType));
+					}
+				}
+			}
+		}
+	}
+
+	public void TrackDelegate(string declaration, string delegateName)
+	{
+		string cbsRankSpecsParsedCs = _g650._g694(declaration);
+
+		int returnTypeRank = cbsRankSpecsParsedCs.Length > 0 ? _g2163._g2172(cbsRankSpecsParsedCs) : 0;
+
+		_g1230._g1232(ref declaration);
+
+		int iDelegateKeywordIndex = _g2590.Copyright_LorriVik_g2641(declaration, "delegate", 0, true);
+		string sPostDelegateKeyword = _g2189._g2199(declaration, iDelegateKeywordIndex + "delegate".Length);
+
+		ParseParameters(declaration, false, out int cParsedParams, out int cRequiredSignatureMatchingParams, out bool _, out System.Collections.Generic.List<string> parameterTypes, null, out System.Collections.Generic.List<_g3740> varParams);
+
+		string sCurrentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string sCurrentNamespaceDelegateKey;
+
+		if (sCurrentNamespace.Length > 0)
+		{
+			sCurrentNamespaceDelegateKey = sCurrentNamespace + "." + delegateName;
+		}
+		else
+		{
+			sCurrentNamespaceDelegateKey = delegateName;
+		}
+
+		string sVbParams = "";
+
+		if (varParams != null)
+		{
+			for (int i = 0; i < varParams.Count; i++)
+			{
+				if (i > 0)
+				{
+					sVbParams += ", ";
+				}
+
+				if (varParams[i]._g3373)
+				{
+					sVbParams += _g3367._g3373;
+				}
+				else
+				{
+					sVbParams += _g3367._g3374;
+				}
+
+				string tempForRefactor = _g4198._g4215(varParams[i]._g564);
+
+				sVbParams = sVbParams + " " + varParams[i]._g550 + " " + _g3367._g3372 + " " + tempForRefactor + varParams[i]._g3744 + varParams[i].Copyright_LorriVik_g566;
+			}
+		}
+
+		_g3592 delegateSignatureMapping = new _g3592(sCurrentNamespaceDelegateKey, sPostDelegateKeyword != "void", sVbParams, returnTypeRank, cParsedParams, cRequiredSignatureMatchingParams, varParams, parameterTypes);
+
+		if (!delegateTypeMappings.ContainsKey(delegateName))
+		{
+			delegateTypeMappings.Add(delegateName, []);
+		}
+
+		delegateTypeMappings[delegateName].Add(delegateSignatureMapping);
+	}
+
+	public void TrackExternalMethod(string header, string typeName, System.Collections.Generic.IReadOnlyList<string> typeParameters)
+	{
+		_g3609 externalType = _g4198._g4220(typeName, typeParameters.Count, externalTypesByName);
+
+		if (externalType == null)
+		{
+			return;
+		}
+
+		_g1230._g1232(ref header);
+
+		_g650.Copyright_LorriVik_g696(header, out bool isProperty, out bool isIndexer);
+
+		ParseParameters(header, isIndexer, out int parameterCount, out int _, out bool _, out System.Collections.Generic.List<string> parameterTypes, typeParameters, out System.Collections.Generic.List<_g3740> parameters);
+
+		bool hasGetter = false;
+		bool hasSetter = false;
+
+		if (isProperty)
+		{
+			int openBraceIndex = header.IndexOf('{');
+			string accessorText = header.Substring(openBraceIndex);
+			header = header.Substring(0, openBraceIndex).TrimEnd(' ');
+			_g650.Copyright_LorriVik_g701(accessorText, out hasGetter, out hasSetter);
+		}
+
+		string name = _g650._g705(header);
+		string returnTypeText = _g650._g703(header);
+		string returnType;
+
+		if (returnTypeText.Length == 0)
+		{
+			returnType = "Void";
+		}
+		else
+		{
+			_g2753._g2790(returnTypeText, out string typeVal, out string typeRankSpecifier, out string typeSuffix);
+
+			bool isTypeParameter = _g2163._g2170(typeParameters, typeVal, typeRankSpecifier, out int typeParamCount, out int typeRank);
+
+			returnType = _g650._g709(typeVal, typeRankSpecifier, typeSuffix, isTypeParameter, typeParamCount, typeRank);
+		}
+
+		string key;
+
+		if (isProperty)
+		{
+			key = "";
+		}
+		else
+		{
+			int nameIndex = _g650._g697(header);
+			_g1230._g1234(ref header, ref nameIndex, null, out key);
+		}
+
+		externalType.AddMethod(name, parameterCount, parameterTypes, returnType, parameters, isProperty, hasGetter, hasSetter, key);
+	}
+
+	public void TrackExternalMemberName(string declaration, string typeName, int typeParameterCount)
+	{
+		_g3609 externalType = _g4198._g4220(typeName, typeParameterCount, externalTypesByName);
+
+		if (externalType != null)
+		{
+			string memberName = _g650._g688(declaration);
+			externalType.Copyright_LorriVik_g3611(memberName);
+		}
+	}
+
+	public void TrackExternalType(string declaration, string typeName, string namespaceName, int typeParameterCount, System.Collections.Generic.List<string> typeParameters)
+	{
+		_g4038 classInfo = _g2687(namespaceName, typeParameterCount);
+
+		if (classInfo == null)
+		{
+			bool bProbablyPartial = _g2590.Copyright_LorriVik_g2641(declaration, "partial ", 0, true) > -1;
+
+			_g4038 generatedClassSymbol = new _g4038(typeName, namespaceName, _g419.InterfaceType, bProbablyPartial, _g650._g684(declaration), false, typeParameters);
+
+			_g759(typeName, generatedClassSymbol);
+
+			System.Collections.Generic.List<Copyright_LorriVik_g3606> typeArgs = [];
+
+			int iOfIndex = _g650._g687(declaration);
+
+			if (iOfIndex > -1)
+			{
+				string typeParamCloseToEnsureSameAsClassIfNotPartial;
+
+				if (typeParameters != null)
+				{
+					int lessThanIndex = declaration.IndexOf('<');
+					typeParamCloseToEnsureSameAsClassIfNotPartial = _g372._g378(declaration, lessThanIndex);
+				}
+				else
+				{
+					typeParamCloseToEnsureSameAsClassIfNotPartial = "";
+				}
+
+				System.Collections.Generic.IReadOnlyList<string> typeArgList = _g2590.Copyright_LorriVik_g2636(declaration.Substring(iOfIndex + 1).TrimStart(System.Array.Empty<char>()), ',', false);
+
+				foreach (string typeArg in typeArgList)
+				{
+					string typeArgMost = typeArg.Trim();
+
+					string constraintPart = "";
+					string scTypeArgMost = typeArgMost;
+					string typeArgLast = "";
+
+					if (Copyright_LorriVik_g2566._g2573(typeArgMost, '>'))
+					{
+						int lessThanIdx = _g372._g385(typeArgMost, typeArgMost.Length - 1);
+
+						if (lessThanIdx > -1)
+						{
+							scTypeArgMost = typeArgMost.Substring(0, lessThanIdx).TrimEnd(System.Array.Empty<char>());
+
+							typeArgLast = typeArgMost.Substring(lessThanIdx);
+
+							string sTypeArgNameBeforeNestedTypeArgs = _g372._g378(typeArgMost, lessThanIdx);
+
+							if (typeParameters != null)
+							{
+								if (sTypeArgNameBeforeNestedTypeArgs != typeParamCloseToEnsureSameAsClassIfNotPartial)
+								{
+									constraintPart = sTypeArgNameBeforeNestedTypeArgs;
+								}
+							}
+							else
+							{
+								constraintPart = sTypeArgNameBeforeNestedTypeArgs;
+							}
+						}
+					}
+
+					int rankSpecifier = _g2163._g2172(typeArgLast);
+
+					typeArgs.Add(new Copyright_LorriVik_g3606(scTypeArgMost, constraintPart, rankSpecifier));
+				}
+			}
+
+			_g3609 methodsByName = new _g3609(namespaceName, typeArgs, typeParameters != null ? typeParameters.Count : 0);
+
+			if (!externalTypesByName.ContainsKey(typeName))
+			{
+				externalTypesByName.Add(typeName, []);
+			}
+
+			externalTypesByName[typeName].Add(methodsByName);
+
+			_g753._g773(_g3748.Copyright_LorriVik_g3616._g2499, typeName, "");
+		}
+		else
+		{
+			classInfo._g4045(_g650._g684(declaration));
+		}
+	}
+
+	public void RenameFieldsInCurrentNamespace(ref string line, bool isDeclaration, Copyright_LorriVik_g3891 context)
+	{
+		if (_g2672.Count == 0)
+		{
+			return;
+		}
+
+		if (_g2672.TryGetValue(_g3748.Copyright_LorriVik_g3616._g2502, out System.Collections.Generic.List<_g4053> typeSymbols))
+		{
+			foreach (_g4053 typeSymbol in typeSymbols)
+			{
+				typeSymbol._g4063(ref line, isDeclaration, context);
+			}
+		}
+	}
+
+	public void RenameFieldsInEnclosingNamespace(ref string line, bool isDeclaration, Copyright_LorriVik_g3891 context)
+	{
+		if (_g2672.Count == 0)
+		{
+			return;
+		}
+
+		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (namespaceQualifiedName.IndexOf('.') > -1 && _g3748.Copyright_LorriVik_g3616._g2494.IndexOf('.') > -1)
+		{
+			int iLastPeriod = namespaceQualifiedName.LastIndexOf('.');
+			string sEnclosingNamespace = namespaceQualifiedName.Substring(0, iLastPeriod);
+
+			if (_g2672.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<_g4053> typeSymbols))
+			{
+				foreach (_g4053 typeSymbol in typeSymbols)
+				{
+					typeSymbol._g4064(ref line, isDeclaration, context);
+				}
+			}
+		}
+	}
+
+	public void RenameLocals(ref string line, bool isDeclaration, Copyright_LorriVik_g3891 context)
+	{
+		foreach (_g4053 typeSymbol in Copyright_LorriVik_g2671)
+		{
+			typeSymbol._g4065(ref line, isDeclaration, context);
+		}
+	}
+
+	public void RenameQualifiedFieldReferences(ref string line, bool isDeclaration, Copyright_LorriVik_g3891 context)
+	{
+		if (_g2673.Count == 0)
+		{
+			return;
+		}
+
+		int index = -1;
+
+		while ((index = _g2590._g2639(line, '.', index + 1)) > -1)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+
+			int innerStart = index + 1;
+
+			string name = _g2189._g2198(line, innerStart);
+
+			if (name.Length > 0 && _g2673.TryGetValue(name, out System.Collections.Generic.List<_g4053> typeSymbols))
+			{
+				foreach (_g4053 typeSymbol in typeSymbols)
+				{
+					if (typeSymbol._g152 != _g3748.Copyright_LorriVik_g3616._g2502)
+					{
+						if (typeSymbol.Copyright_LorriVik_g4061(ref line, ref innerStart, isDeclaration, context))
+						{
+							index = innerStart;
+
+							break;
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public void RenameMethodReferencesInCurrentNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, Copyright_LorriVik_g3891 context, _g2537 lineInfo)
+	{
+		if (_g2674.Count == 0)
+		{
+			return;
+		}
+
+		if (_g2674.TryGetValue(_g3748.Copyright_LorriVik_g3616._g2502, out System.Collections.Generic.List<_g4000> methodsForNamespace))
+		{
+			foreach (_g4000 methodForNamespace in methodsForNamespace)
+			{
+				if (!methodForNamespace._g157._g552)
+				{
+					methodForNamespace._g4027(ref line, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo);
+				}
+			}
+		}
+	}
+
+	public void RenameMethodReferencesInEnclosingNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, Copyright_LorriVik_g3891 context, _g2537 lineInfo)
+	{
+		if (_g2674.Count == 0)
+		{
+			return;
+		}
+
+		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (namespaceQualifiedName.IndexOf('.') > -1 && _g3748.Copyright_LorriVik_g3616._g2494.IndexOf('.') > -1)
+		{
+			int iLastPeriod = namespaceQualifiedName.LastIndexOf('.');
+			string sEnclosingNamespace = namespaceQualifiedName.Substring(0, iLastPeriod);
+
+			if (_g2674.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<_g4000> methodsForNamespace))
+			{
+				foreach (_g4000 methodForNamespace in methodsForNamespace)
+				{
+					methodForNamespace._g4028(ref line, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo);
+				}
+			}
+		}
+	}
+
+	public void RenameStaticMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, Copyright_LorriVik_g3891 context, _g2537 lineInfo)
+	{
+		if (_g2674.Count == 0)
+		{
+			return;
+		}
+
+		string currentType = _g3748.Copyright_LorriVik_g3616._g2493();
+
+		int indexReceiverStartsWithMe = _g2590.Copyright_LorriVik_g2641(line, "Me.New", 0, true);
+
+		if (indexReceiverStartsWithMe > -1 && _g2674.TryGetValue(_g3748.Copyright_LorriVik_g3616._g2502, out System.Collections.Generic.List<_g4000> methodsForNamespace))
+		{
+			foreach (_g4000 methodForNamespace in methodsForNamespace)
+			{
+				if (methodForNamespace._g157._g552 && methodForNamespace._g4029(ref line, indexReceiverStartsWithMe, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+				{
+					break;
+				}
+			}
+		}
+
+		if (_g2675.Count > 0)
+		{
+			string sParentClassIfDefined = _g3748.Copyright_LorriVik_g3616._g2522;
+
+			if (sParentClassIfDefined.Length > 0)
+			{
+				int indexMyBaseReceiver = _g2590.Copyright_LorriVik_g2641(line, "MyBase.New(", 0, true);
+
+				if (indexMyBaseReceiver > -1 && _g2675.TryGetValue(sParentClassIfDefined, out System.Collections.Generic.List<_g4000> baseMethodsForNamespace))
+				{
+					foreach (_g4000 baseMethodForNamespace in baseMethodsForNamespace)
+					{
+						if (baseMethodForNamespace._g157._g552 && baseMethodForNamespace._g4030(ref line, ref indexMyBaseReceiver, _g3748.Copyright_LorriVik_g3616._g2523, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+						{
+							break;
+						}
+					}
+				}
+			}
+		}
+
+		int nameIndex = -1;
+
+		while ((nameIndex = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, nameIndex + 1, true)) > -1)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+
+			int nameStart = nameIndex + _g3367.Copyright_LorriVik_g861.Length;
+			string name = _g2189._g2199(line, nameStart);
+
+			if (name.Length > 0)
+			{
+				string nameNoAlias = _g2753._g2797(name);
+
+				foreach (string possibleNamespace in _g2674.Keys)
+				{
+					System.Nullable<bool> insensitivelyMatchingNamespaces = null;
+
+					bool bInnerLoopBreak = false;
+
+					foreach (_g4000 invocable in _g2674[possibleNamespace])
+					{
+						if (invocable._g157._g552)
+						{
+							if (!invocable._g868 || possibleNamespace == _g3748.Copyright_LorriVik_g3616._g2502)
+							{
+								if (nameNoAlias == invocable._g157._g550)
+								{
+									if (insensitivelyMatchingNamespaces == null)
+									{
+										insensitivelyMatchingNamespaces = Copyright_LorriVik_g3076._g3179(name, possibleNamespace);
+									}
+
+									if (insensitivelyMatchingNamespaces == true)
+									{
+										if (invocable.Copyright_LorriVik_g4031(ref line, nameNoAlias, nameStart, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+										{
+											bInnerLoopBreak = true;
+
+											break;
+										}
+									}
+								}
+							}
+						}
+					}
+
+					if (bInnerLoopBreak)
+					{
+						break;
+					}
+				}
+			}
+		}
+	}
+
+	public void RenameQualifiedMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, Copyright_LorriVik_g3891 context, _g2537 lineInfo)
+	{
+		if (_g2675.Count == 0)
+		{
+			return;
+		}
+
+		int index = -1;
+
+		while ((index = _g2590._g2639(line, '.', index + 1)) > -1)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+
+			int innerStart = index + 1;
+
+			string name = _g2189._g2198(line, innerStart);
+
+			if (name.Length > 0 && _g2675.TryGetValue(name, out System.Collections.Generic.List<_g4000> methodsForNamespace))
+			{
+				foreach (_g4000 methodForNamespace in methodsForNamespace)
+				{
+					if (methodForNamespace._g152 != _g3748.Copyright_LorriVik_g3616._g2502)
+					{
+						if (methodForNamespace._g4025(ref line, ref innerStart, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo))
+						{
+							index = innerStart;
+
+							break;
+						}
+					}
+				}
+			}
+		}
+	}
+
+	private void ParseParameters(string header, bool isIndexer, out int parameterCount, out int requiredParameterCount, out bool hasParamArray, out System.Collections.Generic.List<string> parameterTypes, System.Collections.Generic.IReadOnlyList<string> typeParameters, out System.Collections.Generic.List<_g3740> parameters)
+	{
+		parameterCount = 0;
+		requiredParameterCount = 0;
+		hasParamArray = false;
+		parameterTypes = null;
+		parameters = null;
+
+		int parenIndex;
+
+		if (isIndexer)
+		{
+			parenIndex = _g2590._g2639(header, "Me[", 0, true) + "Me".Length;
+		}
+		else
+		{
+			parenIndex = _g650._g697(header);
+		}
+
+		if (parenIndex > -1)
+		{
+			string parameterList = _g372._g378(header, parenIndex);
+
+			if (parameterList.Length > 0)
+			{
+				string[] paramDeclarations = _g2590.Copyright_LorriVik_g2636(parameterList, ',', false);
+
+				parameterCount = paramDeclarations.Length;
+				requiredParameterCount = parameterCount;
+
+				bool optionalFound = false;
+
+				parameters = [];
+
+				for (int i = 0; i < paramDeclarations.Length; i++)
+				{
+					_g650.Copyright_LorriVik_g651(paramDeclarations[i], out string parameterName, out string rankSpecifier, out string typeName, out string typeSuffix, out string modifiers, out bool _, out string defaultValue, out bool _, out bool _);
+
+					bool isParamArray = modifiers == "params";
+
+					if (isParamArray)
+					{
+						hasParamArray = true;
+						requiredParameterCount = requiredParameterCount - 1;
+					}
+
+					bool isOptional = defaultValue.Length > 0;
+
+					if (!optionalFound && isOptional)
+					{
+						requiredParameterCount = i;
+						optionalFound = true;
+					}
+
+					bool isByRef = false;
+
+					bool isOut = false;
+
+					if (_g2590.Copyright_LorriVik_g2641(modifiers, _g832.Copyright_LorriVik_g871, 0, true) > -1)
+					{
+						isByRef = true;
+					}
+					else if (_g2590.Copyright_LorriVik_g2641(modifiers, _g832._g865, 0, true) > -1)
+					{
+						isOut = true;
+					}
+
+					Copyright_LorriVik_g2181 declarationInfo = new Copyright_LorriVik_g2181(typeName, rankSpecifier);
+
+					parameters.Add(new _g3740(parameterName, _g4198._g4213(typeName), _g2753._g2824(typeSuffix), rankSpecifier, isOptional ? defaultValue : "", isByRef, isOut, declarationInfo, isParamArray));
+
+					bool isTypeParameter = _g2163._g2170(typeParameters, typeName, rankSpecifier, out int typeParamCount, out int typeRank);
+
+					if (parameterTypes == null)
+					{
+						parameterTypes = [];
+					}
+
+					parameterTypes.Add(_g650._g709(typeName, rankSpecifier, typeSuffix, isTypeParameter, typeParamCount, typeRank));
+				}
+			}
+		}
+	}
+
+	public void TrackReferencedMethod(_g3878 member, string namespaceName, bool isStatic)
+	{
+		_g4000 method = _g4000._g4022(member, namespaceName, isStatic);
+
+		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (!_g2674.ContainsKey(namespaceQualifiedName))
+		{
+			_g2674.Add(namespaceQualifiedName, []);
+		}
+
+		_g2674[namespaceQualifiedName].Add(method);
+
+		if (!method.Copyright_LorriVik_g4011)
+		{
+			if (_g2675.TryGetValue(method._g157._g550, out System.Collections.Generic.List<_g4000> localMethods))
+			{
+				localMethods.Add(method);
+			}
+			else
+			{
+				_g2675.Add(method._g157._g550, [method]);
+			}
+		}
+
+		if (member._g150)
+		{
+			_g4038 typeInfo = _g2685;
+
+			if (typeInfo != null)
+			{
+				typeInfo.Copyright_LorriVik_g4046(member._g149, member._g157.Copyright_LorriVik_g551, member._g157.Copyright_LorriVik_g556, member._g157._g557, member._g157.Copyright_LorriVik_g551 && member._g162.Copyright_LorriVik_g566.Length > 0, Copyright_LorriVik_g416.CustomAssemblyCode, false, member._g157._g559);
+			}
+		}
+	}
+
+	public void TrackReferencedProperty(_g3878 member, string namespaceName, bool isStatic)
+	{
+		_g4000 method = _g4000.Copyright_LorriVik_g4021(member, namespaceName, isStatic);
+
+		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (!_g2674.ContainsKey(namespaceQualifiedName))
+		{
+			_g2674.Add(namespaceQualifiedName, new System.Collections.Generic.List<_g4000>());
+		}
+
+		_g2674[namespaceQualifiedName].Add(method);
+
+		if (!method.Copyright_LorriVik_g4011)
+		{
+			if (_g2675.TryGetValue(member._g149, out var classLevelMethods))
+			{
+				classLevelMethods.Add(method);
+			}
+			else
+			{
+				_g2675.Add(member._g149, [method]);
+			}
+		}
+
+		if (member._g150)
+		{
+			_g4038 typeInfo = _g2685;
+
+			if (typeInfo != null)
+			{
+				typeInfo._g4047(member._g149, (member._g162.Copyright_LorriVik_g566.Length > 0), Copyright_LorriVik_g416.CustomAssemblyCode, false);
+			}
+		}
+	}
+
+	public void TrackReferencedField(_g3878 member, string namespaceName, bool isStatic)
+	{
+		_g4053 symbol = _g4053._g4060(member, namespaceName, isStatic);
+
+		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (_g2672.TryGetValue(namespaceQualifiedName, out var exemplarTypeSymbols))
+		{
+			exemplarTypeSymbols.Add(symbol);
+		}
+		else
+		{
+			_g2672.Add(namespaceQualifiedName, [symbol]);
+		}
+
+		if (!symbol.Copyright_LorriVik_g4011)
+		{
+			if (_g2673.TryGetValue(member._g149, out var localTypeSymbols))
+			{
+				localTypeSymbols.Add(symbol);
+			}
+			else
+			{
+				_g2673.Add(member._g149, [symbol]);
+			}
+		}
+
+		if (member._g150)
+		{
+			_g4038 typeInfo = _g2685;
+
+			if (typeInfo != null)
+			{
+				typeInfo._g4048(member._g149, (member._g162.Copyright_LorriVik_g566.Length > 0), Copyright_LorriVik_g416.CustomAssemblyCode, false);
+			}
+		}
+	}
+
+	public void TrackReferencedEvent(_g1084 member)
+	{
+		_g4224 symbol = _g4224._g4230(member);
+
+		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+
+		if (eventsByNamespace.TryGetValue(namespaceQualifiedName, out var eventSymbols))
+		{
+			eventSymbols.Add(symbol);
+		}
+		else
+		{
+			eventsByNamespace.Add(namespaceQualifiedName, [symbol]);
+		}
+	}
+
+	public bool IsDelegateVariable(string name)
+	{
+		_g4053 symbol = _g2749(name);
+
+		return symbol != null && symbol._g4013._g4090;
+	}
+
+	public _g3592 GetDelegateMapping(string typeName, int typeParameterCount)
+	{
+		string qualifiedNoAlias = _g2753._g2797(typeName);
+
+		if (delegateTypeMappings.ContainsKey(qualifiedNoAlias))
+		{
+			_g3592 matchMapping = Copyright_LorriVik_g3076._g3175<_g3592>(typeName, typeParameterCount, delegateTypeMappings[qualifiedNoAlias]);
+
+			if (matchMapping != null)
+			{
+				return matchMapping;
+			}
+		}
+
+		return null;
+	}
+
+	public bool IsDelegateType(string typeName, int typeParameterCount)
+	{
+		return IsDelegateType(typeName, typeParameterCount, out _);
+	}
+
+	public bool IsDelegateType(string typeName, int typeParameterCount, out string qualifiedName)
+	{
+		_g3592 typeMapping = GetDelegateMapping(typeName, typeParameterCount);
+
+		if (typeMapping != null)
+		{
+			qualifiedName = typeMapping._g309;
+
+			return true;
+		}
+
+		qualifiedName = "";
+
+		return false;
+	}
+
+	public _g3592 FindDelegateMapping(string typeName, int typeParameterCount)
+	{
+		return GetDelegateMapping(typeName, typeParameterCount);
+	}
+
+	public bool BaseTypesDeclareOverridable(string name)
+	{
+		foreach (_g4038 currentClass in _g2750(_g2685))
+		{
+			if (_g2674.ContainsKey(currentClass._g309))
+			{
+				System.Collections.Generic.List<_g4000> possibleShadowsMethodList = _g2674[currentClass._g309];
+
+				if (possibleShadowsMethodList != null)
+				{
+					for (int i = 0; i < possibleShadowsMethodList.Count; i++)
+					{
+						if (possibleShadowsMethodList[i]._g157._g550 == name)
+						{
+							if (possibleShadowsMethodList[i]._g4003 && possibleShadowsMethodList[i]._g4004)
+							{
+								return true;
+							}
+
+							if (!possibleShadowsMethodList[i].Copyright_LorriVik_g866)
+							{
+								return false;
+							}
+						}
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasOverridableMethod(string name, string namespaceName)
+	{
+		System.Collections.Generic.List<_g4000> possibleShadowsMethodList = null;
+
+		if (_g2674.ContainsKey(namespaceName))
+		{
+			possibleShadowsMethodList = _g2674[namespaceName];
+		}
+		else
+		{
+			foreach (string partialVariationNamespace in _g2674.Keys)
+			{
+				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				{
+					possibleShadowsMethodList = _g2674[partialVariationNamespace];
+
+					break;
+				}
+			}
+		}
+
+		if (possibleShadowsMethodList != null)
+		{
+			for (int i = 0; i < possibleShadowsMethodList.Count; i++)
+			{
+				if (possibleShadowsMethodList[i]._g4003 && !possibleShadowsMethodList[i]._g4004 && possibleShadowsMethodList[i]._g157._g550 == name)
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public bool HasOverridingMethod(string name, string namespaceName)
+	{
+		System.Collections.Generic.List<_g4000> possibleOverridesMethodList = null;
+
+		if (_g2674.ContainsKey(namespaceName))
+		{
+			possibleOverridesMethodList = _g2674[namespaceName];
+		}
+		else
+		{
+			foreach (string partialVariationNamespace in _g2674.Keys)
+			{
+				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				{
+					possibleOverridesMethodList = _g2674[partialVariationNamespace];
+
+					break;
+				}
+			}
+		}
+
+		if (possibleOverridesMethodList != null)
+		{
+			for (int i = 0; i < possibleOverridesMethodList.Count; i++)
+			{
+				if (!possibleOverridesMethodList[i]._g4003 && possibleOverridesMethodList[i]._g4004 && possibleOverridesMethodList[i]._g157._g550 == name)
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	public void ConvertEventReferences(ref string line, _g648 mode, System.Collections.Generic.List<string> typeParameters, int scopeDepth)
+	{
+		foreach (string nsKey in eventsByNamespace.Keys)
+		{
+			foreach (_g4224 symbol in eventsByNamespace[nsKey])
+			{
+				if (symbol._g152 == _g3748.Copyright_LorriVik_g3616._g2502)
+				{
+					ConvertEventReference(ref line, mode, symbol, Scope.ClassLevel, typeParameters, scopeDepth);
+				}
+				else
+				{
+					ConvertEventReference(ref line, mode, symbol, Scope.Global, typeParameters, scopeDepth);
+				}
+			}
+		}
+	}
+
+	private void ConvertEventReference(ref string line, _g648 mode, _g4224 eventSymbol, Scope scope, System.Collections.Generic.List<string> typeParameters, int scopeDepth)
+	{
+		bool bEventRenamed = false;
+
+		string sChangeTo;
+
+		if (eventSymbol._g4228)
+		{
+			if (mode == _g648.EventDeclaration || mode == _g648.Statement)
+			{
+				sChangeTo = Options._g443._g472(eventSymbol._g550, _g420.None);
+
+				bEventRenamed = true;
+			}
+			else
+			{
+				sChangeTo = eventSymbol._g550;
+			}
+		}
+		else
+		{
+			sChangeTo = eventSymbol._g550;
+		}
+
+		line = _g2590._g2633(line, eventSymbol._g550 + " (", eventSymbol._g550 + "(", true, true);
+
+		line = _g2590._g2633(line, eventSymbol._g550 + "+=", eventSymbol._g550 + " +=", true, true);
+
+		line = _g2590._g2633(line, eventSymbol._g550 + "-=", eventSymbol._g550 + " -=", true, true);
+
+		int index = -1;
+
+		while ((index = _g2590._g2639(line, eventSymbol._g550, index + 1, true)) > -1)
+		{
+			int innerEnd = index + eventSymbol._g550.Length;
+
+			if (_g2590._g2618(line, innerEnd, ".Invoke(", false, true))
+			{
+				line = line.Remove(innerEnd, ".Invoke".Length);
+			}
+
+			if (_g2260._g2268(line, eventSymbol._g550, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, receiver, _g3748.Copyright_LorriVik_g3616._g2493(), eventSymbol._g1088, false, Copyright_LorriVik_g416.UserCode, null, false, false, false, false))
+			{
+				bool bPartiallyQualified = receiver.Length > 0;
+
+				if (bEventRenamed)
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, index, eventSymbol._g550.Length, sChangeTo);
+				}
+
+				string renamedQualified;
+
+				if (bPartiallyQualified)
+				{
+					renamedQualified = receiver + "." + sChangeTo;
+				}
+				else
+				{
+					renamedQualified = sChangeTo;
+				}
+
+				if (mode == _g648.Statement)
+				{
+					if (_g2590._g2618(line, 0, renamedQualified + "(", true, true))
+					{
+						int parenOpen = line.IndexOf('(');
+
+						if (parenOpen > -1 && _g372._g380(line, parenOpen) == line.Length - 1)
+						{
+							if (scope == Scope.Global)
+							{
+								if (_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2496.Length > 0)
+								{
+									string sEventMethodName = "Raise" + sChangeTo + "Event";
+
+									if (!eventSymbol.Copyright_LorriVik_g4226)
+									{
+										eventSymbol._g4232(line, parenOpen, sChangeTo, sEventMethodName);
+									}
+
+									line = Copyright_LorriVik_g2566._g2568(line, index, sChangeTo.Length, sEventMethodName);
+								}
+							}
+							else
+							{
+								line = _g2590.Copyright_LorriVik_g2611(line) + _g3367._g3448 + " " + line.Trim();
+
+								if (bPartiallyQualified)
+								{
+									line = _g2590._g2633(line, _g3367._g3448 + " " + _g3367._g3429 + ".", _g3367._g3448 + " ", false, false);
+								}
+							}
+
+							return;
+						}
+					}
+					else if (index > 0 && _g2590._g2657(line, index - 1) == ')')
+					{
+						int parenCloseIndex = line.LastIndexOf(')', index - 1);
+
+						int parenOpenIndex = _g372._g385(line, parenCloseIndex);
+
+						if (parenOpenIndex > -1)
+						{
+							if (_g2590._g2619(line, parenOpenIndex - 1, "Function", false, true) || _g2590._g2619(line, parenOpenIndex - 1, "Sub", false, true))
+							{
+								if (scope != Scope.Global)
+								{
+									line = line.Insert(index, _g3367._g3448 + " ");
+
+									if (bPartiallyQualified)
+									{
+										line = _g2590._g2633(line, _g3367._g3448 + " " + _g3367._g3429 + ".", _g3367._g3448 + " ", false, false);
+									}
+								}
+
+								return;
+							}
+						}
+					}
+				}
+			}
+		}
+
+		index = -1;
+
+		while ((index = _g2590._g2639(line, eventSymbol._g550, index + 1, true)) > -1)
+		{
+			if (App.Copyright_LorriVik_g46)
+			{
+				return;
+			}
+
+			if (_g2260._g2267(line, eventSymbol._g550, index, out string fullReceiver, out int _, out int _) && _g2260._g2273(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, fullReceiver, _g3748.Copyright_LorriVik_g3616._g2493(), false, Copyright_LorriVik_g416.UserCode, false))
+			{
+				if (bEventRenamed)
+				{
+					line = Copyright_LorriVik_g2566._g2568(line, index, eventSymbol._g550.Length, sChangeTo);
+				}
+
+				if (mode == _g648.Statement)
+				{
+					_g3530._g3539(ref line, eventSymbol._g550, sChangeTo, fullReceiver, ref index, typeParameters, scopeDepth, out bool bInArgFiltered);
+
+					if (bInArgFiltered)
+					{
+						return;
+					}
+				}
+			}
+		}
+	}
+
+	public bool TryGetRaiseEventInfo(string eventName, string namespaceName, out System.Collections.Generic.List<string> raiseEventInfo)
+	{
+		foreach (string nsKey in eventsByNamespace.Keys)
+		{
+			if (nsKey == namespaceName || Copyright_LorriVik_g2566._g2574(nsKey, "." + namespaceName))
+			{
+				foreach (_g4224 symbol in eventsByNamespace[nsKey])
+				{
+					if (symbol.Copyright_LorriVik_g4226 && symbol._g550 == eventName)
+					{
+						raiseEventInfo = symbol._g4227;
+
+						return true;
+					}
+				}
+			}
+		}
+
+		raiseEventInfo = null;
+
+		return false;
+	}
+
+	public string GetTypeNameForIdentifier(string identifier, out string pascalName)
+	{
+		pascalName = "";
+
+		string sPostConversionName = "";
+
+		if (char.IsLower(identifier[0]))
+		{
+			pascalName = char.ToUpper(identifier[0]) + identifier.Substring(1);
+
+			if (_g2688(pascalName, out _g4038 typeInstance) && typeInstance._g309.Length > pascalName.Length)
+			{
+				sPostConversionName = typeInstance._g309;
+			}
+
+			if (sPostConversionName.Length == 0)
+			{
+				sPostConversionName = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g116(pascalName, 0);
+			}
+		}
+
+		return sPostConversionName;
+	}
+
+	private string GetPascalTypeName(string identifier, out string pascalName)
+	{
+		pascalName = "";
+
+		string sPostConversionName = "";
+
+		if (char.IsLower(identifier[0]))
+		{
+			pascalName = char.ToUpper(identifier[0]) + identifier.Substring(1);
+
+			if (_g2688(pascalName, out _g4038 typeInstance) && typeInstance._g309.Length > pascalName.Length)
+			{
+				sPostConversionName = typeInstance._g309;
+			}
+
+			if (sPostConversionName.Length == 0)
+			{
+				sPostConversionName = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g116(pascalName, 0);
+			}
+		}
+
+		return sPostConversionName;
+	}
+
+	public bool TryGetInterfacePropertyType(string name, string interfaceName, out string propertyType)
+	{
+		if (_g2189._g2194(name))
+		{
+			string sInterfaceQualifiedAndDottedConsolidated = _g2753._g2797(interfaceName);
+
+			if (_g2675.TryGetValue(name, out System.Collections.Generic.List<_g4000> localScopeMethods))
+			{
+				foreach (_g4000 method in localScopeMethods)
+				{
+					if (method._g157._g553 && sInterfaceQualifiedAndDottedConsolidated == _g2753._g2797(method._g2202))
+					{
+						propertyType = method._g4013._g564 + method._g4013._g3744 + method._g4013.Copyright_LorriVik_g566;
+
+						return true;
+					}
+				}
+			}
+
+			if (_g2674.Count > 0)
+			{
+				string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+				if (_g2674.ContainsKey(currentNamespace))
+				{
+					System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+
+					for (int i = 0; i < methodSymbols.Count; i++)
+					{
+						if (methodSymbols[i]._g157._g553 && sInterfaceQualifiedAndDottedConsolidated == _g2753._g2797(methodSymbols[i]._g2202) && methodSymbols[i]._g157._g550 == name)
+						{
+							propertyType = methodSymbols[i]._g4013._g564 + methodSymbols[i]._g4013._g3744 + methodSymbols[i]._g4013.Copyright_LorriVik_g566;
+
+							return true;
+						}
+					}
+				}
+			}
+		}
+
+		propertyType = "";
+
+		return false;
+	}
+
+	public bool HasEqualityOperator(string typeName)
+	{
+		return typesWithEqualityOperator.Contains(typeName);
+	}
+
+	public bool ReturnsNothingOrTask(string name)
+	{
+		_g4000 localScopeMethod = _g2748(name, true, out bool firstFlag, out bool secondFlag);
+
+		if (firstFlag || secondFlag)
+		{
+			return false;
+		}
+
+		if (localScopeMethod != null)
+		{
+			if (localScopeMethod._g4013 == null)
+			{
+				return true;
+			}
+
+			return localScopeMethod._g4013._g564 == "System.Threading.Tasks.Task" && localScopeMethod._g4013._g3744.Length == 0;
+		}
+
+		return false;
+	}
+
+	public bool IsParameterDelegateType(string name, int parameterIndex)
+	{
+		_g4000 localScopeMethod = _g2748(name, false, out _, out _);
+
+		if (localScopeMethod != null)
+		{
+			if (localScopeMethod._g158 != null && localScopeMethod._g158.Count > parameterIndex && _g4198._g3630(localScopeMethod._g158[parameterIndex]._g564, _g2163._g2172(localScopeMethod._g158[parameterIndex]._g3744)))
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public bool IsFunctionDelegate(string typeName, int typeParameterCount)
+	{
+		_g3592 typeMapping = GetDelegateMapping(typeName, typeParameterCount);
+
+		return typeMapping != null && typeMapping.Copyright_LorriVik_g551;
+	}
+
+	public string GetDelegateParameters(string typeName, int typeParameterCount)
+	{
+		_g3592 mappedReturnValue = GetDelegateMapping(typeName, typeParameterCount);
+
+		if (mappedReturnValue != null)
+		{
+			return mappedReturnValue._g3594;
+		}
+
+		return null;
+	}
+
+	public bool IsSubDelegate(string typeName, int typeParameterCount)
+	{
+		_g3592 typeMapping = GetDelegateMapping(typeName, typeParameterCount);
+
+		return typeMapping != null && !typeMapping.Copyright_LorriVik_g551;
+	}
+
+	public System.Collections.Generic.IReadOnlyList<_g567> GetTypeParameters(string typeName, int typeParameterCount)
+	{
+		if (typeName.Length == 0)
+		{
+			return null;
+		}
+
+		_g4038 matchedType = Copyright_LorriVik_g2686(typeName, typeParameterCount);
+
+		if (matchedType != null)
+		{
+			return matchedType._g2553;
+		}
+
+		return null;
+	}
+
+	private System.Collections.Generic.List<_g4000> GetInstanceMethodsNamed(string name)
+	{
+		System.Collections.Generic.List<_g4000> localMethods = [];
+
+		if (_g2674.Count > 0 && _g2189._g2194(name))
+		{
+			string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+
+			if (_g2674.TryGetValue(currentNamespace, out var possibleInvocables))
+			{
+				string relevantPart;
+
+				if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(name, _g2217._g2255 + "."))
+				{
+					relevantPart = name.Substring(_g2217._g2255.Length + 1);
+				}
+				else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(name, _g2217.Copyright_LorriVik_g2256 + "."))
+				{
+					relevantPart = name.Substring(_g2217.Copyright_LorriVik_g2256.Length + 1);
+				}
+				else
+				{
+					relevantPart = name;
+				}
+
+				for (int i = 0; i < possibleInvocables.Count; i++)
+				{
+					if (!possibleInvocables[i]._g157._g552 && possibleInvocables[i]._g157._g550 == relevantPart)
+					{
+						localMethods.Add(possibleInvocables[i]);
+					}
+				}
+			}
+		}
+
+		return localMethods;
+	}
+
+	public void AddRenameNote(string name, bool isProperty, bool isParameter, _g4129 reason)
+	{
+		switch (reason)
+		{
+			case _g4129.SameNameAsType:
+				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since it may cause conflicts with calls to static members of the user-defined type with this name:");
+
+				break;
+
+			case _g4129.FieldSameNameAsOtherClassMember:
+				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields to have the same case-insensitive name as other class members:");
+
+				break;
+
+			case _g4129.SameNameAsEnclosingMethod:
+				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The " + (isParameter ? "parameter " : "local variable ") + name.Replace("@", "") + " was renamed since Visual Basic will not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as their enclosing function or property:");
+
+				break;
+
+			case _g4129.SameNameOtherLocal:
+				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The variable " + name.Replace("@", "") + " was renamed since Visual Basic will not allow local variables with the same case-insensitive name as parameters or other local variables:");
+
+				break;
+
+			case _g4129.SameNameLocalAsMethodGenericTypeParameter:
+				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since Visual Basic does not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as method-level generic type parameters:");
+
+				break;
+
+			case _g4129.SameNameFieldAsClassGenericTypeParameter:
+				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields with the same case-insensitive name as class-level generic type parameters:");
+
+				break;
+
+			case _g4129.SameSignatureMethods:
+
+				if (isProperty)
+				{
+					_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The property " + name.Replace("@", "") + " was renamed since Visual Basic does not allow properties with the same case-insensitive name:");
+				}
+				else
+				{
+					_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The method " + name.Replace("@", "") + " was renamed since Visual Basic does not allow methods with the same case-insensitive signature:");
+				}
+
+				break;
+
+			default:
+				break;
+		}
+	}
+
+	public void GetRenameReason(bool checkConflicts, string name, bool isField, string enclosingMemberName, bool inNamedMember, int scopeDepth, out _g4129 reason)
+	{
+		reason = _g4129.None;
+
+		if (checkConflicts)
+		{
+			string sFlip;
+
+			if (char.IsUpper(name[0]))
+			{
+				sFlip = name.ToLower();
+			}
+			else
+			{
+				char firstUpper = char.ToUpper(name[0]);
+
+				sFlip = firstUpper + name.Substring(1);
+			}
+
+			_g4038 matchedType = Copyright_LorriVik_g2686(sFlip, 0);
+
+			if (matchedType != null && matchedType._g4044)
+			{
+				reason = _g4129.SameNameAsType;
+
+				return;
+			}
+
+			if (isField)
+			{
+				if (HasFieldNamed(name) || HasInstanceMethodNamed(name) || HasEventNamed(name))
+				{
+					reason = _g4129.FieldSameNameAsOtherClassMember;
+
+					return;
+				}
+
+				System.Collections.Generic.IReadOnlyList<string> typeParamNames = _g3748.Copyright_LorriVik_g3616._g2483;
+
+				if (typeParamNames != null)
+				{
+					foreach (string typeParamName in typeParamNames)
+					{
+						if (_g2590._g2617(name, typeParamName))
+						{
+							reason = _g4129.SameNameFieldAsClassGenericTypeParameter;
+
+							return;
+						}
+					}
+				}
+
+				if (Copyright_LorriVik_g2566._g2570(name, '@') && _g3557._g3563(_g3748.Copyright_LorriVik_g3616._g2509))
+				{
+					reason = _g4129.KeywordFieldNameInDesignerFile;
+
+					return;
+				}
+			}
+
+			if (!isField)
+			{
+				bool isTopLevel = scopeDepth == 0;
+
+				if (inNamedMember && string.Equals(name, enclosingMemberName, System.StringComparison.OrdinalIgnoreCase))
+				{
+					reason = _g4129.SameNameAsEnclosingMethod;
+				}
+				else if (!isTopLevel && IsLocalName(name))
+				{
+					reason = _g4129.SameNameOtherLocal;
+				}
+				else
+				{
+					System.Collections.Generic.IReadOnlyList<string> methodTypeParamNames = _g3748.Copyright_LorriVik_g3616._g2472;
+
+					if (methodTypeParamNames != null)
+					{
+						foreach (string sTypeParam in methodTypeParamNames)
+						{
+							if (_g2590._g2617(name, sTypeParam))
+							{
+								reason = _g4129.SameNameLocalAsMethodGenericTypeParameter;
+
+								break;
+							}
+						}
+					}
+				}
+			}
+		}
+	}
+
+	public bool HasMatchingMethod(string name, int parameterCount)
+	{
+		foreach (_g4000 method in GetInstanceMethodsNamed(name))
+		{
+			if (method._g4009 && method._g157.Copyright_LorriVik_g556 == parameterCount)
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public static UserSymbolTracker Instance { get; } = new UserSymbolTracker();
+}
