@@ -1,0 +1,9 @@
+public enum CodeFormat
+{
+	FooCode,
+	CSharpCode,
+	VBCode,
+	JavaCode,
+	CPlusCode,
+	PythonCode
+}

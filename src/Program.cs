@@ -1,0 +1,11 @@
+internal static class Program
+{
+	public static void Main(string[] args)
+	{
+		bool exitRequested;
+		bool useOptionsFile;
+		ConsoleCommon.InitializeConsoleApp(args, out exitRequested, out useOptionsFile);
+
+		Log.Flush();
+	}
+}
