@@ -167,14 +167,14 @@ internal static class ExtensionMethodRegistry
 
 		foreach (_g3784 assembly in source.Keys)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 				return null;
 
 			if (_g3615.Copyright_LorriVik_g3616._g110(assembly))
 			{
 				foreach (string key in source[assembly].Keys)
 				{
-					if (App.Copyright_LorriVik_g46)
+					if (App.IsCancelled)
 						return null;
 
 					if (typeKey == null)

@@ -19,7 +19,7 @@ internal static class LambdaConverter
         int arrowIndex = -1;
         while ((arrowIndex = _g2590.Copyright_LorriVik_g2641(line, "=>", arrowIndex + 1, true)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             int bodyStart = arrowIndex + "=>".Length;
             if (bodyStart == line.Length || line.Substring(bodyStart).Trim().Length == 0) return;
@@ -360,7 +360,7 @@ internal static class LambdaConverter
             bool endsWithArrow = bodyStart == line.TrimEnd().Length;
             bool opensBlock = !endsWithArrow && bodyStart < line.Length && _g2590._g2655(line, bodyStart) == '{';
 
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             if (opensBlock)
             {
@@ -413,7 +413,7 @@ internal static class LambdaConverter
                         {
                             string comment;
                             _g334._g343(ref current, out comment);
-                            if (App.Copyright_LorriVik_g46) return;
+                            if (App.IsCancelled) return;
 
                             _g624._g645(ref current, converter._g3913);
                             _g624._g645(ref current, converter._g3914);
@@ -457,7 +457,7 @@ internal static class LambdaConverter
                                         if (next.Length > 0 && !_g2590._g2618(next, 0, _g334._g337, true, true) && next.TrimStart()[0] != '#' && next != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
                                         {
                                             _g334._g343(ref next, out nextComment);
-                                            if (App.Copyright_LorriVik_g46) return;
+                                            if (App.IsCancelled) return;
 
                                             ExtractLambdaBodies(ref next, lines, nextIndex, ref position, converter, output);
                                         }
@@ -525,7 +525,7 @@ internal static class LambdaConverter
         int tokenIndex;
         while ((tokenIndex = Copyright_LorriVik_g2566._g2579(line, LambdaTokenPrefix, line.Length - 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return false;
+            if (App.IsCancelled) return false;
 
             string token = _g2189._g2198(line, tokenIndex);
             if (token.Length == 0) return false;

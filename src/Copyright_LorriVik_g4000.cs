@@ -264,7 +264,7 @@ internal sealed class MemberConversionInfo
 			int position = -1;
 			while ((position = _g2590.Copyright_LorriVik_g2641(text, qualifier + ".", position + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -530,7 +530,7 @@ internal sealed class MemberConversionInfo
 			int position = -1;
 			while ((position = _g2590._g2639(text, pSearchFor, position + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -540,7 +540,7 @@ internal sealed class MemberConversionInfo
 		int searchPosition = -1;
 		while ((searchPosition = _g2590._g2639(text, pSearchFor, searchPosition + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -570,7 +570,7 @@ internal sealed class MemberConversionInfo
 			int referencePos = -1;
 			while ((referencePos = _g2590._g2639(text, pSearchFor, referencePos + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					break;
 				}

@@ -9,7 +9,7 @@ sealed class NamespaceUsage
     public NamespaceUsage()
     {
         linqUsed = false;
-        if (App._g3)
+        if (App.IsInstantCSharp)
         {
             Namespaces = new List<NamespaceInfo>()
             {
@@ -17,7 +17,7 @@ sealed class NamespaceUsage
                 new NamespaceInfo("System.Windows.Forms", new List<string>(){ "MessageBox", "DialogResult" })
             };
         }
-        else if (App._g4)
+        else if (App.IsInstantVB)
         {
             Namespaces = new List<NamespaceInfo>()
             {
@@ -25,7 +25,7 @@ sealed class NamespaceUsage
                 new NamespaceInfo("Microsoft.VisualBasic", new List<string>(){ "Constants", "ControlChars", "Strings" })
             };
         }
-        else if (!App._g5 && App._g8)
+        else if (!App.IsJavaToCSharp && App.IsCPlusPlusToCSharp)
         {
             Namespaces = new List<NamespaceInfo>()
             {
@@ -46,7 +46,7 @@ sealed class NamespaceUsage
     }
     public void MarkCollectionsGenericUsed()
     {
-        if (App._g5)
+        if (App.IsJavaToCSharp)
         {
             foreach (NamespaceInfo N in Namespaces) {
                 if (N.Name == "System.Collections.Generic") {
@@ -58,7 +58,7 @@ sealed class NamespaceUsage
     }
     public void MarkInteropServicesUsed()
     {
-        if (App._g5)
+        if (App.IsJavaToCSharp)
         {
             foreach (NamespaceInfo N in Namespaces) {
                 if (N.Name == "System.Runtime.InteropServices") {
@@ -70,7 +70,7 @@ sealed class NamespaceUsage
     }
     public void RemoveQualifiers(ref string line)
     {
-        if (App._g18 && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(line, "Imports "))
+        if (App.TargetIsVB && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(line, "Imports "))
             return;
         foreach (NamespaceInfo N in Namespaces)
             if (RemoveQualifier(ref line, N))
@@ -84,7 +84,7 @@ sealed class NamespaceUsage
         int index = -1;
         while ((index = _g2590.Copyright_LorriVik_g2641(line, ns.Name, index + 1, true)) > -1)
         {
-            if (App.Copyright_LorriVik_g46)
+            if (App.IsCancelled)
                 return false;
             if (_g2590._g2655(line, index + (ns.Name).Length) == '.')
             {
@@ -147,15 +147,15 @@ sealed class NamespaceUsage
             {
                 if (N.Used)
                 {
-                    if (App.Copyright_LorriVik_g21)
+                    if (App.TargetIsCSharp)
                         sourceLines.Add("using " + N.Name + ";");
-                    else if (App._g18)
+                    else if (App.TargetIsVB)
                         sourceLines.Add("Imports " + N.Name);
                 }
             }
             if (linqUsed)
             {
-                if (App.Copyright_LorriVik_g21)
+                if (App.TargetIsCSharp)
                     sourceLines.Add("using System.Linq;");
                 else
                     sourceLines.Add("Imports System.Linq");
@@ -170,7 +170,7 @@ sealed class NamespaceUsage
         {
             if (N.Used)
             {
-                if (App.Copyright_LorriVik_g21)
+                if (App.TargetIsCSharp)
                 {
                     string line = "using " + N.Name + ";";
                     if (_g2590._g2639(code.ToString(), line, 0, true) == -1)
@@ -180,7 +180,7 @@ sealed class NamespaceUsage
                         header += line;
                     }
                 }
-                else if (App._g18)
+                else if (App.TargetIsVB)
                 {
                     string line = "Imports " + N.Name;
                     if (_g2590._g2639(code.ToString(), line + "\r\n", 0, true) == -1)
@@ -196,7 +196,7 @@ sealed class NamespaceUsage
         {
             if (header.Length > 0)
                 header += "\r\n";
-            if (App.Copyright_LorriVik_g21)
+            if (App.TargetIsCSharp)
                 header += "using System.Linq;";
             else
                 header += "Imports System.Linq";

@@ -351,7 +351,7 @@ internal sealed class _g4067
                         string implementedName = _g4198._g4213(implementedType._g570);
                         CheckEnumerable(implementedName, implementedType._g232, false);
                     }
-                    if (App.Copyright_LorriVik_g46)
+                    if (App.IsCancelled)
                     {
                         return;
                     }

@@ -14,7 +14,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while ((hexIndex = _g2590._g2640(line, "&H", hexIndex + 1, false)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             // There must be at least one character after "&H"
             if (hexIndex + 2 < line.Length)
@@ -81,7 +81,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while ((keywordIndex = _g2590.Copyright_LorriVik_g2641(line, _g3367._g3437, keywordIndex + 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             int keywordEnd = keywordIndex + _g3367._g3437.Length;
 
@@ -94,7 +94,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
             while ((meIndex = _g2590.Copyright_LorriVik_g2641(line, "Me", meIndex + 1)) > -1)
             {
-                if (App.Copyright_LorriVik_g46) return;
+                if (App.IsCancelled) return;
 
                 int meEnd = meIndex + "Me".Length;
 
@@ -106,7 +106,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while ((dbNullIndex = _g2590.Copyright_LorriVik_g2641(line, "DBNull.Value", dbNullIndex + 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             int dbNullEnd = dbNullIndex + "DBNull.Value".Length;
 
@@ -117,7 +117,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while ((getTypeIndex = _g2590._g2639(line, "GetType(", getTypeIndex + 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             int openParen = line.IndexOf('(', getTypeIndex);
 
@@ -147,7 +147,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while ((cursorIndex = _g2590._g2639(line, "Cursor", cursorIndex + 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             int cursorEnd = cursorIndex + "Cursor".Length;
 
@@ -200,7 +200,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while ((operatorIndex = _g2590._g2640(line, "??", operatorIndex + 2, true)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             // The If statement needs a condition and a false expression
 
@@ -343,7 +343,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while ((keywordIndex = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, keywordIndex + 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             int openBrace = _g2753._g2783(line, keywordIndex);
 
@@ -745,7 +745,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
             while (index + 1 < line.Length && (index = _g2590._g2639(line, call, index + 1)) > -1)
             {
-                if (App.Copyright_LorriVik_g46) return;
+                if (App.IsCancelled) return;
 
                 string target = _g2753.Copyright_LorriVik_g2811(line, index, Copyright_LorriVik_g2751.None);
 
@@ -768,7 +768,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
             while (index + 1 < line.Length && (index = _g2590._g2639(line, call, index + 1)) > -1)
             {
-                if (App.Copyright_LorriVik_g46) return;
+                if (App.IsCancelled) return;
 
                 string target = _g2753.Copyright_LorriVik_g2811(line, index, Copyright_LorriVik_g2751.None);
 
@@ -789,7 +789,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while (index + 1 < line.Length && (index = _g2590._g2639(line, call, index + 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             string target = _g2753.Copyright_LorriVik_g2811(line, index, Copyright_LorriVik_g2751.None);
 
@@ -805,7 +805,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         while (index + 1 < line.Length && (index = _g2590._g2639(line, ".Length", index + 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46) return;
+            if (App.IsCancelled) return;
 
             switch (_g2590._g2655(line, index + ".Length".Length))
             {

@@ -23,7 +23,7 @@ sealed class DeclarationInfo
         _initializerMatch = initializerMatch;
         _isField = field;
         _isConstant = constant;
-        if (App._g14)
+        if (App.SourceIsVB)
         {
             if (!Copyright_LorriVik_g2566._g2573(Initializer, ')'))
             {
@@ -150,13 +150,13 @@ static class StringInterpolation
         int index = -1;
         while ((index = _g2590._g2639(line, "$\"", index + 1, true)) > -1)
         {
-            if (App.Copyright_LorriVik_g46)
+            if (App.IsCancelled)
                 return;
             int endingIndex = index + 1;
             int _i = lineIndex;
             while (FindStringEnd(line, endingIndex) == -1)
             {
-                if (App.Copyright_LorriVik_g46)
+                if (App.IsCancelled)
                     return;
                 _i += 1;
                 line += lines[_i].TrimStart();
@@ -167,7 +167,7 @@ static class StringInterpolation
             int braceIndex = index;
             while ((braceIndex = line.IndexOf('{', braceIndex + 1)) > -1 && braceIndex < FindStringEnd(line, endingIndex))
             {
-                if (App.Copyright_LorriVik_g46)
+                if (App.IsCancelled)
                     return;
                 if (line[braceIndex + 1] == '{')
                 {
@@ -212,11 +212,11 @@ static class StringInterpolation
             {
                 argumentsToAdd += ", " + param;
             }
-            if (App._g3 || App._g4)
+            if (App.IsInstantCSharp || App.IsInstantVB)
                 argumentsToAdd += ", " + Marker;
             int matchingParenIndex = FindStringEnd(line, endingIndex);
             line = line.Insert(matchingParenIndex + 1, argumentsToAdd + ")");
-            if (App._g17)
+            if (App.SourceIsCSharp)
                 line = line.Insert(endingIndex, "string.Format(");
             else
                 line = line.Insert(endingIndex, "String.Format(");
@@ -249,7 +249,7 @@ static class StringInterpolation
             }
             else if (line[index] == '"')
             {
-                if (App._g14)
+                if (App.SourceIsVB)
                 {
                     if (index < line.Length - 1 && line[index + 1] == '"')
                     {
@@ -260,7 +260,7 @@ static class StringInterpolation
                         return index;
                     }
                 }
-                else if (App._g17)
+                else if (App.SourceIsCSharp)
                 {
                     if (!_g2590._g2630(line, index))
                     {
@@ -303,11 +303,11 @@ static class StringInterpolation
     public static void FromStringFormat(ref string code)
     {
         string separator;
-        if (App._g3)
+        if (App.IsInstantCSharp)
         {
             separator = "string.Format";
         }
-        else if (App._g4)
+        else if (App.IsInstantVB)
         {
             separator = "String.Format";
         }
@@ -317,7 +317,7 @@ static class StringInterpolation
         int index = -1;
         while ((index = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(code, separator, index + 1)) > -1)
         {
-            if (App.Copyright_LorriVik_g46)
+            if (App.IsCancelled)
                 return;
             if (_g2590._g2655(code, index + separator.Length) == '(')
             {
@@ -334,7 +334,7 @@ static class StringInterpolation
                         if (parameters.Length > 1 && parameters[parameters.Length - 1].Trim() == Marker)
                         {
                             string argument = parameters[0].Trim();
-                            if (App._g4 && !_g2590._g2623(argument))
+                            if (App.IsInstantVB && !_g2590._g2623(argument))
                             {
                                 string newArguments = "";
                                 for (int i = 0; i < parameters.Length - 1; i++)
@@ -350,7 +350,7 @@ static class StringInterpolation
                                 int firstIndex = -1;
                                 while ((firstIndex = argument.IndexOf('{', firstIndex + 1)) > -1)
                                 {
-                                    if (App.Copyright_LorriVik_g46)
+                                    if (App.IsCancelled)
                                         return;
                                     if (argument[firstIndex + 1] == '{')
                                     {

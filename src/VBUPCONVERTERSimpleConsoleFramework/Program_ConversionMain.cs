@@ -19,7 +19,7 @@ internal static class ConsoleConversion
 
 		if (count == 2) // convert from source to destination, which can be projet, sln, folder or file
 		{
-			if (_g2590._g2619(arguments[0], arguments[0].Length - 1, App._g79, true, false))
+			if (_g2590._g2619(arguments[0], arguments[0].Length - 1, App.SourceProjectExtension, true, false))
 			{
 				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
 				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
@@ -155,8 +155,8 @@ internal static class ConsoleConversion
 				string destinationProjectFolder = destinationFolder + System.IO.Path.DirectorySeparatorChar + (projectSubFolders[i].Length > 0 ? projectSubFolders[i] + System.IO.Path.DirectorySeparatorChar : "");
 
 				System.IO.FileInfo fInfo = new System.IO.FileInfo(sourceProjectPath);
-				string destProjectPath = destinationProjectFolder + _g2590._g2633(fInfo.Name, App._g79, App._g80, false, false);
-				if (App._g4)
+				string destProjectPath = destinationProjectFolder + _g2590._g2633(fInfo.Name, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
+				if (App.IsInstantVB)
 				{
 					destProjectPath = _g2590._g2633(destProjectPath, ".csdproj", ".vbdproj", false, false);
 				}
@@ -181,14 +181,14 @@ internal static class ConsoleConversion
 					return;
 				}
 
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					Console.WriteLine("The project conversion was cancelled.");
 					return;
 				}
 
 				string miFileFullname;
-				if (App._g4 && _g3332.Copyright_LorriVik_g3341(out miFileFullname))
+				if (App.IsInstantVB && _g3332.Copyright_LorriVik_g3341(out miFileFullname))
 				{
 					Console.WriteLine(miFileFullname);
 				}
@@ -227,7 +227,7 @@ internal static class ConsoleConversion
 
 		int totalItemsToConvert = 0;
 		PrepareFolders(sourceFolder, destinationFolder, sourceFolder, destinationFolder, ref totalItemsToConvert);
-		if (App.Copyright_LorriVik_g46)
+		if (App.IsCancelled)
 		{
 			Console.WriteLine("The folder conversion was cancelled.");
 			return false;
@@ -235,7 +235,7 @@ internal static class ConsoleConversion
 
 		int projectCount = 0;
 		ConvertSolutionsAndProjects(sourceFolder, destinationFolder, sourceFolder, destinationFolder, ref totalLinesConverted, option, ref projectCount);
-		if (App.Copyright_LorriVik_g46)
+		if (App.IsCancelled)
 		{
 			Console.WriteLine("The folder conversion was cancelled.");
 			return false;
@@ -273,14 +273,14 @@ internal static class ConsoleConversion
 
 		bool insideAppCode = false;
 		ConvertAppCodeFolders(sourceFolder, destinationFolder, sourceFolder, destinationFolder, ref totalLinesConverted, ref insideAppCode, new List<string>(), new List<string>());
-		if (App.Copyright_LorriVik_g46)
+		if (App.IsCancelled)
 		{
 			Console.WriteLine("The folder conversion was cancelled.");
 			return false;
 		}
 
 		List<string> webFilePaths = new List<string>();
-		_g1099._g1117(sourceFolder, "*" + App._g77, webFilePaths);
+		_g1099._g1117(sourceFolder, "*" + App.SourceFileExtension, webFilePaths);
 		for (int index = 0; index < webFilePaths.Count; index++)
 		{
 			if (_g3762.Copyright_LorriVik_g3616._g3769(webFilePaths[index]))
@@ -290,14 +290,14 @@ internal static class ConsoleConversion
 		}
 
 		ConvertWebFilesInFolder(sourceFolder, destinationFolder, sourceFolder, destinationFolder);
-		if (App.Copyright_LorriVik_g46)
+		if (App.IsCancelled)
 		{
 			Console.WriteLine("The folder conversion was cancelled.");
 			return false;
 		}
 
 		string miFileFullname;
-		if (App._g4 && _g3332.Copyright_LorriVik_g3341(out miFileFullname))
+		if (App.IsInstantVB && _g3332.Copyright_LorriVik_g3341(out miFileFullname))
 		{
 			Console.WriteLine(miFileFullname);
 		}
@@ -325,7 +325,7 @@ internal static class ConsoleConversion
 			{
 				for (int index = 0; index < files.Length; index++)
 				{
-					bool isAspcx = Copyright_LorriVik_g2566._g2575(files[index], "." + App._g77);
+					bool isAspcx = Copyright_LorriVik_g2566._g2575(files[index], "." + App.SourceFileExtension);
 					if (isAspcx)
 					{
 						string fileContent;
@@ -379,13 +379,13 @@ internal static class ConsoleConversion
 			for (int f = 0; f < files.Length; f++)
 			{
 				string filename = System.IO.Path.GetFileName(files[f]);
-				if (!Copyright_LorriVik_g2566._g2575(filename, App._g77))
+				if (!Copyright_LorriVik_g2566._g2575(filename, App.SourceFileExtension))
 				{
 					_g1099._g1115(files[f], destinationFolder + System.IO.Path.DirectorySeparatorChar + filename);
 				}
 			}
 
-			string[] sourceCodeFiles = System.IO.Directory.GetFiles(sourceFolder, "*" + App._g77);
+			string[] sourceCodeFiles = System.IO.Directory.GetFiles(sourceFolder, "*" + App.SourceFileExtension);
 			if (sourceCodeFiles.Length > 0)
 			{
 				codeFileFullpaths.AddRange(sourceCodeFiles);
@@ -418,7 +418,7 @@ internal static class ConsoleConversion
 		{
 			string folderDest = folders[f].Replace(rootSourceFolder, rootDestinationFolder);
 			ConvertAppCodeFolders(folders[f], folderDest, rootSourceFolder, rootDestinationFolder, ref convertedCount, ref insideAppCode, codeFileFullpaths, extraPaths);
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -433,7 +433,7 @@ internal static class ConsoleConversion
 				conv._g3589();
 
 				int numConvSourceCodeFiles = conv._g3585;
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -476,13 +476,13 @@ internal static class ConsoleConversion
 				}
 				else
 				{
-					bool isCodebehind = Copyright_LorriVik_g2566._g2575(files[index], App._g77);
+					bool isCodebehind = Copyright_LorriVik_g2566._g2575(files[index], App.SourceFileExtension);
 					if (isCodebehind)
 					{
 						codebehindFilePaths.Add(files[index]);
 						extraPaths.Add("");
 
-						string designerCodeFilePath = files[index].Substring(0, files[index].Length - App._g77.Length);
+						string designerCodeFilePath = files[index].Substring(0, files[index].Length - App.SourceFileExtension.Length);
 						if (System.IO.File.Exists(designerCodeFilePath))
 						{
 							string codeContent;
@@ -539,7 +539,7 @@ internal static class ConsoleConversion
 				conv.Copyright_LorriVik_g3586(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
 				conv._g3589();
 
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -593,7 +593,7 @@ internal static class ConsoleConversion
 							Console.WriteLine("The file " + files[index] + " could not be converted. You'll have to copy and modify this file manually.");
 						}
 					}
-					else if (!(Copyright_LorriVik_g2566._g2574(files[index], ".sln") || Copyright_LorriVik_g2566._g2574(files[index], App._g77) || Copyright_LorriVik_g2566._g2574(files[index], ".user") || Copyright_LorriVik_g2566._g2574(files[index], App._g79) || Copyright_LorriVik_g2566._g2574(files[index], ".vbdproj") || Copyright_LorriVik_g2566._g2574(files[index], ".csdproj")))
+					else if (!(Copyright_LorriVik_g2566._g2574(files[index], ".sln") || Copyright_LorriVik_g2566._g2574(files[index], App.SourceFileExtension) || Copyright_LorriVik_g2566._g2574(files[index], ".user") || Copyright_LorriVik_g2566._g2574(files[index], App.SourceProjectExtension) || Copyright_LorriVik_g2566._g2574(files[index], ".vbdproj") || Copyright_LorriVik_g2566._g2574(files[index], ".csdproj")))
 					{
 						_g1099._g1115(files[index], destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(files[index]));
 					}
@@ -606,7 +606,7 @@ internal static class ConsoleConversion
 		{
 			string folderDest = folders[f].Replace(rootSourceFolder, rootDestinationFolder);
 			ConvertWebFilesInFolder(folders[f], folderDest, rootSourceFolder, rootDestinationFolder);
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -637,11 +637,11 @@ internal static class ConsoleConversion
 				text = text.Replace("localhost" + sourcePath.Replace("\\", "/"), "localhost" + destPath.Replace("\\", "/"));
 				text = text.Replace("localhost" + sourcePath.Replace("\\", "/").TrimEnd(new char[] {'/'}) + "\"", "localhost" + destPath.Replace("\\", "/").TrimEnd(new char[] {'/'}) + "\"");
 			}
-			text = text.Replace(App._g79 + "\"", App._g80 + "\"");
+			text = text.Replace(App.SourceProjectExtension + "\"", App.TargetProjectExtension + "\"");
 
 			_g3557._g3570(ref text);
 
-			if (App._g3)
+			if (App.IsInstantCSharp)
 			{
 				text = text.Replace("DefaultWebSiteLanguage = \"Visual Basic\"", "DefaultWebSiteLanguage = \"Visual C#\"");
 			}
@@ -708,7 +708,7 @@ internal static class ConsoleConversion
 		for (int index = 0; index < projFilesInFolder.Length; index++)
 		{
 			string destFile = System.IO.Path.GetFileName(projFilesInFolder[index]);
-			destFile = _g2590._g2633(destFile, App._g79, App._g80, false, false);
+			destFile = _g2590._g2633(destFile, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
 			destFile = _g2590._g2633(destFile, ".csdproj", ".vbdproj", false, false);
 			string newDestFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + destFile;
 
@@ -721,7 +721,7 @@ internal static class ConsoleConversion
 				Console.WriteLine(_g1043._g1052);
 				return;
 			}
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -734,7 +734,7 @@ internal static class ConsoleConversion
 		{
 			string folderDest = folders[f].Replace(rootSourceFolder, rootDestinationFolder);
 			ConvertSolutionsAndProjects(folders[f], folderDest, rootSourceFolder, rootDestinationFolder, ref totalLinesConverted, option, ref projectCount);
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}

@@ -236,7 +236,7 @@ sealed class Copyright_LorriVik_g3656
         int unmatchedOpenBraceCount = 1;
         for (; I >= 0; I--)
         {
-            if (App.Copyright_LorriVik_g46)
+            if (App.IsCancelled)
                 return -1;
             if (lines[I].IndexOf('{') > -1 && _g2590._g2618(lines[I], 0, '{', true))
                 unmatchedOpenBraceCount -= 1;

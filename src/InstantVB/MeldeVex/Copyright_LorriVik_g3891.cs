@@ -5,7 +5,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int foundPosition = -1;
 		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, foundPosition + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -77,7 +77,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int foundPosition = -1;
 		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, foundPosition + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -155,7 +155,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			int afterPos = -1;
 			while ((afterPos = _g2590._g2639(line, "((AddressOf", afterPos + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -177,7 +177,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int foundPosition = -1;
 		while ((foundPosition = _g2590._g2639(line, ".ToString()[", foundPosition + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -195,7 +195,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int foundPosition = -1;
 		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, "sizeof(", foundPosition + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -613,7 +613,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int pos = -1;
 		while ((pos = _g2590._g2639(line, ':', pos + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -642,7 +642,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int foundPosition = -1;
 		while ((foundPosition = _g2590._g2639(line, ">>>", foundPosition + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -707,7 +707,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int foundPosition = -1;
 		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, _g2217._g2253 + "[", foundPosition + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -802,7 +802,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int foundPosition = -1;
 		while ((foundPosition = _g2590._g2639(line, '(', foundPosition + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}

@@ -44,7 +44,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		while (equalsPos > 0 && (equalsPos = _g2590._g2643(line, '=', equalsPos - 1)) > -1)
 		{
 			char previousChar = '\0';
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -194,7 +194,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 										_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, trimmed, lines, lineIndex, out var _, converter, extracted, context);
 									}
 								}
-								if (App.Copyright_LorriVik_g46)
+								if (App.IsCancelled)
 								{
 									return;
 								}
@@ -295,7 +295,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int isPos = line.Length;
 		while (isPos > 0 && (isPos = _g2590._g2643(line, "is", isPos - 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				break;
 			}
@@ -520,7 +520,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			int compoundPos = -1;
 			while ((compoundPos = _g2590._g2639(line, op + "=", compoundPos + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -554,7 +554,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int incrementPos = -1;
 		while ((incrementPos = _g2590._g2639(line, "++", incrementPos + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -572,7 +572,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int decrementPos = -1;
 		while ((decrementPos = _g2590._g2639(line, "--", decrementPos + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}

@@ -536,7 +536,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					string candidatePrefix = currentNamespace;
 					while (!found)
 					{
-						if (App.Copyright_LorriVik_g46)
+						if (App.IsCancelled)
 						{
 							return;
 						}

@@ -562,15 +562,15 @@ public static class LanguageKeywords
 	}
 	private static void InitializeFunctionStyleKeywords()
 	{
-		if (App._g24)
+		if (App.InvolvesCPlusPlus)
 			functionStyleKeywords.Add("sizeof");
 
-		if (App.Copyright_LorriVik_g26)
+		if (App.InvolvesCSharp)
 		{
 			functionStyleKeywords.Add("typeof");
 			functionStyleKeywords.Add("sizeof");
 		}
-		if (App._g23)
+		if (App.InvolvesVB)
 		{
 			functionStyleKeywords.Add("GetType");
 			functionStyleKeywords.Add("CType");
@@ -649,15 +649,15 @@ public static class LanguageKeywords
 	{
 		get
 		{
-			if (App._g19)
+			if (App.TargetIsCPlusPlus)
 				return cppKeywords;
-			else if (App.Copyright_LorriVik_g21)
+			else if (App.TargetIsCSharp)
 				return csharpKeywords;
-			else if (App._g20)
+			else if (App.TargetIsJava)
 				return javaKeywords;
-			else if (App._g18)
+			else if (App.TargetIsVB)
 				return vbKeywords;
-			else if (App._g22)
+			else if (App.TargetIsPython)
 				return pythonKeywords;
 			else
 				return null;
@@ -667,13 +667,13 @@ public static class LanguageKeywords
 	{
 		get
 		{
-			if (App._g15)
+			if (App.SourceIsCPlusPlus)
 				return cppKeywords;
-			else if (App._g17)
+			else if (App.SourceIsCSharp)
 				return csharpKeywords;
-			else if (App.Copyright_LorriVik_g16)
+			else if (App.SourceIsJava)
 				return javaKeywords;
-			else if (App._g14)
+			else if (App.SourceIsVB)
 				return vbKeywords;
 			else
 				return null;
@@ -681,11 +681,11 @@ public static class LanguageKeywords
 	}
 	public static bool IsTargetKeyword(string word)
 	{
-		return App._g18 ? vbKeywordsIgnoreCase.Contains(word) : TargetKeywords.Contains(word);
+		return App.TargetIsVB ? vbKeywordsIgnoreCase.Contains(word) : TargetKeywords.Contains(word);
 	}
 	public static bool IsSourceKeyword(string word)
 	{
-		return App._g14 ? vbKeywordsIgnoreCase.Contains(word) : SourceKeywords.Contains(word);
+		return App.SourceIsVB ? vbKeywordsIgnoreCase.Contains(word) : SourceKeywords.Contains(word);
 	}
 	internal static HashSet<string> VbKeywords
 	{
@@ -695,15 +695,15 @@ public static class LanguageKeywords
 	{
 		get
 		{
-			if (App._g19)
+			if (App.TargetIsCPlusPlus)
 				return cppPreprocessorKeywords;
-			else if (App.Copyright_LorriVik_g21)
+			else if (App.TargetIsCSharp)
 				return csharpPreprocessorKeywords;
-			else if (App._g18)
+			else if (App.TargetIsVB)
 				return vbPreprocessorKeywords;
-			else if (App._g20)
+			else if (App.TargetIsJava)
 				return null;
-			else if (App._g22)
+			else if (App.TargetIsPython)
 				return null;
 			else
 				return null;
@@ -713,13 +713,13 @@ public static class LanguageKeywords
 	{
 		get
 		{
-			if (App._g15)
+			if (App.SourceIsCPlusPlus)
 				return cppPreprocessorKeywords;
-			else if (App._g17)
+			else if (App.SourceIsCSharp)
 				return csharpPreprocessorKeywords;
-			else if (App._g14)
+			else if (App.SourceIsVB)
 				return vbPreprocessorKeywords;
-			else if (App.Copyright_LorriVik_g16)
+			else if (App.SourceIsJava)
 				return null;
 			else
 				return null;
@@ -731,7 +731,7 @@ public static class LanguageKeywords
 
 		while ((position = _g2590._g2639(code, '@', position + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 				return;
 
 			if (position + 1 == code.Length)
@@ -777,7 +777,7 @@ public static class LanguageKeywords
 	{
 		if (code.IndexOf('@') > -1)
 		{
-			if (App._g14)
+			if (App.SourceIsVB)
 				foreach (string keyword in vbKeywordsIgnoreCase)
 				{
 					int i = -1;
@@ -788,13 +788,13 @@ public static class LanguageKeywords
 						code = Copyright_LorriVik_g2566._g2568(code, i, 1 + keyword.Length, original);
 					}
 				}
-			else if (App._g15 || App.Copyright_LorriVik_g16)
+			else if (App.SourceIsCPlusPlus || App.SourceIsJava)
 				foreach (string sourceKeyword in SourceKeywords)
 					code = _g2590._g2633(code, "@" + sourceKeyword, sourceKeyword, true, true);
 
 			if (code.IndexOf('@') > -1)
 			{
-				if (App._g14)
+				if (App.SourceIsVB)
 					foreach (string targetKeyword in TargetKeywords)
 					{
 						int i = -1;
@@ -805,14 +805,14 @@ public static class LanguageKeywords
 							code = Copyright_LorriVik_g2566._g2568(code, i, 1 + targetKeyword.Length, original);
 						}
 					}
-				else if (App._g18)
+				else if (App.TargetIsVB)
 					foreach (string vbKeyword in VbKeywordsIgnoreCase)
 						code = _g2590._g2633(code, "@" + vbKeyword, vbKeyword, true, true);
 				else
 					foreach (string targetKeyword in TargetKeywords)
 						code = _g2590._g2633(code, "@" + targetKeyword, targetKeyword, true, true);
 
-				if (App.Copyright_LorriVik_g16)
+				if (App.SourceIsJava)
 					code = _g2590._g2634(code, "@@", "@", true, true);
 			}
 		}
@@ -823,38 +823,38 @@ public static class LanguageKeywords
 	{
 		get
 		{
-			return App._g73 == Copyright_LorriVik_g421.VisualBasicCode ? "New" : "new";
+			return App.TargetFormat == CodeFormat.VBCode ? "New" : "new";
 		}
 	}
 	internal static string ReturnKeyword
 	{
 		get
 		{
-			return App._g73 == Copyright_LorriVik_g421.VisualBasicCode ? "Return" : "return";
+			return App.TargetFormat == CodeFormat.VBCode ? "Return" : "return";
 		}
 	}
 	internal static string ThisKeyword
 	{
 		get
 		{
-			return App._g73 == Copyright_LorriVik_g421.VisualBasicCode ? "Me" : "this";
+			return App.TargetFormat == CodeFormat.VBCode ? "Me" : "this";
 		}
 	}
 	internal static string BaseKeyword
 	{
 		get
 		{
-			if (App._g73 == Copyright_LorriVik_g421.CPlusCode || App._g73 == Copyright_LorriVik_g421.CSharpCode)
+			if (App.TargetFormat == CodeFormat.CPlusCode || App.TargetFormat == CodeFormat.CSharpCode)
 				return "base";
-			else if (App._g73 == Copyright_LorriVik_g421.JavaCode)
+			else if (App.TargetFormat == CodeFormat.JavaCode)
 				return "super";
-			else if (App._g73 == Copyright_LorriVik_g421.VisualBasicCode)
+			else if (App.TargetFormat == CodeFormat.VBCode)
 				return "MyBase";
 			else
 			{
-				if (App._g13 || App._g10)
+				if (App.IsCSharpToPython || App.IsCPlusPlusToPython)
 					return "base";
-				else if (App._g7)
+				else if (App.IsJavaToPython)
 					return "super";
 				else
 					return "base";
@@ -865,26 +865,26 @@ public static class LanguageKeywords
 	{
 		get
 		{
-			return App._g73 == Copyright_LorriVik_g421.PythonCode || App._g73 == Copyright_LorriVik_g421.VisualBasicCode ? "True" : "true";
+			return App.TargetFormat == CodeFormat.PythonCode || App.TargetFormat == CodeFormat.VBCode ? "True" : "true";
 		}
 	}
 	internal static string FalseKeyword
 	{
 		get
 		{
-			return App._g73 == Copyright_LorriVik_g421.PythonCode || App._g73 == Copyright_LorriVik_g421.VisualBasicCode ? "False" : "false";
+			return App.TargetFormat == CodeFormat.PythonCode || App.TargetFormat == CodeFormat.VBCode ? "False" : "false";
 		}
 	}
 	internal static string NullKeyword
 	{
 		get
 		{
-			if (App._g73 == Copyright_LorriVik_g421.CSharpCode || App._g73 == Copyright_LorriVik_g421.JavaCode)
+			if (App.TargetFormat == CodeFormat.CSharpCode || App.TargetFormat == CodeFormat.JavaCode)
 				return "null";
-			else if (App._g73 == Copyright_LorriVik_g421.CPlusCode)
+			else if (App.TargetFormat == CodeFormat.CPlusCode)
 				return "nullptr";
 			else
-				return App._g73 == Copyright_LorriVik_g421.VisualBasicCode ? "Nothing" : "null";
+				return App.TargetFormat == CodeFormat.VBCode ? "Nothing" : "null";
 		}
 	}
 }

@@ -192,7 +192,7 @@ internal sealed class _g4053 {
 		if (newQualifier.Length > 0) {
 			int index = -1;
 			while ((index = _g2590.Copyright_LorriVik_g2641(line, oldQualifier + ".", index + 1, true)) > -1) {
-				if (App.Copyright_LorriVik_g46) {
+				if (App.IsCancelled) {
 					return;
 				}
 
@@ -240,7 +240,7 @@ internal sealed class _g4053 {
 
 		if (scope == Scope.Global) {
 			while ((index = _g2590.Copyright_LorriVik_g2641(line, _g550, index + 1, true)) > -1) {
-				if (App.Copyright_LorriVik_g46) {
+				if (App.IsCancelled) {
 					return;
 				}
 
@@ -254,7 +254,7 @@ internal sealed class _g4053 {
 		}
 		else {
 			while ((index = _g2590._g2639(line, _g550, index + 1, true)) > -1) {
-				if (App.Copyright_LorriVik_g46) {
+				if (App.IsCancelled) {
 					return;
 				}
 

@@ -45,7 +45,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		var caretIndex = -1;
 		while ((caretIndex = _g2590._g2639(expression, '^', caretIndex + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 				return;
 
 			if (caretIndex > 0)
@@ -104,7 +104,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int ampersandIndex = -1;
 		while ((ampersandIndex = _g2590._g2639(expression, '&', ampersandIndex + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 				return;
 
 			if (ampersandIndex > 0)
@@ -139,7 +139,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int pipeIndex = -1;
 		while ((pipeIndex = _g2590._g2639(expression, '|', pipeIndex + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 				return;
 
 			if (pipeIndex + 1 < expression.Length && expression[pipeIndex + 1] == '=')
@@ -194,7 +194,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			int notIndex = -1;
 			while ((notIndex = _g2590.Copyright_LorriVik_g2641(expression, notOperator, notIndex + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 					return;
 
 				if (_g2590._g2644(expression, "Operator", notIndex, true) > -1)

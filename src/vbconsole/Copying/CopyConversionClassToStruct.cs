@@ -8,7 +8,7 @@ internal static class _g1203
 		int startParen = -1;
 		while ((startParen = _g2590._g2639(_p0, '(', startParen + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 				return;
 
 			int endParen;
@@ -75,7 +75,7 @@ internal static class _g1203
 		int which = -1;
 		while ((which = _g2590.Copyright_LorriVik_g2641(_p0, "as", which + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 				return;
 
 			string objectStr = _g2753.Copyright_LorriVik_g2811(_p0, which, Copyright_LorriVik_g2751.None).Trim();
@@ -365,7 +365,7 @@ internal static class _g1203
 			int which = -1;
 			while ((which = _g2590.Copyright_LorriVik_g2641(_p0, tr + "(", which + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 					return;
 
 				if (which > 0 && _g2590._g2657(_p0, which - 1) == '(')
@@ -424,7 +424,7 @@ internal static class _g1203
 			int which = -1;
 			while ((which = _g2590.Copyright_LorriVik_g2641(_p0, castOperator, which + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 					return;
 
 				if (_g2590._g2655(_p0, which + castOperator.Length) != '(')

@@ -175,7 +175,7 @@ internal sealed class _g3784 : _g168
 			int index = -1;
 			while ((index = _g2590._g2639(code, ".get_" + property, index + 1, true)) > -1)
 			{
-				if (App.Copyright_LorriVik_g46)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -1192,7 +1192,7 @@ internal sealed class _g3784 : _g168
 		{
 			return;
 		}
-		if (App.Copyright_LorriVik_g46)
+		if (App.IsCancelled)
 		{
 			return;
 		}
@@ -1202,7 +1202,7 @@ internal sealed class _g3784 : _g168
 		}
 		foreach (Mono.Cecil.TypeDefinition type in _g927._g1008(_g183))
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -1223,13 +1223,13 @@ internal sealed class _g3784 : _g168
 		{
 			return;
 		}
-		if (App.Copyright_LorriVik_g46)
+		if (App.IsCancelled)
 		{
 			return;
 		}
 		foreach (Mono.Cecil.TypeDefinition type in _g927._g1008(_g183))
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -1249,7 +1249,7 @@ internal sealed class _g3784 : _g168
 		bool hasCount = typesWithCount.Contains(type.FullName);
 		for (int index = 0; index < extension._g235.Length; index++)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}

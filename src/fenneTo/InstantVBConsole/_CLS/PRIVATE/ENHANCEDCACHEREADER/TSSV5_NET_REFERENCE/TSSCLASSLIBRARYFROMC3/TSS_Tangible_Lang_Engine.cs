@@ -1610,7 +1610,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		while ((index = _g2590._g2639(line, '.', index + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -1727,7 +1727,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		while ((nameIndex = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, nameIndex + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -1792,7 +1792,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		while ((index = _g2590._g2639(line, '.', index + 1)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -2327,7 +2327,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		while ((index = _g2590._g2639(line, eventSymbol._g550, index + 1, true)) > -1)
 		{
-			if (App.Copyright_LorriVik_g46)
+			if (App.IsCancelled)
 			{
 				return;
 			}
