@@ -14,22 +14,22 @@ internal static class
         bool converted = false;
         int groupKeyCount = 0;
         int searchStart;
-        if (StringUtilities.StartsWithWord(line, 0, CsFrom, true, true))
-            searchStart = StringUtilities.IndexOfWord(line, CsFrom, 0, true) + 1;
+        if (StringHelper.StartsWithAt(line, 0, CsFrom, true, true))
+            searchStart = StringHelper.IndexOfWord(line, CsFrom, 0, true) + 1;
         else
             searchStart = -1;
         int fromPos;
-        while ((fromPos = StringUtilities.IndexOfWord(line, CsFrom, searchStart + 1, true)) > -1)
+        while ((fromPos = StringHelper.IndexOfWord(line, CsFrom, searchStart + 1, true)) > -1)
         {
             if (App.IsCancelled) return;
             int afterFrom = fromPos + CsFrom.Length;
             if (line.Length == afterFrom) return;
-            if (StringUtilities.StartsWithWord(line, afterFrom, " As ", false, true))
+            if (StringHelper.StartsWithAt(line, afterFrom, " As ", false, true))
                 {
                     searchStart++;
                     continue;
                 }
-            if (!IdentifierHelper.IsIdentifierStart(StringUtilities.NextNonSpaceChar(line, afterFrom)))
+            if (!IdentifierHelper.IsIdentifierStart(StringHelper.NextChar(line, afterFrom)))
                 {
                     searchStart++;
                     continue;
@@ -41,31 +41,31 @@ internal static class
             else
                 searchStart = fromPos;
             int nestedFrom = fromPos + 1;
-            while ((nestedFrom = StringUtilities.IndexOfWord(line, CsFrom, nestedFrom + 1, true)) > -1 && nestedFrom < selectPos)
+            while ((nestedFrom = StringHelper.IndexOfWord(line, CsFrom, nestedFrom + 1, true)) > -1 && nestedFrom < selectPos)
                 {
                     
                     if (App.IsCancelled) return;
                     if (BracketHelper.IsSameLevel(line, fromPos, nestedFrom))
                         {
                             int rangeStart = nestedFrom + CsFrom.Length;
-                            int inPos = StringUtilities.IndexOfWord(line, CsIn, rangeStart, true);
+                            int inPos = StringHelper.IndexOfWord(line, CsIn, rangeStart, true);
                             if (inPos > -1)
                                 {
                                     string rangeDeclaration = line.Substring(rangeStart, inPos - rangeStart).Trim();
-                                    if (StringUtilities.CountChar(rangeDeclaration, ' ') == 1)
+                                    if (StringHelper.CountChar(rangeDeclaration, ' ') == 1)
                                         {
-                                            int spacePos = StringUtilities.IndexOfChar(rangeDeclaration, ' ', 0);
+                                            int spacePos = StringHelper.IndexOfCode(rangeDeclaration, ' ', 0);
                                             string rangeType = rangeDeclaration.Substring(0, spacePos);
                                             string rangeName = rangeDeclaration.Substring(spacePos + 1);
-                                            line = TextEditing.ReplaceRange(line, rangeStart, inPos - rangeStart, " " + rangeName + " " + VbKeywords.As + " " + rangeType + " ");
+                                            line = StringHelper.ReplaceRange(line, rangeStart, inPos - rangeStart, " " + rangeName + " " + VBKeywords.As + " " + rangeType + " ");
                                         }
                                 }
-                            int joinPos = StringUtilities.IndexOfWord(line, CsJoin, fromPos, true);
-                            int wherePos = StringUtilities.IndexOfWord(line, CsWhere, fromPos, true);
-                            int letPos = StringUtilities.IndexOfWord(line, CsLet, fromPos, true);
-                            if ((joinPos == -1 || joinPos > nestedFrom) && (wherePos == -1 || wherePos > nestedFrom) && (letPos == -1 || letPos > nestedFrom) && StringUtilities.PreviousNonSpaceChar(line, nestedFrom - 1) != '(')
+                            int joinPos = StringHelper.IndexOfWord(line, CsJoin, fromPos, true);
+                            int wherePos = StringHelper.IndexOfWord(line, CsWhere, fromPos, true);
+                            int letPos = StringHelper.IndexOfWord(line, CsLet, fromPos, true);
+                            if ((joinPos == -1 || joinPos > nestedFrom) && (wherePos == -1 || wherePos > nestedFrom) && (letPos == -1 || letPos > nestedFrom) && StringHelper.PreviousChar(line, nestedFrom - 1) != '(')
                                 {
-                                    line = TextEditing.ReplaceRange(line, nestedFrom, CsFrom.Length, ",");
+                                    line = StringHelper.ReplaceRange(line, nestedFrom, CsFrom.Length, ",");
                                     if (line[nestedFrom - 1] == ' ')
                                         line = line.Remove(nestedFrom - 1, 1);
                                     selectPos = FindQuerySelect(line, fromPos);
@@ -76,18 +76,18 @@ internal static class
                 {
                     int lastJoin = -1;
                     int intoPos = fromPos;
-                    while ((intoPos = StringUtilities.IndexOfWord(line, CsInto, intoPos + 1, true)) > -1 && intoPos < selectPos)
+                    while ((intoPos = StringHelper.IndexOfWord(line, CsInto, intoPos + 1, true)) > -1 && intoPos < selectPos)
                         {
                             
                             if (App.IsCancelled) return;
                             if (BracketHelper.IsSameLevel(line, fromPos, intoPos))
                                 {
                                     string groupName = IdentifierHelper.GetIdentifierAt(line, intoPos + CsInto.Length);
-                                    line = StringUtilities.ReplaceWord(line, groupName, groupName + " = Group", false, true);
-                                    line = StringUtilities.ReplaceWord(line, "Group = Group", "Group", false, true);
+                                    line = StringHelper.ReplaceWord(line, groupName, groupName + " = Group", false, true);
+                                    line = StringHelper.ReplaceWord(line, "Group = Group", "Group", false, true);
                                     string keyExpression = "";
                                     string keyName = "";
-                                    int byPos = StringUtilities.LastIndexOfWord(line, CsBy, intoPos, true);
+                                    int byPos = StringHelper.LastIndexOfWord(line, CsBy, intoPos, true);
                                     if (byPos > fromPos)
                                         {
                                             int keyStart = byPos + CsBy.Length;
@@ -107,16 +107,16 @@ internal static class
                                         }
                                     if (keyExpression.Length == 0)
                                         {
-                                            keyExpression = IdentifierHelper.GetIdentifierBefore(line, intoPos - 1);
-                                            keyName = IdentifierHelper.GetLastSegment(keyExpression, -1);
+                                            keyExpression = IdentifierHelper.GetQualifiedWordBefore(line, intoPos - 1);
+                                            keyName = IdentifierHelper.GetWordBefore(keyExpression, -1);
                                         }
                                     string groupKey = groupName + ".Key";
-                                    line = StringUtilities.ReplaceWord(line, groupKey, keyName, true, true);
-                                    line = StringUtilities.ReplaceWord(line, "let " + keyName + " = " + keyName + " ", "", true, true);
-                                    int joinPos = StringUtilities.LastIndexOfWord(line, CsJoin, intoPos, true);
+                                    line = StringHelper.ReplaceWord(line, groupKey, keyName, true, true);
+                                    line = StringHelper.ReplaceWord(line, "let " + keyName + " = " + keyName + " ", "", true, true);
+                                    int joinPos = StringHelper.LastIndexOfWord(line, CsJoin, intoPos, true);
                                     if (joinPos > -1 && joinPos > lastJoin)
                                         {
-                                            int groupPos = StringUtilities.IndexOfWord(line, CsGroup, joinPos, true);
+                                            int groupPos = StringHelper.IndexOfWord(line, CsGroup, joinPos, true);
                                             if (groupPos == -1 || groupPos > intoPos)
                                                 {
                                                     lastJoin = joinPos;
@@ -130,7 +130,7 @@ internal static class
                 }
             int inClausePos = -1;
             int searchIn = fromPos;
-            while ((searchIn = StringUtilities.IndexOfWord(line, CsIn, searchIn + 1, true)) > -1)
+            while ((searchIn = StringHelper.IndexOfWord(line, CsIn, searchIn + 1, true)) > -1)
             {
                 if (App.IsCancelled) return;
                 if (BracketHelper.IsSameLevel(line, fromPos, searchIn))
@@ -147,7 +147,7 @@ internal static class
                         {
                             int groupPos = -1;
                             int searchGroup = inClausePos;
-                            while ((searchGroup = StringUtilities.IndexOfWord(line, CsGroup, searchGroup + 1, true)) > -1)
+                            while ((searchGroup = StringHelper.IndexOfWord(line, CsGroup, searchGroup + 1, true)) > -1)
                             {
                                 if (App.IsCancelled) return;
                                 if (BracketHelper.IsSameLevel(line, fromPos, searchGroup))
@@ -158,14 +158,14 @@ internal static class
                             }
                             if (groupPos > -1)
                                 {
-                                    int byPos = StringUtilities.IndexOfWord(line, CsBy, groupPos, true);
+                                    int byPos = StringHelper.IndexOfWord(line, CsBy, groupPos, true);
                                     if (byPos > -1)
                                         {
                                             int keyStart = byPos + CsBy.Length;
                                             string key = IdentifierHelper.GetIdentifierAt(line, keyStart);
                                             if (key.Length > 0)
                                                 {
-                                                    int keyPos = TextEditing.IndexOf(line, key, keyStart);
+                                                    int keyPos = StringHelper.IndexOf(line, key, keyStart);
                                                     if (line.Substring(keyPos) == key)
                                                         line = line.TrimEnd(';', ' ') + " Into Group";
                                                 }
@@ -174,38 +174,38 @@ internal static class
                         }
                     afterFrom = fromPos + CsFrom.Length;
                     string rangeDeclaration = line.Substring(afterFrom, inClausePos - afterFrom).Trim();
-                    if (StringUtilities.CountChar(rangeDeclaration, ' ') == 1)
+                    if (StringHelper.CountChar(rangeDeclaration, ' ') == 1)
                         {
-                            int spacePos = StringUtilities.IndexOfChar(rangeDeclaration, ' ', 0);
+                            int spacePos = StringHelper.IndexOfCode(rangeDeclaration, ' ', 0);
                             string rangeType = rangeDeclaration.Substring(0, spacePos);
                             string rangeName = rangeDeclaration.Substring(spacePos + 1);
-                            line = TextEditing.ReplaceRange(line, afterFrom, inClausePos - afterFrom, " " + rangeName + " " + VbKeywords.As + " " + rangeType + " ");
+                            line = StringHelper.ReplaceRange(line, afterFrom, inClausePos - afterFrom, " " + rangeName + " " + VBKeywords.As + " " + rangeType + " ");
                         }
                 }
         }
         if (converted)
         {
-            line = StringUtilities.ReplaceWord(line, CsAscending, VbAscending, true, true);
-            line = StringUtilities.ReplaceWord(line, CsBy, VbBy, true, true);
-            line = StringUtilities.ReplaceWord(line, CsDescending, VbDescending, true, true);
-            line = StringUtilities.ReplaceWord(line, CsEquals, VbEquals, true, true);
-            line = StringUtilities.ReplaceWord(line, CsFrom, VbFrom, true, true);
-            line = StringUtilities.ReplaceWord(line, CsGroup, VbGroup, true, true);
-            line = StringUtilities.ReplaceWord(line, CsIn, VbIn, true, true);
-            line = StringUtilities.ReplaceWord(line, CsInto, VbInto, true, true);
-            line = StringUtilities.ReplaceWord(line, CsJoin, VbJoin, true, true);
-            line = StringUtilities.ReplaceWord(line, CsLet, VbLet, true, true);
-            line = StringUtilities.ReplaceWord(line, CsOn, VbOn, true, true);
-            line = StringUtilities.ReplaceWord(line, CsOrderBy, VbOrderBy, true, true);
-            line = StringUtilities.ReplaceWord(line, CsSelect, VbSelect, true, true);
-            line = StringUtilities.ReplaceWord(line, CsWhere, VbWhere, true, true);
+            line = StringHelper.ReplaceWord(line, CsAscending, VbAscending, true, true);
+            line = StringHelper.ReplaceWord(line, CsBy, VbBy, true, true);
+            line = StringHelper.ReplaceWord(line, CsDescending, VbDescending, true, true);
+            line = StringHelper.ReplaceWord(line, CsEquals, VbEquals, true, true);
+            line = StringHelper.ReplaceWord(line, CsFrom, VbFrom, true, true);
+            line = StringHelper.ReplaceWord(line, CsGroup, VbGroup, true, true);
+            line = StringHelper.ReplaceWord(line, CsIn, VbIn, true, true);
+            line = StringHelper.ReplaceWord(line, CsInto, VbInto, true, true);
+            line = StringHelper.ReplaceWord(line, CsJoin, VbJoin, true, true);
+            line = StringHelper.ReplaceWord(line, CsLet, VbLet, true, true);
+            line = StringHelper.ReplaceWord(line, CsOn, VbOn, true, true);
+            line = StringHelper.ReplaceWord(line, CsOrderBy, VbOrderBy, true, true);
+            line = StringHelper.ReplaceWord(line, CsSelect, VbSelect, true, true);
+            line = StringHelper.ReplaceWord(line, CsWhere, VbWhere, true, true);
         }
     }
 
     private static int FindQuerySelect(string line, int fromPos)
     {
         int selectPos = fromPos;
-        while ((selectPos = StringUtilities.IndexOfWord(line, CsSelect, selectPos + 1, true)) > -1)
+        while ((selectPos = StringHelper.IndexOfWord(line, CsSelect, selectPos + 1, true)) > -1)
         {
             if (App.IsCancelled) return -1;
             if (BracketHelper.IsSameLevel(line, fromPos, selectPos))
@@ -226,38 +226,38 @@ internal static class
         bool implicitContinuation = Options.Current.ImplicitLineContinuation;
         bool indentQueryOnNewLine = Options.Current.IndentQueryOnNewLine;
         string queryKeyword = "";
-        int queryPos = StringUtilities.IndexOfWord(line, VbFrom, 0, true);
+        int queryPos = StringHelper.IndexOfWord(line, VbFrom, 0, true);
         if (queryPos > -1)
         {
             queryKeyword = VbFrom;
         }
         else
         {
-            queryPos = StringUtilities.IndexOfWord(line, "Aggregate", 0, true);
+            queryPos = StringHelper.IndexOfWord(line, "Aggregate", 0, true);
             if (queryPos > -1)
                 queryKeyword = "Aggregate";
         }
-        if (queryPos > -1 && !StringUtilities.StartsWithWord(line, 0, queryKeyword, true, true))
+        if (queryPos > -1 && !StringHelper.StartsWithAt(line, 0, queryKeyword, true, true))
         {
             string originalLine = line;
             try
             {
-                string leadingWhitespace = StringUtilities.GetLeadingWhitespace(line);
+                string leadingWhitespace = StringHelper.GetIndent(line);
                 int queryDepth = BracketHelper.GetNestingDepth(line, queryPos);
-                char charBeforeQuery = StringUtilities.PreviousNonSpaceChar(line, queryPos - 1);
+                char charBeforeQuery = StringHelper.PreviousChar(line, queryPos - 1);
                 if (indentQueryOnNewLine || charBeforeQuery != '=')
                 {
-                    if (!StringUtilities.StartsWithWord(line, 0, "Return " + queryKeyword, true, true))
+                    if (!StringHelper.StartsWithAt(line, 0, "Return " + queryKeyword, true, true))
                     {
                         line = line.Substring(0, queryPos).TrimEnd() + (implicitContinuation && charBeforeQuery != ')' ? "" : " _") + "\r\n" + leadingWhitespace + Indentation.Unit + line.Substring(queryPos);
-                        queryPos = StringUtilities.IndexOfWord(line, queryKeyword, 0, true);
+                        queryPos = StringHelper.IndexOfWord(line, queryKeyword, 0, true);
                     }
                 }
                 bool split = false;
                 foreach (string clause in VbQueryClauses)
                 {
                     int clausePos = queryPos;
-                    while ((clausePos = StringUtilities.IndexOfWord(line, clause, clausePos + 1, true)) > -1)
+                    while ((clausePos = StringHelper.IndexOfWord(line, clause, clausePos + 1, true)) > -1)
                     {
                         if (App.IsCancelled) return;
                         split = true;
@@ -268,26 +268,26 @@ internal static class
                             if (clause == "From")
                             {
                                 int afterClause = clausePos + clause.Length;
-                                if (afterClause < line.Length && StringUtilities.NextNonSpaceChar(line, afterClause) == '{')
+                                if (afterClause < line.Length && StringHelper.NextChar(line, afterClause) == '{')
                                     continue;
                             }
                             else if (clause == "Group")
                             {
                                 
-                                if (StringUtilities.PreviousNonSpaceChar(line, clausePos - 1) == '=')
+                                if (StringHelper.PreviousChar(line, clausePos - 1) == '=')
                                 {
                                     clausePos++;
                                     continue;
                                 }
 
                                 string beforeClause = line.Substring(0, clausePos).TrimEnd();
-                                if (StringUtilities.EndsWithWord(beforeClause, beforeClause.Length - 1, CsInto, false, false) || StringUtilities.EndsWithWord(beforeClause, beforeClause.Length - 1, "Key", false, false) || StringUtilities.EndsWithWord(beforeClause, beforeClause.Length - 1, CsSelect, false, false) || StringUtilities.EndsWithWord(beforeClause, beforeClause.Length - 1, CsLet, false, false) || StringUtilities.EndsWithWord(beforeClause, beforeClause.Length - 1, CsIn, false, false))
+                                if (StringHelper.EndsWithAt(beforeClause, beforeClause.Length - 1, CsInto, false, false) || StringHelper.EndsWithAt(beforeClause, beforeClause.Length - 1, "Key", false, false) || StringHelper.EndsWithAt(beforeClause, beforeClause.Length - 1, CsSelect, false, false) || StringHelper.EndsWithAt(beforeClause, beforeClause.Length - 1, CsLet, false, false) || StringHelper.EndsWithAt(beforeClause, beforeClause.Length - 1, CsIn, false, false))
                                 {
                                     clausePos++;
                                     continue;
                                 }
                             }
-                            else if (clause == "Join" && clausePos - "Group ".Length > 0 && StringUtilities.StartsWithWord(line, clausePos - "Group ".Length, "Group Join", true, true))
+                            else if (clause == "Join" && clausePos - "Group ".Length > 0 && StringHelper.StartsWithAt(line, clausePos - "Group ".Length, "Group Join", true, true))
                             {
                                 clausePos++;
                                 continue;
@@ -297,9 +297,9 @@ internal static class
                             int clauseDepth = BracketHelper.GetNestingDepth(line, clausePos);
                             string clauseIndent;
                             if (indentQueryOnNewLine)
-                                clauseIndent = StringUtilities.Repeat(clauseDepth + 1 - queryDepth, Indentation.Unit);
+                                clauseIndent = StringHelper.Repeat(clauseDepth + 1 - queryDepth, Indentation.Unit);
                             else
-                                clauseIndent = Indentation.Unit + StringUtilities.Repeat(clauseDepth - queryDepth, Indentation.Unit);
+                                clauseIndent = Indentation.Unit + StringHelper.Repeat(clauseDepth - queryDepth, Indentation.Unit);
 
                             line = line.Substring(0, clausePos).TrimEnd() + (implicitContinuation ? "" : " _") + "\r\n" + leadingWhitespace + clauseIndent + line.Substring(clausePos);
                             clausePos += clause.Length + (implicitContinuation ? 0 : 2) + "\r\n".Length + leadingWhitespace.Length + clauseIndent.Length;
@@ -309,7 +309,7 @@ internal static class
                 if (split)
                     {
                         int lineBreakPos = line.Length;
-                        while ((lineBreakPos = StringUtilities.LastIndexOf(line, "\r\n", lineBreakPos - 1, true)) > -1)
+                        while ((lineBreakPos = StringHelper.LastIndexOfWholeWord(line, "\r\n", lineBreakPos - 1, true)) > -1)
                         {
                             if (App.IsCancelled) return;
                             lines.Insert(lineIndex + 1, line.Substring(lineBreakPos + 2));
@@ -329,32 +329,32 @@ internal static class
     private static void ConvertSelectInto(ref string line)
     {
         int selectPos = -1;
-            while ((selectPos = StringUtilities.IndexOfWord(line, CsSelect, selectPos + 1, true)) > -1)
+            while ((selectPos = StringHelper.IndexOfWord(line, CsSelect, selectPos + 1, true)) > -1)
             {
                 if (App.IsCancelled) return;
             int afterSelect = selectPos + CsSelect.Length;
-            string selection = CodeParser.GetExpressionAt(line, afterSelect, ExpressionScanOptions.None);
+            string selection = CodeParser.GetExpressionAt(line, afterSelect, ExpressionOptions.None);
             if (selection.Length > 0)
             {
-                int selectionPos = TextEditing.IndexOf(line, selection, afterSelect);
-                if (StringUtilities.StartsWithWord(selection, 0, "New With {", true, true))
+                int selectionPos = StringHelper.IndexOf(line, selection, afterSelect);
+                if (StringHelper.StartsWithAt(selection, 0, "New With {", true, true))
                 {
                     int bracePos = selection.IndexOf('{');
-                    int closingBracePos = BracketHelper.FindClosingBrace(selection, bracePos);
+                    int closingBracePos = BracketHelper.FindClosingBracket(selection, bracePos);
                     if (closingBracePos < selection.Length - 1)
                         selection = selection.Substring(0, closingBracePos + 1);
                 }
                 int afterSelection = selectionPos + selection.Length;
-                if (afterSelection < line.Length && StringUtilities.StartsWithWord(line, afterSelection, " " + CsInto + " ", false, true))
+                if (afterSelection < line.Length && StringHelper.StartsWithAt(line, afterSelection, " " + CsInto + " ", false, true))
                 {
-                    int intoEnd = TextEditing.IndexOf(line, CsInto, afterSelection) + CsInto.Length;
+                    int intoEnd = StringHelper.IndexOf(line, CsInto, afterSelection) + CsInto.Length;
                     if (intoEnd < line.Length)
                     {
-                        string intoName = CodeParser.GetExpressionAt(line, intoEnd, ExpressionScanOptions.None);
+                        string intoName = CodeParser.GetExpressionAt(line, intoEnd, ExpressionOptions.None);
                         if (intoName.Length > 0)
                         {
-                            int intoNameEnd = TextEditing.IndexOf(line, intoName, intoEnd) + intoName.Length;
-                            line = TextEditing.ReplaceRange(line, selectionPos, intoNameEnd - selectionPos, intoName + " = " + selection);
+                            int intoNameEnd = StringHelper.IndexOf(line, intoName, intoEnd) + intoName.Length;
+                            line = StringHelper.ReplaceRange(line, selectionPos, intoNameEnd - selectionPos, intoName + " = " + selection);
                         }
                     }
                 }

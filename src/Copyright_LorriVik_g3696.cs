@@ -17,7 +17,7 @@ internal static class LambdaConverter
     public static void ConvertInlineLambdas(ref string line, bool isStatement, Copyright_LorriVik_g3891 converter)
     {
         int arrowIndex = -1;
-        while ((arrowIndex = _g2590.Copyright_LorriVik_g2641(line, "=>", arrowIndex + 1, true)) > -1)
+        while ((arrowIndex = StringHelper.IndexOfWord(line, "=>", arrowIndex + 1, true)) > -1)
         {
             if (App.IsCancelled) return;
 
@@ -25,53 +25,53 @@ internal static class LambdaConverter
             if (bodyStart == line.Length || line.Substring(bodyStart).Trim().Length == 0) return;
 
             string lambdaKeyword = "";
-            if (_g372.Copyright_LorriVik_g391(line, arrowIndex, _g370.Round))
+            if (BracketHelper.IsInsideBrackets(line, arrowIndex, BracketKind.Round))
             {
-                int openIndex = _g372._g379(line, arrowIndex, _g370.Round);
-                if (openIndex - 1 < line.Length && _g2590._g2657(line, openIndex - 1) == ')')
+                int openIndex = BracketHelper.GetOpeningBracketIndex(line, arrowIndex, BracketKind.Round);
+                if (openIndex - 1 < line.Length && StringHelper.PreviousChar(line, openIndex - 1) == ')')
                 {
                     int typeArgsEnd = line.LastIndexOf(')', openIndex - 1);
-                    int typeArgsStart = _g372._g385(line, typeArgsEnd);
-                    if (typeArgsStart > -1 && _g2590._g2618(line, typeArgsStart, "(Of ", false, true))
+                    int typeArgsStart = BracketHelper.FindOpeningBracket(line, typeArgsEnd);
+                    if (typeArgsStart > -1 && StringHelper.StartsWithAt(line, typeArgsStart, "(Of ", false, true))
                     {
                         string typeArgs = line.Substring(typeArgsStart, 1 + typeArgsEnd - typeArgsStart);
-                        string typeName = _g2189.Copyright_LorriVik_g2196(line.Substring(0, typeArgsStart).TrimEnd(), -1);
+                        string typeName = IdentifierHelper.GetQualifiedWordBefore(line.Substring(0, typeArgsStart).TrimEnd(), -1);
                         if (typeName.Length > 0)
                         {
-                            int typeIndex = Copyright_LorriVik_g2566._g2579(line, typeName, typeArgsStart - 1);
-                            if (_g2590._g2619(line, typeIndex - 1, "New", true, true))
+                            int typeIndex = StringHelper.LastIndexOf(line, typeName, typeArgsStart - 1);
+                            if (StringHelper.EndsWithAt(line, typeIndex - 1, "New", true, true))
                             {
                                 if (_g4198._g3630(typeName, _g2163._g2172(typeArgs)))
-                                    lambdaKeyword = _g3367._g3457;
+                                    lambdaKeyword = VBKeywords.Sub;
                                 else if (typeName == "Func")
-                                    lambdaKeyword = _g3367.Copyright_LorriVik_g551;
+                                    lambdaKeyword = VBKeywords.Function;
                                 else if (typeName == "Action")
-                                    lambdaKeyword = _g3367._g3457;
+                                    lambdaKeyword = VBKeywords.Sub;
                             }
                         }
                     }
                 }
                 else
                 {
-                    string calleeName = _g2189.Copyright_LorriVik_g2196(line.Substring(0, openIndex).TrimEnd(), -1);
+                    string calleeName = IdentifierHelper.GetQualifiedWordBefore(line.Substring(0, openIndex).TrimEnd(), -1);
                     if (calleeName.Length > 0)
                     {
-                        int calleeIndex = Copyright_LorriVik_g2566._g2579(line, calleeName, openIndex - 1);
-                        if (_g2590._g2619(line, calleeIndex - 1, "New", true, true))
+                        int calleeIndex = StringHelper.LastIndexOf(line, calleeName, openIndex - 1);
+                        if (StringHelper.EndsWithAt(line, calleeIndex - 1, "New", true, true))
                         {
                             if (_g4198._g3630(calleeName, 0))
-                                lambdaKeyword = _g3367._g3457;
+                                lambdaKeyword = VBKeywords.Sub;
                             else if (calleeName == "Action")
-                                lambdaKeyword = _g3367._g3457;
+                                lambdaKeyword = VBKeywords.Sub;
                         }
                         else if (calleeName[0] != '.')
                         {
-                            string arguments = _g372._g378(line, openIndex);
+                            string arguments = BracketHelper.GetTrimmedContents(line, openIndex);
                             if (arguments.Length > 0)
                             {
                                 int argumentPosition = -1;
                                 string prefix = line.Substring(0, openIndex + 1);
-                                string[] argumentList = _g2590.Copyright_LorriVik_g2636(arguments, ',', false);
+                                string[] argumentList = StringHelper.Split(arguments, ',', false);
                                 for (int i = 0; i < argumentList.Length; i++)
                                 {
                                     if (i > 0)
@@ -86,13 +86,13 @@ internal static class LambdaConverter
                                 if (argumentPosition != -1 && (_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g3631(calleeName, argumentPosition) ||
                                     _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g3631(calleeName, argumentPosition, _g3748.Copyright_LorriVik_g3616._g2493())))
                                 {
-                                    lambdaKeyword = _g3367._g3457;
+                                    lambdaKeyword = VBKeywords.Sub;
                                 }
                             }
                         }
-                        else if (_g2590._g2619(line, calleeIndex - 1, "Return", true, true))
+                        else if (StringHelper.EndsWithAt(line, calleeIndex - 1, "Return", true, true))
                         {
-                            lambdaKeyword = _g3367.Copyright_LorriVik_g551;
+                            lambdaKeyword = VBKeywords.Function;
                         }
                     }
                 }
@@ -101,16 +101,16 @@ internal static class LambdaConverter
             if (isStatement && lambdaKeyword.Length == 0)
             {
                 // Single statement Lambda:
-                string firstWord = _g2189._g2199(line, 0);
+                string firstWord = IdentifierHelper.GetWordAfter(line, 0);
                 if (firstWord.Length > 0)
                 {
-                    int wordEnd = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, firstWord) + firstWord.Length;
-                    _g2590._g2655(line, wordEnd);
+                    int wordEnd = StringHelper.IndexOf(line, firstWord) + firstWord.Length;
+                    StringHelper.NextChar(line, wordEnd);
                     string genericArgs;
-                    if (_g2590._g2618(line, wordEnd, "(Of ", true, true))
+                    if (StringHelper.StartsWithAt(line, wordEnd, "(Of ", true, true))
                     {
                         int genericOpen = line.IndexOf('(', wordEnd);
-                        int genericClose = _g372._g380(line, genericOpen);
+                        int genericClose = BracketHelper.FindClosingBracket(line, genericOpen);
                         if (genericClose > -1)
                             genericArgs = line.Substring(genericOpen, 1 + genericClose - genericOpen);
                         else
@@ -119,79 +119,79 @@ internal static class LambdaConverter
                     else
                         genericArgs = "";
 
-                    if (_g2590._g2618(line, 0, firstWord + " ", true, true) && _g4198._g3630(firstWord, _g2163._g2172(genericArgs)))
+                    if (StringHelper.StartsWithAt(line, 0, firstWord + " ", true, true) && _g4198._g3630(firstWord, _g2163._g2172(genericArgs)))
                     {
-                        lambdaKeyword = _g3367._g3457;
+                        lambdaKeyword = VBKeywords.Sub;
                     }
                 }
             }
 
             if (lambdaKeyword.Length == 0)
             {
-                string bodyHead = _g2753._g2812(line, bodyStart - 1, Copyright_LorriVik_g2751.None).Trim();
+                string bodyHead = _g2753._g2812(line, bodyStart - 1, ExpressionOptions.None).Trim();
                 if (bodyHead.Length > 0)
                 {
                     if (bodyHead == "await")
                     {
-                        int awaitIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "await", bodyStart);
-                        bodyHead = _g2753._g2812(line, awaitIndex + "await".Length, Copyright_LorriVik_g2751.None).Trim();
+                        int awaitIndex = StringHelper.IndexOf(line, "await", bodyStart);
+                        bodyHead = _g2753._g2812(line, awaitIndex + "await".Length, ExpressionOptions.None).Trim();
                     }
 
                     if (bodyHead == "Return")
-                        lambdaKeyword = _g3367.Copyright_LorriVik_g551;
-                    else if (Copyright_LorriVik_g2566._g2574(bodyHead, ".Dispose()"))
-                        lambdaKeyword = _g3367._g3457;
-                    else if (Copyright_LorriVik_g2566._g2574(bodyHead, "++") || Copyright_LorriVik_g2566._g2574(bodyHead, "--"))
-                        lambdaKeyword = _g3367._g3457;
+                        lambdaKeyword = VBKeywords.Function;
+                    else if (StringHelper.EndsWith(bodyHead, ".Dispose()"))
+                        lambdaKeyword = VBKeywords.Sub;
+                    else if (StringHelper.EndsWith(bodyHead, "++") || StringHelper.EndsWith(bodyHead, "--"))
+                        lambdaKeyword = VBKeywords.Sub;
                     else if (bodyHead == "default")
                     {
-                        lambdaKeyword = _g3367.Copyright_LorriVik_g551;
-                        int defaultIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "default", bodyStart);
-                        line = Copyright_LorriVik_g2566._g2568(line, defaultIndex, "default".Length, "Nothing");
+                        lambdaKeyword = VBKeywords.Function;
+                        int defaultIndex = StringHelper.IndexOf(line, "default", bodyStart);
+                        line = StringHelper.ReplaceRange(line, defaultIndex, "default".Length, "Nothing");
                     }
-                    else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(bodyHead, _g3367.Copyright_LorriVik_g861 + " "))
+                    else if (StringHelper.StartsWith(bodyHead, VBKeywords.New + " "))
                     {
                         int headParen = bodyHead.IndexOf('(');
                         if (headParen > -1)
                         {
-                            int headParenClose = _g372._g380(bodyHead, headParen);
+                            int headParenClose = BracketHelper.FindClosingBracket(bodyHead, headParen);
                             if (headParenClose > -1 && headParenClose < bodyHead.Length - 1 && bodyHead[headParenClose + 1] == '.')
                             {
                                 string memberName = bodyHead.Substring(headParenClose + 2);
                                 if (_g4130.Copyright_LorriVik_g3616._g2742(memberName))
-                                    lambdaKeyword = _g3367._g3457;
+                                    lambdaKeyword = VBKeywords.Sub;
                                 else if (_g3530._g3543(memberName))
-                                    lambdaKeyword = _g3367._g3457;
+                                    lambdaKeyword = VBKeywords.Sub;
                             }
                         }
                         else
-                            lambdaKeyword = _g3367.Copyright_LorriVik_g551;
+                            lambdaKeyword = VBKeywords.Function;
                     }
                     else
                     {
-                        if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(bodyHead, "await "))
+                        if (StringHelper.StartsWith(bodyHead, "await "))
                         {
-                            int afterAwait = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(bodyHead, "await") + "await".Length;
-                            bodyHead = _g2753._g2812(bodyHead, afterAwait, Copyright_LorriVik_g2751.None).Trim();
+                            int afterAwait = StringHelper.IndexOf(bodyHead, "await") + "await".Length;
+                            bodyHead = _g2753._g2812(bodyHead, afterAwait, ExpressionOptions.None).Trim();
                         }
 
                         if (IsVoidCall(bodyHead, _g3748.Copyright_LorriVik_g3616._g2493()))
                         {
-                            lambdaKeyword = _g3367._g3457;
+                            lambdaKeyword = VBKeywords.Sub;
                         }
                     }
 
                     if (lambdaKeyword.Length == 0)
                     {
-                        if (_g2590._g2657(line, arrowIndex - 1) != ')')
+                        if (StringHelper.PreviousChar(line, arrowIndex - 1) != ')')
                         {
-                            string parameterName = _g2189.Copyright_LorriVik_g2196(line, arrowIndex - 1);
-                            if (_g2590._g2618(line, bodyStart, parameterName, true, true))
+                            string parameterName = IdentifierHelper.GetQualifiedWordBefore(line, arrowIndex - 1);
+                            if (StringHelper.StartsWithAt(line, bodyStart, parameterName, true, true))
                             {
-                                int parameterEnd = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, parameterName, arrowIndex) + parameterName.Length;
-                                char nextChar = _g2590._g2655(line, parameterEnd);
+                                int parameterEnd = StringHelper.IndexOf(line, parameterName, arrowIndex) + parameterName.Length;
+                                char nextChar = StringHelper.NextChar(line, parameterEnd);
                                 if (nextChar == ')' || nextChar == ',')
-                                    lambdaKeyword = _g3367.Copyright_LorriVik_g551;
+                                    lambdaKeyword = VBKeywords.Function;
                             }
                         }
 
@@ -204,16 +204,16 @@ internal static class LambdaConverter
                                 if (Copyright_LorriVik_g3076._g143(bodyHead.Substring(0, callParen).TrimEnd(), out methodName, out methodTypeArgs, out methodQualifier, false, false))
                                 {
                                     if (_g4198._g3630(methodName, _g2163._g2172(methodTypeArgs)))
-                                        lambdaKeyword = _g3367._g3457;
+                                        lambdaKeyword = VBKeywords.Sub;
                                     else
-                                        lambdaKeyword = _g3367.Copyright_LorriVik_g551;
+                                        lambdaKeyword = VBKeywords.Function;
                                 }
                                 else
-                                    lambdaKeyword = _g3367.Copyright_LorriVik_g551;
+                                    lambdaKeyword = VBKeywords.Function;
                             }
                             else
                             {
-                                lambdaKeyword = _g3367.Copyright_LorriVik_g551; // a plain expression is a Function, unless it is an assignment
+                                lambdaKeyword = VBKeywords.Function; // a plain expression is a Function, unless it is an assignment
 
                                 string body = line.Substring(bodyStart).Trim();
                                 if (body.Length > bodyHead.Length)
@@ -221,35 +221,35 @@ internal static class LambdaConverter
                                     string afterHead = body.Substring(bodyHead.Length).TrimStart();
                                     if (afterHead.IndexOf('=') > -1)
                                     {
-                                        if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(afterHead, "+="))
+                                        if (StringHelper.StartsWith(afterHead, "+="))
                                         {
                                             string handlerStatement = body.TrimEnd(')');
                                             string originalStatement = handlerStatement;
-                                            if (_g1209._g659(handlerStatement, _g647.AddHandlerStatement, converter._g3917, null))
+                                            if (_g1209._g659(handlerStatement, HandlerStatementType.AddHandlerStatement, converter._g3917, null))
                                             {
                                                 bool converted;
                                                 _g1209.Copyright_LorriVik_g1211(ref handlerStatement, converter, null, out converted);
-                                                line = _g2590._g2635(line, originalStatement, handlerStatement, false, true);
+                                                line = StringHelper.ReplaceWord(line, originalStatement, handlerStatement, false, true);
                                             }
 
-                                            lambdaKeyword = _g3367._g3457;
+                                            lambdaKeyword = VBKeywords.Sub;
                                         }
-                                        else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(afterHead, "-="))
+                                        else if (StringHelper.StartsWith(afterHead, "-="))
                                         {
                                             string removeStatement = body.TrimEnd(')');
                                             string originalRemove = removeStatement;
-                                            if (_g1209._g659(removeStatement, _g647.RemoveHandlerStatement, converter._g3917, null))
+                                            if (_g1209._g659(removeStatement, HandlerStatementType.RemoveHandlerStatement, converter._g3917, null))
                                             {
                                                 _g1209._g1210(ref removeStatement);
-                                                line = _g2590._g2635(line, originalRemove, removeStatement, false, true);
+                                                line = StringHelper.ReplaceWord(line, originalRemove, removeStatement, false, true);
                                             }
 
-                                            lambdaKeyword = _g3367._g3457;
+                                            lambdaKeyword = VBKeywords.Sub;
                                         }
-                                        else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(afterHead, "*=") || Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(afterHead, "/="))
-                                            lambdaKeyword = _g3367._g3457;
-                                        else if (Copyright_LorriVik_g2566._g2570(afterHead, '=') && !Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(afterHead, "=="))
-                                            lambdaKeyword = _g3367._g3457;
+                                        else if (StringHelper.StartsWith(afterHead, "*=") || StringHelper.StartsWith(afterHead, "/="))
+                                            lambdaKeyword = VBKeywords.Sub;
+                                        else if (StringHelper.Contains(afterHead, '=') && !StringHelper.StartsWith(afterHead, "=="))
+                                            lambdaKeyword = VBKeywords.Sub;
                                     }
                                 }
                             }
@@ -257,60 +257,60 @@ internal static class LambdaConverter
                     }
                 }
                 else
-                    lambdaKeyword = _g3367.Copyright_LorriVik_g551;
+                    lambdaKeyword = VBKeywords.Function;
             }
 
             // Parenthesized parameter list
-            if (_g2590._g2657(line, arrowIndex - 1) == ')')
+            if (StringHelper.PreviousChar(line, arrowIndex - 1) == ')')
             {
                 int closeIndex = line.LastIndexOf(')', arrowIndex);
-                int openIndex = _g372._g385(line, closeIndex);
+                int openIndex = BracketHelper.FindOpeningBracket(line, closeIndex);
                 if (openIndex > -1)
                 {
                     string parameters = GetLambdaParameters(line, openIndex, -1);
 
-                    if (_g2590._g2619(line, openIndex - 1, "async", false, true))
+                    if (StringHelper.EndsWithAt(line, openIndex - 1, "async", false, true))
                     {
                         line = line.Insert(openIndex, " ");
                         openIndex++;
                         closeIndex++;
                         arrowIndex++;
                     }
-                    line = Copyright_LorriVik_g2566._g2568(line, openIndex, 2 + arrowIndex - openIndex, lambdaKeyword + "(" + parameters + ") ");
+                    line = StringHelper.ReplaceRange(line, openIndex, 2 + arrowIndex - openIndex, lambdaKeyword + "(" + parameters + ") ");
 
-                    if (_g372.Copyright_LorriVik_g391(line, arrowIndex, _g370.Round))
+                    if (BracketHelper.IsInsideBrackets(line, arrowIndex, BracketKind.Round))
                     {
-                        line = _g2590._g2633(line, ";)", ")", false, true);
-                        line = _g2590._g2633(line, "; )", ")", false, true);
-                        line = _g2590._g2633(line, ";,", ",", false, true);
-                        line = _g2590._g2633(line, "; ,", ",", false, true);
+                        line = StringHelper.Replace(line, ";)", ")", false, true);
+                        line = StringHelper.Replace(line, "; )", ")", false, true);
+                        line = StringHelper.Replace(line, ";,", ",", false, true);
+                        line = StringHelper.Replace(line, "; ,", ",", false, true);
                     }
 
-                    _g2590._g2642(ref line);
+                    line = StringHelper.NormalizeLine(line);
                 }
             }
             else
             {
-                string parameterName = _g2189.Copyright_LorriVik_g2196(line, arrowIndex - 1);
+                string parameterName = IdentifierHelper.GetQualifiedWordBefore(line, arrowIndex - 1);
                 if (parameterName.Length > 0)
                 {
-                    int parameterIndex = Copyright_LorriVik_g2566._g2579(line, parameterName, arrowIndex);
+                    int parameterIndex = StringHelper.LastIndexOf(line, parameterName, arrowIndex);
 
-                    if (parameterIndex > 0 && _g2590._g2619(line, parameterIndex - 1, "async", false, true))
+                    if (parameterIndex > 0 && StringHelper.EndsWithAt(line, parameterIndex - 1, "async", false, true))
                     {
                         line = line.Insert(parameterIndex, " ");
                         parameterIndex++;
                         arrowIndex++;
                     }
-                    line = Copyright_LorriVik_g2566._g2568(line, parameterIndex, 2 + arrowIndex - parameterIndex, lambdaKeyword + "(" + parameterName.Trim() + ") ");
+                    line = StringHelper.ReplaceRange(line, parameterIndex, 2 + arrowIndex - parameterIndex, lambdaKeyword + "(" + parameterName.Trim() + ") ");
 
-                    if (_g372.Copyright_LorriVik_g391(line, arrowIndex, _g370.Round))
+                    if (BracketHelper.IsInsideBrackets(line, arrowIndex, BracketKind.Round))
                     {
-                        line = _g2590._g2633(line, ";)", ")", false, true);
-                        line = _g2590._g2633(line, "; )", ")", false, true);
+                        line = StringHelper.Replace(line, ";)", ")", false, true);
+                        line = StringHelper.Replace(line, "; )", ")", false, true);
                     }
 
-                    _g2590._g2642(ref line);
+                    line = StringHelper.NormalizeLine(line);
                 }
             }
         }
@@ -318,13 +318,13 @@ internal static class LambdaConverter
 
     private static string GetLambdaParameters(string line, int openIndex, int parameterCount)
     {
-        string parameterText = _g372._g377(line, openIndex);
+        string parameterText = BracketHelper.GetContents(line, openIndex);
         int convertedCount;
         string parameters;
         if (parameterText.Length > 0)
         {
             bool hasUntypedParameter = false;
-            foreach (string parameter in _g2590.Copyright_LorriVik_g2636(parameterText, ',', false))
+            foreach (string parameter in StringHelper.Split(parameterText, ',', false))
             {
                 if (!parameter.Trim().Contains(" "))
                 {
@@ -341,7 +341,7 @@ internal static class LambdaConverter
             {
                 List<string> parameterNames;
                 parameters = _g1242._g1244(parameterText, true, new List<string>(), out parameterNames, out convertedCount, "", false, false, true, parameterCount, false);
-                parameters = _g2590._g2635(parameters, _g3367._g3374 + " ", "", true, true);
+                parameters = StringHelper.ReplaceWord(parameters, VBKeywords.ByVal + " ", "", true, true);
             }
         }
         else
@@ -354,11 +354,11 @@ internal static class LambdaConverter
     {
         string arrow = "=>";
         int arrowIndex = -1;
-        while ((arrowIndex = _g2590._g2639(line, arrow, arrowIndex + 1, true)) > -1)
+        while ((arrowIndex = StringHelper.IndexOfCode(line, arrow, arrowIndex + 1, true)) > -1)
         {
             int bodyStart = arrowIndex + arrow.Length;
             bool endsWithArrow = bodyStart == line.TrimEnd().Length;
-            bool opensBlock = !endsWithArrow && bodyStart < line.Length && _g2590._g2655(line, bodyStart) == '{';
+            bool opensBlock = !endsWithArrow && bodyStart < line.Length && StringHelper.NextChar(line, bodyStart) == '{';
 
             if (App.IsCancelled) return;
 
@@ -367,20 +367,20 @@ internal static class LambdaConverter
                 //multi-statement Lambdas
 
                 int braceIndex = line.IndexOf('{', bodyStart);
-                int closeBrace = _g372._g380(line, braceIndex);
+                int closeBrace = BracketHelper.FindClosingBracket(line, braceIndex);
                 if (closeBrace > -1)
                 {
                     lambdaCount++;
                     string token = LambdaTokenPrefix + lambdaCount;
                     string body = line.Substring(braceIndex + 1, closeBrace - braceIndex - 1).Trim();
-                    line = Copyright_LorriVik_g2566._g2568(line, braceIndex, 1 + closeBrace - braceIndex, token);
+                    line = StringHelper.ReplaceRange(line, braceIndex, 1 + closeBrace - braceIndex, token);
 
-                    _g2217._g2252(ref body);
+                    LanguageKeywords.RemoveKeywordEscapes(ref body);
                     body = _g579._g598(body, out _, true, false, "", true);
 
-                    List<string> bodyLines = new List<string>(_g2590._g2615(body));
+                    List<string> bodyLines = new List<string>(StringHelper.SplitLines(body));
                     List<string> blockLines = new List<string>();
-                    string indent = _g2590.Copyright_LorriVik_g2611(line);
+                    string indent = StringHelper.GetIndent(line);
                     blockLines.Add(indent + "{");
                     foreach (string bodyLine in bodyLines)
                         blockLines.Add(indent + _g3332._g3343 + bodyLine);
@@ -403,13 +403,13 @@ internal static class LambdaConverter
                     string current = lines[index].TrimEnd();
 
                     // switch to skip out once encountered the lambda's actual method body
-                    if (!bodyReached && _g2590._g2618(current, 0, '{', true))
+                    if (!bodyReached && StringHelper.StartsWithAt(current, 0, '{', true))
                         bodyReached = true;
 
                     // need to skip conversions until reach the actual body of the lambda
                     if (bodyReached)
                     {
-                        if (current.Length > 0 && !_g2590._g2618(current, 0, _g334._g337, true, true) && current.TrimStart()[0] != '#' && current != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
+                        if (current.Length > 0 && !StringHelper.StartsWithAt(current, 0, _g334._g337, true, true) && current.TrimStart()[0] != '#' && current != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
                         {
                             string comment;
                             _g334._g343(ref current, out comment);
@@ -424,7 +424,7 @@ internal static class LambdaConverter
                             joined += current;
 
                             int openBrace = joined.IndexOf('{');
-                            int closeBrace = _g372._g380(joined, openBrace);
+                            int closeBrace = BracketHelper.FindClosingBracket(joined, openBrace);
                             if (closeBrace > -1)
                             {
                                 lambdaCount++;
@@ -447,14 +447,14 @@ internal static class LambdaConverter
                                 else
                                     line = line + " " + token;
 
-                                if (!_g650._g695(line) && !Copyright_LorriVik_g2566._g2573(line, ';'))
+                                if (!_g650._g695(line) && !StringHelper.EndsWith(line, ';'))
                                 {
                                     for (int nextIndex = index + 1; nextIndex < lines.Count; )
                                     {
                                         string next = lines[nextIndex].TrimEnd();
 
                                         string nextComment = "";
-                                        if (next.Length > 0 && !_g2590._g2618(next, 0, _g334._g337, true, true) && next.TrimStart()[0] != '#' && next != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
+                                        if (next.Length > 0 && !StringHelper.StartsWithAt(next, 0, _g334._g337, true, true) && next.TrimStart()[0] != '#' && next != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
                                         {
                                             _g334._g343(ref next, out nextComment);
                                             if (App.IsCancelled) return;
@@ -465,7 +465,7 @@ internal static class LambdaConverter
                                         line = line + next.TrimStart();
                                         lines.RemoveAt(nextIndex);
 
-                                        if (Copyright_LorriVik_g2566._g2573(next, ';'))
+                                        if (StringHelper.EndsWith(next, ';'))
                                             break;
                                     }
                                 }
@@ -490,17 +490,17 @@ internal static class LambdaConverter
 
                                 if (!returnsNothing && !returnsValue)
                                 {
-                                    if (_g2590._g2618(current, 0, _g3367._g872, true, true))
+                                    if (StringHelper.StartsWithAt(current, 0, VBKeywords.Return, true, true))
                                     {
-                                        if (current.Trim().TrimEnd(';') == _g3367._g872)
+                                        if (current.Trim().TrimEnd(';') == VBKeywords.Return)
                                             returnsNothing = true;
                                         else
                                             returnsValue = true;
                                     }
-                                    else if (_g2590._g2618(current, 0, "await ", true, false))
+                                    else if (StringHelper.StartsWithAt(current, 0, "await ", true, false))
                                     {
-                                        int awaitEnd = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(current, "await") + "await".Length;
-                                        if (IsVoidCall(_g2753._g2812(current, awaitEnd, Copyright_LorriVik_g2751.None).Trim(), _g3748.Copyright_LorriVik_g3616._g2493()))
+                                        int awaitEnd = StringHelper.IndexOf(current, "await") + "await".Length;
+                                        if (IsVoidCall(_g2753._g2812(current, awaitEnd, ExpressionOptions.None).Trim(), _g3748.Copyright_LorriVik_g3616._g2493()))
                                             returnsNothing = true;
                                         else
                                             awaitsValue = true;
@@ -523,11 +523,11 @@ internal static class LambdaConverter
         Stack<List<string>> expandedBodies = null;
 
         int tokenIndex;
-        while ((tokenIndex = Copyright_LorriVik_g2566._g2579(line, LambdaTokenPrefix, line.Length - 1)) > -1)
+        while ((tokenIndex = StringHelper.LastIndexOf(line, LambdaTokenPrefix, line.Length - 1)) > -1)
         {
             if (App.IsCancelled) return false;
 
-            string token = _g2189._g2198(line, tokenIndex);
+            string token = IdentifierHelper.GetIdentifierAt(line, tokenIndex);
             if (token.Length == 0) return false;
             if (!lambdaBodies.ContainsKey(token)) return false;
 
@@ -542,14 +542,14 @@ internal static class LambdaConverter
 
             List<string> bodyLines = lambdaBodies[token];
             bool isFunction = false;
-            if (Copyright_LorriVik_g2566._g2573(line, ')'))
+            if (StringHelper.EndsWith(line, ')'))
             {
-                int openIndex = _g372._g385(line, line.Length - 1);
-                if (openIndex > -1 && _g2590._g2619(line, openIndex - 1, "Function", true, true))
+                int openIndex = BracketHelper.FindOpeningBracket(line, line.Length - 1);
+                if (openIndex > -1 && StringHelper.EndsWithAt(line, openIndex - 1, "Function", true, true))
                     isFunction = true;
             }
 
-            ConvertLambdaBody(bodyLines, converter, isFunction, _g2590.Copyright_LorriVik_g2611(line));
+            ConvertLambdaBody(bodyLines, converter, isFunction, StringHelper.GetIndent(line));
 
             if (remainder.Length > 0)
                 bodyLines[bodyLines.Count - 1] += remainder;
@@ -595,24 +595,24 @@ internal static class LambdaConverter
         converted = converted.TrimEnd().TrimStart('\n', '\r');
 
         bodyLines.Clear();
-        bodyLines.AddRange(_g2590._g2615(converted));
+        bodyLines.AddRange(StringHelper.SplitLines(converted));
     }
 
     private static bool ConvertLambdaHeader(ref string line, bool isFunction, Copyright_LorriVik_g3891 converter)
     {
-        if (Copyright_LorriVik_g2566._g2574(line, "=>"))
+        if (StringHelper.EndsWith(line, "=>"))
         {
-            int arrowIndex = Copyright_LorriVik_g2566._g2579(line, "=>");
+            int arrowIndex = StringHelper.LastIndexOf(line, "=>");
 
             int openIndex, closeIndex;
-            if (_g2590._g2657(line, arrowIndex - 1) == ')')
+            if (StringHelper.PreviousChar(line, arrowIndex - 1) == ')')
             {
                 closeIndex = line.LastIndexOf(')', arrowIndex - 1);
-                openIndex = _g372._g385(line, closeIndex);
+                openIndex = BracketHelper.FindOpeningBracket(line, closeIndex);
                 if (openIndex == -1)
                     return false;
 
-                if (_g2590._g2619(line, openIndex - 1, "async", false, true))
+                if (StringHelper.EndsWithAt(line, openIndex - 1, "async", false, true))
                 {
                     line = line.Insert(openIndex, " ");
                     openIndex++;
@@ -620,15 +620,15 @@ internal static class LambdaConverter
             }
             else
             {
-                string parameterName = _g2189.Copyright_LorriVik_g2196(line, arrowIndex - 1);
-                int parameterIndex = Copyright_LorriVik_g2566._g2579(line, parameterName, arrowIndex);
+                string parameterName = IdentifierHelper.GetQualifiedWordBefore(line, arrowIndex - 1);
+                int parameterIndex = StringHelper.LastIndexOf(line, parameterName, arrowIndex);
 
-                if (parameterIndex > 0 && _g2590._g2619(line, parameterIndex - 1, "async", false, true))
+                if (parameterIndex > 0 && StringHelper.EndsWithAt(line, parameterIndex - 1, "async", false, true))
                 {
                     line = line.Insert(parameterIndex, " ");
                     parameterIndex++;
                 }
-                line = Copyright_LorriVik_g2566._g2568(line, parameterIndex, parameterName.Length, "(" + parameterName + ")");
+                line = StringHelper.ReplaceRange(line, parameterIndex, parameterName.Length, "(" + parameterName + ")");
 
                 openIndex = parameterIndex;
                 closeIndex = line.IndexOf(')', openIndex + 1);
@@ -638,7 +638,7 @@ internal static class LambdaConverter
             {
                 string parameters = GetLambdaParameters(line, openIndex, converter._g3912.Count);
 
-                line = line.Substring(0, openIndex) + (isFunction ? _g3367.Copyright_LorriVik_g551 : _g3367._g3457) + "(" + parameters + ")";
+                line = line.Substring(0, openIndex) + (isFunction ? VBKeywords.Function : VBKeywords.Sub) + "(" + parameters + ")";
 
                 return true;
             }

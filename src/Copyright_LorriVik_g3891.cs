@@ -104,11 +104,11 @@ internal sealed partial class ConversionContext
             _current._isLambdaBody = true;
             if (isFunction)
             {
-                _current.BlockStack.Push(new Copyright_LorriVik_g3656(_g3655.FunctionLambdaBlock, _g777.HeaderState, lambdaText));
+                _current.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.FunctionLambdaBlock, _g777.HeaderState, lambdaText));
             }
             else
             {
-                _current.BlockStack.Push(new Copyright_LorriVik_g3656(_g3655.SubLambdaBlock, _g777.HeaderState, lambdaText));
+                _current.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.SubLambdaBlock, _g777.HeaderState, lambdaText));
             }
             return _g1217(source, true, true, true, "");
         }

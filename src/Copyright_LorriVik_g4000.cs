@@ -50,7 +50,7 @@ internal sealed class MemberConversionInfo
 
 	public int TypeArgumentCount { get; private set; }
 
-	public _g4129 ExtensionKind { get; private set; }
+	public VariableKind ExtensionKind { get; private set; }
 
 	public string ReplacementName { get; private set; }
 
@@ -58,7 +58,7 @@ internal sealed class MemberConversionInfo
 
 	public List<string> QualifyingTypeNames { get; private set; } = new List<string>();
 
-	public MemberConversionInfo(string pName, string pScopeName, string pDeclaringTypeName, bool pIsModuleLevel, bool pIsGlobalLevel, string pResultValue, string pResultDerivation, string pResultValueStringExtensionEnclosure, bool pIsMethod, bool pIsField, bool pNoAllowNumericTypeArgumentsOmit, bool pInIterator, bool pForceNotAppendageOp, bool pForceIntegerAppendage, bool pSuppressConversion, bool pIsOperator, bool pFormControlsUsed, string pSimpleAssignExpression, string pSimpleAssignCurrExpression, int pParameterCount, int pParamArrayIndex, IReadOnlyList<string> pTypeParameters, IReadOnlyList<_g3740> pParameters, bool pSkipFullParameterizedTest, bool pSuppressStringExtensionEnclosure, bool pVarsBecomeLocal, string pQualifier, string pQualifierReplacement, string pReplacementName, _g4129 pExtensionKind, bool pHandlesMethodEventArgument, bool pSkipLocalsCheck, bool pNoNamespace, bool pIgnoreExpressionOnNoDefaultMember)
+	public MemberConversionInfo(string pName, string pScopeName, string pDeclaringTypeName, bool pIsModuleLevel, bool pIsGlobalLevel, string pResultValue, string pResultDerivation, string pResultValueStringExtensionEnclosure, bool pIsMethod, bool pIsField, bool pNoAllowNumericTypeArgumentsOmit, bool pInIterator, bool pForceNotAppendageOp, bool pForceIntegerAppendage, bool pSuppressConversion, bool pIsOperator, bool pFormControlsUsed, string pSimpleAssignExpression, string pSimpleAssignCurrExpression, int pParameterCount, int pParamArrayIndex, IReadOnlyList<string> pTypeParameters, IReadOnlyList<_g3740> pParameters, bool pSkipFullParameterizedTest, bool pSuppressStringExtensionEnclosure, bool pVarsBecomeLocal, string pQualifier, string pQualifierReplacement, string pReplacementName, VariableKind pExtensionKind, bool pHandlesMethodEventArgument, bool pSkipLocalsCheck, bool pNoNamespace, bool pIgnoreExpressionOnNoDefaultMember)
 	{
 		Parameters = pParameters;
 		Signature = new _g549(pName, pIsMethod, pIsField, pInIterator, pParameterCount, pParamArrayIndex, pSkipFullParameterizedTest, pIsOperator, pIgnoreExpressionOnNoDefaultMember);
@@ -145,7 +145,7 @@ internal sealed class MemberConversionInfo
 		}
 		string qualifierName;
 		string replacement = _g4130.Copyright_LorriVik_g3616._g4189(pDeclaration._g149, out qualifierName);
-		return new MemberConversionInfo(pDeclaration._g149, pScopeName, _g3748.Copyright_LorriVik_g3616._g2502, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration._g159, pDeclaration._g160, false, pDeclaration._g150, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, qualifierName, replacement, "", _g4129.None, false, false, true, false)
+		return new MemberConversionInfo(pDeclaration._g149, pScopeName, _g3748.Copyright_LorriVik_g3616._g2502, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration._g159, pDeclaration._g160, false, pDeclaration._g150, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, qualifierName, replacement, "", VariableKind.None, false, false, true, false)
 		{
 			QualifyingTypeNames = 
 			{
@@ -189,7 +189,7 @@ internal sealed class MemberConversionInfo
 				parameter.Copyright_LorriVik_g3746();
 			}
 		}
-		return new MemberConversionInfo(pDeclaration._g149, pScopeName, _g3748.Copyright_LorriVik_g3616._g2502, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration._g157.Copyright_LorriVik_g551, false, false, false, false, false, false, pDeclaration._g150, false, "", "", pDeclaration._g157.Copyright_LorriVik_g556, pDeclaration._g157._g557, pDeclaration._g3593, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", _g4129.None, false, false, true, pDeclaration._g157._g559)
+		return new MemberConversionInfo(pDeclaration._g149, pScopeName, _g3748.Copyright_LorriVik_g3616._g2502, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration._g157.Copyright_LorriVik_g551, false, false, false, false, false, false, pDeclaration._g150, false, "", "", pDeclaration._g157.Copyright_LorriVik_g556, pDeclaration._g157._g557, pDeclaration._g3593, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", VariableKind.None, false, false, true, pDeclaration._g157._g559)
 		{
 			QualifyingTypeNames = 
 			{
@@ -204,7 +204,7 @@ internal sealed class MemberConversionInfo
 		Signature._g562(pLocalName, pTypeName);
 	}
 
-	public void SetExtension(_g4129 pExtensionKind, string pReplacementName)
+	public void SetExtension(VariableKind pExtensionKind, string pReplacementName)
 	{
 		ExtensionKind = pExtensionKind;
 		ReplacementName = pReplacementName;
@@ -220,7 +220,7 @@ internal sealed class MemberConversionInfo
 		{
 			AddEmptyArgumentList(ref text, pSearchStartPos, Scope.Global);
 		}
-		if (_g2260._g2268(text, Signature._g550, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature._g550, pSearchStartPos, Scope.Global, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, _g3748.Copyright_LorriVik_g3616._g2493(), Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, _g3748.Copyright_LorriVik_g3616._g2493(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (_g2260._g2268(text, Signature._g550, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature._g550, pSearchStartPos, Scope.Global, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, _g3748.Copyright_LorriVik_g3616._g2493(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, _g3748.Copyright_LorriVik_g3616._g2493(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
@@ -228,7 +228,7 @@ internal sealed class MemberConversionInfo
 		{
 			if (ReplacementName.Length > 0)
 			{
-				text = Copyright_LorriVik_g2566._g2568(text, pSearchStartPos, Signature._g550.Length, ReplacementName);
+				text = StringHelper.ReplaceRange(text, pSearchStartPos, Signature._g550.Length, ReplacementName);
 			}
 			return true;
 		}
@@ -238,18 +238,18 @@ internal sealed class MemberConversionInfo
 	private void AddEmptyArgumentList(ref string text, int pSearchStartPos, Scope pScope)
 	{
 		string memberName = "";
-		if (_g2189._g2197(text, pSearchStartPos))
+		if (IdentifierHelper.IsPartOfMemberAccess(text, pSearchStartPos))
 		{
 			memberName = _g2260.Copyright_LorriVik_g2271(text, pSearchStartPos);
 		}
-		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature._g554, memberName, _g3748.Copyright_LorriVik_g3616._g2493(), Copyright_LorriVik_g416.UserCode, null))
+		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature._g554, memberName, _g3748.Copyright_LorriVik_g3616._g2493(), CodeOrigin.UserCode, null))
 		{
 			int afterName = pSearchStartPos + Signature._g550.Length;
 			if (afterName < text.Length && text[afterName] == '(')
 			{
 				int openParen = text.IndexOf('(', afterName);
-				int closeParen = _g372._g380(text, openParen);
-				if (closeParen > -1 && (closeParen == text.Length - 1 || _g2590._g2655(text, closeParen + 1) != '(') && _g2590.Copyright_LorriVik_g2641(text, "Property", 0, true) == -1)
+				int closeParen = BracketHelper.FindClosingBracket(text, openParen);
+				if (closeParen > -1 && (closeParen == text.Length - 1 || StringHelper.NextChar(text, closeParen + 1) != '(') && StringHelper.IndexOfWord(text, "Property", 0, true) == -1)
 				{
 					text = text.Insert(afterName, "()");
 				}
@@ -262,7 +262,7 @@ internal sealed class MemberConversionInfo
 		if (qualifierReplacement.Length > 0)
 		{
 			int position = -1;
-			while ((position = _g2590.Copyright_LorriVik_g2641(text, qualifier + ".", position + 1, true)) > -1)
+			while ((position = StringHelper.IndexOfWord(text, qualifier + ".", position + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 				{
@@ -270,12 +270,12 @@ internal sealed class MemberConversionInfo
 				}
 				if (!_g4130.Copyright_LorriVik_g3616._g2710(qualifier))
 				{
-					text = Copyright_LorriVik_g2566._g2568(text, position, qualifier.Length, qualifierReplacement);
+					text = StringHelper.ReplaceRange(text, position, qualifier.Length, qualifierReplacement);
 					position += qualifierReplacement.Length - qualifier.Length;
 				}
 			}
 		}
-		if (_g2590._g2639(text, Signature._g550, 0, true) > -1)
+		if (StringHelper.IndexOfCode(text, Signature._g550, 0, true) > -1)
 		{
 			ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.ClassLevel, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
 		}
@@ -289,12 +289,12 @@ internal sealed class MemberConversionInfo
 		}
 		if (Signature._g554)
 		{
-			if (_g2590._g2639(text, Signature._g550, 0, true) > -1)
+			if (StringHelper.IndexOfCode(text, Signature._g550, 0, true) > -1)
 			{
 				ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.ClassLevel, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
 			}
 		}
-		else if ((IsModuleLevel || IsGlobalLevel) && _g2590._g2639(text, Signature._g550, 0, true) > -1)
+		else if ((IsModuleLevel || IsGlobalLevel) && StringHelper.IndexOfCode(text, Signature._g550, 0, true) > -1)
 		{
 			ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.Global, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
 		}
@@ -302,7 +302,7 @@ internal sealed class MemberConversionInfo
 
 	public bool ConvertMeNewCall(ref string text, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
-		if (_g2260._g2268(text, "Me.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "Me.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "Me.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (_g2260._g2268(text, "Me.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "Me.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "Me.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
@@ -311,7 +311,7 @@ internal sealed class MemberConversionInfo
 
 	public bool ConvertMyBaseNewCall(ref string text, ref int pSearchStartPos, string pBaseName, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
-		if (DeclaringTypeName == pBaseName && _g2260._g2268(text, "MyBase.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "MyBase.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "MyBase.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (DeclaringTypeName == pBaseName && _g2260._g2268(text, "MyBase.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "MyBase.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "MyBase.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
@@ -322,8 +322,8 @@ internal sealed class MemberConversionInfo
 	{
 		if (Signature._g552 && ScopeName.Length > 0)
 		{
-			int foundPos = _g2590._g2639(text, pSearchFor, pSearchStartPos, true);
-			if (_g2260._g2268(text, pSearchFor, foundPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, foundPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, pSearchFor, leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref foundPos, ref statementEnd, pCurrNodeScope))
+			int foundPos = StringHelper.IndexOfCode(text, pSearchFor, pSearchStartPos, true);
+			if (_g2260._g2268(text, pSearchFor, foundPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, foundPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, pSearchFor, leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref foundPos, ref statementEnd, pCurrNodeScope))
 			{
 				return true;
 			}
@@ -351,7 +351,7 @@ internal sealed class MemberConversionInfo
 			_g4067._g4103(resultType, ref text, ref pStatementStartPos, ref pStatementEndPos, pTargetExpression);
 			pSearchStartPos += pStatementStartPos - previousStatementStart;
 		}
-		if (Parameters != null && pSearchStartPos < text.Length && _g2590._g2618(text, pSearchStartPos, pSearchFor, false, true))
+		if (Parameters != null && pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true))
 		{
 			int openParen = _g2753._g2788(text, pSearchStartPos, pSearchFor, out pStatementAppend);
 			if (openParen == -1)
@@ -360,13 +360,13 @@ internal sealed class MemberConversionInfo
 				{
 					return false;
 				}
-				if (!_g2590._g2618(text, pStatementStartPos, pSearchFor + ".Invoke(", false, true))
+				if (!StringHelper.StartsWithAt(text, pStatementStartPos, pSearchFor + ".Invoke(", false, true))
 				{
 					return false;
 				}
 				openParen = text.IndexOf('(', pStatementStartPos);
 			}
-			string argumentList = _g372._g378(text, openParen);
+			string argumentList = BracketHelper.GetTrimmedContents(text, openParen);
 			if (argumentList.Length > 0)
 			{
 				List<int> newArgIndexes;
@@ -376,7 +376,7 @@ internal sealed class MemberConversionInfo
 				{
 					return false;
 				}
-				string[] arguments = _g2590.Copyright_LorriVik_g2636(argumentList, ',', false);
+				string[] arguments = StringHelper.Split(argumentList, ',', false);
 				string newArgumentList = "";
 				bool changed = false;
 				for (int i = 0; i < arguments.Length; i++)
@@ -418,9 +418,9 @@ internal sealed class MemberConversionInfo
 					{
 						argumentConversion = Parameters[i]._g3745;
 					}
-					if (pTrailingComments != null && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(argument, _g832._g865 + " "))
+					if (pTrailingComments != null && StringHelper.StartsWith(argument, CSharpKeywords.Out + " "))
 					{
-						string[] argumentParts = _g2590.Copyright_LorriVik_g2636(argument, ' ', false);
+						string[] argumentParts = StringHelper.Split(argument, ' ', false);
 						if (argumentParts.Length == 3)
 						{
 							changed = true;
@@ -440,7 +440,7 @@ internal sealed class MemberConversionInfo
 								_g2753._g2790(declaredType, out typeName, out typeCharPunctuation, out typeCharTrailingIdChar);
 							}
 							string variableName = argumentParts[2].Trim();
-							argument = _g832._g865 + " " + variableName;
+							argument = CSharpKeywords.Out + " " + variableName;
 							arguments[i] = argument;
 							_g2752 lineState = _g2753._g2830(text);
 							string insertText = Copyright_LorriVik_g3891._g3920(declaredType + " " + variableName + ";", true, pLoopParserInfo, false);
@@ -448,20 +448,20 @@ internal sealed class MemberConversionInfo
 							_g2753.Copyright_LorriVik_g2831(ref text, lineState, pTrailingComments, insertText, pSourceLines, pFullSourceLineNum, out patternFoundMultipleTimes, pLoopParserInfo, "", pCurrNodeScope);
 							if (patternFoundMultipleTimes)
 							{
-								pSearchStartPos = _g2590._g2643(text, pSearchFor, pSearchStartPos + pSearchFor.Length, true);
+								pSearchStartPos = StringHelper.LastIndexOfWholeWord(text, pSearchFor, pSearchStartPos + pSearchFor.Length, true);
 								if (pSearchStartPos == -1)
 								{
 									return false;
 								}
 								string unusedArguments;
 								openParen = _g2753._g2788(text, pSearchStartPos, pSearchFor, out unusedArguments);
-								pStatementEndPos = _g372._g380(text, openParen) + 1;
+								pStatementEndPos = BracketHelper.FindClosingBracket(text, openParen) + 1;
 							}
 							int scopeDepth = ((!_g650._g695(text)) ? pLoopParserInfo._g3912.Count : (pLoopParserInfo._g3912.Count - 1));
 							_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(variableName, false, typeName, scopeDepth, false, typeCharPunctuation, typeCharTrailingIdChar, true, pLoopParserInfo.Copyright_LorriVik_g3596, pLoopParserInfo.Copyright_LorriVik_g3916.Length > 0, false);
 						}
 					}
-					if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(argument, "in "))
+					if (StringHelper.StartsWith(argument, "in "))
 					{
 						argument = argument.Substring("in ".Length);
 						changed = true;
@@ -474,7 +474,7 @@ internal sealed class MemberConversionInfo
 				}
 				if (reordered && newArgIndexes != null)
 				{
-					string[] convertedArguments = _g2590.Copyright_LorriVik_g2636(newArgumentList, ',', false);
+					string[] convertedArguments = StringHelper.Split(newArgumentList, ',', false);
 					newArgumentList = "";
 					for (int j = 0; j < newArgIndexes.Count; j++)
 					{
@@ -496,10 +496,10 @@ internal sealed class MemberConversionInfo
 				}
 				if (changed)
 				{
-					int closeParen = _g372._g380(text, openParen);
+					int closeParen = BracketHelper.FindClosingBracket(text, openParen);
 					if (closeParen > -1)
 					{
-						text = Copyright_LorriVik_g2566._g2568(text, openParen + 1, closeParen - openParen - 1, newArgumentList);
+						text = StringHelper.ReplaceRange(text, openParen + 1, closeParen - openParen - 1, newArgumentList);
 					}
 				}
 			}
@@ -507,14 +507,14 @@ internal sealed class MemberConversionInfo
 		if (!Signature._g552 && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == _g3748.Copyright_LorriVik_g3616._g2522)))
 		{
 			string newLeftHandSide;
-			if (pSearchStartPos < text.Length && _g2590._g2618(text, pSearchStartPos, pSearchFor, false, true) && _g3530._g3555(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature._g554, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
+			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && _g3530._g3555(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature._g554, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
 			{
 				pLeftHandSide = newLeftHandSide;
 			}
 		}
-		if (!Signature._g552 && ReplacementName.Length > 0 && pSearchStartPos < text.Length && _g2590._g2618(text, pSearchStartPos, pSearchFor, false, true))
+		if (!Signature._g552 && ReplacementName.Length > 0 && pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true))
 		{
-			text = Copyright_LorriVik_g2566._g2568(text, pSearchStartPos, pSearchFor.Length, ReplacementName);
+			text = StringHelper.ReplaceRange(text, pSearchStartPos, pSearchFor.Length, ReplacementName);
 		}
 		return true;
 	}
@@ -528,7 +528,7 @@ internal sealed class MemberConversionInfo
 		if (Signature._g553 && ResultType._g4090)
 		{
 			int position = -1;
-			while ((position = _g2590._g2639(text, pSearchFor, position + 1, true)) > -1)
+			while ((position = StringHelper.IndexOfCode(text, pSearchFor, position + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 				{
@@ -538,13 +538,13 @@ internal sealed class MemberConversionInfo
 			}
 		}
 		int searchPosition = -1;
-		while ((searchPosition = _g2590._g2639(text, pSearchFor, searchPosition + 1, true)) > -1)
+		while ((searchPosition = StringHelper.IndexOfCode(text, pSearchFor, searchPosition + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
-			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, _g3748.Copyright_LorriVik_g3616._g2493(), Signature, pInsideMemberDeclaration, Copyright_LorriVik_g416.UserCode, Parameters, IsHidden, IsShadowed, false, false))
+			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, _g3748.Copyright_LorriVik_g3616._g2493(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false))
 			{
 				ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, pScope, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, _g3748.Copyright_LorriVik_g3616._g2493(), ref statementStart, ref searchPosition, ref statementEnd, pCurrNodeScope);
 			}
@@ -554,27 +554,27 @@ internal sealed class MemberConversionInfo
 			return;
 		}
 		bool isAssignedAtClassLevel = false;
-		text = _g2590._g2633(text, "=" + pSearchFor, "= " + pSearchFor, false, true);
-		text = _g2590._g2633(text, "=" + _g3367._g3429 + "." + pSearchFor, "= " + _g3367._g3429 + "." + pSearchFor, false, true);
-		if (pScope == Scope.ClassLevel && (Copyright_LorriVik_g2566._g2574(text, "= " + pSearchFor) || Copyright_LorriVik_g2566._g2574(text, "= " + _g3367._g3429 + "." + pSearchFor)))
+		text = StringHelper.Replace(text, "=" + pSearchFor, "= " + pSearchFor, false, true);
+		text = StringHelper.Replace(text, "=" + VBKeywords.Me + "." + pSearchFor, "= " + VBKeywords.Me + "." + pSearchFor, false, true);
+		if (pScope == Scope.ClassLevel && (StringHelper.EndsWith(text, "= " + pSearchFor) || StringHelper.EndsWith(text, "= " + VBKeywords.Me + "." + pSearchFor)))
 		{
 			if (!_g4130.Copyright_LorriVik_g3616._g2704(pSearchFor))
 			{
 				int equalsPos = text.LastIndexOf('=');
-				text = text.Insert(equalsPos + 2, _g3367._g3369 + " ");
+				text = text.Insert(equalsPos + 2, VBKeywords.AddressOf + " ");
 			}
 			isAssignedAtClassLevel = true;
 		}
 		if (!isAssignedAtClassLevel)
 		{
 			int referencePos = -1;
-			while ((referencePos = _g2590._g2639(text, pSearchFor, referencePos + 1, true)) > -1)
+			while ((referencePos = StringHelper.IndexOfCode(text, pSearchFor, referencePos + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 				{
 					break;
 				}
-				if (!_g2590._g2619(text, referencePos - 1, "To", true, true))
+				if (!StringHelper.EndsWithAt(text, referencePos - 1, "To", true, true))
 				{
 					_g3530._g3540(ref text, ref referencePos, pSearchFor, pScope, Signature._g554, DeclaringTypeName);
 				}
@@ -582,7 +582,7 @@ internal sealed class MemberConversionInfo
 		}
 		if (ReplacementName.Length > 0)
 		{
-			text = _g2590._g2633(text, _g3367._g3369 + " " + pSearchFor, _g3367._g3369 + " " + ReplacementName, false, true);
+			text = StringHelper.Replace(text, VBKeywords.AddressOf + " " + pSearchFor, VBKeywords.AddressOf + " " + ReplacementName, false, true);
 		}
 	}
 

@@ -8,7 +8,7 @@ internal static class DeclarationAnalyzer
 		isInParameter = false;
 		var equalSignPosition = parameter.IndexOf('=');
 
-		if (equalSignPosition > -1 && !BracketMatcher.IsInsideBrackets(parameter, equalSignPosition, BracketKind.Round))
+		if (equalSignPosition > -1 && !BracketHelper.IsInsideBrackets(parameter, equalSignPosition, BracketKind.Round))
 		{
 			defaultValue = parameter.Substring(equalSignPosition + 1).Trim();
 			parameter = parameter.Substring(0, equalSignPosition).TrimEnd(Array.Empty<char>());
@@ -18,7 +18,7 @@ internal static class DeclarationAnalyzer
 			defaultValue = "";
 		}
 
-		var nameToEOL = Words.GetQualifiedWordBefore(parameter, -1);
+		var nameToEOL = IdentifierHelper.GetQualifiedWordBefore(parameter, -1);
 
 		if (nameToEOL == "__arglist")
 		{
@@ -45,14 +45,14 @@ internal static class DeclarationAnalyzer
 			name = nameToEOL;
 		}
 
-		var isReferenceParameter = TextSearch.EndsWithChar(prefix, '*');
+		var isReferenceParameter = StringHelper.EndsWith(prefix, '*');
 
 		if (isReferenceParameter)
 		{
 			prefix = prefix.TrimEnd('*', ' ');
 		}
 
-		if (TextSearch.StartsWithChar(prefix, '('))
+		if (StringHelper.StartsWith(prefix, '('))
 		{
 			typeArguments = "";
 		}
@@ -62,11 +62,11 @@ internal static class DeclarationAnalyzer
 
 			if (App.SourceIsVB)
 			{
-				openAngleBracketPosition = CodeText.IndexOfCode(prefix, "(Of ", 0, true);
+				openAngleBracketPosition = StringHelper.IndexOfCode(prefix, "(Of ", 0, true);
 			}
 			else
 			{
-				openAngleBracketPosition = CodeText.IndexOfCode(prefix, '<', 0);
+				openAngleBracketPosition = StringHelper.IndexOfCode(prefix, '<', 0);
 			}
 
 			if (openAngleBracketPosition > -1)
@@ -75,16 +75,16 @@ internal static class DeclarationAnalyzer
 
 				if (App.SourceIsVB)
 				{
-					closeAngleBracketPosition = BracketMatcher.FindClosingBracket(prefix, openAngleBracketPosition);
+					closeAngleBracketPosition = BracketHelper.FindClosingBracket(prefix, openAngleBracketPosition);
 				}
 				else
 				{
-					closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(prefix, openAngleBracketPosition);
+					closeAngleBracketPosition = BracketHelper.FindClosingAngleBracket(prefix, openAngleBracketPosition);
 				}
 
 				if (closeAngleBracketPosition > -1)
 				{
-					if (closeAngleBracketPosition + 1 < prefix.Length && (CodeText.NextChar(prefix, closeAngleBracketPosition + 1) == '.'))
+					if (closeAngleBracketPosition + 1 < prefix.Length && (StringHelper.NextChar(prefix, closeAngleBracketPosition + 1) == '.'))
 					{
 						typeArguments = "";
 					}
@@ -144,12 +144,12 @@ internal static class DeclarationAnalyzer
 			{
 				modifier = "";
 				isInParameter = true;
-				FeatureTracker.Record(LanguageFeature.InParameter);
+				FeatureTracker.Record(ControlFlags.InParameter);
 			}
 			else if (modifier == "ref readonly")
 			{
 				modifier = "";
-				FeatureTracker.Record(LanguageFeature.RefReadOnlyParameter);
+				FeatureTracker.Record(ControlFlags.RefReadOnlyParameter);
 			}
 		}
 
@@ -161,23 +161,23 @@ internal static class DeclarationAnalyzer
 
 	public static void CheckPrimaryConstructor(string line, string typeName) // record, tuple, anonymous type
 	{
-		var nameStart = CodeText.IndexOfWord(line, typeName, 0, true);
+		var nameStart = StringHelper.IndexOfWord(line, typeName, 0, true);
 
-		if (CodeText.NextChar(line, nameStart + typeName.Length) == '(')
+		if (StringHelper.NextChar(line, nameStart + typeName.Length) == '(')
 		{
 			if (App.SourceIsVB)
 			{
 				var startOfArguments = line.IndexOf('(', nameStart + typeName.Length);
 
-				if (App.SourceIsVB && !CodeText.StartsWithAt(line, startOfArguments, "(Of ", true, true))
+				if (App.SourceIsVB && !StringHelper.StartsWithAt(line, startOfArguments, "(Of ", true, true))
 				{
-					FeatureTracker.Record(LanguageFeature.PrimaryConstructors);
+					FeatureTracker.Record(ControlFlags.PrimaryConstructors);
 					return;
 				}
 			}
 			else
 			{
-				FeatureTracker.Record(LanguageFeature.PrimaryConstructors);
+				FeatureTracker.Record(ControlFlags.PrimaryConstructors);
 			}
 		}
 	}
@@ -191,27 +191,27 @@ internal static class DeclarationAnalyzer
 		hasLambda = false;
 
 		var objectTypeStart = newKeywordPosition + "new".Length;
-		var objectType = Words.GetWordAfter(line, objectTypeStart);
-		var position = TextSearch.IndexOfWholeWord(line, objectType, objectTypeStart) + objectType.Length;
+		var objectType = IdentifierHelper.GetWordAfter(line, objectTypeStart);
+		var position = StringHelper.IndexOfCode(line, objectType, objectTypeStart) + objectType.Length;
 
 		if (position == -1 || position == line.Length - 1)
 		{
 			return;
 		}
 
-		var ch = CodeText.NextChar(line, position);
+		var ch = StringHelper.NextChar(line, position);
 
 		if (ch == '<')
 		{
 			var openAngleBracketPosition = line.IndexOf('<', position);
-			var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(line, openAngleBracketPosition);
+			var closeAngleBracketPosition = BracketHelper.FindClosingAngleBracket(line, openAngleBracketPosition);
 
 			if (closeAngleBracketPosition == -1 || closeAngleBracketPosition == line.Length - 1)
 			{
 				return;
 			}
 
-			if (CodeText.NextChar(line, closeAngleBracketPosition + 1) == '(') // start of argument list
+			if (StringHelper.NextChar(line, closeAngleBracketPosition + 1) == '(') // start of argument list
 			{
 				openParenthesisPosition = line.IndexOf('(', closeAngleBracketPosition + 1);
 			}
@@ -223,15 +223,15 @@ internal static class DeclarationAnalyzer
 
 		if (openParenthesisPosition > -1) // there is an argument list
 		{
-			closeParenthesisPosition = BracketMatcher.FindClosingBracket(line, openParenthesisPosition);
+			closeParenthesisPosition = BracketHelper.FindClosingBracket(line, openParenthesisPosition);
 
-			if (closeParenthesisPosition == -1 && CodeText.IndexOfCode(line.Substring(openParenthesisPosition + 1), "=>", 0, true) > -1)
+			if (closeParenthesisPosition == -1 && StringHelper.IndexOfCode(line.Substring(openParenthesisPosition + 1), "=>", 0, true) > -1)
 			{
 				hasLambda = true;
 				return;
 			}
 
-			var argumentText = BracketMatcher.GetContents(line, openParenthesisPosition, closeParenthesisPosition);
+			var argumentText = BracketHelper.GetContents(line, openParenthesisPosition, closeParenthesisPosition);
 
 			if (argumentText.Length == 0)
 			{
@@ -269,7 +269,7 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsDesignerCodeUnmodified(string code)
 	{
-		var lines = new List<string>(CodeText.GetLines(code));
+		var lines = new List<string>(StringHelper.SplitLines(code));
 
 		for (int J = 0; J < lines.Count; J++)
 		{
@@ -281,12 +281,12 @@ internal static class DeclarationAnalyzer
 				{
 					if (App.SourceIsVB)
 					{
-						if (TextSearch.StartsWithText(line, "#Const"))
+						if (StringHelper.StartsWith(line, "#Const"))
 						{
 							return false;
 						}
 					}
-					else if (TextSearch.StartsWithText(line, "#define"))
+					else if (StringHelper.StartsWith(line, "#define"))
 					{
 						return false;
 					}
@@ -295,7 +295,7 @@ internal static class DeclarationAnalyzer
 				{
 					return false;
 				}
-				else if (!TextSearch.StartsWithText(line, Comments.CommentMarker))
+				else if (!StringHelper.StartsWith(line, Comments.CommentMarker))
 				{
 					if (HasAccessModifier(line))
 					{
@@ -305,7 +305,7 @@ internal static class DeclarationAnalyzer
 					{
 						return true;
 					}
-					else if (TextSearch.StartsWithText(line, "var "))
+					else if (StringHelper.StartsWith(line, "var "))
 					{
 						return true;
 					}
@@ -314,24 +314,24 @@ internal static class DeclarationAnalyzer
 
 					var type = GetDeclarationType(line, BlockScanner.IsBlockStart(line, lines, J), "", out _);
 
-					if (type == DeclarationType.FieldDeclaration)
+					if (type == StatementType.FieldDeclaration)
 					{
-						if (CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1)
+						if (StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1)
 						{
 							return false;
 						}
 
-						if (CodeText.IndexOfWord(line, CSharpKeywords.Readonly, 0, true) > -1 && CodeText.IndexOfWord(line, CSharpKeywords.Const + " " + CSharpKeywords.Readonly, 0, true) == -1)
+						if (StringHelper.IndexOfWord(line, CSharpKeywords.ReadOnly, 0, true) > -1 && StringHelper.IndexOfWord(line, CSharpKeywords.Const + " " + CSharpKeywords.ReadOnly, 0, true) == -1)
 						{
 							return false;
 						}
 
-						if (CodeText.IndexOfWord(line, "volatile", 0, true) > -1)
+						if (StringHelper.IndexOfWord(line, "volatile", 0, true) > -1)
 						{
 							return false;
 						}
 					}
-					else if (type != DeclarationType.Other)
+					else if (type != StatementType.Other)
 					{
 						return false;
 					}
@@ -347,7 +347,7 @@ internal static class DeclarationAnalyzer
 		var profileCode = Profiler.IsEnabled;
 		var startTime = Environment.TickCount;
 
-		var sourceLines = new List<string>(CodeText.GetLines(source));
+		var sourceLines = new List<string>(StringHelper.SplitLines(source));
 
 		TypeScope.Current.Reset(true, outputFileName);
 
@@ -404,7 +404,7 @@ internal static class DeclarationAnalyzer
 						line = line.TrimEnd(';', ' ');
 					}
 
-					if ((line.Trim().Length == 0) || CodeText.StartsWithAt(line, 0, Comments.IgnoredLineMarker, true, true))
+					if ((line.Trim().Length == 0) || StringHelper.StartsWithAt(line, 0, Comments.IgnoredLineMarker, true, true))
 					{
 						continue;
 					}
@@ -431,7 +431,7 @@ internal static class DeclarationAnalyzer
 						}
 					}
 
-					if (TextSearch.StartsWithChar(trimmedLine, '[')) // attribute
+					if (StringHelper.StartsWith(trimmedLine, '[')) // attribute
 					{
 						LinePreprocessor.RemoveAttributes(ref line);
 						trimmedLine = line.Trim();
@@ -441,10 +441,10 @@ internal static class DeclarationAnalyzer
 							continue; // no more useful information is located on this line
 						}
 					}
-					else if (TextSearch.StartsWithChar(trimmedLine, '#'))
+					else if (StringHelper.StartsWith(trimmedLine, '#'))
 					{
-						if ((App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#If")) ||
-							(!App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#if")))
+						if ((App.SourceIsVB && StringHelper.StartsWith(trimmedLine, "#If")) ||
+							(!App.SourceIsVB && StringHelper.StartsWith(trimmedLine, "#if")))
 						{
 							if (TypeNames.IsTypeDeclarationAhead(sourceLines, I + 1))
 							{
@@ -455,16 +455,16 @@ internal static class DeclarationAnalyzer
 								conditionalTypeScopes.Push(null);
 							}
 						}
-						else if ((App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#Else")) ||
-							(!App.SourceIsVB && (TextSearch.StartsWithText(trimmedLine, "#else") || TextSearch.StartsWithText(trimmedLine, "#elif"))))
+						else if ((App.SourceIsVB && StringHelper.StartsWith(trimmedLine, "#Else")) ||
+							(!App.SourceIsVB && (StringHelper.StartsWith(trimmedLine, "#else") || StringHelper.StartsWith(trimmedLine, "#elif"))))
 						{
 							if ((conditionalTypeScopes.Count > 0) && (conditionalTypeScopes.Peek() != null))
 							{
 								TypeScope.RestoreTypes(conditionalTypeScopes);
 							}
 						}
-						else if ((App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#End If")) ||
-							(!App.SourceIsVB && TextSearch.StartsWithText(trimmedLine, "#endif")))
+						else if ((App.SourceIsVB && StringHelper.StartsWith(trimmedLine, "#End If")) ||
+							(!App.SourceIsVB && StringHelper.StartsWith(trimmedLine, "#endif")))
 						{
 							if (conditionalTypeScopes.Count > 0)
 							{
@@ -489,7 +489,7 @@ internal static class DeclarationAnalyzer
 						continue;
 					}
 
-					if (TextSearch.StartsWithChar(trimmedLine, '}'))
+					if (StringHelper.StartsWith(trimmedLine, '}'))
 					{
 						if (isEnumType)
 						{
@@ -574,7 +574,7 @@ internal static class DeclarationAnalyzer
 						{
 							LinePreprocessor.RemoveEnumAttributes(ref line, out _);
 
-							var pairs = CodeText.Split(line.TrimEnd(',', ' '), ',', false);
+							var pairs = StringHelper.Split(line.TrimEnd(',', ' '), ',', false);
 
 							foreach (var pair in pairs)
 							{
@@ -582,7 +582,7 @@ internal static class DeclarationAnalyzer
 
 								if (assignmentStatement.Length > 0)
 								{
-									if (TextSearch.StartsWithChar(assignmentStatement, '['))
+									if (StringHelper.StartsWith(assignmentStatement, '['))
 									{
 										AttributeParser.ExtractAttribute(ref assignmentStatement, out _, out _, out _, out _);
 									}
@@ -640,12 +640,12 @@ internal static class DeclarationAnalyzer
 						{
 							var typeOfDeclaration = GetDeclarationType(line, BlockScanner.IsBlockStart(line, sourceLines, I), "", out _);
 
-							if (typeOfDeclaration == DeclarationType.MethodHeader)
+							if (typeOfDeclaration == StatementType.MethodHeader)
 							{
 								BlockScanner.MarkMethodBody(sourceLines, I);
 							}
 
-							if ((typeOfDeclaration == DeclarationType.Other) || (typeOfDeclaration == DeclarationType.AutomaticProperty) || (typeOfDeclaration == DeclarationType.MethodHeader))
+							if ((typeOfDeclaration == StatementType.Other) || (typeOfDeclaration == StatementType.AutomaticProperty) || (typeOfDeclaration == StatementType.MethodHeader))
 							{
 								isMethod = true;
 
@@ -666,33 +666,33 @@ internal static class DeclarationAnalyzer
 					}
 
 					var isBlockStart = false;
-					DeclarationType type;
+					StatementType type;
 
 					if (isInMethodBody)
 					{
-						type = DeclarationType.Other;
+						type = StatementType.Other;
 					}
 					else if (isMethod)
 					{
-						type = DeclarationType.MethodHeader;
+						type = StatementType.MethodHeader;
 					}
 					else if (isEvent)
 					{
-						type = DeclarationType.EventDeclaration;
+						type = StatementType.EventDeclaration;
 					}
 					else
 					{
 						isBlockStart = BlockScanner.IsBlockStart(line, sourceLines, I);
 
-						if (isBlockStart && TextSearch.EndsWithText(line, "=>"))
+						if (isBlockStart && StringHelper.EndsWith(line, "=>"))
 						{
 							if (IsEventDeclaration(line))
 							{
-								type = DeclarationType.EventDeclaration;
+								type = StatementType.EventDeclaration;
 							}
 							else
 							{
-								type = DeclarationType.FieldDeclaration;
+								type = StatementType.FieldDeclaration;
 							}
 
 							isInMethodBody = true;
@@ -702,23 +702,23 @@ internal static class DeclarationAnalyzer
 						{
 							type = GetDeclarationType(line, isBlockStart, TypeScope.Current.GetTypeName(), out _);
 
-							if (type == DeclarationType.AutomaticProperty)
+							if (type == StatementType.AutomaticProperty)
 							{
-								line = CodeText.ReplaceWord(line, "readonly ", "", false, true);
+								line = StringHelper.ReplaceWord(line, "readonly ", "", false, true);
 							}
 						}
 					}
 
 					switch (type)
 					{
-						case DeclarationType.AutomaticProperty:
+						case StatementType.AutomaticProperty:
 							if (scanType == ScanType.Members)
 							{
-								UserTypeRegistry.Current.AddMember(line, sourceLines, I, DeclarationType.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
+								UserTypeRegistry.Current.AddMember(line, sourceLines, I, StatementType.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
 							}
 							break;
 
-						case DeclarationType.DelegateDeclaration:
+						case StatementType.DelegateDeclaration:
 							{
 								var associatedDelegateType = GetDelegateName(line);
 
@@ -736,15 +736,15 @@ internal static class DeclarationAnalyzer
 								break;
 							}
 
-						case DeclarationType.AbstractMethodHeader:
-						case DeclarationType.MethodHeader:
-							if (CodeText.StartsWithAt(line, 0, '~', true))
+						case StatementType.AbstractMethodHeader:
+						case StatementType.MethodHeader:
+							if (StringHelper.StartsWithAt(line, 0, '~', true))
 							{
 								isInMethodBody = true;
 							}
 							else if (HasSecondParameterList(line) || IsConstMember(line))
 							{
-								if (type == DeclarationType.MethodHeader)
+								if (type == StatementType.MethodHeader)
 								{
 									if (isBlockStart)
 									{
@@ -760,7 +760,7 @@ internal static class DeclarationAnalyzer
 							{
 								TypeScope.Current.BeginFunction(line);
 
-								if ((type == DeclarationType.MethodHeader) && (!isInterfaceType))
+								if ((type == StatementType.MethodHeader) && (!isInterfaceType))
 								{
 									isInMethodBody = true;
 									methodBodyDepth = 0;
@@ -776,7 +776,7 @@ internal static class DeclarationAnalyzer
 										{
 											var closeSquareBracket = line.LastIndexOf(']');
 
-											if (closeSquareBracket > -1 && BracketMatcher.FindOpeningBracket(line, closeSquareBracket) > -1)
+											if (closeSquareBracket > -1 && BracketHelper.FindOpeningBracket(line, closeSquareBracket) > -1)
 											{
 												if (App.SourceIsJava || App.SourceIsPython)
 												{
@@ -794,7 +794,7 @@ internal static class DeclarationAnalyzer
 										}
 									}
 
-									if (CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1 && name != TypeScope.Current.GetTypeName())
+									if (StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1 && name != TypeScope.Current.GetTypeName())
 									{
 										var currentType = UserTypeRegistry.Current.CurrentType;
 
@@ -803,7 +803,7 @@ internal static class DeclarationAnalyzer
 											var returnType = GetReturnType(line);
 											CountParameters(line, false, out var parameterCount, out var requiredParameterCount);
 
-											currentType.AddFunction(name, (returnType.Length > 0), parameterCount, requiredParameterCount, TextSearch.EndsWithChar(returnType, ']'), CodeOrigin.UserCode, IsPrivate(line), TypeScope.Current.IsStaticType);
+											currentType.AddFunction(name, (returnType.Length > 0), parameterCount, requiredParameterCount, StringHelper.EndsWith(returnType, ']'), CodeOrigin.UserCode, IsPrivate(line), TypeScope.Current.IsStaticType);
 										}
 									}
 								}
@@ -811,7 +811,7 @@ internal static class DeclarationAnalyzer
 								{
 									trimmedLine = line.Trim();
 
-									if ((type == DeclarationType.MethodHeader) && TextSearch.EndsWithText(trimmedLine, "InitializeComponent()") && CodeText.IndexOfWord(trimmedLine, CSharpKeywords.Void, 0, true) > -1)
+									if ((type == StatementType.MethodHeader) && StringHelper.EndsWith(trimmedLine, "InitializeComponent()") && StringHelper.IndexOfWord(trimmedLine, CSharpKeywords.Void, 0, true) > -1)
 									{
 										isInInitializeComponent = true;
 									}
@@ -830,7 +830,7 @@ internal static class DeclarationAnalyzer
 							}
 							break;
 
-						case DeclarationType.ClassHeader:
+						case StatementType.ClassHeader:
 							{
 								var currentType = GetClassName(line);
 								GetTypeParameters(line, out var templateTypeNames, out var templateConstraints);
@@ -901,9 +901,9 @@ internal static class DeclarationAnalyzer
 
 										var type2 = UserTypeRegistry.Current.CurrentType;
 
-										var isPartial = CodeText.IndexOfWord(line, "partial ", 0, true) > -1;
+										var isPartial = StringHelper.IndexOfWord(line, "partial ", 0, true) > -1;
 
-										var isStatic = CodeText.IndexOfWord(line, CSharpKeywords.Static + " ", 0, true) > -1;
+										var isStatic = StringHelper.IndexOfWord(line, CSharpKeywords.Static + " ", 0, true) > -1;
 
 										var modifier = GetAccessModifier(line);
 
@@ -990,20 +990,20 @@ internal static class DeclarationAnalyzer
 											}
 										}
 									}
-									else if ((scanType == ScanType.Members) && !(CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1))
+									else if ((scanType == ScanType.Members) && !(StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1))
 									{
-										UserTypeRegistry.Current.AddVariable(Keywords.This, true, currentType, currentType, false, false, "", "", false, false, false);
+										UserTypeRegistry.Current.AddVariable(CSharpKeywords.This, true, currentType, currentType, false, false, "", "", false, false, false);
 
 										if (baseClass.Length > 0)
 										{
-											UserTypeRegistry.Current.AddVariable(Keywords.Base, true, currentType, baseClass, false, false, "", "", false, false, false);
+											UserTypeRegistry.Current.AddVariable(CSharpKeywords.Base, true, currentType, baseClass, false, false, "", "", false, false, false);
 										}
 									}
 								}
 								break;
 							}
 
-						case DeclarationType.StructureHeader:
+						case StatementType.StructureHeader:
 							{
 								var structName = GetStructName(line);
 
@@ -1026,8 +1026,8 @@ internal static class DeclarationAnalyzer
 
 										if (structType == null)
 										{
-											var isPartial = CodeText.IndexOfWord(line, "partial ", 0, true) > -1;
-											var isStatic = CodeText.IndexOfWord(line, CSharpKeywords.Static + " ", 0, true) > -1;
+											var isPartial = StringHelper.IndexOfWord(line, "partial ", 0, true) > -1;
+											var isStatic = StringHelper.IndexOfWord(line, CSharpKeywords.Static + " ", 0, true) > -1;
 
 											structType = new UserTypeData(structName, declaredNamespaceAndType, TypeOrNamespaceType.DotNetStructType, isPartial, GetAccessModifier(line), isStatic, GetTypeParameterList(line));
 
@@ -1059,7 +1059,7 @@ internal static class DeclarationAnalyzer
 
 									if (scanType == ScanType.Members)
 									{
-										UserTypeRegistry.Current.AddVariable(Keywords.This, false, structName, structName, false, false, "", "", false, false, false);
+										UserTypeRegistry.Current.AddVariable(CSharpKeywords.This, false, structName, structName, false, false, "", "", false, false, false);
 									}
 									else if (scanType == ScanType.BaseClasses)
 									{
@@ -1077,7 +1077,7 @@ internal static class DeclarationAnalyzer
 								break;
 							}
 
-						case DeclarationType.InterfaceHeader:
+						case StatementType.InterfaceHeader:
 							{
 								isInterfaceType = true;
 
@@ -1157,7 +1157,7 @@ internal static class DeclarationAnalyzer
 								break;
 							}
 
-						case DeclarationType.RecordHeader:
+						case StatementType.RecordHeader:
 							if (isBlockStart)
 							{
 								BlockScanner.SkipBlock(ref line, sourceLines, I);
@@ -1168,7 +1168,7 @@ internal static class DeclarationAnalyzer
 							}
 							break;
 
-						case DeclarationType.EnumHeader:
+						case StatementType.EnumHeader:
 							{
 								isEnumType = true;
 								enumTypeName = GetEnumName(line);
@@ -1215,9 +1215,9 @@ internal static class DeclarationAnalyzer
 								break;
 							}
 
-						case DeclarationType.EventDeclaration:
-						case DeclarationType.CustomEventHeader:
-							if (type == DeclarationType.CustomEventHeader)
+						case StatementType.EventDeclaration:
+						case StatementType.CustomEventHeader:
+							if (type == StatementType.CustomEventHeader)
 							{
 								isInMethodBody = true;
 								methodBodyDepth = 0;
@@ -1235,12 +1235,12 @@ internal static class DeclarationAnalyzer
 								{
 									var modifier = GetAccessModifier(line);
 
-									UserTypeRegistry.Current.AddEvent(line, eventName, eventType, TypeScope.Current.CurrentNamespace, CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1, modifier == CSharpKeywords.Private || modifier.Length == 0, modifier == CSharpKeywords.Protected);
+									UserTypeRegistry.Current.AddEvent(line, eventName, eventType, TypeScope.Current.CurrentNamespace, StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1, modifier == CSharpKeywords.Private || modifier.Length == 0, modifier == CSharpKeywords.Protected);
 								}
 							}
 							break;
 
-						case DeclarationType.FieldDeclaration:
+						case StatementType.FieldDeclaration:
 							if (scanType == ScanType.Members)
 							{
 								ArrayBounds.RemoveBounds(ref line); // possible array bounds ()
@@ -1249,11 +1249,11 @@ internal static class DeclarationAnalyzer
 							}
 							break;
 
-						case DeclarationType.UsingDirective:
+						case StatementType.UsingDirective:
 							UsingDirectives.Process(ref line, delegateSignatures, aliasVariables, out _, out _, out _);
 							break;
 
-						case DeclarationType.NamespaceStatement:
+						case StatementType.NamespaceStatement:
 							{
 								var namespaceName = GetNamespaceName(line);
 								TypeScope.Current.OpenNamespace(namespaceName);
@@ -1261,7 +1261,7 @@ internal static class DeclarationAnalyzer
 								break;
 							}
 
-						case DeclarationType.Other:
+						case StatementType.Other:
 							if (scanType == ScanType.Members)
 							{
 								if (isInInitializeComponent && EventHandlers.IsHandlerStatement(line, HandlerStatementType.AddHandlerStatement, true, null))
@@ -1288,47 +1288,47 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsUnsupportedIsPattern(string pattern)
 	{
-		if (TextSearch.StartsWithChar(pattern, '{'))
+		if (StringHelper.StartsWith(pattern, '{'))
 		{
-			FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+			FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
 			return true;
 		}
 
-		if (TextSearch.StartsWithChar(pattern, '['))
+		if (StringHelper.StartsWith(pattern, '['))
 		{
-			FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+			FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
 			return true;
 		}
 
-		if (TextSearch.StartsWithChar(pattern, '('))
+		if (StringHelper.StartsWith(pattern, '('))
 		{
-			var closeParenthesisPosition = BracketMatcher.FindClosingBracket(pattern, 0);
+			var closeParenthesisPosition = BracketHelper.FindClosingBracket(pattern, 0);
 
 			if (closeParenthesisPosition > -1)
 			{
-				var paren = BracketMatcher.GetContents(pattern, 0, closeParenthesisPosition);
+				var paren = BracketHelper.GetContents(pattern, 0, closeParenthesisPosition);
 
 				if (paren.Length > 0)
 				{
-					if (CodeText.Split(paren, ',', false).Length > 1)
+					if (StringHelper.Split(paren, ',', false).Length > 1)
 					{
-						FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+						FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
 						return true;
 					}
 
 					if (App.SourceIsVB || App.SourceIsPython)
 					{
-						if (CodeText.IndexOfWord(paren, "@and", 0, true) > -1 || CodeText.IndexOfWord(paren, "@or", 0, true) > -1)
+						if (StringHelper.IndexOfWord(paren, "@and", 0, true) > -1 || StringHelper.IndexOfWord(paren, "@or", 0, true) > -1)
 						{
-							FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+							FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
 							return true;
 						}
 					}
 					else
 					{
-						if (CodeText.IndexOfWord(paren, "and", 0, true) > -1 || CodeText.IndexOfWord(paren, "or", 0, true) > -1)
+						if (StringHelper.IndexOfWord(paren, "and", 0, true) > -1 || StringHelper.IndexOfWord(paren, "or", 0, true) > -1)
 						{
-							FeatureTracker.Record(LanguageFeature.IsOperatorUnsupportedPattern);
+							FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
 							return true;
 						}
 					}
@@ -1343,18 +1343,18 @@ internal static class DeclarationAnalyzer
 	{
 		isDeclarationPattern = false;
 		isTuplePattern = false;
-		var f = TextSearch.IndexOfWholeWord(line, CSharpKeywords.Case, 0);
+		var f = StringHelper.IndexOfCode(line, CSharpKeywords.Case, 0);
 		var test = line.Substring(f + CSharpKeywords.Case.Length).TrimStart(Array.Empty<char>()).TrimEnd(':', ' ');
 
-		if (TextSearch.StartsWithChar(test, '('))
+		if (StringHelper.StartsWith(test, '('))
 		{
-			var closeParenthesisPosition = BracketMatcher.FindClosingBracket(test, 0);
+			var closeParenthesisPosition = BracketHelper.FindClosingBracket(test, 0);
 
 			if (closeParenthesisPosition > -1)
 			{
-				var parenString = BracketMatcher.GetContents(test, 0, closeParenthesisPosition);
+				var parenString = BracketHelper.GetContents(test, 0, closeParenthesisPosition);
 
-				if ((parenString.Length > 0) && (CodeText.Split(parenString, ',', false).Length > 1))
+				if ((parenString.Length > 0) && (StringHelper.Split(parenString, ',', false).Length > 1))
 				{
 					isTuplePattern = true;
 					return;
@@ -1373,7 +1373,7 @@ internal static class DeclarationAnalyzer
 			when = "when";
 		}
 
-		var p2 = CodeText.IndexOfWord(test, when, 0, true);
+		var p2 = StringHelper.IndexOfWord(test, when, 0, true);
 
 		if (p2 > -1 && (test.Substring(p2 + when.Length).TrimStart(Array.Empty<char>()).TrimEnd(':', ' ').Length > 0))
 		{
@@ -1382,7 +1382,7 @@ internal static class DeclarationAnalyzer
 
 		if (test.IndexOf(' ') > -1 && TypeNames.IsDeclaration(test + ";", out _))
 		{
-			var name = TypeNames.GetTypeName(test, -1, ParseOptions.None);
+			var name = TypeNames.GetTypeName(test, -1, ExpressionOptions.None);
 
 			if (name.Length > 0 && (test.Substring(name.Length).TrimStart(Array.Empty<char>()).Length > 0))
 			{
@@ -1404,43 +1404,43 @@ internal static class DeclarationAnalyzer
 			op = "-=";
 		}
 
-		if (CodeText.IndexOfCode(line, op, 0, true) == -1)
+		if (StringHelper.IndexOfCode(line, op, 0, true) == -1)
 		{
 			return false;
 		}
 
-		var singleHandler = CodeText.IndexOfCode(line, op + " " + Keywords.New, 0, true);
+		var singleHandler = StringHelper.IndexOfCode(line, op + " " + CSharpKeywords.New, 0, true);
 
 		if (singleHandler == -1)
 		{
-			singleHandler = CodeText.IndexOfCode(line, op + Keywords.New, 0, true);
+			singleHandler = StringHelper.IndexOfCode(line, op + CSharpKeywords.New, 0, true);
 		}
 
 		if (singleHandler == -1)
 		{
-			singleHandler = CodeText.IndexOfCode(line, op + " (" + Keywords.New, 0, true);
+			singleHandler = StringHelper.IndexOfCode(line, op + " (" + CSharpKeywords.New, 0, true);
 		}
 
 		if (singleHandler == -1)
 		{
-			singleHandler = CodeText.IndexOfCode(line, op + "(" + Keywords.New, 0, true);
+			singleHandler = StringHelper.IndexOfCode(line, op + "(" + CSharpKeywords.New, 0, true);
 		}
 
 		if (singleHandler > -1) // there is a single handler
 		{
-			var positionOfNew = CodeText.IndexOfWord(line, Keywords.New, singleHandler, true);
+			var positionOfNew = StringHelper.IndexOfWord(line, CSharpKeywords.New, singleHandler, true);
 			var p = line.IndexOf('(', positionOfNew);
 
 			if (p > -1) // there is a parameter list
 			{
-				var closeParenthesisPosition = BracketMatcher.FindClosingBracket(line, p);
+				var closeParenthesisPosition = BracketHelper.FindClosingBracket(line, p);
 
 				if (closeParenthesisPosition == -1)
 				{
 					return true;
 				}
 
-				var parenthesisContents = BracketMatcher.GetContents(line, p, closeParenthesisPosition);
+				var parenthesisContents = BracketHelper.GetContents(line, p, closeParenthesisPosition);
 
 				if (parenthesisContents.Length > 0)
 				{
@@ -1448,19 +1448,19 @@ internal static class DeclarationAnalyzer
 
 					TypeNameMangler.ParseQualifiedName(stringToTheLeftOfOperator, out _, out _, out _, false, false);
 
-					if (isLenient && (CodeText.Split(parenthesisContents, ',', false).Length == 1))
+					if (isLenient && (StringHelper.Split(parenthesisContents, ',', false).Length == 1))
 					{
 						return true;
 					}
 
 					var p4 = positionOfNew + CSharpKeywords.New.Length;
-					var e = Words.GetWordAfter(line, p4);
-					var position = TextSearch.IndexOfWholeWord(line, e, p4) + e.Length;
+					var e = IdentifierHelper.GetWordAfter(line, p4);
+					var position = StringHelper.IndexOfCode(line, e, p4) + e.Length;
 
-					if (CodeText.NextChar(line, position) == '<')
+					if (StringHelper.NextChar(line, position) == '<')
 					{
 						var openAngleBracketPosition = line.IndexOf('<', position);
-						var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(line, openAngleBracketPosition);
+						var closeAngleBracketPosition = BracketHelper.FindClosingAngleBracket(line, openAngleBracketPosition);
 
 						if (closeAngleBracketPosition == -1)
 						{
@@ -1474,16 +1474,16 @@ internal static class DeclarationAnalyzer
 							return true;
 						}
 
-						var f2 = Words.GetWordBefore(stringToTheLeftOfOperator, -1);
+						var f2 = IdentifierHelper.GetWordBefore(stringToTheLeftOfOperator, -1);
 
-						if (TextSearch.EndsWithText(parenthesisContents, f2))
+						if (StringHelper.EndsWith(parenthesisContents, f2))
 						{
 							return true;
 						}
 
-						if (TextSearch.EndsWithText(f2, "ed") && f2.Length > 2 &&
-							(TextSearch.EndsWithText(parenthesisContents, f2.Substring(0, f2.Length - 2)) ||
-							TextSearch.EndsWithText(parenthesisContents, f2.Substring(0, f2.Length - 1))))
+						if (StringHelper.EndsWith(f2, "ed") && f2.Length > 2 &&
+							(StringHelper.EndsWith(parenthesisContents, f2.Substring(0, f2.Length - 2)) ||
+							StringHelper.EndsWith(parenthesisContents, f2.Substring(0, f2.Length - 1))))
 						{
 							return true;
 						}
@@ -1493,9 +1493,9 @@ internal static class DeclarationAnalyzer
 		}
 		else
 		{
-			singleHandler = CodeText.IndexOfCode(line, op, 0, true);
+			singleHandler = StringHelper.IndexOfCode(line, op, 0, true);
 
-			if (singleHandler > -1 && (singleHandler + op.Length < line.Length) && !BracketMatcher.IsInsideBrackets(line, singleHandler, BracketKind.Round))
+			if (singleHandler > -1 && (singleHandler + op.Length < line.Length) && !BracketHelper.IsInsideBrackets(line, singleHandler, BracketKind.Round))
 			{
 				if (line.IndexOf('=') < singleHandler + 1)
 				{
@@ -1504,12 +1504,12 @@ internal static class DeclarationAnalyzer
 
 				var stringToTheRightOfOperator = line.Substring(singleHandler + op.Length).Trim();
 
-				if (isLenient && Words.IsIdentifier(stringToTheRightOfOperator))
+				if (isLenient && IdentifierHelper.IsIdentifier(stringToTheRightOfOperator))
 				{
 					return true;
 				}
 
-				var nameToEOL = Words.GetWordAfter(stringToTheRightOfOperator, 0);
+				var nameToEOL = IdentifierHelper.GetWordAfter(stringToTheRightOfOperator, 0);
 
 				if (nameToEOL.Length > 0 && nameToEOL == stringToTheRightOfOperator.TrimEnd(';', ' ', ')') &&
 					UserTypeRegistry.Current.IsUserMethod(nameToEOL) && !IsDelegateVariable(nameToEOL))
@@ -1524,43 +1524,43 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsDeconstruction(string line)
 	{
-		if (CodeText.StartsWithAt(line, 0, '(', true))
+		if (StringHelper.StartsWithAt(line, 0, '(', true))
 		{
 			var leftParen = line.IndexOf('(');
-			var rightParen = BracketMatcher.FindClosingBracket(line, leftParen);
+			var rightParen = BracketHelper.FindClosingBracket(line, leftParen);
 
 			if ((rightParen > -1) && (rightParen + 1 < line.Length) &&
-				CodeText.NextChar(line, rightParen + 1) == '=' &&
-				!CodeText.StartsWithAt(line, rightParen + 1, "=>", true, true))
+				StringHelper.NextChar(line, rightParen + 1) == '=' &&
+				!StringHelper.StartsWithAt(line, rightParen + 1, "=>", true, true))
 			{
-				var content = BracketMatcher.GetContents(line, leftParen, rightParen);
+				var content = BracketHelper.GetContents(line, leftParen, rightParen);
 
 				if (content.Length > 0)
 				{
-					if (CodeText.Split(content, ',', false)[0].Trim().Contains(" "))
+					if (StringHelper.Split(content, ',', false)[0].Trim().Contains(" "))
 					{
-						FeatureTracker.Record(LanguageFeature.DeconstructionDeclarations);
+						FeatureTracker.Record(ControlFlags.DeconstructionDeclarations);
 					}
 					else
 					{
-						FeatureTracker.Record(LanguageFeature.DeconstructionAssignments);
+						FeatureTracker.Record(ControlFlags.DeconstructionAssignments);
 					}
 
 					return true;
 				}
 			}
 		}
-		else if (CodeText.StartsWithAt(line, 0, "var", true, true) &&
-			(CodeText.NextChar(line.TrimStart(Array.Empty<char>()), "var".Length) == '('))
+		else if (StringHelper.StartsWithAt(line, 0, "var", true, true) &&
+			(StringHelper.NextChar(line.TrimStart(Array.Empty<char>()), "var".Length) == '('))
 		{
 			var leftParen = line.IndexOf('(');
-			var rightParen = BracketMatcher.FindClosingBracket(line, leftParen);
+			var rightParen = BracketHelper.FindClosingBracket(line, leftParen);
 
 			if ((rightParen > -1) && (rightParen + 1 < line.Length) &&
-				CodeText.NextChar(line, rightParen + 1) == '=' &&
-				!CodeText.StartsWithAt(line, rightParen + 1, "=>", true, true))
+				StringHelper.NextChar(line, rightParen + 1) == '=' &&
+				!StringHelper.StartsWithAt(line, rightParen + 1, "=>", true, true))
 			{
-				FeatureTracker.Record(LanguageFeature.DeconstructionDeclarations);
+				FeatureTracker.Record(ControlFlags.DeconstructionDeclarations);
 				return true;
 			}
 		}
@@ -1592,7 +1592,7 @@ internal static class DeclarationAnalyzer
 			return;
 		}
 
-		if (TextSearch.StartsWithChar(trimmedLine, '}'))
+		if (StringHelper.StartsWith(trimmedLine, '}'))
 		{
 			if (trimmedLine.Length == 1)
 			{
@@ -1605,7 +1605,7 @@ internal static class DeclarationAnalyzer
 				var index = trimmedLine.IndexOf('}');
 				var remainder = trimmedLine.Substring(index + 1).TrimStart(Array.Empty<char>());
 
-				if (!CodeText.StartsWithAt(remainder, 0, "while", false, true))
+				if (!StringHelper.StartsWithAt(remainder, 0, "while", false, true))
 				{
 					isCloseBrace = true;
 					return;
@@ -1673,7 +1673,7 @@ internal static class DeclarationAnalyzer
 		}
 	}
 
-	public static DeclarationType GetDeclarationType(string line, bool isBlockStart, string currentTypeName, out bool hasTupleType)
+	public static StatementType GetDeclarationType(string line, bool isBlockStart, string currentTypeName, out bool hasTupleType)
 	{
 		hasTupleType = false;
 		SyntaxHelper.NormalizeSpacing(ref line);
@@ -1685,151 +1685,151 @@ internal static class DeclarationAnalyzer
 
 		if (IsRecordHeader(line, isBlockStart))
 		{
-			return DeclarationType.RecordHeader;
+			return StatementType.RecordHeader;
 		}
 
 		if (isBlockStart)
 		{
 			if (IsClassHeader(line))
 			{
-				return DeclarationType.ClassHeader;
+				return StatementType.ClassHeader;
 			}
 
 			if (IsStructHeader(line))
 			{
-				return DeclarationType.StructureHeader;
+				return StatementType.StructureHeader;
 			}
 
 			if (IsInterfaceHeader(line))
 			{
-				return DeclarationType.InterfaceHeader;
+				return StatementType.InterfaceHeader;
 			}
 
 			if (IsEventDeclaration(line))
 			{
-				return DeclarationType.CustomEventHeader;
+				return StatementType.CustomEventHeader;
 			}
 
 			if (IsEnumHeader(line))
 			{
-				return DeclarationType.EnumHeader;
+				return StatementType.EnumHeader;
 			}
 
-			if (CodeText.StartsWithAt(line, 0, CSharpKeywords.Namespace + " ", true, true))
+			if (StringHelper.StartsWithAt(line, 0, CSharpKeywords.Namespace + " ", true, true))
 			{
-				return DeclarationType.NamespaceStatement;
+				return StatementType.NamespaceStatement;
 			}
 
 			if (IsMethodHeader(line, currentTypeName))
 			{
-				return DeclarationType.MethodHeader;
+				return StatementType.MethodHeader;
 			}
 		}
 		else
 		{
 			if (IsEventDeclaration(line))
 			{
-				return DeclarationType.EventDeclaration;
+				return StatementType.EventDeclaration;
 			}
 
 			if (IsAbstractMethod(line))
 			{
-				return DeclarationType.AbstractMethodHeader;
+				return StatementType.AbstractMethodHeader;
 			}
 
 			if (IsPartialMethod(line))
 			{
-				return DeclarationType.PartialMethodDefinition;
+				return StatementType.PartialMethodDefinition;
 			}
 
 			if (IsAutomaticProperty(line))
 			{
-				return DeclarationType.AutomaticProperty;
+				return StatementType.AutomaticProperty;
 			}
 
 			if (IsExternDeclaration(line))
 			{
-				return DeclarationType.APIDeclaration;
+				return StatementType.APIDeclaration;
 			}
 
 			if (IsDelegateDeclaration(line))
 			{
-				return DeclarationType.DelegateDeclaration;
+				return StatementType.DelegateDeclaration;
 			}
 
-			if (CodeText.StartsWithAt(line, 0, "using ", true, true) && !CodeText.StartsWithAt(TextSearch.RemoveWhitespace(line), 0, "using(", true, true))
+			if (StringHelper.StartsWithAt(line, 0, "using ", true, true) && !StringHelper.StartsWithAt(StringHelper.RemoveWhitespace(line), 0, "using(", true, true))
 			{
-				return DeclarationType.UsingDirective;
+				return StatementType.UsingDirective;
 			}
 
 			line = line.Trim().TrimEnd(';', ' ');
-			var index = CodeText.IndexOfCode(line, '=', 0);
+			var index = StringHelper.IndexOfCode(line, '=', 0);
 
 			string word;
 			int position = -1;
 
 			if (index > -1)
 			{
-				word = Words.GetQualifiedWordBefore(line, index - 1);
+				word = IdentifierHelper.GetQualifiedWordBefore(line, index - 1);
 
 				if (word == line.Substring(0, index).Trim())
 				{
-					return DeclarationType.Other;
+					return StatementType.Other;
 				}
 
 				if (word.Length > 0)
 				{
-					position = TextSearch.LastIndexOfWholeWord(line, word, index - 1);
+					position = StringHelper.LastIndexOfWholeWord(line, word, index - 1);
 				}
 			}
 			else
 			{
-				word = Words.GetQualifiedWordBefore(line, -1);
+				word = IdentifierHelper.GetQualifiedWordBefore(line, -1);
 
 				if (word.Length > 0)
 				{
-					position = TextSearch.LastIndexOfWholeWord(line, word);
+					position = StringHelper.LastIndexOfWholeWord(line, word);
 				}
 			}
 
-			var parenthesisPosition = CodeText.IndexOfCode(line, '(', 0);
+			var parenthesisPosition = StringHelper.IndexOfCode(line, '(', 0);
 
 			if (parenthesisPosition == -1)
 			{
-				if (Words.GetQualifiedWordBefore(line, -1) == line)
+				if (IdentifierHelper.GetQualifiedWordBefore(line, -1) == line)
 				{
-					return DeclarationType.Other;
+					return StatementType.Other;
 				}
 				else
 				{
-					return DeclarationType.FieldDeclaration;
+					return StatementType.FieldDeclaration;
 				}
 			}
 
 			if (position > 0)
 			{
-				var characterLeftOfWord = CodeText.PreviousChar(line, position - 1);
+				var characterLeftOfWord = StringHelper.PreviousChar(line, position - 1);
 
 				if (characterLeftOfWord == ')')
 				{
 					hasTupleType = true;
 
-					return DeclarationType.FieldDeclaration;
+					return StatementType.FieldDeclaration;
 				}
 				else if (characterLeftOfWord == ']')
 				{
 					var squareBracket = line.LastIndexOf(']', position - 1);
-					var indexOfOpenSquareBracket = BracketMatcher.FindOpeningSquareBracket(line, squareBracket);
+					var indexOfOpenSquareBracket = BracketHelper.FindOpeningBracket(line, squareBracket);
 
 					if (indexOfOpenSquareBracket > 0)
 					{
-						characterLeftOfWord = CodeText.PreviousChar(line, indexOfOpenSquareBracket - 1);
+						characterLeftOfWord = StringHelper.PreviousChar(line, indexOfOpenSquareBracket - 1);
 
 						if (characterLeftOfWord == ')')
 						{
 							hasTupleType = true;
 
-							return DeclarationType.FieldDeclaration;
+							return StatementType.FieldDeclaration;
 						}
 					}
 				}
@@ -1837,17 +1837,17 @@ internal static class DeclarationAnalyzer
 
 			if ((index > -1) && (index < parenthesisPosition))
 			{
-				return DeclarationType.FieldDeclaration;
+				return StatementType.FieldDeclaration;
 			}
 		}
 
-		return DeclarationType.Other;
+		return StatementType.Other;
 	}
 
-	public static bool IsMethodDeclarationType(DeclarationType declarationType)
+	public static bool IsMethodDeclarationType(StatementType declarationType)
 	{
-		if (declarationType == DeclarationType.MethodHeader || declarationType == DeclarationType.AbstractMethodHeader ||
-			declarationType == DeclarationType.PartialMethodDefinition || declarationType == DeclarationType.APIDeclaration)
+		if (declarationType == StatementType.MethodHeader || declarationType == StatementType.AbstractMethodHeader ||
+			declarationType == StatementType.PartialMethodDefinition || declarationType == StatementType.APIDeclaration)
 		{
 			return true;
 		}
@@ -1855,11 +1855,11 @@ internal static class DeclarationAnalyzer
 		return false;
 	}
 
-	public static bool IsTypeDeclarationType(DeclarationType declarationType)
+	public static bool IsTypeDeclarationType(StatementType declarationType)
 	{
-		if (declarationType == DeclarationType.ClassHeader || declarationType == DeclarationType.StructureHeader ||
-			declarationType == DeclarationType.InterfaceHeader || declarationType == DeclarationType.RecordHeader ||
-			declarationType == DeclarationType.EnumHeader)
+		if (declarationType == StatementType.ClassHeader || declarationType == StatementType.StructureHeader ||
+			declarationType == StatementType.InterfaceHeader || declarationType == StatementType.RecordHeader ||
+			declarationType == StatementType.EnumHeader)
 		{
 			return true;
 		}
@@ -1869,11 +1869,11 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsClassHeader(string line)
 	{
-		var index = CodeText.IndexOfWord(line, CSharpKeywords.Class, 0, true);
+		var index = StringHelper.IndexOfWord(line, CSharpKeywords.Class, 0, true);
 
 		if (index > -1)
 		{
-			if (index == 0 || CodeText.PreviousChar(line, index - 1) != ':')
+			if (index == 0 || StringHelper.PreviousChar(line, index - 1) != ':')
 			{
 				return true;
 			}
@@ -1884,11 +1884,11 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsStructHeader(string line)
 	{
-		var index = CodeText.IndexOfWord(line, CSharpKeywords.Struct, 0, true);
+		var index = StringHelper.IndexOfWord(line, CSharpKeywords.Struct, 0, true);
 
 		if (index > -1)
 		{
-			if (index == 0 || CodeText.PreviousChar(line, index - 1) != ':')
+			if (index == 0 || StringHelper.PreviousChar(line, index - 1) != ':')
 			{
 				return true;
 			}
@@ -1899,32 +1899,32 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsRecordHeader(string line, bool isBlockStart)
 	{
-		var index = CodeText.IndexOfWord(line, "record", 0, true);
+		var index = StringHelper.IndexOfWord(line, "record", 0, true);
 
 		if (index > -1)
 		{
-			if (CodeText.IndexOfWord(line, "class record", 0, true) == -1 &&
-				CodeText.IndexOfWord(line, "struct record", 0, true) == -1 &&
-				CodeText.IndexOfWord(line, "enum record", 0, true) == -1 &&
-				CodeText.IndexOfWord(line, "interface record", 0, true) == -1)
+			if (StringHelper.IndexOfWord(line, "class record", 0, true) == -1 &&
+				StringHelper.IndexOfWord(line, "struct record", 0, true) == -1 &&
+				StringHelper.IndexOfWord(line, "enum record", 0, true) == -1 &&
+				StringHelper.IndexOfWord(line, "interface record", 0, true) == -1)
 			{
 				if (isBlockStart)
 				{
 					var declarationPosition = index + "record".Length;
-					var record = Words.GetWordAfter(line, declarationPosition);
+					var record = IdentifierHelper.GetWordAfter(line, declarationPosition);
 
 					return (record.Length > 0);
 				}
 				else if (App.SourceIsVB)
 				{
-					if (TextSearch.EndsWithChar(line.TrimEnd(';'), ')'))
+					if (StringHelper.EndsWith(line.TrimEnd(';'), ')'))
 					{
 						return true;
 					}
 				}
 				else
 				{
-					if (TextSearch.EndsWithText(line, ");"))
+					if (StringHelper.EndsWith(line, ");"))
 					{
 						return true;
 					}
@@ -1937,7 +1937,7 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsInterfaceHeader(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Interface, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Interface, 0, true) > -1)
 		{
 			return true;
 		}
@@ -1947,7 +1947,7 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsEnumHeader(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Enum, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Enum, 0, true) > -1)
 		{
 			return true;
 		}
@@ -1957,7 +1957,7 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsEventDeclaration(string line)
 	{
-		if (CodeText.IndexOfWord(line, "event", 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, "event", 0, true) > -1)
 		{
 			return true;
 		}
@@ -1967,7 +1967,7 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsDelegateDeclaration(string line)
 	{
-		if (CodeText.IndexOfWord(line, "delegate", 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, "delegate", 0, true) > -1)
 		{
 			return true;
 		}
@@ -1977,11 +1977,11 @@ internal static class DeclarationAnalyzer
 
 	private static bool IsAbstractMethod(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Abstract, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Abstract, 0, true) > -1)
 		{
-			var classPosition = CodeText.IndexOfWord(line, CSharpKeywords.Class, 0, true);
+			var classPosition = StringHelper.IndexOfWord(line, CSharpKeywords.Class, 0, true);
 
-			if (classPosition == -1 || CodeText.PreviousChar(line, classPosition - 1) == ':')
+			if (classPosition == -1 || StringHelper.PreviousChar(line, classPosition - 1) == ':')
 			{
 				return true;
 			}
@@ -1992,21 +1992,21 @@ internal static class DeclarationAnalyzer
 
 	private static bool IsPartialMethod(string line)
 	{
-		var finderPos = CodeText.IndexOfWord(line, "partial", 0, true);
+		var finderPos = StringHelper.IndexOfWord(line, "partial", 0, true);
 
 		if (finderPos > -1)
 		{
 			var pos0 = finderPos + "partial".Length;
 
-			if (pos0 == line.Length || CodeText.NextChar(line, pos0) == ';')
+			if (pos0 == line.Length || StringHelper.NextChar(line, pos0) == ';')
 			{
 				return false;
 			}
-			if (CodeText.NextChar(line, pos0) == '=')
+			if (StringHelper.NextChar(line, pos0) == '=')
 			{
 				return false;
 			}
-			if (CodeText.IndexOfWord(line, CSharpKeywords.Class, 0, true) == -1)
+			if (StringHelper.IndexOfWord(line, CSharpKeywords.Class, 0, true) == -1)
 			{
 				return true;
 			}
@@ -2017,9 +2017,9 @@ internal static class DeclarationAnalyzer
 
 	private static bool IsExternDeclaration(string line)
 	{
-		var position = CodeText.IndexOfWord(line, CSharpKeywords.Extern, 0, true);
+		var position = StringHelper.IndexOfWord(line, CSharpKeywords.Extern, 0, true);
 
-		if (position > -1 && CodeText.IndexOfCode(line, '(', position) > position)
+		if (position > -1 && StringHelper.IndexOfCode(line, '(', position) > position)
 		{
 			return true;
 		}
@@ -2029,11 +2029,11 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsMethodHeader(string line, string currentTypeName)
 	{
-		var index = CodeText.IndexOfCode(line, '(', 0);
+		var index = StringHelper.IndexOfCode(line, '(', 0);
 
 		if (index > -1)
 		{
-			if (BracketMatcher.FindClosingBracket(line, index) == -1)
+			if (BracketHelper.FindClosingBracket(line, index) == -1)
 			{
 				return false;
 			}
@@ -2055,7 +2055,7 @@ internal static class DeclarationAnalyzer
 				}
 				else
 				{
-					if (TextSearch.StartsWithChar(parsedWord, '~'))
+					if (StringHelper.StartsWith(parsedWord, '~'))
 					{
 						// destructor name unknown
 						return true;
@@ -2066,7 +2066,7 @@ internal static class DeclarationAnalyzer
 					}
 				}
 
-				if (TextSearch.EndsWithChar(line, ';'))
+				if (StringHelper.EndsWith(line, ';'))
 				{
 					return false;
 				}
@@ -2083,7 +2083,7 @@ internal static class DeclarationAnalyzer
 				{
 					return false;
 				}
-				else if (parsedWord.IndexOf('=') > -1 && TextSearch.IndexOfWholeWord(parsedWord, CSharpKeywords.Operator) == -1)
+				else if (parsedWord.IndexOf('=') > -1 && StringHelper.IndexOfCode(parsedWord, CSharpKeywords.Operator) == -1)
 				{
 					return false;
 				}
@@ -2108,16 +2108,16 @@ internal static class DeclarationAnalyzer
 
 		if (openParenthesisPosition > -1)
 		{
-			if (App.SourceIsVB && CodeText.StartsWithAt(line, openParenthesisPosition, "(Of ", false, true))
+			if (App.SourceIsVB && StringHelper.StartsWithAt(line, openParenthesisPosition, "(Of ", false, true))
 			{
 				return false;
 			}
 
-			var closeParenthesisPosition = BracketMatcher.FindClosingBracket(line, openParenthesisPosition);
+			var closeParenthesisPosition = BracketHelper.FindClosingBracket(line, openParenthesisPosition);
 
 			if ((closeParenthesisPosition > -1) && closeParenthesisPosition + 1 < line.Length)
 			{
-				if (CodeText.NextChar(line, closeParenthesisPosition + 1) == ':')
+				if (StringHelper.NextChar(line, closeParenthesisPosition + 1) == ':')
 				{
 					return false;
 				}
@@ -2127,7 +2127,7 @@ internal static class DeclarationAnalyzer
 
 					if (constructorPosition > -1) // has parameter list
 					{
-						var whereKeywordPosition = CodeText.IndexOfWord(line, "where", closeParenthesisPosition + 1, true);
+						var whereKeywordPosition = StringHelper.IndexOfWord(line, "where", closeParenthesisPosition + 1, true);
 
 						if (whereKeywordPosition == -1 || whereKeywordPosition > constructorPosition)
 						{
@@ -2138,7 +2138,7 @@ internal static class DeclarationAnalyzer
 					{
 						var className = line.Substring(0, openParenthesisPosition).Trim();
 
-						if (Keywords.IsBuiltInType(className) || Keywords.IsReservedWord(className))
+						if (Keywords.IsBuiltInType(className) || LanguageKeywords.IsCSharpKeyword(className))
 						{
 							return true;
 						}
@@ -2156,14 +2156,14 @@ internal static class DeclarationAnalyzer
 
 		if (openParenthesisPosition > -1)
 		{
-			if (CodeText.IndexOfWord(line.Substring(0, openParenthesisPosition), CSharpKeywords.Const, 0, true) > -1)
+			if (StringHelper.IndexOfWord(line.Substring(0, openParenthesisPosition), CSharpKeywords.Const, 0, true) > -1)
 			{
 				return true;
 			}
 		}
 		else
 		{
-			if (CodeText.IndexOfWord(line, CSharpKeywords.Const, 0, true) > -1)
+			if (StringHelper.IndexOfWord(line, CSharpKeywords.Const, 0, true) > -1)
 			{
 				return true;
 			}
@@ -2195,21 +2195,21 @@ internal static class DeclarationAnalyzer
 
 	public static void CheckThrowExpression(string line)
 	{
-		var position = CodeText.IndexOfWord(line, CSharpKeywords.Throw, 0, true);
+		var position = StringHelper.IndexOfWord(line, CSharpKeywords.Throw, 0, true);
 
 		if (position > -1 && line.Substring(0, position).Trim().Length > 0)
 		{
-			FeatureTracker.Record(LanguageFeature.ThrowExpression);
+			FeatureTracker.Record(ControlFlags.ThrowExpression);
 		}
 	}
 
 	public static bool IsIndexerDeclaration(string line)
 	{
-		var isIndexer = CodeText.IndexOfWord(line, "this[", 0, true) > -1;
+		var isIndexer = StringHelper.IndexOfWord(line, "this[", 0, true) > -1;
 
 		if (!isIndexer && App.SourceIsVB)
 		{
-			isIndexer = CodeText.IndexOfWord(line, "Me[", 0, true) > -1;
+			isIndexer = StringHelper.IndexOfWord(line, "Me[", 0, true) > -1;
 		}
 
 		return isIndexer;
@@ -2217,7 +2217,7 @@ internal static class DeclarationAnalyzer
 
 	public static bool HasReturnType(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Void, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Void, 0, true) > -1)
 		{
 			return false;
 		}
@@ -2244,7 +2244,7 @@ internal static class DeclarationAnalyzer
 			return false;
 		}
 
-		var index = TextSearch.LastIndexOfWholeWord(line, name, tokenIndex);
+		var index = StringHelper.LastIndexOfWholeWord(line, name, tokenIndex);
 
 		if (index == 0)
 		{
@@ -2263,16 +2263,16 @@ internal static class DeclarationAnalyzer
 
 	private static bool IsAutomaticProperty(string line)
 	{
-		if ((CodeText.IndexOfWord(line, CSharpKeywords.Abstract, 0, true) == -1) && line.IndexOf(';') > -1)
+		if ((StringHelper.IndexOfWord(line, CSharpKeywords.Abstract, 0, true) == -1) && line.IndexOf(';') > -1)
 		{
-			var sourceReordered = TextSearch.RemoveWhitespace(line);
+			var sourceReordered = StringHelper.RemoveWhitespace(line);
 
-			if (TextSearch.EndsWithText(sourceReordered, CSharpKeywords.Get + ";}") || TextSearch.EndsWithText(sourceReordered, CSharpKeywords.Set + ";}"))
+			if (StringHelper.EndsWith(sourceReordered, CSharpKeywords.Get + ";}") || StringHelper.EndsWith(sourceReordered, CSharpKeywords.Set + ";}"))
 			{
 				return true;
 			}
 
-			if (TextSearch.IndexOfWholeWord(sourceReordered, CSharpKeywords.Get + ";}=") > -1 || TextSearch.IndexOfWholeWord(sourceReordered, CSharpKeywords.Set + ";}=") > -1)
+			if (StringHelper.IndexOfCode(sourceReordered, CSharpKeywords.Get + ";}=") > -1 || StringHelper.IndexOfCode(sourceReordered, CSharpKeywords.Set + ";}=") > -1)
 			{
 				return true;
 			}
@@ -2283,37 +2283,37 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsOperatorDeclaration(string line)
 	{
-		return (CodeText.IndexOfWord(line, CSharpKeywords.Operator, 0, true) > -1);
+		return (StringHelper.IndexOfWord(line, CSharpKeywords.Operator, 0, true) > -1);
 	}
 
 	public static string GetAccessModifier(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Public, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Public, 0, true) > -1)
 		{
 			return CSharpKeywords.Public;
 		}
 
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Protected + " " + CSharpKeywords.Internal, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Protected + " " + CSharpKeywords.Internal, 0, true) > -1)
 		{
 			return CSharpKeywords.Protected + " " + CSharpKeywords.Internal;
 		}
 
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Private + " " + CSharpKeywords.Protected, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Private + " " + CSharpKeywords.Protected, 0, true) > -1)
 		{
 			return CSharpKeywords.Private + " " + CSharpKeywords.Protected;
 		}
 
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Protected, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Protected, 0, true) > -1)
 		{
 			return CSharpKeywords.Protected;
 		}
 
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Internal, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Internal, 0, true) > -1)
 		{
 			return CSharpKeywords.Internal;
 		}
 
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Private, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Private, 0, true) > -1)
 		{
 			return CSharpKeywords.Private;
 		}
@@ -2323,10 +2323,10 @@ internal static class DeclarationAnalyzer
 
 	public static bool HasAccessModifier(string line)
 	{
-		return CodeText.IndexOfWord(line, CSharpKeywords.Public, 0, true) > -1 ||
-			CodeText.IndexOfWord(line, CSharpKeywords.Protected, 0, true) > -1 ||
-			CodeText.IndexOfWord(line, CSharpKeywords.Internal, 0, true) > -1 ||
-			CodeText.IndexOfWord(line, CSharpKeywords.Private, 0, true) > -1;
+		return StringHelper.IndexOfWord(line, CSharpKeywords.Public, 0, true) > -1 ||
+			StringHelper.IndexOfWord(line, CSharpKeywords.Protected, 0, true) > -1 ||
+			StringHelper.IndexOfWord(line, CSharpKeywords.Internal, 0, true) > -1 ||
+			StringHelper.IndexOfWord(line, CSharpKeywords.Private, 0, true) > -1;
 	}
 
 	public static bool IsPrivate(string line)
@@ -2349,11 +2349,11 @@ internal static class DeclarationAnalyzer
 	{
 		var lastPosition = -1;
 
-		while ((lastPosition = CodeText.IndexOfCode(declaration, ':', lastPosition + 1)) > -1)
+		while ((lastPosition = StringHelper.IndexOfCode(declaration, ':', lastPosition + 1)) > -1)
 		{
-			var d = Words.GetQualifiedWordBefore(declaration, lastPosition - 1);
+			var d = IdentifierHelper.GetQualifiedWordBefore(declaration, lastPosition - 1);
 
-			if (d.IndexOf('.') == -1 && Words.GetWordBefore(declaration, lastPosition - d.Length - 1 - 1) != "where")
+			if (d.IndexOf('.') == -1 && IdentifierHelper.GetWordBefore(declaration, lastPosition - d.Length - 1 - 1) != "where")
 			{
 				break;
 			}
@@ -2364,24 +2364,24 @@ internal static class DeclarationAnalyzer
 
 	public static string GetDeclaredName(string declaration)
 	{
-		var index = CodeText.IndexOfCode(declaration, '=', 0);
+		var index = StringHelper.IndexOfCode(declaration, '=', 0);
 
 		if (index > -1)
 		{
-			return Words.GetWordBefore(declaration, index - 1);
+			return IdentifierHelper.GetWordBefore(declaration, index - 1);
 		}
 
 		declaration = declaration.TrimEnd(';');
-		return Words.GetWordBefore(declaration, -1);
+		return IdentifierHelper.GetWordBefore(declaration, -1);
 	}
 
 	public static string GetClassName(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Class + " ", 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Class + " ", 0, true) > -1)
 		{
-			var i = CodeText.IndexOfWord(line, CSharpKeywords.Class + " ", 0, true) + CSharpKeywords.Class.Length + 1;
+			var i = StringHelper.IndexOfWord(line, CSharpKeywords.Class + " ", 0, true) + CSharpKeywords.Class.Length + 1;
 
-			return Words.GetIdentifierAt(line, i);
+			return IdentifierHelper.GetIdentifierAt(line, i);
 		}
 
 		return "";
@@ -2389,11 +2389,11 @@ internal static class DeclarationAnalyzer
 
 	public static string GetStructName(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Struct + " ", 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Struct + " ", 0, true) > -1)
 		{
-			var k = CodeText.IndexOfWord(line, CSharpKeywords.Struct + " ", 0, true) + CSharpKeywords.Struct.Length + 1;
+			var k = StringHelper.IndexOfWord(line, CSharpKeywords.Struct + " ", 0, true) + CSharpKeywords.Struct.Length + 1;
 
-			return Words.GetIdentifierAt(line, k);
+			return IdentifierHelper.GetIdentifierAt(line, k);
 		}
 
 		return "";
@@ -2401,11 +2401,11 @@ internal static class DeclarationAnalyzer
 
 	public static string GetInterfaceName(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) > -1)
 		{
-			var pos = CodeText.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) + CSharpKeywords.Interface.Length + 1;
+			var pos = StringHelper.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) + CSharpKeywords.Interface.Length + 1;
 
-			return Words.GetIdentifierAt(line, pos);
+			return IdentifierHelper.GetIdentifierAt(line, pos);
 		}
 
 		return "";
@@ -2413,12 +2413,12 @@ internal static class DeclarationAnalyzer
 
 	public static string GetInterfaceName(string line, out bool hasTypeParameters)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) > -1)
 		{
-			var pos = CodeText.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) + CSharpKeywords.Interface.Length + 1;
-			var interfaceName = Words.GetIdentifierAt(line, pos);
+			var pos = StringHelper.IndexOfWord(line, CSharpKeywords.Interface + " ", 0, true) + CSharpKeywords.Interface.Length + 1;
+			var interfaceName = IdentifierHelper.GetIdentifierAt(line, pos);
 
-			if (CodeText.NextChar(line, pos + interfaceName.Length) == '<')
+			if (StringHelper.NextChar(line, pos + interfaceName.Length) == '<')
 			{
 				hasTypeParameters = true;
 			}
@@ -2436,14 +2436,14 @@ internal static class DeclarationAnalyzer
 
 	public static string GetEnumName(string line)
 	{
-		var index = CodeText.IndexOfCode(line, ':', 0);
+		var index = StringHelper.IndexOfCode(line, ':', 0);
 
 		if (index > -1)
 		{
-			return Words.GetWordBefore(line, index - 1);
+			return IdentifierHelper.GetWordBefore(line, index - 1);
 		}
 
-		return Words.GetWordBefore(line, -1);
+		return IdentifierHelper.GetWordBefore(line, -1);
 	}
 
 	public static string GetDelegateName(string line)
@@ -2455,20 +2455,20 @@ internal static class DeclarationAnalyzer
 			return "";
 		}
 
-		var lastOpenParenthesis = BracketMatcher.FindOpeningBracket(line, lastCloseParenthesis);
+		var lastOpenParenthesis = BracketHelper.FindOpeningBracket(line, lastCloseParenthesis);
 
-		var character = CodeText.PreviousChar(line, lastOpenParenthesis - 1);
+		var character = StringHelper.PreviousChar(line, lastOpenParenthesis - 1);
 
 		if (character == '>')
 		{
 			var lastCloseAngleBracket = line.LastIndexOf('>', lastOpenParenthesis - 1);
-			var lastOpenAngleBracket = BracketMatcher.FindOpeningBracket(line, lastCloseAngleBracket);
+			var lastOpenAngleBracket = BracketHelper.FindOpeningBracket(line, lastCloseAngleBracket);
 
-			return Words.GetQualifiedWordBefore(line, lastOpenAngleBracket - 1);
+			return IdentifierHelper.GetQualifiedWordBefore(line, lastOpenAngleBracket - 1);
 		}
 		else
 		{
-			return Words.GetQualifiedWordBefore(line, lastOpenParenthesis - 1);
+			return IdentifierHelper.GetQualifiedWordBefore(line, lastOpenParenthesis - 1);
 		}
 	}
 
@@ -2481,14 +2481,14 @@ internal static class DeclarationAnalyzer
 			return "";
 		}
 
-		var lastOpenParenthesis = BracketMatcher.FindOpeningBracket(line, lastCloseParenthesis);
+		var lastOpenParenthesis = BracketHelper.FindOpeningBracket(line, lastCloseParenthesis);
 
-		var character = CodeText.PreviousChar(line, lastOpenParenthesis - 1);
+		var character = StringHelper.PreviousChar(line, lastOpenParenthesis - 1);
 
 		if (character == '>')
 		{
 			var lastCloseAngleBracket = line.LastIndexOf('>', lastOpenParenthesis - 1);
-			var lastOpenAngleBracket = BracketMatcher.FindOpeningBracket(line, lastCloseAngleBracket);
+			var lastOpenAngleBracket = BracketHelper.FindOpeningBracket(line, lastCloseAngleBracket);
 
 			return line.Substring(lastOpenAngleBracket, lastCloseAngleBracket - lastOpenAngleBracket + 1);
 		}
@@ -2527,20 +2527,20 @@ internal static class DeclarationAnalyzer
 			return false;
 		}
 
-		if (CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Get, false, true))
+		if (StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Get, false, true))
 		{
-			return !CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Get + ";", false, true);
+			return !StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Get + ";", false, true);
 		}
 
-		if (CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Set, false, true))
+		if (StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Set, false, true))
 		{
-			return !CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Set + ";", false, true);
+			return !StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Set + ";", false, true);
 		}
 
-		if (CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.For, false, true) || CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Break, false, true) ||
-			CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Default, false, true) || CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Do, false, true) ||
-			CodeText.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Else, false, true) || sourceTrimmed == "checked" ||
-			sourceTrimmed == "unchecked" || sourceTrimmed == "unsafe" || CodeText.StartsWithAt(sourceTrimmed, 0, "add", false, true) || CodeText.StartsWithAt(sourceTrimmed, 0, "remove", false, true))
+		if (StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.For, false, true) || StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Break, false, true) ||
+			StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Default, false, true) || StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Do, false, true) ||
+			StringHelper.StartsWithAt(sourceTrimmed, 0, CSharpKeywords.Else, false, true) || sourceTrimmed == "checked" ||
+			sourceTrimmed == "unchecked" || sourceTrimmed == "unsafe" || StringHelper.StartsWithAt(sourceTrimmed, 0, "add", false, true) || StringHelper.StartsWithAt(sourceTrimmed, 0, "remove", false, true))
 		{
 			return true;
 		}
@@ -2550,7 +2550,7 @@ internal static class DeclarationAnalyzer
 
 	public static void AnalyzeIndexer(string line, out bool isProperty, out bool isIndexer)
 	{
-		if (CodeText.IndexOfCode(line, Keywords.This + "[", 0, true) > -1)
+		if (StringHelper.IndexOfCode(line, CSharpKeywords.This + "[", 0, true) > -1)
 		{
 			isIndexer = true;
 			isProperty = true;
@@ -2582,7 +2582,7 @@ internal static class DeclarationAnalyzer
 
 		var parenthesisPosition = -1;
 
-		while ((parenthesisPosition = CodeText.IndexOfCode(line, '(', parenthesisPosition + 1)) > -1)
+		while ((parenthesisPosition = StringHelper.IndexOfCode(line, '(', parenthesisPosition + 1)) > -1)
 		{
 			if (App.CancelRequested)
 			{
@@ -2591,13 +2591,13 @@ internal static class DeclarationAnalyzer
 
 			if (App.SourceIsVB)
 			{
-				if (CodeText.StartsWithAt(line, parenthesisPosition, "(Of ", false, true))
+				if (StringHelper.StartsWithAt(line, parenthesisPosition, "(Of ", false, true))
 				{
-					parenthesisPosition = BracketMatcher.FindClosingBracket(line, parenthesisPosition);
+					parenthesisPosition = BracketHelper.FindClosingBracket(line, parenthesisPosition);
 					continue;
 				}
 
-				var closeParenthesisPosition = BracketMatcher.FindClosingBracket(line, parenthesisPosition);
+				var closeParenthesisPosition = BracketHelper.FindClosingBracket(line, parenthesisPosition);
 
 				if (closeParenthesisPosition == -1)
 				{
@@ -2610,7 +2610,7 @@ internal static class DeclarationAnalyzer
 				}
 			}
 
-			if (!BracketMatcher.IsInsideBrackets(line, parenthesisPosition, BracketKind.Curly))
+			if (!BracketHelper.IsInsideBrackets(line, parenthesisPosition, BracketKind.Curly))
 			{
 				break;
 			}
@@ -2625,11 +2625,11 @@ internal static class DeclarationAnalyzer
 
 		if (parenthesisPosition > -1)
 		{
-			var index = BracketMatcher.FindClosingBracket(line, parenthesisPosition);
+			var index = BracketHelper.FindClosingBracket(line, parenthesisPosition);
 
 			if (index > -1)
 			{
-				var parameterString = BracketMatcher.GetContents(line, parenthesisPosition, index);
+				var parameterString = BracketHelper.GetContents(line, parenthesisPosition, index);
 
 				return parameterString;
 			}
@@ -2647,9 +2647,9 @@ internal static class DeclarationAnalyzer
 
 		if (isIndexer)
 		{
-			if (TextSearch.IndexOfWholeWord(line, Keywords.This + "[") > -1)
+			if (StringHelper.IndexOfCode(line, CSharpKeywords.This + "[") > -1)
 			{
-				foundStatement = BracketMatcher.GetContents(line, line.IndexOf('['));
+				foundStatement = BracketHelper.GetContents(line, line.IndexOf('['));
 			}
 		}
 		else
@@ -2658,7 +2658,7 @@ internal static class DeclarationAnalyzer
 
 			if (position > -1)
 			{
-				foundStatement = BracketMatcher.GetContents(line, position);
+				foundStatement = BracketHelper.GetContents(line, position);
 			}
 		}
 
@@ -2671,15 +2671,15 @@ internal static class DeclarationAnalyzer
 				return;
 			}
 
-			if (CodeText.ContainsCode(foundStatement, ","))
+			if (StringHelper.IndexOfCode(foundStatement, ",") > -1)
 			{
-				var parameters = CodeText.Split(foundStatement, ',', false);
+				var parameters = StringHelper.Split(foundStatement, ',', false);
 
 				parameterCount = parameters.Length;
 
 				for (var index = 0; index < parameters.Length; index++)
 				{
-					if (CodeText.StartsWithAt(parameters[index], 0, '[', true))
+					if (StringHelper.StartsWithAt(parameters[index], 0, '[', true))
 					{
 						LinePreprocessor.RemoveAttributes(ref parameters[index]);
 					}
@@ -2701,7 +2701,7 @@ internal static class DeclarationAnalyzer
 
 	public static void HasAccessors(string line, out bool hasGetter, out bool hasSetter)
 	{
-		var reordered = TextSearch.RemoveWhitespace(line);
+		var reordered = StringHelper.RemoveWhitespace(line);
 
 		hasGetter = reordered.Contains(CSharpKeywords.Get + ";");
 		hasSetter = reordered.Contains(CSharpKeywords.Set + ";");
@@ -2709,19 +2709,19 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsStatic(string line)
 	{
-		return CodeText.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1;
+		return StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1;
 	}
 
 	public static string GetReturnType(string line)
 	{
-		if (CodeText.IndexOfWord(line, CSharpKeywords.Void, 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Void, 0, true) > -1)
 		{
 			return "";
 		}
 
 		var goLoop = true;
-		string[] keywordsNotPartOfTypeName = new string[] { CSharpKeywords.Public, CSharpKeywords.Private, CSharpKeywords.Internal, CSharpKeywords.Protected, CSharpKeywords.Static, CSharpKeywords.Virtual, CSharpKeywords.Override, CSharpKeywords.Abstract, CSharpKeywords.Sealed, "async", Keywords.New, "required" };
-		var iterPos = CodeText.GetIndentation(line).Length;
+		string[] keywordsNotPartOfTypeName = new string[] { CSharpKeywords.Public, CSharpKeywords.Private, CSharpKeywords.Internal, CSharpKeywords.Protected, CSharpKeywords.Static, CSharpKeywords.Virtual, CSharpKeywords.Override, CSharpKeywords.Abstract, CSharpKeywords.Sealed, "async", CSharpKeywords.New, "required" };
+		var iterPos = StringHelper.GetIndent(line).Length;
 		int typeNamePosition;
 		string typeName;
 		bool existsKeyWord;
@@ -2736,7 +2736,7 @@ internal static class DeclarationAnalyzer
 
 			for (var index = 0; index < keywordsNotPartOfTypeName.Length; index++)
 			{
-				if (CodeText.StartsWithAt(line, iterPos, keywordsNotPartOfTypeName[index], false, true))
+				if (StringHelper.StartsWithAt(line, iterPos, keywordsNotPartOfTypeName[index], false, true))
 				{
 					iterPos += keywordsNotPartOfTypeName[index].Length + 1;
 					existsKeyWord = true;
@@ -2749,7 +2749,7 @@ internal static class DeclarationAnalyzer
 			}
 		}
 
-		if (CodeText.NextChar(line, iterPos) == '~')
+		if (StringHelper.NextChar(line, iterPos) == '~')
 		{
 			return "";
 		}
@@ -2757,8 +2757,8 @@ internal static class DeclarationAnalyzer
 		var firstTypeNamePosition = -1;
 		while (true)
 		{
-			typeName = Words.GetWordAfter(line, iterPos);
-			typeNamePosition = TextSearch.IndexOfWholeWord(line, typeName, iterPos);
+			typeName = IdentifierHelper.GetWordAfter(line, iterPos);
+			typeNamePosition = StringHelper.IndexOfCode(line, typeName, iterPos);
 
 			iterPos = typeNamePosition + typeName.Length;
 
@@ -2767,7 +2767,7 @@ internal static class DeclarationAnalyzer
 				firstTypeNamePosition = typeNamePosition;
 			}
 
-			var ch = CodeText.NextChar(line, iterPos);
+			var ch = StringHelper.NextChar(line, iterPos);
 
 			if (ch == '.')
 			{
@@ -2776,7 +2776,7 @@ internal static class DeclarationAnalyzer
 			else if (ch == '<')
 			{
 				var openAngleBracketPosition = line.IndexOf('<', typeNamePosition);
-				var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(line, openAngleBracketPosition);
+				var closeAngleBracketPosition = BracketHelper.FindClosingAngleBracket(line, openAngleBracketPosition);
 
 				if (closeAngleBracketPosition > -1)
 				{
@@ -2796,13 +2796,13 @@ internal static class DeclarationAnalyzer
 			}
 			else if (ch == '(')
 			{
-				if (!App.SourceIsVB || !CodeText.StartsWithAt(line, iterPos, "(Of ", true, true))
+				if (!App.SourceIsVB || !StringHelper.StartsWithAt(line, iterPos, "(Of ", true, true))
 				{
 					return "";
 				}
 
-				var ofPos = TextSearch.IndexOfWholeWord(line, "(Of ", iterPos);
-				var ofCloseParenthesisPosition = BracketMatcher.FindClosingBracket(line, ofPos);
+				var ofPos = StringHelper.IndexOfCode(line, "(Of ", iterPos);
+				var ofCloseParenthesisPosition = BracketHelper.FindClosingBracket(line, ofPos);
 
 				if (ofCloseParenthesisPosition <= -1)
 				{
@@ -2824,10 +2824,10 @@ internal static class DeclarationAnalyzer
 			}
 		}
 
-		if (CodeText.StartsWithAt(line, iterPos, '[', true))
+		if (StringHelper.StartsWithAt(line, iterPos, '[', true))
 		{
 			var openSquareBracket = line.IndexOf('[', iterPos);
-			var closeSquareBracket = BracketMatcher.FindClosingSquareBracket(line, openSquareBracket);
+			var closeSquareBracket = BracketHelper.FindClosingBracket(line, openSquareBracket);
 
 			if (closeSquareBracket > -1)
 			{
@@ -2888,8 +2888,8 @@ internal static class DeclarationAnalyzer
 		{
 			if (curlyBracketPosition == -1 || parenthesisPosition < curlyBracketPosition)
 			{
-				var signature = Words.GetWordBefore(declaration, parenthesisPosition - 1);
-				var signatureWithScope = Words.GetQualifiedWordBefore(declaration, parenthesisPosition - 1);
+				var signature = IdentifierHelper.GetWordBefore(declaration, parenthesisPosition - 1);
+				var signatureWithScope = IdentifierHelper.GetQualifiedWordBefore(declaration, parenthesisPosition - 1);
 
 				isQualified = (signature != signatureWithScope);
 
@@ -2902,17 +2902,17 @@ internal static class DeclarationAnalyzer
 			}
 		}
 
-		if (TextSearch.EndsWithChar(declaration, '}'))
+		if (StringHelper.EndsWith(declaration, '}'))
 		{
-			curlyBracketPosition = BracketMatcher.FindOpeningBracket(declaration, declaration.Length - 1);
+			curlyBracketPosition = BracketHelper.FindOpeningBracket(declaration, declaration.Length - 1);
 
 			var w = declaration.Substring(0, curlyBracketPosition);
-			var x = Words.GetWordBefore(w, -1);
-			var y = Words.GetQualifiedWordBefore(w, -1);
+			var x = IdentifierHelper.GetWordBefore(w, -1);
+			var y = IdentifierHelper.GetQualifiedWordBefore(w, -1);
 
 			isQualified = (x != y);
 
-			if (CodeText.IsCharAt(w, w.Length - 1, ']', true))
+			if (StringHelper.EndsWithAt(w, w.Length - 1, ']', true))
 			{
 				if (App.SourceIsVB)
 				{
@@ -2936,8 +2936,8 @@ internal static class DeclarationAnalyzer
 		{
 			curlyBracketPosition = declaration.IndexOf('{');
 			var propertyDeclaration = declaration.Substring(0, curlyBracketPosition);
-			var signature = Words.GetWordBefore(propertyDeclaration, -1);
-			var signatureWithNamespace = Words.GetQualifiedWordBefore(propertyDeclaration, -1);
+			var signature = IdentifierHelper.GetWordBefore(propertyDeclaration, -1);
+			var signatureWithNamespace = IdentifierHelper.GetQualifiedWordBefore(propertyDeclaration, -1);
 
 			isQualified = (signature != signatureWithNamespace);
 
@@ -2949,16 +2949,16 @@ internal static class DeclarationAnalyzer
 			return signature;
 		}
 
-		if (TextSearch.EndsWithChar(declaration, ']'))
+		if (StringHelper.EndsWith(declaration, ']'))
 		{
 			// test for indexer
-			var indexerBracket = CodeText.IndexOfCode(declaration, ".this[", 0, true);
+			var indexerBracket = StringHelper.IndexOfCode(declaration, ".this[", 0, true);
 
 			isQualified = (indexerBracket > -1);
 
 			if (isQualified)
 			{
-				qualifier = Words.GetQualifiedWordBefore(declaration, indexerBracket - 1);
+				qualifier = IdentifierHelper.GetQualifiedWordBefore(declaration, indexerBracket - 1);
 			}
 
 			if (App.SourceIsVB)
@@ -2972,8 +2972,8 @@ internal static class DeclarationAnalyzer
 		}
 		else
 		{
-			var field = Words.GetWordBefore(declaration, -1);
-			var fieldWithScope = Words.GetQualifiedWordBefore(declaration, -1);
+			var field = IdentifierHelper.GetWordBefore(declaration, -1);
+			var fieldWithScope = IdentifierHelper.GetQualifiedWordBefore(declaration, -1);
 
 			isQualified = (field != fieldWithScope);
 
@@ -2996,7 +2996,7 @@ internal static class DeclarationAnalyzer
 
 		if (baseListPosition > -1)
 		{
-			var whereClausePosition = CodeText.IndexOfWord(declaration, "where", baseListPosition, true);
+			var whereClausePosition = StringHelper.IndexOfWord(declaration, "where", baseListPosition, true);
 
 			if (whereClausePosition > -1) // generic type parameter(s) where clause
 			{
@@ -3007,10 +3007,10 @@ internal static class DeclarationAnalyzer
 			{
 				baseList = declaration.Substring(baseListPosition + 1).Trim();
 			}
-			if (CodeText.PreviousChar(declaration, baseListPosition - 1) == '>')
+			if (StringHelper.PreviousChar(declaration, baseListPosition - 1) == '>')
 			{
 				var lastCloseAngleBracket = declaration.LastIndexOf('>', baseListPosition);
-				var lastOpenAngleBracket = BracketMatcher.FindOpeningBracket(declaration, lastCloseAngleBracket);
+				var lastOpenAngleBracket = BracketHelper.FindOpeningBracket(declaration, lastCloseAngleBracket);
 
 				if (lastOpenAngleBracket > -1)
 				{
@@ -3029,7 +3029,7 @@ internal static class DeclarationAnalyzer
 
 			if (templateTypesOpenAngleBracket > -1)
 			{
-				var templateTypesCloseAngleBracket = BracketMatcher.FindClosingAngleBracket(declaration, templateTypesOpenAngleBracket);
+				var templateTypesCloseAngleBracket = BracketHelper.FindClosingAngleBracket(declaration, templateTypesOpenAngleBracket);
 
 				if (templateTypesCloseAngleBracket > -1)
 				{
@@ -3065,7 +3065,7 @@ internal static class DeclarationAnalyzer
 			interfaces = new List<InterfaceWithType>();
 			declaredTypes = new List<string>();
 
-			var baseTypes = CodeText.Split(typeList, ',', false);
+			var baseTypes = StringHelper.Split(typeList, ',', false);
 			var firstEntryChecked = false;
 
 			foreach (var baseType in baseTypes)
@@ -3079,9 +3079,9 @@ internal static class DeclarationAnalyzer
 					var typeArgumentList = "";
 					var typeNameWithoutArguments = name;
 
-					if (TextSearch.EndsWithChar(typeNameWithoutArguments, '>'))
+					if (StringHelper.EndsWith(typeNameWithoutArguments, '>'))
 					{
-						var openAngleBracketPosition = BracketMatcher.FindOpeningBracket(typeNameWithoutArguments, typeNameWithoutArguments.Length - 1);
+						var openAngleBracketPosition = BracketHelper.FindOpeningBracket(typeNameWithoutArguments, typeNameWithoutArguments.Length - 1);
 
 						if (openAngleBracketPosition > -1)
 						{
@@ -3220,8 +3220,8 @@ internal static class DeclarationAnalyzer
 
 		var verified = true;
 
-		switchPosition = TextSearch.LastIndexOfWholeWord(line, CSharpKeywords.Switch);
-		governingExpression = TypeNames.GetExpressionBefore(line, switchPosition, ParseOptions.None);
+		switchPosition = StringHelper.LastIndexOfWholeWord(line, CSharpKeywords.Switch);
+		governingExpression = TypeNames.GetExpressionBefore(line, switchPosition, ExpressionOptions.None);
 
 		if (governingExpression.Trim().Length == 0)
 		{
@@ -3235,7 +3235,7 @@ internal static class DeclarationAnalyzer
 			{
 				var curStatement = lines[i].TrimEnd(Array.Empty<char>());
 
-				if (!CodeText.StartsWithAt(curStatement, 0, Comments.LineCommentMarker, true, true) && (curStatement.TrimStart(Array.Empty<char>()).Length != 0))
+				if (!StringHelper.StartsWithAt(curStatement, 0, Comments.LineCommentMarker, true, true) && (curStatement.TrimStart(Array.Empty<char>()).Length != 0))
 				{
 					Comments.RemoveComment(ref curStatement, out var commentStr);
 
@@ -3257,7 +3257,7 @@ internal static class DeclarationAnalyzer
 								}
 
 								lines[i] = curStatement;
-								lines.Insert(i + 1, CodeText.GetIndentation(curStatement) + Indentation.Unit + curlyRest);
+								lines.Insert(i + 1, StringHelper.GetIndent(curStatement) + Indentation.Unit + curlyRest);
 							}
 
 							saveStatement += curStatement;
@@ -3267,8 +3267,8 @@ internal static class DeclarationAnalyzer
 						// join lines continued with the 'or' pattern combinator
 						var offset = 1;
 
-						while (TextSearch.EndsWithText(curStatement, " or") ||
-							(i + offset < lines.Count && TextSearch.StartsWithText(lines[i + offset].TrimStart(Array.Empty<char>()), "or ")))
+						while (StringHelper.EndsWith(curStatement, " or") ||
+							(i + offset < lines.Count && StringHelper.StartsWith(lines[i + offset].TrimStart(Array.Empty<char>()), "or ")))
 						{
 							curStatement = curStatement + " " + lines[i + offset].TrimStart(Array.Empty<char>());
 							lines[i + offset] = "ignore";
@@ -3277,7 +3277,7 @@ internal static class DeclarationAnalyzer
 
 						int indexOfArrowOperator;
 
-						while ((indexOfArrowOperator = CodeText.IndexOfCode(curStatement, "=>", 0, true)) == -1)
+						while ((indexOfArrowOperator = StringHelper.IndexOfCode(curStatement, "=>", 0, true)) == -1)
 						{
 							var nextIndex = TypeNames.FindNextNonBlankLine(lines, i + 1, true);
 
@@ -3286,12 +3286,12 @@ internal static class DeclarationAnalyzer
 								break;
 							}
 
-							if (TextSearch.EndsWithChar(curStatement, ','))
+							if (StringHelper.EndsWith(curStatement, ','))
 							{
 								curStatement = curStatement + " " + lines[nextIndex].Trim();
 								lines.RemoveAt(nextIndex);
 							}
-							else if (CodeText.StartsWithAt(lines[nextIndex], 0, "=>", true, true))
+							else if (StringHelper.StartsWithAt(lines[nextIndex], 0, "=>", true, true))
 							{
 								curStatement = curStatement + " " + lines[nextIndex].Trim();
 								lines.RemoveAt(nextIndex);
@@ -3304,25 +3304,25 @@ internal static class DeclarationAnalyzer
 
 						if (indexOfArrowOperator > -1)
 						{
-							if (TextSearch.EndsWithText(curStatement, "};") || TextSearch.EndsWithChar(curStatement, '}'))
+							if (StringHelper.EndsWith(curStatement, "};") || StringHelper.EndsWith(curStatement, '}'))
 							{
 								var curlyPosition = curStatement.LastIndexOf('}');
-								lines.Insert(i + 1, CodeText.GetIndentation(curStatement) + curStatement.Substring(curlyPosition));
+								lines.Insert(i + 1, StringHelper.GetIndent(curStatement) + curStatement.Substring(curlyPosition));
 
 								curStatement = curStatement.Substring(0, curlyPosition).TrimEnd(Array.Empty<char>());
 							}
 
-							foreach (var pattern in CodeText.Split(CodeText.ReplaceOutsideStrings(curStatement.Substring(0, indexOfArrowOperator).Trim(), " or ", ", ", true, true), ',', false))
+							foreach (var pattern in StringHelper.Split(StringHelper.Replace(curStatement.Substring(0, indexOfArrowOperator).Trim(), " or ", ", ", true, true), ',', false))
 							{
 								var trimmedPattern = pattern.Trim();
 
-								if (TextSearch.EndsWithChar(trimmedPattern, '_') && trimmedPattern != "_")
+								if (StringHelper.EndsWith(trimmedPattern, '_') && trimmedPattern != "_")
 								{
 									verified = false;
 									break;
 								}
 
-								if (trimmedPattern != "_" && !Words.IsIdentifier(trimmedPattern) && !QualifiedNames.IsQualifiedName(trimmedPattern) && !CodeText.IsStringLiteral(trimmedPattern) && !CodeText.IsCharLiteral(trimmedPattern) && !CodeText.IsNumber(trimmedPattern))
+								if (trimmedPattern != "_" && !IdentifierHelper.IsIdentifier(trimmedPattern) && !IdentifierHelper.IsQualifiedName(trimmedPattern) && !StringHelper.IsStringLiteral(trimmedPattern) && !StringHelper.IsCharLiteral(trimmedPattern) && !StringHelper.IsNumber(trimmedPattern))
 								{
 									verified = false;
 									break;
@@ -3342,19 +3342,19 @@ internal static class DeclarationAnalyzer
 
 							var commaPosition = -1;
 
-							while ((commaPosition = CodeText.IndexOfCode(argumentsAfterArrow, ',', commaPosition + 1)) > -1)
+							while ((commaPosition = StringHelper.IndexOfCode(argumentsAfterArrow, ',', commaPosition + 1)) > -1)
 							{
 								if (commaPosition == argumentsAfterArrow.TrimEnd(Array.Empty<char>()).Length - 1)
 								{
 									break;
 								}
 
-								if (BracketMatcher.GetNestingLevel(argumentsAfterArrow, commaPosition) == 0)
+								if (BracketHelper.GetNestingDepth(argumentsAfterArrow, commaPosition) == 0)
 								{
 									curStatement = curStatement.Substring(0, indexOfArrowOperator + "=>".Length) + argumentsAfterArrow.Substring(0, commaPosition + 1);
 									var remainder = argumentsAfterArrow.Substring(commaPosition + 1).TrimStart(Array.Empty<char>());
 
-									lines.Insert(i + 1, CodeText.GetIndentation(curStatement) + remainder);
+									lines.Insert(i + 1, StringHelper.GetIndent(curStatement) + remainder);
 
 									break;
 								}
@@ -3370,7 +3370,7 @@ internal static class DeclarationAnalyzer
 					lines[i] = curStatement;
 					saveStatement += curStatement;
 
-					if (BracketMatcher.FindClosingBracket(saveStatement, saveStatement.IndexOf('{')) > -1)
+					if (BracketHelper.FindClosingBracket(saveStatement, saveStatement.IndexOf('{')) > -1)
 					{
 						endIndex = i;
 						break;
@@ -3388,7 +3388,7 @@ internal static class DeclarationAnalyzer
 
 		if (positionOfContinued < line.Length)
 		{
-			var characterFollowing = CodeText.NextChar(line, positionOfContinued);
+			var characterFollowing = StringHelper.NextChar(line, positionOfContinued);
 
 			if (characterFollowing == '(')
 			{
@@ -3396,14 +3396,14 @@ internal static class DeclarationAnalyzer
 
 				if (openParenthesisPosition + 1 < line.Length)
 				{
-					if (CodeText.StartsWithAt(line, openParenthesisPosition + 1, "from ", true, true))
+					if (StringHelper.StartsWithAt(line, openParenthesisPosition + 1, "from ", true, true))
 					{
 						return true;
 					}
 
 					if (App.SourceIsVB)
 					{
-						if (CodeText.StartsWithAt(line, openParenthesisPosition + 1, "New ", true, true))
+						if (StringHelper.StartsWithAt(line, openParenthesisPosition + 1, "New ", true, true))
 						{
 							// constructed object; for example: await (new ChunkList()).loadModel().ConfigureAwait(false);
 							return true;
@@ -3411,7 +3411,7 @@ internal static class DeclarationAnalyzer
 					}
 					else
 					{
-						if (CodeText.StartsWithAt(line, openParenthesisPosition + 1, "new ", true, true))
+						if (StringHelper.StartsWithAt(line, openParenthesisPosition + 1, "new ", true, true))
 						{
 							// constructed object; for example: await (new ChunkList()).loadModel().ConfigureAwait(false);
 							return true;
@@ -3419,9 +3419,9 @@ internal static class DeclarationAnalyzer
 					}
 				}
 			}
-			else if (Words.IsIdentifierChar(characterFollowing))
+			else if (IdentifierHelper.IsIdentifierChar(characterFollowing))
 			{
-				if (App.SourceIsVB && CodeText.StartsWithAt(line, positionOfContinued, " As", false, true))
+				if (App.SourceIsVB && StringHelper.StartsWithAt(line, positionOfContinued, " As", false, true))
 				{
 					return false;
 				}
@@ -3435,7 +3435,7 @@ internal static class DeclarationAnalyzer
 
 	public static string GetForeachVariable(string line, int start, out int inKeywordPosition)
 	{
-		inKeywordPosition = CodeText.IndexOfWord(line, "in", start, true);
+		inKeywordPosition = StringHelper.IndexOfWord(line, "in", start, true);
 
 		var j = start + 1;
 		return line.Substring(j, inKeywordPosition - j).Trim();
@@ -3443,9 +3443,9 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsUnsafe(string line)
 	{
-		if (CodeText.IndexOfWord(line, "unsafe", 0, true) > -1)
+		if (StringHelper.IndexOfWord(line, "unsafe", 0, true) > -1)
 		{
-			FeatureTracker.Record(LanguageFeature.CSharpUnsafeCode);
+			FeatureTracker.Record(ControlFlags.CSharpUnsafeCode);
 			return true;
 		}
 
@@ -3457,12 +3457,12 @@ internal static class DeclarationAnalyzer
 		isAwaitUsing = false;
 		var source = line.TrimStart(Array.Empty<char>());
 
-		if (TextSearch.StartsWithText(source, CSharpKeywords.Using + " (") || TextSearch.StartsWithText(source, CSharpKeywords.Using + "("))
+		if (StringHelper.StartsWith(source, CSharpKeywords.Using + " (") || StringHelper.StartsWith(source, CSharpKeywords.Using + "("))
 		{
 			return true;
 		}
 
-		if (TextSearch.StartsWithText(source, "await " + CSharpKeywords.Using + " (") || TextSearch.StartsWithText(source, "await " + CSharpKeywords.Using + "("))
+		if (StringHelper.StartsWith(source, "await " + CSharpKeywords.Using + " (") || StringHelper.StartsWith(source, "await " + CSharpKeywords.Using + "("))
 		{
 			isAwaitUsing = true;
 			return true;
@@ -3478,11 +3478,11 @@ internal static class DeclarationAnalyzer
 
 		if (eventName.Length > 0)
 		{
-			var eventKeywordPos = CodeText.IndexOfWord(declaration, "event", 0, true);
+			var eventKeywordPos = StringHelper.IndexOfWord(declaration, "event", 0, true);
 
 			if (eventKeywordPos > -1)
 			{
-				var index = TextSearch.LastIndexOfWholeWord(declaration, eventName);
+				var index = StringHelper.LastIndexOfWholeWord(declaration, eventName);
 				var j = eventKeywordPos + "event".Length;
 				eventType = declaration.Substring(j, index - j).Trim();
 			}
@@ -3513,7 +3513,7 @@ internal static class DeclarationAnalyzer
 
 		var commonTypeName = TypeNames.RemoveTypeArguments(typeName);
 
-		if ((commonTypeName.Length > 2) && TextSearch.StartsWithChar(commonTypeName, 'I') && char.IsUpper(commonTypeName[1]) && !char.IsUpper(commonTypeName[2]))
+		if ((commonTypeName.Length > 2) && StringHelper.StartsWith(commonTypeName, 'I') && char.IsUpper(commonTypeName[1]) && !char.IsUpper(commonTypeName[2]))
 		{
 			return true;
 		}
@@ -3552,7 +3552,7 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsClassOrInterface(string typeName)
 	{
-		if (!Words.IsIdentifier(typeName))
+		if (!IdentifierHelper.IsIdentifier(typeName))
 		{
 			return false;
 		}
@@ -3588,7 +3588,7 @@ internal static class DeclarationAnalyzer
 	{
 		foreach (var templateParameter in typeParameterNames)
 		{
-			var a = CodeText.IndexOfWord(declaration, "where " + templateParameter, 0, true);
+			var a = StringHelper.IndexOfWord(declaration, "where " + templateParameter, 0, true);
 
 			if (a > -1)
 			{
@@ -3596,7 +3596,7 @@ internal static class DeclarationAnalyzer
 				if (pos1 > -1)
 				{
 					string constraintList;
-					var pos2 = CodeText.IndexOfWord(declaration, "where", pos1, true);
+					var pos2 = StringHelper.IndexOfWord(declaration, "where", pos1, true);
 					if (pos2 > -1)
 					{
 						constraintList = declaration.Substring(pos1 + 1, pos2 - pos1 - 1).Trim();
@@ -3608,7 +3608,7 @@ internal static class DeclarationAnalyzer
 
 					if (constraintList.Length > 0)
 					{
-						foreach (var templateConstraint in CodeText.Split(constraintList, ',', false))
+						foreach (var templateConstraint in StringHelper.Split(constraintList, ',', false))
 						{
 							var item = templateConstraint.Trim();
 
@@ -3660,7 +3660,7 @@ internal static class DeclarationAnalyzer
 
 	private static List<string> GetTypeParameterList(string declaration) // type parameter names
 	{
-		var openAngleBracketPosition = CodeText.IndexOfCode(declaration, '<', 0);
+		var openAngleBracketPosition = StringHelper.IndexOfCode(declaration, '<', 0);
 
 		if (openAngleBracketPosition == -1)
 		{
@@ -3676,26 +3676,26 @@ internal static class DeclarationAnalyzer
 			}
 		}
 
-		var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(declaration, openAngleBracketPosition);
+		var closeAngleBracketPosition = BracketHelper.FindClosingAngleBracket(declaration, openAngleBracketPosition);
 
 		if (closeAngleBracketPosition == -1)
 		{
 			return null;
 		}
 
-		var a = BracketMatcher.GetAngleBracketContents(declaration, openAngleBracketPosition, closeAngleBracketPosition);
-		var tg = CodeText.Split(a, ',', false);
+		var a = BracketHelper.GetContents(declaration, openAngleBracketPosition, closeAngleBracketPosition);
+		var tg = StringHelper.Split(a, ',', false);
 		var templateArguments = new List<string>();
 
 		foreach (var element in tg)
 		{
 			var trimmed = element.Trim();
 
-			if (TextSearch.StartsWithText(trimmed, "out "))
+			if (StringHelper.StartsWith(trimmed, "out "))
 			{
 				trimmed = trimmed.Substring("out ".Length);
 			}
-			else if (TextSearch.StartsWithText(trimmed, "in "))
+			else if (StringHelper.StartsWith(trimmed, "in "))
 			{
 				trimmed = trimmed.Substring("in ".Length);
 			}
@@ -3710,24 +3710,24 @@ internal static class DeclarationAnalyzer
 	{
 		var openAngleBracketPosition = -1;
 
-		while ((openAngleBracketPosition = CodeText.IndexOfCode(declaration, '<', openAngleBracketPosition + 1)) > -1)
+		while ((openAngleBracketPosition = StringHelper.IndexOfCode(declaration, '<', openAngleBracketPosition + 1)) > -1)
 		{
 			if (App.CancelRequested)
 			{
 				return null;
 			}
 
-			var closeAngleBracketPosition = BracketMatcher.FindClosingAngleBracket(declaration, openAngleBracketPosition);
+			var closeAngleBracketPosition = BracketHelper.FindClosingAngleBracket(declaration, openAngleBracketPosition);
 
 			if (closeAngleBracketPosition == -1)
 			{
 				return null;
 			}
 
-			if (((closeAngleBracketPosition + 1) >= declaration.Length) || (CodeText.NextChar(declaration, closeAngleBracketPosition + 1) == '('))
+			if (((closeAngleBracketPosition + 1) >= declaration.Length) || (StringHelper.NextChar(declaration, closeAngleBracketPosition + 1) == '('))
 			{
-				var a = BracketMatcher.GetAngleBracketContents(declaration, openAngleBracketPosition, closeAngleBracketPosition);
-				var tg = CodeText.Split(a, ',', false);
+				var a = BracketHelper.GetContents(declaration, openAngleBracketPosition, closeAngleBracketPosition);
+				var tg = StringHelper.Split(a, ',', false);
 
 				var templateArguments = new List<string>();
 
@@ -3735,11 +3735,11 @@ internal static class DeclarationAnalyzer
 				{
 					var trimmed = element.Trim();
 
-					if (TextSearch.StartsWithText(trimmed, "out "))
+					if (StringHelper.StartsWith(trimmed, "out "))
 					{
 						trimmed = trimmed.Substring("out ".Length);
 					}
-					else if (TextSearch.StartsWithText(trimmed, "in "))
+					else if (StringHelper.StartsWith(trimmed, "in "))
 					{
 						trimmed = trimmed.Substring("in ".Length);
 					}

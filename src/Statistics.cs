@@ -70,7 +70,7 @@ sealed class NamespaceUsage
     }
     public void RemoveQualifiers(ref string line)
     {
-        if (App.TargetIsVB && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(line, "Imports "))
+        if (App.TargetIsVB && StringHelper.StartsWith(line, "Imports "))
             return;
         foreach (NamespaceInfo N in Namespaces)
             if (RemoveQualifier(ref line, N))
@@ -82,11 +82,11 @@ sealed class NamespaceUsage
             return false;
         bool used = false;
         int index = -1;
-        while ((index = _g2590.Copyright_LorriVik_g2641(line, ns.Name, index + 1, true)) > -1)
+        while ((index = StringHelper.IndexOfWord(line, ns.Name, index + 1, true)) > -1)
         {
             if (App.IsCancelled)
                 return false;
-            if (_g2590._g2655(line, index + (ns.Name).Length) == '.')
+            if (StringHelper.NextChar(line, index + (ns.Name).Length) == '.')
             {
                 bool nullable = false;
                 bool noNullable = false;
@@ -95,7 +95,7 @@ sealed class NamespaceUsage
                 int nameIndex = index + (ns.Name + ".").Length;
                 if (ns.DefinedNames.Count > 0)
                 {
-                    string nameToCheck = _g2189._g2198(line, nameIndex);
+                    string nameToCheck = IdentifierHelper.GetIdentifierAt(line, nameIndex);
                     if (nameToCheck.Length > 0)
                     {
                         foreach (string name in ns.DefinedNames)
@@ -173,7 +173,7 @@ sealed class NamespaceUsage
                 if (App.TargetIsCSharp)
                 {
                     string line = "using " + N.Name + ";";
-                    if (_g2590._g2639(code.ToString(), line, 0, true) == -1)
+                    if (StringHelper.IndexOfCode(code.ToString(), line, 0, true) == -1)
                     {
                         if (header.Length > 0)
                             header += "\r\n";
@@ -183,7 +183,7 @@ sealed class NamespaceUsage
                 else if (App.TargetIsVB)
                 {
                     string line = "Imports " + N.Name;
-                    if (_g2590._g2639(code.ToString(), line + "\r\n", 0, true) == -1)
+                    if (StringHelper.IndexOfCode(code.ToString(), line + "\r\n", 0, true) == -1)
                     {
                         if (header.Length > 0)
                             header += "\r\n";

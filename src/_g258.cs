@@ -43,7 +43,7 @@ public static class GlobalUsings
 				index++;
 			}
 
-			if (!Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(lines[index], "using "))
+			if (!StringHelper.StartsWith(lines[index], "using "))
 				lines.Insert(index, "");
 		}
 	}
@@ -51,12 +51,12 @@ public static class GlobalUsings
 	public static void ReadProjectFile(string projectText)
 	{
 		int position = -1;
-		while ((position = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<Using Include=", position + 1)) > -1)
+		while ((position = StringHelper.IndexOf(projectText, "<Using Include=", position + 1)) > -1)
 		{
 			string namespaceName = _g3762.Copyright_LorriVik_g3616.Copyright_LorriVik_g741(projectText, "<Using Include", position);
 
 			int lineEnd = projectText.IndexOf('\n', position);
-			int staticPosition = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "Static=\"True\"", position);
+			int staticPosition = StringHelper.IndexOf(projectText, "Static=\"True\"", position);
 			bool isStatic;
 			if (staticPosition > -1 && staticPosition < lineEnd)
 				isStatic = true;
@@ -64,7 +64,7 @@ public static class GlobalUsings
 				isStatic = false;
 
 			string alias;
-			int aliasPosition = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "Alias=", position);
+			int aliasPosition = StringHelper.IndexOf(projectText, "Alias=", position);
 			if (aliasPosition > -1 && aliasPosition < lineEnd)
 				alias = _g3762.Copyright_LorriVik_g3616.Copyright_LorriVik_g741(projectText, "Alias", aliasPosition);
 			else
@@ -73,16 +73,16 @@ public static class GlobalUsings
 			Add(namespaceName, isStatic, alias);
 		}
 
-		if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<ImplicitUsings>enable</ImplicitUsings>") > -1 || Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<ImplicitUsings>true</ImplicitUsings>") > -1)
+		if (StringHelper.IndexOf(projectText, "<ImplicitUsings>enable</ImplicitUsings>") > -1 || StringHelper.IndexOf(projectText, "<ImplicitUsings>true</ImplicitUsings>") > -1)
 		{
-			if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "Microsoft.NET.Sdk.Worker") > -1)
+			if (StringHelper.IndexOf(projectText, "Microsoft.NET.Sdk.Worker") > -1)
 			{
 				Add("Microsoft.Extensions.Configuration", false, "");
 				Add("Microsoft.Extensions.DependencyInjection", false, "");
 				Add("Microsoft.Extensions.Hosting", false, "");
 				Add("Microsoft.Extensions.Logging", false, "");
 			}
-			else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "Microsoft.NET.Sdk.Web") > -1)
+			else if (StringHelper.IndexOf(projectText, "Microsoft.NET.Sdk.Web") > -1)
 			{
 				Add("System.Net.Http.Json", false, "");
 				Add("Microsoft.AspNetCore.Builder", false, "");
@@ -102,7 +102,7 @@ public static class GlobalUsings
 			Add("System.Net.Http", false, "");
 			Add("System.Threading", false, "");
 			Add("System.Threading.Tasks", false, "");
-			if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<UseWindowsForms>true</UseWindowsForms>") > -1 || Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(projectText, "<UseWinForms>true</UseWinForms>") > -1)
+			if (StringHelper.IndexOf(projectText, "<UseWindowsForms>true</UseWindowsForms>") > -1 || StringHelper.IndexOf(projectText, "<UseWinForms>true</UseWinForms>") > -1)
 			{
 				Add("System.Drawing", false, "");
 				Add("System.Windows.Forms", false, "");

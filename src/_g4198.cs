@@ -15,7 +15,7 @@ internal static class TypeNameConversion
 	{
 		HasDynamicType = true;
 
-		ConversionNotes.Add(ConversionNote.SubstitutedObjectForDynamic);
+		ConversionNotes.Add(ControlFlags.SubstitutedObjectForDynamic);
 	}
 
 	public static void Reset()
@@ -28,7 +28,7 @@ internal static class TypeNameConversion
 	public static string ReplaceTypeKeywords(string code)
 	{
 		foreach (var pair in TypeKeywords)
-			code = StringHelper.ReplaceWholeWord(code, pair.Key, pair.Value, true, true);
+			code = StringHelper.ReplaceWord(code, pair.Key, pair.Value, true, true);
 
 		return code;
 	}
@@ -45,17 +45,17 @@ internal static class TypeNameConversion
 	public static void QualifyReservedTypeNames(ref string code)
 	{
 		foreach (var key in ReservedTypeNames.Keys)
-			if (TextSearch.IndexOfIgnoreCase(code, key) > -1 && CurrentFileSymbols.Instance.IsTypeDeclared(key) == false)
+			if (StringHelper.IndexOfIgnoreCase(code, key) > -1 && CurrentFileSymbols.Instance.IsTypeDeclared(key) == false)
 			{
 				int pos = -1;
 
-				while ((pos = StringHelper.IndexOfWholeWord(code, key, pos + 1, true)) > -1)
+				while ((pos = StringHelper.IndexOfCode(code, key, pos + 1, true)) > -1)
 				{
 					if (App.CancelRequested) // if cancel button was clicked
 						return;
 
 					if (CodeAnalysis.IsQualifiedAt(code, pos, key, false) == false)
-						code = StringHelper.ReplaceWholeWord(code, key, ReservedTypeNames[key], true, true);
+						code = StringHelper.ReplaceWord(code, key, ReservedTypeNames[key], true, true);
 				}
 			}
 	}
@@ -64,11 +64,11 @@ internal static class TypeNameConversion
 	{
 		switch (CodeAnalysis.GetLiteralType(expression))
 		{
-			case LiteralType.String:
-			case LiteralType.Object:
+			case DataType.String:
+			case DataType.Object:
 				return true;
 
-			case LiteralType.None:
+			case DataType.None:
 				if (CodeAnalysis.IsLiteral(expression)) // a literal like Nothing, 5, or "abc" or when using option strict off: MyObject
 					return false;
 
@@ -88,11 +88,11 @@ internal static class TypeNameConversion
 	{
 		switch (CodeAnalysis.GetLiteralType(expression))
 		{
-			case LiteralType.String:
-			case LiteralType.Object:
+			case DataType.String:
+			case DataType.Object:
 				return false;
 
-			case LiteralType.None:
+			case DataType.None:
 				if (CodeAnalysis.IsLiteral(expression)) // a literal like Nothing, 5, or "abc" or when using option strict off: MyObject
 					return true;
 
@@ -172,7 +172,7 @@ internal static class TypeNameConversion
 
 	public static string ConvertTypeName(string typeName)
 	{
-		if (Settings.TrackTypeUsage && typeName == Keywords.ObjectType)
+		if (Settings.TrackTypeUsage && typeName == CSharpKeywords.Object)
 			SystemObjectQualified = true;
 
 		string ret;
@@ -228,7 +228,7 @@ internal static class TypeNameConversion
 		if (memberAccess.Length > 0)
 		{
 			if (CodeAnalysis.IsLiteral(expression))
-				propertyIdentifier = Identifiers.GetIdentifier(memberAccess, 0);
+				propertyIdentifier = IdentifierHelper.GetIdentifierAt(memberAccess, 0);
 			else
 				return false;
 		}
@@ -245,7 +245,7 @@ internal static class TypeNameConversion
 		if (memberAccess.Length > 0)
 		{
 			if (CodeAnalysis.IsLiteral(expression))
-				propertyIdentifier = Identifiers.GetIdentifier(memberAccess, 0);
+				propertyIdentifier = IdentifierHelper.GetIdentifierAt(memberAccess, 0);
 			else
 				return false;
 		}
@@ -349,7 +349,7 @@ internal static class TypeNameConversion
 						string temp = candidateKey;
 						for (int i = 0; i < typeArgumentNames.Count; i++)
 							if (typeArgumentNames[i] != "T")
-								temp = StringHelper.ReplaceToken(temp, "T" + i, typeArgumentNames[i], true, true);
+								temp = StringHelper.Replace(temp, "T" + i, typeArgumentNames[i], true, true);
 
 						if (signatureKey == temp)
 						{
@@ -394,12 +394,12 @@ internal static class TypeNameConversion
 
 						if (ltPos > -1)
 						{
-							int gtPos = Brackets.FindClosing(targetTypeArguments, ltPos);
+							int gtPos = BracketHelper.FindClosingBracket(targetTypeArguments, ltPos);
 
 							if (gtPos > -1)
-								targetTypeArguments = TextSearch.ReplaceRange(targetTypeArguments, ltPos + 1, gtPos - ltPos - 1, typeArguments);
+								targetTypeArguments = StringHelper.ReplaceRange(targetTypeArguments, ltPos + 1, gtPos - ltPos - 1, typeArguments);
 						}
-						else if (TextSearch.StartsWithChar(targetTypeArguments, 'T'))
+						else if (StringHelper.StartsWith(targetTypeArguments, 'T'))
 							targetTypeArguments = typeArguments;
 					}
 				}
@@ -420,12 +420,12 @@ internal static class TypeNameConversion
 
 						if (ltPos > -1)
 						{
-							int gtPos = Brackets.FindClosing(resolvedTypeArguments, ltPos);
+							int gtPos = BracketHelper.FindClosingBracket(resolvedTypeArguments, ltPos);
 
 							if (gtPos > -1)
-								resolvedTypeArguments = TextSearch.ReplaceRange(resolvedTypeArguments, ltPos + 1, gtPos - ltPos - 1, typeArguments);
+								resolvedTypeArguments = StringHelper.ReplaceRange(resolvedTypeArguments, ltPos + 1, gtPos - ltPos - 1, typeArguments);
 						}
-						else if (TextSearch.StartsWithChar(resolvedTypeArguments, 'T') && overload.Arity == arity)
+						else if (StringHelper.StartsWith(resolvedTypeArguments, 'T') && overload.Arity == arity)
 							resolvedTypeArguments = typeArguments;
 					}
 
@@ -445,12 +445,12 @@ internal static class TypeNameConversion
 
 						if (ltPos > -1)
 						{
-							int gtPos = Brackets.FindClosing(resolvedTypeArguments, ltPos);
+							int gtPos = BracketHelper.FindClosingBracket(resolvedTypeArguments, ltPos);
 
 							if (gtPos > -1)
-								resolvedTypeArguments = TextSearch.ReplaceRange(resolvedTypeArguments, ltPos + 1, gtPos - ltPos - 1, typeArguments);
+								resolvedTypeArguments = StringHelper.ReplaceRange(resolvedTypeArguments, ltPos + 1, gtPos - ltPos - 1, typeArguments);
 						}
-						else if (TextSearch.StartsWithChar(resolvedTypeArguments, 'T') && overload.Arity == arity)
+						else if (StringHelper.StartsWith(resolvedTypeArguments, 'T') && overload.Arity == arity)
 							resolvedTypeArguments = typeArguments;
 					}
 

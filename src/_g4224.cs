@@ -86,7 +86,7 @@ internal sealed class MemberIdentifier // member or variable identifier
 	public void CreateRaiseEventMethod(string paramList, int openPos, string eventName, string methodName)
 	{
 		var parameters = "(";
-		string arguments = Brackets.GetEnclosedText(paramList, openPos); // get the text between () or <>
+		string arguments = BracketHelper.GetContents(paramList, openPos); // get the text between () or <>
 
 		if (arguments.Length > 0)
 		{

@@ -11,16 +11,16 @@ internal static class MethodDeclarationConverter {
         trailingText = "";
         returnTypeInfo = null;
         if (PropertyDeclarations.RemoveReadOnlyModifier(ref line)) {
-            ConversionNotes.Add(NoteKind.NoEquivalentToReadOnlyStructMembers);
+            ConversionNotes.Add(ControlFlags.NoEquivalentToReadOnlyStructMembers);
         }
 
         int parameterCount = 0;
         string csReturnType;
         List<string> parameterTypes = null;
 
-        int asyncIndex = StringTools.IndexOfWord(line, "async ", 0, true);
+        int asyncIndex = StringHelper.IndexOfWord(line, "async ", 0, true);
         if (asyncIndex > -1 && line.LastIndexOf('(', asyncIndex) == -1) {
-            line = TextExtensions.ReplaceRange(line, asyncIndex, "async ".Length, "Async ");
+            line = StringHelper.ReplaceRange(line, asyncIndex, "async ".Length, "Async ");
         }
 
         int parenIndex = DeclarationParser.FindParameterListStart(line);
@@ -28,7 +28,7 @@ internal static class MethodDeclarationConverter {
         TypeParameters.Extract(ref line, ref parenIndex, typeParameterMap, out typeParameters);
 
         string interfaceTypeArguments = "";
-        int ofIndex = StringTools.IndexOfCode(line, "(Of", 0, true);
+        int ofIndex = StringHelper.IndexOfCode(line, "(Of", 0, true);
         if (ofIndex > -1) {
             if (parenIndex > -1 && ofIndex > parenIndex) {
                 ofIndex = -1;
@@ -42,17 +42,17 @@ internal static class MethodDeclarationConverter {
 
         string returnTypeArguments = "";
         if (ofIndex > -1) {
-            int closeIndex = Brackets.FindClosing(line, ofIndex);
-            if (StringTools.CharAt(line, closeIndex + 1) == '.') {
+            int closeIndex = BracketHelper.FindClosingBracket(line, ofIndex);
+            if (StringHelper.NextChar(line, closeIndex + 1) == '.') {
                 int dotIndex = line.IndexOf('.', closeIndex + 1);
-                string identifier = Identifiers.ReadIdentifier(line, dotIndex + 1);
+                string identifier = IdentifierHelper.GetIdentifierAt(line, dotIndex + 1);
                 int afterIdentifier = dotIndex + identifier.Length + 1;
-                if (afterIdentifier == line.Length || (StringTools.CharAt(line, afterIdentifier) == '(' && !StringTools.MatchesAt(line, afterIdentifier, "(Of ", true, true) || StringTools.CharAt(line, afterIdentifier) == '[')) {
+                if (afterIdentifier == line.Length || (StringHelper.NextChar(line, afterIdentifier) == '(' && !StringHelper.StartsWithAt(line, afterIdentifier, "(Of ", true, true) || StringHelper.NextChar(line, afterIdentifier) == '[')) {
                     interfaceTypeArguments = line.Substring(ofIndex, 1 + closeIndex - ofIndex);
                     line = line.Substring(0, ofIndex) + line.Substring(closeIndex + 1);
                 }
                 else {
-                    returnTypeArguments = CodeScanner.ReadOperand(line, ofIndex - 1, OperatorSets.UnaryOps);
+                    returnTypeArguments = CodeScanner.ReadOperand(line, ofIndex - 1, ExpressionOptions.UnaryOps);
                     line = line.Remove(ofIndex, returnTypeArguments.Length);
                 }
             }
@@ -66,10 +66,10 @@ internal static class MethodDeclarationConverter {
                 returnTypeArguments = line.Substring(ofIndex, 1 + closeIndex - ofIndex);
                 line = line.Substring(0, ofIndex) + line.Substring(closeIndex + 1);
 
-                ofIndex = StringTools.IndexOfCode(line, "(Of", 0, true);
+                ofIndex = StringHelper.IndexOfCode(line, "(Of", 0, true);
                 if (ofIndex > -1) {
-                    closeIndex = Brackets.FindClosing(line, ofIndex);
-                    if (StringTools.CharAt(line, closeIndex + 1) == '.') {
+                    closeIndex = BracketHelper.FindClosingBracket(line, ofIndex);
+                    if (StringHelper.NextChar(line, closeIndex + 1) == '.') {
                         interfaceTypeArguments = line.Substring(ofIndex, 1 + closeIndex - ofIndex);
                         line = line.Substring(0, ofIndex) + line.Substring(closeIndex + 1);
                     }
@@ -80,10 +80,10 @@ internal static class MethodDeclarationConverter {
         if (!isLocalFunction) {
             bool applyDefaultAccess;
             bool isTopLevelDelegate = false;
-            if (StringTools.IndexOfWord(line, "Main", 0, true) > -1 && StringTools.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1) {
+            if (StringHelper.IndexOfWord(line, "Main", 0, true) > -1 && StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1) {
                 applyDefaultAccess = false;
-                if (StringTools.MatchesAt(line, 0, "private ", true, true)) {
-                    line = StringTools.ReplaceWord(line, "private ", "Public ", false, true);
+                if (StringHelper.StartsWithAt(line, 0, "private ", true, true)) {
+                    line = StringHelper.ReplaceWord(line, "private ", "Public ", false, true);
                 }
             }
             else if (isDelegate) {
@@ -93,14 +93,14 @@ internal static class MethodDeclarationConverter {
                 }
             }
             else if (className.Length > 0) {
-                int classNameIndex = StringTools.IndexOfCode(line, className, 0, true);
+                int classNameIndex = StringHelper.IndexOfCode(line, className, 0, true);
                 if (classNameIndex > -1 && classNameIndex < parenIndex) {
-                    if (StringTools.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1) {
+                    if (StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1) {
                         applyDefaultAccess = false;
                     }
                     else {
-                        if (StringTools.MatchesAt(line, 0, '~', true)) {
-                            line = StringTools.GetIndentation(line) + "Protected Overrides Sub Finalize()";
+                        if (StringHelper.StartsWithAt(line, 0, '~', true)) {
+                            line = StringHelper.GetIndent(line) + "Protected Overrides Sub Finalize()";
                             blockType = BlockType.SubBlock;
                             return;
                         }
@@ -115,39 +115,39 @@ internal static class MethodDeclarationConverter {
                 applyDefaultAccess = false;
             }
 
-            AccessModifiers.Convert(ref line, isTopLevelDelegate, applyDefaultAccess);
+            VisibilityKeywords.UpdateVisibilityKeyword(ref line, isTopLevelDelegate, applyDefaultAccess);
         }
 
-        if (StringTools.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1 && !StringTools.EndsWithAt(line, line.Length - 1, CSharpKeywords.Static, false, true)) {
-            line = StringTools.ReplaceWord(line, CSharpKeywords.Static, VbKeywords.Shared, false, true);
+        if (StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1 && !StringHelper.EndsWithAt(line, line.Length - 1, CSharpKeywords.Static, false, true)) {
+            line = StringHelper.ReplaceWord(line, CSharpKeywords.Static, VBKeywords.Shared, false, true);
         }
 
         ConvertModifierKeywords(ref line);
 
-        string indentation = StringTools.GetIndentation(line);
+        string indentation = StringHelper.GetIndent(line);
 
         bool isIndexer;
-        if (StringTools.IndexOfCode(line, "." + CSharpKeywords.This + "[", 0, true) > -1) {
+        if (StringHelper.IndexOfCode(line, "." + CSharpKeywords.This + "[", 0, true) > -1) {
             isIndexer = true;
-            line = StringTools.ReplaceToken(line, "." + CSharpKeywords.This, ".Item", false, true);
-            int itemIndex = StringTools.IndexOfCode(line, ".Item", 0, true);
+            line = StringHelper.Replace(line, "." + CSharpKeywords.This, ".Item", false, true);
+            int itemIndex = StringHelper.IndexOfCode(line, ".Item", 0, true);
             int bracketIndex = line.IndexOf('[', itemIndex);
-            int closeBracket = Brackets.FindClosing(line, bracketIndex);
+            int closeBracket = BracketHelper.FindClosingBracket(line, bracketIndex);
             if (closeBracket > -1) {
-                line = TextExtensions.ReplaceChar(line, closeBracket, ')');
-                line = TextExtensions.ReplaceChar(line, bracketIndex, '(');
+                line = StringHelper.ReplaceCharAt(line, closeBracket, ')');
+                line = StringHelper.ReplaceCharAt(line, bracketIndex, '(');
             }
         }
         else {
-            line = StringTools.ReplaceWord(line, VbKeywords.Me + " [", VbKeywords.Me + "[", false, true);
-            if (StringTools.IndexOfWord(line, VbKeywords.Me + "[", 0, true) > -1) {
+            line = StringHelper.ReplaceWord(line, VBKeywords.Me + " [", VBKeywords.Me + "[", false, true);
+            if (StringHelper.IndexOfWord(line, VBKeywords.Me + "[", 0, true) > -1) {
                 isIndexer = true;
-                int meIndex = StringTools.IndexOfCode(line, VbKeywords.Me + "[", 0, true);
+                int meIndex = StringHelper.IndexOfCode(line, VBKeywords.Me + "[", 0, true);
                 int bracketIndex = line.IndexOf('[', meIndex);
-                int closeBracket = Brackets.FindClosing(line, bracketIndex);
+                int closeBracket = BracketHelper.FindClosingBracket(line, bracketIndex);
                 if (closeBracket > -1) {
-                    line = TextExtensions.ReplaceChar(line, closeBracket, ')');
-                    line = TextExtensions.ReplaceChar(line, bracketIndex, '(');
+                    line = StringHelper.ReplaceCharAt(line, closeBracket, ')');
+                    line = StringHelper.ReplaceCharAt(line, bracketIndex, '(');
                 }
             }
             else {
@@ -159,13 +159,13 @@ internal static class MethodDeclarationConverter {
         parenIndex = DeclarationParser.FindParameterListStart(line);
         if (parenIndex > -1) {
             string header = line.Substring(0, parenIndex).Trim();
-            memberName = StringTools.GetLastWord(header);
+            memberName = IdentifierHelper.GetQualifiedWordBefore(header);
             bool isStrayConstructor = false;
-            int wordCount = StringTools.SplitTopLevel(header, ' ', false).Length;
+            int wordCount = StringHelper.Split(header, ' ', false).Length;
             if (className.Length == 0 && wordCount <= 2) {
                 if (wordCount == 2) {
-                    int sharedIndex = StringTools.IndexOfWord(line, VbKeywords.Shared, 0, true);
-                    if (AccessModifiers.HasModifier(line) || (sharedIndex > -1 && sharedIndex < parenIndex)) {
+                    int sharedIndex = StringHelper.IndexOfWord(line, VBKeywords.Shared, 0, true);
+                    if (VisibilityKeywords.StartsWithVisibilityKeyword(line) || (sharedIndex > -1 && sharedIndex < parenIndex)) {
                         isStrayConstructor = true;
                     }
                 }
@@ -174,43 +174,43 @@ internal static class MethodDeclarationConverter {
                 }
 
                 if (isStrayConstructor) {
-                    ConversionNotes.Add(NoteKind.ConstructorDeclaredOutsideOfClass);
+                    ConversionNotes.Add(ControlFlags.ConstructorDeclaredOutsideOfClass);
                 }
             }
             
-            if (memberName == className | isStrayConstructor && StringTools.IndexOfWord(line, CSharpKeywords.Operator, 0, true) == -1) {
+            if (memberName == className | isStrayConstructor && StringHelper.IndexOfWord(line, CSharpKeywords.Operator, 0, true) == -1) {
                 isConstructor = true;
-                string constructorName = VbKeywords.New;
-                line = StringTools.ReplaceToken(line, memberName, constructorName, false, true);
+                string constructorName = VBKeywords.New;
+                line = StringHelper.Replace(line, memberName, constructorName, false, true);
                 memberName = constructorName;
 
-                parenIndex = StringTools.IndexOfCode(line, '(', 0);
+                parenIndex = StringHelper.IndexOfCode(line, '(', 0);
                 header = line.Substring(0, parenIndex).Trim();
             }
 
             string modifiers;
             string prefix = header.Substring(0, header.Length - memberName.Length).Trim();
-            if (StringTools.EndsWithAt(prefix, prefix.Length - 1, CSharpKeywords.Operator, false, true)) {
+            if (StringHelper.EndsWithAt(prefix, prefix.Length - 1, CSharpKeywords.Operator, false, true)) {
                 isOperator = true;
-                string compactLine = TextExtensions.RemoveSpaces(line);
+                string compactLine = StringHelper.RemoveWhitespace(line);
                 if (compactLine.Contains("operator++")) {
-                    ConversionNotes.Add(NoteKind.OverloadingIncrementOperator);
+                    ConversionNotes.Add(ControlFlags.OverloadingIncrementOperator);
                 }
                 else if (compactLine.Contains("operator--")) {
-                    ConversionNotes.Add(NoteKind.OverloadingDecrementOperator);
+                    ConversionNotes.Add(ControlFlags.OverloadingDecrementOperator);
                 }
 
                 prefix = prefix.Substring(0, prefix.Length - CSharpKeywords.Operator.Length).Trim();
-                if (TextExtensions.IndexOfOrdinal(prefix, "implicit") > -1) {
-                    prefix = StringTools.ReplaceToken(prefix, "implicit", VbKeywords.Widening, false, true);
+                if (StringHelper.IndexOf(prefix, "implicit") > -1) {
+                    prefix = StringHelper.Replace(prefix, "implicit", VBKeywords.Widening, false, true);
                     csReturnType = memberName;
-                    memberName = VbKeywords.CType;
+                    memberName = VBKeywords.CType;
                     modifiers = prefix;
                 }
-                else if (TextExtensions.IndexOfOrdinal(prefix, "explicit") > -1) {
-                    prefix = StringTools.ReplaceToken(prefix, "explicit", VbKeywords.Narrowing, false, true);
+                else if (StringHelper.IndexOf(prefix, "explicit") > -1) {
+                    prefix = StringHelper.Replace(prefix, "explicit", VBKeywords.Narrowing, false, true);
                     csReturnType = memberName;
-                    memberName = VbKeywords.CType;
+                    memberName = VBKeywords.CType;
                     modifiers = prefix;
                 }
                 else {
@@ -233,44 +233,44 @@ internal static class MethodDeclarationConverter {
             if (!isLocalFunction) {
                 if (modifiers.Length == 0) {
                     if (isIndexer) {
-                        modifiers = VbKeywords.Public;
+                        modifiers = VBKeywords.Public;
                     }
                     else {
-                        modifiers = VbKeywords.Private;
+                        modifiers = VBKeywords.Private;
                     }
                 }
                 else if (isIndexer) {
-                    modifiers = StringTools.ReplaceWord(modifiers, VbKeywords.Private, VbKeywords.Public, false, true);
+                    modifiers = StringHelper.ReplaceWord(modifiers, VBKeywords.Private, VBKeywords.Public, false, true);
                 }
             }
 
             string parameters = "";
-            string parameterText = Brackets.GetContents(line, parenIndex);
+            string parameterText = BracketHelper.GetContents(line, parenIndex);
             if (parameterText.Length > 0) {
-                isExtensionMethod = TextExtensions.StartsWithOrdinal(parameterText, VbKeywords.Me + " ");
+                isExtensionMethod = StringHelper.StartsWith(parameterText, VBKeywords.Me + " ");
                 if (isExtensionMethod) {
-                    parameterText = parameterText.Substring(VbKeywords.Me.Length + 1);
+                    parameterText = parameterText.Substring(VBKeywords.Me.Length + 1);
                 }
 
                 parameters = ConvertParameters(parameterText, renameParameters, renamedParameters, out parameterTypes, out parameterCount, memberName, !isConstructor && csReturnType != CSharpKeywords.Void, line.Contains("Public ") || line.Contains("Protected "), false, -1, false);
 
-                if (isDelegate && StringTools.IndexOfWord(parameters, "Optional", 0, true) > -1) {
-                    ConversionNotes.Add(NoteKind.DelegateOptionalParameter);
+                if (isDelegate && StringHelper.IndexOfWord(parameters, "Optional", 0, true) > -1) {
+                    ConversionNotes.Add(ControlFlags.DelegateOptionalParameter);
                 }
 
                 if (SourceTypes.Instance.HasOverloadDifferingOnlyByRef(memberName, parameterCount)) {
-                    ConversionNotes.Add(NoteKind.MethodHasOverloadWhichDiffersOnlyInParameterByRef);
+                    ConversionNotes.Add(ControlFlags.MethodHasOverloadWhichDiffersOnlyInParameterByRef);
                 }
             }
 
             if (isConstructor || csReturnType == CSharpKeywords.Void) {
                 blockType = BlockType.SubBlock;
-                line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.Sub + " " + memberName + typeParameters + "(" + parameters + ")";
+                line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Sub + " " + memberName + typeParameters + "(" + parameters + ")";
             }
             else {
                 string baseType, arraySuffix, vbType;
-                if (TextExtensions.EndsWithChar(csReturnType, ']')) {
-                    int openBracket = Brackets.FindOpening(csReturnType, csReturnType.Length - 1);
+                if (StringHelper.EndsWith(csReturnType, ']')) {
+                    int openBracket = BracketHelper.FindOpeningBracket(csReturnType, csReturnType.Length - 1);
                     arraySuffix = csReturnType.Substring(openBracket);
                     baseType = csReturnType.Substring(0, openBracket).TrimEnd(Array.Empty<char>());
                 }
@@ -279,10 +279,10 @@ internal static class MethodDeclarationConverter {
                     baseType = csReturnType;
                 }
 
-                if (TextExtensions.StartsWithChar(baseType, '(')) {
+                if (StringHelper.StartsWith(baseType, '(')) {
                     string tupleElements;
                     int tupleCount;
-                    tupleElements = ConvertParameters(Brackets.GetContents(baseType, 0), false, null, out parameterTypes, out tupleCount, "", false, false, false, -1, true);
+                    tupleElements = ConvertParameters(BracketHelper.GetContents(baseType, 0), false, null, out parameterTypes, out tupleCount, "", false, false, false, -1, true);
                     vbType = "(" + tupleElements + ")" + arraySuffix;
                     vbReturnType = vbType + arraySuffix;
                 }
@@ -304,10 +304,10 @@ internal static class MethodDeclarationConverter {
                     }
 
                     if (typeParameters.Length > 0) {
-                        ConversionNotes.Add(NoteKind.GenericOperators);
+                        ConversionNotes.Add(ControlFlags.GenericOperators);
                     }
 
-                    line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.Operator + " " + memberName + "(" + parameters + ") " + VbKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
+                    line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Operator + " " + memberName + "(" + parameters + ") " + VBKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
                 }
                 else if (isIndexer) {
                     blockType = BlockType.PropertyBlock;
@@ -319,10 +319,10 @@ internal static class MethodDeclarationConverter {
                         bool hasGetter, hasSetter;
                         DeclarationParser.FindInlineAccessors(accessorText, out hasGetter, out hasSetter);
                         if (!hasSetter) {
-                            modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.ReadOnly;
+                            modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.ReadOnly;
                         }
                         else if (!hasGetter) {
-                            modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.WriteOnly;
+                            modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.WriteOnly;
                         }
                     }
                     else {
@@ -330,22 +330,22 @@ internal static class MethodDeclarationConverter {
                         int getterLine, setterLine;
                         DeclarationParser.FindAccessors(lines, lineIndex, out hasGetter, out hasSetter, out getterLine, out setterLine);
                         if (!hasSetter) {
-                            modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.ReadOnly;
+                            modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.ReadOnly;
                         }
                         else if (!hasGetter) {
-                            modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.WriteOnly;
+                            modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.WriteOnly;
                         }
                     }
 
                     if (typeParameters.Length > 0) {
-                        ConversionNotes.Add(NoteKind.GenericIndexers);
+                        ConversionNotes.Add(ControlFlags.GenericIndexers);
                     }
 
-                    line = indentation + VbKeywords.Default + " " + (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.Property + " Item(" + parameters + ") " + VbKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
+                    line = indentation + VBKeywords.Default + " " + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Property + " Item(" + parameters + ") " + VBKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
                 }
                 else {
                     blockType = BlockType.FunctionBlock;
-                    line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.Function + " " + memberName + typeParameters + "(" + parameters + ") " + VbKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
+                    line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Function + " " + memberName + typeParameters + "(" + parameters + ") " + VBKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
                 }
             }
         }
@@ -356,7 +356,7 @@ internal static class MethodDeclarationConverter {
 
             if (hasInlineAccessors | isSingleLine | isLocalFunction) {
                 int braceIndex = line.IndexOf('{');
-                int closeBrace = Brackets.FindClosing(line, braceIndex);
+                int closeBrace = BracketHelper.FindClosingBracket(line, braceIndex);
                 if (closeBrace > -1) {
                     accessorText = line.Substring(braceIndex, 1 + closeBrace - braceIndex);
                     if (closeBrace < line.Length - 1) {
@@ -366,19 +366,19 @@ internal static class MethodDeclarationConverter {
                 }
             }
 
-            memberName = Identifiers.GetLastQualifiedName(line, -1);
-            int nameIndex = StringTools.LastIndexOfWord(line, memberName, -1, true);
+            memberName = IdentifierHelper.GetQualifiedWordBefore(line, -1);
+            int nameIndex = StringHelper.LastIndexOfWord(line, memberName, -1, true);
 
             string prefix = line.Substring(0, nameIndex).Trim();
             csReturnType = TypeNames.GetTrailingType(prefix);
             string modifiers = prefix.Substring(0, prefix.Length - csReturnType.Length).Trim();
             if (modifiers.Length == 0 && !isLocalFunction) {
-                modifiers = VbKeywords.Private;
+                modifiers = VBKeywords.Private;
             }
 
             string baseType, arraySuffix;
-            if (TextExtensions.EndsWithChar(csReturnType, ']')) {
-                int openBracket = Brackets.FindOpening(csReturnType, csReturnType.Length - 1);
+            if (StringHelper.EndsWith(csReturnType, ']')) {
+                int openBracket = BracketHelper.FindOpeningBracket(csReturnType, csReturnType.Length - 1);
                 arraySuffix = csReturnType.Substring(openBracket);
                 baseType = csReturnType.Substring(0, openBracket).TrimEnd(Array.Empty<char>());
             }
@@ -401,10 +401,10 @@ internal static class MethodDeclarationConverter {
                 bool hasGetter, hasSetter;
                 DeclarationParser.FindInlineAccessors(accessorText, out hasGetter, out hasSetter);
                 if (!hasSetter) {
-                    modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.ReadOnly;
+                    modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.ReadOnly;
                 }
                 else if (!hasGetter) {
-                    modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.WriteOnly;
+                    modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.WriteOnly;
                 }
             }
             else {
@@ -415,7 +415,7 @@ internal static class MethodDeclarationConverter {
 
                 if (!hasSetter) {
                     bool accessorAdded = false;
-                    if (baseTypeName.Length > 0 && StringTools.IndexOfWord(line, VbKeywords.Overrides, 0, true) > -1 && SourceTypes.Instance.IsInheritedProperty(memberName)) {
+                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && SourceTypes.Instance.IsInheritedProperty(memberName)) {
                         int insertLine = BlockScanner.FindAccessorInsertLine(lines, lineIndex);
                         if (insertLine > -1) {
                             lines.Insert(insertLine, indentation + Formatting.Indent + "}");
@@ -427,12 +427,12 @@ internal static class MethodDeclarationConverter {
                     }
 
                     if (!accessorAdded) {
-                        modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.ReadOnly;
+                        modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.ReadOnly;
                     }
                 }
                 else if (!hasGetter) {
                     bool accessorAdded = false;
-                    if (baseTypeName.Length > 0 && StringTools.IndexOfWord(line, VbKeywords.Overrides, 0, true) > -1 && SourceTypes.Instance.IsInheritedProperty(memberName)) {
+                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && SourceTypes.Instance.IsInheritedProperty(memberName)) {
                         int insertLine = BlockScanner.FindAccessorInsertLine(lines, lineIndex);
                         if (insertLine > -1) {
                             lines.Insert(insertLine, indentation + Formatting.Indent + "}");
@@ -444,16 +444,16 @@ internal static class MethodDeclarationConverter {
                     }
 
                     if (!accessorAdded) {
-                        modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.WriteOnly;
+                        modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.WriteOnly;
                     }
                 }
             }
 
             if (typeParameters.Length > 0) {
-                ConversionNotes.Add(NoteKind.GenericProperties);
+                ConversionNotes.Add(ControlFlags.GenericProperties);
             }
 
-            line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.Property + " " + memberName + "() " + VbKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
+            line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Property + " " + memberName + "() " + VBKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
         }
 
         if (returnTypeArguments.Length > 0) {
@@ -468,8 +468,8 @@ internal static class MethodDeclarationConverter {
             }
 
             if (!insertedBeforeEquals) {
-                if (TextExtensions.EndsWithChar(line, ']')) {
-                    int openIndex = Brackets.FindOpening(line, line.Length - 1);
+                if (StringHelper.EndsWith(line, ']')) {
+                    int openIndex = BracketHelper.FindOpeningBracket(line, line.Length - 1);
                     if (openIndex > -1) {
                         line = line.Insert(openIndex, returnTypeArguments);
                     }
@@ -484,10 +484,10 @@ internal static class MethodDeclarationConverter {
         string implementedType;
         if (memberName.IndexOf('.') > -1) {
             isExplicitImplementation = true;
-            string simpleName = Identifiers.GetLastPart(memberName, -1);
+            string simpleName = IdentifierHelper.GetWordBefore(memberName, -1);
             implementedType = memberName.Substring(0, memberName.Length - 1 - simpleName.Length);
             simpleName = simpleName.TrimStart('@');
-            line = StringTools.ReplaceToken(line, memberName, simpleName, false, true);
+            line = StringHelper.Replace(line, memberName, simpleName, false, true);
             memberName = simpleName;
         }
         else {
@@ -510,9 +510,9 @@ internal static class MethodDeclarationConverter {
                     openBraceLine = -1;
                 }
 
-                string bodyIndentation = StringTools.GetIndentation(line) + Formatting.Indent;
+                string bodyIndentation = StringHelper.GetIndent(line) + Formatting.Indent;
                 HashSet<string> guardedSources = new HashSet<string>();
-                string handlesClause = " " + VbKeywords.Handles;
+                string handlesClause = " " + VBKeywords.Handles;
                 for (int eventIndex = 0; eventIndex < handledEvents.Count; eventIndex++) {
                     if (eventIndex == 0) {
                         handlesClause = handlesClause + " " + handledEvents[eventIndex];
@@ -539,7 +539,7 @@ internal static class MethodDeclarationConverter {
 
                                 bool isControl = false;
                                 string sourceType, sourceTypeArguments, sourceArraySuffix;
-                                if (isForm && TypeResolver.TryResolveMember(eventSource, out sourceType, out sourceTypeArguments, out sourceArraySuffix, false, false) && TextExtensions.StartsWithOrdinal(sourceType, "System.Windows.Forms") && IsControlType(sourceType, Generics.CountTypeArguments(sourceTypeArguments))) {
+                                if (isForm && TypeResolver.TryResolveMember(eventSource, out sourceType, out sourceTypeArguments, out sourceArraySuffix, false, false) && StringHelper.StartsWith(sourceType, "System.Windows.Forms") && IsControlType(sourceType, Generics.CountTypeArguments(sourceTypeArguments))) {
                                     isControl = true;
                                 }
 
@@ -565,21 +565,21 @@ internal static class MethodDeclarationConverter {
 
         if (!isOperator) {
             if (isExplicitImplementation) {
-                line = line + " " + VbKeywords.Implements + " " + implementedType + interfaceTypeArguments + "." + memberName;
+                line = line + " " + VBKeywords.Implements + " " + implementedType + interfaceTypeArguments + "." + memberName;
                 if (interfaceTypeArguments.Length > 0) {
-                    line = StringTools.ReplaceWord(line, memberName, Identifiers.GetLastPart(implementedType, -1) + "Generic_" + memberName.TrimStart('@'), false, true);
+                    line = StringHelper.ReplaceWord(line, memberName, IdentifierHelper.GetWordBefore(implementedType, -1) + "Generic_" + memberName.TrimStart('@'), false, true);
                 }
                 else {
-                    line = StringTools.ReplaceWord(line, memberName, Identifiers.GetLastPart(implementedType, -1) + "_" + memberName.TrimStart('@'), false, true);
+                    line = StringHelper.ReplaceWord(line, memberName, IdentifierHelper.GetWordBefore(implementedType, -1) + "_" + memberName.TrimStart('@'), false, true);
                 }
 
                 if (isIndexer) {
-                    line = StringTools.ReplaceWord(line, VbKeywords.Default + " ", "", false, true);
+                    line = StringHelper.ReplaceWord(line, VBKeywords.Default + " ", "", false, true);
                 }
                 else {
                     string interfaceArguments;
                     if (interfaceTypeArguments.Length > 0) {
-                        interfaceArguments = Brackets.GetInnerText(interfaceTypeArguments, 0).Substring("Of".Length + 1).Trim();
+                        interfaceArguments = BracketHelper.GetContents(interfaceTypeArguments, 0).Substring("Of".Length + 1).Trim();
                     }
                     else {
                         interfaceArguments = "";
@@ -646,8 +646,8 @@ internal static class MethodDeclarationConverter {
                         string interfaceBaseName = TypeParameters.SplitGenericName(interfaceName, out isGenericInterface, out interfaceTypeList);
                         int interfaceArity;
                         if (isGenericInterface) {
-                            interfaceArguments = Brackets.GetInnerText(interfaceTypeList, 0).Substring("Of".Length + 1).Trim();
-                            StringTools.SplitTopLevel(interfaceArguments, ',', false);
+                            interfaceArguments = BracketHelper.GetContents(interfaceTypeList, 0).Substring("Of".Length + 1).Trim();
+                            StringHelper.Split(interfaceArguments, ',', false);
 
                             convertedArguments = interfaceTypeList;
                             TypeParameters.ConvertArguments(ref convertedArguments);
@@ -684,7 +684,7 @@ internal static class MethodDeclarationConverter {
                         string foundInterface = "";
                         string lookupName = memberName;
 
-                        if (lookupName == VbKeywords.Me) {
+                        if (lookupName == VBKeywords.Me) {
                             lookupName = "get_Item";
                         }
 
@@ -759,8 +759,8 @@ internal static class MethodDeclarationConverter {
                                     implementedMember = lookupName;
                                 }
 
-                                if (TextExtensions.IndexOfOrdinal(implementsClause, interfaceKey + "." + implementedMember) == -1) {
-                                    if (TextExtensions.IndexOfOrdinal(foundInterface, interfaceName) > -1 && TypeResolver.IsImported(interfaceName, foundInterface)) {
+                                if (StringHelper.IndexOf(implementsClause, interfaceKey + "." + implementedMember) == -1) {
+                                    if (StringHelper.IndexOf(foundInterface, interfaceName) > -1 && TypeResolver.IsImported(interfaceName, foundInterface)) {
                                         foundInterface = interfaceName;
                                     }
 
@@ -768,7 +768,7 @@ internal static class MethodDeclarationConverter {
                                         implementsClause = implementsClause + ", " + foundInterface + "." + implementedMember;
                                     }
                                     else {
-                                        implementsClause = " " + VbKeywords.Implements + " " + foundInterface + "." + implementedMember;
+                                        implementsClause = " " + VBKeywords.Implements + " " + foundInterface + "." + implementedMember;
                                         hasImplements = true;
                                     }
                                 }
@@ -777,7 +777,7 @@ internal static class MethodDeclarationConverter {
                     }
                 }
                 if (implementsClause.Length > 0) {
-                    if (TextExtensions.IndexOfOrdinal(implementsClause, "System.Collections.Generic.") > -1 && TypeResolver.IsImported("IList", "System.Collections.Generic.IList")) {
+                    if (StringHelper.IndexOf(implementsClause, "System.Collections.Generic.") > -1 && TypeResolver.IsImported("IList", "System.Collections.Generic.IList")) {
                         line = line + implementsClause.Replace("System.Collections.Generic.", "");
                     }
                     else {
@@ -787,9 +787,9 @@ internal static class MethodDeclarationConverter {
             }
         }
 
-        if (StringTools.IndexOfWord(line, VbKeywords.Shadows, 0, true) == -1) {
+        if (StringHelper.IndexOfWord(line, VBKeywords.Shadows, 0, true) == -1) {
             string shadowName;
-            if (memberName == VbKeywords.Me) {
+            if (memberName == VBKeywords.Me) {
                 shadowName = "get_Item";
             }
             else {
@@ -798,39 +798,39 @@ internal static class MethodDeclarationConverter {
 
             MemberNameSet shadowedMembers = SourceTypes.Instance.ShadowedMembers;
             if (shadowedMembers != null && shadowedMembers.Contains(shadowName)) {
-                int overloadsIndex = StringTools.IndexOfWord(line, VbKeywords.Overloads, 0, true);
+                int overloadsIndex = StringHelper.IndexOfWord(line, VBKeywords.Overloads, 0, true);
                 if (overloadsIndex > -1) {
-                    line = TextExtensions.ReplaceRange(line, overloadsIndex, VbKeywords.Overloads.Length, VbKeywords.Shadows);
+                    line = StringHelper.ReplaceRange(line, overloadsIndex, VBKeywords.Overloads.Length, VBKeywords.Shadows);
                 }
                 else if (blockType == BlockType.SubBlock) {
-                    line = StringTools.ReplaceWord(line, VbKeywords.Sub, VbKeywords.Shadows + " " + VbKeywords.Sub, false, true);
+                    line = StringHelper.ReplaceWord(line, VBKeywords.Sub, VBKeywords.Shadows + " " + VBKeywords.Sub, false, true);
                 }
                 else if (blockType == BlockType.FunctionBlock) {
-                    line = StringTools.ReplaceWord(line, VbKeywords.Function, VbKeywords.Shadows + " " + VbKeywords.Function, false, true);
+                    line = StringHelper.ReplaceWord(line, VBKeywords.Function, VBKeywords.Shadows + " " + VBKeywords.Function, false, true);
                 }
                 else if (blockType == BlockType.PropertyBlock) {
-                    if (StringTools.IndexOfWord(line, VbKeywords.ReadOnly + " " + VbKeywords.Property, 0, true) > -1) {
-                        line = StringTools.ReplaceWord(line, VbKeywords.ReadOnly + " " + VbKeywords.Property, VbKeywords.Shadows + " " + VbKeywords.ReadOnly + " " + VbKeywords.Property, false, true);
+                    if (StringHelper.IndexOfWord(line, VBKeywords.ReadOnly + " " + VBKeywords.Property, 0, true) > -1) {
+                        line = StringHelper.ReplaceWord(line, VBKeywords.ReadOnly + " " + VBKeywords.Property, VBKeywords.Shadows + " " + VBKeywords.ReadOnly + " " + VBKeywords.Property, false, true);
                     }
                     else {
-                        line = StringTools.ReplaceWord(line, VbKeywords.Property, VbKeywords.Shadows + " " + VbKeywords.Property, false, true);
+                        line = StringHelper.ReplaceWord(line, VBKeywords.Property, VBKeywords.Shadows + " " + VBKeywords.Property, false, true);
                     }
                 }
             }
         }
 
         if (blockType == BlockType.PropertyBlock && SourceTypes.Instance.NeedsPropertyRename(memberName, parameterCount)) {
-            line = StringTools.ReplaceWord(line, memberName + "(", Options.Current.GetPropertyRename(memberName) + "(", false, true);
+            line = StringHelper.ReplaceWord(line, memberName + "(", Options.Current.GetPropertyRename(memberName) + "(", false, true);
         }
 
         if (blockType == BlockType.PropertyBlock && !isSingleLine || blockType == BlockType.FunctionBlock) {
             if (BlockScanner.ContainsInBlock(lines, "yield ", lineIndex + 1, false, true, out _, "", false)) {
                 if (blockType == BlockType.PropertyBlock) {
-                    line = StringTools.ReplaceWord(line, VbKeywords.Property, "Iterator " + VbKeywords.Property, false, true);
+                    line = StringHelper.ReplaceWord(line, VBKeywords.Property, "Iterator " + VBKeywords.Property, false, true);
                     return;
                 }
                 else if (blockType == BlockType.FunctionBlock) {
-                    line = StringTools.ReplaceWord(line, VbKeywords.Function, "Iterator " + VbKeywords.Function, false, true);
+                    line = StringHelper.ReplaceWord(line, VBKeywords.Function, "Iterator " + VBKeywords.Function, false, true);
                 }
             }
         }
@@ -840,7 +840,7 @@ internal static class MethodDeclarationConverter {
         bool hasOptional = false;
         string result = "";
 
-        string[] parts = StringTools.SplitTopLevel(parameterText, ',', false);
+        string[] parts = StringHelper.Split(parameterText, ',', false);
 
         parameterCount = parts.Length;
 
@@ -854,19 +854,19 @@ internal static class MethodDeclarationConverter {
             DeclarationParser.ParseParameter(parts[index], out name, out typeArguments, out typeName, out arraySuffix, out modifiers, out isVoidPointer, out defaultValue, out isArglist, out _);
 
             if (isVoidPointer) {
-                ConversionNotes.Add(NoteKind.NoEquivalentToVoidPointerType);
+                ConversionNotes.Add(ControlFlags.NoEquivalentToVoidPointerType);
             }
 
             if (isArglist) {
-                ConversionNotes.Add(NoteKind.NoEquivalentToArglistKeyword);
+                ConversionNotes.Add(ControlFlags.NoEquivalentToArglistKeyword);
                 return "__arglist";
             }
 
-            if (StringTools.IndexOfWord(modifiers, CSharpKeywords.Out, 0, true) > -1) {
-                modifiers = StringTools.ReplaceWord(modifiers, CSharpKeywords.Out, VbKeywords.ByRef, false, true);
-                if (isVisible && !StringTools.MatchesAt(modifiers, 0, "[Out", false, true) && StringTools.IndexOfCode(modifiers, ", Out", 0, true) == -1 && !StringTools.MatchesAt(modifiers, 0, "[System.Runtime.InteropServices.Out", false, true) && StringTools.IndexOfCode(modifiers, ", System.Runtime.InteropServices.Out", 0, true) == -1) {
+            if (StringHelper.IndexOfWord(modifiers, CSharpKeywords.Out, 0, true) > -1) {
+                modifiers = StringHelper.ReplaceWord(modifiers, CSharpKeywords.Out, VBKeywords.ByRef, false, true);
+                if (isVisible && !StringHelper.StartsWithAt(modifiers, 0, "[Out", false, true) && StringHelper.IndexOfCode(modifiers, ", Out", 0, true) == -1 && !StringHelper.StartsWithAt(modifiers, 0, "[System.Runtime.InteropServices.Out", false, true) && StringHelper.IndexOfCode(modifiers, ", System.Runtime.InteropServices.Out", 0, true) == -1) {
                     string outAttribute = "System.Runtime.InteropServices.Out()";
-                    if (TextExtensions.StartsWithChar(modifiers, '[')) {
+                    if (StringHelper.StartsWith(modifiers, '[')) {
                         modifiers = modifiers.Insert(1, outAttribute + ", ");
                     }
                     else {
@@ -874,25 +874,25 @@ internal static class MethodDeclarationConverter {
                     }
                 }
             }
-            else if (StringTools.IndexOfWord(modifiers, CSharpKeywords.Ref, 0, true) > -1) {
-                modifiers = StringTools.ReplaceWord(modifiers, CSharpKeywords.Ref, VbKeywords.ByRef, false, true);
+            else if (StringHelper.IndexOfWord(modifiers, CSharpKeywords.Ref, 0, true) > -1) {
+                modifiers = StringHelper.ReplaceWord(modifiers, CSharpKeywords.Ref, VBKeywords.ByRef, false, true);
             }
             else if (Options.Current.OmitByVal | typesOnly) {
                 modifiers = modifiers.Length > 0 ? modifiers + " " : "";
             }
             else {
-                modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VbKeywords.ByVal;
+                modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.ByVal;
             }
 
-            modifiers = StringTools.ReplaceWord(modifiers, "params", VbKeywords.ParamArray, false, true);
+            modifiers = StringHelper.ReplaceWord(modifiers, "params", VBKeywords.ParamArray, false, true);
 
             string attributes;
-            if (TextExtensions.StartsWithChar(modifiers, '[')) {
+            if (StringHelper.StartsWith(modifiers, '[')) {
                 AttributeParser.Extract(ref modifiers, out attributes, out _, out _, out _);
 
-                if (TextExtensions.IndexOfOrdinal(attributes, "Optional") > -1) {
+                if (StringHelper.IndexOf(attributes, "Optional") > -1) {
                     attributes = attributes.TrimStart('<').TrimEnd('>');
-                    string[] attributeList = StringTools.SplitTopLevel(attributes, ',', false);
+                    string[] attributeList = StringHelper.Split(attributes, ',', false);
                     for (int attributeIndex = 0; attributeIndex < attributeList.Length; attributeIndex++) {
                         if (attributeList[attributeIndex].Trim() == "Optional") {
                             attributeList[attributeIndex] = "System.Runtime.InteropServices.Optional";
@@ -937,10 +937,10 @@ internal static class MethodDeclarationConverter {
                 parameter = vbType + typeArguments + arraySuffix;
             }
             else if (Options.Current.ArraySuffixAfterType) {
-                parameter = (modifiers.Length > 0 ? modifiers + " " : "") + name + " " + VbKeywords.As + " " + vbType + typeArguments + arraySuffix;
+                parameter = (modifiers.Length > 0 ? modifiers + " " : "") + name + " " + VBKeywords.As + " " + vbType + typeArguments + arraySuffix;
             }
             else {
-                parameter = (modifiers.Length > 0 ? modifiers + " " : "") + name + arraySuffix + " " + VbKeywords.As + " " + vbType + typeArguments;
+                parameter = (modifiers.Length > 0 ? modifiers + " " : "") + name + arraySuffix + " " + VBKeywords.As + " " + vbType + typeArguments;
             }
 
             if (defaultValue.Length > 0) {
@@ -957,7 +957,7 @@ internal static class MethodDeclarationConverter {
             if (renameParameters && name.Length > 0) {
                 ParameterRename rename = SourceTypes.Instance.FindParameterRename(name, true, vbType, isLambda ? lambdaIndex : 0, false, typeArguments, arraySuffix, true, methodName, hasReturnValue, false);
                 if (rename != null && rename.NewName.Length > 0) {
-                    parameter = StringTools.ReplaceWord(parameter, name, rename.NewName, false, true);
+                    parameter = StringHelper.ReplaceWord(parameter, name, rename.NewName, false, true);
                     if (renamedParameters != null) {
                         renamedParameters.Add(name);
                     }
@@ -972,16 +972,16 @@ internal static class MethodDeclarationConverter {
             }
         }
         if (isLambda & hasOptional) {
-            ConversionNotes.Add(NoteKind.LambdaDefaultParameterValue);
+            ConversionNotes.Add(ControlFlags.LambdaDefaultParameterValue);
         }
         return result;
     }
     private static void AddOverloadsModifier(ref string line, string memberName, string baseTypeName, BlockType blockType, int baseTypeArity) {
-        if (StringTools.IndexOfWord(line, VbKeywords.Shadows, 0, true) > -1) {
+        if (StringHelper.IndexOfWord(line, VBKeywords.Shadows, 0, true) > -1) {
             return;
         }
 
-        if (StringTools.IndexOfWord(line, VbKeywords.Overrides, 0, true) > -1) {
+        if (StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1) {
             return;
         }
 
@@ -996,7 +996,7 @@ internal static class MethodDeclarationConverter {
         }
 
         if (!needsOverloads && baseTypeName.Length > 0) {
-            if (StringTools.IndexOfWord(line, VbKeywords.Shared, 0, true) > -1 && SourceTypes.Instance.BaseHasSharedMember(baseTypeName, memberName)) {
+            if (StringHelper.IndexOfWord(line, VBKeywords.Shared, 0, true) > -1 && SourceTypes.Instance.BaseHasSharedMember(baseTypeName, memberName)) {
                 needsOverloads = true;
             }
             else {
@@ -1008,40 +1008,40 @@ internal static class MethodDeclarationConverter {
         }
 
         if (needsOverloads) {
-            if (StringTools.IndexOfWord(line, VbKeywords.Overridable, 0, true) > -1) {
-                line = StringTools.ReplaceWord(line, VbKeywords.Overridable + " ", VbKeywords.Overridable + " " + VbKeywords.Overloads + " ", false, true);
+            if (StringHelper.IndexOfWord(line, VBKeywords.Overridable, 0, true) > -1) {
+                line = StringHelper.ReplaceWord(line, VBKeywords.Overridable + " ", VBKeywords.Overridable + " " + VBKeywords.Overloads + " ", false, true);
                 return;
             }
 
-            if (StringTools.IndexOfWord(line, VbKeywords.MustOverride, 0, true) > -1) {
-                line = StringTools.ReplaceWord(line, VbKeywords.MustOverride + " ", VbKeywords.MustOverride + " " + VbKeywords.Overloads + " ", false, true);
+            if (StringHelper.IndexOfWord(line, VBKeywords.MustOverride, 0, true) > -1) {
+                line = StringHelper.ReplaceWord(line, VBKeywords.MustOverride + " ", VBKeywords.MustOverride + " " + VBKeywords.Overloads + " ", false, true);
                 return;
             }
 
-            if (StringTools.IndexOfWord(line, VbKeywords.Shared, 0, true) > -1) {
-                line = StringTools.ReplaceWord(line, VbKeywords.Shared + " ", VbKeywords.Overloads + " " + VbKeywords.Shared + " ", false, true);
+            if (StringHelper.IndexOfWord(line, VBKeywords.Shared, 0, true) > -1) {
+                line = StringHelper.ReplaceWord(line, VBKeywords.Shared + " ", VBKeywords.Overloads + " " + VBKeywords.Shared + " ", false, true);
                 return;
             }
 
-            if (StringTools.IndexOfWord(line, "Async", 0, true) > -1) {
-                line = StringTools.ReplaceWord(line, "Async ", VbKeywords.Overloads + " Async ", false, true);
+            if (StringHelper.IndexOfWord(line, "Async", 0, true) > -1) {
+                line = StringHelper.ReplaceWord(line, "Async ", VBKeywords.Overloads + " Async ", false, true);
                 return;
             }
 
             string blockKeyword;
             switch (blockType) {
                 case BlockType.SubBlock: {
-                    blockKeyword = VbKeywords.Sub;
+                    blockKeyword = VBKeywords.Sub;
                     break;
                 }
 
                 case BlockType.FunctionBlock: {
-                    blockKeyword = VbKeywords.Function;
+                    blockKeyword = VBKeywords.Function;
                     break;
                 }
 
                 case BlockType.PropertyBlock: {
-                    blockKeyword = VbKeywords.Property;
+                    blockKeyword = VBKeywords.Property;
                     break;
                 }
 
@@ -1050,16 +1050,16 @@ internal static class MethodDeclarationConverter {
                 }
             }
 
-            line = StringTools.ReplaceWord(line, blockKeyword + " ", VbKeywords.Overloads + " " + blockKeyword + " ", false, true);
+            line = StringHelper.ReplaceWord(line, blockKeyword + " ", VBKeywords.Overloads + " " + blockKeyword + " ", false, true);
         }
     }
     public static bool FindNewModifier(string line, out int position) {
-        int newIndex = StringTools.IndexOfWord(line, VbKeywords.New, 0, true);
+        int newIndex = StringHelper.IndexOfWord(line, VBKeywords.New, 0, true);
         if (newIndex > -1) {
             int equalsIndex = line.IndexOf('=');
             if (equalsIndex == -1 || newIndex < equalsIndex) {
-                if (!StringTools.EndsWithAt(line, line.Length - 1, VbKeywords.New, false, true)) {
-                    char next = StringTools.CharAt(line, newIndex + VbKeywords.New.Length);
+                if (!StringHelper.EndsWithAt(line, line.Length - 1, VBKeywords.New, false, true)) {
+                    char next = StringHelper.NextChar(line, newIndex + VBKeywords.New.Length);
                     if (next != '(' && next != '=') {
                         position = newIndex;
                         return true;
@@ -1073,29 +1073,29 @@ internal static class MethodDeclarationConverter {
     }
     private static void ConvertModifierKeywords(ref string line) {
         if (FindNewModifier(line, out int newIndex)) {
-            line = TextExtensions.ReplaceRange(line, newIndex, VbKeywords.New.Length, VbKeywords.Shadows);
+            line = StringHelper.ReplaceRange(line, newIndex, VBKeywords.New.Length, VBKeywords.Shadows);
         }
 
-        line = StringTools.ReplaceWord(line, CSharpKeywords.Virtual, VbKeywords.Overridable, false, true);
-        line = StringTools.ReplaceWord(line, CSharpKeywords.Abstract, VbKeywords.MustOverride, false, true);
-        line = StringTools.ReplaceWord(line, CSharpKeywords.Override, VbKeywords.Overrides, false, true);
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Virtual, VBKeywords.Overridable, false, true);
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Abstract, VBKeywords.MustOverride, false, true);
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Override, VBKeywords.Overrides, false, true);
 
-        line = StringTools.ReplaceWord(line, CSharpKeywords.Sealed, VbKeywords.NotOverridable, false, true);
-        if (StringTools.IndexOfWord(line, VbKeywords.Overrides, 0, true) > -1) {
-            line = StringTools.ReplaceToken(line, VbKeywords.Overrides + " " + VbKeywords.Public, VbKeywords.Public + " " + VbKeywords.Overrides, false, true);
-            line = StringTools.ReplaceToken(line, VbKeywords.Overrides + " " + VbKeywords.Private, VbKeywords.Private + " " + VbKeywords.Overrides, false, true);
-            line = StringTools.ReplaceToken(line, VbKeywords.Overrides + " " + VbKeywords.Friend, VbKeywords.Friend + " " + VbKeywords.Overrides, false, true);
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Sealed, VBKeywords.NotOverridable, false, true);
+        if (StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1) {
+            line = StringHelper.Replace(line, VBKeywords.Overrides + " " + VBKeywords.Public, VBKeywords.Public + " " + VBKeywords.Overrides, false, true);
+            line = StringHelper.Replace(line, VBKeywords.Overrides + " " + VBKeywords.Private, VBKeywords.Private + " " + VBKeywords.Overrides, false, true);
+            line = StringHelper.Replace(line, VBKeywords.Overrides + " " + VBKeywords.Friend, VBKeywords.Friend + " " + VBKeywords.Overrides, false, true);
         }
     }
     private static void ApplyOptionalParameters(ref string line, List<string> defaultValues, int parameterCount) {
         if (defaultValues != null && defaultValues.Count == parameterCount) {
             int openIndex = DeclarationParser.FindParameterListStart(line);
             if (openIndex > -1) {
-                int closeIndex = Brackets.FindClosing(line, openIndex);
+                int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
                 if (closeIndex > -1) {
-                    string parameterText = Brackets.GetContents(line, openIndex, closeIndex);
+                    string parameterText = BracketHelper.GetContents(line, openIndex, closeIndex);
                     if (parameterText.Length > 0) {
-                        string[] parameters = StringTools.SplitTopLevel(parameterText, ',', false);
+                        string[] parameters = StringHelper.Split(parameterText, ',', false);
                         if (parameters.Length == defaultValues.Count) {
                             bool changed = false;
                             string result = "";
@@ -1107,7 +1107,7 @@ internal static class MethodDeclarationConverter {
                                 string parameter = parameters[index].Trim();
                                 bool parameterChanged = false;
                                 if (defaultValues[index].Length == 0) {
-                                    if (TextExtensions.StartsWithOrdinal(parameter, "Optional ")) {
+                                    if (StringHelper.StartsWith(parameter, "Optional ")) {
                                         int equalsIndex = parameter.IndexOf('=');
                                         if (equalsIndex > -1) {
                                             parameterChanged = true;
@@ -1116,7 +1116,7 @@ internal static class MethodDeclarationConverter {
                                         }
                                     }
                                 }
-                                else if (!TextExtensions.StartsWithOrdinal(parameter, "Optional ")) {
+                                else if (!StringHelper.StartsWith(parameter, "Optional ")) {
                                     parameterChanged = true;
                                     parameter = "Optional " + parameter + " = " + defaultValues[index];
                                 }
@@ -1128,7 +1128,7 @@ internal static class MethodDeclarationConverter {
                                 }
                             }
                             if (changed) {
-                                line = TextExtensions.ReplaceRange(line, openIndex + 1, closeIndex - openIndex - 1, result);
+                                line = StringHelper.ReplaceRange(line, openIndex + 1, closeIndex - openIndex - 1, result);
                             }
                         }
                     }

@@ -57,7 +57,7 @@ internal sealed class _g4067
         if (arrayDimensions.Length > 0)
         {
             Copyright_LorriVik_g566 = arrayDimensions;
-            _arrayDepth = _g2590._g2653(Copyright_LorriVik_g566, '(');
+            _arrayDepth = StringHelper.CountChar(Copyright_LorriVik_g566, '(');
         }
         _g4038 projectType;
         _g304 dotNetType;
@@ -75,14 +75,14 @@ internal sealed class _g4067
         }
         if (Copyright_LorriVik_g566.Length == 0)
         {
-            _g418 builtInType;
+            DataType builtInType;
             if (projectType != null)
             {
-                builtInType = _g418.None;
+                builtInType = DataType.None;
             }
             else if (Copyright_LorriVik_g566.Length > 0 || _g3744.Length > 0)
             {
-                builtInType = _g418.None;
+                builtInType = DataType.None;
             }
             else if (dotNetTypeName.Length > 0)
             {
@@ -92,21 +92,21 @@ internal sealed class _g4067
             {
                 builtInType = Copyright_LorriVik_g3076._g3139(_g564);
             }
-            if (builtInType != _g418.None)
+            if (builtInType != DataType.None)
             {
                 _isNumericType = Copyright_LorriVik_g3076._g3130(builtInType);
                 switch (builtInType)
                 {
-                    case _g418.Char:
+                    case DataType.Char:
                         _isChar = true;
                         break;
-                    case _g418.String:
+                    case DataType.String:
                         _isString = true;
                         break;
-                    case _g418.UnsignedInt:
+                    case DataType.UnsignedInt:
                         _isUInt = true;
                         break;
-                    case _g418.UnsignedLong:
+                    case DataType.UnsignedLong:
                         _isULong = true;
                         break;
                 }
@@ -116,11 +116,11 @@ internal sealed class _g4067
                 _isNullable = true;
             }
             bool isStruct = false;
-            if (builtInType == _g418.Object)
+            if (builtInType == DataType.Object)
             {
                 _isReferenceType = true;
             }
-            else if (builtInType == _g418.None)
+            else if (builtInType == DataType.None)
             {
                 if (_isNullable)
                 {
@@ -130,20 +130,20 @@ internal sealed class _g4067
                 {
                     switch (dotNetType._g308)
                     {
-                        case _g419.ClassType:
+                        case TypeOrNamespaceType.ClassType:
                             _isReferenceType = true;
                             break;
-                        case _g419.EnumType:
+                        case TypeOrNamespaceType.EnumType:
                             Copyright_LorriVik_g4091 = true;
                             break;
-                        case _g419.DotNetStructType:
+                        case TypeOrNamespaceType.DotNetStructType:
                             isStruct = true;
                             break;
-                        case _g419.InterfaceType:
+                        case TypeOrNamespaceType.InterfaceType:
                             _isInterface = true;
                             _isReferenceType = true;
                             break;
-                        case _g419._g985:
+                        case TypeOrNamespaceType._g985:
                             _g4090 = true;
                             _isReferenceType = true;
                             break;
@@ -164,20 +164,20 @@ internal sealed class _g4067
                 {
                     switch (projectType._g308)
                     {
-                        case _g419.ClassType:
+                        case TypeOrNamespaceType.ClassType:
                             _isReferenceType = true;
                             break;
-                        case _g419.EnumType:
+                        case TypeOrNamespaceType.EnumType:
                             Copyright_LorriVik_g4091 = true;
                             break;
-                        case _g419.DotNetStructType:
+                        case TypeOrNamespaceType.DotNetStructType:
                             isStruct = true;
                             break;
-                        case _g419.InterfaceType:
+                        case TypeOrNamespaceType.InterfaceType:
                             _isInterface = true;
                             _isReferenceType = true;
                             break;
-                        case _g419._g985:
+                        case TypeOrNamespaceType._g985:
                             _g4090 = true;
                             _isReferenceType = true;
                             break;
@@ -207,7 +207,7 @@ internal sealed class _g4067
                 {
                     _needsToStringInConcatenation = true;
                 }
-                else if (!_g4090 && !_isNullable && builtInType == _g418.None)
+                else if (!_g4090 && !_isNullable && builtInType == DataType.None)
                 {
                     _needsTempAddition = _g4198._g4210(_g564);
                     _needsEqualsComparison = _g4198._g4212(_g564);
@@ -261,7 +261,7 @@ internal sealed class _g4067
         importedTypeName = "";
 
         string typeName = _g564;
-        if (isSystemType || Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(typeName, "System."))
+        if (isSystemType || StringHelper.StartsWith(typeName, "System."))
         {
             dotNetTypeName = typeName;
             dotNetType = _g3615.Copyright_LorriVik_g3616._g113(dotNetTypeName, _genericArity);
@@ -339,7 +339,7 @@ internal sealed class _g4067
         {
             string baseTypeName = _g4198._g4213(baseType._g570);
             CheckEnumerable(baseTypeName, baseType._g232, false);
-            if (!Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(baseTypeName, "System."))
+            if (!StringHelper.StartsWith(baseTypeName, "System."))
             {
                 _g4038 baseProjectType;
                 if (_g4130.Copyright_LorriVik_g3616._g2688(baseType._g570, baseType._g232, out baseProjectType))
@@ -379,7 +379,7 @@ internal sealed class _g4067
             {
                 string implementedName = _g4198._g4213(implementedType._g570);
                 CheckEnumerable(implementedName, implementedType._g232, false);
-                if (!Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(implementedName, "System."))
+                if (!StringHelper.StartsWith(implementedName, "System."))
                 {
                     System.Collections.Generic.HashSet<_g1092> inheritedInterfaces = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g136(implementedName, implementedType._g232);
                     if (inheritedInterfaces != null)
@@ -393,7 +393,7 @@ internal sealed class _g4067
                 }
             }
         }
-        else if (!Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(typeName, "System."))
+        else if (!StringHelper.StartsWith(typeName, "System."))
         {
             System.Collections.Generic.HashSet<_g1092> typeInterfaces = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g136(typeName, arity);
             if (typeInterfaces != null)
@@ -484,7 +484,7 @@ internal sealed class _g4067
             _isIndexedCollection = _g2753._g2773(_g564);
             if (_isIndexedCollection)
             {
-                if (Copyright_LorriVik_g2566._g2574(_g3744, ".Enumerator") || Copyright_LorriVik_g2566._g2574(_g3744, ".KeyCollection") || Copyright_LorriVik_g2566._g2574(_g3744, ".ValueCollection"))
+                if (StringHelper.EndsWith(_g3744, ".Enumerator") || StringHelper.EndsWith(_g3744, ".KeyCollection") || StringHelper.EndsWith(_g3744, ".ValueCollection"))
                 {
                     _isIndexedCollection = false;
                     return;
@@ -495,7 +495,7 @@ internal sealed class _g4067
                     _isIndexedCollection = false;
                     return;
                 }
-                if (Copyright_LorriVik_g2566._g2570(itemTypeText, '('))
+                if (StringHelper.Contains(itemTypeText, '('))
                 {
                     _isIndexedCollection = false;
                     return;
@@ -515,7 +515,7 @@ internal sealed class _g4067
             string indexerArray;
             _g2753._g2790(_g1090[0].Copyright_LorriVik_g1071, out indexerTypeName, out indexerGenerics, out indexerArray);
             string shortName = _g2753._g2797(indexerTypeName);
-            _resolvingIndexer = _g564 == shortName || Copyright_LorriVik_g2566._g2574(_g564, '.' + shortName);
+            _resolvingIndexer = _g564 == shortName || StringHelper.EndsWith(_g564, '.' + shortName);
             try
             {
                 _g3497._g3504(ref indexerGenerics, ref indexerArray);
@@ -534,15 +534,15 @@ internal sealed class _g4067
         exprType = _g414.None;
         if (Copyright_LorriVik_g566.Length > 0)
         {
-            if (index < line.Length && _g2590._g2655(line, index) == '[')
+            if (index < line.Length && StringHelper.NextChar(line, index) == '[')
             {
                 int openBracketIndex = line.IndexOf('[', index);
-                char firstChar = _g2590._g2655(line, openBracketIndex + 1);
+                char firstChar = StringHelper.NextChar(line, openBracketIndex + 1);
                 if (firstChar != ']' && firstChar != ',' && firstChar != '[')
                 {
                     int closeBracketIndex;
                     int depthFound;
-                    closeBracketIndex = _g372._g399(line, openBracketIndex, _arrayDepth, out depthFound);
+                    closeBracketIndex = BracketHelper._g399(line, openBracketIndex, _arrayDepth, out depthFound);
                     if (closeBracketIndex > -1)
                     {
                         index = closeBracketIndex + 1;
@@ -566,10 +566,10 @@ internal sealed class _g4067
             {
                 return null;
             }
-            if (index < line.Length && _g2590._g2655(line, index) == '[')
+            if (index < line.Length && StringHelper.NextChar(line, index) == '[')
             {
                 int openBracketIndex = line.IndexOf('[', index);
-                int closeBracketIndex = _g372._g380(line, openBracketIndex);
+                int closeBracketIndex = BracketHelper.FindClosingBracket(line, openBracketIndex);
                 if (closeBracketIndex > -1)
                 {
                     expression = expression + line.Substring(index, 1 + closeBracketIndex - index);
@@ -579,12 +579,12 @@ internal sealed class _g4067
                 }
             }
         }
-        else if (_indexerType != null && index < line.Length && _g2590._g2655(line, index) == '[')
+        else if (_indexerType != null && index < line.Length && StringHelper.NextChar(line, index) == '[')
         {
             int openBracketIndex = line.IndexOf('[', index);
-            if (_g2590._g2655(line, openBracketIndex + 1) != ']')
+            if (StringHelper.NextChar(line, openBracketIndex + 1) != ']')
             {
-                int closeBracketIndex = _g372._g380(line, openBracketIndex);
+                int closeBracketIndex = BracketHelper.FindClosingBracket(line, openBracketIndex);
                 if (closeBracketIndex > -1)
                 {
                     expression = expression + line.Substring(index, 1 + closeBracketIndex - index);
@@ -632,7 +632,7 @@ internal sealed class _g4067
                 type._typeNameConverter._g4127(ref line, ref start, ref end);
                 if (type.Copyright_LorriVik_g566.Length > 0)
                 {
-                    if (end < line.Length && _g2590._g2655(line, end) != '[')
+                    if (end < line.Length && StringHelper.NextChar(line, end) != '[')
                     {
                         _g3530._g3552(ref line, expression, context, ref start, ref end);
                         return;
@@ -671,11 +671,11 @@ internal sealed class _g4067
                     }
                     else if (type._isEnumerable)
                     {
-                        if (end < line.Length && _g2590._g2618(line, end, ".Count(", false, true))
+                        if (end < line.Length && StringHelper.StartsWithAt(line, end, ".Count(", false, true))
                         {
                             int openParenIndex = line.IndexOf('(', end);
-                            int closeParenIndex = _g372._g380(line, openParenIndex);
-                            if (closeParenIndex > -1 && _g372._g378(line, openParenIndex, closeParenIndex).Length > 0)
+                            int closeParenIndex = BracketHelper.FindClosingBracket(line, openParenIndex);
+                            if (closeParenIndex > -1 && BracketHelper.GetTrimmedContents(line, openParenIndex, closeParenIndex).Length > 0)
                             {
                                 line = line.Insert(end, ".AsEnumerable()");
                             }
@@ -707,9 +707,9 @@ internal sealed class _g4067
                             return;
                         }
                     }
-                    if (end < line.Length && line[end] == '.' && type._flaggedMemberNames != null && type._flaggedMemberNames.Count > 0 && !Copyright_LorriVik_g2566._g2570(expression, '(') && start > 0 && line.Substring(0, start).Trim().Length > 0)
+                    if (end < line.Length && line[end] == '.' && type._flaggedMemberNames != null && type._flaggedMemberNames.Count > 0 && !StringHelper.Contains(expression, '(') && start > 0 && line.Substring(0, start).Trim().Length > 0)
                     {
-                        string nameAfterPeriod = _g2189._g2198(line, end + 1);
+                        string nameAfterPeriod = IdentifierHelper.GetIdentifierAt(line, end + 1);
                         if (nameAfterPeriod.Length > 0)
                         {
                             int exprEndIndex = end + 1 + nameAfterPeriod.Length;
@@ -718,14 +718,14 @@ internal sealed class _g4067
                             {
                                 appendMe = true;
                             }
-                            else if (_g2590._g2655(line, exprEndIndex) != '(')
+                            else if (StringHelper.NextChar(line, exprEndIndex) != '(')
                             {
                                 appendMe = true;
                             }
-                            if (appendMe && type._flaggedMemberNames.Contains(nameAfterPeriod) && !_g2590._g2619(line, start - 1, _g3367._g3369, true, true))
+                            if (appendMe && type._flaggedMemberNames.Contains(nameAfterPeriod) && !StringHelper.EndsWithAt(line, start - 1, VBKeywords.AddressOf, true, true))
                             {
-                                line = line.Insert(start, _g3367._g3369 + " ");
-                                int insertedLength = _g3367._g3369.Length + 1;
+                                line = line.Insert(start, VBKeywords.AddressOf + " ");
+                                int insertedLength = VBKeywords.AddressOf.Length + 1;
                                 start = start + insertedLength;
                                 end = end + insertedLength;
                             }
@@ -752,7 +752,7 @@ internal sealed class _g4067
         }
         if (start > 0)
         {
-            char previousOperator = _g2590._g2657(line, start - 1);
+            char previousOperator = StringHelper.PreviousChar(line, start - 1);
             switch (previousOperator)
             {
                 case '+':
@@ -761,15 +761,15 @@ internal sealed class _g4067
                 case '/':
                 case '%':
                     int operatorIndex = line.LastIndexOf(previousOperator, start - 1);
-                    string literal = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None).Trim();
-                    _g418 literalTypeSuffix;
-                    if (_g2369._g2374(literal, out literalTypeSuffix) && literalTypeSuffix == _g418.Int)
+                    string literal = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None).Trim();
+                    DataType literalTypeSuffix;
+                    if (_g2369._g2374(literal, out literalTypeSuffix) && literalTypeSuffix == DataType.Int)
                     {
-                        int literalIndex = Copyright_LorriVik_g2566._g2579(line, literal, operatorIndex - 1);
+                        int literalIndex = StringHelper.LastIndexOf(line, literal, operatorIndex - 1);
                         int literalEnd = literalIndex + literal.Length;
                         line = line.Insert(literalEnd, ")");
                         line = line.Insert(literalIndex, "CUInt(");
-                        start = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, expression, literalIndex + "CUInt(".Length);
+                        start = StringHelper.IndexOf(line, expression, literalIndex + "CUInt(".Length);
                         end = start + expression.Length;
                         return;
                     }
@@ -778,7 +778,7 @@ internal sealed class _g4067
         }
         if (end < line.Length)
         {
-            char nextOperator = _g2590._g2655(line, end);
+            char nextOperator = StringHelper.NextChar(line, end);
             switch (nextOperator)
             {
                 case '+':
@@ -787,13 +787,13 @@ internal sealed class _g4067
                 case '/':
                 case '%':
                     int nextOperatorIndex = line.IndexOf(nextOperator, end);
-                    if (_g2590._g2655(line, nextOperatorIndex + 1) != '=')
+                    if (StringHelper.NextChar(line, nextOperatorIndex + 1) != '=')
                     {
-                        string nextLiteral = _g2753._g2812(line, nextOperatorIndex, Copyright_LorriVik_g2751.None).Trim();
-                        _g418 nextLiteralTypeSuffix;
-                        if (_g2369._g2374(nextLiteral, out nextLiteralTypeSuffix) && nextLiteralTypeSuffix == _g418.Int)
+                        string nextLiteral = _g2753._g2812(line, nextOperatorIndex, ExpressionOptions.None).Trim();
+                        DataType nextLiteralTypeSuffix;
+                        if (_g2369._g2374(nextLiteral, out nextLiteralTypeSuffix) && nextLiteralTypeSuffix == DataType.Int)
                         {
-                            int nextLiteralIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, nextLiteral, nextOperatorIndex + 1);
+                            int nextLiteralIndex = StringHelper.IndexOf(line, nextLiteral, nextOperatorIndex + 1);
                             int nextLiteralEnd = nextLiteralIndex + nextLiteral.Length;
                             line = line.Insert(nextLiteralEnd, ")");
                             line = line.Insert(nextLiteralIndex, "CUInt(");
@@ -813,7 +813,7 @@ internal sealed class _g4067
         }
         if (start > 0)
         {
-            char previousOperator = _g2590._g2657(line, start - 1);
+            char previousOperator = StringHelper.PreviousChar(line, start - 1);
             switch (previousOperator)
             {
                 case '+':
@@ -822,18 +822,18 @@ internal sealed class _g4067
                 case '/':
                 case '%':
                     int operatorIndex = line.LastIndexOf(previousOperator, start - 1);
-                    string literal = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None).Trim();
-                    _g418 literalTypeSuffix;
+                    string literal = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None).Trim();
+                    DataType literalTypeSuffix;
                     bool hasU;
                     if (_g2369._g2374(literal, out literalTypeSuffix, out hasU))
                     {
-                        if (literalTypeSuffix == _g418.Int || literalTypeSuffix == _g418.Long || (literalTypeSuffix == _g418.UnsignedInt && !hasU))
+                        if (literalTypeSuffix == DataType.Int || literalTypeSuffix == DataType.Long || (literalTypeSuffix == DataType.UnsignedInt && !hasU))
                         {
-                            int literalIndex = Copyright_LorriVik_g2566._g2579(line, literal, operatorIndex - 1);
+                            int literalIndex = StringHelper.LastIndexOf(line, literal, operatorIndex - 1);
                             int literalEnd = literalIndex + literal.Length;
                             line = line.Insert(literalEnd, ")");
                             line = line.Insert(literalIndex, "CULng(");
-                            start = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, expression, literalIndex + "CULng(".Length);
+                            start = StringHelper.IndexOf(line, expression, literalIndex + "CULng(".Length);
                             end = start + expression.Length;
                             return;
                         }
@@ -843,7 +843,7 @@ internal sealed class _g4067
         }
         if (end < line.Length)
         {
-            char nextOperator = _g2590._g2655(line, end);
+            char nextOperator = StringHelper.NextChar(line, end);
             switch (nextOperator)
             {
                 case '+':
@@ -852,16 +852,16 @@ internal sealed class _g4067
                 case '/':
                 case '%':
                     int nextOperatorIndex = line.IndexOf(nextOperator, end);
-                    if (_g2590._g2655(line, nextOperatorIndex + 1) != '=')
+                    if (StringHelper.NextChar(line, nextOperatorIndex + 1) != '=')
                     {
-                        string nextLiteral = _g2753._g2812(line, nextOperatorIndex, Copyright_LorriVik_g2751.None).Trim();
-                        _g418 nextLiteralTypeSuffix;
+                        string nextLiteral = _g2753._g2812(line, nextOperatorIndex, ExpressionOptions.None).Trim();
+                        DataType nextLiteralTypeSuffix;
                         bool nextHasU;
                         if (_g2369._g2374(nextLiteral, out nextLiteralTypeSuffix, out nextHasU))
                         {
-                            if (nextLiteralTypeSuffix == _g418.Int || nextLiteralTypeSuffix == _g418.Long || (nextLiteralTypeSuffix == _g418.UnsignedInt && !nextHasU))
+                            if (nextLiteralTypeSuffix == DataType.Int || nextLiteralTypeSuffix == DataType.Long || (nextLiteralTypeSuffix == DataType.UnsignedInt && !nextHasU))
                             {
-                                int nextLiteralIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, nextLiteral, nextOperatorIndex + 1);
+                                int nextLiteralIndex = StringHelper.IndexOf(line, nextLiteral, nextOperatorIndex + 1);
                                 int nextLiteralEnd = nextLiteralIndex + nextLiteral.Length;
                                 line = line.Insert(nextLiteralEnd, ")");
                                 line = line.Insert(nextLiteralIndex, "CULng(");
@@ -876,14 +876,14 @@ internal sealed class _g4067
 
     private static void ConvertStringUsage(ref string line, string expression, ref int start, ref int end)
     {
-        line = _g2590._g2633(line, expression + " [", expression + '[', true, true);
-        line = _g2590._g2633(line, expression + "+", expression + " +", true, true);
-        if (end < line.Length && _g2590._g2618(line, end, '[', true))
+        line = StringHelper.Replace(line, expression + " [", expression + '[', true, true);
+        line = StringHelper.Replace(line, expression + "+", expression + " +", true, true);
+        if (end < line.Length && StringHelper.StartsWithAt(line, end, '[', true))
         {
             int bracketIndex = end;
             if (line[bracketIndex + 1] != '\"')
             {
-                int closeBracketIndex = _g372._g380(line, bracketIndex);
+                int closeBracketIndex = BracketHelper.FindClosingBracket(line, bracketIndex);
                 if (closeBracketIndex > -1)
                 {
                     int indexedEnd = closeBracketIndex + 1;
@@ -894,10 +894,10 @@ internal sealed class _g4067
                         end = end + (start - originalStart);
                     }
                     bracketIndex = end;
-                    string indexContents = _g372._g378(line, bracketIndex);
-                    if (indexContents.Length > 0 && _g2590.Copyright_LorriVik_g2636(indexContents, ',', false).Length == 1)
+                    string indexContents = BracketHelper.GetTrimmedContents(line, bracketIndex);
+                    if (indexContents.Length > 0 && StringHelper.Split(indexContents, ',', false).Length == 1)
                     {
-                        line = Copyright_LorriVik_g2566._g2569(line, bracketIndex, ".Chars[");
+                        line = StringHelper.ReplaceCharAt(line, bracketIndex, ".Chars[");
                     }
                 }
             }
@@ -907,23 +907,23 @@ internal sealed class _g4067
 
     private static void ConvertStringConcatenation(ref string line, string expression, ref int start, ref int end)
     {
-        if (end < line.Length && _g2590._g2618(line, end, " +", false, true))
+        if (end < line.Length && StringHelper.StartsWithAt(line, end, " +", false, true))
         {
-            if (line.Substring(0, start).Trim() != _g3367._g872)
+            if (line.Substring(0, start).Trim() != VBKeywords.Return)
             {
                 int plusIndex = line.IndexOf('+', end);
-                line = Copyright_LorriVik_g2566._g2568(line, plusIndex, 1, _g4068);
+                line = StringHelper.ReplaceRange(line, plusIndex, 1, _g4068);
             }
         }
-        if (_g2590._g2657(line, start - 1) == '+')
+        if (StringHelper.PreviousChar(line, start - 1) == '+')
         {
-            if (end == line.Length || !_g2590._g2618(line, end, '.', true))
+            if (end == line.Length || !StringHelper.StartsWithAt(line, end, '.', true))
             {
                 int plusIndex = line.LastIndexOf('+', start);
-                line = Copyright_LorriVik_g2566._g2569(line, plusIndex, " ConverterTempAmpersand ");
-                _g2590._g2642(ref line);
-                _g2590._g2642(ref line);
-                start = _g2590.Copyright_LorriVik_g2641(line, expression, plusIndex, true);
+                line = StringHelper.ReplaceCharAt(line, plusIndex, " ConverterTempAmpersand ");
+                line = StringHelper.NormalizeLine(line);
+                line = StringHelper.NormalizeLine(line);
+                start = StringHelper.IndexOfWord(line, expression, plusIndex, true);
                 end = start + expression.Length;
             }
         }
@@ -932,54 +932,54 @@ internal sealed class _g4067
     private static void ConvertNullableComparison(ref string line, string expression, ref int start, ref int end)
     {
         Copyright_LorriVik_g3076._g3184(line, start, end);
-        if (end < line.Length && _g2590._g2618(line, end, "!=", true, true))
+        if (end < line.Length && StringHelper.StartsWithAt(line, end, "!=", true, true))
         {
-            int operatorIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "!=", end);
-            string rightSide = _g2753._g2812(line, operatorIndex + 1, Copyright_LorriVik_g2751.None);
-            int rightSideIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, rightSide, operatorIndex + 1);
-            line = Copyright_LorriVik_g2566._g2568(line, start, rightSideIndex + rightSide.Length - start, "Not " + expression + ".Equals(" + rightSide.Trim() + ")");
+            int operatorIndex = StringHelper.IndexOf(line, "!=", end);
+            string rightSide = _g2753._g2812(line, operatorIndex + 1, ExpressionOptions.None);
+            int rightSideIndex = StringHelper.IndexOf(line, rightSide, operatorIndex + 1);
+            line = StringHelper.ReplaceRange(line, start, rightSideIndex + rightSide.Length - start, "Not " + expression + ".Equals(" + rightSide.Trim() + ")");
             start = start + "Not ".Length;
             end = start + expression.Length;
         }
-        else if (end < line.Length && _g2590._g2618(line, end, "==", true, true))
+        else if (end < line.Length && StringHelper.StartsWithAt(line, end, "==", true, true))
         {
-            int operatorIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "==", end);
-            string rightSide = _g2753._g2812(line, operatorIndex + 1, Copyright_LorriVik_g2751.None);
-            int rightSideIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, rightSide, operatorIndex + 1);
-            line = Copyright_LorriVik_g2566._g2568(line, start, rightSideIndex + rightSide.Length - start, expression + ".Equals(" + rightSide.Trim() + ")");
+            int operatorIndex = StringHelper.IndexOf(line, "==", end);
+            string rightSide = _g2753._g2812(line, operatorIndex + 1, ExpressionOptions.None);
+            int rightSideIndex = StringHelper.IndexOf(line, rightSide, operatorIndex + 1);
+            line = StringHelper.ReplaceRange(line, start, rightSideIndex + rightSide.Length - start, expression + ".Equals(" + rightSide.Trim() + ")");
         }
-        else if (_g2590._g2619(line, start - 1, "!=", true, true))
+        else if (StringHelper.EndsWithAt(line, start - 1, "!=", true, true))
         {
-            int operatorIndex = Copyright_LorriVik_g2566._g2579(line, "!=", start);
-            string leftSide = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None);
+            int operatorIndex = StringHelper.LastIndexOf(line, "!=", start);
+            string leftSide = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None);
             if (leftSide.Length > 0)
             {
-                int leftSideIndex = Copyright_LorriVik_g2566._g2579(line, leftSide, operatorIndex);
-                line = Copyright_LorriVik_g2566._g2568(line, leftSideIndex, end - leftSideIndex, "Not " + expression + ".Equals(" + leftSide.Trim() + ")");
-                start = _g2590.Copyright_LorriVik_g2641(line, expression, leftSideIndex, true);
+                int leftSideIndex = StringHelper.LastIndexOf(line, leftSide, operatorIndex);
+                line = StringHelper.ReplaceRange(line, leftSideIndex, end - leftSideIndex, "Not " + expression + ".Equals(" + leftSide.Trim() + ")");
+                start = StringHelper.IndexOfWord(line, expression, leftSideIndex, true);
                 end = start + expression.Length;
             }
         }
-        else if (_g2590._g2619(line, start - 1, "==", true, true))
+        else if (StringHelper.EndsWithAt(line, start - 1, "==", true, true))
         {
-            int operatorIndex = Copyright_LorriVik_g2566._g2579(line, "==", start);
-            string leftSide = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None);
+            int operatorIndex = StringHelper.LastIndexOf(line, "==", start);
+            string leftSide = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None);
             if (leftSide.Length > 0)
             {
-                int leftSideIndex = Copyright_LorriVik_g2566._g2579(line, leftSide, operatorIndex);
-                line = Copyright_LorriVik_g2566._g2568(line, leftSideIndex, end - leftSideIndex, expression + ".Equals(" + leftSide.Trim() + ")");
+                int leftSideIndex = StringHelper.LastIndexOf(line, leftSide, operatorIndex);
+                line = StringHelper.ReplaceRange(line, leftSideIndex, end - leftSideIndex, expression + ".Equals(" + leftSide.Trim() + ")");
             }
         }
     }
 
     private static void ConvertDelegateAssignment(ref string line, string expression, string typeName, string generics, ref int start, ref int end)
     {
-        if (_g2590._g2639(line, "+=", 0, true) == -1 && _g2590._g2639(line, "-=", 0, true) == -1)
+        if (StringHelper.IndexOfCode(line, "+=", 0, true) == -1 && StringHelper.IndexOfCode(line, "-=", 0, true) == -1)
         {
             return;
         }
-        bool isAdditionAssignment = _g2590._g2618(line, end, "+=", true, true);
-        bool isSubtractionAssignment = !isAdditionAssignment && _g2590._g2618(line, end, "-=", true, true);
+        bool isAdditionAssignment = StringHelper.StartsWithAt(line, end, "+=", true, true);
+        bool isSubtractionAssignment = !isAdditionAssignment && StringHelper.StartsWithAt(line, end, "-=", true, true);
         if (isAdditionAssignment || isSubtractionAssignment)
         {
             int statementEnd = line.IndexOf('=', end);
@@ -993,42 +993,42 @@ internal sealed class _g4067
             {
                 delegateMethod = "Remove";
             }
-            line = _g2590.Copyright_LorriVik_g2611(line) + expression + " = DirectCast(System.Delegate." + delegateMethod + "(" + expression + ", DirectCast(" + rightSide + ", " + typeName + generics + ")), " + typeName + generics + ')';
+            line = StringHelper.GetIndent(line) + expression + " = DirectCast(System.Delegate." + delegateMethod + "(" + expression + ", DirectCast(" + rightSide + ", " + typeName + generics + ")), " + typeName + generics + ')';
             return;
         }
         bool isAddition = false;
         bool isSubtraction = false;
         int assignmentIndex = -1;
-        if (_g2590._g2619(line, start - 1, "+=", true, true) || _g2590._g2619(line, start - 1, "+= CType(", true, true))
+        if (StringHelper.EndsWithAt(line, start - 1, "+=", true, true) || StringHelper.EndsWithAt(line, start - 1, "+= CType(", true, true))
         {
             isAddition = true;
-            assignmentIndex = Copyright_LorriVik_g2566._g2579(line, "+=", start);
+            assignmentIndex = StringHelper.LastIndexOf(line, "+=", start);
         }
-        else if (_g2590._g2619(line, start - 1, "-=", true, true) || _g2590._g2619(line, start - 1, "-= CType(", true, true))
+        else if (StringHelper.EndsWithAt(line, start - 1, "-=", true, true) || StringHelper.EndsWithAt(line, start - 1, "-= CType(", true, true))
         {
             isSubtraction = true;
-            assignmentIndex = Copyright_LorriVik_g2566._g2579(line, "-=", start);
+            assignmentIndex = StringHelper.LastIndexOf(line, "-=", start);
         }
         if (!isAddition && !isSubtraction)
         {
             return;
         }
-        string objectExpr = _g2753.Copyright_LorriVik_g2811(line, assignmentIndex, Copyright_LorriVik_g2751.None).Trim();
+        string objectExpr = _g2753.Copyright_LorriVik_g2811(line, assignmentIndex, ExpressionOptions.None).Trim();
         if (objectExpr.Length == 0)
         {
             return;
         }
-        int statementStart = Copyright_LorriVik_g2566._g2579(line, objectExpr, assignmentIndex);
+        int statementStart = StringHelper.LastIndexOf(line, objectExpr, assignmentIndex);
         string value = line.Substring(assignmentIndex + 2).Trim();
         if (isAddition)
         {
-            line = line.Substring(0, statementStart) + _g3367._g3368 + ' ' + objectExpr + ", " + value;
+            line = line.Substring(0, statementStart) + VBKeywords.AddHandler + ' ' + objectExpr + ", " + value;
         }
         else if (isSubtraction)
         {
-            line = line.Substring(0, statementStart) + _g3367.Copyright_LorriVik_g3451 + ' ' + objectExpr + ", " + value;
+            line = line.Substring(0, statementStart) + VBKeywords.RemoveHandler + ' ' + objectExpr + ", " + value;
         }
-        start = _g2590.Copyright_LorriVik_g2641(line, expression, 0, true);
+        start = StringHelper.IndexOfWord(line, expression, 0, true);
         end = start + expression.Length;
     }
 
@@ -1036,16 +1036,16 @@ internal sealed class _g4067
 
     private static void ConvertInterfaceObjectCalls(ref string line, string expression, ref int start, ref int end)
     {
-        if (end < line.Length && _g2590._g2618(line, end, ".Equals(", false, true))
+        if (end < line.Length && StringHelper.StartsWithAt(line, end, ".Equals(", false, true))
         {
             if (start > 0 && line[start - 1] == ')')
             {
                 return;
             }
             int openParenIndex = line.IndexOf('(', end);
-            if (_g372._g377(line, openParenIndex).Length > 0 && _g2590.Copyright_LorriVik_g2636(line, ',', false).Length == 1)
+            if (BracketHelper.GetContents(line, openParenIndex).Length > 0 && StringHelper.Split(line, ',', false).Length == 1)
             {
-                line = Copyright_LorriVik_g2566._g2568(line, start, expression.Length, "DirectCast(" + expression + ", Object)");
+                line = StringHelper.ReplaceRange(line, start, expression.Length, "DirectCast(" + expression + ", Object)");
                 start = start + "DirectCast(".Length;
                 end = end + "DirectCast(".Length;
                 return;
@@ -1055,9 +1055,9 @@ internal sealed class _g4067
         {
             foreach (string objectMethod in ObjectMethodNames)
             {
-                if (end < line.Length && _g2590._g2618(line, end, '.' + objectMethod + "()", false, true))
+                if (end < line.Length && StringHelper.StartsWithAt(line, end, '.' + objectMethod + "()", false, true))
                 {
-                    line = Copyright_LorriVik_g2566._g2568(line, start, expression.Length + ".".Length + objectMethod.Length + "()".Length, "DirectCast(" + expression + ", Object)." + objectMethod + "()");
+                    line = StringHelper.ReplaceRange(line, start, expression.Length + ".".Length + objectMethod.Length + "()".Length, "DirectCast(" + expression + ", Object)." + objectMethod + "()");
                     start = start + "DirectCast(".Length;
                     end = end + "DirectCast(".Length;
                 }
@@ -1071,7 +1071,7 @@ internal sealed class _g4067
         {
             return;
         }
-        if (_g2590._g2655(line, end) == '+')
+        if (StringHelper.NextChar(line, end) == '+')
         {
             int plusIndex = line.IndexOf('+', start);
             if (line[plusIndex - 1] != ' ')
@@ -1081,7 +1081,7 @@ internal sealed class _g4067
             }
             int startingIndex;
             bool isAssignment;
-            if (_g2590._g2618(line, end, "+=", true, true))
+            if (StringHelper.StartsWithAt(line, end, "+=", true, true))
             {
                 startingIndex = line.IndexOf('=', end);
                 isAssignment = true;
@@ -1095,24 +1095,24 @@ internal sealed class _g4067
                 startingIndex = line.IndexOf('+');
                 isAssignment = false;
             }
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753._g2812(line, startingIndex, Copyright_LorriVik_g2751.None).Trim()))
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753._g2812(line, startingIndex, ExpressionOptions.None).Trim()))
             {
                 if (isAssignment)
                 {
-                    int assignmentIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "+=", end);
-                    line = Copyright_LorriVik_g2566._g2568(line, assignmentIndex, "+=".Length, _g4070);
+                    int assignmentIndex = StringHelper.IndexOf(line, "+=", end);
+                    line = StringHelper.ReplaceRange(line, assignmentIndex, "+=".Length, _g4070);
                 }
                 else
                 {
                     int additionIndex = line.IndexOf('+', end);
-                    line = Copyright_LorriVik_g2566._g2568(line, additionIndex, 1, _g4069);
+                    line = StringHelper.ReplaceRange(line, additionIndex, 1, _g4069);
                 }
             }
         }
-        if (start > 0 && _g2590._g2657(line, start - 1) == '+')
+        if (start > 0 && StringHelper.PreviousChar(line, start - 1) == '+')
         {
             int plusIndex = line.LastIndexOf('+', start);
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753.Copyright_LorriVik_g2811(line, plusIndex, Copyright_LorriVik_g2751.None).Trim()))
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753.Copyright_LorriVik_g2811(line, plusIndex, ExpressionOptions.None).Trim()))
             {
                 if (plusIndex > 0 && line[plusIndex - 1] != ' ')
                 {
@@ -1127,14 +1127,14 @@ internal sealed class _g4067
                     start = start + 1;
                     end = end + 1;
                 }
-                line = Copyright_LorriVik_g2566._g2568(line, plusIndex, 1, _g4069);
+                line = StringHelper.ReplaceRange(line, plusIndex, 1, _g4069);
             }
         }
     }
 
     private static void ConvertEqualityToEquals(ref string line, string expression, string context, ref int start, ref int end)
     {
-        if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "==") == -1 && Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "!=") == -1)
+        if (StringHelper.IndexOf(line, "==") == -1 && StringHelper.IndexOf(line, "!=") == -1)
         {
             return;
         }
@@ -1149,7 +1149,7 @@ internal sealed class _g4067
         {
             return;
         }
-        if (end < line.Length && _g2590._g2655(line, end) == '+')
+        if (end < line.Length && StringHelper.NextChar(line, end) == '+')
         {
             int plusIndex = line.IndexOf('+', start);
             if (line[plusIndex - 1] != ' ')
@@ -1158,7 +1158,7 @@ internal sealed class _g4067
                 plusIndex++;
             }
             int startingIndex;
-            if (_g2590._g2618(line, end, "+=", true, true))
+            if (StringHelper.StartsWithAt(line, end, "+=", true, true))
             {
                 startingIndex = line.IndexOf('=', end);
             }
@@ -1170,17 +1170,17 @@ internal sealed class _g4067
                 }
                 startingIndex = line.IndexOf('+');
             }
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753._g2812(line, startingIndex, Copyright_LorriVik_g2751.None).Trim()))
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753._g2812(line, startingIndex, ExpressionOptions.None).Trim()))
             {
                 line = line.Insert(end, ".ToString()");
             }
         }
-        if (start > 0 && _g2590._g2657(line, start - 1) == '+')
+        if (start > 0 && StringHelper.PreviousChar(line, start - 1) == '+')
         {
-            if (end == line.Length || _g2590._g2655(line, end) != '.')
+            if (end == line.Length || StringHelper.NextChar(line, end) != '.')
             {
                 int plusIndex = line.LastIndexOf('+', start);
-                if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753.Copyright_LorriVik_g2811(line, plusIndex, Copyright_LorriVik_g2751.None).Trim()))
+                if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753.Copyright_LorriVik_g2811(line, plusIndex, ExpressionOptions.None).Trim()))
                 {
                     if (plusIndex > 0 && line[plusIndex - 1] != ' ')
                     {
@@ -1213,18 +1213,18 @@ internal sealed class _g4067
         if (end < line.Length)
         {
             string rest = line.Substring(end).TrimStart();
-            if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(rest, "== Nothing"))
+            if (StringHelper.StartsWith(rest, "== Nothing"))
             {
-                int endIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "Nothing", end) + "Nothing".Length;
-                line = Copyright_LorriVik_g2566._g2568(line, start, endIndex - start, "False");
-                _g2293.Copyright_LorriVik_g2316(_g573.ValueTypeComparedWithNull);
+                int endIndex = StringHelper.IndexOf(line, "Nothing", end) + "Nothing".Length;
+                line = StringHelper.ReplaceRange(line, start, endIndex - start, "False");
+                _g2293.Copyright_LorriVik_g2316(ControlFlags.ValueTypeComparedWithNull);
                 return true;
             }
-            else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(rest, "!= Nothing"))
+            else if (StringHelper.StartsWith(rest, "!= Nothing"))
             {
-                int endIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "Nothing", end) + "Nothing".Length;
-                line = Copyright_LorriVik_g2566._g2568(line, start, endIndex - start, "True");
-                _g2293.Copyright_LorriVik_g2316(_g573.ValueTypeComparedWithNull);
+                int endIndex = StringHelper.IndexOf(line, "Nothing", end) + "Nothing".Length;
+                line = StringHelper.ReplaceRange(line, start, endIndex - start, "True");
+                _g2293.Copyright_LorriVik_g2316(ControlFlags.ValueTypeComparedWithNull);
                 return true;
             }
         }

@@ -21,17 +21,17 @@ internal static class ConversionMethodAttribute
 				continue;
 			}
 			convertedAttributeProperty += "[" + content + "]";
-			content = Conversion.ConvertCode(content, "assembly:", "Assembly:", true, true);
+			content = StringHelper.Replace(content, "assembly:", "Assembly:", true, true);
 			string convertedReturnParamAttributes = "";
 			string convertedAttributes = "";
 
-            string[] data = Conversion.SplitText(content, ',', false);
+            string[] data = StringHelper.Split(content, ',', false);
             foreach (string item in data)
 			{
 				string newAttrProp = item.Trim();
-				string checkFor = CsVb_clsText.NormalizeText(newAttrProp);
+				string checkFor = StringHelper.NormalizeLine(newAttrProp);
 				bool blnIsReturnParam = false;
-				if (Conversion.IsTextAtPosition(checkFor, 0, "return:", false, false))
+				if (StringHelper.StartsWithAt(checkFor, 0, "return:", false, false))
 				{
 					blnIsReturnParam = true;
                     int pos = newAttrProp.IndexOf(':');
@@ -56,11 +56,11 @@ internal static class ConversionMethodAttribute
                 if (ProjectOptions.ConvertedLines.IntelliSense3 == false)
                 {
                     AttributeParameter(ref newAttrProp);
-                    if (CsVb_clsText.GetPositionOfTextInVBWithoutComments(CsVb_clsText.NormalizeText(newAttrProp), "Target:=") > -1)
+                    if (StringHelper.IndexOfCode(StringHelper.NormalizeLine(newAttrProp), "Target:=") > -1)
                     {
                         newAttrProp = newAttrProp.Replace(".Properties.Settings", ".Settings");
                         int pos;
-                        while ((pos = CsVb_clsText.IndexOfText(newAttrProp, "Properties.Resources")) > -1)
+                        while ((pos = StringHelper.IndexOf(newAttrProp, "Properties.Resources")) > -1)
                         {
                             if (App.AppAbortConversion)
 							{
@@ -68,15 +68,15 @@ internal static class ConversionMethodAttribute
 							}
 							if (newAttrProp[pos - 1] == '.')
                             {
-                                int quotePos = CsVb_clsText.GetPreviousPositionOfTextInVBWithoutComments(newAttrProp, "\"", pos);
+                                int quotePos = StringHelper.LastIndexOfWholeWord(newAttrProp, "\"", pos);
                                 if (quotePos > -1)
                                 {
-                                    newAttrProp = CsVb_clsText.ReplaceAt(newAttrProp, quotePos + 1, pos - quotePos - 1 + "Properties.Resources".Length, "My.Resources.Resources");
+                                    newAttrProp = StringHelper.ReplaceRange(newAttrProp, quotePos + 1, pos - quotePos - 1 + "Properties.Resources".Length, "My.Resources.Resources");
                                 }
                             }
                             else
                             {
-                                newAttrProp = CsVb_clsText.ReplaceAt(newAttrProp, pos, "Properties.Resources".Length, "My.Resources.Resources");
+                                newAttrProp = StringHelper.ReplaceRange(newAttrProp, pos, "Properties.Resources".Length, "My.Resources.Resources");
                             }
                         }
                     }
@@ -117,27 +117,27 @@ internal static class ConversionMethodAttribute
         int posEndParenthesis;
         if (pos > -1)
         {
-            posEndParenthesis = ParenthesisText.GetMatchingClosingParenthesisPos(attrProp, pos);
+            posEndParenthesis = BracketHelper.FindClosingBracket(attrProp, pos);
             if (posEndParenthesis > -1)
             {
-                string c = ParenthesisText.GetHandleThisPosition(attrProp, pos, posEndParenthesis);
+                string c = BracketHelper.GetContents(attrProp, pos, posEndParenthesis);
                 if (c.Length > 0)
                 {
-                    string[] items = Conversion.SplitText(c, ',', false);
+                    string[] items = StringHelper.Split(c, ',', false);
                     attrProp = attrProp.Substring(0, pos);
                     string normalItems = "";
                     bool hasEqual = false;
                     for (int i = 0; i < items.Length; i++)
                     {
                         string item = items[i].Trim();
-                        if (hasEqual || Conversion.CharPositionInCode(item, '=', 0) > -1)
+                        if (hasEqual || StringHelper.IndexOfCode(item, '=', 0) > -1)
                         {
                             if (addedName.Length > 0)
                             {
                                 addedName += ", ";
                             }
                             item = CsToVbTranslator.TranslateStatementFromCsharpToVb(item + ";", true, null, false);
-                            item = Conversion.ReplaceText(item, "=", ":=", false, true);
+                            item = StringHelper.Replace(item, "=", ":=", false, true);
                             addedName += item;
                             hasEqual = true;
                         }
@@ -159,7 +159,7 @@ internal static class ConversionMethodAttribute
             }
         }
         string delimIndex = "";
-        if (CsVb_clsText.StartsWithText(attrProp, "Assembly:"))
+        if (StringHelper.StartsWith(attrProp, "Assembly:"))
         {
             int posColon = attrProp.IndexOf(':');
             delimIndex = attrProp.Substring(0, posColon);
@@ -171,7 +171,7 @@ internal static class ConversionMethodAttribute
         if (pos == -1)
         {
             addedOutMethod = true;
-            if (!CsVb_clsText.EndsWithText(attrProp, "Attribute"))
+            if (!StringHelper.EndsWith(attrProp, "Attribute"))
             {
                 hasAttribute = true;
                 attrProp = attrProp + "Attribute";
@@ -182,14 +182,14 @@ internal static class ConversionMethodAttribute
         {
             addedOutMethod = false;
             string attribute = attrProp.Substring(0, pos).TrimEnd(new char[] { });
-            if (!CsVb_clsText.EndsWithText(attribute, "Attribute"))
+            if (!StringHelper.EndsWith(attribute, "Attribute"))
             {
                 hasAttribute = true;
                 attrProp = attribute + "Attribute" + attrProp.Substring(pos);
             }
         }
         attrProp = CsToVbTranslator.TranslateStatementFromCsharpToVb(DEFAULT_DELIM + attrProp + ";", true, null, false);
-        if (CsVb_clsText.StartsWithText(attrProp, DEFAULT_DELIM))
+        if (StringHelper.StartsWith(attrProp, DEFAULT_DELIM))
         {
             attrProp = attrProp.Substring(DEFAULT_DELIM.Length);
         }
@@ -199,7 +199,7 @@ internal static class ConversionMethodAttribute
             if (hasAttribute)
             {
                 string sub = attrProp.Substring(0, pos).TrimEnd(new char[] { });
-                if (CsVb_clsText.EndsWithText(sub, "Attribute"))
+                if (StringHelper.EndsWith(sub, "Attribute"))
                 {
                     attrProp = sub.Substring(0, sub.Length - "Attribute".Length) +
                         attrProp.Substring(pos);
@@ -207,7 +207,7 @@ internal static class ConversionMethodAttribute
             }
             if (addedOutMethod)
             {
-                if (CsVb_clsText.EndsWithText(attrProp, "()"))
+                if (StringHelper.EndsWith(attrProp, "()"))
                 {
                     attrProp = attrProp.Substring(0, attrProp.Length - "()".Length);
                 }
@@ -215,10 +215,10 @@ internal static class ConversionMethodAttribute
             if (addedName.Length > 0)
             {
                 pos = attrProp.IndexOf('(');
-                posEndParenthesis = ParenthesisText.GetMatchingClosingParenthesisPos(attrProp, pos);
+                posEndParenthesis = BracketHelper.FindClosingBracket(attrProp, pos);
                 if (posEndParenthesis > -1)
                 {
-                    if (Conversion.GetCharAtPosition(attrProp, posEndParenthesis - 1) == '(')
+                    if (StringHelper.PreviousChar(attrProp, posEndParenthesis - 1) == '(')
                     {
                         attrProp = attrProp.Insert(posEndParenthesis, addedName);
                     }

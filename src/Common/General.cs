@@ -27,7 +27,7 @@ public static class General
 				errorMessage = "The target folder cannot be the same as the " + App.SINGULAR_BEING_CONVERTED + " folder.";
 				return false;
 			}
-			if (CsVb_clsText.BeginsWith(folderName, folderBeingConverted + Path.DirectorySeparatorChar))
+			if (StringHelper.StartsWith(folderName, folderBeingConverted + Path.DirectorySeparatorChar))
 			{
 				errorMessage = "The target folder cannot be within the " + App.SINGULAR_BEING_CONVERTED + " folder.";
 				return false;
@@ -160,7 +160,7 @@ public static class General
         {
             if (Options.ConvertedLines.ContributeLines)
             {
-                code = Conversion.ReplaceText(code, "\r\n", "\n", true, true);
+                code = StringHelper.Replace(code, "\r\n", "\n", true, true);
             }
             sw.Write(code);
         }
@@ -183,7 +183,7 @@ public static class General
         {
             if (Options.ConvertedLines.ContributeLines)
             {
-                code = Conversion.ReplaceText(code, "\r\n", "\n", true, true);
+                code = StringHelper.Replace(code, "\r\n", "\n", true, true);
             }
             sw.Write(code);
 		}
@@ -421,7 +421,7 @@ public static class General
 	private static string GetFormattedPath(string path)
 	{
 		if ((Path.HasExtension(path) && Directory.Exists(path) == false) ||
-			CsVb_clsText.EndsWithChar(path, Path.DirectorySeparatorChar))
+			StringHelper.EndsWith(path, Path.DirectorySeparatorChar))
 		{
 			return path;
 		}
@@ -433,7 +433,7 @@ public static class General
 		startingFolder = startingFolder.Replace('/', Path.DirectorySeparatorChar);
 		fileName = fileName.Replace('/', Path.DirectorySeparatorChar);
 		string currentFolderFullName = "";
-		while (CsVb_clsText.IndexOfText(fileName, ".." + Path.DirectorySeparatorChar, 0) > -1)
+		while (StringHelper.IndexOf(fileName, ".." + Path.DirectorySeparatorChar, 0) > -1)
 		{
 			if (fileName == "..")
 			{
@@ -490,7 +490,7 @@ public static class General
 		int pos = -1;
 		while ((pos = fileName.IndexOf('/', pos + 1)) > -1)
 		{
-			if (Conversion.IsTextAtPosition(fileName2, 0, fileName.Substring(0, pos + 1), false, false))
+			if (StringHelper.StartsWithAt(fileName2, 0, fileName.Substring(0, pos + 1), false, false))
 			{
 				commonFolder = fileName.Substring(0, pos + 1);
 			}
@@ -525,7 +525,7 @@ public static class General
 		}
 
 		char folderDelim = '\0';
-		if (CsVb_clsText.IndexOfText(fileName, "\\") > -1)
+		if (StringHelper.IndexOf(fileName, "\\") > -1)
 		{
 			folderDelim = '\\';
 		}
@@ -535,8 +535,8 @@ public static class General
 		}
 		if (folderDelim != '\0')
 		{
-			string[] folders1 = Conversion.SplitText(fileName, folderDelim, false);
-			string[] folders2 = Conversion.SplitText(fileName2, folderDelim, false);
+			string[] folders1 = StringHelper.Split(fileName, folderDelim, false);
+			string[] folders2 = StringHelper.Split(fileName2, folderDelim, false);
 
 			extractedFolders = Path.DirectorySeparatorChar.ToString();
 			extractedFolders2 = Path.DirectorySeparatorChar.ToString();

@@ -4,10 +4,10 @@ internal static class VisibilityKeywords
 {
 	public static bool StartsWithVisibilityKeyword(string modifierValuesOnly)
 	{
-		return Conversion.PositionInCode(modifierValuesOnly, "Public", 0, true) > -1 ||
-			Conversion.PositionInCode(modifierValuesOnly, "Protected", 0, true) > -1 ||
-			Conversion.PositionInCode(modifierValuesOnly, "Friend", 0, true) > -1 ||
-			Conversion.PositionInCode(modifierValuesOnly, "Private", 0, true) > -1;
+		return StringHelper.IndexOfCode(modifierValuesOnly, "Public", 0, true) > -1 ||
+			StringHelper.IndexOfCode(modifierValuesOnly, "Protected", 0, true) > -1 ||
+			StringHelper.IndexOfCode(modifierValuesOnly, "Friend", 0, true) > -1 ||
+			StringHelper.IndexOfCode(modifierValuesOnly, "Private", 0, true) > -1;
 	}
 
 	public static string GetVbVisibilityKeyword(string csKeywordModifier)
@@ -38,32 +38,32 @@ internal static class VisibilityKeywords
 			if (replaceFriendFirst)
 			{
 				if (OptionValue.IsEnabled(ProjectOptions.ConvertedLines.StyleCopFriend) &&
-					Conversion.PositionInCode(result, "partial", 0, true) > -1)
+					StringHelper.IndexOfCode(result, "partial", 0, true) > -1)
 				{
 					return;
 				}
 				if (handleOverridable)
 				{
-					result = Conversion.ConvertLineIndentationToLeadingSpaces(result) + VbKeywords.NotInheritable + " " + result.Trim();
+					result = StringHelper.GetIndent(result) + VBKeywords.NotInheritable + " " + result.Trim();
 					return;
 				}
-				result = Conversion.ConvertLineIndentationToLeadingSpaces(result) + VbKeywords.NotOverridable + " " + result.Trim();
+				result = StringHelper.GetIndent(result) + VBKeywords.NotOverridable + " " + result.Trim();
 				return;
 			}
 		}
 		else
 		{
-			if (Conversion.PositionInCode(result, CsKeywords.NotOverridable + " " + CsKeywords.Friend,
+			if (StringHelper.IndexOfCode(result, CSharpKeywords.Sealed + " " + CSharpKeywords.Internal,
 				0, true) > -1)
 			{
-				result = Conversion.ConvertCode(result,
-					CsKeywords.NotOverridable + " " + CsKeywords.Friend, VbKeywords.NotOverridable + " " + VbKeywords.Friend, false, true);
+				result = StringHelper.Replace(result,
+					CSharpKeywords.Sealed + " " + CSharpKeywords.Internal, VBKeywords.NotOverridable + " " + VBKeywords.Friend, false, true);
 				return;
 			}
-			result = Conversion.ConvertCode(result, CsKeywords.Shadows, VbKeywords.Shadows, false, true);
-			result = Conversion.ConvertCode(result, CsKeywords.Friend, VbKeywords.Friend, false, true);
-			result = Conversion.ConvertCode(result, CsKeywords.Sealed, VbKeywords.NotInheritable, false, true);
-			result = Conversion.ConvertCode(result, CsKeywords.NotOverridable, VbKeywords.NotOverridable, false, true);
+			result = StringHelper.Replace(result, CSharpKeywords.New, VBKeywords.Shadows, false, true);
+			result = StringHelper.Replace(result, CSharpKeywords.Internal, VBKeywords.Friend, false, true);
+			result = StringHelper.Replace(result, CSharpKeywords.Sealed, VBKeywords.NotInheritable, false, true);
+			result = StringHelper.Replace(result, CSharpKeywords.Sealed, VBKeywords.NotOverridable, false, true);
 		}
 	}
 }

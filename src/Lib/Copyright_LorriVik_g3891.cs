@@ -12,7 +12,7 @@ internal sealed partial class Copyright_LorriVik_g3891
     {
         int hexIndex = -1;
 
-        while ((hexIndex = _g2590._g2640(line, "&H", hexIndex + 1, false)) > -1)
+        while ((hexIndex = StringHelper.IndexOfOutsideStrings(line, "&H", hexIndex + 1, false)) > -1)
         {
             if (App.IsCancelled) return;
 
@@ -20,7 +20,7 @@ internal sealed partial class Copyright_LorriVik_g3891
             if (hexIndex + 2 < line.Length)
             {
                 // Careful not to mess up conversions from Hex like "CInt(&H100)"
-                if (insideCInt && _g2590._g2619(line, hexIndex - 1, "CInt(", true))
+                if (insideCInt && StringHelper.EndsWithAt(line, hexIndex - 1, "CInt(", true))
                     break;
 
                 switch (line[hexIndex + 2].ToString().ToUpper())
@@ -47,13 +47,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                                 switch (literalType)
                                 {
-                                    case _g418.UnsignedInt:
+                                    case DataType.UnsignedInt:
                                         suffix = "U";
                                         break;
-                                    case _g418.Long:
+                                    case DataType.Long:
                                         suffix = "L";
                                         break;
-                                    case _g418.UnsignedLong:
+                                    case DataType.UnsignedLong:
                                         suffix = "UL";
                                         break;
                                 }
@@ -79,20 +79,20 @@ internal sealed partial class Copyright_LorriVik_g3891
     {
         int keywordIndex = -1;
 
-        while ((keywordIndex = _g2590.Copyright_LorriVik_g2641(line, _g3367._g3437, keywordIndex + 1)) > -1)
+        while ((keywordIndex = StringHelper.IndexOfWord(line, VBKeywords.Nothing, keywordIndex + 1)) > -1)
         {
             if (App.IsCancelled) return;
 
-            int keywordEnd = keywordIndex + _g3367._g3437.Length;
+            int keywordEnd = keywordIndex + VBKeywords.Nothing.Length;
 
-            _g3530._g3552(ref line, _g3367._g3437, context, ref keywordIndex, ref keywordEnd);
+            _g3530._g3552(ref line, VBKeywords.Nothing, context, ref keywordIndex, ref keywordEnd);
         }
 
         if (!_g3748.Copyright_LorriVik_g3616._g3759 && !_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4191(context))
         {
             int meIndex = -1;
 
-            while ((meIndex = _g2590.Copyright_LorriVik_g2641(line, "Me", meIndex + 1)) > -1)
+            while ((meIndex = StringHelper.IndexOfWord(line, "Me", meIndex + 1)) > -1)
             {
                 if (App.IsCancelled) return;
 
@@ -104,7 +104,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         int dbNullIndex = -1;
 
-        while ((dbNullIndex = _g2590.Copyright_LorriVik_g2641(line, "DBNull.Value", dbNullIndex + 1)) > -1)
+        while ((dbNullIndex = StringHelper.IndexOfWord(line, "DBNull.Value", dbNullIndex + 1)) > -1)
         {
             if (App.IsCancelled) return;
 
@@ -115,24 +115,24 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         int getTypeIndex = -1;
 
-        while ((getTypeIndex = _g2590._g2639(line, "GetType(", getTypeIndex + 1)) > -1)
+        while ((getTypeIndex = StringHelper.IndexOfCode(line, "GetType(", getTypeIndex + 1)) > -1)
         {
             if (App.IsCancelled) return;
 
             int openParen = line.IndexOf('(', getTypeIndex);
 
-            var closeParen = _g372._g380(line, openParen);
+            var closeParen = BracketHelper.FindClosingBracket(line, openParen);
 
             if (closeParen > -1)
             {
                 var end = closeParen + 1;
 
                 int start;
-                if (_g2189._g2197(line, getTypeIndex))
+                if (IdentifierHelper.IsPartOfMemberAccess(line, getTypeIndex))
                 {
-                    string qualifier = _g2189.Copyright_LorriVik_g2196(line, getTypeIndex - 1 - 1);
+                    string qualifier = IdentifierHelper.GetQualifiedWordBefore(line, getTypeIndex - 1 - 1);
 
-                    start = Copyright_LorriVik_g2566._g2579(line, qualifier, getTypeIndex);
+                    start = StringHelper.LastIndexOf(line, qualifier, getTypeIndex);
                 }
                 else
                     start = getTypeIndex;
@@ -145,18 +145,18 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         int cursorIndex = -1;
 
-        while ((cursorIndex = _g2590._g2639(line, "Cursor", cursorIndex + 1)) > -1)
+        while ((cursorIndex = StringHelper.IndexOfCode(line, "Cursor", cursorIndex + 1)) > -1)
         {
             if (App.IsCancelled) return;
 
             int cursorEnd = cursorIndex + "Cursor".Length;
 
             int start;
-            if (_g2189._g2197(line, cursorIndex))
+            if (IdentifierHelper.IsPartOfMemberAccess(line, cursorIndex))
             {
-                string qualifier = _g2189.Copyright_LorriVik_g2196(line, cursorIndex - 1 - 1);
+                string qualifier = IdentifierHelper.GetQualifiedWordBefore(line, cursorIndex - 1 - 1);
 
-                start = Copyright_LorriVik_g2566._g2579(line, qualifier, cursorIndex);
+                start = StringHelper.LastIndexOf(line, qualifier, cursorIndex);
             }
             else
                 start = cursorIndex;
@@ -169,14 +169,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 
     private static void Copyright_LorriVik_g3966(ref string line)
     {
-        line = _g2590._g2635(line, "lock", _g3367._g3458, false);
+        line = StringHelper.ReplaceWord(line, "lock", VBKeywords._g3458, false);
 
         // This line removes the unnecessary parenthesis
         int openParen = line.IndexOf('(');
 
         if (openParen > -1)
         {
-            int closeParen = _g372._g380(line, openParen);
+            int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 
             if (closeParen > -1)
             {
@@ -186,7 +186,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                     line = line.Remove(openParen, 1);
 
                 else
-                    line = Copyright_LorriVik_g2566._g2569(line, openParen, ' ');
+                    line = StringHelper.ReplaceCharAt(line, openParen, ' ');
             }
         }
     }
@@ -198,17 +198,17 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         int operatorIndex = -2;
 
-        while ((operatorIndex = _g2590._g2640(line, "??", operatorIndex + 2, true)) > -1)
+        while ((operatorIndex = StringHelper.IndexOfOutsideStrings(line, "??", operatorIndex + 2, true)) > -1)
         {
             if (App.IsCancelled) return;
 
             // The If statement needs a condition and a false expression
 
-            string left = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None).Trim();
+            string left = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None).Trim();
 
             if (left.Length > 0)
             {
-                string right = _g2753._g2812(line, operatorIndex + 1, Copyright_LorriVik_g2751.None).Trim();
+                string right = _g2753._g2812(line, operatorIndex + 1, ExpressionOptions.None).Trim();
 
                 if (right.Length > 0)
                 {
@@ -223,23 +223,23 @@ internal sealed partial class Copyright_LorriVik_g3891
                     string enclosedLeft = (_g2753._g2823(left)) ? 
                         "(" + left + ")" : left;
 
-                    int leftIndex = Copyright_LorriVik_g2566._g2579(line, left, operatorIndex);
+                    int leftIndex = StringHelper.LastIndexOf(line, left, operatorIndex);
                     var blockType = _g2753._g2830(line);
 
-                    if (!Copyright_LorriVik_g2566._g2570(right, '(') || !_g2753._g2798(right))
+                    if (!StringHelper.Contains(right, '(') || !_g2753._g2798(right))
                     {
                         if (converter._g3908 && blockType == _g2752.None &&
-                            Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(right, "throw ") && leftIndex > 0 && _g2590._g2657(line, leftIndex - 1) == '=')
+                            StringHelper.StartsWith(right, "throw ") && leftIndex > 0 && StringHelper.PreviousChar(line, leftIndex - 1) == '=')
                         {
                             int equalsIndex = line.LastIndexOf('=', leftIndex - 1);
 
-                            if (!_g2753._g683(_g2590._g2657(line, equalsIndex - 1)))
+                            if (!_g2753._g683(StringHelper.PreviousChar(line, equalsIndex - 1)))
                             {
                                 string label = line.Substring(0, equalsIndex).Trim();
 
-                                string indentation = _g2590.Copyright_LorriVik_g2611(line);
+                                string indentation = StringHelper.GetIndent(line);
 
-                                if (Copyright_LorriVik_g2566._g2573(left, ')'))
+                                if (StringHelper.EndsWith(left, ')'))
                                 {
                                     string varName = _g3332.Copyright_LorriVik_g3356;
 
@@ -270,7 +270,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                             }
                         }
 
-                        line = _g2590._g2633(line, left + " ?? " + right, "If(" + left + ", " + right + ")", true, true);
+                        line = StringHelper.Replace(line, left + " ?? " + right, "If(" + left + ", " + right + ")", true, true);
                     }
 
                     else
@@ -278,7 +278,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                         string varName = "";
 
                         // Calling a method more than once unnecessarily can cause problems, so store the value in a temp variable
-                        bool useTempVariable = (Copyright_LorriVik_g2566._g2573(left, ')') && _g372._g385(left, left.Length - 1) != _g370.Square &&
+                        bool useTempVariable = (StringHelper.EndsWith(left, ')') && BracketHelper.FindOpeningBracket(left, left.Length - 1) > 0 &&
                             output != null && blockType != _g2752.SwitchBlock && 
                             blockType != _g2752.DoWhileBlock && blockType != _g2752.OtherBlock);
 
@@ -302,12 +302,12 @@ internal sealed partial class Copyright_LorriVik_g3891
                                 convertedDeclaration, lines, lineIndex, out var inserted, converter, assignment, context);
                         }
 
-                        bool needsParentheses = (leftIndex > 0 && _g2590._g2657(line, leftIndex - 1) == ':');
+                        bool needsParentheses = (leftIndex > 0 && StringHelper.PreviousChar(line, leftIndex - 1) == ':');
 
                         string replacement;
                         if (Copyright_LorriVik_g3076._g143(left, out var declaredType, out var suffix, out var rest, false, false) &&
                             suffix.Length > 0 && _g4198._g4209(declaredType) &&
-                            Copyright_LorriVik_g3076._g3139(declaredType) != _g418.String)
+                            Copyright_LorriVik_g3076._g3139(declaredType) != DataType.String)
                         {
                             if (varName.Length > 0)
                                 replacement = varName + ".HasValue ? " + varName + " : " + right;
@@ -315,14 +315,14 @@ internal sealed partial class Copyright_LorriVik_g3891
                                 replacement = enclosedLeft + ".HasValue ? " + left + " : " + right;
                         }
                         else if (varName.Length > 0)
-                            replacement = "(" + varName + " != " + _g2217._g2259 + ") ? " + varName + " : " + right;
+                            replacement = "(" + varName + " != " + LanguageKeywords.NullKeyword + ") ? " + varName + " : " + right;
                         else
-                            replacement = "(" + enclosedLeft + " != " + _g2217._g2259 + ") ? " + left + " : " + right;
+                            replacement = "(" + enclosedLeft + " != " + LanguageKeywords.NullKeyword + ") ? " + left + " : " + right;
 
                         if (needsParentheses)
                             replacement = "(" + replacement + ")";
 
-                        line = _g2590._g2633(line, left + " ?? " + right, replacement, false, true);
+                        line = StringHelper.Replace(line, left + " ?? " + right, replacement, false, true);
                     }
 
                     _g83._g84 = line;
@@ -331,7 +331,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                 }
             }
 
-            _g2293.Copyright_LorriVik_g2316(_g573.CoalesceOperator);
+            _g2293.Copyright_LorriVik_g2316(ControlFlags.CoalesceOperator);
 
             return;
         }
@@ -341,7 +341,7 @@ internal sealed partial class Copyright_LorriVik_g3891
     {
         int keywordIndex = -1;
 
-        while ((keywordIndex = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, keywordIndex + 1)) > -1)
+        while ((keywordIndex = StringHelper.IndexOfWord(line, VBKeywords.New, keywordIndex + 1)) > -1)
         {
             if (App.IsCancelled) return;
 
@@ -350,7 +350,7 @@ internal sealed partial class Copyright_LorriVik_g3891
             if (openBrace != -1)
             {
                 bool anonymousType = false;
-                int typeStart = keywordIndex + _g832.Copyright_LorriVik_g861.Length;
+                int typeStart = keywordIndex + CSharpKeywords.New.Length;
 
                 string genericPart = "";
                 string typeName = "";
@@ -364,16 +364,16 @@ internal sealed partial class Copyright_LorriVik_g3891
                 {
                     continue;
                 }
-                else if (Copyright_LorriVik_g2566._g2573(typeText, ')'))
+                else if (StringHelper.EndsWith(typeText, ')'))
                 {
                     int openParen = typeText.IndexOf('(');
 
                     if (openParen <= -1)
                         continue;
 
-                    if (_g2590._g2618(typeText, openParen, "(Of ", false, true))
+                    if (StringHelper.StartsWithAt(typeText, openParen, "(Of ", false, true))
                     {
-                        int closeParen = _g372._g380(typeText, openParen);
+                        int closeParen = BracketHelper.FindClosingBracket(typeText, openParen);
 
                         if (closeParen > -1)
                         {
@@ -389,7 +389,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                     typeName = typeText.Substring(0, openParen).Trim();
 
-                    if (!_g2189._g2194(typeName))
+                    if (!IdentifierHelper.IsIdentifier(typeName))
                         continue;
 
                     if (_g83._g87)
@@ -407,7 +407,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                 else
                 {
-                    if (!_g2189._g2194(typeText))
+                    if (!IdentifierHelper.IsIdentifier(typeText))
                         continue;
 
                     skipInitializer = _g4198._g4214(typeText);
@@ -418,7 +418,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                 if (!skipInitializer)
                 {
-                    int closeBrace = _g372._g380(line, openBrace);
+                    int closeBrace = BracketHelper.FindClosingBracket(line, openBrace);
 
                     if (closeBrace > -1)
                     {
@@ -427,13 +427,13 @@ internal sealed partial class Copyright_LorriVik_g3891
                             var typeArgumentList = _g2163.Copyright_LorriVik_g2171(genericPart);
 
                             if (typeArgumentList.Count == 1)
-                                _g624._g644(ref line, typeArgumentList[0], _g415.ListType, openBrace, ref closeBrace);
+                                _g624._g644(ref line, typeArgumentList[0], ElementKind.ListType, openBrace, ref closeBrace);
 
                             else if (typeArgumentList.Count == 2)
-                                _g624._g644(ref line, typeArgumentList[1], _g415.DictionaryType, openBrace, ref closeBrace);
+                                _g624._g644(ref line, typeArgumentList[1], ElementKind.DictionaryType, openBrace, ref closeBrace);
                         }
 
-                        string contents = _g372._g377(line, openBrace, closeBrace);
+                        string contents = BracketHelper.GetContents(line, openBrace, closeBrace);
 
                         if (contents.Trim().Length == 0)
                         {
@@ -444,20 +444,20 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                         string result = "";
 
-                        string[] items = _g2590.Copyright_LorriVik_g2636(contents.Trim(), ',', false);
+                        string[] items = StringHelper.Split(contents.Trim(), ',', false);
 
                         for (int itemIndex = 0; itemIndex < items.Length; itemIndex++)
                         {
 
-                            int equalsIndex = _g2590._g2639(items[itemIndex], '=', 0);
+                            int equalsIndex = StringHelper.IndexOfCode(items[itemIndex], '=', 0);
 
-                            if (equalsIndex > -1 && !_g372.Copyright_LorriVik_g391(items[itemIndex], equalsIndex, _g370.Curly))
+                            if (equalsIndex > -1 && !BracketHelper.IsInsideBrackets(items[itemIndex], equalsIndex, BracketKind.Curly))
                             {
                                 hasNamedFields = true;
 
-                                string fieldName = _g2189._g2199(items[itemIndex], 0);
+                                string fieldName = IdentifierHelper.GetWordAfter(items[itemIndex], 0);
 
-                                if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(Copyright_LorriVik_g2566._g2567(items[itemIndex]), fieldName + "="))
+                                if (StringHelper.StartsWith(StringHelper.RemoveWhitespace(items[itemIndex]), fieldName + "="))
                                 {
                                     if (anonymousType)
                                     {
@@ -467,7 +467,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                                     {
                                         items[itemIndex] = "." + items[itemIndex].Trim();
 
-                                        if (typeName.Length > 0 && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(Copyright_LorriVik_g2566._g2567(items[itemIndex]), "." + fieldName + "={"))
+                                        if (typeName.Length > 0 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(items[itemIndex]), "." + fieldName + "={"))
                                         {
                                             if (_g4130.Copyright_LorriVik_g3616._g223(fieldName, typeName, out var recordType) ||
                                                 _g3615.Copyright_LorriVik_g3616._g223(fieldName, typeName, out recordType))
@@ -481,15 +481,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                                 if (itemIndex < items.Length - 1)
                                 {
-                                    string lastWord = _g2189.Copyright_LorriVik_g2196(items[itemIndex], -1);
+                                    string lastWord = IdentifierHelper.GetQualifiedWordBefore(items[itemIndex], -1);
 
                                     if (lastWord.Length > 0)
                                     {
-                                        int wordIndex = Copyright_LorriVik_g2566._g2579(items[itemIndex], lastWord);
+                                        int wordIndex = StringHelper.LastIndexOf(items[itemIndex], lastWord);
 
-                                        if (_g2189.Copyright_LorriVik_g2196(items[itemIndex].Substring(0, wordIndex), -1) == "select")
+                                        if (IdentifierHelper.GetQualifiedWordBefore(items[itemIndex].Substring(0, wordIndex), -1) == "select")
                                         {
-                                            equalsIndex = _g2590._g2639(items[itemIndex], '=', 0);
+                                            equalsIndex = StringHelper.IndexOfCode(items[itemIndex], '=', 0);
 
                                             items[itemIndex] = items[itemIndex].Substring(0, equalsIndex) + " = (" + items[itemIndex].Substring(equalsIndex + 1).TrimStart() + ")";
                                         }
@@ -499,7 +499,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                             else if (anonymousType)
                             {
-                                if (_g2189._g2194(items[itemIndex].Trim()))
+                                if (IdentifierHelper.IsIdentifier(items[itemIndex].Trim()))
                                     items[itemIndex] = "Key " + items[itemIndex].Trim();
                             }
 
@@ -513,7 +513,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                         }
 
                         if (result.Length > 0)
-                            line = Copyright_LorriVik_g2566._g2568(line, openBrace + 1, contents.Length, result);
+                            line = StringHelper.ReplaceRange(line, openBrace + 1, contents.Length, result);
                         else
                         {
                             line = line.Remove(openBrace, 1 + closeBrace - openBrace);
@@ -527,13 +527,13 @@ internal sealed partial class Copyright_LorriVik_g3891
                 {
                     line = line.Insert(openBrace, " With ");
 
-                    _g2590._g2642(ref line);
+                    line = StringHelper.NormalizeLine(line);
                 }
                 else
                 {
                     line = line.Insert(openBrace, " From ");
 
-                    _g2590._g2642(ref line);
+                    line = StringHelper.NormalizeLine(line);
                 }
             }
         }
@@ -543,75 +543,75 @@ internal sealed partial class Copyright_LorriVik_g3891
         bool isCustomEvent, List<string> lines, int lineIndex)
     {
         if (isCustomEvent && _g624._g640(ref line))
-            _g2293.Copyright_LorriVik_g2316(_g573.NoEquivalentToReadOnlyStructMembers);
+            _g2293.Copyright_LorriVik_g2316(ControlFlags.NoEquivalentToReadOnlyStructMembers);
 
         if (!alreadyConverted)
-            _g1195._g1198(ref line, false, (converter == null ||
+            VisibilityKeywords.UpdateVisibilityKeyword(ref line, false, (converter == null ||
                 _g3748.Copyright_LorriVik_g3616._g2493().Length > 0));
 
-        line = _g2590._g2635(line, _g3367.Copyright_LorriVik_g861, _g3367._g3453, false);
+        line = StringHelper.ReplaceWord(line, VBKeywords.New, VBKeywords.Shadows, false);
 
-        line = _g2590._g2635(line, _g832._g833 + " ", "");
-        line = _g2590._g2635(line, _g832._g873 + " ", "");
-        line = _g2590._g2635(line, _g832.Copyright_LorriVik_g886 + " ", "");
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Abstract + " ", "");
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Sealed + " ", "");
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Virtual + " ", "");
 
-        if (_g2590.Copyright_LorriVik_g2641(line, _g832._g554, 0) > -1 && !_g2590._g2619(line, line.Length - 1, _g832._g554))
-            line = _g2590._g2635(line, _g832._g554, _g3367._g3454, false);
+        if (StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0) > -1 && !StringHelper.EndsWithAt(line, line.Length - 1, CSharpKeywords.Static))
+            line = StringHelper.ReplaceWord(line, CSharpKeywords.Static, VBKeywords.Shared, false);
 
-        line = _g2590._g2635(line, _g832.Copyright_LorriVik_g866, _g3367._g3453, false);
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Override, VBKeywords.Shadows, false);
 
         string eventName = _g650._g688(line);
 
-        int equalsIndex = _g2590._g2639(line, '=', 0);
+        int equalsIndex = StringHelper.IndexOfCode(line, '=', 0);
 
         int nameIndex;
 
         if (equalsIndex > -1)
         {
-            nameIndex = _g2590._g2643(line, eventName, equalsIndex);
+            nameIndex = StringHelper.LastIndexOfWholeWord(line, eventName, equalsIndex);
 
-            if (Copyright_LorriVik_g2566._g2574(line, "= Nothing"))
+            if (StringHelper.EndsWith(line, "= Nothing"))
             {
                 line = line.Substring(0, equalsIndex).TrimEnd();
             }
 
             else
-                _g2293.Copyright_LorriVik_g2316(_g573.CannotAssignToEventsInEventDeclaration);
+                _g2293.Copyright_LorriVik_g2316(ControlFlags.CannotAssignToEventsInEventDeclaration);
         }
 
         else
-            nameIndex = _g2590._g2643(line, eventName);
+            nameIndex = StringHelper.LastIndexOfWholeWord(line, eventName);
 
-        bool isQualified = _g2189._g2197(line, nameIndex);
+        bool isQualified = IdentifierHelper.IsPartOfMemberAccess(line, nameIndex);
 
         string qualifier;
         if (isQualified)
         {
-            qualifier = _g2189.Copyright_LorriVik_g2196(line, nameIndex + eventName.Length - 1);
+            qualifier = IdentifierHelper.GetQualifiedWordBefore(line, nameIndex + eventName.Length - 1);
 
-            nameIndex = _g2590._g2643(line, qualifier, nameIndex + eventName.Length - 1);
+            nameIndex = StringHelper.LastIndexOfWholeWord(line, qualifier, nameIndex + eventName.Length - 1);
 
-            line = _g2590._g2633(line, qualifier, eventName, false);
+            line = StringHelper.Replace(line, qualifier, eventName, false);
         }
         else
             qualifier = "";
 
-        int spaceIndex = _g2590._g2643(line, ' ', nameIndex);
+        int spaceIndex = StringHelper.LastIndexOfWholeWord(line, ' ', nameIndex);
         string delegateType;
 
         if (spaceIndex > -1)
         {
-            delegateType = _g2753.Copyright_LorriVik_g2811(line, spaceIndex, Copyright_LorriVik_g2751.None);
+            delegateType = _g2753.Copyright_LorriVik_g2811(line, spaceIndex, ExpressionOptions.None);
 
             if (_g4130.Copyright_LorriVik_g3616._g4192(delegateType, 0))
-                _g2293.Copyright_LorriVik_g2316(_g573.EventWithNonVoidDelegateType);
+                _g2293.Copyright_LorriVik_g2316(ControlFlags.EventWithNonVoidDelegateType);
 
             if (isCustomEvent)
-                line = _g2590._g2633(line, "event", _g3367._g3380, false);
+                line = StringHelper.Replace(line, "event", VBKeywords.Copyright_LorriVik_g3380, false);
             else
-                line = _g2590._g2633(line, "event", _g3367._g3407, false);
+                line = StringHelper.Replace(line, "event", VBKeywords.Event, false);
 
-            line = _g2590._g2633(line, delegateType + " " + eventName, eventName + " " + _g3367._g3372 + " " + delegateType, false);
+            line = StringHelper.Replace(line, delegateType + " " + eventName, eventName + " " + VBKeywords.As + " " + delegateType, false);
         }
 
         else
@@ -629,13 +629,13 @@ internal sealed partial class Copyright_LorriVik_g3891
                 {
                     string statement = lines[index];
 
-                    int plusEqualsIndex = _g2590._g2639(statement, "+=", 0, true);
+                    int plusEqualsIndex = StringHelper.IndexOfCode(statement, "+=", 0, true);
 
-                    if (plusEqualsIndex > -1 && !_g372.Copyright_LorriVik_g391(statement, plusEqualsIndex, _g370.Round))
+                    if (plusEqualsIndex > -1 && !BracketHelper.IsInsideBrackets(statement, plusEqualsIndex, BracketKind.Round))
                     {
                         string target = statement.Substring(0, plusEqualsIndex).Trim();
 
-                        if (_g2189._g2194(target))
+                        if (IdentifierHelper.IsIdentifier(target))
                         {
                             if (_g4130.Copyright_LorriVik_g3616._g4179(target))
                             {
@@ -656,7 +656,7 @@ internal sealed partial class Copyright_LorriVik_g3891
         string implementsClause;
 
         if (isQualified)
-            implementsClause = " " + _g3367._g857 + " " + qualifier;
+            implementsClause = " " + VBKeywords.Implements + " " + qualifier;
 
         else if (converter != null)
         {
@@ -706,9 +706,9 @@ internal sealed partial class Copyright_LorriVik_g3891
                         else
                             displayName = _g2753._g2797(declaringType);
 
-                        if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(implementsClause, displayName + "." + eventName) == -1)
+                        if (StringHelper.IndexOf(implementsClause, displayName + "." + eventName) == -1)
                         {
-                            if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(declaringType, interfaceName) > -1)
+                            if (StringHelper.IndexOf(declaringType, interfaceName) > -1)
                             {
                                 declaringType = interfaceName;
                             }
@@ -717,7 +717,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                                 implementsClause = implementsClause + ", " + declaringType + "." + eventName;
                             else
                             {
-                                implementsClause = " " + _g3367._g857 + " " + declaringType + "." + eventName;
+                                implementsClause = " " + VBKeywords.Implements + " " + declaringType + "." + eventName;
 
                                 found = true;
                             }
@@ -743,17 +743,17 @@ internal sealed partial class Copyright_LorriVik_g3891
 
             int index = -1;
 
-            while (index + 1 < line.Length && (index = _g2590._g2639(line, call, index + 1)) > -1)
+            while (index + 1 < line.Length && (index = StringHelper.IndexOfCode(line, call, index + 1)) > -1)
             {
                 if (App.IsCancelled) return;
 
-                string target = _g2753.Copyright_LorriVik_g2811(line, index, Copyright_LorriVik_g2751.None);
+                string target = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None);
 
-                int targetIndex = _g2590._g2643(line, target, index);
+                int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
                 string replacement = _g3970[methodName];
 
-                line = Copyright_LorriVik_g2566._g2568(line, targetIndex, target.Length + call.Length, replacement + "(" + target + ")");
+                line = StringHelper.ReplaceRange(line, targetIndex, target.Length + call.Length, replacement + "(" + target + ")");
             }
         }
     }
@@ -766,17 +766,17 @@ internal sealed partial class Copyright_LorriVik_g3891
 
             int index = -1;
 
-            while (index + 1 < line.Length && (index = _g2590._g2639(line, call, index + 1)) > -1)
+            while (index + 1 < line.Length && (index = StringHelper.IndexOfCode(line, call, index + 1)) > -1)
             {
                 if (App.IsCancelled) return;
 
-                string target = _g2753.Copyright_LorriVik_g2811(line, index, Copyright_LorriVik_g2751.None);
+                string target = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None);
 
-                int targetIndex = _g2590._g2643(line, target, index);
+                int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
                 string replacement = _g3972[methodName];
 
-                line = Copyright_LorriVik_g2566._g2568(line, targetIndex, target.Length + call.Length, replacement + "(" + target + ")");
+                line = StringHelper.ReplaceRange(line, targetIndex, target.Length + call.Length, replacement + "(" + target + ")");
             }
         }
     }
@@ -787,15 +787,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         int index = -1;
 
-        while (index + 1 < line.Length && (index = _g2590._g2639(line, call, index + 1)) > -1)
+        while (index + 1 < line.Length && (index = StringHelper.IndexOfCode(line, call, index + 1)) > -1)
         {
             if (App.IsCancelled) return;
 
-            string target = _g2753.Copyright_LorriVik_g2811(line, index, Copyright_LorriVik_g2751.None);
+            string target = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None);
 
-            int targetIndex = _g2590._g2643(line, target, index);
+            int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
-            line = Copyright_LorriVik_g2566._g2568(line, targetIndex, target.Length + call.Length, "CStr(" + target + ")");
+            line = StringHelper.ReplaceRange(line, targetIndex, target.Length + call.Length, "CStr(" + target + ")");
         }
     }
 
@@ -803,11 +803,11 @@ internal sealed partial class Copyright_LorriVik_g3891
     {
         int index = -1;
 
-        while (index + 1 < line.Length && (index = _g2590._g2639(line, ".Length", index + 1)) > -1)
+        while (index + 1 < line.Length && (index = StringHelper.IndexOfCode(line, ".Length", index + 1)) > -1)
         {
             if (App.IsCancelled) return;
 
-            switch (_g2590._g2655(line, index + ".Length".Length))
+            switch (StringHelper.NextChar(line, index + ".Length".Length))
             {
                 case '(':
                 case '[':
@@ -815,13 +815,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                 default:
 
-                    string target = _g2753.Copyright_LorriVik_g2811(line, index, Copyright_LorriVik_g2751.None);
+                    string target = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None);
 
                     if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(target))
                     {
-                        int targetIndex = _g2590._g2643(line, target, index);
+                        int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
-                        line = Copyright_LorriVik_g2566._g2568(line, targetIndex, target.Length + ".Length".Length, "Microsoft.VisualBasic.Strings.Len(" + target + ")");
+                        line = StringHelper.ReplaceRange(line, targetIndex, target.Length + ".Length".Length, "Microsoft.VisualBasic.Strings.Len(" + target + ")");
                     }
 
                     break;
@@ -832,26 +832,26 @@ internal sealed partial class Copyright_LorriVik_g3891
     private static void Copyright_LorriVik_g3976(ref string line, Copyright_LorriVik_g3891 converter,
         List<string> lines, int lineIndex)
     {
-        line = _g2590._g2635(line, _g832._g838, _g3367._g838, false);
+        line = StringHelper.ReplaceWord(line, CSharpKeywords.Catch, VBKeywords.Catch, false);
 
         int openParen = line.IndexOf('(');
 
         if (openParen > -1)
         {
-            string contents = _g372._g378(line, openParen);
+            string contents = BracketHelper.GetTrimmedContents(line, openParen);
 
             int spaceIndex = contents.IndexOf(' ');
 
             if (spaceIndex > -1)
             {
                 string typeName, typeArguments;
-                int genericIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(contents, "(Of ");
+                int genericIndex = StringHelper.IndexOf(contents, "(Of ");
 
                 if (genericIndex > -1)
                 {
                     typeName = contents.Substring(0, genericIndex).TrimEnd();
 
-                    int closeParen = _g372._g380(contents, genericIndex);
+                    int closeParen = BracketHelper.FindClosingBracket(contents, genericIndex);
 
                     if (closeParen > -1)
                         typeArguments = contents.Substring(genericIndex, 1 + closeParen - genericIndex);
@@ -866,11 +866,11 @@ internal sealed partial class Copyright_LorriVik_g3891
                     typeArguments = "";
                 }
 
-                string variableName = _g2189.Copyright_LorriVik_g2196(contents, -1);
+                string variableName = IdentifierHelper.GetQualifiedWordBefore(contents, -1);
 
-                string declaration = variableName + " " + _g3367._g3372 + " " + typeName + typeArguments;
+                string declaration = variableName + " " + VBKeywords.As + " " + typeName + typeArguments;
 
-                line = Copyright_LorriVik_g2566._g2568(line, openParen + 1, contents.Length, declaration);
+                line = StringHelper.ReplaceRange(line, openParen + 1, contents.Length, declaration);
 
                 _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(variableName, false, typeName, converter._g3912.Count + 1, false,
                     typeArguments, "", true, "", false, false);
@@ -882,13 +882,13 @@ internal sealed partial class Copyright_LorriVik_g3891
                 {
                     string nextLine = lines[nextLineIndex].Trim();
 
-                    if (_g2590._g2618(nextLine, 0, "@when (", true, true) || _g2590._g2618(nextLine, 0, "@when(", true, true))
+                    if (StringHelper.StartsWithAt(nextLine, 0, "@when (", true, true) || StringHelper.StartsWithAt(nextLine, 0, "@when(", true, true))
                     {
-                        nextLine = _g2590._g2635(nextLine, "@when", "When", false);
+                        nextLine = StringHelper.ReplaceWord(nextLine, "@when", "When", false);
 
                         int filterOpen = nextLine.IndexOf('(');
 
-                        int filterClose = _g372._g380(nextLine, filterOpen);
+                        int filterClose = BracketHelper.FindClosingBracket(nextLine, filterOpen);
 
                         nextLine = nextLine.Remove(filterClose, 1);
 
@@ -905,10 +905,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                     else if (_g778._g793(nextLine))
                     {
-                        nextLine = _g2590._g2635(nextLine, _g832.Copyright_LorriVik_g856, "When", false);
+                        nextLine = StringHelper.ReplaceWord(nextLine, CSharpKeywords.If, "When", false);
 
                         int filterOpen = nextLine.IndexOf('(');
-                        int filterClose = _g372._g380(nextLine, filterOpen);
+                        int filterClose = BracketHelper.FindClosingBracket(nextLine, filterOpen);
 
                         nextLine = nextLine.Remove(filterClose, 1);
 
@@ -931,10 +931,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                 string exceptionDeclaration = "e" + converter.Copyright_LorriVik_g3896 + " As " + contents;
 
-                line = Copyright_LorriVik_g2566._g2568(line, openParen + 1, contents.Length, exceptionDeclaration);
+                line = StringHelper.ReplaceRange(line, openParen + 1, contents.Length, exceptionDeclaration);
             }
 
-            int closingParen = _g372._g380(line, openParen);
+            int closingParen = BracketHelper.FindClosingBracket(line, openParen);
 
             line = line.Remove(closingParen, 1);
 
@@ -942,7 +942,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                 line = line.Remove(openParen, 1);
 
             else
-                line = Copyright_LorriVik_g2566._g2569(line, openParen, ' ');
+                line = StringHelper.ReplaceCharAt(line, openParen, ' ');
         }
     }
 #endregion

@@ -8,21 +8,21 @@ namespace Options
         public static string AddToTopOfHeaderFiles
         {
             get { return SettingsStore.GetString(AddToTopOfHeaderFilesKey, ""); }
-            set  { if (((value.Length == 0) || StringUtil.EndsWithString(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfHeaderFilesKey, value); } else { SettingsStore.SetString(AddToTopOfHeaderFilesKey, (value + "\r\n")); } }
+            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfHeaderFilesKey, value); } else { SettingsStore.SetString(AddToTopOfHeaderFilesKey, (value + "\r\n")); } }
         }
         private const string AddToTopOfHeaderFilesKey = "add_to_top_of_header_files";
         
         public static string AddToTopOfCppFiles
         {
             get { return SettingsStore.GetString(AddToTopOfCppFilesKey, ""); }
-            set  { if (((value.Length == 0) || StringUtil.EndsWithString(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfCppFilesKey, value); } else { SettingsStore.SetString(AddToTopOfCppFilesKey, (value + "\r\n")); } }
+            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfCppFilesKey, value); } else { SettingsStore.SetString(AddToTopOfCppFilesKey, (value + "\r\n")); } }
         }
         private const string AddToTopOfCppFilesKey = "add_to_top_of_.cpp_files";
         
         public static string AddToTopOfFiles
         {
             get { return SettingsStore.GetString(AddToTopOfFilesKey, ""); }
-            set  { if (((value.Length == 0) || StringUtil.EndsWithString(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfFilesKey, value); } else { SettingsStore.SetString(AddToTopOfFilesKey, (value + "\r\n")); } }
+            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfFilesKey, value); } else { SettingsStore.SetString(AddToTopOfFilesKey, (value + "\r\n")); } }
         }
         private const string AddToTopOfFilesKey = "add_to_top_of_files";
         
@@ -64,14 +64,14 @@ namespace Options
         public static string OmitFromConversionTag
         {
             get { return SettingsStore.GetString(OmitFromConversionTagKey, ""); }
-            set  { var tags = value; tags = StringUtil.Normalize(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } SettingsStore.SetString(OmitFromConversionTagKey, tags); }
+            set  { var tags = value; tags = StringHelper.NormalizeLine(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } SettingsStore.SetString(OmitFromConversionTagKey, tags); }
         }
         private const string OmitFromConversionTagKey = "omit_from_conversion_tag";
         
         public static string CopyUnconverted
         {
             get { return SettingsStore.GetString(CopyUnconvertedKey, ""); }
-            set  { var tags = value; tags = StringUtil.Normalize(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } SettingsStore.SetString(CopyUnconvertedKey, tags); }
+            set  { var tags = value; tags = StringHelper.NormalizeLine(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } SettingsStore.SetString(CopyUnconvertedKey, tags); }
         }
         private const string CopyUnconvertedKey = "copy_unconverted";
         
@@ -96,7 +96,7 @@ namespace Options
         
         public static bool IsValidIdentifier(string name)
         {
-            if (((name.Length == 0) || !IdentifierUtil.IsIdentifier(name)))
+            if (((name.Length == 0) || !IdentifierHelper.IsIdentifier(name)))
             {
                 return false;
             }
@@ -108,12 +108,12 @@ namespace Options
             if (RenamingTokenIsSuffix)
             {
                 renamed = (name + RenamingToken);
-                if (StringUtil.StartsWithChar(renamed, '@'))
+                if (StringHelper.StartsWith(renamed, '@'))
                 {
                     renamed = renamed.Substring(1);
                 }
             }
-            else if (StringUtil.StartsWithChar(name, '@'))
+            else if (StringHelper.StartsWith(name, '@'))
             {
                 renamed = (RenamingToken + name.Substring(1));
             }
@@ -558,7 +558,7 @@ namespace Options
         }
         internal static void BreakLongLine(ref string line, List<string> lines, int lineIndex)
         {
-            bool isPythonDefinition = (App.IsPythonOutput && StringUtil.StartsWithString(line.TrimStart(), "def "));
+            bool isPythonDefinition = (App.IsPythonOutput && StringHelper.StartsWith(line.TrimStart(), "def "));
             BreakControlStructureLine(ref line, lines, lineIndex);
             BreakMethodDeclarationLine(ref line, lines, lineIndex, isPythonDefinition);
             BreakMethodCallLine(ref line, lines, lineIndex, isPythonDefinition);
@@ -572,15 +572,15 @@ namespace Options
                 bool isLongLine = (line.Length >= BreakControlStructuresMinimumLineLength);
                 if (((!BreakControlStructuresRequireBothConditions || isLongLine)))
                 {
-                    if ((line.Contains(VbKeywords.AndAlso) || line.Contains(VbKeywords.OrElse)))
+                    if ((line.Contains(VBKeywords.AndAlso) || line.Contains(VBKeywords.OrElse)))
                     {
-                        bool isIfStatement = ((CodeText.StartsWithKeyword(line, 0, "If ", true, true) && StringUtil.EndsWithString(line, (" " + VbKeywords.Then))) || (CodeText.StartsWithKeyword(line, 0, "ElseIf ", true, true) && StringUtil.EndsWithString(line, (" " + VbKeywords.Then))));
+                        bool isIfStatement = ((StringHelper.StartsWithAt(line, 0, "If ", true, true) && StringHelper.EndsWith(line, (" " + VBKeywords.Then))) || (StringHelper.StartsWithAt(line, 0, "ElseIf ", true, true) && StringHelper.EndsWith(line, (" " + VBKeywords.Then))));
                         if (isIfStatement)
                         {
-                            line = line.Substring(0, (line.Length - (" " + VbKeywords.Then).Length));
+                            line = line.Substring(0, (line.Length - (" " + VBKeywords.Then).Length));
                         }
-                        bool isDoWhile = (!isIfStatement && CodeText.StartsWithKeyword(line, 0, "Do While ", true, true));
-                        bool isLoopWhile = (!isIfStatement && !isDoWhile && CodeText.StartsWithKeyword(line, 0, "Loop While ", true, true));
+                        bool isDoWhile = (!isIfStatement && StringHelper.StartsWithAt(line, 0, "Do While ", true, true));
+                        bool isLoopWhile = (!isIfStatement && !isDoWhile && StringHelper.StartsWithAt(line, 0, "Loop While ", true, true));
                         if ((isIfStatement || isDoWhile || isLoopWhile))
                         {
                             List<string> continuationLines = new List<string>();
@@ -588,30 +588,30 @@ namespace Options
                             string previousOperator = "";
                             int conditionCount = 1;
                             string firstLine = "";
-                            string indent = CodeText.LeadingWhitespace(line);
+                            string indent = StringHelper.GetIndent(line);
                             int position = 0;
                             string foundOperator = "";
                             while (true)
                             {
                                 if (App.CancelRequested)
                                     return;
-                                int andAlsoPosition = CodeText.IndexOfWord(line, VbKeywords.AndAlso, (position + 1), true);
-                                int orElsePosition = CodeText.IndexOfWord(line, VbKeywords.OrElse, (position + 1), true);
+                                int andAlsoPosition = StringHelper.IndexOfWord(line, VBKeywords.AndAlso, (position + 1), true);
+                                int orElsePosition = StringHelper.IndexOfWord(line, VBKeywords.OrElse, (position + 1), true);
                                 if (((andAlsoPosition > -1) && ((((orElsePosition == -1)) || ((andAlsoPosition < orElsePosition))))))
                                 {
                                     position = andAlsoPosition;
-                                    foundOperator = VbKeywords.AndAlso;
+                                    foundOperator = VBKeywords.AndAlso;
                                 }
                                 else if (((orElsePosition > -1) && ((((andAlsoPosition == -1)) || ((orElsePosition < andAlsoPosition))))))
                                 {
                                     position = orElsePosition;
-                                    foundOperator = VbKeywords.OrElse;
+                                    foundOperator = VBKeywords.OrElse;
                                 }
                                 else
                                 {
                                     break;
                                 }
-                                if (Brackets.Depth(line, position) <= 0)
+                                if (BracketHelper.GetNestingDepth(line, position) <= 0)
                                 {
                                     conditionCount += 1;
                                     if (conditionCount == 2)
@@ -655,7 +655,7 @@ namespace Options
                                 }
                                 if (isIfStatement)
                                 {
-                                    lastLine = (lastLine + " " + VbKeywords.Then);
+                                    lastLine = (lastLine + " " + VBKeywords.Then);
                                 }
                                 line = firstLine;
                                 insertIndex += 1;
@@ -671,23 +671,23 @@ namespace Options
             if (((BreakMethodDeclarationsOnParameters && ((line.Length > BreakMethodDeclarationsMaximumCharactersPerLine)))))
             {
                 int openPosition = -1;
-                while ((openPosition = CodeText.IndexOfChar(line, '(', (openPosition + 1))) > -1)
+                while ((openPosition = StringHelper.IndexOfCode(line, '(', (openPosition + 1))) > -1)
                 {
                     if (App.CancelRequested)
                         return;
                     int insertIndex = lineIndex;
-                    int closePosition = Brackets.FindClosing(line, openPosition);
+                    int closePosition = BracketHelper.FindClosingBracket(line, openPosition);
                     if (closePosition > -1)
                     {
-                        string parameterText = Brackets.Between(line, openPosition, closePosition);
+                        string parameterText = BracketHelper.GetContents(line, openPosition, closePosition);
                         if (parameterText.Length > 0)
                         {
-                            string[] parameters = CodeText.SplitTopLevel(parameterText, ',', false);
+                            string[] parameters = StringHelper.Split(parameterText, ',', false);
                             if ((isPythonDefinition || (!App.IsPythonOutput && IsParameterDeclaration(parameters[0]))))
                             {
                                 if (((parameters.Length > 1) && ((parameters.Length >= BreakMethodDeclarationsMinimumItems))))
                                 {
-                                    string indent = CodeText.LeadingWhitespace(line);
+                                    string indent = StringHelper.GetIndent(line);
                                     string remainder = line.Substring((closePosition + 1));
                                     if (BreakMethodDeclarationsFirstItemOnNewLine)
                                     {
@@ -761,7 +761,7 @@ namespace Options
                                         string alignment;
                                         if (App.IsPythonOutput)
                                         {
-                                            alignment = CodeText.Repeat(line.Substring(0, (openPosition + 1)).Length, " ");
+                                            alignment = StringHelper.Repeat(line.Substring(0, (openPosition + 1)).Length, " ");
                                         }
                                         else
                                         {
@@ -844,23 +844,23 @@ namespace Options
             if (((BreakMethodCallsOnArguments && ((line.Length > BreakMethodCallsMaximumCharactersPerLine)))))
             {
                 int openPosition = -1;
-                while ((openPosition = CodeText.IndexOfChar(line, '(', (openPosition + 1))) > -1)
+                while ((openPosition = StringHelper.IndexOfCode(line, '(', (openPosition + 1))) > -1)
                 {
                     if (App.CancelRequested)
                         return;
                     int insertIndex = lineIndex;
-                    int closePosition = Brackets.FindClosing(line, openPosition);
+                    int closePosition = BracketHelper.FindClosingBracket(line, openPosition);
                     if (closePosition > -1)
                     {
-                        string argumentText = Brackets.Between(line, openPosition, closePosition);
+                        string argumentText = BracketHelper.GetContents(line, openPosition, closePosition);
                         if (argumentText.Length > 0)
                         {
-                            string[] arguments = CodeText.SplitTopLevel(argumentText, ',', false);
+                            string[] arguments = StringHelper.Split(argumentText, ',', false);
                             if (((App.IsPythonOutput && !isPythonDefinition || !App.IsPythonOutput && !IsParameterDeclaration(arguments[0]))))
                             {
                                 if (((arguments.Length > 1) && ((arguments.Length >= BreakMethodCallsMinimumItems))))
                                 {
-                                    string indent = CodeText.LeadingWhitespace(line);
+                                    string indent = StringHelper.GetIndent(line);
                                     string remainder = line.Substring((closePosition + 1));
                                     if (BreakMethodCallsFirstItemOnNewLine)
                                     {
@@ -964,7 +964,7 @@ namespace Options
             if (((BreakStringConcatenation && ((line.Length >= BreakStringConcatenationMinimumLineLength)))))
             {
                 int ampersandPosition = 0;
-                while ((ampersandPosition = CodeText.IndexOfChar(line, '&', (ampersandPosition + 1))) > 0)
+                while ((ampersandPosition = StringHelper.IndexOfCode(line, '&', (ampersandPosition + 1))) > 0)
                 {
                     if (App.CancelRequested)
                         return;
@@ -972,7 +972,7 @@ namespace Options
                     {
                         break;
                     }
-                    if (((CodeText.NextNonSpaceChar(line, (ampersandPosition + 1)) == '"') && ((CodeText.PreviousNonSpaceChar(line, (ampersandPosition - 1)) == '"'))))
+                    if (((StringHelper.NextChar(line, (ampersandPosition + 1)) == '"') && ((StringHelper.PreviousChar(line, (ampersandPosition - 1)) == '"'))))
                     {
                         string rest;
                         if (BreakStringConcatenationOperatorAtStart)
@@ -986,8 +986,8 @@ namespace Options
                             rest = line.Substring((ampersandPosition + 1)).TrimStart();
                             line = line.Substring(0, (ampersandPosition + 1));
                         }
-                        string indent = CodeText.LeadingWhitespace(line);
-                        line = (line + "\r\n" + CodeText.CleanLine((indent + Indentation.IndentString + rest)));
+                        string indent = StringHelper.GetIndent(line);
+                        line = (line + "\r\n" + StringHelper.NormalizeLine((indent + Indentation.IndentString + rest)));
                         ampersandPosition = line.IndexOf('&', ampersandPosition);
                     }
                 }
@@ -997,34 +997,34 @@ namespace Options
         {
             if (App.IsVbOutput)
             {
-                return ((StringUtil.IndexOfIgnoreCase(text, " As ") > -1));
+                return ((StringHelper.IndexOfIgnoreCase(text, " As ") > -1));
             }
-            string lastIdentifier = IdentifierUtil.GetLastIdentifier(text, -1);
-            if (lastIdentifier.Length > 0 && lastIdentifier.Length < text.Length && lastIdentifier == IdentifierUtil.GetLastWord(text, -1))
+            string lastIdentifier = IdentifierHelper.GetWordBefore(text, -1);
+            if (lastIdentifier.Length > 0 && lastIdentifier.Length < text.Length && lastIdentifier == IdentifierHelper.GetQualifiedWordBefore(text, -1))
             {
-                int position = StringUtil.IndexOfWord(text, lastIdentifier);
+                int position = StringHelper.IndexOfWord(text, lastIdentifier);
                 string typeText = text.Substring(0, position).TrimEnd();
                 if (App.IsCppOutput)
                 {
                     typeText = typeText.TrimEnd(new char[] { '*', '&', ' ' });
                 }
-                if (StringUtil.EndsWithChar(typeText, ']'))
+                if (StringHelper.EndsWith(typeText, ']'))
                 {
-                    int openPosition = Brackets.FindOpeningSquare(typeText, (typeText.Length - 1));
+                    int openPosition = BracketHelper.FindOpeningBracket(typeText, (typeText.Length - 1));
                     if (openPosition > 0)
                     {
                         typeText = typeText.Substring(0, openPosition).TrimEnd();
                     }
                 }
-                if (StringUtil.EndsWithChar(typeText, '>'))
+                if (StringHelper.EndsWith(typeText, '>'))
                 {
-                    int openPosition = Brackets.FindOpeningAngle(typeText, (typeText.Length - 1));
+                    int openPosition = BracketHelper.FindOpeningAngle(typeText, (typeText.Length - 1));
                     if (openPosition > 0)
                     {
                         typeText = typeText.Substring(0, openPosition).TrimEnd();
                     }
                 }
-                return IdentifierUtil.IsIdentifier(typeText);
+                return IdentifierHelper.IsIdentifier(typeText);
             }
             return false;
         }

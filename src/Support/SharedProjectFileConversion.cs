@@ -136,14 +136,14 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					if (tagIndex == -1)
 						break;
 
-					if (tagIndex + 1 < xamlContents.Length && CharacterHelper.IsLetter(xamlContents[tagIndex + 1]))
+					if (tagIndex + 1 < xamlContents.Length && IdentifierHelper.IsLetter(xamlContents[tagIndex + 1]))
 						rootElementIndex = tagIndex;
 				}
 
 				if (rootElementIndex > -1)
 				{
 					string baseType;
-					string elementName = CharacterHelper.GetIdentifier(xamlContents.Substring(rootElementIndex + 1), 0);
+					string elementName = IdentifierHelper.GetIdentifierAt(xamlContents.Substring(rootElementIndex + 1), 0);
 					if (elementName.Length > 0)
 					{
 						if (IsWpfProject)
@@ -254,7 +254,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					catch
 					{ continue; }
 				}
-				else if (foundItemGroup && StringHelper.Trim(lineToUse).Contains("</ItemGroup>"))
+				else if (foundItemGroup && lineToUse.Trim().Contains("</ItemGroup>"))
 				{
 					break;
 				}
@@ -269,12 +269,12 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 		bool allTruesAlready = false;
 		bool foundUncommentedPropertyGroupNode = false;
 		int xmlTagNameIndex = -1;
-		while ((xmlTagNameIndex = StringHelper.Find(fileContents, "<PropertyGroup", xmlTagNameIndex + 1)) > -1)
+		while ((xmlTagNameIndex = StringHelper.IndexOf(fileContents, "<PropertyGroup", xmlTagNameIndex + 1)) > -1)
 		{
 			int indexToUse = xmlTagNameIndex + "<PropertyGroup".Length;
 
 			bool propertyGroupWithNoCondition = fileContents[indexToUse] == '>';
-			bool propertyGroupWithCondition = !propertyGroupWithNoCondition && TextHelper.EqualsAt(fileContents, indexToUse, " Condition", false, false);
+			bool propertyGroupWithCondition = !propertyGroupWithNoCondition && StringHelper.StartsWithAt(fileContents, indexToUse, " Condition", false, false);
 
 			if (propertyGroupWithCondition)
 			{
@@ -293,12 +293,12 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 			if (propertyGroupWithNoCondition || propertyGroupWithCondition)
 			{
-				int propertyGroupEndIndex = StringHelper.Find(fileContents, "</PropertyGroup>", xmlTagNameIndex);
+				int propertyGroupEndIndex = StringHelper.IndexOf(fileContents, "</PropertyGroup>", xmlTagNameIndex);
 				if (propertyGroupEndIndex == -1)
 					return;
 
 				bool existingSectionIsTrue = false;
-				int existingSectionIndex = StringHelper.Find(fileContents, "<CheckForOverflowUnderflow>", xmlTagNameIndex);
+				int existingSectionIndex = StringHelper.IndexOf(fileContents, "<CheckForOverflowUnderflow>", xmlTagNameIndex);
 				int existingSectionEndIndex = -1;
 
 				if (existingSectionIndex > -1)
@@ -309,7 +309,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					}
 					else
 					{
-						existingSectionEndIndex = StringHelper.Find(fileContents, "</CheckForOverflowUnderflow>", existingSectionIndex);
+						existingSectionEndIndex = StringHelper.IndexOf(fileContents, "</CheckForOverflowUnderflow>", existingSectionIndex);
 
 						if (existingSectionEndIndex > -1 && existingSectionEndIndex < propertyGroupEndIndex)
 						{
@@ -338,7 +338,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 				{
 					int lineEndIndex = fileContents.IndexOf('>', existingSectionEndIndex);
 
-					fileContents = StringHelper.Remove(fileContents, existingSectionIndex, 1 + lineEndIndex - existingSectionIndex, toPasteValue);
+					fileContents = StringHelper.ReplaceRange(fileContents, existingSectionIndex, 1 + lineEndIndex - existingSectionIndex, toPasteValue);
 				}
 				else if (propertyGroupWithCondition)
 				{
@@ -349,15 +349,15 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 		if (!allTruesAlready)
 		{
-			int propertyGroupIndex = StringHelper.Find(fileContents, "<PropertyGroup>", 0);
+			int propertyGroupIndex = StringHelper.IndexOf(fileContents, "<PropertyGroup>", 0);
 
 			if (propertyGroupIndex > -1)
 			{
-				int propertyGroupEndIndex = StringHelper.Find(fileContents, "</PropertyGroup>", propertyGroupIndex);
+				int propertyGroupEndIndex = StringHelper.IndexOf(fileContents, "</PropertyGroup>", propertyGroupIndex);
 				if (propertyGroupEndIndex == -1)
 					return;
 
-				var nodeIndex = StringHelper.Find(fileContents, "RemoveIntegerChecks", propertyGroupIndex);
+				var nodeIndex = StringHelper.IndexOf(fileContents, "RemoveIntegerChecks", propertyGroupIndex);
 				if (nodeIndex == -1 || nodeIndex > propertyGroupEndIndex)
 				{
 					if (Options.Instance.RemoveIntegerChecks)
@@ -385,7 +385,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 		bool hasRootNamespaceText = (StringHelper.IndexOf(fileContents, "<RootNamespace") > -1);
 		StringBuilder newContents = new StringBuilder();
 
-		var lines = TextHelper.SplitLines(fileContents);
+		var lines = StringHelper.SplitLines(fileContents);
 
 		for (int i = 0; i < lines.Length; ++i)
 		{
@@ -408,11 +408,11 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 				else if (StringHelper.StartsWith(trimmedLine, "</StartupObject>"))
 					continue;
 
-				line = TextHelper.Replace(line, "ResXFileCodeGenerator", "VbMyResourcesResXFileCodeGenerator", false, false);
+				line = StringHelper.Replace(line, "ResXFileCodeGenerator", "VbMyResourcesResXFileCodeGenerator", false, false);
 
 				if (StringHelper.StartsWith(trimmedLine, "<Compile Include"))
 				{
-					if (StringHelper.Find(line, "Properties\\Resources.Designer.cs") > -1 || StringHelper.Find(line, "Properties/Resources.Designer.cs") > -1)
+					if (StringHelper.IndexOf(line, "Properties\\Resources.Designer.cs") > -1 || StringHelper.IndexOf(line, "Properties/Resources.Designer.cs") > -1)
 					{
 						if (!StringHelper.EndsWith(line, "/>"))
 						{
@@ -427,7 +427,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 						}
 						continue;
 					}
-					else if (StringHelper.Find(line, "Properties\\Settings.Designer.cs") > -1 || StringHelper.Find(line, "Properties/Settings.Designer.cs") > -1)
+					else if (StringHelper.IndexOf(line, "Properties\\Settings.Designer.cs") > -1 || StringHelper.IndexOf(line, "Properties/Settings.Designer.cs") > -1)
 					{
 						if (!StringHelper.EndsWith(line, "/>"))
 						{
@@ -454,7 +454,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					}
 					else if (captureResourcesNode && line.Contains("</EmbeddedResource>"))
 					{
-						newContents.Append("\r\n" + TextHelper.GetIndentation(line) + "  <CustomToolNamespace>My.Resources</CustomToolNamespace>");
+						newContents.Append("\r\n" + StringHelper.GetIndent(line) + "  <CustomToolNamespace>My.Resources</CustomToolNamespace>");
 						captureResourcesNode = false;
 					}
 					else if (line.Contains("<None Include") && !StringHelper.EndsWith(line, "/>"))
@@ -466,28 +466,28 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					}
 					else if (captureSettingsNode && line.Contains("</None>"))
 					{
-						newContents.Append("\r\n" + TextHelper.GetIndentation(line) + "  <CustomToolNamespace>My</CustomToolNamespace>");
+						newContents.Append("\r\n" + StringHelper.GetIndent(line) + "  <CustomToolNamespace>My</CustomToolNamespace>");
 						captureSettingsNode = false;
 					}
 				}
 
 
-				string newText = StringHelper.Trim(line);
+				string newText = line.Trim();
 
-				if (StringHelper.BeginsWith(line.TrimStart(), "<Using Include=") && StringHelper.EndsWith(newText, "/>"))
+				if (StringHelper.StartsWith(line.TrimStart(), "<Using Include=") && StringHelper.EndsWith(newText, "/>"))
 					continue;
 				else if ((newText == "<ImplicitUsings>enable</ImplicitUsings>") || (newText == "<ImplicitUsings>true</ImplicitUsings>"))
 					continue;
 
-				if (StringHelper.StartsWith(line.TrimStart(), "<LangVersion>") && TextHelper.EndsAt(line, line.Length - 1, "</LangVersion>", true, true))
-					line = TextHelper.GetIndentation(line) + "<LangVersion>latest</LangVersion>";
+				if (StringHelper.StartsWith(line.TrimStart(), "<LangVersion>") && StringHelper.EndsWithAt(line, line.Length - 1, "</LangVersion>", true, true))
+					line = StringHelper.GetIndent(line) + "<LangVersion>latest</LangVersion>";
 
 				if (insertUsingNodes)
 				{
 					if ((newText.Contains("<ItemGroup>") || newText.Contains("</Project>")))
 					{
 						insertUsingNodes = false;
-						string newLineIndenation = TextHelper.GetIndentation(line);
+						string newLineIndenation = StringHelper.GetIndent(line);
 						newContents.Append("\r\n" + newLineIndenation + "<ItemGroup>");
 
 						if (IsVBToCSConverter)
@@ -529,25 +529,25 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 				else if (StringHelper.StartsWith(line.TrimStart(), "<AppDesignerFolder>") || StringHelper.StartsWith(line.TrimStart(), "</AppDesignerFolder>"))
 					continue;
 
-				int startIndex = StringHelper.Find(line, "<DefineConstants>", 0);
+				int startIndex = StringHelper.IndexOf(line, "<DefineConstants>", 0);
 				if (startIndex > -1)
 				{
-					int endIndex = StringHelper.Find(line, "</DefineConstants>", startIndex);
+					int endIndex = StringHelper.IndexOf(line, "</DefineConstants>", startIndex);
 					if (endIndex == -1)
 					{
-						if (i + 1 < lines.Length && StringHelper.Find(lines[i + 1], "</DefineConstants>") > -1)
+						if (i + 1 < lines.Length && StringHelper.IndexOf(lines[i + 1], "</DefineConstants>") > -1)
 						{
 							line = line + lines[i + 1].Trim();
 							lines[i + 1] = "ignore";
-							endIndex = StringHelper.Find(line, "</DefineConstants>", startIndex);
+							endIndex = StringHelper.IndexOf(line, "</DefineConstants>", startIndex);
 						}
-						else if (i + 2 < lines.Length && StringHelper.Find(lines[i + 2], "</DefineConstants>") > -1)
+						else if (i + 2 < lines.Length && StringHelper.IndexOf(lines[i + 2], "</DefineConstants>") > -1)
 						{
 							line = line + lines[i + 1].Trim();
 							line = line + lines[i + 2].Trim();
 							lines[i + 1] = "ignore";
 							lines[i + 2] = "ignore";
-							endIndex = StringHelper.Find(line, "</DefineConstants>", startIndex);
+							endIndex = StringHelper.IndexOf(line, "</DefineConstants>", startIndex);
 						}
 					}
 
@@ -569,11 +569,11 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 							traceString = "true";
 						else
 							traceString = "false";
-						newContents.Append("\r\n" + TextHelper.GetIndentation(line) + "<DefineDebug>" + debugString + "</DefineDebug>");
-						newContents.Append("\r\n" + TextHelper.GetIndentation(line) + "<DefineTrace>" + traceString + "</DefineTrace>");
+						newContents.Append("\r\n" + StringHelper.GetIndent(line) + "<DefineDebug>" + debugString + "</DefineDebug>");
+						newContents.Append("\r\n" + StringHelper.GetIndent(line) + "<DefineTrace>" + traceString + "</DefineTrace>");
 						if (hadItems)
 						{
-							line = StringHelper.Remove(line, xStart, len, newDefineConstants);
+							line = StringHelper.ReplaceRange(line, xStart, len, newDefineConstants);
 						}
 						else
 						{
@@ -584,25 +584,25 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 				if (hasRootNamespaceText)
 				{
-					int startIndex2 = StringHelper.Find(line, "<RootNamespace>", 0);
+					int startIndex2 = StringHelper.IndexOf(line, "<RootNamespace>", 0);
 					if (startIndex2 > -1)
 					{
-						int endIndex2 = StringHelper.Find(line, "</RootNamespace>", startIndex2);
+						int endIndex2 = StringHelper.IndexOf(line, "</RootNamespace>", startIndex2);
 						if (endIndex2 == -1)
 						{
-							if (i + 1 < lines.Length && StringHelper.Find(lines[i + 1], "</RootNamespace>") > -1)
+							if (i + 1 < lines.Length && StringHelper.IndexOf(lines[i + 1], "</RootNamespace>") > -1)
 							{
 								line = line + lines[i + 1].Trim();
 								lines[i + 1] = "ignore";
-								endIndex2 = StringHelper.Find(line, "</RootNamespace>", startIndex2);
+								endIndex2 = StringHelper.IndexOf(line, "</RootNamespace>", startIndex2);
 							}
-							else if (i + 2 < lines.Length && StringHelper.Find(lines[i + 2], "</RootNamespace>") > -1)
+							else if (i + 2 < lines.Length && StringHelper.IndexOf(lines[i + 2], "</RootNamespace>") > -1)
 							{
 								line = line + lines[i + 1].Trim();
 								line = line + lines[i + 2].Trim();
 								lines[i + 1] = "ignore";
 								lines[i + 2] = "ignore";
-								endIndex2 = StringHelper.Find(line, "</RootNamespace>", startIndex2);
+								endIndex2 = StringHelper.IndexOf(line, "</RootNamespace>", startIndex2);
 							}
 						}
 
@@ -623,22 +623,22 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 				if (StringHelper.StartsWith(newText, "<DocumentationFile>$(SolutionDir)"))
 				{
-					int endIndex = StringHelper.Find(line, "</DocumentationFile>", 0);
+					int endIndex = StringHelper.IndexOf(line, "</DocumentationFile>", 0);
 					if (endIndex == -1)
 					{
-						if (i + 1 < lines.Length && StringHelper.Find(lines[i + 1], "</DocumentationFile>") > -1)
+						if (i + 1 < lines.Length && StringHelper.IndexOf(lines[i + 1], "</DocumentationFile>") > -1)
 						{
 							line = line + lines[i + 1].Trim();
 							lines[i + 1] = "ignore";
-							endIndex = StringHelper.Find(line, "</DocumentationFile>", 0);
+							endIndex = StringHelper.IndexOf(line, "</DocumentationFile>", 0);
 						}
-						else if (i + 2 < lines.Length && StringHelper.Find(lines[i + 2], "</DocumentationFile>") > -1)
+						else if (i + 2 < lines.Length && StringHelper.IndexOf(lines[i + 2], "</DocumentationFile>") > -1)
 						{
 							line = line + lines[i + 1].Trim();
 							line = line + lines[i + 2].Trim();
 							lines[i + 1] = "ignore";
 							lines[i + 2] = "ignore";
-							endIndex = StringHelper.Find(line, "</DocumentationFile>", 0);
+							endIndex = StringHelper.IndexOf(line, "</DocumentationFile>", 0);
 						}
 					}
 
@@ -661,30 +661,30 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 								filename = oldValue.Substring(indexOfParen + 1).Trim();
 							else
 								filename = oldValue.Substring(lastSlashIndex + 1).Trim();
-							line = StringHelper.Remove(line, newStartIndex, endIndex - newStartIndex, filename);
+							line = StringHelper.ReplaceRange(line, newStartIndex, endIndex - newStartIndex, filename);
 						}
 					}
 				}
 
-				int startIndex3 = StringHelper.Find(line, "<StartupObject>", 0);
+				int startIndex3 = StringHelper.IndexOf(line, "<StartupObject>", 0);
 				if (startIndex3 > -1)
 				{
-					int endIndex3 = StringHelper.Find(line, "</StartupObject>", startIndex3);
+					int endIndex3 = StringHelper.IndexOf(line, "</StartupObject>", startIndex3);
 					if (endIndex3 == -1)
 					{
-						if (i + 1 < lines.Length && StringHelper.Find(lines[i + 1], "</StartupObject>") > -1)
+						if (i + 1 < lines.Length && StringHelper.IndexOf(lines[i + 1], "</StartupObject>") > -1)
 						{
 							line = line + lines[i + 1].Trim();
 							lines[i + 1] = "ignore";
-							endIndex3 = StringHelper.Find(line, "</StartupObject>", startIndex3);
+							endIndex3 = StringHelper.IndexOf(line, "</StartupObject>", startIndex3);
 						}
-						else if (i + 2 < lines.Length && StringHelper.Find(lines[i + 2], "</StartupObject>") > -1)
+						else if (i + 2 < lines.Length && StringHelper.IndexOf(lines[i + 2], "</StartupObject>") > -1)
 						{
 							line = line + lines[i + 1].Trim();
 							line = line + lines[i + 2].Trim();
 							lines[i + 1] = "ignore";
 							lines[i + 2] = "ignore";
-							endIndex3 = StringHelper.Find(line, "</StartupObject>", startIndex3);
+							endIndex3 = StringHelper.IndexOf(line, "</StartupObject>", startIndex3);
 						}
 					}
 
@@ -700,7 +700,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 						{
 							if (string.Equals(value, "Not Set", StringComparison.OrdinalIgnoreCase))
 							{
-								line = StringHelper.Remove(line, startX, value.Length, "Sub Main");
+								line = StringHelper.ReplaceRange(line, startX, value.Length, "Sub Main");
 							}
 						}
 					}
@@ -729,12 +729,12 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					if (oldNamespaces == null)
 					{
 						int idXCSharp = -1;
-						while ((idXCSharp = StringHelper.Find(line, App.XCSharp, idXCSharp + 1)) > -1)
+						while ((idXCSharp = StringHelper.IndexOf(line, App.XCSharp, idXCSharp + 1)) > -1)
 						{
 							int xStartIndex = App.XCSharp.Length;
-							if (line.Length <= idXCSharp + xStartIndex || (line[idXCSharp + xStartIndex] != '-' && line[idXCSharp + xStartIndex] != '.' && !CharacterHelper.IsLetter(line[idXCSharp + xStartIndex]) && !char.IsDigit(line[idXCSharp + xStartIndex])))
+							if (line.Length <= idXCSharp + xStartIndex || (line[idXCSharp + xStartIndex] != '-' && line[idXCSharp + xStartIndex] != '.' && !IdentifierHelper.IsLetter(line[idXCSharp + xStartIndex]) && !char.IsDigit(line[idXCSharp + xStartIndex])))
 							{
-								line = StringHelper.Remove(line, idXCSharp, xStartIndex, App.XVisualBasic);
+								line = StringHelper.ReplaceRange(line, idXCSharp, xStartIndex, App.XVisualBasic);
 							}
 						}
 					}
@@ -750,16 +750,16 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 				int idCSharp = -1;
 
-				while ((idCSharp = StringHelper.Find(line, App.CSharp, idCSharp + 1)) > -1)
+				while ((idCSharp = StringHelper.IndexOf(line, App.CSharp, idCSharp + 1)) > -1)
 				{
 					int xStartIndex = App.CSharp.Length;
-					if (line.Length <= idCSharp + xStartIndex || (line[idCSharp + xStartIndex] != '-' && line[idCSharp + xStartIndex] != '.' && !CharacterHelper.IsLetter(line[idCSharp + xStartIndex]) && !char.IsDigit(line[idCSharp + xStartIndex])))
+					if (line.Length <= idCSharp + xStartIndex || (line[idCSharp + xStartIndex] != '-' && line[idCSharp + xStartIndex] != '.' && !IdentifierHelper.IsLetter(line[idCSharp + xStartIndex]) && !char.IsDigit(line[idCSharp + xStartIndex])))
 					{
-						line = StringHelper.Remove(line, idCSharp, xStartIndex, App.VisualBasic);
+						line = StringHelper.ReplaceRange(line, idCSharp, xStartIndex, App.VisualBasic);
 					}
 				}
 
-				if (!insertedRemovedOptionPropertyGroupNodes && StringHelper.Find(line, "</PropertyGroup>", 0) > -1)
+				if (!insertedRemovedOptionPropertyGroupNodes && StringHelper.IndexOf(line, "</PropertyGroup>", 0) > -1)
 				{
 					insertedRemovedOptionPropertyGroupNodes = true;
 
@@ -777,7 +777,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					newContents.Append(line);
 				else
 					newContents.Append("\r\n" + line);
-				previousLineIndentation = TextHelper.GetIndentation(line);
+				previousLineIndentation = StringHelper.GetIndent(line);
 			}
 			catch
 			{
@@ -794,7 +794,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 		hasDebug = false;
 		hasTrace = false;
 
-		if (StringHelper.BeginsWith(fileContents, "\""))
+		if (StringHelper.StartsWith(fileContents, "\""))
 		{
 			fileContents = fileContents.Substring(1);
 			if (StringHelper.EndsWith(fileContents, "\""))
@@ -805,7 +805,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 			return "";
 		}
 		var newDefineConstants = "";
-		var constants = TextHelper.Split(fileContents, ';', false);
+		var constants = StringHelper.Split(fileContents, ';', false);
 		foreach (var constant in constants)
 		{
 			var newConstant = constant.Trim();
@@ -861,7 +861,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 		StringBuilder fileContentsBuilder = new StringBuilder();
 
-		var lines = TextHelper.SplitLines(fileContents);
+		var lines = StringHelper.SplitLines(fileContents);
 		foreach (var line2 in lines)
 		{
 			string line3 = line2.TrimEnd('\r');

@@ -25,16 +25,16 @@ sealed class DeclarationInfo
         _isConstant = constant;
         if (App.SourceIsVB)
         {
-            if (!Copyright_LorriVik_g2566._g2573(Initializer, ')'))
+            if (!StringHelper.EndsWith(Initializer, ')'))
             {
-                _initializerIsObject = Copyright_LorriVik_g3076._g3139(Initializer) == _g418.Object;
+                _initializerIsObject = Copyright_LorriVik_g3076._g3139(Initializer) == DataType.Object;
             }
         }
         else
         {
-            if (!Copyright_LorriVik_g2566._g2573(Initializer, '>') && !Copyright_LorriVik_g2566._g2573(Initializer, ']'))
+            if (!StringHelper.EndsWith(Initializer, '>') && !StringHelper.EndsWith(Initializer, ']'))
             {
-                _initializerIsObject = Copyright_LorriVik_g3076._g3139(Initializer) == _g418.Object;
+                _initializerIsObject = Copyright_LorriVik_g3076._g3139(Initializer) == DataType.Object;
             }
         }
     }
@@ -148,7 +148,7 @@ static class StringInterpolation
         if (line.IndexOf('"') == -1)
             return;
         int index = -1;
-        while ((index = _g2590._g2639(line, "$\"", index + 1, true)) > -1)
+        while ((index = StringHelper.IndexOfCode(line, "$\"", index + 1, true)) > -1)
         {
             if (App.IsCancelled)
                 return;
@@ -179,12 +179,12 @@ static class StringInterpolation
                     if (stringEndPos == -1)
                         return;
                     _index += 1;
-                    string argument = _g372._g378(line, braceIndex, stringEndPos);
+                    string argument = BracketHelper.GetTrimmedContents(line, braceIndex, stringEndPos);
                     string param, indexString;
-                    string[] colonParts = _g2590.Copyright_LorriVik_g2636(argument, ':', false);
+                    string[] colonParts = StringHelper.Split(argument, ':', false);
                     if (colonParts.Length == 1)
                     {
-                        string[] commaParts = _g2590.Copyright_LorriVik_g2636(argument, ',', false);
+                        string[] commaParts = StringHelper.Split(argument, ',', false);
                         if (commaParts.Length == 1)
                         {
                             param = argument;
@@ -201,7 +201,7 @@ static class StringInterpolation
                         param = colonParts[0].Trim();
                         indexString = _index + argument.Substring(param.Length).TrimStart();
                     }
-                    line = Copyright_LorriVik_g2566._g2568(line, braceIndex + 1, stringEndPos - braceIndex - 1, indexString);
+                    line = StringHelper.ReplaceRange(line, braceIndex + 1, stringEndPos - braceIndex - 1, indexString);
                     stringEndPos = FindClosingBrace(line, braceIndex);
                     braceIndex = stringEndPos;
                     parameters.Add(param);
@@ -262,7 +262,7 @@ static class StringInterpolation
                 }
                 else if (App.SourceIsCSharp)
                 {
-                    if (!_g2590._g2630(line, index))
+                    if (!StringHelper.IsInsideStringLiteral(line, index))
                     {
                         return index;
                     }
@@ -315,26 +315,26 @@ static class StringInterpolation
             return;
 
         int index = -1;
-        while ((index = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(code, separator, index + 1)) > -1)
+        while ((index = StringHelper.IndexOf(code, separator, index + 1)) > -1)
         {
             if (App.IsCancelled)
                 return;
-            if (_g2590._g2655(code, index + separator.Length) == '(')
+            if (StringHelper.NextChar(code, index + separator.Length) == '(')
             {
                 if (index <= 0 || code[index - 1] != '.')
                 {
                     int startingIndex = code.IndexOf('(', index);
-                    int matchingParenIndex = _g372._g380(code, startingIndex);
+                    int matchingParenIndex = BracketHelper.FindClosingBracket(code, startingIndex);
                     if (matchingParenIndex == -1)
                         break;
-                    string arguments = _g372._g378(code, startingIndex, matchingParenIndex);
+                    string arguments = BracketHelper.GetTrimmedContents(code, startingIndex, matchingParenIndex);
                     if (arguments.Trim().Length > 0)
                     {
-                        string[] parameters = _g2590.Copyright_LorriVik_g2636(arguments, ',', false);
+                        string[] parameters = StringHelper.Split(arguments, ',', false);
                         if (parameters.Length > 1 && parameters[parameters.Length - 1].Trim() == Marker)
                         {
                             string argument = parameters[0].Trim();
-                            if (App.IsInstantVB && !_g2590._g2623(argument))
+                            if (App.IsInstantVB && !StringHelper.IsStringLiteral(argument))
                             {
                                 string newArguments = "";
                                 for (int i = 0; i < parameters.Length - 1; i++)
@@ -343,7 +343,7 @@ static class StringInterpolation
                                         newArguments += ",";
                                     newArguments += parameters[i].Trim();
                                 }
-                                code = Copyright_LorriVik_g2566._g2568(code, startingIndex + 1, matchingParenIndex - startingIndex - 1, newArguments);
+                                code = StringHelper.ReplaceRange(code, startingIndex + 1, matchingParenIndex - startingIndex - 1, newArguments);
                             }
                             else
                             {
@@ -363,11 +363,11 @@ static class StringInterpolation
                                             break;
                                         int commaIndex;
                                         string parameter;
-                                        string parameter2 = _g372._g378(argument, firstIndex, lastIndex);
-                                        string[] parameters2 = _g2590.Copyright_LorriVik_g2636(parameter2, ':', false);
+                                        string parameter2 = BracketHelper.GetTrimmedContents(argument, firstIndex, lastIndex);
+                                        string[] parameters2 = StringHelper.Split(parameter2, ':', false);
                                         if (parameters2.Length == 1)
                                         {
-                                            string[] parameters3 = _g2590.Copyright_LorriVik_g2636(parameter2, ',', false);
+                                            string[] parameters3 = StringHelper.Split(parameter2, ',', false);
                                             parameter = parameters3[0].Trim();
                                             if (parameters3.Length > 1)
                                                 commaIndex = parameter2.IndexOf(',');
@@ -390,7 +390,7 @@ static class StringInterpolation
                                                     finalParameter = parameter3 + parameter2.Substring(commaIndex);
                                                 else
                                                     finalParameter = parameter3;
-                                                argument = Copyright_LorriVik_g2566._g2568(argument, firstIndex + 1, lastIndex - firstIndex - 1, finalParameter);
+                                                argument = StringHelper.ReplaceRange(argument, firstIndex + 1, lastIndex - firstIndex - 1, finalParameter);
                                                 firstIndex += finalParameter.Length;
                                             }
                                         }
@@ -400,7 +400,7 @@ static class StringInterpolation
                                         }
                                     }
                                 }
-                                code = Copyright_LorriVik_g2566._g2568(code, index, 1 + matchingParenIndex - index, "$" + argument);
+                                code = StringHelper.ReplaceRange(code, index, 1 + matchingParenIndex - index, "$" + argument);
                             }
                         }
                     }

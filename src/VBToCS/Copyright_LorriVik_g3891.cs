@@ -36,7 +36,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 				line = _g334._g345(line);
 			}
 
-			_g2293.Copyright_LorriVik_g2316(_g573._g677);
+			_g2293.Copyright_LorriVik_g2316(ControlFlags._g677);
 			handled = true;
 			return;
 		}
@@ -47,13 +47,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 			return;
 		}
 
-		line = _g2590._g2635(line, _g832._g848 + " ", "", false, true);
+		line = StringHelper.ReplaceWord(line, CSharpKeywords.Extern + " ", "", false, true);
 		context._g3908 = true;
-		context._g3915 = _g2590.Copyright_LorriVik_g2641(line, _g832._g554, 0, true) > -1;
+		context._g3915 = StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1;
 		context.Copyright_LorriVik_g3896 = 0;
 		context._g3895 = 0;
 
-		int pos = _g2590.Copyright_LorriVik_g2641(line, "partial ", 0, true);
+		int pos = StringHelper.IndexOfWord(line, "partial ", 0, true);
 		if (pos > -1)
 		{
 			if (line.LastIndexOf('(', pos) == -1)
@@ -62,7 +62,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 		}
 
-		_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2506(_g2590._g2629(lines, lineIndex));
+		_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2506(StringHelper.GetLeadingAttributes(lines, lineIndex));
 
 
 
@@ -72,7 +72,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		List<string> usedRemarkNames = new List<string>();
 
-		_g3655 objectType;
+		BlockType objectType;
 		string returnType;
 		bool isArray;
 
@@ -88,15 +88,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 
 		string singleDimensionName;
-		_g4129 whichType;
+		VariableKind whichType;
 		if (isArray == false && _g4130.Copyright_LorriVik_g3616._g2717(out singleDimensionName, out whichType))
 		{
-			if (whichType != _g4129._g4131)
+			if (whichType != VariableKind._g4131)
 			{
-				_g4130.Copyright_LorriVik_g3616._g4195(context.Copyright_LorriVik_g3596, objectType == _g3655.PropertyBlock, false, whichType);
+				_g4130.Copyright_LorriVik_g3616._g4195(context.Copyright_LorriVik_g3596, objectType == BlockType.PropertyBlock, false, whichType);
 			}
 
-			line = _g2590._g2635(line, context.Copyright_LorriVik_g3596, singleDimensionName, false, true);
+			line = StringHelper.ReplaceWord(line, context.Copyright_LorriVik_g3596, singleDimensionName, false, true);
 			context.Copyright_LorriVik_g3596 = singleDimensionName;
 		}
 
@@ -112,7 +112,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		foreach (string commentName in usedRemarkNames)
 		{
-			output.Replace("param name=\"" + commentName + "\"", "param name=\"" + Options._g443._g472(commentName, _g420.None) + "\"");
+			output.Replace("param name=\"" + commentName + "\"", "param name=\"" + Options._g443._g472(commentName, RenameKind.None) + "\"");
 		}
 
 
@@ -130,14 +130,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 			handled = true;
 			return;
 		}
-		else if (_g2590._g2619(line, line.Length - 1, "InitializeComponent()", true, true) && _g2590.Copyright_LorriVik_g2641(line.Trim(), _g3367._g3457, 0, true) > -1)
+		else if (StringHelper.EndsWithAt(line, line.Length - 1, "InitializeComponent()", true, true) && StringHelper.IndexOfWord(line.Trim(), VBKeywords.Sub, 0, true) > -1)
 		{
 			context._g3917 = true;
 		}
 
 
 		pendingText = "";
-		context._g3912.Push(new Copyright_LorriVik_g3656(objectType, _g2590.Copyright_LorriVik_g2611(line)));
+		context._g3912.Push(new Copyright_LorriVik_g3656(objectType, StringHelper.GetIndent(line)));
 	}
 
 	private static void _g3924(ref string line, List<string> lines, int lineIndex, out bool hasPendingAttribute, out string pendingAttribute, out string trailingText, out bool attributeOnly, out string extraText)
@@ -150,7 +150,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		if (line.Trim().Length == 0)
 		{
-			if (_g2590._g2618(Copyright_LorriVik_g2566._g2567(pendingAttribute), 0, "<Assembly:", false, false))
+			if (StringHelper.StartsWithAt(StringHelper.RemoveWhitespace(pendingAttribute), 0, "<Assembly:", false, false))
 			{
 				line = pendingAttribute;
 			}
@@ -158,7 +158,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				// check the next line if it is a pre-compiler directive to preserve line continuation
 				int index = _g2753.Copyright_LorriVik_g2801(lines, lineIndex + 1);
-				if (index > -1 && _g2590._g2618(lines[index], 0, "#", true, true) && !_g2590._g2618(lines[index], 0, "#Region", true, false))
+				if (index > -1 && StringHelper.StartsWithAt(lines[index], 0, "#", true, true) && !StringHelper.StartsWithAt(lines[index], 0, "#Region", true, false))
 				{
 					line = pendingAttribute + (Options.Copyright_LorriVik_g3821._g3830 ? "" : " _");
 				}
@@ -183,12 +183,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 
 
-		_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2506(_g2590._g2629(lines, lineIndex));
+		_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2506(StringHelper.GetLeadingAttributes(lines, lineIndex));
 
 
 		context.Copyright_LorriVik_g3906 = true;
 
-		_g3655 objectType;
+		BlockType objectType;
 		string returnType;
 		bool isArray;
 
@@ -203,8 +203,8 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		pendingText = "";
 
-		line = _g2590._g2633(line, "delegate", _g3367.Copyright_LorriVik_g3381, false, true);
-		line = _g2590._g2635(line, _g3367.Copyright_LorriVik_g3446, "<@ParamArray>", false, true);
+		line = StringHelper.Replace(line, "delegate", VBKeywords.Copyright_LorriVik_g3381, false, true);
+		line = StringHelper.ReplaceWord(line, VBKeywords.ParamArray, "<@ParamArray>", false, true);
 	}
 
 	private static void Copyright_LorriVik_g3926(ref string line, List<string> lines, int lineIndex, StringBuilder output, string prefix, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool declarationFlag, out string blockEnd, out bool removeLine)
@@ -215,7 +215,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		if (_g650._g714(line))
 		{
-			line = _g334._g345(_g2590.Copyright_LorriVik_g2611(line) + prefix + " " + line.TrimStart(null) + ";");
+			line = _g334._g345(StringHelper.GetIndent(line) + prefix + " " + line.TrimStart(null) + ";");
 			hasPendingAttribute = false;
 			pendingAttribute = "";
 			removeLine = true;
@@ -223,7 +223,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 
 
-		_g3655 objectType;
+		BlockType objectType;
 		string returnType;
 		bool isArray;
 
@@ -236,18 +236,18 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		pendingText = "";
 
-		line = _g2590._g2633(line, _g832._g848 + " ", "", false, true);
+		line = StringHelper.Replace(line, CSharpKeywords.Extern + " ", "", false, true);
 
 		switch (objectType)
 		{
-			case _g3655.SubBlock:
-				blockEnd = "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3367._g3399;
+			case BlockType.SubBlock:
+				blockEnd = "\r\n" + StringHelper.GetIndent(line) + VBKeywords.EndSub;
 				break;
-			case _g3655.FunctionBlock:
-				blockEnd = "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3367._g3388;
+			case BlockType.FunctionBlock:
+				blockEnd = "\r\n" + StringHelper.GetIndent(line) + VBKeywords.EndFunction;
 				break;
-			case _g3655.PropertyBlock:
-				blockEnd = "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3367.Copyright_LorriVik_g3396;
+			case BlockType.PropertyBlock:
+				blockEnd = "\r\n" + StringHelper.GetIndent(line) + VBKeywords.EndProperty;
 				break;
 		}
 	}
@@ -266,7 +266,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 
 		int firstBracePos = line.IndexOf('{');
-		string propertyModifiers = _g372._g377(line, firstBracePos);
+		string propertyModifiers = BracketHelper.GetContents(line, firstBracePos);
 
 		bool hasGetter = propertyModifiers.Contains("get;");
 		bool hasSetter = propertyModifiers.Contains("set;");
@@ -276,55 +276,55 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		if (hasGetter)
 		{
-			if (propertyModifiers.Contains(_g832._g868 + " get;"))
+			if (propertyModifiers.Contains(CSharpKeywords.Private + " get;"))
 			{
-				getModifier = _g3367._g868;
+				getModifier = VBKeywords.Private;
 			}
-			else if (propertyModifiers.Contains(_g832._g869 + " get;"))
+			else if (propertyModifiers.Contains(CSharpKeywords.Public + " get;"))
 			{
-				getModifier = _g3367._g869;
+				getModifier = VBKeywords.Public;
 			}
-			else if (propertyModifiers.Contains(_g832._g154 + " " + _g832._g859 + " get;"))
+			else if (propertyModifiers.Contains(CSharpKeywords.Protected + " " + CSharpKeywords.Internal + " get;"))
 			{
-				getModifier = _g3367._g154 + " " + _g3367._g3418;
+				getModifier = VBKeywords.Protected + " " + VBKeywords.Friend;
 			}
-			else if (propertyModifiers.Contains(_g832._g154 + " get;"))
+			else if (propertyModifiers.Contains(CSharpKeywords.Protected + " get;"))
 			{
-				getModifier = _g3367._g154;
+				getModifier = VBKeywords.Protected;
 			}
-			else if (propertyModifiers.Contains(_g832._g859 + " get;"))
+			else if (propertyModifiers.Contains(CSharpKeywords.Internal + " get;"))
 			{
-				getModifier = _g3367._g3418;
+				getModifier = VBKeywords.Friend;
 			}
 		}
 
 		if (hasSetter)
 		{
-			if (propertyModifiers.Contains(_g832._g868 + " set;"))
+			if (propertyModifiers.Contains(CSharpKeywords.Private + " set;"))
 			{
-				setModifier = _g3367._g868;
+				setModifier = VBKeywords.Private;
 			}
-			else if (propertyModifiers.Contains(_g832._g869 + " set;"))
+			else if (propertyModifiers.Contains(CSharpKeywords.Public + " set;"))
 			{
-				setModifier = _g3367._g869;
+				setModifier = VBKeywords.Public;
 			}
-			else if (propertyModifiers.Contains(_g832._g154 + " " + _g832._g859 + " set;"))
+			else if (propertyModifiers.Contains(CSharpKeywords.Protected + " " + CSharpKeywords.Internal + " set;"))
 			{
-				setModifier = _g3367._g154 + " " + _g3367._g3418;
+				setModifier = VBKeywords.Protected + " " + VBKeywords.Friend;
 			}
-			else if (propertyModifiers.Contains(_g832._g154 + " set;"))
+			else if (propertyModifiers.Contains(CSharpKeywords.Protected + " set;"))
 			{
-				setModifier = _g3367._g154;
+				setModifier = VBKeywords.Protected;
 			}
-			else if (propertyModifiers.Contains(_g832._g859 + " set;"))
+			else if (propertyModifiers.Contains(CSharpKeywords.Internal + " set;"))
 			{
-				setModifier = _g3367._g3418;
+				setModifier = VBKeywords.Friend;
 			}
 		}
 
-		bool isPublicOverride = _g2590.Copyright_LorriVik_g2641(line, _g832._g554, 0, true) > -1;
+		bool isPublicOverride = StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1;
 
-		_g3655 objectType;
+		BlockType objectType;
 		string returnType;
 		bool isArray;
 
@@ -354,13 +354,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 		pendingText = "";
 
 
-		string newIndent = _g2590.Copyright_LorriVik_g2611(line);
+		string newIndent = StringHelper.GetIndent(line);
 
 		string privatePropertyName = "private" + rowColumnExpressions.TrimStart('@');
 
 		if (isPublicOverride && !_g3748.Copyright_LorriVik_g3616._g3758)
 		{
-			output.Append("\r\n" + newIndent + "Private " + (isPublicOverride ? _g3367._g3454 + " " : "") + privatePropertyName + " As " + returnType + outCommentParams);
+			output.Append("\r\n" + newIndent + "Private " + (isPublicOverride ? VBKeywords.Shared + " " : "") + privatePropertyName + " As " + returnType + outCommentParams);
 		}
 		else
 		{
@@ -369,7 +369,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		if (_g3748.Copyright_LorriVik_g3616._g3758)
 		{
-			line = _g2590._g2635(line, _g3367._g3454 + " ", "", false, true);
+			line = StringHelper.ReplaceWord(line, VBKeywords.Shared + " ", "", false, true);
 		}
 
 
@@ -402,7 +402,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			output.Append("\r\n" + newIndent + _g3332._g3343 + "End Set");
 		}
 
-		output.Append("\r\n" + newIndent + _g3367.Copyright_LorriVik_g3396);
+		output.Append("\r\n" + newIndent + VBKeywords.EndProperty);
 	}
 
 	private static void _g3928(ref string line, Copyright_LorriVik_g3891 context, List<string> lines, int lineIndex, ref string trailingDeclarations, ref bool typeStarted, out bool handled)
@@ -446,20 +446,20 @@ internal sealed partial class Copyright_LorriVik_g3891
 		bool isPreviouslyAmbiguous = false;
 		if (_g3748.Copyright_LorriVik_g3616._g2485 == 0 && baseDepth == 0 && ((Options.Copyright_LorriVik_g3821._g3877 && baseInfo != null && baseInfo.Copyright_LorriVik_g4041 && !baseInfo._g4042) || (baseInfo != null && baseInfo.Copyright_LorriVik_g4051)))
 		{
-			line = _g2590._g2635(line, _g3367._g3438 + " " + _g3367._g839, _g3367._g3430, false, true);
+			line = StringHelper.ReplaceWord(line, VBKeywords.NotInheritable + " " + VBKeywords.Class, VBKeywords._g3430, false, true);
 
 			if (baseInfo._g4042 && className != "Partial")
 			{
-				line = _g2590._g2635(line, "Partial ", "", false, true);
+				line = StringHelper.ReplaceWord(line, "Partial ", "", false, true);
 			}
 
 			isPreviouslyAmbiguous = true;
-			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(_g3655.ModuleBlock, _g2590.Copyright_LorriVik_g2611(line));
+			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ModuleBlock, StringHelper.GetIndent(line));
 			context._g3912.Push(blockType);
 		}
 		else
 		{
-			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(_g3655.ClassBlock, _g2590.Copyright_LorriVik_g2611(line));
+			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ClassBlock, StringHelper.GetIndent(line));
 			context._g3912.Push(blockType);
 		}
 
@@ -471,7 +471,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			interfaceNameStrings.Add(interfaceNameAndTypeArg._g3613);
 		}
 
-		_g3748.Copyright_LorriVik_g3616._g3755(className, typeParameterNames, typeParameterStringsByName, _g419.ClassType, isPartialType, interfaceNameStrings, false, _g2590.Copyright_LorriVik_g2611(line), isPreviouslyAmbiguous);
+		_g3748.Copyright_LorriVik_g3616._g3755(className, typeParameterNames, typeParameterStringsByName, TypeOrNamespaceType.ClassType, isPartialType, interfaceNameStrings, false, StringHelper.GetIndent(line), isPreviouslyAmbiguous);
 		_g3748.Copyright_LorriVik_g3616._g2520(visibility, rowColumnExpressions);
 
 		_g3748.Copyright_LorriVik_g3616._g2529(visibility, _g2163._g2172(rowColumnExpressions));
@@ -481,7 +481,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		{
 			if (_g83._g84.IndexOf(':') > -1)
 			{
-				trailingDeclarations = trailingDeclarations + "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3332._g3343 + _g3367._g3422 + " " + visibility + rowColumnExpressions;
+				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + VBKeywords._g3422 + " " + visibility + rowColumnExpressions;
 			}
 
 			if (interfaceNames.Count > 0 && _g3894.Contains(_g3748.Copyright_LorriVik_g3616._g2502) == false)
@@ -542,14 +542,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 								if (outputEvents.Contains(eventName) == false)
 								{
 									outputEvents.Add(eventName);
-									string eventIndent = _g2590.Copyright_LorriVik_g2611(line);
+									string eventIndent = StringHelper.GetIndent(line);
 
 									if (context._g3903.Count > 0)
 									{
 										context._g3903.Add("\r\n");
 									}
 
-									context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " Event " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + " " + _g3367._g3372 + " " + declarationArgs + " " + _g3367._g857 + " " + memberInterfaceName);
+									context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " Event " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + " " + VBKeywords.As + " " + declarationArgs + " " + VBKeywords.Implements + " " + memberInterfaceName);
 								}
 							}
 						}
@@ -612,7 +612,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 								if (outputEvents.Contains(eventName) == false)
 								{
 									outputEvents.Add(eventName);
-									string eventIndent = _g2590.Copyright_LorriVik_g2611(line);
+									string eventIndent = StringHelper.GetIndent(line);
 
 									if (context._g3903.Count > 0)
 									{
@@ -622,15 +622,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 									string methodOrPropertyType;
 									if (member.Copyright_LorriVik_g551)
 									{
-										methodOrPropertyType = _g3367.Copyright_LorriVik_g551;
+										methodOrPropertyType = VBKeywords.Function;
 									}
 									else if (member._g553)
 									{
-										methodOrPropertyType = _g3367._g553;
+										methodOrPropertyType = VBKeywords.Property;
 									}
 									else
 									{
-										methodOrPropertyType = _g3367._g3457;
+										methodOrPropertyType = VBKeywords.Sub;
 									}
 
 									if (member._g553)
@@ -638,72 +638,72 @@ internal sealed partial class Copyright_LorriVik_g3891
 										string accessorCharacteristics = "";
 										if (member._g3600 == false)
 										{
-											accessorCharacteristics = _g3367._g3465;
+											accessorCharacteristics = VBKeywords.WriteOnly;
 										}
 										else if (member.Copyright_LorriVik_g3601 == false)
 										{
-											accessorCharacteristics = _g3367._g870;
+											accessorCharacteristics = VBKeywords.ReadOnly;
 										}
 
 										if (member._g3602)
 										{
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member._g3604 + ") " + _g3367._g3372 + " " + member._g3599 + " " + _g3367._g857 + " " + fullInterfaceName + ".Item");
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + fullInterfaceName + ".Item");
 										}
 										else
 										{
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + _g3367._g3372 + " " + member._g3599 + " " + _g3367._g857 + " " + memberInterfaceName);
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
 										}
 									}
 									else if (member.Copyright_LorriVik_g551)
 									{
-										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + _g3367._g3372 + " " + member._g3599 + " " + _g3367._g857 + " " + memberInterfaceName);
+										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
 									}
 									else
 									{
-										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3367._g868 + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + _g3367._g857 + " " + memberInterfaceName);
+										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.Implements + " " + memberInterfaceName);
 									}
 
 									if (member.Copyright_LorriVik_g551)
 									{
-										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g872 + " " + _g3367._g3433 + "." + eventName_Raw + "(" + member._g3605 + ")");
+										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
 									}
 									else if (member._g553)
 									{
 										if (member._g3600)
 										{
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g854);
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Get);
 
 											if (member._g3602)
 											{
-												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + _g3367._g872 + " " + _g3367._g3433 + ".Item(" + member._g3605 + ")");
+												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + ".Item(" + member._g3605 + ")");
 											}
 											else
 											{
-												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + _g3367._g872 + " " + _g3367._g3433 + "." + eventName_Raw);
+												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw);
 											}
 
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g3390);
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords._g3390);
 										}
 
 										if (member.Copyright_LorriVik_g3601)
 										{
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g874);
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Set);
 
 											if (member._g3602)
 											{
-												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + _g3367._g3433 + ".Item(" + member._g3605 + ") = " + _g832._g884);
+												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + ".Item(" + member._g3605 + ") = " + CSharpKeywords.Value);
 											}
 											else
 											{
-												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + _g3367._g3433 + "." + eventName_Raw + " = " + _g832._g884);
+												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + "." + eventName_Raw + " = " + CSharpKeywords.Value);
 											}
 
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g3398);
+											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords._g3398);
 										}
 									}
 									else
 									{
-										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3367._g3433 + "." + eventName_Raw + "(" + member._g3605 + ")");
+										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
 									}
 
 									context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + "End " + methodOrPropertyType);
@@ -731,7 +731,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						paramNames = paramNames + ", " + name;
 					}
 				}
-				trailingDeclarations = trailingDeclarations + "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3332._g3343 + _g3367._g857 + " " + paramNames;
+				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + VBKeywords.Implements + " " + paramNames;
 			}
 		}
 	}
@@ -753,7 +753,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				bracketOpen = true;
 			}
-			else if (Copyright_LorriVik_g2566._g2573(temp, ';'))
+			else if (StringHelper.EndsWith(temp, ';'))
 			{
 				atEndOfStatement = true;
 			}
@@ -770,14 +770,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 		Copyright_LorriVik_g3656 blockType;
 		if (isWhileBlock)
 		{
-			blockType = new Copyright_LorriVik_g3656(_g3655.WhileBlock, _g2590.Copyright_LorriVik_g2611(line));
+			blockType = new Copyright_LorriVik_g3656(BlockType.WhileBlock, StringHelper.GetIndent(line));
 
 			_g1235._g1237(ref line, output, context, out rect);
 		}
 		else
 		{
 			rect = "";
-			blockType = new Copyright_LorriVik_g3656(_g3655.ForBlock, _g2590.Copyright_LorriVik_g2611(line));
+			blockType = new Copyright_LorriVik_g3656(BlockType.ForBlock, StringHelper.GetIndent(line));
 		}
 
 

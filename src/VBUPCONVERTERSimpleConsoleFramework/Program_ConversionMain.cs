@@ -19,14 +19,14 @@ internal static class ConsoleConversion
 
 		if (count == 2) // convert from source to destination, which can be projet, sln, folder or file
 		{
-			if (_g2590._g2619(arguments[0], arguments[0].Length - 1, App.SourceProjectExtension, true, false))
+			if (StringHelper.EndsWithAt(arguments[0], arguments[0].Length - 1, App.SourceProjectExtension, true, false))
 			{
 				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
 				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
 				_g1043._g1045(source, dest, false);
 				return;
 			}
-			else if (_g2590._g2619(arguments[0], arguments[0].Length - 1, ".sln", true, false))
+			else if (StringHelper.EndsWithAt(arguments[0], arguments[0].Length - 1, ".sln", true, false))
 			{
 				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
 				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
@@ -155,14 +155,14 @@ internal static class ConsoleConversion
 				string destinationProjectFolder = destinationFolder + System.IO.Path.DirectorySeparatorChar + (projectSubFolders[i].Length > 0 ? projectSubFolders[i] + System.IO.Path.DirectorySeparatorChar : "");
 
 				System.IO.FileInfo fInfo = new System.IO.FileInfo(sourceProjectPath);
-				string destProjectPath = destinationProjectFolder + _g2590._g2633(fInfo.Name, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
+				string destProjectPath = destinationProjectFolder + StringHelper.Replace(fInfo.Name, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
 				if (App.IsInstantVB)
 				{
-					destProjectPath = _g2590._g2633(destProjectPath, ".csdproj", ".vbdproj", false, false);
+					destProjectPath = StringHelper.Replace(destProjectPath, ".csdproj", ".vbdproj", false, false);
 				}
 				else
 				{
-					destProjectPath = _g2590._g2633(destProjectPath, ".vbdproj", ".csdproj", false, false);
+					destProjectPath = StringHelper.Replace(destProjectPath, ".vbdproj", ".csdproj", false, false);
 				}
 
 				_g405._g53();
@@ -325,18 +325,18 @@ internal static class ConsoleConversion
 			{
 				for (int index = 0; index < files.Length; index++)
 				{
-					bool isAspcx = Copyright_LorriVik_g2566._g2575(files[index], "." + App.SourceFileExtension);
+					bool isAspcx = StringHelper.EndsWithIgnoreCase(files[index], "." + App.SourceFileExtension);
 					if (isAspcx)
 					{
 						string fileContent;
 						_g1099._g1112(files[index], out fileContent);
-						string[] lineMatches = _g2590._g2615(fileContent);
+						string[] lineMatches = StringHelper.SplitLines(fileContent);
 						int aspxTagCount = 0;
 						for (int aspIndex = 0; aspIndex < lineMatches.Length; aspIndex++)
 						{
 							if (lineMatches[aspIndex].Trim().Length > 0)
 							{
-								if (!_g2590._g2618(lineMatches[aspIndex], 0, _g334._g335, true, true))
+								if (!StringHelper.StartsWithAt(lineMatches[aspIndex], 0, _g334._g335, true, true))
 								{
 									aspxTagCount++;
 								}
@@ -363,12 +363,12 @@ internal static class ConsoleConversion
 	{
 		bool isAppCodeFolder = false;
 
-		if (Copyright_LorriVik_g2566._g2575(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code"))
+		if (StringHelper.EndsWithIgnoreCase(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code"))
 		{
 			insideAppCode = true;
 			isAppCodeFolder = true;
 		}
-		else if (_g2590._g2639(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code", 0, false) == -1) // not anywhere inside this path
+		else if (StringHelper.IndexOfCode(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code", 0, false) == -1) // not anywhere inside this path
 		{
 			insideAppCode = false;
 		}
@@ -379,7 +379,7 @@ internal static class ConsoleConversion
 			for (int f = 0; f < files.Length; f++)
 			{
 				string filename = System.IO.Path.GetFileName(files[f]);
-				if (!Copyright_LorriVik_g2566._g2575(filename, App.SourceFileExtension))
+				if (!StringHelper.EndsWithIgnoreCase(filename, App.SourceFileExtension))
 				{
 					_g1099._g1115(files[f], destinationFolder + System.IO.Path.DirectorySeparatorChar + filename);
 				}
@@ -397,7 +397,7 @@ internal static class ConsoleConversion
 				}
 				else
 				{
-					int appPathIndex = Copyright_LorriVik_g2566._g2579(sourceFolder.ToUpper(), System.IO.Path.DirectorySeparatorChar + "APP_CODE" + System.IO.Path.DirectorySeparatorChar);
+					int appPathIndex = StringHelper.LastIndexOf(sourceFolder.ToUpper(), System.IO.Path.DirectorySeparatorChar + "APP_CODE" + System.IO.Path.DirectorySeparatorChar);
 					if (appPathIndex > -1)
 					{
 						subpath = sourceFolder.Substring(appPathIndex + (System.IO.Path.DirectorySeparatorChar + "App_Code" + System.IO.Path.DirectorySeparatorChar).Length);
@@ -453,12 +453,12 @@ internal static class ConsoleConversion
 			return;
 		}
 
-		if (Copyright_LorriVik_g2566._g2574(sourceFolder, System.IO.Path.DirectorySeparatorChar + "bin") || Copyright_LorriVik_g2566._g2574(sourceFolder, System.IO.Path.DirectorySeparatorChar + "obj"))
+		if (StringHelper.EndsWith(sourceFolder, System.IO.Path.DirectorySeparatorChar + "bin") || StringHelper.EndsWith(sourceFolder, System.IO.Path.DirectorySeparatorChar + "obj"))
 		{
 			return;
 		}
 
-		if (Copyright_LorriVik_g2566._g2574(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code"))
+		if (StringHelper.EndsWith(sourceFolder, System.IO.Path.DirectorySeparatorChar + "App_Code"))
 		{
 			return;
 		}
@@ -476,7 +476,7 @@ internal static class ConsoleConversion
 				}
 				else
 				{
-					bool isCodebehind = Copyright_LorriVik_g2566._g2575(files[index], App.SourceFileExtension);
+					bool isCodebehind = StringHelper.EndsWithIgnoreCase(files[index], App.SourceFileExtension);
 					if (isCodebehind)
 					{
 						codebehindFilePaths.Add(files[index]);
@@ -487,7 +487,7 @@ internal static class ConsoleConversion
 						{
 							string codeContent;
 							_g1099._g1112(designerCodeFilePath, out codeContent);
-							int inheritsNameStart = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(codeContent, "Inherits=\"");
+							int inheritsNameStart = StringHelper.IndexOf(codeContent, "Inherits=\"");
 							if (inheritsNameStart > -1)
 							{
 								int startQuote = codeContent.IndexOf('"', inheritsNameStart);
@@ -497,10 +497,10 @@ internal static class ConsoleConversion
 									string className = codeContent.Substring(startQuote + 1, endQuote - startQuote - 1).Trim();
 
 									int foundIndex = -1;
-									while ((foundIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(codeContent, "<asp:", foundIndex + 1)) > -1)
+									while ((foundIndex = StringHelper.IndexOf(codeContent, "<asp:", foundIndex + 1)) > -1)
 									{
 										int controlTypeStart = foundIndex + "<asp:".Length;
-										string controlType = _g2189._g2199(codeContent, controlTypeStart);
+										string controlType = IdentifierHelper.GetWordAfter(codeContent, controlTypeStart);
 										if (controlType.Length > 0)
 										{
 											string systemControlTypeName;
@@ -513,7 +513,7 @@ internal static class ConsoleConversion
 												systemControlTypeName = "System.Web.UI.WebControls." + controlType;
 											}
 
-											int idStart = _g2590.Copyright_LorriVik_g2641(codeContent, "id=\"", controlTypeStart + controlType.Length, false);
+											int idStart = StringHelper.IndexOfWord(codeContent, "id=\"", controlTypeStart + controlType.Length, false);
 											if (idStart > -1)
 											{
 												int startQuote0 = codeContent.IndexOf('"', idStart);
@@ -550,7 +550,7 @@ internal static class ConsoleConversion
 			{
 				if (files[index].Length > 0)
 				{
-					if (Copyright_LorriVik_g2566._g2574(files[index], ".config") || Copyright_LorriVik_g2566._g2574(files[index], ".webinfo")) // whether .config or .webinfo
+					if (StringHelper.EndsWith(files[index], ".config") || StringHelper.EndsWith(files[index], ".webinfo")) // whether .config or .webinfo
 					{
 						System.Text.Encoding encoding;
 						string text0 = "";
@@ -564,15 +564,15 @@ internal static class ConsoleConversion
 							continue;
 						}
 
-						if (Copyright_LorriVik_g2566._g2574(files[index], "web.config"))
+						if (StringHelper.EndsWith(files[index], "web.config"))
 						{
 							_g3762.Copyright_LorriVik_g3616._g3782(ref text0);
 						}
-						else if (Copyright_LorriVik_g2566._g2574(files[index], ".config")) // .config
+						else if (StringHelper.EndsWith(files[index], ".config")) // .config
 						{
 							_g3557.Copyright_LorriVik_g3571(ref text0);
 						}
-						else if (Copyright_LorriVik_g2566._g2574(files[index], ".webinfo"))
+						else if (StringHelper.EndsWith(files[index], ".webinfo"))
 						{
 							string rootedDestFolder;
 							_g3557._g3569(ref text0, out rootedDestFolder, ref files[index], sourceFolder, destinationFolder);
@@ -593,7 +593,7 @@ internal static class ConsoleConversion
 							Console.WriteLine("The file " + files[index] + " could not be converted. You'll have to copy and modify this file manually.");
 						}
 					}
-					else if (!(Copyright_LorriVik_g2566._g2574(files[index], ".sln") || Copyright_LorriVik_g2566._g2574(files[index], App.SourceFileExtension) || Copyright_LorriVik_g2566._g2574(files[index], ".user") || Copyright_LorriVik_g2566._g2574(files[index], App.SourceProjectExtension) || Copyright_LorriVik_g2566._g2574(files[index], ".vbdproj") || Copyright_LorriVik_g2566._g2574(files[index], ".csdproj")))
+					else if (!(StringHelper.EndsWith(files[index], ".sln") || StringHelper.EndsWith(files[index], App.SourceFileExtension) || StringHelper.EndsWith(files[index], ".user") || StringHelper.EndsWith(files[index], App.SourceProjectExtension) || StringHelper.EndsWith(files[index], ".vbdproj") || StringHelper.EndsWith(files[index], ".csdproj")))
 					{
 						_g1099._g1115(files[index], destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(files[index]));
 					}
@@ -708,8 +708,8 @@ internal static class ConsoleConversion
 		for (int index = 0; index < projFilesInFolder.Length; index++)
 		{
 			string destFile = System.IO.Path.GetFileName(projFilesInFolder[index]);
-			destFile = _g2590._g2633(destFile, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
-			destFile = _g2590._g2633(destFile, ".csdproj", ".vbdproj", false, false);
+			destFile = StringHelper.Replace(destFile, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
+			destFile = StringHelper.Replace(destFile, ".csdproj", ".vbdproj", false, false);
 			string newDestFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + destFile;
 
 			int linesConverted;
@@ -781,10 +781,10 @@ internal static class ConsoleConversion
 			if (!_g1099._g1128(firstExcludedFiles, fileName) && !_g1099._g1128(secondExcludedFiles, fileName) && !_g1099._g1128(thirdExcludedFiles, fileName) && !_g1020._g1024(fileName))
 			{
 				string destFileName;
-				int s = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(fileName, sourceFolder);
+				int s = StringHelper.IndexOf(fileName, sourceFolder);
 				if (s > -1)
 				{
-					destFileName = Copyright_LorriVik_g2566._g2568(fileName, s, sourceFolder.Length, destinationFolder);
+					destFileName = StringHelper.ReplaceRange(fileName, s, sourceFolder.Length, destinationFolder);
 					if (!string.Equals(destFileName, otherFiles[index], StringComparison.OrdinalIgnoreCase))
 					{
 						System.IO.FileInfo fi = new System.IO.FileInfo(destFileName);

@@ -21,9 +21,9 @@ internal static class LocalVariables
 
 		//modifiers
 		declaration = declaration.Trim();
-		if (CodeSearch.IndexOfWord(declaration, CSKeyword.Static, 0, true) > - 1) //static
+		if (StringHelper.IndexOfWord(declaration, CSharpKeywords.Static, 0, true) > - 1) //static
 		{
-			declaration = CodeSearch.ReplaceWord(declaration, CSKeyword.Static, VBKeyword.Static, false, true);
+			declaration = StringHelper.ReplaceWord(declaration, CSharpKeywords.Static, VBKeywords.Static, false, true);
 		}
 
 		string typeText, remainder;
@@ -32,7 +32,7 @@ internal static class LocalVariables
 		string word = "";
 		if (parseAllModifiers)
 		{
-			while ((position = CodeSearch.IndexOfCode(declaration, ' ', 0)) > - 1)
+			while ((position = StringHelper.IndexOfCode(declaration, ' ', 0)) > - 1)
 			{
 				if (App.Cancelled)
 				{
@@ -40,7 +40,7 @@ internal static class LocalVariables
 				}
 				int wordLength = position;
 				word = declaration.Substring(0, wordLength);
-				if (word == VBKeyword.Public || word == VBKeyword.Private || word == VBKeyword.Protected || word == VBKeyword.Friend || word == VBKeyword.Const || word == VBKeyword.Static || word == VBKeyword.ReadOnly || word == VBKeyword.Shadows || word == VBKeyword.Dim)
+				if (word == VBKeywords.Public || word == VBKeywords.Private || word == VBKeywords.Protected || word == VBKeywords.Friend || word == VBKeywords.Const || word == VBKeywords.Static || word == VBKeywords.ReadOnly || word == VBKeywords.Shadows || word == VBKeywords.Dim)
 				{
 					if (modifiers.Length == 0)
 					{
@@ -54,7 +54,7 @@ internal static class LocalVariables
 				}
 				else if (IsUnsupportedModifier(word))
 				{
-					ConversionNotes.Add(NoteType.Task, "There is no VB equivalent to '" + word + "':");
+					ConversionNotes.Add(ErrorType.Task, "There is no VB equivalent to '" + word + "':");
 					ConversionNotes.EndNote();
 					declaration = declaration.Substring(word.Length + 1);
 				}
@@ -66,7 +66,7 @@ internal static class LocalVariables
 		}
 		else
 		{
-			while ((position = CodeSearch.IndexOfCode(declaration, ' ', 0)) > - 1)
+			while ((position = StringHelper.IndexOfCode(declaration, ' ', 0)) > - 1)
 			{
 				if (App.Cancelled)
 				{
@@ -74,7 +74,7 @@ internal static class LocalVariables
 				}
 				int wordLength = position;
 				string staticWord = declaration.Substring(0, wordLength);
-				if (staticWord == VBKeyword.Static)
+				if (staticWord == VBKeywords.Static)
 				{
 					if (modifiers.Length == 0)
 					{
@@ -88,7 +88,7 @@ internal static class LocalVariables
 				}
 				else if (IsUnsupportedModifier(staticWord))
 				{
-					ConversionNotes.Add(NoteType.Task, "There is no VB equivalent to '" + staticWord + "':");
+					ConversionNotes.Add(ErrorType.Task, "There is no VB equivalent to '" + staticWord + "':");
 					ConversionNotes.EndNote();
 					declaration = declaration.Substring(staticWord.Length + 1);
 				}
@@ -99,7 +99,7 @@ internal static class LocalVariables
 			}
 		}
 
-		typeText = Identifiers.GetTypeName(declaration, 0);
+		typeText = IdentifierHelper.GetWordAfter(declaration, 0);
 		if (typeText.Length == 0)
 		{
 			return false;
@@ -107,17 +107,17 @@ internal static class LocalVariables
 
 
 		remainder = declaration.Substring(typeText.Length);
-		if (StringHelper.StartsWithText(StringHelper.RemoveWhitespace(remainder), "(Of"))
+		if (StringHelper.StartsWith(StringHelper.RemoveWhitespace(remainder), "(Of"))
 		{
-			position = CodeSearch.IndexOfCode(remainder, "(Of ", 0, true);
+			position = StringHelper.IndexOfCode(remainder, "(Of ", 0, true);
 			if (position > - 1)
 			{
-				int closePosition = Brackets.FindClosing(remainder, position);
-				typeArguments = "(" + Brackets.GetInnerText(remainder, position, closePosition) + ")";
+				int closePosition = BracketHelper.FindClosingBracket(remainder, position);
+				typeArguments = "(" + BracketHelper.GetContents(remainder, position, closePosition) + ")";
 				hasTypeArguments = true;
 				if (remainder.Length > closePosition + 1 && remainder[closePosition + 1] == '.')
 				{
-					string nestedType = ExpressionParser.GetOperand(remainder, closePosition + 1, OperatorSet.UnaryOps);
+					string nestedType = ExpressionParser.GetOperand(remainder, closePosition + 1, ExpressionOptions.UnaryOps);
 					typeArguments = typeArguments + "." + nestedType;
 					remainder = remainder.Remove(closePosition + 1, nestedType.Length + 1);
 				}
@@ -129,10 +129,10 @@ internal static class LocalVariables
 			}
 		}
 
-		if (CodeSearch.ContainsCode(remainder, 0, '[', true))
+		if (StringHelper.StartsWithAt(remainder, 0, '[', true))
 		{
 			int openBracket = remainder.IndexOf('[');
-			int closeBracket = Brackets.FindClosingBracket(remainder, openBracket);
+			int closeBracket = BracketHelper.FindClosingBracket(remainder, openBracket);
 			if (closeBracket > - 1)
 			{
 				arraySize = remainder.Substring(openBracket, 1 + closeBracket - openBracket);
@@ -145,20 +145,20 @@ internal static class LocalVariables
 		}
 
 		typeName = TypeConverter.ConvertType(typeText);
-		if (typeName == CSKeyword.Var)
+		if (typeName == CSharpKeywords.Var)
 		{
 			declarators = new string[] {remainder};
 		}
 		else
 		{
-			declarators = CodeSearch.SplitCode(remainder, ',', false);
+			declarators = StringHelper.Split(remainder, ',', false);
 		}
 
 		for (int index = 0; index < declarators.Length; index++)
 		{
 			string declarator = declarators[index].Trim();
 
-			string name = Identifiers.GetIdentifier(declarator, 0);
+			string name = IdentifierHelper.GetIdentifierAt(declarator, 0);
 			if (name.Length == 0)
 			{
 				return false;
@@ -167,7 +167,7 @@ internal static class LocalVariables
 			names.Add(name);
 
 			string rest = declarator.Trim().Substring(name.Length);
-			if (CodeSearch.ContainsCode(rest, 0, '=', true))
+			if (StringHelper.StartsWithAt(rest, 0, '=', true))
 			{
 				int equalsPosition = rest.IndexOf('=');
 				initializers.Add(rest.Substring(equalsPosition + 1).TrimStart(new char[] {}).TrimEnd(';'));
@@ -185,30 +185,30 @@ internal static class LocalVariables
 	{
 		string procedureName = Procedures.Instance.CurrentName();
 		ArrayConversion.ConvertDeclaration(ref line);
-		ModifierConversion.ConvertModifiers(ref line, false, true);
+		VisibilityKeywords.UpdateVisibilityKeyword(ref line, false, true);
 
-		int newPosition = CodeSearch.IndexOfWord(line, VBKeyword.New, 0, true);
+		int newPosition = StringHelper.IndexOfWord(line, VBKeywords.New, 0, true);
 		if (newPosition > - 1)
 		{
 			int equalsPosition = line.IndexOf('=');
 			if (equalsPosition == - 1 || newPosition < equalsPosition)
 			{
-				line = StringHelper.ReplaceAt(line, newPosition, VBKeyword.New.Length, VBKeyword.Shadows);
+				line = StringHelper.ReplaceRange(line, newPosition, VBKeywords.New.Length, VBKeywords.Shadows);
 			}
 		}
 
-		if (CodeSearch.IndexOfWord(line, CSKeyword.Const, 0, true) > - 1 && CodeSearch.IsWordAt(line, line.Length - 1, CSKeyword.Const, false, true) == false)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.Const, 0, true) > - 1 && StringHelper.EndsWithAt(line, line.Length - 1, CSharpKeywords.Const, false, true) == false)
 		{
-			line = CodeSearch.ReplaceWord(line, CSKeyword.Const, VBKeyword.Const, false, true);
+			line = StringHelper.ReplaceWord(line, CSharpKeywords.Const, VBKeywords.Const, false, true);
 		}
 
 		//XSharp: readonly
-		if (CodeSearch.IndexOfWord(line, CSKeyword.ReadOnly, 0, true) > - 1 && CodeSearch.IsWordAt(line, line.Length - 1, CSKeyword.ReadOnly, false, true) == false)
+		if (StringHelper.IndexOfWord(line, CSharpKeywords.ReadOnly, 0, true) > - 1 && StringHelper.EndsWithAt(line, line.Length - 1, CSharpKeywords.ReadOnly, false, true) == false)
 		{
-			line = CodeSearch.ReplaceWord(line, CSKeyword.ReadOnly, VBKeyword.ReadOnly, false, true);
+			line = StringHelper.ReplaceWord(line, CSharpKeywords.ReadOnly, VBKeywords.ReadOnly, false, true);
 		}
 
-		bool isReadOnly = CodeSearch.IndexOfWord(line, VBKeyword.ReadOnly, 0, true) > - 1;
+		bool isReadOnly = StringHelper.IndexOfWord(line, VBKeywords.ReadOnly, 0, true) > - 1;
 
 
 		string modifiers, typeName, arraySize;
@@ -219,12 +219,12 @@ internal static class LocalVariables
 		string typeArguments;
 		if (ParseDeclaration(line, true, out modifiers, out typeName, out arraySize, out names, out hasInitializer, out initializers, out hasTypeArguments, out typeArguments))
 		{
-			line = CodeSearch.LeadingWhitespace(line) + modifiers;
+			line = StringHelper.GetIndent(line) + modifiers;
 			for (int index = 0; index < names.Count; index++)
 			{
 				if (Variables.Instance.IsWithEvents(names[index]))
 				{
-					line = line + " " + VBKeyword.WithEvents;
+					line = line + " " + VBKeywords.WithEvents;
 					if (!register)
 					{
 						Variables.Instance.ClearWithEvents(names[index]);
@@ -235,11 +235,11 @@ internal static class LocalVariables
 				{
 					if (Options.Current.ArrayBoundsOnType)
 					{
-						line = line + " " + names[index] + " " + VBKeyword.As + " " + typeName + typeArguments + arraySize;
+						line = line + " " + names[index] + " " + VBKeywords.As + " " + typeName + typeArguments + arraySize;
 					}
 					else
 					{
-						line = line + " " + names[index] + arraySize + " " + VBKeyword.As + " " + typeName + typeArguments;
+						line = line + " " + names[index] + arraySize + " " + VBKeywords.As + " " + typeName + typeArguments;
 					}
 					if (initializers[index].Length > 0)
 					{
@@ -267,7 +267,7 @@ internal static class LocalVariables
 
 				if (register)
 				{
-					bool isPrivate = CodeSearch.IndexOfWord(line, VBKeyword.Private + " ", 0, true) > - 1;
+					bool isPrivate = StringHelper.IndexOfWord(line, VBKeywords.Private + " ", 0, true) > - 1;
 					bool isFriend;
 					if (isPrivate)
 					{
@@ -275,9 +275,9 @@ internal static class LocalVariables
 					}
 					else
 					{
-						isFriend = CodeSearch.IndexOfWord(line, VBKeyword.Friend, 0, true) > - 1 && CodeSearch.IndexOfWord(line, VBKeyword.Protected, 0, true) == - 1;
+						isFriend = StringHelper.IndexOfWord(line, VBKeywords.Friend, 0, true) > - 1 && StringHelper.IndexOfWord(line, VBKeywords.Protected, 0, true) == - 1;
 					}
-					Variables.Instance.AddLocal(names[index], isPrivate, procedureName, typeName, CodeSearch.IndexOfWord(modifiers, VBKeyword.Static, 0, true) > - 1, isReadOnly, typeArguments, arraySize, true, isFriend, false);
+					Variables.Instance.AddLocal(names[index], isPrivate, procedureName, typeName, StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1, isReadOnly, typeArguments, arraySize, true, isFriend, false);
 
 					if (isReadOnly)
 					{
@@ -301,7 +301,7 @@ internal static class LocalVariables
 
 			if (!(hasInitializer || hasTypeArguments))
 			{
-				line = line + " " + VBKeyword.As + " " + typeName;
+				line = line + " " + VBKeywords.As + " " + typeName;
 				if (Options.Current.ArrayBoundsOnType)
 				{
 					line = line + arraySize;
@@ -322,24 +322,24 @@ internal static class LocalVariables
 		{
 			if (modifiers.Length > 0)
 			{
-				if (CodeSearch.ContainsCode(modifiers, 0, VBKeyword.Static, false, true))
+				if (StringHelper.StartsWithAt(modifiers, 0, VBKeywords.Static, false, true))
 				{
-					line = CodeSearch.LeadingWhitespace(line) + modifiers;
+					line = StringHelper.GetIndent(line) + modifiers;
 				}
 				else
 				{
-					line = CodeSearch.LeadingWhitespace(line) + VBKeyword.Dim + " " + modifiers;
+					line = StringHelper.GetIndent(line) + VBKeywords.Dim + " " + modifiers;
 				}
 			}
 			else
 			{
-				line = CodeSearch.LeadingWhitespace(line) + VBKeyword.Dim;
+				line = StringHelper.GetIndent(line) + VBKeywords.Dim;
 			}
 
 			for (int index = 0; index < names.Count; index++)
 			{
 				int foundLine;
-				if (initializers[index].Length == 0 && LineSearch.FindInFollowingLines(lines, CSKeyword.Out + " " + names[index], lineIndex, false, false, out foundLine, "", false))
+				if (initializers[index].Length == 0 && LineSearch.FindInFollowingLines(lines, CSharpKeywords.Out + " " + names[index], lineIndex, false, false, out foundLine, "", false))
 				{
 					hasInitializer = true;
 					for (int other = 0; other < names.Count; other++)
@@ -362,21 +362,21 @@ internal static class LocalVariables
 				{
 					if (hasInitializer)
 					{
-						if (StringHelper.StartsWithText(initializers[index], "Function(") && TypeConverter.IsSubDelegate(typeName, GenericHelper.GetArguments(typeArguments)))
+						if (StringHelper.StartsWith(initializers[index], "Function(") && TypeConverter.IsSubDelegate(typeName, GenericHelper.GetArguments(typeArguments)))
 						{
-							initializers[index] = CodeSearch.ReplaceWord(initializers[index], VBKeyword.Function, VBKeyword.Sub, false, true);
+							initializers[index] = StringHelper.ReplaceWord(initializers[index], VBKeywords.Function, VBKeywords.Sub, false, true);
 						}
 
-						if (typeName == CSKeyword.Var)
+						if (typeName == CSharpKeywords.Var)
 						{
-							if (StringHelper.StartsWithText(initializers[index], "new{"))
+							if (StringHelper.StartsWith(initializers[index], "new{"))
 							{
 								//This declares a class and a variable in a single step.
 								int openBrace = initializers[index].IndexOf('{');
-								int closeBrace = Brackets.FindClosing(initializers[index], openBrace);
+								int closeBrace = BracketHelper.FindClosingBracket(initializers[index], openBrace);
 								if (closeBrace > - 1)
 								{
-									foreach(string member in CodeSearch.SplitCode(Brackets.GetContent(initializers[index], openBrace, closeBrace), ',', false))
+									foreach(string member in StringHelper.Split(BracketHelper.GetContents(initializers[index], openBrace, closeBrace), ',', false))
 									{
 										int equalsPosition = member.IndexOf('=');
 										if (equalsPosition > - 1)
@@ -402,21 +402,21 @@ internal static class LocalVariables
 						}
 					}
 
-					if (initializers[index].Length > 0 && typeName == CSKeyword.Var)
+					if (initializers[index].Length > 0 && typeName == CSharpKeywords.Var)
 					{
 						line = line + " " + names[index];
-						int namePosition = CodeSearch.IndexOfCode(initializers[index], names[index], 0, false);
+						int namePosition = StringHelper.IndexOfCode(initializers[index], names[index], 0, false);
 						if (namePosition > - 1)
 						{
-							if (inferredType.Length > 0 && !Identifiers.IsPartOfMemberAccess(initializers[index], namePosition))
+							if (inferredType.Length > 0 && !IdentifierHelper.IsPartOfMemberAccess(initializers[index], namePosition))
 							{
 								if (Options.Current.ArrayBoundsOnType)
 								{
-									line = line + " " + VBKeyword.As + " " + inferredType + inferredTypeArguments + inferredSize;
+									line = line + " " + VBKeywords.As + " " + inferredType + inferredTypeArguments + inferredSize;
 								}
 								else
 								{
-									line = line + inferredSize + " " + VBKeyword.As + " " + inferredType + inferredTypeArguments;
+									line = line + inferredSize + " " + VBKeywords.As + " " + inferredType + inferredTypeArguments;
 								}
 							}
 						}
@@ -427,11 +427,11 @@ internal static class LocalVariables
 					{
 						if (Options.Current.ArrayBoundsOnType)
 						{
-							line = line + " " + names[index] + " " + VBKeyword.As + " " + typeName + typeArguments + arraySize;
+							line = line + " " + names[index] + " " + VBKeywords.As + " " + typeName + typeArguments + arraySize;
 						}
 						else
 						{
-							line = line + " " + names[index] + arraySize + " " + VBKeyword.As + " " + typeName + typeArguments;
+							line = line + " " + names[index] + arraySize + " " + VBKeywords.As + " " + typeName + typeArguments;
 						}
 						if (initializers[index].Length > 0)
 						{
@@ -492,14 +492,14 @@ internal static class LocalVariables
 					fieldSize = arraySize;
 				}
 
-				bool isStatic = CodeSearch.IndexOfWord(modifiers, VBKeyword.Static, 0, true) > - 1;
+				bool isStatic = StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1;
 				Variables.Instance.AddField(names[index], false, fieldType, owner.Members.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Name, owner.GenericParameters.Length > 0, false);
 			}
 
 
 			if (!(hasInitializer || hasTypeArguments))
 			{
-				line = line + " " + VBKeyword.As + " " + typeName;
+				line = line + " " + VBKeywords.As + " " + typeName;
 				if (Options.Current.ArrayBoundsOnType)
 				{
 					line = line + arraySize;
@@ -508,10 +508,10 @@ internal static class LocalVariables
 
 			//This could be an inline initialization of an array.
 			int equalsIndex = line.IndexOf('=');
-			if (arraySize.Length > 0 && equalsIndex > - 1 && CodeSearch.NextNonSpace(line, equalsIndex + 1) == '{')
+			if (arraySize.Length > 0 && equalsIndex > - 1 && StringHelper.NextChar(line, equalsIndex + 1) == '{')
 			{
 				int openBrace = line.IndexOf('{', equalsIndex + 1);
-				int closeBrace = Brackets.FindClosing(line, openBrace);
+				int closeBrace = BracketHelper.FindClosingBracket(line, openBrace);
 
 				ArrayConversion.ConvertArrayInitializer(ref line, typeName, ElementKind.ArrayType, openBrace, ref closeBrace);
 			}
@@ -525,17 +525,17 @@ internal static class LocalVariables
 			string accessModifier = AccessModifiers.GetAccessModifier(line);
 			if (accessModifier.Length > 0)
 			{
-				int position = CodeSearch.IndexOfWord(line, accessModifier, 0, true);
+				int position = StringHelper.IndexOfWord(line, accessModifier, 0, true);
 				line = line.Remove(position, (accessModifier + " ").Length);
 
-				modifiers = modifiers + ModifierConversion.ConvertAccess(accessModifier) + " ";
+				modifiers = modifiers + VisibilityKeywords.GetVbVisibilityKeyword(accessModifier) + " ";
 			}
 			else
 			{
 				modifiers += "Private ";
 			}
 
-			int staticPosition = CodeSearch.IndexOfWord(line, "static ", 0, true);
+			int staticPosition = StringHelper.IndexOfWord(line, "static ", 0, true);
 			if (staticPosition > - 1)
 			{
 				line = line.Remove(staticPosition, "static ".Length);
@@ -543,7 +543,7 @@ internal static class LocalVariables
 				modifiers += "Shared ";
 			}
 
-			int readOnlyPosition = CodeSearch.IndexOfWord(line, "readonly ", 0, true);
+			int readOnlyPosition = StringHelper.IndexOfWord(line, "readonly ", 0, true);
 			if (readOnlyPosition > - 1)
 			{
 				line = line.Remove(readOnlyPosition, "readonly ".Length);
@@ -551,18 +551,18 @@ internal static class LocalVariables
 			}
 		}
 
-		if (CodeSearch.ContainsCode(line, 0, '(', true))
+		if (StringHelper.StartsWithAt(line, 0, '(', true))
 		{
 			int openParen = line.IndexOf('(');
-			int closeParen = Brackets.FindClosing(line, openParen);
+			int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 			if (closeParen > - 1 && closeParen + 1 < line.Length)
 			{
 				int nameStart;
 				string arraySize, name;
-				if (CodeSearch.NextNonSpace(line, closeParen + 1) == '[')
+				if (StringHelper.NextChar(line, closeParen + 1) == '[')
 				{
 					int openBracket = line.IndexOf('[', closeParen + 1);
-					int closeBracket = Brackets.FindClosingBracket(line, openBracket);
+					int closeBracket = BracketHelper.FindClosingBracket(line, openBracket);
 					if (closeBracket == - 1)
 					{
 						return;
@@ -576,17 +576,17 @@ internal static class LocalVariables
 					nameStart = closeParen + 1;
 				}
 
-				name = Identifiers.GetTypeName(line, nameStart);
+				name = IdentifierHelper.GetWordAfter(line, nameStart);
 				if (name.Length > 0)
 				{
-					int afterName = StringHelper.IndexOfText(line, name, nameStart) + name.Length;
-					char nextChar = CodeSearch.NextNonSpace(line, afterName);
+					int afterName = StringHelper.IndexOf(line, name, nameStart) + name.Length;
+					char nextChar = StringHelper.NextChar(line, afterName);
 					if (afterName == line.Length || nextChar == '=')
 					{
 						string tupleType;
 						System.Collections.Generic.List<string> elementNames;
 						int elementCount;
-						tupleType = TupleConversion.ConvertElements(Brackets.GetContent(line, openParen, closeParen), true, null, out elementNames, out elementCount, "", false, false, false, - 1, true);
+						tupleType = TupleConversion.ConvertElements(BracketHelper.GetContents(line, openParen, closeParen), true, null, out elementNames, out elementCount, "", false, false, false, - 1, true);
 						string initializer;
 						if (nextChar == '=')
 						{
@@ -599,11 +599,11 @@ internal static class LocalVariables
 
 						if (isField)
 						{
-							line = CodeSearch.LeadingWhitespace(line) + modifiers + " " + name + " As (" + tupleType + ")" + arraySize + initializer;
+							line = StringHelper.GetIndent(line) + modifiers + " " + name + " As (" + tupleType + ")" + arraySize + initializer;
 						}
 						else
 						{
-							line = CodeSearch.LeadingWhitespace(line) + "Dim " + name + " As (" + tupleType + ")" + arraySize + initializer;
+							line = StringHelper.GetIndent(line) + "Dim " + name + " As (" + tupleType + ")" + arraySize + initializer;
 						}
 					}
 				}

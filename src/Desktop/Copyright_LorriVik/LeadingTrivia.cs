@@ -2,23 +2,23 @@ sealed class Copyright_LorriVik_g3656
 {
     private bool includeClosingLine;
     private _g2537 directiveState;
-    public _g3655 _g3662 { get; private set; }
+    public BlockType _g3662 { get; private set; }
     public _g777 _g3663 { get; private set; }
     private readonly string leadingTrivia = "";
     private string customClosingLine = "";
     private string closingLine = "";
     public string _g3664 { get; private set; } = "";
-    public Copyright_LorriVik_g3656(_g3655 p,
+    public Copyright_LorriVik_g3656(BlockType p,
         string leadingTrivia, _g2537 directiveState)
     {
         _g3662 = p;
         _g3663 = _g777.HeaderState;
         this.leadingTrivia = leadingTrivia;
         if (directiveState != null)
-            if (p == _g3655.IfBlock || p == _g3655.ElseIfBlock)
+            if (p == BlockType.IfBlock || p == BlockType.ElseIfBlock)
                 this.directiveState = directiveState._g413;
     }
-    public Copyright_LorriVik_g3656(_g3655 p, _g777 s, string leadingTrivia)
+    public Copyright_LorriVik_g3656(BlockType p, _g777 s, string leadingTrivia)
     {
         _g3662 = p;
         _g3663 = s;
@@ -32,8 +32,8 @@ sealed class Copyright_LorriVik_g3656
 
     public void Copyright_LorriVik_g3666()
     {
-        if (_g3662 == _g3655.ElseIfBlock)
-            _g3662 = _g3655.ElseBlock;
+        if (_g3662 == BlockType.ElseIfBlock)
+            _g3662 = BlockType.ElseBlock;
     }
 
     public Copyright_LorriVik_g3656 _g413
@@ -66,63 +66,63 @@ sealed class Copyright_LorriVik_g3656
             closingLine = "";
     }
 
-    private static string GetClosingKeyword(_g3655 blockType)
+    private static string GetClosingKeyword(BlockType blockType)
     {
         switch (blockType)
         {
-            case _g3655.IfBlock:
-            case _g3655.ElseIfBlock:
-            case _g3655.ElseBlock:
-                return _g3367.Copyright_LorriVik_g3391;
-            case _g3655.SwitchBlock:
-                return _g3367._g3397;
-            case _g3655.ForBlock:
-            case _g3655.ForEachBlock:
-                return _g3367._g3435;
-            case _g3655.WhileBlock:
-                return _g3367.Copyright_LorriVik_g3426;
-            case _g3655.SubBlock:
-                return _g3367._g3399;
-            case _g3655.FunctionBlock:
-                return _g3367._g3388;
-            case _g3655.PropertyBlock:
-                return _g3367.Copyright_LorriVik_g3396;
-            case _g3655.OperatorBlock:
-                return _g3367._g3395;
-            case _g3655.GetBlock:
-                return _g3367._g3390;
-            case _g3655.SetBlock:
-                return _g3367._g3398;
-            case _g3655.CustomEventBlock:
-                return _g3367._g3387;
-            case _g3655.EventAddHandlerBlock:
-                return _g3367._g3389 + " " + _g3367._g3368;
-            case _g3655.EventRemoveHandlerBlock:
-                return _g3367._g3389 + " " + _g3367.Copyright_LorriVik_g3451;
-            case _g3655.TryBlock:
-            case _g3655.CatchBlock:
-            case _g3655.FinallyBlock:
-                return _g3367._g3402;
-            case _g3655.NamespaceBlock:
-                return _g3367._g3394;
-            case _g3655.ClassBlock:
-                return _g3367._g3385;
-            case _g3655.ModuleBlock:
-                return _g3367._g3393;
-            case _g3655.StructBlock:
-                return _g3367._g3400;
-            case _g3655.EnumBlock:
-                return _g3367.Copyright_LorriVik_g3386;
-            case _g3655.InterfaceBlock:
-                return _g3367._g3392;
-            case _g3655.FunctionLambdaBlock:
-                return _g3367._g3388;
-            case _g3655.SubLambdaBlock:
-                return _g3367._g3399;
-            case _g3655.LockBlock:
-                return _g3367.Copyright_LorriVik_g3401;
-            case _g3655.UsingBlock:
-                return _g3367._g3403;
+            case BlockType.IfBlock:
+            case BlockType.ElseIfBlock:
+            case BlockType.ElseBlock:
+                return VBKeywords.Copyright_LorriVik_g3391;
+            case BlockType.SwitchBlock:
+                return VBKeywords._g3397;
+            case BlockType.ForBlock:
+            case BlockType.ForEachBlock:
+                return VBKeywords._g3435;
+            case BlockType.WhileBlock:
+                return VBKeywords.Copyright_LorriVik_g3426;
+            case BlockType.SubBlock:
+                return VBKeywords.EndSub;
+            case BlockType.FunctionBlock:
+                return VBKeywords.EndFunction;
+            case BlockType.PropertyBlock:
+                return VBKeywords.EndProperty;
+            case BlockType.OperatorBlock:
+                return VBKeywords._g3395;
+            case BlockType.GetBlock:
+                return VBKeywords._g3390;
+            case BlockType.SetBlock:
+                return VBKeywords._g3398;
+            case BlockType.CustomEventBlock:
+                return VBKeywords.EndEvent;
+            case BlockType.EventAddHandlerBlock:
+                return VBKeywords._g3389 + " " + VBKeywords.AddHandler;
+            case BlockType.EventRemoveHandlerBlock:
+                return VBKeywords._g3389 + " " + VBKeywords.RemoveHandler;
+            case BlockType.TryBlock:
+            case BlockType.CatchBlock:
+            case BlockType.FinallyBlock:
+                return VBKeywords._g3402;
+            case BlockType.NamespaceBlock:
+                return VBKeywords._g3394;
+            case BlockType.ClassBlock:
+                return VBKeywords._g3385;
+            case BlockType.ModuleBlock:
+                return VBKeywords._g3393;
+            case BlockType.StructBlock:
+                return VBKeywords._g3400;
+            case BlockType.EnumBlock:
+                return VBKeywords.Copyright_LorriVik_g3386;
+            case BlockType.InterfaceBlock:
+                return VBKeywords._g3392;
+            case BlockType.FunctionLambdaBlock:
+                return VBKeywords.EndFunction;
+            case BlockType.SubLambdaBlock:
+                return VBKeywords.EndSub;
+            case BlockType.LockBlock:
+                return VBKeywords.Copyright_LorriVik_g3401;
+            case BlockType.UsingBlock:
+                return VBKeywords._g3403;
             default:
                 return "";
         }
@@ -130,17 +130,17 @@ sealed class Copyright_LorriVik_g3656
 
     public void _g3669(string variableName, string defaultName, string whileFooter)
     {
-        if (_g3662 == _g3655.WhileBlock)
+        if (_g3662 == BlockType.WhileBlock)
             this._g3664 = whileFooter;
         else if (Options.Copyright_LorriVik_g3821._g3832)
         {
             if (variableName.Length > 0)
-                customClosingLine = $"{_g3367._g3435} {variableName}";
+                customClosingLine = $"{VBKeywords._g3435} {variableName}";
             else
-                customClosingLine = $"{_g3367._g3435} {defaultName}";
+                customClosingLine = $"{VBKeywords._g3435} {defaultName}";
         }
         else
-            customClosingLine = $"{_g3367._g3435}";
+            customClosingLine = $"{VBKeywords._g3435}";
     }
 
     public void _g3670(string blockVariableName, string defaultName)
@@ -148,12 +148,12 @@ sealed class Copyright_LorriVik_g3656
         if (Options.Copyright_LorriVik_g3821._g3832)
         {
             if (blockVariableName.Length > 0)
-                customClosingLine = $"{_g3367._g3435} {blockVariableName}";
+                customClosingLine = $"{VBKeywords._g3435} {blockVariableName}";
             else
-                customClosingLine = $"{_g3367._g3435} {defaultName}";
+                customClosingLine = $"{VBKeywords._g3435} {defaultName}";
         }
         else
-            customClosingLine = $"{_g3367._g3435}";
+            customClosingLine = $"{VBKeywords._g3435}";
     }
 
     public void Copyright_LorriVik_g3671(System.Collections.Generic.List<string> lines,
@@ -207,17 +207,17 @@ sealed class Copyright_LorriVik_g3656
     {
         recentIfIndex = _g2753.Copyright_LorriVik_g2801(lines,
             lineIndex + 1);
-        if (recentIfIndex > -1 && _g2590._g2618(lines[recentIfIndex], 0, "#End If", true, true))
+        if (recentIfIndex > -1 && StringHelper.StartsWithAt(lines[recentIfIndex], 0, "#End If", true, true))
         {
             int previousOpenBraceIndex = FindPreviousOpenBraceIndex(lines, lineIndex);
             if (previousOpenBraceIndex > -1)
             {
                 int previousCloseBraceIndex = _g2753._g2804(lines, previousOpenBraceIndex - 1);
-                if (previousCloseBraceIndex > -1 && _g2590._g2618(lines[previousCloseBraceIndex], 0, _g832._g844, true, false))
+                if (previousCloseBraceIndex > -1 && StringHelper.StartsWithAt(lines[previousCloseBraceIndex], 0, CSharpKeywords.Else, true, false))
                 {
                     int previousElseDirectiveIndex = _g2753._g2804(lines, previousCloseBraceIndex - 1);
-                    if (previousElseDirectiveIndex > -1 && (_g2590._g2618(lines[previousElseDirectiveIndex], 0, "#If", true, true)
-                        || _g2590._g2618(lines[previousElseDirectiveIndex], 0, "#Else", true, true)))
+                    if (previousElseDirectiveIndex > -1 && (StringHelper.StartsWithAt(lines[previousElseDirectiveIndex], 0, "#If", true, true)
+                        || StringHelper.StartsWithAt(lines[previousElseDirectiveIndex], 0, "#Else", true, true)))
                     {
                         return true;
                     }
@@ -238,9 +238,9 @@ sealed class Copyright_LorriVik_g3656
         {
             if (App.IsCancelled)
                 return -1;
-            if (lines[I].IndexOf('{') > -1 && _g2590._g2618(lines[I], 0, '{', true))
+            if (lines[I].IndexOf('{') > -1 && StringHelper.StartsWithAt(lines[I], 0, '{', true))
                 unmatchedOpenBraceCount -= 1;
-            else if (lines[I].IndexOf('}') > -1 && _g2590._g2618(lines[I], 0, '}', true))
+            else if (lines[I].IndexOf('}') > -1 && StringHelper.StartsWithAt(lines[I], 0, '}', true))
                 unmatchedOpenBraceCount += 1;
 
             if (unmatchedOpenBraceCount == 0)

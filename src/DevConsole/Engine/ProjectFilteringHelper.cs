@@ -34,10 +34,10 @@ internal static class ProjectFilteringHelper
 	{
 		if (App.IsCSharpSource)
 		{
-			if (StringFunctions.EndsWith(StringFunctions.TrimEnd(copiedCode.Substring(0, foundPos)), "typeof("))
+			if (StringHelper.EndsWith(copiedCode.Substring(0, foundPos).TrimEnd(), "typeof("))
 				return false;
 		}
-		else if (App.IsVBSource && StringFunctions.EndsWith(StringFunctions.TrimEnd(copiedCode.Substring(0, foundPos)), "GetType("))
+		else if (App.IsVBSource && StringHelper.EndsWith(copiedCode.Substring(0, foundPos).TrimEnd(), "GetType("))
 		{
 			return false;
 		}
@@ -45,7 +45,7 @@ internal static class ProjectFilteringHelper
 		int rightIndex = foundPos + typeName.Length;
 		if (rightIndex + 1 < copiedCode.Length && copiedCode[rightIndex] == '.')
 		{
-			var memberName = IdentifierHelper.ExtractIdentifier(copiedCode, rightIndex + 1);
+			var memberName = IdentifierHelper.GetIdentifierAt(copiedCode, rightIndex + 1);
 			if (App.IsJavaSource)
 			{
 				if (memberName == "forValue" || memberName == "valueOf")
@@ -70,7 +70,7 @@ internal static class ProjectFilteringHelper
 
 	public static bool IsExcludedProjectFile(string path)
 	{
-		if ((StringFunctions.IndexOf(path, @"\bin\") > -1) || (StringFunctions.IndexOf(path, @"\obj\") > -1) || (StringFunctions.IndexOf(path, @"\.vs\") > -1))
+		if ((StringHelper.IndexOf(path, @"\bin\") > -1) || (StringHelper.IndexOf(path, @"\obj\") > -1) || (StringHelper.IndexOf(path, @"\.vs\") > -1))
 			return true;
 
 		var file = new System.IO.FileInfo(path);
@@ -82,7 +82,7 @@ internal static class ProjectFilteringHelper
 		{
 			return true;
 		}
-		if (App.IsVBSource && StringFunctions.EndsWithIgnoreCase(path, "Application.myapp"))
+		if (App.IsVBSource && StringHelper.EndsWithIgnoreCase(path, "Application.myapp"))
 		{
 			return true;
 		}
@@ -130,7 +130,7 @@ internal static class ProjectFilteringHelper
 
 		if (App.IsVBSource)
 		{
-			int ofIndex = StringFunctions.IndexOfIgnoreCase(copiedCode, "(Of ");
+			int ofIndex = StringHelper.IndexOfIgnoreCase(copiedCode, "(Of ");
 			if (ofIndex > -1)
 				copiedCode = copiedCode.Substring(0, ofIndex).TrimEnd();
 		}
@@ -151,7 +151,7 @@ internal static class ProjectFilteringHelper
 	{
 		if (App.IsVBSource)
 		{
-			int ofIndex = StringFunctions.IndexOfIgnoreCase(copiedCode, "(Of ");
+			int ofIndex = StringHelper.IndexOfIgnoreCase(copiedCode, "(Of ");
 			if (ofIndex > -1)
 				copiedCode = copiedCode.Substring(0, ofIndex).TrimEnd();
 		}
@@ -176,7 +176,7 @@ internal static class ProjectFilteringHelper
 	{
 		foreach (var member in EnumMembers)
 		{
-			if (TextSearchHelper.MatchesBackwardFrom(copiedCode, copiedCode.Length - 1, member + "()", false, true) == true)
+			if (StringHelper.EndsWithAt(copiedCode, copiedCode.Length - 1, member + "()", false, true) == true)
 				return true;
 		}
 		return false;
@@ -272,7 +272,7 @@ internal static class ProjectFilteringHelper
 	{
 		// If the previous TypeName is not an interface, then no member filtering is needed
 		var prevTypeInfo = ProjectTypeFilter.Instance.PreviousTypeInfo;
-		if ((prevTypeInfo == null) || (prevTypeInfo.TypeKind != ProjectTypeKind.InterfaceType))
+		if ((prevTypeInfo == null) || (prevTypeInfo.TypeKind != TypeOrNamespaceType.InterfaceType))
 			return;
 
 		if (prevTypeInfo.AbsName == namespaceComponentsName)
@@ -295,7 +295,7 @@ internal static class ProjectFilteringHelper
 		if (extensionTypeInfo == null)
 			return;
 
-		if (extensionTypeInfo.TypeKind == ProjectTypeKind.InterfaceType)
+		if (extensionTypeInfo.TypeKind == TypeOrNamespaceType.InterfaceType)
 			return;
 
 		bool majorTypeDef = true;

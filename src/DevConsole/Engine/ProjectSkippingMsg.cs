@@ -20,11 +20,11 @@ internal static class ProjectSkippingMsg
 			return false;
 		}
 
-		var destFileName = TextSearchHelper.ReplaceText(srcFile.Name, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
+		var destFileName = StringHelper.Replace(srcFile.Name, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
 		if (App.IsVBTarget)
-			destFileName = TextSearchHelper.ReplaceText(destFileName, ".csdproj", ".vbdproj", false, false);
+			destFileName = StringHelper.Replace(destFileName, ".csdproj", ".vbdproj", false, false);
 		else
-			destFileName = TextSearchHelper.ReplaceText(destFileName, ".vbdproj", ".csdproj", false, false);
+			destFileName = StringHelper.Replace(destFileName, ".vbdproj", ".csdproj", false, false);
 
 		var destFilePath = targetPath + System.IO.Path.DirectorySeparatorChar + destFileName;
 
@@ -108,7 +108,7 @@ internal static class ProjectSkippingMsg
 
 		for (int i = 0; i < copiedSourcePaths.Count; ++i)
 		{
-			var upLevelsNeeded = TextSearchHelper.CountOccurrences(copiedRelTargetPaths[i], "..");
+			var upLevelsNeeded = StringHelper.CountOccurrences(copiedRelTargetPaths[i], "..");
 			if (upLevelsNeeded > 0)
 			{
 				if (upLevelsNeeded > upLevelsOut)

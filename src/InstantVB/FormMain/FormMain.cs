@@ -90,7 +90,7 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            SecondPass.Convert(dictionary[key].Code, Progress2Style.TypesIndexersStaticsAndAssemblyBaseClassMembers, false, dictionary[key].Path, "");
+            SecondPass.Convert(dictionary[key].Code, ScanType.UserTypes, false, dictionary[key].Path, "");
 
             if (App.Cancelled)
                 return;
@@ -103,7 +103,7 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            SecondPass.Convert(dictionary[key].Code, Progress2Style.BaseClasses, false, dictionary[key].Path, "");
+            SecondPass.Convert(dictionary[key].Code, ScanType.BaseClasses, false, dictionary[key].Path, "");
 
             if (App.Cancelled)
                 return;
@@ -116,7 +116,7 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            SecondPass.Convert(dictionary[key].Code, Progress2Style.Members, false, dictionary[key].Path, "");
+            SecondPass.Convert(dictionary[key].Code, ScanType.Members, false, dictionary[key].Path, "");
 
             if (App.Cancelled)
                 return;
@@ -129,7 +129,7 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            SecondPass.Convert(dictionary[key].Code, Progress2Style.UserBaseClassMembers, false, dictionary[key].Path, "");
+            SecondPass.Convert(dictionary[key].Code, ScanType.UserBaseClassMembers, false, dictionary[key].Path, "");
 
             if (App.Cancelled)
                 return;

@@ -2,7 +2,7 @@ internal static class GenericTypeConverter
 {
     public static string SplitGenericName(string typeName, out bool isGeneric, out string typeArguments)
     {
-        int ofIndex = StringSearch.IndexOfCode(typeName, "(Of", 0, true);
+        int ofIndex = StringHelper.IndexOfCode(typeName, "(Of", 0, true);
         if (ofIndex > -1)
         {
             isGeneric = true;
@@ -20,7 +20,7 @@ internal static class GenericTypeConverter
     public static void ConvertAngleBrackets(ref string line)
     {
         int open = -1;
-        while ((open = StringSearch.IndexOfCode(line, '<', open + 1)) > -1)
+        while ((open = StringHelper.IndexOfCode(line, '<', open + 1)) > -1)
         {
 			if (App.CancelRequested)
             	return;
@@ -29,19 +29,19 @@ internal static class GenericTypeConverter
             else
             {
                 int close;
-                if ((close = BracketHelper.FindClosingAngle(line, open)) > -1)
+                if ((close = BracketHelper.FindClosingAngleBracket(line, open)) > -1)
                 {
-                    string original = BracketHelper.GetBracketContents(line, open);
+                    string original = BracketHelper.GetContents(line, open);
                     bool skip = false;
                     string arguments = original;
                     if (original.Trim().Length > 0)
                     {
-                        if (StringUtil.StartsWithChar(arguments, '(') && StringUtil.EndsWithChar(arguments, ')'))
+                        if (StringHelper.StartsWith(arguments, '(') && StringHelper.EndsWith(arguments, ')'))
                         {
-                            string tupleContents = BracketHelper.GetTextBetween(arguments, 0, arguments.Length - 1);
+                            string tupleContents = BracketHelper.GetContents(arguments, 0, arguments.Length - 1);
                             if (tupleContents.Length > 0)
                             {
-                                string[] elements = StringSearch.SplitTopLevel(tupleContents, ',', false);
+                                string[] elements = StringHelper.Split(tupleContents, ',', false);
                                 arguments = "(";
                                 for (int index = 0; index < elements.Length; index++)
                                 {
@@ -67,27 +67,27 @@ internal static class GenericTypeConverter
                                 arguments += ")";
                             }
                         }
-                        arguments = StringSearch.ReplaceCode(arguments, "[", "(", true, true);
-                        arguments = StringSearch.ReplaceCode(arguments, "]", ")", true, true);
-                        if (StringSearch.IndexOfWholeWord(arguments, "dynamic", 0, true) > -1)
+                        arguments = StringHelper.Replace(arguments, "[", "(", true, true);
+                        arguments = StringHelper.Replace(arguments, "]", ")", true, true);
+                        if (StringHelper.IndexOfCode(arguments, "dynamic", 0, true) > -1)
                         {
                             TypeConversion.NoteDynamicUsage();
-                            arguments = StringSearch.ReplaceWholeWord(arguments, "dynamic", "Object", true, true);
+                            arguments = StringHelper.ReplaceWord(arguments, "dynamic", "Object", true, true);
                         }
-                        line = StringUtil.ReplaceRange(line, open + 1, original.Length, arguments);
-                        close = BracketHelper.FindClosingAngle(line, open);
+                        line = StringHelper.ReplaceRange(line, open + 1, original.Length, arguments);
+                        close = BracketHelper.FindClosingAngleBracket(line, open);
                         bool hasVariance = false;
-                        string[] typeArgs = StringSearch.SplitTopLevel(arguments, ',', false);
+                        string[] typeArgs = StringHelper.Split(arguments, ',', false);
                         for (int argIndex = 0; argIndex < typeArgs.Length; argIndex++)
                         {
                             string argument = typeArgs[argIndex].Trim();
                             string typeArgument;
-                            if (StringUtil.StartsWithText(argument, "out "))
+                            if (StringHelper.StartsWith(argument, "out "))
                             {
                                 typeArgument = argument.Substring("out ".Length);
                                 hasVariance = true;
                             }
-                            else if (StringUtil.StartsWithText(argument, "in "))
+                            else if (StringHelper.StartsWith(argument, "in "))
                             {
                                 typeArgument = argument.Substring("in ".Length);
                                 hasVariance = true;
@@ -99,15 +99,15 @@ internal static class GenericTypeConverter
                                 TypeUsageTracker.Register(identifier);
                             if (identifier != typeArgument)
                             {
-                                if (StringUtil.StartsWithText(StringUtil.RemoveWhitespace(typeArgument), identifier + "("))
+                                if (StringHelper.StartsWith(StringHelper.RemoveWhitespace(typeArgument), identifier + "("))
                                 {
                                     int parenIndex = typeArgs[argIndex].IndexOf('(');
-                                    if (BracketHelper.FindClosingParenthesis(typeArgs[argIndex], parenIndex) == typeArgs[argIndex].TrimEnd().Length - 1)
+                                    if (BracketHelper.FindClosingBracket(typeArgs[argIndex], parenIndex) == typeArgs[argIndex].TrimEnd().Length - 1)
                                         continue;
                                     skip = true;
                                     break;
                                 }
-                                else if (! StringUtil.StartsWithText(StringUtil.RemoveWhitespace(typeArgument), identifier + "<"))
+                                else if (! StringHelper.StartsWith(StringHelper.RemoveWhitespace(typeArgument), identifier + "<"))
                                 {
                                     skip = true;
                                     break;
@@ -119,13 +119,13 @@ internal static class GenericTypeConverter
                         if (hasVariance)
                         {
                             string variance = line.Substring(open, 1 + close - open);
-                            variance = StringSearch.ReplaceWholeWord(variance, "out ", "Out ", true, true);
-                            variance = StringSearch.ReplaceWholeWord(variance, "in ", "In ", true, true);
-                            line = StringUtil.ReplaceRange(line, open, 1 + close - open, variance);
+                            variance = StringHelper.ReplaceWord(variance, "out ", "Out ", true, true);
+                            variance = StringHelper.ReplaceWord(variance, "in ", "In ", true, true);
+                            line = StringHelper.ReplaceRange(line, open, 1 + close - open, variance);
                         }
                     }
-                    line = StringUtil.ReplaceAt(line, close, ')');
-                    line = StringUtil.ReplaceAt(line, open, "(Of ");
+                    line = StringHelper.ReplaceCharAt(line, close, ')');
+                    line = StringHelper.ReplaceCharAt(line, open, "(Of ");
                 }
             }
         }
@@ -133,31 +133,31 @@ internal static class GenericTypeConverter
 
     public static void ConvertConstraints(ref string typeParameters, System.Collections.Generic.Dictionary<string, string> constraints)
     {
-        int ofIndex = StringSearch.IndexOfCode(typeParameters, "(Of", 0, true);
+        int ofIndex = StringHelper.IndexOfCode(typeParameters, "(Of", 0, true);
         if (ofIndex > -1)
         {
-            string contents = BracketHelper.GetBracketContents(typeParameters, ofIndex);
+            string contents = BracketHelper.GetContents(typeParameters, ofIndex);
             int contentsLength = contents.Length;
-            string[] parameters = StringSearch.SplitTopLevel(contents.Substring("Of ".Length), ',', false);
+            string[] parameters = StringHelper.Split(contents.Substring("Of ".Length), ',', false);
             string result = "";
             for (int index = 0; index < parameters.Length; index++)
             {
                 parameters[index] = parameters[index].Trim();
-                typeParameters = StringSearch.ReplaceCode(typeParameters, parameters[index] + " :", parameters[index] + ":", false, true);
+                typeParameters = StringHelper.Replace(typeParameters, parameters[index] + " :", parameters[index] + ":", false, true);
                 string whereClause = "where " + parameters[index] + ":";
-                int whereIndex = StringSearch.IndexOfCode(typeParameters, whereClause, 0, true);
+                int whereIndex = StringHelper.IndexOfCode(typeParameters, whereClause, 0, true);
                 string parameter;
                 if (whereIndex > -1)
                 {
                     int colonIndex = typeParameters.IndexOf(':', whereIndex);
                     string constraint;
-                    int nextWhere = StringSearch.IndexOfWholeWord(typeParameters, "where ", colonIndex, true);
+                    int nextWhere = StringHelper.IndexOfCode(typeParameters, "where ", colonIndex, true);
                     if (nextWhere == -1)
                         constraint = typeParameters.Substring(colonIndex + 1);
                     else
                         constraint = typeParameters.Substring(colonIndex + 1, nextWhere - colonIndex - 1);
                     typeParameters = typeParameters.Remove(whereIndex, whereClause.Length + constraint.Length);
-                    if (StringSearch.SplitTopLevel(constraint, ',', false).Length > 1)
+                    if (StringHelper.Split(constraint, ',', false).Length > 1)
                         constraint = "{" + constraint.Trim() + "}";
                     else
                     {
@@ -165,8 +165,8 @@ internal static class GenericTypeConverter
                         if (constraints != null && !constraints.ContainsKey(parameters[index]))
                             constraints.Add(parameters[index], constraint);
                     }
-                    constraint = StringSearch.ReplaceCode(constraint, VBKeywords.NewConstraint + "()", VBKeywords.New, true, true);
-                    constraint = StringSearch.ReplaceCode(constraint, VBKeywords.New + "()", VBKeywords.New, true, true);
+                    constraint = StringHelper.Replace(constraint, CSharpKeywords.New + "()", VBKeywords.New, true, true);
+                    constraint = StringHelper.Replace(constraint, VBKeywords.New + "()", VBKeywords.New, true, true);
                     parameter = parameters[index] + " " + VBKeywords.As + " " + constraint.Trim();
                 }
                 else
@@ -176,9 +176,9 @@ internal static class GenericTypeConverter
                 else
                     result = result + ", " + parameter;
             }
-            result = StringSearch.ReplaceCode(result, CSharpKeywords.Class, VBKeywords.Class, true, true);
-            result = StringSearch.ReplaceCode(result, CSharpKeywords.Struct, VBKeywords.Structure, true, true);
-            typeParameters = StringUtil.ReplaceRange(typeParameters, ofIndex + 1, contentsLength, result);
+            result = StringHelper.Replace(result, CSharpKeywords.Class, VBKeywords.Class, true, true);
+            result = StringHelper.Replace(result, CSharpKeywords.Struct, VBKeywords.Structure, true, true);
+            typeParameters = StringHelper.ReplaceRange(typeParameters, ofIndex + 1, contentsLength, result);
             typeParameters = typeParameters.TrimEnd();
         }
     }
@@ -186,17 +186,17 @@ internal static class GenericTypeConverter
     public static void ExtractTypeParameters(ref string line, ref int position, System.Collections.Generic.Dictionary<string, string> constraints, out string typeParameters)
     {
         typeParameters = "";
-        if (position > -1 && StringSearch.PreviousNonBlank(line, position - 1) == ')')
+        if (position > -1 && StringHelper.PreviousChar(line, position - 1) == ')')
         {
             int closeIndex = line.LastIndexOf(')', position - 1);
-            int openIndex = BracketHelper.FindOpeningParenthesis(line, closeIndex);
+            int openIndex = BracketHelper.FindOpeningBracket(line, closeIndex);
             if (openIndex > -1)
             {
-                if (StringUtil.IndexOfText(line, "implicit operator") > -1)
+                if (StringHelper.IndexOf(line, "implicit operator") > -1)
                     return;
                 typeParameters = line.Substring(openIndex, 1 + closeIndex - openIndex);
                 line = line.Substring(0, openIndex) + line.Substring(closeIndex + 1);
-                int whereIndex = StringSearch.IndexOfWholeWord(line, "where", 0, true);
+                int whereIndex = StringHelper.IndexOfCode(line, "where", 0, true);
                 if (whereIndex > -1)
                 {
                     typeParameters = typeParameters + " " + line.Substring(whereIndex);

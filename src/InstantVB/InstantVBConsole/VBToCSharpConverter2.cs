@@ -6,12 +6,12 @@ internal static class LoopConverter
         string condition;
         string iterator;
         ForStatementParser.SplitForHeader(line, out initializer, out condition, out iterator);
-        string indent = StringSearch.GetIndentation(line);
+        string indent = StringHelper.GetIndent(line);
         if (initializer.Length > 0)
         {
             string initializerCode = "";
             string declaredType = "";
-            string[] declarations = StringSearch.SplitTopLevel(initializer, ',', false);
+            string[] declarations = StringHelper.Split(initializer, ',', false);
             for (int index = 0; index < declarations.Length; index++)
             {
                 string name;
@@ -28,7 +28,7 @@ internal static class LoopConverter
 	                {
 		                string baseType;
 		                string typeArguments;
-		                int ofIndex = StringUtil.IndexOfText(declaredType, "(Of ");
+		                int ofIndex = StringHelper.IndexOf(declaredType, "(Of ");
 		                if (ofIndex > -1)
 		                {
 			                typeArguments = declaredType.Substring(ofIndex);
@@ -53,16 +53,16 @@ internal static class LoopConverter
         iteratorStatements = "";
         if (iterator.Length > 0)
         {
-            foreach (string part in StringSearch.SplitTopLevel(iterator, ',', false))
+            foreach (string part in StringHelper.Split(iterator, ',', false))
             {
                 string statement = part.Trim();
                 iteratorStatements = iteratorStatements + "\r\n" + indent + LoopMarkers.IteratorPrefix + BlockContext.ConvertCode(statement, true, null, false);
             }
         }
         if (condition.Length == 0)
-            line = indent + VBKeywords.While + " True";
+            line = indent + VBKeywords.DoWhile + " True";
         else
-            line = indent + VBKeywords.While + " " + condition;
+            line = indent + VBKeywords.DoWhile + " " + condition;
     }
 
     public static void ConvertForToForNext(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, int depth, bool checkLimit, out string loopVariable, out bool cannotConvert, out string variableNote)
@@ -89,22 +89,22 @@ internal static class LoopConverter
         if (checkLimit)
         {
             string limit = "";
-            int operatorIndex = StringSearch.IndexOfCode(condition, "<=", 0, true);
+            int operatorIndex = StringHelper.IndexOfCode(condition, "<=", 0, true);
             if (operatorIndex > -1)
                 limit = condition.Substring(operatorIndex + 2).Trim();
             else
             {
-                operatorIndex = StringSearch.IndexOfCode(condition, '<', 0);
+                operatorIndex = StringHelper.IndexOfCode(condition, '<', 0);
                 if (operatorIndex > -1)
                     limit = condition.Substring(operatorIndex + 1).Trim();
                 else
                 {
-                    operatorIndex = StringSearch.IndexOfCode(condition, ">=", 0, true);
+                    operatorIndex = StringHelper.IndexOfCode(condition, ">=", 0, true);
                     if (operatorIndex > -1)
                         limit = condition.Substring(operatorIndex + 2).Trim();
                     else
                     {
-                        operatorIndex = StringSearch.IndexOfCode(condition, '>', 0);
+                        operatorIndex = StringHelper.IndexOfCode(condition, '>', 0);
                         if (operatorIndex > -1)
                             limit = condition.Substring(operatorIndex + 1).Trim();
                     }
@@ -118,7 +118,7 @@ internal static class LoopConverter
         }
         string variableType;
         string startValue;
-        if (StringSearch.SplitTopLevel(initializer, ',', false).Length > 1 || StringSearch.CountCode(initializer, '=') > 1)
+        if (StringHelper.Split(initializer, ',', false).Length > 1 || StringHelper.CountChar(initializer, '=') > 1)
         {
             cannotConvert = true;
             return;
@@ -131,7 +131,7 @@ internal static class LoopConverter
         else
         {
             ForStatementParser.ParseDeclaration(initializer, true, out loopVariable, out variableType, out startValue);
-            if (TypeInference.GetBuiltInType(variableType) == BuiltInType.Date)
+            if (TypeInference.GetBuiltInType(variableType) == DataType.Date)
             {
                 cannotConvert = true;
                 return;
@@ -139,7 +139,7 @@ internal static class LoopConverter
         }
         bool ascending = true;
         string endValue = "";
-        if (StringSearch.MatchesAt(condition, 0, loopVariable + " <", false, true) || StringSearch.MatchesAt(condition, 0, loopVariable + "<", false, true))
+        if (StringHelper.StartsWithAt(condition, 0, loopVariable + " <", false, true) || StringHelper.StartsWithAt(condition, 0, loopVariable + "<", false, true))
         {
             ascending = true;
             int lessIndex = condition.IndexOf('<');
@@ -148,7 +148,7 @@ internal static class LoopConverter
             else
                 endValue = ExpressionHelper.SubtractOne(condition.Substring(lessIndex + 1).Trim());
         }
-        else if (StringSearch.MatchesAt(condition, 0, loopVariable + " >", false, true) || StringSearch.MatchesAt(condition, 0, loopVariable + ">", false, true))
+        else if (StringHelper.StartsWithAt(condition, 0, loopVariable + " >", false, true) || StringHelper.StartsWithAt(condition, 0, loopVariable + ">", false, true))
         {
             ascending = false;
             int greaterIndex = condition.IndexOf('>');
@@ -163,13 +163,13 @@ internal static class LoopConverter
             return;
         }
         string stepValue = "";
-        string compactIterator = StringUtil.RemoveWhitespace(iterator);
+        string compactIterator = StringHelper.RemoveWhitespace(iterator);
         if (iterator.Length == 0)
         {
             cannotConvert = true;
             return;
         }
-        else if (StringSearch.SplitTopLevel(iterator, ',', false).Length > 1)
+        else if (StringHelper.Split(iterator, ',', false).Length > 1)
         {
             cannotConvert = true;
             return;
@@ -178,22 +178,22 @@ internal static class LoopConverter
             stepValue = "+1";
         else if (! ascending && (compactIterator == loopVariable + "--" || compactIterator == "--" + loopVariable || compactIterator == loopVariable + "=" + loopVariable + "-1" || compactIterator == loopVariable + "-=1"))
             stepValue = "-1";
-        else if (ascending && StringSearch.MatchesAt(compactIterator, 0, loopVariable + "+=", false, true))
+        else if (ascending && StringHelper.StartsWithAt(compactIterator, 0, loopVariable + "+=", false, true))
         {
-            int plusIndex = StringUtil.IndexOfText(iterator, "+=");
+            int plusIndex = StringHelper.IndexOf(iterator, "+=");
             stepValue = iterator.Substring(plusIndex + 2).Trim();
         }
-        else if (ascending && StringSearch.MatchesAt(compactIterator, 0, loopVariable + "=" + loopVariable + "+", false, true))
+        else if (ascending && StringHelper.StartsWithAt(compactIterator, 0, loopVariable + "=" + loopVariable + "+", false, true))
         {
             int plusSign = iterator.IndexOf('+');
             stepValue = iterator.Substring(plusSign + 1).Trim();
         }
-        else if (! ascending && StringSearch.MatchesAt(compactIterator, 0, loopVariable + "-=", false, true))
+        else if (! ascending && StringHelper.StartsWithAt(compactIterator, 0, loopVariable + "-=", false, true))
         {
-            int minusIndex = StringUtil.IndexOfText(iterator, "-=");
+            int minusIndex = StringHelper.IndexOf(iterator, "-=");
             stepValue = "-" + iterator.Substring(minusIndex + 2).Trim();
         }
-        else if (! ascending && StringSearch.MatchesAt(compactIterator, 0, loopVariable + "=" + loopVariable + "-", false, true))
+        else if (! ascending && StringHelper.StartsWithAt(compactIterator, 0, loopVariable + "=" + loopVariable + "-", false, true))
         {
             int minusSign = iterator.IndexOf('-');
             stepValue = "-" + iterator.Substring(minusSign + 1).Trim();
@@ -203,7 +203,7 @@ internal static class LoopConverter
             cannotConvert = true;
             return;
         }
-        if (StringUtil.StartsWithChar(stepValue, '-') && TypeInference.IsUnsignedType(variableType))
+        if (StringHelper.StartsWith(stepValue, '-') && TypeInference.IsUnsignedType(variableType))
         {
             cannotConvert = true;
             return;
@@ -229,27 +229,27 @@ internal static class LoopConverter
             forStatement = VBKeywords.For + " " + loopVariable + " = " + startValue + " " + VBKeywords.To + " " + endValue;
         if (stepValue != "+1")
             forStatement = forStatement + " " + VBKeywords.Step + " " + stepValue;
-        line = StringSearch.GetIndentation(line) + forStatement;
+        line = StringHelper.GetIndent(line) + forStatement;
     }
 
     public static void ConvertForEach(ref string line, int depth, out string loopVariable, out string variableNote)
     {
         variableNote = "";
-        int foreachIndex = StringSearch.IndexOfCode(line, CSharpKeywords.ForEach, 0, true);
+        int foreachIndex = StringHelper.IndexOfCode(line, CSharpKeywords.ForEach, 0, true);
         int openIndex = line.IndexOf('(');
         int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
         line = line.Remove(closeIndex, 1);
         if (line[openIndex - 1] == ' ')
             line = line.Remove(openIndex, 1);
         else
-            line = StringSearch.ReplaceCode(line, "(", " ", false, true);
-        int inIndex = StringSearch.IndexOfWholeWord(line, "in", foreachIndex, true);
-        line = StringUtil.ReplaceRange(line, inIndex, 2, VBKeywords.In);
+            line = StringHelper.Replace(line, "(", " ", false, true);
+        int inIndex = StringHelper.IndexOfCode(line, "in", foreachIndex, true);
+        line = StringHelper.ReplaceRange(line, inIndex, 2, VBKeywords.In);
         int declarationStart = foreachIndex + CSharpKeywords.ForEach.Length + 1;
         string declaration = line.Substring(declarationStart, inIndex - declarationStart).Trim();
         if (StatementParser.IsAssignment(declaration + "=foo;"))
         {
-            line = StringSearch.ReplaceWholeWord(line, CSharpKeywords.ForEach, VBKeywords.ForEach, false, true);
+            line = StringHelper.ReplaceWord(line, CSharpKeywords.ForEach, VBKeywords.ForEach, false, true);
             loopVariable = declaration;
             return;
         }
@@ -270,13 +270,13 @@ internal static class LoopConverter
         }
         int collectionStart = inIndex + "in".Length;
         string collection = line.Substring(collectionStart).Trim();
-        if (StringUtil.StartsWithText(collection, "from "))
+        if (StringHelper.StartsWith(collection, "from "))
         {
-            collection = StringSearch.ReplaceWholeWord(collection, loopVariable, Options.Identifiers.Adjust(loopVariable, NameAdjustment.None), true, true);
+            collection = StringHelper.ReplaceWord(collection, loopVariable, Options.Identifiers.Adjust(loopVariable, RenameKind.None), true, true);
             line = line.Substring(0, collectionStart) + " " + collection;
         }
         bool isImplicit = type == CSharpKeywords.Var;
-        if (! isImplicit && arraySuffix.Length == 0 && typeArguments.Length == 0 && TypeInference.GetBuiltInType(type) == BuiltInType.Char)
+        if (! isImplicit && arraySuffix.Length == 0 && typeArguments.Length == 0 && TypeInference.GetBuiltInType(type) == DataType.Char)
         {
             string collectionType;
             string collectionTypeArguments;
@@ -288,7 +288,7 @@ internal static class LoopConverter
                     if (collectionTypeArguments == "(Of Byte)" || collectionTypeArguments == "(Of System.Byte)")
                         type = "Byte";
                 }
-                else if (collectionArraySuffix.Length > 0 && TypeInference.GetBuiltInType(collectionType) == BuiltInType.Byte)
+                else if (collectionArraySuffix.Length > 0 && TypeInference.GetBuiltInType(collectionType) == DataType.Byte)
                     type = "Byte";
             }
         }
@@ -311,7 +311,7 @@ internal static class LoopConverter
                         type = "KeyValuePair";
                         typeArguments = inferredTypeArguments;
                     }
-                    else if (StringUtil.StartsWithChar(inferredTypeArguments, '(') && StringUtil.EndsWithChar(inferredTypeArguments, ')') && GenericArguments.Count(inferredTypeArguments) == 1)
+                    else if (StringHelper.StartsWith(inferredTypeArguments, '(') && StringHelper.EndsWith(inferredTypeArguments, ')') && GenericArguments.Count(inferredTypeArguments) == 1)
                     {
                         string itemType;
                         string itemTypeArguments;
@@ -325,7 +325,7 @@ internal static class LoopConverter
                         }
                     }
                 }
-                else if (TypeInference.GetBuiltInType(inferredType) == BuiltInType.String)
+                else if (TypeInference.GetBuiltInType(inferredType) == DataType.String)
                     type = "Char";
                 else
                 {
@@ -348,7 +348,7 @@ internal static class LoopConverter
         if (isImplicit)
         {
             string memberName = MemberContext.Instance.MemberName;
-            if (string.Equals(memberName, loopVariable, System.StringComparison.OrdinalIgnoreCase) || StringUtil.EndsWithText(memberName, "." + loopVariable))
+            if (string.Equals(memberName, loopVariable, System.StringComparison.OrdinalIgnoreCase) || StringHelper.EndsWith(memberName, "." + loopVariable))
                 declareType = true;
             else if (VisualBasicFunctions.Contains(loopVariable))
                 declareType = true;
@@ -362,22 +362,22 @@ internal static class LoopConverter
             string declarationText = loopVariable + " " + VBKeywords.As + " " + type + arraySuffix;
             if (appendTypeArguments)
                 declarationText += typeArguments;
-            line = StringUtil.ReplaceRange(line, declarationStart, declaration.Length, declarationText);
+            line = StringHelper.ReplaceRange(line, declarationStart, declaration.Length, declarationText);
         }
         else
-            line = StringUtil.ReplaceRange(line, declarationStart, declaration.Length, loopVariable);
-        line = StringSearch.ReplaceCode(line, CSharpKeywords.ForEach, VBKeywords.ForEach, false, true);
+            line = StringHelper.ReplaceRange(line, declarationStart, declaration.Length, loopVariable);
+        line = StringHelper.Replace(line, CSharpKeywords.ForEach, VBKeywords.ForEach, false, true);
     }
 
     public static void ConvertLoopWhile(ref string line, bool followsClosingBrace, string pending, System.Text.StringBuilder output)
     {
         if (followsClosingBrace)
         {
-            line = StringSearch.ReplaceCode(line, "} " + CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
-            line = StringSearch.ReplaceCode(line, "}" + CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
+            line = StringHelper.Replace(line, "} " + CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
+            line = StringHelper.Replace(line, "}" + CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
         }
         else
-            line = StringSearch.ReplaceCode(line, CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
+            line = StringHelper.Replace(line, CSharpKeywords.While, VBKeywords.LoopWhile, false, true);
         int openIndex = line.IndexOf('(');
         if (line[openIndex - 1] != ' ')
         {
@@ -397,13 +397,13 @@ internal static class LoopConverter
     {
         if (TypeNameParser.IsLiteral(limit))
             return false;
-        int memberIndex = StringSearch.IndexOfCode(limit, ".Count", 0, true);
+        int memberIndex = StringHelper.IndexOfCode(limit, ".Count", 0, true);
         if (memberIndex == -1)
-            memberIndex = StringSearch.IndexOfCode(limit, ".Length", 0, true);
+            memberIndex = StringHelper.IndexOfCode(limit, ".Length", 0, true);
         if (memberIndex == -1)
-            memberIndex = StringSearch.IndexOfCode(limit, ".GetUpperBound", 0, true);
+            memberIndex = StringHelper.IndexOfCode(limit, ".GetUpperBound", 0, true);
         if (memberIndex == -1)
-            memberIndex = StringSearch.IndexOfCode(limit, ".GetLength", 0, true);
+            memberIndex = StringHelper.IndexOfCode(limit, ".GetLength", 0, true);
         string limitVariable;
         if (memberIndex > -1)
             limitVariable = TypeNameParser.GetExpressionBefore(limit, memberIndex, ExpressionOptions.None).Trim();
@@ -415,7 +415,7 @@ internal static class LoopConverter
         for (int index = lineIndex + 1; index < lines.Count; index++)
         {
             string codeLine = lines[index].Trim();
-            if (codeLine.Length != 0 && ! StringUtil.StartsWithText(codeLine, Comments.LinePrefix))
+            if (codeLine.Length != 0 && ! StringHelper.StartsWith(codeLine, Comments.LinePrefix))
             {
                 string comment;
                 Comments.StripTrailing(ref codeLine, out comment);
@@ -425,25 +425,25 @@ internal static class LoopConverter
                     if (blockEnded)
                         break;
                 }
-                int position = StringSearch.IndexOfWholeWord(codeLine, limitVariable, 0, true);
+                int position = StringHelper.IndexOfCode(codeLine, limitVariable, 0, true);
                 if (position > -1)
                 {
-                    if (StringUtil.StartsWithText(codeLine, limitVariable + "."))
+                    if (StringHelper.StartsWith(codeLine, limitVariable + "."))
                         return true;
                     else if (BracketHelper.IsInsideBrackets(codeLine, position, BracketKind.Round))
                     {
-                        char before = StringSearch.PreviousNonBlank(codeLine, position - 1);
+                        char before = StringHelper.PreviousChar(codeLine, position - 1);
                         if (before == '(' || before == ',')
                         {
-                            char after = StringSearch.NextNonBlank(codeLine, position + limitVariable.Length);
+                            char after = StringHelper.NextChar(codeLine, position + limitVariable.Length);
                             if (after == ',' || after == ')')
                                 return true;
                         }
                     }
                     else if (codeLine.IndexOf('=') > -1)
                     {
-                        string compactLine = StringUtil.RemoveWhitespace(codeLine);
-                        if (StringSearch.MatchesAt(compactLine, 0, limitVariable + "=", false, true) || StringSearch.MatchesAt(compactLine, 0, limitVariable + "+=", false, true) || StringSearch.MatchesAt(compactLine, 0, limitVariable + "-=", false, true) || StringSearch.MatchesAt(compactLine, 0, limitVariable + "*=", false, true) || StringSearch.MatchesAt(compactLine, 0, limitVariable + "/=", false, true))
+                        string compactLine = StringHelper.RemoveWhitespace(codeLine);
+                        if (StringHelper.StartsWithAt(compactLine, 0, limitVariable + "=", false, true) || StringHelper.StartsWithAt(compactLine, 0, limitVariable + "+=", false, true) || StringHelper.StartsWithAt(compactLine, 0, limitVariable + "-=", false, true) || StringHelper.StartsWithAt(compactLine, 0, limitVariable + "*=", false, true) || StringHelper.StartsWithAt(compactLine, 0, limitVariable + "/=", false, true))
                             return true;
                     }
                 }

@@ -3,24 +3,24 @@ internal sealed partial class Copyright_LorriVik_g3891
 	private static void _g3977(ref string line, string context)
 	{
 		int foundPosition = -1;
-		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, foundPosition + 1, true)) > -1)
+		while ((foundPosition = StringHelper.IndexOfWord(line, VBKeywords.New, foundPosition + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			int pos = foundPosition + _g3367.Copyright_LorriVik_g861.Length;
+			int pos = foundPosition + VBKeywords.New.Length;
 			if (pos != line.Length)
 			{
-				char nextChar = _g2590._g2655(line, pos);
+				char nextChar = StringHelper.NextChar(line, pos);
 
 				if (nextChar == '(' || nextChar == '=')
 				{
 					continue;
 				}
 
-				string expression = _g2189._g2199(line, pos + 1);
+				string expression = IdentifierHelper.GetWordAfter(line, pos + 1);
 				if (expression.Length > 0)
 				{
 					int classPos = line.IndexOf('(', foundPosition);
@@ -31,14 +31,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 						int startPos;
 						int setPos;
 
-						int expressionPos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, expression, pos + 1);
+						int expressionPos = StringHelper.IndexOf(line, expression, pos + 1);
 						int afterExpression = expressionPos + expression.Length;
-						if (_g2590._g2618(line, afterExpression, "(Of ", true, true))
+						if (StringHelper.StartsWithAt(line, afterExpression, "(Of ", true, true))
 						{
-							int afterOf = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "(Of ", afterExpression);
-							int endOfTypeArgs = _g372._g380(line, afterOf);
+							int afterOf = StringHelper.IndexOf(line, "(Of ", afterExpression);
+							int endOfTypeArgs = BracketHelper.FindClosingBracket(line, afterOf);
 
-							if (_g2590._g2655(line, endOfTypeArgs + 1) != '(')
+							if (StringHelper.NextChar(line, endOfTypeArgs + 1) != '(')
 							{
 								continue; // Invalid code
 							}
@@ -48,7 +48,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						}
 						else
 						{
-							if (_g2590._g2655(line, afterExpression) != '(')
+							if (StringHelper.NextChar(line, afterExpression) != '(')
 							{
 								continue; // Invalid code
 							}
@@ -75,31 +75,31 @@ internal sealed partial class Copyright_LorriVik_g3891
 		bool invalidCodeFixed = false;
 
 		int foundPosition = -1;
-		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, foundPosition + 1, true)) > -1)
+		while ((foundPosition = StringHelper.IndexOfWord(line, VBKeywords.New, foundPosition + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			int pos = _g2590._g2639(line, '(', foundPosition);
+			int pos = StringHelper.IndexOfCode(line, '(', foundPosition);
 			if (pos == -1)
 			{
 				return;
 			}
 
-			string nameInsideParentheses = _g2189._g2199(line, foundPosition + _g832.Copyright_LorriVik_g861.Length);
+			string nameInsideParentheses = IdentifierHelper.GetWordAfter(line, foundPosition + CSharpKeywords.New.Length);
 
-			int closingParenPos = foundPosition + _g832.Copyright_LorriVik_g861.Length + 1 + nameInsideParentheses.Length;
+			int closingParenPos = foundPosition + CSharpKeywords.New.Length + 1 + nameInsideParentheses.Length;
 
 			if (pos == closingParenPos || pos == closingParenPos + 1)
 			{
 				string typeArgs;
-				if (_g2590._g2618(line, pos, "(Of ", false, true))
+				if (StringHelper.StartsWithAt(line, pos, "(Of ", false, true))
 				{
-					int typeArgsEnd = _g372._g380(line, pos);
+					int typeArgsEnd = BracketHelper.FindClosingBracket(line, pos);
 					typeArgs = line.Substring(pos, 1 + typeArgsEnd - pos);
-					pos = _g2590._g2639(line, '(', typeArgsEnd);
+					pos = StringHelper.IndexOfCode(line, '(', typeArgsEnd);
 					if (pos == -1)
 					{
 						return;
@@ -112,23 +112,23 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 				if (_g4198._g228(nameInsideParentheses, _g2163._g2172(typeArgs)))
 				{
-					string expressionInsideParentheses = _g372._g377(line, pos);
+					string expressionInsideParentheses = BracketHelper.GetContents(line, pos);
 					if (expressionInsideParentheses.Trim().Length > 0)
 					{
-						string[] exprs = _g2590.Copyright_LorriVik_g2636(expressionInsideParentheses, ',', false);
+						string[] exprs = StringHelper.Split(expressionInsideParentheses, ',', false);
 
 						if (exprs.Length == 1)
 						{
-							if (_g2590._g2618(exprs[0], 0, _g3367.Copyright_LorriVik_g861 + " ", true, true))
+							if (StringHelper.StartsWithAt(exprs[0], 0, VBKeywords.New + " ", true, true))
 							{
-								if (_g2590._g2619(exprs[0], exprs[0].Length - 1, ')', true))
+								if (StringHelper.EndsWithAt(exprs[0], exprs[0].Length - 1, ')', true))
 								{
 									int p = exprs[0].IndexOf('(');
-									if (_g372._g380(exprs[0], p) == exprs[0].TrimEnd().Length - 1)
+									if (BracketHelper.FindClosingBracket(exprs[0], p) == exprs[0].TrimEnd().Length - 1)
 									{
 										exprs[0] = exprs[0].Substring(p + 1).TrimEnd(new char[] { ')', ' ' });
-										int endOfTypeParam = _g372._g380(line, pos);
-										line = Copyright_LorriVik_g2566._g2568(line, pos + 1, endOfTypeParam - pos - 1, exprs[0]);
+										int endOfTypeParam = BracketHelper.FindClosingBracket(line, pos);
+										line = StringHelper.ReplaceRange(line, pos + 1, endOfTypeParam - pos - 1, exprs[0]);
 									}
 								}
 							}
@@ -136,13 +136,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 						if (exprs.Length == 1 && exprs[0].Trim().IndexOf(' ') == -1 && !_g2753._g2777(exprs[0].Trim()))
 						{
-							line = line.Insert(pos + 1, _g3367._g3369 + " ");
+							line = line.Insert(pos + 1, VBKeywords.AddressOf + " ");
 							invalidCodeFixed = true;
 						}
 						else if (exprs.Length == 2 && exprs[0].Trim().IndexOf(' ') == -1 && exprs[1].Trim().IndexOf(' ') == -1 && !_g2753._g2777(exprs[1].Trim()))
 						{
-							string secondParam = exprs[0].Trim() + ", " + _g3367._g3369 + " " + exprs[1].Trim();
-							line = Copyright_LorriVik_g2566._g2568(line, pos + 1, expressionInsideParentheses.Length, secondParam);
+							string secondParam = exprs[0].Trim() + ", " + VBKeywords.AddressOf + " " + exprs[1].Trim();
+							line = StringHelper.ReplaceRange(line, pos + 1, expressionInsideParentheses.Length, secondParam);
 							invalidCodeFixed = true;
 						}
 					}
@@ -153,14 +153,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 		if (invalidCodeFixed)
 		{
 			int afterPos = -1;
-			while ((afterPos = _g2590._g2639(line, "((AddressOf", afterPos + 1, true)) > -1)
+			while ((afterPos = StringHelper.IndexOfCode(line, "((AddressOf", afterPos + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 				{
 					return;
 				}
 
-				int closingParen = _g372._g380(line, afterPos);
+				int closingParen = BracketHelper.FindClosingBracket(line, afterPos);
 				if (line.Substring(closingParen - 1, 2) == "))")
 				{
 					line = line.Remove(closingParen, 1);
@@ -172,20 +172,20 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 	private static void _g3979(ref string line)
 	{
-		line = _g2590._g2633(line, ".ToString() [", ".ToString()[", true, true);
+		line = StringHelper.Replace(line, ".ToString() [", ".ToString()[", true, true);
 
 		int foundPosition = -1;
-		while ((foundPosition = _g2590._g2639(line, ".ToString()[", foundPosition + 1, true)) > -1)
+		while ((foundPosition = StringHelper.IndexOfCode(line, ".ToString()[", foundPosition + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			int closingBracketPos = _g372._g380(line, foundPosition + ".ToString()".Length);
+			int closingBracketPos = BracketHelper.FindClosingBracket(line, foundPosition + ".ToString()".Length);
 			if (closingBracketPos > -1)
 			{
-				line = Copyright_LorriVik_g2566._g2569(line, foundPosition + ".ToString()".Length, ".Chars[");
+				line = StringHelper.ReplaceCharAt(line, foundPosition + ".ToString()".Length, ".Chars[");
 			}
 		}
 	}
@@ -193,7 +193,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 	private static void _g3980(ref string line)
 	{
 		int foundPosition = -1;
-		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, "sizeof(", foundPosition + 1, true)) > -1)
+		while ((foundPosition = StringHelper.IndexOfWord(line, "sizeof(", foundPosition + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
@@ -203,17 +203,17 @@ internal sealed partial class Copyright_LorriVik_g3891
 			bool noConversionAvailable = true;
 
 			int leftParenPos = line.IndexOf('(', foundPosition);
-			int rightParenPos = _g372._g380(line, leftParenPos);
+			int rightParenPos = BracketHelper.FindClosingBracket(line, leftParenPos);
 			if (rightParenPos > -1)
 			{
-				string expr = _g372._g378(line, leftParenPos, rightParenPos);
+				string expr = BracketHelper.GetTrimmedContents(line, leftParenPos, rightParenPos);
 
 				if (expr.Length > 0)
 				{
-					_g418 elementType = Copyright_LorriVik_g3076._g3139(expr);
-					if (Copyright_LorriVik_g3076._g3134(elementType) && elementType != _g418.Decimal || elementType == _g418.Char)
+					DataType elementType = Copyright_LorriVik_g3076._g3139(expr);
+					if (Copyright_LorriVik_g3076._g3134(elementType) && elementType != DataType.Decimal || elementType == DataType.Char)
 					{
-						line = Copyright_LorriVik_g2566._g2568(line, foundPosition, 1 + rightParenPos - foundPosition, "Len(New " + expr + "())");
+						line = StringHelper.ReplaceRange(line, foundPosition, 1 + rightParenPos - foundPosition, "Len(New " + expr + "())");
 						noConversionAvailable = false;
 					}
 				}
@@ -221,19 +221,19 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (noConversionAvailable)
 			{
-				_g2293.Copyright_LorriVik_g2316(_g573.NoEquivalentToSizeOf);
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.NoEquivalentToSizeOf);
 			}
 		}
 	}
 
 	private static void Copyright_LorriVik_g3981(ref string line)
 	{
-		if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, "ResourceManager") > -1)
+		if (StringHelper.IndexOf(line, "ResourceManager") > -1)
 		{
-			int resourceMgrPos = _g2590._g2639(line, "New ResourceManager", 0, true);
+			int resourceMgrPos = StringHelper.IndexOfCode(line, "New ResourceManager", 0, true);
 			if (resourceMgrPos == -1)
 			{
-				resourceMgrPos = _g2590._g2639(line, "New System.Resources.ResourceManager", 0, true);
+				resourceMgrPos = StringHelper.IndexOfCode(line, "New System.Resources.ResourceManager", 0, true);
 			}
 
 			if (resourceMgrPos > -1)
@@ -241,29 +241,29 @@ internal sealed partial class Copyright_LorriVik_g3891
 				int leftParen = line.IndexOf('(', resourceMgrPos);
 				if (leftParen > -1)
 				{
-					int rightParen = _g372._g380(line, leftParen);
+					int rightParen = BracketHelper.FindClosingBracket(line, leftParen);
 					if (rightParen > -1)
 					{
-						string args = _g372._g378(line, leftParen, rightParen);
+						string args = BracketHelper.GetTrimmedContents(line, leftParen, rightParen);
 						if (args.Length > 0)
 						{
-							string[] splitArgs = _g2590.Copyright_LorriVik_g2636(args, ',', false);
+							string[] splitArgs = StringHelper.Split(args, ',', false);
 							if (splitArgs.Length > 1)
 							{
 								string firstArg = splitArgs[0].Trim();
 								if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(firstArg))
 								{
-									if (firstArg[0] == '"' && Copyright_LorriVik_g2566._g2574(firstArg, "Properties.Resources\""))
+									if (firstArg[0] == '"' && StringHelper.EndsWith(firstArg, "Properties.Resources\""))
 									{
 										string newArg = "\"My.Resources\"";
 										for (int i = 1; i < splitArgs.Length; i++)
 										{
 											newArg = newArg + ", " + splitArgs[i].Trim();
 										}
-										line = Copyright_LorriVik_g2566._g2568(line, leftParen + 1, rightParen - leftParen - 1, newArg);
+										line = StringHelper.ReplaceRange(line, leftParen + 1, rightParen - leftParen - 1, newArg);
 									}
 
-									_g2293.Copyright_LorriVik_g2316(_g573.ResourceManagerConstructor);
+									_g2293.Copyright_LorriVik_g2316(ControlFlags.ResourceManagerConstructor);
 								}
 							}
 						}
@@ -279,32 +279,32 @@ internal sealed partial class Copyright_LorriVik_g3891
 		{
 			if (_g3762.Copyright_LorriVik_g3616._g3767.Length > 0)
 			{
-				line = _g2590._g2635(line, "TangibleGlobalScope." + _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Resources.", "My.Resources.", true, true);
-				line = _g2590._g2635(line, "TangibleGlobalScope." + _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Settings.", "My.Settings.", true, true);
+				line = StringHelper.ReplaceWord(line, "TangibleGlobalScope." + _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Resources.", "My.Resources.", true, true);
+				line = StringHelper.ReplaceWord(line, "TangibleGlobalScope." + _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Settings.", "My.Settings.", true, true);
 
-				line = _g2590._g2635(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Resources.", "My.Resources.", true, true);
-				line = _g2590._g2635(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Settings.", "My.Settings.", true, true);
+				line = StringHelper.ReplaceWord(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Resources.", "My.Resources.", true, true);
+				line = StringHelper.ReplaceWord(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Settings.", "My.Settings.", true, true);
 
 				if (converter != null && converter._g3899)
 				{
-					line = _g2590._g2635(line, "Resources.", "My.Resources.", true, true);
-					line = _g2590._g2635(line, "Settings.", "My.Settings.", true, true);
+					line = StringHelper.ReplaceWord(line, "Resources.", "My.Resources.", true, true);
+					line = StringHelper.ReplaceWord(line, "Settings.", "My.Settings.", true, true);
 				}
 			}
 
-			line = _g2590._g2635(line, "TangibleGlobalScope.Properties.Resources.", "My.Resources.", true, true);
-			line = _g2590._g2635(line, "TangibleGlobalScope.Properties.Settings.", "My.Settings.", true, true);
+			line = StringHelper.ReplaceWord(line, "TangibleGlobalScope.Properties.Resources.", "My.Resources.", true, true);
+			line = StringHelper.ReplaceWord(line, "TangibleGlobalScope.Properties.Settings.", "My.Settings.", true, true);
 
-			line = _g2590._g2635(line, "Properties.Resources.", "My.Resources.", true, true);
-			line = _g2590._g2635(line, "Properties.Settings.", "My.Settings.", true, true);
+			line = StringHelper.ReplaceWord(line, "Properties.Resources.", "My.Resources.", true, true);
+			line = StringHelper.ReplaceWord(line, "Properties.Settings.", "My.Settings.", true, true);
 
 			if (converter != null)
 			{
-				if (converter._g3897 == "Properties" || _g2590._g2639(converter._g3897, ".Properties", 0, true) > -1)
+				if (converter._g3897 == "Properties" || StringHelper.IndexOfCode(converter._g3897, ".Properties", 0, true) > -1)
 				{
-					line = _g2590._g2635(line, "Resources.Culture.", "My.Resources.Culture.", true, true);
-					line = _g2590._g2635(line, "Resources.ResourceManager.", "My.Resources.ResourceManager.", true, true);
-					line = _g2590._g2635(line, "Settings.Default.", "My.Settings.Default.", true, true);
+					line = StringHelper.ReplaceWord(line, "Resources.Culture.", "My.Resources.Culture.", true, true);
+					line = StringHelper.ReplaceWord(line, "Resources.ResourceManager.", "My.Resources.ResourceManager.", true, true);
+					line = StringHelper.ReplaceWord(line, "Settings.Default.", "My.Settings.Default.", true, true);
 				}
 			}
 		}
@@ -312,13 +312,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 	private static void _g3983(ref string line)
 	{
-		if (_g2590._g2618(line, 0, "(await ", true, true))
+		if (StringHelper.StartsWithAt(line, 0, "(await ", true, true))
 		{
 			int openParen = line.IndexOf('(');
-			int closeParen = _g372._g380(line, openParen);
+			int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 			if (closeParen > -1 && closeParen + 1 < line.Length)
 			{
-				if (_g2590._g2655(line, closeParen + 1) == '.')
+				if (StringHelper.NextChar(line, closeParen + 1) == '.')
 				{
 					line = line.Insert(openParen, "Call ");
 				}
@@ -362,43 +362,43 @@ internal sealed partial class Copyright_LorriVik_g3891
 			isKeywordLine = false;
 			return;
 		}
-		else if (trimmedLine == _g832._g844)
+		else if (trimmedLine == CSharpKeywords.Else)
 		{
-			line = _g2590._g2633(line, _g832._g844, _g3367._g844, false, true);
+			line = StringHelper.Replace(line, CSharpKeywords.Else, VBKeywords.Else, false, true);
 			isBlockKeyword4 = true;
 			return;
 		}
-		else if (trimmedLine == _g3367._g872)
+		else if (trimmedLine == VBKeywords.Return)
 		{
 			return;
 		}
-		else if (trimmedLine == _g832._g854)
+		else if (trimmedLine == CSharpKeywords.Get)
 		{
-			line = _g2590._g2633(line, _g832._g854, _g3367._g854, false, true);
+			line = StringHelper.Replace(line, CSharpKeywords.Get, VBKeywords.Get, false, true);
 			isAccessorKeyword1 = true;
 			return;
 		}
-		else if (_g2590.Copyright_LorriVik_g2641(trimmedLine, _g832._g854, 0, true) > -1 && _g2590.Copyright_LorriVik_g2641(trimmedLine, _g832._g833, 0, true) == -1)
+		else if (StringHelper.IndexOfWord(trimmedLine, CSharpKeywords.Get, 0, true) > -1 && StringHelper.IndexOfWord(trimmedLine, CSharpKeywords.Abstract, 0, true) == -1)
 		{
 			string lineCopy = line;
-			_g1195._g1198(ref lineCopy, false, false);
+			VisibilityKeywords.UpdateVisibilityKeyword(ref lineCopy, false, false);
 
 			trimmedLine = lineCopy.TrimEnd(new char[] { ';', ' ' }).Trim();
 
 			bool predefinedCharFound = false;
-			if (trimmedLine == _g3367._g868 + " " + _g832._g854)
+			if (trimmedLine == VBKeywords.Private + " " + CSharpKeywords.Get)
 			{
 				predefinedCharFound = true;
 			}
-			else if (trimmedLine == _g3367._g3418 + " " + _g832._g854)
+			else if (trimmedLine == VBKeywords.Friend + " " + CSharpKeywords.Get)
 			{
 				predefinedCharFound = true;
 			}
-			else if (trimmedLine == _g3367._g154 + " " + _g832._g854)
+			else if (trimmedLine == VBKeywords.Protected + " " + CSharpKeywords.Get)
 			{
 				predefinedCharFound = true;
 			}
-			else if (trimmedLine == _g3367._g154 + " " + _g3367._g3418 + " " + _g832._g854)
+			else if (trimmedLine == VBKeywords.Protected + " " + VBKeywords.Friend + " " + CSharpKeywords.Get)
 			{
 				predefinedCharFound = true;
 			}
@@ -406,38 +406,38 @@ internal sealed partial class Copyright_LorriVik_g3891
 			if (predefinedCharFound)
 			{
 				line = lineCopy;
-				line = _g2590._g2633(line, _g832._g854, _g3367._g854, false, true);
+				line = StringHelper.Replace(line, CSharpKeywords.Get, VBKeywords.Get, false, true);
 				isAccessorKeyword1 = true;
 				return;
 			}
 		}
-		else if (trimmedLine == _g832._g874)
+		else if (trimmedLine == CSharpKeywords.Set)
 		{
-			line = _g2590._g2633(line, _g832._g874, _g3367._g874, false, true);
+			line = StringHelper.Replace(line, CSharpKeywords.Set, VBKeywords.Set, false, true);
 			isAccessorKeyword2 = true;
 			return;
 		}
-		else if (_g2590.Copyright_LorriVik_g2641(trimmedLine, _g832._g874, 0, true) > -1 && _g2590.Copyright_LorriVik_g2641(trimmedLine, _g832._g833, 0, true) == -1)
+		else if (StringHelper.IndexOfWord(trimmedLine, CSharpKeywords.Set, 0, true) > -1 && StringHelper.IndexOfWord(trimmedLine, CSharpKeywords.Abstract, 0, true) == -1)
 		{
 			string lineCopy = line;
-			_g1195._g1198(ref lineCopy, false, false);
+			VisibilityKeywords.UpdateVisibilityKeyword(ref lineCopy, false, false);
 
 			trimmedLine = lineCopy.TrimEnd(new char[] { ';', ' ' }).Trim();
 
 			bool predefinedCharFound = false;
-			if (trimmedLine == _g3367._g868 + " " + _g832._g874)
+			if (trimmedLine == VBKeywords.Private + " " + CSharpKeywords.Set)
 			{
 				predefinedCharFound = true;
 			}
-			else if (trimmedLine == _g3367._g3418 + " " + _g832._g874)
+			else if (trimmedLine == VBKeywords.Friend + " " + CSharpKeywords.Set)
 			{
 				predefinedCharFound = true;
 			}
-			else if (trimmedLine == _g3367._g154 + " " + _g832._g874)
+			else if (trimmedLine == VBKeywords.Protected + " " + CSharpKeywords.Set)
 			{
 				predefinedCharFound = true;
 			}
-			else if (trimmedLine == _g3367._g154 + " " + _g3367._g3418 + " " + _g832._g874)
+			else if (trimmedLine == VBKeywords.Protected + " " + VBKeywords.Friend + " " + CSharpKeywords.Set)
 			{
 				predefinedCharFound = true;
 			}
@@ -445,12 +445,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 			if (predefinedCharFound)
 			{
 				line = lineCopy;
-				line = _g2590._g2633(line, _g832._g874, _g3367._g874, false, true);
+				line = StringHelper.Replace(line, CSharpKeywords.Set, VBKeywords.Set, false, true);
 				isAccessorKeyword2 = true;
 				return;
 			}
 		}
-		else if (trimmedLine == _g832.Copyright_LorriVik_g841)
+		else if (trimmedLine == CSharpKeywords.Continue)
 		{
 			isContinue = true;
 
@@ -460,16 +460,16 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				switch (block._g3662)
 				{
-					case _g3655.ForBlock:
-					case _g3655.ForEachBlock:
+					case BlockType.ForBlock:
+					case BlockType.ForEachBlock:
 						{
-							forLoopName = _g3367._g3377;
+							forLoopName = VBKeywords._g3377;
 							break;
 						}
-					case _g3655.WhileBlock:
-					case _g3655.DoWhileBlock:
+					case BlockType.WhileBlock:
+					case BlockType.DoWhileBlock:
 						{
-							forLoopName = _g3367.Copyright_LorriVik_g3376;
+							forLoopName = VBKeywords.Copyright_LorriVik_g3376;
 							break;
 						}
 				}
@@ -477,41 +477,41 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (forLoopName.Length > 0)
 			{
-				line = _g2590._g2633(line, _g832.Copyright_LorriVik_g841, forLoopName, false, true);
+				line = StringHelper.Replace(line, CSharpKeywords.Continue, forLoopName, false, true);
 			}
 
 			return;
 		}
-		else if (trimmedLine == _g832._g882)
+		else if (trimmedLine == CSharpKeywords.Try)
 		{
-			line = _g2590._g2633(line, _g832._g882, _g3367._g882, false, true);
+			line = StringHelper.Replace(line, CSharpKeywords.Try, VBKeywords.Try, false, true);
 			isBlockKeyword1 = true;
 			return;
 		}
-		else if (trimmedLine == _g832._g838)
+		else if (trimmedLine == CSharpKeywords.Catch)
 		{
-			line = _g2590._g2633(line, _g832._g838, _g3367._g838, false, true);
+			line = StringHelper.Replace(line, CSharpKeywords.Catch, VBKeywords.Catch, false, true);
 			isBlockKeyword2 = true;
 			return;
 		}
-		else if (trimmedLine == _g832.Copyright_LorriVik_g851)
+		else if (trimmedLine == CSharpKeywords.Finally)
 		{
-			line = _g2590._g2633(line, _g832.Copyright_LorriVik_g851, _g3367.Copyright_LorriVik_g851, false, true);
+			line = StringHelper.Replace(line, CSharpKeywords.Finally, VBKeywords.Finally, false, true);
 			isBlockKeyword3 = true;
 			return;
 		}
-		else if (trimmedLine == _g832._g843)
+		else if (trimmedLine == CSharpKeywords.Do)
 		{
-			line = _g2590._g2633(line, _g832._g843, _g3367._g843, false, true);
+			line = StringHelper.Replace(line, CSharpKeywords.Do, VBKeywords.Do, false, true);
 			isBlockKeyword5 = true;
 			return;
 		}
-		else if (trimmedLine == _g832._g879)
+		else if (trimmedLine == CSharpKeywords.Throw)
 		{
-			line = _g2590._g2633(line, _g832._g879, _g3367._g879, false, true);
+			line = StringHelper.Replace(line, CSharpKeywords.Throw, VBKeywords.Throw, false, true);
 			return;
 		}
-		else if (trimmedLine == _g832.Copyright_LorriVik_g836)
+		else if (trimmedLine == CSharpKeywords.Break)
 		{
 			string forLoopName = "";
 			Copyright_LorriVik_g3656 block = _g3994(converter._g3912);
@@ -519,19 +519,19 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				switch (block._g3662)
 				{
-					case _g3655.ForBlock:
-					case _g3655.ForEachBlock:
+					case BlockType.ForBlock:
+					case BlockType.ForEachBlock:
 						{
-							forLoopName = _g3367._g3410;
+							forLoopName = VBKeywords._g3410;
 							break;
 						}
-					case _g3655.WhileBlock:
-					case _g3655.DoWhileBlock:
+					case BlockType.WhileBlock:
+					case BlockType.DoWhileBlock:
 						{
-							forLoopName = _g3367._g3409;
+							forLoopName = VBKeywords._g3409;
 							break;
 						}
-					case _g3655.SwitchBlock:
+					case BlockType.SwitchBlock:
 						{
 							isSwitchBreak = true;
 							break;
@@ -541,7 +541,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (forLoopName.Length > 0)
 			{
-				line = _g2590._g2633(line, _g832.Copyright_LorriVik_g836, forLoopName, false, true);
+				line = StringHelper.Replace(line, CSharpKeywords.Break, forLoopName, false, true);
 			}
 
 			return;
@@ -578,14 +578,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 	private static void _g3985(ref string line)
 	{
 		int foundPosition = -1;
-		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, "typeof(", foundPosition + 1, true)) > -1)
+		while ((foundPosition = StringHelper.IndexOfWord(line, "typeof(", foundPosition + 1, true)) > -1)
 		{
-			line = Copyright_LorriVik_g2566._g2568(line, foundPosition, "typeof".Length, "GetType");
+			line = StringHelper.ReplaceRange(line, foundPosition, "typeof".Length, "GetType");
 
 			int pos = line.IndexOf('(', foundPosition);
-			int pos2 = _g372._g380(line, pos);
+			int pos2 = BracketHelper.FindClosingBracket(line, pos);
 
-			string typeName = _g372._g378(line, pos, pos2);
+			string typeName = BracketHelper.GetTrimmedContents(line, pos, pos2);
 
 			string original = typeName;
 
@@ -593,7 +593,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (typeName != original)
 			{
-				line = Copyright_LorriVik_g2566._g2568(line, pos + 1, pos2 - pos - 1, typeName);
+				line = StringHelper.ReplaceRange(line, pos + 1, pos2 - pos - 1, typeName);
 			}
 
 			if (_g83._g87)
@@ -611,7 +611,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 
 		int pos = -1;
-		while ((pos = _g2590._g2639(line, ':', pos + 1)) > -1)
+		while ((pos = StringHelper.IndexOfCode(line, ':', pos + 1)) > -1)
 		{
 			if (App.IsCancelled)
 			{
@@ -623,13 +623,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 				return;
 			}
 
-			int pos2 = _g372._g379(line, pos, _g370.Round);
+			int pos2 = BracketHelper.GetOpeningBracketIndex(line, pos, BracketKind.Round);
 			if (pos2 == -1)
 			{
 				return;
 			}
 
-			int pos3 = _g2590._g2639(line, '?', pos2);
+			int pos3 = StringHelper.IndexOfCode(line, '?', pos2);
 			if (pos3 <= -1 || pos3 >= pos)
 			{
 				line = line.Insert(pos + 1, "=");
@@ -640,18 +640,18 @@ internal sealed partial class Copyright_LorriVik_g3891
 	private static void _g3987(ref string line)
 	{
 		int foundPosition = -1;
-		while ((foundPosition = _g2590._g2639(line, ">>>", foundPosition + 1, true)) > -1)
+		while ((foundPosition = StringHelper.IndexOfCode(line, ">>>", foundPosition + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			if (_g372._g403(line, foundPosition + 2) <= -1)
+			if (BracketHelper.FindOpeningAngle(line, foundPosition + 2) <= -1)
 			{
-				string variable = _g2753.Copyright_LorriVik_g2811(line, foundPosition, Copyright_LorriVik_g2751.None).Trim();
+				string variable = _g2753.Copyright_LorriVik_g2811(line, foundPosition, ExpressionOptions.None).Trim();
 				string type = Copyright_LorriVik_g3076._g2699(variable, false);
-				int leftPos = Copyright_LorriVik_g2566._g2579(line, variable, foundPosition);
+				int leftPos = StringHelper.LastIndexOf(line, variable, foundPosition);
 				string expression;
 				string function;
 
@@ -671,13 +671,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 						break;
 				}
 
-				string rightOperand = _g2753._g2812(line, foundPosition + 2, Copyright_LorriVik_g2751.None);
+				string rightOperand = _g2753._g2812(line, foundPosition + 2, ExpressionOptions.None);
 				if (rightOperand.Length > 0)
 				{
-					int rightPos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, rightOperand, foundPosition + 2) + rightOperand.Length;
+					int rightPos = StringHelper.IndexOf(line, rightOperand, foundPosition + 2) + rightOperand.Length;
 					line = line.Insert(rightPos, ")");
 					line = line.Remove(foundPosition, 1);
-					line = Copyright_LorriVik_g2566._g2568(line, leftPos, variable.Length, function + "(" + expression);
+					line = StringHelper.ReplaceRange(line, leftPos, variable.Length, function + "(" + expression);
 				}
 			}
 		}
@@ -691,37 +691,37 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 
 		int wordPosition = -1;
-		while ((wordPosition = _g2590.Copyright_LorriVik_g2641(line, "await", wordPosition + 1, true)) > -1)
+		while ((wordPosition = StringHelper.IndexOfWord(line, "await", wordPosition + 1, true)) > -1)
 		{
 			if (_g650._g712(line, wordPosition))
 			{
-				line = Copyright_LorriVik_g2566._g2568(line, wordPosition, "await".Length, "Await");
+				line = StringHelper.ReplaceRange(line, wordPosition, "await".Length, "Await");
 			}
 		}
 	}
 
 	private static void _g3989(ref string line)
 	{
-		line = _g2590._g2635(line, _g2217._g2253 + " [", _g2217._g2253 + "[", true, true);
+		line = StringHelper.ReplaceWord(line, LanguageKeywords.NewKeyword + " [", LanguageKeywords.NewKeyword + "[", true, true);
 
 		int foundPosition = -1;
-		while ((foundPosition = _g2590.Copyright_LorriVik_g2641(line, _g2217._g2253 + "[", foundPosition + 1, true)) > -1)
+		while ((foundPosition = StringHelper.IndexOfWord(line, LanguageKeywords.NewKeyword + "[", foundPosition + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			int closingBracketPos = _g372._g400(line, foundPosition + _g832.Copyright_LorriVik_g861.Length);
+			int closingBracketPos = BracketHelper.FindClosingBracket(line, foundPosition + CSharpKeywords.New.Length);
 			if (closingBracketPos != -1)
 			{
-				if (_g2590._g2655(line, closingBracketPos + 1) == '{')
+				if (StringHelper.NextChar(line, closingBracketPos + 1) == '{')
 				{
 					bool isCollectionInitializer;
-					if (_g372.Copyright_LorriVik_g391(line, foundPosition, _g370.Curly))
+					if (BracketHelper.IsInsideBrackets(line, foundPosition, BracketKind.Curly))
 					{
-						int pos = _g372._g379(line, foundPosition, _g370.Curly);
-						if (pos > -1 && _g2590._g2619(line, pos - 1, "With", true, true))
+						int pos = BracketHelper.GetOpeningBracketIndex(line, foundPosition, BracketKind.Curly);
+						if (pos > -1 && StringHelper.EndsWithAt(line, pos - 1, "With", true, true))
 						{
 							isCollectionInitializer = false;
 						}
@@ -739,7 +739,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					{
 						// Handle a nested initializer
 						int initializerStartPos_temporaryVariable;
-						for (int i = (initializerStartPos_temporaryVariable = _g2590._g2639(line, '{', closingBracketPos)) + 1; i < line.Length; i++)
+						for (int i = (initializerStartPos_temporaryVariable = StringHelper.IndexOfCode(line, '{', closingBracketPos)) + 1; i < line.Length; i++)
 						{
 							if (!char.IsWhiteSpace(line[i]))
 							{
@@ -754,23 +754,23 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 						int initializerStartPos = initializerStartPos_temporaryVariable;
 
-						string initializerContent = _g372._g378(line, initializerStartPos);
+						string initializerContent = BracketHelper.GetTrimmedContents(line, initializerStartPos);
 						if (initializerContent.Length > 0)
 						{
 							string name;
 							string dimension, range;
-							if (!Copyright_LorriVik_g3076._g143(_g2590.Copyright_LorriVik_g2636(initializerContent, ',', false)[0].Trim(), out name, out dimension, out range, false, false))
+							if (!Copyright_LorriVik_g3076._g143(StringHelper.Split(initializerContent, ',', false)[0].Trim(), out name, out dimension, out range, false, false))
 							{
 								// It's a generic list, so derive the type from the preceding type argument
-								if (Copyright_LorriVik_g2566._g2574(Copyright_LorriVik_g2566._g2567(line.Substring(0, foundPosition)), ">("))
+								if (StringHelper.EndsWith(StringHelper.RemoveWhitespace(line.Substring(0, foundPosition)), ">("))
 								{
 									int argsEndPos = line.LastIndexOf('>', foundPosition);
-									int argsStartPos = _g372._g385(line, argsEndPos);
+									int argsStartPos = BracketHelper.FindOpeningBracket(line, argsEndPos);
 									if (argsStartPos > -1)
 									{
-										if (_g2753._g2773(_g2189.Copyright_LorriVik_g2196(line, argsStartPos - 1)))
+										if (_g2753._g2773(IdentifierHelper.GetQualifiedWordBefore(line, argsStartPos - 1)))
 										{
-											name = _g372._g378(line, argsStartPos, argsEndPos);
+											name = BracketHelper.GetTrimmedContents(line, argsStartPos, argsEndPos);
 										}
 									}
 								}
@@ -783,14 +783,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 							if (name.Length > 0)
 							{
-								line = line.Insert(foundPosition + _g832.Copyright_LorriVik_g861.Length, " " + name + dimension + range);
+								line = line.Insert(foundPosition + CSharpKeywords.New.Length, " " + name + dimension + range);
 							}
 						}
 					}
 					else
 					{
 						line = line.Remove(foundPosition, 1 + closingBracketPos - foundPosition);
-						_g2590._g2642(ref line);
+						line = StringHelper.NormalizeLine(line);
 					}
 				}
 			}
@@ -800,25 +800,25 @@ internal sealed partial class Copyright_LorriVik_g3891
 	private static void _g3990(ref string line, System.Text.StringBuilder builder, System.Collections.Generic.List<string> lines, int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
 	{
 		int foundPosition = -1;
-		while ((foundPosition = _g2590._g2639(line, '(', foundPosition + 1)) > -1)
+		while ((foundPosition = StringHelper.IndexOfCode(line, '(', foundPosition + 1)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			int pos = _g372._g380(line, foundPosition);
+			int pos = BracketHelper.FindClosingBracket(line, foundPosition);
 			if (pos == -1)
 			{
 				return;
 			}
 
-			string list = _g372._g378(line, foundPosition, pos);
+			string list = BracketHelper.GetTrimmedContents(line, foundPosition, pos);
 			if (list.Length > 0)
 			{
 				bool start = false;
 				string temp = "";
-				string[] items = _g2590.Copyright_LorriVik_g2636(list, ',', false);
+				string[] items = StringHelper.Split(list, ',', false);
 				for (int i = 0; i < items.Length; i++)
 				{
 					if (i > 0)
@@ -827,9 +827,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 					}
 
 					string item = items[i].Trim();
-					if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(item, _g832._g865 + " "))
+					if (StringHelper.StartsWith(item, CSharpKeywords.Out + " "))
 					{
-						string[] words = _g2590.Copyright_LorriVik_g2636(item, ' ', false);
+						string[] words = StringHelper.Split(item, ' ', false);
 						if (words.Length == 3)
 						{
 							start = true;
@@ -837,7 +837,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 							string variableType = words[1].Trim();
 							string variable = words[2].Trim();
 
-							string newValueName = _g832._g865 + " " + variable;
+							string newValueName = CSharpKeywords.Out + " " + variable;
 							temp += newValueName;
 
 							int lineNum;
@@ -860,7 +860,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 							_g2753.Copyright_LorriVik_g2831(ref line, statementKind, builder, lineStr, lines, lineIndex, out handled, converter, "", context);
 
 							foundPosition = line.LastIndexOf('(', foundPosition);
-							pos = _g372._g380(line, foundPosition);
+							pos = BracketHelper.FindClosingBracket(line, foundPosition);
 						}
 						else
 						{
@@ -875,7 +875,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 				if (start)
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, foundPosition + 1, pos - foundPosition - 1, temp);
+					line = StringHelper.ReplaceRange(line, foundPosition + 1, pos - foundPosition - 1, temp);
 				}
 			}
 		}

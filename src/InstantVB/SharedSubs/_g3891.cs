@@ -10,13 +10,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 	private static void _g3957(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
 	{
 		bool reportUnconverted = false;
-		if (line.IndexOf('=') > -1 && _g2590._g2618(line, 0, '(', true))
+		if (line.IndexOf('=') > -1 && StringHelper.StartsWithAt(line, 0, '(', true))
 		{
 			int openParen = line.IndexOf('(');
-			int closeParen = _g372._g380(line, openParen);
+			int closeParen = BracketHelper.FindClosingBracket(line, openParen);
 			if (closeParen > -1 && closeParen < line.Length - 1)
 			{
-				char nextChar = _g2590._g2655(line, closeParen + 1);
+				char nextChar = StringHelper.NextChar(line, closeParen + 1);
 				if (nextChar == '.' || nextChar == '[')
 				{
 					int equalsIndex = line.IndexOf('=');
@@ -24,14 +24,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 					{
 						string target = line.Substring(openParen + 1, equalsIndex - openParen - 1).Trim();
 						string value = line.Substring(equalsIndex + 1, closeParen - equalsIndex - 1).Trim();
-						if (_g2189._g2194(target) && _g2189._g2194(value))
+						if (IdentifierHelper.IsIdentifier(target) && IdentifierHelper.IsIdentifier(value))
 						{
 							string assignment = target + " = " + value;
 							_g2752 blockType = _g2753._g2830(line);
 							assignment = _g3920(assignment, true, null, false);
 							_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
-							line = _g2590.Copyright_LorriVik_g2611(line) + value + line.Substring(closeParen + 1);
-							_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+							line = StringHelper.GetIndent(line) + value + line.Substring(closeParen + 1);
+							_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
 							return;
 						}
 					}
@@ -41,7 +41,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		bool assignmentFound = false;
 		int equalsPos = line.Length;
 		int assignmentPos = -1;
-		while (equalsPos > 0 && (equalsPos = _g2590._g2643(line, '=', equalsPos - 1)) > -1)
+		while (equalsPos > 0 && (equalsPos = StringHelper.LastIndexOfWholeWord(line, '=', equalsPos - 1)) > -1)
 		{
 			char previousChar = '\0';
 			if (App.IsCancelled)
@@ -55,7 +55,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					equalsPos--;
 					continue;
 				}
-				previousChar = _g2590._g2657(line, equalsPos - 1);
+				previousChar = StringHelper.PreviousChar(line, equalsPos - 1);
 				switch (previousChar)
 				{
 				case ':':
@@ -72,10 +72,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				continue;
 			}
-			if (!_g372.Copyright_LorriVik_g391(line, equalsPos, _g370.Curly))
+			if (!BracketHelper.IsInsideBrackets(line, equalsPos, BracketKind.Curly))
 			{
-				int keywordCallPos = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g551 + "(", 0, true);
-				int otherKeywordCallPos = _g2590.Copyright_LorriVik_g2641(line, _g3367._g3457 + "(", 0, true);
+				int keywordCallPos = StringHelper.IndexOfWord(line, VBKeywords.Function + "(", 0, true);
+				int otherKeywordCallPos = StringHelper.IndexOfWord(line, VBKeywords.Sub + "(", 0, true);
 				if (keywordCallPos > -1 && keywordCallPos < equalsPos)
 				{
 					continue;
@@ -84,22 +84,22 @@ internal sealed partial class Copyright_LorriVik_g3891
 				{
 					continue;
 				}
-				if (_g2590.Copyright_LorriVik_g2641(line, "From", 0, true) > -1 && !_g2590._g2618(line, 0, "From", true, true))
+				if (StringHelper.IndexOfWord(line, "From", 0, true) > -1 && !StringHelper.StartsWithAt(line, 0, "From", true, true))
 				{
-					if (!_g2590._g2618(line, equalsPos + 1, "(From", true, true))
+					if (!StringHelper.StartsWithAt(line, equalsPos + 1, "(From", true, true))
 					{
-						string nextWord = _g2189._g2199(line, equalsPos + 1);
+						string nextWord = IdentifierHelper.GetWordAfter(line, equalsPos + 1);
 						if (!(nextWord == "Group") && !(nextWord == "From"))
 						{
-							int fromPos = _g2590.Copyright_LorriVik_g2641(line, "From", 0, true);
-							if (_g2590._g2655(line, fromPos + "From".Length) != '{')
+							int fromPos = StringHelper.IndexOfWord(line, "From", 0, true);
+							if (StringHelper.NextChar(line, fromPos + "From".Length) != '{')
 							{
-								string previousWord = _g2189.Copyright_LorriVik_g2196(line, equalsPos - 1);
+								string previousWord = IdentifierHelper.GetQualifiedWordBefore(line, equalsPos - 1);
 								int previousWordPos;
 								if (previousWord.Length > 0)
 								{
-									previousWordPos = Copyright_LorriVik_g2566._g2579(line, previousWord, equalsPos);
-									if (_g2189.Copyright_LorriVik_g2196(line, previousWordPos - 1) != "Let")
+									previousWordPos = StringHelper.LastIndexOf(line, previousWord, equalsPos);
+									if (IdentifierHelper.GetQualifiedWordBefore(line, previousWordPos - 1) != "Let")
 									{
 										if (assignmentFound)
 										{
@@ -115,35 +115,35 @@ internal sealed partial class Copyright_LorriVik_g3891
 						}
 					}
 				}
-				else if (_g372.Copyright_LorriVik_g391(line, equalsPos, _g370.Square))
+				else if (BracketHelper.IsInsideBrackets(line, equalsPos, BracketKind.Square))
 				{
 					reportUnconverted = true;
 				}
-				else if (_g372.Copyright_LorriVik_g391(line, equalsPos, _g370.Round))
+				else if (BracketHelper.IsInsideBrackets(line, equalsPos, BracketKind.Round))
 				{
-					int openPos = _g372._g379(line, equalsPos, _g370.Round);
+					int openPos = BracketHelper.GetOpeningBracketIndex(line, equalsPos, BracketKind.Round);
 					if (openPos > -1)
 					{
-						int closePos = _g372._g380(line, openPos);
+						int closePos = BracketHelper.FindClosingBracket(line, openPos);
 						if (closePos > -1)
 						{
 							string leftText = line.Substring(openPos + 1, equalsPos - openPos - 1).Trim();
 							string target;
 							string assignmentOperator;
-							if (Copyright_LorriVik_g2566._g2573(leftText, '/') || Copyright_LorriVik_g2566._g2573(leftText, '*') || Copyright_LorriVik_g2566._g2573(leftText, '+') || Copyright_LorriVik_g2566._g2573(leftText, '-') || Copyright_LorriVik_g2566._g2573(leftText, '%') || Copyright_LorriVik_g2566._g2573(leftText, '&') || Copyright_LorriVik_g2566._g2573(leftText, '|') || Copyright_LorriVik_g2566._g2573(leftText, '^'))
+							if (StringHelper.EndsWith(leftText, '/') || StringHelper.EndsWith(leftText, '*') || StringHelper.EndsWith(leftText, '+') || StringHelper.EndsWith(leftText, '-') || StringHelper.EndsWith(leftText, '%') || StringHelper.EndsWith(leftText, '&') || StringHelper.EndsWith(leftText, '|') || StringHelper.EndsWith(leftText, '^'))
 							{
-								target = _g2753.Copyright_LorriVik_g2811(line, equalsPos - 1, Copyright_LorriVik_g2751.None).Trim();
+								target = _g2753.Copyright_LorriVik_g2811(line, equalsPos - 1, ExpressionOptions.None).Trim();
 								assignmentOperator = line.Substring(equalsPos - 1, 2);
 							}
 							else
 							{
-								target = _g2753.Copyright_LorriVik_g2811(line, equalsPos, Copyright_LorriVik_g2751.None).Trim();
+								target = _g2753.Copyright_LorriVik_g2811(line, equalsPos, ExpressionOptions.None).Trim();
 								assignmentOperator = "=";
 							}
 							if (!_g2753._g2823(target))
 							{
-								string value = _g2753._g2812(line, equalsPos, Copyright_LorriVik_g2751.None).Trim();
-								int targetPos = Copyright_LorriVik_g2566._g2579(line, target, equalsPos - 1);
+								string value = _g2753._g2812(line, equalsPos, ExpressionOptions.None).Trim();
+								int targetPos = StringHelper.LastIndexOf(line, target, equalsPos - 1);
 								string prefix;
 								if (openPos + 1 < targetPos)
 								{
@@ -153,7 +153,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 								{
 									prefix = "";
 								}
-								int valueEnd = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, value, equalsPos + 1) + value.Length;
+								int valueEnd = StringHelper.IndexOf(line, value, equalsPos + 1) + value.Length;
 								string suffix;
 								if (valueEnd < closePos)
 								{
@@ -163,8 +163,8 @@ internal sealed partial class Copyright_LorriVik_g3891
 								{
 									suffix = "";
 								}
-								string wordBefore = _g2189.Copyright_LorriVik_g2196(line, openPos - 1);
-								if (_g2590._g2657(line, openPos - 1) == ')' || (wordBefore.Length > 0 && !_g2217._g2235(wordBefore)))
+								string wordBefore = IdentifierHelper.GetQualifiedWordBefore(line, openPos - 1);
+								if (StringHelper.PreviousChar(line, openPos - 1) == ')' || (wordBefore.Length > 0 && !LanguageKeywords.IsVbKeywordIgnoreCase(wordBefore)))
 								{
 									if (closePos + 1 < line.Length)
 									{
@@ -186,7 +186,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 								string extracted = target + " " + assignmentOperator + " " + value + ";";
 								extracted = _g3920(extracted, true, null, false);
 								_g2752 blockType = _g2753._g2830(line);
-								foreach (string extractedLine in new System.Collections.Generic.List<string>(_g2590._g2615(extracted)))
+								foreach (string extractedLine in new System.Collections.Generic.List<string>(StringHelper.SplitLines(extracted)))
 								{
 									string trimmed = extractedLine.TrimEnd('\r');
 									if (trimmed.Length > 0)
@@ -199,16 +199,16 @@ internal sealed partial class Copyright_LorriVik_g3891
 									return;
 								}
 								_g3957(ref line, output, lines, ref lineIndex, converter, context);
-								_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+								_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
 								return;
 							}
 						}
 					}
 					reportUnconverted = true;
 				}
-				else if (_g2590._g2618(line, 0, _g3367._g3452, true, true))
+				else if (StringHelper.StartsWithAt(line, 0, VBKeywords._g3452, true, true))
 				{
-					string switchExpression = line.Substring(0, equalsPos).Trim().Substring(_g3367._g3452.Length)
+					string switchExpression = line.Substring(0, equalsPos).Trim().Substring(VBKeywords._g3452.Length)
 						.Trim();
 					if (!_g2753._g2823(switchExpression))
 					{
@@ -216,28 +216,28 @@ internal sealed partial class Copyright_LorriVik_g3891
 						_g2752 blockType = _g2753._g2830(line);
 						assignment = _g3920(assignment, true, null, false);
 						_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
-						line = _g2590.Copyright_LorriVik_g2611(line) + "Select Case " + switchExpression;
-						_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+						line = StringHelper.GetIndent(line) + "Select Case " + switchExpression;
+						_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
 						return;
 					}
 					reportUnconverted = true;
 				}
 				else if (assignmentFound)
 				{
-					string firstWord = _g2189._g2198(line, 0);
-					if (!(firstWord == _g3367._g3382 || firstWord == _g3367._g554 || firstWord == _g3367._g3454 || firstWord == _g3367._g840 || firstWord == _g3367._g868 || firstWord == _g3367._g869 || firstWord == _g3367._g3418 || firstWord == _g3367._g154 || firstWord == _g3367._g870) || _g2590.Copyright_LorriVik_g2636(line, ',', false).Length <= 1)
+					string firstWord = IdentifierHelper.GetIdentifierAt(line, 0);
+					if (!(firstWord == VBKeywords.Dim || firstWord == VBKeywords.Static || firstWord == VBKeywords.Shared || firstWord == VBKeywords.Const || firstWord == VBKeywords.Private || firstWord == VBKeywords.Public || firstWord == VBKeywords.Friend || firstWord == VBKeywords.Protected || firstWord == VBKeywords.ReadOnly) || StringHelper.Split(line, ',', false).Length <= 1)
 					{
 						if (lines != null)
 						{
-							string value = _g2753._g2812(line, equalsPos, Copyright_LorriVik_g2751.None);
+							string value = _g2753._g2812(line, equalsPos, ExpressionOptions.None);
 							if (value.Length > 0)
 							{
-								int valuePos = _g2590._g2639(line, value, equalsPos, true);
+								int valuePos = StringHelper.IndexOfCode(line, value, equalsPos, true);
 								if (valuePos > -1)
 								{
 									string firstAssignment = line.Substring(0, assignmentPos).Trim();
 									string remainder = line.Substring(valuePos).Trim();
-									line = _g2590.Copyright_LorriVik_g2611(line) + remainder;
+									line = StringHelper.GetIndent(line) + remainder;
 									int firstEquals = firstAssignment.IndexOf('=');
 									if (firstEquals > -1 && firstAssignment.Substring(0, firstEquals).Trim() != firstAssignment.Substring(firstEquals + 1).Trim())
 									{
@@ -245,7 +245,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 										_g2752 blockType = _g2753._g2830(line);
 										_g2753._g2832(ref line, blockType, lines, lineIndex, firstAssignment, ref handled, true);
 									}
-									_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+									_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
 									return;
 								}
 							}
@@ -253,7 +253,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						reportUnconverted = true;
 					}
 				}
-				else if (_g2590._g2639(line, "Operator", 0, true) == -1)
+				else if (StringHelper.IndexOfCode(line, "Operator", 0, true) == -1)
 				{
 					assignmentFound = true;
 					switch (previousChar)
@@ -274,10 +274,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 				}
 			}
 		}
-		if (assignmentPos > -1 && _g2590._g2618(line, 0, _g3367._g872 + " ", true, true))
+		if (assignmentPos > -1 && StringHelper.StartsWithAt(line, 0, VBKeywords.Return + " ", true, true))
 		{
 			string declaration = line.Substring(0, assignmentPos).TrimEnd();
-			string remaining = _g2590.Copyright_LorriVik_g2611(line) + line.TrimStart().Substring(_g832._g872.Length).TrimStart();
+			string remaining = StringHelper.GetIndent(line) + line.TrimStart().Substring(CSharpKeywords.Return.Length).TrimStart();
 			lineIndex++;
 			lines.Insert(lineIndex, remaining);
 			lineIndex++;
@@ -286,14 +286,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 		else if (reportUnconverted)
 		{
-			_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+			_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
 		}
 	}
 
 	private static void _g3958(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
 	{
 		int isPos = line.Length;
-		while (isPos > 0 && (isPos = _g2590._g2643(line, "is", isPos - 1, true)) > -1)
+		while (isPos > 0 && (isPos = StringHelper.LastIndexOfWholeWord(line, "is", isPos - 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
@@ -301,7 +301,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 			int afterIs = isPos + "is".Length;
 			bool negated;
-			if (_g2590._g2618(line, afterIs, " @not", false, true))
+			if (StringHelper.StartsWithAt(line, afterIs, " @not", false, true))
 			{
 				negated = true;
 				line = line.Remove(afterIs, " @not".Length);
@@ -314,7 +314,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				line = line.Insert(afterIs, " ");
 			}
-			string typeName = _g2753._g2812(line, afterIs, Copyright_LorriVik_g2751.None);
+			string typeName = _g2753._g2812(line, afterIs, ExpressionOptions.None);
 			if (typeName.Length == 0)
 			{
 				if (negated)
@@ -326,11 +326,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				if (negated)
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, "!=");
+					line = StringHelper.ReplaceRange(line, isPos, "is".Length, "!=");
 				}
 				else
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, "==");
+					line = StringHelper.ReplaceRange(line, isPos, "is".Length, "==");
 				}
 			}
 			else if (_g650._g657(typeName))
@@ -340,15 +340,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 					line = line.Insert(afterIs, " not");
 				}
 			}
-			else if (typeName == _g3367._g3437)
+			else if (typeName == VBKeywords.Nothing)
 			{
 				if (negated)
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, _g3367._g3424);
+					line = StringHelper.ReplaceRange(line, isPos, "is".Length, VBKeywords.IsNot);
 				}
 				else
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, _g3367._g3423);
+					line = StringHelper.ReplaceRange(line, isPos, "is".Length, VBKeywords.Is);
 				}
 			}
 			else
@@ -358,24 +358,24 @@ internal sealed partial class Copyright_LorriVik_g3891
 				{
 					Copyright_LorriVik_g326._g329(patternType.Trim());
 				}
-				int typePos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, patternType, afterIs);
-				string operand = _g2753.Copyright_LorriVik_g2811(line, isPos, Copyright_LorriVik_g2751.None);
+				int typePos = StringHelper.IndexOf(line, patternType, afterIs);
+				string operand = _g2753.Copyright_LorriVik_g2811(line, isPos, ExpressionOptions.None);
 				int afterType = typePos + patternType.Length;
 				if (afterType < line.Length)
 				{
-					string variableName = _g2189._g2199(line, afterType);
-					if (variableName.Length > 0 && !_g2217.Copyright_LorriVik_g2246(variableName))
+					string variableName = IdentifierHelper.GetWordAfter(line, afterType);
+					if (variableName.Length > 0 && !LanguageKeywords.IsTargetKeyword(variableName))
 					{
 						bool declared = false;
 						if (converter != null && lines != null && lineIndex > -1)
 						{
-							string trimmedOperand = _g2753.Copyright_LorriVik_g2811(line, isPos, Copyright_LorriVik_g2751.None).Trim();
-							if (trimmedOperand.Length > 0 && !_g2590._g2618(line, 0, _g3367._g3384, true, true))
+							string trimmedOperand = _g2753.Copyright_LorriVik_g2811(line, isPos, ExpressionOptions.None).Trim();
+							if (trimmedOperand.Length > 0 && !StringHelper.StartsWithAt(line, 0, VBKeywords.DoWhile, true, true))
 							{
 								_g2752 blockType = _g2753._g2830(line);
-								int variablePos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, variableName, afterType);
+								int variablePos = StringHelper.IndexOf(line, variableName, afterType);
 								int afterVariable = variablePos + variableName.Length;
-								if (blockType == _g2752.None && _g2590.Copyright_LorriVik_g2641(line, variableName, afterVariable, true) == -1 && !_g2590._g2618(line, 0, "Return", true, true))
+								if (blockType == _g2752.None && StringHelper.IndexOfWord(line, variableName, afterVariable, true) == -1 && !StringHelper.StartsWithAt(line, 0, "Return", true, true))
 								{
 									line = line.Remove(variablePos, variableName.Length);
 									string declaration = patternType + " " + variableName + " = (" + patternType + ")" + trimmedOperand + ";";
@@ -412,10 +412,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 									}
 									string convertedDeclaration = _g3920(variableDeclaration, true, converter, false);
 									_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, convertedDeclaration, lines, lineIndex, out insertedIf, converter, "", context);
-									int operandPos = Copyright_LorriVik_g2566._g2579(line, operand.Trim(), isPos);
-									variablePos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, variableName, afterType);
+									int operandPos = StringHelper.LastIndexOf(line, operand.Trim(), isPos);
+									variablePos = StringHelper.IndexOf(line, variableName, afterType);
 									afterVariable = variablePos + variableName.Length;
-									line = Copyright_LorriVik_g2566._g2568(line, operandPos, afterVariable - operandPos, tempName);
+									line = StringHelper.ReplaceRange(line, operandPos, afterVariable - operandPos, tempName);
 									_g2753._g2790(patternType, out var typePart, out var boundsPart, out var extraPart);
 									string convertedType = _g4198._g4213(typePart);
 									string lowerBoundLeftExpr = _g2163.Copyright_LorriVik_g2176(boundsPart);
@@ -426,19 +426,19 @@ internal sealed partial class Copyright_LorriVik_g3891
 						}
 						if (!declared)
 						{
-							_g2293.Copyright_LorriVik_g2316(_g573.IsOperatorPatternVariable);
+							_g2293.Copyright_LorriVik_g2316(ControlFlags.IsOperatorPatternVariable);
 						}
 					}
 				}
 				if (negated)
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, "IsNot");
+					line = StringHelper.ReplaceRange(line, isPos, "is".Length, "IsNot");
 				}
 				else
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, isPos, "is".Length, "Is");
+					line = StringHelper.ReplaceRange(line, isPos, "is".Length, "Is");
 				}
-				line = line.Insert(isPos - operand.Length, _g3367.Copyright_LorriVik_g3461 + " ");
+				line = line.Insert(isPos - operand.Length, VBKeywords.Copyright_LorriVik_g3461 + " ");
 			}
 		}
 	}
@@ -450,7 +450,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		{
 			return;
 		}
-		string indent = _g2590.Copyright_LorriVik_g2611(line);
+		string indent = StringHelper.GetIndent(line);
 		if (writeHeader)
 		{
 			if (Options.Copyright_LorriVik_g3821._g3830)
@@ -464,12 +464,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 		_g624._g639(ref line, out var lineFlag);
 		_g3964(ref line, lineFlag);
-		string[] members = _g2590.Copyright_LorriVik_g2636(line.TrimEnd(',', ' '), ',', false);
+		string[] members = StringHelper.Split(line.TrimEnd(',', ' '), ',', false);
 		foreach (string member in members)
 		{
 			string memberText = member.Trim();
 			string attributes;
-			if (Copyright_LorriVik_g2566._g2570(memberText, '['))
+			if (StringHelper.Contains(memberText, '['))
 			{
 				_g1199.Copyright_LorriVik_g1201(ref memberText, out attributes, out var _, out var _, out var _);
 			}
@@ -485,7 +485,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				memberName = memberText.Substring(0, equalsPos).Trim();
 				string value = memberText.Substring(equalsPos + 1).Trim();
-				if (_g2590.Copyright_LorriVik_g2621(value))
+				if (StringHelper.IsCharLiteral(value))
 				{
 					memberText = memberText.Substring(0, equalsPos) + "= AscW(" + value + ")";
 				}
@@ -494,9 +494,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				memberName = memberText;
 			}
-			if (_g2217._g2235(memberName))
+			if (LanguageKeywords.IsVbKeywordIgnoreCase(memberName))
 			{
-				memberText = _g2590._g2635(memberText, memberName, "@" + memberName, false, true);
+				memberText = StringHelper.ReplaceWord(memberText, memberName, "@" + memberName, false, true);
 			}
 			if (attributes.Length > 0)
 			{
@@ -518,41 +518,41 @@ internal sealed partial class Copyright_LorriVik_g3891
 		foreach (string op in operators)
 		{
 			int compoundPos = -1;
-			while ((compoundPos = _g2590._g2639(line, op + "=", compoundPos + 1, true)) > -1)
+			while ((compoundPos = StringHelper.IndexOfCode(line, op + "=", compoundPos + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 				{
 					return;
 				}
 				int valuePos = compoundPos + (op + "=").Length;
-				if (valuePos >= line.Length || _g2590._g2655(line, valuePos) != '1')
+				if (valuePos >= line.Length || StringHelper.NextChar(line, valuePos) != '1')
 				{
 					continue;
 				}
 				int onePos = line.IndexOf('1', compoundPos);
-				if (onePos + 1 < line.Length && _g2590._g2655(line, onePos + 1) == ')')
+				if (onePos + 1 < line.Length && StringHelper.NextChar(line, onePos + 1) == ')')
 				{
 					int closeParen = line.IndexOf(')', compoundPos);
-					int openParen = _g372._g385(line, closeParen);
+					int openParen = BracketHelper.FindOpeningBracket(line, closeParen);
 					if (openParen <= -1)
 					{
 						continue;
 					}
 					string target = line.Substring(openParen + 1, compoundPos - openParen - 1).Trim();
-					if (_g2189._g2194(target))
+					if (IdentifierHelper.IsIdentifier(target))
 					{
-						if (openParen > 0 && _g2189.Copyright_LorriVik_g2191(line[openParen - 1]))
+						if (openParen > 0 && IdentifierHelper.IsIdentifierChar(line[openParen - 1]))
 						{
-							line = Copyright_LorriVik_g2566._g2568(line, openParen + 1, closeParen - openParen - 1, op + op + target);
+							line = StringHelper.ReplaceRange(line, openParen + 1, closeParen - openParen - 1, op + op + target);
 							continue;
 						}
-						line = Copyright_LorriVik_g2566._g2568(line, openParen, 1 + closeParen - openParen, op + op + target);
+						line = StringHelper.ReplaceRange(line, openParen, 1 + closeParen - openParen, op + op + target);
 					}
 				}
 			}
 		}
 		int incrementPos = -1;
-		while ((incrementPos = _g2590._g2639(line, "++", incrementPos + 1, true)) > -1)
+		while ((incrementPos = StringHelper.IndexOfCode(line, "++", incrementPos + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
@@ -568,9 +568,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 				_g3963(ref line, incrementPos, '+', lines, lineIndex);
 			}
 		}
-		line = _g2590._g2633(line, "  += 1", " += 1", true, true);
+		line = StringHelper.Replace(line, "  += 1", " += 1", true, true);
 		int decrementPos = -1;
-		while ((decrementPos = _g2590._g2639(line, "--", decrementPos + 1, true)) > -1)
+		while ((decrementPos = StringHelper.IndexOfCode(line, "--", decrementPos + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
@@ -586,7 +586,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 				_g3963(ref line, decrementPos, '-', lines, lineIndex);
 			}
 		}
-		line = _g2590._g2633(line, "  -= 1", " -= 1", true, true);
+		line = StringHelper.Replace(line, "  -= 1", " -= 1", true, true);
 	}
 	private static void Copyright_LorriVik_g3961(string line, int operatorPos, out bool isPrefix, out bool isPostfix)
 	{
@@ -597,9 +597,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 			return;
 		}
 		string following = line.Substring(operatorPos + 2).Trim();
-		if (following.Length > 0 && _g2189._g2190(following[0]))
+		if (following.Length > 0 && IdentifierHelper.IsIdentifierStart(following[0]))
 		{
-			if (_g2217.Copyright_LorriVik_g2236(_g2189._g2199(following, 0)))
+			if (LanguageKeywords.IsVbKeyword(IdentifierHelper.GetWordAfter(following, 0)))
 			{
 				isPrefix = false;
 				isPostfix = true;
@@ -624,29 +624,29 @@ internal sealed partial class Copyright_LorriVik_g3891
 			string before = line.Substring(0, operatorPos).TrimEnd();
 			if (before.Contains("&&") || before.Contains("||"))
 			{
-				_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
 				return;
 			}
-			if (_g2590._g2619(before, before.Length - 1, "select", true, true))
+			if (StringHelper.EndsWithAt(before, before.Length - 1, "select", true, true))
 			{
-				_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
 				return;
 			}
 		}
-		string operand = _g2753._g2812(line, operatorPos + 1, Copyright_LorriVik_g2751.None).Trim();
+		string operand = _g2753._g2812(line, operatorPos + 1, ExpressionOptions.None).Trim();
 		if (operand.Length <= 0)
 		{
 			return;
 		}
 		string trimmedLine = line.TrimStart();
 		string doubledOperator = $"{op}{op}";
-		if (doubledOperator + Copyright_LorriVik_g2566._g2567(operand) == Copyright_LorriVik_g2566._g2567(trimmedLine))
+		if (doubledOperator + StringHelper.RemoveWhitespace(operand) == StringHelper.RemoveWhitespace(trimmedLine))
 		{
-			line = _g2590.Copyright_LorriVik_g2611(line) + operand + " " + op + "= 1";
+			line = StringHelper.GetIndent(line) + operand + " " + op + "= 1";
 		}
-		else if (_g2590._g2618(trimmedLine, 0, _g3367._g852, false, true))
+		else if (StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords.For, false, true))
 		{
-			int operandPos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, operand, operatorPos);
+			int operandPos = StringHelper.IndexOf(line, operand, operatorPos);
 			if (operandPos > -1)
 			{
 				line = line.Insert(operandPos + operand.Length, $" {op}= 1");
@@ -656,22 +656,22 @@ internal sealed partial class Copyright_LorriVik_g3891
 		else
 		{
 			bool extract = false;
-			if (Copyright_LorriVik_g2566._g2574(Copyright_LorriVik_g2566._g2567(trimmedLine), doubledOperator + operand) && _g2590._g2657(line, operatorPos - 1) == '=')
+			if (StringHelper.EndsWith(StringHelper.RemoveWhitespace(trimmedLine), doubledOperator + operand) && StringHelper.PreviousChar(line, operatorPos - 1) == '=')
 			{
 				extract = true;
 			}
 			else
 			{
-				int operandPos = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, operand, operatorPos);
+				int operandPos = StringHelper.IndexOf(line, operand, operatorPos);
 				if (operandPos > -1)
 				{
-					if (_g2590.Copyright_LorriVik_g2641(line, operand, 0, true) == operandPos)
+					if (StringHelper.IndexOfWord(line, operand, 0, true) == operandPos)
 					{
 						extract = true;
 					}
 					else
 					{
-						_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+						_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
 					}
 				}
 			}
@@ -682,7 +682,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 				_g2752 blockType = _g2753._g2830(line);
 				statement = _g3920(statement, true, null, false);
 				_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, statement, lines, lineIndex, out var _, converter, statement, context);
-				_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
 			}
 		}
 	}
@@ -693,30 +693,30 @@ internal sealed partial class Copyright_LorriVik_g3891
 			string before = line.Substring(0, operatorPos).TrimEnd();
 			if (before.Contains("&&") || before.Contains("||"))
 			{
-				_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
 				return;
 			}
 		}
-		string operand = _g2753.Copyright_LorriVik_g2811(line, operatorPos, Copyright_LorriVik_g2751.None).Trim();
+		string operand = _g2753.Copyright_LorriVik_g2811(line, operatorPos, ExpressionOptions.None).Trim();
 		if (operand.Length <= 0)
 		{
 			return;
 		}
-		int operandPos = _g2590._g2643(line, operand, operatorPos, true);
-		if (_g2590._g2619(line, operandPos - 1, "select", true, true))
+		int operandPos = StringHelper.LastIndexOfWholeWord(line, operand, operatorPos, true);
+		if (StringHelper.EndsWithAt(line, operandPos - 1, "select", true, true))
 		{
-			_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+			_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
 			return;
 		}
 		string trimmedLine = line.TrimStart();
 		string doubledOperator = $"{op}{op}";
-		if (Copyright_LorriVik_g2566._g2567(operand) + doubledOperator == Copyright_LorriVik_g2566._g2567(trimmedLine))
+		if (StringHelper.RemoveWhitespace(operand) + doubledOperator == StringHelper.RemoveWhitespace(trimmedLine))
 		{
-			line = Copyright_LorriVik_g2566._g2568(line, operatorPos, 2, $" {op}= 1");
+			line = StringHelper.ReplaceRange(line, operatorPos, 2, $" {op}= 1");
 		}
-		else if (_g2590._g2618(trimmedLine, 0, _g3367._g852, false, true))
+		else if (StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords.For, false, true))
 		{
-			line = Copyright_LorriVik_g2566._g2568(line, operatorPos, 2, $" {op}= 1");
+			line = StringHelper.ReplaceRange(line, operatorPos, 2, $" {op}= 1");
 		}
 		else
 		{
@@ -725,23 +725,23 @@ internal sealed partial class Copyright_LorriVik_g3891
 				return;
 			}
 			bool extract = false;
-			if (operandPos > 0 && Copyright_LorriVik_g2566._g2574(Copyright_LorriVik_g2566._g2567(trimmedLine), operand + doubledOperator) && _g2590._g2657(line, operandPos - 1) == '=')
+			if (operandPos > 0 && StringHelper.EndsWith(StringHelper.RemoveWhitespace(trimmedLine), operand + doubledOperator) && StringHelper.PreviousChar(line, operandPos - 1) == '=')
 			{
 				extract = true;
 			}
-			else if (_g2590._g2618(trimmedLine, 0, _g3367._g3428, false, true) || _g2590._g2618(trimmedLine, 0, _g3367._g3452, false, true))
+			else if (StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords.LoopWhile, false, true) || StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords._g3452, false, true))
 			{
-				_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
 			}
 			else if (operandPos > -1)
 			{
-				if (_g2590.Copyright_LorriVik_g2641(line, operand, operandPos + operand.Length, true) == -1)
+				if (StringHelper.IndexOfWord(line, operand, operandPos + operand.Length, true) == -1)
 				{
 					extract = true;
 				}
 				else
 				{
-					_g2293.Copyright_LorriVik_g2316(_g573.AssignmentsWithinExpressions);
+					_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
 				}
 			}
 			if (extract)
@@ -750,7 +750,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 				bool handled = false;
 				_g2752 blockType = _g2753._g2830(line);
 				_g2753._g2832(ref line, blockType, lines, lineIndex, $"{operand} {op}= 1;", ref handled, true);
-				_g2293.Copyright_LorriVik_g2316(_g573.ExtractedAssignmentWithinExpression);
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
 			}
 		}
 	}

@@ -380,7 +380,7 @@ public sealed class CSConvert : _g90
     internal bool HasKnownMemberAfterDot(string expression, string typeName)
     {
         int dotIndex = -1;
-        while ((dotIndex = _g2590._g2639(expression, '.', dotIndex + 1)) > -1)
+        while ((dotIndex = StringHelper.IndexOfCode(expression, '.', dotIndex + 1)) > -1)
         {
             if (App.Cancelling)
                 return false;
@@ -388,7 +388,7 @@ public sealed class CSConvert : _g90
             if (dotIndex == expression.Length - 1)
                 break;
 
-            string afterDot = _g2189._g2198(expression, dotIndex + 1);
+            string afterDot = IdentifierHelper.GetIdentifierAt(expression, dotIndex + 1);
             if ("" != afterDot)
             {
                 int index = dotIndex + 1;
@@ -460,30 +460,30 @@ public sealed class CSConvert : _g90
     internal void ConvertObjectCreations(ref string line, List<string> lines, int lineIndex, StringBuilder output, _g3891 converter, _g2537 context)
     {
         int openingParenIndex = -1;
-        while ((openingParenIndex = _g2590._g2639(line, '(', openingParenIndex + 1)) > -1)
+        while ((openingParenIndex = StringHelper.IndexOfCode(line, '(', openingParenIndex + 1)) > -1)
         {
             if (App.Cancelling)
                 return;
 
-            string identifier = _g2189.Word(line, openingParenIndex - 1);
+            string identifier = IdentifierHelper.GetQualifiedWordBefore(line, openingParenIndex - 1);
             if ("" != identifier)
             {
                 int startOfExpression = _g2566._g2579(line, identifier, openingParenIndex);
-                if (_g2590._g2619(line, startOfExpression - 1, "New", true, true))
+                if (StringHelper.EndsWithAt(line, startOfExpression - 1, "New", true, true))
                 {
-                    if (_g2590._g2618(line, openingParenIndex, "(Of ", false, true))
+                    if (StringHelper.StartsWithAt(line, openingParenIndex, "(Of ", false, true))
                     {
-                        int closingParenIndex = _g372._g380(line, openingParenIndex);
+                        int closingParenIndex = BracketHelper.FindClosingBracket(line, openingParenIndex);
                         if (closingParenIndex == -1)
                             break;
 
-                        if (closingParenIndex >= line.Length - 1 || _g2590._g2655(line, closingParenIndex + 1) != '(')
+                        if (closingParenIndex >= line.Length - 1 || StringHelper.NextChar(line, closingParenIndex + 1) != '(')
                             continue;
 
                         openingParenIndex = line.IndexOf('(', closingParenIndex + 1);
                     }
 
-                    if (!(openingParenIndex + 1 < line.Length && _g2590._g2655(line, openingParenIndex + 1) == ')'))
+                    if (!(openingParenIndex + 1 < line.Length && StringHelper.NextChar(line, openingParenIndex + 1) == ')'))
                     {
                         string safeSource = _g2753._g2797(identifier);
                         bool found = false;
@@ -516,20 +516,20 @@ public sealed class CSConvert : _g90
             return;
 
         int indexBeforeDot = -1;
-        while ((indexBeforeDot = _g2590._g2639(line, '.', indexBeforeDot + 1)) > -1)
+        while ((indexBeforeDot = StringHelper.IndexOfCode(line, '.', indexBeforeDot + 1)) > -1)
         {
             if (App.Cancelling)
                 return;
 
             int startOfName = indexBeforeDot + 1;
-            string name = _g2189._g2198(line, startOfName);
+            string name = IdentifierHelper.GetIdentifierAt(line, startOfName);
             if ("" != name)
             {
                 int indexAfterName = startOfName + name.Length;
-                if (indexAfterName != line.Length && _g2590._g2655(line, indexAfterName) == '(')
+                if (indexAfterName != line.Length && StringHelper.NextChar(line, indexAfterName) == '(')
                 {
                     int parenIndex = line.IndexOf('(', indexAfterName);
-                    if (!(parenIndex + 1 < line.Length && _g2590._g2655(line, parenIndex + 1) == ')'))
+                    if (!(parenIndex + 1 < line.Length && StringHelper.NextChar(line, parenIndex + 1) == ')'))
                     {
                         bool didSubstitution = false;
                         foreach (var item in _g91._g268)
@@ -577,12 +577,12 @@ public sealed class CSConvert : _g90
     internal void ConvertMemberReferences(ref string line, bool inStaticContext, List<string> lines, int lineIndex)
     {
         int dotIndex = -1;
-        while ((dotIndex = _g2590._g2639(line, '.', dotIndex + 1)) > -1)
+        while ((dotIndex = StringHelper.IndexOfCode(line, '.', dotIndex + 1)) > -1)
         {
             if (App.Cancelling)
                 return;
 
-            string member = _g2189._g2198(line, dotIndex + 1);
+            string member = IdentifierHelper.GetIdentifierAt(line, dotIndex + 1);
             if ("" != member)
             {
                 bool found = false;
@@ -610,17 +610,17 @@ public sealed class CSConvert : _g90
     internal void MemberAccess(ref string line, string typeName, bool inStaticContext)
     {
         int indexBeforeDot = line.Length;
-        while ((indexBeforeDot = _g2590._g2643(line, '.', indexBeforeDot - 1)) > -1)
+        while ((indexBeforeDot = StringHelper.LastIndexOfWholeWord(line, '.', indexBeforeDot - 1)) > -1)
         {
             if (App.Cancelling)
                 return;
 
             int startOfName = indexBeforeDot + 1;
-            string name = _g2189._g2198(line, startOfName);
+            string name = IdentifierHelper.GetIdentifierAt(line, startOfName);
             if ("" != name)
             {
                 int indexAfterName = startOfName + name.Length;
-                bool directlyFollowedByOpeningParenthesis = indexAfterName < line.Length && _g2590._g2655(line, indexAfterName) == '(';
+                bool directlyFollowedByOpeningParenthesis = indexAfterName < line.Length && StringHelper.NextChar(line, indexAfterName) == '(';
                 bool substitutionDone = false;
                 foreach (var item in _g91._g268)
                 {

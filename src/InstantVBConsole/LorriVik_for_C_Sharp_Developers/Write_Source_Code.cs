@@ -164,9 +164,9 @@ namespace LorriVik_for_C_Sharp_Developers
 						int closing_parenthesis = Clean.Closing_Parenthesis(output, a_start);
 						if (closing_parenthesis > -1)
 						{
-							if (closing_parenthesis == output.Length - 1 || String_Helper.Next_Char(output, closing_parenthesis + 1) != '(')
+							if (closing_parenthesis == output.Length - 1 || StringHelper.NextChar(output, closing_parenthesis + 1) != '(')
 							{
-								if (String_Helper.Index_Of_Word(output, "Property", 0, true) == -1)
+								if (StringHelper.IndexOfWord(output, "Property", 0, true) == -1)
 								{
 									output = output.Insert(a_end, "()");
 								}
@@ -224,7 +224,7 @@ namespace LorriVik_for_C_Sharp_Developers
 				string arguments_text = Clean.Arguments(output, open_parenthesis_index);
 				if (arguments_text.Length > 0)
 				{
-					int argument_count = String_Helper.Split(arguments_text, ',', false).Length;
+					int argument_count = StringHelper.Split(arguments_text, ',', false).Length;
 					if (argument_count <= parameters.count && !(argument_count < parameters.required_count) &&
 						_modify_when_ref_or_out_arguments_match(ref output, "", true, end, declarations, lines, line_index, writer, locations))
 					{
@@ -302,7 +302,7 @@ namespace LorriVik_for_C_Sharp_Developers
 			bool has_ref_arguments, has_out_arguments;
 			if (arguments_and_parenthetical.Trim().Length > 0)
 			{
-				arguments = String_Helper.Split(arguments_and_parenthetical, ',', false);
+				arguments = StringHelper.Split(arguments_and_parenthetical, ',', false);
 				for (int i = 0;i < arguments.Length;i++)
 				{
 					arguments[i] = arguments[i].Trim();
@@ -328,9 +328,9 @@ namespace LorriVik_for_C_Sharp_Developers
 				for (int i = 0;i < arguments.Length;i++)
 				{
 					string argument = arguments[i].Trim();
-					if (declarations != null && Text_Edit.Starts_With_Ignoring_Whitespace(argument, Modifiers.out_modifier + " "))
+					if (declarations != null && StringHelper.StartsWith(argument, Modifiers.out_modifier + " "))
 					{
-						string[] string_array = String_Helper.Split(argument, ' ', false);
+						string[] string_array = StringHelper.Split(argument, ' ', false);
 						if (string_array.Length == 3)
 						{
 							has_ref_arguments = true;
@@ -382,7 +382,7 @@ namespace LorriVik_for_C_Sharp_Developers
 							Code_Text.Add_Statement(ref output, statement_position, declarations, replacement_out_declaration, lines, line_index, out out_declaration_inserted, writer, "", locations);
 							if (out_declaration_inserted)
 							{
-								end = String_Helper.Find_Identifier(output, argument_modifier_symbol, end + argument_modifier_symbol.Length, true);
+								end = StringHelper.IndexOfWord(output, argument_modifier_symbol, end + argument_modifier_symbol.Length, true);
 								if (end == -1)
 								{
 									return false;
@@ -450,7 +450,7 @@ namespace LorriVik_for_C_Sharp_Developers
 				if (has_named_arguments && arguments_index_list != null)
 				{
 					string[] result_arguments;
-					result_arguments = String_Helper.Split(modified_arguments, ',', false);
+					result_arguments = StringHelper.Split(modified_arguments, ',', false);
 					modified_arguments = "";
 					for (int i = 0;i < arguments_index_list.Count;i++)
 					{
@@ -470,19 +470,19 @@ namespace LorriVik_for_C_Sharp_Developers
 						}
 					}
 				}
-				output = Text_Edit.Replace(output, open_parenthesis_index + 1, arguments_length, modified_arguments);
-				if (Text_Edit.Index_Of_Identifier(output, argument_modifier_symbol, end) != end)
+				output = StringHelper.ReplaceRange(output, open_parenthesis_index + 1, arguments_length, modified_arguments);
+				if (StringHelper.IndexOfWord(output, argument_modifier_symbol, end) != end)
 				{
 					if (match_constructor_identifier)
 					{
 						if (argument_modifier_symbol != "String" && argument_modifier_symbol != "Decimal")
 						{
-							output = Text_Edit.Replace(output, end, argument_modifier_symbol.Length, argument_modifier_symbol);
+							output = StringHelper.ReplaceRange(output, end, argument_modifier_symbol.Length, argument_modifier_symbol);
 						}
 					}
 					else
 					{
-						output = Text_Edit.Replace(output, end, argument_modifier_symbol.Length, argument_modifier_symbol);
+						output = StringHelper.ReplaceRange(output, end, argument_modifier_symbol.Length, argument_modifier_symbol);
 					}
 				}
 			}

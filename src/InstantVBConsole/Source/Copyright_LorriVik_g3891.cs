@@ -25,24 +25,24 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 			else
 			{
-				topBlock = new Copyright_LorriVik_g3656(_g3655.UnknownBlock, "", null);
+				topBlock = new Copyright_LorriVik_g3656(BlockType.UnknownBlock, "", null);
 			}
 
-			if (state._g3912.Count > 0 && topBlock._g3663 != _g777.WaitingForClosingBrace && (topBlock._g3662 == _g3655.CheckedBlock || topBlock._g3662 == _g3655.UncheckedBlock || topBlock._g3662 == _g3655.FixedBlock))
+			if (state._g3912.Count > 0 && topBlock._g3663 != _g777.WaitingForClosingBrace && (topBlock._g3662 == BlockType.CheckedBlock || topBlock._g3662 == BlockType.UncheckedBlock || topBlock._g3662 == BlockType.FixedBlock))
 			{
 				topBlock._g3665();
 			}
 			else if (state._g3912.Count == 0 || topBlock._g3663 != _g777.WaitingForOpeningBrace)
 			{
-				if (!state._g3908 || (state._g3912.Count > 0 && topBlock._g3662 == _g3655.SwitchBlock))
+				if (!state._g3908 || (state._g3912.Count > 0 && topBlock._g3662 == BlockType.SwitchBlock))
 				{
-					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.UnknownBlock, _g777.WaitingForClosingBrace, _g2590.Copyright_LorriVik_g2611(line)));
+					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.UnknownBlock, _g777.WaitingForClosingBrace, StringHelper.GetIndent(line)));
 				}
 				else if (state._g3908)
 				{
-					string indent = _g2590.Copyright_LorriVik_g2611(line);
-					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.IfBlock, _g777.WaitingForClosingBrace, indent));
-					output.Append("\r\n" + indent + _g3367.Copyright_LorriVik_g856 + " True " + _g3367._g3459);
+					string indent = StringHelper.GetIndent(line);
+					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, _g777.WaitingForClosingBrace, indent));
+					output.Append("\r\n" + indent + VBKeywords.If + " True " + VBKeywords.Then);
 				}
 			}
 			else if (topBlock._g3663 == _g777.WaitingForOpeningBrace)
@@ -70,7 +70,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					if (needsRaiseMethod)
 					{
 						string parameterList;
-						int ofIndex = _g2590._g2639(state._g3909, "(Of ", 0, true);
+						int ofIndex = StringHelper.IndexOfCode(state._g3909, "(Of ", 0, true);
 						string typeArguments;
 						if (ofIndex > -1)
 						{
@@ -83,7 +83,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 							parameterList = _g3632(state._g3909, 0);
 						}
 
-						string bodyIndent = _g2590.Copyright_LorriVik_g2611(line) + _g3332._g3343;
+						string bodyIndent = StringHelper.GetIndent(line) + _g3332._g3343;
 						if (parameterList == null)
 						{
 							parameterList = "ByVal sender As Object, ByVal e As EventArgs";
@@ -91,10 +91,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 						else
 						{
 							bool replacedType = false;
-							if (typeArguments.Length > 0 && Copyright_LorriVik_g2566._g2574(typeArguments, "Args)"))
+							if (typeArguments.Length > 0 && StringHelper.EndsWith(typeArguments, "Args)"))
 							{
-								string argsType = _g2189.Copyright_LorriVik_g2196(typeArguments.Substring(0, typeArguments.Length - 1), -1);
-								int asIndex = Copyright_LorriVik_g2566._g2579(parameterList, " As ");
+								string argsType = IdentifierHelper.GetQualifiedWordBefore(typeArguments.Substring(0, typeArguments.Length - 1), -1);
+								int asIndex = StringHelper.LastIndexOf(parameterList, " As ");
 								if (asIndex > -1)
 								{
 									replacedType = true;
@@ -108,10 +108,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 							}
 						}
 
-						output.Append("\r\n" + bodyIndent + _g3367._g3448 + "(" + parameterList + ")");
+						output.Append("\r\n" + bodyIndent + VBKeywords.RaiseEvent + "(" + parameterList + ")");
 						if (state._g3910.Length > 0 || state.Copyright_LorriVik_g3911.Length > 0)
 						{
-							string[] parameters = _g2590.Copyright_LorriVik_g2636(parameterList, ',', false);
+							string[] parameters = StringHelper.Split(parameterList, ',', false);
 							string allArgumentNames = "";
 							string forwardedArgumentNames = "";
 							for (int index = 0; index < parameters.Length; index++)
@@ -125,10 +125,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 									forwardedArgumentNames += ", ";
 								}
 
-								int asPosition = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(parameters[index], " As ");
+								int asPosition = StringHelper.IndexOf(parameters[index], " As ");
 								if (asPosition > -1)
 								{
-									string argumentName = _g2189._g2195(parameters[index].Substring(0, asPosition), -1);
+									string argumentName = IdentifierHelper.GetWordBefore(parameters[index].Substring(0, asPosition), -1);
 									allArgumentNames += argumentName;
 									if (index > 0)
 									{
@@ -139,33 +139,33 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 							if (state._g3910.Length > 0)
 							{
-								if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(state._g3910, _g3367._g3433 + "."))
+								if (StringHelper.StartsWith(state._g3910, VBKeywords.MyBase + "."))
 								{
 									int dotIndex = state._g3910.IndexOf('.');
-									string baseCall = _g3367._g3433 + ".On" + state._g3910.Substring(dotIndex + 1);
+									string baseCall = VBKeywords.MyBase + ".On" + state._g3910.Substring(dotIndex + 1);
 									output.Append("\r\n" + bodyIndent + _g3332._g3343 + baseCall + "(" + forwardedArgumentNames + ")");
 								}
-								else if (state._g3910.IndexOf('.') == -1 || Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(state._g3910, _g3367._g3429 + "."))
+								else if (state._g3910.IndexOf('.') == -1 || StringHelper.StartsWith(state._g3910, VBKeywords.Me + "."))
 								{
-									string raisedEvent = _g2189._g2195(state._g3910, -1);
-									output.Append("\r\n" + bodyIndent + _g3332._g3343 + _g3367._g3448 + " " + raisedEvent + "(" + allArgumentNames + ")");
+									string raisedEvent = IdentifierHelper.GetWordBefore(state._g3910, -1);
+									output.Append("\r\n" + bodyIndent + _g3332._g3343 + VBKeywords.RaiseEvent + " " + raisedEvent + "(" + allArgumentNames + ")");
 								}
 							}
 							else if (state.Copyright_LorriVik_g3911.Length > 0)
 							{
-								string delegateName = _g2189._g2195(state.Copyright_LorriVik_g3911, -1);
+								string delegateName = IdentifierHelper.GetWordBefore(state.Copyright_LorriVik_g3911, -1);
 								_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4196(true, delegateName, true, state.Copyright_LorriVik_g3596, false, 0, out var itemKind);
 								string invokeTarget;
-								if (itemKind != _g4129.FieldItem)
+								if (itemKind != VariableKind.FieldItem)
 								{
 									int lastDot = state.Copyright_LorriVik_g3911.LastIndexOf('.');
 									if (lastDot > -1)
 									{
-										invokeTarget = state.Copyright_LorriVik_g3911.Substring(0, lastDot) + "." + Options._g443._g472(delegateName, _g420.None);
+										invokeTarget = state.Copyright_LorriVik_g3911.Substring(0, lastDot) + "." + Options._g443._g472(delegateName, RenameKind.None);
 									}
 									else
 									{
-										invokeTarget = Options._g443._g472(delegateName, _g420.None);
+										invokeTarget = Options._g443._g472(delegateName, RenameKind.None);
 									}
 								}
 								else
@@ -179,7 +179,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 							}
 						}
 
-						output.Append("\r\n" + bodyIndent + "End " + _g3367._g3448);
+						output.Append("\r\n" + bodyIndent + "End " + VBKeywords.RaiseEvent);
 						state._g3909 = "";
 						state._g3910 = "";
 						state.Copyright_LorriVik_g3911 = "";
@@ -245,7 +245,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					Copyright_LorriVik_g3656 pendingBlock = _g3993(state._g3912);
 					if (pendingBlock != null && pendingBlock._g3664.Length > 0)
 					{
-						output.Append("\r\n" + _g2590.Copyright_LorriVik_g2611(line) + pendingBlock._g3664.TrimStart());
+						output.Append("\r\n" + StringHelper.GetIndent(line) + pendingBlock._g3664.TrimStart());
 					}
 				}
 
@@ -254,7 +254,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					int nextIndex = _g2753._g2803(lines, lineIndex + 1, true);
 					if (nextIndex > -1)
 					{
-						if (_g2590._g2618(lines[nextIndex], 0, _g832._g837, true, true) || _g2590._g2618(lines[nextIndex], 0, _g832._g842, true, true))
+						if (StringHelper.StartsWithAt(lines[nextIndex], 0, CSharpKeywords.Case, true, true) || StringHelper.StartsWithAt(lines[nextIndex], 0, CSharpKeywords.Default, true, true))
 						{
 							skipLine = true;
 							return;
@@ -272,19 +272,19 @@ internal sealed partial class Copyright_LorriVik_g3891
 							outerBlock = null;
 						}
 
-						if (innerBlock._g3662 == _g3655.SwitchBlock && innerBlock._g3663 == _g777.WaitingForClosingBrace && _g2590._g2618(lines[nextIndex], 0, '}', true))
+						if (innerBlock._g3662 == BlockType.SwitchBlock && innerBlock._g3663 == _g777.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
 						{
 							skipLine = true;
 							return;
 						}
 
-						if (outerBlock != null && outerBlock._g3662 == _g3655.SwitchBlock && outerBlock._g3663 == _g777.WaitingForClosingBrace && innerBlock._g3662 == _g3655.UnknownBlock && innerBlock._g3663 == _g777.WaitingForClosingBrace && _g2590._g2618(lines[nextIndex], 0, '}', true))
+						if (outerBlock != null && outerBlock._g3662 == BlockType.SwitchBlock && outerBlock._g3663 == _g777.WaitingForClosingBrace && innerBlock._g3662 == BlockType.UnknownBlock && innerBlock._g3663 == _g777.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
 						{
 							skipLine = true;
 							return;
 						}
 
-						line = _g2590._g2635(line, _g832.Copyright_LorriVik_g836, _g3367._g3414, false, true);
+						line = StringHelper.ReplaceWord(line, CSharpKeywords.Break, VBKeywords._g3414, false, true);
 					}
 				}
 			}
@@ -292,41 +292,41 @@ internal sealed partial class Copyright_LorriVik_g3891
 			if (isElse)
 			{
 				int previousIndex = _g2753._g2804(lines, lineIndex - 1);
-				if (previousIndex > -1 && _g2590._g2618(lines[previousIndex], 0, "#If ", true, true))
+				if (previousIndex > -1 && StringHelper.StartsWithAt(lines[previousIndex], 0, "#If ", true, true))
 				{
-					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.ElseBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), null));
 					return;
 				}
 
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.ElseBlock, _g2590.Copyright_LorriVik_g2611(line), context));
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), context));
 			}
 			else if (isTry)
 			{
 				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.TryBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.TryBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isCatch)
 			{
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.CatchBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.CatchBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isFinally)
 			{
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.FinallyBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.FinallyBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isGet)
 			{
 				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.GetBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.GetBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isSet)
 			{
 				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.SetBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.SetBlock, StringHelper.GetIndent(line), null));
 				string propertyType;
 				string arraySuffix = "";
-				if (Copyright_LorriVik_g2566._g2573(state.Copyright_LorriVik_g3916, ']'))
+				if (StringHelper.EndsWith(state.Copyright_LorriVik_g3916, ']'))
 				{
-					int bracketIndex = _g372._g390(state.Copyright_LorriVik_g3916, state.Copyright_LorriVik_g3916.Length - 1);
+					int bracketIndex = BracketHelper.FindOpeningBracket(state.Copyright_LorriVik_g3916, state.Copyright_LorriVik_g3916.Length - 1);
 					if (bracketIndex > -1)
 					{
 						arraySuffix = state.Copyright_LorriVik_g3916.Substring(bracketIndex);
@@ -344,11 +344,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 				string typeArguments = "";
 				string baseTypeName;
-				int ofIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(propertyType, "(Of ");
+				int ofIndex = StringHelper.IndexOf(propertyType, "(Of ");
 				if (ofIndex > -1)
 				{
 					baseTypeName = propertyType.Substring(0, ofIndex).TrimEnd();
-					int closeIndex = _g372._g380(propertyType, ofIndex);
+					int closeIndex = BracketHelper.FindClosingBracket(propertyType, ofIndex);
 					if (closeIndex > -1)
 					{
 						typeArguments = propertyType.Substring(ofIndex, 1 + closeIndex - ofIndex);
@@ -359,16 +359,16 @@ internal sealed partial class Copyright_LorriVik_g3891
 					baseTypeName = propertyType;
 				}
 
-				_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(_g832._g884, true, baseTypeName, state._g3912.Count, false, typeArguments, arraySuffix, false, "", false, false);
+				_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(CSharpKeywords.Value, true, baseTypeName, state._g3912.Count, false, typeArguments, arraySuffix, false, "", false, false);
 				if (state.Copyright_LorriVik_g3916.Length > 0)
 				{
 					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
 					{
-						line = line + "(" + _g832._g884 + " " + _g3367._g3372 + " " + state.Copyright_LorriVik_g3916 + ")";
+						line = line + "(" + CSharpKeywords.Value + " " + VBKeywords.As + " " + state.Copyright_LorriVik_g3916 + ")";
 					}
 					else
 					{
-						line = line + "(" + _g3367._g3374 + " " + _g832._g884 + " " + _g3367._g3372 + " " + state.Copyright_LorriVik_g3916 + ")";
+						line = line + "(" + VBKeywords.ByVal + " " + CSharpKeywords.Value + " " + VBKeywords.As + " " + state.Copyright_LorriVik_g3916 + ")";
 					}
 				}
 			}
@@ -376,26 +376,26 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				state._g3908 = true;
 				Copyright_LorriVik_g816.Copyright_LorriVik_g831(lines, lineIndex);
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.DoWhileBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.DoWhileBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isChecked)
 			{
 				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.CheckedBlock, _g2590.Copyright_LorriVik_g2611(line), null));
-				_g2293.Copyright_LorriVik_g2316(_g573.CheckedBlock);
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.CheckedBlock, StringHelper.GetIndent(line), null));
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.CheckedBlock);
 				line = _g334._g345(line);
 			}
 			else if (isUnchecked)
 			{
 				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.UncheckedBlock, _g2590.Copyright_LorriVik_g2611(line), null));
-				_g2293.Copyright_LorriVik_g2316(_g573.UncheckedBlock);
+				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.UncheckedBlock, StringHelper.GetIndent(line), null));
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.UncheckedBlock);
 				line = _g334._g345(line);
 			}
 			else if (isUnsafe)
 			{
 				state._g3908 = true;
-				_g2293.Copyright_LorriVik_g2316(_g573.CSharpUnsafeCode);
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.CSharpUnsafeCode);
 				Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
 			}
 			else if (isEventAdd || isEventRemove)
@@ -406,13 +406,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 				{
 					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
 					{
-						parameterClause = "(" + _g832._g884 + " " + _g3367._g3372 + " " + state._g3909 + ")";
+						parameterClause = "(" + CSharpKeywords.Value + " " + VBKeywords.As + " " + state._g3909 + ")";
 					}
 					else
 					{
-						parameterClause = "(" + _g3367._g3374 + " " + _g832._g884 + " " + _g3367._g3372 + " " + state._g3909 + ")";
+						parameterClause = "(" + VBKeywords.ByVal + " " + CSharpKeywords.Value + " " + VBKeywords.As + " " + state._g3909 + ")";
 					}
-					_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(_g832._g884, true, state._g3909, 0, false, "", "", false, "", false, false);
+					_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(CSharpKeywords.Value, true, state._g3909, 0, false, "", "", false, "", false, false);
 				}
 				else
 				{
@@ -421,13 +421,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 				if (isEventAdd)
 				{
-					line = _g2590._g2633(line, "add", _g3367._g3368 + parameterClause, false, true);
-					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.EventAddHandlerBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+					line = StringHelper.Replace(line, "add", VBKeywords.AddHandler + parameterClause, false, true);
+					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.EventAddHandlerBlock, StringHelper.GetIndent(line), null));
 				}
 				else if (isEventRemove)
 				{
-					line = _g2590._g2633(line, "remove", _g3367.Copyright_LorriVik_g3451 + parameterClause, false, true);
-					state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.EventRemoveHandlerBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+					line = StringHelper.Replace(line, "remove", VBKeywords.RemoveHandler + parameterClause, false, true);
+					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.EventRemoveHandlerBlock, StringHelper.GetIndent(line), null));
 				}
 			}
 		}
@@ -452,10 +452,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 	{
 		skipLine = false;
 		state.Copyright_LorriVik_g3906 = true;
-		line = _g2590._g2633(line, "namespace", "Namespace", false, true);
+		line = StringHelper.Replace(line, "namespace", "Namespace", false, true);
 		state._g3897 = line.Trim().Substring("namespace".Length).Trim();
 		_g3748.Copyright_LorriVik_g3616._g2490(state._g3897);
-		state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.NamespaceBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+		state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.NamespaceBlock, StringHelper.GetIndent(line), null));
 		if (!_g83._g87 && state._g3907 && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851 && _g3762.Copyright_LorriVik_g3616._g3767.Length > 0)
 		{
 			output.Append("\r\nEnd Namespace\r\n");
@@ -475,12 +475,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 			else
 			{
-				if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(_g3748.Copyright_LorriVik_g3616._g2499, _g3762.Copyright_LorriVik_g3616._g3767 + ".") && state._g3897 == _g3748.Copyright_LorriVik_g3616._g2499)
+				if (StringHelper.StartsWith(_g3748.Copyright_LorriVik_g3616._g2499, _g3762.Copyright_LorriVik_g3616._g3767 + ".") && state._g3897 == _g3748.Copyright_LorriVik_g3616._g2499)
 				{
 					state._g3900 = true;
 					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
 					{
-						line = _g2590._g2635(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".", "", false, true);
+						line = StringHelper.ReplaceWord(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".", "", false, true);
 					}
 				}
 			}
@@ -544,7 +544,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						string qualifiedName = candidatePrefix + "." + importedNamespace;
 						if (_g753._g772(qualifiedName))
 						{
-							line = _g2590._g2635(line, importedNamespace, qualifiedName, false, true);
+							line = StringHelper.ReplaceWord(line, importedNamespace, qualifiedName, false, true);
 							_g753._g774(importedNamespace);
 							_g753._g765(qualifiedName);
 							found = true;
@@ -564,7 +564,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					}
 				}
 
-				if (_g2590._g2618(output.ToString(), 0, "Imports ", true, true))
+				if (StringHelper.StartsWithAt(output.ToString(), 0, "Imports ", true, true))
 				{
 					output.Insert(0, line.TrimStart() + "\r\n");
 				}
@@ -607,12 +607,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 		string extraText;
 		_g1250._g1253(ref line, typeInfo, out extraText);
 
-		state._g3912.Push(new Copyright_LorriVik_g3656(_g3655.InterfaceBlock, _g2590.Copyright_LorriVik_g2611(line), null));
+		state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.InterfaceBlock, StringHelper.GetIndent(line), null));
 		if (extraText.Length > 0)
 		{
-			trailingText = trailingText + "\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g3332._g3343 + extraText;
+			trailingText = trailingText + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + extraText;
 		}
 
-		_g3748.Copyright_LorriVik_g3616._g3755(state.Copyright_LorriVik_g3901, typeParameters, constraints, _g419.InterfaceType, false, new List<string>(), false, _g2590.Copyright_LorriVik_g2611(line), false);
+		_g3748.Copyright_LorriVik_g3616._g3755(state.Copyright_LorriVik_g3901, typeParameters, constraints, TypeOrNamespaceType.InterfaceType, false, new List<string>(), false, StringHelper.GetIndent(line), false);
 	}
 }

@@ -23,19 +23,19 @@ public sealed class VBConvertIntermediateResult
         if (0 < converted.Length)
         {
             bool callSubstituted = _g650._g655(converted);
-            _g650._g656(converted, _g649.TypesIndexersStaticsAndAssemblyBaseClassMembers, callSubstituted, _startupDirectory, "");
+            _g650._g656(converted, ScanType.UserTypes, callSubstituted, _startupDirectory, "");
             if (App.Cancelling)
                 return;
 
-            _g650._g656(converted, _g649.BaseClasses, callSubstituted, _startupDirectory, "");
+            _g650._g656(converted, ScanType.BaseClasses, callSubstituted, _startupDirectory, "");
             if (App.Cancelling)
                 return;
 
-            _g650._g656(converted, _g649.Members, callSubstituted, _startupDirectory, "");
+            _g650._g656(converted, ScanType.Members, callSubstituted, _startupDirectory, "");
             if (App.Cancelling)
                 return;
 
-            _g650._g656(converted, _g649.UserBaseClassMembers, callSubstituted, _startupDirectory, "");
+            _g650._g656(converted, ScanType.UserBaseClassMembers, callSubstituted, _startupDirectory, "");
             if (App.Cancelling)
                 return;
 

@@ -21,7 +21,7 @@ internal sealed partial class MainPass
 		Stack<MainPass> CVMs = new Stack<MainPass>();
 		Stack<ScopeTracker> Visiting = new Stack<ScopeTracker>();
 
-		List<string> Lines = new List<string>(LineUtils.SplitLines(code));
+		List<string> Lines = new List<string>(StringHelper.SplitLines(code));
 		CSharpCommentStateMachine CommentTracker = new CSharpCommentStateMachine();
 
 		bool TrackVariables;
@@ -97,7 +97,7 @@ internal sealed partial class MainPass
 				// Returns false when the line produces no output of its own.
 				bool ConvertLine()
 				{
-					if (LineUtils.StartsWith(theLine, 0, "Dim ", true, true))
+					if (StringHelper.StartsWithAt(theLine, 0, "Dim ", true, true))
 					{
 						return true;
 					}
@@ -111,7 +111,7 @@ internal sealed partial class MainPass
 
 					if (!isNested | trackIndent)
 					{
-						LineUtils.CurrentIndent = LineUtils.GetIndent(theLine);
+						LineUtils.CurrentIndent = StringHelper.GetIndent(theLine);
 					}
 
 					if (!CurrentLine.IsSnippet && Options.Current.UseRootNamespace && ProjectSettings.Instance.RootNamespace.Length > 0)
@@ -119,12 +119,12 @@ internal sealed partial class MainPass
 						if (cvm.RemoveNamespaceIndent)
 						{
 							if (ScopeTracker.Instance.CurrentNamespace == ProjectSettings.Instance.RootNamespace
-							    && CodeText.StartsWith(theLine, Indentation.Unit))
+							    && StringHelper.StartsWith(theLine, Indentation.Unit))
 							{
 								theLine = theLine.Substring(Indentation.Unit.Length);
 							}
 						}
-						else if (theLine.Length > 0 && cvm.AddNamespace && !LineUtils.StartsWith(theLine, 0, "namespace ", true, true))
+						else if (theLine.Length > 0 && cvm.AddNamespace && !StringHelper.StartsWithAt(theLine, 0, "namespace ", true, true))
 						{
 							theLine = Indentation.Unit + theLine;
 						}
@@ -132,15 +132,15 @@ internal sealed partial class MainPass
 
 					cvm.PendingLines.Clear();
 
-					if (LineUtils.StartsWith(theLine, 0, Comments.Marker, true, true))
+					if (StringHelper.StartsWithAt(theLine, 0, Comments.Marker, true, true))
 					{
 						return true;
 					}
 
-					if (theLine.IndexOf('#') > -1 && LineUtils.StartsWith(theLine, 0, '#', true))
+					if (theLine.IndexOf('#') > -1 && StringHelper.StartsWithAt(theLine, 0, '#', true))
 					{
 						CommentTracker.Track(theLine);
-						if (LineUtils.StartsWith(theLine, 0, "#Region", true, true) || LineUtils.StartsWith(theLine, 0, "#End Region", true, true))
+						if (StringHelper.StartsWithAt(theLine, 0, "#Region", true, true) || StringHelper.StartsWithAt(theLine, 0, "#End Region", true, true))
 						{
 							if (cvm.InCodeBlock)
 							{
@@ -161,18 +161,18 @@ internal sealed partial class MainPass
 						return true;
 					}
 
-					if (theLine.IndexOf('(') > -1 && CodeText.StartsWith(CodeText.RemoveWhitespace(theLine), "fixed("))
+					if (theLine.IndexOf('(') > -1 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine), "fixed("))
 					{
 						cvm.InCodeBlock = true;
-						cvm.Blocks.Push(new CVMStackContainer(BlockKind.FixedBlock, LineUtils.GetIndent(theLine), null));
-						Notes.Add(WarningType.FixedBlock);
+						cvm.Blocks.Push(new CVMStackContainer(BlockType.FixedBlock, StringHelper.GetIndent(theLine), null));
+						Notes.Add(ControlFlags.FixedBlock);
 						theLine = Comments.CommentOut(theLine);
 						return true;
 					}
 
-					if (LineUtils.StartsWith(theLine, 0, "extern alias", true, true))
+					if (StringHelper.StartsWithAt(theLine, 0, "extern alias", true, true))
 					{
-						Notes.Add(WarningType.ExternAlias);
+						Notes.Add(ControlFlags.ExternAlias);
 						return true;
 					}
 
@@ -196,7 +196,7 @@ internal sealed partial class MainPass
 
 					ConditionConverter.Prepare(ref theLine, out _);
 
-					if (theLine.IndexOf('[') > -1 && LineUtils.StartsWith(theLine, 0, '[', true))
+					if (theLine.IndexOf('[') > -1 && StringHelper.StartsWithAt(theLine, 0, '[', true))
 					{
 						ConvertAttributes(ref theLine, Lines, line, out hasAttributes, out attributeLines, out attribute, out bool doneStructToArray, out attributeComment);
 
@@ -237,7 +237,7 @@ internal sealed partial class MainPass
 							return false;
 						}
 					}
-					else if (ScopeTracker.Instance.CurrentTypeKind == TypeKind.InterfaceType)
+					else if (ScopeTracker.Instance.CurrentTypeKind == TypeOrNamespaceType.InterfaceType)
 					{
 						theLine = theLine.TrimEnd(';', ' ');
 						if (theLine.Length == 0)
@@ -248,23 +248,23 @@ internal sealed partial class MainPass
 						if (ACVMSC == StatementType.FieldDeclaration)
 						{
 							theLine = Comments.CommentOut(theLine);
-							Notes.Add(WarningType.NoEquivalentToInterfaceFields);
+							Notes.Add(ControlFlags.NoEquivalentToInterfaceFields);
 							return true;
 						}
 						if (ACVMSC == StatementType.MethodHeader)
 						{
 							BlockBraces.CommentOutBlock(ref theLine, Lines, line);
-							if (LineUtils.IndexOfWord(theLine, CSharpKeywords.Static, 0, true) > -1)
+							if (StringHelper.IndexOfWord(theLine, CSharpKeywords.Static, 0, true) > -1)
 							{
-								Notes.Add(WarningType.NoEquivalentToInterfaceStaticMethods);
+								Notes.Add(ControlFlags.NoEquivalentToInterfaceStaticMethods);
 							}
-							else if (LineUtils.IndexOfWord(theLine, CSharpKeywords.Private, 0, true) > -1)
+							else if (StringHelper.IndexOfWord(theLine, CSharpKeywords.Private, 0, true) > -1)
 							{
-								Notes.Add(WarningType.NoEquivalentToInterfacePrivateMethods);
+								Notes.Add(ControlFlags.NoEquivalentToInterfacePrivateMethods);
 							}
 							else
 							{
-								Notes.Add(WarningType.NoEquivalentToInterfaceDefaultMethods);
+								Notes.Add(ControlFlags.NoEquivalentToInterfaceDefaultMethods);
 							}
 							return true;
 						}
@@ -284,12 +284,12 @@ internal sealed partial class MainPass
 						{
 							if (StatementClassifier.IsInterfaceNestedType(theLine))
 							{
-								Notes.Add(WarningType.InterfaceNestedTypes);
+								Notes.Add(ControlFlags.InterfaceNestedTypes);
 								theLine = Comments.CommentOut(theLine);
 								return true;
 							}
 
-							ScopeTracker.Instance.PushMember(LineUtils.GetFullStatement(Lines, line));
+							ScopeTracker.Instance.PushMember(StringHelper.GetLeadingAttributes(Lines, line));
 
 							ConversionHelpers.ConvertAbstract(ref theLine, out bool isAbstract);
 							if (isAbstract)
@@ -319,7 +319,7 @@ internal sealed partial class MainPass
 					}
 					else
 					{
-						endsWithSemicolon = CodeText.EndsWith(theLine, ';');
+						endsWithSemicolon = StringHelper.EndsWith(theLine, ';');
 						if (endsWithSemicolon)
 						{
 							theLine = theLine.TrimEnd(';', ' ');
@@ -445,7 +445,7 @@ internal sealed partial class MainPass
 								}
 								break;
 							case StatementType.RecordHeader:
-								Notes.Add(WarningType.RecordsNotConverted);
+								Notes.Add(ControlFlags.RecordsNotConverted);
 								if (hasBody)
 								{
 									BlockBraces.CommentOutBlock(ref theLine, Lines, line);
@@ -460,11 +460,11 @@ internal sealed partial class MainPass
 								cvm.InEnumBody = true;
 								cvm.InEnumBlock = true;
 								EnumConverter.ConvertHeader(ref theLine);
-								cvm.Blocks.Push(new CVMStackContainer(BlockKind.EnumBlock, LineUtils.GetIndent(theLine), null));
+								cvm.Blocks.Push(new CVMStackContainer(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
 								break;
 							case StatementType.EventDeclaration:
 								ConversionHelpers.ConvertEventAccessors(ref theLine, Lines, line);
-								if (CodeText.EndsWith(theLine, ';'))
+								if (StringHelper.EndsWith(theLine, ';'))
 								{
 									theLine = theLine.TrimEnd(';');
 								}
@@ -482,8 +482,8 @@ internal sealed partial class MainPass
 
 								if (hasAttributes && attributeLines.Contains("NonSerialized"))
 								{
-									Notes.AddComment(Converted, WarningType.NonSerializedAttributeOnEvents);
-									Converted.Append("\r\n" + Comments.CommentOut(LineUtils.GetIndent(theLine) + attributeComment));
+									Notes.AddComment(Converted, ControlFlags.NonSerializedAttributeOnEvents);
+									Converted.Append("\r\n" + Comments.CommentOut(StringHelper.GetIndent(theLine) + attributeComment));
 									hasAttributes = false;
 									attributeLines = "";
 								}
@@ -503,7 +503,7 @@ internal sealed partial class MainPass
 
 								ConvertEventDeclaration(ref theLine, cvm, false, true, Lines, line);
 
-								cvm.Blocks.Push(new CVMStackContainer(BlockKind.CustomEventBlock, LineUtils.GetIndent(theLine), null));
+								cvm.Blocks.Push(new CVMStackContainer(BlockType.CustomEventBlock, StringHelper.GetIndent(theLine), null));
 
 								break;
 							case StatementType.FieldDeclaration:
@@ -514,9 +514,9 @@ internal sealed partial class MainPass
 									return true;
 								}
 
-								if (LineUtils.IndexOfWord(theLine, "fixed", 0, true) > -1 && CodeText.EndsWith(theLine.TrimEnd(';', ' '), ']'))
+								if (StringHelper.IndexOfWord(theLine, "fixed", 0, true) > -1 && StringHelper.EndsWith(theLine.TrimEnd(';', ' '), ']'))
 								{
-									Notes.Add(WarningType.FixedSizeBuffers);
+									Notes.Add(ControlFlags.FixedSizeBuffers);
 									return true;
 								}
 
@@ -564,9 +564,9 @@ internal sealed partial class MainPass
 					{
 						ConversionHelpers.ConvertObjectInitializers(ref theLine);
 
-						if (LineUtils.IndexOfWord(theLine, "@with {", 0, true) > -1 || LineUtils.IndexOfWord(theLine, "@with{", 0, true) > -1)
+						if (StringHelper.IndexOfWord(theLine, "@with {", 0, true) > -1 || StringHelper.IndexOfWord(theLine, "@with{", 0, true) > -1)
 						{
-							Notes.Add(WarningType.WithExpressions);
+							Notes.Add(ControlFlags.WithExpressions);
 							theLine = theLine.Replace("@with", "with");
 
 							theLine = Comments.CommentOut(theLine);
@@ -609,36 +609,36 @@ internal sealed partial class MainPass
 						else if (ConditionConverter.IsIf(theLine))
 						{
 							BlockBraces.RemoveOpeningBrace(Lines, line);
-							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.If + " (", VBKeywords.If + " ", false, true);
-							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.If + "(", VBKeywords.If + " ", false, true);
+							theLine = StringHelper.Replace(theLine, CSharpKeywords.If + " (", VBKeywords.If + " ", false, true);
+							theLine = StringHelper.Replace(theLine, CSharpKeywords.If + "(", VBKeywords.If + " ", false, true);
 
 							theLine = theLine.Remove(theLine.Length - 1, 1);
 							theLine = theLine + " " + VBKeywords.Then;
 							int ifPos = Lookahead.FindPreviousCodeLine(Lines, line - 1);
-							if (ifPos > -1 && LineUtils.StartsWith(Lines[ifPos], 0, "#Else", true, true))
+							if (ifPos > -1 && StringHelper.StartsWithAt(Lines[ifPos], 0, "#Else", true, true))
 							{
-								cvm.Blocks.Push(new CVMStackContainer(BlockKind.IfBlock, LineUtils.GetIndent(theLine), null));
+								cvm.Blocks.Push(new CVMStackContainer(BlockType.IfBlock, StringHelper.GetIndent(theLine), null));
 							}
 							else
 							{
-								cvm.Blocks.Push(new CVMStackContainer(BlockKind.IfBlock, LineUtils.GetIndent(theLine), CommentTracker));
+								cvm.Blocks.Push(new CVMStackContainer(BlockType.IfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
 						else if (ConditionConverter.IsElseIf(theLine))
 						{
-							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.ElseIf + " (", VBKeywords.ElseIf + " ", false, true);
-							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.ElseIf + "(", VBKeywords.ElseIf + " ", false, true);
+							theLine = StringHelper.Replace(theLine, CSharpKeywords.ElseIf + " (", VBKeywords.ElseIf + " ", false, true);
+							theLine = StringHelper.Replace(theLine, CSharpKeywords.ElseIf + "(", VBKeywords.ElseIf + " ", false, true);
 
 							theLine = theLine.Remove(theLine.Length - 1, 1);
 							theLine = theLine + " " + VBKeywords.Then;
 							int ifPos = Lookahead.FindPreviousCodeLine(Lines, line - 1);
-							if (ifPos > -1 && LineUtils.StartsWith(Lines[ifPos], 0, "#If ", true, true))
+							if (ifPos > -1 && StringHelper.StartsWithAt(Lines[ifPos], 0, "#If ", true, true))
 							{
-								cvm.Blocks.Push(new CVMStackContainer(BlockKind.ElseIfBlock, LineUtils.GetIndent(theLine), null));
+								cvm.Blocks.Push(new CVMStackContainer(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), null));
 							}
 							else
 							{
-								cvm.Blocks.Push(new CVMStackContainer(BlockKind.ElseIfBlock, LineUtils.GetIndent(theLine), CommentTracker));
+								cvm.Blocks.Push(new CVMStackContainer(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
 						else if (ConditionConverter.IsElse(theLine))
@@ -650,20 +650,20 @@ internal sealed partial class MainPass
 						{
 							if (awaitForEach)
 							{
-								theLine = LineUtils.ReplaceAll(theLine, "await ", "", false, true);
-								Notes.Add(WarningType.NoEquivalentToAwaitForEach);
+								theLine = StringHelper.ReplaceWord(theLine, "await ", "", false, true);
+								Notes.Add(ControlFlags.NoEquivalentToAwaitForEach);
 							}
 
 							BlockBraces.RemoveOpeningBrace(Lines, line);
 							LoopConverter.ConvertForEach(ref theLine, cvm.Blocks.Count, out string GetKeyword, out string SetKeyword);
 
-							CVMStackContainer cvmsc = new CVMStackContainer(BlockKind.ForEachBlock, LineUtils.GetIndent(theLine), null);
+							CVMStackContainer cvmsc = new CVMStackContainer(BlockType.ForEachBlock, StringHelper.GetIndent(theLine), null);
 
 							cvmsc.SetLoopVariables(SetKeyword, GetKeyword);
 							cvm.Blocks.Push(cvmsc);
 							if (awaitForEach)
 							{
-								theLine = LineUtils.GetIndent(theLine) + "await " + theLine.TrimStart();
+								theLine = StringHelper.GetIndent(theLine) + "await " + theLine.TrimStart();
 							}
 						}
 						else if (ConditionConverter.IsWhile(theLine, out bool isWhileStart, out bool isDoWhileEnd))
@@ -672,33 +672,33 @@ internal sealed partial class MainPass
 							{
 								if (endsWithSemicolon)
 								{
-									Lines.Insert(line + 1, LineUtils.GetIndent(theLine) + Indentation.Unit + ";");
+									Lines.Insert(line + 1, StringHelper.GetIndent(theLine) + Indentation.Unit + ";");
 									endsWithSemicolon = false;
 								}
 
 								BlockBraces.RemoveOpeningBrace(Lines, line);
-								string rep = VBKeywords.While + " ";
-								theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.While + " (", rep, false, true);
-								theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.While + "(", rep, false, true);
+								string rep = VBKeywords.DoWhile + " ";
+								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + " (", rep, false, true);
+								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + "(", rep, false, true);
 								theLine = theLine.Remove(theLine.Length - 1, 1);
-								CVMStackContainer cvmsc = new CVMStackContainer(BlockKind.WhileBlock, LineUtils.GetIndent(theLine), null);
+								CVMStackContainer cvmsc = new CVMStackContainer(BlockType.WhileBlock, StringHelper.GetIndent(theLine), null);
 								cvm.Blocks.Push(cvmsc);
 							}
 							else if (isDoWhileEnd && cvm.Blocks.Count > 0)
 							{
 								CVMStackContainer MyCVMStackContainer = cvm.Blocks.Peek();
-								if (MyCVMStackContainer.Kind == BlockKind.DoWhileBlock)
+								if (MyCVMStackContainer.Kind == BlockType.DoWhileBlock)
 								{
 									changedToEndIf = true;
-									LoopConverter.ConvertDoWhileEnd(ref theLine, CodeText.StartsWith(CodeText.RemoveWhitespace(theLine.TrimStart()), "}while"), MyCVMStackContainer.Header, Converted);
+									LoopConverter.ConvertDoWhileEnd(ref theLine, StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine.TrimStart()), "}while"), MyCVMStackContainer.Header, Converted);
 								}
 							}
 						}
-						else if (LineUtils.StartsWith(theLine, 0, VBKeywords.Return, true, true))
+						else if (StringHelper.StartsWithAt(theLine, 0, VBKeywords.Return, true, true))
 						{
 							if (cvm.ReturnConverter != null)
 							{
-								int index = CodeText.IndexOfCode(theLine, VBKeywords.Return);
+								int index = StringHelper.IndexOfCode(theLine, VBKeywords.Return);
 								if (index > -1)
 								{
 									string exprssn = theLine.Substring(index + VBKeywords.Return.Length).TrimStart().TrimEnd(';', ' ');
@@ -706,21 +706,21 @@ internal sealed partial class MainPass
 									bool removeParens = cvm.ReturnConverter.RemoveParentheses(ref exprssn);
 									if (removeParens)
 									{
-										theLine = LineUtils.GetIndent(theLine) + VBKeywords.Return + " " + exprssn;
+										theLine = StringHelper.GetIndent(theLine) + VBKeywords.Return + " " + exprssn;
 									}
 								}
 							}
 						}
-						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Catch, true, true))
+						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Catch, true, true))
 						{
 							ConvertCatch(ref theLine, cvm, Lines, line);
-							cvm.Blocks.Push(new CVMStackContainer(BlockKind.CatchBlock, LineUtils.GetIndent(theLine), null));
+							cvm.Blocks.Push(new CVMStackContainer(BlockType.CatchBlock, StringHelper.GetIndent(theLine), null));
 						}
-						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Finally, true, true))
+						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Finally, true, true))
 						{
-							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.Finally, VBKeywords.Finally, false, true);
+							theLine = StringHelper.Replace(theLine, CSharpKeywords.Finally, VBKeywords.Finally, false, true);
 						}
-						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Try, true, true))
+						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Try, true, true))
 						{
 							ConvertTry(ref theLine, cvm, Lines, line, out bool tryHandled);
 
@@ -729,24 +729,24 @@ internal sealed partial class MainPass
 								return false;
 							}
 						}
-						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Switch, true, true))
+						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Switch, true, true))
 						{
 							int parenIndex = theLine.IndexOf('(');
 
-							if (LineUtils.SplitOutside(Parentheses.GetContents(theLine, parenIndex), ',', false).Length > 1)
+							if (StringHelper.Split(BracketHelper.GetContents(theLine, parenIndex), ',', false).Length > 1)
 							{
-								Notes.Add(WarningType.SwitchOnTuplePattern);
+								Notes.Add(ControlFlags.SwitchOnTuplePattern);
 								theLine = Comments.CommentOut(CurrentLine.Text);
 								BlockBraces.CommentOutFollowingBlock(Lines, line);
 								return true;
 							}
 
 							ConvertSwitch(ref theLine);
-							cvm.Blocks.Push(new CVMStackContainer(BlockKind.SwitchBlock, LineUtils.GetIndent(theLine), null));
+							cvm.Blocks.Push(new CVMStackContainer(BlockType.SwitchBlock, StringHelper.GetIndent(theLine), null));
 
 							ConversionHelpers.CountCases(Lines, line, ref cvm.SwitchCaseCount);
 						}
-						else if (CodeText.RemoveWhitespace(theLine) == CSharpKeywords.Default + ":")
+						else if (StringHelper.RemoveWhitespace(theLine) == CSharpKeywords.Default + ":")
 						{
 							PrepareDefaultCase(Lines, line);
 							if (IsEmptyDefaultCase(Lines, line))
@@ -755,28 +755,28 @@ internal sealed partial class MainPass
 								return false;
 							}
 
-							theLine = LineUtils.ReplaceKeyword(theLine, CSharpKeywords.Default, VBKeywords.CaseElse, false, true);
+							theLine = StringHelper.Replace(theLine, CSharpKeywords.Default, VBKeywords.CaseElse, false, true);
 							theLine = theLine.TrimEnd(':');
 							CustomRules.Instance.SetIndentLevel(cvm.Blocks.Count);
 						}
-						else if (LineUtils.StartsWith(theLine, 0, "yield", true, true))
+						else if (StringHelper.StartsWithAt(theLine, 0, "yield", true, true))
 						{
-							theLine = LineUtils.ReplaceAll(theLine, "yield Return", VBKeywords.Yield, false, true);
-							theLine = LineUtils.ReplaceAll(theLine, "yield break", VBKeywords.Return, false, true);
+							theLine = StringHelper.ReplaceWord(theLine, "yield Return", VBKeywords.Yield, false, true);
+							theLine = StringHelper.ReplaceWord(theLine, "yield break", VBKeywords.Return, false, true);
 						}
-						else if (LineUtils.StartsWith(theLine, 0, "lock", true, true))
+						else if (StringHelper.StartsWithAt(theLine, 0, "lock", true, true))
 						{
 							BlockBraces.RemoveOpeningBrace(Lines, line);
 							ConvertLock(ref theLine);
-							cvm.Blocks.Push(new CVMStackContainer(BlockKind.LockBlock, LineUtils.GetIndent(theLine), null));
+							cvm.Blocks.Push(new CVMStackContainer(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
 						}
-						else if (LineUtils.StartsWith(theLine, 0, CSharpKeywords.Using, true, true))
+						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Using, true, true))
 						{
 							ConversionHelpers.ConvertUsingDeclaration(ref theLine, Lines, line);
 
 							bool noChange = false;
 							BlockBraces.RemoveOpeningBrace(Lines, line);
-							if (CodeText.RemoveWhitespace(theLine) == "using(Nothing)")
+							if (StringHelper.RemoveWhitespace(theLine) == "using(Nothing)")
 							{
 								if (BlockBraces.HasBody(theLine, Lines, line))
 								{
@@ -799,7 +799,7 @@ internal sealed partial class MainPass
 									Converted.Append(usingPrefix);
 								}
 
-								CVMStackContainer MyCVMStackContainer = new CVMStackContainer(BlockKind.UsingBlock, LineUtils.GetIndent(theLine), null);
+								CVMStackContainer MyCVMStackContainer = new CVMStackContainer(BlockType.UsingBlock, StringHelper.GetIndent(theLine), null);
 								cvm.Blocks.Push(MyCVMStackContainer);
 							}
 
@@ -814,7 +814,7 @@ internal sealed partial class MainPass
 						}
 						else if (BlockBraces.HasBody(theLine, Lines, line) && StatementClassifier.IsMethodHeader(theLine, ""))
 						{
-							Notes.Add(WarningType.LocalFunction);
+							Notes.Add(ControlFlags.LocalFunction);
 							BlockBraces.CommentOutBlock(ref theLine, Lines, line);
 							processed = true;
 							return true;
@@ -827,15 +827,15 @@ internal sealed partial class MainPass
 
 						ConvertMethodCalls(ref theLine, Lines, line, Converted, cvm, CommentTracker);
 
-						theLine = LineUtils.ReplaceAll(theLine, VBKeywords.Beep + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Beep + "(", true, true);
-						theLine = LineUtils.ReplaceAll(theLine, VBKeywords.Shell + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Shell + "(", true, true);
-						theLine = LineUtils.ReplaceAll(theLine, VBKeywords.Environ + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Environ + "(", true, true);
+						theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Beep + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Beep + "(", true, true);
+						theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Shell + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Shell + "(", true, true);
+						theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Environ + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Environ + "(", true, true);
 
-						theLine = LineUtils.ReplaceAll(theLine, "Stop(", VBKeywords.Me + ".Stop(", true, true);
+						theLine = StringHelper.ReplaceWord(theLine, "Stop(", VBKeywords.Me + ".Stop(", true, true);
 
 						if (!cvm.KeepGetItem)
 						{
-							theLine = LineUtils.ReplaceKeyword(theLine, "get_Item", "Item", true, true);
+							theLine = StringHelper.Replace(theLine, "get_Item", "Item", true, true);
 						}
 
 						ConvertMyObject(ref theLine);
@@ -847,13 +847,13 @@ internal sealed partial class MainPass
 						{
 							string left = theLine.Substring(0, zeqpos).Trim();
 
-							if (Identifiers.IsIdentifier(left) && CustomRules.Instance.IsEvent(left))
+							if (IdentifierHelper.IsIdentifier(left) && CustomRules.Instance.IsEvent(left))
 							{
 								theLine = theLine.Insert(zeqpos, "+");
 							}
 						}
 
-						if (EventHandlers.IsStatement(theLine, HandlerStatement.AddHandlerStatement, cvm.HandlesEvents, Converted))
+						if (EventHandlers.IsStatement(theLine, HandlerStatementType.AddHandlerStatement, cvm.HandlesEvents, Converted))
 						{
 							EventHandlers.ConvertAddHandler(ref theLine, cvm, Converted, out bool handlerDone);
 
@@ -862,7 +862,7 @@ internal sealed partial class MainPass
 								return false;
 							}
 						}
-						else if (EventHandlers.IsStatement(theLine, HandlerStatement.RemoveHandlerStatement, false, Converted))
+						else if (EventHandlers.IsStatement(theLine, HandlerStatementType.RemoveHandlerStatement, false, Converted))
 						{
 							EventHandlers.ConvertRemoveHandler(ref theLine);
 						}
@@ -895,14 +895,14 @@ internal sealed partial class MainPass
 
 					ConvertKeywords(ref theLine);
 
-					if (LineUtils.IndexOfText(theLine, "Assembly.GetManifestResourceNames", 0, true) > -1)
+					if (StringHelper.IndexOfCode(theLine, "Assembly.GetManifestResourceNames", 0, true) > -1)
 					{
-						Notes.Add(WarningType.DifferentFormatsForEmbeddedResourceNames);
+						Notes.Add(ControlFlags.DifferentFormatsForEmbeddedResourceNames);
 					}
 
-					if (LineUtils.IndexOfWord(theLine, "stackalloc", 0, true) > -1)
+					if (StringHelper.IndexOfWord(theLine, "stackalloc", 0, true) > -1)
 					{
-						Notes.Add(WarningType.StackAlloc);
+						Notes.Add(ControlFlags.StackAlloc);
 					}
 
 					if (CSharpStatement == StatementType.Other)
@@ -914,7 +914,7 @@ internal sealed partial class MainPass
 						CustomRules.Instance.ApplyStatementRules(ref theLine, CSharpStatement, Lines, line);
 						if (theLine == "ignore")
 						{
-							if (cvm.Blocks.Count > 0 && cvm.Blocks.Peek().Kind == BlockKind.IfBlock)
+							if (cvm.Blocks.Count > 0 && cvm.Blocks.Peek().Kind == BlockType.IfBlock)
 							{
 								cvm.Blocks.Pop();
 							}
@@ -925,14 +925,14 @@ internal sealed partial class MainPass
 					{
 						ConvertTypeOf(ref theLine);
 
-						theLine = LineUtils.ReplaceAll(theLine, "GetType(", "Me.GetType(", true, true);
+						theLine = StringHelper.ReplaceWord(theLine, "GetType(", "Me.GetType(", true, true);
 
 						ConvertLambdas(ref theLine, Converted, Lines, line, cvm, CommentTracker);
 
 						ConvertStringConcatenation(ref theLine);
 
 						string Identifier = ScopeTracker.Instance.GetCurrentMember();
-						if (CodeText.IndexOfCode(theLine, "==") > -1 || CodeText.IndexOfCode(theLine, "!=") > -1)
+						if (StringHelper.IndexOfCode(theLine, "==") > -1 || StringHelper.IndexOfCode(theLine, "!=") > -1)
 						{
 							ConvertComparisons(ref theLine, Identifier);
 						}
@@ -1001,7 +1001,7 @@ internal sealed partial class MainPass
 					{
 						if (ScopeTracker.Instance.IsModule || CurrentLine.IsSnippet && inExtension)
 						{
-							theLine = LineUtils.ReplaceAll(theLine, VBKeywords.Public + " ", "", false, true);
+							theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Public + " ", "", false, true);
 						}
 					}
 
@@ -1025,7 +1025,7 @@ internal sealed partial class MainPass
 						ConvertArrayInitializers(ref theLine);
 					}
 
-					bool inUnchecked = inUncheckedRange || cvm.Blocks.Count > 0 && cvm.Blocks.Peek().Kind == BlockKind.UncheckedBlock;
+					bool inUnchecked = inUncheckedRange || cvm.Blocks.Count > 0 && cvm.Blocks.Peek().Kind == BlockType.UncheckedBlock;
 
 					ConvertOverflowChecks(ref theLine, inUnchecked);
 
@@ -1051,17 +1051,17 @@ internal sealed partial class MainPass
 						ConvertReferredVariables(ref theLine, Converted, Lines, line, cvm, CommentTracker);
 					}
 
-					if (LineUtils.IndexOfWord(theLine, UnderscorePlaceholder, 0, true) > -1)
+					if (StringHelper.IndexOfWord(theLine, UnderscorePlaceholder, 0, true) > -1)
 					{
-						CurrentLine.Text = LineUtils.ReplaceAll(CurrentLine.Text, UnderscorePlaceholder, "_", true, true);
-						theLine = LineUtils.ReplaceAll(theLine, UnderscorePlaceholder, "underscore", true, true);
+						CurrentLine.Text = StringHelper.ReplaceWord(CurrentLine.Text, UnderscorePlaceholder, "_", true, true);
+						theLine = StringHelper.ReplaceWord(theLine, UnderscorePlaceholder, "underscore", true, true);
 						if (CustomRules.Instance.IsKnownIdentifier(UnderscorePlaceholder) || CustomRules.Instance.IsKnownMember(UnderscorePlaceholder))
 						{
-							Notes.Add(WarningType.UnderscoreIdentifier);
+							Notes.Add(ControlFlags.UnderscoreIdentifier);
 						}
 						else if (CSharpStatement == StatementType.Other)
 						{
-							Notes.Add(WarningType.UnderscoreDiscard);
+							Notes.Add(ControlFlags.UnderscoreDiscard);
 						}
 					}
 
@@ -1118,7 +1118,7 @@ internal sealed partial class MainPass
 				{
 					if (processed)
 					{
-						Converted.Append("\r\n" + Comments.CommentOut(LineUtils.GetIndent(CurrentLine.Text) + attributeComment));
+						Converted.Append("\r\n" + Comments.CommentOut(StringHelper.GetIndent(CurrentLine.Text) + attributeComment));
 					}
 					else
 					{
@@ -1126,11 +1126,11 @@ internal sealed partial class MainPass
 						{
 							if (Options.Current.OmitLineContinuations)
 							{
-								Converted.Append("\r\n" + LineUtils.GetIndent(theLine) + param);
+								Converted.Append("\r\n" + StringHelper.GetIndent(theLine) + param);
 							}
 							else
 							{
-								Converted.Append("\r\n" + LineUtils.GetIndent(theLine) + param + " _");
+								Converted.Append("\r\n" + StringHelper.GetIndent(theLine) + param + " _");
 							}
 						}
 					}
@@ -1138,7 +1138,7 @@ internal sealed partial class MainPass
 
 				if (inExtension)
 				{
-					Converted.Append("\r\n" + LineUtils.GetIndent(theLine) + "<System.Runtime.CompilerServices.Extension> _");
+					Converted.Append("\r\n" + StringHelper.GetIndent(theLine) + "<System.Runtime.CompilerServices.Extension> _");
 				}
 
 				if (!PatternMatching.TryAppend(ref theLine, Converted, cvm))
@@ -1177,7 +1177,7 @@ internal sealed partial class MainPass
 				{
 					bool extraNewLine = false;
 
-					if (line + 2 < Lines.Count && LineUtils.StartsWith(Lines[line + 1], 0, '{', true) && Lines[line + 2].Trim().Length > 0)
+					if (line + 2 < Lines.Count && StringHelper.StartsWithAt(Lines[line + 1], 0, '{', true) && Lines[line + 2].Trim().Length > 0)
 					{
 						extraNewLine = true;
 					}

@@ -729,7 +729,7 @@ public static class LanguageKeywords
 	{
 		int position = -1;
 
-		while ((position = _g2590._g2639(code, '@', position + 1)) > -1)
+		while ((position = StringHelper.IndexOfCode(code, '@', position + 1)) > -1)
 		{
 			if (App.IsCancelled)
 				return;
@@ -737,39 +737,39 @@ public static class LanguageKeywords
 			if (position + 1 == code.Length)
 				return;
 
-			string word = _g2189._g2198(code, position + 1);
+			string word = IdentifierHelper.GetIdentifierAt(code, position + 1);
 
-			if (_g2189._g2197(code, position))
+			if (IdentifierHelper.IsPartOfMemberAccess(code, position))
 			{
 				if (word == "New")
 				{
-					string qualifier = _g2189.Copyright_LorriVik_g2196(code, position - 1).TrimEnd(new char[] { '.' });
+					string qualifier = IdentifierHelper.GetQualifiedWordBefore(code, position - 1).TrimEnd(new char[] { '.' });
 
 					if ((position + 1 + word.Length) < code.Length && code[position + 1 + word.Length] == '(')
-						if (qualifier == _g3367._g3433 || qualifier == _g3367._g3429)
+						if (qualifier == VBKeywords.MyBase || qualifier == VBKeywords.Me)
 						{
 							code = code.Remove(position, 1);
 							continue;
 						}
 
-					code = Copyright_LorriVik_g2566._g2568(code, position, (1 + word.Length), "[" + word + "]");
+					code = StringHelper.ReplaceRange(code, position, (1 + word.Length), "[" + word + "]");
 				}
 				else
 					code = code.Remove(position, 1);
 			}
 			else if (IsTargetKeyword(word))
-				code = Copyright_LorriVik_g2566._g2568(code, position, (1 + word.Length), "[" + word + "]");
+				code = StringHelper.ReplaceRange(code, position, (1 + word.Length), "[" + word + "]");
 			else
 				code = code.Remove(position, 1);
 		}
 		if (code.IndexOf('[') > -1)
 		{
-			if (_g2590._g2639(code, "] [", 0, true) > -1)
+			if (StringHelper.IndexOfCode(code, "] [", 0, true) > -1)
 			{
-				code = _g2590._g2635(code, "[" + _g3367._g872 + "] [" + _g3367._g872 + "]", _g3367._g872 + " [" + _g3367._g872 + "]", false, true);
-				code = _g2590._g2635(code, "[" + _g3367._g837 + "] [" + _g3367._g837 + "]", _g3367._g837 + " [" + _g3367._g837 + "]", false, true);
-				code = _g2590._g2635(code, "[" + _g3367._g3458 + "] [" + _g3367._g3458 + "]", _g3367._g3458 + " [" + _g3367._g3458 + "]", false, true);
-				code = _g2590._g2635(code, "[" + _g3367._g883 + "] [" + _g3367._g883 + "]", _g3367._g883 + " [" + _g3367._g883 + "]", false, true);
+				code = StringHelper.ReplaceWord(code, "[" + VBKeywords.Return + "] [" + VBKeywords.Return + "]", VBKeywords.Return + " [" + VBKeywords.Return + "]", false, true);
+				code = StringHelper.ReplaceWord(code, "[" + VBKeywords.Case + "] [" + VBKeywords.Case + "]", VBKeywords.Case + " [" + VBKeywords.Case + "]", false, true);
+				code = StringHelper.ReplaceWord(code, "[" + VBKeywords._g3458 + "] [" + VBKeywords._g3458 + "]", VBKeywords._g3458 + " [" + VBKeywords._g3458 + "]", false, true);
+				code = StringHelper.ReplaceWord(code, "[" + VBKeywords.Using + "] [" + VBKeywords.Using + "]", VBKeywords.Using + " [" + VBKeywords.Using + "]", false, true);
 			}
 		}
 	}
@@ -782,15 +782,15 @@ public static class LanguageKeywords
 				{
 					int i = -1;
 
-					while ((i = _g2590._g2639(code, "@" + keyword, i + 1, false)) > -1)
+					while ((i = StringHelper.IndexOfCode(code, "@" + keyword, i + 1, false)) > -1)
 					{
 						string original = code.Substring(i + 1, keyword.Length);
-						code = Copyright_LorriVik_g2566._g2568(code, i, 1 + keyword.Length, original);
+						code = StringHelper.ReplaceRange(code, i, 1 + keyword.Length, original);
 					}
 				}
 			else if (App.SourceIsCPlusPlus || App.SourceIsJava)
 				foreach (string sourceKeyword in SourceKeywords)
-					code = _g2590._g2633(code, "@" + sourceKeyword, sourceKeyword, true, true);
+					code = StringHelper.Replace(code, "@" + sourceKeyword, sourceKeyword, true, true);
 
 			if (code.IndexOf('@') > -1)
 			{
@@ -799,21 +799,21 @@ public static class LanguageKeywords
 					{
 						int i = -1;
 
-						while ((i = _g2590._g2639(code, "@" + targetKeyword, i + 1, false)) > -1)
+						while ((i = StringHelper.IndexOfCode(code, "@" + targetKeyword, i + 1, false)) > -1)
 						{
 							string original = code.Substring(i + 1, targetKeyword.Length);
-							code = Copyright_LorriVik_g2566._g2568(code, i, 1 + targetKeyword.Length, original);
+							code = StringHelper.ReplaceRange(code, i, 1 + targetKeyword.Length, original);
 						}
 					}
 				else if (App.TargetIsVB)
 					foreach (string vbKeyword in VbKeywordsIgnoreCase)
-						code = _g2590._g2633(code, "@" + vbKeyword, vbKeyword, true, true);
+						code = StringHelper.Replace(code, "@" + vbKeyword, vbKeyword, true, true);
 				else
 					foreach (string targetKeyword in TargetKeywords)
-						code = _g2590._g2633(code, "@" + targetKeyword, targetKeyword, true, true);
+						code = StringHelper.Replace(code, "@" + targetKeyword, targetKeyword, true, true);
 
 				if (App.SourceIsJava)
-					code = _g2590._g2634(code, "@@", "@", true, true);
+					code = StringHelper.Replace(code, "@@", "@", true, true);
 			}
 		}
 

@@ -14,7 +14,7 @@ internal sealed class Copyright_LorriVik_g4116
 	private readonly int _arrayRank;
 	private readonly bool _isNullable;
 
-	public _g418 _g4123 {get;}
+	public DataType _g4123 {get;}
 
 	public Copyright_LorriVik_g4116(string typeName, string genericArguments, string arraySuffix)
 	{
@@ -22,19 +22,19 @@ internal sealed class Copyright_LorriVik_g4116
 		this._genericArguments = genericArguments;
 		this._arraySuffix = arraySuffix;
 
-		if (this._arraySuffix.Length > 0 || this._genericArguments.Length > 0 || Copyright_LorriVik_g2566._g2573(this._typeName, ')'))
-			this._g4123 = _g418.None;
+		if (this._arraySuffix.Length > 0 || this._genericArguments.Length > 0 || StringHelper.EndsWith(this._typeName, ')'))
+			this._g4123 = DataType.None;
 		else
 			this._g4123 = Copyright_LorriVik_g3076._g3139(this._typeName);
 
-		if (this._arraySuffix.Length == 0 && this._g4123 == _g418.None && this._genericArguments.Length > 0)
+		if (this._arraySuffix.Length == 0 && this._g4123 == DataType.None && this._genericArguments.Length > 0)
 			this._isNullable = Copyright_LorriVik_g3076._g3185(this._typeName);
 
 		if (this._isNullable)
 		{
 			string underlyingType = _g2163._g2178(_genericArguments);
 			this._g4123 = Copyright_LorriVik_g3076._g3139(underlyingType);
-			if (this._g4123 != _g418.None)
+			if (this._g4123 != DataType.None)
 			{
 				this._typeName = underlyingType;
 				this._genericArguments = "";
@@ -43,7 +43,7 @@ internal sealed class Copyright_LorriVik_g4116
 
 		if (this._arraySuffix.Length == 0)
 		{
-			if (this._g4123 == _g418.None)
+			if (this._g4123 == DataType.None)
 			{
 				if (this._genericArguments.Length > 0)
 				{
@@ -77,7 +77,7 @@ internal sealed class Copyright_LorriVik_g4116
 		}
 		else
 		{
-			this._arrayRank = _g2590._g2653(this._arraySuffix, '(');
+			this._arrayRank = StringHelper.CountChar(this._arraySuffix, '(');
 			return;
 		}
 	}
@@ -87,13 +87,13 @@ internal sealed class Copyright_LorriVik_g4116
 		if (this.TryConvertConditional(ref value))
 			return true;
 
-		if (value == _g2217._g2253 + "()")
+		if (value == LanguageKeywords.NewKeyword + "()")
 		{
-			value = _g2217._g2253 + " " + this._typeName + this._genericArguments + this._arraySuffix + "()";
+			value = LanguageKeywords.NewKeyword + " " + this._typeName + this._genericArguments + this._arraySuffix + "()";
 			return true;
 		}
 
-		if (Copyright_LorriVik_g2566._g2570(value, '[') && Copyright_LorriVik_g2566._g2573(value, ']'))
+		if (StringHelper.Contains(value, '[') && StringHelper.EndsWith(value, ']'))
 		{
 			if (this._isList)
 			{
@@ -101,7 +101,7 @@ internal sealed class Copyright_LorriVik_g4116
 				if (value == "[]")
 					value = "New List(Of " + innerTypeName + ")()";
 				else
-					value = "New List(Of " + innerTypeName + ")() From { " + _g372._g378(value, 0) + " }";
+					value = "New List(Of " + innerTypeName + ")() From { " + BracketHelper.GetTrimmedContents(value, 0) + " }";
 				return true;
 			}
 			if (this._isDictionary)
@@ -115,15 +115,15 @@ internal sealed class Copyright_LorriVik_g4116
 			else if (this._isEnumerable || this._isSpan)
 			{
 				string innerTypeName = _g2163._g2179(_genericArguments);
-				value = "New " + innerTypeName + "[] { " + _g372._g378(value, 0) + " }";
+				value = "New " + innerTypeName + "[] { " + BracketHelper.GetTrimmedContents(value, 0) + " }";
 				return true;
 			}
 			else if (this._arraySuffix.Length > 0)
 			{
 				if (this._arrayRank == 1)
 				{
-					value = _g2590._g2633(value, "[", "{", true, true);
-					value = _g2590._g2633(value, "]", "}", true, true);
+					value = StringHelper.Replace(value, "[", "{", true, true);
+					value = StringHelper.Replace(value, "]", "}", true, true);
 					return true;
 				}
 				else if (this._arrayRank > 1)
@@ -137,11 +137,11 @@ internal sealed class Copyright_LorriVik_g4116
 					bool replaced = false;
 					string result = value;
 					int openIndex = -1;
-					while ((openIndex = _g2590._g2639(result, "[", (openIndex + 1), true)) > -1)
+					while ((openIndex = StringHelper.IndexOfCode(result, "[", (openIndex + 1), true)) > -1)
 					{
-						if (_g2590._g2655(result, (openIndex + 1)) != ']')
+						if (StringHelper.NextChar(result, (openIndex + 1)) != ']')
 						{
-							int closeIndex = _g372._g380(result, openIndex);
+							int closeIndex = BracketHelper.FindClosingBracket(result, openIndex);
 							if (closeIndex > -1)
 							{
 								replaced = true;
@@ -152,8 +152,8 @@ internal sealed class Copyright_LorriVik_g4116
 									rankCount++;
 									position += "[".Length;
 								}
-								result = Copyright_LorriVik_g2566._g2569(result, closeIndex, "}");
-								result = Copyright_LorriVik_g2566._g2568(result, openIndex, 1, "New " + this._typeName + this._genericArguments + _g2590.Copyright_LorriVik_g2661(rankCount, "[]") + " {");
+								result = StringHelper.ReplaceCharAt(result, closeIndex, "}");
+								result = StringHelper.ReplaceRange(result, openIndex, 1, "New " + this._typeName + this._genericArguments + StringHelper.Repeat(rankCount, "[]") + " {");
 							}
 						}
 					}
@@ -166,11 +166,11 @@ internal sealed class Copyright_LorriVik_g4116
 			}
 		}
 
-		if (value == _g832._g842)
+		if (value == CSharpKeywords.Default)
 		{
 			string defaultValue;
 			if (this._isNullable)
-				defaultValue = _g2217._g2259;
+				defaultValue = LanguageKeywords.NullKeyword;
 			else
 				defaultValue = GetDefaultValue(this._g4123);
 			if (defaultValue.Length > 0)
@@ -185,13 +185,13 @@ internal sealed class Copyright_LorriVik_g4116
 			if (Copyright_LorriVik_g4116._g4128(ref value))
 				return true;
 
-			if (this._g4123 == _g418.UnsignedLong && _g2369.Copyright_LorriVik_g2371(value) && _g2369._g2399(value) > 9223372036854775807ul)
+			if (this._g4123 == DataType.UnsignedLong && _g2369.Copyright_LorriVik_g2371(value) && _g2369._g2399(value) > 9223372036854775807ul)
 			{
 				value = value + "UL";
 				return true;
 			}
 		}
-		else if (this._g4123 == _g418.Object && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(value, "JsonConvert.DeserializeObject(") && !Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(value, "JsonConvert.DeserializeObject(Of "))
+		else if (this._g4123 == DataType.Object && StringHelper.StartsWith(value, "JsonConvert.DeserializeObject(") && !StringHelper.StartsWith(value, "JsonConvert.DeserializeObject(Of "))
 		{
 			int parenIndex = value.IndexOf('(');
 			value = value.Insert(parenIndex, "(Of System.Dynamic.ExpandoObject)");
@@ -201,33 +201,33 @@ internal sealed class Copyright_LorriVik_g4116
 		return false;
 	}
 
-	private static string GetDefaultValue(_g418 type)
+	private static string GetDefaultValue(DataType type)
 	{
 		switch (type)
 		{
-			case _g418.Boolean:
+			case DataType.Boolean:
 				return "False";
-			case _g418.Char:
+			case DataType.Char:
 				return "Microsoft.VisualBasic.ControlChars.NullChar";
-			case _g418.Int:
-			case _g418.Long:
-			case _g418.Short:
-			case _g418.Byte:
-			case _g418.SByte:
-			case _g418.UnsignedInt:
-			case _g418.UnsignedLong:
-			case _g418.UnsignedShort:
+			case DataType.Int:
+			case DataType.Long:
+			case DataType.Short:
+			case DataType.Byte:
+			case DataType.SByte:
+			case DataType.UnsignedInt:
+			case DataType.UnsignedLong:
+			case DataType.UnsignedShort:
 				return "0";
-			case _g418.Decimal:
+			case DataType.Decimal:
 				return "0D";
-			case _g418.Double:
+			case DataType.Double:
 				return "0R";
-			case _g418.Float:
+			case DataType.Float:
 				return "0F";
-			case _g418.Date:
+			case DataType.Date:
 				return "System.DateTime.MinValue";
 			default:
-				return _g3367._g3437;
+				return VBKeywords.Nothing;
 		}
 	}
 
@@ -245,7 +245,7 @@ internal sealed class Copyright_LorriVik_g4116
 				if (this._g4124(ref secondPart))
 				{
 					secondChanged = true;
-					value = Copyright_LorriVik_g2566._g2568(value, secondStart, secondLength, secondPart);
+					value = StringHelper.ReplaceRange(value, secondStart, secondLength, secondPart);
 				}
 			}
 			
@@ -256,23 +256,23 @@ internal sealed class Copyright_LorriVik_g4116
 				if (this._g4124(ref firstPart))
 				{
 					firstChanged = true;
-					value = Copyright_LorriVik_g2566._g2568(value, firstStart, firstLength, firstPart);
+					value = StringHelper.ReplaceRange(value, firstStart, firstLength, firstPart);
 				}
 			}
 			
 			if (firstChanged || secondChanged)
 				return true;
 		}
-		else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(value, "If(") || Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(value, "IIf("))
+		else if (StringHelper.StartsWith(value, "If(") || StringHelper.StartsWith(value, "IIf("))
 		{
 			int openParen = value.IndexOf('(');
-			int closeParen = _g372._g380(value, openParen);
+			int closeParen = BracketHelper.FindClosingBracket(value, openParen);
 			if (closeParen > -1 && closeParen == value.Length - 1)
 			{
-				string arguments = _g372._g378(value, openParen, closeParen);
+				string arguments = BracketHelper.GetTrimmedContents(value, openParen, closeParen);
 				if (arguments.Length > 0)
 				{
-					string[] parts = _g2590.Copyright_LorriVik_g2636(arguments, ',', false);
+					string[] parts = StringHelper.Split(arguments, ',', false);
 					if (parts.Length == 2)
 					{
 						firstPart = parts[0].Trim();
@@ -285,7 +285,7 @@ internal sealed class Copyright_LorriVik_g4116
 							secondChanged = true;
 						if (firstChanged || secondChanged)
 						{
-							value = Copyright_LorriVik_g2566._g2568(value, openParen + 1, closeParen - openParen - 1, firstPart + ", " + secondPart);
+							value = StringHelper.ReplaceRange(value, openParen + 1, closeParen - openParen - 1, firstPart + ", " + secondPart);
 							return true;
 						}
 					}
@@ -302,7 +302,7 @@ internal sealed class Copyright_LorriVik_g4116
 							secondChanged = true;
 						if (firstChanged || secondChanged)
 						{
-							value = Copyright_LorriVik_g2566._g2568(value, openParen + 1, closeParen - openParen - 1, condition + ", " + firstPart + ", " + secondPart);
+							value = StringHelper.ReplaceRange(value, openParen + 1, closeParen - openParen - 1, condition + ", " + firstPart + ", " + secondPart);
 							return true;
 						}
 					}
@@ -315,7 +315,7 @@ internal sealed class Copyright_LorriVik_g4116
 
 	public void _g4127(ref string line, ref int start, ref int end)
 	{
-		if (start > 0 && _g2590._g2657(line, start - 1) == ')')
+		if (start > 0 && StringHelper.PreviousChar(line, start - 1) == ')')
 			return;
 
 		if (end < line.Length)
@@ -324,35 +324,35 @@ internal sealed class Copyright_LorriVik_g4116
 			string operatorText = _g2753._g2809(line, end, out isCompound);
 			if (operatorText.Length > 0)
 			{
-				int valueStart = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, operatorText, end) + operatorText.Length;
-				string valueText = _g2753._g2812(line, valueStart - 1, Copyright_LorriVik_g2751.None).Trim();
+				int valueStart = StringHelper.IndexOf(line, operatorText, end) + operatorText.Length;
+				string valueText = _g2753._g2812(line, valueStart - 1, ExpressionOptions.None).Trim();
 				int valueLength = valueText.Length;
 				if (valueLength == 0)
 					return;
-				int valueIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, valueText, valueStart);
+				int valueIndex = StringHelper.IndexOf(line, valueText, valueStart);
 				if (this._g4124(ref valueText))
-					line = Copyright_LorriVik_g2566._g2568(line, valueIndex, valueLength, valueText);
+					line = StringHelper.ReplaceRange(line, valueIndex, valueLength, valueText);
 				return;
 			}
 		}
 
 		if (start > 0)
 		{
-			if (end < line.Length && _g2590._g2655(line, end) == '.')
+			if (end < line.Length && StringHelper.NextChar(line, end) == '.')
 				return;
 
 			string precedingOperator = _g2753._g2808(line, start);
 			if (precedingOperator.Length > 0)
 			{
-				int operatorIndex = Copyright_LorriVik_g2566._g2579(line, precedingOperator, start - 1);
-				string precedingValue = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, Copyright_LorriVik_g2751.None).Trim();
+				int operatorIndex = StringHelper.LastIndexOf(line, precedingOperator, start - 1);
+				string precedingValue = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None).Trim();
 				int precedingLength = precedingValue.Length;
 				if (precedingLength == 0)
 					return;
-				int precedingIndex = Copyright_LorriVik_g2566._g2579(line, precedingValue, operatorIndex);
+				int precedingIndex = StringHelper.LastIndexOf(line, precedingValue, operatorIndex);
 				if (this._g4124(ref precedingValue))
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, precedingIndex, precedingLength, precedingValue);
+					line = StringHelper.ReplaceRange(line, precedingIndex, precedingLength, precedingValue);
 					start += precedingValue.Length - precedingLength;
 					end += precedingValue.Length - precedingLength;
 				}

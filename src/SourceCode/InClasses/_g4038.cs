@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 internal sealed class _g4038 : _g2552 {
-	public _g4038(string name, string scopeName, _g419 kind, bool flag, string text, bool trackFlag, IReadOnlyList<string> items) : base(name, scopeName, kind, items) {
+	public _g4038(string name, string scopeName, TypeOrNamespaceType kind, bool flag, string text, bool trackFlag, IReadOnlyList<string> items) : base(name, scopeName, kind, items) {
 		_g4042 = flag;
 		_g4043 = text;
 		Copyright_LorriVik_g4041 = trackFlag;
@@ -12,21 +12,21 @@ internal sealed class _g4038 : _g2552 {
 			_g4043 = text;
 		}
 	}
-	public void Copyright_LorriVik_g4046(string code, bool option, int start, int end, bool flag, Copyright_LorriVik_g416 origin, bool isSafe, bool extraFlag) {
+	public void Copyright_LorriVik_g4046(string code, bool option, int start, int end, bool flag, CodeOrigin origin, bool isSafe, bool extraFlag) {
 		_g314(code, option, start, end, flag, origin, isSafe, extraFlag);
 
 		if (!isSafe) {
 			_g4044 = true;
 		}
 	}
-	public void _g4047(string code, bool option, Copyright_LorriVik_g416 origin, bool isSafe) {
+	public void _g4047(string code, bool option, CodeOrigin origin, bool isSafe) {
 		_g315(code, option, origin, isSafe);
 
 		if (!isSafe) {
 			_g4044 = true;
 		}
 	}
-	public void _g4048(string code, bool option, Copyright_LorriVik_g416 origin, bool isSafe) {
+	public void _g4048(string code, bool option, CodeOrigin origin, bool isSafe) {
 		Copyright_LorriVik_g316(code, option, origin, isSafe);
 
 		if (!isSafe) {

@@ -40,7 +40,7 @@ internal sealed class _g4053 {
 		private set;
 	} = new List<string>();
 
-	public _g4129 _g4015 {
+	public VariableKind _g4015 {
 		get;
 		private set;
 	}
@@ -54,7 +54,7 @@ internal sealed class _g4053 {
 
 	private _g4000 delegateMember;
 
-	public _g4053(string name, bool isExplicit, string containerName, string location, string typeName, string replacementName, _g4129 replacementKind, int index, bool flag, bool isMember, string typeArguments, string typeSuffix, bool isGlobal, bool isShared, bool typeFlag, string qualifierToReplace, string qualifierReplacement) {
+	public _g4053(string name, bool isExplicit, string containerName, string location, string typeName, string replacementName, VariableKind replacementKind, int index, bool flag, bool isMember, string typeArguments, string typeSuffix, bool isGlobal, bool isShared, bool typeFlag, string qualifierToReplace, string qualifierReplacement) {
 		_g4024(replacementKind, replacementName);
 
 		_g550 = name;
@@ -76,13 +76,13 @@ internal sealed class _g4053 {
 			_g3592 knownType = _g4130.Copyright_LorriVik_g3616._g4182(typeName, typeArgCount);
 
 			if (knownType != null) {
-				delegateMember = new _g4000(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, knownType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", knownType.Copyright_LorriVik_g556, knownType.Copyright_LorriVik_g556, knownType._g3593, knownType._g158, false, typeFlag, false, "", "", replacementName, _g4129.None, false, false, false, (knownType._g232 > 0));
+				delegateMember = new _g4000(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, knownType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", knownType.Copyright_LorriVik_g556, knownType.Copyright_LorriVik_g556, knownType._g3593, knownType._g158, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (knownType._g232 > 0));
 			}
 			else {
 				_g3592 libraryType = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g226(typeName, typeArgCount);
 
 				if (libraryType != null) {
-					delegateMember = new _g4000(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, libraryType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", libraryType.Copyright_LorriVik_g556, libraryType.Copyright_LorriVik_g556, libraryType._g3593, libraryType._g158, false, typeFlag, false, "", "", replacementName, _g4129.None, false, false, false, (libraryType._g232 > 0));
+					delegateMember = new _g4000(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, libraryType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", libraryType.Copyright_LorriVik_g556, libraryType.Copyright_LorriVik_g556, libraryType._g3593, libraryType._g158, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (libraryType._g232 > 0));
 				}
 			}
 		}
@@ -123,18 +123,18 @@ internal sealed class _g4053 {
 
 		string typeName = _g4198._g4213(typeText);
 
-		return new _g4053(symbol._g149, true, containerName, _g3748.Copyright_LorriVik_g3616._g2502, typeName, "", _g4129.None, 0, false, symbol._g150, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
+		return new _g4053(symbol._g149, true, containerName, _g3748.Copyright_LorriVik_g3616._g2502, typeName, "", VariableKind.None, 0, false, symbol._g150, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
 		{
 			_g4014 = { symbol._g152 }
 		};
 	}
-	public void _g4024(_g4129 kind, string replacementName) {
+	public void _g4024(VariableKind kind, string replacementName) {
 		_g4015 = kind;
 		Copyright_LorriVik_g4016 = replacementName;
 	}
 	public bool Copyright_LorriVik_g4061(ref string line, ref int position, bool allowChange, Copyright_LorriVik_g3891 context) {
 		if (_g2202.Length > 0) {
-			if (_g2260._g2267(line, _g550, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, _g550, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, Copyright_LorriVik_g416.UserCode, false)) {
+			if (_g2260._g2267(line, _g550, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, _g550, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, CodeOrigin.UserCode, false)) {
 				ConvertOccurrence(ref line, Scope.Global, context, _g3748.Copyright_LorriVik_g3616._g2493(), scopeText, ref start, ref position, ref end);
 
 				return true;
@@ -148,12 +148,12 @@ internal sealed class _g4053 {
 	}
 	private bool ConvertDelegateInvocation(ref string line, Copyright_LorriVik_g3891 context, Scope scope, string currentName, bool allowChange, ref int position) {
 		if (delegateMember != null) {
-			if (_g2260._g2268(line, _g550 + ".Invoke", position, delegateMember._g157, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, _g550 + ".Invoke", position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember._g157, allowChange, Copyright_LorriVik_g416.UserCode, null, false, false, false, false)) {
+			if (_g2260._g2268(line, _g550 + ".Invoke", position, delegateMember._g157, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, _g550 + ".Invoke", position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember._g157, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
 				if (delegateMember._g4032(ref line, _g550 + ".Invoke", scopeText, suffix, scope, context, null, -1, null, currentName, ref start, ref position, ref end, null)) {
 					return true;
 				}
 			}
-			else if (_g2260._g2268(line, _g550, position, delegateMember._g157, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, _g550, position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember._g157, allowChange, Copyright_LorriVik_g416.UserCode, null, false, false, false, false) && delegateMember._g4032(ref line, _g550, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
+			else if (_g2260._g2268(line, _g550, position, delegateMember._g157, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, _g550, position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember._g157, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember._g4032(ref line, _g550, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
 				return true;
 			}
 		}
@@ -163,18 +163,18 @@ internal sealed class _g4053 {
 	public void _g4063(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
 		ReplaceQualifier(ref line, false);
 
-		if (_g2590._g2639(line, _g550, 0, true) > -1) {
+		if (StringHelper.IndexOfCode(line, _g550, 0, true) > -1) {
 			ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
 		}
 	}
 	public void _g4064(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
 		if (_g554) {
-			if (_g2590._g2639(line, _g550, 0, true) > -1) {
+			if (StringHelper.IndexOfCode(line, _g550, 0, true) > -1) {
 				ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
 			}
 		}
 		else if (_g868 || Copyright_LorriVik_g4011) {
-			if (_g2590._g2639(line, _g550, 0, true) > -1) {
+			if (StringHelper.IndexOfCode(line, _g550, 0, true) > -1) {
 				ConvertOccurrences(ref line, Scope.Global, allowChange, context);
 			}
 		}
@@ -182,7 +182,7 @@ internal sealed class _g4053 {
 	public void _g4065(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
 		ReplaceQualifier(ref line, true);
 
-		if (_g2590.Copyright_LorriVik_g2641(line, _g550, 0, true) == -1) {
+		if (StringHelper.IndexOfWord(line, _g550, 0, true) == -1) {
 			return;
 		}
 
@@ -191,14 +191,14 @@ internal sealed class _g4053 {
 	private void ReplaceQualifier(ref string line, bool isLocal) {
 		if (newQualifier.Length > 0) {
 			int index = -1;
-			while ((index = _g2590.Copyright_LorriVik_g2641(line, oldQualifier + ".", index + 1, true)) > -1) {
+			while ((index = StringHelper.IndexOfWord(line, oldQualifier + ".", index + 1, true)) > -1) {
 				if (App.IsCancelled) {
 					return;
 				}
 
 				if (!_g4130.Copyright_LorriVik_g3616._g1040(oldQualifier)) {
 					if (!isLocal || !_g4130.Copyright_LorriVik_g3616._g2710(oldQualifier)) {
-						line = Copyright_LorriVik_g2566._g2568(line, index, oldQualifier.Length, newQualifier);
+						line = StringHelper.ReplaceRange(line, index, oldQualifier.Length, newQualifier);
 						index += newQualifier.Length - oldQualifier.Length;
 					}
 				}
@@ -221,25 +221,25 @@ internal sealed class _g4053 {
 
 		if (scopeText.Length == 0) {
 			if (scope == Scope.ClassLevel || _g2202.Length > 0 && _g2202 == _g3748.Copyright_LorriVik_g3616._g2522) {
-				if (position < line.Length && _g2590._g2618(line, position, _g550, false, true) && _g3530._g3555(ref line, _g550, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
+				if (position < line.Length && StringHelper.StartsWithAt(line, position, _g550, false, true) && _g3530._g3555(ref line, _g550, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
 					scopeText = _rhsScopeText;
 				}
 			}
 		}
 
-		if (Copyright_LorriVik_g4016.Length > 0 && position < line.Length && _g2590._g2618(line, position, _g550, false, true)) {
-			if (_g4015 == _g4129.KeywordFieldNameInDesignerFile) {
-				line = line.Replace(_g550 + ".Name = \"" + _g550.TrimStart(new char[]{'@'}) + "\"", _g550 + ".Name = \"" + Options._g443._g472(_g550.TrimStart(new char[]{'@'}), _g420.None) + "\"");
+		if (Copyright_LorriVik_g4016.Length > 0 && position < line.Length && StringHelper.StartsWithAt(line, position, _g550, false, true)) {
+			if (_g4015 == VariableKind.KeywordFieldNameInDesignerFile) {
+				line = line.Replace(_g550 + ".Name = \"" + _g550.TrimStart(new char[]{'@'}) + "\"", _g550 + ".Name = \"" + Options._g443._g472(_g550.TrimStart(new char[]{'@'}), RenameKind.None) + "\"");
 			}
 
-			line = Copyright_LorriVik_g2566._g2568(line, position, _g550.Length, Copyright_LorriVik_g4016);
+			line = StringHelper.ReplaceRange(line, position, _g550.Length, Copyright_LorriVik_g4016);
 		}
 	}
 	private void ConvertOccurrences(ref string line, Scope scope, bool allowChange, Copyright_LorriVik_g3891 context) {
 		int index = -1;
 
 		if (scope == Scope.Global) {
-			while ((index = _g2590.Copyright_LorriVik_g2641(line, _g550, index + 1, true)) > -1) {
+			while ((index = StringHelper.IndexOfWord(line, _g550, index + 1, true)) > -1) {
 				if (App.IsCancelled) {
 					return;
 				}
@@ -253,13 +253,13 @@ internal sealed class _g4053 {
 			}
 		}
 		else {
-			while ((index = _g2590._g2639(line, _g550, index + 1, true)) > -1) {
+			while ((index = StringHelper.IndexOfCode(line, _g550, index + 1, true)) > -1) {
 				if (App.IsCancelled) {
 					return;
 				}
 
 				if (_g2260._g2267(line, _g550, index, out string scopeText, out int start, out int end)) {
-					if (_g2260._g2273(line, _g550, index, scope, _g554, _g152, _g153, _g4014, scopeText, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, Copyright_LorriVik_g416.UserCode, false)) {
+					if (_g2260._g2273(line, _g550, index, scope, _g554, _g152, _g153, _g4014, scopeText, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, CodeOrigin.UserCode, false)) {
 						ConvertOccurrence(ref line, scope, context, _g3748.Copyright_LorriVik_g3616._g2493(), scopeText, ref start, ref index, ref end);
 					}
 				}

@@ -61,7 +61,7 @@ internal static class FinalPassConversionTransformation
 					{
 						// Convert non-ternary cases of special if operator
 						int lastIndex = line.Length;
-						while ((lastIndex = StringHelper.LastIndexOf(line, "TangibleTempSpecialIfOperator(", lastIndex - 1, true)) > -1)
+						while ((lastIndex = StringHelper.LastIndexOfWholeWord(line, "TangibleTempSpecialIfOperator(", lastIndex - 1, true)) > -1)
 						{
 							if (App.SpecialNETFileFormatCancelConversions)
 							{
@@ -69,36 +69,36 @@ internal static class FinalPassConversionTransformation
 							}
 
 							int openParenthesisIndex = line.IndexOf('(', lastIndex);
-							int closeParenthesisIndex = BracketHelper.FindClosingChar(line, openParenthesisIndex);
+							int closeParenthesisIndex = BracketHelper.FindClosingBracket(line, openParenthesisIndex);
 							if (closeParenthesisIndex > -1)
 							{
-								string[] args = StringHelper.Split(BracketHelper.GetContentsBetween(line, openParenthesisIndex,
+								string[] args = StringHelper.Split(BracketHelper.GetContents(line, openParenthesisIndex,
 									closeParenthesisIndex), ',', false);
 								if (args.Length == 3)
 								{
 									string firstArg = args[0].Trim();
-									if (TextHelper.EndsWith(firstArg, " Is Nothing"))
+									if (StringHelper.EndsWith(firstArg, " Is Nothing"))
 									{
 										string variableName = firstArg.Substring(0, firstArg.Length - " Is Nothing".Length);
 										string secondArg = args[2].Trim();
-										if (TextHelper.StartsWith(secondArg, variableName))
+										if (StringHelper.StartsWith(secondArg, variableName))
 										{
 											string afterIfOperand = secondArg.Substring(variableName.Length);
-											if (TextHelper.StartsWithChar(variableName, '(') && BracketHelper.FindClosingChar(variableName, 0) == variableName.Length - 1)
+											if (StringHelper.StartsWith(variableName, '(') && BracketHelper.FindClosingBracket(variableName, 0) == variableName.Length - 1)
 											{
 												variableName = variableName.Substring(1, variableName.Length - 2).Trim();
 											}
 											string newSegment = variableName + "?" + afterIfOperand;
-											line = TextHelper.ReplaceAt(line, lastIndex, 1 + closeParenthesisIndex - lastIndex, newSegment);
+											line = StringHelper.ReplaceRange(line, lastIndex, 1 + closeParenthesisIndex - lastIndex, newSegment);
 										}
 										else
 										{
 											string fullyParenthesized = "(" + variableName + ")";
-											if (TextHelper.StartsWith(secondArg, fullyParenthesized))
+											if (StringHelper.StartsWith(secondArg, fullyParenthesized))
 											{
 												string afterIfOperand = secondArg.Substring(fullyParenthesized.Length);
 												string newSegment = fullyParenthesized + "?" + afterIfOperand;
-												line = TextHelper.ReplaceAt(line, lastIndex, 1 + closeParenthesisIndex - lastIndex, newSegment);
+												line = StringHelper.ReplaceRange(line, lastIndex, 1 + closeParenthesisIndex - lastIndex, newSegment);
 											}
 										}
 									}
@@ -117,10 +117,10 @@ internal static class FinalPassConversionTransformation
 						if (Options.Instance.VBNETPropertiesShouldExcludeParentheses && StringHelper.IndexOfWord(line, "Property", 0, true) > -1)
 						{
 							string withParentheses = "() As ";
-							int indexOfWithParentheses = StringHelper.IndexOf(line, withParentheses, 0, true);
-							if (indexOfWithParentheses > -1 && !BracketHelper.IsWithinBrackets(line, indexOfWithParentheses, BracketKind.Round))
+							int indexOfWithParentheses = StringHelper.IndexOfCode(line, withParentheses, 0, true);
+							if (indexOfWithParentheses > -1 && !BracketHelper.IsInsideBrackets(line, indexOfWithParentheses, BracketKind.Round))
 							{
-								line = TextHelper.ReplaceAt(line, indexOfWithParentheses, withParentheses.Length, " As ");
+								line = StringHelper.ReplaceRange(line, indexOfWithParentheses, withParentheses.Length, " As ");
 							}
 						}
 
@@ -154,17 +154,17 @@ internal static class FinalPassConversionTransformation
 						ConvertArrayCreationBounds(ref line);
 
 						int functionStatementIndex = -1;
-						if (StringHelper.IndexOfWord(line, Keywords.Sub, 0, true) > -1)
+						if (StringHelper.IndexOfWord(line, VBKeywords.Sub, 0, true) > -1)
 						{
-							functionStatementIndex = StringHelper.IndexOfWord(line, Keywords.Sub + " ", 0, true) + Keywords.Sub.Length + 1;
+							functionStatementIndex = StringHelper.IndexOfWord(line, VBKeywords.Sub + " ", 0, true) + VBKeywords.Sub.Length + 1;
 						}
-						else if (StringHelper.IndexOfWord(line, Keywords.Function, 0, true) > -1)
+						else if (StringHelper.IndexOfWord(line, VBKeywords.Function, 0, true) > -1)
 						{
-							functionStatementIndex = StringHelper.IndexOfWord(line, Keywords.Function + " ", 0, true) + Keywords.Function.Length + 1;
+							functionStatementIndex = StringHelper.IndexOfWord(line, VBKeywords.Function + " ", 0, true) + VBKeywords.Function.Length + 1;
 						}
 						if (functionStatementIndex > -1)
 						{
-							string functionName = IdentifierHelper.GetIdentifierName(line, functionStatementIndex);
+							string functionName = IdentifierHelper.GetIdentifierAt(line, functionStatementIndex);
 							if (functionName.Length > 0)
 							{
 								functionStack.Push(functionName);
@@ -172,17 +172,17 @@ internal static class FinalPassConversionTransformation
 						}
 						else if (functionStack.Count > 0)
 						{
-							if (line.Trim() == Keywords.EndSub || line.Trim() == Keywords.EndFunction)
+							if (line.Trim() == VBKeywords.EndSub || line.Trim() == VBKeywords.EndFunction)
 							{
 								functionStack.Pop();
 							}
 							else
 							{
-								int eventStmtIndex = StringHelper.IndexOfWord(line, Keywords.Event, 0, true);
-								if (eventStmtIndex > -1 && line.Trim() != Keywords.EndEvent && StringHelper.IndexOfWord(line, "Custom", 0, true) == -1)
+								int eventStmtIndex = StringHelper.IndexOfWord(line, VBKeywords.Event, 0, true);
+								if (eventStmtIndex > -1 && line.Trim() != VBKeywords.EndEvent && StringHelper.IndexOfWord(line, "Custom", 0, true) == -1)
 								{
 									int eventNameIndex = eventStmtIndex + "event".Length + 1;
-									string eventName = IdentifierHelper.GetIdentifierName(line, eventNameIndex);
+									string eventName = IdentifierHelper.GetIdentifierAt(line, eventNameIndex);
 									if (eventName.Length > 0)
 									{
 										string functionName = functionStack.Peek();
@@ -196,8 +196,8 @@ internal static class FinalPassConversionTransformation
 							}
 						}
 
-						line = StringHelper.ReplaceWholeWord(line, "async Sub", "Async Sub", false, true);
-						line = StringHelper.ReplaceWholeWord(line, "async Function", "Async Function", false, true);
+						line = StringHelper.ReplaceWord(line, "async Sub", "Async Sub", false, true);
+						line = StringHelper.ReplaceWord(line, "async Function", "Async Function", false, true);
 
 						if (line.Trim() == "Do")
 						{
@@ -205,7 +205,7 @@ internal static class FinalPassConversionTransformation
 							if (nextLineIndex > -1)
 							{
 								string nextLine = lines[nextLineIndex].TrimStart().Substring("Loop While ".Length).Trim();
-								if (TextHelper.StartsWith(nextLine, TempNames.LoopConditionPrefix) && IdentifierHelper.IsValidIdentifier(nextLine))
+								if (StringHelper.StartsWith(nextLine, TempNames.LoopConditionPrefix) && IdentifierHelper.IsIdentifier(nextLine))
 								{
 									string variableDeclaration = StringHelper.GetIndent(line) + "Dim " + nextLine + " As Boolean";
 									variableDeclaration = StringHelper.NormalizeLine(variableDeclaration);
@@ -216,15 +216,15 @@ internal static class FinalPassConversionTransformation
 
 						line = StringHelper.Replace(line, "::", ".", true, true);
 
-						int indexerIndex = TextHelper.IndexOf(line, Keywords.SelfReference + "[");
+						int indexerIndex = StringHelper.IndexOf(line, VBKeywords.Me + "[");
 						if (indexerIndex > -1)
 						{
 							int openBracketIndex = line.IndexOf('[', indexerIndex);
-							int closeBracketIndex = BracketHelper.FindClosingChar(line, openBracketIndex);
+							int closeBracketIndex = BracketHelper.FindClosingBracket(line, openBracketIndex);
 							if (closeBracketIndex > -1)
 							{
-								line = TextHelper.ReplaceCharAt(line, closeBracketIndex, ")");
-								line = TextHelper.ReplaceAt(line, indexerIndex, (Keywords.SelfReference + "[").Length, Keywords.SelfReference + ".Item(");
+								line = StringHelper.ReplaceCharAt(line, closeBracketIndex, ")");
+								line = StringHelper.ReplaceRange(line, indexerIndex, (VBKeywords.Me + "[").Length, VBKeywords.Me + ".Item(");
 							}
 						}
 
@@ -233,15 +233,15 @@ internal static class FinalPassConversionTransformation
 						line = StringHelper.Replace(line, "[", "(", true, true);
 						line = StringHelper.Replace(line, "]", ")", true, true);
 
-						line = StringHelper.ReplaceWholeWord(line, CSharpKeywords.Unsafe + " ", "", true, true);
-						line = StringHelper.ReplaceWholeWord(line, CSharpKeywords.Volatile + " ", "", true, true);
+						line = StringHelper.ReplaceWord(line, CSharpKeywords.Unsafe + " ", "", true, true);
+						line = StringHelper.ReplaceWord(line, CSharpKeywords.Volatile + " ", "", true, true);
 
 						KeywordConverter.Convert(ref line);
 
-						line = StringHelper.ReplaceWholeWord(line, "partial", "[partial]", true, true);
-						line = StringHelper.ReplaceWholeWord(line, "global", "[global]", true, true);
-						line = StringHelper.ReplaceWholeWord(line, "default", "Nothing", true, true);
-						line = StringHelper.ReplaceWholeWord(line, "goto", "GoTo", false, true);
+						line = StringHelper.ReplaceWord(line, "partial", "[partial]", true, true);
+						line = StringHelper.ReplaceWord(line, "global", "[global]", true, true);
+						line = StringHelper.ReplaceWord(line, "default", "Nothing", true, true);
+						line = StringHelper.ReplaceWord(line, "goto", "GoTo", false, true);
 
 						ConvertStringFunctionConcatenation(ref line);
 
@@ -267,7 +267,7 @@ internal static class FinalPassConversionTransformation
 						line = StringHelper.Replace(line, " As var =", " =", true, true);
 						line = StringHelper.Replace(line, " As var=", " =", true, true);
 
-						if (Options.Instance.UseNullableShorthand && !TextHelper.StartsWith(line, "Imports "))
+						if (Options.Instance.UseNullableShorthand && !StringHelper.StartsWith(line, "Imports "))
 						{
 							ConvertNullableToShorthand(ref line);
 						}
@@ -297,12 +297,12 @@ internal static class FinalPassConversionTransformation
 						if (line.IndexOf('.') > -1)
 						{
 							int startIndex = -1;
-							while ((startIndex = StringHelper.IndexOf(line, ".New(", startIndex + 1, true)) > -1)
+							while ((startIndex = StringHelper.IndexOfCode(line, ".New(", startIndex + 1, true)) > -1)
 							{
-								string precedingIdentifier = IdentifierScanner.GetPrecedingIdentifier(line, startIndex + 1);
+								string precedingIdentifier = IdentifierHelper.GetWordBefore(line, startIndex - 1);
 								if (precedingIdentifier != "Me" && precedingIdentifier != "MyBase")
 								{
-									line = TextHelper.ReplaceAt(line, startIndex + 1, "New".Length, "[New]");
+									line = StringHelper.ReplaceRange(line, startIndex + 1, "New".Length, "[New]");
 								}
 							}
 						}
@@ -323,7 +323,7 @@ internal static class FinalPassConversionTransformation
 
 				if (line.IndexOf('.') > -1 && line.Length > "TangibleGlobalScope".Length)
 				{
-					line = StringHelper.ReplaceWholeWord(line, "TangibleGlobalScope.", "Global.", true, true);
+					line = StringHelper.ReplaceWord(line, "TangibleGlobalScope.", "Global.", true, true);
 				}
 
 				if (isCommentLine)
@@ -371,10 +371,10 @@ internal static class FinalPassConversionTransformation
 		builder.Replace("TangibleTempUnderscore", "underscore");
 		builder.Replace("TangibleTempFlag_", "");
 		builder.Replace("TangibleTempConditionalFlag_", "");
-		builder.Replace(TangibleTempSpecialIfOperator, Keywords.If);
+		builder.Replace(TangibleTempSpecialIfOperator, VBKeywords.If);
 
 		result = builder.ToString();
-		if (!ConversionContext.IsSnippet && !TextHelper.EndsWith(result, "\r\n"))
+		if (!ConversionContext.IsSnippet && !StringHelper.EndsWith(result, "\r\n"))
 		{
 			result += "\r\n";
 		}
@@ -404,7 +404,7 @@ internal static class FinalPassConversionTransformation
 			}
 			if (ProjectOptions.IncludeOptionStrictOff)
 			{
-				ConversionHelper.AppendCommentIfEnabled(ref optionHeader, CommentingReason.OptionStrictOffForDynamicTyping);
+				ConversionHelper.AppendCommentIfEnabled(ref optionHeader, ControlFlags.OptionStrictOffForDynamicTyping);
 				optionHeader += "\r\nOption Strict Off\r\n";
 			}
 			if (optionHeader.Length > 0)
@@ -440,14 +440,14 @@ internal static class FinalPassConversionTransformation
 
 			string lineAfterNew = line.Substring(startIndex + "New".Length + 1);
 
-			string typeName = IdentifierHelper.GetQualifiedName(lineAfterNew, 0);
-			bool precededImmediatelyByAssignment = StringHelper.PreviousNonSpaceChar(line, startIndex - 1) == '=';
+			string typeName = IdentifierHelper.GetWordAfter(lineAfterNew, 0);
+			bool precededImmediatelyByAssignment = StringHelper.PreviousChar(line, startIndex - 1) == '=';
 
 			int indexAfterName;
-			if (TextHelper.StartsWith(TextHelper.RemoveWhitespace(lineAfterNew), typeName + "(Of"))
+			if (StringHelper.StartsWith(StringHelper.RemoveWhitespace(lineAfterNew), typeName + "(Of"))
 			{
-				int ofIndex = TextHelper.IndexOf(lineAfterNew, "(Of ");
-				int closeParenthesisIndex = BracketHelper.FindClosingChar(lineAfterNew, ofIndex);
+				int ofIndex = StringHelper.IndexOf(lineAfterNew, "(Of ");
+				int closeParenthesisIndex = BracketHelper.FindClosingBracket(lineAfterNew, ofIndex);
 				if (closeParenthesisIndex > -1)
 				{
 					indexAfterName = closeParenthesisIndex + 1;
@@ -468,7 +468,7 @@ internal static class FinalPassConversionTransformation
 				bool needsToRevertBraceElimination = false;
 
 				int openBracketIndex = line.IndexOf('[', startIndex);
-				string arrayElementValues = BracketHelper.GetBracketContents(line, openBracketIndex);
+				string arrayElementValues = BracketHelper.GetContents(line, openBracketIndex);
 				string initializer = "";
 				if (arrayElementValues.Trim().Length == 0)
 				{
@@ -488,7 +488,7 @@ internal static class FinalPassConversionTransformation
 							braceElimination = true;
 						}
 					}
-					else if (StringHelper.NextNonSpaceChar(line, closeBracketIndex + 1) == '{')
+					else if (StringHelper.NextChar(line, closeBracketIndex + 1) == '{')
 					{
 						if (precededImmediatelyByAssignment)
 						{
@@ -505,9 +505,9 @@ internal static class FinalPassConversionTransformation
 					{
 						string dimension = dimensions[i].Trim();
 						string dimensionValue;
-						IntegerKind integerKind;
+						DataType integerKind;
 						bool isIntegerLiteral = NumericHelper.TryGetIntegerKind(dimension, out integerKind);
-						if (isIntegerLiteral && integerKind == IntegerKind.Int)
+						if (isIntegerLiteral && integerKind == DataType.Int)
 						{
 							int upperBound = NumericHelper.ParseInt(dimension) - 1;
 							if (upperBound == -1)
@@ -519,7 +519,7 @@ internal static class FinalPassConversionTransformation
 								dimensionValue = upperBound.ToString();
 							}
 						}
-						else if (isIntegerLiteral && integerKind == IntegerKind.Long)
+						else if (isIntegerLiteral && integerKind == DataType.Long)
 						{
 							long upperBound = NumericHelper.ParseLong(dimension) - 1L;
 							if (upperBound == -1L)
@@ -552,7 +552,7 @@ internal static class FinalPassConversionTransformation
 
 					if (initializer.Length > 0)
 					{
-						line = TextHelper.ReplaceAt(line, openBracketIndex + 1, arrayElementValues.Length, initializer);
+						line = StringHelper.ReplaceRange(line, openBracketIndex + 1, arrayElementValues.Length, initializer);
 					}
 					else
 					{
@@ -560,17 +560,17 @@ internal static class FinalPassConversionTransformation
 					}
 				}
 
-				if ((braceElimination || needsToRevertBraceElimination) && Options.Instance.OmitNewForArrayInitializers && StringHelper.IndexOfWord(line, Keywords.SubLambda, 0, true) == -1)
+				if ((braceElimination || needsToRevertBraceElimination) && Options.Instance.OmitNewForArrayInitializers && StringHelper.IndexOfWord(line, VBKeywords.Sub, 0, true) == -1)
 				{
-					string firstWord = IdentifierHelper.GetQualifiedName(line, 0);
-					if (firstWord == Keywords.Dim || firstWord == Keywords.Static || DeclarationHelper.IsDeclaration(line))
+					string firstWord = IdentifierHelper.GetWordAfter(line, 0);
+					if (firstWord == VBKeywords.Dim || firstWord == VBKeywords.Static || DeclarationHelper.IsDeclaration(line))
 					{
 						int equalsIndex = line.LastIndexOf('=', startIndex);
-						if (StringHelper.IndexOfWord(line.Substring(0, equalsIndex), Keywords.As + " " + typeName, 0, true) > -1)
+						if (StringHelper.IndexOfWord(line.Substring(0, equalsIndex), VBKeywords.As + " " + typeName, 0, true) > -1)
 						{
 							if (needsToRevertBraceElimination)
 							{
-								int braceIndex = StringHelper.IndexOf(line, '{', equalsIndex);
+								int braceIndex = StringHelper.IndexOfCode(line, '{', equalsIndex);
 								if (braceIndex > -1)
 								{
 									line = line.Remove(equalsIndex + 1, braceIndex - equalsIndex - 1).Insert(equalsIndex + 1, " ");
@@ -582,7 +582,7 @@ internal static class FinalPassConversionTransformation
 								if (openIndex > -1 && openIndex < startIndex)
 								{
 									line = line.Substring(0, equalsIndex).TrimEnd();
-									int closeIndex = BracketHelper.FindClosingChar(line, openIndex);
+									int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
 									if (initializer.Length == 0)
 									{
 										initializer = "-1";
@@ -592,7 +592,7 @@ internal static class FinalPassConversionTransformation
 										initializer = initializer.Replace(",", "-1,");
 										initializer += "-1";
 									}
-									line = TextHelper.ReplaceAt(line, openIndex + 1, closeIndex - openIndex - 1, initializer);
+									line = StringHelper.ReplaceRange(line, openIndex + 1, closeIndex - openIndex - 1, initializer);
 								}
 							}
 						}
@@ -670,7 +670,7 @@ internal static class FinalPassConversionTransformation
 		line = StringHelper.Replace(line, "+=\"", " &= \"", false, true);
 
 		index = -1;
-		while ((index = StringHelper.IndexOf(line, "+ (\"", index + 1, true)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, "+ (\"", index + 1, true)) > -1)
 		{
 			if (App.SpecialNETFileFormatCancelConversions)
 			{
@@ -678,13 +678,13 @@ internal static class FinalPassConversionTransformation
 			}
 
 			int openIndex = line.IndexOf('(', index);
-			int closeIndex = BracketHelper.FindClosingChar(line, openIndex);
+			int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
 			if (closeIndex > -1)
 			{
 				// leave C# syntax of "x" + ("y").ToString() alone
-				if (closeIndex + 1 >= line.Length || StringHelper.NextNonSpaceChar(line, closeIndex + 1) != '.')
+				if (closeIndex + 1 >= line.Length || StringHelper.NextChar(line, closeIndex + 1) != '.')
 				{
-					line = TextHelper.ReplaceCharAt(line, index, '&');
+					line = StringHelper.ReplaceCharAt(line, index, '&');
 					if (line[index - 1] != ' ')
 					{
 						line = line.Insert(index, " ");
@@ -701,14 +701,14 @@ internal static class FinalPassConversionTransformation
 		}
 
 		index = -1;
-		while ((index = StringHelper.IndexOf(line, "+ \"", index + 1, true)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, "+ \"", index + 1, true)) > -1)
 		{
 			if (App.SpecialNETFileFormatCancelConversions)
 			{
 				return;
 			}
 
-			line = TextHelper.ReplaceCharAt(line, index, '&');
+			line = StringHelper.ReplaceCharAt(line, index, '&');
 			if (line[index - 1] != ' ')
 			{
 				line = line.Insert(index, " ");
@@ -723,14 +723,14 @@ internal static class FinalPassConversionTransformation
 		}
 
 		index = -1;
-		while ((index = StringHelper.IndexOf(line, "+\"", index + 1, true)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, "+\"", index + 1, true)) > -1)
 		{
 			if (App.SpecialNETFileFormatCancelConversions)
 			{
 				return;
 			}
 
-			line = TextHelper.ReplaceCharAt(line, index, "& ");
+			line = StringHelper.ReplaceCharAt(line, index, "& ");
 			if (line[index - 1] != ' ')
 			{
 				line = line.Insert(index, " ");
@@ -745,49 +745,49 @@ internal static class FinalPassConversionTransformation
 		}
 
 		index = -1;
-		while ((index = TextHelper.IndexOf(line, "\" + ", index + 1)) > -1)
+		while ((index = StringHelper.IndexOf(line, "\" + ", index + 1)) > -1)
 		{
 			int plusIndex = line.IndexOf('+', index + 1);
 			if (!StringHelper.IsInsideStringLiteral(line, plusIndex))
 			{
-				line = TextHelper.ReplaceCharAt(line, plusIndex, '&');
+				line = StringHelper.ReplaceCharAt(line, plusIndex, '&');
 			}
 		}
 
 		index = -1;
-		while ((index = TextHelper.IndexOf(line, "\"c + ", index + 1)) > -1)
+		while ((index = StringHelper.IndexOf(line, "\"c + ", index + 1)) > -1)
 		{
 			int plusIndex = line.IndexOf('+', index + 1);
 			if (!StringHelper.IsInsideStringLiteral(line, plusIndex))
 			{
-				line = TextHelper.ReplaceCharAt(line, plusIndex, '&');
+				line = StringHelper.ReplaceCharAt(line, plusIndex, '&');
 			}
 		}
 
 		index = -1;
-		while ((index = TextHelper.IndexOf(line, "\"+ ", index + 1)) > -1)
+		while ((index = StringHelper.IndexOf(line, "\"+ ", index + 1)) > -1)
 		{
 			if (!StringHelper.IsInsideStringLiteral(line, index + 1))
 			{
-				line = TextHelper.ReplaceAt(line, index + 1, 2, " & ");
+				line = StringHelper.ReplaceRange(line, index + 1, 2, " & ");
 			}
 		}
 
 		index = -1;
-		while ((index = TextHelper.IndexOf(line, "\" +", index + 1)) > -1)
+		while ((index = StringHelper.IndexOf(line, "\" +", index + 1)) > -1)
 		{
 			if (!StringHelper.IsInsideStringLiteral(line, index + 2))
 			{
-				line = TextHelper.ReplaceAt(line, index + 1, 2, " & ");
+				line = StringHelper.ReplaceRange(line, index + 1, 2, " & ");
 			}
 		}
 
 		index = -1;
-		while ((index = TextHelper.IndexOf(line, "\"+", index + 1)) > -1)
+		while ((index = StringHelper.IndexOf(line, "\"+", index + 1)) > -1)
 		{
 			if (!StringHelper.IsInsideStringLiteral(line, index + 1))
 			{
-				line = TextHelper.ReplaceCharAt(line, index + 1, " & ");
+				line = StringHelper.ReplaceCharAt(line, index + 1, " & ");
 			}
 		}
 	}
@@ -795,7 +795,7 @@ internal static class FinalPassConversionTransformation
 	private static void ConvertOpenParenthesesToCharAccess(ref string line)
 	{
 		int index = -1;
-		while ((index = TextHelper.IndexOf(line, "\"(", index + 1)) > -1)
+		while ((index = StringHelper.IndexOf(line, "\"(", index + 1)) > -1)
 		{
 			if (!StringHelper.IsInsideStringLiteral(line, index + 1))
 			{
@@ -812,7 +812,7 @@ internal static class FinalPassConversionTransformation
 		}
 
 		int startIndex = -1;
-		while ((startIndex = StringHelper.IndexOf(line, "Nullable(Of ", startIndex + 1, false)) > -1)
+		while ((startIndex = StringHelper.IndexOfCode(line, "Nullable(Of ", startIndex + 1, false)) > -1)
 		{
 			if (App.SpecialNETFileFormatCancelConversions)
 			{
@@ -820,42 +820,42 @@ internal static class FinalPassConversionTransformation
 			}
 
 			int openParenthesisIndex = line.IndexOf('(', startIndex);
-			int closeParenthesisIndex = BracketHelper.FindClosingChar(line, openParenthesisIndex);
+			int closeParenthesisIndex = BracketHelper.FindClosingBracket(line, openParenthesisIndex);
 			if (closeParenthesisIndex > -1)
 			{
-				string type = BracketHelper.GetContentsBetween(line, openParenthesisIndex, closeParenthesisIndex).Substring("Of ".Length);
+				string type = BracketHelper.GetContents(line, openParenthesisIndex, closeParenthesisIndex).Substring("Of ".Length);
 				if (type.Length > 0)
 				{
 					int asIndex;
-					if (IdentifierHelper.GetPreviousWord(line, startIndex - 1) == Keywords.As)
+					if (IdentifierHelper.GetWordBefore(line, startIndex - 1) == VBKeywords.As)
 					{
-						asIndex = StringHelper.LastIndexOf(line, Keywords.As, startIndex, true);
+						asIndex = StringHelper.LastIndexOfWholeWord(line, VBKeywords.As, startIndex, true);
 					}
 					else
 					{
 						asIndex = -1;
 					}
 
-					bool isLambdaOrDelegate = StringHelper.IndexOfWord(line, Keywords.FunctionLambda, 0, true) > -1
-						|| StringHelper.IndexOfWord(line, Keywords.SubLambda, 0, true) > -1
+					bool isLambdaOrDelegate = StringHelper.IndexOfWord(line, VBKeywords.Function, 0, true) > -1
+						|| StringHelper.IndexOfWord(line, VBKeywords.Sub, 0, true) > -1
 						|| StringHelper.IndexOfWord(line, CSharpKeywords.Delegate, 0, true) > -1
 						|| StringHelper.IndexOfWord(line, "delegate", 0, true) > -1;
 
-					if (asIndex == -1 || Options.Instance.CStyleNullableUnsupported || isLambdaOrDelegate && !BracketHelper.IsWithinBrackets(line, asIndex, BracketKind.Round))
+					if (asIndex == -1 || Options.Instance.CStyleNullableUnsupported || isLambdaOrDelegate && !BracketHelper.IsInsideBrackets(line, asIndex, BracketKind.Round))
 					{
-						line = TextHelper.ReplaceAt(line, startIndex, 1 + closeParenthesisIndex - startIndex, type + "?");
+						line = StringHelper.ReplaceRange(line, startIndex, 1 + closeParenthesisIndex - startIndex, type + "?");
 					}
-					else if (StringHelper.NextNonSpaceChar(line, closeParenthesisIndex + 1) == '(')
+					else if (StringHelper.NextChar(line, closeParenthesisIndex + 1) == '(')
 					{
-						line = TextHelper.ReplaceAt(line, startIndex, 1 + closeParenthesisIndex - startIndex, type + "?");
+						line = StringHelper.ReplaceRange(line, startIndex, 1 + closeParenthesisIndex - startIndex, type + "?");
 					}
 					else
 					{
-						line = TextHelper.ReplaceAt(line, startIndex, 1 + closeParenthesisIndex - startIndex, type);
-						if (StringHelper.PreviousNonSpaceChar(line, asIndex - 1) == ')')
+						line = StringHelper.ReplaceRange(line, startIndex, 1 + closeParenthesisIndex - startIndex, type);
+						if (StringHelper.PreviousChar(line, asIndex - 1) == ')')
 						{
 							int closingParenthesisIndex = line.LastIndexOf(')', asIndex);
-							int openingParenthesisIndex = BracketHelper.FindOpeningChar(line, closingParenthesisIndex);
+							int openingParenthesisIndex = BracketHelper.FindOpeningBracket(line, closingParenthesisIndex);
 							if (openingParenthesisIndex > -1)
 							{
 								line = line.Insert(openingParenthesisIndex, "?");
@@ -878,10 +878,10 @@ internal static class FinalPassConversionTransformation
 			return;
 		}
 
-		if (StringHelper.IndexOf(line, "operator", 0, false) == -1)
+		if (StringHelper.IndexOfCode(line, "operator", 0, false) == -1)
 		{
-			int modulusAssignmentIndex = StringHelper.IndexOf(line, "%=", 0, true);
-			if (modulusAssignmentIndex > -1 && StringHelper.PreviousNonSpaceChar(line, modulusAssignmentIndex - 1) != '<')
+			int modulusAssignmentIndex = StringHelper.IndexOfCode(line, "%=", 0, true);
+			if (modulusAssignmentIndex > -1 && StringHelper.PreviousChar(line, modulusAssignmentIndex - 1) != '<')
 			{
 				string variable = line.Substring(0, modulusAssignmentIndex).Trim();
 				string value = line.Substring(modulusAssignmentIndex + 2).Trim();
@@ -902,7 +902,7 @@ internal static class FinalPassConversionTransformation
 			return;
 		}
 
-		if (TextHelper.IndexOf(line, "Convert.To") == -1)
+		if (StringHelper.IndexOf(line, "Convert.To") == -1)
 		{
 			return;
 		}
@@ -958,7 +958,7 @@ internal static class FinalPassConversionTransformation
 		if (Options.Instance.UseAsNewSyntax)
 		{
 			int assignmentIndex = -1;
-			while ((assignmentIndex = StringHelper.IndexOf(line, "= New", assignmentIndex + 1, true)) > -1)
+			while ((assignmentIndex = StringHelper.IndexOfCode(line, "= New", assignmentIndex + 1, true)) > -1)
 			{
 				if (App.SpecialNETFileFormatCancelConversions)
 				{
@@ -966,22 +966,22 @@ internal static class FinalPassConversionTransformation
 				}
 
 				int typeStart = assignmentIndex + "= ".Length + "New".Length;
-				string typeName = IdentifierHelper.GetQualifiedName(line, typeStart);
+				string typeName = IdentifierHelper.GetWordAfter(line, typeStart);
 				if (typeName.Length > 0)
 				{
 					string createdType;
 					int endOfType;
-					int typeNameIndex = TextHelper.IndexOf(line, typeName, typeStart);
+					int typeNameIndex = StringHelper.IndexOf(line, typeName, typeStart);
 					int afterTypeNameIndex = typeNameIndex + typeName.Length;
-					if (StringHelper.NextNonSpaceChar(line, afterTypeNameIndex) == '(')
+					if (StringHelper.NextChar(line, afterTypeNameIndex) == '(')
 					{
 						int openIndex = line.IndexOf('(', afterTypeNameIndex);
 						if (StringHelper.StartsWithAt(line, openIndex, "(Of ", false, true))
 						{
-							int closeIndex = BracketHelper.FindClosingChar(line, openIndex);
+							int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
 							if (closeIndex > -1)
 							{
-								char nextChar = StringHelper.NextNonSpaceChar(line, closeIndex + 1);
+								char nextChar = StringHelper.NextChar(line, closeIndex + 1);
 								if (nextChar == '(')
 								{
 									openIndex = line.IndexOf('(', closeIndex + 1);
@@ -991,8 +991,8 @@ internal static class FinalPassConversionTransformation
 								else if (nextChar == '.')
 								{
 									int dotIndex = line.IndexOf('.', closeIndex + 1);
-									string memberAccess = StatementConverter.GetExpression(line, dotIndex, ExpressionBoundary.UnaryOps);
-									if (TextHelper.EndsWith(memberAccess, "()"))
+									string memberAccess = StatementConverter.GetExpression(line, dotIndex, ExpressionOptions.UnaryOps);
+									if (StringHelper.EndsWith(memberAccess, "()"))
 									{
 										memberAccess = memberAccess.Substring(0, memberAccess.Length - "()".Length);
 									}
@@ -1023,36 +1023,36 @@ internal static class FinalPassConversionTransformation
 						endOfType = afterTypeNameIndex;
 					}
 
-					if (!Options.Instance.OmitNewForArrayInitializers && endOfType < line.Length && StringHelper.NextNonSpaceChar(line, endOfType) == '(')
+					if (!Options.Instance.OmitNewForArrayInitializers && endOfType < line.Length && StringHelper.NextChar(line, endOfType) == '(')
 					{
 						int argumentsOpenIndex = line.IndexOf('(', endOfType);
-						int argumentsCloseIndex = BracketHelper.FindClosingChar(line, argumentsOpenIndex);
-						if (argumentsCloseIndex > -1 && argumentsCloseIndex + 1 < line.Length && StringHelper.NextNonSpaceChar(line, argumentsCloseIndex + 1) == '{')
+						int argumentsCloseIndex = BracketHelper.FindClosingBracket(line, argumentsOpenIndex);
+						if (argumentsCloseIndex > -1 && argumentsCloseIndex + 1 < line.Length && StringHelper.NextChar(line, argumentsCloseIndex + 1) == '{')
 						{
 							return;
 						}
 					}
 
-					if (endOfType == line.Length || StringHelper.NextNonSpaceChar(line, endOfType) != '{')
+					if (endOfType == line.Length || StringHelper.NextChar(line, endOfType) != '{')
 					{
-						if (StringHelper.EndsWithAt(line, assignmentIndex - 1, " " + Keywords.As + " " + createdType, true, true)
-							&& !StringHelper.EndsWithAt(line, assignmentIndex - 1, "? " + Keywords.As + " " + createdType, true, true))
+						if (StringHelper.EndsWithAt(line, assignmentIndex - 1, " " + VBKeywords.As + " " + createdType, true, true)
+							&& !StringHelper.EndsWithAt(line, assignmentIndex - 1, "? " + VBKeywords.As + " " + createdType, true, true))
 						{
-							int depth = BracketHelper.GetDepth(line, assignmentIndex);
+							int depth = BracketHelper.GetNestingDepth(line, assignmentIndex);
 							int asIndex = assignmentIndex;
-							while ((asIndex = StringHelper.LastIndexOf(line, Keywords.As, asIndex - 1, true)) > -1)
+							while ((asIndex = StringHelper.LastIndexOfWholeWord(line, VBKeywords.As, asIndex - 1, true)) > -1)
 							{
 								if (App.SpecialNETFileFormatCancelConversions)
 								{
 									return;
 								}
 
-								if (BracketHelper.GetDepth(line, asIndex) == depth)
+								if (BracketHelper.GetNestingDepth(line, asIndex) == depth)
 								{
 									break;
 								}
 							}
-							line = TextHelper.ReplaceAt(line, asIndex, endOfType - asIndex, Keywords.As + " New " + createdType);
+							line = StringHelper.ReplaceRange(line, asIndex, endOfType - asIndex, VBKeywords.As + " New " + createdType);
 						}
 					}
 				}
@@ -1107,14 +1107,14 @@ internal static class FinalPassConversionTransformation
 	private static void ConvertVerbatimStrings(ref string line, bool isCommentLine)
 	{
 		int startIndex = -1;
-		while ((startIndex = TextHelper.IndexOf(line, "\"TangibleTempVerbatimOpenTag", startIndex + 1)) > -1)
+		while ((startIndex = StringHelper.IndexOf(line, "\"TangibleTempVerbatimOpenTag", startIndex + 1)) > -1)
 		{
 			if (App.SpecialNETFileFormatCancelConversions)
 			{
 				return;
 			}
 
-			int closeTagIndex = TextHelper.IndexOf(line, "TangibleTempVerbatimCloseTag", startIndex + "TangibleTempVerbatimOpenTag".Length);
+			int closeTagIndex = StringHelper.IndexOf(line, "TangibleTempVerbatimCloseTag", startIndex + "TangibleTempVerbatimOpenTag".Length);
 			if (closeTagIndex == -1)
 			{
 				break;
@@ -1132,13 +1132,13 @@ internal static class FinalPassConversionTransformation
 				content = content.Replace("TangibleTempVerbatimStringLiteralLineJoin", "\r\n");
 			}
 
-			int closeQuoteIndex = TextHelper.IndexOf(line, "\"", closeTagIndex);
+			int closeQuoteIndex = StringHelper.IndexOf(line, "\"", closeTagIndex);
 			if (closeQuoteIndex == -1)
 			{
 				break;
 			}
 
-			line = TextHelper.ReplaceAt(line, startIndex, 1 + closeQuoteIndex - startIndex, "\"" + content + "\"");
+			line = StringHelper.ReplaceRange(line, startIndex, 1 + closeQuoteIndex - startIndex, "\"" + content + "\"");
 		}
 	}
 
@@ -1150,7 +1150,7 @@ internal static class FinalPassConversionTransformation
 		}
 
 		int newIndex = -1;
-		while ((newIndex = StringHelper.IndexOfWord(line, Keywords.New, newIndex + 1, true)) > -1)
+		while ((newIndex = StringHelper.IndexOfWord(line, VBKeywords.New, newIndex + 1, true)) > -1)
 		{
 			if (App.SpecialNETFileFormatCancelConversions)
 			{
@@ -1162,22 +1162,22 @@ internal static class FinalPassConversionTransformation
 				return;
 			}
 
-			int typeStart = newIndex + Keywords.New.Length;
-			string typeName = IdentifierHelper.GetQualifiedName(line, typeStart);
-			int afterTypeNameIndex = TextHelper.IndexOf(line, typeName, typeStart) + typeName.Length;
-			if (StringHelper.NextNonSpaceChar(line, afterTypeNameIndex) == '(')
+			int typeStart = newIndex + VBKeywords.New.Length;
+			string typeName = IdentifierHelper.GetWordAfter(line, typeStart);
+			int afterTypeNameIndex = StringHelper.IndexOf(line, typeName, typeStart) + typeName.Length;
+			if (StringHelper.NextChar(line, afterTypeNameIndex) == '(')
 			{
 				int argumentsOpenIndex = -1;
 				int openIndex = line.IndexOf('(', afterTypeNameIndex);
 				if (StringHelper.StartsWithAt(line, openIndex, "(Of ", false, true))
 				{
-					int closeIndex = BracketHelper.FindClosingChar(line, openIndex);
+					int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
 					if (closeIndex == -1)
 					{
 						continue;
 					}
 
-					if (StringHelper.NextNonSpaceChar(line, closeIndex + 1) == '(')
+					if (StringHelper.NextChar(line, closeIndex + 1) == '(')
 					{
 						argumentsOpenIndex = line.IndexOf('(', closeIndex + 1);
 					}
@@ -1187,10 +1187,10 @@ internal static class FinalPassConversionTransformation
 					argumentsOpenIndex = openIndex;
 				}
 
-				if (argumentsOpenIndex > -1 && StringHelper.NextNonSpaceChar(line, argumentsOpenIndex + 1) == ')')
+				if (argumentsOpenIndex > -1 && StringHelper.NextChar(line, argumentsOpenIndex + 1) == ')')
 				{
 					int argumentsCloseIndex = line.IndexOf(')', argumentsOpenIndex + 1);
-					if (argumentsCloseIndex + 1 == line.Length || StringHelper.NextNonSpaceChar(line, argumentsCloseIndex + 1) != '{')
+					if (argumentsCloseIndex + 1 == line.Length || StringHelper.NextChar(line, argumentsCloseIndex + 1) != '{')
 					{
 						line = line.Remove(argumentsOpenIndex, 1 + argumentsCloseIndex - argumentsOpenIndex);
 					}
@@ -1202,13 +1202,13 @@ internal static class FinalPassConversionTransformation
 	private static void CombineSingleStatementIf(string line, List<string> lines, int index, ref int joinedLineIndex, ref string trailingComment, out string movedComment)
 	{
 		movedComment = "";
-		if (StringHelper.StartsWithAt(line, 0, "If ", true, true) && TextHelper.EndsWith(line, " Then"))
+		if (StringHelper.StartsWithAt(line, 0, "If ", true, true) && StringHelper.EndsWith(line, " Then"))
 		{
 			int statementIndex = StatementConverter.GetNextSignificantLine(lines, index + 1);
 			if (statementIndex > -1)
 			{
 				string statement = lines[statementIndex].Trim();
-				if (statement != "Else" && !TextHelper.StartsWith(statement, "ElseIf") && !TextHelper.StartsWith(statement, "End If"))
+				if (statement != "Else" && !StringHelper.StartsWith(statement, "ElseIf") && !StringHelper.StartsWith(statement, "End If"))
 				{
 					int endIfIndex = StatementConverter.GetNextSignificantLine(lines, statementIndex + 1);
 					if (endIfIndex > -1 && lines[endIfIndex].Trim() == "End If")

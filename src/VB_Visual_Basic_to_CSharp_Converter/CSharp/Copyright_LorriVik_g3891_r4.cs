@@ -43,14 +43,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 	private static void Copyright_LorriVik_g3991(ref string expression)
 	{
 		var caretIndex = -1;
-		while ((caretIndex = _g2590._g2639(expression, '^', caretIndex + 1)) > -1)
+		while ((caretIndex = StringHelper.IndexOfCode(expression, '^', caretIndex + 1)) > -1)
 		{
 			if (App.IsCancelled)
 				return;
 
 			if (caretIndex > 0)
 			{
-				switch (_g2590._g2657(expression, caretIndex - 1))
+				switch (StringHelper.PreviousChar(expression, caretIndex - 1))
 				{
 					case '.':
 					case '[':
@@ -60,29 +60,29 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (caretIndex + 1 < expression.Length && expression[caretIndex + 1] == '=')
 			{ // operator assignment
-				var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, caretIndex, Copyright_LorriVik_g2751.None).Trim();
+				var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, caretIndex, ExpressionOptions.None).Trim();
 
-				expression = Copyright_LorriVik_g2566._g2568(expression, caretIndex, 2, " = " + assignTarget + " " + _g3367.Copyright_LorriVik_g3466 + " ");
-				_g2590._g2642(ref expression);
+				expression = StringHelper.ReplaceRange(expression, caretIndex, 2, " = " + assignTarget + " " + VBKeywords.Copyright_LorriVik_g3466 + " ");
+				expression = StringHelper.NormalizeLine(expression);
 			}
 			else
 			{ // regular "power" operator
-				if (_g2590._g2644(expression, "Operator", caretIndex, true) == -1)
+				if (StringHelper.LastIndexOfWord(expression, "Operator", caretIndex, true) == -1)
 				{
-					var leftOperand = _g2753.Copyright_LorriVik_g2811(expression, caretIndex, Copyright_LorriVik_g2751.None).Trim();
+					var leftOperand = _g2753.Copyright_LorriVik_g2811(expression, caretIndex, ExpressionOptions.None).Trim();
 					if (leftOperand.Length > 0)
 					{
-						int leftStart = Copyright_LorriVik_g2566._g2579(expression, leftOperand, caretIndex);
+						int leftStart = StringHelper.LastIndexOf(expression, leftOperand, caretIndex);
 						if (leftStart > 0)
 						{
 							var textBefore = expression.Substring(0, leftStart).TrimEnd();
-							bool needsParentheses = Copyright_LorriVik_g2566._g2574(textBefore, "&&") || Copyright_LorriVik_g2566._g2574(textBefore, "||") || Copyright_LorriVik_g2566._g2573(textBefore, '|');
-							var rightOperand = _g2753._g2812(expression, caretIndex, Copyright_LorriVik_g2751.None).Trim();
-							int rightEnd = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(expression, rightOperand, caretIndex) + rightOperand.Length;
+							bool needsParentheses = StringHelper.EndsWith(textBefore, "&&") || StringHelper.EndsWith(textBefore, "||") || StringHelper.EndsWith(textBefore, '|');
+							var rightOperand = _g2753._g2812(expression, caretIndex, ExpressionOptions.None).Trim();
+							int rightEnd = StringHelper.IndexOf(expression, rightOperand, caretIndex) + rightOperand.Length;
 							if (!needsParentheses && rightEnd < expression.Length)
 							{
 								var textAfter = expression.Substring(rightEnd).TrimStart();
-								needsParentheses = Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(textAfter, "&&") || Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(textAfter, "||") || Copyright_LorriVik_g2566._g2570(textAfter, '|');
+								needsParentheses = StringHelper.StartsWith(textAfter, "&&") || StringHelper.StartsWith(textAfter, "||") || StringHelper.Contains(textAfter, '|');
 							}
 							if (needsParentheses)
 							{ // Example like: "(a && b*3 ^ 2 && c)" needs "(b*3 ^ 2)".
@@ -94,23 +94,23 @@ internal sealed partial class Copyright_LorriVik_g3891
 					}
 				}
 
-				expression = Copyright_LorriVik_g2566._g2569(expression, caretIndex, " " + _g3367.Copyright_LorriVik_g3466 + " ");
+				expression = StringHelper.ReplaceCharAt(expression, caretIndex, " " + VBKeywords.Copyright_LorriVik_g3466 + " ");
 			}
 		}
 
-		expression = _g2590._g2633(expression, "&&", " " + _g3367.Copyright_LorriVik_g3371 + " ", true, true);
-		expression = _g2590._g2633(expression, "||", " " + _g3367._g3442 + " ", true, true);
+		expression = StringHelper.Replace(expression, "&&", " " + VBKeywords.AndAlso + " ", true, true);
+		expression = StringHelper.Replace(expression, "||", " " + VBKeywords.OrElse + " ", true, true);
 
 		int ampersandIndex = -1;
-		while ((ampersandIndex = _g2590._g2639(expression, '&', ampersandIndex + 1)) > -1)
+		while ((ampersandIndex = StringHelper.IndexOfCode(expression, '&', ampersandIndex + 1)) > -1)
 		{
 			if (App.IsCancelled)
 				return;
 
 			if (ampersandIndex > 0)
 			{
-				var previousChar = _g2590._g2657(expression, ampersandIndex - 1);
-				if (!_g2189._g2192(previousChar) && !char.IsDigit(previousChar) && previousChar != '_' && previousChar != ')' && previousChar != ']' && previousChar != '"')
+				var previousChar = StringHelper.PreviousChar(expression, ampersandIndex - 1);
+				if (!IdentifierHelper.IsLetter(previousChar) && !char.IsDigit(previousChar) && previousChar != '_' && previousChar != ')' && previousChar != ']' && previousChar != '"')
 				{
 					continue;
 				}
@@ -120,58 +120,58 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				if (ampersandIndex + 1 < expression.Length && expression[ampersandIndex + 1] == '=')
 				{ // operator assignment
-					var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, ampersandIndex, Copyright_LorriVik_g2751.None);
-					int targetIndex = _g2590._g2643(expression, assignTarget, ampersandIndex, true);
+					var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, ampersandIndex, ExpressionOptions.None);
+					int targetIndex = StringHelper.LastIndexOfWholeWord(expression, assignTarget, ampersandIndex, true);
 					if (targetIndex > -1)
 					{
 						string spacing = ((expression[ampersandIndex + 2] != ' ') ? " " : "");
 
-						expression = Copyright_LorriVik_g2566._g2568(expression, ampersandIndex, 2, "= " + assignTarget + " " + _g3367._g3370 + spacing);
+						expression = StringHelper.ReplaceRange(expression, ampersandIndex, 2, "= " + assignTarget + " " + VBKeywords._g3370 + spacing);
 					}
 				}
 				else
 				{ // regular "AND" operator
-					expression = Copyright_LorriVik_g2566._g2569(expression, ampersandIndex, " " + _g3367._g3370 + " ");
+					expression = StringHelper.ReplaceCharAt(expression, ampersandIndex, " " + VBKeywords._g3370 + " ");
 				}
 			}
 		}
 
 		int pipeIndex = -1;
-		while ((pipeIndex = _g2590._g2639(expression, '|', pipeIndex + 1)) > -1)
+		while ((pipeIndex = StringHelper.IndexOfCode(expression, '|', pipeIndex + 1)) > -1)
 		{
 			if (App.IsCancelled)
 				return;
 
 			if (pipeIndex + 1 < expression.Length && expression[pipeIndex + 1] == '=')
 			{ // operator assignment
-				var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, pipeIndex, Copyright_LorriVik_g2751.None);
-				int targetIndex = _g2590._g2643(expression, assignTarget, pipeIndex, true);
+				var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, pipeIndex, ExpressionOptions.None);
+				int targetIndex = StringHelper.LastIndexOfWholeWord(expression, assignTarget, pipeIndex, true);
 				if (targetIndex > -1)
 				{
 					string spacing = ((expression[pipeIndex + 2] != ' ') ? " " : "");
 
-					expression = Copyright_LorriVik_g2566._g2568(expression, pipeIndex, 2, "= " + assignTarget + " " + _g3367.Copyright_LorriVik_g3441 + spacing);
+					expression = StringHelper.ReplaceRange(expression, pipeIndex, 2, "= " + assignTarget + " " + VBKeywords.Copyright_LorriVik_g3441 + spacing);
 				}
 			}
 			else
 			{ // regular "OR" operator
-				if (_g2590._g2644(expression, "Operator", pipeIndex, true) == -1)
+				if (StringHelper.LastIndexOfWord(expression, "Operator", pipeIndex, true) == -1)
 				{
-					var leftOperand = _g2753.Copyright_LorriVik_g2811(expression, pipeIndex, Copyright_LorriVik_g2751.None).Trim();
+					var leftOperand = _g2753.Copyright_LorriVik_g2811(expression, pipeIndex, ExpressionOptions.None).Trim();
 					if (leftOperand.Length > 0)
 					{
-						int leftStart = Copyright_LorriVik_g2566._g2579(expression, leftOperand, pipeIndex);
+						int leftStart = StringHelper.LastIndexOf(expression, leftOperand, pipeIndex);
 						if (leftStart > 0)
 						{
 							string textBefore = expression.Substring(0, leftStart).TrimEnd();
-							bool needsParentheses = Copyright_LorriVik_g2566._g2574(textBefore, "AndAlso");
-							var rightOperand = _g2753._g2812(expression, pipeIndex, Copyright_LorriVik_g2751.None).Trim();
-							int rightEnd = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(expression, rightOperand, pipeIndex) + rightOperand.Length;
+							bool needsParentheses = StringHelper.EndsWith(textBefore, "AndAlso");
+							var rightOperand = _g2753._g2812(expression, pipeIndex, ExpressionOptions.None).Trim();
+							int rightEnd = StringHelper.IndexOf(expression, rightOperand, pipeIndex) + rightOperand.Length;
 							if (!needsParentheses && rightEnd < expression.Length)
 							{
 								string textAfter = expression.Substring(rightEnd).TrimStart();
 
-								needsParentheses = Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(textAfter, "AndAlso");
+								needsParentheses = StringHelper.StartsWith(textAfter, "AndAlso");
 							}
 							if (needsParentheses)
 							{ // Example like: "a AndAlso b*3 Or 2 AndAlso c" needs "(b*3 Or 2)".
@@ -183,38 +183,38 @@ internal sealed partial class Copyright_LorriVik_g3891
 					}
 				}
 
-				expression = Copyright_LorriVik_g2566._g2569(expression, pipeIndex, " " + _g3367.Copyright_LorriVik_g3441 + " ");
+				expression = StringHelper.ReplaceCharAt(expression, pipeIndex, " " + VBKeywords.Copyright_LorriVik_g3441 + " ");
 			}
 		}
 
 		foreach (var notOperator in new[] { "!", "~" })
 		{
-			expression = _g2590._g2633(expression, notOperator + " ", notOperator, true, true);
+			expression = StringHelper.Replace(expression, notOperator + " ", notOperator, true, true);
 
 			int notIndex = -1;
-			while ((notIndex = _g2590.Copyright_LorriVik_g2641(expression, notOperator, notIndex + 1, true)) > -1)
+			while ((notIndex = StringHelper.IndexOfWord(expression, notOperator, notIndex + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 					return;
 
-				if (_g2590._g2644(expression, "Operator", notIndex, true) > -1)
+				if (StringHelper.LastIndexOfWord(expression, "Operator", notIndex, true) > -1)
 				{
-					expression = Copyright_LorriVik_g2566._g2569(expression, notIndex, "Not");
+					expression = StringHelper.ReplaceCharAt(expression, notIndex, "Not");
 					return;
 				}
 
-				string operand = _g2753._g2812(expression, notIndex, Copyright_LorriVik_g2751.None);
+				string operand = _g2753._g2812(expression, notIndex, ExpressionOptions.None);
 
 				if (operand.Length == 0)
 					continue;
 
-				int operandEnd = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(expression, operand, notIndex + 1) + operand.Length;
+				int operandEnd = StringHelper.IndexOf(expression, operand, notIndex + 1) + operand.Length;
 
 				bool needsOpening = true;
 
 				if (notIndex > 0)
 				{
-					char previousChar = _g2590._g2657(expression, notIndex - 1);
+					char previousChar = StringHelper.PreviousChar(expression, notIndex - 1);
 
 					if (previousChar == '(' || previousChar == '[' || previousChar == ',' || previousChar == '{')
 					{
@@ -227,7 +227,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					else if (previousChar == '=')
 					{ // assignment or "equal to" compare
 						int equalsIndex = expression.LastIndexOf('=', notIndex - 1);
-						char charBeforeEquals = _g2590._g2657(expression, equalsIndex - 1);
+						char charBeforeEquals = StringHelper.PreviousChar(expression, equalsIndex - 1);
 						if (charBeforeEquals != '=' && charBeforeEquals != '!')
 						{
 							needsOpening = false;
@@ -235,7 +235,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					}
 					else
 					{ // check for VB keywords.
-						string previousWord = _g2189.Copyright_LorriVik_g2196(expression, notIndex - 1);
+						string previousWord = IdentifierHelper.GetQualifiedWordBefore(expression, notIndex - 1);
 
 						if (previousWord.Length > 0)
 						{
@@ -254,7 +254,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 									break;
 
 								default:
-									if (_g2217._g2237(previousWord))
+									if (LanguageKeywords.IsVbQueryKeyword(previousWord))
 									{
 										needsOpening = false;
 									}
@@ -269,7 +269,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 				{
 					if (!needsOpening)
 					{
-						if (_g2590._g2655(expression, notIndex + 1) == '(')
+						if (StringHelper.NextChar(expression, notIndex + 1) == '(')
 						{
 							needsClosing = false;
 						}
@@ -281,7 +281,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 							}
 							else
 							{
-								char nextChar = _g2590._g2655(expression, operandEnd);
+								char nextChar = StringHelper.NextChar(expression, operandEnd);
 
 								if (nextChar == ')' || nextChar == ']' || nextChar == ',' || nextChar == '}')
 								{
@@ -289,7 +289,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 								}
 								else
 								{ // check for VB keywords.
-									string nextWord = _g2189._g2199(expression, operandEnd);
+									string nextWord = IdentifierHelper.GetWordAfter(expression, operandEnd);
 									if (nextWord.Length > 0)
 									{
 										switch (nextWord)
@@ -304,7 +304,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 												break;
 
 											default:
-												if (_g2217._g2237(nextWord))
+												if (LanguageKeywords.IsVbQueryKeyword(nextWord))
 												{
 													needsClosing = false;
 												}
@@ -320,22 +320,22 @@ internal sealed partial class Copyright_LorriVik_g3891
 					{
 						if (operandEnd > 0 && operand.Length > 0)
 						{
-							expression = Copyright_LorriVik_g2566._g2568(expression, notIndex, operandEnd - notIndex, "(Not " + operand.Trim() + ")");
+							expression = StringHelper.ReplaceRange(expression, notIndex, operandEnd - notIndex, "(Not " + operand.Trim() + ")");
 						}
 						else
 						{
-							expression = Copyright_LorriVik_g2566._g2569(expression, notIndex, "Not ");
+							expression = StringHelper.ReplaceCharAt(expression, notIndex, "Not ");
 						}
 					}
 					else
 					{
-						expression = Copyright_LorriVik_g2566._g2569(expression, notIndex, "Not ");
+						expression = StringHelper.ReplaceCharAt(expression, notIndex, "Not ");
 					}
 				}
 			}
 		}
 
-		_g2590._g2642(ref expression);
+		expression = StringHelper.NormalizeLine(expression);
 	}
 
 	private static Copyright_LorriVik_g3656 _g3992(Copyright_LorriVik_g3891 converter, List<string> lines, int lineIndex, bool onlyIfWaitingForBrace, out bool closesClass, out bool closesModule, out bool closesStruct, out bool closesEnum, out bool closesInterface, out bool closesMethod, out bool closesNamespace, out bool closesCustomEvent)
@@ -362,37 +362,37 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		switch (block._g3662)
 		{
-			case _g3655.UnknownBlock:
+			case BlockType.UnknownBlock:
 				if (onlyIfWaitingForBrace)
 					writeEnd = false;
 
 				break;
 
-			case _g3655.CheckedBlock:
-				_g2293.Copyright_LorriVik_g2316(_g573.EndOfCheckedBlock);
+			case BlockType.CheckedBlock:
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.EndOfCheckedBlock);
 
 				writeEnd = false;
 				break;
 
-			case _g3655.UncheckedBlock:
-				_g2293.Copyright_LorriVik_g2316(_g573.EndOfUnCheckedBlock);
+			case BlockType.UncheckedBlock:
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.EndOfUnCheckedBlock);
 
 				writeEnd = false;
 				break;
 
-			case _g3655.FixedBlock:
-				_g2293.Copyright_LorriVik_g2316(_g573.EndOfFixedBlock);
+			case BlockType.FixedBlock:
+				_g2293.Copyright_LorriVik_g2316(ControlFlags.EndOfFixedBlock);
 
 				writeEnd = false;
 				break;
 
-			case _g3655.IfBlock:
-			case _g3655.ElseIfBlock:
+			case BlockType.IfBlock:
+			case BlockType.ElseIfBlock:
 				var nextLineIndex = _g2753._g2803(lines, lineIndex + 1, true);
 
 				if (nextLineIndex > -1)
 				{
-					if (_g2590._g2618(lines[nextLineIndex], 0, _g832._g844, true, true))
+					if (StringHelper.StartsWithAt(lines[nextLineIndex], 0, CSharpKeywords.Else, true, true))
 					{
 						writeEnd = false;
 					}
@@ -400,79 +400,79 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 				break;
 
-			case _g3655.DoWhileBlock:
+			case BlockType.DoWhileBlock:
 				writeEnd = false;
 				break;
 
-			case _g3655.TryBlock:
-			case _g3655.CatchBlock:
+			case BlockType.TryBlock:
+			case BlockType.CatchBlock:
 				nextLineIndex = _g2753._g2803(lines, lineIndex + 1, true);
 
 				if (nextLineIndex > -1)
 				{
-					if (_g2590._g2618(lines[nextLineIndex], 0, _g832._g838, true, true) || _g2590._g2618(lines[nextLineIndex], 0, _g832.Copyright_LorriVik_g851, true, true))
+					if (StringHelper.StartsWithAt(lines[nextLineIndex], 0, CSharpKeywords.Catch, true, true) || StringHelper.StartsWithAt(lines[nextLineIndex], 0, CSharpKeywords.Finally, true, true))
 					{
 						writeEnd = false;
 					}
 				}
 				break;
 
-			case _g3655.SubBlock:
-			case _g3655.FunctionBlock:
-			case _g3655.OperatorBlock:
+			case BlockType.SubBlock:
+			case BlockType.FunctionBlock:
+			case BlockType.OperatorBlock:
 
 				closesMethod = true;
 				break;
 
-			case _g3655.CustomEventBlock:
+			case BlockType.CustomEventBlock:
 
 				closesMethod = true;
 				closesCustomEvent = true;
 				break;
 
-			case _g3655.PropertyBlock:
+			case BlockType.PropertyBlock:
 
 				closesMethod = true;
 				break;
 
-			case _g3655.EnumBlock:
+			case BlockType.EnumBlock:
 
 				closesEnum = true;
 				break;
 
-			case _g3655.InterfaceBlock:
+			case BlockType.InterfaceBlock:
 
 				closesInterface = true;
 				break;
 
-			case _g3655.ClassBlock:
+			case BlockType.ClassBlock:
 
 				closesClass = true;
 				break;
 
-			case _g3655.ModuleBlock:
+			case BlockType.ModuleBlock:
 
 				closesModule = true;
 				break;
 
-			case _g3655.StructBlock:
+			case BlockType.StructBlock:
 
 				closesStruct = true;
 				break;
 
-			case _g3655.NamespaceBlock:
+			case BlockType.NamespaceBlock:
 
 				closesNamespace = true;
 				break;
 
-			case _g3655.FinallyBlock:
+			case BlockType.FinallyBlock:
 
 				break;
 
-			case _g3655.FunctionLambdaBlock:
+			case BlockType.FunctionLambdaBlock:
 				break;
 
-			case _g3655.SubLambdaBlock:
+			case BlockType.SubLambdaBlock:
 				break;
 		}
 
@@ -491,10 +491,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 				switch (blocks[i]._g3662)
 				{
 
-					case _g3655.FunctionLambdaBlock:
-					case _g3655.SubLambdaBlock:
-					case _g3655.FunctionLocalDeclBlockConverted:
-					case _g3655.SubLocalDeclBlockConverted:
+					case BlockType.FunctionLambdaBlock:
+					case BlockType.SubLambdaBlock:
+					case BlockType.FunctionLocalDeclBlockConverted:
+					case BlockType.SubLocalDeclBlockConverted:
 						return blocks[i];
 				}
 			}
@@ -513,11 +513,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				switch (blocks[i]._g3662)
 				{
-					case _g3655.ParameterLambdaBlock:
-					case _g3655.FunctionLambdaBlock:
-					case _g3655.SubLambdaBlock:
-					case _g3655.FunctionLocalDeclBlockConverted:
-					case _g3655.SubLocalDeclBlockConverted:
+					case BlockType.ParameterLambdaBlock:
+					case BlockType.FunctionLambdaBlock:
+					case BlockType.SubLambdaBlock:
+					case BlockType.FunctionLocalDeclBlockConverted:
+					case BlockType.SubLocalDeclBlockConverted:
 						return blocks[i];
 				}
 			}

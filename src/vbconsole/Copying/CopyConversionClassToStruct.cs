@@ -6,7 +6,7 @@ internal static class _g1203
 	public static void _g1204(ref string _p0, List<string> Copyright_LorriVik_p1, int _p2, bool _p3)
 	{
 		int startParen = -1;
-		while ((startParen = _g2590._g2639(_p0, '(', startParen + 1)) > -1)
+		while ((startParen = StringHelper.IndexOfCode(_p0, '(', startParen + 1)) > -1)
 		{
 			if (App.IsCancelled)
 				return;
@@ -20,48 +20,48 @@ internal static class _g1203
 				castType = _g2753._g2822(castType);
 				if (castType.Trim().Length == 0)
 				{
-					if (endIndex + 1 < _p0.Length && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(_p0.Substring(endIndex + 1).TrimStart(), "=>"))
+					if (endIndex + 1 < _p0.Length && StringHelper.StartsWith(_p0.Substring(endIndex + 1).TrimStart(), "=>"))
 					{
 						_p0 = _p0.Remove(startParen, 1 + endParen - startParen);
 						continue;
 					}
 				}
 				bool hasMatchingOuterParen = false;
-				if (startParen > 0 && _g2590._g2657(_p0, startParen - 1) == '(')
+				if (startParen > 0 && StringHelper.PreviousChar(_p0, startParen - 1) == '(')
 				{
 					int previousCloseParen = _p0.LastIndexOf('(', startParen - 1);
 					if (previousCloseParen == 0)
 						hasMatchingOuterParen = true;
 					else
 					{
-						char ch = _g2590._g2657(_p0, previousCloseParen - 1);
+						char ch = StringHelper.PreviousChar(_p0, previousCloseParen - 1);
 						if (ch == ')')
 						{
 							int previousOpenParen = _p0.LastIndexOf(')', previousCloseParen - 1);
-							int nestedWhichIndex = _g372._g385(_p0, previousOpenParen);
-							if (nestedWhichIndex > -1 && !Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(_p0.Substring(nestedWhichIndex), "(Of "))
+							int nestedWhichIndex = BracketHelper.FindOpeningBracket(_p0, previousOpenParen);
+							if (nestedWhichIndex > -1 && !StringHelper.StartsWith(_p0.Substring(nestedWhichIndex), "(Of "))
 								hasMatchingOuterParen = true;
 						}
-						else if (ch != '>' && !_g2189.Copyright_LorriVik_g2191(ch))
+						else if (ch != '>' && !IdentifierHelper.IsIdentifierChar(ch))
 							hasMatchingOuterParen = true;
 					}
 				}
 				string replacementStr = ConvertCast(objectStr, castType, _p3);
-				if (_g2590._g2643(_p0, _g3367.Copyright_LorriVik_g3436, startParen, true) == startParen - 3)
+				if (StringHelper.LastIndexOfWholeWord(_p0, VBKeywords.Not, startParen, true) == startParen - 3)
 				{
 					_p0 = _p0.Insert(startParen, " ");
 					startParen += 1;
 					endIndex += 1;
 				}
 				int index = startParen;
-				_p0 = Copyright_LorriVik_g2566._g2568(_p0, index, 1 + endIndex - index, replacementStr);
+				_p0 = StringHelper.ReplaceRange(_p0, index, 1 + endIndex - index, replacementStr);
 				startParen += replacementStr.IndexOf('(');
 				if (hasMatchingOuterParen)
 				{
-					if (_g2590._g2657(_p0, index - 1) == '(')
+					if (StringHelper.PreviousChar(_p0, index - 1) == '(')
 					{
 						int outerOpenParen = _p0.LastIndexOf('(', index - 1);
-						int outerCloseParen = _g372._g380(_p0, outerOpenParen);
+						int outerCloseParen = BracketHelper.FindClosingBracket(_p0, outerOpenParen);
 						_p0 = _p0.Remove(outerCloseParen, 1);
 						_p0 = _p0.Remove(outerOpenParen, 1);
 						startParen -= 1;
@@ -73,13 +73,13 @@ internal static class _g1203
 	public static void _g1207(ref string _p0)
 	{
 		int which = -1;
-		while ((which = _g2590.Copyright_LorriVik_g2641(_p0, "as", which + 1, true)) > -1)
+		while ((which = StringHelper.IndexOfWord(_p0, "as", which + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 				return;
 
-			string objectStr = _g2753.Copyright_LorriVik_g2811(_p0, which, Copyright_LorriVik_g2751.None).Trim();
-			string castType = _g2753._g2812(_p0, which + "as".Length, Copyright_LorriVik_g2751.None).Trim();
+			string objectStr = _g2753.Copyright_LorriVik_g2811(_p0, which, ExpressionOptions.None).Trim();
+			string castType = _g2753._g2812(_p0, which + "as".Length, ExpressionOptions.None).Trim();
 			string innerType, innerNullable, ptrs;
 			_g2753._g2790(castType, out innerType, out innerNullable, out ptrs);
 			string newCastType = _g4198._g4213(innerType);
@@ -88,11 +88,11 @@ internal static class _g1203
 				asOperand = "CType";
 			else
 				asOperand = "TryCast";
-			_p0 = _g2590._g2633(_p0, objectStr + " as " + castType, asOperand + "(" + objectStr + ", " + newCastType + innerNullable + ptrs + ")", false, true);
-			if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(Copyright_LorriVik_g2566._g2567(_p0), "(" + asOperand + "("))
+			_p0 = StringHelper.Replace(_p0, objectStr + " as " + castType, asOperand + "(" + objectStr + ", " + newCastType + innerNullable + ptrs + ")", false, true);
+			if (StringHelper.StartsWith(StringHelper.RemoveWhitespace(_p0), "(" + asOperand + "("))
 			{
 				int startParen = _p0.IndexOf('(');
-				int endParen = _g372._g380(_p0, startParen);
+				int endParen = BracketHelper.FindClosingBracket(_p0, startParen);
 				if (endParen > -1)
 				{
 					_p0 = _p0.Remove(endParen, 1);
@@ -109,10 +109,10 @@ internal static class _g1203
 
 		bool isLegacyProject = _g3557._g3563(_g3748.Copyright_LorriVik_g3616._g2509);
 
-		if (expression == _g3367._g3437 && !isLegacyProject)
+		if (expression == VBKeywords.Nothing && !isLegacyProject)
 			return "DirectCast(" + expression + ", " + typeName + ")";
 
-		_g418 numericType;
+		DataType numericType;
 		if (typeName == "dynamic")
 		{
 			_g4198._g4203();
@@ -125,22 +125,22 @@ internal static class _g1203
 			if (objectKeyword.Length > 0)
 				numericType = Copyright_LorriVik_g3076._g3139(objectKeyword);
 			else
-				numericType = _g418.None;
+				numericType = DataType.None;
 			int sufLength = (value.Length > 0 ? _g2163._g2172(value) : 0);
-			if (numericType == _g418.Object && !isLegacyProject)
+			if (numericType == DataType.Object && !isLegacyProject)
 				return "DirectCast(" + expression + ", " + typeName + ")";
-			_g418 targetNumericType;
-			if (Copyright_LorriVik_g2566._g2573(typeName, '>') || Copyright_LorriVik_g2566._g2573(typeName, ']'))
-				targetNumericType = _g418.None;
+			DataType targetNumericType;
+			if (StringHelper.EndsWith(typeName, '>') || StringHelper.EndsWith(typeName, ']'))
+				targetNumericType = DataType.None;
 			else
 				targetNumericType = Copyright_LorriVik_g3076._g3139(typeName);
-			if (targetNumericType == _g418.Object && !isLegacyProject)
+			if (targetNumericType == DataType.Object && !isLegacyProject)
 				return "DirectCast(" + expression + ", " + typeName + ")";
 			string result = "";
 			bool usedCSharpIntegralLiteralLogic = false;
 			if (Copyright_LorriVik_g3076._g3130(targetNumericType))
 			{
-				if (numericType == _g418.Char)
+				if (numericType == DataType.Char)
 					result = "AscW";
 				else
 				{
@@ -149,28 +149,28 @@ internal static class _g1203
 					{
 						switch (targetNumericType)
 						{
-							case _g418.SByte:
+							case DataType.SByte:
 								result = "CSByte";
 								break;
-							case _g418.Short:
+							case DataType.Short:
 								result = "CShort";
 								break;
-							case _g418.Int:
+							case DataType.Int:
 								result = "CInt";
 								break;
-							case _g418.Long:
+							case DataType.Long:
 								result = "CLng";
 								break;
-							case _g418.Byte:
+							case DataType.Byte:
 								result = "CByte";
 								break;
-							case _g418.UnsignedShort:
+							case DataType.UnsignedShort:
 								result = "CUShort";
 								break;
-							case _g418.UnsignedInt:
+							case DataType.UnsignedInt:
 								result = "CUInt";
 								break;
-							case _g418.UnsignedLong:
+							case DataType.UnsignedLong:
 								result = "CULng";
 								break;
 						}
@@ -180,13 +180,13 @@ internal static class _g1203
 					{
 						if (Copyright_LorriVik_g3076._g3192(objectKeyword, value))
 							result = "AscW";
-						else if (numericType == _g418.String)
+						else if (numericType == DataType.String)
 						{
 							if (forceAscW)
 							{
 								result = "AscW";
 							}
-							else if (Copyright_LorriVik_g2566._g2573(expression, ']'))
+							else if (StringHelper.EndsWith(expression, ']'))
 							{
 								result = "AscW"; //Sometimes necessary for array indices.
 							}
@@ -194,7 +194,7 @@ internal static class _g1203
 					}
 				}
 			}
-			else if (targetNumericType == _g418.Char)
+			else if (targetNumericType == DataType.Char)
 			{
 				if (objectKeyword.Length > 0)
 				{
@@ -210,15 +210,15 @@ internal static class _g1203
 					}
 				}
 			}
-			else if (targetNumericType == _g418.IntPtr || targetNumericType == _g418.UIntPtr)
+			else if (targetNumericType == DataType.IntPtr || targetNumericType == DataType.UIntPtr)
 			{
 				switch (numericType)
 				{
-					case _g418.Int:
-					case _g418.Long:
-					case _g418.Char:
+					case DataType.Int:
+					case DataType.Long:
+					case DataType.Char:
 						result = "New " + typeName;
-						if (numericType == _g418.Char)
+						if (numericType == DataType.Char)
 							expression = "AscW(" + expression + ")";
 						break;
 				}
@@ -229,18 +229,18 @@ internal static class _g1203
 			{
 				if (result == "CChar")
 				{
-					if (_g2590.Copyright_LorriVik_g2641(expression, "AscW(", 0, true) > -1)
+					if (StringHelper.IndexOfWord(expression, "AscW(", 0, true) > -1)
 						result = "ChrW";
 					else if (_g2369._g2372(expression) || _g2369._g2409(expression) || _g2369._g2410(expression) || _g2369.Copyright_LorriVik_g2411(expression))
 						result = "ChrW";
-					else if (objectKeyword.Length > 0 && Copyright_LorriVik_g3076._g3190(_g2189._g2199(objectKeyword, 0), value))
+					else if (objectKeyword.Length > 0 && Copyright_LorriVik_g3076._g3190(IdentifierHelper.GetWordAfter(objectKeyword, 0), value))
 						result = "ChrW";
 				}
-				if (!Copyright_LorriVik_g2566._g2570(expression, '&') && !forceAscW && !usedCSharpIntegralLiteralLogic)
+				if (!StringHelper.Contains(expression, '&') && !forceAscW && !usedCSharpIntegralLiteralLogic)
 				{
-					if ((result == "CSByte" || result == "CShort" || result == "CInt" || result == "CLng" || result == "CByte" || result == "CUShort" || result == "CUInt" || result == "CULng") && targetNumericType != _g418.IntPtr && targetNumericType != _g418.UIntPtr)
+					if ((result == "CSByte" || result == "CShort" || result == "CInt" || result == "CLng" || result == "CByte" || result == "CUShort" || result == "CUInt" || result == "CULng") && targetNumericType != DataType.IntPtr && targetNumericType != DataType.UIntPtr)
 					{
-						if (!isNumericLiteral || numericType == _g418.Double || numericType == _g418.Float || numericType == _g418.Decimal)
+						if (!isNumericLiteral || numericType == DataType.Double || numericType == DataType.Float || numericType == DataType.Decimal)
 							return result + "(System.Math.Truncate(" + expression + "))";
 						else
 							return result + "(" + expression + ")";
@@ -248,30 +248,30 @@ internal static class _g1203
 				}
 				return result + "(" + expression + ")";
 			}
-			if (targetNumericType == _g418.UnsignedShort)
+			if (targetNumericType == DataType.UnsignedShort)
 				return "CUShort(" + expression + ")";
-			if (targetNumericType == _g418.UnsignedInt)
+			if (targetNumericType == DataType.UnsignedInt)
 				return "CUInt(" + expression + ")";
-			if (targetNumericType == _g418.UnsignedLong)
+			if (targetNumericType == DataType.UnsignedLong)
 				return "CULng(" + expression + ")";
-			if (targetNumericType == _g418.None && !isLegacyProject)
+			if (targetNumericType == DataType.None && !isLegacyProject)
 			{
-				if (Copyright_LorriVik_g2566._g2570(typeName, '(') && Copyright_LorriVik_g2566._g2573(typeName, ')'))
+				if (StringHelper.Contains(typeName, '(') && StringHelper.EndsWith(typeName, ')'))
 				{
 					string parenTypes = typeName.Substring(1, typeName.Length - 2).Trim();
 					if (parenTypes.Length > 0)
 					{
 						string vbTypeName = "(";
-						string[] parts = _g2590.Copyright_LorriVik_g2636(parenTypes, ',', false);
+						string[] parts = StringHelper.Split(parenTypes, ',', false);
 						for (int i = 0; i < parts.Length; i++)
 						{
 							if (i > 0)
 								vbTypeName += ", ";
 							string part = parts[i].Trim();
-							string noNamedArgument = _g2189.Copyright_LorriVik_g2196(part, -1);
+							string noNamedArgument = IdentifierHelper.GetQualifiedWordBefore(part, -1);
 							if (noNamedArgument.Length > 0)
 							{
-								int namedArgumentIndex = Copyright_LorriVik_g2566._g2579(part, noNamedArgument);
+								int namedArgumentIndex = StringHelper.LastIndexOf(part, noNamedArgument);
 								string propertyName = part.Substring(0, namedArgumentIndex).TrimEnd();
 								if (propertyName.Length > 0)
 								{
@@ -314,41 +314,41 @@ internal static class _g1203
 	}
 	private static string GetConversionFunction(string typeName)
 	{
-		if (Copyright_LorriVik_g2566._g2573(typeName, '>') || Copyright_LorriVik_g2566._g2573(typeName, ']'))
+		if (StringHelper.EndsWith(typeName, '>') || StringHelper.EndsWith(typeName, ']'))
 			return "";
 		switch (Copyright_LorriVik_g3076._g3139(typeName))
 		{
-			case _g418.Int:
+			case DataType.Int:
 				return "CInt";
-			case _g418.UnsignedInt:
+			case DataType.UnsignedInt:
 				return "CUInt";
-			case _g418.Long:
+			case DataType.Long:
 				return "CLng";
-			case _g418.UnsignedLong:
+			case DataType.UnsignedLong:
 				return "CULng";
-			case _g418.Short:
+			case DataType.Short:
 				return "CShort";
-			case _g418.UnsignedShort:
+			case DataType.UnsignedShort:
 				return "CUShort";
-			case _g418.Boolean:
+			case DataType.Boolean:
 				return "CBool";
-			case _g418.String:
+			case DataType.String:
 				return "CStr";
-			case _g418.Double:
+			case DataType.Double:
 				return "CDbl";
-			case _g418.Decimal:
+			case DataType.Decimal:
 				return "CDec";
-			case _g418.Float:
+			case DataType.Float:
 				return "CSng";
-			case _g418.Char:
+			case DataType.Char:
 				return "CChar";
-			case _g418.Date:
+			case DataType.Date:
 				return "CDate";
-			case _g418.Byte:
+			case DataType.Byte:
 				return "CByte";
-			case _g418.SByte:
+			case DataType.SByte:
 				return "CSByte";
-			case _g418.Object:
+			case DataType.Object:
 				return "CObj";
 		}
 		return "";
@@ -363,27 +363,27 @@ internal static class _g1203
 		foreach (string tr in types)
 		{
 			int which = -1;
-			while ((which = _g2590.Copyright_LorriVik_g2641(_p0, tr + "(", which + 1, true)) > -1)
+			while ((which = StringHelper.IndexOfWord(_p0, tr + "(", which + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 					return;
 
-				if (which > 0 && _g2590._g2657(_p0, which - 1) == '(')
+				if (which > 0 && StringHelper.PreviousChar(_p0, which - 1) == '(')
 				{
 					int startParen2 = _p0.IndexOf('(', which);
-					int endParen2 = _g372._g380(_p0, startParen2);
+					int endParen2 = BracketHelper.FindClosingBracket(_p0, startParen2);
 					if (endParen2 > -1)
 					{
 						int closeParen2 = _p0.LastIndexOf('(', which);
-						int closeParenIndex2 = _g372._g380(_p0, closeParen2);
+						int closeParenIndex2 = BracketHelper.FindClosingBracket(_p0, closeParen2);
 						if (closeParenIndex2 == endParen2 + 1)
 						{
-							char ch2 = _g2590._g2655(_p0, closeParenIndex2 + 1);
+							char ch2 = StringHelper.NextChar(_p0, closeParenIndex2 + 1);
 							if (ch2 == '.' || ch2 == '[' || ch2 == '(')
 							{
-								char precedingChar = _g2590._g2657(_p0, closeParen2 - 1);
-								bool isPrecedingChar = _g2189._g2192(precedingChar);
-								if (isPrecedingChar && _g2217.Copyright_LorriVik_g2236(_p0.Substring(0, closeParen2).Trim()))
+								char precedingChar = StringHelper.PreviousChar(_p0, closeParen2 - 1);
+								bool isPrecedingChar = IdentifierHelper.IsLetter(precedingChar);
+								if (isPrecedingChar && LanguageKeywords.IsVbKeyword(_p0.Substring(0, closeParen2).Trim()))
 									isPrecedingChar = false;
 								if (!isPrecedingChar && !char.IsDigit(precedingChar) && precedingChar != ')' && precedingChar != '>')
 								{
@@ -396,15 +396,15 @@ internal static class _g1203
 					}
 				}
 				int startParen = _p0.IndexOf('(', which);
-				int endParen = _g372._g380(_p0, startParen);
+				int endParen = BracketHelper.FindClosingBracket(_p0, startParen);
 				if (endParen == -1 || endParen == _p0.Length - 1)
 					break;
 				int index = endParen + 1;
-				string argsStr = _g372._g378(_p0, startParen, endParen);
+				string argsStr = BracketHelper.GetTrimmedContents(_p0, startParen, endParen);
 				if (argsStr.Length == 0)
 					continue;
 
-				string[] args = _g2590.Copyright_LorriVik_g2636(argsStr, ',', false);
+				string[] args = StringHelper.Split(argsStr, ',', false);
 				if (args.Length != 1)
 					continue;
 
@@ -422,30 +422,30 @@ internal static class _g1203
 		foreach (string castOperator in castOperators)
 		{
 			int which = -1;
-			while ((which = _g2590.Copyright_LorriVik_g2641(_p0, castOperator, which + 1, true)) > -1)
+			while ((which = StringHelper.IndexOfWord(_p0, castOperator, which + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 					return;
 
-				if (_g2590._g2655(_p0, which + castOperator.Length) != '(')
+				if (StringHelper.NextChar(_p0, which + castOperator.Length) != '(')
 					continue;
 
-				if (which > 0 && _g2590._g2657(_p0, which - 1) == '(')
+				if (which > 0 && StringHelper.PreviousChar(_p0, which - 1) == '(')
 				{
 					int startParen2 = _p0.IndexOf('(', which);
-					int endParen2 = _g372._g380(_p0, startParen2);
+					int endParen2 = BracketHelper.FindClosingBracket(_p0, startParen2);
 					if (endParen2 > -1)
 					{
 						int closeParen2 = _p0.LastIndexOf('(', which);
-						int closeParenIndex2 = _g372._g380(_p0, closeParen2);
+						int closeParenIndex2 = BracketHelper.FindClosingBracket(_p0, closeParen2);
 						if (closeParenIndex2 == endParen2 + 1)
 						{
-							char ch2 = _g2590._g2655(_p0, closeParenIndex2 + 1);
+							char ch2 = StringHelper.NextChar(_p0, closeParenIndex2 + 1);
 							if (ch2 == '.' || ch2 == '[' || ch2 == '(')
 							{
-								char precedingChar = _g2590._g2657(_p0, closeParen2 - 1);
-								bool isPrecedingChar = _g2189._g2192(precedingChar);
-								if (isPrecedingChar && _g2217.Copyright_LorriVik_g2236(_p0.Substring(0, closeParen2).Trim()))
+								char precedingChar = StringHelper.PreviousChar(_p0, closeParen2 - 1);
+								bool isPrecedingChar = IdentifierHelper.IsLetter(precedingChar);
+								if (isPrecedingChar && LanguageKeywords.IsVbKeyword(_p0.Substring(0, closeParen2).Trim()))
 									isPrecedingChar = false;
 								if (!isPrecedingChar && !char.IsDigit(precedingChar) && precedingChar != ')' && precedingChar != '>')
 								{
@@ -458,20 +458,20 @@ internal static class _g1203
 					}
 				}
 				int startParen = _p0.IndexOf('(', which);
-				int endParen = _g372._g380(_p0, startParen);
+				int endParen = BracketHelper.FindClosingBracket(_p0, startParen);
 				if (endParen == -1 || endParen == _p0.Length - 1)
 					break;
 				int index = endParen + 1;
-				string argsStr = _g372._g378(_p0, startParen, endParen);
+				string argsStr = BracketHelper.GetTrimmedContents(_p0, startParen, endParen);
 				if (argsStr.Length == 0)
 					continue;
 
-				string[] args = _g2590.Copyright_LorriVik_g2636(argsStr, ',', false);
+				string[] args = StringHelper.Split(argsStr, ',', false);
 				if (args.Length != 2)
 					continue;
 
 				string typeType, typeNullable, typePointerChars;
-				_g2753._g2790(_g2590._g2633(_g2590._g2633(args[1].Trim(), "[", "(", true, true), "]", ")", true, true), out typeType, out typeNullable, out typePointerChars);
+				_g2753._g2790(StringHelper.Replace(StringHelper.Replace(args[1].Trim(), "[", "(", true, true), "]", ")", true, true), out typeType, out typeNullable, out typePointerChars);
 				_g3497._g3504(ref typeNullable, ref typePointerChars);
 				_g4067 typeInfo = new _g4067(_g4198._g4213(typeType), typeNullable, typePointerChars, new Copyright_LorriVik_g2181(), false);
 				_g4067._g4103(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);

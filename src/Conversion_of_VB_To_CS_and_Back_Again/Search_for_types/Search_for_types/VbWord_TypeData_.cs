@@ -150,7 +150,7 @@ internal sealed class _g3784 : _g168
 		System.Collections.Generic.List<_g3878> methods;
 		if (methodsByName.TryGetValue(name, out methods))
 		{
-			int position = _g2590._g2639(text, name, 0, true);
+			int position = StringHelper.IndexOfCode(text, name, 0, true);
 			foreach (_g3878 method in methods)
 			{
 				string arguments;
@@ -158,7 +158,7 @@ internal sealed class _g3784 : _g168
 				string rest;
 				if (method._g3884 && _g2260._g2268(text, method._g149, position, method._g157, out arguments, out start, out end, out rest))
 				{
-					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
+					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
 					{
 						return true;
 					}
@@ -173,18 +173,18 @@ internal sealed class _g3784 : _g168
 		foreach (string property in indexedGetterParameterCounts.Keys)
 		{
 			int index = -1;
-			while ((index = _g2590._g2639(code, ".get_" + property, index + 1, true)) > -1)
+			while ((index = StringHelper.IndexOfCode(code, ".get_" + property, index + 1, true)) > -1)
 			{
 				if (App.IsCancelled)
 				{
 					return;
 				}
 				int parameterCount = indexedGetterParameterCounts[property];
-				int open = _g2590._g2639(code, '(', index);
+				int open = StringHelper.IndexOfCode(code, '(', index);
 				if (open > -1)
 				{
-					string arguments = _g372._g377(code, open);
-					if (arguments.Length > 0 && _g2590.Copyright_LorriVik_g2636(arguments, ',', false).Length == parameterCount)
+					string arguments = BracketHelper.GetContents(code, open);
+					if (arguments.Length > 0 && StringHelper.Split(arguments, ',', false).Length == parameterCount)
 					{
 						code = code.Remove(index + 1, 4);
 					}
@@ -193,20 +193,20 @@ internal sealed class _g3784 : _g168
 		}
 		foreach (string property in indexedSetterParameterCounts.Keys)
 		{
-			int index = _g2590._g2639(code, ".set_" + property, 0, true);
+			int index = StringHelper.IndexOfCode(code, ".set_" + property, 0, true);
 			if (index > -1)
 			{
-				int open = _g2590._g2639(code, '(', index);
+				int open = StringHelper.IndexOfCode(code, '(', index);
 				if (open > -1)
 				{
-					int close = _g372._g380(code, open);
+					int close = BracketHelper.FindClosingBracket(code, open);
 					if (close == code.Length - 1)
 					{
 						int parameterCount = indexedSetterParameterCounts[property];
-						string arguments = _g372._g377(code, open, close);
+						string arguments = BracketHelper.GetContents(code, open, close);
 						if (arguments.Length > 0)
 						{
-							string[] parts = _g2590.Copyright_LorriVik_g2636(arguments, ',', false);
+							string[] parts = StringHelper.Split(arguments, ',', false);
 							if (parts.Length == parameterCount)
 							{
 								string indexes = "(";
@@ -221,7 +221,7 @@ internal sealed class _g3784 : _g168
 								}
 								indexes += ")";
 								value = parts[parts.Length - 1].Trim();
-								code = Copyright_LorriVik_g2566._g2568(code, open, arguments.Length + 2, indexes + " = " + value);
+								code = StringHelper.ReplaceRange(code, open, arguments.Length + 2, indexes + " = " + value);
 								code = code.Remove(index + 1, 4);
 							}
 						}
@@ -306,7 +306,7 @@ internal sealed class _g3784 : _g168
 		{
 			foreach (_g3878 member in members)
 			{
-				if (member._g147 == _g417.Methods)
+				if (member._g147 == Function_Type.Methods)
 				{
 					string arguments;
 					int start, end;
@@ -315,7 +315,7 @@ internal sealed class _g3784 : _g168
 					{
 						continue;
 					}
-					if (!_g2260._g2272(text, member._g149, position, Scope.Global, member._g150, member._g152, member._g153, null, arguments, qualifier, member._g157, false, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, null, false, false, false, false))
+					if (!_g2260._g2272(text, member._g149, position, Scope.Global, member._g150, member._g152, member._g153, null, arguments, qualifier, member._g157, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, null, false, false, false, false))
 					{
 						continue;
 					}
@@ -327,7 +327,7 @@ internal sealed class _g3784 : _g168
 					int memberStart, memberEnd;
 					if (_g2260._g2267(text, member._g149, position, out memberArguments, out memberStart, out memberEnd))
 					{
-						if (_g2260._g2273(text, member._g149, position, Scope.Global, member._g150, member._g152, member._g153, null, memberArguments, qualifier, false, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, false) && memberEnd == text.Length)
+						if (_g2260._g2273(text, member._g149, position, Scope.Global, member._g150, member._g152, member._g153, null, memberArguments, qualifier, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false) && memberEnd == text.Length)
 						{
 							return true;
 						}
@@ -554,7 +554,7 @@ internal sealed class _g3784 : _g168
 						int requiredCount;
 						bool hasParamArray;
 						parameterEntries = _g927._g1017(parameters, typeGenericParameters, null, out requiredCount, out hasParamArray);
-						_g3878 constructor = new _g3878(_g417.Methods, name, name, false, allMethods[index].IsStatic, type, name, fullName, arity, false, false, "", "", parameterEntries, requiredCount, null, false, _g180, GetParameterTypeNames(parameters, false, typeGenericParameters, null), false, false, false, false);
+						_g3878 constructor = new _g3878(Function_Type.Methods, name, name, false, allMethods[index].IsStatic, type, name, fullName, arity, false, false, "", "", parameterEntries, requiredCount, null, false, _g180, GetParameterTypeNames(parameters, false, typeGenericParameters, null), false, false, false, false);
 						constructor._g164(constructors);
 						constructors.Add(constructor);
 						System.Collections.Generic.List<_g3878> constructorEntries;
@@ -593,7 +593,7 @@ internal sealed class _g3784 : _g168
 							if (accessor.IsPublic || accessor.IsFamily || accessor.IsFamilyOrAssembly)
 							{
 								string propertyName;
-								if (_g2217.Copyright_LorriVik_g2246(property.Name) || _g2217._g2247(property.Name))
+								if (LanguageKeywords.IsTargetKeyword(property.Name) || LanguageKeywords.IsSourceKeyword(property.Name))
 								{
 									propertyName = "@" + property.Name;
 								}
@@ -668,14 +668,14 @@ internal sealed class _g3784 : _g168
 								}
 								_g927._g988(property.PropertyType, out propertyTypeName, out typeArguments, out arraySuffix);
 								genericInfo = new Copyright_LorriVik_g2181(_g927.Copyright_LorriVik_g991(property.PropertyType, type), -1);
-								entry = new _g3878(_g417.Properties, propertyName, propertyTypeName, isProtected, isStatic, type, name, fullName, arity, hasGetter, hasSetter, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, isInherited, isAbstract, false, false);
+								entry = new _g3878(Function_Type.Properties, propertyName, propertyTypeName, isProtected, isStatic, type, name, fullName, arity, hasGetter, hasSetter, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, isInherited, isAbstract, false, false);
 								_g203(name, entry, isAbstract);
 								if (!isProtected)
 								{
 									Copyright_LorriVik_g201(entry);
 									if (isStatic)
 									{
-										container._g315(propertyName, arraySuffix, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB);
+										container._g315(propertyName, arraySuffix, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB);
 									}
 									if (property.PropertyType.ToString() == "System.String" || property.PropertyType.IsValueType || property.PropertyType.IsPrimitive)
 									{
@@ -715,7 +715,7 @@ internal sealed class _g3784 : _g168
 						if (_g180 || !_g168.Copyright_LorriVik_g221(field.Name))
 						{
 							string fieldName;
-							if (_g2217.Copyright_LorriVik_g2246(field.Name) || _g2217._g2247(field.Name))
+							if (LanguageKeywords.IsTargetKeyword(field.Name) || LanguageKeywords.IsSourceKeyword(field.Name))
 							{
 								fieldName = "@" + field.Name;
 							}
@@ -727,14 +727,14 @@ internal sealed class _g3784 : _g168
 							_g927._g988(field.FieldType, out fieldTypeName, out typeArguments, out arraySuffix);
 							bool isProtected = field.IsFamily;
 							Copyright_LorriVik_g2181 genericInfo = new Copyright_LorriVik_g2181(_g927.Copyright_LorriVik_g991(field.FieldType, type), -1);
-							_g3878 entry = new _g3878(_g417.Fields, fieldName, fieldTypeName, isProtected, field.IsStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, false, false, false, false);
+							_g3878 entry = new _g3878(Function_Type.Fields, fieldName, fieldTypeName, isProtected, field.IsStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, false, false, false, false);
 							_g202(name, entry);
 							if (!isProtected)
 							{
 								Copyright_LorriVik_g201(entry);
 								if (entry._g150)
 								{
-									container.Copyright_LorriVik_g316(fieldName, arraySuffix, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB);
+									container.Copyright_LorriVik_g316(fieldName, arraySuffix, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB);
 								}
 								System.Collections.Generic.List<_g3878> entries;
 								if (field.FieldType.ToString() == "System.String" || field.FieldType.IsValueType || field.FieldType.IsPrimitive)
@@ -805,7 +805,7 @@ internal sealed class _g3784 : _g168
 					if (!method.IsSpecialName || !(method.Name != "get_Item"))
 					{
 						string methodName;
-						if (_g2217.Copyright_LorriVik_g2246(method.Name) || _g2217._g2247(method.Name))
+						if (LanguageKeywords.IsTargetKeyword(method.Name) || LanguageKeywords.IsSourceKeyword(method.Name))
 						{
 							methodName = "@" + method.Name;
 						}
@@ -878,7 +878,7 @@ internal sealed class _g3784 : _g168
 					if (accessor.IsPublic || accessor.IsFamily || accessor.IsFamilyOrAssembly)
 					{
 						string propertyName;
-						if (_g2217.Copyright_LorriVik_g2246(property.Name) || _g2217._g2247(property.Name))
+						if (LanguageKeywords.IsTargetKeyword(property.Name) || LanguageKeywords.IsSourceKeyword(property.Name))
 						{
 							propertyName = "@" + property.Name;
 						}
@@ -953,7 +953,7 @@ internal sealed class _g3784 : _g168
 			return;
 		}
 		string methodName;
-		if (_g2217.Copyright_LorriVik_g2246(method.Name) || _g2217._g2247(method.Name))
+		if (LanguageKeywords.IsTargetKeyword(method.Name) || LanguageKeywords.IsSourceKeyword(method.Name))
 		{
 			methodName = "@" + method.Name;
 		}
@@ -981,9 +981,9 @@ internal sealed class _g3784 : _g168
 			if (returnTypeName == "TSource")
 			{
 				methodGenericParameters = null;
-				returnTypeName = _g2590._g2635(returnTypeName, "TSource", "T", true, true);
-				typeArguments = _g2590._g2635(typeArguments, "TSource", "T", true, true);
-				arraySuffix = _g2590._g2635(arraySuffix, "TSource", "T", true, true);
+				returnTypeName = StringHelper.ReplaceWord(returnTypeName, "TSource", "T", true, true);
+				typeArguments = StringHelper.ReplaceWord(typeArguments, "TSource", "T", true, true);
+				arraySuffix = StringHelper.ReplaceWord(arraySuffix, "TSource", "T", true, true);
 			}
 			else
 			{
@@ -1025,7 +1025,7 @@ internal sealed class _g3784 : _g168
 			AddOverridableMethod(fullName, methodName, arity);
 		}
 		bool isGeneric = methodGenericParameters != null && methodGenericParameters.Count > 0;
-		_g3878 entry = new _g3878(_g417.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, _g180, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType.FullName != fullName, method.IsAbstract, option, isGeneric);
+		_g3878 entry = new _g3878(Function_Type.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, _g180, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType.FullName != fullName, method.IsAbstract, option, isGeneric);
 		System.Collections.Generic.List<_g3878> typeMembers;
 		if (membersByType.TryGetValue(type, out typeMembers))
 		{
@@ -1072,11 +1072,11 @@ internal sealed class _g3784 : _g168
 		}
 		if (entry._g150 && container != null)
 		{
-			container._g314(methodName, hasReturn, parameterCount, requiredCount, arraySuffix, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, isGeneric);
+			container._g314(methodName, hasReturn, parameterCount, requiredCount, arraySuffix, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, isGeneric);
 		}
 		if (parameterCount > 0)
 		{
-			if (!_g180 || !(fullName == "System.Convert") || !Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(methodName, "To"))
+			if (!_g180 || !(fullName == "System.Convert") || !StringHelper.StartsWith(methodName, "To"))
 			{
 				System.Collections.Generic.List<_g3878> callEntries;
 				if (_g187.TryGetValue(methodName, out callEntries))
@@ -1315,7 +1315,7 @@ internal sealed class _g3784 : _g168
 		{
 			foreach (_g3878 constructor in constructors)
 			{
-				int start = Copyright_LorriVik_g2566._g2579(text, name, position);
+				int start = StringHelper.LastIndexOf(text, name, position);
 				if (constructor._g3888(ref text, start, qualifier, position, builder, namespaces, depth, options, state))
 				{
 					return true;
@@ -1352,7 +1352,7 @@ internal sealed class _g3784 : _g168
 				int start, end;
 				if (_g2260._g2267(text, name, position, out arguments, out start, out end))
 				{
-					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, _g3748.Copyright_LorriVik_g3616._g2493(), flag, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, false))
+					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, _g3748.Copyright_LorriVik_g3616._g2493(), flag, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false))
 					{
 						bool changed;
 						_g3530._g3539(ref text, name, name, arguments, ref position, namespaces, depth, out changed);
@@ -1410,7 +1410,7 @@ internal sealed class _g3784 : _g168
 		System.Collections.Generic.List<_g3878> methods;
 		if (methodsByName.TryGetValue(text, out methods))
 		{
-			int position = _g2590._g2639(text, text, 0, true);
+			int position = StringHelper.IndexOfCode(text, text, 0, true);
 			foreach (_g3878 method in methods)
 			{
 				string arguments;
@@ -1418,7 +1418,7 @@ internal sealed class _g3784 : _g168
 				string rest;
 				if (method._g158 != null && method._g158.Count > parameterIndex && _g4198._g3630(method._g158[parameterIndex]._g564, _g2163._g2172(method._g158[parameterIndex]._g3744)) && _g2260._g2268(text, method._g149, position, method._g157, out arguments, out start, out end, out rest))
 				{
-					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? Copyright_LorriVik_g416.CSharp : Copyright_LorriVik_g416.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
+					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
 					{
 						return true;
 					}
@@ -1445,8 +1445,8 @@ internal sealed class _g3784 : _g168
 		string arraySuffix = null;
 		_g3878 member;
 		bool found;
-		member = _g222(text, _g417.Fields, name, ref typeName, ref typeArguments, ref arraySuffix, qualifier, false, out found);
-		return member != null && (member._g147 == _g417.Fields && member._g162._g4090);
+		member = _g222(text, Function_Type.Fields, name, ref typeName, ref typeArguments, ref arraySuffix, qualifier, false, out found);
+		return member != null && (member._g147 == Function_Type.Fields && member._g162._g4090);
 	}
 
 	private sealed class TypeEntry : _g3067

@@ -11,16 +11,16 @@ internal static class StatementsCS
 
     public static void ConvertDocComment(ref String line)
     {
-        line = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(line, "///", "'''", false, true);
-        int crefIndex = TangibleStringHelper.IndexOf(line, "cref=\"");
+        line = StringHelper.Replace(line, "///", "'''", false, true);
+        int crefIndex = StringHelper.IndexOf(line, "cref=\"");
         if (crefIndex > -1)
         {
-            int crefEndIndex = TangibleStringHelper.IndexOf(line, "\"", crefIndex);
-            int closeQuoteIndex = HandleCharsOutsideOfStrings.IndexOfClosingQuote(line, crefEndIndex);
+            int crefEndIndex = StringHelper.IndexOf(line, "\"", crefIndex);
+            int closeQuoteIndex = StringHelper.SkipStringLiteral(line, crefEndIndex);
             if (closeQuoteIndex > -1)
             {
                 String value = line.Substring(crefEndIndex + 1, closeQuoteIndex - crefEndIndex - 1);
-                line = TangibleStringHelper.TangibleSubStringReplace(line, crefEndIndex + 1, value.Length, value.Replace("&lt;", "{").Replace("&gt;", "}"));
+                line = StringHelper.ReplaceRange(line, crefEndIndex + 1, value.Length, value.Replace("&lt;", "{").Replace("&gt;", "}"));
             }
         }
     }
@@ -33,16 +33,16 @@ internal static class StatementsCS
 
         int assignIndex = lineTxt.IndexOf('=');
         bool usingAlias = assignIndex > -1;
-        bool usingStatic = HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineTxt, 0, "using static ", true, true);
+        bool usingStatic = StringHelper.StartsWithAt(lineTxt, 0, "using static ", true, true);
 
         if (usingAlias)
         {
             typeReference = lineTxt.Substring(assignIndex + 1).Trim().TrimEnd(';');
-            if (TangibleStringHelper.EndsWith(typeReference, ']') ||
-                TangibleStringHelper.ContainsChar(typeReference, '('))
+            if (StringHelper.EndsWith(typeReference, ']') ||
+                StringHelper.Contains(typeReference, '('))
             {
                 var savedTypeReference = lineTxt.Substring(assignIndex + 1).Trim().TrimEnd(';');
-                string aliasToValidate = lineTxt.Substring(0, assignIndex).Trim().Substring(KeywordsCS.Using.Length + 1).Trim();
+                string aliasToValidate = lineTxt.Substring(0, assignIndex).Trim().Substring(CSharpKeywords.Using.Length + 1).Trim();
                 if (!usingAliasesDict.ContainsKey(aliasToValidate))
                     usingAliasesDict.Add(aliasToValidate, savedTypeReference);
                 convertedAliasOrStatic = true;
@@ -64,12 +64,12 @@ internal static class StatementsCS
         if (usingAlias)
         {
             var typeRef = lineTxt.Substring(assignIndex + 1).Trim().TrimEnd(';');
-            string aliasToValidate = lineTxt.Substring(0, assignIndex).Trim().Substring(KeywordsCS.Using.Length + 1).Trim();
+            string aliasToValidate = lineTxt.Substring(0, assignIndex).Trim().Substring(CSharpKeywords.Using.Length + 1).Trim();
             var resolvedType = TypeNameResolver.ResolveAliasedName(typeRef, out var isAlias, out var qualifiedAlias);
             var aliasedTypeArity = ClassConversionCS.GetGenericParameterCountFromTypeName(qualifiedAlias);
             if (TypeInfoHelper.IsInterface(resolvedType, aliasedTypeArity))
             {
-                ExceptionUtilities.CommentConversionWarning(Strings.VBDoesNotAllowAliasingInterfaces);
+                ExceptionUtilities.CommentConversionWarning(ControlFlags.VBDoesNotAllowAliasingInterfaces);
                 lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
                 if (!namespaceAliasesDict.ContainsKey(aliasToValidate))
                     namespaceAliasesDict.Add(aliasToValidate, typeRef);
@@ -81,93 +81,93 @@ internal static class StatementsCS
         }
 
         if (usingStatic)
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(lineTxt, KeywordsCS.Using + " " + KeywordsCS.Static, StatementsVB.Imports, false, true);
+            lineTxt = StringHelper.ReplaceWord(lineTxt, CSharpKeywords.Using + " " + CSharpKeywords.Static, VBKeywords.Imports, false, true);
         else
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(lineTxt, KeywordsCS.Using, StatementsVB.Imports, false, true);
+            lineTxt = StringHelper.ReplaceWord(lineTxt, CSharpKeywords.Using, VBKeywords.Imports, false, true);
     }
 
     public static void GetPreprocessorStatements(ref string lineTxt)
     {
         lineTxt = ConversionHelper.ReplaceTriviaLineContinuations(lineTxt);
         String lineNoSpace = lineTxt.TrimStart();
-        if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#if", false, true))
+        if (StringHelper.StartsWithAt(lineNoSpace, 0, "#if", false, true))
         {
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#if", "#If", false, true);
-            lineTxt = lineTxt.TrimEnd() + " " + StatementsVB.Then;
+            lineTxt = StringHelper.Replace(lineTxt, "#if", "#If", false, true);
+            lineTxt = lineTxt.TrimEnd() + " " + VBKeywords.Then;
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#elif", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#elif", false, true))
         {
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#elif", "#ElseIf", false, true);
-            lineTxt = lineTxt.TrimEnd() + " " + StatementsVB.Then;
+            lineTxt = StringHelper.Replace(lineTxt, "#elif", "#ElseIf", false, true);
+            lineTxt = lineTxt.TrimEnd() + " " + VBKeywords.Then;
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#else", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#else", false, true))
         {
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#else", "#Else", false, true);
+            lineTxt = StringHelper.Replace(lineTxt, "#else", "#Else", false, true);
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#endif", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#endif", false, true))
         {
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#endif", "#End If", false, true);
+            lineTxt = StringHelper.Replace(lineTxt, "#endif", "#End If", false, true);
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#define", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#define", false, true))
         {
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#define", "#Const", false, true);
+            lineTxt = StringHelper.Replace(lineTxt, "#define", "#Const", false, true);
             lineTxt = lineTxt.TrimEnd() + " = True";
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#undef", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#undef", false, true))
         {
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#undef", "#Const", false, true);
-            lineTxt = lineTxt.TrimEnd() + " = " + StatementsVB.Nothing;
+            lineTxt = StringHelper.Replace(lineTxt, "#undef", "#Const", false, true);
+            lineTxt = lineTxt.TrimEnd() + " = " + VBKeywords.Nothing;
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#error", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#error", false, true))
         {
-            ExceptionUtilities.CommentConversionWarning(Strings.NoEquivalentToPreprocessorError);
+            ExceptionUtilities.CommentConversionWarning(ControlFlags.NoEquivalentToPreprocessorError);
             lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#warning", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#warning", false, true))
         {
-            ExceptionUtilities.CommentConversionWarning(Strings.NoEquivalentToPreprocessorWarning);
+            ExceptionUtilities.CommentConversionWarning(ControlFlags.NoEquivalentToPreprocessorWarning);
             lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#nullable", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#nullable", false, true))
         {
-            ExceptionUtilities.CommentConversionWarning(Strings.NoEquivalentToPreprocessorNullable);
+            ExceptionUtilities.CommentConversionWarning(ControlFlags.NoEquivalentToPreprocessorNullable);
             lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#line", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#line", false, true))
         {
-            ExceptionUtilities.CommentConversionWarning(Strings.NoEquivalentToPreprocessorLine);
+            ExceptionUtilities.CommentConversionWarning(ControlFlags.NoEquivalentToPreprocessorLine);
             lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#region", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#region", false, true))
         {
             lineTxt = lineTxt.TrimEnd(';');
             //handles if "#region" occurs in a string (even though that would be silly)
-            if (HandleCharsOutsideOfStrings.IndexOfFirstEqual(lineTxt, "\"", 0, true) == -1)
+            if (StringHelper.IndexOfCode(lineTxt, "\"", 0, true) == -1)
             {
                 if (lineTxt.Trim() == "#region")
-                    lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#region", "#Region \"\"", false, true);
+                    lineTxt = StringHelper.Replace(lineTxt, "#region", "#Region \"\"", false, true);
                 else
-                    lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#region ", "#Region \"", false, true) + "\"";
+                    lineTxt = StringHelper.Replace(lineTxt, "#region ", "#Region \"", false, true) + "\"";
             }
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#endregion", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#endregion", false, true))
         {
             if (lineTxt.Trim().Length > "#endregion".Length)
             {
-                int ind = HandleCharsOutsideOfStrings.IndexOfFirstEqual(lineTxt, "#endregion", 0, true);
+                int ind = StringHelper.IndexOfCode(lineTxt, "#endregion", 0, true);
                 lineTxt = lineTxt.Insert(ind + "#endregion".Length, " '");
             }
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#endregion", "#End Region", false, true);
+            lineTxt = StringHelper.Replace(lineTxt, "#endregion", "#End Region", false, true);
         }
-        else if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(lineNoSpace, 0, "#pragma warning", false, true))
+        else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#pragma warning", false, true))
         {
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#pragma warning disable", "#Disable Warning", false, true);
-            lineTxt = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(lineTxt, "#pragma warning restore", "#Enable Warning", false, true);
-            int warningIndex = TangibleStringHelper.IndexOf(lineTxt, "Warning") + "Warning".Length;
+            lineTxt = StringHelper.Replace(lineTxt, "#pragma warning disable", "#Disable Warning", false, true);
+            lineTxt = StringHelper.Replace(lineTxt, "#pragma warning restore", "#Enable Warning", false, true);
+            int warningIndex = StringHelper.IndexOf(lineTxt, "Warning") + "Warning".Length;
             if (warningIndex < lineTxt.Length)
             {
                 string warningCodes = lineTxt.Substring(warningIndex).Trim();
-                string[] warningCodesArray = HandleCharsOutsideOfStrings.SplitOutsideStrings(warningCodes, ',', false);
+                string[] warningCodesArray = StringHelper.Split(warningCodes, ',', false);
                 string stringToInsert = "";
                 for (int i = 0; i < warningCodesArray.Length; i++) 
                 {
@@ -179,8 +179,8 @@ internal static class StatementsCS
                     else
                         stringToInsert += code;
                 }
-                int indexToInsert = TangibleStringHelper.IndexOf(lineTxt, warningCodes, warningIndex);
-                lineTxt = TangibleStringHelper.TangibleSubStringReplace(lineTxt, indexToInsert, warningCodes.Length, stringToInsert);
+                int indexToInsert = StringHelper.IndexOf(lineTxt, warningCodes, warningIndex);
+                lineTxt = StringHelper.ReplaceRange(lineTxt, indexToInsert, warningCodes.Length, stringToInsert);
             }
         }
     }
@@ -212,51 +212,51 @@ internal static class StatementsCS
             escapedPlusPrefixedName = escapedName;
             prefixPlusIndex = startIndex;
         }
-        if (!HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(pattern, prefixPlusIndex - 1, StatementsVB.AddHandler, true, true) &&
-            !HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(pattern, prefixPlusIndex - 1, StatementsVB.RemoveHandler, true, true) &&
-            !HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(pattern, prefixPlusIndex - 1, StatementsVB.RaiseEvent, true, true))
+        if (!StringHelper.EndsWithAt(pattern, prefixPlusIndex - 1, VBKeywords.AddHandler, true, true) &&
+            !StringHelper.EndsWithAt(pattern, prefixPlusIndex - 1, VBKeywords.RemoveHandler, true, true) &&
+            !StringHelper.EndsWithAt(pattern, prefixPlusIndex - 1, VBKeywords.RaiseEvent, true, true))
         {
-            if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(pattern, prefixPlusIndex, escapedPlusPrefixedName + " +=",
+            if (StringHelper.StartsWithAt(pattern, prefixPlusIndex, escapedPlusPrefixedName + " +=",
                     true, true))
             {
-                var incrementIndex = HandleCharsOutsideOfStrings.IndexOfFirstEqual(pattern, "+=",
+                var incrementIndex = StringHelper.IndexOfCode(pattern, "+=",
                     startIndex, true);
-                pattern = pattern.Substring(0, prefixPlusIndex) + StatementsVB.AddHandler + " " + escapedPlusPrefixedName +
+                pattern = pattern.Substring(0, prefixPlusIndex) + VBKeywords.AddHandler + " " + escapedPlusPrefixedName +
                           ", " + pattern.Substring(incrementIndex + 2).Trim();
                 invocationConverted = true;
                 return;
             }
 
-            if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(pattern, prefixPlusIndex, escapedPlusPrefixedName + " -=",
+            if (StringHelper.StartsWithAt(pattern, prefixPlusIndex, escapedPlusPrefixedName + " -=",
                     true, true))
             {
-                var decrementIndex = HandleCharsOutsideOfStrings.IndexOfFirstEqual(pattern, "-=",
+                var decrementIndex = StringHelper.IndexOfCode(pattern, "-=",
                     startIndex, true);
-                pattern = pattern.Substring(0, prefixPlusIndex) + StatementsVB.RemoveHandler + " " + escapedPlusPrefixedName +
+                pattern = pattern.Substring(0, prefixPlusIndex) + VBKeywords.RemoveHandler + " " + escapedPlusPrefixedName +
                           ", " + pattern.Substring(decrementIndex + 2).Trim();
                 invocationConverted = true;
                 return;
             }
 
-            if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(pattern, startIndex + escapedName.Length, "As",
+            if (StringHelper.StartsWithAt(pattern, startIndex + escapedName.Length, "As",
                     true, true))
                 return;
 
             if (pattern.IndexOf('!') > -1 &&
-                TangibleStringHelper.IndexOf(pattern, "!=") > -1 &&
-                TangibleStringHelper.IndexOf(pattern, "Nothing") > -1)
+                StringHelper.IndexOf(pattern, "!=") > -1 &&
+                StringHelper.IndexOf(pattern, "Nothing") > -1)
             {
-                pattern = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(pattern, "Nothing != " + escapedPlusPrefixedName, escapedPlusPrefixedName + " != Nothing", true, true);
-                pattern = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(pattern, "Nothing!=" + escapedPlusPrefixedName, escapedPlusPrefixedName + " != Nothing", true, true);
-                pattern = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(pattern, "Nothing!= " + escapedPlusPrefixedName, escapedPlusPrefixedName + " != Nothing", true, true);
-                pattern = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(pattern, "Nothing !=" + escapedPlusPrefixedName, escapedPlusPrefixedName + " != Nothing", true, true);
+                pattern = StringHelper.ReplaceWord(pattern, "Nothing != " + escapedPlusPrefixedName, escapedPlusPrefixedName + " != Nothing", true, true);
+                pattern = StringHelper.ReplaceWord(pattern, "Nothing!=" + escapedPlusPrefixedName, escapedPlusPrefixedName + " != Nothing", true, true);
+                pattern = StringHelper.ReplaceWord(pattern, "Nothing!= " + escapedPlusPrefixedName, escapedPlusPrefixedName + " != Nothing", true, true);
+                pattern = StringHelper.ReplaceWord(pattern, "Nothing !=" + escapedPlusPrefixedName, escapedPlusPrefixedName + " != Nothing", true, true);
 
-                pattern = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(pattern, "If(", "If (", true, true);
+                pattern = StringHelper.ReplaceWord(pattern, "If(", "If (", true, true);
                 bool truePattern = false, andNull = false, nullAnd = false;
 
                 string patternNoSpace = pattern.TrimStart();
-                if (TangibleStringHelper.StartsWith(patternNoSpace, "If") ||
-                    TangibleStringHelper.StartsWith(patternNoSpace, "If ("))
+                if (StringHelper.StartsWith(patternNoSpace, "If") ||
+                    StringHelper.StartsWith(patternNoSpace, "If ("))
                 {
                     truePattern = patternNoSpace == "If " + escapedPlusPrefixedName + " != Nothing Then"
                                   || patternNoSpace == "If (" + escapedPlusPrefixedName + " != Nothing) Then";
@@ -276,19 +276,19 @@ internal static class StatementsCS
                     if (currentIndex > -1)
                     {
                         bool rightPattern = false;
-                        if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(convertedLine[currentIndex], 0, '{', true))
+                        if (StringHelper.StartsWithAt(convertedLine[currentIndex], 0, '{', true))
                         {
                             functionIndex = currentIndex;
                             currentIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
                             if (currentIndex > -1)
                             {
                                 endingFunctionIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
-                                if (endingFunctionIndex > -1 && HandleCharsOutsideOfStrings.SubstringAtIndexIs(convertedLine[endingFunctionIndex], 0, '}', true))
+                                if (endingFunctionIndex > -1 && StringHelper.StartsWithAt(convertedLine[endingFunctionIndex], 0, '}', true))
                                 {
                                     int followingIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, endingFunctionIndex + 1);
                                     if (followingIndex > -1)
                                     {
-                                        if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(convertedLine[followingIndex], 0, KeywordsCS.ElseIf, true, true) || HandleCharsOutsideOfStrings.SubstringAtIndexIs(convertedLine[followingIndex], 0, KeywordsCS.Else, true, true))
+                                        if (StringHelper.StartsWithAt(convertedLine[followingIndex], 0, CSharpKeywords.ElseIf, true, true) || StringHelper.StartsWithAt(convertedLine[followingIndex], 0, CSharpKeywords.Else, true, true))
                                         {
                                             rightPattern = true;
                                         }
@@ -310,7 +310,7 @@ internal static class StatementsCS
                             int followingIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
                             if (followingIndex > -1)
                             {
-                                if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(convertedLine[followingIndex], 0, KeywordsCS.ElseIf, true, true) || HandleCharsOutsideOfStrings.SubstringAtIndexIs(convertedLine[followingIndex], 0, KeywordsCS.Else, true, true))
+                                if (StringHelper.StartsWithAt(convertedLine[followingIndex], 0, CSharpKeywords.ElseIf, true, true) || StringHelper.StartsWithAt(convertedLine[followingIndex], 0, CSharpKeywords.Else, true, true))
                                 {
                                     rightPattern = true;
                                 }
@@ -320,17 +320,17 @@ internal static class StatementsCS
                         if (!rightPattern) 
                         {
                             string nextLineText = convertedLine[currentIndex];
-                            if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(nextLineText, 0, name + "(", true, true) ||
-                                HandleCharsOutsideOfStrings.SubstringAtIndexIs(nextLineText, 0, name + ".Invoke(", true, true) ||
-                                HandleCharsOutsideOfStrings.SubstringAtIndexIs(nextLineText, 0, escapedPlusPrefixedName + "(", true, true) ||
-                                HandleCharsOutsideOfStrings.SubstringAtIndexIs(nextLineText, 0, escapedPlusPrefixedName + ".Invoke(", true, true) ||
-                                TangibleStringHelper.RemoveWhiteSpace(nextLineText).Contains("=" + name + "(") ||
-                                TangibleStringHelper.RemoveWhiteSpace(nextLineText).Contains("=" + escapedPlusPrefixedName + "("))
+                            if (StringHelper.StartsWithAt(nextLineText, 0, name + "(", true, true) ||
+                                StringHelper.StartsWithAt(nextLineText, 0, name + ".Invoke(", true, true) ||
+                                StringHelper.StartsWithAt(nextLineText, 0, escapedPlusPrefixedName + "(", true, true) ||
+                                StringHelper.StartsWithAt(nextLineText, 0, escapedPlusPrefixedName + ".Invoke(", true, true) ||
+                                StringHelper.RemoveWhitespace(nextLineText).Contains("=" + name + "(") ||
+                                StringHelper.RemoveWhitespace(nextLineText).Contains("=" + escapedPlusPrefixedName + "("))
                             {
                                 if (truePattern)
                                 {
                                     pattern = "ignore";
-                                    if (TangibleStringHelper.StartsWith(convertedLine[currentIndex], Statements.PreCommentPreProcessorMarker))
+                                    if (StringHelper.StartsWith(convertedLine[currentIndex], Statements.PreCommentPreProcessorMarker))
                                         convertedLine[currentIndex] = convertedLine[currentIndex].Substring(Statements.PreCommentPreProcessorMarker.Length);
                                     if (nextLine)
                                     {
@@ -355,28 +355,28 @@ internal static class StatementsCS
                 }
             }
 
-            string eventFieldName = escapedName + StatementsVB.Event;
-            pattern = TangibleStringHelper.TangibleSubStringReplace(pattern, startIndex, escapedName.Length, eventFieldName);
+            string eventFieldName = escapedName + VBKeywords.Event;
+            pattern = StringHelper.ReplaceRange(pattern, startIndex, escapedName.Length, eventFieldName);
 
-            if (BracketHelper.IsInsideBrackets(pattern, startIndex, BracketType.Round))
+            if (BracketHelper.IsInsideBrackets(pattern, startIndex, BracketKind.Round))
             {
-                int openIndex = BracketHelper.GetOpeningBracketIndex(pattern, startIndex, BracketType.Round);
+                int openIndex = BracketHelper.GetOpeningBracketIndex(pattern, startIndex, BracketKind.Round);
                 if (openIndex == -1)
                     return;
-                int closeIndex = BracketHelper.GetParenthesisEndIndex(pattern, openIndex);
+                int closeIndex = BracketHelper.FindClosingBracket(pattern, openIndex);
                 if (closeIndex == -1)
                     return;
-                if (BracketHelper.GetBracketContent(pattern, openIndex, closeIndex) == eventFieldName)
+                if (BracketHelper.GetContents(pattern, openIndex, closeIndex) == eventFieldName)
                 {
                     string delegateType = MemberAccessExpressionHelper.GetPrecedingPrefix(pattern, openIndex - 1);
                     if (delegateType.Length > -1)
                     {
-                        int delegateTypeIndex = TangibleStringHelper.LastIndexOf(pattern, delegateType, openIndex);
-                        if (HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(pattern, delegateTypeIndex - 1, "New", true, true))
+                        int delegateTypeIndex = StringHelper.LastIndexOf(pattern, delegateType, openIndex);
+                        if (StringHelper.EndsWithAt(pattern, delegateTypeIndex - 1, "New", true, true))
                         {
-                            int newIndex = TangibleStringHelper.LastIndexOf(pattern, "New", delegateTypeIndex);
+                            int newIndex = StringHelper.LastIndexOf(pattern, "New", delegateTypeIndex);
                             startIndex = newIndex;
-                            pattern = TangibleStringHelper.TangibleSubStringReplace(pattern, newIndex, 1 + closeIndex - newIndex, eventFieldName);
+                            pattern = StringHelper.ReplaceRange(pattern, newIndex, 1 + closeIndex - newIndex, eventFieldName);
                         }
                     }
                 }
@@ -387,7 +387,7 @@ internal static class StatementsCS
     public static bool ConvertParameterlessRef(ref string pattern, ref int startIndex, string escapedName, Scope scope,
         bool convertingMethodBlock, string methodBlockName)
     {
-        char charAfterString = HandleCharsOutsideOfStrings.CharAtIndex(pattern, startIndex + escapedName.Length);
+        char charAfterString = StringHelper.NextChar(pattern, startIndex + escapedName.Length);
         if (charAfterString == '[' || charAfterString == '.' || ConversionHelper.IsVariableCharacter(charAfterString))
         {
             return false;
@@ -395,7 +395,7 @@ internal static class StatementsCS
 
         if (startIndex > 0)
         {
-            char charBefore = HandleCharsOutsideOfStrings.PrecedingCharAtIndex(pattern, startIndex - 1);
+            char charBefore = StringHelper.PreviousChar(pattern, startIndex - 1);
             if (ConversionHelper.IsVariableCharacter(charBefore) && charBefore != '=')
             {
                 return false;
@@ -405,9 +405,9 @@ internal static class StatementsCS
         if (charAfterString == '(')
         {
             int parenthesisIndex = pattern.IndexOf('(', startIndex + escapedName.Length);
-            if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(pattern, parenthesisIndex, "(Of ", false, true))
+            if (StringHelper.StartsWithAt(pattern, parenthesisIndex, "(Of ", false, true))
             {
-                int closeParenthesisIndex = BracketHelper.GetParenthesisEndIndex(pattern, parenthesisIndex);
+                int closeParenthesisIndex = BracketHelper.FindClosingBracket(pattern, parenthesisIndex);
                 if (closeParenthesisIndex == -1)
                 {
                     return false;
@@ -415,7 +415,7 @@ internal static class StatementsCS
 
                 if (closeParenthesisIndex + 1 < pattern.Length)
                 {
-                    char openParenthesis = HandleCharsOutsideOfStrings.CharAtIndex(pattern, closeParenthesisIndex + 1);
+                    char openParenthesis = StringHelper.NextChar(pattern, closeParenthesisIndex + 1);
                     if (openParenthesis == '(')
                     {
                         return false;
@@ -424,13 +424,13 @@ internal static class StatementsCS
                     if (openParenthesis == ')')
                     {
                         int casterParenthesis = pattern.IndexOf(')', closeParenthesisIndex + 1);
-                        int casterIndex = BracketHelper.GetParenthesisStartIndex(pattern, casterParenthesis);
+                        int casterIndex = BracketHelper.FindOpeningBracket(pattern, casterParenthesis);
                         string casterString = pattern.Substring(0, casterIndex).TrimEnd();
                         if (casterIndex > 0 &&
-                            (HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(casterString, casterString.Length - 1, "CType", false, true) ||
-                             HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(casterString, casterString.Length - 1, "DirectCast", false, true) ||
-                             HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(casterString, casterString.Length - 1, "TryCast", false, true) ||
-                             HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(casterString, casterString.Length - 1, "CTypeDynamic", false, true)))
+                            (StringHelper.EndsWithAt(casterString, casterString.Length - 1, "CType", false, true) ||
+                             StringHelper.EndsWithAt(casterString, casterString.Length - 1, "DirectCast", false, true) ||
+                             StringHelper.EndsWithAt(casterString, casterString.Length - 1, "TryCast", false, true) ||
+                             StringHelper.EndsWithAt(casterString, casterString.Length - 1, "CTypeDynamic", false, true)))
                         {
                             return false;
                         }
@@ -465,7 +465,7 @@ internal static class StatementsCS
                 {
                     prefixIndex = startIndex - markedPrefix.Length - 1;
                 }
-                else if (scope == Scope.ClassLevel && markedPrefix == StatementsVB.Me)
+                else if (scope == Scope.ClassLevel && markedPrefix == VBKeywords.Me)
                 {
                     prefixIndex = startIndex - markedPrefix.Length - 1;
                 }
@@ -489,23 +489,23 @@ internal static class StatementsCS
             }
             else if (pattern[startIndex - 2] == ')' && !convertingMethodBlock)
             {
-                var parenthIndex = BracketHelper.GetParenthesisStartIndex(pattern, startIndex - 2);
+                var parenthIndex = BracketHelper.FindOpeningBracket(pattern, startIndex - 2);
                 if (parenthIndex > -1 && parenthIndex > 0)
                 {
                     var preString = pattern.Substring(0, parenthIndex);
-                    if (HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(preString, preString.Length - 1, "CType", false, true))
+                    if (StringHelper.EndsWithAt(preString, preString.Length - 1, "CType", false, true))
                     {
                         prefixIndex = parenthIndex - "CType".Length;
                     }
-                    else if (HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(preString, preString.Length - 1, "DirectCast", false, true))
+                    else if (StringHelper.EndsWithAt(preString, preString.Length - 1, "DirectCast", false, true))
                     {
                         prefixIndex = parenthIndex - "DirectCast".Length;
                     }
-                    else if (HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(preString, preString.Length - 1, "TryCast", false, true))
+                    else if (StringHelper.EndsWithAt(preString, preString.Length - 1, "TryCast", false, true))
                     {
                         prefixIndex = parenthIndex - "TryCast".Length;
                     }
-                    else if (HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(preString, preString.Length - 1, "CTypeDynamic", false, true))
+                    else if (StringHelper.EndsWithAt(preString, preString.Length - 1, "CTypeDynamic", false, true))
                     {
                         prefixIndex = parenthIndex - "CTypeDynamic".Length;
                     }
@@ -516,7 +516,7 @@ internal static class StatementsCS
 
                     if (prefixIndex > -1)
                     {
-                        var typeArray = HandleCharsOutsideOfStrings.SplitOutsideStrings(BracketHelper.GetBracketContent(pattern, parenthIndex), ',', false);
+                        var typeArray = StringHelper.Split(BracketHelper.GetContents(pattern, parenthIndex), ',', false);
                         if (typeArray.Length == 2)
                         {
                             if (typeArray[1].Trim() != methodBlockName &&
@@ -541,14 +541,14 @@ internal static class StatementsCS
                 return false;
             }
 
-            if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(pattern, 0, markedPrefix + "." + escapedName, true, true))
+            if (StringHelper.StartsWithAt(pattern, 0, markedPrefix + "." + escapedName, true, true))
             {
                 return false;
             }
         }
         else
         {
-            if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(pattern, 0, escapedName, true, true))
+            if (StringHelper.StartsWithAt(pattern, 0, escapedName, true, true))
             {
                 return false;
             }
@@ -568,19 +568,19 @@ internal static class StatementsCS
         if (prefixIndex - 1 > 0)
         {
             var preString = pattern.Substring(0, prefixIndex).TrimEnd();
-            if (!HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(preString, preString.Length - 1, StatementsVB.AddressOf, false, true) &&
-                !HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(preString, preString.Length - 1, "New", false, true) &&
-                !TangibleStringHelper.Contains(preString, "(Of") &&
-                !TangibleStringHelper.Contains(preString, " As") &&
-                !HandleCharsOutsideOfStrings.SubstringAtIndexIs(pattern, startIndex + escapedName.Length, " As", false, true) &&
-                !TangibleStringHelper.Contains(preString, "Private") &&
-                !TangibleStringHelper.Contains(preString, "Public") &&
-                !TangibleStringHelper.Contains(preString, "Friend") &&
-                !TangibleStringHelper.Contains(preString, "Protected") &&
-                !HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(preString, preString.Length - 1, "NameOf(", false, true))
+            if (!StringHelper.EndsWithAt(preString, preString.Length - 1, VBKeywords.AddressOf, false, true) &&
+                !StringHelper.EndsWithAt(preString, preString.Length - 1, "New", false, true) &&
+                !StringHelper.Contains(preString, "(Of") &&
+                !StringHelper.Contains(preString, " As") &&
+                !StringHelper.StartsWithAt(pattern, startIndex + escapedName.Length, " As", false, true) &&
+                !StringHelper.Contains(preString, "Private") &&
+                !StringHelper.Contains(preString, "Public") &&
+                !StringHelper.Contains(preString, "Friend") &&
+                !StringHelper.Contains(preString, "Protected") &&
+                !StringHelper.EndsWithAt(preString, preString.Length - 1, "NameOf(", false, true))
             {
-                pattern = pattern.Insert(prefixIndex, StatementsVB.AddressOf + " ");
-                startIndex = startIndex + (StatementsVB.AddressOf.Length + 1);
+                pattern = pattern.Insert(prefixIndex, VBKeywords.AddressOf + " ");
+                startIndex = startIndex + (VBKeywords.AddressOf.Length + 1);
                 return true;
             }
         }
@@ -591,7 +591,7 @@ internal static class StatementsCS
     {
         foreach (string bKeyWord in _csToVbKeywordsDict.Keys)
         {
-            pattern = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(pattern, bKeyWord, _csToVbKeywordsDict[bKeyWord], true, true);
+            pattern = StringHelper.ReplaceWord(pattern, bKeyWord, _csToVbKeywordsDict[bKeyWord], true, true);
         }
     }
 
@@ -599,13 +599,13 @@ internal static class StatementsCS
     {
         foreach (var item in _csToVbKeywordsDict)
         {
-            pattern = HandleCharsOutsideOfStrings.ReplaceWholeWordOutsideStrings(pattern, item.Value, item.Key, true, true);
+            pattern = StringHelper.ReplaceWord(pattern, item.Value, item.Key, true, true);
         }
     }
 
     public static void ConvertRawStringLiteral(ref string line, List<string> lines, int lineIndex)
     {
-        int quotesIndex = HandleCharsOutsideOfStrings.IndexOfFirstEqual(line, "\"\"\"", 0, true);
+        int quotesIndex = StringHelper.IndexOfCode(line, "\"\"\"", 0, true);
         if (quotesIndex == -1)
             return;
 
@@ -624,7 +624,7 @@ internal static class StatementsCS
                 {
                     if (dollarCount <= 1)
                         break;
-                    line = TangibleStringHelper.TangibleSubStringReplace(line, dollarIndex, dollarCount, "$");
+                    line = StringHelper.ReplaceRange(line, dollarIndex, dollarCount, "$");
                     quotesIndex -= dollarCount - 1;
                     break;
                 }
@@ -647,17 +647,17 @@ internal static class StatementsCS
                 quoteCount++;
                 contentIndex++;
             }
-            delimiter = HandleCharsOutsideOfStrings.RepeatString(quoteCount, "\"");
+            delimiter = StringHelper.Repeat(quoteCount, "\"");
             if (contentIndex != line.Length)
             {
-                int closingIndex = TangibleStringHelper.IndexOf(line, delimiter, contentIndex);
+                int closingIndex = StringHelper.IndexOf(line, delimiter, contentIndex);
                 if (closingIndex > -1)
                 {
                     if (closingIndex + delimiter.Length < line.Length)
                     {
                         for (int j = closingIndex + delimiter.Length; j < line.Length; j++)
                         {
-                            if (line[j] != '"' || !TangibleStringHelper.StartsWith(line.Substring(closingIndex + 1), delimiter))
+                            if (line[j] != '"' || !StringHelper.StartsWith(line.Substring(closingIndex + 1), delimiter))
                                 break;
                             closingIndex++;
                         }
@@ -681,10 +681,10 @@ internal static class StatementsCS
         for (int j = lineIndex + 1; j < lines.Count; j++)
         {
             string currentLine = lines[j].TrimEnd();
-            if (TangibleStringHelper.StartsWith(currentLine.TrimStart(), delimiter))
+            if (StringHelper.StartsWith(currentLine.TrimStart(), delimiter))
             {
                 closingLineIndex = j;
-                indentLength = HandleCharsOutsideOfStrings.GetLeadingWhitespace(currentLine).Length;
+                indentLength = StringHelper.GetIndent(currentLine).Length;
                 afterClosing = currentLine.TrimStart().Substring(delimiter.Length);
                 break;
             }
@@ -692,27 +692,27 @@ internal static class StatementsCS
         if (closingLineIndex == -1)
             return;
 
-        line = TangibleStringHelper.TangibleSubStringReplace(line, quotesIndex, quoteCount, "\"TangibleTempVerbatimOpenTag");
+        line = StringHelper.ReplaceRange(line, quotesIndex, quoteCount, "\"TangibleTempVerbatimOpenTag");
         for (int j = lineIndex + 1; j < closingLineIndex; j++)
         {
             string currentLine = lines[j].TrimEnd();
             lines[j] = "ignore";
             if (dollarCount > 0)
             {
-                string openDelimiter = HandleCharsOutsideOfStrings.RepeatString(dollarCount, "{");
-                string closeDelimiter = HandleCharsOutsideOfStrings.RepeatString(dollarCount, "}");
+                string openDelimiter = StringHelper.Repeat(dollarCount, "{");
+                string closeDelimiter = StringHelper.Repeat(dollarCount, "}");
                 bool joinedWithNextLine = false;
                 int braceIndex = -1;
                 while ((braceIndex = currentLine.IndexOf('{', braceIndex + 1)) > -1)
                 {
-                    if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(currentLine, braceIndex, openDelimiter, false, true) &&
+                    if (StringHelper.StartsWithAt(currentLine, braceIndex, openDelimiter, false, true) &&
                         (braceIndex + openDelimiter.Length >= currentLine.Length || currentLine[braceIndex + openDelimiter.Length] != '{'))
                     {
-                        int closeIndex = TangibleStringHelper.IndexOf(currentLine, closeDelimiter, braceIndex + 1);
+                        int closeIndex = StringHelper.IndexOf(currentLine, closeDelimiter, braceIndex + 1);
                         if (closeIndex > -1)
                         {
-                            currentLine = TangibleStringHelper.TangibleSubStringReplace(currentLine, closeIndex, closeDelimiter.Length, "tempdelimclose");
-                            currentLine = TangibleStringHelper.TangibleSubStringReplace(currentLine, braceIndex, openDelimiter.Length, "tempdelimopen");
+                            currentLine = StringHelper.ReplaceRange(currentLine, closeIndex, closeDelimiter.Length, "tempdelimclose");
+                            currentLine = StringHelper.ReplaceRange(currentLine, braceIndex, openDelimiter.Length, "tempdelimopen");
                         }
                         else if (j + 1 < closingLineIndex)
                         {
@@ -729,39 +729,39 @@ internal static class StatementsCS
                 currentLine = currentLine.Replace("tempdelimclose", "}");
             }
 
-            if (HandleCharsOutsideOfStrings.GetLeadingWhitespace(currentLine).Length >= indentLength)
+            if (StringHelper.GetIndent(currentLine).Length >= indentLength)
                 currentLine = currentLine.Substring(indentLength);
             else if (currentLine.Length > 0)
                 currentLine = currentLine.TrimStart();
 
             currentLine = currentLine.Replace("\"", "TangibleTempVerbatimDoubleQuote");
             int backslashIndex = -2;
-            while (backslashIndex + 2 < currentLine.Length && (backslashIndex = TangibleStringHelper.IndexOf(currentLine, "\\", backslashIndex + 2)) > -1)
-                currentLine = TangibleStringHelper.ReplaceCharAt(currentLine, backslashIndex, "\\\\");
+            while (backslashIndex + 2 < currentLine.Length && (backslashIndex = StringHelper.IndexOf(currentLine, "\\", backslashIndex + 2)) > -1)
+                currentLine = StringHelper.ReplaceCharAt(currentLine, backslashIndex, "\\\\");
 
-            if (!HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(line, line.Length - 1, "TangibleTempVerbatimOpenTag", false, true))
+            if (!StringHelper.EndsWithAt(line, line.Length - 1, "TangibleTempVerbatimOpenTag", false, true))
                 line = line + "TangibleTempVerbatimStringLiteralLineJoin";
             line = line + currentLine;
         }
         line = line + "TangibleTempVerbatimCloseTag\"";
         line = line + afterClosing;
-        line = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(line, "+ TangibleTempVerbatimDoubleQuoteTangibleTempVerbatimDoubleQuote +", "+", true, true);
+        line = StringHelper.Replace(line, "+ TangibleTempVerbatimDoubleQuoteTangibleTempVerbatimDoubleQuote +", "+", true, true);
         lines[closingLineIndex] = "ignore";
     }
 
     public static bool IsVoidMethodCall(string line)
     {
-        if (TangibleStringHelper.EndsWith(line, ')'))
+        if (StringHelper.EndsWith(line, ')'))
         {
-            int openIndex = BracketHelper.GetParenthesisStartIndex(line, line.Length - 1);
+            int openIndex = BracketHelper.FindOpeningBracket(line, line.Length - 1);
             if (openIndex > -1)
             {
                 string methodName = MemberAccessExpressionHelper.GetPrecedingName(line, openIndex - 1);
                 if (methodName.Length == 0)
                     return false;
-                if (TangibleStringHelper.StartsWith(methodName, "Set") || TangibleStringHelper.StartsWith(methodName, "set"))
+                if (StringHelper.StartsWith(methodName, "Set") || StringHelper.StartsWith(methodName, "set"))
                     return true;
-                string arguments = BracketHelper.GetArgumentsText(line, openIndex);
+                string arguments = BracketHelper.GetContents(line, openIndex);
                 if (arguments.Contains("sender") && arguments.Contains("args"))
                     return true;
                 switch (methodName)
@@ -790,8 +790,8 @@ internal static class StatementsCS
     public static void HandleCharacters(ref string str)
     {
         //need to handle these two edge cases before converting the normal ones (which will be further edge cases)
-        str = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(str, "'\\\"'", "\"\"\"\"c", true, true);
-        str = HandleCharsOutsideOfStrings.ReplaceOutsideStrings(str, "'\"'", "\"\"\"\"c", true, true);
+        str = StringHelper.Replace(str, "'\\\"'", "\"\"\"\"c", true, true);
+        str = StringHelper.Replace(str, "'\"'", "\"\"\"\"c", true, true);
 
         HandleStringEscapeChars(ref str);
         
@@ -802,11 +802,11 @@ internal static class StatementsCS
     private static void HandleSingleQuotes(ref string str)
     {
         int singleQuoteIndex = -1;
-        while ((singleQuoteIndex = HandleCharsOutsideOfStrings.IndexOfOutsideStrings(str, "'", singleQuoteIndex + 1, true)) > -1)
+        while ((singleQuoteIndex = StringHelper.IndexOfOutsideStrings(str, "'", singleQuoteIndex + 1, true)) > -1)
         {
             if (App.TaskCancelled)
                 return;
-            int commentMarkIndex = HandleCharsOutsideOfStrings.IndexOfFirstEqual(str, LanguageConversion.CommentStartStr, 0, true);
+            int commentMarkIndex = StringHelper.IndexOfCode(str, LanguageConversion.CommentStartStr, 0, true);
             if (commentMarkIndex > -1 && singleQuoteIndex > commentMarkIndex)
                 return; // comment
             else if (singleQuoteIndex == str.Length - 1)
@@ -818,19 +818,19 @@ internal static class StatementsCS
                     char currentChar = str[singleQuoteIndex + 2];
                     if (currentChar == '\\')
                     {
-                        str = TangibleStringHelper.TangibleSubStringReplace(
+                        str = StringHelper.ReplaceRange(
                             str, singleQuoteIndex, 4, "\"\\\"c");
                         singleQuoteIndex = singleQuoteIndex + 4;
                     }
                     else if (currentChar == '\'')
                     {
-                        str = TangibleStringHelper.TangibleSubStringReplace(
+                        str = StringHelper.ReplaceRange(
                                 str, singleQuoteIndex, 4, "\"'\"c");
                         singleQuoteIndex = singleQuoteIndex + 4;
                     }
                     else if (currentChar == '"')
                     {
-                        str = TangibleStringHelper.TangibleSubStringReplace(
+                        str = StringHelper.ReplaceRange(
                             str, singleQuoteIndex, 4, "\"\"\"\"c");
                         singleQuoteIndex = singleQuoteIndex + 5;
                     }
@@ -839,7 +839,7 @@ internal static class StatementsCS
                         string charConversion = GetEscapedChar(currentChar, isString: false);
                         if (charConversion.Length > 0)
                         {
-                            str = TangibleStringHelper.TangibleSubStringReplace(
+                            str = StringHelper.ReplaceRange(
                                 str, singleQuoteIndex, 4, charConversion);
                             singleQuoteIndex = singleQuoteIndex + charConversion.Length;
                         }
@@ -855,7 +855,7 @@ internal static class StatementsCS
                             isString: false);
                         if (charConversion.Length > 0)
                         {
-                            str = TangibleStringHelper.TangibleSubStringReplace(
+                            str = StringHelper.ReplaceRange(
                                 str, singleQuoteIndex, 8, charConversion);
                             conversionMade = true;
                         }
@@ -863,7 +863,7 @@ internal static class StatementsCS
 
                     if (!conversionMade)
                     {
-                        str = TangibleStringHelper.TangibleSubStringReplace(
+                        str = StringHelper.ReplaceRange(
                             str, singleQuoteIndex, 4 + hexValue.Length,
                             "ChrW(&H" + hexValue + ")");
                     }
@@ -873,15 +873,15 @@ internal static class StatementsCS
             {
                 if (str[singleQuoteIndex + 1] == '"')
                 {
-                    str = TangibleStringHelper.TangibleSubStringReplace(
+                    str = StringHelper.ReplaceRange(
                         str, singleQuoteIndex, 3, "\"\"\"\"c");
                     singleQuoteIndex = singleQuoteIndex + 5;
                 }
                 else
                 {
-                    str = TangibleStringHelper.TangibleSubStringReplace(
+                    str = StringHelper.ReplaceRange(
                         str, singleQuoteIndex, 1, "\"");
-                    str = TangibleStringHelper.TangibleSubStringReplace(
+                    str = StringHelper.ReplaceRange(
                         str, singleQuoteIndex + 2, 1, "\"c");
                     singleQuoteIndex = singleQuoteIndex + 4;
                 }
@@ -892,14 +892,14 @@ internal static class StatementsCS
     private static void HandleStringEscapeChars(ref string str)
     {
         int backSlashIndex = -1;
-        while (backSlashIndex + 1 < str.Length && (backSlashIndex = TangibleStringHelper.IndexOf(str, @"\", backSlashIndex + 1)) > 0)
+        while (backSlashIndex + 1 < str.Length && (backSlashIndex = StringHelper.IndexOf(str, @"\", backSlashIndex + 1)) > 0)
         {
             if (App.TaskCancelled)
                 return;
             if (str.Length < backSlashIndex + 2)
                 return;//backslash is last char
 
-            if (HandleCharsOutsideOfStrings.CurrentIsQuotedChar(str, backSlashIndex))
+            if (StringHelper.IsInsideStringLiteral(str, backSlashIndex))
             {
                 if (str.Length > backSlashIndex + 3 && str.Substring(backSlashIndex, 4) == @"\r\n")
                     ConvertEscapeCharOutsideOfString(ref str, ref backSlashIndex, 4, "vbCrLf");
@@ -915,7 +915,7 @@ internal static class StatementsCS
                             char singleChar = GetSingleCharForStringEscape(str.Substring(backSlashIndex + 2, 4));
                             if (singleChar != 0)
                             {
-                                str = TangibleStringHelper.TangibleSubStringReplace(
+                                str = StringHelper.ReplaceRange(
                                     str, backSlashIndex + 1, 5,
                                     singleChar.ToString());
                                 backSlashIndex--;
@@ -935,17 +935,17 @@ internal static class StatementsCS
                     char currentChar = str[backSlashIndex + 1];
                     if (currentChar == '\\')
                     {
-                        str = TangibleStringHelper.TangibleSubStringReplace(
+                        str = StringHelper.ReplaceRange(
                             str, backSlashIndex, 2, TangibleTempBackslash);
                     }
                     else if (currentChar == '\'')
                     {
-                        str = TangibleStringHelper.TangibleSubStringReplace(
+                        str = StringHelper.ReplaceRange(
                             str, backSlashIndex, 2, "'");
                     }
                     else if (currentChar == '"')
                     {
-                        str = TangibleStringHelper.TangibleSubStringReplace(
+                        str = StringHelper.ReplaceRange(
                             str, backSlashIndex, 2, TangibleTempDoubleQuote);
                     }
                     else
@@ -986,7 +986,7 @@ internal static class StatementsCS
                 end = " + \"";
             }
         }
-        str = TangibleStringHelper.TangibleSubStringReplace(
+        str = StringHelper.ReplaceRange(
                 str, backSlashIndex, charsToSkip,
                 beginning + convertConstant + end);
     }
@@ -1022,15 +1022,15 @@ internal static class StatementsCS
     public static void ConvertCharArithmetic(ref string str, string charName, ref int charIndex
         , ref int charEndIndex)
     {
-        string lineNoSpace = TangibleStringHelper.RemoveWhiteSpace(str);
-        if (lineNoSpace == TangibleStringHelper.RemoveWhiteSpace(charName) + "+=1")
+        string lineNoSpace = StringHelper.RemoveWhitespace(str);
+        if (lineNoSpace == StringHelper.RemoveWhitespace(charName) + "+=1")
         {
-            str = HandleCharsOutsideOfStrings.GetLeadingWhitespace(str) + charName + " = ChrW(AscW(" + charName + ") + 1)";
+            str = StringHelper.GetIndent(str) + charName + " = ChrW(AscW(" + charName + ") + 1)";
             return;
         }
-        if (lineNoSpace == TangibleStringHelper.RemoveWhiteSpace(charName) + "-=1")
+        if (lineNoSpace == StringHelper.RemoveWhitespace(charName) + "-=1")
         {
-            str = HandleCharsOutsideOfStrings.GetLeadingWhitespace(str) + charName + " = ChrW(AscW(" + charName + ") - 1)";
+            str = StringHelper.GetIndent(str) + charName + " = ChrW(AscW(" + charName + ") - 1)";
             return;
         }
 
@@ -1038,14 +1038,14 @@ internal static class StatementsCS
         if (charIndex > 0)
         {
             bool isComparison = false;
-            if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(str, 0, "For ", true, true) &&
-                HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(str, charIndex - 1, " To", true, true))
+            if (StringHelper.StartsWithAt(str, 0, "For ", true, true) &&
+                StringHelper.EndsWithAt(str, charIndex - 1, " To", true, true))
             {
                 needsAscW = true;
             }
             else
             {
-                char precedingChar = HandleCharsOutsideOfStrings.PrecedingCharAtIndex(str, charIndex - 1);
+                char precedingChar = StringHelper.PreviousChar(str, charIndex - 1);
                 switch (precedingChar)
                 {
                     case '=':
@@ -1064,15 +1064,15 @@ internal static class StatementsCS
                         switch (operatorStart)
                         {
                             case '+':
-                                if (!(charEndIndex < str.Length && HandleCharsOutsideOfStrings.SubstringAtIndexIs(str, charEndIndex, '.', true)))
+                                if (!(charEndIndex < str.Length && StringHelper.StartsWithAt(str, charEndIndex, '.', true)))
                                 {
                                     int plusIndex = str.LastIndexOf('+', charIndex);
                                     string assignee = str.Substring(0, plusIndex).Trim();
-                                    needsAscW = assignee.Length > 0 && ExpressionHelper.GetValueKind(assignee) != ValueKind.String;
+                                    needsAscW = assignee.Length > 0 && ExpressionHelper.GetValueKind(assignee) != DataType.String;
                                 }
                                 break;
                             case '-':
-                                if (!(charEndIndex < str.Length && HandleCharsOutsideOfStrings.SubstringAtIndexIs(str, charEndIndex, '.', true)))
+                                if (!(charEndIndex < str.Length && StringHelper.StartsWithAt(str, charEndIndex, '.', true)))
                                     needsAscW = true;
                                 break;
                             case '&':
@@ -1091,22 +1091,22 @@ internal static class StatementsCS
                     }
                     case '+':
                     {
-                        if (charEndIndex < str.Length && HandleCharsOutsideOfStrings.SubstringAtIndexIs(str, charEndIndex, '.', true))
+                        if (charEndIndex < str.Length && StringHelper.StartsWithAt(str, charEndIndex, '.', true))
                             break;
                         int operatorIndex = str.LastIndexOf(precedingChar, charIndex);
                         string left = ConversionHelper.GetPrecedingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
-                        needsAscW = left.Length > 0 && ExpressionHelper.GetValueKind(left) != ValueKind.String;
+                        needsAscW = left.Length > 0 && ExpressionHelper.GetValueKind(left) != DataType.String;
                         break;
                     }
                     case '-':
-                        if (!(charEndIndex < str.Length && HandleCharsOutsideOfStrings.SubstringAtIndexIs(str, charEndIndex, '.', true)))
+                        if (!(charEndIndex < str.Length && StringHelper.StartsWithAt(str, charEndIndex, '.', true)))
                             needsAscW = true;
                         break;
                     case '&':
                     case '|':
                     {
                         int operatorIndex = str.LastIndexOf(precedingChar, charIndex);
-                        char nextChar = HandleCharsOutsideOfStrings.CharAtIndex(str, charEndIndex);
+                        char nextChar = StringHelper.NextChar(str, charEndIndex);
                         int nextIndex = str.IndexOf(nextChar, charEndIndex);
                         bool followedByComparison = false;
                         if (nextIndex + 1 < str.Length)
@@ -1114,7 +1114,7 @@ internal static class StatementsCS
                             if (nextChar == '<' || nextChar == '>')
                                 followedByComparison = true;
                             else if (nextChar == '=' || nextChar == '!')
-                                followedByComparison = HandleCharsOutsideOfStrings.CharAtIndex(str, nextIndex + 1) == '=';
+                                followedByComparison = StringHelper.NextChar(str, nextIndex + 1) == '=';
                         }
                         needsAscW = !followedByComparison && operatorIndex > 0 && str[operatorIndex - 1] != precedingChar;
                         break;
@@ -1145,14 +1145,14 @@ internal static class StatementsCS
 
             if (!needsAscW && charEndIndex < str.Length)
             {
-                if (HandleCharsOutsideOfStrings.SubstringAtIndexIs(str, 0, "For ", true, true) &&
-                    HandleCharsOutsideOfStrings.SubstringAtIndexIs(str, charEndIndex, "To ", true, true))
+                if (StringHelper.StartsWithAt(str, 0, "For ", true, true) &&
+                    StringHelper.StartsWithAt(str, charEndIndex, "To ", true, true))
                 {
                     needsAscW = true;
                 }
                 else
                 {
-                    char followingChar = HandleCharsOutsideOfStrings.CharAtIndex(str, charEndIndex);
+                    char followingChar = StringHelper.NextChar(str, charEndIndex);
                     switch (followingChar)
                     {
                         case '!':
@@ -1161,7 +1161,7 @@ internal static class StatementsCS
                             int operatorIndex = str.IndexOf(followingChar, charIndex);
                             if (operatorIndex >= str.Length - 1 || str[operatorIndex + 1] != '=')
                                 break;
-                            char afterOperator = HandleCharsOutsideOfStrings.CharAtIndex(str, operatorIndex + 2);
+                            char afterOperator = StringHelper.NextChar(str, operatorIndex + 2);
                             if (afterOperator == '&' || char.IsDigit(afterOperator))
                             {
                                 needsAscW = true;
@@ -1175,7 +1175,7 @@ internal static class StatementsCS
                         {
                             int operatorIndex = str.IndexOf(followingChar, charIndex);
                             string right = ConversionHelper.GetFollowingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
-                            needsAscW = right.Length > 0 && ExpressionHelper.GetValueKind(right) != ValueKind.String;
+                            needsAscW = right.Length > 0 && ExpressionHelper.GetValueKind(right) != DataType.String;
                             break;
                         }
                         case '-':
@@ -1200,7 +1200,7 @@ internal static class StatementsCS
                                 needsAscW = true;
                                 break;
                             }
-                            char afterOperator = HandleCharsOutsideOfStrings.CharAtIndex(str, operatorIndex + 1);
+                            char afterOperator = StringHelper.NextChar(str, operatorIndex + 1);
                             if (afterOperator == '&' || char.IsDigit(afterOperator))
                             {
                                 needsAscW = true;
@@ -1246,9 +1246,9 @@ internal static class StatementsCS
         int originalEndIndex = endIndex;
         try
         {
-            if (endIndex < line.Length && HandleCharsOutsideOfStrings.SubstringAtIndexIs(line, endIndex, comparisonOperator, true, true))
+            if (endIndex < line.Length && StringHelper.StartsWithAt(line, endIndex, comparisonOperator, true, true))
             {
-                int operatorIndex = TangibleStringHelper.IndexOf(line, comparisonOperator, endIndex);
+                int operatorIndex = StringHelper.IndexOf(line, comparisonOperator, endIndex);
                 if (line[operatorIndex - 1] != ' ')
                 {
                     line = line.Insert(operatorIndex, " ");
@@ -1265,7 +1265,7 @@ internal static class StatementsCS
                     return;
                 if (startIndex > 0)
                 {
-                    char charBefore = HandleCharsOutsideOfStrings.PrecedingCharAtIndex(line, startIndex - 1);
+                    char charBefore = StringHelper.PreviousChar(line, startIndex - 1);
                     if (operatorsToHandle.Contains(charBefore))
                         return;
                 }
@@ -1276,30 +1276,30 @@ internal static class StatementsCS
                 converted = true;
                 if (vbOperator.Length > 0)
                 {
-                    line = TangibleStringHelper.TangibleSubStringReplace(line, operatorIndex, operatorLength, vbOperator);
+                    line = StringHelper.ReplaceRange(line, operatorIndex, operatorLength, vbOperator);
                 }
                 else if (methodName.Length > 0)
                 {
-                    int rightIndex = TangibleStringHelper.IndexOf(line, right, operatorIndex);
-                    line = TangibleStringHelper.TangibleSubStringReplace(line, rightIndex, right.Length, right + ")");
-                    line = TangibleStringHelper.TangibleSubStringReplace(line, operatorIndex - 1, 4, "." + methodName + "(");
+                    int rightIndex = StringHelper.IndexOf(line, right, operatorIndex);
+                    line = StringHelper.ReplaceRange(line, rightIndex, right.Length, right + ")");
+                    line = StringHelper.ReplaceRange(line, operatorIndex - 1, 4, "." + methodName + "(");
                 }
-                if (comparisonOperator == "!=" && vbOperator != StatementsVB.IsNot)
+                if (comparisonOperator == "!=" && vbOperator != VBKeywords.IsNot)
                 {
-                    string negatedName = StatementsVB.Not + " " + name;
-                    int shift = StatementsVB.Not.Length + 1;
-                    line = TangibleStringHelper.TangibleSubStringReplace(line, startIndex, name.Length, negatedName);
+                    string negatedName = VBKeywords.Not + " " + name;
+                    int shift = VBKeywords.Not.Length + 1;
+                    line = StringHelper.ReplaceRange(line, startIndex, name.Length, negatedName);
                     startIndex = startIndex + shift;
                     endIndex = endIndex + shift;
                 }
             }
 
-            if (HandleCharsOutsideOfStrings.SubstringEndsAtIndexIs(line, startIndex - 1, comparisonOperator, true, true))
+            if (StringHelper.EndsWithAt(line, startIndex - 1, comparisonOperator, true, true))
             {
-                int operatorIndex = TangibleStringHelper.LastIndexOf(line, comparisonOperator, startIndex);
+                int operatorIndex = StringHelper.LastIndexOf(line, comparisonOperator, startIndex);
                 if (endIndex < line.Length)
                 {
-                    char charAfter = HandleCharsOutsideOfStrings.CharAtIndex(line, endIndex);
+                    char charAfter = StringHelper.NextChar(line, endIndex);
                     if (charAfter == '.' || charAfter == '[')
                         return;
                 }
@@ -1315,11 +1315,11 @@ internal static class StatementsCS
                 if (ExpressionHelper.GetTypeDotMemberSeparateParenthesisSplit(left, out var leftType, out var leftMember, out var leftArgs, false, false) &&
                     leftMember.Length == 0 && leftArgs.Length == 0 && TypeRefConversion.IsTypeName(leftType))
                     return;
-                if (TangibleStringHelper.ContainsChar(left, '(') &&
+                if (StringHelper.Contains(left, '(') &&
                     InvocationParser.TryParseInvocation(ref left, 0, out int argumentsIndex, out string invokedName, out string invocationArguments) &&
                     TypeRefConversion.IsTypeName(TypeRefConversion.GetBaseName(invokedName)))
                     return;
-                if (name != StatementsVB.Nothing && left.Length > 0 && left.IndexOf('.') > -1 && methodName != "Equals" &&
+                if (name != VBKeywords.Nothing && left.Length > 0 && left.IndexOf('.') > -1 && methodName != "Equals" &&
                     OperatorOverloadLookup.Instance.HasOverloadedOperator(left, typeName))
                     return;
 
@@ -1333,7 +1333,7 @@ internal static class StatementsCS
                 converted = true;
                 if (vbOperator.Length > 0)
                 {
-                    line = TangibleStringHelper.TangibleSubStringReplace(line, operatorIndex, operatorLength, vbOperator);
+                    line = StringHelper.ReplaceRange(line, operatorIndex, operatorLength, vbOperator);
                     int shift;
                     if (vbOperator.Length > operatorLength)
                         shift = vbOperator.Length - operatorLength;
@@ -1344,11 +1344,11 @@ internal static class StatementsCS
                 }
                 else if (methodName.Length > 0)
                 {
-                    int nameIndex = TangibleStringHelper.IndexOf(line, name, operatorIndex);
-                    line = TangibleStringHelper.TangibleSubStringReplace(line, nameIndex, name.Length, name + ")");
+                    int nameIndex = StringHelper.IndexOf(line, name, operatorIndex);
+                    line = StringHelper.ReplaceRange(line, nameIndex, name.Length, name + ")");
                     startIndex = startIndex + 1;
                     endIndex = endIndex + 1;
-                    line = TangibleStringHelper.TangibleSubStringReplace(line, operatorIndex - 1, 4, "." + methodName + "(");
+                    line = StringHelper.ReplaceRange(line, operatorIndex - 1, 4, "." + methodName + "(");
                     int shift = methodName.Length - 2;
                     startIndex = startIndex + shift;
                     endIndex = endIndex + shift;
@@ -1356,17 +1356,17 @@ internal static class StatementsCS
 
                 if (comparisonOperator == "!=")
                 {
-                    if (name != StatementsVB.Nothing)
+                    if (name != VBKeywords.Nothing)
                     {
                         string leftExpressionType = ConversionHelper.GetExpressionType(left);
                         if (leftExpressionType.Length > 0 && TypeHelper.IsValueType(leftExpressionType))
                             return;
                     }
-                    if (vbOperator != StatementsVB.IsNot)
+                    if (vbOperator != VBKeywords.IsNot)
                     {
-                        int leftIndex = HandleCharsOutsideOfStrings.LastIndexOfFirstEqual(line, left, operatorIndex, true);
-                        line = TangibleStringHelper.TangibleSubStringReplace(line, leftIndex, left.Length, StatementsVB.Not + " " + left);
-                        int shift = StatementsVB.Not.Length + 1;
+                        int leftIndex = StringHelper.LastIndexOfWholeWord(line, left, operatorIndex, true);
+                        line = StringHelper.ReplaceRange(line, leftIndex, left.Length, VBKeywords.Not + " " + left);
+                        int shift = VBKeywords.Not.Length + 1;
                         startIndex = startIndex + shift;
                         endIndex = endIndex + shift;
                     }
@@ -1386,16 +1386,16 @@ internal static class StatementsCS
 
     public static void ConvertEqualityOperators(ref string line, string name, string typeName, ref int startIndex, ref int endIndex)
     {
-        if (TangibleStringHelper.IndexOf(line, "==") == -1 && TangibleStringHelper.IndexOf(line, "!=") == -1)
+        if (StringHelper.IndexOf(line, "==") == -1 && StringHelper.IndexOf(line, "!=") == -1)
             return;
-        ConvertComparisonOperator(ref line, name, "==", StatementsVB.Is, "", typeName, ref startIndex, ref endIndex);
-        ConvertComparisonOperator(ref line, name, "!=", StatementsVB.IsNot, "", typeName, ref startIndex, ref endIndex);
+        ConvertComparisonOperator(ref line, name, "==", VBKeywords.Is, "", typeName, ref startIndex, ref endIndex);
+        ConvertComparisonOperator(ref line, name, "!=", VBKeywords.IsNot, "", typeName, ref startIndex, ref endIndex);
     }
 
     public static void ConvertHexLiterals(ref string str)
     {
         int hexIndex = -1;
-        while ((hexIndex = HandleCharsOutsideOfStrings.IndexOfOutsideStrings(str, "0X", hexIndex + 1, false)) > -1)
+        while ((hexIndex = StringHelper.IndexOfOutsideStrings(str, "0X", hexIndex + 1, false)) > -1)
         {
             if (App.TaskCancelled)
                 return;
@@ -1403,15 +1403,15 @@ internal static class StatementsCS
                 continue;
             if (hexIndex + 1 == str.Length - 1)
                 return;
-            if (hexIndex <= 0 || !MemberAccessExpressionHelper.IsIdentifierChar(str[hexIndex - 1]) && !char.IsDigit(str[hexIndex - 1]) && str[hexIndex - 1] != '_')
+            if (hexIndex <= 0 || !IdentifierHelper.IsLetter(str[hexIndex - 1]) && !char.IsDigit(str[hexIndex - 1]) && str[hexIndex - 1] != '_')
             {
-                str = TangibleStringHelper.TangibleSubStringReplace(str, hexIndex, 2, "&H");
+                str = StringHelper.ReplaceRange(str, hexIndex, 2, "&H");
                 for (int i = hexIndex + 2; i < str.Length; i++)
                 {
                     if (str[i] != '0')
                         break;
                     if (i + 1 < str.Length &&
-                        (MemberAccessExpressionHelper.IsIdentifierChar(str[i + 1]) || char.IsDigit(str[i + 1])))
+                        (IdentifierHelper.IsLetter(str[i + 1]) || char.IsDigit(str[i + 1])))
                     {
                         switch (char.ToUpper(str[i + 1]))
                         {
@@ -1434,7 +1434,7 @@ internal static class StatementsCS
     public static void ConvertBinaryLiterals(ref string str)
     {
         int binaryIndex = -1;
-        while ((binaryIndex = HandleCharsOutsideOfStrings.IndexOfOutsideStrings(str, "0b", binaryIndex + 1, false)) > -1)
+        while ((binaryIndex = StringHelper.IndexOfOutsideStrings(str, "0b", binaryIndex + 1, false)) > -1)
         {
             if (App.TaskCancelled)
                 return;
@@ -1442,9 +1442,9 @@ internal static class StatementsCS
                 continue;
             if (binaryIndex + 1 == str.Length - 1)
                 return;
-            if (binaryIndex <= 0 || !MemberAccessExpressionHelper.IsIdentifierChar(str[binaryIndex - 1]) && !char.IsDigit(str[binaryIndex - 1]) && str[binaryIndex - 1] != '_')
+            if (binaryIndex <= 0 || !IdentifierHelper.IsLetter(str[binaryIndex - 1]) && !char.IsDigit(str[binaryIndex - 1]) && str[binaryIndex - 1] != '_')
             {
-                str = TangibleStringHelper.TangibleSubStringReplace(str, binaryIndex, 2, "&B");
+                str = StringHelper.ReplaceRange(str, binaryIndex, 2, "&B");
                 if (binaryIndex > 0 && str[binaryIndex - 1] == '&')
                     str = str.Insert(binaryIndex, " ");
             }
@@ -1462,7 +1462,7 @@ internal static class StatementsCS
             if (inSharedMember | inModule)
                 qualifier = className;
             else
-                qualifier = StatementsVB.Me;
+                qualifier = VBKeywords.Me;
             line = line.Insert(startIndex, qualifier + ".");
             startIndex = startIndex + (qualifier.Length + 1);
             return true;
@@ -1581,11 +1581,11 @@ internal static class StatementsCS
     private static readonly IReadOnlyDictionary<string, string> _csToVbKeywordsDict = new Dictionary<string, string>
     {
         { "this", "Me" },
-        { KeywordsCS.Null, StatementsVB.Nothing },
-        { KeywordsCS.Base, StatementsVB.MyBase },
-        { KeywordsCS.New, StatementsVB.New },
-        { KeywordsCS.True, "True" },
-        { KeywordsCS.False, "False" },
-        { KeywordsCS.Default, StatementsVB.Default },
+        { CSharpKeywords.Null, VBKeywords.Nothing },
+        { CSharpKeywords.Base, VBKeywords.MyBase },
+        { CSharpKeywords.New, VBKeywords.New },
+        { CSharpKeywords.True, "True" },
+        { CSharpKeywords.False, "False" },
+        { CSharpKeywords.Default, VBKeywords.Default },
     };
 }

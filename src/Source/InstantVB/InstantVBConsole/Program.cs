@@ -116,11 +116,11 @@ sealed class MethodDetails
                 if (Parameters[i].IsOptional)
                     ParameterDeclarations += "Optional ";
                 if (Parameters[i].IsByRef)
-                    ParameterDeclarations += ConverterHelpers.ByRef;
+                    ParameterDeclarations += VBKeywords.ByRef;
                 else
-                    ParameterDeclarations += ConverterHelpers.ByVal;
+                    ParameterDeclarations += VBKeywords.ByVal;
                 string typeWithoutHelpers = InstantVBHelpers.ConvertHelperType(Parameters[i].Type);
-                ParameterDeclarations += " " + Parameters[i].Name + " " + ConverterHelpers.As + " " + typeWithoutHelpers +
+                ParameterDeclarations += " " + Parameters[i].Name + " " + VBKeywords.As + " " + typeWithoutHelpers +
                   Parameters[i].TypeSuffix + Parameters[i].DeclarationSuffix;
                 if (Parameters[i].IsOptional && Parameters[i].DefaultValue.Length > 0)
                     ParameterDeclarations += " = " + Parameters[i].DefaultValue;

@@ -598,7 +598,7 @@ internal static class CSharpMethodsVB
                     }
                 }
             }
-            else if (StringHelper.IndexOf(trimmedLine, a_sub, 0, !App.isConversionDirectionFromVB) > - 1)
+            else if (StringHelper.IndexOfCode(trimmedLine, a_sub, 0, !App.isConversionDirectionFromVB) > - 1)
             {
                 currentIndex = i;
                 return true;
@@ -730,7 +730,7 @@ internal static class CSharpMethodsVB
                 }
             }
 
-            else if (StringHelper.IndexOf(trimmedLocalMethodLine, trimmedLine, 0, true) > -1)
+            else if (StringHelper.IndexOfCode(trimmedLocalMethodLine, trimmedLine, 0, true) > -1)
             {
                 inlineMethod.Add(sourceLines[j]);
             }
@@ -771,7 +771,7 @@ internal static class CSharpMethodsVB
                 }
             }
 
-            if (StringHelper.IndexOf(comment, toFind, 0, true) > -1)
+            if (StringHelper.IndexOfCode(comment, toFind, 0, true) > -1)
             {
                 currentIndex = i;
                 return true;
@@ -861,7 +861,7 @@ internal static class CSharpMethodsVB
 
     public static bool LooksLikeIntegerArrayIndex(string source, string toCompare, int indexOfToCompare)
     {
-        if (source.Length > (indexOfToCompare + toCompare.Length) && StringHelper.GetNextNonBlankChar(source, indexOfToCompare + toCompare.Length) == ')' && indexOfToCompare > 0 && StringHelper.GetPreviousNonBlankChar(source, (indexOfToCompare - 1)) == ',')
+        if (source.Length > (indexOfToCompare + toCompare.Length) && StringHelper.NextChar(source, indexOfToCompare + toCompare.Length) == ')' && indexOfToCompare > 0 && StringHelper.PreviousChar(source, (indexOfToCompare - 1)) == ',')
         {
             int endParenthesisIndex = source.IndexOf(')', (indexOfToCompare + toCompare.Length));
 
@@ -996,7 +996,7 @@ internal static class CSharpMethodsVB
                         return;
                     }
 
-                    if (StringHelper.GetNextNonBlankChar(line, (methodNameIndex + methodType.Length)) == '(')
+                    if (StringHelper.NextChar(line, (methodNameIndex + methodType.Length)) == '(')
                     {
                         int startParenthesis = line.IndexOf('(', methodNameIndex);
                         int endParenthesis = ConversionHelperVB.GetBlockEndIndex(line, startParenthesis);
@@ -1006,7 +1006,7 @@ internal static class CSharpMethodsVB
                             if (StringHelper.EndsWithAt(line, (startParenthesis - 1), "Iterator Function", true, true))
                             {
                                 const int intLenIterator = 8;
-                                int iteratorIndex = StringHelper.FindNextOrMatchingWord(line, "Iterator", startParenthesis, true);
+                                int iteratorIndex = StringHelper.LastIndexOfWholeWord(line, "Iterator", startParenthesis, true);
                                 line = line.Remove(iteratorIndex, intLenIterator);
 
                                 methodNameIndex -= intLenIterator;

@@ -7,10 +7,10 @@ internal static class EventWireupConverter
         string eventName, handler;
         bool isLambda;
         int start, end;
-        ParseWireup(line, _g647.RemoveHandlerStatement, out eventName, out handler, out isLambda, out start, out end);
+        ParseWireup(line, HandlerStatementType.RemoveHandlerStatement, out eventName, out handler, out isLambda, out start, out end);
         if (isLambda)
         {
-            line = _g2590.Copyright_LorriVik_g2611(line) + _g3367.Copyright_LorriVik_g3451 + " " + eventName + ", " + handler;
+            line = StringHelper.GetIndent(line) + VBKeywords.RemoveHandler + " " + eventName + ", " + handler;
             return;
         }
 
@@ -18,11 +18,11 @@ internal static class EventWireupConverter
         {
             if (_g4130.Copyright_LorriVik_g3616._g4179(handler) && !_g4130.Copyright_LorriVik_g3616._g2722(handler))
             {
-                line = Copyright_LorriVik_g2566._g2568(line, start, (1 + end) - start, _g3367.Copyright_LorriVik_g3451 + " " + eventName + ", " + handler);
+                line = StringHelper.ReplaceRange(line, start, (1 + end) - start, VBKeywords.RemoveHandler + " " + eventName + ", " + handler);
                 return;
             }
 
-            line = Copyright_LorriVik_g2566._g2568(line, start, (1 + end) - start, _g3367.Copyright_LorriVik_g3451 + " " + eventName + ", " + _g3367._g3369 + " " + handler);
+            line = StringHelper.ReplaceRange(line, start, (1 + end) - start, VBKeywords.RemoveHandler + " " + eventName + ", " + VBKeywords.AddressOf + " " + handler);
         }
     }
 
@@ -33,7 +33,7 @@ internal static class EventWireupConverter
         handled = false;
         if (context._g3917 && Options.Copyright_LorriVik_g3821._g3844)
         {
-            _g2293.Copyright_LorriVik_g2316(_g573.InitializeComponentEventWireupsConvertedToHandles);
+            _g2293.Copyright_LorriVik_g2316(ControlFlags.InitializeComponentEventWireupsConvertedToHandles);
             _g2293._g2308(notes);
             handled = true;
             return;
@@ -42,11 +42,11 @@ internal static class EventWireupConverter
         string eventName, handler;
         bool isLambda;
         int start, end;
-        ParseWireup(line, _g647.AddHandlerStatement, out eventName, out handler, out isLambda, out start, out end);
+        ParseWireup(line, HandlerStatementType.AddHandlerStatement, out eventName, out handler, out isLambda, out start, out end);
 
         if (isLambda)
         {
-            line = _g2590.Copyright_LorriVik_g2611(line) + _g3367._g3368 + " " + eventName + ", " + handler;
+            line = StringHelper.GetIndent(line) + VBKeywords.AddHandler + " " + eventName + ", " + handler;
             return;
         }
 
@@ -54,19 +54,19 @@ internal static class EventWireupConverter
         {
             if (_g4130.Copyright_LorriVik_g3616._g4179(handler) && !_g4130.Copyright_LorriVik_g3616._g2722(handler))
             {
-                line = Copyright_LorriVik_g2566._g2568(line, start, (1 + end) - start, _g3367._g3368 + " " + eventName + ", " + handler);
+                line = StringHelper.ReplaceRange(line, start, (1 + end) - start, VBKeywords.AddHandler + " " + eventName + ", " + handler);
                 return;
             }
 
-            line = Copyright_LorriVik_g2566._g2568(line, start, (1 + end) - start, _g3367._g3368 + " " + eventName + ", " + _g3367._g3369 + " " + handler);
+            line = StringHelper.ReplaceRange(line, start, (1 + end) - start, VBKeywords.AddHandler + " " + eventName + ", " + VBKeywords.AddressOf + " " + handler);
         }
     }
 
-    public static bool IsEventWireup(string line, _g647 statementKind, bool allowLooseMatch, StringBuilder notes = null)
+    public static bool IsEventWireup(string line, HandlerStatementType statementKind, bool allowLooseMatch, StringBuilder notes = null)
     {
         int operatorIndex;
         string assignmentOperator;
-        if (statementKind == _g647.AddHandlerStatement)
+        if (statementKind == HandlerStatementType.AddHandlerStatement)
         {
             assignmentOperator = "+=";
         }
@@ -76,37 +76,37 @@ internal static class EventWireupConverter
         }
 
         string handlerKeyword;
-        if (statementKind == _g647.AddHandlerStatement)
+        if (statementKind == HandlerStatementType.AddHandlerStatement)
         {
-            handlerKeyword = _g3367._g3368;
+            handlerKeyword = VBKeywords.AddHandler;
         }
         else
         {
-            handlerKeyword = _g3367.Copyright_LorriVik_g3451;
+            handlerKeyword = VBKeywords.RemoveHandler;
         }
 
-        if (_g2590._g2639(line, assignmentOperator, 0, true) == -1)
+        if (StringHelper.IndexOfCode(line, assignmentOperator, 0, true) == -1)
             return false;
 
-        operatorIndex = _g2590._g2639(line, assignmentOperator + " " + _g2217._g2253, 0, true);
+        operatorIndex = StringHelper.IndexOfCode(line, assignmentOperator + " " + LanguageKeywords.NewKeyword, 0, true);
         if (operatorIndex == -1)
-            operatorIndex = _g2590._g2639(line, assignmentOperator + _g2217._g2253, 0, true);
+            operatorIndex = StringHelper.IndexOfCode(line, assignmentOperator + LanguageKeywords.NewKeyword, 0, true);
         if (operatorIndex == -1)
-            operatorIndex = _g2590._g2639(line, assignmentOperator + " (" + _g2217._g2253, 0, true);
+            operatorIndex = StringHelper.IndexOfCode(line, assignmentOperator + " (" + LanguageKeywords.NewKeyword, 0, true);
         if (operatorIndex == -1)
-            operatorIndex = _g2590._g2639(line, assignmentOperator + "(" + _g2217._g2253, 0, true);
+            operatorIndex = StringHelper.IndexOfCode(line, assignmentOperator + "(" + LanguageKeywords.NewKeyword, 0, true);
         if (operatorIndex > -1)
         {
-            int newKeywordIndex = _g2590.Copyright_LorriVik_g2641(line, _g2217._g2253, operatorIndex, true);
+            int newKeywordIndex = StringHelper.IndexOfWord(line, LanguageKeywords.NewKeyword, operatorIndex, true);
 
             int parenIndex = line.IndexOf('(', newKeywordIndex);
 
             if (parenIndex > -1)
             {
                 int genericArgCount = 0;
-                if (_g2590._g2618(line, parenIndex, "(Of ", false, true))
+                if (StringHelper.StartsWithAt(line, parenIndex, "(Of ", false, true))
                 {
-                    int typeArgsEnd = _g372._g380(line, parenIndex);
+                    int typeArgsEnd = BracketHelper.FindClosingBracket(line, parenIndex);
                     if (typeArgsEnd > -1)
                     {
                         genericArgCount = _g2163._g2172(line.Substring(parenIndex, 1 + typeArgsEnd - parenIndex));
@@ -118,11 +118,11 @@ internal static class EventWireupConverter
                     }
                 }
 
-                int closeParenIndex = _g372._g380(line, parenIndex);
+                int closeParenIndex = BracketHelper.FindClosingBracket(line, parenIndex);
                 if (closeParenIndex == -1)
                     return true;
 
-                string lambdaParameters = _g372._g378(line, parenIndex, closeParenIndex);
+                string lambdaParameters = BracketHelper.GetTrimmedContents(line, parenIndex, closeParenIndex);
                 if (lambdaParameters.Length > 0)
                 {
                     string lhs = line.Substring(0, operatorIndex).Trim();
@@ -134,18 +134,18 @@ internal static class EventWireupConverter
 
                     if (allowLooseMatch)
                     {
-                        if (_g2590.Copyright_LorriVik_g2636(lambdaParameters, ',', false).Length == 1)
+                        if (StringHelper.Split(lambdaParameters, ',', false).Length == 1)
                             return true;
                     }
 
-                    int typeNameStart = (newKeywordIndex + _g832.Copyright_LorriVik_g861.Length);
+                    int typeNameStart = (newKeywordIndex + CSharpKeywords.New.Length);
 
-                    string delegateTypeName = _g2189._g2199(line, typeNameStart);
-                    int afterTypeName = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, delegateTypeName, typeNameStart) + delegateTypeName.Length;
-                    if (_g2590._g2655(line, afterTypeName) == '<')
+                    string delegateTypeName = IdentifierHelper.GetWordAfter(line, typeNameStart);
+                    int afterTypeName = StringHelper.IndexOf(line, delegateTypeName, typeNameStart) + delegateTypeName.Length;
+                    if (StringHelper.NextChar(line, afterTypeName) == '<')
                     {
                         int angleStart = line.IndexOf('<', afterTypeName);
-                        int angleEnd = _g372._g402(line, angleStart);
+                        int angleEnd = BracketHelper.FindClosingAngleBracket(line, angleStart);
                         if (angleEnd > -1)
                         {
                             genericArgCount = _g2163._g2172(line.Substring(angleStart, 1 + angleEnd - angleStart));
@@ -158,30 +158,30 @@ internal static class EventWireupConverter
 
                     if (_g4198._g228(delegateTypeName, genericArgCount))
                         return true;
-                    if (Copyright_LorriVik_g2566._g2574(delegateTypeName, "EventHandler"))
+                    if (StringHelper.EndsWith(delegateTypeName, "EventHandler"))
                         return true;
 
                     if (_g4130.Copyright_LorriVik_g3616._g2743(lambdaParameters))
                         return true;
 
-                    string lastSegment = _g2189._g2195(lhs, -1);
-                    if (Copyright_LorriVik_g2566._g2574(lambdaParameters, lastSegment))
+                    string lastSegment = IdentifierHelper.GetWordBefore(lhs, -1);
+                    if (StringHelper.EndsWith(lambdaParameters, lastSegment))
                         return true;
 
-                    if (Copyright_LorriVik_g2566._g2574(lastSegment, "ed") && lastSegment.Length > 2 && (Copyright_LorriVik_g2566._g2574(lambdaParameters, lastSegment.Substring(0, lastSegment.Length - 2)) || Copyright_LorriVik_g2566._g2574(lambdaParameters, lastSegment.Substring(0, lastSegment.Length - 1))))
+                    if (StringHelper.EndsWith(lastSegment, "ed") && lastSegment.Length > 2 && (StringHelper.EndsWith(lambdaParameters, lastSegment.Substring(0, lastSegment.Length - 2)) || StringHelper.EndsWith(lambdaParameters, lastSegment.Substring(0, lastSegment.Length - 1))))
                         return true;
                 }
             }
         }
         else
         {
-            operatorIndex = _g2590._g2639(line, assignmentOperator, 0, true);
-            if (operatorIndex > -1 && operatorIndex + assignmentOperator.Length < line.Length && !_g372.Copyright_LorriVik_g391(line, operatorIndex, _g370.Round))
+            operatorIndex = StringHelper.IndexOfCode(line, assignmentOperator, 0, true);
+            if (operatorIndex > -1 && operatorIndex + assignmentOperator.Length < line.Length && !BracketHelper.IsInsideBrackets(line, operatorIndex, BracketKind.Round))
             {
                 if (line.IndexOf('=') < operatorIndex + 1)
                     return false;
                 string rightSide = line.Substring(operatorIndex + assignmentOperator.Length).Trim();
-                if (allowLooseMatch && _g2189._g2194(rightSide))
+                if (allowLooseMatch && IdentifierHelper.IsIdentifier(rightSide))
                     return true;
                 string declaredType;
                 string typeArguments;
@@ -191,45 +191,45 @@ internal static class EventWireupConverter
                 if (IsLambdaStart(rightSide))
                     return true;
 
-                if (Copyright_LorriVik_g2566._g2570(rightSide, '('))
+                if (StringHelper.Contains(rightSide, '('))
                 {
-                    int closeIndex = _g372._g380(rightSide, 0);
+                    int closeIndex = BracketHelper.FindClosingBracket(rightSide, 0);
                     if (closeIndex > -1 && closeIndex + 1 < rightSide.Length && IsLambdaStart(rightSide.Substring(closeIndex + 1).TrimStart()))
                         return true;
                 }
 
-                string handlerName = _g2189._g2199(rightSide, 0);
+                string handlerName = IdentifierHelper.GetWordAfter(rightSide, 0);
                 if (handlerName.Length > 0 && handlerName == rightSide.TrimEnd(';', ' ', ')'))
                 {
                     if (_g4130.Copyright_LorriVik_g3616._g2743(handlerName) && !_g650._g720(handlerName))
                         return true;
 
-                    if (notes != null && _g2293._g2312(_g573.PossibleButUnconfirmedEventWireup) && !_g4130.Copyright_LorriVik_g3616._g4179(handlerName))
+                    if (notes != null && _g2293._g2312(ControlFlags.PossibleButUnconfirmedEventWireup) && !_g4130.Copyright_LorriVik_g3616._g4179(handlerName))
                     {
                         string eventName = line.Substring(0, operatorIndex).Trim();
 
-                        bool endsWithEvent = Copyright_LorriVik_g2566._g2574(eventName, "Event");
-                        bool isEventHandlerType = !endsWithEvent && Copyright_LorriVik_g2566._g2574(handlerName, "EventHandler");
+                        bool endsWithEvent = StringHelper.EndsWith(eventName, "Event");
+                        bool isEventHandlerType = !endsWithEvent && StringHelper.EndsWith(handlerName, "EventHandler");
                         bool looksLikeOnMethod =
-                            !endsWithEvent && !isEventHandlerType && handlerName.Contains(eventName) && Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(eventName, "On") ||
+                            !endsWithEvent && !isEventHandlerType && handlerName.Contains(eventName) && StringHelper.StartsWith(eventName, "On") ||
                             eventName.Contains(".On");
 
                         if (endsWithEvent | isEventHandlerType | looksLikeOnMethod)
                         {
-                            _g2293._g2317(notes, _g573.PossibleButUnconfirmedEventWireup);
+                            _g2293._g2317(notes, ControlFlags.PossibleButUnconfirmedEventWireup);
                             string parsedEvent, parsedHandler;
                             bool parsedIsLambda;
                             int parsedStart, parsedEnd;
 
-                            ParseWireup(line, _g647.AddHandlerStatement, out parsedEvent, out parsedHandler, out parsedIsLambda, out parsedStart, out parsedEnd);
+                            ParseWireup(line, HandlerStatementType.AddHandlerStatement, out parsedEvent, out parsedHandler, out parsedIsLambda, out parsedStart, out parsedEnd);
 
                             if (parsedIsLambda)
                             {
-                                notes.Append("\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g334.Copyright_LorriVik_g336 + handlerKeyword + " " + parsedEvent + ", " + parsedHandler);
+                                notes.Append("\r\n" + StringHelper.GetIndent(line) + _g334.Copyright_LorriVik_g336 + handlerKeyword + " " + parsedEvent + ", " + parsedHandler);
                             }
                             else
                             {
-                                notes.Append("\r\n" + _g2590.Copyright_LorriVik_g2611(line) + _g334.Copyright_LorriVik_g336 + handlerKeyword + " " + parsedEvent + ", " + _g3367._g3369 + " " + parsedHandler);
+                                notes.Append("\r\n" + StringHelper.GetIndent(line) + _g334.Copyright_LorriVik_g336 + handlerKeyword + " " + parsedEvent + ", " + VBKeywords.AddressOf + " " + parsedHandler);
                             }
                         }
                     }
@@ -242,10 +242,10 @@ internal static class EventWireupConverter
 
     private static bool IsLambdaStart(string text)
     {
-        return _g2590._g2618(text, 0, "Function", false, true) || _g2590._g2618(text, 0, "(Function", false, true) || _g2590._g2618(text, 0, "async Function", false, false) || _g2590._g2618(text, 0, "(async Function", false, false) || _g2590._g2618(text, 0, "Sub", false, true) || _g2590._g2618(text, 0, "(Sub", false, true) || _g2590._g2618(text, 0, "async Sub", false, false) || _g2590._g2618(text, 0, "(async Sub", false, false);
+        return StringHelper.StartsWithAt(text, 0, "Function", false, true) || StringHelper.StartsWithAt(text, 0, "(Function", false, true) || StringHelper.StartsWithAt(text, 0, "async Function", false, false) || StringHelper.StartsWithAt(text, 0, "(async Function", false, false) || StringHelper.StartsWithAt(text, 0, "Sub", false, true) || StringHelper.StartsWithAt(text, 0, "(Sub", false, true) || StringHelper.StartsWithAt(text, 0, "async Sub", false, false) || StringHelper.StartsWithAt(text, 0, "(async Sub", false, false);
     }
 
-    public static void ParseWireup(string line, _g647 statementKind, out string eventName, out string handler, out bool isLambda, out int startIndex, out int endIndex)
+    public static void ParseWireup(string line, HandlerStatementType statementKind, out string eventName, out string handler, out bool isLambda, out int startIndex, out int endIndex)
     {
         eventName = "";
         handler = "";
@@ -253,7 +253,7 @@ internal static class EventWireupConverter
         startIndex = -1;
         endIndex = -1;
         string assignmentOperator;
-        if (statementKind == _g647.AddHandlerStatement)
+        if (statementKind == HandlerStatementType.AddHandlerStatement)
         {
             assignmentOperator = "+=";
         }
@@ -263,35 +263,35 @@ internal static class EventWireupConverter
         }
 
         int index;
-        index = _g2590._g2639(line, assignmentOperator + " " + _g3367.Copyright_LorriVik_g861, 0, true);
+        index = StringHelper.IndexOfCode(line, assignmentOperator + " " + VBKeywords.New, 0, true);
         if (index == -1)
-            index = _g2590._g2639(line, assignmentOperator + _g3367.Copyright_LorriVik_g861, 0, true);
+            index = StringHelper.IndexOfCode(line, assignmentOperator + VBKeywords.New, 0, true);
         if (index == -1)
-            index = _g2590._g2639(line, assignmentOperator + " (" + _g3367.Copyright_LorriVik_g861, 0, true);
+            index = StringHelper.IndexOfCode(line, assignmentOperator + " (" + VBKeywords.New, 0, true);
         if (index == -1)
-            index = _g2590._g2639(line, assignmentOperator + "(" + _g3367.Copyright_LorriVik_g861, 0, true);
+            index = StringHelper.IndexOfCode(line, assignmentOperator + "(" + VBKeywords.New, 0, true);
         if (index > -1)
         {
             eventName = line.Substring(0, index).Trim();
-            startIndex = Copyright_LorriVik_g2566._g2579(line, eventName, index);
-            if (_g2590._g2653(eventName, '.') > 1)
+            startIndex = StringHelper.LastIndexOf(line, eventName, index);
+            if (StringHelper.CountChar(eventName, '.') > 1)
             {
-                eventName = _g2590._g2635(eventName, _g3367._g3429 + ".", "", false, true);
-                eventName = _g2590._g2635(eventName, _g3367._g3433 + ".", "", false, true);
+                eventName = StringHelper.ReplaceWord(eventName, VBKeywords.Me + ".", "", false, true);
+                eventName = StringHelper.ReplaceWord(eventName, VBKeywords.MyBase + ".", "", false, true);
             }
-            else if (_g2590._g2653(eventName, '.') == 0 && !_g4130.Copyright_LorriVik_g3616._g2704(eventName))
+            else if (StringHelper.CountChar(eventName, '.') == 0 && !_g4130.Copyright_LorriVik_g3616._g2704(eventName))
             {
-                eventName = _g3367._g3429 + "." + eventName;
+                eventName = VBKeywords.Me + "." + eventName;
             }
 
-            int newKeywordIndex = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, index, true);
+            int newKeywordIndex = StringHelper.IndexOfWord(line, VBKeywords.New, index, true);
 
             int parenIndex = line.IndexOf('(', newKeywordIndex);
             if (parenIndex > -1)
             {
-                if (_g2590._g2618(line, parenIndex, "(Of ", false, true))
+                if (StringHelper.StartsWithAt(line, parenIndex, "(Of ", false, true))
                 {
-                    int typeArgsEnd = _g372._g380(line, parenIndex);
+                    int typeArgsEnd = BracketHelper.FindClosingBracket(line, parenIndex);
                     if (typeArgsEnd > -1)
                     {
                         parenIndex = line.IndexOf('(', typeArgsEnd + 1);
@@ -300,18 +300,18 @@ internal static class EventWireupConverter
 
                 if (parenIndex > -1)
                 {
-                    int closeParenIndex = _g372._g380(line, parenIndex);
+                    int closeParenIndex = BracketHelper.FindClosingBracket(line, parenIndex);
                     endIndex = closeParenIndex;
                     if (closeParenIndex > -1)
                     {
-                        if (closeParenIndex < line.Length && _g2590._g2655(line, closeParenIndex + 1) == '.')
+                        if (closeParenIndex < line.Length && StringHelper.NextChar(line, closeParenIndex + 1) == '.')
                         {
                             handler = line.Substring(newKeywordIndex);
                             endIndex = line.Length - 1;
                         }
                         else
                         {
-                            handler = _g372._g378(line, parenIndex, closeParenIndex);
+                            handler = BracketHelper.GetTrimmedContents(line, parenIndex, closeParenIndex);
                         }
                     }
                     else
@@ -319,7 +319,7 @@ internal static class EventWireupConverter
                         handler = line.Substring(parenIndex);
                     }
 
-                    handler = _g2590._g2635(handler, _g3367._g3429 + ".", "", false, true);
+                    handler = StringHelper.ReplaceWord(handler, VBKeywords.Me + ".", "", false, true);
 
                     if (IsLambdaStart(handler))
                     {
@@ -331,11 +331,11 @@ internal static class EventWireupConverter
         }
         else
         {
-            index = _g2590._g2639(line, assignmentOperator, 0, true);
+            index = StringHelper.IndexOfCode(line, assignmentOperator, 0, true);
             if (index > -1 && index + assignmentOperator.Length < line.Length)
             {
                 string rightSide = line.Substring(index + assignmentOperator.Length).Trim();
-                if (_g2189._g2194(rightSide))
+                if (IdentifierHelper.IsIdentifier(rightSide))
                 {
                     eventName = line.Substring(0, index).Trim();
                     handler = rightSide;
@@ -346,9 +346,9 @@ internal static class EventWireupConverter
                     eventName = line.Substring(0, index).Trim();
                     handler = rightSide;
                 }
-                else if (Copyright_LorriVik_g2566._g2570(rightSide, '('))
+                else if (StringHelper.Contains(rightSide, '('))
                 {
-                    int closeIndex = _g372._g380(rightSide, 0);
+                    int closeIndex = BracketHelper.FindClosingBracket(rightSide, 0);
                     if (closeIndex > -1 && closeIndex + 1 < rightSide.Length && IsLambdaStart(rightSide.Substring(closeIndex + 1).TrimStart()))
                     {
                         isLambda = true;
@@ -359,12 +359,12 @@ internal static class EventWireupConverter
                 else
                 {
                     string method;
-                    method = _g2189._g2199(rightSide, 0);
+                    method = IdentifierHelper.GetWordAfter(rightSide, 0);
                     if (_g4130.Copyright_LorriVik_g3616._g2743(method))
                     {
-                        if (_g372.Copyright_LorriVik_g391(line, index, _g370.Round))
+                        if (BracketHelper.IsInsideBrackets(line, index, BracketKind.Round))
                         {
-                            eventName = _g2753.Copyright_LorriVik_g2811(line, index, Copyright_LorriVik_g2751.None).Trim();
+                            eventName = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None).Trim();
                         }
                         else
                         {
@@ -372,21 +372,21 @@ internal static class EventWireupConverter
                         }
 
                         handler = method;
-                        handler = _g2590._g2635(handler, _g3367._g3429 + ".", "", false, true);
+                        handler = StringHelper.ReplaceWord(handler, VBKeywords.Me + ".", "", false, true);
                     }
                 }
 
-                startIndex = Copyright_LorriVik_g2566._g2579(line, eventName, index);
-                endIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(line, handler, index) + handler.Length - 1;
-                if (_g2590._g2653(eventName, '.') > 1)
+                startIndex = StringHelper.LastIndexOf(line, eventName, index);
+                endIndex = StringHelper.IndexOf(line, handler, index) + handler.Length - 1;
+                if (StringHelper.CountChar(eventName, '.') > 1)
                 {
-                    eventName = _g2590._g2635(eventName, _g3367._g3429 + ".", "", false, true);
-                    eventName = _g2590._g2635(eventName, _g3367._g3433 + ".", "", false, true);
+                    eventName = StringHelper.ReplaceWord(eventName, VBKeywords.Me + ".", "", false, true);
+                    eventName = StringHelper.ReplaceWord(eventName, VBKeywords.MyBase + ".", "", false, true);
                     return;
                 }
-                else if (_g2590._g2653(eventName, '.') == 0 && !_g4130.Copyright_LorriVik_g3616._g2704(eventName))
+                else if (StringHelper.CountChar(eventName, '.') == 0 && !_g4130.Copyright_LorriVik_g3616._g2704(eventName))
                 {
-                    eventName = _g3367._g3429 + "." + eventName;
+                    eventName = VBKeywords.Me + "." + eventName;
                 }
             }
         }

@@ -17,8 +17,8 @@ internal abstract class NonMemberFiltering : TypeFilteringBase
 
 	public bool IsDotNetStruct(string name)
 	{
-		if (IdentifierHelper.IsValidTypeName(name))
-			return (GetTypeDefsAbsName(name, out var typeInfo) && typeInfo.TypeKind == ProjectTypeKind.DotNetStructType);
+		if (IdentifierHelper.IsQualifiedName(name))
+			return (GetTypeDefsAbsName(name, out var typeInfo) && typeInfo.TypeKind == TypeOrNamespaceType.DotNetStructType);
 		else
 			return false;
 	}
@@ -165,7 +165,7 @@ internal abstract class NonMemberFiltering : TypeFilteringBase
 
 	public IReadOnlyList<MemberChangeProperties> GetMemberChangesForCode(string copiedCode, int foundPos)
 	{
-		var identifier = IdentifierHelper.GetLastIdentifier(copiedCode, -1);
+		var identifier = IdentifierHelper.GetWordBefore(copiedCode, -1);
 		List<MemberChangeGroup> groups;
 		if (MemberChangeGroups.TryGetValue(identifier, out groups))
 		{

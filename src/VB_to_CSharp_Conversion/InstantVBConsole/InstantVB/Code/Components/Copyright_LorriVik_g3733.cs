@@ -23,7 +23,7 @@ internal sealed partial class StatementConverter
         TypeInfo typeInfo = FindStructType(typeName, typeParameters);
         InheritanceConverter.ConvertBaseTypes(ref line, typeInfo, implementedInterfaces, baseTypes);
         converter.BlockStack.Push(new BlockInfo(BlockType.StructBlock, StringHelper.GetIndent(line), null));
-        TypeContext.Instance.AddType(typeName, typeParameters, constraints, TypeCategory.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
+        TypeContext.Instance.AddType(typeName, typeParameters, constraints, TypeOrNamespaceType.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
         TypeContext.Instance.RegisterBaseTypes(baseTypes);
         if (implementedInterfaces.Count > 0)
         {
@@ -64,7 +64,7 @@ internal sealed partial class StatementConverter
                 {
                     fullName = fullName + "." + typeName;
                 }
-                else if (fullName != typeName && !TextUtil.EndsWith(fullName, "." + typeName))
+                else if (fullName != typeName && !StringHelper.EndsWith(fullName, "." + typeName))
                 {
                     fullName = fullName + "." + typeName;
                 }
@@ -84,7 +84,7 @@ internal sealed partial class StatementConverter
         skipped = false;
         if (DeclarationParser.IsUnsafeDeclaration(line))
         {
-            Warnings.Add(WarningType.UnsafeCode);
+            Warnings.Add(ControlFlags.CSharpUnsafeCode);
             line = CommentHelper.CommentOut(line);
             skipped = true;
             return;
@@ -114,7 +114,7 @@ internal sealed partial class StatementConverter
         skipped = false;
         if (DeclarationParser.IsUnsafeDeclaration(line))
         {
-            Warnings.Add(WarningType.UnsafeCode);
+            Warnings.Add(ControlFlags.CSharpUnsafeCode);
             line = CommentHelper.CommentOut(line);
             skipped = true;
             return;
@@ -135,7 +135,7 @@ internal sealed partial class StatementConverter
         MethodHeaderConverter.Convert(ref line, lines, index, output, out blockType, "", false, false, false, out headerName, pendingText, null, "", 0, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
         TypeContext.Instance.ClearLeadingAttributes();
         pendingText = "";
-        line = StringHelper.ReplaceText(line, "partial", VBKeywords.Partial + " " + VBKeywords.Private, false, true);
+        line = StringHelper.ReplaceWord(line, "partial", VBKeywords.Partial + " " + VBKeywords.Private, false, true);
         switch (blockType)
         {
             case BlockType.SubBlock:
@@ -158,18 +158,18 @@ internal sealed partial class StatementConverter
         DeclarationParser.AnalyzeCasePattern(line, out hasPatternVariable, out hasPositionalPattern);
         if (hasPatternVariable)
         {
-            Warnings.Add(WarningType.CasePatternVariable);
+            Warnings.Add(ControlFlags.CasePatternVariable);
         }
         else if (hasPositionalPattern)
         {
-            Warnings.Add(WarningType.CasePositionalPattern);
+            Warnings.Add(ControlFlags.CasePositionalPattern);
         }
         else if (StringHelper.IndexOfWord(line, "@when", 0, true) > -1)
         {
-            Warnings.Add(WarningType.CaseWhenKeyword);
+            Warnings.Add(ControlFlags.CaseWhenKeyword);
         }
         SymbolTable.Instance.RegisterSwitchLevel(converter.BlockStack.Count);
-        line = StringHelper.ReplaceKeyword(line, CSharpKeywords.Case, VBKeywords.Case, false, true);
+        line = StringHelper.Replace(line, CSharpKeywords.Case, VBKeywords.Case, false, true);
         line = line.TrimEnd(':');
         for (int i = index + 1; i < lines.Count; i++)
         {
@@ -183,12 +183,12 @@ internal sealed partial class StatementConverter
             }
             else
             {
-                if (TextUtil.RemoveSpaces(nextLine) == CSharpKeywords.Default + ":")
+                if (StringHelper.RemoveWhitespace(nextLine) == CSharpKeywords.Default + ":")
                 {
                     defaultFollows = true;
                     return;
                 }
-                if (nextLine.Length > 0 && !TextUtil.StartsWith(nextLine, CommentHelper.VBCommentMarker))
+                if (nextLine.Length > 0 && !StringHelper.StartsWith(nextLine, CommentHelper.VBCommentMarker))
                 {
                     break;
                 }
@@ -240,7 +240,7 @@ internal sealed partial class StatementConverter
     {
         if (StringHelper.IndexOfOutsideStrings(line, "=>", 0, true) > -1)
         {
-            Warnings.Add(WarningType.LambdaExpressionsNotConvertedIfLocalsReferenced);
+            Warnings.Add(ControlFlags.LambdaExpressionsNotConvertedIfLocalsReferenced);
             return true;
         }
         return false;
@@ -249,11 +249,11 @@ internal sealed partial class StatementConverter
     private static void QualifyDialogResult(ref string line)
     {
         string baseTypeName = TypeContext.Instance.CurrentBaseTypeName;
-        if (baseTypeName == "Form" || TextUtil.EndsWith(baseTypeName, ".Form"))
+        if (baseTypeName == "Form" || StringHelper.EndsWith(baseTypeName, ".Form"))
         {
             if (line.Contains("DialogResult") && !SymbolTable.Instance.ContainsMember("DialogResult") && !ReferenceCatalog.Instance.ContainsType("DialogResult"))
             {
-                line = StringHelper.ReplaceText(line, "DialogResult.", "System.Windows.Forms.DialogResult.", true, true);
+                line = StringHelper.ReplaceWord(line, "DialogResult.", "System.Windows.Forms.DialogResult.", true, true);
             }
         }
     }
@@ -273,7 +273,7 @@ internal sealed partial class StatementConverter
                 {
                     return;
                 }
-                if (StringHelper.CharAtSkippingSpaces(line, position + conversion.Length) == '(')
+                if (StringHelper.NextChar(line, position + conversion.Length) == '(')
                 {
                     int openParen = line.IndexOf('(', position);
                     int closeParen = BracketHelper.FindClosingBracket(line, openParen);
@@ -285,9 +285,9 @@ internal sealed partial class StatementConverter
                         string extra;
                         if (ExpressionTyper.TryGetType(argument, out argumentType, out genericArguments, out extra, false, false))
                         {
-                            if (ExpressionTyper.GetBuiltInType(argumentType) == BuiltInType.Char && extra.Length > 0)
+                            if (ExpressionTyper.GetBuiltInType(argumentType) == DataType.Char && extra.Length > 0)
                             {
-                                line = TextUtil.ReplaceRange(line, position, 1 + closeParen - position, "(" + argument + ").ToString()");
+                                line = StringHelper.ReplaceRange(line, position, 1 + closeParen - position, "(" + argument + ").ToString()");
                             }
                         }
                     }
@@ -313,7 +313,7 @@ internal sealed partial class StatementConverter
                 return null;
             }
             blocks.Add(line.Substring(start, 1 + end - start));
-            if (end + 1 == line.Length || StringHelper.CharAtSkippingSpaces(line, end + 1) != '<')
+            if (end + 1 == line.Length || StringHelper.NextChar(line, end + 1) != '<')
             {
                 break;
             }
@@ -334,7 +334,7 @@ internal sealed partial class StatementConverter
             if (equalsPosition > -1)
             {
                 line = declaration.Substring(0, equalsPosition).TrimEnd();
-                int asPosition = TextUtil.IndexOf(line, " As ");
+                int asPosition = StringHelper.IndexOf(line, " As ");
                 variableName = IdentifierHelper.GetWordBefore(line, asPosition - 1);
             }
         }
@@ -355,20 +355,20 @@ internal sealed partial class StatementConverter
 
     private static void ConvertConditionalOperators(ref string line, ref System.Collections.Generic.List<string> replacementLines, bool allowInline)
     {
-        if (StringHelper.IndexOfOutsideStrings(line, '?', 0) == -1)
+        if (StringHelper.IndexOfCode(line, '?', 0) == -1)
         {
             return;
         }
         bool needsStatement = false;
         string originalLine = ConversionSettings.OriginalLine;
         int position = line.Length;
-        while (position > 0 && (position = StringHelper.LastIndexOfOutsideStrings(line, '?', position - 1)) > -1)
+        while (position > 0 && (position = StringHelper.LastIndexOfWholeWord(line, '?', position - 1)) > -1)
         {
             if (App.CancelRequested)
             {
                 return;
             }
-            if (position + 1 >= line.Length || StringHelper.CharAtSkippingSpaces(line, position + 1) != ')')
+            if (position + 1 >= line.Length || StringHelper.NextChar(line, position + 1) != ')')
             {
                 int start;
                 ExpressionHelper.FindExpressionStart(line, position, true, out start);
@@ -398,7 +398,7 @@ internal sealed partial class StatementConverter
                                     break;
                                 }
                             }
-                            line = TextUtil.ReplaceRange(line, start, 1 + end - start, VBKeywords.If + "(" + condition + ", " + truePart + ", " + falsePart + ")");
+                            line = StringHelper.ReplaceRange(line, start, 1 + end - start, VBKeywords.If + "(" + condition + ", " + truePart + ", " + falsePart + ")");
                         }
                     }
                     else
@@ -412,7 +412,7 @@ internal sealed partial class StatementConverter
         {
             string indent = StringHelper.GetIndent(originalLine);
             position = originalLine.Length;
-            while (position > 0 && (position = StringHelper.LastIndexOfOutsideStrings(originalLine, '?', position - 1)) > -1)
+            while (position > 0 && (position = StringHelper.LastIndexOfWholeWord(originalLine, '?', position - 1)) > -1)
             {
                 if (App.CancelRequested)
                 {
@@ -423,9 +423,9 @@ internal sealed partial class StatementConverter
                 int colonPosition;
                 if (StringHelper.StartsWithAt(originalLine, expressionStart, "New ", true, true))
                 {
-                    string typeName = IdentifierHelper.GetWordAt(originalLine.Substring(expressionStart).TrimStart(), 0);
-                    int typePosition = TextUtil.IndexOf(originalLine, typeName, expressionStart);
-                    if (StringHelper.CharAtSkippingSpaces(originalLine, typePosition + typeName.Length) == '?' && originalLine.IndexOf('?', typePosition) == position)
+                    string typeName = IdentifierHelper.GetWordAfter(originalLine.Substring(expressionStart).TrimStart(), 0);
+                    int typePosition = StringHelper.IndexOf(originalLine, typeName, expressionStart);
+                    if (StringHelper.NextChar(originalLine, typePosition + typeName.Length) == '?' && originalLine.IndexOf('?', typePosition) == position)
                     {
                         continue;
                     }
@@ -441,7 +441,7 @@ internal sealed partial class StatementConverter
                     ExpressionHelper.FindExpressionEnd(originalLine, colonPosition, out expressionEnd);
                     if (expressionEnd > colonPosition)
                     {
-                        if (position > 0 && StringHelper.LastIndexOfOutsideStrings(originalLine, '?', position - 1) == -1)
+                        if (position > 0 && StringHelper.LastIndexOfWholeWord(originalLine, '?', position - 1) == -1)
                         {
                             string conditionText = originalLine.Substring(expressionStart, position - expressionStart).Trim();
                             conditionText = ExpressionHelper.RemoveOuterParentheses(conditionText);
@@ -451,18 +451,18 @@ internal sealed partial class StatementConverter
                             falseText = ExpressionHelper.RemoveOuterParentheses(falseText);
                             string trueLine = originalLine;
                             string falseLine = originalLine;
-                            trueLine = TextUtil.ReplaceRange(trueLine, expressionStart, 1 + expressionEnd - expressionStart, trueText);
-                            falseLine = TextUtil.ReplaceRange(falseLine, expressionStart, 1 + expressionEnd - expressionStart, falseText);
-                            trueLine = StringHelper.ReplaceAll(trueLine, _g3892, ":", true, true);
-                            falseLine = StringHelper.ReplaceAll(falseLine, _g3892, ":", true, true);
-                            if (!TextUtil.EndsWithChar(falseLine, ';'))
+                            trueLine = StringHelper.ReplaceRange(trueLine, expressionStart, 1 + expressionEnd - expressionStart, trueText);
+                            falseLine = StringHelper.ReplaceRange(falseLine, expressionStart, 1 + expressionEnd - expressionStart, falseText);
+                            trueLine = StringHelper.ReplaceWord(trueLine, _g3892, ":", true, true);
+                            falseLine = StringHelper.ReplaceWord(falseLine, _g3892, ":", true, true);
+                            if (!StringHelper.EndsWith(falseLine, ';'))
                             {
                                 falseLine += ";";
                             }
                             replacementLines = new System.Collections.Generic.List<string>();
                             replacementLines.Insert(0, Formatting.IndentUnit + falseLine);
                             replacementLines.Insert(0, indent + CSharpKeywords.Else);
-                            if (!TextUtil.EndsWithChar(trueLine, ';'))
+                            if (!StringHelper.EndsWith(trueLine, ';'))
                             {
                                 trueLine += ";";
                             }
@@ -470,7 +470,7 @@ internal sealed partial class StatementConverter
                             replacementLines.Insert(0, indent + CSharpKeywords.If + " (" + conditionText + ")");
                             return;
                         }
-                        originalLine = TextUtil.ReplaceRange(originalLine, colonPosition, 1, _g3892);
+                        originalLine = StringHelper.ReplaceRange(originalLine, colonPosition, 1, _g3892);
                     }
                 }
             }
@@ -480,13 +480,13 @@ internal sealed partial class StatementConverter
     private static void ConvertIntegerDivision(ref string line)
     {
         int position = -1;
-        while ((position = StringHelper.IndexOfOutsideStrings(line, '/', position + 1)) > -1)
+        while ((position = StringHelper.IndexOfCode(line, '/', position + 1)) > -1)
         {
             if (App.CancelRequested)
             {
                 return;
             }
-            string leftOperand = ExpressionHelper.GetLeftOperand(line, position, OperandOptions.None).Trim();
+            string leftOperand = ExpressionHelper.GetLeftOperand(line, position, ExpressionOptions.None).Trim();
             if (leftOperand.Length != 0)
             {
                 string leftType;
@@ -501,17 +501,17 @@ internal sealed partial class StatementConverter
                 }
                 else
                 {
-                    Warnings.Add(WarningType.PossibleIntegerDivision);
+                    Warnings.Add(ControlFlags.PossibleIntegerDivision);
                     continue;
                 }
                 string rightOperand;
                 if (line[position + 1] == '=')
                 {
-                    rightOperand = ExpressionHelper.GetRightOperand(line, position + 1, OperandOptions.None).Trim();
+                    rightOperand = ExpressionHelper.GetRightOperand(line, position + 1, ExpressionOptions.None).Trim();
                 }
                 else
                 {
-                    rightOperand = ExpressionHelper.GetRightOperand(line, position, OperandOptions.None).Trim();
+                    rightOperand = ExpressionHelper.GetRightOperand(line, position, ExpressionOptions.None).Trim();
                 }
                 if (rightOperand.Length != 0)
                 {
@@ -527,10 +527,10 @@ internal sealed partial class StatementConverter
                     }
                     else
                     {
-                        Warnings.Add(WarningType.PossibleIntegerDivision);
+                        Warnings.Add(ControlFlags.PossibleIntegerDivision);
                         continue;
                     }
-                    line = TextUtil.ReplaceChar(line, position, '\\');
+                    line = StringHelper.ReplaceCharAt(line, position, '\\');
                 }
             }
         }
@@ -566,7 +566,7 @@ internal sealed partial class StatementConverter
     private static void ConvertIndexers(ref string line)
     {
         int openBracket = -1;
-        while ((openBracket = StringHelper.IndexOfOutsideStrings(line, '[', openBracket + 1)) > -1)
+        while ((openBracket = StringHelper.IndexOfCode(line, '[', openBracket + 1)) > -1)
         {
             if (App.CancelRequested)
             {
@@ -576,15 +576,15 @@ internal sealed partial class StatementConverter
             string contents = BracketHelper.GetContents(line, openBracket, closeBracket);
             if (contents.Length != 0)
             {
-                string target = IdentifierHelper.GetExpressionBefore(line, openBracket - 1);
+                string target = IdentifierHelper.GetQualifiedWordBefore(line, openBracket - 1);
                 if (target.Length != 0)
                 {
                     string targetType;
                     string genericArguments;
                     string extra;
-                    if (!ExpressionTyper.TryGetType(target, out targetType, out genericArguments, out extra, false, false) || genericArguments.Length <= 0 || !TextUtil.StartsWith(genericArguments, "(Of Char") && !TextUtil.StartsWith(genericArguments, "(Of System.Char"))
+                    if (!ExpressionTyper.TryGetType(target, out targetType, out genericArguments, out extra, false, false) || genericArguments.Length <= 0 || !StringHelper.StartsWith(genericArguments, "(Of Char") && !StringHelper.StartsWith(genericArguments, "(Of System.Char"))
                     {
-                        string[] parts = StringHelper.SplitOutsideBrackets(contents, ',', false);
+                        string[] parts = StringHelper.Split(contents, ',', false);
                         string converted = "";
                         bool changed = false;
                         for (int i = 0; i < parts.Length; i++)
@@ -602,7 +602,7 @@ internal sealed partial class StatementConverter
                         }
                         if (changed)
                         {
-                            line = TextUtil.ReplaceRange(line, openBracket + 1, closeBracket - openBracket - 1, converted);
+                            line = StringHelper.ReplaceRange(line, openBracket + 1, closeBracket - openBracket - 1, converted);
                         }
                     }
                 }
@@ -613,7 +613,7 @@ internal sealed partial class StatementConverter
     private static void ConvertUsingStatement(ref string line, out string extraDeclarations)
     {
         extraDeclarations = "";
-        line = StringHelper.ReplaceKeyword(line, "using", "Using", false, true);
+        line = StringHelper.Replace(line, "using", "Using", false, true);
         int openParen = line.IndexOf('(');
         if (openParen > -1)
         {
@@ -621,13 +621,13 @@ internal sealed partial class StatementConverter
             if (closeParen > -1)
             {
                 string converted = "";
-                string[] parts = StringHelper.SplitOutsideBrackets(BracketHelper.GetTrimmedContents(line, openParen, closeParen), ',', false);
+                string[] parts = StringHelper.Split(BracketHelper.GetTrimmedContents(line, openParen, closeParen), ',', false);
                 string previousType = "";
                 for (int i = 0; i < parts.Length; i++)
                 {
                     string part = parts[i].Trim();
                     string declaration = "";
-                    string firstWord = IdentifierHelper.GetWordAt(part, 0);
+                    string firstWord = IdentifierHelper.GetWordAfter(part, 0);
                     if (part == firstWord)
                     {
                         declaration = part;
@@ -642,7 +642,7 @@ internal sealed partial class StatementConverter
                         if (StringHelper.StartsWithAt(declaration, 0, VBKeywords.Dim, false, true))
                         {
                             declaration = declaration.Substring(4);
-                            if (TextUtil.StartsWith(part, firstWord + "(Of "))
+                            if (StringHelper.StartsWith(part, firstWord + "(Of "))
                             {
                                 int genericOpen = part.IndexOf('(');
                                 int genericClose = BracketHelper.FindClosingBracket(part, genericOpen);
@@ -660,7 +660,7 @@ internal sealed partial class StatementConverter
                                 previousType = firstWord;
                             }
                         }
-                        else if (TextUtil.StartsWith(TextUtil.RemoveSpaces(part), firstWord + "="))
+                        else if (StringHelper.StartsWith(StringHelper.RemoveWhitespace(part), firstWord + "="))
                         {
                             extraDeclarations = extraDeclarations + "\r\n" + StringHelper.GetIndent(line) + declaration;
                             int equalsPosition = declaration.IndexOf('=');
@@ -676,7 +676,7 @@ internal sealed partial class StatementConverter
                         converted = converted + ", " + declaration;
                     }
                 }
-                line = TextUtil.ReplaceRange(line, openParen, 1 + closeParen - openParen, converted);
+                line = StringHelper.ReplaceRange(line, openParen, 1 + closeParen - openParen, converted);
                 if (line[openParen - 1] != ' ')
                 {
                     line = line.Insert(openParen, " ");
@@ -690,20 +690,20 @@ internal sealed partial class StatementConverter
         if (StringHelper.StartsWithAt(line, 0, "(" + VBKeywords.New + " ", true, true) || StringHelper.StartsWithAt(line, 0, VBKeywords.New + " ", true, true))
         {
             int newPosition = StringHelper.IndexOfOutsideStrings(line, VBKeywords.New, 0, true);
-            switch (StringHelper.CharAtSkippingSpaces(line, newPosition + VBKeywords.New.Length))
+            switch (StringHelper.NextChar(line, newPosition + VBKeywords.New.Length))
             {
                 case '(':
                 case '=':
                     break;
                 default:
-                    string typeName = IdentifierHelper.GetWordAt(line, newPosition + VBKeywords.New.Length + 1);
+                    string typeName = IdentifierHelper.GetWordAfter(line, newPosition + VBKeywords.New.Length + 1);
                     if (typeName.Length == 0)
                     {
                         break;
                     }
-                    int typePosition = TextUtil.IndexOf(line, typeName, newPosition + VBKeywords.New.Length + 1);
+                    int typePosition = StringHelper.IndexOf(line, typeName, newPosition + VBKeywords.New.Length + 1);
                     char nextChar;
-                    if ((nextChar = StringHelper.CharAtSkippingSpaces(line, typePosition + typeName.Length)) == '{')
+                    if ((nextChar = StringHelper.NextChar(line, typePosition + typeName.Length)) == '{')
                     {
                         line = StringHelper.GetIndent(line) + "Call " + line.TrimStart();
                     }
@@ -721,7 +721,7 @@ internal sealed partial class StatementConverter
                     if (StringHelper.StartsWithAt(line, openParen, "(Of ", false, true))
                     {
                         int genericClose = BracketHelper.FindClosingBracket(line, openParen);
-                        if (StringHelper.CharAtSkippingSpaces(line, genericClose + 1) != '(')
+                        if (StringHelper.NextChar(line, genericClose + 1) != '(')
                         {
                             line = line.Insert(genericClose + 1, "()");
                         }
@@ -733,7 +733,7 @@ internal sealed partial class StatementConverter
                         argumentsOpen = openParen;
                     }
                     argumentsClose = BracketHelper.FindClosingBracket(line, argumentsOpen);
-                    if (argumentsClose == line.Length - 1 || StringHelper.CharAtSkippingSpaces(line, argumentsClose + 1) == ';')
+                    if (argumentsClose == line.Length - 1 || StringHelper.NextChar(line, argumentsClose + 1) == ';')
                     {
                         string variableName = Formatting.TempVariableName;
                         line = StringHelper.GetIndent(line) + VBKeywords.Dim + " " + variableName + " " + VBKeywords.As + " " + typeName + " = " + line.TrimStart();
@@ -749,7 +749,7 @@ internal sealed partial class StatementConverter
 
     private static void ConvertKeywordCall(ref string line)
     {
-        line = StringHelper.ReplaceKeyword(line, CSharpKeywords.Await, VBKeywords.Await, false, true);
+        line = StringHelper.Replace(line, CSharpKeywords.Await, VBKeywords.Await, false, true);
         int openParen = line.IndexOf('(');
         if (line[openParen - 1] != ' ')
         {
@@ -764,7 +764,7 @@ internal sealed partial class StatementConverter
         }
         else
         {
-            line = TextUtil.ReplaceChar(line, openParen, ' ');
+            line = StringHelper.ReplaceCharAt(line, openParen, ' ');
         }
     }
 
@@ -776,7 +776,7 @@ internal sealed partial class StatementConverter
         for (int i = index + 1; i < lines.Count; i++)
         {
             string trimmed = lines[i].Trim();
-            if (trimmed.Length != 0 && !TextUtil.StartsWith(trimmed, CommentHelper.CommentMarker))
+            if (trimmed.Length != 0 && !StringHelper.StartsWith(trimmed, CommentHelper.CommentMarker))
             {
                 string comment;
                 CommentHelper.RemoveTrailingComment(ref trimmed, out comment);
@@ -817,7 +817,7 @@ internal sealed partial class StatementConverter
         for (int i = index + 1; i < lines.Count; i++)
         {
             string trimmed = lines[i].Trim();
-            if (trimmed.Length != 0 && !TextUtil.StartsWith(trimmed, CommentHelper.CommentMarker))
+            if (trimmed.Length != 0 && !StringHelper.StartsWith(trimmed, CommentHelper.CommentMarker))
             {
                 if (!StringHelper.StartsWithAt(trimmed, 0, CSharpKeywords.Case, false, true))
                 {
@@ -828,11 +828,11 @@ internal sealed partial class StatementConverter
         }
     }
 
-    private static void ConvertExpressionLine(ref string line, LineKind lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, StatementConverter converter, BlockContext context)
+    private static void ConvertExpressionLine(ref string line, StatementType lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, StatementConverter converter, BlockContext context)
     {
-        if (!TextUtil.StartsWith(line, "foo = New "))
+        if (!StringHelper.StartsWith(line, "foo = New "))
         {
-            if (lineKind != LineKind.MethodHeader && lineKind != LineKind.AbstractMethodHeader && lineKind != LineKind.DelegateDeclaration)
+            if (lineKind != StatementType.MethodHeader && lineKind != StatementType.AbstractMethodHeader && lineKind != StatementType.DelegateDeclaration)
             {
                 ConvertStatement(ref line, output, lines, ref index, converter, context);
                 if (line == "ignore")
@@ -840,8 +840,8 @@ internal sealed partial class StatementConverter
                     return;
                 }
             }
-            line = StringHelper.ReplaceKeyword(line, "!=", "<>", true, true);
-            line = StringHelper.ReplaceKeyword(line, "==", "=", true, true);
+            line = StringHelper.Replace(line, "!=", "<>", true, true);
+            line = StringHelper.Replace(line, "==", "=", true, true);
         }
         ConvertOperators(ref line);
     }

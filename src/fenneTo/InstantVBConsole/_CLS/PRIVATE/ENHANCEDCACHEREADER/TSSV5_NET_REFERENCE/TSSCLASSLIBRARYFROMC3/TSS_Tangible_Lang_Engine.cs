@@ -179,9 +179,9 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				if (methodSymbols[i]._g157._g550 == name && methodSymbols[i].Copyright_LorriVik_g4006 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount && _g3332._g3363<string>(methodSymbols[i]._g3593, parameterTypes))
 				{
-					if (methodSymbols[i]._g4007 == interfaceName || Copyright_LorriVik_g2566._g2574(methodSymbols[i]._g4007, "." + interfaceName) || Copyright_LorriVik_g2566._g2574(interfaceName, "." + methodSymbols[i]._g4007))
+					if (methodSymbols[i]._g4007 == interfaceName || StringHelper.EndsWith(methodSymbols[i]._g4007, "." + interfaceName) || StringHelper.EndsWith(interfaceName, "." + methodSymbols[i]._g4007))
 					{
-						if (Copyright_LorriVik_g2566._g2567(methodSymbols[i]._g4008) == Copyright_LorriVik_g2566._g2567(returnType))
+						if (StringHelper.RemoveWhitespace(methodSymbols[i]._g4008) == StringHelper.RemoveWhitespace(returnType))
 						{
 							return true;
 						}
@@ -205,7 +205,7 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				if (eventSymbols[i]._g550 == name && eventSymbols[i].Copyright_LorriVik_g4006)
 				{
-					if (eventSymbols[i]._g4007 == interfaceName || Copyright_LorriVik_g2566._g2574(eventSymbols[i]._g4007, "." + interfaceName) || Copyright_LorriVik_g2566._g2574(interfaceName, "." + eventSymbols[i]._g4007))
+					if (eventSymbols[i]._g4007 == interfaceName || StringHelper.EndsWith(eventSymbols[i]._g4007, "." + interfaceName) || StringHelper.EndsWith(interfaceName, "." + eventSymbols[i]._g4007))
 					{
 						return true;
 					}
@@ -226,7 +226,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i]._g157._g552 && _g2590._g2617(methodSymbols[i]._g157._g550, name))
+				if (!methodSymbols[i]._g157._g552 && StringHelper.EqualsIgnoreCase(methodSymbols[i]._g157._g550, name))
 				{
 					return true;
 				}
@@ -246,7 +246,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i]._g157._g552 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount && _g2590._g2617(methodSymbols[i]._g157._g550, name))
+				if (!methodSymbols[i]._g157._g552 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount && StringHelper.EqualsIgnoreCase(methodSymbols[i]._g157._g550, name))
 				{
 					return true;
 				}
@@ -266,7 +266,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i]._g157._g553 && _g2590._g2617(methodSymbols[i]._g157._g550, name))
+				if (methodSymbols[i]._g157._g553 && StringHelper.EqualsIgnoreCase(methodSymbols[i]._g157._g550, name))
 				{
 					return true;
 				}
@@ -286,7 +286,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
-				if (_g2590._g2617(typeSymbols[i]._g550, name))
+				if (StringHelper.EqualsIgnoreCase(typeSymbols[i]._g550, name))
 				{
 					field = typeSymbols[i];
 					return true;
@@ -308,7 +308,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
-				if (_g2590._g2617(typeSymbols[i]._g550, name))
+				if (StringHelper.EqualsIgnoreCase(typeSymbols[i]._g550, name))
 				{
 					return true;
 				}
@@ -320,14 +320,14 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsLocalName(string name)
 	{
-		if (!_g2189._g2194(name))
+		if (!IdentifierHelper.IsIdentifier(name))
 		{
 			return false;
 		}
 
 		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
 		{
-			if (_g2590._g2617(Copyright_LorriVik_g2671[i]._g550, name))
+			if (StringHelper.EqualsIgnoreCase(Copyright_LorriVik_g2671[i]._g550, name))
 			{
 				return true;
 			}
@@ -338,14 +338,14 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsOuterLocalName(string name)
 	{
-		if (!_g2189._g2194(name))
+		if (!IdentifierHelper.IsIdentifier(name))
 		{
 			return false;
 		}
 
 		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
 		{
-			if (Copyright_LorriVik_g2671[i]._g4058 == 0 && _g2590._g2617(Copyright_LorriVik_g2671[i]._g550, name))
+			if (Copyright_LorriVik_g2671[i]._g4058 == 0 && StringHelper.EqualsIgnoreCase(Copyright_LorriVik_g2671[i]._g550, name))
 			{
 				return true;
 			}
@@ -364,7 +364,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < eventSymbols.Count; i++)
 			{
-				if (_g2590._g2617(eventSymbols[i]._g550, name))
+				if (StringHelper.EqualsIgnoreCase(eventSymbols[i]._g550, name))
 				{
 					return true;
 				}
@@ -378,7 +378,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		bool hasNameConflict = false;
 
-		if (_g2590._g2619(declaration.TrimEnd(';'), declaration.TrimEnd(';').Length - 1, eventName + " " + eventName, false, false))
+		if (StringHelper.EndsWithAt(declaration.TrimEnd(';'), declaration.TrimEnd(';').Length - 1, eventName + " " + eventName, false, false))
 		{
 			hasNameConflict = true;
 		}
@@ -389,25 +389,25 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (HasFieldNamed(eventName, out _g4053 field))
 		{
-			field._g4024(_g4129.FieldSameNameAsOtherClassMember, Options._g443._g472(field._g550, _g420.None));
+			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options._g443._g472(field._g550, RenameKind.None));
 		}
 
-		int index = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(declaration, "." + eventName);
-		bool isQualified = checkQualifier && index > -1 && index == _g2590._g2639(declaration, eventName, 0, true) - 1;
+		int index = StringHelper.IndexOf(declaration, "." + eventName);
+		bool isQualified = checkQualifier && index > -1 && index == StringHelper.IndexOfCode(declaration, eventName, 0, true) - 1;
 
 		string prefix;
 		if (isQualified)
 		{
-			int period = Copyright_LorriVik_g2566._g2579(declaration, "." + eventName);
+			int period = StringHelper.LastIndexOf(declaration, "." + eventName);
 
-			if (_g2590._g2657(declaration, period - 1) == ')')
+			if (StringHelper.PreviousChar(declaration, period - 1) == ')')
 			{
 				int parenthesisLastIndexOfQualifier = declaration.LastIndexOf(')', period);
-				int matchingOpenParenthesisIndex = _g372._g385(declaration, parenthesisLastIndexOfQualifier);
+				int matchingOpenParenthesisIndex = BracketHelper.FindOpeningBracket(declaration, parenthesisLastIndexOfQualifier);
 
-				if (matchingOpenParenthesisIndex > -1 && _g2590._g2618(declaration, matchingOpenParenthesisIndex + 1, "Of ", true, true))
+				if (matchingOpenParenthesisIndex > -1 && StringHelper.StartsWithAt(declaration, matchingOpenParenthesisIndex + 1, "Of ", true, true))
 				{
-					prefix = _g2189.Copyright_LorriVik_g2196(declaration, matchingOpenParenthesisIndex - 1);
+					prefix = IdentifierHelper.GetQualifiedWordBefore(declaration, matchingOpenParenthesisIndex - 1);
 				}
 				else
 				{
@@ -416,7 +416,7 @@ internal sealed class UserSymbolTracker : _g1035
 			}
 			else
 			{
-				prefix = _g2189.Copyright_LorriVik_g2196(declaration, period - 1);
+				prefix = IdentifierHelper.GetQualifiedWordBefore(declaration, period - 1);
 			}
 		}
 		else
@@ -485,11 +485,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 		string sPostConversionName = "";
 
-		GetRenameReason(checkConflicts, name, false, enclosingMemberName, inNamedMember, scopeDepth, out _g4129 result);
+		GetRenameReason(checkConflicts, name, false, enclosingMemberName, inNamedMember, scopeDepth, out VariableKind result);
 
-		if (result != _g4129.None)
+		if (result != VariableKind.None)
 		{
-			sPostConversionName = Options._g443._g472(name, _g420.None);
+			sPostConversionName = Options._g443._g472(name, RenameKind.None);
 			AddRenameNote(name, false, isParameter, result);
 		}
 
@@ -518,11 +518,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 		string sPostConversionName = "";
 
-		GetRenameReason(checkConflicts, name, true, "", false, 0, out _g4129 result);
+		GetRenameReason(checkConflicts, name, true, "", false, 0, out VariableKind result);
 
-		if (result != _g4129.None)
+		if (result != VariableKind.None)
 		{
-			sPostConversionName = Options._g443._g472(name, _g420.None);
+			sPostConversionName = Options._g443._g472(name, RenameKind.None);
 		}
 
 		string cbsAnnotation = _g2753._g2824(declaredType);
@@ -597,10 +597,10 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (typeInfo != null)
 		{
-			typeInfo.Copyright_LorriVik_g316(name, false, Copyright_LorriVik_g416.UserCode, false);
+			typeInfo.Copyright_LorriVik_g316(name, false, CodeOrigin.UserCode, false);
 		}
 
-		_g4053 memberSymbol = new _g4053(name, true, declaringNamespace, typeName, typeName, "", _g4129.None, 0, true, true, "", "", false, false, false, "", "");
+		_g4053 memberSymbol = new _g4053(name, true, declaringNamespace, typeName, typeName, "", VariableKind.None, 0, true, true, "", "", false, false, false, "", "");
 
 		if (_g2672.TryGetValue(typeName, out System.Collections.Generic.List<_g4053> typeSymbols))
 		{
@@ -625,7 +625,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		if (mode == _g648.MethodHeader && _g650._g683(header))
 		{
-			if (_g2590.Copyright_LorriVik_g2641(header, _g832._g864 + " ==", 0, true) > -1 && _g3748.Copyright_LorriVik_g3616._g2485 > 0)
+			if (StringHelper.IndexOfWord(header, CSharpKeywords.Operator + " ==", 0, true) > -1 && _g3748.Copyright_LorriVik_g3616._g2485 > 0)
 			{
 				typesWithEqualityOperator.Add(_g3748.Copyright_LorriVik_g3616._g2493());
 			}
@@ -637,7 +637,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (mode != _g648.AutomaticProperty)
 		{
-			header = _g2590._g2633(header, "." + _g832._g878, "." + _g3367._g3429, false, true);
+			header = StringHelper.Replace(header, "." + CSharpKeywords.This, "." + VBKeywords.Me, false, true);
 			int headerNameIndex = _g650._g697(header);
 			_g1230._g1234(ref header, ref headerNameIndex, null, out string _);
 		}
@@ -650,11 +650,11 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 
 		bool noAccessModifier = !isExternal && _g650.Copyright_LorriVik_g686(header);
-		bool isOverride = !noAccessModifier && !isExternal && _g2590.Copyright_LorriVik_g2641(header, _g832._g154, 0, true) > -1 && _g2590.Copyright_LorriVik_g2641(header, _g832._g859, 0, true) == -1;
-		bool isStatic = !isExternal && _g2590.Copyright_LorriVik_g2641(header, _g832._g554, 0, true) > -1;
-		bool isExtension = isStatic && _g2590._g2639(header, "(" + _g3367._g3429 + " ", 0, true) > -1;
-		bool isVirtual = !noAccessModifier && !isStatic && !isExternal && _g2590.Copyright_LorriVik_g2641(header, _g832.Copyright_LorriVik_g866, 0, true) > -1;
-		bool isNew = !noAccessModifier && !isStatic && !isVirtual && _g2590.Copyright_LorriVik_g2641(header, _g832.Copyright_LorriVik_g886, 0, true) > -1;
+		bool isOverride = !noAccessModifier && !isExternal && StringHelper.IndexOfWord(header, CSharpKeywords.Protected, 0, true) > -1 && StringHelper.IndexOfWord(header, CSharpKeywords.Internal, 0, true) == -1;
+		bool isStatic = !isExternal && StringHelper.IndexOfWord(header, CSharpKeywords.Static, 0, true) > -1;
+		bool isExtension = isStatic && StringHelper.IndexOfCode(header, "(" + VBKeywords.Me + " ", 0, true) > -1;
+		bool isVirtual = !noAccessModifier && !isStatic && !isExternal && StringHelper.IndexOfWord(header, CSharpKeywords.Override, 0, true) > -1;
+		bool isNew = !noAccessModifier && !isStatic && !isVirtual && StringHelper.IndexOfWord(header, CSharpKeywords.Virtual, 0, true) > -1;
 
 		bool isAbstract;
 
@@ -664,7 +664,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 		else if (mode == _g648.AutomaticProperty)
 		{
-			isAbstract = _g2590.Copyright_LorriVik_g2641(header, _g832._g833, 0, true) > -1;
+			isAbstract = StringHelper.IndexOfWord(header, CSharpKeywords.Abstract, 0, true) > -1;
 		}
 		else if (isExternal)
 		{
@@ -742,7 +742,7 @@ internal sealed class UserSymbolTracker : _g1035
 		else
 		{
 			string modifiers = _g650._g684(header);
-			isConstructor = _g2590._g2618(header, 0, modifiers + " " + name + "(", true, true) || _g2590._g2618(header, 0, _g832._g554 + " " + name + "(", true, true);
+			isConstructor = StringHelper.StartsWithAt(header, 0, modifiers + " " + name + "(", true, true) || StringHelper.StartsWithAt(header, 0, CSharpKeywords.Static + " " + name + "(", true, true);
 		}
 
 		if (isConstructor && isStatic)
@@ -754,15 +754,15 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (isIndexer)
 		{
-			memberName = _g3367._g3429;
+			memberName = VBKeywords.Me;
 		}
 		else
 		{
 			memberName = name;
 		}
 
-		int qualifiedIndex = Copyright_LorriVik_g2566.Copyright_LorriVik_g2576(header, "." + memberName);
-		bool isQualified = noAccessModifier && qualifiedIndex > -1 && qualifiedIndex == _g2590._g2639(header, memberName, 0, true) - 1;
+		int qualifiedIndex = StringHelper.IndexOf(header, "." + memberName);
+		bool isQualified = noAccessModifier && qualifiedIndex > -1 && qualifiedIndex == StringHelper.IndexOfCode(header, memberName, 0, true) - 1;
 
 		string qualifier = "";
 		string qualifierTypeArguments = "";
@@ -774,37 +774,37 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (nameIndex > -1)
 			{
-				period = Copyright_LorriVik_g2566._g2579(header.Substring(0, nameIndex), "." + memberName);
+				period = StringHelper.LastIndexOf(header.Substring(0, nameIndex), "." + memberName);
 			}
 			else
 			{
-				period = Copyright_LorriVik_g2566._g2579(header, "." + memberName);
+				period = StringHelper.LastIndexOf(header, "." + memberName);
 			}
 
-			if (_g2590._g2657(header, period - 1) == ')')
+			if (StringHelper.PreviousChar(header, period - 1) == ')')
 			{
 				int closeParenthesisIndex = header.LastIndexOf(')', period);
-				int openParenthesisIndex = _g372._g385(header, closeParenthesisIndex);
+				int openParenthesisIndex = BracketHelper.FindOpeningBracket(header, closeParenthesisIndex);
 
-				if (openParenthesisIndex > -1 && _g2590._g2618(header, openParenthesisIndex + 1, "Of ", true, true))
+				if (openParenthesisIndex > -1 && StringHelper.StartsWithAt(header, openParenthesisIndex + 1, "Of ", true, true))
 				{
-					qualifier = _g2189.Copyright_LorriVik_g2196(header, openParenthesisIndex - 1);
+					qualifier = IdentifierHelper.GetQualifiedWordBefore(header, openParenthesisIndex - 1);
 					qualifierTypeArguments = header.Substring(openParenthesisIndex, 1 + closeParenthesisIndex - openParenthesisIndex);
 					_g3530._g3538(ref qualifierTypeArguments);
 				}
 			}
 			else
 			{
-				qualifier = _g2189.Copyright_LorriVik_g2196(header, period - 1);
+				qualifier = IdentifierHelper.GetQualifiedWordBefore(header, period - 1);
 			}
 		}
 
 		bool isFunction = false;
 		bool isOperator = false;
 
-		if (!isConstructor && Copyright_LorriVik_g2566._g2573(header.TrimEnd(';'), ')') && _g2590.Copyright_LorriVik_g2641(header, _g832._g887, 0, true) == -1)
+		if (!isConstructor && StringHelper.EndsWith(header.TrimEnd(';'), ')') && StringHelper.IndexOfWord(header, CSharpKeywords.Void, 0, true) == -1)
 		{
-			if (_g2590.Copyright_LorriVik_g2641(header, _g832._g864, 0, true) > -1)
+			if (StringHelper.IndexOfWord(header, CSharpKeywords.Operator, 0, true) > -1)
 			{
 				isOperator = true;
 			}
@@ -835,7 +835,7 @@ internal sealed class UserSymbolTracker : _g1035
 			if (hasInlineAccessors)
 			{
 				int openBraceIndex = header.IndexOf('{');
-				int closeBraceIndex = _g372._g380(header, openBraceIndex);
+				int closeBraceIndex = BracketHelper.FindClosingBracket(header, openBraceIndex);
 				_g650.Copyright_LorriVik_g701(header.Substring(openBraceIndex, 1 + closeBraceIndex - openBraceIndex), out hasGetter, out hasSetter);
 			}
 			else
@@ -853,7 +853,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			matchedTypeName = GetTypeNameForIdentifier(name, out pascalName);
 
-			if (_g2590._g2617(matchedTypeName, currentNamespace + "." + name))
+			if (StringHelper.EqualsIgnoreCase(matchedTypeName, currentNamespace + "." + name))
 			{
 				matchesTypeName = true;
 				convertedName = Options.Copyright_LorriVik_g3821._g3847(name);
@@ -865,7 +865,7 @@ internal sealed class UserSymbolTracker : _g1035
 			matchedTypeName = "";
 		}
 
-		_g4129 renameReason = _g4129.None;
+		VariableKind renameReason = VariableKind.None;
 
 		string declaringNamespace;
 
@@ -910,12 +910,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (HasFieldNamed(name, out _g4053 field))
 		{
-			field._g4024(_g4129.FieldSameNameAsOtherClassMember, Options._g443._g472(field._g550, _g420.None));
+			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options._g443._g472(field._g550, RenameKind.None));
 		}
 
 		if (!isConstructor && HasInstanceMethodNamed(name, parameterCount))
 		{
-			newMethod._g4024(_g4129.SameSignatureMethods, Options._g443._g472(newMethod._g157._g550, _g420.None));
+			newMethod._g4024(VariableKind.SameSignatureMethods, Options._g443._g472(newMethod._g157._g550, RenameKind.None));
 		}
 
 		if (_g3748.Copyright_LorriVik_g3616._g2502.Length > 0)
@@ -1281,7 +1281,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackAddHandlerStatement(string statement, string receiverType)
 	{
-		_g1209._g1213(statement, _g647.AddHandlerStatement, out string sStatementParsedVb, out string sHandlerKey, out bool bIgnoreElement, out int _, out int _);
+		_g1209._g1213(statement, HandlerStatementType.AddHandlerStatement, out string sStatementParsedVb, out string sHandlerKey, out bool bIgnoreElement, out int _, out int _);
 
 		if (sHandlerKey != null && sHandlerKey.Length > 0 && !bIgnoreElement)
 		{
@@ -1300,7 +1300,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (sStatementParsedVb.IndexOf('.') > -1)
 			{
-				string sReceiver = _g2189._g2198(sStatementParsedVb, 0);
+				string sReceiver = IdentifierHelper.GetIdentifierAt(sStatementParsedVb, 0);
 				string sReceiverMappingKey = _g3748.Copyright_LorriVik_g3616._g2502 + sReceiver;
 
 				if (!handlerReceivers.ContainsKey(sReceiverMappingKey))
@@ -1340,8 +1340,8 @@ internal sealed class UserSymbolTracker : _g1035
 
 		_g1230._g1232(ref declaration);
 
-		int iDelegateKeywordIndex = _g2590.Copyright_LorriVik_g2641(declaration, "delegate", 0, true);
-		string sPostDelegateKeyword = _g2189._g2199(declaration, iDelegateKeywordIndex + "delegate".Length);
+		int iDelegateKeywordIndex = StringHelper.IndexOfWord(declaration, "delegate", 0, true);
+		string sPostDelegateKeyword = IdentifierHelper.GetWordAfter(declaration, iDelegateKeywordIndex + "delegate".Length);
 
 		ParseParameters(declaration, false, out int cParsedParams, out int cRequiredSignatureMatchingParams, out bool _, out System.Collections.Generic.List<string> parameterTypes, null, out System.Collections.Generic.List<_g3740> varParams);
 
@@ -1370,16 +1370,16 @@ internal sealed class UserSymbolTracker : _g1035
 
 				if (varParams[i]._g3373)
 				{
-					sVbParams += _g3367._g3373;
+					sVbParams += VBKeywords.ByRef;
 				}
 				else
 				{
-					sVbParams += _g3367._g3374;
+					sVbParams += VBKeywords.ByVal;
 				}
 
 				string tempForRefactor = _g4198._g4215(varParams[i]._g564);
 
-				sVbParams = sVbParams + " " + varParams[i]._g550 + " " + _g3367._g3372 + " " + tempForRefactor + varParams[i]._g3744 + varParams[i].Copyright_LorriVik_g566;
+				sVbParams = sVbParams + " " + varParams[i]._g550 + " " + VBKeywords.As + " " + tempForRefactor + varParams[i]._g3744 + varParams[i].Copyright_LorriVik_g566;
 			}
 		}
 
@@ -1468,9 +1468,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (classInfo == null)
 		{
-			bool bProbablyPartial = _g2590.Copyright_LorriVik_g2641(declaration, "partial ", 0, true) > -1;
+			bool bProbablyPartial = StringHelper.IndexOfWord(declaration, "partial ", 0, true) > -1;
 
-			_g4038 generatedClassSymbol = new _g4038(typeName, namespaceName, _g419.InterfaceType, bProbablyPartial, _g650._g684(declaration), false, typeParameters);
+			_g4038 generatedClassSymbol = new _g4038(typeName, namespaceName, TypeOrNamespaceType.InterfaceType, bProbablyPartial, _g650._g684(declaration), false, typeParameters);
 
 			_g759(typeName, generatedClassSymbol);
 
@@ -1485,14 +1485,14 @@ internal sealed class UserSymbolTracker : _g1035
 				if (typeParameters != null)
 				{
 					int lessThanIndex = declaration.IndexOf('<');
-					typeParamCloseToEnsureSameAsClassIfNotPartial = _g372._g378(declaration, lessThanIndex);
+					typeParamCloseToEnsureSameAsClassIfNotPartial = BracketHelper.GetTrimmedContents(declaration, lessThanIndex);
 				}
 				else
 				{
 					typeParamCloseToEnsureSameAsClassIfNotPartial = "";
 				}
 
-				System.Collections.Generic.IReadOnlyList<string> typeArgList = _g2590.Copyright_LorriVik_g2636(declaration.Substring(iOfIndex + 1).TrimStart(System.Array.Empty<char>()), ',', false);
+				System.Collections.Generic.IReadOnlyList<string> typeArgList = StringHelper.Split(declaration.Substring(iOfIndex + 1).TrimStart(System.Array.Empty<char>()), ',', false);
 
 				foreach (string typeArg in typeArgList)
 				{
@@ -1502,9 +1502,9 @@ internal sealed class UserSymbolTracker : _g1035
 					string scTypeArgMost = typeArgMost;
 					string typeArgLast = "";
 
-					if (Copyright_LorriVik_g2566._g2573(typeArgMost, '>'))
+					if (StringHelper.EndsWith(typeArgMost, '>'))
 					{
-						int lessThanIdx = _g372._g385(typeArgMost, typeArgMost.Length - 1);
+						int lessThanIdx = BracketHelper.FindOpeningBracket(typeArgMost, typeArgMost.Length - 1);
 
 						if (lessThanIdx > -1)
 						{
@@ -1512,7 +1512,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 							typeArgLast = typeArgMost.Substring(lessThanIdx);
 
-							string sTypeArgNameBeforeNestedTypeArgs = _g372._g378(typeArgMost, lessThanIdx);
+							string sTypeArgNameBeforeNestedTypeArgs = BracketHelper.GetTrimmedContents(typeArgMost, lessThanIdx);
 
 							if (typeParameters != null)
 							{
@@ -1608,7 +1608,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		int index = -1;
 
-		while ((index = _g2590._g2639(line, '.', index + 1)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, '.', index + 1)) > -1)
 		{
 			if (App.IsCancelled)
 			{
@@ -1617,7 +1617,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			int innerStart = index + 1;
 
-			string name = _g2189._g2198(line, innerStart);
+			string name = IdentifierHelper.GetIdentifierAt(line, innerStart);
 
 			if (name.Length > 0 && _g2673.TryGetValue(name, out System.Collections.Generic.List<_g4053> typeSymbols))
 			{
@@ -1689,7 +1689,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		string currentType = _g3748.Copyright_LorriVik_g3616._g2493();
 
-		int indexReceiverStartsWithMe = _g2590.Copyright_LorriVik_g2641(line, "Me.New", 0, true);
+		int indexReceiverStartsWithMe = StringHelper.IndexOfWord(line, "Me.New", 0, true);
 
 		if (indexReceiverStartsWithMe > -1 && _g2674.TryGetValue(_g3748.Copyright_LorriVik_g3616._g2502, out System.Collections.Generic.List<_g4000> methodsForNamespace))
 		{
@@ -1708,7 +1708,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (sParentClassIfDefined.Length > 0)
 			{
-				int indexMyBaseReceiver = _g2590.Copyright_LorriVik_g2641(line, "MyBase.New(", 0, true);
+				int indexMyBaseReceiver = StringHelper.IndexOfWord(line, "MyBase.New(", 0, true);
 
 				if (indexMyBaseReceiver > -1 && _g2675.TryGetValue(sParentClassIfDefined, out System.Collections.Generic.List<_g4000> baseMethodsForNamespace))
 				{
@@ -1725,15 +1725,15 @@ internal sealed class UserSymbolTracker : _g1035
 
 		int nameIndex = -1;
 
-		while ((nameIndex = _g2590.Copyright_LorriVik_g2641(line, _g3367.Copyright_LorriVik_g861, nameIndex + 1, true)) > -1)
+		while ((nameIndex = StringHelper.IndexOfWord(line, VBKeywords.New, nameIndex + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			int nameStart = nameIndex + _g3367.Copyright_LorriVik_g861.Length;
-			string name = _g2189._g2199(line, nameStart);
+			int nameStart = nameIndex + VBKeywords.New.Length;
+			string name = IdentifierHelper.GetWordAfter(line, nameStart);
 
 			if (name.Length > 0)
 			{
@@ -1790,7 +1790,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		int index = -1;
 
-		while ((index = _g2590._g2639(line, '.', index + 1)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, '.', index + 1)) > -1)
 		{
 			if (App.IsCancelled)
 			{
@@ -1799,7 +1799,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			int innerStart = index + 1;
 
-			string name = _g2189._g2198(line, innerStart);
+			string name = IdentifierHelper.GetIdentifierAt(line, innerStart);
 
 			if (name.Length > 0 && _g2675.TryGetValue(name, out System.Collections.Generic.List<_g4000> methodsForNamespace))
 			{
@@ -1831,7 +1831,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (isIndexer)
 		{
-			parenIndex = _g2590._g2639(header, "Me[", 0, true) + "Me".Length;
+			parenIndex = StringHelper.IndexOfCode(header, "Me[", 0, true) + "Me".Length;
 		}
 		else
 		{
@@ -1840,11 +1840,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (parenIndex > -1)
 		{
-			string parameterList = _g372._g378(header, parenIndex);
+			string parameterList = BracketHelper.GetTrimmedContents(header, parenIndex);
 
 			if (parameterList.Length > 0)
 			{
-				string[] paramDeclarations = _g2590.Copyright_LorriVik_g2636(parameterList, ',', false);
+				string[] paramDeclarations = StringHelper.Split(parameterList, ',', false);
 
 				parameterCount = paramDeclarations.Length;
 				requiredParameterCount = parameterCount;
@@ -1877,11 +1877,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 					bool isOut = false;
 
-					if (_g2590.Copyright_LorriVik_g2641(modifiers, _g832.Copyright_LorriVik_g871, 0, true) > -1)
+					if (StringHelper.IndexOfWord(modifiers, CSharpKeywords.Ref, 0, true) > -1)
 					{
 						isByRef = true;
 					}
-					else if (_g2590.Copyright_LorriVik_g2641(modifiers, _g832._g865, 0, true) > -1)
+					else if (StringHelper.IndexOfWord(modifiers, CSharpKeywords.Out, 0, true) > -1)
 					{
 						isOut = true;
 					}
@@ -1934,7 +1934,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (typeInfo != null)
 			{
-				typeInfo.Copyright_LorriVik_g4046(member._g149, member._g157.Copyright_LorriVik_g551, member._g157.Copyright_LorriVik_g556, member._g157._g557, member._g157.Copyright_LorriVik_g551 && member._g162.Copyright_LorriVik_g566.Length > 0, Copyright_LorriVik_g416.CustomAssemblyCode, false, member._g157._g559);
+				typeInfo.Copyright_LorriVik_g4046(member._g149, member._g157.Copyright_LorriVik_g551, member._g157.Copyright_LorriVik_g556, member._g157._g557, member._g157.Copyright_LorriVik_g551 && member._g162.Copyright_LorriVik_g566.Length > 0, CodeOrigin.CustomAssemblyCode, false, member._g157._g559);
 			}
 		}
 	}
@@ -1970,7 +1970,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (typeInfo != null)
 			{
-				typeInfo._g4047(member._g149, (member._g162.Copyright_LorriVik_g566.Length > 0), Copyright_LorriVik_g416.CustomAssemblyCode, false);
+				typeInfo._g4047(member._g149, (member._g162.Copyright_LorriVik_g566.Length > 0), CodeOrigin.CustomAssemblyCode, false);
 			}
 		}
 	}
@@ -2008,7 +2008,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (typeInfo != null)
 			{
-				typeInfo._g4048(member._g149, (member._g162.Copyright_LorriVik_g566.Length > 0), Copyright_LorriVik_g416.CustomAssemblyCode, false);
+				typeInfo._g4048(member._g149, (member._g162.Copyright_LorriVik_g566.Length > 0), CodeOrigin.CustomAssemblyCode, false);
 			}
 		}
 	}
@@ -2209,7 +2209,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			if (mode == _g648.EventDeclaration || mode == _g648.Statement)
 			{
-				sChangeTo = Options._g443._g472(eventSymbol._g550, _g420.None);
+				sChangeTo = Options._g443._g472(eventSymbol._g550, RenameKind.None);
 
 				bEventRenamed = true;
 			}
@@ -2223,30 +2223,30 @@ internal sealed class UserSymbolTracker : _g1035
 			sChangeTo = eventSymbol._g550;
 		}
 
-		line = _g2590._g2633(line, eventSymbol._g550 + " (", eventSymbol._g550 + "(", true, true);
+		line = StringHelper.Replace(line, eventSymbol._g550 + " (", eventSymbol._g550 + "(", true, true);
 
-		line = _g2590._g2633(line, eventSymbol._g550 + "+=", eventSymbol._g550 + " +=", true, true);
+		line = StringHelper.Replace(line, eventSymbol._g550 + "+=", eventSymbol._g550 + " +=", true, true);
 
-		line = _g2590._g2633(line, eventSymbol._g550 + "-=", eventSymbol._g550 + " -=", true, true);
+		line = StringHelper.Replace(line, eventSymbol._g550 + "-=", eventSymbol._g550 + " -=", true, true);
 
 		int index = -1;
 
-		while ((index = _g2590._g2639(line, eventSymbol._g550, index + 1, true)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, eventSymbol._g550, index + 1, true)) > -1)
 		{
 			int innerEnd = index + eventSymbol._g550.Length;
 
-			if (_g2590._g2618(line, innerEnd, ".Invoke(", false, true))
+			if (StringHelper.StartsWithAt(line, innerEnd, ".Invoke(", false, true))
 			{
 				line = line.Remove(innerEnd, ".Invoke".Length);
 			}
 
-			if (_g2260._g2268(line, eventSymbol._g550, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, receiver, _g3748.Copyright_LorriVik_g3616._g2493(), eventSymbol._g1088, false, Copyright_LorriVik_g416.UserCode, null, false, false, false, false))
+			if (_g2260._g2268(line, eventSymbol._g550, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, receiver, _g3748.Copyright_LorriVik_g3616._g2493(), eventSymbol._g1088, false, CodeOrigin.UserCode, null, false, false, false, false))
 			{
 				bool bPartiallyQualified = receiver.Length > 0;
 
 				if (bEventRenamed)
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, index, eventSymbol._g550.Length, sChangeTo);
+					line = StringHelper.ReplaceRange(line, index, eventSymbol._g550.Length, sChangeTo);
 				}
 
 				string renamedQualified;
@@ -2262,11 +2262,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 				if (mode == _g648.Statement)
 				{
-					if (_g2590._g2618(line, 0, renamedQualified + "(", true, true))
+					if (StringHelper.StartsWithAt(line, 0, renamedQualified + "(", true, true))
 					{
 						int parenOpen = line.IndexOf('(');
 
-						if (parenOpen > -1 && _g372._g380(line, parenOpen) == line.Length - 1)
+						if (parenOpen > -1 && BracketHelper.FindClosingBracket(line, parenOpen) == line.Length - 1)
 						{
 							if (scope == Scope.Global)
 							{
@@ -2279,39 +2279,39 @@ internal sealed class UserSymbolTracker : _g1035
 										eventSymbol._g4232(line, parenOpen, sChangeTo, sEventMethodName);
 									}
 
-									line = Copyright_LorriVik_g2566._g2568(line, index, sChangeTo.Length, sEventMethodName);
+									line = StringHelper.ReplaceRange(line, index, sChangeTo.Length, sEventMethodName);
 								}
 							}
 							else
 							{
-								line = _g2590.Copyright_LorriVik_g2611(line) + _g3367._g3448 + " " + line.Trim();
+								line = StringHelper.GetIndent(line) + VBKeywords.RaiseEvent + " " + line.Trim();
 
 								if (bPartiallyQualified)
 								{
-									line = _g2590._g2633(line, _g3367._g3448 + " " + _g3367._g3429 + ".", _g3367._g3448 + " ", false, false);
+									line = StringHelper.Replace(line, VBKeywords.RaiseEvent + " " + VBKeywords.Me + ".", VBKeywords.RaiseEvent + " ", false, false);
 								}
 							}
 
 							return;
 						}
 					}
-					else if (index > 0 && _g2590._g2657(line, index - 1) == ')')
+					else if (index > 0 && StringHelper.PreviousChar(line, index - 1) == ')')
 					{
 						int parenCloseIndex = line.LastIndexOf(')', index - 1);
 
-						int parenOpenIndex = _g372._g385(line, parenCloseIndex);
+						int parenOpenIndex = BracketHelper.FindOpeningBracket(line, parenCloseIndex);
 
 						if (parenOpenIndex > -1)
 						{
-							if (_g2590._g2619(line, parenOpenIndex - 1, "Function", false, true) || _g2590._g2619(line, parenOpenIndex - 1, "Sub", false, true))
+							if (StringHelper.EndsWithAt(line, parenOpenIndex - 1, "Function", false, true) || StringHelper.EndsWithAt(line, parenOpenIndex - 1, "Sub", false, true))
 							{
 								if (scope != Scope.Global)
 								{
-									line = line.Insert(index, _g3367._g3448 + " ");
+									line = line.Insert(index, VBKeywords.RaiseEvent + " ");
 
 									if (bPartiallyQualified)
 									{
-										line = _g2590._g2633(line, _g3367._g3448 + " " + _g3367._g3429 + ".", _g3367._g3448 + " ", false, false);
+										line = StringHelper.Replace(line, VBKeywords.RaiseEvent + " " + VBKeywords.Me + ".", VBKeywords.RaiseEvent + " ", false, false);
 									}
 								}
 
@@ -2325,18 +2325,18 @@ internal sealed class UserSymbolTracker : _g1035
 
 		index = -1;
 
-		while ((index = _g2590._g2639(line, eventSymbol._g550, index + 1, true)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, eventSymbol._g550, index + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			if (_g2260._g2267(line, eventSymbol._g550, index, out string fullReceiver, out int _, out int _) && _g2260._g2273(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, fullReceiver, _g3748.Copyright_LorriVik_g3616._g2493(), false, Copyright_LorriVik_g416.UserCode, false))
+			if (_g2260._g2267(line, eventSymbol._g550, index, out string fullReceiver, out int _, out int _) && _g2260._g2273(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, fullReceiver, _g3748.Copyright_LorriVik_g3616._g2493(), false, CodeOrigin.UserCode, false))
 			{
 				if (bEventRenamed)
 				{
-					line = Copyright_LorriVik_g2566._g2568(line, index, eventSymbol._g550.Length, sChangeTo);
+					line = StringHelper.ReplaceRange(line, index, eventSymbol._g550.Length, sChangeTo);
 				}
 
 				if (mode == _g648.Statement)
@@ -2356,7 +2356,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		foreach (string nsKey in eventsByNamespace.Keys)
 		{
-			if (nsKey == namespaceName || Copyright_LorriVik_g2566._g2574(nsKey, "." + namespaceName))
+			if (nsKey == namespaceName || StringHelper.EndsWith(nsKey, "." + namespaceName))
 			{
 				foreach (_g4224 symbol in eventsByNamespace[nsKey])
 				{
@@ -2425,7 +2425,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool TryGetInterfacePropertyType(string name, string interfaceName, out string propertyType)
 	{
-		if (_g2189._g2194(name))
+		if (IdentifierHelper.IsIdentifier(name))
 		{
 			string sInterfaceQualifiedAndDottedConsolidated = _g2753._g2797(interfaceName);
 
@@ -2557,7 +2557,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		System.Collections.Generic.List<_g4000> localMethods = [];
 
-		if (_g2674.Count > 0 && _g2189._g2194(name))
+		if (_g2674.Count > 0 && IdentifierHelper.IsIdentifier(name))
 		{
 			string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
 
@@ -2565,13 +2565,13 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				string relevantPart;
 
-				if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(name, _g2217._g2255 + "."))
+				if (StringHelper.StartsWith(name, LanguageKeywords.ThisKeyword + "."))
 				{
-					relevantPart = name.Substring(_g2217._g2255.Length + 1);
+					relevantPart = name.Substring(LanguageKeywords.ThisKeyword.Length + 1);
 				}
-				else if (Copyright_LorriVik_g2566.Copyright_LorriVik_g2571(name, _g2217.Copyright_LorriVik_g2256 + "."))
+				else if (StringHelper.StartsWith(name, LanguageKeywords.BaseKeyword + "."))
 				{
-					relevantPart = name.Substring(_g2217.Copyright_LorriVik_g2256.Length + 1);
+					relevantPart = name.Substring(LanguageKeywords.BaseKeyword.Length + 1);
 				}
 				else
 				{
@@ -2591,49 +2591,49 @@ internal sealed class UserSymbolTracker : _g1035
 		return localMethods;
 	}
 
-	public void AddRenameNote(string name, bool isProperty, bool isParameter, _g4129 reason)
+	public void AddRenameNote(string name, bool isProperty, bool isParameter, VariableKind reason)
 	{
 		switch (reason)
 		{
-			case _g4129.SameNameAsType:
-				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since it may cause conflicts with calls to static members of the user-defined type with this name:");
+			case VariableKind.SameNameAsType:
+				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since it may cause conflicts with calls to static members of the user-defined type with this name:");
 
 				break;
 
-			case _g4129.FieldSameNameAsOtherClassMember:
-				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields to have the same case-insensitive name as other class members:");
+			case VariableKind.FieldSameNameAsOtherClassMember:
+				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields to have the same case-insensitive name as other class members:");
 
 				break;
 
-			case _g4129.SameNameAsEnclosingMethod:
-				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The " + (isParameter ? "parameter " : "local variable ") + name.Replace("@", "") + " was renamed since Visual Basic will not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as their enclosing function or property:");
+			case VariableKind.SameNameAsEnclosingMethod:
+				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The " + (isParameter ? "parameter " : "local variable ") + name.Replace("@", "") + " was renamed since Visual Basic will not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as their enclosing function or property:");
 
 				break;
 
-			case _g4129.SameNameOtherLocal:
-				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The variable " + name.Replace("@", "") + " was renamed since Visual Basic will not allow local variables with the same case-insensitive name as parameters or other local variables:");
+			case VariableKind.SameNameOtherLocal:
+				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The variable " + name.Replace("@", "") + " was renamed since Visual Basic will not allow local variables with the same case-insensitive name as parameters or other local variables:");
 
 				break;
 
-			case _g4129.SameNameLocalAsMethodGenericTypeParameter:
-				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since Visual Basic does not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as method-level generic type parameters:");
+			case VariableKind.SameNameLocalAsMethodGenericTypeParameter:
+				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since Visual Basic does not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as method-level generic type parameters:");
 
 				break;
 
-			case _g4129.SameNameFieldAsClassGenericTypeParameter:
-				_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields with the same case-insensitive name as class-level generic type parameters:");
+			case VariableKind.SameNameFieldAsClassGenericTypeParameter:
+				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields with the same case-insensitive name as class-level generic type parameters:");
 
 				break;
 
-			case _g4129.SameSignatureMethods:
+			case VariableKind.SameSignatureMethods:
 
 				if (isProperty)
 				{
-					_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The property " + name.Replace("@", "") + " was renamed since Visual Basic does not allow properties with the same case-insensitive name:");
+					_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The property " + name.Replace("@", "") + " was renamed since Visual Basic does not allow properties with the same case-insensitive name:");
 				}
 				else
 				{
-					_g2293.Copyright_LorriVik_g2316(_g2292.Note, "The method " + name.Replace("@", "") + " was renamed since Visual Basic does not allow methods with the same case-insensitive signature:");
+					_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The method " + name.Replace("@", "") + " was renamed since Visual Basic does not allow methods with the same case-insensitive signature:");
 				}
 
 				break;
@@ -2643,9 +2643,9 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void GetRenameReason(bool checkConflicts, string name, bool isField, string enclosingMemberName, bool inNamedMember, int scopeDepth, out _g4129 reason)
+	public void GetRenameReason(bool checkConflicts, string name, bool isField, string enclosingMemberName, bool inNamedMember, int scopeDepth, out VariableKind reason)
 	{
-		reason = _g4129.None;
+		reason = VariableKind.None;
 
 		if (checkConflicts)
 		{
@@ -2666,7 +2666,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (matchedType != null && matchedType._g4044)
 			{
-				reason = _g4129.SameNameAsType;
+				reason = VariableKind.SameNameAsType;
 
 				return;
 			}
@@ -2675,7 +2675,7 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				if (HasFieldNamed(name) || HasInstanceMethodNamed(name) || HasEventNamed(name))
 				{
-					reason = _g4129.FieldSameNameAsOtherClassMember;
+					reason = VariableKind.FieldSameNameAsOtherClassMember;
 
 					return;
 				}
@@ -2686,18 +2686,18 @@ internal sealed class UserSymbolTracker : _g1035
 				{
 					foreach (string typeParamName in typeParamNames)
 					{
-						if (_g2590._g2617(name, typeParamName))
+						if (StringHelper.EqualsIgnoreCase(name, typeParamName))
 						{
-							reason = _g4129.SameNameFieldAsClassGenericTypeParameter;
+							reason = VariableKind.SameNameFieldAsClassGenericTypeParameter;
 
 							return;
 						}
 					}
 				}
 
-				if (Copyright_LorriVik_g2566._g2570(name, '@') && _g3557._g3563(_g3748.Copyright_LorriVik_g3616._g2509))
+				if (StringHelper.Contains(name, '@') && _g3557._g3563(_g3748.Copyright_LorriVik_g3616._g2509))
 				{
-					reason = _g4129.KeywordFieldNameInDesignerFile;
+					reason = VariableKind.KeywordFieldNameInDesignerFile;
 
 					return;
 				}
@@ -2709,11 +2709,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 				if (inNamedMember && string.Equals(name, enclosingMemberName, System.StringComparison.OrdinalIgnoreCase))
 				{
-					reason = _g4129.SameNameAsEnclosingMethod;
+					reason = VariableKind.SameNameAsEnclosingMethod;
 				}
 				else if (!isTopLevel && IsLocalName(name))
 				{
-					reason = _g4129.SameNameOtherLocal;
+					reason = VariableKind.SameNameOtherLocal;
 				}
 				else
 				{
@@ -2723,9 +2723,9 @@ internal sealed class UserSymbolTracker : _g1035
 					{
 						foreach (string sTypeParam in methodTypeParamNames)
 						{
-							if (_g2590._g2617(name, sTypeParam))
+							if (StringHelper.EqualsIgnoreCase(name, sTypeParam))
 							{
-								reason = _g4129.SameNameLocalAsMethodGenericTypeParameter;
+								reason = VariableKind.SameNameLocalAsMethodGenericTypeParameter;
 
 								break;
 							}

@@ -1,0 +1,6 @@
+// an event wireup statement: AddHandler (+=) or RemoveHandler (-=)
+internal enum HandlerStatementType
+{
+	AddHandlerStatement,
+	RemoveHandlerStatement
+}

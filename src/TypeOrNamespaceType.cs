@@ -1,0 +1,9 @@
+// the kind of a declared or referenced type
+internal enum TypeOrNamespaceType
+{
+	ClassType,
+	DotNetStructType,
+	EnumType,
+	InterfaceType,
+	_g985	// a delegate type (a reference type whose IsDelegate is set)
+}

@@ -1,0 +1,10 @@
+// the kind of line the second pass is handling when it tracks methods and event references
+internal enum _g648
+{
+	Statement,
+	MethodHeader,
+	AbstractMethodHeader,
+	AutomaticProperty,
+	EventDeclaration,
+	Subroutine
+}
