@@ -14,7 +14,7 @@ internal sealed class
         TypeReference reference,
         bool isParams)
     {
-        int typeArgumentCount = typeArguments.Length > 0 ? GenericsHelper.CountTypeArguments(typeArguments) : 0;
+        int typeArgumentCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
         TypeAlias alias;
         if (TypeAliasScope.Current.TryGetAlias(typeName, typeArgumentCount, out alias))
             TypeName = alias.TargetName;
@@ -76,7 +76,7 @@ internal sealed class
             {
                 Reference.ClearPending();
                 string resolvedName, resolvedArguments, resolvedSuffix;
-                CodeParser.SplitTypeName(resolvedType, out resolvedName, out resolvedArguments, out resolvedSuffix);
+                ExpressionHelper.SplitTypeName(resolvedType, out resolvedName, out resolvedArguments, out resolvedSuffix);
                 TypeName = resolvedName;
                 TypeArguments = resolvedArguments;
                 TypeSuffix = resolvedSuffix;

@@ -223,8 +223,8 @@ internal static class
         List<string> lines,
         int lineIndex)
     {
-        bool implicitContinuation = Options.Current.ImplicitLineContinuation;
-        bool indentQueryOnNewLine = Options.Current.IndentQueryOnNewLine;
+        bool implicitContinuation = Options.ConversionOptions.ImplicitLineContinuation;
+        bool indentQueryOnNewLine = Options.ConversionOptions.IndentQueryOnNewLine;
         string queryKeyword = "";
         int queryPos = StringHelper.IndexOfWord(line, VbFrom, 0, true);
         if (queryPos > -1)
@@ -261,7 +261,7 @@ internal static class
                     {
                         if (App.IsCancelled) return;
                         split = true;
-                        if (Options.Current.PlaceQueryClausesOnNewLines)
+                        if (Options.ConversionOptions.PlaceQueryClausesOnNewLines)
                         {
                             
                             

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
+using LorriVik;
 using System.Linq;
 
-namespace LorriVik
-{
 internal static class ExtensionMethodRegistry
 {
 	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> sharedCoreMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
@@ -69,7 +68,7 @@ internal static class ExtensionMethodRegistry
 
 					string targetName, typeArguments, remainder;
 					_g927._g988(parameters[0].ParameterType, out targetName, out typeArguments, out remainder);
-					int targetTypeParameterCount = typeArguments.Length > 0 ? _g2163._g2172(typeArguments) : 0;
+					int targetTypeParameterCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
 					string key = MakeKey(targetName, targetTypeParameterCount);
 
 					if (_g927._g962)
@@ -145,9 +144,9 @@ internal static class ExtensionMethodRegistry
 			return null;
 
 		string fullTypeName, typeName;
-		_g927._g993(type, out fullTypeName, out typeName);
+		_g927._g993(type, out typeName, out fullTypeName);
 
-		if (typeName.Length == 0)
+		if (fullTypeName.Length == 0)
 			return null;
 		Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeParameters;
 		int typeParameterCount;
@@ -170,7 +169,7 @@ internal static class ExtensionMethodRegistry
 			if (App.IsCancelled)
 				return null;
 
-			if (_g3615.Copyright_LorriVik_g3616._g110(assembly))
+			if (CSConvert.Converter._g110(assembly))
 			{
 				foreach (string key in source[assembly].Keys)
 				{
@@ -178,7 +177,7 @@ internal static class ExtensionMethodRegistry
 						return null;
 
 					if (typeKey == null)
-						typeKey = MakeKey(typeName, typeParameterCount);
+						typeKey = MakeKey(fullTypeName, typeParameterCount);
 
 					HashSet<string> checkedTypes = null;
 
@@ -232,7 +231,7 @@ internal static class ExtensionMethodRegistry
 					checkedTypes.Add(typeKey);
 
 					ParseKey(key, out var targetName, out var targetTypeParameterCount);
-					if (_g927._g969(type, typeName, typeParameterCount, targetName, targetTypeParameterCount))
+					if (_g927._g969(type, fullTypeName, typeParameterCount, targetName, targetTypeParameterCount))
 					{
 
 						var methods = source[assembly][key].ToArray();
@@ -246,6 +245,4 @@ internal static class ExtensionMethodRegistry
 
 		return matches;
 	}
-}
-
 }

@@ -41,7 +41,7 @@ internal static class LambdaConverter
                             int typeIndex = StringHelper.LastIndexOf(line, typeName, typeArgsStart - 1);
                             if (StringHelper.EndsWithAt(line, typeIndex - 1, "New", true, true))
                             {
-                                if (_g4198._g3630(typeName, _g2163._g2172(typeArgs)))
+                                if (TypeNameConversion.IsKnownMethod(typeName, GenericArguments.CountTypeArguments(typeArgs)))
                                     lambdaKeyword = VBKeywords.Sub;
                                 else if (typeName == "Func")
                                     lambdaKeyword = VBKeywords.Function;
@@ -59,7 +59,7 @@ internal static class LambdaConverter
                         int calleeIndex = StringHelper.LastIndexOf(line, calleeName, openIndex - 1);
                         if (StringHelper.EndsWithAt(line, calleeIndex - 1, "New", true, true))
                         {
-                            if (_g4198._g3630(calleeName, 0))
+                            if (TypeNameConversion.IsKnownMethod(calleeName, 0))
                                 lambdaKeyword = VBKeywords.Sub;
                             else if (calleeName == "Action")
                                 lambdaKeyword = VBKeywords.Sub;
@@ -83,8 +83,8 @@ internal static class LambdaConverter
                                         break;
                                     }
                                 }
-                                if (argumentPosition != -1 && (_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g3631(calleeName, argumentPosition) ||
-                                    _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g3631(calleeName, argumentPosition, _g3748.Copyright_LorriVik_g3616._g2493())))
+                                if (argumentPosition != -1 && (UserSymbolTracker.Instance.IsParameterDelegateType(calleeName, argumentPosition) ||
+                                    CSConvert.Converter.HasMember(calleeName, argumentPosition, TypeScope.Instance.GetTypeName())))
                                 {
                                     lambdaKeyword = VBKeywords.Sub;
                                 }
@@ -119,7 +119,7 @@ internal static class LambdaConverter
                     else
                         genericArgs = "";
 
-                    if (StringHelper.StartsWithAt(line, 0, firstWord + " ", true, true) && _g4198._g3630(firstWord, _g2163._g2172(genericArgs)))
+                    if (StringHelper.StartsWithAt(line, 0, firstWord + " ", true, true) && TypeNameConversion.IsKnownMethod(firstWord, GenericArguments.CountTypeArguments(genericArgs)))
                     {
                         lambdaKeyword = VBKeywords.Sub;
                     }
@@ -128,13 +128,13 @@ internal static class LambdaConverter
 
             if (lambdaKeyword.Length == 0)
             {
-                string bodyHead = _g2753._g2812(line, bodyStart - 1, ExpressionOptions.None).Trim();
+                string bodyHead = ExpressionHelper.GetFollowingExpression(line, bodyStart - 1, ExpressionOptions.None).Trim();
                 if (bodyHead.Length > 0)
                 {
                     if (bodyHead == "await")
                     {
                         int awaitIndex = StringHelper.IndexOf(line, "await", bodyStart);
-                        bodyHead = _g2753._g2812(line, awaitIndex + "await".Length, ExpressionOptions.None).Trim();
+                        bodyHead = ExpressionHelper.GetFollowingExpression(line, awaitIndex + "await".Length, ExpressionOptions.None).Trim();
                     }
 
                     if (bodyHead == "Return")
@@ -158,7 +158,7 @@ internal static class LambdaConverter
                             if (headParenClose > -1 && headParenClose < bodyHead.Length - 1 && bodyHead[headParenClose + 1] == '.')
                             {
                                 string memberName = bodyHead.Substring(headParenClose + 2);
-                                if (_g4130.Copyright_LorriVik_g3616._g2742(memberName))
+                                if (UserSymbolTracker.Instance._g2742(memberName))
                                     lambdaKeyword = VBKeywords.Sub;
                                 else if (_g3530._g3543(memberName))
                                     lambdaKeyword = VBKeywords.Sub;
@@ -172,10 +172,10 @@ internal static class LambdaConverter
                         if (StringHelper.StartsWith(bodyHead, "await "))
                         {
                             int afterAwait = StringHelper.IndexOf(bodyHead, "await") + "await".Length;
-                            bodyHead = _g2753._g2812(bodyHead, afterAwait, ExpressionOptions.None).Trim();
+                            bodyHead = ExpressionHelper.GetFollowingExpression(bodyHead, afterAwait, ExpressionOptions.None).Trim();
                         }
 
-                        if (IsVoidCall(bodyHead, _g3748.Copyright_LorriVik_g3616._g2493()))
+                        if (IsVoidCall(bodyHead, TypeScope.Instance.GetTypeName()))
                         {
                             lambdaKeyword = VBKeywords.Sub;
                         }
@@ -203,7 +203,7 @@ internal static class LambdaConverter
                                 string methodName, methodTypeArgs, methodQualifier;
                                 if (Copyright_LorriVik_g3076._g143(bodyHead.Substring(0, callParen).TrimEnd(), out methodName, out methodTypeArgs, out methodQualifier, false, false))
                                 {
-                                    if (_g4198._g3630(methodName, _g2163._g2172(methodTypeArgs)))
+                                    if (TypeNameConversion.IsKnownMethod(methodName, GenericArguments.CountTypeArguments(methodTypeArgs)))
                                         lambdaKeyword = VBKeywords.Sub;
                                     else
                                         lambdaKeyword = VBKeywords.Function;
@@ -409,10 +409,10 @@ internal static class LambdaConverter
                     // need to skip conversions until reach the actual body of the lambda
                     if (bodyReached)
                     {
-                        if (current.Length > 0 && !StringHelper.StartsWithAt(current, 0, _g334._g337, true, true) && current.TrimStart()[0] != '#' && current != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
+                        if (current.Length > 0 && !StringHelper.StartsWithAt(current, 0, CodeComments.LineCommentToken, true, true) && current.TrimStart()[0] != '#' && current != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
                         {
                             string comment;
-                            _g334._g343(ref current, out comment);
+                            CodeComments.SplitTrailingComment(ref current, out comment);
                             if (App.IsCancelled) return;
 
                             _g624._g645(ref current, converter._g3913);
@@ -447,16 +447,16 @@ internal static class LambdaConverter
                                 else
                                     line = line + " " + token;
 
-                                if (!_g650._g695(line) && !StringHelper.EndsWith(line, ';'))
+                                if (!DeclarationAnalyzer.IsControlStatement(line) && !StringHelper.EndsWith(line, ';'))
                                 {
                                     for (int nextIndex = index + 1; nextIndex < lines.Count; )
                                     {
                                         string next = lines[nextIndex].TrimEnd();
 
                                         string nextComment = "";
-                                        if (next.Length > 0 && !StringHelper.StartsWithAt(next, 0, _g334._g337, true, true) && next.TrimStart()[0] != '#' && next != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
+                                        if (next.Length > 0 && !StringHelper.StartsWithAt(next, 0, CodeComments.LineCommentToken, true, true) && next.TrimStart()[0] != '#' && next != "ignore") //Skip line number comments, preprocessing directives, and "ignore"...
                                         {
-                                            _g334._g343(ref next, out nextComment);
+                                            CodeComments.SplitTrailingComment(ref next, out nextComment);
                                             if (App.IsCancelled) return;
 
                                             ExtractLambdaBodies(ref next, lines, nextIndex, ref position, converter, output);
@@ -474,7 +474,7 @@ internal static class LambdaConverter
                                     lines.RemoveAt(removeIndex);
 
                                 if (comment.Length > 0)
-                                    lambdaLines.Add(current.Substring(0, braceInLine + 1) + " " + _g334.Copyright_LorriVik_g336 + comment);
+                                    lambdaLines.Add(current.Substring(0, braceInLine + 1) + " " + CodeComments.LineCommentToken + comment);
                                 else
                                     lambdaLines.Add(current.Substring(0, braceInLine + 1));
 
@@ -484,7 +484,7 @@ internal static class LambdaConverter
                             else
                             {
                                 if (comment.Length > 0)
-                                    lambdaLines.Add(current + " " + _g334.Copyright_LorriVik_g336 + comment);
+                                    lambdaLines.Add(current + " " + CodeComments.LineCommentToken + comment);
                                 else
                                     lambdaLines.Add(current);
 
@@ -500,7 +500,7 @@ internal static class LambdaConverter
                                     else if (StringHelper.StartsWithAt(current, 0, "await ", true, false))
                                     {
                                         int awaitEnd = StringHelper.IndexOf(current, "await") + "await".Length;
-                                        if (IsVoidCall(_g2753._g2812(current, awaitEnd, ExpressionOptions.None).Trim(), _g3748.Copyright_LorriVik_g3616._g2493()))
+                                        if (IsVoidCall(ExpressionHelper.GetFollowingExpression(current, awaitEnd, ExpressionOptions.None).Trim(), TypeScope.Instance.GetTypeName()))
                                             returnsNothing = true;
                                         else
                                             awaitsValue = true;
@@ -590,7 +590,7 @@ internal static class LambdaConverter
             source += bodyLine;
         }
 
-        _g2293._g2307();
+        Notes._g2307();
         string converted = Copyright_LorriVik_g3891.Copyright_LorriVik_g3921(source, converter, isFunction, indent);
         converted = converted.TrimEnd().TrimStart('\n', '\r');
 
@@ -648,6 +648,6 @@ internal static class LambdaConverter
 
     private static bool IsVoidCall(string expression, string targetVersion)
     {
-        return _g4130.Copyright_LorriVik_g3616._g3644(expression) || _g3530._g3543(expression) || _g3615.Copyright_LorriVik_g3616._g3644(expression, targetVersion);
+        return UserSymbolTracker.Instance.ReturnsNothingOrTask(expression) || _g3530._g3543(expression) || CSConvert.Converter.IsKnownQualifiedMember(expression, targetVersion);
     }
 }

@@ -65,7 +65,7 @@ internal sealed class MemberConversionInfo
 		NamespacePrefix = (pNoNamespace ? "" : _g83._g85.Trim());
 		IsModuleLevel = pIsModuleLevel;
 		IsGlobalLevel = pIsGlobalLevel;
-		TypeArgumentCount = _g3748.Copyright_LorriVik_g3616._g2484;
+		TypeArgumentCount = TypeScope.Instance.TypeParameterCount;
 		ScopeName = pScopeName;
 		DeclaringTypeName = pDeclaringTypeName;
 		suppressConversion = pSuppressConversion;
@@ -87,9 +87,9 @@ internal sealed class MemberConversionInfo
 		qualifierReplacement = pQualifierReplacement;
 		if (pResultValue.Length > 0)
 		{
-			string typeName = _g4198._g4213(pResultValue);
-			string derivation = _g2163.Copyright_LorriVik_g2176(pResultDerivation);
-			string enclosure = _g2753._g2824(pResultValueStringExtensionEnclosure);
+			string typeName = TypeNameConversion.ConvertTypeName(pResultValue);
+			string derivation = GenericArguments.Copyright_LorriVik_g2176(pResultDerivation);
+			string enclosure = ExpressionHelper.Convert_Suffix(pResultValueStringExtensionEnclosure);
 			ResultType = new _g4067(typeName, derivation, enclosure, new Copyright_LorriVik_g2181(typeName, derivation), pSuppressStringExtensionEnclosure);
 		}
 	}
@@ -144,8 +144,8 @@ internal sealed class MemberConversionInfo
 			pSuppressStringExtensionEnclosure = false;
 		}
 		string qualifierName;
-		string replacement = _g4130.Copyright_LorriVik_g3616._g4189(pDeclaration._g149, out qualifierName);
-		return new MemberConversionInfo(pDeclaration._g149, pScopeName, _g3748.Copyright_LorriVik_g3616._g2502, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration._g159, pDeclaration._g160, false, pDeclaration._g150, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, qualifierName, replacement, "", VariableKind.None, false, false, true, false)
+		string replacement = UserSymbolTracker.Instance.GetTypeNameForIdentifier(pDeclaration._g149, out qualifierName);
+		return new MemberConversionInfo(pDeclaration._g149, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration._g159, pDeclaration._g160, false, pDeclaration._g150, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, qualifierName, replacement, "", VariableKind.None, false, false, true, false)
 		{
 			QualifyingTypeNames = 
 			{
@@ -189,7 +189,7 @@ internal sealed class MemberConversionInfo
 				parameter.Copyright_LorriVik_g3746();
 			}
 		}
-		return new MemberConversionInfo(pDeclaration._g149, pScopeName, _g3748.Copyright_LorriVik_g3616._g2502, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration._g157.Copyright_LorriVik_g551, false, false, false, false, false, false, pDeclaration._g150, false, "", "", pDeclaration._g157.Copyright_LorriVik_g556, pDeclaration._g157._g557, pDeclaration._g3593, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", VariableKind.None, false, false, true, pDeclaration._g157._g559)
+		return new MemberConversionInfo(pDeclaration._g149, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration._g157.Copyright_LorriVik_g551, false, false, false, false, false, false, pDeclaration._g150, false, "", "", pDeclaration._g157.Copyright_LorriVik_g556, pDeclaration._g157._g557, pDeclaration._g3593, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", VariableKind.None, false, false, true, pDeclaration._g157._g559)
 		{
 			QualifyingTypeNames = 
 			{
@@ -200,7 +200,7 @@ internal sealed class MemberConversionInfo
 
 	public void SetLocalType(string pLocalName, string pTypeName, string pSourceCorrespondingTypeName)
 	{
-		TypeArgumentCount = _g2163._g2172(pSourceCorrespondingTypeName);
+		TypeArgumentCount = GenericArguments.CountTypeArguments(pSourceCorrespondingTypeName);
 		Signature._g562(pLocalName, pTypeName);
 	}
 
@@ -220,7 +220,7 @@ internal sealed class MemberConversionInfo
 		{
 			AddEmptyArgumentList(ref text, pSearchStartPos, Scope.Global);
 		}
-		if (_g2260._g2268(text, Signature._g550, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature._g550, pSearchStartPos, Scope.Global, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, _g3748.Copyright_LorriVik_g3616._g2493(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, _g3748.Copyright_LorriVik_g3616._g2493(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (_g2260._g2268(text, Signature._g550, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature._g550, pSearchStartPos, Scope.Global, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
@@ -242,7 +242,7 @@ internal sealed class MemberConversionInfo
 		{
 			memberName = _g2260.Copyright_LorriVik_g2271(text, pSearchStartPos);
 		}
-		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature._g554, memberName, _g3748.Copyright_LorriVik_g3616._g2493(), CodeOrigin.UserCode, null))
+		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature._g554, memberName, TypeScope.Instance.GetTypeName(), CodeOrigin.UserCode, null))
 		{
 			int afterName = pSearchStartPos + Signature._g550.Length;
 			if (afterName < text.Length && text[afterName] == '(')
@@ -268,7 +268,7 @@ internal sealed class MemberConversionInfo
 				{
 					return;
 				}
-				if (!_g4130.Copyright_LorriVik_g3616._g2710(qualifier))
+				if (!UserSymbolTracker.Instance._g2710(qualifier))
 				{
 					text = StringHelper.ReplaceRange(text, position, qualifier.Length, qualifierReplacement);
 					position += qualifierReplacement.Length - qualifier.Length;
@@ -337,13 +337,13 @@ internal sealed class MemberConversionInfo
 		{
 			if (Signature.Copyright_LorriVik_g551 && pStatementAppend.Length == 0 && Signature.Copyright_LorriVik_g556 > 0)
 			{
-				pStatementAppend = _g2163.Copyright_LorriVik_g2166(text, pSearchStartPos, pStatementEndPos, Parameters);
+				pStatementAppend = GenericArguments.Copyright_LorriVik_g2166(text, pSearchStartPos, pStatementEndPos, Parameters);
 			}
 			_g4067 resultType = ResultType;
 			string resultValue = resultType._g564;
 			string resultDerivation = resultType._g3744;
 			string resultEnclosure = resultType.Copyright_LorriVik_g566;
-			if (_g2163._g2167(pStatementAppend, resultType._g3742, pLeftHandSide, ref resultValue, ref resultDerivation, ref resultEnclosure, false))
+			if (GenericArguments._g2167(pStatementAppend, resultType._g3742, pLeftHandSide, ref resultValue, ref resultDerivation, ref resultEnclosure, false))
 			{
 				resultType = new _g4067(resultValue, resultDerivation, resultEnclosure, new Copyright_LorriVik_g2181(), false);
 			}
@@ -353,7 +353,7 @@ internal sealed class MemberConversionInfo
 		}
 		if (Parameters != null && pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true))
 		{
-			int openParen = _g2753._g2788(text, pSearchStartPos, pSearchFor, out pStatementAppend);
+			int openParen = ExpressionHelper.Open_Parenthesis_Index(text, pSearchStartPos, pSearchFor, out pStatementAppend);
 			if (openParen == -1)
 			{
 				if (!ResultType._g4090)
@@ -410,7 +410,7 @@ internal sealed class MemberConversionInfo
 					string parameterType = Parameters[i]._g564;
 					string parameterDerivation = Parameters[i]._g3744;
 					string parameterEnclosure = Parameters[i].Copyright_LorriVik_g566;
-					if (_g2163._g2167(pStatementAppend, Parameters[i]._g3742, pLeftHandSide, ref parameterType, ref parameterDerivation, ref parameterEnclosure, false))
+					if (GenericArguments._g2167(pStatementAppend, Parameters[i]._g3742, pLeftHandSide, ref parameterType, ref parameterDerivation, ref parameterEnclosure, false))
 					{
 						argumentConversion = new Copyright_LorriVik_g4116(parameterType, parameterDerivation, parameterEnclosure);
 					}
@@ -437,15 +437,15 @@ internal sealed class MemberConversionInfo
 							}
 							else
 							{
-								_g2753._g2790(declaredType, out typeName, out typeCharPunctuation, out typeCharTrailingIdChar);
+								ExpressionHelper.SplitTypeName(declaredType, out typeName, out typeCharPunctuation, out typeCharTrailingIdChar);
 							}
 							string variableName = argumentParts[2].Trim();
 							argument = CSharpKeywords.Out + " " + variableName;
 							arguments[i] = argument;
-							_g2752 lineState = _g2753._g2830(text);
+							_g2752 lineState = ExpressionHelper.Find_Statement_Position(text);
 							string insertText = Copyright_LorriVik_g3891._g3920(declaredType + " " + variableName + ";", true, pLoopParserInfo, false);
 							bool patternFoundMultipleTimes;
-							_g2753.Copyright_LorriVik_g2831(ref text, lineState, pTrailingComments, insertText, pSourceLines, pFullSourceLineNum, out patternFoundMultipleTimes, pLoopParserInfo, "", pCurrNodeScope);
+							ExpressionHelper.Copyright_LorriVik_g2831(ref text, lineState, pTrailingComments, insertText, pSourceLines, pFullSourceLineNum, out patternFoundMultipleTimes, pLoopParserInfo, "", pCurrNodeScope);
 							if (patternFoundMultipleTimes)
 							{
 								pSearchStartPos = StringHelper.LastIndexOfWholeWord(text, pSearchFor, pSearchStartPos + pSearchFor.Length, true);
@@ -454,11 +454,11 @@ internal sealed class MemberConversionInfo
 									return false;
 								}
 								string unusedArguments;
-								openParen = _g2753._g2788(text, pSearchStartPos, pSearchFor, out unusedArguments);
+								openParen = ExpressionHelper.Open_Parenthesis_Index(text, pSearchStartPos, pSearchFor, out unusedArguments);
 								pStatementEndPos = BracketHelper.FindClosingBracket(text, openParen) + 1;
 							}
-							int scopeDepth = ((!_g650._g695(text)) ? pLoopParserInfo._g3912.Count : (pLoopParserInfo._g3912.Count - 1));
-							_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(variableName, false, typeName, scopeDepth, false, typeCharPunctuation, typeCharTrailingIdChar, true, pLoopParserInfo.Copyright_LorriVik_g3596, pLoopParserInfo.Copyright_LorriVik_g3916.Length > 0, false);
+							int scopeDepth = ((!DeclarationAnalyzer.IsControlStatement(text)) ? pLoopParserInfo._g3912.Count : (pLoopParserInfo._g3912.Count - 1));
+							UserSymbolTracker.Instance.TrackLocal(variableName, false, typeName, scopeDepth, false, typeCharPunctuation, typeCharTrailingIdChar, true, pLoopParserInfo.Copyright_LorriVik_g3596, pLoopParserInfo.Copyright_LorriVik_g3916.Length > 0, false);
 						}
 					}
 					if (StringHelper.StartsWith(argument, "in "))
@@ -504,7 +504,7 @@ internal sealed class MemberConversionInfo
 				}
 			}
 		}
-		if (!Signature._g552 && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == _g3748.Copyright_LorriVik_g3616._g2522)))
+		if (!Signature._g552 && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == TypeScope.Instance.BaseClassName)))
 		{
 			string newLeftHandSide;
 			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && _g3530._g3555(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature._g554, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
@@ -544,9 +544,9 @@ internal sealed class MemberConversionInfo
 			{
 				return;
 			}
-			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, _g3748.Copyright_LorriVik_g3616._g2493(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false))
+			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false))
 			{
-				ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, pScope, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, _g3748.Copyright_LorriVik_g3616._g2493(), ref statementStart, ref searchPosition, ref statementEnd, pCurrNodeScope);
+				ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, pScope, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref searchPosition, ref statementEnd, pCurrNodeScope);
 			}
 		}
 		if (Signature._g552 || Signature._g553 || pIsAltResultValue || (TypeArgumentCount > 0 && pSearchFor == "Count"))
@@ -558,7 +558,7 @@ internal sealed class MemberConversionInfo
 		text = StringHelper.Replace(text, "=" + VBKeywords.Me + "." + pSearchFor, "= " + VBKeywords.Me + "." + pSearchFor, false, true);
 		if (pScope == Scope.ClassLevel && (StringHelper.EndsWith(text, "= " + pSearchFor) || StringHelper.EndsWith(text, "= " + VBKeywords.Me + "." + pSearchFor)))
 		{
-			if (!_g4130.Copyright_LorriVik_g3616._g2704(pSearchFor))
+			if (!UserSymbolTracker.Instance._g2704(pSearchFor))
 			{
 				int equalsPos = text.LastIndexOf('=');
 				text = text.Insert(equalsPos + 2, VBKeywords.AddressOf + " ");
@@ -602,14 +602,14 @@ internal sealed class MemberConversionInfo
 	{
 		if (ResultType._g3742._g1069 > -1)
 		{
-			string associatedValueExpression = _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2526(ResultType._g3742._g1069);
+			string associatedValueExpression = TypeScope.Instance.GetBaseTypeArgument(ResultType._g3742._g1069);
 			if (associatedValueExpression.Length > 0)
 			{
 				string exprTypeName;
 				string exprTypeCharPunctuation;
 				string exprTypeCharTrailingIdChar;
-				_g2753._g2790(associatedValueExpression, out exprTypeName, out exprTypeCharPunctuation, out exprTypeCharTrailingIdChar);
-				string resultValue = _g4198._g4213(exprTypeName);
+				ExpressionHelper.SplitTypeName(associatedValueExpression, out exprTypeName, out exprTypeCharPunctuation, out exprTypeCharTrailingIdChar);
+				string resultValue = TypeNameConversion.ConvertTypeName(exprTypeName);
 				_g3497._g3504(ref exprTypeCharPunctuation, ref exprTypeCharTrailingIdChar);
 				ResultType = new _g4067(resultValue, exprTypeCharPunctuation, exprTypeCharTrailingIdChar, new Copyright_LorriVik_g2181(), false);
 			}

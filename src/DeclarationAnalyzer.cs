@@ -144,12 +144,12 @@ internal static class DeclarationAnalyzer
 			{
 				modifier = "";
 				isInParameter = true;
-				FeatureTracker.Record(ControlFlags.InParameter);
+				Notes.Add(ControlFlags.InParameter);
 			}
 			else if (modifier == "ref readonly")
 			{
 				modifier = "";
-				FeatureTracker.Record(ControlFlags.RefReadOnlyParameter);
+				Notes.Add(ControlFlags.RefReadOnlyParameter);
 			}
 		}
 
@@ -171,13 +171,13 @@ internal static class DeclarationAnalyzer
 
 				if (App.SourceIsVB && !StringHelper.StartsWithAt(line, startOfArguments, "(Of ", true, true))
 				{
-					FeatureTracker.Record(ControlFlags.PrimaryConstructors);
+					Notes.Add(ControlFlags.PrimaryConstructors);
 					return;
 				}
 			}
 			else
 			{
-				FeatureTracker.Record(ControlFlags.PrimaryConstructors);
+				Notes.Add(ControlFlags.PrimaryConstructors);
 			}
 		}
 	}
@@ -244,13 +244,13 @@ internal static class DeclarationAnalyzer
 			}
 
 			arguments = argumentText;
-			isUserMethodArgument = UserTypeRegistry.Current.IsUserMethod(arguments);
+			isUserMethodArgument = UserSymbolTracker.Instance.IsUserMethod(arguments);
 		}
 	}
 
-	public static bool IsUserBaseClassAt(string typeName, int position, IReadOnlyDictionary<string, List<UserBaseClassPosition>> userBaseClassPositions)
+	public static bool IsUserBaseClassAt(string typeName, int position, IReadOnlyDictionary<string, List<_g3609>> userBaseClassPositions)
 	{
-		var baseName = TypeNames.RemoveTypeArguments(typeName);
+		var baseName = ExpressionHelper._g2797(typeName);
 
 		if (userBaseClassPositions.ContainsKey(baseName))
 		{
@@ -295,7 +295,7 @@ internal static class DeclarationAnalyzer
 				{
 					return false;
 				}
-				else if (!StringHelper.StartsWith(line, Comments.CommentMarker))
+				else if (!StringHelper.StartsWith(line, CodeComments.LineCommentToken))
 				{
 					if (HasAccessModifier(line))
 					{
@@ -310,7 +310,7 @@ internal static class DeclarationAnalyzer
 						return true;
 					}
 
-					Comments.RemoveComment(ref line, out _);
+					CodeComments.SplitTrailingComment(ref line, out _);
 
 					var type = GetDeclarationType(line, BlockScanner.IsBlockStart(line, lines, J), "", out _);
 
@@ -344,12 +344,12 @@ internal static class DeclarationAnalyzer
 
 	public static void AcquireSourceData(string source, ScanType scanType, bool startInsideMethodBody, string outputFileName, string sluggedOutputFileName = "")
 	{
-		var profileCode = Profiler.IsEnabled;
+		var profileCode = ConversionLog.Enabled;
 		var startTime = Environment.TickCount;
 
 		var sourceLines = new List<string>(StringHelper.SplitLines(source));
 
-		TypeScope.Current.Reset(true, outputFileName);
+		TypeScope.Instance.Reset(true, outputFileName);
 
 		var isInInitializeComponent = false;
 		var isInMethodBody = startInsideMethodBody;
@@ -378,7 +378,7 @@ internal static class DeclarationAnalyzer
 
 			for (var I = 0; I < sourceLines.Count; I++)
 			{
-				if (App.CancelRequested)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -396,7 +396,7 @@ internal static class DeclarationAnalyzer
 
 					if (profileCode)
 					{
-						Profiler.AddItem(line, "AcquireSourceData(" + scanType.ToString() + ")", outputFileName, false);
+						ConversionLog.WriteLine(line, "AcquireSourceData(" + scanType.ToString() + ")", outputFileName, false);
 					}
 
 					if (App.SourceIsVB)
@@ -404,14 +404,14 @@ internal static class DeclarationAnalyzer
 						line = line.TrimEnd(';', ' ');
 					}
 
-					if ((line.Trim().Length == 0) || StringHelper.StartsWithAt(line, 0, Comments.IgnoredLineMarker, true, true))
+					if ((line.Trim().Length == 0) || StringHelper.StartsWithAt(line, 0, CodeComments.LineCommentToken, true, true))
 					{
 						continue;
 					}
 
 					StatementState.Reset();
 
-					Comments.RemoveComment(ref line, out var linePostscript);
+					CodeComments.SplitTrailingComment(ref line, out var linePostscript);
 
 					ConversionState.CurrentCodeLine = line;
 					var trimmedLine = line.Trim();
@@ -448,7 +448,7 @@ internal static class DeclarationAnalyzer
 						{
 							if (TypeNames.IsTypeDeclarationAhead(sourceLines, I + 1))
 							{
-								conditionalTypeScopes.Push(TypeScope.Current.Snapshot);
+								conditionalTypeScopes.Push(TypeScope.Instance.Snapshot);
 							}
 							else
 							{
@@ -504,13 +504,13 @@ internal static class DeclarationAnalyzer
 							typeDepth.Stop();
 
 							// close the class or struct or enum or interface
-							TypeScope.Current.CloseType();
+							TypeScope.Instance.CloseType();
 
-							if (TypeScope.Current.CurrentKind == TypeOrNamespaceType.InterfaceType)
+							if (TypeScope.Instance.CurrentKind == TypeOrNamespaceType.InterfaceType)
 							{
 								isInterfaceType = true;
-								currentInterfaceSource = TypeScope.Current.GetTypeName();
-								currentInterface = TypeScope.Current.CurrentNamespace;
+								currentInterfaceSource = TypeScope.Instance.GetTypeName();
+								currentInterface = TypeScope.Instance.CurrentNamespace;
 							}
 							else
 							{
@@ -531,14 +531,14 @@ internal static class DeclarationAnalyzer
 							}
 						}
 
-						if (TypeScope.Current.OpenFunctionCount > 0)
+						if (TypeScope.Instance.OpenFunctionCount > 0)
 						{
 							functionDepth.Decrement();
 
 							if (functionDepth.Depth == 0)
 							{
 								// close any function or event
-								TypeScope.Current.CloseFunction();
+								TypeScope.Instance.CloseFunction();
 
 								functionDepth.Stop();
 							}
@@ -553,14 +553,14 @@ internal static class DeclarationAnalyzer
 					{
 						LinePreprocessor.ReplaceTrackedVariables(ref line, aliasVariables);
 					}
-					else if (App.SourceIsCpp)
+					else if (App.SourceIsCPlusPlus)
 					{
 						LinePreprocessor.ReplaceTrackedVariables(ref line, enumVariables);
 						LinePreprocessor.ReplaceTrackedVariables(ref line, structVariables);
 						LinePreprocessor.ReplaceTrackedVariables(ref line, apiVariables);
 					}
 
-					if (App.SourceIsVB || App.SourceIsJava || App.SourceIsPython)
+					if (App.SourceIsVB || App.SourceIsJava)
 					{
 						LinePreprocessor.ReplaceTrackedVariables(ref line, delegateSignatures);
 					}
@@ -592,9 +592,9 @@ internal static class DeclarationAnalyzer
 										string typeMemberKey;
 										string memberName;
 
-										if (TypeScope.Current.CurrentNamespace.Length > 0)
+										if (TypeScope.Instance.CurrentNamespace.Length > 0)
 										{
-											typeMemberKey = TypeScope.Current.CurrentNamespace + "." + enumTypeName;
+											typeMemberKey = TypeScope.Instance.CurrentNamespace + "." + enumTypeName;
 										}
 										else
 										{
@@ -612,7 +612,7 @@ internal static class DeclarationAnalyzer
 											memberName = assignmentStatement;
 										}
 
-										UserTypeRegistry.Current.AddEnumMember(memberName, enumTypeName, typeMemberKey);
+										UserSymbolTracker.Instance.AddEnumMember(memberName, enumTypeName, typeMemberKey);
 									}
 								}
 							}
@@ -632,7 +632,7 @@ internal static class DeclarationAnalyzer
 
 							if (scanType == ScanType.UserTypes)
 							{
-								UserTypeRegistry.Current.AddInterfaceEvent(line, currentInterface, TypeScope.Current.ParameterNames == null ? 0 : TypeScope.Current.ParameterNames.Count);
+								UserSymbolTracker.Instance.AddInterfaceEvent(line, currentInterface, TypeScope.Instance.ParameterNames == null ? 0 : TypeScope.Instance.ParameterNames.Count);
 								continue;
 							}
 						}
@@ -653,10 +653,10 @@ internal static class DeclarationAnalyzer
 								{
 									if (!IsConstMember(line) && !HasSecondParameterList(line))
 									{
-										TypeScope.Current.BeginFunction(line);
+										TypeScope.Instance.BeginFunction(line);
 
-										UserTypeRegistry.Current.AddInterfaceMethod(line, currentInterface, TypeScope.Current.ParameterNames != null ? TypeScope.Current.ParameterNames : new List<string>());
-										TypeScope.Current.EndFunction();
+										UserSymbolTracker.Instance.AddInterfaceMethod(line, currentInterface, TypeScope.Instance.ParameterNames != null ? TypeScope.Instance.ParameterNames : new List<string>());
+										TypeScope.Instance.EndFunction();
 									}
 
 									continue;
@@ -700,7 +700,7 @@ internal static class DeclarationAnalyzer
 						}
 						else
 						{
-							type = GetDeclarationType(line, isBlockStart, TypeScope.Current.GetTypeName(), out _);
+							type = GetDeclarationType(line, isBlockStart, TypeScope.Instance.GetTypeName(), out _);
 
 							if (type == StatementType.AutomaticProperty)
 							{
@@ -714,7 +714,7 @@ internal static class DeclarationAnalyzer
 						case StatementType.AutomaticProperty:
 							if (scanType == ScanType.Members)
 							{
-								UserTypeRegistry.Current.AddMember(line, sourceLines, I, StatementType.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
+								UserSymbolTracker.Instance.AddMember(line, sourceLines, I, StatementType.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
 							}
 							break;
 
@@ -729,9 +729,9 @@ internal static class DeclarationAnalyzer
 										TypeRecorder.Record(associatedDelegateType);
 									}
 
-									TypeScope.Current.BeginFunction(line);
-									UserTypeRegistry.Current.AddDelegate(line, associatedDelegateType);
-									TypeScope.Current.EndFunction();
+									TypeScope.Instance.BeginFunction(line);
+									UserSymbolTracker.Instance.TrackDelegate(line, associatedDelegateType);
+									TypeScope.Instance.EndFunction();
 								}
 								break;
 							}
@@ -758,7 +758,7 @@ internal static class DeclarationAnalyzer
 							}
 							else
 							{
-								TypeScope.Current.BeginFunction(line);
+								TypeScope.Instance.BeginFunction(line);
 
 								if ((type == StatementType.MethodHeader) && (!isInterfaceType))
 								{
@@ -778,7 +778,7 @@ internal static class DeclarationAnalyzer
 
 											if (closeSquareBracket > -1 && BracketHelper.FindOpeningBracket(line, closeSquareBracket) > -1)
 											{
-												if (App.SourceIsJava || App.SourceIsPython)
+												if (App.SourceIsJava)
 												{
 													if (name == CSharpKeywords.This)
 													{
@@ -789,21 +789,21 @@ internal static class DeclarationAnalyzer
 												CountParameters(line, true, out var parameterCount, out var requiredParameterCount);
 												var returnType = GetReturnType(line);
 
-												UserTypeRegistry.Current.AddIndexer(parameterCount, requiredParameterCount, name, returnType, false);
+												UserSymbolTracker.Instance.AddIndexer(parameterCount, requiredParameterCount, name, returnType, false);
 											}
 										}
 									}
 
-									if (StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1 && name != TypeScope.Current.GetTypeName())
+									if (StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1 && name != TypeScope.Instance.GetTypeName())
 									{
-										var currentType = UserTypeRegistry.Current.CurrentType;
+										var currentType = UserSymbolTracker.Instance.CurrentType;
 
 										if (currentType != null)
 										{
 											var returnType = GetReturnType(line);
 											CountParameters(line, false, out var parameterCount, out var requiredParameterCount);
 
-											currentType.AddFunction(name, (returnType.Length > 0), parameterCount, requiredParameterCount, StringHelper.EndsWith(returnType, ']'), CodeOrigin.UserCode, IsPrivate(line), TypeScope.Current.IsStaticType);
+											currentType.Copyright_LorriVik_g4046(name, (returnType.Length > 0), parameterCount, requiredParameterCount, StringHelper.EndsWith(returnType, ']'), CodeOrigin.UserCode, IsPrivate(line), TypeScope.Instance.IsModule);
 										}
 									}
 								}
@@ -818,15 +818,15 @@ internal static class DeclarationAnalyzer
 
 									if (isInterfaceType)
 									{
-										UserTypeRegistry.Current.AddMember(line, sourceLines, I, type, currentInterfaceSource, true, TypeScope.Current.IsStaticType);
+										UserSymbolTracker.Instance.AddMember(line, sourceLines, I, type, currentInterfaceSource, true, TypeScope.Instance.IsModule);
 									}
 									else
 									{
-										UserTypeRegistry.Current.AddMember(line, sourceLines, I, type, "", false, TypeScope.Current.IsStaticType);
+										UserSymbolTracker.Instance.AddMember(line, sourceLines, I, type, "", false, TypeScope.Instance.IsModule);
 									}
 								}
 
-								TypeScope.Current.EndFunction();
+								TypeScope.Instance.EndFunction();
 							}
 							break;
 
@@ -835,38 +835,38 @@ internal static class DeclarationAnalyzer
 								var currentType = GetClassName(line);
 								GetTypeParameters(line, out var templateTypeNames, out var templateConstraints);
 
-								if ((scanType == ScanType.UserTypes) && (TypeScope.Current.CurrentUsingName.Length > 0))
+								if ((scanType == ScanType.UserTypes) && (TypeScope.Instance.CurrentUsingName.Length > 0))
 								{
-									UserTypeRegistry.Current.AddTypeAccessibleThroughUsing(currentType);
+									UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(currentType);
 								}
 
 								typeDepth.Start();
 
 								AnalyzeBaseTypes(line, TypeOrNamespaceType.ClassType, out var baseClass, out var interfaces, out var inheritsArguments, out var baseClassTypeParameters, out var nameSpaceDeclaredInterfaces);
 
-								TypeScope.Current.OpenType(currentType, templateTypeNames, templateConstraints, TypeOrNamespaceType.ClassType, nameSpaceDeclaredInterfaces);
-								TypeScope.Current.SetBaseClass(baseClass, inheritsArguments);
+								TypeScope.Instance.OpenType(currentType, templateTypeNames, templateConstraints, TypeOrNamespaceType.ClassType, nameSpaceDeclaredInterfaces);
+								TypeScope.Instance.SetBaseClass(baseClass, inheritsArguments);
 
 								if (currentType.Length > 0)
 								{
 									if (nameSpaceDeclaredInterfaces != null)
 									{
-										TypeScope.Current.AddInterfaces(nameSpaceDeclaredInterfaces);
+										TypeScope.Instance.AddInterfaces(nameSpaceDeclaredInterfaces);
 									}
 
 									if (baseClass.Length > 0)
 									{
-										var baseClassParameterCount = SyntaxHelper.CountTypeArguments(inheritsArguments);
+										var baseClassParameterCount = GenericArguments.CountTypeArguments(inheritsArguments);
 
-										TypeScope.Current.AddBaseClass(baseClass, baseClassParameterCount);
+										TypeScope.Instance.AddBaseClass(baseClass, baseClassParameterCount);
 
-										var baseClassNoParameters = TypeNames.RemoveTypeArguments(baseClass);
+										var baseClassNoParameters = ExpressionHelper._g2797(baseClass);
 
 										if (scanType == ScanType.UserBaseClassMembers)
 										{
 											try
 											{
-												BaseClassMembers.AddFromType(UserTypeRegistry.Current.CurrentType);
+												BaseClassMembers.AddFromType(UserSymbolTracker.Instance.CurrentType);
 											}
 											catch { }
 										}
@@ -874,13 +874,13 @@ internal static class DeclarationAnalyzer
 										{
 											try
 											{
-												LibraryTypes.Current.AddTypeDependency(baseClass, baseClassNoParameters, currentType, baseClassParameterCount);
+												CSConvert.Converter.AddTypeDependency(baseClass, baseClassNoParameters, currentType, baseClassParameterCount);
 											}
 											catch { }
 										}
 										else if ((scanType == ScanType.BaseClasses) && baseClass.Length > 0)
 										{
-											var type2 = UserTypeRegistry.Current.CurrentType;
+											var type2 = UserSymbolTracker.Instance.CurrentType;
 
 											if (type2 != null && type2.Kind == TypeOrNamespaceType.ClassType)
 											{
@@ -890,7 +890,7 @@ internal static class DeclarationAnalyzer
 										}
 									}
 
-									var @namespace = TypeScope.Current.CurrentNamespace;
+									var @namespace = TypeScope.Instance.CurrentNamespace;
 
 									if (scanType == ScanType.UserTypes)
 									{
@@ -899,7 +899,7 @@ internal static class DeclarationAnalyzer
 											TypeRecorder.Record(currentType);
 										}
 
-										var type2 = UserTypeRegistry.Current.CurrentType;
+										var type2 = UserSymbolTracker.Instance.CurrentType;
 
 										var isPartial = StringHelper.IndexOfWord(line, "partial ", 0, true) > -1;
 
@@ -928,27 +928,27 @@ internal static class DeclarationAnalyzer
 
 										if (type2 == null)
 										{
-											type2 = new UserTypeData(currentType, @namespace, TypeOrNamespaceType.ClassType, isPartial, modifier, isStatic, GetTypeParameterList(line));
-											UserTypeRegistry.Current.Add(currentType, type2);
+											type2 = new _g4038(currentType, @namespace, TypeOrNamespaceType.ClassType, isPartial, modifier, isStatic, GetTypeParameterList(line));
+											UserSymbolTracker.Instance.Add(currentType, type2);
 										}
 										else
 										{
-											type2.SetModifier(modifier);
+											type2._g4045(modifier);
 										}
 
 										if (isClassAs && (classAsClassName.Length > 0))
 										{
 											type2.SetBaseClass(classAsClassName, classAsClassName, "");
-											var classAsBaseName = TypeNames.RemoveTypeArguments(classAsClassName);
+											var classAsBaseName = ExpressionHelper._g2797(classAsClassName);
 
-											LibraryTypes.Current.AddTypeDependency(classAsClassName, classAsBaseName, currentType, 0);
+											CSConvert.Converter.AddTypeDependency(classAsClassName, classAsBaseName, currentType, 0);
 										}
 
-										UsingTracker.AddToUsingEntry(TypeScope.Current.NamespaceStack, currentType, "");
+										UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceStack, currentType, "");
 									}
 									else if (scanType == ScanType.BaseClasses)
 									{
-										var type2 = UserTypeRegistry.Current.CurrentType;
+										var type2 = UserSymbolTracker.Instance.CurrentType;
 
 										if (type2 != null)
 										{
@@ -992,11 +992,11 @@ internal static class DeclarationAnalyzer
 									}
 									else if ((scanType == ScanType.Members) && !(StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1))
 									{
-										UserTypeRegistry.Current.AddVariable(CSharpKeywords.This, true, currentType, currentType, false, false, "", "", false, false, false);
+										UserSymbolTracker.Instance.TrackField(CSharpKeywords.This, true, currentType, currentType, false, false, "", "", false, false, false);
 
 										if (baseClass.Length > 0)
 										{
-											UserTypeRegistry.Current.AddVariable(CSharpKeywords.Base, true, currentType, baseClass, false, false, "", "", false, false, false);
+											UserSymbolTracker.Instance.TrackField(CSharpKeywords.Base, true, currentType, baseClass, false, false, "", "", false, false, false);
 										}
 									}
 								}
@@ -1018,31 +1018,31 @@ internal static class DeclarationAnalyzer
 											TypeRecorder.Record(structName);
 										}
 
-										var @namespace = TypeScope.Current.CurrentNamespace;
+										var @namespace = TypeScope.Instance.CurrentNamespace;
 										var declaredNamespaceAndType = (@namespace.Length > 0 ? @namespace + "." : "") + structName;
 
 										var templateTypeNamesCount = templateTypeNames == null ? 0 : templateTypeNames.Count;
-										var structType = UserTypeRegistry.Current.Find(declaredNamespaceAndType, templateTypeNamesCount);
+										var structType = UserSymbolTracker.Instance.Find(declaredNamespaceAndType, templateTypeNamesCount);
 
 										if (structType == null)
 										{
 											var isPartial = StringHelper.IndexOfWord(line, "partial ", 0, true) > -1;
 											var isStatic = StringHelper.IndexOfWord(line, CSharpKeywords.Static + " ", 0, true) > -1;
 
-											structType = new UserTypeData(structName, declaredNamespaceAndType, TypeOrNamespaceType.DotNetStructType, isPartial, GetAccessModifier(line), isStatic, GetTypeParameterList(line));
+											structType = new _g4038(structName, declaredNamespaceAndType, TypeOrNamespaceType.DotNetStructType, isPartial, GetAccessModifier(line), isStatic, GetTypeParameterList(line));
 
-											UserTypeRegistry.Current.Add(structName, structType);
+											UserSymbolTracker.Instance.Add(structName, structType);
 										}
 										else
 										{
-											structType.SetModifier(GetAccessModifier(line));
+											structType._g4045(GetAccessModifier(line));
 										}
 
-										UsingTracker.AddToUsingEntry(TypeScope.Current.NamespaceStack, structName, "");
+										UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceStack, structName, "");
 
-										if (TypeScope.Current.CurrentUsingName.Length > 0)
+										if (TypeScope.Instance.CurrentUsingName.Length > 0)
 										{
-											UserTypeRegistry.Current.AddTypeAccessibleThroughUsing(structName);
+											UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(structName);
 										}
 									}
 
@@ -1050,20 +1050,20 @@ internal static class DeclarationAnalyzer
 
 									AnalyzeBaseTypes(line, TypeOrNamespaceType.DotNetStructType, out _, out var interfaces, out _, out _, out var nameSpaceDeclaredInterfaces);
 
-									TypeScope.Current.OpenType(structName, templateTypeNames, templateConstraints, TypeOrNamespaceType.DotNetStructType, nameSpaceDeclaredInterfaces);
+									TypeScope.Instance.OpenType(structName, templateTypeNames, templateConstraints, TypeOrNamespaceType.DotNetStructType, nameSpaceDeclaredInterfaces);
 
 									if (nameSpaceDeclaredInterfaces != null)
 									{
-										TypeScope.Current.AddInterfaces(nameSpaceDeclaredInterfaces);
+										TypeScope.Instance.AddInterfaces(nameSpaceDeclaredInterfaces);
 									}
 
 									if (scanType == ScanType.Members)
 									{
-										UserTypeRegistry.Current.AddVariable(CSharpKeywords.This, false, structName, structName, false, false, "", "", false, false, false);
+										UserSymbolTracker.Instance.TrackField(CSharpKeywords.This, false, structName, structName, false, false, "", "", false, false, false);
 									}
 									else if (scanType == ScanType.BaseClasses)
 									{
-										var currentType = UserTypeRegistry.Current.CurrentType;
+										var currentType = UserSymbolTracker.Instance.CurrentType;
 
 										if ((currentType != null) && (interfaces != null))
 										{
@@ -1087,7 +1087,7 @@ internal static class DeclarationAnalyzer
 
 								if (currentInterfaceSource.Length > 0)
 								{
-									var @namespace = TypeScope.Current.CurrentNamespace;
+									var @namespace = TypeScope.Instance.CurrentNamespace;
 									currentInterface = (@namespace.Length > 0 ? @namespace + "." : "") + currentInterfaceSource;
 
 									GetTypeParameters(line, out var templateTypeNames, out var templateConstraints);
@@ -1101,17 +1101,17 @@ internal static class DeclarationAnalyzer
 
 										var templateTypeNamesCount = templateTypeNames == null ? 0 : templateTypeNames.Count;
 
-										UserTypeRegistry.Current.AddInterfaceType(line, currentInterfaceSource, currentInterface, templateTypeNamesCount, templateTypeNames);
+										UserSymbolTracker.Instance.AddInterfaceType(line, currentInterfaceSource, currentInterface, templateTypeNamesCount, templateTypeNames);
 
-										if (TypeScope.Current.CurrentUsingName.Length > 0)
+										if (TypeScope.Instance.CurrentUsingName.Length > 0)
 										{
-											UserTypeRegistry.Current.AddTypeAccessibleThroughUsing(currentInterfaceSource);
+											UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(currentInterfaceSource);
 										}
 									}
 
 									AnalyzeBaseTypes(line, TypeOrNamespaceType.InterfaceType, out _, out var interfaces, out _, out _, out var nameSpaceDeclaredInterfaces);
 
-									TypeScope.Current.OpenType(currentInterfaceSource, templateTypeNames, templateConstraints, TypeOrNamespaceType.InterfaceType, nameSpaceDeclaredInterfaces);
+									TypeScope.Instance.OpenType(currentInterfaceSource, templateTypeNames, templateConstraints, TypeOrNamespaceType.InterfaceType, nameSpaceDeclaredInterfaces);
 
 									if ((scanType == ScanType.UserBaseClassMembers) || (scanType == ScanType.UserTypes) || (scanType == ScanType.BaseClasses))
 									{
@@ -1131,14 +1131,14 @@ internal static class DeclarationAnalyzer
 												{
 													try
 													{
-														LibraryTypes.Current.AddTypeDependency(interfaceWithType.Name, interfaceWithType.BaseName, currentInterfaceSource, interfaceWithType.TypeArgumentCount);
+														CSConvert.Converter.AddTypeDependency(interfaceWithType.Name, interfaceWithType.BaseName, currentInterfaceSource, interfaceWithType.TypeArgumentCount);
 													}
 													catch { }
 												}
 												else if (scanType == ScanType.BaseClasses)
 												{
 													var curInterfaceWithType = new InterfaceWithType(interfaceWithType.BaseName, interfaceWithType.Name, interfaceWithType.MangledName, interfaceWithType.TypeArguments);
-													var currentType = UserTypeRegistry.Current.CurrentType;
+													var currentType = UserSymbolTracker.Instance.CurrentType;
 
 													if (currentType != null)
 													{
@@ -1180,7 +1180,7 @@ internal static class DeclarationAnalyzer
 										TypeRecorder.Record(enumTypeName);
 									}
 
-									var @namespace = TypeScope.Current.CurrentNamespace;
+									var @namespace = TypeScope.Instance.CurrentNamespace;
 
 									string declaredNamespaceAndType;
 
@@ -1193,24 +1193,24 @@ internal static class DeclarationAnalyzer
 										declaredNamespaceAndType = enumTypeName;
 									}
 
-									var enumType = new UserTypeData(enumTypeName, declaredNamespaceAndType, TypeOrNamespaceType.EnumType, false, GetAccessModifier(line), false, null);
+									var enumType = new _g4038(enumTypeName, declaredNamespaceAndType, TypeOrNamespaceType.EnumType, false, GetAccessModifier(line), false, null);
 
-									UserTypeRegistry.Current.Add(enumTypeName, enumType);
+									UserSymbolTracker.Instance.Add(enumTypeName, enumType);
 
 									if (App.SourceIsJava && (enumType != null))
 									{
-										enumType.AddFunction("forValue", true, 1, 1, false, CodeOrigin.UserCode, false, false);
-										enumType.AddFunction("getValue", true, 0, 0, false, CodeOrigin.UserCode, false, false);
-										enumType.AddFunction("values", true, 0, 0, false, CodeOrigin.UserCode, false, false);
-										enumType.AddFunction("valueOf", true, 1, 1, false, CodeOrigin.UserCode, false, false);
+										enumType.Copyright_LorriVik_g4046("forValue", true, 1, 1, false, CodeOrigin.UserCode, false, false);
+										enumType.Copyright_LorriVik_g4046("getValue", true, 0, 0, false, CodeOrigin.UserCode, false, false);
+										enumType.Copyright_LorriVik_g4046("values", true, 0, 0, false, CodeOrigin.UserCode, false, false);
+										enumType.Copyright_LorriVik_g4046("valueOf", true, 1, 1, false, CodeOrigin.UserCode, false, false);
 									}
 
-									if (TypeScope.Current.CurrentUsingName.Length > 0)
+									if (TypeScope.Instance.CurrentUsingName.Length > 0)
 									{
-										UserTypeRegistry.Current.AddTypeAccessibleThroughUsing(enumTypeName);
+										UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(enumTypeName);
 									}
 
-									UsingTracker.AddToUsingEntry(TypeScope.Current.NamespaceStack, enumTypeName, "");
+									UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceStack, enumTypeName, "");
 								}
 								break;
 							}
@@ -1235,7 +1235,7 @@ internal static class DeclarationAnalyzer
 								{
 									var modifier = GetAccessModifier(line);
 
-									UserTypeRegistry.Current.AddEvent(line, eventName, eventType, TypeScope.Current.CurrentNamespace, StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1, modifier == CSharpKeywords.Private || modifier.Length == 0, modifier == CSharpKeywords.Protected);
+									UserSymbolTracker.Instance.TrackEvent(line, eventName, eventType, TypeScope.Instance.CurrentNamespace, StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1, modifier == CSharpKeywords.Private || modifier.Length == 0, modifier == CSharpKeywords.Protected);
 								}
 							}
 							break;
@@ -1256,7 +1256,7 @@ internal static class DeclarationAnalyzer
 						case StatementType.NamespaceStatement:
 							{
 								var namespaceName = GetNamespaceName(line);
-								TypeScope.Current.OpenNamespace(namespaceName);
+								TypeScope.Instance.OpenNamespace(namespaceName);
 								functionDepth.Start();
 								break;
 							}
@@ -1264,9 +1264,9 @@ internal static class DeclarationAnalyzer
 						case StatementType.Other:
 							if (scanType == ScanType.Members)
 							{
-								if (isInInitializeComponent && EventHandlers.IsHandlerStatement(line, HandlerStatementType.AddHandlerStatement, true, null))
+								if (isInInitializeComponent && IsEventHandlerStatement(line, HandlerStatementType.AddHandlerStatement, true))
 								{
-									UserTypeRegistry.Current.AddEventHandler(line, TypeScope.Current.Variables);
+									UserSymbolTracker.Instance.AddEventHandler(line, TypeScope.Instance.Variables);
 								}
 							}
 							break;
@@ -1281,7 +1281,7 @@ internal static class DeclarationAnalyzer
 		{
 			if (profileCode)
 			{
-				Profiler.Record(outputFileName, (Environment.TickCount - startTime), "ASD");
+				ConversionLog.Record(outputFileName, (Environment.TickCount - startTime), "ASD");
 			}
 		}
 	}
@@ -1290,13 +1290,13 @@ internal static class DeclarationAnalyzer
 	{
 		if (StringHelper.StartsWith(pattern, '{'))
 		{
-			FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
+			Notes.Add(ControlFlags.IsOperatorUnsupportedPattern);
 			return true;
 		}
 
 		if (StringHelper.StartsWith(pattern, '['))
 		{
-			FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
+			Notes.Add(ControlFlags.IsOperatorUnsupportedPattern);
 			return true;
 		}
 
@@ -1312,15 +1312,15 @@ internal static class DeclarationAnalyzer
 				{
 					if (StringHelper.Split(paren, ',', false).Length > 1)
 					{
-						FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
+						Notes.Add(ControlFlags.IsOperatorUnsupportedPattern);
 						return true;
 					}
 
-					if (App.SourceIsVB || App.SourceIsPython)
+					if (App.SourceIsVB)
 					{
 						if (StringHelper.IndexOfWord(paren, "@and", 0, true) > -1 || StringHelper.IndexOfWord(paren, "@or", 0, true) > -1)
 						{
-							FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
+							Notes.Add(ControlFlags.IsOperatorUnsupportedPattern);
 							return true;
 						}
 					}
@@ -1328,7 +1328,7 @@ internal static class DeclarationAnalyzer
 					{
 						if (StringHelper.IndexOfWord(paren, "and", 0, true) > -1 || StringHelper.IndexOfWord(paren, "or", 0, true) > -1)
 						{
-							FeatureTracker.Record(ControlFlags.IsOperatorUnsupportedPattern);
+							Notes.Add(ControlFlags.IsOperatorUnsupportedPattern);
 							return true;
 						}
 					}
@@ -1469,7 +1469,7 @@ internal static class DeclarationAnalyzer
 					}
 					else
 					{
-						if (UserTypeRegistry.Current.IsUserMethod(parenthesisContents))
+						if (UserSymbolTracker.Instance.IsUserMethod(parenthesisContents))
 						{
 							return true;
 						}
@@ -1512,7 +1512,7 @@ internal static class DeclarationAnalyzer
 				var nameToEOL = IdentifierHelper.GetWordAfter(stringToTheRightOfOperator, 0);
 
 				if (nameToEOL.Length > 0 && nameToEOL == stringToTheRightOfOperator.TrimEnd(';', ' ', ')') &&
-					UserTypeRegistry.Current.IsUserMethod(nameToEOL) && !IsDelegateVariable(nameToEOL))
+					UserSymbolTracker.Instance.IsUserMethod(nameToEOL) && !IsDelegateVariable(nameToEOL))
 				{
 					return true;
 				}
@@ -1539,11 +1539,11 @@ internal static class DeclarationAnalyzer
 				{
 					if (StringHelper.Split(content, ',', false)[0].Trim().Contains(" "))
 					{
-						FeatureTracker.Record(ControlFlags.DeconstructionDeclarations);
+						Notes.Add(ControlFlags.DeconstructionDeclarations);
 					}
 					else
 					{
-						FeatureTracker.Record(ControlFlags.DeconstructionAssignments);
+						Notes.Add(ControlFlags.DeconstructionAssignments);
 					}
 
 					return true;
@@ -1560,7 +1560,7 @@ internal static class DeclarationAnalyzer
 				StringHelper.NextChar(line, rightParen + 1) == '=' &&
 				!StringHelper.StartsWithAt(line, rightParen + 1, "=>", true, true))
 			{
-				FeatureTracker.Record(ControlFlags.DeconstructionDeclarations);
+				Notes.Add(ControlFlags.DeconstructionDeclarations);
 				return true;
 			}
 		}
@@ -2177,15 +2177,15 @@ internal static class DeclarationAnalyzer
 		List<string> includeTypeNames;
 		var data = (@namespace.Length > 0 ? @namespace + "." : "") + typeName;
 
-		if (UserTypeRegistry.Current.TryGetTypeParameterNames(data, out includeTypeNames))
+		if (UserSymbolTracker.Instance.TryGetTypeParameterNames(data, out includeTypeNames))
 		{
 			return includeTypeNames;
 		}
-		else if (LibraryTypes.Current.TryGetTypeParameterNames(data, typeParameterCount, out includeTypeNames))
+		else if (CSConvert.Converter.TryGetTypeParameterNames(data, typeParameterCount, out includeTypeNames))
 		{
 			return includeTypeNames;
 		}
-		else if (LibraryTypes.Current.TryGetInterfaceTypeParameterNames(data, typeParameterCount, out includeTypeNames))
+		else if (CSConvert.Converter.TryGetInterfaceTypeParameterNames(data, typeParameterCount, out includeTypeNames))
 		{
 			return includeTypeNames;
 		}
@@ -2199,7 +2199,7 @@ internal static class DeclarationAnalyzer
 
 		if (position > -1 && line.Substring(0, position).Trim().Length > 0)
 		{
-			FeatureTracker.Record(ControlFlags.ThrowExpression);
+			Notes.Add(ControlFlags.ThrowExpression);
 		}
 	}
 
@@ -2584,7 +2584,7 @@ internal static class DeclarationAnalyzer
 
 		while ((parenthesisPosition = StringHelper.IndexOfCode(line, '(', parenthesisPosition + 1)) > -1)
 		{
-			if (App.CancelRequested)
+			if (App.IsCancelled)
 			{
 				return -1;
 			}
@@ -2727,7 +2727,7 @@ internal static class DeclarationAnalyzer
 		bool existsKeyWord;
 		while (goLoop)
 		{
-			if (App.CancelRequested)
+			if (App.IsCancelled)
 			{
 				return "";
 			}
@@ -3090,7 +3090,7 @@ internal static class DeclarationAnalyzer
 						}
 					}
 
-					var typeArgumentCount = SyntaxHelper.CountTypeArguments(typeArgumentList);
+					var typeArgumentCount = GenericArguments.CountTypeArguments(typeArgumentList);
 
 					if (!IsInterface(typeNameWithoutArguments, typeArgumentCount))
 					{
@@ -3113,8 +3113,8 @@ internal static class DeclarationAnalyzer
 
 				TypeNames.SplitTypeArguments(name, out var interfaceName, out var interfaceTypeArguments);
 
-				var interfaceBaseName = TypeNames.RemoveTypeArguments(interfaceName);
-				var mangledName = TypeNameMangler.GetMangledName(interfaceName, SyntaxHelper.CountTypeArguments(interfaceTypeArguments));
+				var interfaceBaseName = ExpressionHelper._g2797(interfaceName);
+				var mangledName = TypeNameMangler.GetMangledName(interfaceName, GenericArguments.CountTypeArguments(interfaceTypeArguments));
 
 				var interfaceWithType = new InterfaceWithType(interfaceBaseName, interfaceName, mangledName, interfaceTypeArguments);
 				interfaces.Add(interfaceWithType);
@@ -3125,7 +3125,7 @@ internal static class DeclarationAnalyzer
 
 	public static string GetFrameworkTypeName(string typeName)
 	{
-		if (App.SourceIsCpp)
+		if (App.SourceIsCPlusPlus)
 		{
 			typeName = typeName.Replace("::", ".");
 		}
@@ -3165,7 +3165,7 @@ internal static class DeclarationAnalyzer
 			case "ulong":
 				return "UInt64";
 			default:
-				return TypeNames.RemoveTypeArguments(typeName);
+				return ExpressionHelper._g2797(typeName);
 		}
 	}
 
@@ -3221,7 +3221,7 @@ internal static class DeclarationAnalyzer
 		var verified = true;
 
 		switchPosition = StringHelper.LastIndexOfWholeWord(line, CSharpKeywords.Switch);
-		governingExpression = TypeNames.GetExpressionBefore(line, switchPosition, ExpressionOptions.None);
+		governingExpression = ExpressionHelper.GetPrecedingExpression(line, switchPosition, ExpressionOptions.None);
 
 		if (governingExpression.Trim().Length == 0)
 		{
@@ -3235,9 +3235,9 @@ internal static class DeclarationAnalyzer
 			{
 				var curStatement = lines[i].TrimEnd(Array.Empty<char>());
 
-				if (!StringHelper.StartsWithAt(curStatement, 0, Comments.LineCommentMarker, true, true) && (curStatement.TrimStart(Array.Empty<char>()).Length != 0))
+				if (!StringHelper.StartsWithAt(curStatement, 0, CodeComments.LineCommentToken, true, true) && (curStatement.TrimStart(Array.Empty<char>()).Length != 0))
 				{
-					Comments.RemoveComment(ref curStatement, out var commentStr);
+					CodeComments.SplitTrailingComment(ref curStatement, out var commentStr);
 
 					if (verified)
 					{
@@ -3253,7 +3253,7 @@ internal static class DeclarationAnalyzer
 
 								if (commentStr.Length > 0)
 								{
-									curStatement = curStatement + " " + Comments.LineCommentMarker + commentStr;
+									curStatement = curStatement + " " + CodeComments.LineCommentToken + commentStr;
 								}
 
 								lines[i] = curStatement;
@@ -3279,7 +3279,7 @@ internal static class DeclarationAnalyzer
 
 						while ((indexOfArrowOperator = StringHelper.IndexOfCode(curStatement, "=>", 0, true)) == -1)
 						{
-							var nextIndex = TypeNames.FindNextNonBlankLine(lines, i + 1, true);
+							var nextIndex = ExpressionHelper.FindNextCodeLine(lines, i + 1, true);
 
 							if (nextIndex <= -1)
 							{
@@ -3333,7 +3333,7 @@ internal static class DeclarationAnalyzer
 
 							if (argumentsAfterArrow.Trim().Length == 0)
 							{
-								var nextIndex = TypeNames.FindNextNonBlankLine(lines, i + 1, true);
+								var nextIndex = ExpressionHelper.FindNextCodeLine(lines, i + 1, true);
 								curStatement = curStatement + " " + lines[nextIndex].Trim();
 
 								lines.RemoveAt(nextIndex);
@@ -3364,7 +3364,7 @@ internal static class DeclarationAnalyzer
 
 					if (commentStr.Length > 0)
 					{
-						curStatement = curStatement + " " + Comments.LineCommentMarker + commentStr;
+						curStatement = curStatement + " " + CodeComments.LineCommentToken + commentStr;
 					}
 
 					lines[i] = curStatement;
@@ -3445,7 +3445,7 @@ internal static class DeclarationAnalyzer
 	{
 		if (StringHelper.IndexOfWord(line, "unsafe", 0, true) > -1)
 		{
-			FeatureTracker.Record(ControlFlags.CSharpUnsafeCode);
+			Notes.Add(ControlFlags.CSharpUnsafeCode);
 			return true;
 		}
 
@@ -3491,27 +3491,27 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsInterface(string typeName, int typeArgumentCount)
 	{
-		if (UserTypeRegistry.Current.IsInterface(typeName, typeArgumentCount))
+		if (UserSymbolTracker.Instance.IsInterface(typeName, typeArgumentCount))
 		{
 			return true;
 		}
 
-		if (UserTypeRegistry.Current.IsKnownType(typeName, typeArgumentCount))
+		if (UserSymbolTracker.Instance.IsKnownType(typeName, typeArgumentCount))
 		{
 			return false;
 		}
 
-		if (LibraryTypes.Current.IsGenericInterface(typeName, typeArgumentCount))
+		if (CSConvert.Converter.IsGenericInterface(typeName, typeArgumentCount))
 		{
 			return true;
 		}
 
-		if (LibraryTypes.Current.IsInterface(typeName, typeArgumentCount))
+		if (CSConvert.Converter.IsInterface(typeName, typeArgumentCount))
 		{
 			return true;
 		}
 
-		var commonTypeName = TypeNames.RemoveTypeArguments(typeName);
+		var commonTypeName = ExpressionHelper._g2797(typeName);
 
 		if ((commonTypeName.Length > 2) && StringHelper.StartsWith(commonTypeName, 'I') && char.IsUpper(commonTypeName[1]) && !char.IsUpper(commonTypeName[2]))
 		{
@@ -3557,14 +3557,14 @@ internal static class DeclarationAnalyzer
 			return false;
 		}
 
-		UserTypeData type;
-		return UserTypeRegistry.Current.IsKnownType(typeName, out type) &&
+		_g4038 type;
+		return UserSymbolTracker.Instance.IsKnownType(typeName, out type) &&
 			(type.Kind == TypeOrNamespaceType.ClassType || type.Kind == TypeOrNamespaceType.InterfaceType);
 	}
 
 	public static bool IsDelegateVariable(string name)
 	{
-		var variable = UserTypeRegistry.Current.FindVariable(name, false, out var isExtension, out var isStructure);
+		var variable = UserSymbolTracker.Instance.FindVariable(name, false, out var isExtension, out var isStructure);
 
 		if (isExtension || isStructure)
 		{
@@ -3576,7 +3576,7 @@ internal static class DeclarationAnalyzer
 
 	public static string GetFullTypeName(string typeName)
 	{
-		if (UserTypeRegistry.Current.TryGetFullTypeName(typeName, out var name, out var b3, out var b4))
+		if (UserSymbolTracker.Instance.TryGetFullTypeName(typeName, out var name, out var b3, out var b4))
 		{
 			return (name + b3 + b4);
 		}
@@ -3712,7 +3712,7 @@ internal static class DeclarationAnalyzer
 
 		while ((openAngleBracketPosition = StringHelper.IndexOfCode(declaration, '<', openAngleBracketPosition + 1)) > -1)
 		{
-			if (App.CancelRequested)
+			if (App.IsCancelled)
 			{
 				return null;
 			}

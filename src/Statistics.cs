@@ -102,7 +102,7 @@ sealed class NamespaceUsage
                         {
                             if (nameToCheck == name)
                             {
-                                if (!_g4130.Copyright_LorriVik_g3616._g2704(name) && !_g4130.Copyright_LorriVik_g3616._g2722(name) && !_g4130.Copyright_LorriVik_g3616._g2710(name) && !_g4130.Copyright_LorriVik_g3616._g2725(name) && !_g4130.Copyright_LorriVik_g3616._g2714(name) && !_g4130.Copyright_LorriVik_g3616._g4137(name) && !_g4130.Copyright_LorriVik_g3616._g4138(name))
+                                if (!UserSymbolTracker.Instance._g2704(name) && !UserSymbolTracker.Instance._g2722(name) && !UserSymbolTracker.Instance._g2710(name) && !UserSymbolTracker.Instance._g2725(name) && !UserSymbolTracker.Instance._g2714(name) && !UserSymbolTracker.Instance.IsEventInCurrentNamespace(name) && !UserSymbolTracker.Instance.IsEventInAnyEnclosingNamespace(name))
                                 {
                                     if (name == "Nullable")
                                         nullable = true;
@@ -224,7 +224,7 @@ sealed class NamespaceUsage
             IsSystem = name == "System";
             foreach (string definedName in definedNames)
             {
-                if (!_g4130.Copyright_LorriVik_g3616._g2688(definedName, 0) && !_g3615.Copyright_LorriVik_g3616._g120(definedName, 0))
+                if (!UserSymbolTracker.Instance._g2688(definedName, 0) && !CSConvert.Converter._g120(definedName, 0))
                 {
                     DefinedNames.Add(definedName);
                 }

@@ -84,6 +84,22 @@ internal static class UserSettings
 		SetString(name, value.ToString());
 	}
 
+	public static int GetInt(string name, int defaultValue)
+	{
+		int value;
+		if (int.TryParse(GetString(name, ""), NumberStyles.Integer, CultureInfo.InvariantCulture, out value))
+		{
+			return value;
+		}
+
+		return defaultValue;
+	}
+
+	public static void SetInt(string name, int value)
+	{
+		SetString(name, value.ToString(CultureInfo.InvariantCulture));
+	}
+
 	public static long GetLong(string name, long defaultValue)
 	{
 		long value;

@@ -6,9 +6,7 @@ using System.Threading;
 
 #pragma warning disable 1591
 
-namespace LorriVik
-{
-public sealed class AssemblyReferences
+internal sealed class AssemblyReferences
 {
 	public AssemblyReferences()
 	{
@@ -21,7 +19,7 @@ public sealed class AssemblyReferences
 		assembly = new _g3784(path, isShared, out loaded, ref error);
 		if (loaded && assembly != null)
 		{
-			if (!assemblies.Contains(assembly))
+			if (!ContainsAssembly(assembly))
 				assemblies.Add(assembly);
 			return true;
 		}
@@ -92,13 +90,15 @@ public sealed class AssemblyReferences
 			foreach (var assembly in assemblies)
 			{
 				assembly._g200();
+				assembly._g3810();
 			}
 			foreach (var assembly in assemblies)
 			{
 				assembly._g3812();
+				assembly.Copyright_LorriVik_g3811();
 			}
 
-			foreach (var assembly in _g3615.Copyright_LorriVik_g3616._g108.Assemblies)
+			foreach (var assembly in CSConvert.Converter._g108.Assemblies)
 			{
 				assembly._g3812();
 			}
@@ -111,5 +111,4 @@ public sealed class AssemblyReferences
 			loadingComplete = true;
 		}
 	}
-}
 }

@@ -15,7 +15,7 @@ internal static class TypeNameConversion
 	{
 		HasDynamicType = true;
 
-		ConversionNotes.Add(ControlFlags.SubstitutedObjectForDynamic);
+		Notes.Add(ControlFlags.SubstitutedObjectForDynamic);
 	}
 
 	public static void Reset()
@@ -337,7 +337,7 @@ internal static class TypeNameConversion
 
 				foreach (string s in StringHelper.Split(typeArguments, ',', false))
 				{
-					TypeNameParser.Parse(s.Trim(), out string baseName, out string genericPart, out string arrayPart);
+					ExpressionHelper.SplitTypeName(s.Trim(), out string baseName, out string genericPart, out string arrayPart);
 					typeArgumentNames.Add(TypeNames.Normalize(baseName) + (genericPart.Length > 0 ? "`" : ""));
 				}
 			}

@@ -113,10 +113,10 @@ internal sealed class MemberIdentifier // member or variable identifier
 
 		RaiseEventLines = (new List<string>
 		{
-			CodeFormat.Indent + "'This method was added to allow the '" + eventName + "' event to be raised from the nested class:",
-			CodeFormat.Indent + "Private Sub " + methodName + parameters,
-			CodeFormat.Indent + CodeFormat.Indent + "RaiseEvent " + eventName + "(" + arguments + ")",
-			CodeFormat.Indent + "End Sub"
+			Indentation.Unit + "'This method was added to allow the '" + eventName + "' event to be raised from the nested class:",
+			Indentation.Unit + "Private Sub " + methodName + parameters,
+			Indentation.Unit + Indentation.Unit + "RaiseEvent " + eventName + "(" + arguments + ")",
+			Indentation.Unit + "End Sub"
 		});
 
 		this.HasRaiseEventMethod = true;

@@ -11,7 +11,7 @@ internal static class MethodDeclarationConverter {
         trailingText = "";
         returnTypeInfo = null;
         if (PropertyDeclarations.RemoveReadOnlyModifier(ref line)) {
-            ConversionNotes.Add(ControlFlags.NoEquivalentToReadOnlyStructMembers);
+            Notes.Add(ControlFlags.NoEquivalentToReadOnlyStructMembers);
         }
 
         int parameterCount = 0;
@@ -23,7 +23,7 @@ internal static class MethodDeclarationConverter {
             line = StringHelper.ReplaceRange(line, asyncIndex, "async ".Length, "Async ");
         }
 
-        int parenIndex = DeclarationParser.FindParameterListStart(line);
+        int parenIndex = DeclarationAnalyzer.FindParameterListStart(line);
         string typeParameters;
         TypeParameters.Extract(ref line, ref parenIndex, typeParameterMap, out typeParameters);
 
@@ -52,7 +52,7 @@ internal static class MethodDeclarationConverter {
                     line = line.Substring(0, ofIndex) + line.Substring(closeIndex + 1);
                 }
                 else {
-                    returnTypeArguments = CodeScanner.ReadOperand(line, ofIndex - 1, ExpressionOptions.UnaryOps);
+                    returnTypeArguments = ExpressionHelper.GetFollowingExpression(line, ofIndex - 1, ExpressionOptions.UnaryOps);
                     line = line.Remove(ofIndex, returnTypeArguments.Length);
                 }
             }
@@ -156,7 +156,7 @@ internal static class MethodDeclarationConverter {
         }
 
         bool isOperator = false;
-        parenIndex = DeclarationParser.FindParameterListStart(line);
+        parenIndex = DeclarationAnalyzer.FindParameterListStart(line);
         if (parenIndex > -1) {
             string header = line.Substring(0, parenIndex).Trim();
             memberName = IdentifierHelper.GetQualifiedWordBefore(header);
@@ -174,7 +174,7 @@ internal static class MethodDeclarationConverter {
                 }
 
                 if (isStrayConstructor) {
-                    ConversionNotes.Add(ControlFlags.ConstructorDeclaredOutsideOfClass);
+                    Notes.Add(ControlFlags.ConstructorDeclaredOutsideOfClass);
                 }
             }
             
@@ -194,10 +194,10 @@ internal static class MethodDeclarationConverter {
                 isOperator = true;
                 string compactLine = StringHelper.RemoveWhitespace(line);
                 if (compactLine.Contains("operator++")) {
-                    ConversionNotes.Add(ControlFlags.OverloadingIncrementOperator);
+                    Notes.Add(ControlFlags.OverloadingIncrementOperator);
                 }
                 else if (compactLine.Contains("operator--")) {
-                    ConversionNotes.Add(ControlFlags.OverloadingDecrementOperator);
+                    Notes.Add(ControlFlags.OverloadingDecrementOperator);
                 }
 
                 prefix = prefix.Substring(0, prefix.Length - CSharpKeywords.Operator.Length).Trim();
@@ -255,11 +255,11 @@ internal static class MethodDeclarationConverter {
                 parameters = ConvertParameters(parameterText, renameParameters, renamedParameters, out parameterTypes, out parameterCount, memberName, !isConstructor && csReturnType != CSharpKeywords.Void, line.Contains("Public ") || line.Contains("Protected "), false, -1, false);
 
                 if (isDelegate && StringHelper.IndexOfWord(parameters, "Optional", 0, true) > -1) {
-                    ConversionNotes.Add(ControlFlags.DelegateOptionalParameter);
+                    Notes.Add(ControlFlags.DelegateOptionalParameter);
                 }
 
-                if (SourceTypes.Instance.HasOverloadDifferingOnlyByRef(memberName, parameterCount)) {
-                    ConversionNotes.Add(ControlFlags.MethodHasOverloadWhichDiffersOnlyInParameterByRef);
+                if (UserSymbolTracker.Instance.HasOverloadsDifferingOnlyByRef(memberName, parameterCount)) {
+                    Notes.Add(ControlFlags.MethodHasOverloadWhichDiffersOnlyInParameterByRef);
                 }
             }
 
@@ -304,7 +304,7 @@ internal static class MethodDeclarationConverter {
                     }
 
                     if (typeParameters.Length > 0) {
-                        ConversionNotes.Add(ControlFlags.GenericOperators);
+                        Notes.Add(ControlFlags.GenericOperators);
                     }
 
                     line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Operator + " " + memberName + "(" + parameters + ") " + VBKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
@@ -317,7 +317,7 @@ internal static class MethodDeclarationConverter {
                         string accessorText = line.Substring(braceIndex);
                         line = line.Substring(0, braceIndex).TrimEnd(new char[] { ' ' });
                         bool hasGetter, hasSetter;
-                        DeclarationParser.FindInlineAccessors(accessorText, out hasGetter, out hasSetter);
+                        DeclarationAnalyzer.HasAccessors(accessorText, out hasGetter, out hasSetter);
                         if (!hasSetter) {
                             modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.ReadOnly;
                         }
@@ -328,7 +328,7 @@ internal static class MethodDeclarationConverter {
                     else {
                         bool hasGetter, hasSetter;
                         int getterLine, setterLine;
-                        DeclarationParser.FindAccessors(lines, lineIndex, out hasGetter, out hasSetter, out getterLine, out setterLine);
+                        DeclarationAnalyzer.FindAccessors(lines, lineIndex, out hasGetter, out hasSetter, out getterLine, out setterLine);
                         if (!hasSetter) {
                             modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.ReadOnly;
                         }
@@ -338,7 +338,7 @@ internal static class MethodDeclarationConverter {
                     }
 
                     if (typeParameters.Length > 0) {
-                        ConversionNotes.Add(ControlFlags.GenericIndexers);
+                        Notes.Add(ControlFlags.GenericIndexers);
                     }
 
                     line = indentation + VBKeywords.Default + " " + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Property + " Item(" + parameters + ") " + VBKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
@@ -399,7 +399,7 @@ internal static class MethodDeclarationConverter {
 
             if (hasInlineAccessors | isSingleLine | isLocalFunction) {
                 bool hasGetter, hasSetter;
-                DeclarationParser.FindInlineAccessors(accessorText, out hasGetter, out hasSetter);
+                DeclarationAnalyzer.HasAccessors(accessorText, out hasGetter, out hasSetter);
                 if (!hasSetter) {
                     modifiers = (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.ReadOnly;
                 }
@@ -411,17 +411,17 @@ internal static class MethodDeclarationConverter {
                 bool hasGetter, hasSetter;
                 int getterLine, setterLine;
 
-                DeclarationParser.FindAccessors(lines, lineIndex, out hasGetter, out hasSetter, out getterLine, out setterLine);
+                DeclarationAnalyzer.FindAccessors(lines, lineIndex, out hasGetter, out hasSetter, out getterLine, out setterLine);
 
                 if (!hasSetter) {
                     bool accessorAdded = false;
-                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && SourceTypes.Instance.IsInheritedProperty(memberName)) {
+                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && UserSymbolTracker.Instance.IsInheritedProperty(memberName)) {
                         int insertLine = BlockScanner.FindAccessorInsertLine(lines, lineIndex);
                         if (insertLine > -1) {
-                            lines.Insert(insertLine, indentation + Formatting.Indent + "}");
-                            lines.Insert(insertLine, indentation + Formatting.Indent + Formatting.Indent + "MyBase." + memberName + " = value;");
-                            lines.Insert(insertLine, indentation + Formatting.Indent + "{");
-                            lines.Insert(insertLine, indentation + Formatting.Indent + "set");
+                            lines.Insert(insertLine, indentation + Indentation.Unit + "}");
+                            lines.Insert(insertLine, indentation + Indentation.Unit + Indentation.Unit + "MyBase." + memberName + " = value;");
+                            lines.Insert(insertLine, indentation + Indentation.Unit + "{");
+                            lines.Insert(insertLine, indentation + Indentation.Unit + "set");
                             accessorAdded = true;
                         }
                     }
@@ -432,13 +432,13 @@ internal static class MethodDeclarationConverter {
                 }
                 else if (!hasGetter) {
                     bool accessorAdded = false;
-                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && SourceTypes.Instance.IsInheritedProperty(memberName)) {
+                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && UserSymbolTracker.Instance.IsInheritedProperty(memberName)) {
                         int insertLine = BlockScanner.FindAccessorInsertLine(lines, lineIndex);
                         if (insertLine > -1) {
-                            lines.Insert(insertLine, indentation + Formatting.Indent + "}");
-                            lines.Insert(insertLine, indentation + Formatting.Indent + Formatting.Indent + "Return MyBase." + memberName + ";");
-                            lines.Insert(insertLine, indentation + Formatting.Indent + "{");
-                            lines.Insert(insertLine, indentation + Formatting.Indent + "get");
+                            lines.Insert(insertLine, indentation + Indentation.Unit + "}");
+                            lines.Insert(insertLine, indentation + Indentation.Unit + Indentation.Unit + "Return MyBase." + memberName + ";");
+                            lines.Insert(insertLine, indentation + Indentation.Unit + "{");
+                            lines.Insert(insertLine, indentation + Indentation.Unit + "get");
                             accessorAdded = true;
                         }
                     }
@@ -450,7 +450,7 @@ internal static class MethodDeclarationConverter {
             }
 
             if (typeParameters.Length > 0) {
-                ConversionNotes.Add(ControlFlags.GenericProperties);
+                Notes.Add(ControlFlags.GenericProperties);
             }
 
             line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Property + " " + memberName + "() " + VBKeywords.As + " " + (returnAttributes.Length > 0 ? returnAttributes + " " : "") + vbType;
@@ -498,11 +498,11 @@ internal static class MethodDeclarationConverter {
             }
         }
 
-        if (Options.Current.AddHandlesClauses && SourceTypes.Instance.HasEventHandlers(memberName)) {
-            IReadOnlyList<string> handledEvents = SourceTypes.Instance.GetHandledEvents(memberName);
+        if (Options.ConversionOptions.AddHandlesClauses && UserSymbolTracker.Instance.HasEventHandlers(memberName)) {
+            IReadOnlyList<string> handledEvents = UserSymbolTracker.Instance.GetHandledEvents(memberName);
             if (handledEvents.Count > 0) {
                 int openBraceLine;
-                int nextLine = CodeScanner.FindNextCodeLine(lines, lineIndex + 1, true);
+                int nextLine = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
                 if (nextLine > -1 && lines[nextLine].Trim() == "{") {
                     openBraceLine = nextLine;
                 }
@@ -510,7 +510,7 @@ internal static class MethodDeclarationConverter {
                     openBraceLine = -1;
                 }
 
-                string bodyIndentation = StringHelper.GetIndent(line) + Formatting.Indent;
+                string bodyIndentation = StringHelper.GetIndent(line) + Indentation.Unit;
                 HashSet<string> guardedSources = new HashSet<string>();
                 string handlesClause = " " + VBKeywords.Handles;
                 for (int eventIndex = 0; eventIndex < handledEvents.Count; eventIndex++) {
@@ -521,7 +521,7 @@ internal static class MethodDeclarationConverter {
                         handlesClause = handlesClause + ", " + handledEvents[eventIndex];
                     }
 
-                    if (Options.Current.GuardHandleCreated && openBraceLine > -1) {
+                    if (Options.ConversionOptions.GuardHandleCreated && openBraceLine > -1) {
                         int lastDot = handledEvents[eventIndex].LastIndexOf('.');
                         if (lastDot > -1) {
                             string eventSource = handledEvents[eventIndex].Substring(0, lastDot);
@@ -539,7 +539,7 @@ internal static class MethodDeclarationConverter {
 
                                 bool isControl = false;
                                 string sourceType, sourceTypeArguments, sourceArraySuffix;
-                                if (isForm && TypeResolver.TryResolveMember(eventSource, out sourceType, out sourceTypeArguments, out sourceArraySuffix, false, false) && StringHelper.StartsWith(sourceType, "System.Windows.Forms") && IsControlType(sourceType, Generics.CountTypeArguments(sourceTypeArguments))) {
+                                if (isForm && TypeResolver.TryResolveMember(eventSource, out sourceType, out sourceTypeArguments, out sourceArraySuffix, false, false) && StringHelper.StartsWith(sourceType, "System.Windows.Forms") && IsControlType(sourceType, GenericArguments.CountTypeArguments(sourceTypeArguments))) {
                                     isControl = true;
                                 }
 
@@ -559,7 +559,7 @@ internal static class MethodDeclarationConverter {
                 }
 
                 line = line + handlesClause;
-                SourceTypes.Instance.ClearHandledEvents(memberName);
+                UserSymbolTracker.Instance.ClearHandledEvents(memberName);
             }
         }
 
@@ -592,33 +592,33 @@ internal static class MethodDeclarationConverter {
                     else {
                         string typeName, typeArguments, typeArraySuffix;
 
-                        CodeScanner.SplitTypeName(csReturnType, out typeName, out typeArguments, out typeArraySuffix);
+                        ExpressionHelper.SplitTypeName(csReturnType, out typeName, out typeArguments, out typeArraySuffix);
 
                         bool isTypeParameter;
                         int typeParameterIndex, typeParameterOwner;
-                        if (Generics.TryGetTypeParameter(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+                        if (GenericArguments._g2170(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                             isTypeParameter = true;
                         }
                         else {
                             isTypeParameter = false;
                         }
 
-                        returnSignature = DeclarationParser.BuildTypeSignature(typeName, returnTypeArguments, typeArraySuffix, isTypeParameter, typeParameterIndex, typeParameterOwner);
+                        returnSignature = DeclarationAnalyzer.GetTypeKey(typeName, returnTypeArguments, typeArraySuffix, isTypeParameter, typeParameterIndex, typeParameterOwner);
                     }
 
                     List<string> defaultValues = null;
-                    int interfaceArity = interfaceTypeArguments.Length > 0 ? Generics.CountTypeArguments(interfaceTypeArguments) : 0;
+                    int interfaceArity = interfaceTypeArguments.Length > 0 ? GenericArguments.CountTypeArguments(interfaceTypeArguments) : 0;
 
                     bool found;
                     string renamedTypeParameters;
-                    if (SourceTypes.Instance.ContainsType(implementedType, interfaceArity)) {
-                        found = SourceTypes.Instance.TryFindInterfaceMember(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
+                    if (UserSymbolTracker.Instance.IsExternalMethod(implementedType, interfaceArity)) {
+                        found = UserSymbolTracker.Instance.TryGetExternalMethod(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
                     }
-                    else if (ReferencedTypes.Instance.ContainsAssemblyType(implementedType, interfaceArity)) {
-                        found = ReferencedTypes.Instance.TryFindAssemblyInterfaceMember(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
+                    else if (CSConvert.Converter.IsPrimaryStaticMember(implementedType, interfaceArity)) {
+                        found = CSConvert.Converter.TryResolvePrimaryIdentifier(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
                     }
-                    else if (ReferencedTypes.Instance.ContainsFrameworkType(implementedType, interfaceArity)) {
-                        found = ReferencedTypes.Instance.TryFindFrameworkInterfaceMember(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
+                    else if (CSConvert.Converter.IsSecondaryStaticMember(implementedType, interfaceArity)) {
+                        found = CSConvert.Converter.TryResolveSecondaryIdentifier(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
                     }
                     else {
                         found = false;
@@ -653,7 +653,7 @@ internal static class MethodDeclarationConverter {
                             TypeParameters.ConvertArguments(ref convertedArguments);
                             TypeArguments.Convert(ref convertedArguments);
 
-                            interfaceArity = Generics.CountTypeArguments(interfaceTypeList);
+                            interfaceArity = GenericArguments.CountTypeArguments(interfaceTypeList);
                         }
                         else {
                             interfaceArguments = "";
@@ -667,18 +667,18 @@ internal static class MethodDeclarationConverter {
                         else {
                             string typeName, typeArguments, typeArraySuffix;
 
-                            CodeScanner.SplitTypeName(csReturnType, out typeName, out typeArguments, out typeArraySuffix);
+                            ExpressionHelper.SplitTypeName(csReturnType, out typeName, out typeArguments, out typeArraySuffix);
 
                             bool isTypeParameter;
                             int typeParameterIndex, typeParameterOwner;
-                            if (Generics.TryGetTypeParameter(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+                            if (GenericArguments._g2170(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                                 isTypeParameter = true;
                             }
                             else {
                                 isTypeParameter = false;
                             }
 
-                            returnSignature = DeclarationParser.BuildTypeSignature(typeName, returnTypeArguments, typeArraySuffix, isTypeParameter, typeParameterIndex, typeParameterOwner);
+                            returnSignature = DeclarationAnalyzer.GetTypeKey(typeName, returnTypeArguments, typeArraySuffix, isTypeParameter, typeParameterIndex, typeParameterOwner);
                         }
 
                         string foundInterface = "";
@@ -693,14 +693,14 @@ internal static class MethodDeclarationConverter {
                         string memberTypeParameters = "";
                         List<string> defaultValues = null;
                         bool found;
-                        if (SourceTypes.Instance.ContainsType(interfaceBaseName, interfaceArity)) {
-                            found = SourceTypes.Instance.TryFindInterfaceMember(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
+                        if (UserSymbolTracker.Instance.IsExternalMethod(interfaceBaseName, interfaceArity)) {
+                            found = UserSymbolTracker.Instance.TryGetExternalMethod(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
                         }
-                        else if (ReferencedTypes.Instance.ContainsAssemblyType(interfaceBaseName, interfaceArity)) {
-                            found = ReferencedTypes.Instance.TryFindAssemblyInterfaceMember(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
+                        else if (CSConvert.Converter.IsPrimaryStaticMember(interfaceBaseName, interfaceArity)) {
+                            found = CSConvert.Converter.TryResolvePrimaryIdentifier(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
                         }
-                        else if (ReferencedTypes.Instance.ContainsFrameworkType(interfaceBaseName, interfaceArity)) {
-                            found = ReferencedTypes.Instance.TryFindFrameworkInterfaceMember(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
+                        else if (CSConvert.Converter.IsSecondaryStaticMember(interfaceBaseName, interfaceArity)) {
+                            found = CSConvert.Converter.TryResolveSecondaryIdentifier(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
                         }
                         else {
                             found = false;
@@ -728,27 +728,27 @@ internal static class MethodDeclarationConverter {
                                 memberTypeArguments = convertedArguments;
                             }
 
-                            if (!SourceTypes.Instance.IsImplementedElsewhere(memberName, foundInterface, memberTypeArguments, parameterCount, parameterTypes)) {
+                            if (!UserSymbolTracker.Instance.IsImplementedElsewhere(memberName, foundInterface, memberTypeArguments, parameterCount, parameterTypes)) {
                                 if (!isIndexer) {
                                     ApplyOptionalParameters(ref line, defaultValues, parameterCount);
                                 }
 
-                                CodeScanner.RemoveTypeArguments(foundInterface);
+                                ExpressionHelper._g2797(foundInterface);
 
                                 string interfaceKey;
                                 if (memberTypeArguments.Length > 0) {
                                     if (memberTypeParameters.Length > 0) {
                                         string typeArgumentList = "(Of " + Generics.FormatArguments(memberTypeParameters) + ")";
-                                        interfaceKey = CodeScanner.RemoveTypeArguments(foundInterface) + typeArgumentList;
+                                        interfaceKey = ExpressionHelper._g2797(foundInterface) + typeArgumentList;
                                         foundInterface += typeArgumentList;
                                     }
                                     else {
-                                        interfaceKey = CodeScanner.RemoveTypeArguments(foundInterface) + interfaceTypeList;
+                                        interfaceKey = ExpressionHelper._g2797(foundInterface) + interfaceTypeList;
                                         foundInterface += interfaceTypeList;
                                     }
                                 }
                                 else {
-                                    interfaceKey = CodeScanner.RemoveTypeArguments(foundInterface);
+                                    interfaceKey = ExpressionHelper._g2797(foundInterface);
                                 }
 
                                 string implementedMember;
@@ -796,7 +796,7 @@ internal static class MethodDeclarationConverter {
                 shadowName = memberName;
             }
 
-            MemberNameSet shadowedMembers = SourceTypes.Instance.ShadowedMembers;
+            MemberNameSet shadowedMembers = UserSymbolTracker.Instance.ShadowedMembers;
             if (shadowedMembers != null && shadowedMembers.Contains(shadowName)) {
                 int overloadsIndex = StringHelper.IndexOfWord(line, VBKeywords.Overloads, 0, true);
                 if (overloadsIndex > -1) {
@@ -819,8 +819,8 @@ internal static class MethodDeclarationConverter {
             }
         }
 
-        if (blockType == BlockType.PropertyBlock && SourceTypes.Instance.NeedsPropertyRename(memberName, parameterCount)) {
-            line = StringHelper.ReplaceWord(line, memberName + "(", Options.Current.GetPropertyRename(memberName) + "(", false, true);
+        if (blockType == BlockType.PropertyBlock && UserSymbolTracker.Instance.NeedsPropertyRename(memberName, parameterCount)) {
+            line = StringHelper.ReplaceWord(line, memberName + "(", Options.ConversionOptions.ApplyRenamingToken(memberName) + "(", false, true);
         }
 
         if (blockType == BlockType.PropertyBlock && !isSingleLine || blockType == BlockType.FunctionBlock) {
@@ -851,14 +851,14 @@ internal static class MethodDeclarationConverter {
             bool isVoidPointer;
             string defaultValue;
             bool isArglist;
-            DeclarationParser.ParseParameter(parts[index], out name, out typeArguments, out typeName, out arraySuffix, out modifiers, out isVoidPointer, out defaultValue, out isArglist, out _);
+            DeclarationAnalyzer.ParseParameter(parts[index], out name, out typeArguments, out typeName, out arraySuffix, out modifiers, out isVoidPointer, out defaultValue, out isArglist, out _);
 
             if (isVoidPointer) {
-                ConversionNotes.Add(ControlFlags.NoEquivalentToVoidPointerType);
+                Notes.Add(ControlFlags.NoEquivalentToVoidPointerType);
             }
 
             if (isArglist) {
-                ConversionNotes.Add(ControlFlags.NoEquivalentToArglistKeyword);
+                Notes.Add(ControlFlags.NoEquivalentToArglistKeyword);
                 return "__arglist";
             }
 
@@ -877,7 +877,7 @@ internal static class MethodDeclarationConverter {
             else if (StringHelper.IndexOfWord(modifiers, CSharpKeywords.Ref, 0, true) > -1) {
                 modifiers = StringHelper.ReplaceWord(modifiers, CSharpKeywords.Ref, VBKeywords.ByRef, false, true);
             }
-            else if (Options.Current.OmitByVal | typesOnly) {
+            else if (Options.ConversionOptions.OmitByVal | typesOnly) {
                 modifiers = modifiers.Length > 0 ? modifiers + " " : "";
             }
             else {
@@ -918,7 +918,7 @@ internal static class MethodDeclarationConverter {
 
             bool isTypeParameter;
             int typeParameterIndex, typeParameterOwner;
-            if (Generics.TryGetTypeParameter(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+            if (GenericArguments._g2170(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                 isTypeParameter = true;
             }
             else {
@@ -929,14 +929,14 @@ internal static class MethodDeclarationConverter {
                 parameterTypes = new List<string>();
             }
 
-            parameterTypes.Add(DeclarationParser.BuildTypeSignature(typeName, typeArguments, arraySuffix, isTypeParameter, typeParameterIndex, typeParameterOwner));
+            parameterTypes.Add(DeclarationAnalyzer.GetTypeKey(typeName, typeArguments, arraySuffix, isTypeParameter, typeParameterIndex, typeParameterOwner));
 
             string vbType = TypeConverter.Convert(typeName);
             string parameter;
             if (typesOnly && name.Length == 0) {
                 parameter = vbType + typeArguments + arraySuffix;
             }
-            else if (Options.Current.ArraySuffixAfterType) {
+            else if (Options.ConversionOptions.ArraySuffixAfterType) {
                 parameter = (modifiers.Length > 0 ? modifiers + " " : "") + name + " " + VBKeywords.As + " " + vbType + typeArguments + arraySuffix;
             }
             else {
@@ -955,7 +955,7 @@ internal static class MethodDeclarationConverter {
             }
 
             if (renameParameters && name.Length > 0) {
-                ParameterRename rename = SourceTypes.Instance.FindParameterRename(name, true, vbType, isLambda ? lambdaIndex : 0, false, typeArguments, arraySuffix, true, methodName, hasReturnValue, false);
+                ParameterRename rename = UserSymbolTracker.Instance.FindParameterRename(name, true, vbType, isLambda ? lambdaIndex : 0, false, typeArguments, arraySuffix, true, methodName, hasReturnValue, false);
                 if (rename != null && rename.NewName.Length > 0) {
                     parameter = StringHelper.ReplaceWord(parameter, name, rename.NewName, false, true);
                     if (renamedParameters != null) {
@@ -972,7 +972,7 @@ internal static class MethodDeclarationConverter {
             }
         }
         if (isLambda & hasOptional) {
-            ConversionNotes.Add(ControlFlags.LambdaDefaultParameterValue);
+            Notes.Add(ControlFlags.LambdaDefaultParameterValue);
         }
         return result;
     }
@@ -987,7 +987,7 @@ internal static class MethodDeclarationConverter {
 
         bool needsOverloads = false;
         if (MethodNames.IsOverloadedFrameworkName(memberName) || ConversionSettings.CheckBaseOverloads && baseTypeName.Length > 0) {
-            foreach (SourceMember member in SourceTypes.Instance.GetMembers(memberName)) {
+            foreach (SourceMember member in UserSymbolTracker.Instance.GetMembers(memberName)) {
                 if (member.IsOverride) {
                     needsOverloads = true;
                     break;
@@ -996,11 +996,11 @@ internal static class MethodDeclarationConverter {
         }
 
         if (!needsOverloads && baseTypeName.Length > 0) {
-            if (StringHelper.IndexOfWord(line, VBKeywords.Shared, 0, true) > -1 && SourceTypes.Instance.BaseHasSharedMember(baseTypeName, memberName)) {
+            if (StringHelper.IndexOfWord(line, VBKeywords.Shared, 0, true) > -1 && UserSymbolTracker.Instance.BaseHasSharedMember(baseTypeName, memberName)) {
                 needsOverloads = true;
             }
             else {
-                if (SourceTypes.Instance.BaseHasMember(baseTypeName, memberName, out _) || ReferencedTypes.Instance.BaseHasMember(baseTypeName, memberName, baseTypeArity))
+                if (UserSymbolTracker.Instance.BaseHasMember(baseTypeName, memberName, out _) || CSConvert.Converter.BaseHasMember(baseTypeName, memberName, baseTypeArity))
                 {
                     needsOverloads = true;
                 }
@@ -1089,7 +1089,7 @@ internal static class MethodDeclarationConverter {
     }
     private static void ApplyOptionalParameters(ref string line, List<string> defaultValues, int parameterCount) {
         if (defaultValues != null && defaultValues.Count == parameterCount) {
-            int openIndex = DeclarationParser.FindParameterListStart(line);
+            int openIndex = DeclarationAnalyzer.FindParameterListStart(line);
             if (openIndex > -1) {
                 int closeIndex = BracketHelper.FindClosingBracket(line, openIndex);
                 if (closeIndex > -1) {
@@ -1140,7 +1140,7 @@ internal static class MethodDeclarationConverter {
         if (typeName == "System.Object") {
             return false;
         }
-        TypeEntry type = ReferencedTypes.Instance.FindType(typeName, arity);
+        TypeEntry type = CSConvert.Converter.FindType(typeName, arity);
         if (type != null) {
             if (App.IsStopping) {
                 return false;

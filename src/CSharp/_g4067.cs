@@ -52,7 +52,7 @@ internal sealed class _g4067
             string adjustedGenerics = _g3744;
             _g3530._g3538(ref adjustedGenerics);
             _g3744 = adjustedGenerics;
-            _genericArity = _g2163._g2172(_g3744);
+            _genericArity = GenericArguments.CountTypeArguments(_g3744);
         }
         if (arrayDimensions.Length > 0)
         {
@@ -152,11 +152,11 @@ internal sealed class _g4067
                     {
                         if (dotNetTypeName.Length > 0)
                         {
-                            _hasEqualityOperator = _g3615.Copyright_LorriVik_g3616._g3624(dotNetTypeName, _genericArity);
+                            _hasEqualityOperator = CSConvert.Converter.HasSecondaryMatch(dotNetTypeName, _genericArity);
                         }
                         else if (importedTypeName.Length > 0)
                         {
-                            _hasEqualityOperator = _g3615.Copyright_LorriVik_g3616._g3625(importedTypeName, _genericArity);
+                            _hasEqualityOperator = CSConvert.Converter.HasPrimaryMatch(importedTypeName, _genericArity);
                         }
                     }
                 }
@@ -184,23 +184,23 @@ internal sealed class _g4067
                     }
                     if (_isReferenceType)
                     {
-                        _hasEqualityOperator = _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4191(projectType._g2202);
+                        _hasEqualityOperator = UserSymbolTracker.Instance.HasEqualityOperator(projectType._g2202);
                     }
                 }
                 else
                 {
-                    if (_g650._g717(_g564, _genericArity))
+                    if (DeclarationAnalyzer.IsInterface(_g564, _genericArity))
                     {
                         _isInterface = true;
                     }
-                    else if (_g4198._g228(_g564, _genericArity))
+                    else if (TypeNameConversion.IsKnownType(_g564, _genericArity))
                     {
                         _g4090 = true;
                     }
                     if (_isInterface || _g4090)
                     {
                         _isReferenceType = true;
-                        _hasEqualityOperator = _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4191(_g564);
+                        _hasEqualityOperator = UserSymbolTracker.Instance.HasEqualityOperator(_g564);
                     }
                 }
                 if (Copyright_LorriVik_g4091)
@@ -209,32 +209,32 @@ internal sealed class _g4067
                 }
                 else if (!_g4090 && !_isNullable && builtInType == DataType.None)
                 {
-                    _needsTempAddition = _g4198._g4210(_g564);
-                    _needsEqualsComparison = _g4198._g4212(_g564);
-                    _needsToStringInConcatenation = isStruct || _g4198.Copyright_LorriVik_g4211(_g564);
+                    _needsTempAddition = TypeNameConversion.IsXNamespace(_g564);
+                    _needsEqualsComparison = TypeNameConversion.IsXElement(_g564);
+                    _needsToStringInConcatenation = isStruct || TypeNameConversion.HasEqualityOperator(_g564);
                     if (dotNetTypeName.Length > 0)
                     {
-                        _flaggedMemberNames = _g3615.Copyright_LorriVik_g3616._g3622(dotNetTypeName, _genericArity);
+                        _flaggedMemberNames = CSConvert.Converter.GetSecondaryRelatedTypes(dotNetTypeName, _genericArity);
                     }
                     else if (importedTypeName.Length > 0)
                     {
-                        _flaggedMemberNames = _g3615.Copyright_LorriVik_g3616._g3623(importedTypeName, _genericArity);
+                        _flaggedMemberNames = CSConvert.Converter.GetPrimaryRelatedTypes(importedTypeName, _genericArity);
                     }
                     else if (projectType == null)
                     {
-                        _flaggedMemberNames = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g3621(_g564, _genericArity);
+                        _flaggedMemberNames = CSConvert.Converter.GetTypes(_g564, _genericArity);
                     }
                     if (dotNetTypeName.Length > 0)
                     {
-                        _g1090 = _g3615.Copyright_LorriVik_g3616._g125(dotNetTypeName, _genericArity);
+                        _g1090 = CSConvert.Converter.GetSecondaryExtensionMethods(dotNetTypeName, _genericArity);
                     }
                     else if (importedTypeName.Length > 0)
                     {
-                        _g1090 = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g126(importedTypeName, _genericArity);
+                        _g1090 = CSConvert.Converter.GetPrimaryExtensionMethods(importedTypeName, _genericArity);
                     }
                     else if (projectType != null)
                     {
-                        _g1090 = _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g216(projectType._g309, _genericArity);
+                        _g1090 = UserSymbolTracker.Instance.Copyright_LorriVik_g216(projectType._g309, _genericArity);
                     }
                     _g4092 = _g1090 != null && _g1090.Count > 0;
                     CheckEnumerable(_g564, _genericArity, true, projectType != null ? projectType._g309 : "", dotNetTypeName, importedTypeName);
@@ -264,7 +264,7 @@ internal sealed class _g4067
         if (isSystemType || StringHelper.StartsWith(typeName, "System."))
         {
             dotNetTypeName = typeName;
-            dotNetType = _g3615.Copyright_LorriVik_g3616._g113(dotNetTypeName, _genericArity);
+            dotNetType = CSConvert.Converter._g113(dotNetTypeName, _genericArity);
         }
         else
         {
@@ -272,18 +272,18 @@ internal sealed class _g4067
             if (aliasedName.Length > 0)
             {
                 dotNetTypeName = aliasedName;
-                dotNetType = _g3615.Copyright_LorriVik_g3616._g113(dotNetTypeName, _genericArity);
+                dotNetType = CSConvert.Converter._g113(dotNetTypeName, _genericArity);
             }
-            else if (!_g4130.Copyright_LorriVik_g3616._g2688(typeName, _genericArity, out projectType))
+            else if (!UserSymbolTracker.Instance._g2688(typeName, _genericArity, out projectType))
             {
-                dotNetType = _g3615.Copyright_LorriVik_g3616._g115(typeName, _genericArity);
+                dotNetType = CSConvert.Converter._g115(typeName, _genericArity);
                 if (dotNetType != null)
                 {
                     importedTypeName = dotNetType._g309;
                 }
                 else
                 {
-                    dotNetType = _g3615.Copyright_LorriVik_g3616._g114(typeName, _genericArity);
+                    dotNetType = CSConvert.Converter._g114(typeName, _genericArity);
                     if (dotNetType != null)
                     {
                         dotNetTypeName = dotNetType._g309;
@@ -306,23 +306,23 @@ internal sealed class _g4067
 
     private bool ApplyTypeAlias()
     {
-        string aliasTarget = _g3748.Copyright_LorriVik_g3616._g2507(_g564);
+        string aliasTarget = TypeScope.Instance.GetAliasTarget(_g564);
         if (aliasTarget.Length > 0)
         {
             string targetName;
             string targetGenerics;
             string targetArray;
-            _g2753._g2790(aliasTarget, out targetName, out targetGenerics, out targetArray);
-            if (targetGenerics.Length > 0 && _g564 == _g2163._g2178(targetGenerics))
+            ExpressionHelper.SplitTypeName(aliasTarget, out targetName, out targetGenerics, out targetArray);
+            if (targetGenerics.Length > 0 && _g564 == GenericArguments._g2178(targetGenerics))
             {
                 return false;
             }
             else
             {
-                _g564 = _g4198._g4213(targetName);
+                _g564 = TypeNameConversion.ConvertTypeName(targetName);
                 if (targetGenerics.Length > 0)
                 {
-                    _g3744 = _g2163.Copyright_LorriVik_g2176(targetGenerics);
+                    _g3744 = GenericArguments.Copyright_LorriVik_g2176(targetGenerics);
                 }
                 return true;
             }
@@ -337,18 +337,18 @@ internal sealed class _g4067
     {
         if (baseType != null)
         {
-            string baseTypeName = _g4198._g4213(baseType._g570);
+            string baseTypeName = TypeNameConversion.ConvertTypeName(baseType._g570);
             CheckEnumerable(baseTypeName, baseType._g232, false);
             if (!StringHelper.StartsWith(baseTypeName, "System."))
             {
                 _g4038 baseProjectType;
-                if (_g4130.Copyright_LorriVik_g3616._g2688(baseType._g570, baseType._g232, out baseProjectType))
+                if (UserSymbolTracker.Instance._g2688(baseType._g570, baseType._g232, out baseProjectType))
                 {
                     System.Collections.Generic.HashSet<_g567> implementedTypes = new System.Collections.Generic.HashSet<_g567>();
-                    _g4130.Copyright_LorriVik_g3616._g2693(baseProjectType._g309, baseProjectType._g232, implementedTypes);
+                    UserSymbolTracker.Instance._g2693(baseProjectType._g309, baseProjectType._g232, implementedTypes);
                     foreach (_g567 implementedType in implementedTypes)
                     {
-                        string implementedName = _g4198._g4213(implementedType._g570);
+                        string implementedName = TypeNameConversion.ConvertTypeName(implementedType._g570);
                         CheckEnumerable(implementedName, implementedType._g232, false);
                     }
                     if (App.IsCancelled)
@@ -359,12 +359,12 @@ internal sealed class _g4067
                 }
                 else
                 {
-                    System.Collections.Generic.HashSet<_g1092> baseInterfaces = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g136(baseType._g570, baseType._g232);
+                    System.Collections.Generic.HashSet<_g1092> baseInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(baseType._g570, baseType._g232);
                     if (baseInterfaces != null)
                     {
                         foreach (_g1092 baseInterface in baseInterfaces)
                         {
-                            string interfaceName = _g4198._g4213(baseInterface._g309);
+                            string interfaceName = TypeNameConversion.ConvertTypeName(baseInterface._g309);
                             CheckEnumerable(interfaceName, baseInterface._g232, false);
                         }
                     }
@@ -374,19 +374,19 @@ internal sealed class _g4067
         if (isProjectType)
         {
             System.Collections.Generic.HashSet<_g567> implementedTypes = new System.Collections.Generic.HashSet<_g567>();
-            _g4130.Copyright_LorriVik_g3616._g2692(typeName, arity, implementedTypes);
+            UserSymbolTracker.Instance._g2692(typeName, arity, implementedTypes);
             foreach (_g567 implementedType in implementedTypes)
             {
-                string implementedName = _g4198._g4213(implementedType._g570);
+                string implementedName = TypeNameConversion.ConvertTypeName(implementedType._g570);
                 CheckEnumerable(implementedName, implementedType._g232, false);
                 if (!StringHelper.StartsWith(implementedName, "System."))
                 {
-                    System.Collections.Generic.HashSet<_g1092> inheritedInterfaces = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g136(implementedName, implementedType._g232);
+                    System.Collections.Generic.HashSet<_g1092> inheritedInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(implementedName, implementedType._g232);
                     if (inheritedInterfaces != null)
                     {
                         foreach (_g1092 inheritedInterface in inheritedInterfaces)
                         {
-                            string interfaceName = _g4198._g4213(inheritedInterface._g309);
+                            string interfaceName = TypeNameConversion.ConvertTypeName(inheritedInterface._g309);
                             CheckEnumerable(interfaceName, inheritedInterface._g232, false);
                         }
                     }
@@ -395,12 +395,12 @@ internal sealed class _g4067
         }
         else if (!StringHelper.StartsWith(typeName, "System."))
         {
-            System.Collections.Generic.HashSet<_g1092> typeInterfaces = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g136(typeName, arity);
+            System.Collections.Generic.HashSet<_g1092> typeInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(typeName, arity);
             if (typeInterfaces != null)
             {
                 foreach (_g1092 typeInterface in typeInterfaces)
                 {
-                    string interfaceName = _g4198._g4213(typeInterface._g309);
+                    string interfaceName = TypeNameConversion.ConvertTypeName(typeInterface._g309);
                     CheckEnumerable(interfaceName, typeInterface._g232, false);
                 }
             }
@@ -415,22 +415,22 @@ internal sealed class _g4067
             {
                 if (projectTypeName.Length > 0)
                 {
-                    _isEnumerable = _g4130.Copyright_LorriVik_g3616._g137(projectTypeName, arity, "IEnumerable");
+                    _isEnumerable = UserSymbolTracker.Instance._g137(projectTypeName, arity, "IEnumerable");
                 }
                 else if (dotNetTypeName.Length > 0)
                 {
-                    _isEnumerable = (arity == 1 && dotNetTypeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && dotNetTypeName == "System.Collections.IEnumerable") || _g3615.Copyright_LorriVik_g3616._g3619(dotNetTypeName));
+                    _isEnumerable = (arity == 1 && dotNetTypeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && dotNetTypeName == "System.Collections.IEnumerable") || CSConvert.Converter.MatchesSecondaryName(dotNetTypeName));
                 }
                 else if (importedTypeName.Length > 0)
                 {
-                    _isEnumerable = _g3615.Copyright_LorriVik_g3616._g3620(importedTypeName);
+                    _isEnumerable = CSConvert.Converter.MatchesPrimaryName(importedTypeName);
                 }
                 else if (arity < 2 && typeName == "IEnumerable")
                 {
                     _isEnumerable = true;
                 }
             }
-            else if (arity == 1 && typeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && typeName == "System.Collections.IEnumerable") || (_g3615.Copyright_LorriVik_g3616._g995(typeName, arity) || _g4130.Copyright_LorriVik_g3616._g137(typeName, arity, "IEnumerable") || (arity < 2 && typeName == "IEnumerable")))
+            else if (arity == 1 && typeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && typeName == "System.Collections.IEnumerable") || (CSConvert.Converter.IsKnownTypeAt(typeName, arity) || UserSymbolTracker.Instance._g137(typeName, arity, "IEnumerable") || (arity < 2 && typeName == "IEnumerable")))
             {
                 _isEnumerable = true;
             }
@@ -481,7 +481,7 @@ internal sealed class _g4067
     {
         if (_g3744.Length > 0)
         {
-            _isIndexedCollection = _g2753._g2773(_g564);
+            _isIndexedCollection = ExpressionHelper._g2773(_g564);
             if (_isIndexedCollection)
             {
                 if (StringHelper.EndsWith(_g3744, ".Enumerator") || StringHelper.EndsWith(_g3744, ".KeyCollection") || StringHelper.EndsWith(_g3744, ".ValueCollection"))
@@ -489,7 +489,7 @@ internal sealed class _g4067
                     _isIndexedCollection = false;
                     return;
                 }
-                string itemTypeText = _g2163._g2178(_g3744);
+                string itemTypeText = GenericArguments._g2178(_g3744);
                 if (itemTypeText.Length == 0)
                 {
                     _isIndexedCollection = false;
@@ -504,7 +504,7 @@ internal sealed class _g4067
                 string itemName;
                 string itemGenerics;
                 string itemArray;
-                _g2753._g2790(itemTypeText, out itemName, out itemGenerics, out itemArray);
+                ExpressionHelper.SplitTypeName(itemTypeText, out itemName, out itemGenerics, out itemArray);
                 _collectionItemType = new _g4067(itemName, itemGenerics, itemArray, new Copyright_LorriVik_g2181(), isSystemType);
             }
         }
@@ -513,13 +513,13 @@ internal sealed class _g4067
             string indexerTypeName;
             string indexerGenerics;
             string indexerArray;
-            _g2753._g2790(_g1090[0].Copyright_LorriVik_g1071, out indexerTypeName, out indexerGenerics, out indexerArray);
-            string shortName = _g2753._g2797(indexerTypeName);
+            ExpressionHelper.SplitTypeName(_g1090[0].Copyright_LorriVik_g1071, out indexerTypeName, out indexerGenerics, out indexerArray);
+            string shortName = ExpressionHelper._g2797(indexerTypeName);
             _resolvingIndexer = _g564 == shortName || StringHelper.EndsWith(_g564, '.' + shortName);
             try
             {
                 _g3497._g3504(ref indexerGenerics, ref indexerArray);
-                string resolvedName = _g4198._g4213(indexerTypeName);
+                string resolvedName = TypeNameConversion.ConvertTypeName(indexerTypeName);
                 _indexerType = new _g4067(resolvedName, indexerGenerics, indexerArray, new Copyright_LorriVik_g2181(), isSystemType);
             }
             finally
@@ -599,7 +599,7 @@ internal sealed class _g4067
 
     public static void _g4103(_g4067 type, ref string line, ref int start, ref int end, string context)
     {
-        bool isWrapped = _g2753.Copyright_LorriVik_g2786(line, start, end);
+        bool isWrapped = ExpressionHelper.Copyright_LorriVik_g2786(line, start, end);
         if (isWrapped)
         {
             end = end + 1;
@@ -761,9 +761,9 @@ internal sealed class _g4067
                 case '/':
                 case '%':
                     int operatorIndex = line.LastIndexOf(previousOperator, start - 1);
-                    string literal = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None).Trim();
+                    string literal = ExpressionHelper.GetPrecedingExpression(line, operatorIndex, ExpressionOptions.None).Trim();
                     DataType literalTypeSuffix;
-                    if (_g2369._g2374(literal, out literalTypeSuffix) && literalTypeSuffix == DataType.Int)
+                    if (NumericHelper.TryGetIntegerKind(literal, out literalTypeSuffix) && literalTypeSuffix == DataType.Int)
                     {
                         int literalIndex = StringHelper.LastIndexOf(line, literal, operatorIndex - 1);
                         int literalEnd = literalIndex + literal.Length;
@@ -789,9 +789,9 @@ internal sealed class _g4067
                     int nextOperatorIndex = line.IndexOf(nextOperator, end);
                     if (StringHelper.NextChar(line, nextOperatorIndex + 1) != '=')
                     {
-                        string nextLiteral = _g2753._g2812(line, nextOperatorIndex, ExpressionOptions.None).Trim();
+                        string nextLiteral = ExpressionHelper.GetFollowingExpression(line, nextOperatorIndex, ExpressionOptions.None).Trim();
                         DataType nextLiteralTypeSuffix;
-                        if (_g2369._g2374(nextLiteral, out nextLiteralTypeSuffix) && nextLiteralTypeSuffix == DataType.Int)
+                        if (NumericHelper.TryGetIntegerKind(nextLiteral, out nextLiteralTypeSuffix) && nextLiteralTypeSuffix == DataType.Int)
                         {
                             int nextLiteralIndex = StringHelper.IndexOf(line, nextLiteral, nextOperatorIndex + 1);
                             int nextLiteralEnd = nextLiteralIndex + nextLiteral.Length;
@@ -822,10 +822,10 @@ internal sealed class _g4067
                 case '/':
                 case '%':
                     int operatorIndex = line.LastIndexOf(previousOperator, start - 1);
-                    string literal = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None).Trim();
+                    string literal = ExpressionHelper.GetPrecedingExpression(line, operatorIndex, ExpressionOptions.None).Trim();
                     DataType literalTypeSuffix;
                     bool hasU;
-                    if (_g2369._g2374(literal, out literalTypeSuffix, out hasU))
+                    if (NumericHelper.TryGetIntegerKind(literal, out literalTypeSuffix, out hasU))
                     {
                         if (literalTypeSuffix == DataType.Int || literalTypeSuffix == DataType.Long || (literalTypeSuffix == DataType.UnsignedInt && !hasU))
                         {
@@ -854,10 +854,10 @@ internal sealed class _g4067
                     int nextOperatorIndex = line.IndexOf(nextOperator, end);
                     if (StringHelper.NextChar(line, nextOperatorIndex + 1) != '=')
                     {
-                        string nextLiteral = _g2753._g2812(line, nextOperatorIndex, ExpressionOptions.None).Trim();
+                        string nextLiteral = ExpressionHelper.GetFollowingExpression(line, nextOperatorIndex, ExpressionOptions.None).Trim();
                         DataType nextLiteralTypeSuffix;
                         bool nextHasU;
-                        if (_g2369._g2374(nextLiteral, out nextLiteralTypeSuffix, out nextHasU))
+                        if (NumericHelper.TryGetIntegerKind(nextLiteral, out nextLiteralTypeSuffix, out nextHasU))
                         {
                             if (nextLiteralTypeSuffix == DataType.Int || nextLiteralTypeSuffix == DataType.Long || (nextLiteralTypeSuffix == DataType.UnsignedInt && !nextHasU))
                             {
@@ -935,7 +935,7 @@ internal sealed class _g4067
         if (end < line.Length && StringHelper.StartsWithAt(line, end, "!=", true, true))
         {
             int operatorIndex = StringHelper.IndexOf(line, "!=", end);
-            string rightSide = _g2753._g2812(line, operatorIndex + 1, ExpressionOptions.None);
+            string rightSide = ExpressionHelper.GetFollowingExpression(line, operatorIndex + 1, ExpressionOptions.None);
             int rightSideIndex = StringHelper.IndexOf(line, rightSide, operatorIndex + 1);
             line = StringHelper.ReplaceRange(line, start, rightSideIndex + rightSide.Length - start, "Not " + expression + ".Equals(" + rightSide.Trim() + ")");
             start = start + "Not ".Length;
@@ -944,14 +944,14 @@ internal sealed class _g4067
         else if (end < line.Length && StringHelper.StartsWithAt(line, end, "==", true, true))
         {
             int operatorIndex = StringHelper.IndexOf(line, "==", end);
-            string rightSide = _g2753._g2812(line, operatorIndex + 1, ExpressionOptions.None);
+            string rightSide = ExpressionHelper.GetFollowingExpression(line, operatorIndex + 1, ExpressionOptions.None);
             int rightSideIndex = StringHelper.IndexOf(line, rightSide, operatorIndex + 1);
             line = StringHelper.ReplaceRange(line, start, rightSideIndex + rightSide.Length - start, expression + ".Equals(" + rightSide.Trim() + ")");
         }
         else if (StringHelper.EndsWithAt(line, start - 1, "!=", true, true))
         {
             int operatorIndex = StringHelper.LastIndexOf(line, "!=", start);
-            string leftSide = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None);
+            string leftSide = ExpressionHelper.GetPrecedingExpression(line, operatorIndex, ExpressionOptions.None);
             if (leftSide.Length > 0)
             {
                 int leftSideIndex = StringHelper.LastIndexOf(line, leftSide, operatorIndex);
@@ -963,7 +963,7 @@ internal sealed class _g4067
         else if (StringHelper.EndsWithAt(line, start - 1, "==", true, true))
         {
             int operatorIndex = StringHelper.LastIndexOf(line, "==", start);
-            string leftSide = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None);
+            string leftSide = ExpressionHelper.GetPrecedingExpression(line, operatorIndex, ExpressionOptions.None);
             if (leftSide.Length > 0)
             {
                 int leftSideIndex = StringHelper.LastIndexOf(line, leftSide, operatorIndex);
@@ -1013,7 +1013,7 @@ internal sealed class _g4067
         {
             return;
         }
-        string objectExpr = _g2753.Copyright_LorriVik_g2811(line, assignmentIndex, ExpressionOptions.None).Trim();
+        string objectExpr = ExpressionHelper.GetPrecedingExpression(line, assignmentIndex, ExpressionOptions.None).Trim();
         if (objectExpr.Length == 0)
         {
             return;
@@ -1095,7 +1095,7 @@ internal sealed class _g4067
                 startingIndex = line.IndexOf('+');
                 isAssignment = false;
             }
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753._g2812(line, startingIndex, ExpressionOptions.None).Trim()))
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetFollowingExpression(line, startingIndex, ExpressionOptions.None).Trim()))
             {
                 if (isAssignment)
                 {
@@ -1112,7 +1112,7 @@ internal sealed class _g4067
         if (start > 0 && StringHelper.PreviousChar(line, start - 1) == '+')
         {
             int plusIndex = line.LastIndexOf('+', start);
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753.Copyright_LorriVik_g2811(line, plusIndex, ExpressionOptions.None).Trim()))
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetPrecedingExpression(line, plusIndex, ExpressionOptions.None).Trim()))
             {
                 if (plusIndex > 0 && line[plusIndex - 1] != ' ')
                 {
@@ -1170,7 +1170,7 @@ internal sealed class _g4067
                 }
                 startingIndex = line.IndexOf('+');
             }
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753._g2812(line, startingIndex, ExpressionOptions.None).Trim()))
+            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetFollowingExpression(line, startingIndex, ExpressionOptions.None).Trim()))
             {
                 line = line.Insert(end, ".ToString()");
             }
@@ -1180,7 +1180,7 @@ internal sealed class _g4067
             if (end == line.Length || StringHelper.NextChar(line, end) != '.')
             {
                 int plusIndex = line.LastIndexOf('+', start);
-                if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(_g2753.Copyright_LorriVik_g2811(line, plusIndex, ExpressionOptions.None).Trim()))
+                if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetPrecedingExpression(line, plusIndex, ExpressionOptions.None).Trim()))
                 {
                     if (plusIndex > 0 && line[plusIndex - 1] != ' ')
                     {
@@ -1217,14 +1217,14 @@ internal sealed class _g4067
             {
                 int endIndex = StringHelper.IndexOf(line, "Nothing", end) + "Nothing".Length;
                 line = StringHelper.ReplaceRange(line, start, endIndex - start, "False");
-                _g2293.Copyright_LorriVik_g2316(ControlFlags.ValueTypeComparedWithNull);
+                Notes.Add(ControlFlags.ValueTypeComparedWithNull);
                 return true;
             }
             else if (StringHelper.StartsWith(rest, "!= Nothing"))
             {
                 int endIndex = StringHelper.IndexOf(line, "Nothing", end) + "Nothing".Length;
                 line = StringHelper.ReplaceRange(line, start, endIndex - start, "True");
-                _g2293.Copyright_LorriVik_g2316(ControlFlags.ValueTypeComparedWithNull);
+                Notes.Add(ControlFlags.ValueTypeComparedWithNull);
                 return true;
             }
         }

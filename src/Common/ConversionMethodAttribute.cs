@@ -53,7 +53,7 @@ internal static class ConversionMethodAttribute
 				{
 					newAttrProp = "Out()";
 				}
-                if (ProjectOptions.ConvertedLines.IntelliSense3 == false)
+                if (Options.ConversionOptions.IntelliSense3 == false)
                 {
                     AttributeParameter(ref newAttrProp);
                     if (StringHelper.IndexOfCode(StringHelper.NormalizeLine(newAttrProp), "Target:=") > -1)

@@ -11,6 +11,12 @@ public static class General
 	private const string INPUT_FILE_ENCODING_DEFAULT = "input_file_encoding_default";
 	private const string INCLUDE_UTF8_BOM = "include_utf8_bom";
 
+	static General()
+	{
+		// code pages such as 1252 are not in .NET without this provider
+		Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+	}
+
 	public static bool ValidTargetFolder(string folderName, string folderBeingConverted, out string errorMessage)
 	{
 		errorMessage = "";
@@ -24,12 +30,12 @@ public static class General
 		{
 			if (folderName == folderBeingConverted)
 			{
-				errorMessage = "The target folder cannot be the same as the " + App.SINGULAR_BEING_CONVERTED + " folder.";
+				errorMessage = "The target folder cannot be the same as the " + App.SourceLanguageName + " folder.";
 				return false;
 			}
 			if (StringHelper.StartsWith(folderName, folderBeingConverted + Path.DirectorySeparatorChar))
 			{
-				errorMessage = "The target folder cannot be within the " + App.SINGULAR_BEING_CONVERTED + " folder.";
+				errorMessage = "The target folder cannot be within the " + App.SourceLanguageName + " folder.";
 				return false;
 			}
 		}
@@ -56,25 +62,23 @@ public static class General
 
 	public static bool DefaultFileEncodingInitialized
 	{
-		get { return Registry.GetBoolSetting(DEFAULT_FILE_ENCODING_INITIALIZED, false); }
-		set { Registry.SaveBoolSetting(DEFAULT_FILE_ENCODING_INITIALIZED, value); }
+		get { return UserSettings.GetBool(DEFAULT_FILE_ENCODING_INITIALIZED, false); }
+		set { UserSettings.SetBool(DEFAULT_FILE_ENCODING_INITIALIZED, value); }
 	}
 
 	public static int InputFileEncodingDefault
 	{
-		get { return Registry.GetIntSetting(INPUT_FILE_ENCODING_DEFAULT, UTF8_ENCODING); }
-		set { Registry.SaveIntSetting(INPUT_FILE_ENCODING_DEFAULT, value); }
+		get { return UserSettings.GetInt(INPUT_FILE_ENCODING_DEFAULT, UTF8_ENCODING); }
+		set { UserSettings.SetInt(INPUT_FILE_ENCODING_DEFAULT, value); }
 	}
 
     public static bool IncludeUtf8Bom
     {
         get
         {
-            if (App.WindowsApp) return Registry.GetBoolSetting(INCLUDE_UTF8_BOM, false);
-            if (App.WPFApp) return Registry.GetBoolSetting(INCLUDE_UTF8_BOM, false);
-            return Registry.GetBoolSetting(INCLUDE_UTF8_BOM, true);
+            return UserSettings.GetBool(INCLUDE_UTF8_BOM, true);
         }
-        set { Registry.SaveBoolSetting(INCLUDE_UTF8_BOM, value); }
+        set { UserSettings.SetBool(INCLUDE_UTF8_BOM, value); }
     }
 
     public static string GetFileNameWithoutExtension(string filePath)
@@ -158,7 +162,7 @@ public static class General
 
         using (StreamWriter sw = new StreamWriter(filePath, false, encoding))
         {
-            if (Options.ConvertedLines.ContributeLines)
+            if (Options.ConversionOptions.UseSlashNLineEndings)
             {
                 code = StringHelper.Replace(code, "\r\n", "\n", true, true);
             }
@@ -181,7 +185,7 @@ public static class General
 
         using (StreamWriter sw = new StreamWriter(filePath, true, encoding))
         {
-            if (Options.ConvertedLines.ContributeLines)
+            if (Options.ConversionOptions.UseSlashNLineEndings)
             {
                 code = StringHelper.Replace(code, "\r\n", "\n", true, true);
             }

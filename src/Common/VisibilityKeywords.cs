@@ -33,11 +33,11 @@ internal static class VisibilityKeywords
 
 	public static void UpdateVisibilityKeyword(ref string result, bool handleOverridable, bool replaceFriendFirst)
 	{
-		if (!TextChecks.IsNullOrBlank(result))
+		if (!string.IsNullOrWhiteSpace(result))
 		{
 			if (replaceFriendFirst)
 			{
-				if (OptionValue.IsEnabled(ProjectOptions.ConvertedLines.StyleCopFriend) &&
+				if (Options.ConversionOptions.StyleCopFriend &&
 					StringHelper.IndexOfCode(result, "partial", 0, true) > -1)
 				{
 					return;

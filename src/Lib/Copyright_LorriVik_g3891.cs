@@ -34,12 +34,12 @@ internal sealed partial class Copyright_LorriVik_g3891
                     case "E":
                     case "F":
 
-                        int literalLength = _g2369._g2432(line.Substring(hexIndex));
+                        int literalLength = NumericHelper._g2432(line.Substring(hexIndex));
 
                         // 10 is the minimum length that the type needs to be other than int
                         if (literalLength >= 10)
                         {
-                            var literalType = _g2369._g2430(line.Substring(hexIndex, literalLength), out var invalid);
+                            var literalType = NumericHelper._g2430(line.Substring(hexIndex, literalLength), out var invalid);
 
                             if (!invalid)
                             {
@@ -88,7 +88,7 @@ internal sealed partial class Copyright_LorriVik_g3891
             _g3530._g3552(ref line, VBKeywords.Nothing, context, ref keywordIndex, ref keywordEnd);
         }
 
-        if (!_g3748.Copyright_LorriVik_g3616._g3759 && !_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4191(context))
+        if (!TypeScope.Instance.IsValueType && !UserSymbolTracker.Instance.HasEqualityOperator(context))
         {
             int meIndex = -1;
 
@@ -204,11 +204,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 
             // The If statement needs a condition and a false expression
 
-            string left = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None).Trim();
+            string left = ExpressionHelper.GetPrecedingExpression(line, operatorIndex, ExpressionOptions.None).Trim();
 
             if (left.Length > 0)
             {
-                string right = _g2753._g2812(line, operatorIndex + 1, ExpressionOptions.None).Trim();
+                string right = ExpressionHelper.GetFollowingExpression(line, operatorIndex + 1, ExpressionOptions.None).Trim();
 
                 if (right.Length > 0)
                 {
@@ -220,20 +220,20 @@ internal sealed partial class Copyright_LorriVik_g3891
                     if (line[operatorIndex - 1] != ' ')
                         line = line.Insert(operatorIndex, " ");
 
-                    string enclosedLeft = (_g2753._g2823(left)) ? 
+                    string enclosedLeft = (ExpressionHelper._g2823(left)) ? 
                         "(" + left + ")" : left;
 
                     int leftIndex = StringHelper.LastIndexOf(line, left, operatorIndex);
-                    var blockType = _g2753._g2830(line);
+                    var blockType = ExpressionHelper.Find_Statement_Position(line);
 
-                    if (!StringHelper.Contains(right, '(') || !_g2753._g2798(right))
+                    if (!StringHelper.Contains(right, '(') || !ExpressionHelper._g2798(right))
                     {
                         if (converter._g3908 && blockType == _g2752.None &&
                             StringHelper.StartsWith(right, "throw ") && leftIndex > 0 && StringHelper.PreviousChar(line, leftIndex - 1) == '=')
                         {
                             int equalsIndex = line.LastIndexOf('=', leftIndex - 1);
 
-                            if (!_g2753._g683(StringHelper.PreviousChar(line, equalsIndex - 1)))
+                            if (!ExpressionHelper._g683(StringHelper.PreviousChar(line, equalsIndex - 1)))
                             {
                                 string label = line.Substring(0, equalsIndex).Trim();
 
@@ -288,7 +288,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                             string assignment = varName + " = " + left + ";";
 
-                            string typeName = _g650.Copyright_LorriVik_g721(left);
+                            string typeName = DeclarationAnalyzer.GetFullTypeName(left);
 
                             string localVarDeclQuery;
                             if (typeName.Length > 0)
@@ -298,7 +298,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                             var convertedDeclaration = _g3920(localVarDeclQuery, true, null, false);
 
-                            _g2753.Copyright_LorriVik_g2831(ref line, blockType, output,
+                            ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output,
                                 convertedDeclaration, lines, lineIndex, out var inserted, converter, assignment, context);
                         }
 
@@ -306,7 +306,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                         string replacement;
                         if (Copyright_LorriVik_g3076._g143(left, out var declaredType, out var suffix, out var rest, false, false) &&
-                            suffix.Length > 0 && _g4198._g4209(declaredType) &&
+                            suffix.Length > 0 && TypeNameConversion.IsValueExpression(declaredType) &&
                             Copyright_LorriVik_g3076._g3139(declaredType) != DataType.String)
                         {
                             if (varName.Length > 0)
@@ -331,7 +331,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                 }
             }
 
-            _g2293.Copyright_LorriVik_g2316(ControlFlags.CoalesceOperator);
+            Notes.Add(ControlFlags.CoalesceOperator);
 
             return;
         }
@@ -345,7 +345,7 @@ internal sealed partial class Copyright_LorriVik_g3891
         {
             if (App.IsCancelled) return;
 
-            int openBrace = _g2753._g2783(line, keywordIndex);
+            int openBrace = ExpressionHelper._g2783(line, keywordIndex);
 
             if (openBrace != -1)
             {
@@ -396,7 +396,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                         Copyright_LorriVik_g326._g329(typeName);
 
                     if (typeArguments.Length == 0)
-                        skipInitializer = _g4198._g4214(typeName);
+                        skipInitializer = TypeNameConversion.IsNonGenericCollection(typeName);
                 }
                 else if (typeText.Length == 0)
                 {
@@ -410,7 +410,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                     if (!IdentifierHelper.IsIdentifier(typeText))
                         continue;
 
-                    skipInitializer = _g4198._g4214(typeText);
+                    skipInitializer = TypeNameConversion.IsNonGenericCollection(typeText);
 
                     if (_g83._g87)
                         Copyright_LorriVik_g326._g329(typeText);
@@ -424,7 +424,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                     {
                         if (genericPart.Length > 0)
                         {
-                            var typeArgumentList = _g2163.Copyright_LorriVik_g2171(genericPart);
+                            var typeArgumentList = GenericArguments.Copyright_LorriVik_g2171(genericPart);
 
                             if (typeArgumentList.Count == 1)
                                 _g624._g644(ref line, typeArgumentList[0], ElementKind.ListType, openBrace, ref closeBrace);
@@ -469,8 +469,8 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                                         if (typeName.Length > 0 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(items[itemIndex]), "." + fieldName + "={"))
                                         {
-                                            if (_g4130.Copyright_LorriVik_g3616._g223(fieldName, typeName, out var recordType) ||
-                                                _g3615.Copyright_LorriVik_g3616._g223(fieldName, typeName, out recordType))
+                                            if (UserSymbolTracker.Instance._g223(fieldName, typeName, out var recordType) ||
+                                                CSConvert.Converter.TryGetConvertedType(fieldName, typeName, out recordType))
                                             {
                                                 int braceIndex = items[itemIndex].IndexOf('{');
                                                 items[itemIndex] = items[itemIndex].Insert(braceIndex, "New " + recordType + " ");
@@ -543,11 +543,11 @@ internal sealed partial class Copyright_LorriVik_g3891
         bool isCustomEvent, List<string> lines, int lineIndex)
     {
         if (isCustomEvent && _g624._g640(ref line))
-            _g2293.Copyright_LorriVik_g2316(ControlFlags.NoEquivalentToReadOnlyStructMembers);
+            Notes.Add(ControlFlags.NoEquivalentToReadOnlyStructMembers);
 
         if (!alreadyConverted)
             VisibilityKeywords.UpdateVisibilityKeyword(ref line, false, (converter == null ||
-                _g3748.Copyright_LorriVik_g3616._g2493().Length > 0));
+                TypeScope.Instance.GetTypeName().Length > 0));
 
         line = StringHelper.ReplaceWord(line, VBKeywords.New, VBKeywords.Shadows, false);
 
@@ -560,7 +560,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         line = StringHelper.ReplaceWord(line, CSharpKeywords.Override, VBKeywords.Shadows, false);
 
-        string eventName = _g650._g688(line);
+        string eventName = DeclarationAnalyzer.GetDeclaredName(line);
 
         int equalsIndex = StringHelper.IndexOfCode(line, '=', 0);
 
@@ -576,7 +576,7 @@ internal sealed partial class Copyright_LorriVik_g3891
             }
 
             else
-                _g2293.Copyright_LorriVik_g2316(ControlFlags.CannotAssignToEventsInEventDeclaration);
+                Notes.Add(ControlFlags.CannotAssignToEventsInEventDeclaration);
         }
 
         else
@@ -601,10 +601,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         if (spaceIndex > -1)
         {
-            delegateType = _g2753.Copyright_LorriVik_g2811(line, spaceIndex, ExpressionOptions.None);
+            delegateType = ExpressionHelper.GetPrecedingExpression(line, spaceIndex, ExpressionOptions.None);
 
-            if (_g4130.Copyright_LorriVik_g3616._g4192(delegateType, 0))
-                _g2293.Copyright_LorriVik_g2316(ControlFlags.EventWithNonVoidDelegateType);
+            if (UserSymbolTracker.Instance.IsSubDelegate(delegateType, 0))
+                Notes.Add(ControlFlags.EventWithNonVoidDelegateType);
 
             if (isCustomEvent)
                 line = StringHelper.Replace(line, "event", VBKeywords.Copyright_LorriVik_g3380, false);
@@ -637,12 +637,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                         if (IdentifierHelper.IsIdentifier(target))
                         {
-                            if (_g4130.Copyright_LorriVik_g3616._g4179(target))
+                            if (UserSymbolTracker.Instance.IsDelegateVariable(target))
                             {
                                 converter.Copyright_LorriVik_g3911 = target;
                                 break;
                             }
-                            else if (_g4130.Copyright_LorriVik_g3616._g4137(target))
+                            else if (UserSymbolTracker.Instance.IsEventInCurrentNamespace(target))
                             {
                                 converter._g3910 = target;
                                 break;
@@ -662,7 +662,7 @@ internal sealed partial class Copyright_LorriVik_g3891
         {
             implementsClause = "";
 
-            var interfaces = _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2516;
+            var interfaces = TypeScope.Instance.Interfaces;
 
             if (interfaces != null)
             {
@@ -676,7 +676,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                     if (isGeneric)
                     {
-                        typeArgumentCount = _g2163._g2172(typeArguments);
+                        typeArgumentCount = GenericArguments.CountTypeArguments(typeArguments);
                     }
                     else
                         typeArgumentCount = 0;
@@ -685,26 +685,26 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                     bool hasEvent;
 
-                    if (_g4130.Copyright_LorriVik_g3616._g717(baseName, typeArgumentCount))
-                        hasEvent = _g4130.Copyright_LorriVik_g3616._g3804(baseName, eventName, typeArgumentCount, out declaringType, false);
-                    else if (_g3615.Copyright_LorriVik_g3616._g3634(baseName, typeArgumentCount))
-                        hasEvent = _g3615.Copyright_LorriVik_g3616._g3617(baseName, eventName, typeArgumentCount, out declaringType, false);
-                    else if (_g3615.Copyright_LorriVik_g3616._g3633(baseName, typeArgumentCount))
-                        hasEvent = _g3615.Copyright_LorriVik_g3616._g3618(baseName, eventName, typeArgumentCount, out declaringType, false);
+                    if (UserSymbolTracker.Instance.IsExternalMethod(baseName, typeArgumentCount))
+                        hasEvent = UserSymbolTracker.Instance.TryGetExternalProperty(baseName, eventName, typeArgumentCount, out declaringType, false);
+                    else if (CSConvert.Converter.IsPrimaryStaticMember(baseName, typeArgumentCount))
+                        hasEvent = CSConvert.Converter.TryGetPrimaryTypeInfo(baseName, eventName, typeArgumentCount, out declaringType, false);
+                    else if (CSConvert.Converter.IsSecondaryStaticMember(baseName, typeArgumentCount))
+                        hasEvent = CSConvert.Converter.TryGetSecondaryTypeInfo(baseName, eventName, typeArgumentCount, out declaringType, false);
                     else
                         hasEvent = false;
 
-                    if (hasEvent && !_g4130.Copyright_LorriVik_g3616._g4142(eventName, declaringType))
+                    if (hasEvent && !UserSymbolTracker.Instance.HasExplicitEventImplementation(eventName, declaringType))
                     {
                         string displayName;
                         if (isGeneric)
                         {
-                            displayName = _g2753._g2797(declaringType) + typeArguments;
+                            displayName = ExpressionHelper._g2797(declaringType) + typeArguments;
 
                             declaringType += typeArguments;
                         }
                         else
-                            displayName = _g2753._g2797(declaringType);
+                            displayName = ExpressionHelper._g2797(declaringType);
 
                         if (StringHelper.IndexOf(implementsClause, displayName + "." + eventName) == -1)
                         {
@@ -747,7 +747,7 @@ internal sealed partial class Copyright_LorriVik_g3891
             {
                 if (App.IsCancelled) return;
 
-                string target = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None);
+                string target = ExpressionHelper.GetPrecedingExpression(line, index, ExpressionOptions.None);
 
                 int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
@@ -770,7 +770,7 @@ internal sealed partial class Copyright_LorriVik_g3891
             {
                 if (App.IsCancelled) return;
 
-                string target = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None);
+                string target = ExpressionHelper.GetPrecedingExpression(line, index, ExpressionOptions.None);
 
                 int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
@@ -791,7 +791,7 @@ internal sealed partial class Copyright_LorriVik_g3891
         {
             if (App.IsCancelled) return;
 
-            string target = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None);
+            string target = ExpressionHelper.GetPrecedingExpression(line, index, ExpressionOptions.None);
 
             int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
@@ -815,7 +815,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                 default:
 
-                    string target = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None);
+                    string target = ExpressionHelper.GetPrecedingExpression(line, index, ExpressionOptions.None);
 
                     if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(target))
                     {
@@ -872,11 +872,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                 line = StringHelper.ReplaceRange(line, openParen + 1, contents.Length, declaration);
 
-                _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(variableName, false, typeName, converter._g3912.Count + 1, false,
+                UserSymbolTracker.Instance.TrackLocal(variableName, false, typeName, converter._g3912.Count + 1, false,
                     typeArguments, "", true, "", false, false);
 
                 // Look at the next line to see if it contains a filter like "@when(StringValue = "Hello")"
-                int nextLineIndex = _g2753._g2803(lines, lineIndex + 1);
+                int nextLineIndex = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1);
 
                 if (nextLineIndex > -1)
                 {

@@ -7,78 +7,78 @@ namespace Options
     {
         public static string AddToTopOfHeaderFiles
         {
-            get { return SettingsStore.GetString(AddToTopOfHeaderFilesKey, ""); }
-            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfHeaderFilesKey, value); } else { SettingsStore.SetString(AddToTopOfHeaderFilesKey, (value + "\r\n")); } }
+            get { return UserSettings.GetString(AddToTopOfHeaderFilesKey, ""); }
+            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { UserSettings.SetString(AddToTopOfHeaderFilesKey, value); } else { UserSettings.SetString(AddToTopOfHeaderFilesKey, (value + "\r\n")); } }
         }
         private const string AddToTopOfHeaderFilesKey = "add_to_top_of_header_files";
         
         public static string AddToTopOfCppFiles
         {
-            get { return SettingsStore.GetString(AddToTopOfCppFilesKey, ""); }
-            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfCppFilesKey, value); } else { SettingsStore.SetString(AddToTopOfCppFilesKey, (value + "\r\n")); } }
+            get { return UserSettings.GetString(AddToTopOfCppFilesKey, ""); }
+            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { UserSettings.SetString(AddToTopOfCppFilesKey, value); } else { UserSettings.SetString(AddToTopOfCppFilesKey, (value + "\r\n")); } }
         }
         private const string AddToTopOfCppFilesKey = "add_to_top_of_.cpp_files";
         
         public static string AddToTopOfFiles
         {
-            get { return SettingsStore.GetString(AddToTopOfFilesKey, ""); }
-            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { SettingsStore.SetString(AddToTopOfFilesKey, value); } else { SettingsStore.SetString(AddToTopOfFilesKey, (value + "\r\n")); } }
+            get { return UserSettings.GetString(AddToTopOfFilesKey, ""); }
+            set  { if (((value.Length == 0) || StringHelper.EndsWith(value, "\r\n"))) { UserSettings.SetString(AddToTopOfFilesKey, value); } else { UserSettings.SetString(AddToTopOfFilesKey, (value + "\r\n")); } }
         }
         private const string AddToTopOfFilesKey = "add_to_top_of_files";
         
         public static bool UseSlashNLineEndings
         {
-            get { return SettingsStore.GetBool(SlashNLineEndingsKey, false); }
-            set  { SettingsStore.SetBool(SlashNLineEndingsKey, value); }
+            get { return UserSettings.GetBool(SlashNLineEndingsKey, false); }
+            set  { UserSettings.SetBool(SlashNLineEndingsKey, value); }
         }
         private const string SlashNLineEndingsKey = "slash_n_line_endings";
         
         public static bool CopyNonCodeFilesInFolderConversion
         {
-            get { return SettingsStore.GetBool(CopyNonCodeFilesKey, false); }
-            set  { SettingsStore.SetBool(CopyNonCodeFilesKey, value); }
+            get { return UserSettings.GetBool(CopyNonCodeFilesKey, false); }
+            set  { UserSettings.SetBool(CopyNonCodeFilesKey, value); }
         }
         private const string CopyNonCodeFilesKey = "copy_non_code_files_in_folder_conversion";
         
         public static string NoteMessage
         {
-            get { return SettingsStore.GetString(NoteMessageKey, DefaultNoteMessage); }
-            set  { if (((value.Length > 0))) { SettingsStore.SetString(NoteMessageKey, value); } else { SettingsStore.SetString(NoteMessageKey, DefaultNoteMessage); } }
+            get { return UserSettings.GetString(NoteMessageKey, DefaultNoteMessage); }
+            set  { if (((value.Length > 0))) { UserSettings.SetString(NoteMessageKey, value); } else { UserSettings.SetString(NoteMessageKey, DefaultNoteMessage); } }
         }
         private const string NoteMessageKey = "note_message";
         
         public static string WarningMessage
         {
-            get { return SettingsStore.GetString(WarningMessageKey, DefaultWarningMessage); }
-            set  { if (((value.Length > 0))) { SettingsStore.SetString(WarningMessageKey, value); } else { SettingsStore.SetString(WarningMessageKey, DefaultWarningMessage); } }
+            get { return UserSettings.GetString(WarningMessageKey, DefaultWarningMessage); }
+            set  { if (((value.Length > 0))) { UserSettings.SetString(WarningMessageKey, value); } else { UserSettings.SetString(WarningMessageKey, DefaultWarningMessage); } }
         }
         private const string WarningMessageKey = "warning_message";
         
         public static string TaskMessage
         {
-            get { return SettingsStore.GetString(TaskMessageKey, DefaultTaskMessage); }
-            set  { if (((value.Length > 0))) { SettingsStore.SetString(TaskMessageKey, value); } else { SettingsStore.SetString(TaskMessageKey, DefaultTaskMessage); } }
+            get { return UserSettings.GetString(TaskMessageKey, DefaultTaskMessage); }
+            set  { if (((value.Length > 0))) { UserSettings.SetString(TaskMessageKey, value); } else { UserSettings.SetString(TaskMessageKey, DefaultTaskMessage); } }
         }
         private const string TaskMessageKey = "task_message";
         
         public static string OmitFromConversionTag
         {
-            get { return SettingsStore.GetString(OmitFromConversionTagKey, ""); }
-            set  { var tags = value; tags = StringHelper.NormalizeLine(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } SettingsStore.SetString(OmitFromConversionTagKey, tags); }
+            get { return UserSettings.GetString(OmitFromConversionTagKey, ""); }
+            set  { var tags = value; tags = StringHelper.NormalizeLine(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } UserSettings.SetString(OmitFromConversionTagKey, tags); }
         }
         private const string OmitFromConversionTagKey = "omit_from_conversion_tag";
         
         public static string CopyUnconverted
         {
-            get { return SettingsStore.GetString(CopyUnconvertedKey, ""); }
-            set  { var tags = value; tags = StringHelper.NormalizeLine(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } SettingsStore.SetString(CopyUnconvertedKey, tags); }
+            get { return UserSettings.GetString(CopyUnconvertedKey, ""); }
+            set  { var tags = value; tags = StringHelper.NormalizeLine(tags); if (((tags.Length > 0))) { var parts = tags.Split(';'); tags = ""; for (int i = 0; (i < parts.Length); i += 1) { parts[i] = parts[i].Trim(); if (((parts[i].Length != 0) && ((parts[i] != ".")))) { tags += parts[i]; if (((i < (parts.Length - 1)))) { tags += ";"; } } } tags = tags.TrimEnd(';'); } UserSettings.SetString(CopyUnconvertedKey, tags); }
         }
         private const string CopyUnconvertedKey = "copy_unconverted";
         
         public static int TabSize
         {
-            get { return SettingsStore.GetInt(TabSizeKey, 4); }
-            set  { SettingsStore.SetInt(TabSizeKey, value); Indentation.SetTabSize(value); }
+            get { return UserSettings.GetInt(TabSizeKey, 4); }
+            set  { UserSettings.SetInt(TabSizeKey, value); Indentation.SetTabSize(value); }
         }
         private const string TabSizeKey = "tab_size";
         
@@ -86,11 +86,11 @@ namespace Options
         {
             get
             {
-                if (App.IsPythonOutput)
-                    return SettingsStore.GetBool(LeadingWhiteSpaceTabsKey, false);
-                return SettingsStore.GetBool(LeadingWhiteSpaceTabsKey, true);
+                if (App.TargetIsPython)
+                    return UserSettings.GetBool(LeadingWhiteSpaceTabsKey, false);
+                return UserSettings.GetBool(LeadingWhiteSpaceTabsKey, true);
             }
-            set  { SettingsStore.SetBool(LeadingWhiteSpaceTabsKey, value); }
+            set  { UserSettings.SetBool(LeadingWhiteSpaceTabsKey, value); }
         }
         private const string LeadingWhiteSpaceTabsKey = "leading_white_space_tabs";
         
@@ -125,8 +125,8 @@ namespace Options
         }
         public static string RenamingToken
         {
-            get { return SettingsStore.GetString(RenamingTokenKey, DefaultRenamingToken); }
-            set  { var token = value; if (((token.Length == 0))) { token = DefaultRenamingToken; } SettingsStore.SetString(RenamingTokenKey, token); }
+            get { return UserSettings.GetString(RenamingTokenKey, DefaultRenamingToken); }
+            set  { var token = value; if (((token.Length == 0))) { token = DefaultRenamingToken; } UserSettings.SetString(RenamingTokenKey, token); }
         }
         private const string RenamingTokenKey = "renaming_token";
         
@@ -134,8 +134,8 @@ namespace Options
         
         public static bool RenamingTokenIsSuffix
         {
-            get { return SettingsStore.GetBool(RenamingSuffixKey, true); }
-            set  { SettingsStore.SetBool(RenamingSuffixKey, value); }
+            get { return UserSettings.GetBool(RenamingSuffixKey, true); }
+            set  { UserSettings.SetBool(RenamingSuffixKey, value); }
         }
         private const string RenamingSuffixKey = "renaming_suffix";
         
@@ -192,33 +192,33 @@ namespace Options
         
         public static bool BreakStringConcatenation
         {
-            get { return SettingsStore.GetBool(BreakStringConcatenationKey, false); }
-            set  { SettingsStore.SetBool(BreakStringConcatenationKey, value); }
+            get { return UserSettings.GetBool(BreakStringConcatenationKey, false); }
+            set  { UserSettings.SetBool(BreakStringConcatenationKey, value); }
         }
         private const string BreakStringConcatenationKey = "break_string_concatenation";
         
         public static bool BreakStringConcatenationOperatorAtStart
         {
-            get { return SettingsStore.GetBool(BreakStringConcatenationOperatorAtStartKey, true); }
-            set  { SettingsStore.SetBool(BreakStringConcatenationOperatorAtStartKey, value); }
+            get { return UserSettings.GetBool(BreakStringConcatenationOperatorAtStartKey, true); }
+            set  { UserSettings.SetBool(BreakStringConcatenationOperatorAtStartKey, value); }
         }
         private const string BreakStringConcatenationOperatorAtStartKey = "break_string_concatenation_with_operator_at_start";
         
         public static int BreakStringConcatenationMinimumLineLength
         {
-            get { return SettingsStore.GetInt(BreakStringConcatenationMinimumLineLengthKey, 30); }
-            set  { SettingsStore.SetInt(BreakStringConcatenationMinimumLineLengthKey, value); }
+            get { return UserSettings.GetInt(BreakStringConcatenationMinimumLineLengthKey, 30); }
+            set  { UserSettings.SetInt(BreakStringConcatenationMinimumLineLengthKey, value); }
         }
         private const string BreakStringConcatenationMinimumLineLengthKey = "break_string_concatenation_minimum_line_length";
         
         public static string PreviewStringConcatenation(bool breakConcatenation, bool operatorAtStart, int minimumLineLength)
         {
             string sample;
-            if (App.IsVbOutput)
+            if (App.TargetIsVB)
             {
                 sample = "test = \"literal1\" & \"literal2\" & \"literal3\" & \"literal4\" & \"literal5\"";
             }
-            else if (App.IsPythonOutput)
+            else if (App.TargetIsPython)
             {
                 sample = "test = \"literal1\" + \"literal2\" + \"literal3\" + \"literal4\" + \"literal5\"";
             }
@@ -246,57 +246,57 @@ namespace Options
         }
         public static bool BreakControlStructures
         {
-            get { return SettingsStore.GetBool(BreakControlStructuresKey, false); }
-            set  { SettingsStore.SetBool(BreakControlStructuresKey, value); }
+            get { return UserSettings.GetBool(BreakControlStructuresKey, false); }
+            set  { UserSettings.SetBool(BreakControlStructuresKey, value); }
         }
         private const string BreakControlStructuresKey = "break_control_structures";
         
         public static bool BreakControlStructuresLogicalOpsAtStart
         {
-            get { return SettingsStore.GetBool(BreakControlStructuresLogicalOpsAtStartKey, true); }
-            set  { SettingsStore.SetBool(BreakControlStructuresLogicalOpsAtStartKey, value); }
+            get { return UserSettings.GetBool(BreakControlStructuresLogicalOpsAtStartKey, true); }
+            set  { UserSettings.SetBool(BreakControlStructuresLogicalOpsAtStartKey, value); }
         }
         private const string BreakControlStructuresLogicalOpsAtStartKey = "break_control_structures_logical_ops_at_start";
         
         public static bool BreakControlStructuresFirstConditionOnNewLine
         {
-            get { return SettingsStore.GetBool(BreakControlStructuresFirstConditionOnNewLineKey, false); }
-            set  { SettingsStore.SetBool(BreakControlStructuresFirstConditionOnNewLineKey, value); }
+            get { return UserSettings.GetBool(BreakControlStructuresFirstConditionOnNewLineKey, false); }
+            set  { UserSettings.SetBool(BreakControlStructuresFirstConditionOnNewLineKey, value); }
         }
         private const string BreakControlStructuresFirstConditionOnNewLineKey = "break_control_structures_first_condition_on_new_line";
         
         public static bool BreakControlStructuresClosingParenthesisOnNewLine
         {
-            get { return SettingsStore.GetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, false); }
-            set  { SettingsStore.SetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, value); }
+            get { return UserSettings.GetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, false); }
+            set  { UserSettings.SetBool(BreakControlStructuresClosingParenthesisOnNewLineKey, value); }
         }
         private const string BreakControlStructuresClosingParenthesisOnNewLineKey = "break_control_structures_closing_parenthesis_on_new_line";
         
         public static bool BreakControlStructuresIndentClosingParenthesis
         {
-            get { return SettingsStore.GetBool(BreakControlStructuresIndentClosingParenthesisKey, true); }
-            set  { SettingsStore.SetBool(BreakControlStructuresIndentClosingParenthesisKey, value); }
+            get { return UserSettings.GetBool(BreakControlStructuresIndentClosingParenthesisKey, true); }
+            set  { UserSettings.SetBool(BreakControlStructuresIndentClosingParenthesisKey, value); }
         }
         private const string BreakControlStructuresIndentClosingParenthesisKey = "break_control_structures_indent_closing_parenthesis";
         
         public static int BreakControlStructuresMinimumConditions
         {
-            get { return SettingsStore.GetInt(BreakControlStructuresMinimumConditionsKey, 2); }
-            set  { SettingsStore.SetInt(BreakControlStructuresMinimumConditionsKey, value); }
+            get { return UserSettings.GetInt(BreakControlStructuresMinimumConditionsKey, 2); }
+            set  { UserSettings.SetInt(BreakControlStructuresMinimumConditionsKey, value); }
         }
         private const string BreakControlStructuresMinimumConditionsKey = "break_control_structures_minimum_conditions";
         
         public static int BreakControlStructuresMinimumLineLength
         {
-            get { return SettingsStore.GetInt(BreakControlStructuresMinimumLineLengthKey, 20); }
-            set  { SettingsStore.SetInt(BreakControlStructuresMinimumLineLengthKey, value); }
+            get { return UserSettings.GetInt(BreakControlStructuresMinimumLineLengthKey, 20); }
+            set  { UserSettings.SetInt(BreakControlStructuresMinimumLineLengthKey, value); }
         }
         private const string BreakControlStructuresMinimumLineLengthKey = "break_control_structures_minimum_line_length";
         
         public static bool BreakControlStructuresRequireBothConditions
         {
-            get { return SettingsStore.GetBool(BreakControlStructuresRequireBothConditionsKey, true); }
-            set  { SettingsStore.SetBool(BreakControlStructuresRequireBothConditionsKey, value); }
+            get { return UserSettings.GetBool(BreakControlStructuresRequireBothConditionsKey, true); }
+            set  { UserSettings.SetBool(BreakControlStructuresRequireBothConditionsKey, value); }
         }
         private const string BreakControlStructuresRequireBothConditionsKey = "break_control_structures_require_both_conditions";
         public static string PreviewVbControlStructure(bool breakControlStructures, bool logicalOpsAtStart, int minimumConditions, int minimumLineLength)
@@ -391,29 +391,29 @@ namespace Options
         }
         public static bool BreakMethodDeclarationsOnParameters
         {
-            get { return SettingsStore.GetBool(BreakMethodDeclarationsOnParametersKey, false); }
-            set  { SettingsStore.SetBool(BreakMethodDeclarationsOnParametersKey, value); }
+            get { return UserSettings.GetBool(BreakMethodDeclarationsOnParametersKey, false); }
+            set  { UserSettings.SetBool(BreakMethodDeclarationsOnParametersKey, value); }
         }
         private const string BreakMethodDeclarationsOnParametersKey = "break_method_declarations_on_parameters";
         
         public static bool BreakMethodDeclarationsFirstItemOnNewLine
         {
-            get { return SettingsStore.GetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, false); }
-            set  { SettingsStore.SetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, value); }
+            get { return UserSettings.GetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, false); }
+            set  { UserSettings.SetBool(BreakMethodDeclarationsFirstItemOnNewLineKey, value); }
         }
         private const string BreakMethodDeclarationsFirstItemOnNewLineKey = "break_method_declarations_first_item_on_new_line";
         
         public static bool BreakMethodDeclarationsClosingParenthesisOnNewLine
         {
-            get { return SettingsStore.GetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, false); }
-            set  { SettingsStore.SetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, value); }
+            get { return UserSettings.GetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, false); }
+            set  { UserSettings.SetBool(BreakMethodDeclarationsClosingParenthesisOnNewLineKey, value); }
         }
         private const string BreakMethodDeclarationsClosingParenthesisOnNewLineKey = "break_method_declarations_closing_parenthesis_on_new_line";
         
         public static bool BreakMethodDeclarationsIndentClosingParenthesis
         {
-            get { return SettingsStore.GetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, true); }
-            set  { SettingsStore.SetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, value); }
+            get { return UserSettings.GetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, true); }
+            set  { UserSettings.SetBool(BreakMethodDeclarationsIndentClosingParenthesisKey, value); }
         }
         private const string BreakMethodDeclarationsIndentClosingParenthesisKey = "break_method_declarations_indent_closing_parenthesis";
         
@@ -421,28 +421,28 @@ namespace Options
         {
             get
             {
-                if (App.IsPythonOutput)
-                    return SettingsStore.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 20);
-                return SettingsStore.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 30);
+                if (App.TargetIsPython)
+                    return UserSettings.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 20);
+                return UserSettings.GetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, 30);
             }
-            set  { SettingsStore.SetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, value); }
+            set  { UserSettings.SetInt(BreakMethodDeclarationsMaximumCharactersPerLineKey, value); }
         }
         private const string BreakMethodDeclarationsMaximumCharactersPerLineKey = "break_method_declarations_maximum_characters_per_line";
         
         public static int BreakMethodDeclarationsMinimumItems
         {
-            get { return SettingsStore.GetInt(BreakMethodDeclarationsMinimumItemsKey, 2); }
-            set  { SettingsStore.SetInt(BreakMethodDeclarationsMinimumItemsKey, value); }
+            get { return UserSettings.GetInt(BreakMethodDeclarationsMinimumItemsKey, 2); }
+            set  { UserSettings.SetInt(BreakMethodDeclarationsMinimumItemsKey, value); }
         }
         private const string BreakMethodDeclarationsMinimumItemsKey = "break_method_declarations_minimum_items";
         public static string PreviewMethodDeclaration(bool breakOnParameters, bool firstItemOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumItems, int maximumCharactersPerLine)
         {
             string sample;
-            if (App.IsVbOutput)
+            if (App.TargetIsVB)
             {
                 sample = "Sub method(parameterOne As Foo, parameterTwo As Bar)";
             }
-            else if (App.IsPythonOutput)
+            else if (App.TargetIsPython)
             {
                 sample = "def method(parameterOne, parameterTwo):";
             }
@@ -479,49 +479,49 @@ namespace Options
         }
         public static bool BreakMethodCallsOnArguments
         {
-            get { return SettingsStore.GetBool(BreakMethodCallsOnArgumentsKey, false); }
-            set  { SettingsStore.SetBool(BreakMethodCallsOnArgumentsKey, value); }
+            get { return UserSettings.GetBool(BreakMethodCallsOnArgumentsKey, false); }
+            set  { UserSettings.SetBool(BreakMethodCallsOnArgumentsKey, value); }
         }
         private const string BreakMethodCallsOnArgumentsKey = "break_method_calls_on_arguments";
         
         public static bool BreakMethodCallsFirstItemOnNewLine
         {
-            get { return SettingsStore.GetBool(BreakMethodCallsFirstItemOnNewLineKey, false); }
-            set  { SettingsStore.SetBool(BreakMethodCallsFirstItemOnNewLineKey, value); }
+            get { return UserSettings.GetBool(BreakMethodCallsFirstItemOnNewLineKey, false); }
+            set  { UserSettings.SetBool(BreakMethodCallsFirstItemOnNewLineKey, value); }
         }
         private const string BreakMethodCallsFirstItemOnNewLineKey = "break_method_calls_first_item_on_new_line";
         
         public static bool BreakMethodCallsClosingParenthesisOnNewLine
         {
-            get { return SettingsStore.GetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, false); }
-            set  { SettingsStore.SetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, value); }
+            get { return UserSettings.GetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, false); }
+            set  { UserSettings.SetBool(BreakMethodCallsClosingParenthesisOnNewLineKey, value); }
         }
         private const string BreakMethodCallsClosingParenthesisOnNewLineKey = "break_method_calls_closing_parenthesis_on_new_line";
         
         public static bool BreakMethodCallsIndentClosingParenthesis
         {
-            get { return SettingsStore.GetBool(BreakMethodCallsIndentClosingParenthesisKey, true); }
-            set  { SettingsStore.SetBool(BreakMethodCallsIndentClosingParenthesisKey, value); }
+            get { return UserSettings.GetBool(BreakMethodCallsIndentClosingParenthesisKey, true); }
+            set  { UserSettings.SetBool(BreakMethodCallsIndentClosingParenthesisKey, value); }
         }
         private const string BreakMethodCallsIndentClosingParenthesisKey = "break_method_calls_indent_closing_parenthesis";
         
         public static int BreakMethodCallsMaximumCharactersPerLine
         {
-            get { return SettingsStore.GetInt(BreakMethodCallsMaximumCharactersPerLineKey, 30); }
-            set  { SettingsStore.SetInt(BreakMethodCallsMaximumCharactersPerLineKey, value); }
+            get { return UserSettings.GetInt(BreakMethodCallsMaximumCharactersPerLineKey, 30); }
+            set  { UserSettings.SetInt(BreakMethodCallsMaximumCharactersPerLineKey, value); }
         }
         private const string BreakMethodCallsMaximumCharactersPerLineKey = "break_method_calls_maximum_characters_per_line";
         
         public static int BreakMethodCallsMinimumItems
         {
-            get { return SettingsStore.GetInt(BreakMethodCallsMinimumItemsKey, 2); }
-            set  { SettingsStore.SetInt(BreakMethodCallsMinimumItemsKey, value); }
+            get { return UserSettings.GetInt(BreakMethodCallsMinimumItemsKey, 2); }
+            set  { UserSettings.SetInt(BreakMethodCallsMinimumItemsKey, value); }
         }
         private const string BreakMethodCallsMinimumItemsKey = "break_method_calls_minimum_items";
         public static string PreviewMethodCall(bool breakOnArguments, bool firstItemOnNewLine, bool closingParenthesisOnNewLine, bool indentClosingParenthesis, int minimumItems, int maximumCharactersPerLine)
         {
             string sample;
-            if (App.IsVbOutput || App.IsPythonOutput)
+            if (App.TargetIsVB || App.TargetIsPython)
             {
                 sample = "method(methodArgumentOne, methodArgumentTwo)";
             }
@@ -558,7 +558,7 @@ namespace Options
         }
         internal static void BreakLongLine(ref string line, List<string> lines, int lineIndex)
         {
-            bool isPythonDefinition = (App.IsPythonOutput && StringHelper.StartsWith(line.TrimStart(), "def "));
+            bool isPythonDefinition = (App.TargetIsPython && StringHelper.StartsWith(line.TrimStart(), "def "));
             BreakControlStructureLine(ref line, lines, lineIndex);
             BreakMethodDeclarationLine(ref line, lines, lineIndex, isPythonDefinition);
             BreakMethodCallLine(ref line, lines, lineIndex, isPythonDefinition);
@@ -593,7 +593,7 @@ namespace Options
                             string foundOperator = "";
                             while (true)
                             {
-                                if (App.CancelRequested)
+                                if (App.IsCancelled)
                                     return;
                                 int andAlsoPosition = StringHelper.IndexOfWord(line, VBKeywords.AndAlso, (position + 1), true);
                                 int orElsePosition = StringHelper.IndexOfWord(line, VBKeywords.OrElse, (position + 1), true);
@@ -622,16 +622,16 @@ namespace Options
                                         }
                                         else
                                         {
-                                            firstLine = line.Substring(0, (position + foundOperator.Length)) + (VbSettings.ImplicitLineContinuation ? "" : " _");
+                                            firstLine = line.Substring(0, (position + foundOperator.Length)) + (ImplicitLineContinuation ? "" : " _");
                                         }
                                     }
                                     else if (BreakControlStructuresLogicalOpsAtStart)
                                     {
-                                        continuationLines.Add(indent + Indentation.IndentString + line.Substring(previousPosition, position - previousPosition - 1).TrimEnd() + " _");
+                                        continuationLines.Add(indent + Indentation.Unit + line.Substring(previousPosition, position - previousPosition - 1).TrimEnd() + " _");
                                     }
                                     else
                                     {
-                                        continuationLines.Add(indent + Indentation.IndentString + line.Substring((previousPosition + previousOperator.Length), (1 + position + foundOperator.Length) - (previousPosition + previousOperator.Length)).TrimStart().TrimEnd() + (VbSettings.ImplicitLineContinuation ? "" : " _"));
+                                        continuationLines.Add(indent + Indentation.Unit + line.Substring((previousPosition + previousOperator.Length), (1 + position + foundOperator.Length) - (previousPosition + previousOperator.Length)).TrimStart().TrimEnd() + (ImplicitLineContinuation ? "" : " _"));
                                     }
                                     previousPosition = position;
                                     previousOperator = foundOperator;
@@ -647,11 +647,11 @@ namespace Options
                                 string lastLine;
                                 if (BreakControlStructuresLogicalOpsAtStart)
                                 {
-                                    lastLine = (indent + Indentation.IndentString + line.Substring(previousPosition));
+                                    lastLine = (indent + Indentation.Unit + line.Substring(previousPosition));
                                 }
                                 else
                                 {
-                                    lastLine = (indent + Indentation.IndentString + line.Substring((previousPosition + foundOperator.Length)).TrimStart().TrimEnd());
+                                    lastLine = (indent + Indentation.Unit + line.Substring((previousPosition + foundOperator.Length)).TrimStart().TrimEnd());
                                 }
                                 if (isIfStatement)
                                 {
@@ -673,7 +673,7 @@ namespace Options
                 int openPosition = -1;
                 while ((openPosition = StringHelper.IndexOfCode(line, '(', (openPosition + 1))) > -1)
                 {
-                    if (App.CancelRequested)
+                    if (App.IsCancelled)
                         return;
                     int insertIndex = lineIndex;
                     int closePosition = BracketHelper.FindClosingBracket(line, openPosition);
@@ -683,7 +683,7 @@ namespace Options
                         if (parameterText.Length > 0)
                         {
                             string[] parameters = StringHelper.Split(parameterText, ',', false);
-                            if ((isPythonDefinition || (!App.IsPythonOutput && IsParameterDeclaration(parameters[0]))))
+                            if ((isPythonDefinition || (!App.TargetIsPython && IsParameterDeclaration(parameters[0]))))
                             {
                                 if (((parameters.Length > 1) && ((parameters.Length >= BreakMethodDeclarationsMinimumItems))))
                                 {
@@ -707,24 +707,24 @@ namespace Options
                                                 {
                                                     if (BreakMethodDeclarationsClosingParenthesisOnNewLine)
                                                     {
-                                                        if (App.IsPythonOutput)
+                                                        if (App.TargetIsPython)
                                                         {
-                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + Indentation.IndentString + currentLine));
+                                                            lines.Insert(insertIndex, (indent + Indentation.Unit + Indentation.Unit + currentLine));
                                                         }
                                                         else
                                                         {
-                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine));
+                                                            lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine));
                                                         }
                                                         insertIndex += 1;
                                                         if (BreakMethodDeclarationsIndentClosingParenthesis)
                                                         {
-                                                            if (App.IsPythonOutput)
+                                                            if (App.TargetIsPython)
                                                             {
-                                                                lines.Insert(insertIndex, (indent + Indentation.IndentString + Indentation.IndentString + ")" + remainder));
+                                                                lines.Insert(insertIndex, (indent + Indentation.Unit + Indentation.Unit + ")" + remainder));
                                                             }
                                                             else
                                                             {
-                                                                lines.Insert(insertIndex, (indent + Indentation.IndentString + ")" + remainder));
+                                                                lines.Insert(insertIndex, (indent + Indentation.Unit + ")" + remainder));
                                                             }
                                                         }
                                                         else
@@ -732,22 +732,22 @@ namespace Options
                                                             lines.Insert(insertIndex, (indent + ")" + remainder));
                                                         }
                                                     }
-                                                    else if (App.IsPythonOutput)
+                                                    else if (App.TargetIsPython)
                                                     {
-                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + Indentation.IndentString + currentLine + ")" + remainder));
+                                                        lines.Insert(insertIndex, (indent + Indentation.Unit + Indentation.Unit + currentLine + ")" + remainder));
                                                     }
                                                     else
                                                     {
-                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ")" + remainder));
+                                                        lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine + ")" + remainder));
                                                     }
                                                 }
-                                                else if (App.IsPythonOutput)
+                                                else if (App.TargetIsPython)
                                                 {
-                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + Indentation.IndentString + currentLine + ","));
+                                                    lines.Insert(insertIndex, (indent + Indentation.Unit + Indentation.Unit + currentLine + ","));
                                                 }
                                                 else
                                                 {
-                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ","));
+                                                    lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine + ","));
                                                 }
                                                 if (((i + 1) < parameters.Length))
                                                 {
@@ -759,7 +759,7 @@ namespace Options
                                     else
                                     {
                                         string alignment;
-                                        if (App.IsPythonOutput)
+                                        if (App.TargetIsPython)
                                         {
                                             alignment = StringHelper.Repeat(line.Substring(0, (openPosition + 1)).Length, " ");
                                         }
@@ -783,24 +783,24 @@ namespace Options
                                                 {
                                                     if (BreakMethodDeclarationsClosingParenthesisOnNewLine)
                                                     {
-                                                        if (App.IsPythonOutput)
+                                                        if (App.TargetIsPython)
                                                         {
                                                             lines.Insert(insertIndex, (alignment + currentLine));
                                                         }
                                                         else
                                                         {
-                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine));
+                                                            lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine));
                                                         }
                                                         insertIndex += 1;
                                                         if (BreakMethodDeclarationsIndentClosingParenthesis)
                                                         {
-                                                            if (App.IsPythonOutput)
+                                                            if (App.TargetIsPython)
                                                             {
                                                                 lines.Insert(insertIndex, (alignment + ")" + remainder));
                                                             }
                                                             else
                                                             {
-                                                                lines.Insert(insertIndex, (indent + Indentation.IndentString + ")" + remainder));
+                                                                lines.Insert(insertIndex, (indent + Indentation.Unit + ")" + remainder));
                                                             }
                                                         }
                                                         else
@@ -808,22 +808,22 @@ namespace Options
                                                             lines.Insert(insertIndex, (indent + ")" + remainder));
                                                         }
                                                     }
-                                                    else if (App.IsPythonOutput)
+                                                    else if (App.TargetIsPython)
                                                     {
                                                         lines.Insert(insertIndex, (alignment + currentLine + ")" + remainder));
                                                     }
                                                     else
                                                     {
-                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ")" + remainder));
+                                                        lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine + ")" + remainder));
                                                     }
                                                 }
-                                                else if (App.IsPythonOutput)
+                                                else if (App.TargetIsPython)
                                                 {
                                                     lines.Insert(insertIndex, (alignment + currentLine + ","));
                                                 }
                                                 else
                                                 {
-                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ","));
+                                                    lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine + ","));
                                                 }
                                                 if (((i + 1) < parameters.Length))
                                                 {
@@ -846,7 +846,7 @@ namespace Options
                 int openPosition = -1;
                 while ((openPosition = StringHelper.IndexOfCode(line, '(', (openPosition + 1))) > -1)
                 {
-                    if (App.CancelRequested)
+                    if (App.IsCancelled)
                         return;
                     int insertIndex = lineIndex;
                     int closePosition = BracketHelper.FindClosingBracket(line, openPosition);
@@ -856,7 +856,7 @@ namespace Options
                         if (argumentText.Length > 0)
                         {
                             string[] arguments = StringHelper.Split(argumentText, ',', false);
-                            if (((App.IsPythonOutput && !isPythonDefinition || !App.IsPythonOutput && !IsParameterDeclaration(arguments[0]))))
+                            if (((App.TargetIsPython && !isPythonDefinition || !App.TargetIsPython && !IsParameterDeclaration(arguments[0]))))
                             {
                                 if (((arguments.Length > 1) && ((arguments.Length >= BreakMethodCallsMinimumItems))))
                                 {
@@ -880,11 +880,11 @@ namespace Options
                                                 {
                                                     if (BreakMethodCallsClosingParenthesisOnNewLine)
                                                     {
-                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine));
+                                                        lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine));
                                                         insertIndex += 1;
                                                         if (BreakMethodCallsIndentClosingParenthesis)
                                                         {
-                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + ")" + remainder));
+                                                            lines.Insert(insertIndex, (indent + Indentation.Unit + ")" + remainder));
                                                         }
                                                         else
                                                         {
@@ -893,12 +893,12 @@ namespace Options
                                                     }
                                                     else
                                                     {
-                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ")" + remainder));
+                                                        lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine + ")" + remainder));
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ","));
+                                                    lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine + ","));
                                                 }
                                                 if (((i + 1) < arguments.Length))
                                                 {
@@ -925,11 +925,11 @@ namespace Options
                                                 {
                                                     if (BreakMethodCallsClosingParenthesisOnNewLine)
                                                     {
-                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine));
+                                                        lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine));
                                                         insertIndex += 1;
                                                         if (BreakMethodCallsIndentClosingParenthesis)
                                                         {
-                                                            lines.Insert(insertIndex, (indent + Indentation.IndentString + ")" + remainder));
+                                                            lines.Insert(insertIndex, (indent + Indentation.Unit + ")" + remainder));
                                                         }
                                                         else
                                                         {
@@ -938,12 +938,12 @@ namespace Options
                                                     }
                                                     else
                                                     {
-                                                        lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ")" + remainder));
+                                                        lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine + ")" + remainder));
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    lines.Insert(insertIndex, (indent + Indentation.IndentString + currentLine + ","));
+                                                    lines.Insert(insertIndex, (indent + Indentation.Unit + currentLine + ","));
                                                 }
                                                 if (((i + 1) < arguments.Length))
                                                 {
@@ -966,7 +966,7 @@ namespace Options
                 int ampersandPosition = 0;
                 while ((ampersandPosition = StringHelper.IndexOfCode(line, '&', (ampersandPosition + 1))) > 0)
                 {
-                    if (App.CancelRequested)
+                    if (App.IsCancelled)
                         return;
                     if (((ampersandPosition + 1) >= line.Length))
                     {
@@ -987,7 +987,7 @@ namespace Options
                             line = line.Substring(0, (ampersandPosition + 1));
                         }
                         string indent = StringHelper.GetIndent(line);
-                        line = (line + "\r\n" + StringHelper.NormalizeLine((indent + Indentation.IndentString + rest)));
+                        line = (line + "\r\n" + StringHelper.NormalizeLine((indent + Indentation.Unit + rest)));
                         ampersandPosition = line.IndexOf('&', ampersandPosition);
                     }
                 }
@@ -995,7 +995,7 @@ namespace Options
         }
         private static bool IsParameterDeclaration(string text)
         {
-            if (App.IsVbOutput)
+            if (App.TargetIsVB)
             {
                 return ((StringHelper.IndexOfIgnoreCase(text, " As ") > -1));
             }
@@ -1004,7 +1004,7 @@ namespace Options
             {
                 int position = StringHelper.IndexOfWord(text, lastIdentifier);
                 string typeText = text.Substring(0, position).TrimEnd();
-                if (App.IsCppOutput)
+                if (App.TargetIsCPlusPlus)
                 {
                     typeText = typeText.TrimEnd(new char[] { '*', '&', ' ' });
                 }
@@ -1028,6 +1028,265 @@ namespace Options
             }
             return false;
         }
+        public static bool ImplicitLineContinuation
+        {
+            get { return UserSettings.GetBool(ImplicitLineContinuationKey, true); }
+            set  { UserSettings.SetBool(ImplicitLineContinuationKey, value); }
+        }
+        private const string ImplicitLineContinuationKey = "implicit_line_continuation";
+        
+        public static bool IndentQueryOnNewLine
+        {
+            get { return UserSettings.GetBool(IndentQueryOnNewLineKey, true); }
+            set  { UserSettings.SetBool(IndentQueryOnNewLineKey, value); }
+        }
+        private const string IndentQueryOnNewLineKey = "indent_query_on_new_line";
+        
+        public static bool PlaceQueryClausesOnNewLines
+        {
+            get { return UserSettings.GetBool(PlaceQueryClausesOnNewLinesKey, true); }
+            set  { UserSettings.SetBool(PlaceQueryClausesOnNewLinesKey, value); }
+        }
+        private const string PlaceQueryClausesOnNewLinesKey = "place_query_clauses_on_new_lines";
+        
+        public static bool ArrayBoundsOnType
+        {
+            get { return UserSettings.GetBool(ArrayBoundsOnTypeKey, false); }
+            set  { UserSettings.SetBool(ArrayBoundsOnTypeKey, value); }
+        }
+        private const string ArrayBoundsOnTypeKey = "array_bounds_on_type";
+        
+        public static bool ArraySuffixAfterType
+        {
+            get { return UserSettings.GetBool(ArraySuffixAfterTypeKey, false); }
+            set  { UserSettings.SetBool(ArraySuffixAfterTypeKey, value); }
+        }
+        private const string ArraySuffixAfterTypeKey = "array_suffix_after_type";
+        
+        public static bool UseRootNamespace
+        {
+            get { return UserSettings.GetBool(UseRootNamespaceKey, false); }
+            set  { UserSettings.SetBool(UseRootNamespaceKey, value); }
+        }
+        private const string UseRootNamespaceKey = "use_root_namespace";
+        
+        public static bool JoinContinuedLines
+        {
+            get { return UserSettings.GetBool(JoinContinuedLinesKey, false); }
+            set  { UserSettings.SetBool(JoinContinuedLinesKey, value); }
+        }
+        private const string JoinContinuedLinesKey = "join_continued_lines";
+        
+        public static bool SimplifyNames
+        {
+            get { return UserSettings.GetBool(SimplifyNamesKey, false); }
+            set  { UserSettings.SetBool(SimplifyNamesKey, value); }
+        }
+        private const string SimplifyNamesKey = "simplify_names";
+        
+        public static bool RemoveThisQualifier
+        {
+            get { return UserSettings.GetBool(RemoveThisQualifierKey, false); }
+            set  { UserSettings.SetBool(RemoveThisQualifierKey, value); }
+        }
+        private const string RemoveThisQualifierKey = "remove_this_qualifier";
+        
+        public static bool UseShortCircuitOperators
+        {
+            get { return UserSettings.GetBool(UseShortCircuitOperatorsKey, true); }
+            set  { UserSettings.SetBool(UseShortCircuitOperatorsKey, value); }
+        }
+        private const string UseShortCircuitOperatorsKey = "use_short_circuit_operators";
+        
+        public static bool UseTypeInference
+        {
+            get { return UserSettings.GetBool(UseTypeInferenceKey, true); }
+            set  { UserSettings.SetBool(UseTypeInferenceKey, value); }
+        }
+        private const string UseTypeInferenceKey = "use_type_inference";
+        
+        public static bool UseProjectSettings
+        {
+            get { return UserSettings.GetBool(UseProjectSettingsKey, true); }
+            set  { UserSettings.SetBool(UseProjectSettingsKey, value); }
+        }
+        private const string UseProjectSettingsKey = "use_project_settings";
+        
+        public static bool UseBaseFrameworkConversions
+        {
+            get { return UserSettings.GetBool(UseBaseFrameworkConversionsKey, true); }
+            set  { UserSettings.SetBool(UseBaseFrameworkConversionsKey, value); }
+        }
+        private const string UseBaseFrameworkConversionsKey = "use_base_framework_conversions";
+        
+        public static bool VBNETPropertiesShouldExcludeParentheses
+        {
+            get { return UserSettings.GetBool(VBNETPropertiesShouldExcludeParenthesesKey, false); }
+            set  { UserSettings.SetBool(VBNETPropertiesShouldExcludeParenthesesKey, value); }
+        }
+        private const string VBNETPropertiesShouldExcludeParenthesesKey = "vbnet_properties_should_exclude_parentheses";
+        
+        public static bool UseNullableShorthand
+        {
+            get { return UserSettings.GetBool(UseNullableShorthandKey, true); }
+            set  { UserSettings.SetBool(UseNullableShorthandKey, value); }
+        }
+        private const string UseNullableShorthandKey = "use_nullable_shorthand";
+        
+        public static bool ConvertConvertMethodsToCasts
+        {
+            get { return UserSettings.GetBool(ConvertConvertMethodsToCastsKey, false); }
+            set  { UserSettings.SetBool(ConvertConvertMethodsToCastsKey, value); }
+        }
+        private const string ConvertConvertMethodsToCastsKey = "convert_convert_methods_to_casts";
+        
+        public static bool ConvertParseMethodsToCasts
+        {
+            get { return UserSettings.GetBool(ConvertParseMethodsToCastsKey, false); }
+            set  { UserSettings.SetBool(ConvertParseMethodsToCastsKey, value); }
+        }
+        private const string ConvertParseMethodsToCastsKey = "convert_parse_methods_to_casts";
+        
+        public static bool RemoveEmptyConstructorParentheses
+        {
+            get { return UserSettings.GetBool(RemoveEmptyConstructorParenthesesKey, false); }
+            set  { UserSettings.SetBool(RemoveEmptyConstructorParenthesesKey, value); }
+        }
+        private const string RemoveEmptyConstructorParenthesesKey = "remove_empty_constructor_parentheses";
+        
+        public static bool CombineSingleStatementIfBlocks
+        {
+            get { return UserSettings.GetBool(CombineSingleStatementIfBlocksKey, false); }
+            set  { UserSettings.SetBool(CombineSingleStatementIfBlocksKey, value); }
+        }
+        private const string CombineSingleStatementIfBlocksKey = "combine_single_statement_if_blocks";
+        
+        public static bool OmitNewForArrayInitializers
+        {
+            get { return UserSettings.GetBool(OmitNewForArrayInitializersKey, false); }
+            set  { UserSettings.SetBool(OmitNewForArrayInitializersKey, value); }
+        }
+        private const string OmitNewForArrayInitializersKey = "omit_new_for_array_initializers";
+        
+        public static bool AllowNewArrayZeroLength
+        {
+            get { return UserSettings.GetBool(AllowNewArrayZeroLengthKey, false); }
+            set  { UserSettings.SetBool(AllowNewArrayZeroLengthKey, value); }
+        }
+        private const string AllowNewArrayZeroLengthKey = "allow_new_array_zero_length";
+        
+        public static bool CStyleNullableUnsupported
+        {
+            get { return UserSettings.GetBool(CStyleNullableUnsupportedKey, false); }
+            set  { UserSettings.SetBool(CStyleNullableUnsupportedKey, value); }
+        }
+        private const string CStyleNullableUnsupportedKey = "c_style_nullable_unsupported";
+        
+        public static bool UseAsNewSyntax
+        {
+            get { return UserSettings.GetBool(UseAsNewSyntaxKey, true); }
+            set  { UserSettings.SetBool(UseAsNewSyntaxKey, value); }
+        }
+        private const string UseAsNewSyntaxKey = "use_as_new_syntax";
+        
+        public static bool IncludeOptionInferOn
+        {
+            get { return UserSettings.GetBool(IncludeOptionInferOnKey, false); }
+            set  { UserSettings.SetBool(IncludeOptionInferOnKey, value); }
+        }
+        private const string IncludeOptionInferOnKey = "include_option_infer_on";
+        
+        public static bool IncludeOptionStrictOff
+        {
+            get { return UserSettings.GetBool(IncludeOptionStrictOffKey, false); }
+            set  { UserSettings.SetBool(IncludeOptionStrictOffKey, value); }
+        }
+        private const string IncludeOptionStrictOffKey = "include_option_strict_off";
+        
+        public static bool IntelliSense3
+        {
+            get { return UserSettings.GetBool(IntelliSense3Key, false); }
+            set  { UserSettings.SetBool(IntelliSense3Key, value); }
+        }
+        private const string IntelliSense3Key = "intellisense3";
+        
+        public static bool StyleCopFriend
+        {
+            get { return UserSettings.GetBool(StyleCopFriendKey, false); }
+            set  { UserSettings.SetBool(StyleCopFriendKey, value); }
+        }
+        private const string StyleCopFriendKey = "stylecop_friend";
+        
+        public static bool AddHandlesClauses
+        {
+            get { return UserSettings.GetBool(AddHandlesClausesKey, true); }
+            set  { UserSettings.SetBool(AddHandlesClausesKey, value); }
+        }
+        private const string AddHandlesClausesKey = "add_handles_clauses";
+        
+        public static bool GuardHandleCreated
+        {
+            get { return UserSettings.GetBool(GuardHandleCreatedKey, false); }
+            set  { UserSettings.SetBool(GuardHandleCreatedKey, value); }
+        }
+        private const string GuardHandleCreatedKey = "guard_handle_created";
+        
+        public static bool OmitByVal
+        {
+            get { return UserSettings.GetBool(OmitByValKey, true); }
+            set  { UserSettings.SetBool(OmitByValKey, value); }
+        }
+        private const string OmitByValKey = "omit_byval";
+        
+        public static bool BlankLineAfterLoop
+        {
+            get { return UserSettings.GetBool(BlankLineAfterLoopKey, false); }
+            set  { UserSettings.SetBool(BlankLineAfterLoopKey, value); }
+        }
+        private const string BlankLineAfterLoopKey = "blank_line_after_loop";
+        
+        public static bool AddMissingUsingsOnConversion
+        {
+            get { return UserSettings.GetBool(AddMissingUsingsOnConversionKey, true); }
+            set  { UserSettings.SetBool(AddMissingUsingsOnConversionKey, value); }
+        }
+        private const string AddMissingUsingsOnConversionKey = "add_missing_usings_on_conversion";
+        
+        public static bool RemoveIntegerChecks
+        {
+            get { return UserSettings.GetBool(RemoveIntegerChecksKey, true); }
+            set  { UserSettings.SetBool(RemoveIntegerChecksKey, value); }
+        }
+        private const string RemoveIntegerChecksKey = "remove_integer_checks";
+        
+        public static bool RemoveXamlProjectClassNamespaces
+        {
+            get { return UserSettings.GetBool(RemoveXamlProjectClassNamespacesKey, false); }
+            set  { UserSettings.SetBool(RemoveXamlProjectClassNamespacesKey, value); }
+        }
+        private const string RemoveXamlProjectClassNamespacesKey = "remove_xaml_project_class_namespaces";
+        
+        public static bool AddRelativePath
+        {
+            get { return UserSettings.GetBool(AddRelativePathKey, true); }
+            set  { UserSettings.SetBool(AddRelativePathKey, value); }
+        }
+        private const string AddRelativePathKey = "add_relative_path";
+        
+        public static bool CopyWebRuntime
+        {
+            get { return UserSettings.GetBool(CopyWebRuntimeKey, false); }
+            set  { UserSettings.SetBool(CopyWebRuntimeKey, value); }
+        }
+        private const string CopyWebRuntimeKey = "copy_web_runtime";
+        
+        public static bool ConvertXaml
+        {
+            get { return UserSettings.GetBool(ConvertXamlKey, true); }
+            set  { UserSettings.SetBool(ConvertXamlKey, value); }
+        }
+        private const string ConvertXamlKey = "convert_xaml";
+        
         private static readonly string DefaultNoteMessage = (string.Concat(App.ProductName.ToUpper(), " NOTE: "));
         private static readonly string DefaultWarningMessage = (string.Concat(App.ProductName.ToUpper(), " WARNING: "));
         private static readonly string DefaultTaskMessage = (string.Concat(App.ProductName.ToUpper(), " TASK: "));

@@ -14,22 +14,22 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 	private SharedProjectFileConversion()
 	{
-		foreach (string item in NamespaceConverter.FrameworkDetectionList)
+		foreach (string item in Find.DefaultCSUsingForWeb)
 		{
 			if (!diiDict.ContainsKey(item))
 				diiDict.Add(item, false);
 		}
-		foreach (string item in NamespaceConverter.UIDetectionList)
+		foreach (string item in Find.DefaultUsingForWinForms)
 		{
 			if (!diiDict.ContainsKey(item))
 				diiDict.Add(item, false);
 		}
-		foreach (string item in NamespaceConverter.DataDetectionList)
+		foreach (string item in Find.DefaultUsingForWPF)
 		{
 			if (!diiDict.ContainsKey(item))
 				diiDict.Add(item, false);
 		}
-		foreach (string item in NamespaceConverter.WebDetectionList)
+		foreach (string item in Find.DefaultVBUsingForWeb)
 		{
 			if (!diiDict.ContainsKey(item))
 				diiDict.Add(item, false);
@@ -57,7 +57,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 		usings.Clear();
 
-		if (Options.Instance.AddMissingUsingsOnConversion && !IsVBToCSConverter)
+		if (Options.ConversionOptions.AddMissingUsingsOnConversion && !App.IsInstantCSharp)
 		{
 			string[] keys = new string[diiDict.Keys.Count];
 			diiDict.Keys.CopyTo(keys, 0);
@@ -82,7 +82,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 	public void AddUsingsToRemove()
 	{
-		foreach (string nameSpace in NamespaceConverter.UsingsToRemove)
+		foreach (string nameSpace in Find.DefaultCSUsingForWeb)
 		{
 			AddUsingToRemove(nameSpace);
 		}
@@ -184,14 +184,16 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 	public void DetectDii(string fileContents)
 	{
-		foreach (string item in NamespaceConverter.FrameworkDetectionList)
+		DetectProjectKind(fileContents);
+
+		foreach (string item in Find.DefaultCSUsingForWeb)
 		{
 			diiDict[item] = true;
 		}
 
 		if (IsWebProject)
 		{
-			foreach (string item in NamespaceConverter.WebDetectionList)
+			foreach (string item in Find.DefaultVBUsingForWeb)
 			{
 				diiDict[item] = true;
 			}
@@ -329,7 +331,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 				}
 
 				string toPasteValue;
-				if (existingSectionIsTrue || !Options.Instance.RemoveIntegerChecks)
+				if (existingSectionIsTrue || !Options.ConversionOptions.RemoveIntegerChecks)
 					toPasteValue = "<RemoveIntegerChecks>false</RemoveIntegerChecks>";
 				else
 					toPasteValue = "<RemoveIntegerChecks>true</RemoveIntegerChecks>";
@@ -360,7 +362,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 				var nodeIndex = StringHelper.IndexOf(fileContents, "RemoveIntegerChecks", propertyGroupIndex);
 				if (nodeIndex == -1 || nodeIndex > propertyGroupEndIndex)
 				{
-					if (Options.Instance.RemoveIntegerChecks)
+					if (Options.ConversionOptions.RemoveIntegerChecks)
 					{
 						fileContents = fileContents.Insert(propertyGroupEndIndex, "  <RemoveIntegerChecks>true</RemoveIntegerChecks>\r\n  ");
 						return;
@@ -376,7 +378,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 		XamlProjectClass = className;
 		RemoveIntegerCheckNodes(ref fileContents);
 
-		bool insertUsingNodes = (IsVBToCSConverter && ProjectImports.AddMissingImports) || (!IsVBToCSConverter && Options.Instance.AddMissingUsingsOnConversion);
+		bool insertUsingNodes = (App.IsInstantCSharp && LorriVik.GlobalUsings.HasUsings) || (!App.IsInstantCSharp && Options.ConversionOptions.AddMissingUsingsOnConversion);
 
 		bool insertedRemovedOptionPropertyGroupNodes = false;
 		bool captureResourcesNode = false;
@@ -490,23 +492,23 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 						string newLineIndenation = StringHelper.GetIndent(line);
 						newContents.Append("\r\n" + newLineIndenation + "<ItemGroup>");
 
-						if (IsVBToCSConverter)
+						if (App.IsInstantCSharp)
 						{
-							foreach (NamespaceEntry namespaceEntry in ProjectImports.NamespaceDictionary)
+							foreach (LorriVik.UsingDirective namespaceEntry in LorriVik.GlobalUsings.Usings)
 							{
 								if (namespaceEntry.Alias.Length > 0)
 								{
-									newContents.Append("\r\n" + newLineIndenation + "  <Import Include=\"" + namespaceEntry.Alias + " = " + namespaceEntry.NameSpace + "\" />");
+									newContents.Append("\r\n" + newLineIndenation + "  <Import Include=\"" + namespaceEntry.Alias + " = " + namespaceEntry.NamespaceName + "\" />");
 								}
 								else
 								{
-									newContents.Append("\r\n" + newLineIndenation + "  <Import Include=\"" + namespaceEntry.NameSpace + "\" />");
+									newContents.Append("\r\n" + newLineIndenation + "  <Import Include=\"" + namespaceEntry.NamespaceName + "\" />");
 								}
 							}
 						}
 						else
 						{
-							if (Options.Instance.AddMissingUsingsOnConversion)
+							if (Options.ConversionOptions.AddMissingUsingsOnConversion)
 							{
 								foreach (string item in diiDict.Keys)
 								{
@@ -610,7 +612,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 						{
 							int xStart = startIndex2 + "<RootNamespace>".Length;
 
-							if (className.Length > 0 && !Options.Instance.RemoveXamlProjectClassNamespaces)
+							if (className.Length > 0 && !Options.ConversionOptions.RemoveXamlProjectClassNamespaces)
 							{
 								line = line.Remove(xStart, className.Length);
 							}
@@ -619,7 +621,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 				}
 
 				if (StringHelper.StartsWith(line.TrimStart(), "<ProjectTypeGuids>"))
-					NamespaceConverter.ConvertProjectTypeGuids(ref line);
+					Find.SwitchProjectGUIDs(ref line);
 
 				if (StringHelper.StartsWith(newText, "<DocumentationFile>$(SolutionDir)"))
 				{
@@ -729,12 +731,12 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					if (oldNamespaces == null)
 					{
 						int idXCSharp = -1;
-						while ((idXCSharp = StringHelper.IndexOf(line, App.XCSharp, idXCSharp + 1)) > -1)
+						while ((idXCSharp = StringHelper.IndexOf(line, App.SourceFileExtension, idXCSharp + 1)) > -1)
 						{
-							int xStartIndex = App.XCSharp.Length;
+							int xStartIndex = App.SourceFileExtension.Length;
 							if (line.Length <= idXCSharp + xStartIndex || (line[idXCSharp + xStartIndex] != '-' && line[idXCSharp + xStartIndex] != '.' && !IdentifierHelper.IsLetter(line[idXCSharp + xStartIndex]) && !char.IsDigit(line[idXCSharp + xStartIndex])))
 							{
-								line = StringHelper.ReplaceRange(line, idXCSharp, xStartIndex, App.XVisualBasic);
+								line = StringHelper.ReplaceRange(line, idXCSharp, xStartIndex, App.TargetFileExtension);
 							}
 						}
 					}
@@ -742,20 +744,20 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 					{
 						foreach (string oldValue in oldNamespaces)
 						{
-							line = line.Replace("\\" + oldValue, "\\" + oldValue.Replace(App.XCSharp, App.XVisualBasic));
-							line = line.Replace("\"" + oldValue, "\"" + oldValue.Replace(App.XCSharp, App.XVisualBasic));
+							line = line.Replace("\\" + oldValue, "\\" + oldValue.Replace(App.SourceFileExtension, App.TargetFileExtension));
+							line = line.Replace("\"" + oldValue, "\"" + oldValue.Replace(App.SourceFileExtension, App.TargetFileExtension));
 						}
 					}
 				}
 
 				int idCSharp = -1;
 
-				while ((idCSharp = StringHelper.IndexOf(line, App.CSharp, idCSharp + 1)) > -1)
+				while ((idCSharp = StringHelper.IndexOf(line, "CSharp", idCSharp + 1)) > -1)
 				{
-					int xStartIndex = App.CSharp.Length;
+					int xStartIndex = "CSharp".Length;
 					if (line.Length <= idCSharp + xStartIndex || (line[idCSharp + xStartIndex] != '-' && line[idCSharp + xStartIndex] != '.' && !IdentifierHelper.IsLetter(line[idCSharp + xStartIndex]) && !char.IsDigit(line[idCSharp + xStartIndex])))
 					{
-						line = StringHelper.ReplaceRange(line, idCSharp, xStartIndex, App.VisualBasic);
+						line = StringHelper.ReplaceRange(line, idCSharp, xStartIndex, "VisualBasic");
 					}
 				}
 
@@ -763,7 +765,7 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 				{
 					insertedRemovedOptionPropertyGroupNodes = true;
 
-					if (IsVBToCSConverter == false)
+					if (App.IsInstantCSharp == false)
 					{
 						newContents.Append("\r\n" + previousLineIndentation + "<OptionExplicit>On</OptionExplicit>\r\n" + previousLineIndentation + "<OptionCompare>Binary</OptionCompare>\r\n" + previousLineIndentation + "<OptionStrict>Off</OptionStrict>\r\n" + previousLineIndentation + "<OptionInfer>On</OptionInfer>");
 					}
@@ -842,14 +844,9 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 		return newDefineConstants;
 	}
 
-	public void ConvertProjectClasses(ref string fileContents)
-	{
-		NamespaceConverter.ConvertProjectClasses(ref fileContents);
-	}
-
 	public void ConvertXamlProjectClassNames(ref string fileContents, ref string fileName, ref string filePath)
 	{
-		if (Options.Instance.RemoveXamlProjectClassNamespaces && XamlProjectClass.Length > 0)
+		if (Options.ConversionOptions.RemoveXamlProjectClassNamespaces && XamlProjectClass.Length > 0)
 			fileContents = fileContents.Replace(":Class=\"" + XamlProjectClass + ".", ":Class=\"");
 
 		if (string.Equals(fileName, "App.xaml", StringComparison.OrdinalIgnoreCase))

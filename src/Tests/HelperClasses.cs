@@ -43,11 +43,11 @@ sealed class DeclarationInfo
         string actualValue = Initializer;
         if (_initializerMatch > -1 && argumentString.Length > 0)
         {
-            var arguments = _g2163._g2180(argumentString);
+            var arguments = GenericArguments._g2180(argumentString);
             if (arguments.Count > _initializerMatch)
                 actualValue = arguments[_initializerMatch];
         }
-        _g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g1041(_match, _declaratorCount, _dataType, actualValue, _isField);
+        UserSymbolTracker.Instance.Copyright_LorriVik_g1041(_match, _declaratorCount, _dataType, actualValue, _isField);
     }
 
     public bool IsMatch(int match)
@@ -381,7 +381,7 @@ static class StringInterpolation
                                         }
                                         try
                                         {
-                                            int paramNumber = _g2369.Copyright_LorriVik_g2396(parameter);
+                                            int paramNumber = NumericHelper.ParseInt(parameter);
                                             if (parameters.Length > paramNumber + 1)
                                             {
                                                 string parameter3 = parameters[paramNumber + 1].Trim();

@@ -15,7 +15,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		context._g3902 = null;
 		context._g3918.Clear();
 
-		_g3748.Copyright_LorriVik_g3616._g2470();
+		TypeScope.Instance.PopMember();
 		_g405.Copyright_LorriVik_g411();
 	}
 
@@ -25,7 +25,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		handled = false;
 		declarationFlag = false;
 
-		if (_g650._g677(line))
+		if (DeclarationAnalyzer.IsConstMember(line))
 		{
 			if (keepOriginal)
 			{
@@ -33,14 +33,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 			else
 			{
-				line = _g334._g345(line);
+				line = CodeComments.CommentOut(line);
 			}
 
-			_g2293.Copyright_LorriVik_g2316(ControlFlags._g677);
+			Notes.Add(ControlFlags._g677);
 			handled = true;
 			return;
 		}
-		else if (_g650._g714(line))
+		else if (DeclarationAnalyzer.IsUnsafe(line))
 		{
 			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
 			handled = true;
@@ -62,13 +62,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 		}
 
-		_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2506(StringHelper.GetLeadingAttributes(lines, lineIndex));
+		TypeScope.Instance.PushMember(StringHelper.GetLeadingAttributes(lines, lineIndex));
 
 
 
 		int i;
 		int j;
-		_g650._g699(line, _g650._g680(line), out i, out j);
+		DeclarationAnalyzer.CountParameters(line, DeclarationAnalyzer.IsIndexerDeclaration(line), out i, out j);
 
 		List<string> usedRemarkNames = new List<string>();
 
@@ -81,7 +81,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, _g3748.Copyright_LorriVik_g3616._g2493(), false, false, false, out returnType, pendingText, _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2516, _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2521, _g3748.Copyright_LorriVik_g3616._g2525, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context._g3918, out outCommentParams, out lastAttribute);
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context._g3918, out outCommentParams, out lastAttribute);
 
 		context.Copyright_LorriVik_g3916 = returnType;
 		context.Copyright_LorriVik_g3596 = rowColumnExpressions;
@@ -89,11 +89,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		string singleDimensionName;
 		VariableKind whichType;
-		if (isArray == false && _g4130.Copyright_LorriVik_g3616._g2717(out singleDimensionName, out whichType))
+		if (isArray == false && UserSymbolTracker.Instance._g2717(out singleDimensionName, out whichType))
 		{
 			if (whichType != VariableKind._g4131)
 			{
-				_g4130.Copyright_LorriVik_g3616._g4195(context.Copyright_LorriVik_g3596, objectType == BlockType.PropertyBlock, false, whichType);
+				UserSymbolTracker.Instance.AddRenameNote(context.Copyright_LorriVik_g3596, objectType == BlockType.PropertyBlock, false, whichType);
 			}
 
 			line = StringHelper.ReplaceWord(line, context.Copyright_LorriVik_g3596, singleDimensionName, false, true);
@@ -112,11 +112,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		foreach (string commentName in usedRemarkNames)
 		{
-			output.Replace("param name=\"" + commentName + "\"", "param name=\"" + Options._g443._g472(commentName, RenameKind.None) + "\"");
+			output.Replace("param name=\"" + commentName + "\"", "param name=\"" + Options.ConversionOptions.ApplyRenamingToken(commentName, RenameKind.None) + "\"");
 		}
 
 
-		if (isArray && _g3748.Copyright_LorriVik_g3616._g2485 > 0 && _g3748.Copyright_LorriVik_g3616._g3758 && !context._g3915)
+		if (isArray && TypeScope.Instance.NestingDepth > 0 && TypeScope.Instance.IsModule && !context._g3915)
 		{
 			line = _g83._g84;
 
@@ -157,7 +157,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			else
 			{
 				// check the next line if it is a pre-compiler directive to preserve line continuation
-				int index = _g2753.Copyright_LorriVik_g2801(lines, lineIndex + 1);
+				int index = ExpressionHelper.GetNextNonEmptyLine(lines, lineIndex + 1);
 				if (index > -1 && StringHelper.StartsWithAt(lines[index], 0, "#", true, true) && !StringHelper.StartsWithAt(lines[index], 0, "#Region", true, false))
 				{
 					line = pendingAttribute + (Options.Copyright_LorriVik_g3821._g3830 ? "" : " _");
@@ -175,15 +175,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 		declarationFlag = false;
 		removeLine = false;
 
-		if (_g650._g714(line))
+		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
-			line = _g334._g345(line);
+			line = CodeComments.CommentOut(line);
 			removeLine = true;
 			return;
 		}
 
 
-		_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2506(StringHelper.GetLeadingAttributes(lines, lineIndex));
+		TypeScope.Instance.PushMember(StringHelper.GetLeadingAttributes(lines, lineIndex));
 
 
 		context.Copyright_LorriVik_g3906 = true;
@@ -197,9 +197,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, _g3748.Copyright_LorriVik_g3616._g2493(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, true, null, out outCommentParams, out lastAttribute);
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, true, null, out outCommentParams, out lastAttribute);
 
-		_g3748.Copyright_LorriVik_g3616._g2470();
+		TypeScope.Instance.PopMember();
 
 		pendingText = "";
 
@@ -213,9 +213,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 		blockEnd = "";
 		removeLine = false;
 
-		if (_g650._g714(line))
+		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
-			line = _g334._g345(StringHelper.GetIndent(line) + prefix + " " + line.TrimStart(null) + ";");
+			line = CodeComments.CommentOut(StringHelper.GetIndent(line) + prefix + " " + line.TrimStart(null) + ";");
 			hasPendingAttribute = false;
 			pendingAttribute = "";
 			removeLine = true;
@@ -232,7 +232,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, _g3748.Copyright_LorriVik_g3616._g2493(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
 
 		pendingText = "";
 
@@ -258,9 +258,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 		expanded = false;
 		removeLine = false;
 
-		if (_g650._g714(line))
+		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
-			line = _g334._g345(line);
+			line = CodeComments.CommentOut(line);
 			removeLine = true;
 			return;
 		}
@@ -333,9 +333,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, _g3748.Copyright_LorriVik_g3616._g2493(), false, true, false, out returnType, pendingText, _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2516, _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2521, _g3748.Copyright_LorriVik_g3616._g2525, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, true, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
 
-		_g4130.Copyright_LorriVik_g3616._g4027(ref line, lines, lineIndex, output, false, context, blockInfo);
+		UserSymbolTracker.Instance.RenameMethodReferencesInCurrentNamespace(ref line, lines, lineIndex, output, false, context, blockInfo);
 
 
 		if (getModifier.Length == 0 && setModifier.Length == 0)
@@ -345,7 +345,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 				line = line + outCommentParams;
 			}
 
-			_g4130.Copyright_LorriVik_g3616._g4063(ref line, false, context);
+			UserSymbolTracker.Instance.RenameFieldsInCurrentNamespace(ref line, false, context);
 
 			return;
 		}
@@ -358,7 +358,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		string privatePropertyName = "private" + rowColumnExpressions.TrimStart('@');
 
-		if (isPublicOverride && !_g3748.Copyright_LorriVik_g3616._g3758)
+		if (isPublicOverride && !TypeScope.Instance.IsModule)
 		{
 			output.Append("\r\n" + newIndent + "Private " + (isPublicOverride ? VBKeywords.Shared + " " : "") + privatePropertyName + " As " + returnType + outCommentParams);
 		}
@@ -367,7 +367,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			output.Append("\r\n" + newIndent + "Private " + privatePropertyName + " As " + returnType + outCommentParams);
 		}
 
-		if (_g3748.Copyright_LorriVik_g3616._g3758)
+		if (TypeScope.Instance.IsModule)
 		{
 			line = StringHelper.ReplaceWord(line, VBKeywords.Shared + " ", "", false, true);
 		}
@@ -413,7 +413,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		context.Copyright_LorriVik_g3906 = true;
 
-		if (_g650._g714(line))
+		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
 			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
 			handled = true;
@@ -424,15 +424,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		List<string> typeParameterNames;
 		Dictionary<string, List<string>> typeParameterStringsByName;
-		_g650._g723(_g2163._g2177(line), out typeParameterNames, out typeParameterStringsByName);
+		DeclarationAnalyzer.GetTypeParameters(GenericArguments._g2177(line), out typeParameterNames, out typeParameterStringsByName);
 
 
 		List<_g3612> interfaceNames = new List<_g3612>();
 
 		List<string> usedRemarkNames = new List<string>();
 
-		string className = _g650._g689(line);
-		_g650._g652(line, className);
+		string className = DeclarationAnalyzer.GetClassName(line);
+		DeclarationAnalyzer.CheckPrimaryConstructor(line, className);
 
 		_g4038 baseInfo = _g3935(className, typeParameterNames);
 		int baseDepth = baseInfo == null ? 0 : baseInfo._g232;
@@ -444,7 +444,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		_g1250.Copyright_LorriVik_g1251(ref line, className, baseDepth, usedRemarkNames, interfaceNames, baseInfo, out visibility, out rowColumnExpressions, out isPartialType);
 
 		bool isPreviouslyAmbiguous = false;
-		if (_g3748.Copyright_LorriVik_g3616._g2485 == 0 && baseDepth == 0 && ((Options.Copyright_LorriVik_g3821._g3877 && baseInfo != null && baseInfo.Copyright_LorriVik_g4041 && !baseInfo._g4042) || (baseInfo != null && baseInfo.Copyright_LorriVik_g4051)))
+		if (TypeScope.Instance.NestingDepth == 0 && baseDepth == 0 && ((Options.Copyright_LorriVik_g3821._g3877 && baseInfo != null && baseInfo.Copyright_LorriVik_g4041 && !baseInfo._g4042) || (baseInfo != null && baseInfo.Copyright_LorriVik_g4051)))
 		{
 			line = StringHelper.ReplaceWord(line, VBKeywords.NotInheritable + " " + VBKeywords.Class, VBKeywords._g3430, false, true);
 
@@ -471,11 +471,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 			interfaceNameStrings.Add(interfaceNameAndTypeArg._g3613);
 		}
 
-		_g3748.Copyright_LorriVik_g3616._g3755(className, typeParameterNames, typeParameterStringsByName, TypeOrNamespaceType.ClassType, isPartialType, interfaceNameStrings, false, StringHelper.GetIndent(line), isPreviouslyAmbiguous);
-		_g3748.Copyright_LorriVik_g3616._g2520(visibility, rowColumnExpressions);
+		TypeScope.Instance.OpenType(className, typeParameterNames, typeParameterStringsByName, TypeOrNamespaceType.ClassType, isPartialType, interfaceNameStrings, false, StringHelper.GetIndent(line), isPreviouslyAmbiguous);
+		TypeScope.Instance.SetBaseClass(visibility, rowColumnExpressions);
 
-		_g3748.Copyright_LorriVik_g3616._g2529(visibility, _g2163._g2172(rowColumnExpressions));
-		_g3748.Copyright_LorriVik_g3616._g2527(interfaceNameStrings);
+		TypeScope.Instance.AddBaseClass(visibility, GenericArguments.CountTypeArguments(rowColumnExpressions));
+		TypeScope.Instance.AddInterfaces(interfaceNameStrings);
 
 		if (visibility.Length > 0)
 		{
@@ -484,11 +484,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + VBKeywords._g3422 + " " + visibility + rowColumnExpressions;
 			}
 
-			if (interfaceNames.Count > 0 && _g3894.Contains(_g3748.Copyright_LorriVik_g3616._g2502) == false)
+			if (interfaceNames.Count > 0 && _g3894.Contains(TypeScope.Instance.CurrentNamespace) == false)
 			{
-				_g3894.Add(_g3748.Copyright_LorriVik_g3616._g2502);
+				_g3894.Add(TypeScope.Instance.CurrentNamespace);
 
-				int classDimensions = rowColumnExpressions.Length > 0 ? _g2163._g2172(rowColumnExpressions) : 0;
+				int classDimensions = rowColumnExpressions.Length > 0 ? GenericArguments.CountTypeArguments(rowColumnExpressions) : 0;
 
 				HashSet<string> outputEvents = new HashSet<string>();
 				for (int interfaceNameIndex = 0; interfaceNameIndex < interfaceNames.Count; interfaceNameIndex++)
@@ -496,16 +496,16 @@ internal sealed partial class Copyright_LorriVik_g3891
 					string interfaceName = interfaceNames[interfaceNameIndex]._g3614;
 					int interfaceTypeArgsCount = interfaceNames[interfaceNameIndex]._g232;
 
-					HashSet<string> interfaceEventNames = _g4130.Copyright_LorriVik_g3616._g4155(interfaceName, interfaceTypeArgsCount);
+					HashSet<string> interfaceEventNames = UserSymbolTracker.Instance.GetExternalMemberNames(interfaceName, interfaceTypeArgsCount);
 					if (interfaceEventNames != null)
 					{
 						foreach (string eventName_Raw in interfaceEventNames)
 						{
 							string implementedInterface;
 							string declarationArgs;
-							if (_g4130.Copyright_LorriVik_g3616._g4165(eventName_Raw) == 0 && _g3939(visibility, eventName_Raw, classDimensions, out implementedInterface, out declarationArgs))
+							if (UserSymbolTracker.Instance.CountEventsNamed(eventName_Raw) == 0 && _g3939(visibility, eventName_Raw, classDimensions, out implementedInterface, out declarationArgs))
 							{
-								string simpleInterfaceName = _g2753._g2797(interfaceName);
+								string simpleInterfaceName = ExpressionHelper._g2797(interfaceName);
 								if (implementedInterface.Length > 0)
 								{
 									if (implementedInterface == simpleInterfaceName || implementedInterface == interfaceName)
@@ -517,7 +517,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 										continue;
 									}
 								}
-								else if (_g4130.Copyright_LorriVik_g3616._g137(visibility, classDimensions, interfaceName))
+								else if (UserSymbolTracker.Instance._g137(visibility, classDimensions, interfaceName))
 								{
 									continue;
 								}
@@ -555,10 +555,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 						}
 					}
 
-					IReadOnlyDictionary<string, _g3595> interfaceMembersByName = _g3615.Copyright_LorriVik_g3616._g3637(interfaceName, interfaceTypeArgsCount);
+					IReadOnlyDictionary<string, _g3595> interfaceMembersByName = CSConvert.Converter.GetMemberNames(interfaceName, interfaceTypeArgsCount);
 					if (interfaceMembersByName == null)
 					{
-						interfaceMembersByName = _g4130.Copyright_LorriVik_g3616._g3637(interfaceName, interfaceTypeArgsCount);
+						interfaceMembersByName = UserSymbolTracker.Instance.GetExternalMethods(interfaceName, interfaceTypeArgsCount);
 					}
 
 					if (interfaceMembersByName != null)
@@ -567,15 +567,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 						{
 							string eventName_Raw = member.Copyright_LorriVik_g3596;
 
-							if (_g4130.Copyright_LorriVik_g3616._g4162(eventName_Raw).Count > 0)
+							if (UserSymbolTracker.Instance.GetMethodsNamed(eventName_Raw).Count > 0)
 							{
 								continue;
 							}
 
 							string implementedInterface;
-							if (_g4130.Copyright_LorriVik_g3616._g3642(visibility, eventName_Raw, out implementedInterface) || _g3615.Copyright_LorriVik_g3616._g3642(visibility, eventName_Raw, classDimensions))
+							if (UserSymbolTracker.Instance.TryGetMethod(visibility, eventName_Raw, out implementedInterface) || CSConvert.Converter.IsKnownMember(visibility, eventName_Raw, classDimensions))
 							{
-								string simpleInterfaceName = _g2753._g2797(interfaceName);
+								string simpleInterfaceName = ExpressionHelper._g2797(interfaceName);
 								if (implementedInterface.Length > 0)
 								{
 									if (implementedInterface == simpleInterfaceName || implementedInterface == interfaceName)
@@ -587,7 +587,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 										continue;
 									}
 								}
-								else if (_g4130.Copyright_LorriVik_g3616._g137(visibility, classDimensions, interfaceName))
+								else if (UserSymbolTracker.Instance._g137(visibility, classDimensions, interfaceName))
 								{
 									continue;
 								}
@@ -742,12 +742,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 		bool atEndOfStatement = false;
 
 		// check the next line for a bracket or for the end of the statement
-		int index = _g2753._g2803(lines, lineIndex + 1, true);
+		int index = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
 		if (index > -1)
 		{
 			string temp = lines[index].Trim();
 			string bracketComment;
-			_g334._g343(ref temp, out bracketComment);
+			CodeComments.SplitTrailingComment(ref temp, out bracketComment);
 
 			if (temp == "{")
 			{

@@ -23,7 +23,7 @@ internal static class ConsoleConversion
 			{
 				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
 				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
-				_g1043._g1045(source, dest, false);
+				ProjectSkippingMsg.ConvertProject(source, dest, false);
 				return;
 			}
 			else if (StringHelper.EndsWithAt(arguments[0], arguments[0].Length - 1, ".sln", true, false))
@@ -46,7 +46,7 @@ internal static class ConsoleConversion
 				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
 				Copyright_LorriVik_g426._g430 = System.IO.Path.GetDirectoryName(source);
 				string text;
-				_g1099._g1112(source, out text);
+				General.GetCodeFromFile(source, out text);
 
 				string csOrVBResult;
 				string messages;
@@ -65,7 +65,7 @@ internal static class ConsoleConversion
 				}
 
 				_g422._g425(dest, csOrVBResult);
-				Console.WriteLine(_g2293._g2324);
+				Console.WriteLine(Notes.StatusMessage);
 				return;
 			}
 		}
@@ -74,7 +74,7 @@ internal static class ConsoleConversion
 			string projectGroup = arguments[0].Trim();
 			if (_g2944._g3010(projectGroup))
 			{
-				_g1043._g1050(projectGroup);
+				ProjectSkippingMsg.ConvertProjectGroup(projectGroup);
 			}
 			else
 			{
@@ -83,9 +83,9 @@ internal static class ConsoleConversion
 		}
 	}
 
-	private static void RunConversion(_g3650 conversion)
+	private static void RunConversion(VBConvertIntermediateResult conversion)
 	{
-		conversion._g3589();
+		conversion.Run();
 	}
 
 	public static void ConvertSolution(string solutionPath, string destinationFolder, bool option)
@@ -107,7 +107,7 @@ internal static class ConsoleConversion
 		string destFileFullName = destinationFolder + System.IO.Path.DirectorySeparatorChar + fileInfo.Name; // where converted solutions is written
 
 		string convertFileErrorMessage;
-		if (!_g1099._g1100(destinationFolder, sourceFolder, out convertFileErrorMessage))
+		if (!General.ValidTargetFolder(destinationFolder, sourceFolder, out convertFileErrorMessage))
 		{
 			Console.WriteLine(convertFileErrorMessage);
 			return;
@@ -116,11 +116,11 @@ internal static class ConsoleConversion
 		// convert the solution file and write it to the Destination folder
 		string startingFileContents;
 		System.Text.Encoding encoding;
-		_g1099._g1112(solutionPath, out startingFileContents, out encoding);
+		General.GetCodeFromFile(solutionPath, out startingFileContents, out encoding);
 
 		List<string> projectPaths = new List<string>();
 		List<string> projectSubFolders = new List<string>();
-		_g3557._g3565(ref startingFileContents, projectPaths, projectSubFolders);
+		Find.FindProjectReferences(ref startingFileContents, projectPaths, projectSubFolders);
 
 		List<string> projectNames = new List<string>();
 		foreach (string path in projectPaths)
@@ -142,10 +142,10 @@ internal static class ConsoleConversion
 			projectNames.Add(projectName);
 		}
 
-		_g1099._g1113(destFileFullName, startingFileContents, encoding);
+		General.PutCodeInFile(destFileFullName, startingFileContents, encoding);
 
-		_g3762.Copyright_LorriVik_g3616._g3770();
-		_g2293.Copyright_LorriVik_g2306();
+		SharedProjectFileConversion.Instance.ClearDefinedConstants();
+		Notes.Reset();
 
 		for (int i = 0; i < projectPaths.Count; i++)
 		{
@@ -174,10 +174,10 @@ internal static class ConsoleConversion
 				int linesConverted;
 				string msg;
 				bool stopForError;
-				Copyright_LorriVik_g4036._g4037(fInfo.DirectoryName, sourceProjectPath, destinationProjectFolder, destProjectPath, false, true, out linesConverted, out msg, true, out stopForError, projectNames);
+				ProjectConversion.ConvertProject(fInfo.DirectoryName, sourceProjectPath, destinationProjectFolder, destProjectPath, false, true, out linesConverted, out msg, true, out stopForError, projectNames);
 				if (stopForError)
 				{
-					Console.WriteLine(_g1043._g1052);
+					Console.WriteLine(ProjectSkippingMsg.LegacyProjectSkippingMessage);
 					return;
 				}
 
@@ -199,7 +199,7 @@ internal static class ConsoleConversion
 			}
 		}
 
-		Console.WriteLine(_g2293._g2324);
+		Console.WriteLine(Notes.StatusMessage);
 	}
 
 	public static bool ConvertFolder(string sourceFolder, string destinationFolder, bool option)
@@ -211,7 +211,7 @@ internal static class ConsoleConversion
 		}
 
 		string convertedPath;
-		if (!_g1099._g1100(destinationFolder, sourceFolder, out convertedPath))
+		if (!General.ValidTargetFolder(destinationFolder, sourceFolder, out convertedPath))
 		{
 			Console.WriteLine(convertedPath);
 			return false;
@@ -222,8 +222,8 @@ internal static class ConsoleConversion
 
 		int totalLinesConverted = 0;
 		_g405._g53();
-		_g3762.Copyright_LorriVik_g3616._g3770();
-		_g2293.Copyright_LorriVik_g2306();
+		SharedProjectFileConversion.Instance.ClearDefinedConstants();
+		Notes.Reset();
 
 		int totalItemsToConvert = 0;
 		PrepareFolders(sourceFolder, destinationFolder, sourceFolder, destinationFolder, ref totalItemsToConvert);
@@ -241,11 +241,11 @@ internal static class ConsoleConversion
 			return false;
 		}
 
-		_g3615.Copyright_LorriVik_g3616._g109();
-		_g3762.Copyright_LorriVik_g3616.Copyright_LorriVik_g731.Clear();
+		CSConvert.Converter._g109();
+		SharedProjectFileConversion.Instance.Copyright_LorriVik_g731.Clear();
 
 		List<string> settingsInfo;
-		bool settingsFolderFound = _g3557._g3572(sourceFolder, out settingsInfo);
+		bool settingsFolderFound = Find.GetImports(sourceFolder, out settingsInfo);
 
 		if (settingsFolderFound)
 		{
@@ -255,21 +255,21 @@ internal static class ConsoleConversion
 			}
 		}
 
-		if (settingsFolderFound || _g1099._g1119(sourceFolder, "*.aspx"))
+		if (settingsFolderFound || General.FileExistsInFolderSimple(sourceFolder, "*.aspx"))
 		{
-			_g3762.Copyright_LorriVik_g3616._g3773();
+			SharedProjectFileConversion.Instance.AddUsingsToRemove();
 		}
 
 		string updateInfo;
-		_g3615.Copyright_LorriVik_g3616._g108._g289(out updateInfo);
+		CSConvert.Converter._g108._g289(out updateInfo);
 		if (updateInfo.Length > 0)
 		{
 			Console.WriteLine(updateInfo);
 		}
-		_g1043._g1048();
+		ProjectSkippingMsg.WaitForDefinitionQueue();
 
-		_g3615.Copyright_LorriVik_g3616._g107._g273();
-		_g1043._g1049();
+		CSConvert.Converter._g107._g273();
+		ProjectSkippingMsg.WaitForDefinitionRequests();
 
 		bool insideAppCode = false;
 		ConvertAppCodeFolders(sourceFolder, destinationFolder, sourceFolder, destinationFolder, ref totalLinesConverted, ref insideAppCode, new List<string>(), new List<string>());
@@ -280,10 +280,10 @@ internal static class ConsoleConversion
 		}
 
 		List<string> webFilePaths = new List<string>();
-		_g1099._g1117(sourceFolder, "*" + App.SourceFileExtension, webFilePaths);
+		General.GetFiles(sourceFolder, "*" + App.SourceFileExtension, webFilePaths);
 		for (int index = 0; index < webFilePaths.Count; index++)
 		{
-			if (_g3762.Copyright_LorriVik_g3616._g3769(webFilePaths[index]))
+			if (SharedProjectFileConversion.Instance.ContainsDefinedConstant(webFilePaths[index]))
 			{
 				webFilePaths.RemoveAt(index);
 			}
@@ -303,10 +303,10 @@ internal static class ConsoleConversion
 		}
 
 		int linesConverted, projsConverted, filesConverted;
-		_g2293._g2303(out linesConverted, out projsConverted, out filesConverted);
+		Notes._g2303(out linesConverted, out projsConverted, out filesConverted);
 		_g2882._g2930(sourceFolder, destinationFolder, linesConverted, projsConverted, filesConverted);
 
-		Console.WriteLine(_g2293._g2324);
+		Console.WriteLine(Notes.StatusMessage);
 
 		return true;
 	}
@@ -329,14 +329,14 @@ internal static class ConsoleConversion
 					if (isAspcx)
 					{
 						string fileContent;
-						_g1099._g1112(files[index], out fileContent);
+						General.GetCodeFromFile(files[index], out fileContent);
 						string[] lineMatches = StringHelper.SplitLines(fileContent);
 						int aspxTagCount = 0;
 						for (int aspIndex = 0; aspIndex < lineMatches.Length; aspIndex++)
 						{
 							if (lineMatches[aspIndex].Trim().Length > 0)
 							{
-								if (!StringHelper.StartsWithAt(lineMatches[aspIndex], 0, _g334._g335, true, true))
+								if (!StringHelper.StartsWithAt(lineMatches[aspIndex], 0, CodeComments.SourceLineCommentToken, true, true))
 								{
 									aspxTagCount++;
 								}
@@ -381,7 +381,7 @@ internal static class ConsoleConversion
 				string filename = System.IO.Path.GetFileName(files[f]);
 				if (!StringHelper.EndsWithIgnoreCase(filename, App.SourceFileExtension))
 				{
-					_g1099._g1115(files[f], destinationFolder + System.IO.Path.DirectorySeparatorChar + filename);
+					General.CopyFile(files[f], destinationFolder + System.IO.Path.DirectorySeparatorChar + filename);
 				}
 			}
 
@@ -428,11 +428,11 @@ internal static class ConsoleConversion
 		{
 			if (codeFileFullpaths.Count > 0)
 			{
-				Copyright_LorriVik_g3576 conv = new Copyright_LorriVik_g3576(true, codeFileFullpaths, destinationFolder, extraPaths);
-				conv.Copyright_LorriVik_g3586(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
-				conv._g3589();
+				MyNamespaceConversionRunner conv = new MyNamespaceConversionRunner(true, codeFileFullpaths, destinationFolder, extraPaths);
+				conv.SetProgress(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
+				conv.Convert();
 
-				int numConvSourceCodeFiles = conv._g3585;
+				int numConvSourceCodeFiles = conv.ClassCount;
 				if (App.IsCancelled)
 				{
 					return;
@@ -470,7 +470,7 @@ internal static class ConsoleConversion
 			List<string> extraPaths = new List<string>();
 			for (int index = 0; index < files.Length; index++)
 			{
-				if (_g3762.Copyright_LorriVik_g3616._g3769(files[index]))
+				if (SharedProjectFileConversion.Instance.ContainsDefinedConstant(files[index]))
 				{
 					files[index] = "";
 				}
@@ -486,7 +486,7 @@ internal static class ConsoleConversion
 						if (System.IO.File.Exists(designerCodeFilePath))
 						{
 							string codeContent;
-							_g1099._g1112(designerCodeFilePath, out codeContent);
+							General.GetCodeFromFile(designerCodeFilePath, out codeContent);
 							int inheritsNameStart = StringHelper.IndexOf(codeContent, "Inherits=\"");
 							if (inheritsNameStart > -1)
 							{
@@ -535,9 +535,9 @@ internal static class ConsoleConversion
 
 			if (codebehindFilePaths.Count > 0)
 			{
-				Copyright_LorriVik_g3576 conv = new Copyright_LorriVik_g3576(true, codebehindFilePaths, destinationFolder, extraPaths);
-				conv.Copyright_LorriVik_g3586(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
-				conv._g3589();
+				MyNamespaceConversionRunner conv = new MyNamespaceConversionRunner(true, codebehindFilePaths, destinationFolder, extraPaths);
+				conv.SetProgress(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
+				conv.Convert();
 
 				if (App.IsCancelled)
 				{
@@ -556,7 +556,7 @@ internal static class ConsoleConversion
 						string text0 = "";
 						try
 						{
-							_g1099._g1112(files[index], out text0, out encoding);
+							General.GetCodeFromFile(files[index], out text0, out encoding);
 						}
 						catch
 						{
@@ -566,16 +566,16 @@ internal static class ConsoleConversion
 
 						if (StringHelper.EndsWith(files[index], "web.config"))
 						{
-							_g3762.Copyright_LorriVik_g3616._g3782(ref text0);
+							SharedProjectFileConversion.Instance.ConvertProjectClasses(ref text0);
 						}
 						else if (StringHelper.EndsWith(files[index], ".config")) // .config
 						{
-							_g3557.Copyright_LorriVik_g3571(ref text0);
+							Find.ReplaceCSConfigToVBConfig(ref text0);
 						}
 						else if (StringHelper.EndsWith(files[index], ".webinfo"))
 						{
 							string rootedDestFolder;
-							_g3557._g3569(ref text0, out rootedDestFolder, ref files[index], sourceFolder, destinationFolder);
+							Find.ReplaceForConvertWebInfo(ref text0, out rootedDestFolder, ref files[index], sourceFolder, destinationFolder);
 						}
 
 						string destinationFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(files[index]);
@@ -586,7 +586,7 @@ internal static class ConsoleConversion
 							{
 								System.IO.File.SetAttributes(destinationFile, System.IO.FileAttributes.Normal);
 							}
-							_g1099._g1113(destinationFile, text0, encoding);
+							General.PutCodeInFile(destinationFile, text0, encoding);
 						}
 						catch
 						{
@@ -595,7 +595,7 @@ internal static class ConsoleConversion
 					}
 					else if (!(StringHelper.EndsWith(files[index], ".sln") || StringHelper.EndsWith(files[index], App.SourceFileExtension) || StringHelper.EndsWith(files[index], ".user") || StringHelper.EndsWith(files[index], App.SourceProjectExtension) || StringHelper.EndsWith(files[index], ".vbdproj") || StringHelper.EndsWith(files[index], ".csdproj")))
 					{
-						_g1099._g1115(files[index], destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(files[index]));
+						General.CopyFile(files[index], destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(files[index]));
 					}
 				}
 			}
@@ -622,7 +622,7 @@ internal static class ConsoleConversion
 			System.Text.Encoding encoding;
 			try
 			{
-				_g1099._g1112(solutions[index], out text, out encoding);
+				General.GetCodeFromFile(solutions[index], out text, out encoding);
 			}
 			catch
 			{
@@ -631,7 +631,7 @@ internal static class ConsoleConversion
 			}
 
 			string sourcePath, destPath;
-			_g1099._g1129(rootSourceFolder, rootDestinationFolder, out sourcePath, out destPath);
+			General.ExtractFolders(rootSourceFolder, rootDestinationFolder, out sourcePath, out destPath);
 			if (sourcePath.Length > 1)
 			{
 				text = text.Replace("localhost" + sourcePath.Replace("\\", "/"), "localhost" + destPath.Replace("\\", "/"));
@@ -639,7 +639,7 @@ internal static class ConsoleConversion
 			}
 			text = text.Replace(App.SourceProjectExtension + "\"", App.TargetProjectExtension + "\"");
 
-			_g3557._g3570(ref text);
+			Find.SwitchProjectGUIDs(ref text);
 
 			if (App.IsInstantCSharp)
 			{
@@ -659,7 +659,7 @@ internal static class ConsoleConversion
 				{
 					System.IO.File.SetAttributes(destFile, System.IO.FileAttributes.Normal);
 				}
-				_g1099._g1113(destFile, text, encoding);
+				General.PutCodeInFile(destFile, text, encoding);
 			}
 			catch
 			{
@@ -672,9 +672,9 @@ internal static class ConsoleConversion
 		{
 			string text;
 			System.Text.Encoding encoding;
-			_g1099._g1112(projItemsFilesInFolder[index], out text, out encoding);
+			General.GetCodeFromFile(projItemsFilesInFolder[index], out text, out encoding);
 
-			_g3557._g3568(ref text);
+			Find.ReplaceProjItems(ref text);
 
 			string destFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(projItemsFilesInFolder[index]);
 			// if the dest file exists and it's read-only, we'll get an exception, so just set the attributes to normal
@@ -682,7 +682,7 @@ internal static class ConsoleConversion
 			{
 				System.IO.File.SetAttributes(destFile, System.IO.FileAttributes.Normal);
 			}
-			_g1099._g1113(destFile, text, encoding);
+			General.PutCodeInFile(destFile, text, encoding);
 		}
 
 		string[] sharedProjFilesInFolder = System.IO.Directory.GetFiles(sourceFolder, "*.shproj");
@@ -690,9 +690,9 @@ internal static class ConsoleConversion
 		{
 			string text;
 			System.Text.Encoding encoding;
-			_g1099._g1112(sharedProjFilesInFolder[index], out text, out encoding);
+			General.GetCodeFromFile(sharedProjFilesInFolder[index], out text, out encoding);
 
-			_g3557._g3567(ref text);
+			Find.ReplaceSHProject(ref text);
 
 			string destFile = destinationFolder + System.IO.Path.DirectorySeparatorChar + System.IO.Path.GetFileName(sharedProjFilesInFolder[index]);
 			// if the dest file exists and it's read-only, we'll get an exception, so just set the attributes to normal
@@ -700,7 +700,7 @@ internal static class ConsoleConversion
 			{
 				System.IO.File.SetAttributes(destFile, System.IO.FileAttributes.Normal);
 			}
-			_g1099._g1113(destFile, text, encoding);
+			General.PutCodeInFile(destFile, text, encoding);
 		}
 
 		string[] projFilesInFolder = System.IO.Directory.GetFiles(sourceFolder, "*.cs*proj");
@@ -715,10 +715,10 @@ internal static class ConsoleConversion
 			int linesConverted;
 			string errorMessage;
 			bool stopForError;
-			Copyright_LorriVik_g4036._g4037(sourceFolder, projFilesInFolder[index], destinationFolder, newDestFile, true, false, out linesConverted, out errorMessage, true, out stopForError, null);
+			ProjectConversion.ConvertProject(sourceFolder, projFilesInFolder[index], destinationFolder, newDestFile, true, false, out linesConverted, out errorMessage, true, out stopForError, null);
 			if (stopForError)
 			{
-				Console.WriteLine(_g1043._g1052);
+				Console.WriteLine(ProjectSkippingMsg.LegacyProjectSkippingMessage);
 				return;
 			}
 			if (App.IsCancelled)
@@ -765,7 +765,7 @@ internal static class ConsoleConversion
 						System.IO.Directory.CreateDirectory(parentFolderOfSourceFile);
 					}
 				}
-				_g1099._g1115(cbFilepath, destFullPath);
+				General.CopyFile(cbFilepath, destFullPath);
 			}
 		}
 	}
@@ -773,12 +773,12 @@ internal static class ConsoleConversion
 	public static void CopyOtherFiles(string sourceFolder, string destinationFolder, List<string> firstExcludedFiles, List<string> secondExcludedFiles, List<string> thirdExcludedFiles)
 	{
 		List<string> otherFiles = new List<string>();
-		_g1099._g1117(sourceFolder, "*.*", otherFiles);
+		General.GetFiles(sourceFolder, "*.*", otherFiles);
 
 		for (int index = 0; index < otherFiles.Count; index++)
 		{
 			string fileName = otherFiles[index];
-			if (!_g1099._g1128(firstExcludedFiles, fileName) && !_g1099._g1128(secondExcludedFiles, fileName) && !_g1099._g1128(thirdExcludedFiles, fileName) && !_g1020._g1024(fileName))
+			if (!General.StringInList(firstExcludedFiles, fileName) && !General.StringInList(secondExcludedFiles, fileName) && !General.StringInList(thirdExcludedFiles, fileName) && !_g1020._g1024(fileName))
 			{
 				string destFileName;
 				int s = StringHelper.IndexOf(fileName, sourceFolder);
@@ -789,7 +789,7 @@ internal static class ConsoleConversion
 					{
 						System.IO.FileInfo fi = new System.IO.FileInfo(destFileName);
 						fi.Directory.Create();
-						_g1099._g1115(fileName, destFileName);
+						General.CopyFile(fileName, destFileName);
 					}
 				}
 			}

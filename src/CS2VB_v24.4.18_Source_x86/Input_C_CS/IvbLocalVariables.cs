@@ -34,7 +34,7 @@ internal static class LocalVariables
 		{
 			while ((position = StringHelper.IndexOfCode(declaration, ' ', 0)) > - 1)
 			{
-				if (App.Cancelled)
+				if (App.IsCancelled)
 				{
 					return false;
 				}
@@ -54,7 +54,7 @@ internal static class LocalVariables
 				}
 				else if (IsUnsupportedModifier(word))
 				{
-					ConversionNotes.Add(ErrorType.Task, "There is no VB equivalent to '" + word + "':");
+					Notes.Add(ErrorType.Task, "There is no VB equivalent to '" + word + "':");
 					ConversionNotes.EndNote();
 					declaration = declaration.Substring(word.Length + 1);
 				}
@@ -68,7 +68,7 @@ internal static class LocalVariables
 		{
 			while ((position = StringHelper.IndexOfCode(declaration, ' ', 0)) > - 1)
 			{
-				if (App.Cancelled)
+				if (App.IsCancelled)
 				{
 					return false;
 				}
@@ -88,7 +88,7 @@ internal static class LocalVariables
 				}
 				else if (IsUnsupportedModifier(staticWord))
 				{
-					ConversionNotes.Add(ErrorType.Task, "There is no VB equivalent to '" + staticWord + "':");
+					Notes.Add(ErrorType.Task, "There is no VB equivalent to '" + staticWord + "':");
 					ConversionNotes.EndNote();
 					declaration = declaration.Substring(staticWord.Length + 1);
 				}
@@ -117,7 +117,7 @@ internal static class LocalVariables
 				hasTypeArguments = true;
 				if (remainder.Length > closePosition + 1 && remainder[closePosition + 1] == '.')
 				{
-					string nestedType = ExpressionParser.GetOperand(remainder, closePosition + 1, ExpressionOptions.UnaryOps);
+					string nestedType = ExpressionHelper.GetFollowingExpression(remainder, closePosition + 1, ExpressionOptions.UnaryOps);
 					typeArguments = typeArguments + "." + nestedType;
 					remainder = remainder.Remove(closePosition + 1, nestedType.Length + 1);
 				}
@@ -222,18 +222,18 @@ internal static class LocalVariables
 			line = StringHelper.GetIndent(line) + modifiers;
 			for (int index = 0; index < names.Count; index++)
 			{
-				if (Variables.Instance.IsWithEvents(names[index]))
+				if (UserSymbolTracker.Instance.IsWithEvents(names[index]))
 				{
 					line = line + " " + VBKeywords.WithEvents;
 					if (!register)
 					{
-						Variables.Instance.ClearWithEvents(names[index]);
+						UserSymbolTracker.Instance.ClearWithEvents(names[index]);
 					}
 				}
 
 				if (hasInitializer || hasTypeArguments)
 				{
-					if (Options.Current.ArrayBoundsOnType)
+					if (Options.ConversionOptions.ArrayBoundsOnType)
 					{
 						line = line + " " + names[index] + " " + VBKeywords.As + " " + typeName + typeArguments + arraySize;
 					}
@@ -254,7 +254,7 @@ internal static class LocalVariables
 				else
 				{
 					line = line + " " + names[index];
-					if (!Options.Current.ArrayBoundsOnType)
+					if (!Options.ConversionOptions.ArrayBoundsOnType)
 					{
 						line = line + arraySize;
 					}
@@ -277,11 +277,11 @@ internal static class LocalVariables
 					{
 						isFriend = StringHelper.IndexOfWord(line, VBKeywords.Friend, 0, true) > - 1 && StringHelper.IndexOfWord(line, VBKeywords.Protected, 0, true) == - 1;
 					}
-					Variables.Instance.AddLocal(names[index], isPrivate, procedureName, typeName, StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1, isReadOnly, typeArguments, arraySize, true, isFriend, false);
+					UserSymbolTracker.Instance.AddLocal(names[index], isPrivate, procedureName, typeName, StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1, isReadOnly, typeArguments, arraySize, true, isFriend, false);
 
 					if (isReadOnly)
 					{
-						ProcedureInfo procedure = Variables.Instance.CurrentProcedure;
+						ProcedureInfo procedure = UserSymbolTracker.Instance.CurrentProcedure;
 						if (procedure != null)
 						{
 							procedure.AddVariable(names[index], arraySize.Length > 0, CodeOrigin.UserCode, isPrivate);
@@ -292,9 +292,9 @@ internal static class LocalVariables
 				{
 					string variableType;
 					VariableKind variableKind;
-					if (Variables.Instance.TryGetVariable(names[index], out variableType, out variableKind) && variableKind != VariableKind.None)
+					if (UserSymbolTracker.Instance.TryGetVariable(names[index], out variableType, out variableKind) && variableKind != VariableKind.None)
 					{
-						Variables.Instance.UpdateVariable(names[index], false, false, variableKind);
+						UserSymbolTracker.Instance.UpdateVariable(names[index], false, false, variableKind);
 					}
 				}
 			}
@@ -302,7 +302,7 @@ internal static class LocalVariables
 			if (!(hasInitializer || hasTypeArguments))
 			{
 				line = line + " " + VBKeywords.As + " " + typeName;
-				if (Options.Current.ArrayBoundsOnType)
+				if (Options.ConversionOptions.ArrayBoundsOnType)
 				{
 					line = line + arraySize;
 				}
@@ -362,7 +362,7 @@ internal static class LocalVariables
 				{
 					if (hasInitializer)
 					{
-						if (StringHelper.StartsWith(initializers[index], "Function(") && TypeConverter.IsSubDelegate(typeName, GenericHelper.GetArguments(typeArguments)))
+						if (StringHelper.StartsWith(initializers[index], "Function(") && TypeConverter.IsSubDelegate(typeName, GenericArguments._g2180(typeArguments)))
 						{
 							initializers[index] = StringHelper.ReplaceWord(initializers[index], VBKeywords.Function, VBKeywords.Sub, false, true);
 						}
@@ -388,7 +388,7 @@ internal static class LocalVariables
 												string memberType, memberTypeArguments, memberSize;
 												if (TypeInference.InferType(memberValue, out memberType, out memberTypeArguments, out memberSize, false, false))
 												{
-													Variables.Instance.AddField(names[index] + "." + memberName, false, memberType, owner.Members.Count, false, memberTypeArguments, memberSize, false, owner.Name, owner.GenericParameters.Length > 0, false);
+													UserSymbolTracker.Instance.AddField(names[index] + "." + memberName, false, memberType, owner.Members.Count, false, memberTypeArguments, memberSize, false, owner.Name, owner.GenericParameters.Length > 0, false);
 												}
 											}
 										}
@@ -410,7 +410,7 @@ internal static class LocalVariables
 						{
 							if (inferredType.Length > 0 && !IdentifierHelper.IsPartOfMemberAccess(initializers[index], namePosition))
 							{
-								if (Options.Current.ArrayBoundsOnType)
+								if (Options.ConversionOptions.ArrayBoundsOnType)
 								{
 									line = line + " " + VBKeywords.As + " " + inferredType + inferredTypeArguments + inferredSize;
 								}
@@ -425,7 +425,7 @@ internal static class LocalVariables
 					}
 					else
 					{
-						if (Options.Current.ArrayBoundsOnType)
+						if (Options.ConversionOptions.ArrayBoundsOnType)
 						{
 							line = line + " " + names[index] + " " + VBKeywords.As + " " + typeName + typeArguments + arraySize;
 						}
@@ -447,7 +447,7 @@ internal static class LocalVariables
 				else
 				{
 					line = line + " " + names[index];
-					if (!Options.Current.ArrayBoundsOnType)
+					if (!Options.ConversionOptions.ArrayBoundsOnType)
 					{
 						line = line + arraySize;
 					}
@@ -493,14 +493,14 @@ internal static class LocalVariables
 				}
 
 				bool isStatic = StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1;
-				Variables.Instance.AddField(names[index], false, fieldType, owner.Members.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Name, owner.GenericParameters.Length > 0, false);
+				UserSymbolTracker.Instance.AddField(names[index], false, fieldType, owner.Members.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Name, owner.GenericParameters.Length > 0, false);
 			}
 
 
 			if (!(hasInitializer || hasTypeArguments))
 			{
 				line = line + " " + VBKeywords.As + " " + typeName;
-				if (Options.Current.ArrayBoundsOnType)
+				if (Options.ConversionOptions.ArrayBoundsOnType)
 				{
 					line = line + arraySize;
 				}
@@ -522,7 +522,7 @@ internal static class LocalVariables
 		string modifiers = "";
 		if (isField)
 		{
-			string accessModifier = AccessModifiers.GetAccessModifier(line);
+			string accessModifier = DeclarationAnalyzer.GetAccessModifier(line);
 			if (accessModifier.Length > 0)
 			{
 				int position = StringHelper.IndexOfWord(line, accessModifier, 0, true);

@@ -197,7 +197,7 @@ sealed class Copyright_LorriVik_g3656
         if (trailingComment.Length > 0)
         {
             output.Append(" "
-                + _g334.Copyright_LorriVik_g336 + trailingComment);
+                + CodeComments.LineCommentToken + trailingComment);
             trailingComment = "";
         }
     }
@@ -205,17 +205,17 @@ sealed class Copyright_LorriVik_g3656
     private static bool FindRecentEndIfDirective(System.Collections.Generic.List<string> lines,
         int lineIndex, out int recentIfIndex)
     {
-        recentIfIndex = _g2753.Copyright_LorriVik_g2801(lines,
+        recentIfIndex = ExpressionHelper.GetNextNonEmptyLine(lines,
             lineIndex + 1);
         if (recentIfIndex > -1 && StringHelper.StartsWithAt(lines[recentIfIndex], 0, "#End If", true, true))
         {
             int previousOpenBraceIndex = FindPreviousOpenBraceIndex(lines, lineIndex);
             if (previousOpenBraceIndex > -1)
             {
-                int previousCloseBraceIndex = _g2753._g2804(lines, previousOpenBraceIndex - 1);
+                int previousCloseBraceIndex = ExpressionHelper.FindPreviousCodeLine(lines, previousOpenBraceIndex - 1);
                 if (previousCloseBraceIndex > -1 && StringHelper.StartsWithAt(lines[previousCloseBraceIndex], 0, CSharpKeywords.Else, true, false))
                 {
-                    int previousElseDirectiveIndex = _g2753._g2804(lines, previousCloseBraceIndex - 1);
+                    int previousElseDirectiveIndex = ExpressionHelper.FindPreviousCodeLine(lines, previousCloseBraceIndex - 1);
                     if (previousElseDirectiveIndex > -1 && (StringHelper.StartsWithAt(lines[previousElseDirectiveIndex], 0, "#If", true, true)
                         || StringHelper.StartsWithAt(lines[previousElseDirectiveIndex], 0, "#Else", true, true)))
                     {

@@ -30,8 +30,8 @@ internal static class ProjectSkippingMsg
 
 		Handler.ResetConversion();
 		ReferenceManager.Instance.Reset();
-		ExtractionStatusWriter.Reset();
-		CodeModelExtractor.Extract(srcProjectFolder, path, targetPath, destFilePath, false, false, out var extractedCount, out var extErrMsg, true, out var isLegacyProject, null);
+		Notes.Reset();
+		ProjectConversion.ConvertProject(srcProjectFolder, path, targetPath, destFilePath, false, false, out var extractedCount, out var extErrMsg, true, out var isLegacyProject, null);
 		if (isLegacyProject == true)
 		{
 			Console.WriteLine(LegacyProjectSkippingMessage);
@@ -48,7 +48,7 @@ internal static class ProjectSkippingMsg
 		if ((App.IsCSharpSource) && (CLIDetector.HasCliIncompatibility(out cliMsg)))
 			Console.WriteLine(cliMsg);
 
-		Console.WriteLine(ExtractionStatusWriter.StatusMessage);
+		Console.WriteLine(Notes.StatusMessage);
 		return true;
 	}
 

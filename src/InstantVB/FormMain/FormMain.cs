@@ -50,7 +50,7 @@ public sealed class MyNamespaceConversionRunner
         {
             string code;
             Encoding encoding;
-            FileIO.ReadFile(_files[i], out code, out encoding);
+            General.GetCodeFromFile(_files[i], out code, out encoding);
 
             string file = TempRegHelper.ReplaceFileName(Path.GetFileName(_files[i]), _destinationFolder, _subfolders[i], true);
 
@@ -90,7 +90,7 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            SecondPass.Convert(dictionary[key].Code, ScanType.UserTypes, false, dictionary[key].Path, "");
+            DeclarationAnalyzer.AcquireSourceData(dictionary[key].Code, ScanType.UserTypes, false, dictionary[key].Path, "");
 
             if (App.Cancelled)
                 return;
@@ -103,7 +103,7 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            SecondPass.Convert(dictionary[key].Code, ScanType.BaseClasses, false, dictionary[key].Path, "");
+            DeclarationAnalyzer.AcquireSourceData(dictionary[key].Code, ScanType.BaseClasses, false, dictionary[key].Path, "");
 
             if (App.Cancelled)
                 return;
@@ -116,7 +116,7 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            SecondPass.Convert(dictionary[key].Code, ScanType.Members, false, dictionary[key].Path, "");
+            DeclarationAnalyzer.AcquireSourceData(dictionary[key].Code, ScanType.Members, false, dictionary[key].Path, "");
 
             if (App.Cancelled)
                 return;
@@ -129,7 +129,7 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            SecondPass.Convert(dictionary[key].Code, ScanType.UserBaseClassMembers, false, dictionary[key].Path, "");
+            DeclarationAnalyzer.AcquireSourceData(dictionary[key].Code, ScanType.UserBaseClassMembers, false, dictionary[key].Path, "");
 
             if (App.Cancelled)
                 return;
@@ -155,13 +155,13 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            dictionary[key].SetCode(PostConversionCleanup.Convert(dictionary[key].Code, dictionary[key].Path, false));
+            dictionary[key].SetCode(FinalPassConversionTransformation.Convert(dictionary[key].Code, dictionary[key].Path, false));
 
             if (App.Cancelled)
                 return;
         }
 
         foreach (string key in dictionary.Keys)
-            FileIO.WriteFile(dictionary[key].Destination, dictionary[key].Code.TrimStart('\n', '\r'), dictionary[key].Encoding);
+            General.PutCodeInFile(dictionary[key].Destination, dictionary[key].Code.TrimStart('\n', '\r'), dictionary[key].Encoding);
     }
 }

@@ -71,7 +71,7 @@ internal static class GenericTypeConverter
                         arguments = StringHelper.Replace(arguments, "]", ")", true, true);
                         if (StringHelper.IndexOfCode(arguments, "dynamic", 0, true) > -1)
                         {
-                            TypeConversion.NoteDynamicUsage();
+                            TypeNameConversion.MarkDynamicType();
                             arguments = StringHelper.ReplaceWord(arguments, "dynamic", "Object", true, true);
                         }
                         line = StringHelper.ReplaceRange(line, open + 1, original.Length, arguments);

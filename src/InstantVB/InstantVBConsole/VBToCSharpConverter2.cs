@@ -39,7 +39,7 @@ internal static class LoopConverter
 			                typeArguments = "";
 			                baseType = declaredType;
 		                }
-		                string vbType = TypeConversion.ConvertTypeName(baseType);
+		                string vbType = TypeNameConversion.ConvertTypeName(baseType);
 		                VariableTable.Instance.AddVariable(name, false, vbType, context.Blocks.Count, false, typeArguments, "", true, "", false, false);
 	                }
                     if (declaredType.Length > 0 && index > 0)
@@ -215,8 +215,8 @@ internal static class LoopConverter
             string baseType;
             string typeArguments;
             string arraySuffix;
-            TypeNameParser.SplitTypeName(variableType, out baseType, out typeArguments, out arraySuffix);
-            string vbType = TypeConversion.ConvertTypeName(baseType);
+            ExpressionHelper.SplitTypeName(variableType, out baseType, out typeArguments, out arraySuffix);
+            string vbType = TypeNameConversion.ConvertTypeName(baseType);
             if (! VariableTable.Instance.IsDeclared(loopVariable))
             {
                 VariableInfo variable = VariableTable.Instance.AddVariable(loopVariable, false, vbType, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
@@ -272,7 +272,7 @@ internal static class LoopConverter
         string collection = line.Substring(collectionStart).Trim();
         if (StringHelper.StartsWith(collection, "from "))
         {
-            collection = StringHelper.ReplaceWord(collection, loopVariable, Options.Identifiers.Adjust(loopVariable, RenameKind.None), true, true);
+            collection = StringHelper.ReplaceWord(collection, loopVariable, Options.ConversionOptions.ApplyRenamingToken(loopVariable, RenameKind.None), true, true);
             line = line.Substring(0, collectionStart) + " " + collection;
         }
         bool isImplicit = type == CSharpKeywords.Var;
@@ -311,12 +311,12 @@ internal static class LoopConverter
                         type = "KeyValuePair";
                         typeArguments = inferredTypeArguments;
                     }
-                    else if (StringHelper.StartsWith(inferredTypeArguments, '(') && StringHelper.EndsWith(inferredTypeArguments, ')') && GenericArguments.Count(inferredTypeArguments) == 1)
+                    else if (StringHelper.StartsWith(inferredTypeArguments, '(') && StringHelper.EndsWith(inferredTypeArguments, ')') && GenericArguments.CountTypeArguments(inferredTypeArguments) == 1)
                     {
                         string itemType;
                         string itemTypeArguments;
                         string itemArraySuffix;
-                        TypeNameParser.SplitTypeName(GenericArguments.GetFirst(inferredTypeArguments), out itemType, out itemTypeArguments, out itemArraySuffix);
+                        ExpressionHelper.SplitTypeName(GenericArguments.GetFirst(inferredTypeArguments), out itemType, out itemTypeArguments, out itemArraySuffix);
                         if (Identifier.IsValidIdentifier(itemType))
                         {
                             type = itemType;
@@ -389,7 +389,7 @@ internal static class LoopConverter
         line = line.Remove(openIndex, 1);
         if (pending.Length > 0)
             output.Append(pending);
-        if (Options.Formatting.BlankLineAfterLoop)
+        if (Options.ConversionOptions.BlankLineAfterLoop)
             output.Append("\r\n");
     }
 
@@ -406,7 +406,7 @@ internal static class LoopConverter
             memberIndex = StringHelper.IndexOfCode(limit, ".GetLength", 0, true);
         string limitVariable;
         if (memberIndex > -1)
-            limitVariable = TypeNameParser.GetExpressionBefore(limit, memberIndex, ExpressionOptions.None).Trim();
+            limitVariable = ExpressionHelper.GetPrecedingExpression(limit, memberIndex, ExpressionOptions.None).Trim();
         else
             limitVariable = limit;
         if (! Identifier.IsValidIdentifier(limitVariable))
@@ -415,10 +415,10 @@ internal static class LoopConverter
         for (int index = lineIndex + 1; index < lines.Count; index++)
         {
             string codeLine = lines[index].Trim();
-            if (codeLine.Length != 0 && ! StringHelper.StartsWith(codeLine, Comments.LinePrefix))
+            if (codeLine.Length != 0 && ! StringHelper.StartsWith(codeLine, CodeComments.LineCommentToken))
             {
                 string comment;
-                Comments.StripTrailing(ref codeLine, out comment);
+                CodeComments.SplitTrailingComment(ref codeLine, out comment);
                 bool blockEnded;
                 if (tracker.Track(codeLine, out blockEnded))
                 {

@@ -57,9 +57,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 							typeArgs = "";
 						}
 
-						if (_g2753.Copyright_LorriVik_g2806(ref line, ref foundPosition, ref classPos2, out startPos, out setPos))
+						if (ExpressionHelper.Copyright_LorriVik_g2806(ref line, ref foundPosition, ref classPos2, out startPos, out setPos))
 						{
-							_g4067 conversion = new _g4067(_g4198._g4213(expression), typeArgs, "", new Copyright_LorriVik_g2181(), false);
+							_g4067 conversion = new _g4067(TypeNameConversion.ConvertTypeName(expression), typeArgs, "", new Copyright_LorriVik_g2181(), false);
 
 							int assignPos = setPos + 1;
 							_g4067._g4103(conversion, ref line, ref startPos, ref assignPos, context);
@@ -110,7 +110,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					typeArgs = "";
 				}
 
-				if (_g4198._g228(nameInsideParentheses, _g2163._g2172(typeArgs)))
+				if (TypeNameConversion.IsKnownType(nameInsideParentheses, GenericArguments.CountTypeArguments(typeArgs)))
 				{
 					string expressionInsideParentheses = BracketHelper.GetContents(line, pos);
 					if (expressionInsideParentheses.Trim().Length > 0)
@@ -134,12 +134,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 							}
 						}
 
-						if (exprs.Length == 1 && exprs[0].Trim().IndexOf(' ') == -1 && !_g2753._g2777(exprs[0].Trim()))
+						if (exprs.Length == 1 && exprs[0].Trim().IndexOf(' ') == -1 && !ExpressionHelper._g2777(exprs[0].Trim()))
 						{
 							line = line.Insert(pos + 1, VBKeywords.AddressOf + " ");
 							invalidCodeFixed = true;
 						}
-						else if (exprs.Length == 2 && exprs[0].Trim().IndexOf(' ') == -1 && exprs[1].Trim().IndexOf(' ') == -1 && !_g2753._g2777(exprs[1].Trim()))
+						else if (exprs.Length == 2 && exprs[0].Trim().IndexOf(' ') == -1 && exprs[1].Trim().IndexOf(' ') == -1 && !ExpressionHelper._g2777(exprs[1].Trim()))
 						{
 							string secondParam = exprs[0].Trim() + ", " + VBKeywords.AddressOf + " " + exprs[1].Trim();
 							line = StringHelper.ReplaceRange(line, pos + 1, expressionInsideParentheses.Length, secondParam);
@@ -221,7 +221,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (noConversionAvailable)
 			{
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.NoEquivalentToSizeOf);
+				Notes.Add(ControlFlags.NoEquivalentToSizeOf);
 			}
 		}
 	}
@@ -263,7 +263,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 										line = StringHelper.ReplaceRange(line, leftParen + 1, rightParen - leftParen - 1, newArg);
 									}
 
-									_g2293.Copyright_LorriVik_g2316(ControlFlags.ResourceManagerConstructor);
+									Notes.Add(ControlFlags.ResourceManagerConstructor);
 								}
 							}
 						}
@@ -277,13 +277,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 	{
 		if (line.IndexOf('.') > -1)
 		{
-			if (_g3762.Copyright_LorriVik_g3616._g3767.Length > 0)
+			if (SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 			{
-				line = StringHelper.ReplaceWord(line, "TangibleGlobalScope." + _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Resources.", "My.Resources.", true, true);
-				line = StringHelper.ReplaceWord(line, "TangibleGlobalScope." + _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Settings.", "My.Settings.", true, true);
+				line = StringHelper.ReplaceWord(line, "TangibleGlobalScope." + SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties.Resources.", "My.Resources.", true, true);
+				line = StringHelper.ReplaceWord(line, "TangibleGlobalScope." + SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties.Settings.", "My.Settings.", true, true);
 
-				line = StringHelper.ReplaceWord(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Resources.", "My.Resources.", true, true);
-				line = StringHelper.ReplaceWord(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties.Settings.", "My.Settings.", true, true);
+				line = StringHelper.ReplaceWord(line, SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties.Resources.", "My.Resources.", true, true);
+				line = StringHelper.ReplaceWord(line, SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties.Settings.", "My.Settings.", true, true);
 
 				if (converter != null && converter._g3899)
 				{
@@ -649,7 +649,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (BracketHelper.FindOpeningAngle(line, foundPosition + 2) <= -1)
 			{
-				string variable = _g2753.Copyright_LorriVik_g2811(line, foundPosition, ExpressionOptions.None).Trim();
+				string variable = ExpressionHelper.GetPrecedingExpression(line, foundPosition, ExpressionOptions.None).Trim();
 				string type = Copyright_LorriVik_g3076._g2699(variable, false);
 				int leftPos = StringHelper.LastIndexOf(line, variable, foundPosition);
 				string expression;
@@ -671,7 +671,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						break;
 				}
 
-				string rightOperand = _g2753._g2812(line, foundPosition + 2, ExpressionOptions.None);
+				string rightOperand = ExpressionHelper.GetFollowingExpression(line, foundPosition + 2, ExpressionOptions.None);
 				if (rightOperand.Length > 0)
 				{
 					int rightPos = StringHelper.IndexOf(line, rightOperand, foundPosition + 2) + rightOperand.Length;
@@ -693,7 +693,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int wordPosition = -1;
 		while ((wordPosition = StringHelper.IndexOfWord(line, "await", wordPosition + 1, true)) > -1)
 		{
-			if (_g650._g712(line, wordPosition))
+			if (DeclarationAnalyzer.IsAwaitExpressionStart(line, wordPosition))
 			{
 				line = StringHelper.ReplaceRange(line, wordPosition, "await".Length, "Await");
 			}
@@ -768,7 +768,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 									int argsStartPos = BracketHelper.FindOpeningBracket(line, argsEndPos);
 									if (argsStartPos > -1)
 									{
-										if (_g2753._g2773(IdentifierHelper.GetQualifiedWordBefore(line, argsStartPos - 1)))
+										if (ExpressionHelper._g2773(IdentifierHelper.GetQualifiedWordBefore(line, argsStartPos - 1)))
 										{
 											name = BracketHelper.GetTrimmedContents(line, argsStartPos, argsEndPos);
 										}
@@ -841,7 +841,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 							temp += newValueName;
 
 							int lineNum;
-							if (_g650._g695(line))
+							if (DeclarationAnalyzer.IsControlStatement(line))
 							{
 								lineNum = converter._g3912.Count - 1;
 							}
@@ -853,11 +853,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 							string lineStr = variableType + " " + variable + ";";
 							lineStr = _g3920(lineStr, true, null, false);
 
-							_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(variable, false, variableType, lineNum, false, "", "", true, "", false, false);
-							_g2752 statementKind = _g2753._g2830(line);
+							UserSymbolTracker.Instance.TrackLocal(variable, false, variableType, lineNum, false, "", "", true, "", false, false);
+							_g2752 statementKind = ExpressionHelper.Find_Statement_Position(line);
 							bool handled;
 
-							_g2753.Copyright_LorriVik_g2831(ref line, statementKind, builder, lineStr, lines, lineIndex, out handled, converter, "", context);
+							ExpressionHelper.Copyright_LorriVik_g2831(ref line, statementKind, builder, lineStr, lines, lineIndex, out handled, converter, "", context);
 
 							foundPosition = line.LastIndexOf('(', foundPosition);
 							pos = BracketHelper.FindClosingBracket(line, foundPosition);

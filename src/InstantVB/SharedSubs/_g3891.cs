@@ -27,11 +27,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 						if (IdentifierHelper.IsIdentifier(target) && IdentifierHelper.IsIdentifier(value))
 						{
 							string assignment = target + " = " + value;
-							_g2752 blockType = _g2753._g2830(line);
+							_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 							assignment = _g3920(assignment, true, null, false);
-							_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
+							ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
 							line = StringHelper.GetIndent(line) + value + line.Substring(closeParen + 1);
-							_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
+							Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 							return;
 						}
 					}
@@ -132,17 +132,17 @@ internal sealed partial class Copyright_LorriVik_g3891
 							string assignmentOperator;
 							if (StringHelper.EndsWith(leftText, '/') || StringHelper.EndsWith(leftText, '*') || StringHelper.EndsWith(leftText, '+') || StringHelper.EndsWith(leftText, '-') || StringHelper.EndsWith(leftText, '%') || StringHelper.EndsWith(leftText, '&') || StringHelper.EndsWith(leftText, '|') || StringHelper.EndsWith(leftText, '^'))
 							{
-								target = _g2753.Copyright_LorriVik_g2811(line, equalsPos - 1, ExpressionOptions.None).Trim();
+								target = ExpressionHelper.GetPrecedingExpression(line, equalsPos - 1, ExpressionOptions.None).Trim();
 								assignmentOperator = line.Substring(equalsPos - 1, 2);
 							}
 							else
 							{
-								target = _g2753.Copyright_LorriVik_g2811(line, equalsPos, ExpressionOptions.None).Trim();
+								target = ExpressionHelper.GetPrecedingExpression(line, equalsPos, ExpressionOptions.None).Trim();
 								assignmentOperator = "=";
 							}
-							if (!_g2753._g2823(target))
+							if (!ExpressionHelper._g2823(target))
 							{
-								string value = _g2753._g2812(line, equalsPos, ExpressionOptions.None).Trim();
+								string value = ExpressionHelper.GetFollowingExpression(line, equalsPos, ExpressionOptions.None).Trim();
 								int targetPos = StringHelper.LastIndexOf(line, target, equalsPos - 1);
 								string prefix;
 								if (openPos + 1 < targetPos)
@@ -185,13 +185,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 								}
 								string extracted = target + " " + assignmentOperator + " " + value + ";";
 								extracted = _g3920(extracted, true, null, false);
-								_g2752 blockType = _g2753._g2830(line);
+								_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 								foreach (string extractedLine in new System.Collections.Generic.List<string>(StringHelper.SplitLines(extracted)))
 								{
 									string trimmed = extractedLine.TrimEnd('\r');
 									if (trimmed.Length > 0)
 									{
-										_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, trimmed, lines, lineIndex, out var _, converter, extracted, context);
+										ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, trimmed, lines, lineIndex, out var _, converter, extracted, context);
 									}
 								}
 								if (App.IsCancelled)
@@ -199,7 +199,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 									return;
 								}
 								_g3957(ref line, output, lines, ref lineIndex, converter, context);
-								_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
+								Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 								return;
 							}
 						}
@@ -210,14 +210,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 				{
 					string switchExpression = line.Substring(0, equalsPos).Trim().Substring(VBKeywords._g3452.Length)
 						.Trim();
-					if (!_g2753._g2823(switchExpression))
+					if (!ExpressionHelper._g2823(switchExpression))
 					{
 						string assignment = switchExpression + " = " + line.Substring(equalsPos + 1).TrimStart();
-						_g2752 blockType = _g2753._g2830(line);
+						_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 						assignment = _g3920(assignment, true, null, false);
-						_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
+						ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
 						line = StringHelper.GetIndent(line) + "Select Case " + switchExpression;
-						_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
+						Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 						return;
 					}
 					reportUnconverted = true;
@@ -229,7 +229,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					{
 						if (lines != null)
 						{
-							string value = _g2753._g2812(line, equalsPos, ExpressionOptions.None);
+							string value = ExpressionHelper.GetFollowingExpression(line, equalsPos, ExpressionOptions.None);
 							if (value.Length > 0)
 							{
 								int valuePos = StringHelper.IndexOfCode(line, value, equalsPos, true);
@@ -242,10 +242,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 									if (firstEquals > -1 && firstAssignment.Substring(0, firstEquals).Trim() != firstAssignment.Substring(firstEquals + 1).Trim())
 									{
 										bool handled = false;
-										_g2752 blockType = _g2753._g2830(line);
-										_g2753._g2832(ref line, blockType, lines, lineIndex, firstAssignment, ref handled, true);
+										_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+										ExpressionHelper._g2832(ref line, blockType, lines, lineIndex, firstAssignment, ref handled, true);
 									}
-									_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
+									Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 									return;
 								}
 							}
@@ -286,7 +286,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 		else if (reportUnconverted)
 		{
-			_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
+			Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 		}
 	}
 
@@ -314,7 +314,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				line = line.Insert(afterIs, " ");
 			}
-			string typeName = _g2753._g2812(line, afterIs, ExpressionOptions.None);
+			string typeName = ExpressionHelper.GetFollowingExpression(line, afterIs, ExpressionOptions.None);
 			if (typeName.Length == 0)
 			{
 				if (negated)
@@ -322,7 +322,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					line = line.Insert(afterIs, " @not");
 				}
 			}
-			else if (_g4130.Copyright_LorriVik_g3616._g1039(typeName))
+			else if (UserSymbolTracker.Instance._g1039(typeName))
 			{
 				if (negated)
 				{
@@ -333,7 +333,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					line = StringHelper.ReplaceRange(line, isPos, "is".Length, "==");
 				}
 			}
-			else if (_g650._g657(typeName))
+			else if (DeclarationAnalyzer.IsUnsupportedIsPattern(typeName))
 			{
 				if (negated)
 				{
@@ -359,7 +359,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					Copyright_LorriVik_g326._g329(patternType.Trim());
 				}
 				int typePos = StringHelper.IndexOf(line, patternType, afterIs);
-				string operand = _g2753.Copyright_LorriVik_g2811(line, isPos, ExpressionOptions.None);
+				string operand = ExpressionHelper.GetPrecedingExpression(line, isPos, ExpressionOptions.None);
 				int afterType = typePos + patternType.Length;
 				if (afterType < line.Length)
 				{
@@ -369,10 +369,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 						bool declared = false;
 						if (converter != null && lines != null && lineIndex > -1)
 						{
-							string trimmedOperand = _g2753.Copyright_LorriVik_g2811(line, isPos, ExpressionOptions.None).Trim();
+							string trimmedOperand = ExpressionHelper.GetPrecedingExpression(line, isPos, ExpressionOptions.None).Trim();
 							if (trimmedOperand.Length > 0 && !StringHelper.StartsWithAt(line, 0, VBKeywords.DoWhile, true, true))
 							{
-								_g2752 blockType = _g2753._g2830(line);
+								_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 								int variablePos = StringHelper.IndexOf(line, variableName, afterType);
 								int afterVariable = variablePos + variableName.Length;
 								if (blockType == _g2752.None && StringHelper.IndexOfWord(line, variableName, afterVariable, true) == -1 && !StringHelper.StartsWithAt(line, 0, "Return", true, true))
@@ -380,7 +380,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 									line = line.Remove(variablePos, variableName.Length);
 									string declaration = patternType + " " + variableName + " = (" + patternType + ")" + trimmedOperand + ";";
 									bool handled = false;
-									_g2753._g2832(ref line, blockType, lines, lineIndex, declaration, ref handled, false);
+									ExpressionHelper._g2832(ref line, blockType, lines, lineIndex, declaration, ref handled, false);
 									declared = true;
 								}
 								else
@@ -396,7 +396,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 										testDeclaration = "bool " + tempName + " = " + operand.Trim() + " is " + patternType.Trim();
 									}
 									string convertedTest = _g3920(testDeclaration, true, converter, false);
-									_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, convertedTest, lines, lineIndex, out var insertedIf, converter, "", context);
+									ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, convertedTest, lines, lineIndex, out var insertedIf, converter, "", context);
 									if (insertedIf)
 									{
 										blockType = _g2752.IfBlock;
@@ -411,22 +411,22 @@ internal sealed partial class Copyright_LorriVik_g3891
 										variableDeclaration = patternType + " " + variableName + " = " + tempName + " ? (" + patternType.Trim() + ")" + trimmedOperand + " : Nothing;";
 									}
 									string convertedDeclaration = _g3920(variableDeclaration, true, converter, false);
-									_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, convertedDeclaration, lines, lineIndex, out insertedIf, converter, "", context);
+									ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, convertedDeclaration, lines, lineIndex, out insertedIf, converter, "", context);
 									int operandPos = StringHelper.LastIndexOf(line, operand.Trim(), isPos);
 									variablePos = StringHelper.IndexOf(line, variableName, afterType);
 									afterVariable = variablePos + variableName.Length;
 									line = StringHelper.ReplaceRange(line, operandPos, afterVariable - operandPos, tempName);
-									_g2753._g2790(patternType, out var typePart, out var boundsPart, out var extraPart);
-									string convertedType = _g4198._g4213(typePart);
-									string lowerBoundLeftExpr = _g2163.Copyright_LorriVik_g2176(boundsPart);
-									_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(variableName, false, convertedType, converter._g3912.Count, false, lowerBoundLeftExpr, extraPart, true, converter.Copyright_LorriVik_g3596, converter.Copyright_LorriVik_g3916.Length > 0, false);
+									ExpressionHelper.SplitTypeName(patternType, out var typePart, out var boundsPart, out var extraPart);
+									string convertedType = TypeNameConversion.ConvertTypeName(typePart);
+									string lowerBoundLeftExpr = GenericArguments.Copyright_LorriVik_g2176(boundsPart);
+									UserSymbolTracker.Instance.TrackLocal(variableName, false, convertedType, converter._g3912.Count, false, lowerBoundLeftExpr, extraPart, true, converter.Copyright_LorriVik_g3596, converter.Copyright_LorriVik_g3916.Length > 0, false);
 									continue;
 								}
 							}
 						}
 						if (!declared)
 						{
-							_g2293.Copyright_LorriVik_g2316(ControlFlags.IsOperatorPatternVariable);
+							Notes.Add(ControlFlags.IsOperatorPatternVariable);
 						}
 					}
 				}
@@ -506,7 +506,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 		if (pendingComment.Length > 0)
 		{
-			output.Append(" " + _g334.Copyright_LorriVik_g336 + pendingComment);
+			output.Append(" " + CodeComments.LineCommentToken + pendingComment);
 			pendingComment = "";
 		}
 		converted = true;
@@ -624,16 +624,16 @@ internal sealed partial class Copyright_LorriVik_g3891
 			string before = line.Substring(0, operatorPos).TrimEnd();
 			if (before.Contains("&&") || before.Contains("||"))
 			{
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
+				Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 				return;
 			}
 			if (StringHelper.EndsWithAt(before, before.Length - 1, "select", true, true))
 			{
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
+				Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 				return;
 			}
 		}
-		string operand = _g2753._g2812(line, operatorPos + 1, ExpressionOptions.None).Trim();
+		string operand = ExpressionHelper.GetFollowingExpression(line, operatorPos + 1, ExpressionOptions.None).Trim();
 		if (operand.Length <= 0)
 		{
 			return;
@@ -671,7 +671,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					}
 					else
 					{
-						_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
+						Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 					}
 				}
 			}
@@ -679,10 +679,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				line = line.Remove(operatorPos, 2);
 				string statement = $"{operand} {op}= 1";
-				_g2752 blockType = _g2753._g2830(line);
+				_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 				statement = _g3920(statement, true, null, false);
-				_g2753.Copyright_LorriVik_g2831(ref line, blockType, output, statement, lines, lineIndex, out var _, converter, statement, context);
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
+				ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, statement, lines, lineIndex, out var _, converter, statement, context);
+				Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 			}
 		}
 	}
@@ -693,11 +693,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 			string before = line.Substring(0, operatorPos).TrimEnd();
 			if (before.Contains("&&") || before.Contains("||"))
 			{
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
+				Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 				return;
 			}
 		}
-		string operand = _g2753.Copyright_LorriVik_g2811(line, operatorPos, ExpressionOptions.None).Trim();
+		string operand = ExpressionHelper.GetPrecedingExpression(line, operatorPos, ExpressionOptions.None).Trim();
 		if (operand.Length <= 0)
 		{
 			return;
@@ -705,7 +705,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		int operandPos = StringHelper.LastIndexOfWholeWord(line, operand, operatorPos, true);
 		if (StringHelper.EndsWithAt(line, operandPos - 1, "select", true, true))
 		{
-			_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
+			Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 			return;
 		}
 		string trimmedLine = line.TrimStart();
@@ -731,7 +731,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 			else if (StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords.LoopWhile, false, true) || StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords._g3452, false, true))
 			{
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
+				Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 			}
 			else if (operandPos > -1)
 			{
@@ -741,16 +741,16 @@ internal sealed partial class Copyright_LorriVik_g3891
 				}
 				else
 				{
-					_g2293.Copyright_LorriVik_g2316(ControlFlags.AssignmentsWithinExpressions);
+					Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 				}
 			}
 			if (extract)
 			{
 				line = line.Remove(operatorPos, 2);
 				bool handled = false;
-				_g2752 blockType = _g2753._g2830(line);
-				_g2753._g2832(ref line, blockType, lines, lineIndex, $"{operand} {op}= 1;", ref handled, true);
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.ExtractedAssignmentWithinExpression);
+				_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+				ExpressionHelper._g2832(ref line, blockType, lines, lineIndex, $"{operand} {op}= 1;", ref handled, true);
+				Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 			}
 		}
 	}

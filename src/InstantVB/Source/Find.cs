@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
-using LorriVik_Utility_Objects;
-using LorriVik_Utility_Methods;
 
 public static class Find
 {
@@ -13,10 +11,10 @@ public static class Find
         if (file.Length == 0)
             return false;
 
-        return file.EndsWith(".designer" + App.CSharpFileExtension, System.StringComparison.OrdinalIgnoreCase)
-                && !file.EndsWith("Application.Designer" + App.CSharpFileExtension, System.StringComparison.OrdinalIgnoreCase)
-                && !file.EndsWith("Settings.Designer" + App.CSharpFileExtension, System.StringComparison.OrdinalIgnoreCase)
-                && !file.EndsWith("Resources.Designer" + App.CSharpFileExtension, System.StringComparison.OrdinalIgnoreCase);
+        return file.EndsWith(".designer" + App.SourceFileExtension, System.StringComparison.OrdinalIgnoreCase)
+                && !file.EndsWith("Application.Designer" + App.SourceFileExtension, System.StringComparison.OrdinalIgnoreCase)
+                && !file.EndsWith("Settings.Designer" + App.SourceFileExtension, System.StringComparison.OrdinalIgnoreCase)
+                && !file.EndsWith("Resources.Designer" + App.SourceFileExtension, System.StringComparison.OrdinalIgnoreCase);
     }
 
     public static bool IsWebPageCodeBehind(string file)
@@ -48,18 +46,18 @@ public static class Find
             string originalLine = line;
             try
             {
-                if (App.CSharp)
+                if (App.TargetIsCSharp)
                     line = line.Replace("Visual Basic", "Visual C#");
                 else
                     line = line.Replace("Visual C#", "Visual Basic");
 
                 if (line.TrimStart(null).StartsWith("Project(\"{", StringComparison.OrdinalIgnoreCase))
                 {
-                    string extension = App.VBProjectExtension;
+                    string extension = App.SourceProjectExtension;
                     int projectFileIndex = line.IndexOf(extension + "\"", StringComparison.OrdinalIgnoreCase);
                     if (projectFileIndex == -1)
                     {
-                        if (App.CSharp)
+                        if (App.TargetIsCSharp)
                         {
                             extension = ".vbdproj";
                         }
@@ -80,7 +78,7 @@ public static class Find
                             index = relativePath.IndexOf("../");
                         if (index > -1)
                         {
-                            if (!Options.Default.AddRelativePath)
+                            if (!Options.ConversionOptions.AddRelativePath)
                             {
                                 solution.Append("\r\n" + line);
                                 continue;
@@ -92,7 +90,7 @@ public static class Find
                         {
                             subfolders2 = relativePath;
                         }
-                        if (App.CSharp)
+                        if (App.TargetIsCSharp)
                             subfolders2 = subfolders2.Substring(0, subfolders2.Length - extension.Length) + extension.Replace("vb", "cs");
                         else
                             subfolders2 = subfolders2.Substring(0, subfolders2.Length - extension.Length) + extension.Replace("cs", "vb");
@@ -154,16 +152,14 @@ public static class Find
             Encoding encoding;
             try
             {
-                FileIO.ReadFile(projects[i], out script, out encoding);
+                General.GetCodeFromFile(projects[i], out script, out encoding);
             }
             catch
             {
                 continue;
             }
 
-            if (name.EndsWith("WEB.CONFIG", StringComparison.OrdinalIgnoreCase))
-                TempRegHelper.ReplaceForConvertWebConfig(ref script);
-            else if (name.EndsWith(".CONFIG", StringComparison.OrdinalIgnoreCase))
+            if (name.EndsWith(".CONFIG", StringComparison.OrdinalIgnoreCase))
             {
                 ReplaceCSConfigToVBConfig(ref script);
             }
@@ -171,41 +167,41 @@ public static class Find
                 ReplaceForConvertWebInfo(ref script, out configFileName, ref file, sourceFolder, destinationFolder);
             else if (name.EndsWith(".XAML", StringComparison.OrdinalIgnoreCase))
             {
-                if (TempRegHelper.ConvertXaml)
-                    TempRegHelper.ReplaceForConvertXaml(ref script, ref name, ref file);
+                if (Options.ConversionOptions.ConvertXaml)
+                    SharedProjectFileConversion.Instance.ConvertXamlProjectClassNames(ref script, ref name, ref file);
             }
             else if (name.EndsWith(".USER", StringComparison.OrdinalIgnoreCase))
             {
-                if (App.CSharp)
+                if (App.TargetIsCSharp)
                 {
                     script = script.Replace("<VisualBasic", "<CSHARP");
                     script = script.Replace("<EVisualBasic", "<ECSHARP");
                     script = script.Replace("</VisualBasic", "</CSHARP");
                     script = script.Replace("</EVisualBasic", "</ECSHARP");
                 }
-                else if (App.VB)
+                else if (App.TargetIsVB)
                 {
                     script = script.Replace("<CSHARP", "<VisualBasic");
                     script = script.Replace("<ECSHARP", "<EVisualBasic");
                     script = script.Replace("</CSHARP", "</VisualBasic");
                     script = script.Replace("</ECSHARP", "</EVisualBasic");
                 }
-                file = file.Replace(App.VBProjectExtension, App.CSProjectExtension);
-                if (App.CSharp)
+                file = file.Replace(App.SourceProjectExtension, App.TargetProjectExtension);
+                if (App.TargetIsCSharp)
                     file = file.Replace(".vbdproj.", ".csdproj.");
                 else
                     file = file.Replace(".csdproj.", ".vbdproj.");
             }
             else if (name.EndsWith(".RESX", StringComparison.OrdinalIgnoreCase))
             {
-                script = script.Replace(App.VBFileExtension, App.CSharpFileExtension);
-                script = script.Replace(App.VBFileExtension.ToUpper(), App.CSharpFileExtension.ToUpper());
+                script = script.Replace(App.SourceFileExtension, App.TargetFileExtension);
+                script = script.Replace(App.SourceFileExtension.ToUpper(), App.TargetFileExtension.ToUpper());
             }
-            else if (name.EndsWithIgnoreCase(".shproj"))
+            else if (StringHelper.EndsWithIgnoreCase(name, ".shproj"))
             {
                 ReplaceSHProject(ref script);
             }
-            else if(name.EndsWithIgnoreCase(".projitems"))
+            else if(StringHelper.EndsWithIgnoreCase(name, ".projitems"))
             {
                 ReplaceProjItems(ref script);
             }
@@ -217,7 +213,7 @@ public static class Find
             {
                 if (File.Exists(file))
                     File.SetAttributes(file, FileAttributes.Normal);
-                FileIO.WriteFile(file, script, encoding);
+                General.PutCodeInFile(file, script, encoding);
             }
             catch
             { }
@@ -228,7 +224,7 @@ public static class Find
     // to the target language.
     public static void ReplaceSHProject(ref string script)
     {
-        if (App.CSharp)
+        if (App.TargetIsCSharp)
             script = script.Replace("Microsoft.CodeSharing.VisualBasic.targets", "Microsoft.CodeSharing.CSharp.targets");
         else
             script = script.Replace("Microsoft.CodeSharing.CSharp.targets", "Microsoft.CodeSharing.VisualBasic.targets");
@@ -237,8 +233,8 @@ public static class Find
     // This method replaces the quoted file extensions inside .projitems files.
     public static void ReplaceProjItems(ref string script)
     {
-        script = script.Replace(App.VBFileExtension + "\"", App.CSharpFileExtension + "\"");
-        script = script.Replace(App.VBFileExtension.ToUpper() + "\"", App.CSharpFileExtension.ToUpper() + "\"");
+        script = script.Replace(App.SourceFileExtension + "\"", App.TargetFileExtension + "\"");
+        script = script.Replace(App.SourceFileExtension.ToUpper() + "\"", App.TargetFileExtension.ToUpper() + "\"");
     }
 
     // This method replaces the project extensions inside .webinfo files
@@ -248,14 +244,14 @@ public static class Find
     {
         configFileName = "";
 
-        script = script.Replace(App.VBProjectExtension, App.CSProjectExtension);
-        script = script.Replace(App.VBProjectExtension.ToUpper(), App.CSProjectExtension);
-        if (App.CSharp)
+        script = script.Replace(App.SourceProjectExtension, App.TargetProjectExtension);
+        script = script.Replace(App.SourceProjectExtension.ToUpper(), App.TargetProjectExtension);
+        if (App.TargetIsCSharp)
             script = script.Replace(".vbdproj", ".csdproj");
         else
             script = script.Replace(".csdproj", ".vbdproj");
-        file = file.Replace(App.VBProjectExtension, App.CSProjectExtension);
-        if (App.CSharp)
+        file = file.Replace(App.SourceProjectExtension, App.TargetProjectExtension);
+        if (App.TargetIsCSharp)
             file = file.Replace(".vbdproj.", ".csdproj.");
         else
             file = file.Replace(".csdproj.", ".vbdproj.");
@@ -281,7 +277,7 @@ public static class Find
     // This method switches the project type GUIDs to those of the target language.
     public static void SwitchProjectGUIDs(ref string script)
     {
-        if (App.VB)
+        if (App.TargetIsVB)
         {
             script = script.Replace("{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}", "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}");
             script = script.Replace("{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}".ToLower(), "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}");
@@ -307,7 +303,7 @@ public static class Find
             script = script.Replace("{C089C8C0-30E0-4E22-80C0-CE093F111A43}", "{DB03555F-0C8B-43BE-9FF9-57896B3C5E56}");
             script = script.Replace("{C089C8C0-30E0-4E22-80C0-CE093F111A43}".ToLower(), "{DB03555F-0C8B-43BE-9FF9-57896B3C5E56}");
         }
-        else if (App.CSharp)
+        else if (App.TargetIsCSharp)
         {
             script = script.Replace("{F184B08F-C81C-45F6-A57F-5ABD9991F28F}", "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}");
             script = script.Replace("{F184B08F-C81C-45F6-A57F-5ABD9991F28F}".ToLower(), "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}");
@@ -338,7 +334,7 @@ public static class Find
     public static void ReplaceCSConfigToVBConfig(ref string script)
     {
         string cs, vb;
-        if (App.CSharp)
+        if (App.TargetIsCSharp)
         {
             cs = "vb";
             vb = "c#";
@@ -357,7 +353,7 @@ public static class Find
         script = script.Replace("defaultLanguage= ", "defaultLanguage=");
         script = script.Replace("defaultLanguage=\"" + cs + "\"", "defaultLanguage=\"" + vb + "\"");
         script = script.Replace("defaultLanguage=" + cs, "defaultLanguage=" + vb);
-        if (App.CSharp)
+        if (App.TargetIsCSharp)
         {
             if (script.IndexOf("CSharpCodeProvider", StringComparison.Ordinal) > -1)
                 return;
@@ -375,7 +371,7 @@ public static class Find
         script = script.Replace("language= ", "language=");
         script = script.Replace("language=\"" + cs + "\"", "language=\"" + vb + "\"");
         script = script.Replace("language=" + cs, "language=" + vb);
-        if (App.VB)
+        if (App.TargetIsVB)
         {
             script = script.Replace("language=\"c#;cs;csharp\"", "language=\"vb;vbs;visualbasic;vbscript\"");
             script = script.Replace("language=c#;cs;csharp", "language=vb;vbs;visualbasic;vbscript");
@@ -387,8 +383,8 @@ public static class Find
         }
         script = script.Replace("extension =", "extension=");
         script = script.Replace("extension= ", "extension=");
-        script = script.Replace("extension=\"" + App.VBFileExtension + "\"", "extension=\"" + App.CSharpFileExtension + "\"");
-        script = script.Replace("extension=" + App.VBFileExtension, "extension=" + App.CSharpFileExtension);
+        script = script.Replace("extension=\"" + App.SourceFileExtension + "\"", "extension=\"" + App.TargetFileExtension + "\"");
+        script = script.Replace("extension=" + App.SourceFileExtension, "extension=" + App.TargetFileExtension);
     }
 
     public static bool GetImports(string path, out List<string> contents)
@@ -396,7 +392,7 @@ public static class Find
         contents = new List<string>();
 
         List<string> webConfigPaths = new List<string>();
-        FileIO.FindFiles(path, "web.config", webConfigPaths);
+        General.GetFiles(path, "web.config", webConfigPaths);
         if (webConfigPaths.Count > 0)
         {
             foreach (var webConfigPath in webConfigPaths)
@@ -404,15 +400,14 @@ public static class Find
                 if (File.Exists(webConfigPath))
                 {
                     string text;
-                    FileIO.ReadFile(webConfigPath, out text);
+                    General.GetCodeFromFile(webConfigPath, out text);
 
                     int index = -1;
                     while ((index = text.IndexOf("add namespace=\"", index + 1, StringComparison.OrdinalIgnoreCase)) > -1)
                     {
                         int currentIndex = index + "add namespace=".Length;
                         string substring = text.Substring(currentIndex);
-                        string givenName = Split.WordsAndPhrases(substring)[0];
-                        givenName = givenName.Substring(1, givenName.Length - 2);
+                        string givenName = substring.Substring(1, substring.IndexOf('"', 1) - 1);
 
                         TempRegHelper.AddReference(givenName);
                     }
@@ -423,8 +418,7 @@ public static class Find
                         {
                             int currentIndex = index + "add assembly=".Length;
                             string substring = text.Substring(currentIndex);
-                            string codeBase = Split.WordsAndPhrases(substring)[0];
-                            codeBase = codeBase.Substring(1, codeBase.Length - 2);
+                            string codeBase = substring.Substring(1, substring.IndexOf('"', 1) - 1);
                             string filePath = RuntimeInfo.GetPathFromAssembly(codeBase);
                             if (RuntimeInfo.FrameworkFolderContains(ref filePath) || RuntimeInfo.IsRuntimeFolderPath(ref filePath))
                             {
@@ -433,9 +427,8 @@ public static class Find
                             }
                             else if (RuntimeInfo.ContainsFilePath(codeBase))
                             {
-                                string assemblyName = "";
-                                FileMethods.GetSingleFile(codeBase, false, ref assemblyName, true);
-                                if (assemblyName.Length > 0 && !Options.Default.CopyWebRuntime)
+                                string assemblyName = RuntimeInfo.GetAssemblyName(codeBase);
+                                if (assemblyName.Length > 0 && !Options.ConversionOptions.CopyWebRuntime)
                                 {
                                     contents.Add(assemblyName);
                                 }

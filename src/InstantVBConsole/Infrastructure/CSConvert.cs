@@ -9,12 +9,12 @@ public sealed class CSConvert : _g90
 
     internal bool IsKnownType(string typeName)
     {
-        string source = _g2753._g2797(typeName);
-        foreach (var item in _g91._g268)
+        string source = ExpressionHelper._g2797(typeName);
+        foreach (var item in _g91.Assemblies)
             if (item._g719(typeName, source))
                 return true;
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g719(typeName, source))
                 return true;
 
@@ -23,12 +23,12 @@ public sealed class CSConvert : _g90
 
     internal bool TryGetConvertedType(string name, string typeName, out string convertedType)
     {
-        string source = _g2753._g2797(typeName);
-        foreach (var item in _g92._g268)
+        string source = ExpressionHelper._g2797(typeName);
+        foreach (var item in _g92.Assemblies)
             if (item._g223(name, source, out convertedType))
                 return true;
 
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g223(name, source, out convertedType))
                 return true;
 
@@ -38,7 +38,7 @@ public sealed class CSConvert : _g90
 
     internal bool TryGetPrimaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g3804(name, typeName, lineIndex, out typeInfo, exactMatch))
                 return true;
 
@@ -48,7 +48,7 @@ public sealed class CSConvert : _g90
 
     internal bool TryGetSecondaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g3804(name, typeName, lineIndex, out typeInfo, exactMatch))
                 return true;
 
@@ -58,12 +58,12 @@ public sealed class CSConvert : _g90
 
     internal bool IsKnownTypeAt(string typeName, int lineIndex)
     {
-        string source = _g2753._g2797(typeName);
-        foreach (var item in _g91._g268)
+        string source = ExpressionHelper._g2797(typeName);
+        foreach (var item in _g91.Assemblies)
             if (item._g995(typeName, source, lineIndex))
                 return true;
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g995(typeName, source, lineIndex))
                 return true;
 
@@ -72,7 +72,7 @@ public sealed class CSConvert : _g90
 
     internal bool MatchesSecondaryName(string name)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g3820(name))
                 return true;
 
@@ -81,7 +81,7 @@ public sealed class CSConvert : _g90
 
     internal bool MatchesPrimaryName(string name)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g3820(name))
                 return true;
 
@@ -90,16 +90,16 @@ public sealed class CSConvert : _g90
 
     internal HashSet<string> GetTypes(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
         {
-            var types = item._g3621(name, lineIndex);
+            var types = item.Copyright_LorriVik_g3621(name, lineIndex);
             if (types != null)
                 return types;
         }
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
         {
-            var types = item._g3621(name, lineIndex);
+            var types = item.Copyright_LorriVik_g3621(name, lineIndex);
             if (types != null)
                 return types;
         }
@@ -109,7 +109,7 @@ public sealed class CSConvert : _g90
 
     internal HashSet<string> GetSecondaryRelatedTypes(string name, int lineIndex)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
         {
             var types = item._g3802(name, lineIndex);
             if (types != null)
@@ -121,7 +121,7 @@ public sealed class CSConvert : _g90
 
     internal HashSet<string> GetPrimaryRelatedTypes(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
         {
             var types = item._g3802(name, lineIndex);
             if (types != null)
@@ -133,7 +133,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasSecondaryMatch(string name, int lineIndex)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g3818(name))
                 return true;
 
@@ -142,7 +142,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasPrimaryMatch(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g3818(name))
                 return true;
 
@@ -151,16 +151,16 @@ public sealed class CSConvert : _g90
 
     internal _g3592 GetExtensionMethods(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
         {
-            var extensionMethods = item._g226(name, lineIndex);
+            var extensionMethods = item.Copyright_LorriVik_g226(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
         {
-            var extensionMethods = item._g226(name, lineIndex);
+            var extensionMethods = item.Copyright_LorriVik_g226(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
@@ -170,9 +170,9 @@ public sealed class CSConvert : _g90
 
     internal _g3592 GetSecondaryExtensionMethods(string name, int lineIndex)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
         {
-            var extensionMethods = item._g226(name, lineIndex);
+            var extensionMethods = item.Copyright_LorriVik_g226(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
@@ -182,9 +182,9 @@ public sealed class CSConvert : _g90
 
     internal _g3592 GetPrimaryExtensionMethods(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
         {
-            var extensionMethods = item._g226(name, lineIndex);
+            var extensionMethods = item.Copyright_LorriVik_g226(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
@@ -194,11 +194,11 @@ public sealed class CSConvert : _g90
 
     internal bool HasExtensionMethod(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g228(name, lineIndex))
                 return true;
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g228(name, lineIndex))
                 return true;
 
@@ -207,7 +207,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasSecondaryExtension(string name)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g227(name))
                 return true;
 
@@ -216,7 +216,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasPrimaryExtension(string name)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g227(name))
                 return true;
 
@@ -225,11 +225,11 @@ public sealed class CSConvert : _g90
 
     internal bool HasIndexer(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g3630(name, lineIndex))
                 return true;
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g3630(name, lineIndex))
                 return true;
 
@@ -238,12 +238,12 @@ public sealed class CSConvert : _g90
 
     internal bool HasMember(string name, int lineIndex, string memberName)
     {
-        foreach (var item in _g91._g268)
-            if (item._g3631(name, lineIndex, memberName))
+        foreach (var item in _g91.Assemblies)
+            if (item.Copyright_LorriVik_g3631(name, lineIndex, memberName))
                 return true;
 
-        foreach (var item in _g92._g268)
-            if (item._g3631(name, lineIndex, memberName))
+        foreach (var item in _g92.Assemblies)
+            if (item.Copyright_LorriVik_g3631(name, lineIndex, memberName))
                 return true;
 
         return false;
@@ -251,14 +251,14 @@ public sealed class CSConvert : _g90
 
     internal string GetLookupKey(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
         {
             string key = item._g3632(name, lineIndex);
             if (key != null && key.Length > 0)
                 return key;
         }
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
         {
             string key = item._g3632(name, lineIndex);
             if (key != null && key.Length > 0)
@@ -270,7 +270,7 @@ public sealed class CSConvert : _g90
 
     internal bool IsSecondaryStaticMember(string name, int lineIndex)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g717(name, lineIndex))
                 return true;
 
@@ -279,7 +279,7 @@ public sealed class CSConvert : _g90
 
     internal bool IsPrimaryStaticMember(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g717(name, lineIndex))
                 return true;
 
@@ -288,7 +288,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasSecondaryField(string name, int lineIndex)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g3808(name, lineIndex))
                 return true;
 
@@ -297,7 +297,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasPrimaryField(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g3808(name, lineIndex))
                 return true;
 
@@ -306,14 +306,14 @@ public sealed class CSConvert : _g90
 
     internal IReadOnlyDictionary<string, _g3595> GetMemberNames(string name, int lineIndex)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
         {
             IReadOnlyDictionary<string, _g3595> names = item._g3637(name, lineIndex);
             if (names != null)
                 return names;
         }
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
         {
             IReadOnlyDictionary<string, _g3595> names = item._g3637(name, lineIndex);
             if (names != null)
@@ -325,7 +325,7 @@ public sealed class CSConvert : _g90
 
     internal bool TryResolveSecondaryIdentifier(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
         {
             if (item._g3803(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
                 return true;
@@ -342,7 +342,7 @@ public sealed class CSConvert : _g90
 
     internal bool TryResolvePrimaryIdentifier(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
     {
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
         {
             if (item._g3803(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
                 return true;
@@ -366,11 +366,11 @@ public sealed class CSConvert : _g90
         if (isConverted)
             return false;
 
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g3640(identifier, lastTryWord, beforeDot))
                 return true;
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g3640(identifier, lastTryWord, beforeDot))
                 return true;
 
@@ -382,7 +382,7 @@ public sealed class CSConvert : _g90
         int dotIndex = -1;
         while ((dotIndex = StringHelper.IndexOfCode(expression, '.', dotIndex + 1)) > -1)
         {
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return false;
 
             if (dotIndex == expression.Length - 1)
@@ -392,12 +392,12 @@ public sealed class CSConvert : _g90
             if ("" != afterDot)
             {
                 int index = dotIndex + 1;
-                foreach (var item in _g92._g268)
-                    if (item._g3641(expression, typeName, afterDot, index))
+                foreach (var item in _g92.Assemblies)
+                    if (item.Copyright_LorriVik_g3641(expression, typeName, afterDot, index))
                         return true;
 
-                foreach (var item in _g91._g268)
-                    if (item._g3641(expression, typeName, afterDot, index))
+                foreach (var item in _g91.Assemblies)
+                    if (item.Copyright_LorriVik_g3641(expression, typeName, afterDot, index))
                         return true;
             }
         }
@@ -407,11 +407,11 @@ public sealed class CSConvert : _g90
 
     internal bool IsKnownMember(string name, string typeName, int lineIndex)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g3642(name, typeName, lineIndex))
                 return true;
 
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g3642(name, typeName, lineIndex))
                 return true;
 
@@ -420,14 +420,14 @@ public sealed class CSConvert : _g90
 
     internal string GetTargetMember(string name, string typeName, int lineIndex)
     {
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
         {
             var targetMember = item._g3643(name, typeName, lineIndex);
             if (targetMember.Length > 0)
                 return targetMember;
         }
 
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
         {
             var targetMember = item._g3643(name, typeName, lineIndex);
             if (targetMember.Length > 0)
@@ -446,29 +446,29 @@ public sealed class CSConvert : _g90
         if (!direct || "" == beforeDot)
             return false;
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             if (item._g3644(expression, typeName, beforeDot))
                 return true;
 
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             if (item._g3644(expression, typeName, beforeDot))
                 return true;
 
         return false;
     }
 
-    internal void ConvertObjectCreations(ref string line, List<string> lines, int lineIndex, StringBuilder output, _g3891 converter, _g2537 context)
+    internal void ConvertObjectCreations(ref string line, List<string> lines, int lineIndex, StringBuilder output, Copyright_LorriVik_g3891 converter, _g2537 context)
     {
         int openingParenIndex = -1;
         while ((openingParenIndex = StringHelper.IndexOfCode(line, '(', openingParenIndex + 1)) > -1)
         {
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return;
 
             string identifier = IdentifierHelper.GetQualifiedWordBefore(line, openingParenIndex - 1);
             if ("" != identifier)
             {
-                int startOfExpression = _g2566._g2579(line, identifier, openingParenIndex);
+                int startOfExpression = StringHelper.LastIndexOf(line, identifier, openingParenIndex);
                 if (StringHelper.EndsWithAt(line, startOfExpression - 1, "New", true, true))
                 {
                     if (StringHelper.StartsWithAt(line, openingParenIndex, "(Of ", false, true))
@@ -485,9 +485,9 @@ public sealed class CSConvert : _g90
 
                     if (!(openingParenIndex + 1 < line.Length && StringHelper.NextChar(line, openingParenIndex + 1) == ')'))
                     {
-                        string safeSource = _g2753._g2797(identifier);
+                        string safeSource = ExpressionHelper._g2797(identifier);
                         bool found = false;
-                        foreach (var item in _g91._g268)
+                        foreach (var item in _g91.Assemblies)
                         {
                             if (item._g3815(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
                             {
@@ -498,7 +498,7 @@ public sealed class CSConvert : _g90
 
                         if (!found)
                         {
-                            foreach (var item in _g92._g268)
+                            foreach (var item in _g92.Assemblies)
                             {
                                 if (item._g3815(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
                                     break;
@@ -510,7 +510,7 @@ public sealed class CSConvert : _g90
         }
     }
 
-    internal void ConvertMethodCalls(ref string line, bool inStaticContext, string typeName, StringBuilder output, List<string> lines, int lineIndex, _g3891 converter, _g2537 context)
+    internal void ConvertMethodCalls(ref string line, bool inStaticContext, string typeName, StringBuilder output, List<string> lines, int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
     {
         if (line.IndexOf('(') == -1)
             return;
@@ -518,7 +518,7 @@ public sealed class CSConvert : _g90
         int indexBeforeDot = -1;
         while ((indexBeforeDot = StringHelper.IndexOfCode(line, '.', indexBeforeDot + 1)) > -1)
         {
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return;
 
             int startOfName = indexBeforeDot + 1;
@@ -532,9 +532,9 @@ public sealed class CSConvert : _g90
                     if (!(parenIndex + 1 < line.Length && StringHelper.NextChar(line, parenIndex + 1) == ')'))
                     {
                         bool didSubstitution = false;
-                        foreach (var item in _g91._g268)
+                        foreach (var item in _g91.Assemblies)
                         {
-                            if (item._g3816(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
+                            if (item.Copyright_LorriVik_g3816(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
                             {
                                 indexBeforeDot++;
                                 didSubstitution = true;
@@ -544,9 +544,9 @@ public sealed class CSConvert : _g90
 
                         if (!didSubstitution)
                         {
-                            foreach (var item in _g92._g268)
+                            foreach (var item in _g92.Assemblies)
                             {
-                                if (item._g3816(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
+                                if (item.Copyright_LorriVik_g3816(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
                                 {
                                     indexBeforeDot++;
                                     break;
@@ -567,10 +567,10 @@ public sealed class CSConvert : _g90
         if (line.IndexOf('.') == -1)
             return;
 
-        foreach (var item in _g91._g268)
+        foreach (var item in _g91.Assemblies)
             item._g3647(ref line);
 
-        foreach (var item in _g92._g268)
+        foreach (var item in _g92.Assemblies)
             item._g3647(ref line);
     }
 
@@ -579,14 +579,14 @@ public sealed class CSConvert : _g90
         int dotIndex = -1;
         while ((dotIndex = StringHelper.IndexOfCode(line, '.', dotIndex + 1)) > -1)
         {
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return;
 
             string member = IdentifierHelper.GetIdentifierAt(line, dotIndex + 1);
             if ("" != member)
             {
                 bool found = false;
-                foreach (var item in _g91._g268)
+                foreach (var item in _g91.Assemblies)
                 {
                     if (item._g3817(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
                     {
@@ -597,7 +597,7 @@ public sealed class CSConvert : _g90
 
                 if (!found)
                 {
-                    foreach (var item in _g92._g268)
+                    foreach (var item in _g92.Assemblies)
                     {
                         if (item._g3817(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
                             break;
@@ -612,7 +612,7 @@ public sealed class CSConvert : _g90
         int indexBeforeDot = line.Length;
         while ((indexBeforeDot = StringHelper.LastIndexOfWholeWord(line, '.', indexBeforeDot - 1)) > -1)
         {
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return;
 
             int startOfName = indexBeforeDot + 1;
@@ -622,7 +622,7 @@ public sealed class CSConvert : _g90
                 int indexAfterName = startOfName + name.Length;
                 bool directlyFollowedByOpeningParenthesis = indexAfterName < line.Length && StringHelper.NextChar(line, indexAfterName) == '(';
                 bool substitutionDone = false;
-                foreach (var item in _g91._g268)
+                foreach (var item in _g91.Assemblies)
                 {
                     if (item._g3805(ref line, inStaticContext, typeName, name, ref startOfName))
                     {
@@ -633,7 +633,7 @@ public sealed class CSConvert : _g90
                         substitutionDone = true;
                         break;
                     }
-                    else if (item._g3806(ref line, inStaticContext, typeName, name, ref startOfName))
+                    else if (item.Copyright_LorriVik_g3806(ref line, inStaticContext, typeName, name, ref startOfName))
                     {
                         if (startOfName > indexBeforeDot)
                             indexBeforeDot = startOfName - 1;
@@ -655,7 +655,7 @@ public sealed class CSConvert : _g90
 
                 if (!substitutionDone)
                 {
-                    foreach (var item in _g92._g268)
+                    foreach (var item in _g92.Assemblies)
                     {
                         if (item._g3805(ref line, inStaticContext, typeName, name, ref startOfName))
                         {
@@ -665,7 +665,7 @@ public sealed class CSConvert : _g90
                                 indexBeforeDot = line.Length;
                             break;
                         }
-                        else if (item._g3806(ref line, inStaticContext, typeName, name, ref startOfName))
+                        else if (item.Copyright_LorriVik_g3806(ref line, inStaticContext, typeName, name, ref startOfName))
                         {
                             if (startOfName > indexBeforeDot)
                                 indexBeforeDot = startOfName - 1;

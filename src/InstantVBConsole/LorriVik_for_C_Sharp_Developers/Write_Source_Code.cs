@@ -68,7 +68,7 @@ namespace LorriVik_for_C_Sharp_Developers
 			{
 				if (is_included && !_modifications_data_created && _generic_class.Length > 0)
 				{
-					string modified_class = Code_Text.Convert_Suffix(_type_suffix);
+					string modified_class = ExpressionHelper.Convert_Suffix(_type_suffix);
 					string a_class = Type_Conversion.Convert_Generic_Arguments(_method_group_name);
 					_write = new Source_Modification_Schedule.Write(_generic_class, a_class, modified_class,
 						variance, _append_return_type);
@@ -281,7 +281,7 @@ namespace LorriVik_for_C_Sharp_Developers
 			}
 			int open_parenthesis_index;
 			string declaration_argument_modifier;
-			open_parenthesis_index = Code_Text.Open_Parenthesis_Index(output, end, argument_modifier_symbol, out declaration_argument_modifier);
+			open_parenthesis_index = ExpressionHelper.Open_Parenthesis_Index(output, end, argument_modifier_symbol, out declaration_argument_modifier);
 			if (open_parenthesis_index == -1)
 			{
 				return false;
@@ -336,7 +336,7 @@ namespace LorriVik_for_C_Sharp_Developers
 							has_ref_arguments = true;
 							string argument_declaration_type = string_array[1].Trim();
 							string out_declaring_type, out_generic_arguments, out_suffix, argument_name;
-							Statement_Position statement_position;
+							_g2752 statement_position;
 							string replacement_out_declaration;
 							bool out_declaration_inserted;
 							if (argument_declaration_type == "var")
@@ -366,20 +366,20 @@ namespace LorriVik_for_C_Sharp_Developers
 								}
 								else
 								{
-									Code_Text.Split_Type(argument_declaration_type, out out_declaring_type, out out_generic_arguments, out out_suffix);
+									ExpressionHelper.SplitTypeName(argument_declaration_type, out out_declaring_type, out out_generic_arguments, out out_suffix);
 								}
 							}
 							else
 							{
-								Code_Text.Split_Type(argument_declaration_type, out out_declaring_type, out out_generic_arguments, out out_suffix);
+								ExpressionHelper.SplitTypeName(argument_declaration_type, out out_declaring_type, out out_generic_arguments, out out_suffix);
 							}
 							argument_name = string_array[2].Trim();
 							argument = Modifiers.out_modifier + " " + argument_name;
 							arguments[i] = argument;
-							statement_position = Code_Text.Find_Statement_Position(output);
+							statement_position = ExpressionHelper.Find_Statement_Position(output);
 							replacement_out_declaration = Declarator.declarator + " " + argument_name + " " + Declarator.definition + " " + argument_declaration_type;
 							replacement_out_declaration = Code_Writer.Format_Statement(replacement_out_declaration, true, writer, false);
-							Code_Text.Add_Statement(ref output, statement_position, declarations, replacement_out_declaration, lines, line_index, out out_declaration_inserted, writer, "", locations);
+							ExpressionHelper.Copyright_LorriVik_g2831(ref output, statement_position, declarations, replacement_out_declaration, lines, line_index, out out_declaration_inserted, writer, "", locations);
 							if (out_declaration_inserted)
 							{
 								end = StringHelper.IndexOfWord(output, argument_modifier_symbol, end + argument_modifier_symbol.Length, true);
@@ -396,7 +396,7 @@ namespace LorriVik_for_C_Sharp_Developers
 				}
 				for (int i = 0;i < arguments.Length;i++)
 				{
-					Argument_Conversion conversion;
+					Copyright_LorriVik_g4116 conversion;
 					string declaring_type, generic_arguments, suffix;
 					if (parameters.has_param_array)
 					{
@@ -408,7 +408,7 @@ namespace LorriVik_for_C_Sharp_Developers
 						}
 						if (i >= parameters.required_count)
 						{
-							if (is_declaration || arguments[i] == null || !new Argument_Conversion(method_parameters[parameters.required_count].declaring_type, method_parameters[parameters.required_count].generic_arguments, "").Try_Convert(ref arguments[i]))
+							if (is_declaration || arguments[i] == null || !new Copyright_LorriVik_g4116(method_parameters[parameters.required_count].declaring_type, method_parameters[parameters.required_count].generic_arguments, "")._g4124(ref arguments[i]))
 							{
 								continue;
 							}
@@ -422,13 +422,13 @@ namespace LorriVik_for_C_Sharp_Developers
 					suffix = method_parameters[i].suffix;
 					if (Type_Conversion.Try_Convert_Type(declaration_argument_modifier, method_parameters[i].identifier, original_type, ref declaring_type, ref generic_arguments, ref suffix, false))
 					{
-						conversion = new Argument_Conversion(declaring_type, generic_arguments, suffix);
+						conversion = new Copyright_LorriVik_g4116(declaring_type, generic_arguments, suffix);
 					}
 					else
 					{
 						conversion = method_parameters[i].conversion;
 					}
-					if (conversion != null && arguments[i] != null && !method_parameters[i].is_by_ref && conversion.Try_Convert(ref arguments[i]))
+					if (conversion != null && arguments[i] != null && !method_parameters[i].is_by_ref && conversion._g4124(ref arguments[i]))
 					{
 						has_ref_arguments = true;
 					}

@@ -52,7 +52,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (pendingComment.Length > 0)
 			{
-				output.Append(" " + _g334.Copyright_LorriVik_g336 + pendingComment);
+				output.Append(" " + CodeComments.LineCommentToken + pendingComment);
 				pendingComment = "";
 			}
 			skipLine = true;
@@ -75,7 +75,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						if (ofIndex > -1)
 						{
 							typeArguments = state._g3909.Substring(ofIndex);
-							parameterList = _g3632(state._g3909.Substring(0, ofIndex), _g2163._g2172(typeArguments));
+							parameterList = _g3632(state._g3909.Substring(0, ofIndex), GenericArguments.CountTypeArguments(typeArguments));
 						}
 						else
 						{
@@ -154,18 +154,18 @@ internal sealed partial class Copyright_LorriVik_g3891
 							else if (state.Copyright_LorriVik_g3911.Length > 0)
 							{
 								string delegateName = IdentifierHelper.GetWordBefore(state.Copyright_LorriVik_g3911, -1);
-								_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4196(true, delegateName, true, state.Copyright_LorriVik_g3596, false, 0, out var itemKind);
+								UserSymbolTracker.Instance.GetRenameReason(true, delegateName, true, state.Copyright_LorriVik_g3596, false, 0, out var itemKind);
 								string invokeTarget;
 								if (itemKind != VariableKind.FieldItem)
 								{
 									int lastDot = state.Copyright_LorriVik_g3911.LastIndexOf('.');
 									if (lastDot > -1)
 									{
-										invokeTarget = state.Copyright_LorriVik_g3911.Substring(0, lastDot) + "." + Options._g443._g472(delegateName, RenameKind.None);
+										invokeTarget = state.Copyright_LorriVik_g3911.Substring(0, lastDot) + "." + Options.ConversionOptions.ApplyRenamingToken(delegateName, RenameKind.None);
 									}
 									else
 									{
-										invokeTarget = Options._g443._g472(delegateName, RenameKind.None);
+										invokeTarget = Options.ConversionOptions.ApplyRenamingToken(delegateName, RenameKind.None);
 									}
 								}
 								else
@@ -197,20 +197,20 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 				if (closedClass || closedStruct || closedModule || closedInterface)
 				{
-					_g3748.Copyright_LorriVik_g3616._g2488();
+					TypeScope.Instance.CloseType();
 				}
 
 				if (closedClass || closedStruct || closedModule)
 				{
 					_g405._g105();
 				}
-				else if (closedNamespace && _g3748.Copyright_LorriVik_g3616._g2489 > 0)
+				else if (closedNamespace && TypeScope.Instance.NamespaceCount > 0)
 				{
-					string closedNamespaceName = _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2491();
-					if (!_g83._g87 && _g3748.Copyright_LorriVik_g3616._g2499.Length == 0 && state._g3900)
+					string closedNamespaceName = TypeScope.Instance.CloseNamespace();
+					if (!_g83._g87 && TypeScope.Instance.NamespaceName.Length == 0 && state._g3900)
 					{
 						state._g3900 = false;
-						if (closedNamespaceName == _g3762.Copyright_LorriVik_g3616._g3767 && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
+						if (closedNamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
 						{
 							skipLine = true;
 							return;
@@ -220,7 +220,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 				if (!suppressFlush)
 				{
-					_g2293._g2308(output);
+					Notes.AppendPending(output);
 				}
 
 				if (closedBlock != null)
@@ -228,12 +228,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 					closedBlock.Copyright_LorriVik_g3671(lines, lineIndex, output, context, ref pendingComment);
 				}
 
-				_g4130.Copyright_LorriVik_g3616._g817(state._g3912.Count + 1);
+				UserSymbolTracker.Instance.TrimLocals(state._g3912.Count + 1);
 				skipLine = true;
 			}
 			else
 			{
-				_g4130.Copyright_LorriVik_g3616._g817(state._g3912.Count + 1);
+				UserSymbolTracker.Instance.TrimLocals(state._g3912.Count + 1);
 			}
 		}
 		else
@@ -251,7 +251,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 				if (needsKeywordRewrite)
 				{
-					int nextIndex = _g2753._g2803(lines, lineIndex + 1, true);
+					int nextIndex = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
 					if (nextIndex > -1)
 					{
 						if (StringHelper.StartsWithAt(lines[nextIndex], 0, CSharpKeywords.Case, true, true) || StringHelper.StartsWithAt(lines[nextIndex], 0, CSharpKeywords.Default, true, true))
@@ -291,7 +291,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (isElse)
 			{
-				int previousIndex = _g2753._g2804(lines, lineIndex - 1);
+				int previousIndex = ExpressionHelper.FindPreviousCodeLine(lines, lineIndex - 1);
 				if (previousIndex > -1 && StringHelper.StartsWithAt(lines[previousIndex], 0, "#If ", true, true))
 				{
 					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), null));
@@ -359,7 +359,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					baseTypeName = propertyType;
 				}
 
-				_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(CSharpKeywords.Value, true, baseTypeName, state._g3912.Count, false, typeArguments, arraySuffix, false, "", false, false);
+				UserSymbolTracker.Instance.TrackLocal(CSharpKeywords.Value, true, baseTypeName, state._g3912.Count, false, typeArguments, arraySuffix, false, "", false, false);
 				if (state.Copyright_LorriVik_g3916.Length > 0)
 				{
 					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
@@ -382,20 +382,20 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				state._g3908 = true;
 				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.CheckedBlock, StringHelper.GetIndent(line), null));
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.CheckedBlock);
-				line = _g334._g345(line);
+				Notes.Add(ControlFlags.CheckedBlock);
+				line = CodeComments.CommentOut(line);
 			}
 			else if (isUnchecked)
 			{
 				state._g3908 = true;
 				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.UncheckedBlock, StringHelper.GetIndent(line), null));
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.UncheckedBlock);
-				line = _g334._g345(line);
+				Notes.Add(ControlFlags.UncheckedBlock);
+				line = CodeComments.CommentOut(line);
 			}
 			else if (isUnsafe)
 			{
 				state._g3908 = true;
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.CSharpUnsafeCode);
+				Notes.Add(ControlFlags.CSharpUnsafeCode);
 				Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
 			}
 			else if (isEventAdd || isEventRemove)
@@ -412,7 +412,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					{
 						parameterClause = "(" + VBKeywords.ByVal + " " + CSharpKeywords.Value + " " + VBKeywords.As + " " + state._g3909 + ")";
 					}
-					_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4151(CSharpKeywords.Value, true, state._g3909, 0, false, "", "", false, "", false, false);
+					UserSymbolTracker.Instance.TrackLocal(CSharpKeywords.Value, true, state._g3909, 0, false, "", "", false, "", false, false);
 				}
 				else
 				{
@@ -435,14 +435,14 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 	private static string _g3632(string delegateName, int typeParameterCount)
 	{
-		if (_g4130.Copyright_LorriVik_g3616.Copyright_LorriVik_g4181(delegateName, typeParameterCount))
+		if (UserSymbolTracker.Instance.IsDelegateType(delegateName, typeParameterCount))
 		{
-			return _g4130.Copyright_LorriVik_g3616._g3632(delegateName, typeParameterCount);
+			return UserSymbolTracker.Instance.GetDelegateParameters(delegateName, typeParameterCount);
 		}
 
-		if (_g3615.Copyright_LorriVik_g3616._g228(delegateName, typeParameterCount))
+		if (CSConvert.Converter.HasExtensionMethod(delegateName, typeParameterCount))
 		{
-			return _g3615.Copyright_LorriVik_g3616._g3632(delegateName, typeParameterCount);
+			return CSConvert.Converter.GetLookupKey(delegateName, typeParameterCount);
 		}
 
 		return null;
@@ -454,17 +454,17 @@ internal sealed partial class Copyright_LorriVik_g3891
 		state.Copyright_LorriVik_g3906 = true;
 		line = StringHelper.Replace(line, "namespace", "Namespace", false, true);
 		state._g3897 = line.Trim().Substring("namespace".Length).Trim();
-		_g3748.Copyright_LorriVik_g3616._g2490(state._g3897);
+		TypeScope.Instance.OpenNamespace(state._g3897);
 		state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.NamespaceBlock, StringHelper.GetIndent(line), null));
-		if (!_g83._g87 && state._g3907 && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851 && _g3762.Copyright_LorriVik_g3616._g3767.Length > 0)
+		if (!_g83._g87 && state._g3907 && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851 && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
 			output.Append("\r\nEnd Namespace\r\n");
 		}
 
         state._g3907 = false;
-		if (!_g83._g87 && _g3762.Copyright_LorriVik_g3616._g3767.Length > 0)
+		if (!_g83._g87 && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
-			if (_g3748.Copyright_LorriVik_g3616._g2499 == _g3762.Copyright_LorriVik_g3616._g3767)
+			if (TypeScope.Instance.NamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass)
 			{
 				state._g3900 = true;
 				if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
@@ -475,12 +475,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 			else
 			{
-				if (StringHelper.StartsWith(_g3748.Copyright_LorriVik_g3616._g2499, _g3762.Copyright_LorriVik_g3616._g3767 + ".") && state._g3897 == _g3748.Copyright_LorriVik_g3616._g2499)
+				if (StringHelper.StartsWith(TypeScope.Instance.NamespaceName, SharedProjectFileConversion.Instance.XamlProjectClass + ".") && state._g3897 == TypeScope.Instance.NamespaceName)
 				{
 					state._g3900 = true;
 					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
 					{
-						line = StringHelper.ReplaceWord(line, _g3762.Copyright_LorriVik_g3616._g3767 + ".", "", false, true);
+						line = StringHelper.ReplaceWord(line, SharedProjectFileConversion.Instance.XamlProjectClass + ".", "", false, true);
 					}
 				}
 			}
@@ -494,7 +494,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		bool isIgnored;
 		string importedNamespace, extraText;
 		_g3530._g3535(ref line, state._g3914, state._g3913, out isIgnored, out importedNamespace, out extraText);
-		if (_g3762.Copyright_LorriVik_g3616._g3767.Length > 0 && importedNamespace == _g3762.Copyright_LorriVik_g3616._g3767 + ".Properties")
+		if (SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0 && importedNamespace == SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties")
 		{
 			state._g3899 = true;
 			skipLine = true;
@@ -522,7 +522,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		if (state.Copyright_LorriVik_g3906)
 		{
-			_g2293._g2308(output);
+			Notes.AppendPending(output);
 			if (addedImport)
 			{
 				output.Append("\r\n" + line);
@@ -531,7 +531,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				if (!addedImport && !_g753._g772(importedNamespace))
 				{
-					string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2499;
+					string currentNamespace = TypeScope.Instance.NamespaceName;
 					bool found = false;
 					string candidatePrefix = currentNamespace;
 					while (!found)
@@ -590,7 +590,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		skipLine = false;
 		state.Copyright_LorriVik_g3906 = true;
 
-		if (_g650._g714(line))
+		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
 			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
 			skipLine = true;
@@ -599,9 +599,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		List<string> typeParameters;
 		Dictionary<string, List<string>> constraints;
-		_g650._g723(_g2163._g2177(line), out typeParameters, out constraints);
+		DeclarationAnalyzer.GetTypeParameters(GenericArguments._g2177(line), out typeParameters, out constraints);
 
-		state.Copyright_LorriVik_g3901 = _g650.Copyright_LorriVik_g691(line);
+		state.Copyright_LorriVik_g3901 = DeclarationAnalyzer.GetInterfaceName(line);
 		_g4038 typeInfo = _g3935(state.Copyright_LorriVik_g3901, typeParameters);
 
 		string extraText;
@@ -613,6 +613,6 @@ internal sealed partial class Copyright_LorriVik_g3891
 			trailingText = trailingText + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + extraText;
 		}
 
-		_g3748.Copyright_LorriVik_g3616._g3755(state.Copyright_LorriVik_g3901, typeParameters, constraints, TypeOrNamespaceType.InterfaceType, false, new List<string>(), false, StringHelper.GetIndent(line), false);
+		TypeScope.Instance.OpenType(state.Copyright_LorriVik_g3901, typeParameters, constraints, TypeOrNamespaceType.InterfaceType, false, new List<string>(), false, StringHelper.GetIndent(line), false);
 	}
 }

@@ -22,20 +22,20 @@ public sealed class VBConvertIntermediateResult
         _g334._g339();
         if (0 < converted.Length)
         {
-            bool callSubstituted = _g650._g655(converted);
-            _g650._g656(converted, ScanType.UserTypes, callSubstituted, _startupDirectory, "");
+            bool callSubstituted = DeclarationAnalyzer.IsDesignerCodeUnmodified(converted);
+            DeclarationAnalyzer.AcquireSourceData(converted, ScanType.UserTypes, callSubstituted, _startupDirectory, "");
             if (App.Cancelling)
                 return;
 
-            _g650._g656(converted, ScanType.BaseClasses, callSubstituted, _startupDirectory, "");
+            DeclarationAnalyzer.AcquireSourceData(converted, ScanType.BaseClasses, callSubstituted, _startupDirectory, "");
             if (App.Cancelling)
                 return;
 
-            _g650._g656(converted, ScanType.Members, callSubstituted, _startupDirectory, "");
+            DeclarationAnalyzer.AcquireSourceData(converted, ScanType.Members, callSubstituted, _startupDirectory, "");
             if (App.Cancelling)
                 return;
 
-            _g650._g656(converted, ScanType.UserBaseClassMembers, callSubstituted, _startupDirectory, "");
+            DeclarationAnalyzer.AcquireSourceData(converted, ScanType.UserBaseClassMembers, callSubstituted, _startupDirectory, "");
             if (App.Cancelling)
                 return;
 
@@ -43,7 +43,7 @@ public sealed class VBConvertIntermediateResult
             if (App.Cancelling)
                 return;
 
-            Result = _g1214._g1217(converted, _startupDirectory, _querySubstituted).TrimStart(new char[] { '\n', '\r' }).TrimEnd();
+            Result = FinalPassConversionTransformation.Convert(converted, _startupDirectory, _querySubstituted).TrimStart(new char[] { '\n', '\r' }).TrimEnd();
         }
     }
 }

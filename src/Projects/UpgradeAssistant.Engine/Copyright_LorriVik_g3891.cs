@@ -22,14 +22,14 @@ internal sealed partial class MainPass
 		Stack<ScopeTracker> Visiting = new Stack<ScopeTracker>();
 
 		List<string> Lines = new List<string>(StringHelper.SplitLines(code));
-		CSharpCommentStateMachine CommentTracker = new CSharpCommentStateMachine();
+		_g2537 CommentTracker = new _g2537();
 
 		bool TrackVariables;
 		int line;
 
 		if (!isNested) // not reusing it.
 		{
-			ScopeTracker.Instance.Reset(false, fileName);
+			TypeScope.Instance.Reset(false, fileName);
 			cvm.KeepGetItem = CustomRules.Instance.KeepGetItem;
 			ConversionState.Initialize();
 			ConversionState.ClearTypes();
@@ -48,7 +48,7 @@ internal sealed partial class MainPass
 			}
 		}
 
-		TrackVariables = Timing.Enabled;
+		TrackVariables = ConversionLog.Enabled;
 
 		line = -1;
 		while (line < Lines.Count - 1)
@@ -106,19 +106,19 @@ internal sealed partial class MainPass
 
 					if (TrackVariables)
 					{
-						Timing.TrackLine(theLine, "MainPass.Execute", fileName, isNested);
+						ConversionLog.WriteLine(theLine, "MainPass.Execute", fileName, isNested);
 					}
 
 					if (!isNested | trackIndent)
 					{
-						LineUtils.CurrentIndent = StringHelper.GetIndent(theLine);
+						Notes.CurrentIndent = StringHelper.GetIndent(theLine);
 					}
 
-					if (!CurrentLine.IsSnippet && Options.Current.UseRootNamespace && ProjectSettings.Instance.RootNamespace.Length > 0)
+					if (!CurrentLine.IsSnippet && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 					{
 						if (cvm.RemoveNamespaceIndent)
 						{
-							if (ScopeTracker.Instance.CurrentNamespace == ProjectSettings.Instance.RootNamespace
+							if (TypeScope.Instance.NamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass
 							    && StringHelper.StartsWith(theLine, Indentation.Unit))
 							{
 								theLine = theLine.Substring(Indentation.Unit.Length);
@@ -132,7 +132,7 @@ internal sealed partial class MainPass
 
 					cvm.PendingLines.Clear();
 
-					if (StringHelper.StartsWithAt(theLine, 0, Comments.Marker, true, true))
+					if (StringHelper.StartsWithAt(theLine, 0, CodeComments.LineCommentToken, true, true))
 					{
 						return true;
 					}
@@ -144,7 +144,7 @@ internal sealed partial class MainPass
 						{
 							if (cvm.InCodeBlock)
 							{
-								theLine = Comments.CommentOut(theLine);
+								theLine = CodeComments.CommentOut(theLine);
 							}
 						}
 						else
@@ -164,9 +164,9 @@ internal sealed partial class MainPass
 					if (theLine.IndexOf('(') > -1 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine), "fixed("))
 					{
 						cvm.InCodeBlock = true;
-						cvm.Blocks.Push(new CVMStackContainer(BlockType.FixedBlock, StringHelper.GetIndent(theLine), null));
+						cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.FixedBlock, StringHelper.GetIndent(theLine), null));
 						Notes.Add(ControlFlags.FixedBlock);
-						theLine = Comments.CommentOut(theLine);
+						theLine = CodeComments.CommentOut(theLine);
 						return true;
 					}
 
@@ -176,11 +176,11 @@ internal sealed partial class MainPass
 						return true;
 					}
 
-					Comments.SplitTrailingComment(ref theLine, out TagPlusParams);
+					CodeComments.SplitTrailingComment(ref theLine, out TagPlusParams);
 
 					ConversionState.ResetLine();
 
-					if (Options.Current.JoinContinuedLines)
+					if (Options.ConversionOptions.JoinContinuedLines)
 					{
 						Options.Current.JoinLines(theLine, Lines, line, ref originalLine);
 					}
@@ -237,7 +237,7 @@ internal sealed partial class MainPass
 							return false;
 						}
 					}
-					else if (ScopeTracker.Instance.CurrentTypeKind == TypeOrNamespaceType.InterfaceType)
+					else if (TypeScope.Instance.CurrentKind == TypeOrNamespaceType.InterfaceType)
 					{
 						theLine = theLine.TrimEnd(';', ' ');
 						if (theLine.Length == 0)
@@ -247,7 +247,7 @@ internal sealed partial class MainPass
 						StatementType ACVMSC = StatementClassifier.Classify(theLine, BlockBraces.HasBody(theLine, Lines, line), "", out _);
 						if (ACVMSC == StatementType.FieldDeclaration)
 						{
-							theLine = Comments.CommentOut(theLine);
+							theLine = CodeComments.CommentOut(theLine);
 							Notes.Add(ControlFlags.NoEquivalentToInterfaceFields);
 							return true;
 						}
@@ -270,7 +270,7 @@ internal sealed partial class MainPass
 						}
 						if (StatementClassifier.ShouldCommentOut(theLine))
 						{
-							theLine = Comments.CommentOut(theLine);
+							theLine = CodeComments.CommentOut(theLine);
 							return true;
 						}
 						if (ACVMSC == StatementType.EventDeclaration)
@@ -285,11 +285,11 @@ internal sealed partial class MainPass
 							if (StatementClassifier.IsInterfaceNestedType(theLine))
 							{
 								Notes.Add(ControlFlags.InterfaceNestedTypes);
-								theLine = Comments.CommentOut(theLine);
+								theLine = CodeComments.CommentOut(theLine);
 								return true;
 							}
 
-							ScopeTracker.Instance.PushMember(StringHelper.GetLeadingAttributes(Lines, line));
+							TypeScope.Instance.PushMember(StringHelper.GetLeadingAttributes(Lines, line));
 
 							ConversionHelpers.ConvertAbstract(ref theLine, out bool isAbstract);
 							if (isAbstract)
@@ -299,7 +299,7 @@ internal sealed partial class MainPass
 
 							MethodConverter.ConvertHeader(ref theLine, Lines, line, Converted, out _, "", false, ACVMSC == StatementType.AutomaticProperty, true, out _, attribute, null, "", 0, out _, false, null, out _, out inExtension, false, null, out _, out _);
 
-							ScopeTracker.Instance.PopMember();
+							TypeScope.Instance.PopMember();
 							attribute = "";
 							if (ACVMSC == StatementType.AutomaticProperty)
 							{
@@ -346,7 +346,7 @@ internal sealed partial class MainPass
 					else
 					{
 						bool hasBody = BlockBraces.HasBody(theLine, Lines, line);
-						CSharpStatement = StatementClassifier.Classify(theLine, hasBody, ScopeTracker.Instance.GetCurrentMember(), out bool isShared);
+						CSharpStatement = StatementClassifier.Classify(theLine, hasBody, TypeScope.Instance.GetTypeName(), out bool isShared);
 
 						switch (CSharpStatement)
 						{
@@ -452,7 +452,7 @@ internal sealed partial class MainPass
 								}
 								else
 								{
-									theLine = Comments.CommentOut(theLine);
+									theLine = CodeComments.CommentOut(theLine);
 								}
 								return true;
 							case StatementType.EnumHeader:
@@ -460,7 +460,7 @@ internal sealed partial class MainPass
 								cvm.InEnumBody = true;
 								cvm.InEnumBlock = true;
 								EnumConverter.ConvertHeader(ref theLine);
-								cvm.Blocks.Push(new CVMStackContainer(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
+								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
 								break;
 							case StatementType.EventDeclaration:
 								ConversionHelpers.ConvertEventAccessors(ref theLine, Lines, line);
@@ -471,7 +471,7 @@ internal sealed partial class MainPass
 
 								if (StatementClassifier.ShouldCommentOut(theLine))
 								{
-									theLine = Comments.CommentOut(theLine);
+									theLine = CodeComments.CommentOut(theLine);
 									return true;
 								}
 
@@ -483,7 +483,7 @@ internal sealed partial class MainPass
 								if (hasAttributes && attributeLines.Contains("NonSerialized"))
 								{
 									Notes.AddComment(Converted, ControlFlags.NonSerializedAttributeOnEvents);
-									Converted.Append("\r\n" + Comments.CommentOut(StringHelper.GetIndent(theLine) + attributeComment));
+									Converted.Append("\r\n" + CodeComments.CommentOut(StringHelper.GetIndent(theLine) + attributeComment));
 									hasAttributes = false;
 									attributeLines = "";
 								}
@@ -503,14 +503,14 @@ internal sealed partial class MainPass
 
 								ConvertEventDeclaration(ref theLine, cvm, false, true, Lines, line);
 
-								cvm.Blocks.Push(new CVMStackContainer(BlockType.CustomEventBlock, StringHelper.GetIndent(theLine), null));
+								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.CustomEventBlock, StringHelper.GetIndent(theLine), null));
 
 								break;
 							case StatementType.FieldDeclaration:
 
 								if (StatementClassifier.ShouldCommentOut(theLine))
 								{
-									theLine = Comments.CommentOut(theLine);
+									theLine = CodeComments.CommentOut(theLine);
 									return true;
 								}
 
@@ -569,7 +569,7 @@ internal sealed partial class MainPass
 							Notes.Add(ControlFlags.WithExpressions);
 							theLine = theLine.Replace("@with", "with");
 
-							theLine = Comments.CommentOut(theLine);
+							theLine = CodeComments.CommentOut(theLine);
 
 							return true;
 						}
@@ -614,14 +614,14 @@ internal sealed partial class MainPass
 
 							theLine = theLine.Remove(theLine.Length - 1, 1);
 							theLine = theLine + " " + VBKeywords.Then;
-							int ifPos = Lookahead.FindPreviousCodeLine(Lines, line - 1);
+							int ifPos = ExpressionHelper.FindPreviousCodeLine(Lines, line - 1);
 							if (ifPos > -1 && StringHelper.StartsWithAt(Lines[ifPos], 0, "#Else", true, true))
 							{
-								cvm.Blocks.Push(new CVMStackContainer(BlockType.IfBlock, StringHelper.GetIndent(theLine), null));
+								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), null));
 							}
 							else
 							{
-								cvm.Blocks.Push(new CVMStackContainer(BlockType.IfBlock, StringHelper.GetIndent(theLine), CommentTracker));
+								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
 						else if (ConditionConverter.IsElseIf(theLine))
@@ -631,14 +631,14 @@ internal sealed partial class MainPass
 
 							theLine = theLine.Remove(theLine.Length - 1, 1);
 							theLine = theLine + " " + VBKeywords.Then;
-							int ifPos = Lookahead.FindPreviousCodeLine(Lines, line - 1);
+							int ifPos = ExpressionHelper.FindPreviousCodeLine(Lines, line - 1);
 							if (ifPos > -1 && StringHelper.StartsWithAt(Lines[ifPos], 0, "#If ", true, true))
 							{
-								cvm.Blocks.Push(new CVMStackContainer(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), null));
+								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), null));
 							}
 							else
 							{
-								cvm.Blocks.Push(new CVMStackContainer(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
+								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
 						else if (ConditionConverter.IsElse(theLine))
@@ -657,9 +657,9 @@ internal sealed partial class MainPass
 							BlockBraces.RemoveOpeningBrace(Lines, line);
 							LoopConverter.ConvertForEach(ref theLine, cvm.Blocks.Count, out string GetKeyword, out string SetKeyword);
 
-							CVMStackContainer cvmsc = new CVMStackContainer(BlockType.ForEachBlock, StringHelper.GetIndent(theLine), null);
+							Copyright_LorriVik_g3656 cvmsc = new Copyright_LorriVik_g3656(BlockType.ForEachBlock, StringHelper.GetIndent(theLine), null);
 
-							cvmsc.SetLoopVariables(SetKeyword, GetKeyword);
+							cvmsc._g3670(SetKeyword, GetKeyword);
 							cvm.Blocks.Push(cvmsc);
 							if (awaitForEach)
 							{
@@ -681,13 +681,13 @@ internal sealed partial class MainPass
 								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + " (", rep, false, true);
 								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + "(", rep, false, true);
 								theLine = theLine.Remove(theLine.Length - 1, 1);
-								CVMStackContainer cvmsc = new CVMStackContainer(BlockType.WhileBlock, StringHelper.GetIndent(theLine), null);
+								Copyright_LorriVik_g3656 cvmsc = new Copyright_LorriVik_g3656(BlockType.WhileBlock, StringHelper.GetIndent(theLine), null);
 								cvm.Blocks.Push(cvmsc);
 							}
 							else if (isDoWhileEnd && cvm.Blocks.Count > 0)
 							{
-								CVMStackContainer MyCVMStackContainer = cvm.Blocks.Peek();
-								if (MyCVMStackContainer.Kind == BlockType.DoWhileBlock)
+								Copyright_LorriVik_g3656 MyCVMStackContainer = cvm.Blocks.Peek();
+								if (MyCVMStackContainer._g3662 == BlockType.DoWhileBlock)
 								{
 									changedToEndIf = true;
 									LoopConverter.ConvertDoWhileEnd(ref theLine, StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine.TrimStart()), "}while"), MyCVMStackContainer.Header, Converted);
@@ -714,7 +714,7 @@ internal sealed partial class MainPass
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Catch, true, true))
 						{
 							ConvertCatch(ref theLine, cvm, Lines, line);
-							cvm.Blocks.Push(new CVMStackContainer(BlockType.CatchBlock, StringHelper.GetIndent(theLine), null));
+							cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.CatchBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Finally, true, true))
 						{
@@ -736,13 +736,13 @@ internal sealed partial class MainPass
 							if (StringHelper.Split(BracketHelper.GetContents(theLine, parenIndex), ',', false).Length > 1)
 							{
 								Notes.Add(ControlFlags.SwitchOnTuplePattern);
-								theLine = Comments.CommentOut(CurrentLine.Text);
+								theLine = CodeComments.CommentOut(CurrentLine.Text);
 								BlockBraces.CommentOutFollowingBlock(Lines, line);
 								return true;
 							}
 
 							ConvertSwitch(ref theLine);
-							cvm.Blocks.Push(new CVMStackContainer(BlockType.SwitchBlock, StringHelper.GetIndent(theLine), null));
+							cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.SwitchBlock, StringHelper.GetIndent(theLine), null));
 
 							ConversionHelpers.CountCases(Lines, line, ref cvm.SwitchCaseCount);
 						}
@@ -768,7 +768,7 @@ internal sealed partial class MainPass
 						{
 							BlockBraces.RemoveOpeningBrace(Lines, line);
 							ConvertLock(ref theLine);
-							cvm.Blocks.Push(new CVMStackContainer(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
+							cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Using, true, true))
 						{
@@ -780,7 +780,7 @@ internal sealed partial class MainPass
 							{
 								if (BlockBraces.HasBody(theLine, Lines, line))
 								{
-									int pos = Lookahead.FindNextCodeLine(Lines, line + 1, true);
+									int pos = ExpressionHelper.FindNextCodeLine(Lines, line + 1, true);
 									int epos = BlockBraces.FindClosingBrace(Lines, pos);
 									if (epos > -1)
 									{
@@ -799,7 +799,7 @@ internal sealed partial class MainPass
 									Converted.Append(usingPrefix);
 								}
 
-								CVMStackContainer MyCVMStackContainer = new CVMStackContainer(BlockType.UsingBlock, StringHelper.GetIndent(theLine), null);
+								Copyright_LorriVik_g3656 MyCVMStackContainer = new Copyright_LorriVik_g3656(BlockType.UsingBlock, StringHelper.GetIndent(theLine), null);
 								cvm.Blocks.Push(MyCVMStackContainer);
 							}
 
@@ -914,7 +914,7 @@ internal sealed partial class MainPass
 						CustomRules.Instance.ApplyStatementRules(ref theLine, CSharpStatement, Lines, line);
 						if (theLine == "ignore")
 						{
-							if (cvm.Blocks.Count > 0 && cvm.Blocks.Peek().Kind == BlockType.IfBlock)
+							if (cvm.Blocks.Count > 0 && cvm.Blocks.Peek()._g3662 == BlockType.IfBlock)
 							{
 								cvm.Blocks.Pop();
 							}
@@ -931,7 +931,7 @@ internal sealed partial class MainPass
 
 						ConvertStringConcatenation(ref theLine);
 
-						string Identifier = ScopeTracker.Instance.GetCurrentMember();
+						string Identifier = TypeScope.Instance.GetTypeName();
 						if (StringHelper.IndexOfCode(theLine, "==") > -1 || StringHelper.IndexOfCode(theLine, "!=") > -1)
 						{
 							ConvertComparisons(ref theLine, Identifier);
@@ -999,7 +999,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement != StatementType.Other)
 					{
-						if (ScopeTracker.Instance.IsModule || CurrentLine.IsSnippet && inExtension)
+						if (TypeScope.Instance.IsModule || CurrentLine.IsSnippet && inExtension)
 						{
 							theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Public + " ", "", false, true);
 						}
@@ -1025,7 +1025,7 @@ internal sealed partial class MainPass
 						ConvertArrayInitializers(ref theLine);
 					}
 
-					bool inUnchecked = inUncheckedRange || cvm.Blocks.Count > 0 && cvm.Blocks.Peek().Kind == BlockType.UncheckedBlock;
+					bool inUnchecked = inUncheckedRange || cvm.Blocks.Count > 0 && cvm.Blocks.Peek()._g3662 == BlockType.UncheckedBlock;
 
 					ConvertOverflowChecks(ref theLine, inUnchecked);
 
@@ -1067,19 +1067,19 @@ internal sealed partial class MainPass
 
 					TrimStatement(ref theLine);
 
-					if (Options.Current.SimplifyNames)
+					if (Options.ConversionOptions.SimplifyNames)
 					{
 						SimplifyNames(ref theLine);
 					}
-					if (Options.Current.RemoveThisQualifier)
+					if (Options.ConversionOptions.RemoveThisQualifier)
 					{
 						RemoveThisQualifier(ref theLine);
 					}
-					if (Options.Current.UseShortCircuitOperators)
+					if (Options.ConversionOptions.UseShortCircuitOperators)
 					{
 						UseShortCircuitOperators(ref theLine);
 					}
-					if (Options.Current.UseTypeInference)
+					if (Options.ConversionOptions.UseTypeInference)
 					{
 						UseTypeInference(ref theLine);
 					}
@@ -1095,18 +1095,18 @@ internal sealed partial class MainPass
 					continue;
 				}
 
-				if (!isClassLevel && !ScopeTracker.Instance.TopLevelHandled)
+				if (!isClassLevel && !TypeScope.Instance.TopLevelHandled)
 				{
-					if (ScopeTracker.Instance.NeedsMain && !ScopeTracker.Instance.IsModule)
+					if (TypeScope.Instance.NeedsMain && !TypeScope.Instance.IsModule)
 					{
-						string namespaceTab = ScopeTracker.Instance.NamespaceIndent + Indentation.Unit;
+						string namespaceTab = TypeScope.Instance.NamespaceIndent + Indentation.Unit;
 						Converted.Append("\r\n\r\n" + namespaceTab + VBKeywords.Private + " " + VBKeywords.Sub + " " + VBKeywords.Main + "()\r\n" + namespaceTab + VBKeywords.EndSub);
 						if (line + 1 < Lines.Count && Lines[line + 1].Trim().Length > 0)
 						{
 							Converted.Append("\r\n");
 						}
 					}
-					ScopeTracker.Instance.MarkTopLevelHandled();
+					TypeScope.Instance.MarkTopLevelHandled();
 				}
 
 				if (!isNested)
@@ -1118,13 +1118,13 @@ internal sealed partial class MainPass
 				{
 					if (processed)
 					{
-						Converted.Append("\r\n" + Comments.CommentOut(StringHelper.GetIndent(CurrentLine.Text) + attributeComment));
+						Converted.Append("\r\n" + CodeComments.CommentOut(StringHelper.GetIndent(CurrentLine.Text) + attributeComment));
 					}
 					else
 					{
 						foreach (string param in SplitAttributes(attributeLines))
 						{
-							if (Options.Current.OmitLineContinuations)
+							if (Options.ConversionOptions.ImplicitLineContinuation)
 							{
 								Converted.Append("\r\n" + StringHelper.GetIndent(theLine) + param);
 							}
@@ -1155,7 +1155,7 @@ internal sealed partial class MainPass
 
 				if (TagPlusParams.Length > 0)
 				{
-					Converted.Append(" " + Comments.Marker + TagPlusParams);
+					Converted.Append(" " + CodeComments.LineCommentToken + TagPlusParams);
 				}
 
 				if (declareText.Length > 0)
@@ -1211,10 +1211,10 @@ internal sealed partial class MainPass
 
 		if (TrackVariables)
 		{
-			Timing.Record(fileName, Environment.TickCount - TickCount, "MP");
+			ConversionLog.Record(fileName, Environment.TickCount - TickCount, "MP");
 		}
 
-		if (!CurrentLine.IsSnippet && cvm.AddNamespace && Options.Current.UseRootNamespace && ProjectSettings.Instance.RootNamespace.Length > 0)
+		if (!CurrentLine.IsSnippet && cvm.AddNamespace && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
 			Converted.Append("\r\nEnd Namespace");
 		}

@@ -32,7 +32,7 @@ internal sealed class Copyright_LorriVik_g4116
 
 		if (this._isNullable)
 		{
-			string underlyingType = _g2163._g2178(_genericArguments);
+			string underlyingType = GenericArguments._g2178(_genericArguments);
 			this._g4123 = Copyright_LorriVik_g3076._g3139(underlyingType);
 			if (this._g4123 != DataType.None)
 			{
@@ -97,7 +97,7 @@ internal sealed class Copyright_LorriVik_g4116
 		{
 			if (this._isList)
 			{
-				string innerTypeName = _g2163._g2179(_genericArguments);
+				string innerTypeName = GenericArguments.GetFirst(_genericArguments);
 				if (value == "[]")
 					value = "New List(Of " + innerTypeName + ")()";
 				else
@@ -114,7 +114,7 @@ internal sealed class Copyright_LorriVik_g4116
 			}
 			else if (this._isEnumerable || this._isSpan)
 			{
-				string innerTypeName = _g2163._g2179(_genericArguments);
+				string innerTypeName = GenericArguments.GetFirst(_genericArguments);
 				value = "New " + innerTypeName + "[] { " + BracketHelper.GetTrimmedContents(value, 0) + " }";
 				return true;
 			}
@@ -185,7 +185,7 @@ internal sealed class Copyright_LorriVik_g4116
 			if (Copyright_LorriVik_g4116._g4128(ref value))
 				return true;
 
-			if (this._g4123 == DataType.UnsignedLong && _g2369.Copyright_LorriVik_g2371(value) && _g2369._g2399(value) > 9223372036854775807ul)
+			if (this._g4123 == DataType.UnsignedLong && NumericHelper.Copyright_LorriVik_g2371(value) && NumericHelper._g2399(value) > 9223372036854775807ul)
 			{
 				value = value + "UL";
 				return true;
@@ -236,10 +236,10 @@ internal sealed class Copyright_LorriVik_g4116
 		int firstStart;
 		string firstPart, secondPart;
 		int secondStart;
-		if (_g2753._g2785(value, out firstStart, out firstPart, out secondStart, out secondPart))
+		if (ExpressionHelper._g2785(value, out firstStart, out firstPart, out secondStart, out secondPart))
 		{
 			bool secondChanged = false;
-			if (!_g2753._g2798(secondPart))
+			if (!ExpressionHelper._g2798(secondPart))
 			{
 				int secondLength = secondPart.Length;
 				if (this._g4124(ref secondPart))
@@ -250,7 +250,7 @@ internal sealed class Copyright_LorriVik_g4116
 			}
 			
 			bool firstChanged = false;
-			if (!_g2753._g2798(firstPart))
+			if (!ExpressionHelper._g2798(firstPart))
 			{
 				int firstLength = firstPart.Length;
 				if (this._g4124(ref firstPart))
@@ -278,10 +278,10 @@ internal sealed class Copyright_LorriVik_g4116
 						firstPart = parts[0].Trim();
 						secondPart = parts[1].Trim();
 						bool firstChanged = false;
-						if (!_g2753._g2798(firstPart) && this._g4124(ref firstPart))
+						if (!ExpressionHelper._g2798(firstPart) && this._g4124(ref firstPart))
 							firstChanged = true;
 						bool secondChanged = false;
-						if (!_g2753._g2798(secondPart) && this._g4124(ref secondPart))
+						if (!ExpressionHelper._g2798(secondPart) && this._g4124(ref secondPart))
 							secondChanged = true;
 						if (firstChanged || secondChanged)
 						{
@@ -295,10 +295,10 @@ internal sealed class Copyright_LorriVik_g4116
 						firstPart = parts[1].Trim();
 						secondPart = parts[2].Trim();
 						bool firstChanged = false;
-						if (!_g2753._g2798(firstPart) && this._g4124(ref firstPart))
+						if (!ExpressionHelper._g2798(firstPart) && this._g4124(ref firstPart))
 							firstChanged = true;
 						bool secondChanged = false;
-						if (!_g2753._g2798(secondPart) && this._g4124(ref secondPart))
+						if (!ExpressionHelper._g2798(secondPart) && this._g4124(ref secondPart))
 							secondChanged = true;
 						if (firstChanged || secondChanged)
 						{
@@ -321,11 +321,11 @@ internal sealed class Copyright_LorriVik_g4116
 		if (end < line.Length)
 		{
 			bool isCompound;
-			string operatorText = _g2753._g2809(line, end, out isCompound);
+			string operatorText = ExpressionHelper._g2809(line, end, out isCompound);
 			if (operatorText.Length > 0)
 			{
 				int valueStart = StringHelper.IndexOf(line, operatorText, end) + operatorText.Length;
-				string valueText = _g2753._g2812(line, valueStart - 1, ExpressionOptions.None).Trim();
+				string valueText = ExpressionHelper.GetFollowingExpression(line, valueStart - 1, ExpressionOptions.None).Trim();
 				int valueLength = valueText.Length;
 				if (valueLength == 0)
 					return;
@@ -341,11 +341,11 @@ internal sealed class Copyright_LorriVik_g4116
 			if (end < line.Length && StringHelper.NextChar(line, end) == '.')
 				return;
 
-			string precedingOperator = _g2753._g2808(line, start);
+			string precedingOperator = ExpressionHelper._g2808(line, start);
 			if (precedingOperator.Length > 0)
 			{
 				int operatorIndex = StringHelper.LastIndexOf(line, precedingOperator, start - 1);
-				string precedingValue = _g2753.Copyright_LorriVik_g2811(line, operatorIndex, ExpressionOptions.None).Trim();
+				string precedingValue = ExpressionHelper.GetPrecedingExpression(line, operatorIndex, ExpressionOptions.None).Trim();
 				int precedingLength = precedingValue.Length;
 				if (precedingLength == 0)
 					return;

@@ -52,7 +52,7 @@ internal sealed class _g4053 {
 	private readonly string oldQualifier;
 	private readonly string newQualifier;
 
-	private _g4000 delegateMember;
+	private MemberConversionInfo delegateMember;
 
 	public _g4053(string name, bool isExplicit, string containerName, string location, string typeName, string replacementName, VariableKind replacementKind, int index, bool flag, bool isMember, string typeArguments, string typeSuffix, bool isGlobal, bool isShared, bool typeFlag, string qualifierToReplace, string qualifierReplacement) {
 		_g4024(replacementKind, replacementName);
@@ -63,7 +63,7 @@ internal sealed class _g4053 {
 		_g4058 = index;
 		_g868 = isGlobal;
 		Copyright_LorriVik_g4011 = isShared;
-		_g153 = _g3748.Copyright_LorriVik_g3616._g2484;
+		_g153 = TypeScope.Instance.TypeParameterCount;
 		_g2202 = containerName;
 		_g152 = location;
 		oldQualifier = qualifierToReplace;
@@ -72,17 +72,17 @@ internal sealed class _g4053 {
 		_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new Copyright_LorriVik_g2181(typeName, typeArguments), typeFlag);
 
 		if (_g4013._g4090) {
-			int typeArgCount = typeArguments.Length > 0 ? _g2163._g2172(typeArguments) : 0;
-			_g3592 knownType = _g4130.Copyright_LorriVik_g3616._g4182(typeName, typeArgCount);
+			int typeArgCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
+			_g3592 knownType = UserSymbolTracker.Instance.FindDelegateMapping(typeName, typeArgCount);
 
 			if (knownType != null) {
-				delegateMember = new _g4000(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, knownType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", knownType.Copyright_LorriVik_g556, knownType.Copyright_LorriVik_g556, knownType._g3593, knownType._g158, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (knownType._g232 > 0));
+				delegateMember = new MemberConversionInfo(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, knownType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", knownType.Copyright_LorriVik_g556, knownType.Copyright_LorriVik_g556, knownType._g3593, knownType._g158, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (knownType._g232 > 0));
 			}
 			else {
-				_g3592 libraryType = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g226(typeName, typeArgCount);
+				_g3592 libraryType = CSConvert.Converter.GetExtensionMethods(typeName, typeArgCount);
 
 				if (libraryType != null) {
-					delegateMember = new _g4000(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, libraryType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", libraryType.Copyright_LorriVik_g556, libraryType.Copyright_LorriVik_g556, libraryType._g3593, libraryType._g158, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (libraryType._g232 > 0));
+					delegateMember = new MemberConversionInfo(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, libraryType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", libraryType.Copyright_LorriVik_g556, libraryType.Copyright_LorriVik_g556, libraryType._g3593, libraryType._g158, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (libraryType._g232 > 0));
 				}
 			}
 		}
@@ -115,15 +115,15 @@ internal sealed class _g4053 {
 
 		string typeArguments;
 		if (typeArgText.Length > 0) {
-			typeArguments = _g2163.Copyright_LorriVik_g2176(typeArgText);
+			typeArguments = GenericArguments.Copyright_LorriVik_g2176(typeArgText);
 		}
 		else {
 			typeArguments = "";
 		}
 
-		string typeName = _g4198._g4213(typeText);
+		string typeName = TypeNameConversion.ConvertTypeName(typeText);
 
-		return new _g4053(symbol._g149, true, containerName, _g3748.Copyright_LorriVik_g3616._g2502, typeName, "", VariableKind.None, 0, false, symbol._g150, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
+		return new _g4053(symbol._g149, true, containerName, TypeScope.Instance.CurrentNamespace, typeName, "", VariableKind.None, 0, false, symbol._g150, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
 		{
 			_g4014 = { symbol._g152 }
 		};
@@ -134,12 +134,12 @@ internal sealed class _g4053 {
 	}
 	public bool Copyright_LorriVik_g4061(ref string line, ref int position, bool allowChange, Copyright_LorriVik_g3891 context) {
 		if (_g2202.Length > 0) {
-			if (_g2260._g2267(line, _g550, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, _g550, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, CodeOrigin.UserCode, false)) {
-				ConvertOccurrence(ref line, Scope.Global, context, _g3748.Copyright_LorriVik_g3616._g2493(), scopeText, ref start, ref position, ref end);
+			if (_g2260._g2267(line, _g550, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, _g550, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
+				ConvertOccurrence(ref line, Scope.Global, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref position, ref end);
 
 				return true;
 			}
-			else if (delegateMember != null && ConvertDelegateInvocation(ref line, context, Scope.Global, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, ref position)) {
+			else if (delegateMember != null && ConvertDelegateInvocation(ref line, context, Scope.Global, TypeScope.Instance.GetTypeName(), allowChange, ref position)) {
 				return true;
 			}
 		}
@@ -196,8 +196,8 @@ internal sealed class _g4053 {
 					return;
 				}
 
-				if (!_g4130.Copyright_LorriVik_g3616._g1040(oldQualifier)) {
-					if (!isLocal || !_g4130.Copyright_LorriVik_g3616._g2710(oldQualifier)) {
+				if (!UserSymbolTracker.Instance._g1040(oldQualifier)) {
+					if (!isLocal || !UserSymbolTracker.Instance._g2710(oldQualifier)) {
 						line = StringHelper.ReplaceRange(line, index, oldQualifier.Length, newQualifier);
 						index += newQualifier.Length - oldQualifier.Length;
 					}
@@ -211,7 +211,7 @@ internal sealed class _g4053 {
 		string newScopeName1 = typeInfo._g3744;
 		string newScopeName2 = typeInfo.Copyright_LorriVik_g566;
 
-		if (_g2163._g2167("", typeInfo._g3742, scopeText, ref newName, ref newScopeName1, ref newScopeName2, false)) {
+		if (GenericArguments._g2167("", typeInfo._g3742, scopeText, ref newName, ref newScopeName1, ref newScopeName2, false)) {
 			typeInfo = new _g4067(newName, newScopeName1, newScopeName2, new Copyright_LorriVik_g2181(), false);
 		}
 
@@ -220,7 +220,7 @@ internal sealed class _g4053 {
 		position = position + (start - originalStart);
 
 		if (scopeText.Length == 0) {
-			if (scope == Scope.ClassLevel || _g2202.Length > 0 && _g2202 == _g3748.Copyright_LorriVik_g3616._g2522) {
+			if (scope == Scope.ClassLevel || _g2202.Length > 0 && _g2202 == TypeScope.Instance.BaseClassName) {
 				if (position < line.Length && StringHelper.StartsWithAt(line, position, _g550, false, true) && _g3530._g3555(ref line, _g550, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
 					scopeText = _rhsScopeText;
 				}
@@ -229,7 +229,7 @@ internal sealed class _g4053 {
 
 		if (Copyright_LorriVik_g4016.Length > 0 && position < line.Length && StringHelper.StartsWithAt(line, position, _g550, false, true)) {
 			if (_g4015 == VariableKind.KeywordFieldNameInDesignerFile) {
-				line = line.Replace(_g550 + ".Name = \"" + _g550.TrimStart(new char[]{'@'}) + "\"", _g550 + ".Name = \"" + Options._g443._g472(_g550.TrimStart(new char[]{'@'}), RenameKind.None) + "\"");
+				line = line.Replace(_g550 + ".Name = \"" + _g550.TrimStart(new char[]{'@'}) + "\"", _g550 + ".Name = \"" + Options.ConversionOptions.ApplyRenamingToken(_g550.TrimStart(new char[]{'@'}), RenameKind.None) + "\"");
 			}
 
 			line = StringHelper.ReplaceRange(line, position, _g550.Length, Copyright_LorriVik_g4016);
@@ -248,7 +248,7 @@ internal sealed class _g4053 {
 				int newEnd = index + _g550.Length;
 
 				if (_g2260._g2274(line, _g550, index, allowChange, false)) {
-					ConvertOccurrence(ref line, scope, context, _g3748.Copyright_LorriVik_g3616._g2493(), "", ref start, ref index, ref newEnd);
+					ConvertOccurrence(ref line, scope, context, TypeScope.Instance.GetTypeName(), "", ref start, ref index, ref newEnd);
 				}
 			}
 		}
@@ -259,8 +259,8 @@ internal sealed class _g4053 {
 				}
 
 				if (_g2260._g2267(line, _g550, index, out string scopeText, out int start, out int end)) {
-					if (_g2260._g2273(line, _g550, index, scope, _g554, _g152, _g153, _g4014, scopeText, _g3748.Copyright_LorriVik_g3616._g2493(), allowChange, CodeOrigin.UserCode, false)) {
-						ConvertOccurrence(ref line, scope, context, _g3748.Copyright_LorriVik_g3616._g2493(), scopeText, ref start, ref index, ref end);
+					if (_g2260._g2273(line, _g550, index, scope, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
+						ConvertOccurrence(ref line, scope, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref index, ref end);
 					}
 				}
 			}
@@ -273,11 +273,11 @@ internal sealed class _g4053 {
 	}
 	public void _g4035() {
 		if (_g4013._g3742._g1069 > -1) {
-			string fullName = _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2526(_g4013._g3742._g1069);
+			string fullName = TypeScope.Instance.GetBaseTypeArgument(_g4013._g3742._g1069);
 
 			if (fullName.Length > 0) {
-				_g2753._g2790(fullName, out string baseName, out string typeArguments, out string typeSuffix);
-				string typeName = _g4198._g4213(baseName);
+				ExpressionHelper.SplitTypeName(fullName, out string baseName, out string typeArguments, out string typeSuffix);
+				string typeName = TypeNameConversion.ConvertTypeName(baseName);
 				_g3497._g3504(ref typeArguments, ref typeSuffix);
 				_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new Copyright_LorriVik_g2181(), false);
 			}

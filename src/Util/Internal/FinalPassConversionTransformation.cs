@@ -12,7 +12,7 @@ internal static class FinalPassConversionTransformation
 
 		StringBuilder builder = new StringBuilder();
 		SwitchCasesTransformation switchTransformation = new SwitchCasesTransformation();
-		bool generateInitBlock = ConversionContext.IsSnippet || !Options.Instance.UseBaseFrameworkConversions || ConversionSettings.Instance.IsFormConversion;
+		bool generateInitBlock = ConversionContext.IsSnippet || !Options.ConversionOptions.UseBaseFrameworkConversions || ConversionSettings.Instance.IsFormConversion;
 		int initBlockInsertionPoint = -1;
 		Stack<string> functionStack = new Stack<string>();
 		List<string> lines = new List<string>(StringHelper.SplitLines(source));
@@ -44,7 +44,7 @@ internal static class FinalPassConversionTransformation
 				ConversionLog.WriteLine(line, "FinalPass.Execute", csharpMethodComment, false);
 			}
 
-			ConversionHelper.IncrementLineCount();
+			Notes.IncrementLineCount();
 
 			string afterLine = "";
 			try
@@ -53,7 +53,7 @@ internal static class FinalPassConversionTransformation
 
 				if (line.Trim().Length != 0 && !StringHelper.StartsWithAt(line, 0, '#', true))
 				{
-					if (StringHelper.StartsWithAt(line, 0, CommentHelper.CommentMarker, true, true))
+					if (StringHelper.StartsWithAt(line, 0, CodeComments.LineCommentToken, true, true))
 					{
 						isCommentLine = true;
 					}
@@ -114,7 +114,7 @@ internal static class FinalPassConversionTransformation
 							}
 						}
 
-						if (Options.Instance.VBNETPropertiesShouldExcludeParentheses && StringHelper.IndexOfWord(line, "Property", 0, true) > -1)
+						if (Options.ConversionOptions.VBNETPropertiesShouldExcludeParentheses && StringHelper.IndexOfWord(line, "Property", 0, true) > -1)
 						{
 							string withParentheses = "() As ";
 							int indexOfWithParentheses = StringHelper.IndexOfCode(line, withParentheses, 0, true);
@@ -124,7 +124,7 @@ internal static class FinalPassConversionTransformation
 							}
 						}
 
-						CommentHelper.SplitTrailingComment(ref line, out afterLine);
+						CodeComments.SplitTrailingComment(ref line, out afterLine);
 
 						ConversionContext.CurrentLine = line;
 						if (generateInitBlock && initBlockInsertionPoint == -1 && StringHelper.StartsWithAt(line, 0, Keywords.StartOfInitBlockMarker + " ", true, true))
@@ -201,7 +201,7 @@ internal static class FinalPassConversionTransformation
 
 						if (line.Trim() == "Do")
 						{
-							int nextLineIndex = LineNavigator.GetNextCodeLine(lines, i);
+							int nextLineIndex = ExpressionHelper.FindNextCodeLine(lines, i);
 							if (nextLineIndex > -1)
 							{
 								string nextLine = lines[nextLineIndex].TrimStart().Substring("Loop While ".Length).Trim();
@@ -267,27 +267,27 @@ internal static class FinalPassConversionTransformation
 						line = StringHelper.Replace(line, " As var =", " =", true, true);
 						line = StringHelper.Replace(line, " As var=", " =", true, true);
 
-						if (Options.Instance.UseNullableShorthand && !StringHelper.StartsWith(line, "Imports "))
+						if (Options.ConversionOptions.UseNullableShorthand && !StringHelper.StartsWith(line, "Imports "))
 						{
 							ConvertNullableToShorthand(ref line);
 						}
 
-						if (Options.Instance.ConvertConvertMethodsToCasts)
+						if (Options.ConversionOptions.ConvertConvertMethodsToCasts)
 						{
 							ConvertConvertMethodCalls(ref line);
 						}
 
-						if (Options.Instance.ConvertParseMethodsToCasts)
+						if (Options.ConversionOptions.ConvertParseMethodsToCasts)
 						{
 							ConvertParseMethodCalls(ref line);
 						}
 
-						if (Options.Instance.RemoveEmptyConstructorParentheses)
+						if (Options.ConversionOptions.RemoveEmptyConstructorParentheses)
 						{
 							RemoveEmptyConstructorParentheses(ref line);
 						}
 
-						if (Options.Instance.CombineSingleStatementIfBlocks && singleLineIfIndex == -1)
+						if (Options.ConversionOptions.CombineSingleStatementIfBlocks && singleLineIfIndex == -1)
 						{
 							CombineSingleStatementIf(line, lines, i, ref singleLineIfIndex, ref afterLine, out singleLineIfComment);
 						}
@@ -309,7 +309,7 @@ internal static class FinalPassConversionTransformation
 
 						ConvertToAsNewSyntax(ref line);
 
-						ConversionHelper.UpdateProgress(builder);
+						Notes.AppendPending(builder);
 					}
 				}
 
@@ -335,7 +335,7 @@ internal static class FinalPassConversionTransformation
 
 				if (!isCommentLine && !StringHelper.StartsWithAt(line, 0, '#', true))
 				{
-					Options.Current.ApplyLineReplacements(ref line, lines, i);
+					Options.ConversionOptions.BreakLongLine(ref line, lines, i);
 				}
 
 				if (builder.Length == 0)
@@ -347,7 +347,7 @@ internal static class FinalPassConversionTransformation
 					builder.Append(" " + line.Trim());
 					if (singleLineIfComment.Length > 0)
 					{
-						builder.Append(" " + CommentHelper.CommentMarker + singleLineIfComment);
+						builder.Append(" " + CodeComments.LineCommentToken + singleLineIfComment);
 						singleLineIfComment = "";
 					}
 					singleLineIfIndex = -1;
@@ -359,12 +359,12 @@ internal static class FinalPassConversionTransformation
 
 				if (afterLine.Length > 0)
 				{
-					builder.Append(" " + Options.Instance.ProcessComment(CommentHelper.CommentMarker + afterLine));
+					builder.Append(" " + Options.Instance.ProcessComment(CodeComments.LineCommentToken + afterLine));
 				}
 			}
 			catch
 			{
-				ConversionHelper.WriteException(builder);
+				Notes.WriteException(builder);
 			}
 		}
 
@@ -398,13 +398,13 @@ internal static class FinalPassConversionTransformation
 		if (ConversionContext.IsSnippet)
 		{
 			string optionHeader = "";
-			if (ProjectOptions.IncludeOptionInferOn)
+			if (Options.ConversionOptions.IncludeOptionInferOn)
 			{
 				optionHeader += "Option Infer On\r\n";
 			}
-			if (ProjectOptions.IncludeOptionStrictOff)
+			if (Options.ConversionOptions.IncludeOptionStrictOff)
 			{
-				ConversionHelper.AppendCommentIfEnabled(ref optionHeader, ControlFlags.OptionStrictOffForDynamicTyping);
+				Notes.AddComment(ref optionHeader, ControlFlags.OptionStrictOffForDynamicTyping);
 				optionHeader += "\r\nOption Strict Off\r\n";
 			}
 			if (optionHeader.Length > 0)
@@ -417,12 +417,12 @@ internal static class FinalPassConversionTransformation
 
 		if (loggingEnabled)
 		{
-			ConversionLog.WriteElapsed(csharpMethodComment, Environment.TickCount - startTickCount, "FP");
+			ConversionLog.Record(csharpMethodComment, Environment.TickCount - startTickCount, "FP");
 		}
 
-		if (csharpMethodComment.Length > 0 && Options.Current.MethodsToDumpComment.Length > 0)
+		if (csharpMethodComment.Length > 0 && Options.ConversionOptions.AddToTopOfFiles.Length > 0)
 		{
-			return Options.Current.MethodsToDumpComment + result;
+			return Options.ConversionOptions.AddToTopOfFiles + result;
 		}
 
 		return result;
@@ -560,7 +560,7 @@ internal static class FinalPassConversionTransformation
 					}
 				}
 
-				if ((braceElimination || needsToRevertBraceElimination) && Options.Instance.OmitNewForArrayInitializers && StringHelper.IndexOfWord(line, VBKeywords.Sub, 0, true) == -1)
+				if ((braceElimination || needsToRevertBraceElimination) && Options.ConversionOptions.OmitNewForArrayInitializers && StringHelper.IndexOfWord(line, VBKeywords.Sub, 0, true) == -1)
 				{
 					string firstWord = IdentifierHelper.GetWordAfter(line, 0);
 					if (firstWord == VBKeywords.Dim || firstWord == VBKeywords.Static || DeclarationHelper.IsDeclaration(line))
@@ -576,7 +576,7 @@ internal static class FinalPassConversionTransformation
 									line = line.Remove(equalsIndex + 1, braceIndex - equalsIndex - 1).Insert(equalsIndex + 1, " ");
 								}
 							}
-							else if (braceElimination && !Options.Instance.AllowNewArrayZeroLength)
+							else if (braceElimination && !Options.ConversionOptions.AllowNewArrayZeroLength)
 							{
 								int openIndex = line.IndexOf('[');
 								if (openIndex > -1 && openIndex < startIndex)
@@ -841,7 +841,7 @@ internal static class FinalPassConversionTransformation
 						|| StringHelper.IndexOfWord(line, CSharpKeywords.Delegate, 0, true) > -1
 						|| StringHelper.IndexOfWord(line, "delegate", 0, true) > -1;
 
-					if (asIndex == -1 || Options.Instance.CStyleNullableUnsupported || isLambdaOrDelegate && !BracketHelper.IsInsideBrackets(line, asIndex, BracketKind.Round))
+					if (asIndex == -1 || Options.ConversionOptions.CStyleNullableUnsupported || isLambdaOrDelegate && !BracketHelper.IsInsideBrackets(line, asIndex, BracketKind.Round))
 					{
 						line = StringHelper.ReplaceRange(line, startIndex, 1 + closeParenthesisIndex - startIndex, type + "?");
 					}
@@ -955,7 +955,7 @@ internal static class FinalPassConversionTransformation
 
 	private static void ConvertToAsNewSyntax(ref string line)
 	{
-		if (Options.Instance.UseAsNewSyntax)
+		if (Options.ConversionOptions.UseAsNewSyntax)
 		{
 			int assignmentIndex = -1;
 			while ((assignmentIndex = StringHelper.IndexOfCode(line, "= New", assignmentIndex + 1, true)) > -1)
@@ -1023,7 +1023,7 @@ internal static class FinalPassConversionTransformation
 						endOfType = afterTypeNameIndex;
 					}
 
-					if (!Options.Instance.OmitNewForArrayInitializers && endOfType < line.Length && StringHelper.NextChar(line, endOfType) == '(')
+					if (!Options.ConversionOptions.OmitNewForArrayInitializers && endOfType < line.Length && StringHelper.NextChar(line, endOfType) == '(')
 					{
 						int argumentsOpenIndex = line.IndexOf('(', endOfType);
 						int argumentsCloseIndex = BracketHelper.FindClosingBracket(line, argumentsOpenIndex);
@@ -1125,7 +1125,7 @@ internal static class FinalPassConversionTransformation
 			content = content.Replace("TangibleTempVerbatimDoubleQuote", "\"\"");
 			if (isCommentLine)
 			{
-				content = content.Replace("TangibleTempVerbatimStringLiteralLineJoin", "\r\n" + CommentHelper.CommentMarker);
+				content = content.Replace("TangibleTempVerbatimStringLiteralLineJoin", "\r\n" + CodeComments.LineCommentToken);
 			}
 			else
 			{

@@ -60,7 +60,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (caretIndex + 1 < expression.Length && expression[caretIndex + 1] == '=')
 			{ // operator assignment
-				var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, caretIndex, ExpressionOptions.None).Trim();
+				var assignTarget = ExpressionHelper.GetPrecedingExpression(expression, caretIndex, ExpressionOptions.None).Trim();
 
 				expression = StringHelper.ReplaceRange(expression, caretIndex, 2, " = " + assignTarget + " " + VBKeywords.Copyright_LorriVik_g3466 + " ");
 				expression = StringHelper.NormalizeLine(expression);
@@ -69,7 +69,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{ // regular "power" operator
 				if (StringHelper.LastIndexOfWord(expression, "Operator", caretIndex, true) == -1)
 				{
-					var leftOperand = _g2753.Copyright_LorriVik_g2811(expression, caretIndex, ExpressionOptions.None).Trim();
+					var leftOperand = ExpressionHelper.GetPrecedingExpression(expression, caretIndex, ExpressionOptions.None).Trim();
 					if (leftOperand.Length > 0)
 					{
 						int leftStart = StringHelper.LastIndexOf(expression, leftOperand, caretIndex);
@@ -77,7 +77,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						{
 							var textBefore = expression.Substring(0, leftStart).TrimEnd();
 							bool needsParentheses = StringHelper.EndsWith(textBefore, "&&") || StringHelper.EndsWith(textBefore, "||") || StringHelper.EndsWith(textBefore, '|');
-							var rightOperand = _g2753._g2812(expression, caretIndex, ExpressionOptions.None).Trim();
+							var rightOperand = ExpressionHelper.GetFollowingExpression(expression, caretIndex, ExpressionOptions.None).Trim();
 							int rightEnd = StringHelper.IndexOf(expression, rightOperand, caretIndex) + rightOperand.Length;
 							if (!needsParentheses && rightEnd < expression.Length)
 							{
@@ -120,7 +120,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{
 				if (ampersandIndex + 1 < expression.Length && expression[ampersandIndex + 1] == '=')
 				{ // operator assignment
-					var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, ampersandIndex, ExpressionOptions.None);
+					var assignTarget = ExpressionHelper.GetPrecedingExpression(expression, ampersandIndex, ExpressionOptions.None);
 					int targetIndex = StringHelper.LastIndexOfWholeWord(expression, assignTarget, ampersandIndex, true);
 					if (targetIndex > -1)
 					{
@@ -144,7 +144,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (pipeIndex + 1 < expression.Length && expression[pipeIndex + 1] == '=')
 			{ // operator assignment
-				var assignTarget = _g2753.Copyright_LorriVik_g2811(expression, pipeIndex, ExpressionOptions.None);
+				var assignTarget = ExpressionHelper.GetPrecedingExpression(expression, pipeIndex, ExpressionOptions.None);
 				int targetIndex = StringHelper.LastIndexOfWholeWord(expression, assignTarget, pipeIndex, true);
 				if (targetIndex > -1)
 				{
@@ -157,7 +157,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			{ // regular "OR" operator
 				if (StringHelper.LastIndexOfWord(expression, "Operator", pipeIndex, true) == -1)
 				{
-					var leftOperand = _g2753.Copyright_LorriVik_g2811(expression, pipeIndex, ExpressionOptions.None).Trim();
+					var leftOperand = ExpressionHelper.GetPrecedingExpression(expression, pipeIndex, ExpressionOptions.None).Trim();
 					if (leftOperand.Length > 0)
 					{
 						int leftStart = StringHelper.LastIndexOf(expression, leftOperand, pipeIndex);
@@ -165,7 +165,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						{
 							string textBefore = expression.Substring(0, leftStart).TrimEnd();
 							bool needsParentheses = StringHelper.EndsWith(textBefore, "AndAlso");
-							var rightOperand = _g2753._g2812(expression, pipeIndex, ExpressionOptions.None).Trim();
+							var rightOperand = ExpressionHelper.GetFollowingExpression(expression, pipeIndex, ExpressionOptions.None).Trim();
 							int rightEnd = StringHelper.IndexOf(expression, rightOperand, pipeIndex) + rightOperand.Length;
 							if (!needsParentheses && rightEnd < expression.Length)
 							{
@@ -203,7 +203,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					return;
 				}
 
-				string operand = _g2753._g2812(expression, notIndex, ExpressionOptions.None);
+				string operand = ExpressionHelper.GetFollowingExpression(expression, notIndex, ExpressionOptions.None);
 
 				if (operand.Length == 0)
 					continue;
@@ -369,26 +369,26 @@ internal sealed partial class Copyright_LorriVik_g3891
 				break;
 
 			case BlockType.CheckedBlock:
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.EndOfCheckedBlock);
+				Notes.Add(ControlFlags.EndOfCheckedBlock);
 
 				writeEnd = false;
 				break;
 
 			case BlockType.UncheckedBlock:
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.EndOfUnCheckedBlock);
+				Notes.Add(ControlFlags.EndOfUnCheckedBlock);
 
 				writeEnd = false;
 				break;
 
 			case BlockType.FixedBlock:
-				_g2293.Copyright_LorriVik_g2316(ControlFlags.EndOfFixedBlock);
+				Notes.Add(ControlFlags.EndOfFixedBlock);
 
 				writeEnd = false;
 				break;
 
 			case BlockType.IfBlock:
 			case BlockType.ElseIfBlock:
-				var nextLineIndex = _g2753._g2803(lines, lineIndex + 1, true);
+				var nextLineIndex = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
 
 				if (nextLineIndex > -1)
 				{
@@ -406,7 +406,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			case BlockType.TryBlock:
 			case BlockType.CatchBlock:
-				nextLineIndex = _g2753._g2803(lines, lineIndex + 1, true);
+				nextLineIndex = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
 
 				if (nextLineIndex > -1)
 				{

@@ -38,7 +38,7 @@ internal static class ProjectConversion
 			}
 		}
 
-		if (containsAspx || FileHelper.ContainsFiles(sourceFolder, "*.aspx"))
+		if (containsAspx || General.FileExistsInFolderSimple(sourceFolder, "*.aspx"))
 		{
 			Conversion.Session.EnableWebConversion();
 		}
@@ -98,7 +98,7 @@ internal static class ProjectConversion
 				}
 			}
 
-			if (Options.Instance.UseProjectSettings && !Conversion.Session.IsSdkStyle)
+			if (Options.ConversionOptions.UseProjectSettings && !Conversion.Session.IsSdkStyle)
 			{
 				Conversion.Session.ReadProjectSettings(projectContent);
 			}
@@ -124,12 +124,12 @@ internal static class ProjectConversion
 					}
 				}
 
-				CodeFileConverter converter = new CodeFileConverter(isPartOfSolution, codeFiles, targetFolder, codeFileFolders);
+				MyNamespaceConversionRunner converter = new MyNamespaceConversionRunner(isPartOfSolution, codeFiles, targetFolder, codeFileFolders);
 
-				converter.ConvertFiles(new Progress<string>(ConsoleCommon.ReportProgress), null, null, null);
-				converter.WriteFiles();
+				converter.SetProgress(new Progress<string>(ConsoleCommon.ReportProgress), null, null, null);
+				converter.Convert();
 
-				convertedFileCount = converter.ConvertedFileCount;
+				convertedFileCount = converter.ClassCount;
 
 				if (App.IsCancelled)
 				{
@@ -141,7 +141,7 @@ internal static class ProjectConversion
 				Console.WriteLine("No " + App.SourceFileExtension + " code files were found for the project (" + Path.GetFileName(sourceProjectFile) + ").");
 			}
 
-			FileHelper.WriteFile(targetProjectFile, targetProject, encoding);
+			General.PutCodeInFile(targetProjectFile, targetProject, encoding);
 
 			ProjectFiles.CopyOtherFiles(otherFiles, targetFolder, sourceFolder, otherFileFolders, out copySummary);
 

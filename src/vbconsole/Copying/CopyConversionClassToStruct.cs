@@ -17,7 +17,7 @@ internal static class _g1203
 			{
 				int endIndex = endParen + castType.Length;
 				castType = castType.Trim();
-				castType = _g2753._g2822(castType);
+				castType = ExpressionHelper.RemoveOuterParentheses(castType);
 				if (castType.Trim().Length == 0)
 				{
 					if (endIndex + 1 < _p0.Length && StringHelper.StartsWith(_p0.Substring(endIndex + 1).TrimStart(), "=>"))
@@ -78,11 +78,11 @@ internal static class _g1203
 			if (App.IsCancelled)
 				return;
 
-			string objectStr = _g2753.Copyright_LorriVik_g2811(_p0, which, ExpressionOptions.None).Trim();
-			string castType = _g2753._g2812(_p0, which + "as".Length, ExpressionOptions.None).Trim();
+			string objectStr = ExpressionHelper.GetPrecedingExpression(_p0, which, ExpressionOptions.None).Trim();
+			string castType = ExpressionHelper.GetFollowingExpression(_p0, which + "as".Length, ExpressionOptions.None).Trim();
 			string innerType, innerNullable, ptrs;
-			_g2753._g2790(castType, out innerType, out innerNullable, out ptrs);
-			string newCastType = _g4198._g4213(innerType);
+			ExpressionHelper.SplitTypeName(castType, out innerType, out innerNullable, out ptrs);
+			string newCastType = TypeNameConversion.ConvertTypeName(innerType);
 			string asOperand;
 			if (Copyright_LorriVik_g3076._g3185(innerType))
 				asOperand = "CType";
@@ -107,7 +107,7 @@ internal static class _g1203
 		if (expression.Length == 0 || typeName.Length == 0)
 			return "";
 
-		bool isLegacyProject = _g3557._g3563(_g3748.Copyright_LorriVik_g3616._g2509);
+		bool isLegacyProject = Find.IsMyCode(TypeScope.Instance.FileName);
 
 		if (expression == VBKeywords.Nothing && !isLegacyProject)
 			return "DirectCast(" + expression + ", " + typeName + ")";
@@ -115,7 +115,7 @@ internal static class _g1203
 		DataType numericType;
 		if (typeName == "dynamic")
 		{
-			_g4198._g4203();
+			TypeNameConversion.MarkDynamicType();
 			return "CType(" + expression + ", object)";
 		}
 		else
@@ -126,7 +126,7 @@ internal static class _g1203
 				numericType = Copyright_LorriVik_g3076._g3139(objectKeyword);
 			else
 				numericType = DataType.None;
-			int sufLength = (value.Length > 0 ? _g2163._g2172(value) : 0);
+			int sufLength = (value.Length > 0 ? GenericArguments.CountTypeArguments(value) : 0);
 			if (numericType == DataType.Object && !isLegacyProject)
 				return "DirectCast(" + expression + ", " + typeName + ")";
 			DataType targetNumericType;
@@ -144,8 +144,8 @@ internal static class _g1203
 					result = "AscW";
 				else
 				{
-					string stripped = _g2753._g2834(expression);
-					if (stripped.Length > 0 && _g1020._g128(stripped))
+					string stripped = ExpressionHelper._g2834(expression);
+					if (stripped.Length > 0 && StringHelper.IsNumber(stripped))
 					{
 						switch (targetNumericType)
 						{
@@ -198,12 +198,12 @@ internal static class _g1203
 			{
 				if (objectKeyword.Length > 0)
 				{
-					if (_g4198.Copyright_LorriVik_g4216(objectKeyword, value))
+					if (TypeNameConversion.IsIntPtrAccess(objectKeyword, value))
 					{
 						result = "ChrW";
 						expression += ".ToInt32()";
 					}
-					else if (_g4198._g4217(objectKeyword, value))
+					else if (TypeNameConversion.IsUIntPtrAccess(objectKeyword, value))
 					{
 						result = "ChrW";
 						expression += ".ToUInt32()";
@@ -231,7 +231,7 @@ internal static class _g1203
 				{
 					if (StringHelper.IndexOfWord(expression, "AscW(", 0, true) > -1)
 						result = "ChrW";
-					else if (_g2369._g2372(expression) || _g2369._g2409(expression) || _g2369._g2410(expression) || _g2369.Copyright_LorriVik_g2411(expression))
+					else if (NumericHelper._g2372(expression) || NumericHelper._g2409(expression) || NumericHelper._g2410(expression) || NumericHelper.Copyright_LorriVik_g2411(expression))
 						result = "ChrW";
 					else if (objectKeyword.Length > 0 && Copyright_LorriVik_g3076._g3190(IdentifierHelper.GetWordAfter(objectKeyword, 0), value))
 						result = "ChrW";
@@ -276,10 +276,10 @@ internal static class _g1203
 								if (propertyName.Length > 0)
 								{
 									string partType, partNullable, partPointerChars;
-									_g2753._g2790(propertyName, out partType, out partNullable, out partPointerChars);
-									string partConvertedType = _g4198._g4213(partType);
-									string partConvertedNullable = _g2163.Copyright_LorriVik_g2176(partNullable);
-									string partConvertedPointerChars = _g2753._g2824(partPointerChars);
+									ExpressionHelper.SplitTypeName(propertyName, out partType, out partNullable, out partPointerChars);
+									string partConvertedType = TypeNameConversion.ConvertTypeName(partType);
+									string partConvertedNullable = GenericArguments.Copyright_LorriVik_g2176(partNullable);
+									string partConvertedPointerChars = ExpressionHelper.Convert_Suffix(partPointerChars);
 									vbTypeName += noNamedArgument + " As " + partConvertedType + partConvertedNullable + partConvertedPointerChars;
 								}
 								else
@@ -292,20 +292,20 @@ internal static class _g1203
 						return "CType(" + expression + ", " + vbTypeName + ")";
 					}
 				}
-				if (_g650._g717(typeName, 0))
+				if (DeclarationAnalyzer.IsInterface(typeName, 0))
 					return "DirectCast(" + expression + ", " + typeName + ")";
-				else if (objectKeyword.Length > 0 && _g650._g717(objectKeyword, 0))
+				else if (objectKeyword.Length > 0 && DeclarationAnalyzer.IsInterface(objectKeyword, 0))
 					return "DirectCast(" + expression + ", " + typeName + ")";
 				string conversionType, conversionNullable, conversionPointerChars;
-				_g2753._g2790(typeName, out conversionType, out conversionNullable, out conversionPointerChars);
+				ExpressionHelper.SplitTypeName(typeName, out conversionType, out conversionNullable, out conversionPointerChars);
 				if (_g83._g87)
 					Copyright_LorriVik_g326._g329(conversionType);
-				if (objectKeyword.Length > 0 && _g4130.Copyright_LorriVik_g3616._g2694(objectKeyword, sufLength, conversionType, _g2163._g2172(conversionNullable)))
+				if (objectKeyword.Length > 0 && UserSymbolTracker.Instance._g2694(objectKeyword, sufLength, conversionType, GenericArguments.CountTypeArguments(conversionNullable)))
 					return "DirectCast(" + expression + ", " + typeName + ")";
 				else if (conversionType.Length > 0)
 				{
-					int sufLen = (conversionNullable.Length > 0 ? _g2163._g2172(conversionNullable) : 0);
-					if (_g4130.Copyright_LorriVik_g3616._g2694(conversionType, sufLen, objectKeyword, sufLength))
+					int sufLen = (conversionNullable.Length > 0 ? GenericArguments.CountTypeArguments(conversionNullable) : 0);
+					if (UserSymbolTracker.Instance._g2694(conversionType, sufLen, objectKeyword, sufLength))
 						return "DirectCast(" + expression + ", " + typeName + ")";
 				}
 			}
@@ -471,9 +471,9 @@ internal static class _g1203
 					continue;
 
 				string typeType, typeNullable, typePointerChars;
-				_g2753._g2790(StringHelper.Replace(StringHelper.Replace(args[1].Trim(), "[", "(", true, true), "]", ")", true, true), out typeType, out typeNullable, out typePointerChars);
+				ExpressionHelper.SplitTypeName(StringHelper.Replace(StringHelper.Replace(args[1].Trim(), "[", "(", true, true), "]", ")", true, true), out typeType, out typeNullable, out typePointerChars);
 				_g3497._g3504(ref typeNullable, ref typePointerChars);
-				_g4067 typeInfo = new _g4067(_g4198._g4213(typeType), typeNullable, typePointerChars, new Copyright_LorriVik_g2181(), false);
+				_g4067 typeInfo = new _g4067(TypeNameConversion.ConvertTypeName(typeType), typeNullable, typePointerChars, new Copyright_LorriVik_g2181(), false);
 				_g4067._g4103(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
 			}
 		}

@@ -1,3 +1,5 @@
+using LorriVik;
+
 internal sealed class _g3784 : _g168
 {
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>> interfacesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>>();
@@ -233,7 +235,7 @@ internal sealed class _g3784 : _g168
 
 	public System.Collections.Generic.IReadOnlyDictionary<string, _g3595> _g3637(string name, int arity)
 	{
-		_g3609 interfaceEntry = _g4198.Copyright_LorriVik_g4221(name, arity, interfacesByName);
+		_g3609 interfaceEntry = TypeNameConversion.FindMethodByArity(name, arity, interfacesByName);
 		if (interfaceEntry != null)
 		{
 			return interfaceEntry._g2674;
@@ -243,12 +245,12 @@ internal sealed class _g3784 : _g168
 
 	public bool _g3803(string interfaceName, string memberName, int arity, string text, int position, System.Collections.Generic.IReadOnlyList<string> arguments, string qualifier, out bool found, out string returnType, out bool isProperty, out string returnTypeArguments, out System.Collections.Generic.List<string> parameterTypes, out string returnArraySuffix, bool option)
 	{
-		return _g4198._g3803(false, interfaceName, memberName, arity, text, position, arguments, qualifier, out found, out returnType, out isProperty, out returnTypeArguments, out parameterTypes, out returnArraySuffix, option, interfacesByName);
+		return TypeNameConversion.TryResolveMethodCall(false, interfaceName, memberName, arity, text, position, arguments, qualifier, out found, out returnType, out isProperty, out returnTypeArguments, out parameterTypes, out returnArraySuffix, option, interfacesByName);
 	}
 
 	public bool _g3804(string interfaceName, string memberName, int arity, out string returnType, bool option)
 	{
-		return _g4198._g3804(false, interfaceName, memberName, arity, out returnType, option, interfacesByName);
+		return TypeNameConversion.TryResolveDelegateType(false, interfaceName, memberName, arity, out returnType, option, interfacesByName);
 	}
 
 	public bool _g3805(ref string text, bool flag, string qualifier, string name, ref int position)
@@ -340,12 +342,12 @@ internal sealed class _g3784 : _g168
 
 	public bool _g717(string name, int arity)
 	{
-		return _g650._g654(name, arity, interfacesByName);
+		return DeclarationAnalyzer.IsUserBaseClassAt(name, arity, interfacesByName);
 	}
 
 	public bool _g3808(string name, int arity)
 	{
-		return _g4198._g4222(name, arity, interfacesByName);
+		return TypeNameConversion.ContainsMethod(name, arity, interfacesByName);
 	}
 
 	protected override void _g192(Mono.Cecil.TypeDefinition type, string name, string fullName, int arity)
@@ -370,7 +372,7 @@ internal sealed class _g3784 : _g168
 				_g214(type, name, fullName);
 				if (type.IsClass)
 				{
-					Copyright_LorriVik_g236._g249(this, type, _g180);
+					ExtensionMethodRegistry.AddExtensionMethods(this, type, _g180);
 					Mono.Collections.Generic.Collection<Mono.Cecil.TypeDefinition> nestedTypes = type.NestedTypes;
 					if (nestedTypes != null)
 					{
@@ -491,8 +493,8 @@ internal sealed class _g3784 : _g168
 						string parameterTypeName, typeArguments, arraySuffix;
 						_g927._g988(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
 						int genericIndex = _g927._g992(parameter.ParameterType, invoke);
-						parameterEntries.Add(new _g3740(parameter.Name, _g4198._g4213(parameterTypeName), arraySuffix, typeArguments, "", false, false, new Copyright_LorriVik_g2181(-1, genericIndex), false));
-						string declaration = "ByVal " + parameter.Name + " As " + parameterTypeName + _g2163.Copyright_LorriVik_g2176(typeArguments) + _g2753._g2824(arraySuffix);
+						parameterEntries.Add(new _g3740(parameter.Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffix, typeArguments, "", false, false, new Copyright_LorriVik_g2181(-1, genericIndex), false));
+						string declaration = "ByVal " + parameter.Name + " As " + parameterTypeName + GenericArguments.Copyright_LorriVik_g2176(typeArguments) + ExpressionHelper.Convert_Suffix(arraySuffix);
 						if (hasPrevious)
 						{
 							parameterList = parameterList + ", " + declaration;
@@ -772,7 +774,7 @@ internal sealed class _g3784 : _g168
 				_g927._g988(implementation.InterfaceType, out interfaceTypeName, out typeArguments, out arraySuffix);
 				if (typeArguments.Length > 0)
 				{
-					typeArgumentList = _g2163._g2178(typeArguments);
+					typeArgumentList = GenericArguments._g2178(typeArguments);
 				}
 				else
 				{
@@ -787,7 +789,7 @@ internal sealed class _g3784 : _g168
 				{
 					baseName = interfaceTypeName;
 				}
-				int typeArgumentCount = typeArguments.Length > 0 ? _g2163._g2172(typeArguments) : 0;
+				int typeArgumentCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
 				baseInterfaces.Add(new Copyright_LorriVik_g3606(baseName, typeArgumentList, typeArgumentCount));
 			}
 			_g3609 interfaceEntry = new _g3609(fullName, baseInterfaces, arity);
@@ -831,15 +833,15 @@ internal sealed class _g3784 : _g168
 							{
 								string parameterTypeName, parameterTypeArguments, parameterArraySuffix;
 								_g927._g988(parameters[index].ParameterType, out parameterTypeName, out parameterTypeArguments, out parameterArraySuffix);
-								string typeArgumentText = _g2163.Copyright_LorriVik_g2176(parameterTypeArguments);
-								string arraySuffixText = _g2753._g2824(parameterArraySuffix);
+								string typeArgumentText = GenericArguments.Copyright_LorriVik_g2176(parameterTypeArguments);
+								string arraySuffixText = ExpressionHelper.Convert_Suffix(parameterArraySuffix);
 								int first, second, third, fourth;
 								_g927._g998(parameters[index], parameterTypeName, parameterTypeArguments, parameterArraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
 								Copyright_LorriVik_g2181 genericInfo = new Copyright_LorriVik_g2181(first, second, third, fourth);
 								bool isParamArray = _g927._g972(parameters[index]);
 								bool isByRef, isOut;
 								_g927._g997(parameters[index], out isByRef, out isOut);
-								_g3740 parameterEntry = new _g3740(parameters[index].Name, _g4198._g4213(parameterTypeName), arraySuffixText, typeArgumentText, parameters[index].IsOptional ? _g927._g989(parameters[index]) : "", isByRef, isOut, genericInfo, isParamArray);
+								_g3740 parameterEntry = new _g3740(parameters[index].Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffixText, typeArgumentText, parameters[index].IsOptional ? _g927._g989(parameters[index]) : "", isByRef, isOut, genericInfo, isParamArray);
 								parameterEntries.Add(parameterEntry);
 							}
 						}
@@ -997,7 +999,7 @@ internal sealed class _g3784 : _g168
 		Copyright_LorriVik_g2181 genericInfo;
 		if (hasReturn)
 		{
-			genericInfo = _g3615.Copyright_LorriVik_g3616._g138(typeGenericParameters, methodGenericParameters, returnTypeName, typeArguments, arraySuffix);
+			genericInfo = CSConvert.Converter._g138(typeGenericParameters, methodGenericParameters, returnTypeName, typeArguments, arraySuffix);
 		}
 		else
 		{
@@ -1206,10 +1208,10 @@ internal sealed class _g3784 : _g168
 			{
 				return;
 			}
-			System.Collections.Generic.IReadOnlyList<_g229> extensions = Copyright_LorriVik_g236.Copyright_LorriVik_g251(type);
+			System.Collections.Generic.IReadOnlyList<ExtensionMethodMatch> extensions = ExtensionMethodRegistry.GetSharedExtensionMethods(type);
 			if (extensions != null)
 			{
-				foreach (_g229 extension in extensions)
+				foreach (ExtensionMethodMatch extension in extensions)
 				{
 					RegisterExtensionMethods(type, extension);
 				}
@@ -1233,10 +1235,10 @@ internal sealed class _g3784 : _g168
 			{
 				return;
 			}
-			System.Collections.Generic.IReadOnlyList<_g229> extensions = Copyright_LorriVik_g236._g250(type);
+			System.Collections.Generic.IReadOnlyList<ExtensionMethodMatch> extensions = ExtensionMethodRegistry.GetExtensionMethods(type);
 			if (extensions != null)
 			{
-				foreach (_g229 extension in extensions)
+				foreach (ExtensionMethodMatch extension in extensions)
 				{
 					RegisterExtensionMethods(type, extension);
 				}
@@ -1244,18 +1246,18 @@ internal sealed class _g3784 : _g168
 		}
 	}
 
-	private void RegisterExtensionMethods(Mono.Cecil.TypeDefinition type, _g229 extension)
+	private void RegisterExtensionMethods(Mono.Cecil.TypeDefinition type, ExtensionMethodMatch extension)
 	{
 		bool hasCount = typesWithCount.Contains(type.FullName);
-		for (int index = 0; index < extension._g235.Length; index++)
+		for (int index = 0; index < extension.Methods.Length; index++)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
-			if (!hasCount || !(extension._g235[index].Name == "Count"))
+			if (!hasCount || !(extension.Methods[index].Name == "Count"))
 			{
-				RegisterMethod(type, true, extension._g235[index], extension._g230, extension.Copyright_LorriVik_g231, extension._g232, null, extension._g233, extension._g234);
+				RegisterMethod(type, true, extension.Methods[index], extension.FullTypeName, extension.TypeName, extension.TypeParameterCount, null, extension.TypeParameters, extension.IsExternal);
 			}
 		}
 	}
@@ -1302,7 +1304,7 @@ internal sealed class _g3784 : _g168
 				{
 					typeNames = new System.Collections.Generic.List<string>();
 				}
-				typeNames.Add(_g650._g709(parameterTypeName, typeArguments, arraySuffix, isGeneric, firstIndex, secondIndex));
+				typeNames.Add(DeclarationAnalyzer.GetTypeKey(parameterTypeName, typeArguments, arraySuffix, isGeneric, firstIndex, secondIndex));
 			}
 		}
 		return typeNames;
@@ -1352,7 +1354,7 @@ internal sealed class _g3784 : _g168
 				int start, end;
 				if (_g2260._g2267(text, name, position, out arguments, out start, out end))
 				{
-					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, _g3748.Copyright_LorriVik_g3616._g2493(), flag, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false))
+					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, TypeScope.Instance.GetTypeName(), flag, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false))
 					{
 						bool changed;
 						_g3530._g3539(ref text, name, name, arguments, ref position, namespaces, depth, out changed);
@@ -1416,7 +1418,7 @@ internal sealed class _g3784 : _g168
 				string arguments;
 				int start, end;
 				string rest;
-				if (method._g158 != null && method._g158.Count > parameterIndex && _g4198._g3630(method._g158[parameterIndex]._g564, _g2163._g2172(method._g158[parameterIndex]._g3744)) && _g2260._g2268(text, method._g149, position, method._g157, out arguments, out start, out end, out rest))
+				if (method._g158 != null && method._g158.Count > parameterIndex && TypeNameConversion.IsKnownMethod(method._g158[parameterIndex]._g564, GenericArguments.CountTypeArguments(method._g158[parameterIndex]._g3744)) && _g2260._g2268(text, method._g149, position, method._g157, out arguments, out start, out end, out rest))
 				{
 					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
 					{
@@ -1451,16 +1453,6 @@ internal sealed class _g3784 : _g168
 
 	private sealed class TypeEntry : _g3067
 	{
-		public string _g309
-		{
-			get;
-		}
-
-		public int _g232
-		{
-			get;
-		}
-
 		public TypeEntry(string fullName, int arity)
 		{
 			_g309 = fullName;

@@ -69,8 +69,8 @@ internal static class StatementsCS
             var aliasedTypeArity = ClassConversionCS.GetGenericParameterCountFromTypeName(qualifiedAlias);
             if (TypeInfoHelper.IsInterface(resolvedType, aliasedTypeArity))
             {
-                ExceptionUtilities.CommentConversionWarning(ControlFlags.VBDoesNotAllowAliasingInterfaces);
-                lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
+                Notes.Add(ControlFlags.VBDoesNotAllowAliasingInterfaces);
+                lineTxt = CodeComments.CommentOut(lineTxt);
                 if (!namespaceAliasesDict.ContainsKey(aliasToValidate))
                     namespaceAliasesDict.Add(aliasToValidate, typeRef);
                 return;
@@ -120,23 +120,23 @@ internal static class StatementsCS
         }
         else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#error", false, true))
         {
-            ExceptionUtilities.CommentConversionWarning(ControlFlags.NoEquivalentToPreprocessorError);
-            lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
+            Notes.Add(ControlFlags.NoEquivalentToPreprocessorError);
+            lineTxt = CodeComments.CommentOut(lineTxt);
         }
         else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#warning", false, true))
         {
-            ExceptionUtilities.CommentConversionWarning(ControlFlags.NoEquivalentToPreprocessorWarning);
-            lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
+            Notes.Add(ControlFlags.NoEquivalentToPreprocessorWarning);
+            lineTxt = CodeComments.CommentOut(lineTxt);
         }
         else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#nullable", false, true))
         {
-            ExceptionUtilities.CommentConversionWarning(ControlFlags.NoEquivalentToPreprocessorNullable);
-            lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
+            Notes.Add(ControlFlags.NoEquivalentToPreprocessorNullable);
+            lineTxt = CodeComments.CommentOut(lineTxt);
         }
         else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#line", false, true))
         {
-            ExceptionUtilities.CommentConversionWarning(ControlFlags.NoEquivalentToPreprocessorLine);
-            lineTxt = LanguageConversion.AddCommentsToLine(lineTxt);
+            Notes.Add(ControlFlags.NoEquivalentToPreprocessorLine);
+            lineTxt = CodeComments.CommentOut(lineTxt);
         }
         else if (StringHelper.StartsWithAt(lineNoSpace, 0, "#region", false, true))
         {
@@ -272,20 +272,20 @@ internal static class StatementsCS
                 {
                     bool nextLine = false;
                     int functionIndex = -1, endingFunctionIndex = -1;
-                    int currentIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, i + 1);
+                    int currentIndex = ExpressionHelper.GetNextNonEmptyLine(convertedLine, i + 1);
                     if (currentIndex > -1)
                     {
                         bool rightPattern = false;
                         if (StringHelper.StartsWithAt(convertedLine[currentIndex], 0, '{', true))
                         {
                             functionIndex = currentIndex;
-                            currentIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
+                            currentIndex = ExpressionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
                             if (currentIndex > -1)
                             {
-                                endingFunctionIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
+                                endingFunctionIndex = ExpressionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
                                 if (endingFunctionIndex > -1 && StringHelper.StartsWithAt(convertedLine[endingFunctionIndex], 0, '}', true))
                                 {
-                                    int followingIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, endingFunctionIndex + 1);
+                                    int followingIndex = ExpressionHelper.GetNextNonEmptyLine(convertedLine, endingFunctionIndex + 1);
                                     if (followingIndex > -1)
                                     {
                                         if (StringHelper.StartsWithAt(convertedLine[followingIndex], 0, CSharpKeywords.ElseIf, true, true) || StringHelper.StartsWithAt(convertedLine[followingIndex], 0, CSharpKeywords.Else, true, true))
@@ -307,7 +307,7 @@ internal static class StatementsCS
                         }
                         else
                         {
-                            int followingIndex = ConversionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
+                            int followingIndex = ExpressionHelper.GetNextNonEmptyLine(convertedLine, currentIndex + 1);
                             if (followingIndex > -1)
                             {
                                 if (StringHelper.StartsWithAt(convertedLine[followingIndex], 0, CSharpKeywords.ElseIf, true, true) || StringHelper.StartsWithAt(convertedLine[followingIndex], 0, CSharpKeywords.Else, true, true))
@@ -1057,7 +1057,7 @@ internal static class StatementsCS
                         if (operatorStart == '=' || operatorStart == '!')
                         {
                             isComparison = true;
-                            string left = ConversionHelper.GetPrecedingExpression(str, operatorIndex - 1, ExpressionOptions.None);
+                            string left = ExpressionHelper.GetPrecedingExpression(str, operatorIndex - 1, ExpressionOptions.None);
                             needsAscW = IsNumericOperand(left);
                             break;
                         }
@@ -1094,7 +1094,7 @@ internal static class StatementsCS
                         if (charEndIndex < str.Length && StringHelper.StartsWithAt(str, charEndIndex, '.', true))
                             break;
                         int operatorIndex = str.LastIndexOf(precedingChar, charIndex);
-                        string left = ConversionHelper.GetPrecedingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
+                        string left = ExpressionHelper.GetPrecedingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
                         needsAscW = left.Length > 0 && ExpressionHelper.GetValueKind(left) != DataType.String;
                         break;
                     }
@@ -1132,7 +1132,7 @@ internal static class StatementsCS
                         }
                         else
                         {
-                            string left = ConversionHelper.GetPrecedingExpression(str, operatorIndex, ExpressionOptions.None);
+                            string left = ExpressionHelper.GetPrecedingExpression(str, operatorIndex, ExpressionOptions.None);
                             if (IsNumericOperand(left))
                                 needsAscW = true;
                             else
@@ -1167,14 +1167,14 @@ internal static class StatementsCS
                                 needsAscW = true;
                                 break;
                             }
-                            string right = ConversionHelper.GetFollowingExpression(str, operatorIndex + 1, ExpressionOptions.None);
+                            string right = ExpressionHelper.GetFollowingExpression(str, operatorIndex + 1, ExpressionOptions.None);
                             needsAscW = right.Length > 0 && IsNumericOperand(right);
                             break;
                         }
                         case '+':
                         {
                             int operatorIndex = str.IndexOf(followingChar, charIndex);
-                            string right = ConversionHelper.GetFollowingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
+                            string right = ExpressionHelper.GetFollowingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
                             needsAscW = right.Length > 0 && ExpressionHelper.GetValueKind(right) != DataType.String;
                             break;
                         }
@@ -1207,7 +1207,7 @@ internal static class StatementsCS
                                 break;
                             }
                             int operatorLength = afterOperator == '=' ? 2 : 1;
-                            string right = ConversionHelper.GetFollowingExpression(str, operatorIndex + (operatorLength - 1), ExpressionOptions.None);
+                            string right = ExpressionHelper.GetFollowingExpression(str, operatorIndex + (operatorLength - 1), ExpressionOptions.None);
                             needsAscW = right.Length > 0 && IsNumericOperand(right);
                             break;
                         }
@@ -1257,7 +1257,7 @@ internal static class StatementsCS
                 if (operatorIndex < line.Length - operatorLength && line[operatorIndex + operatorLength] != ' ')
                     line = line.Insert(operatorIndex + operatorLength, " ");
 
-                string right = ConversionHelper.GetFollowingExpression(line, operatorIndex + operatorLength - 1, ExpressionOptions.None).Trim();
+                string right = ExpressionHelper.GetFollowingExpression(line, operatorIndex + operatorLength - 1, ExpressionOptions.None).Trim();
                 if (right.Length == 0)
                     return;
                 if (ExpressionHelper.GetTypeDotMemberSeparateParenthesisSplit(right, out var rightType, out var rightMember, out var rightArgs, false, false) &&
@@ -1311,7 +1311,7 @@ internal static class StatementsCS
                     endIndex = endIndex + 1;
                 }
 
-                string left = ConversionHelper.GetPrecedingExpression(line, operatorIndex - 1, ExpressionOptions.None).Trim();
+                string left = ExpressionHelper.GetPrecedingExpression(line, operatorIndex - 1, ExpressionOptions.None).Trim();
                 if (ExpressionHelper.GetTypeDotMemberSeparateParenthesisSplit(left, out var leftType, out var leftMember, out var leftArgs, false, false) &&
                     leftMember.Length == 0 && leftArgs.Length == 0 && TypeRefConversion.IsTypeName(leftType))
                     return;

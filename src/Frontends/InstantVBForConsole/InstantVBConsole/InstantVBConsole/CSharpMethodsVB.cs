@@ -65,9 +65,9 @@ internal static class CSharpMethodsVB
         for (int j = (lineIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "End Namespace", false, true))
                 {
                     nextNamespaceCounter--;
@@ -91,9 +91,9 @@ internal static class CSharpMethodsVB
         for (int j = (lineIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "End Class", false, true))
                 {
                     nextClassCounter--;
@@ -122,9 +122,9 @@ internal static class CSharpMethodsVB
         for (int j = (lineIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "End Structure", false, true))
                 {
                     nextStructureCounter--;
@@ -153,9 +153,9 @@ internal static class CSharpMethodsVB
         for (int j = (lineIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "End Module", false, true))
                 {
                     return j;
@@ -176,9 +176,9 @@ internal static class CSharpMethodsVB
         for (int j = (lineIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "End Interface", false, true))
                 {
                     nextInterfaceCounter--;
@@ -208,9 +208,9 @@ internal static class CSharpMethodsVB
         for (int j = (lineIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "End Enum", false, true))
                 {
                     nextEnumCounter--;
@@ -240,7 +240,7 @@ internal static class CSharpMethodsVB
         for (int j = (methodStartIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
                 if (MethodEnds(trimmedLine, stackBlockTypes != null))
                 {
@@ -264,7 +264,7 @@ internal static class CSharpMethodsVB
         for (int j = (methodStartIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "End Event", false, true))
                 {
@@ -288,9 +288,9 @@ internal static class CSharpMethodsVB
         for (int j = (doLineIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "Loop While", false, true))
                 {
@@ -325,9 +325,9 @@ internal static class CSharpMethodsVB
         for (int j = (usingStartIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
                 if (trimmedLine == "End Using")
                 {
@@ -362,9 +362,9 @@ internal static class CSharpMethodsVB
         for (int j = (selectStartIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
                 if (trimmedLine == "End Select")
                 {
@@ -399,9 +399,9 @@ internal static class CSharpMethodsVB
         for (int j = (ifStartIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
                 if (trimmedLine == "End If")
                 {
@@ -436,9 +436,9 @@ internal static class CSharpMethodsVB
         for (int j = (whileStartIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
                 if ((trimmedLine == "Loop") || (trimmedLine == "End While"))
                 {
@@ -473,9 +473,9 @@ internal static class CSharpMethodsVB
         for (int j = (forStartIndex + 1); j < sourceLines.Count; j++)
         {
             string trimmedLine = sourceLines[j].Trim();
-            if (trimmedLine.Length > 0 && !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length > 0 && !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
                 if (StringHelper.StartsWithAt(trimmedLine, 0, "Next", false, true))
                 {
@@ -545,12 +545,12 @@ internal static class CSharpMethodsVB
         {
             string trimmedLine = sourceLines[i].Trim();
 
-            if (trimmedLine.Length == 0 || LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length == 0 || StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
                 continue;
             }
 
-            CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+            CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
             if (searchScope == Scope.Local)
             {
@@ -639,12 +639,12 @@ internal static class CSharpMethodsVB
         {
             string trimmedLine = sourceLines[i].Trim();
 
-            if (trimmedLine.Length == 0 || LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length == 0 || StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
                 continue;
             }
 
-            CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+            CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
             if (MethodEnds(trimmedLine, stackBlockTypes != null))
             {
@@ -704,14 +704,14 @@ internal static class CSharpMethodsVB
         {
             string trimmedLocalMethodLine = sourceLines[j].Trim();
 
-            if (trimmedLocalMethodLine.Length == 0 || LineComments.StringStartsWithLineComment(trimmedLocalMethodLine, CommentHelper.LineCommentVB))
+            if (trimmedLocalMethodLine.Length == 0 || StringHelper.StartsWith(trimmedLocalMethodLine, CodeComments.LineCommentToken))
             {
                 continue;
             }
 
             if (!internalOrPrivateSearch)
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLocalMethodLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLocalMethodLine, out _);
             }
 
 
@@ -746,12 +746,12 @@ internal static class CSharpMethodsVB
         {
             string trimmedLine = sourceLines[i].Trim();
 
-            if (trimmedLine.Length == 0 || LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+            if (trimmedLine.Length == 0 || StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
                 continue;
             }
 
-            CommentHelper.StripIntraLineComment(ref trimmedLine, out string comment);
+            CodeComments.SplitTrailingComment(ref trimmedLine, out string comment);
 
             if (searchScope == Scope.Local)
             {
@@ -791,9 +791,9 @@ internal static class CSharpMethodsVB
         {
             string trimmedLine = sourceLines[j].Trim();
             if (trimmedLine.Length > 0 &&
-                !LineComments.StringStartsWithLineComment(trimmedLine, CommentHelper.LineCommentVB))
+                !StringHelper.StartsWith(trimmedLine, CodeComments.LineCommentToken))
             {
-                CommentHelper.StripIntraLineComment(ref trimmedLine, out _);
+                CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
                 if (MethodEnds(trimmedLine, stackBlockTypes != null))
                 {

@@ -14,9 +14,9 @@ internal static class EventWireupConverter
             return;
         }
 
-        if (!_g4130.Copyright_LorriVik_g3616._g4179(eventName))
+        if (!UserSymbolTracker.Instance.IsDelegateVariable(eventName))
         {
-            if (_g4130.Copyright_LorriVik_g3616._g4179(handler) && !_g4130.Copyright_LorriVik_g3616._g2722(handler))
+            if (UserSymbolTracker.Instance.IsDelegateVariable(handler) && !UserSymbolTracker.Instance._g2722(handler))
             {
                 line = StringHelper.ReplaceRange(line, start, (1 + end) - start, VBKeywords.RemoveHandler + " " + eventName + ", " + handler);
                 return;
@@ -33,8 +33,8 @@ internal static class EventWireupConverter
         handled = false;
         if (context._g3917 && Options.Copyright_LorriVik_g3821._g3844)
         {
-            _g2293.Copyright_LorriVik_g2316(ControlFlags.InitializeComponentEventWireupsConvertedToHandles);
-            _g2293._g2308(notes);
+            Notes.Add(ControlFlags.InitializeComponentEventWireupsConvertedToHandles);
+            Notes.AppendPending(notes);
             handled = true;
             return;
         }
@@ -50,9 +50,9 @@ internal static class EventWireupConverter
             return;
         }
 
-        if (!_g4130.Copyright_LorriVik_g3616._g4179(eventName) && !_g3615.Copyright_LorriVik_g3616._g3640(eventName))
+        if (!UserSymbolTracker.Instance.IsDelegateVariable(eventName) && !CSConvert.Converter.IsKnownMemberAccess(eventName))
         {
-            if (_g4130.Copyright_LorriVik_g3616._g4179(handler) && !_g4130.Copyright_LorriVik_g3616._g2722(handler))
+            if (UserSymbolTracker.Instance.IsDelegateVariable(handler) && !UserSymbolTracker.Instance._g2722(handler))
             {
                 line = StringHelper.ReplaceRange(line, start, (1 + end) - start, VBKeywords.AddHandler + " " + eventName + ", " + handler);
                 return;
@@ -109,7 +109,7 @@ internal static class EventWireupConverter
                     int typeArgsEnd = BracketHelper.FindClosingBracket(line, parenIndex);
                     if (typeArgsEnd > -1)
                     {
-                        genericArgCount = _g2163._g2172(line.Substring(parenIndex, 1 + typeArgsEnd - parenIndex));
+                        genericArgCount = GenericArguments.CountTypeArguments(line.Substring(parenIndex, 1 + typeArgsEnd - parenIndex));
                         parenIndex = line.IndexOf('(', typeArgsEnd + 1);
                     }
                     else
@@ -129,7 +129,7 @@ internal static class EventWireupConverter
                     string declaredType;
                     string typeArguments;
                     string declaredName;
-                    if (Copyright_LorriVik_g3076._g143(lhs, out declaredType, out typeArguments, out declaredName, false, false) && _g4198._g228(declaredType, _g2163._g2172(typeArguments)))
+                    if (Copyright_LorriVik_g3076._g143(lhs, out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsKnownType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
                         return false;
 
                     if (allowLooseMatch)
@@ -148,7 +148,7 @@ internal static class EventWireupConverter
                         int angleEnd = BracketHelper.FindClosingAngleBracket(line, angleStart);
                         if (angleEnd > -1)
                         {
-                            genericArgCount = _g2163._g2172(line.Substring(angleStart, 1 + angleEnd - angleStart));
+                            genericArgCount = GenericArguments.CountTypeArguments(line.Substring(angleStart, 1 + angleEnd - angleStart));
                         }
                         else
                         {
@@ -156,12 +156,12 @@ internal static class EventWireupConverter
                         }
                     }
 
-                    if (_g4198._g228(delegateTypeName, genericArgCount))
+                    if (TypeNameConversion.IsKnownType(delegateTypeName, genericArgCount))
                         return true;
                     if (StringHelper.EndsWith(delegateTypeName, "EventHandler"))
                         return true;
 
-                    if (_g4130.Copyright_LorriVik_g3616._g2743(lambdaParameters))
+                    if (UserSymbolTracker.Instance._g2743(lambdaParameters))
                         return true;
 
                     string lastSegment = IdentifierHelper.GetWordBefore(lhs, -1);
@@ -186,7 +186,7 @@ internal static class EventWireupConverter
                 string declaredType;
                 string typeArguments;
                 string declaredName;
-                if (Copyright_LorriVik_g3076._g143(line.Substring(0, operatorIndex).Trim(), out declaredType, out typeArguments, out declaredName, false, false) && _g4198._g228(declaredType, _g2163._g2172(typeArguments)))
+                if (Copyright_LorriVik_g3076._g143(line.Substring(0, operatorIndex).Trim(), out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsKnownType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
                     return false;
                 if (IsLambdaStart(rightSide))
                     return true;
@@ -201,10 +201,10 @@ internal static class EventWireupConverter
                 string handlerName = IdentifierHelper.GetWordAfter(rightSide, 0);
                 if (handlerName.Length > 0 && handlerName == rightSide.TrimEnd(';', ' ', ')'))
                 {
-                    if (_g4130.Copyright_LorriVik_g3616._g2743(handlerName) && !_g650._g720(handlerName))
+                    if (UserSymbolTracker.Instance._g2743(handlerName) && !DeclarationAnalyzer.IsDelegateVariable(handlerName))
                         return true;
 
-                    if (notes != null && _g2293._g2312(ControlFlags.PossibleButUnconfirmedEventWireup) && !_g4130.Copyright_LorriVik_g3616._g4179(handlerName))
+                    if (notes != null && Notes._g2312(ControlFlags.PossibleButUnconfirmedEventWireup) && !UserSymbolTracker.Instance.IsDelegateVariable(handlerName))
                     {
                         string eventName = line.Substring(0, operatorIndex).Trim();
 
@@ -216,7 +216,7 @@ internal static class EventWireupConverter
 
                         if (endsWithEvent | isEventHandlerType | looksLikeOnMethod)
                         {
-                            _g2293._g2317(notes, ControlFlags.PossibleButUnconfirmedEventWireup);
+                            Notes.AddComment(notes, ControlFlags.PossibleButUnconfirmedEventWireup);
                             string parsedEvent, parsedHandler;
                             bool parsedIsLambda;
                             int parsedStart, parsedEnd;
@@ -225,11 +225,11 @@ internal static class EventWireupConverter
 
                             if (parsedIsLambda)
                             {
-                                notes.Append("\r\n" + StringHelper.GetIndent(line) + _g334.Copyright_LorriVik_g336 + handlerKeyword + " " + parsedEvent + ", " + parsedHandler);
+                                notes.Append("\r\n" + StringHelper.GetIndent(line) + CodeComments.LineCommentToken + handlerKeyword + " " + parsedEvent + ", " + parsedHandler);
                             }
                             else
                             {
-                                notes.Append("\r\n" + StringHelper.GetIndent(line) + _g334.Copyright_LorriVik_g336 + handlerKeyword + " " + parsedEvent + ", " + VBKeywords.AddressOf + " " + parsedHandler);
+                                notes.Append("\r\n" + StringHelper.GetIndent(line) + CodeComments.LineCommentToken + handlerKeyword + " " + parsedEvent + ", " + VBKeywords.AddressOf + " " + parsedHandler);
                             }
                         }
                     }
@@ -279,7 +279,7 @@ internal static class EventWireupConverter
                 eventName = StringHelper.ReplaceWord(eventName, VBKeywords.Me + ".", "", false, true);
                 eventName = StringHelper.ReplaceWord(eventName, VBKeywords.MyBase + ".", "", false, true);
             }
-            else if (StringHelper.CountChar(eventName, '.') == 0 && !_g4130.Copyright_LorriVik_g3616._g2704(eventName))
+            else if (StringHelper.CountChar(eventName, '.') == 0 && !UserSymbolTracker.Instance._g2704(eventName))
             {
                 eventName = VBKeywords.Me + "." + eventName;
             }
@@ -360,11 +360,11 @@ internal static class EventWireupConverter
                 {
                     string method;
                     method = IdentifierHelper.GetWordAfter(rightSide, 0);
-                    if (_g4130.Copyright_LorriVik_g3616._g2743(method))
+                    if (UserSymbolTracker.Instance._g2743(method))
                     {
                         if (BracketHelper.IsInsideBrackets(line, index, BracketKind.Round))
                         {
-                            eventName = _g2753.Copyright_LorriVik_g2811(line, index, ExpressionOptions.None).Trim();
+                            eventName = ExpressionHelper.GetPrecedingExpression(line, index, ExpressionOptions.None).Trim();
                         }
                         else
                         {
@@ -384,7 +384,7 @@ internal static class EventWireupConverter
                     eventName = StringHelper.ReplaceWord(eventName, VBKeywords.MyBase + ".", "", false, true);
                     return;
                 }
-                else if (StringHelper.CountChar(eventName, '.') == 0 && !_g4130.Copyright_LorriVik_g3616._g2704(eventName))
+                else if (StringHelper.CountChar(eventName, '.') == 0 && !UserSymbolTracker.Instance._g2704(eventName))
                 {
                     eventName = VBKeywords.Me + "." + eventName;
                 }

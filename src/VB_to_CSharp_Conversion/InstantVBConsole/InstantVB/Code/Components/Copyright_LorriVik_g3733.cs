@@ -15,16 +15,16 @@ internal sealed partial class StatementConverter
         }
         System.Collections.Generic.List<string> typeParameters;
         System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> constraints;
-        DeclarationParser.ParseGenericParameters(line.Replace("(Of ", "<").Replace(')', '>'), out typeParameters, out constraints);
+        DeclarationAnalyzer.GetTypeParameters(line.Replace("(Of ", "<").Replace(')', '>'), out typeParameters, out constraints);
         System.Collections.Generic.List<string> implementedInterfaces = new System.Collections.Generic.List<string>();
         System.Collections.Generic.List<string> baseTypes = new System.Collections.Generic.List<string>();
-        string typeName = DeclarationParser.GetTypeName(line);
-        DeclarationParser.RegisterTypeName(line, typeName);
+        string typeName = DeclarationAnalyzer.GetStructName(line);
+        DeclarationAnalyzer.CheckPrimaryConstructor(line, typeName);
         TypeInfo typeInfo = FindStructType(typeName, typeParameters);
-        InheritanceConverter.ConvertBaseTypes(ref line, typeInfo, implementedInterfaces, baseTypes);
-        converter.BlockStack.Push(new BlockInfo(BlockType.StructBlock, StringHelper.GetIndent(line), null));
-        TypeContext.Instance.AddType(typeName, typeParameters, constraints, TypeOrNamespaceType.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
-        TypeContext.Instance.RegisterBaseTypes(baseTypes);
+        _g1250._g1252(ref line, typeInfo, implementedInterfaces, baseTypes);
+        converter.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.StructBlock, StringHelper.GetIndent(line), null));
+        TypeScope.Instance.OpenType(typeName, typeParameters, constraints, TypeOrNamespaceType.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
+        TypeScope.Instance.AddInterfaces(baseTypes);
         if (implementedInterfaces.Count > 0)
         {
             string interfaceList = "";
@@ -39,7 +39,7 @@ internal sealed partial class StatementConverter
                     interfaceList = interfaceList + ", " + implementedInterface;
                 }
             }
-            pendingText = pendingText + "\r\n" + StringHelper.GetIndent(line) + Formatting.IndentUnit + VBKeywords.Implements + " " + interfaceList;
+            pendingText = pendingText + "\r\n" + StringHelper.GetIndent(line) + Indentation.Unit + VBKeywords.Implements + " " + interfaceList;
         }
     }
 
@@ -57,10 +57,10 @@ internal sealed partial class StatementConverter
             {
                 parameterCount = 0;
             }
-            fullName = TypeContext.Instance.CurrentScopeName;
+            fullName = TypeScope.Instance.CurrentNamespace;
             if (fullName.Length > 0)
             {
-                if (fullName == TypeContext.Instance.CurrentNamespace)
+                if (fullName == TypeScope.Instance.NamespaceName)
                 {
                     fullName = fullName + "." + typeName;
                 }
@@ -73,7 +73,7 @@ internal sealed partial class StatementConverter
             {
                 fullName = typeName;
             }
-            return SymbolTable.Instance.FindType(fullName, parameterCount);
+            return UserSymbolTracker.Instance.FindType(fullName, parameterCount);
         }
         return null;
     }
@@ -82,28 +82,28 @@ internal sealed partial class StatementConverter
     {
         handled = false;
         skipped = false;
-        if (DeclarationParser.IsUnsafeDeclaration(line))
+        if (DeclarationAnalyzer.IsUnsafe(line))
         {
-            Warnings.Add(ControlFlags.CSharpUnsafeCode);
-            line = CommentHelper.CommentOut(line);
+            Notes.Add(ControlFlags.CSharpUnsafeCode);
+            line = CodeComments.CommentOut(line);
             skipped = true;
             return;
         }
         if (DeclarationParser.IsPointerDeclaration(line))
         {
-            line = CommentHelper.CommentOut(line);
+            line = CodeComments.CommentOut(line);
             skipped = true;
             return;
         }
-        TypeContext.Instance.SetLeadingAttributes(StringHelper.GetLeadingAttributes(lines, index));
+        TypeScope.Instance.PushMember(StringHelper.GetLeadingAttributes(lines, index));
         BlockType blockType;
         string headerName;
         bool headerFlag;
         string extraDeclarations;
         string returnTypeName;
         HeaderDetails details;
-        MethodHeaderConverter.Convert(ref line, lines, index, output, out blockType, TypeContext.Instance.GetCurrentTypeName(), true, false, false, out headerName, pendingText, TypeContext.Instance.CurrentTypeInfo, TypeContext.Instance.CurrentTypeKeyword, TypeContext.Instance.CurrentTypeKind, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
-        TypeContext.Instance.ClearLeadingAttributes();
+        MethodHeaderConverter.Convert(ref line, lines, index, output, out blockType, TypeScope.Instance.GetTypeName(), true, false, false, out headerName, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
+        TypeScope.Instance.PopMember();
         pendingText = "";
     }
 
@@ -112,20 +112,20 @@ internal sealed partial class StatementConverter
         handled = false;
         endText = "";
         skipped = false;
-        if (DeclarationParser.IsUnsafeDeclaration(line))
+        if (DeclarationAnalyzer.IsUnsafe(line))
         {
-            Warnings.Add(ControlFlags.CSharpUnsafeCode);
-            line = CommentHelper.CommentOut(line);
+            Notes.Add(ControlFlags.CSharpUnsafeCode);
+            line = CodeComments.CommentOut(line);
             skipped = true;
             return;
         }
         if (DeclarationParser.IsPointerDeclaration(line))
         {
-            line = CommentHelper.CommentOut(line);
+            line = CodeComments.CommentOut(line);
             skipped = true;
             return;
         }
-        TypeContext.Instance.SetLeadingAttributes(StringHelper.GetLeadingAttributes(lines, index));
+        TypeScope.Instance.PushMember(StringHelper.GetLeadingAttributes(lines, index));
         BlockType blockType;
         string headerName;
         bool headerFlag;
@@ -133,7 +133,7 @@ internal sealed partial class StatementConverter
         string returnTypeName;
         HeaderDetails details;
         MethodHeaderConverter.Convert(ref line, lines, index, output, out blockType, "", false, false, false, out headerName, pendingText, null, "", 0, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
-        TypeContext.Instance.ClearLeadingAttributes();
+        TypeScope.Instance.PopMember();
         pendingText = "";
         line = StringHelper.ReplaceWord(line, "partial", VBKeywords.Partial + " " + VBKeywords.Private, false, true);
         switch (blockType)
@@ -155,20 +155,20 @@ internal sealed partial class StatementConverter
         defaultFollows = false;
         bool hasPatternVariable;
         bool hasPositionalPattern;
-        DeclarationParser.AnalyzeCasePattern(line, out hasPatternVariable, out hasPositionalPattern);
+        DeclarationAnalyzer.AnalyzeCasePattern(line, out hasPatternVariable, out hasPositionalPattern);
         if (hasPatternVariable)
         {
-            Warnings.Add(ControlFlags.CasePatternVariable);
+            Notes.Add(ControlFlags.CasePatternVariable);
         }
         else if (hasPositionalPattern)
         {
-            Warnings.Add(ControlFlags.CasePositionalPattern);
+            Notes.Add(ControlFlags.CasePositionalPattern);
         }
         else if (StringHelper.IndexOfWord(line, "@when", 0, true) > -1)
         {
-            Warnings.Add(ControlFlags.CaseWhenKeyword);
+            Notes.Add(ControlFlags.CaseWhenKeyword);
         }
-        SymbolTable.Instance.RegisterSwitchLevel(converter.BlockStack.Count);
+        UserSymbolTracker.Instance.TrimLocals(converter.BlockStack.Count);
         line = StringHelper.Replace(line, CSharpKeywords.Case, VBKeywords.Case, false, true);
         line = line.TrimEnd(':');
         for (int i = index + 1; i < lines.Count; i++)
@@ -177,7 +177,7 @@ internal sealed partial class StatementConverter
             if (StringHelper.StartsWithAt(nextLine, 0, CSharpKeywords.Case, false, true))
             {
                 string comment;
-                CommentHelper.RemoveTrailingComment(ref nextLine, out comment);
+                CodeComments.SplitTrailingComment(ref nextLine, out comment);
                 line = line + ", " + nextLine.Substring(CSharpKeywords.Case.Length).Trim().TrimEnd(':');
                 lines[i] = "ignore";
             }
@@ -188,7 +188,7 @@ internal sealed partial class StatementConverter
                     defaultFollows = true;
                     return;
                 }
-                if (nextLine.Length > 0 && !StringHelper.StartsWith(nextLine, CommentHelper.VBCommentMarker))
+                if (nextLine.Length > 0 && !StringHelper.StartsWith(nextLine, CodeComments.LineCommentToken))
                 {
                     break;
                 }
@@ -200,7 +200,7 @@ internal sealed partial class StatementConverter
     {
         declaringType = "";
         resolvedName = "";
-        MemberInfo member = SymbolTable.Instance.FindMember(expression, memberName);
+        MemberInfo member = UserSymbolTracker.Instance.FindMember(expression, memberName);
         if (member != null)
         {
             declaringType = member.DeclaringType;
@@ -218,10 +218,10 @@ internal sealed partial class StatementConverter
 
     private static void BeginGlobalNamespace(ref string line, StatementConverter converter, System.Text.StringBuilder output)
     {
-        if (TypeContext.Instance.NestingDepth == 0)
+        if (TypeScope.Instance.NestingDepth == 0)
         {
             converter._g3907 = true;
-            if (!ConversionSettings.IsSnippet && Options.Current.UseGlobalNamespace && ProjectSettings.Instance.RootNamespace.Length > 0)
+            if (!ConversionSettings.IsSnippet && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
             {
                 if (output.Length == 0)
                 {
@@ -231,7 +231,7 @@ internal sealed partial class StatementConverter
                 {
                     output.Append("\r\nNamespace Global");
                 }
-                line = Formatting.IndentUnit + line;
+                line = Indentation.Unit + line;
             }
         }
     }
@@ -240,7 +240,7 @@ internal sealed partial class StatementConverter
     {
         if (StringHelper.IndexOfOutsideStrings(line, "=>", 0, true) > -1)
         {
-            Warnings.Add(ControlFlags.LambdaExpressionsNotConvertedIfLocalsReferenced);
+            Notes.Add(ControlFlags.LambdaExpressionsNotConvertedIfLocalsReferenced);
             return true;
         }
         return false;
@@ -248,10 +248,10 @@ internal sealed partial class StatementConverter
 
     private static void QualifyDialogResult(ref string line)
     {
-        string baseTypeName = TypeContext.Instance.CurrentBaseTypeName;
+        string baseTypeName = TypeScope.Instance.BaseClassName;
         if (baseTypeName == "Form" || StringHelper.EndsWith(baseTypeName, ".Form"))
         {
-            if (line.Contains("DialogResult") && !SymbolTable.Instance.ContainsMember("DialogResult") && !ReferenceCatalog.Instance.ContainsType("DialogResult"))
+            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance.ContainsMember("DialogResult") && !ReferenceCatalog.Instance.ContainsType("DialogResult"))
             {
                 line = StringHelper.ReplaceWord(line, "DialogResult.", "System.Windows.Forms.DialogResult.", true, true);
             }
@@ -460,13 +460,13 @@ internal sealed partial class StatementConverter
                                 falseLine += ";";
                             }
                             replacementLines = new System.Collections.Generic.List<string>();
-                            replacementLines.Insert(0, Formatting.IndentUnit + falseLine);
+                            replacementLines.Insert(0, Indentation.Unit + falseLine);
                             replacementLines.Insert(0, indent + CSharpKeywords.Else);
                             if (!StringHelper.EndsWith(trueLine, ';'))
                             {
                                 trueLine += ";";
                             }
-                            replacementLines.Insert(0, Formatting.IndentUnit + trueLine);
+                            replacementLines.Insert(0, Indentation.Unit + trueLine);
                             replacementLines.Insert(0, indent + CSharpKeywords.If + " (" + conditionText + ")");
                             return;
                         }
@@ -486,7 +486,7 @@ internal sealed partial class StatementConverter
             {
                 return;
             }
-            string leftOperand = ExpressionHelper.GetLeftOperand(line, position, ExpressionOptions.None).Trim();
+            string leftOperand = ExpressionHelper.GetPrecedingExpression(line, position, ExpressionOptions.None).Trim();
             if (leftOperand.Length != 0)
             {
                 string leftType;
@@ -501,17 +501,17 @@ internal sealed partial class StatementConverter
                 }
                 else
                 {
-                    Warnings.Add(ControlFlags.PossibleIntegerDivision);
+                    Notes.Add(ControlFlags.PossibleIntegerDivision);
                     continue;
                 }
                 string rightOperand;
                 if (line[position + 1] == '=')
                 {
-                    rightOperand = ExpressionHelper.GetRightOperand(line, position + 1, ExpressionOptions.None).Trim();
+                    rightOperand = ExpressionHelper.GetFollowingExpression(line, position + 1, ExpressionOptions.None).Trim();
                 }
                 else
                 {
-                    rightOperand = ExpressionHelper.GetRightOperand(line, position, ExpressionOptions.None).Trim();
+                    rightOperand = ExpressionHelper.GetFollowingExpression(line, position, ExpressionOptions.None).Trim();
                 }
                 if (rightOperand.Length != 0)
                 {
@@ -527,7 +527,7 @@ internal sealed partial class StatementConverter
                     }
                     else
                     {
-                        Warnings.Add(ControlFlags.PossibleIntegerDivision);
+                        Notes.Add(ControlFlags.PossibleIntegerDivision);
                         continue;
                     }
                     line = StringHelper.ReplaceCharAt(line, position, '\\');
@@ -776,10 +776,10 @@ internal sealed partial class StatementConverter
         for (int i = index + 1; i < lines.Count; i++)
         {
             string trimmed = lines[i].Trim();
-            if (trimmed.Length != 0 && !StringHelper.StartsWith(trimmed, CommentHelper.CommentMarker))
+            if (trimmed.Length != 0 && !StringHelper.StartsWith(trimmed, CodeComments.LineCommentToken))
             {
                 string comment;
-                CommentHelper.RemoveTrailingComment(ref trimmed, out comment);
+                CodeComments.SplitTrailingComment(ref trimmed, out comment);
                 bool blockClosed;
                 if (counter.CheckBlockEnd(trimmed, out blockClosed))
                 {
@@ -817,7 +817,7 @@ internal sealed partial class StatementConverter
         for (int i = index + 1; i < lines.Count; i++)
         {
             string trimmed = lines[i].Trim();
-            if (trimmed.Length != 0 && !StringHelper.StartsWith(trimmed, CommentHelper.CommentMarker))
+            if (trimmed.Length != 0 && !StringHelper.StartsWith(trimmed, CodeComments.LineCommentToken))
             {
                 if (!StringHelper.StartsWithAt(trimmed, 0, CSharpKeywords.Case, false, true))
                 {

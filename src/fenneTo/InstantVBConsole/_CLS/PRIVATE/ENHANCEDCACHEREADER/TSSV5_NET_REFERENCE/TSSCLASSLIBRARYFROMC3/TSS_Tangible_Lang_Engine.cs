@@ -6,7 +6,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3592>> delegateTypeMappings = [];
 
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g4224>> eventsByNamespace = [];
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<MemberIdentifier>> eventsByNamespace = [];
 
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>> externalTypesByName = [];
 
@@ -60,16 +60,16 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void ImportAliasedEvents(string sourceNamespace, string aliasQualifier, string aliasName, string typeName)
 	{
-		if (eventsByNamespace.TryGetValue(sourceNamespace, out System.Collections.Generic.List<_g4224> listVBSymbols))
+		if (eventsByNamespace.TryGetValue(sourceNamespace, out System.Collections.Generic.List<MemberIdentifier> listVBSymbols))
 		{
-			string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+			string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-			foreach (_g4224 eventSymbol in listVBSymbols)
+			foreach (MemberIdentifier eventSymbol in listVBSymbols)
 			{
 				if (!eventSymbol._g868)
 				{
 					string sSymbolName = (aliasQualifier.Length > 0 ? aliasQualifier + "." : "") + (aliasName.Length > 0 ? aliasName + "." : "") + typeName;
-					_g4224 sSymbol = _g4224._g4229(eventSymbol, sSymbolName, sourceNamespace);
+					MemberIdentifier sSymbol = MemberIdentifier.CopyWith(eventSymbol, sSymbolName, sourceNamespace);
 					if (!eventsByNamespace.ContainsKey(currentNamespace))
 					{
 						eventsByNamespace.Add(currentNamespace, []);
@@ -86,11 +86,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsEventInCurrentNamespace(string name)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (eventsByNamespace.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<_g4224> lstEvents = eventsByNamespace[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberIdentifier> lstEvents = eventsByNamespace[currentNamespace];
 
 			for (int i = 0; i < lstEvents.Count; i++)
 			{
@@ -106,11 +106,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsEventInAnyEnclosingNamespace(string name)
 	{
-		foreach (string sCurrentNS in _g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2501)
+		foreach (string sCurrentNS in TypeScope.Instance.EnclosingNamespaces)
 		{
 			if (eventsByNamespace.ContainsKey(sCurrentNS))
 			{
-				System.Collections.Generic.IReadOnlyList<_g4224> lstEvents = eventsByNamespace[sCurrentNS];
+				System.Collections.Generic.IReadOnlyList<MemberIdentifier> lstEvents = eventsByNamespace[sCurrentNS];
 
 				for (int i = 0; i < lstEvents.Count; i++)
 				{
@@ -133,7 +133,7 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				foreach (string namespaceKey in _g2674.Keys)
 				{
-					foreach (_g4000 method in _g2674[namespaceKey])
+					foreach (MemberConversionInfo method in _g2674[namespaceKey])
 					{
 						if (!method._g868 && !method._g157._g552 && method._g157._g550 == "get_Item")
 						{
@@ -149,11 +149,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasImplicitMethod(string name, int parameterCount)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2674.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
@@ -169,11 +169,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasExplicitMethodImplementation(string name, string interfaceName, string returnType, int parameterCount, System.Collections.Generic.List<string> parameterTypes)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2674.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
@@ -195,11 +195,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasExplicitEventImplementation(string name, string interfaceName)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (eventsByNamespace.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<_g4224> eventSymbols = eventsByNamespace[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberIdentifier> eventSymbols = eventsByNamespace[currentNamespace];
 
 			for (int i = 0; i < eventSymbols.Count; i++)
 			{
@@ -218,11 +218,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasInstanceMethodNamed(string name)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2674.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
@@ -238,11 +238,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	private bool HasInstanceMethodNamed(string name, int parameterCount)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2674.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
@@ -258,11 +258,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasPropertyNamed(string name)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2674.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
@@ -278,7 +278,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	private bool HasFieldNamed(string name, out _g4053 field)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2672.ContainsKey(currentNamespace))
 		{
@@ -300,7 +300,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasFieldNamed(string name)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2672.ContainsKey(currentNamespace))
 		{
@@ -356,11 +356,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasEventNamed(string name)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (eventsByNamespace.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<_g4224> eventSymbols = eventsByNamespace[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberIdentifier> eventSymbols = eventsByNamespace[currentNamespace];
 
 			for (int i = 0; i < eventSymbols.Count; i++)
 			{
@@ -389,7 +389,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (HasFieldNamed(eventName, out _g4053 field))
 		{
-			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options._g443._g472(field._g550, RenameKind.None));
+			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field._g550, RenameKind.None));
 		}
 
 		int index = StringHelper.IndexOf(declaration, "." + eventName);
@@ -424,9 +424,9 @@ internal sealed class UserSymbolTracker : _g1035
 			prefix = "";
 		}
 
-		_g2753._g2789(eventType, out string sReturnType, out string sReturnTypeRankSpecifier);
+		ExpressionHelper.SplitTypeArguments(eventType, out string sReturnType, out string sReturnTypeRankSpecifier);
 
-		int rank = sReturnTypeRankSpecifier.Length > 0 ? _g2163._g2172(sReturnTypeRankSpecifier) : 0;
+		int rank = sReturnTypeRankSpecifier.Length > 0 ? GenericArguments.CountTypeArguments(sReturnTypeRankSpecifier) : 0;
 
 		_g3592 delegateMapping = FindDelegateMapping(sReturnType, rank);
 
@@ -436,7 +436,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			delegateInfo = new _g549(eventName, delegateMapping.Copyright_LorriVik_g551, false, false, delegateMapping.Copyright_LorriVik_g556, delegateMapping._g557, false, isStatic, false);
 		}
-		else if (_g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g226(sReturnType, rank) is _g3592 libraryMapping)
+		else if (CSConvert.Converter.GetExtensionMethods(sReturnType, rank) is _g3592 libraryMapping)
 		{
 			delegateInfo = new _g549(eventName, libraryMapping.Copyright_LorriVik_g551, false, false, libraryMapping.Copyright_LorriVik_g556, libraryMapping._g557, false, isStatic, false);
 		}
@@ -445,9 +445,9 @@ internal sealed class UserSymbolTracker : _g1035
 			delegateInfo = null;
 		}
 
-		_g4224 eventSymbol = new _g4224(eventName, eventType, hasNameConflict, modifiers, isStatic, prefix, checkQualifier, isCustom, delegateInfo);
+		MemberIdentifier eventSymbol = new MemberIdentifier(eventName, eventType, hasNameConflict, modifiers, isStatic, prefix, checkQualifier, isCustom, delegateInfo);
 
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (!eventsByNamespace.ContainsKey(currentNamespace))
 		{
@@ -489,11 +489,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (result != VariableKind.None)
 		{
-			sPostConversionName = Options._g443._g472(name, RenameKind.None);
+			sPostConversionName = Options.ConversionOptions.ApplyRenamingToken(name, RenameKind.None);
 			AddRenameNote(name, false, isParameter, result);
 		}
 
-		string cbsAnnotation = _g2753._g2824(declaredType);
+		string cbsAnnotation = ExpressionHelper.Convert_Suffix(declaredType);
 
 		string matchedTypeName = GetPascalTypeName(name, out string pascalName);
 
@@ -522,10 +522,10 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (result != VariableKind.None)
 		{
-			sPostConversionName = Options._g443._g472(name, RenameKind.None);
+			sPostConversionName = Options.ConversionOptions.ApplyRenamingToken(name, RenameKind.None);
 		}
 
-		string cbsAnnotation = _g2753._g2824(declaredType);
+		string cbsAnnotation = ExpressionHelper.Convert_Suffix(declaredType);
 
 		string pascalName, matchedTypeName;
 
@@ -539,7 +539,7 @@ internal sealed class UserSymbolTracker : _g1035
 			matchedTypeName = "";
 		}
 
-		_g4053 symbol = new _g4053(name, true, namespaceName, _g3748.Copyright_LorriVik_g3616._g2502, typeName, sPostConversionName, result, 0, isStatic, isConstant, initializer, cbsAnnotation, isExternal, isEvent, isReadOnly, pascalName, matchedTypeName);
+		_g4053 symbol = new _g4053(name, true, namespaceName, TypeScope.Instance.CurrentNamespace, typeName, sPostConversionName, result, 0, isStatic, isConstant, initializer, cbsAnnotation, isExternal, isEvent, isReadOnly, pascalName, matchedTypeName);
 
 		string namespaceKey;
 		int expectedTypeParamCount;
@@ -551,8 +551,8 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 		else
 		{
-			namespaceKey = _g3748.Copyright_LorriVik_g3616._g2502;
-			expectedTypeParamCount = _g3748.Copyright_LorriVik_g3616._g2484;
+			namespaceKey = TypeScope.Instance.CurrentNamespace;
+			expectedTypeParamCount = TypeScope.Instance.TypeParameterCount;
 		}
 
 		if (_g2672.TryGetValue(namespaceKey, out System.Collections.Generic.List<_g4053> typeSymbols))
@@ -621,13 +621,13 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public _g4000 TrackMethod(string header, System.Collections.Generic.List<string> accessors, int accessorCount, _g648 mode, string declaringType, bool isExternal, bool isGenerated)
+	public MemberConversionInfo TrackMethod(string header, System.Collections.Generic.List<string> accessors, int accessorCount, _g648 mode, string declaringType, bool isExternal, bool isGenerated)
 	{
-		if (mode == _g648.MethodHeader && _g650._g683(header))
+		if (mode == _g648.MethodHeader && DeclarationAnalyzer.IsOperatorDeclaration(header))
 		{
-			if (StringHelper.IndexOfWord(header, CSharpKeywords.Operator + " ==", 0, true) > -1 && _g3748.Copyright_LorriVik_g3616._g2485 > 0)
+			if (StringHelper.IndexOfWord(header, CSharpKeywords.Operator + " ==", 0, true) > -1 && TypeScope.Instance.NestingDepth > 0)
 			{
-				typesWithEqualityOperator.Add(_g3748.Copyright_LorriVik_g3616._g2493());
+				typesWithEqualityOperator.Add(TypeScope.Instance.GetTypeName());
 			}
 
 			return null;
@@ -638,18 +638,18 @@ internal sealed class UserSymbolTracker : _g1035
 		if (mode != _g648.AutomaticProperty)
 		{
 			header = StringHelper.Replace(header, "." + CSharpKeywords.This, "." + VBKeywords.Me, false, true);
-			int headerNameIndex = _g650._g697(header);
+			int headerNameIndex = DeclarationAnalyzer.FindParameterListStart(header);
 			_g1230._g1234(ref header, ref headerNameIndex, null, out string _);
 		}
 
-		string name = _g650._g705(header);
+		string name = DeclarationAnalyzer.GetMemberName(header);
 
 		if (name.Length == 0)
 		{
 			return null;
 		}
 
-		bool noAccessModifier = !isExternal && _g650.Copyright_LorriVik_g686(header);
+		bool noAccessModifier = !isExternal && DeclarationAnalyzer.IsPrivate(header);
 		bool isOverride = !noAccessModifier && !isExternal && StringHelper.IndexOfWord(header, CSharpKeywords.Protected, 0, true) > -1 && StringHelper.IndexOfWord(header, CSharpKeywords.Internal, 0, true) == -1;
 		bool isStatic = !isExternal && StringHelper.IndexOfWord(header, CSharpKeywords.Static, 0, true) > -1;
 		bool isExtension = isStatic && StringHelper.IndexOfCode(header, "(" + VBKeywords.Me + " ", 0, true) > -1;
@@ -675,7 +675,7 @@ internal sealed class UserSymbolTracker : _g1035
 			isAbstract = mode == _g648.AbstractMethodHeader;
 		}
 
-		_g650.Copyright_LorriVik_g696(header, out bool isProperty, out bool isIndexer);
+		DeclarationAnalyzer.AnalyzeIndexer(header, out bool isProperty, out bool isIndexer);
 
 		bool hasInlineAccessors;
 
@@ -730,7 +730,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 		else
 		{
-			ownerType = _g3748.Copyright_LorriVik_g3616._g2493();
+			ownerType = TypeScope.Instance.GetTypeName();
 		}
 
 		bool isConstructor;
@@ -741,7 +741,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 		else
 		{
-			string modifiers = _g650._g684(header);
+			string modifiers = DeclarationAnalyzer.GetAccessModifier(header);
 			isConstructor = StringHelper.StartsWithAt(header, 0, modifiers + " " + name + "(", true, true) || StringHelper.StartsWithAt(header, 0, CSharpKeywords.Static + " " + name + "(", true, true);
 		}
 
@@ -770,7 +770,7 @@ internal sealed class UserSymbolTracker : _g1035
 		if (isQualified)
 		{
 			int period;
-			int nameIndex = _g650._g697(header);
+			int nameIndex = DeclarationAnalyzer.FindParameterListStart(header);
 
 			if (nameIndex > -1)
 			{
@@ -818,7 +818,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (isFunction || isProperty || isOperator)
 		{
-			_g2753._g2790(_g650._g703(header), out returnType, out returnTypeRank, out returnTypeSuffix);
+			ExpressionHelper.SplitTypeName(DeclarationAnalyzer.GetReturnType(header), out returnType, out returnTypeRank, out returnTypeSuffix);
 		}
 		else
 		{
@@ -836,15 +836,15 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				int openBraceIndex = header.IndexOf('{');
 				int closeBraceIndex = BracketHelper.FindClosingBracket(header, openBraceIndex);
-				_g650.Copyright_LorriVik_g701(header.Substring(openBraceIndex, 1 + closeBraceIndex - openBraceIndex), out hasGetter, out hasSetter);
+				DeclarationAnalyzer.HasAccessors(header.Substring(openBraceIndex, 1 + closeBraceIndex - openBraceIndex), out hasGetter, out hasSetter);
 			}
 			else
 			{
-				_g650._g700(accessors, accessorCount, out hasGetter, out hasSetter, out int _, out int _);
+				DeclarationAnalyzer.FindAccessors(accessors, accessorCount, out hasGetter, out hasSetter, out int _, out int _);
 			}
 		}
 
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 		string convertedName = "";
 		bool matchesTypeName = false;
 		string pascalName, matchedTypeName;
@@ -875,10 +875,10 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 		else
 		{
-			declaringNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+			declaringNamespace = TypeScope.Instance.CurrentNamespace;
 		}
 
-		_g4000 newMethod = new _g4000(memberName, ownerType, declaringNamespace, noAccessModifier, isOverride, returnType, returnTypeRank, returnTypeSuffix, isFunction, isConstructor, matchesTypeName, isProperty, hasGetter, hasSetter, isIndexer, isStatic, isQualified, qualifier, qualifierTypeArguments, parameterCount, requiredParameterCount, parameterTypes, parameters, hasParamArray, false, isVirtual, pascalName, matchedTypeName, convertedName, renameReason, isNew, isAbstract, false, isGenerated);
+		MemberConversionInfo newMethod = new MemberConversionInfo(memberName, ownerType, declaringNamespace, noAccessModifier, isOverride, returnType, returnTypeRank, returnTypeSuffix, isFunction, isConstructor, matchesTypeName, isProperty, hasGetter, hasSetter, isIndexer, isStatic, isQualified, qualifier, qualifierTypeArguments, parameterCount, requiredParameterCount, parameterTypes, parameters, hasParamArray, false, isVirtual, pascalName, matchedTypeName, convertedName, renameReason, isNew, isAbstract, false, isGenerated);
 
 		if (isExtension)
 		{
@@ -896,7 +896,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (!noAccessModifier && !isOverride)
 		{
-			if (_g2675.TryGetValue(name, out System.Collections.Generic.List<_g4000> namedMethods))
+			if (_g2675.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> namedMethods))
 			{
 				namedMethods.Add(newMethod);
 			}
@@ -906,19 +906,19 @@ internal sealed class UserSymbolTracker : _g1035
 			}
 		}
 
-		_g4224.Copyright_LorriVik_g4231(name, eventsByNamespace);
+		MemberIdentifier.MarkCallerMemberNameUsed(name, eventsByNamespace);
 
 		if (HasFieldNamed(name, out _g4053 field))
 		{
-			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options._g443._g472(field._g550, RenameKind.None));
+			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field._g550, RenameKind.None));
 		}
 
 		if (!isConstructor && HasInstanceMethodNamed(name, parameterCount))
 		{
-			newMethod._g4024(VariableKind.SameSignatureMethods, Options._g443._g472(newMethod._g157._g550, RenameKind.None));
+			newMethod._g4024(VariableKind.SameSignatureMethods, Options.ConversionOptions.ApplyRenamingToken(newMethod._g157._g550, RenameKind.None));
 		}
 
-		if (_g3748.Copyright_LorriVik_g3616._g2502.Length > 0)
+		if (TypeScope.Instance.CurrentNamespace.Length > 0)
 		{
 			if (mode == _g648.MethodHeader || mode == _g648.AutomaticProperty)
 			{
@@ -938,7 +938,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public System.Collections.Generic.IReadOnlyDictionary<string, _g3595> GetExternalMethods(string typeName, int typeParameterCount)
 	{
-		_g3609 externalType = _g4198.Copyright_LorriVik_g4221(typeName, typeParameterCount, externalTypesByName);
+		_g3609 externalType = TypeNameConversion.FindMethodByArity(typeName, typeParameterCount, externalTypesByName);
 
 		if (externalType != null)
 		{
@@ -950,7 +950,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public System.Collections.Generic.HashSet<string> GetExternalMemberNames(string typeName, int typeParameterCount)
 	{
-		_g3609 externalType = _g4198.Copyright_LorriVik_g4221(typeName, typeParameterCount, externalTypesByName);
+		_g3609 externalType = TypeNameConversion.FindMethodByArity(typeName, typeParameterCount, externalTypesByName);
 
 		if (externalType != null)
 		{
@@ -962,19 +962,19 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool TryGetExternalMethod(string typeName, string memberName, int typeParameterCount, string argumentList, int argumentCount, System.Collections.Generic.IReadOnlyList<string> argumentTypes, string receiver, out bool isProperty, out string returnType, out bool hasParamArray, out string convertedName, out System.Collections.Generic.List<string> parameterTypes, out string key, bool searchBaseTypes)
 	{
-		return _g4198._g3803(true, typeName, memberName, typeParameterCount, argumentList, argumentCount, argumentTypes, receiver, out isProperty, out returnType, out hasParamArray, out convertedName, out parameterTypes, out key, searchBaseTypes, externalTypesByName);
+		return TypeNameConversion.TryResolveMethodCall(true, typeName, memberName, typeParameterCount, argumentList, argumentCount, argumentTypes, receiver, out isProperty, out returnType, out hasParamArray, out convertedName, out parameterTypes, out key, searchBaseTypes, externalTypesByName);
 	}
 
 	public bool TryGetExternalProperty(string typeName, string memberName, int typeParameterCount, out string returnType, bool searchBaseTypes)
 	{
-		return _g4198._g3804(true, typeName, memberName, typeParameterCount, out returnType, searchBaseTypes, externalTypesByName);
+		return TypeNameConversion.TryResolveDelegateType(true, typeName, memberName, typeParameterCount, out returnType, searchBaseTypes, externalTypesByName);
 	}
 
 	public bool HasAddHandlerStatements(string handlerKey)
 	{
 		if (handlerKey.Length > 0)
 		{
-			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + handlerKey;
+			string allNamespacesQualifiedName = TypeScope.Instance.CurrentNamespace + handlerKey;
 			return addHandlerStatements.ContainsKey(allNamespacesQualifiedName);
 		}
 
@@ -985,7 +985,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		if (handlerKey.Length > 0)
 		{
-			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + handlerKey;
+			string allNamespacesQualifiedName = TypeScope.Instance.CurrentNamespace + handlerKey;
 
 			if (addHandlerStatements.ContainsKey(allNamespacesQualifiedName))
 			{
@@ -1000,7 +1000,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		if (handlerKey.Length > 0)
 		{
-			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + handlerKey;
+			string allNamespacesQualifiedName = TypeScope.Instance.CurrentNamespace + handlerKey;
 
 			if (addHandlerStatements.ContainsKey(allNamespacesQualifiedName))
 			{
@@ -1013,7 +1013,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		if (receiver.Length > 0)
 		{
-			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + receiver;
+			string allNamespacesQualifiedName = TypeScope.Instance.CurrentNamespace + receiver;
 			return handlerReceivers.ContainsKey(allNamespacesQualifiedName);
 		}
 
@@ -1024,7 +1024,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		if (receiver.Length > 0)
 		{
-			string allNamespacesQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502 + receiver;
+			string allNamespacesQualifiedName = TypeScope.Instance.CurrentNamespace + receiver;
 
 			if (handlerReceivers.ContainsKey(allNamespacesQualifiedName))
 			{
@@ -1035,14 +1035,14 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsExternalMethod(string name, int parameterCount)
 	{
-		return _g650._g654(name, parameterCount, externalTypesByName);
+		return DeclarationAnalyzer.IsUserBaseClassAt(name, parameterCount, externalTypesByName);
 	}
 
 	public bool TryGetMethod(string namespaceName, string name, out string interfaceName)
 	{
 		interfaceName = "";
 
-		System.Collections.Generic.List<_g4000> methodList = null;
+		System.Collections.Generic.List<MemberConversionInfo> methodList = null;
 
 		if (_g2674.ContainsKey(namespaceName))
 		{
@@ -1085,7 +1085,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasSharedMethod(string namespaceName, string name)
 	{
-		System.Collections.Generic.List<_g4000> methodList = null;
+		System.Collections.Generic.List<MemberConversionInfo> methodList = null;
 
 		if (_g2674.ContainsKey(namespaceName))
 		{
@@ -1118,21 +1118,21 @@ internal sealed class UserSymbolTracker : _g1035
 		return false;
 	}
 
-	public System.Collections.Generic.IReadOnlyList<_g4000> GetMethodsNamed(string name)
+	public System.Collections.Generic.IReadOnlyList<MemberConversionInfo> GetMethodsNamed(string name)
 	{
-		System.Collections.Generic.List<_g4000> returnList = [];
+		System.Collections.Generic.List<MemberConversionInfo> returnList = [];
 
-		System.Collections.Generic.List<_g4000> invocables = null;
+		System.Collections.Generic.List<MemberConversionInfo> invocables = null;
 
-		if (_g2674.ContainsKey(_g3748.Copyright_LorriVik_g3616._g2502))
+		if (_g2674.ContainsKey(TypeScope.Instance.CurrentNamespace))
 		{
-			invocables = _g2674[_g3748.Copyright_LorriVik_g3616._g2502];
+			invocables = _g2674[TypeScope.Instance.CurrentNamespace];
 		}
 		else
 		{
 			foreach (string partialVariationNamespace in _g2674.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(_g3748.Copyright_LorriVik_g3616._g2502, partialVariationNamespace))
+				if (Copyright_LorriVik_g3076._g3179(TypeScope.Instance.CurrentNamespace, partialVariationNamespace))
 				{
 					invocables = _g2674[partialVariationNamespace];
 
@@ -1160,11 +1160,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasOverloadsDifferingOnlyByRef(string name, int parameterCount)
 	{
-		string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2674.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.List<_g4000> invocables = _g2674[currentNamespace];
+			System.Collections.Generic.List<MemberConversionInfo> invocables = _g2674[currentNamespace];
 
 			for (int i = 0; i < invocables.Count; i++)
 			{
@@ -1207,9 +1207,9 @@ internal sealed class UserSymbolTracker : _g1035
 		return false;
 	}
 
-	public _g4224 FindEvent(string namespaceName, string name)
+	public MemberIdentifier FindEvent(string namespaceName, string name)
 	{
-		System.Collections.Generic.List<_g4224> matchingEvents = null;
+		System.Collections.Generic.List<MemberIdentifier> matchingEvents = null;
 
 		if (eventsByNamespace.ContainsKey(namespaceName))
 		{
@@ -1246,17 +1246,17 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		int cMatchingEvents = 0;
 
-		System.Collections.Generic.List<_g4224> matchingEvents = null;
+		System.Collections.Generic.List<MemberIdentifier> matchingEvents = null;
 
-		if (eventsByNamespace.ContainsKey(_g3748.Copyright_LorriVik_g3616._g2502))
+		if (eventsByNamespace.ContainsKey(TypeScope.Instance.CurrentNamespace))
 		{
-			matchingEvents = eventsByNamespace[_g3748.Copyright_LorriVik_g3616._g2502];
+			matchingEvents = eventsByNamespace[TypeScope.Instance.CurrentNamespace];
 		}
 		else
 		{
 			foreach (string partialVariationNamespace in eventsByNamespace.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(_g3748.Copyright_LorriVik_g3616._g2502, partialVariationNamespace))
+				if (Copyright_LorriVik_g3076._g3179(TypeScope.Instance.CurrentNamespace, partialVariationNamespace))
 				{
 					matchingEvents = eventsByNamespace[partialVariationNamespace];
 
@@ -1285,9 +1285,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (sHandlerKey != null && sHandlerKey.Length > 0 && !bIgnoreElement)
 		{
-			string sCurrentType = _g3748.Copyright_LorriVik_g3616._g2493();
+			string sCurrentType = TypeScope.Instance.GetTypeName();
 
-			string sRemoteKey = _g3748.Copyright_LorriVik_g3616._g2502 + sHandlerKey;
+			string sRemoteKey = TypeScope.Instance.CurrentNamespace + sHandlerKey;
 
 			if (addHandlerStatements.ContainsKey(sRemoteKey))
 			{
@@ -1301,7 +1301,7 @@ internal sealed class UserSymbolTracker : _g1035
 			if (sStatementParsedVb.IndexOf('.') > -1)
 			{
 				string sReceiver = IdentifierHelper.GetIdentifierAt(sStatementParsedVb, 0);
-				string sReceiverMappingKey = _g3748.Copyright_LorriVik_g3616._g2502 + sReceiver;
+				string sReceiverMappingKey = TypeScope.Instance.CurrentNamespace + sReceiver;
 
 				if (!handlerReceivers.ContainsKey(sReceiverMappingKey))
 				{
@@ -1312,20 +1312,20 @@ internal sealed class UserSymbolTracker : _g1035
 				{
 					string typeArgLevelIfGeneric;
 
-					if (_g3748.Copyright_LorriVik_g3616._g2524 != null)
+					if (TypeScope.Instance.OwnTypeParameters != null)
 					{
-						typeArgLevelIfGeneric = Copyright_LorriVik_g3076._g3174(receiverType, _g3748.Copyright_LorriVik_g3616._g2524.Count);
+						typeArgLevelIfGeneric = Copyright_LorriVik_g3076._g3174(receiverType, TypeScope.Instance.OwnTypeParameters.Count);
 					}
 					else
 					{
 						typeArgLevelIfGeneric = Copyright_LorriVik_g3076._g3174(receiverType, 0);
 					}
 
-					string sReceiverTypeLocalKey = _g3748.Copyright_LorriVik_g3616._g2503 + typeArgLevelIfGeneric + sReceiver;
+					string sReceiverTypeLocalKey = TypeScope.Instance.TypeKey + typeArgLevelIfGeneric + sReceiver;
 
 					if (!handlerReceivers.ContainsKey(sReceiverTypeLocalKey))
 					{
-						handlerReceivers.Add(sReceiverTypeLocalKey, _g2753._g2797(receiverType));
+						handlerReceivers.Add(sReceiverTypeLocalKey, ExpressionHelper._g2797(receiverType));
 					}
 				}
 			}
@@ -1334,9 +1334,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackDelegate(string declaration, string delegateName)
 	{
-		string cbsRankSpecsParsedCs = _g650._g694(declaration);
+		string cbsRankSpecsParsedCs = DeclarationAnalyzer.GetDelegateTypeParameters(declaration);
 
-		int returnTypeRank = cbsRankSpecsParsedCs.Length > 0 ? _g2163._g2172(cbsRankSpecsParsedCs) : 0;
+		int returnTypeRank = cbsRankSpecsParsedCs.Length > 0 ? GenericArguments.CountTypeArguments(cbsRankSpecsParsedCs) : 0;
 
 		_g1230._g1232(ref declaration);
 
@@ -1345,7 +1345,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		ParseParameters(declaration, false, out int cParsedParams, out int cRequiredSignatureMatchingParams, out bool _, out System.Collections.Generic.List<string> parameterTypes, null, out System.Collections.Generic.List<_g3740> varParams);
 
-		string sCurrentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+		string sCurrentNamespace = TypeScope.Instance.CurrentNamespace;
 		string sCurrentNamespaceDelegateKey;
 
 		if (sCurrentNamespace.Length > 0)
@@ -1377,7 +1377,7 @@ internal sealed class UserSymbolTracker : _g1035
 					sVbParams += VBKeywords.ByVal;
 				}
 
-				string tempForRefactor = _g4198._g4215(varParams[i]._g564);
+				string tempForRefactor = TypeNameConversion.GetFrameworkTypeName(varParams[i]._g564);
 
 				sVbParams = sVbParams + " " + varParams[i]._g550 + " " + VBKeywords.As + " " + tempForRefactor + varParams[i]._g3744 + varParams[i].Copyright_LorriVik_g566;
 			}
@@ -1395,7 +1395,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackExternalMethod(string header, string typeName, System.Collections.Generic.IReadOnlyList<string> typeParameters)
 	{
-		_g3609 externalType = _g4198._g4220(typeName, typeParameters.Count, externalTypesByName);
+		_g3609 externalType = TypeNameConversion.FindMethod(typeName, typeParameters.Count, externalTypesByName);
 
 		if (externalType == null)
 		{
@@ -1404,7 +1404,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		_g1230._g1232(ref header);
 
-		_g650.Copyright_LorriVik_g696(header, out bool isProperty, out bool isIndexer);
+		DeclarationAnalyzer.AnalyzeIndexer(header, out bool isProperty, out bool isIndexer);
 
 		ParseParameters(header, isIndexer, out int parameterCount, out int _, out bool _, out System.Collections.Generic.List<string> parameterTypes, typeParameters, out System.Collections.Generic.List<_g3740> parameters);
 
@@ -1416,11 +1416,11 @@ internal sealed class UserSymbolTracker : _g1035
 			int openBraceIndex = header.IndexOf('{');
 			string accessorText = header.Substring(openBraceIndex);
 			header = header.Substring(0, openBraceIndex).TrimEnd(' ');
-			_g650.Copyright_LorriVik_g701(accessorText, out hasGetter, out hasSetter);
+			DeclarationAnalyzer.HasAccessors(accessorText, out hasGetter, out hasSetter);
 		}
 
-		string name = _g650._g705(header);
-		string returnTypeText = _g650._g703(header);
+		string name = DeclarationAnalyzer.GetMemberName(header);
+		string returnTypeText = DeclarationAnalyzer.GetReturnType(header);
 		string returnType;
 
 		if (returnTypeText.Length == 0)
@@ -1429,11 +1429,11 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 		else
 		{
-			_g2753._g2790(returnTypeText, out string typeVal, out string typeRankSpecifier, out string typeSuffix);
+			ExpressionHelper.SplitTypeName(returnTypeText, out string typeVal, out string typeRankSpecifier, out string typeSuffix);
 
-			bool isTypeParameter = _g2163._g2170(typeParameters, typeVal, typeRankSpecifier, out int typeParamCount, out int typeRank);
+			bool isTypeParameter = GenericArguments._g2170(typeParameters, typeVal, typeRankSpecifier, out int typeParamCount, out int typeRank);
 
-			returnType = _g650._g709(typeVal, typeRankSpecifier, typeSuffix, isTypeParameter, typeParamCount, typeRank);
+			returnType = DeclarationAnalyzer.GetTypeKey(typeVal, typeRankSpecifier, typeSuffix, isTypeParameter, typeParamCount, typeRank);
 		}
 
 		string key;
@@ -1444,7 +1444,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 		else
 		{
-			int nameIndex = _g650._g697(header);
+			int nameIndex = DeclarationAnalyzer.FindParameterListStart(header);
 			_g1230._g1234(ref header, ref nameIndex, null, out key);
 		}
 
@@ -1453,11 +1453,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackExternalMemberName(string declaration, string typeName, int typeParameterCount)
 	{
-		_g3609 externalType = _g4198._g4220(typeName, typeParameterCount, externalTypesByName);
+		_g3609 externalType = TypeNameConversion.FindMethod(typeName, typeParameterCount, externalTypesByName);
 
 		if (externalType != null)
 		{
-			string memberName = _g650._g688(declaration);
+			string memberName = DeclarationAnalyzer.GetDeclaredName(declaration);
 			externalType.Copyright_LorriVik_g3611(memberName);
 		}
 	}
@@ -1470,13 +1470,13 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			bool bProbablyPartial = StringHelper.IndexOfWord(declaration, "partial ", 0, true) > -1;
 
-			_g4038 generatedClassSymbol = new _g4038(typeName, namespaceName, TypeOrNamespaceType.InterfaceType, bProbablyPartial, _g650._g684(declaration), false, typeParameters);
+			_g4038 generatedClassSymbol = new _g4038(typeName, namespaceName, TypeOrNamespaceType.InterfaceType, bProbablyPartial, DeclarationAnalyzer.GetAccessModifier(declaration), false, typeParameters);
 
 			_g759(typeName, generatedClassSymbol);
 
 			System.Collections.Generic.List<Copyright_LorriVik_g3606> typeArgs = [];
 
-			int iOfIndex = _g650._g687(declaration);
+			int iOfIndex = DeclarationAnalyzer.FindBaseListColon(declaration);
 
 			if (iOfIndex > -1)
 			{
@@ -1528,7 +1528,7 @@ internal sealed class UserSymbolTracker : _g1035
 						}
 					}
 
-					int rankSpecifier = _g2163._g2172(typeArgLast);
+					int rankSpecifier = GenericArguments.CountTypeArguments(typeArgLast);
 
 					typeArgs.Add(new Copyright_LorriVik_g3606(scTypeArgMost, constraintPart, rankSpecifier));
 				}
@@ -1543,11 +1543,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 			externalTypesByName[typeName].Add(methodsByName);
 
-			_g753._g773(_g3748.Copyright_LorriVik_g3616._g2499, typeName, "");
+			_g753._g773(TypeScope.Instance.NamespaceName, typeName, "");
 		}
 		else
 		{
-			classInfo._g4045(_g650._g684(declaration));
+			classInfo._g4045(DeclarationAnalyzer.GetAccessModifier(declaration));
 		}
 	}
 
@@ -1558,7 +1558,7 @@ internal sealed class UserSymbolTracker : _g1035
 			return;
 		}
 
-		if (_g2672.TryGetValue(_g3748.Copyright_LorriVik_g3616._g2502, out System.Collections.Generic.List<_g4053> typeSymbols))
+		if (_g2672.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<_g4053> typeSymbols))
 		{
 			foreach (_g4053 typeSymbol in typeSymbols)
 			{
@@ -1574,9 +1574,9 @@ internal sealed class UserSymbolTracker : _g1035
 			return;
 		}
 
-		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
-		if (namespaceQualifiedName.IndexOf('.') > -1 && _g3748.Copyright_LorriVik_g3616._g2494.IndexOf('.') > -1)
+		if (namespaceQualifiedName.IndexOf('.') > -1 && TypeScope.Instance.TypePath.IndexOf('.') > -1)
 		{
 			int iLastPeriod = namespaceQualifiedName.LastIndexOf('.');
 			string sEnclosingNamespace = namespaceQualifiedName.Substring(0, iLastPeriod);
@@ -1623,7 +1623,7 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				foreach (_g4053 typeSymbol in typeSymbols)
 				{
-					if (typeSymbol._g152 != _g3748.Copyright_LorriVik_g3616._g2502)
+					if (typeSymbol._g152 != TypeScope.Instance.CurrentNamespace)
 					{
 						if (typeSymbol.Copyright_LorriVik_g4061(ref line, ref innerStart, isDeclaration, context))
 						{
@@ -1644,9 +1644,9 @@ internal sealed class UserSymbolTracker : _g1035
 			return;
 		}
 
-		if (_g2674.TryGetValue(_g3748.Copyright_LorriVik_g3616._g2502, out System.Collections.Generic.List<_g4000> methodsForNamespace))
+		if (_g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
 		{
-			foreach (_g4000 methodForNamespace in methodsForNamespace)
+			foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 			{
 				if (!methodForNamespace._g157._g552)
 				{
@@ -1663,16 +1663,16 @@ internal sealed class UserSymbolTracker : _g1035
 			return;
 		}
 
-		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
-		if (namespaceQualifiedName.IndexOf('.') > -1 && _g3748.Copyright_LorriVik_g3616._g2494.IndexOf('.') > -1)
+		if (namespaceQualifiedName.IndexOf('.') > -1 && TypeScope.Instance.TypePath.IndexOf('.') > -1)
 		{
 			int iLastPeriod = namespaceQualifiedName.LastIndexOf('.');
 			string sEnclosingNamespace = namespaceQualifiedName.Substring(0, iLastPeriod);
 
-			if (_g2674.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<_g4000> methodsForNamespace))
+			if (_g2674.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
 			{
-				foreach (_g4000 methodForNamespace in methodsForNamespace)
+				foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 				{
 					methodForNamespace._g4028(ref line, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo);
 				}
@@ -1687,13 +1687,13 @@ internal sealed class UserSymbolTracker : _g1035
 			return;
 		}
 
-		string currentType = _g3748.Copyright_LorriVik_g3616._g2493();
+		string currentType = TypeScope.Instance.GetTypeName();
 
 		int indexReceiverStartsWithMe = StringHelper.IndexOfWord(line, "Me.New", 0, true);
 
-		if (indexReceiverStartsWithMe > -1 && _g2674.TryGetValue(_g3748.Copyright_LorriVik_g3616._g2502, out System.Collections.Generic.List<_g4000> methodsForNamespace))
+		if (indexReceiverStartsWithMe > -1 && _g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
 		{
-			foreach (_g4000 methodForNamespace in methodsForNamespace)
+			foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 			{
 				if (methodForNamespace._g157._g552 && methodForNamespace._g4029(ref line, indexReceiverStartsWithMe, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
 				{
@@ -1704,17 +1704,17 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (_g2675.Count > 0)
 		{
-			string sParentClassIfDefined = _g3748.Copyright_LorriVik_g3616._g2522;
+			string sParentClassIfDefined = TypeScope.Instance.BaseClassName;
 
 			if (sParentClassIfDefined.Length > 0)
 			{
 				int indexMyBaseReceiver = StringHelper.IndexOfWord(line, "MyBase.New(", 0, true);
 
-				if (indexMyBaseReceiver > -1 && _g2675.TryGetValue(sParentClassIfDefined, out System.Collections.Generic.List<_g4000> baseMethodsForNamespace))
+				if (indexMyBaseReceiver > -1 && _g2675.TryGetValue(sParentClassIfDefined, out System.Collections.Generic.List<MemberConversionInfo> baseMethodsForNamespace))
 				{
-					foreach (_g4000 baseMethodForNamespace in baseMethodsForNamespace)
+					foreach (MemberConversionInfo baseMethodForNamespace in baseMethodsForNamespace)
 					{
-						if (baseMethodForNamespace._g157._g552 && baseMethodForNamespace._g4030(ref line, ref indexMyBaseReceiver, _g3748.Copyright_LorriVik_g3616._g2523, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+						if (baseMethodForNamespace._g157._g552 && baseMethodForNamespace._g4030(ref line, ref indexMyBaseReceiver, TypeScope.Instance.BaseTypeArguments, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
 						{
 							break;
 						}
@@ -1737,7 +1737,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (name.Length > 0)
 			{
-				string nameNoAlias = _g2753._g2797(name);
+				string nameNoAlias = ExpressionHelper._g2797(name);
 
 				foreach (string possibleNamespace in _g2674.Keys)
 				{
@@ -1745,11 +1745,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 					bool bInnerLoopBreak = false;
 
-					foreach (_g4000 invocable in _g2674[possibleNamespace])
+					foreach (MemberConversionInfo invocable in _g2674[possibleNamespace])
 					{
 						if (invocable._g157._g552)
 						{
-							if (!invocable._g868 || possibleNamespace == _g3748.Copyright_LorriVik_g3616._g2502)
+							if (!invocable._g868 || possibleNamespace == TypeScope.Instance.CurrentNamespace)
 							{
 								if (nameNoAlias == invocable._g157._g550)
 								{
@@ -1801,11 +1801,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 			string name = IdentifierHelper.GetIdentifierAt(line, innerStart);
 
-			if (name.Length > 0 && _g2675.TryGetValue(name, out System.Collections.Generic.List<_g4000> methodsForNamespace))
+			if (name.Length > 0 && _g2675.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
 			{
-				foreach (_g4000 methodForNamespace in methodsForNamespace)
+				foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 				{
-					if (methodForNamespace._g152 != _g3748.Copyright_LorriVik_g3616._g2502)
+					if (methodForNamespace._g152 != TypeScope.Instance.CurrentNamespace)
 					{
 						if (methodForNamespace._g4025(ref line, ref innerStart, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo))
 						{
@@ -1835,7 +1835,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 		else
 		{
-			parenIndex = _g650._g697(header);
+			parenIndex = DeclarationAnalyzer.FindParameterListStart(header);
 		}
 
 		if (parenIndex > -1)
@@ -1855,7 +1855,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 				for (int i = 0; i < paramDeclarations.Length; i++)
 				{
-					_g650.Copyright_LorriVik_g651(paramDeclarations[i], out string parameterName, out string rankSpecifier, out string typeName, out string typeSuffix, out string modifiers, out bool _, out string defaultValue, out bool _, out bool _);
+					DeclarationAnalyzer.ParseParameter(paramDeclarations[i], out string parameterName, out string rankSpecifier, out string typeName, out string typeSuffix, out string modifiers, out bool _, out string defaultValue, out bool _, out bool _);
 
 					bool isParamArray = modifiers == "params";
 
@@ -1888,16 +1888,16 @@ internal sealed class UserSymbolTracker : _g1035
 
 					Copyright_LorriVik_g2181 declarationInfo = new Copyright_LorriVik_g2181(typeName, rankSpecifier);
 
-					parameters.Add(new _g3740(parameterName, _g4198._g4213(typeName), _g2753._g2824(typeSuffix), rankSpecifier, isOptional ? defaultValue : "", isByRef, isOut, declarationInfo, isParamArray));
+					parameters.Add(new _g3740(parameterName, TypeNameConversion.ConvertTypeName(typeName), ExpressionHelper.Convert_Suffix(typeSuffix), rankSpecifier, isOptional ? defaultValue : "", isByRef, isOut, declarationInfo, isParamArray));
 
-					bool isTypeParameter = _g2163._g2170(typeParameters, typeName, rankSpecifier, out int typeParamCount, out int typeRank);
+					bool isTypeParameter = GenericArguments._g2170(typeParameters, typeName, rankSpecifier, out int typeParamCount, out int typeRank);
 
 					if (parameterTypes == null)
 					{
 						parameterTypes = [];
 					}
 
-					parameterTypes.Add(_g650._g709(typeName, rankSpecifier, typeSuffix, isTypeParameter, typeParamCount, typeRank));
+					parameterTypes.Add(DeclarationAnalyzer.GetTypeKey(typeName, rankSpecifier, typeSuffix, isTypeParameter, typeParamCount, typeRank));
 				}
 			}
 		}
@@ -1905,9 +1905,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackReferencedMethod(_g3878 member, string namespaceName, bool isStatic)
 	{
-		_g4000 method = _g4000._g4022(member, namespaceName, isStatic);
+		MemberConversionInfo method = MemberConversionInfo.CreateFromMethod(member, namespaceName, isStatic);
 
-		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
 		if (!_g2674.ContainsKey(namespaceQualifiedName))
 		{
@@ -1918,7 +1918,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (!method.Copyright_LorriVik_g4011)
 		{
-			if (_g2675.TryGetValue(method._g157._g550, out System.Collections.Generic.List<_g4000> localMethods))
+			if (_g2675.TryGetValue(method._g157._g550, out System.Collections.Generic.List<MemberConversionInfo> localMethods))
 			{
 				localMethods.Add(method);
 			}
@@ -1941,13 +1941,13 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackReferencedProperty(_g3878 member, string namespaceName, bool isStatic)
 	{
-		_g4000 method = _g4000.Copyright_LorriVik_g4021(member, namespaceName, isStatic);
+		MemberConversionInfo method = MemberConversionInfo.CreateFromMember(member, namespaceName, isStatic);
 
-		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
 		if (!_g2674.ContainsKey(namespaceQualifiedName))
 		{
-			_g2674.Add(namespaceQualifiedName, new System.Collections.Generic.List<_g4000>());
+			_g2674.Add(namespaceQualifiedName, new System.Collections.Generic.List<MemberConversionInfo>());
 		}
 
 		_g2674[namespaceQualifiedName].Add(method);
@@ -1979,7 +1979,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		_g4053 symbol = _g4053._g4060(member, namespaceName, isStatic);
 
-		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
 		if (_g2672.TryGetValue(namespaceQualifiedName, out var exemplarTypeSymbols))
 		{
@@ -2015,9 +2015,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackReferencedEvent(_g1084 member)
 	{
-		_g4224 symbol = _g4224._g4230(member);
+		MemberIdentifier symbol = MemberIdentifier.FromParameter(member);
 
-		string namespaceQualifiedName = _g3748.Copyright_LorriVik_g3616._g2502;
+		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
 		if (eventsByNamespace.TryGetValue(namespaceQualifiedName, out var eventSymbols))
 		{
@@ -2038,7 +2038,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public _g3592 GetDelegateMapping(string typeName, int typeParameterCount)
 	{
-		string qualifiedNoAlias = _g2753._g2797(typeName);
+		string qualifiedNoAlias = ExpressionHelper._g2797(typeName);
 
 		if (delegateTypeMappings.ContainsKey(qualifiedNoAlias))
 		{
@@ -2085,7 +2085,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			if (_g2674.ContainsKey(currentClass._g309))
 			{
-				System.Collections.Generic.List<_g4000> possibleShadowsMethodList = _g2674[currentClass._g309];
+				System.Collections.Generic.List<MemberConversionInfo> possibleShadowsMethodList = _g2674[currentClass._g309];
 
 				if (possibleShadowsMethodList != null)
 				{
@@ -2113,7 +2113,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasOverridableMethod(string name, string namespaceName)
 	{
-		System.Collections.Generic.List<_g4000> possibleShadowsMethodList = null;
+		System.Collections.Generic.List<MemberConversionInfo> possibleShadowsMethodList = null;
 
 		if (_g2674.ContainsKey(namespaceName))
 		{
@@ -2148,7 +2148,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasOverridingMethod(string name, string namespaceName)
 	{
-		System.Collections.Generic.List<_g4000> possibleOverridesMethodList = null;
+		System.Collections.Generic.List<MemberConversionInfo> possibleOverridesMethodList = null;
 
 		if (_g2674.ContainsKey(namespaceName))
 		{
@@ -2185,9 +2185,9 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		foreach (string nsKey in eventsByNamespace.Keys)
 		{
-			foreach (_g4224 symbol in eventsByNamespace[nsKey])
+			foreach (MemberIdentifier symbol in eventsByNamespace[nsKey])
 			{
-				if (symbol._g152 == _g3748.Copyright_LorriVik_g3616._g2502)
+				if (symbol._g152 == TypeScope.Instance.CurrentNamespace)
 				{
 					ConvertEventReference(ref line, mode, symbol, Scope.ClassLevel, typeParameters, scopeDepth);
 				}
@@ -2199,7 +2199,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	private void ConvertEventReference(ref string line, _g648 mode, _g4224 eventSymbol, Scope scope, System.Collections.Generic.List<string> typeParameters, int scopeDepth)
+	private void ConvertEventReference(ref string line, _g648 mode, MemberIdentifier eventSymbol, Scope scope, System.Collections.Generic.List<string> typeParameters, int scopeDepth)
 	{
 		bool bEventRenamed = false;
 
@@ -2209,7 +2209,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			if (mode == _g648.EventDeclaration || mode == _g648.Statement)
 			{
-				sChangeTo = Options._g443._g472(eventSymbol._g550, RenameKind.None);
+				sChangeTo = Options.ConversionOptions.ApplyRenamingToken(eventSymbol._g550, RenameKind.None);
 
 				bEventRenamed = true;
 			}
@@ -2240,7 +2240,7 @@ internal sealed class UserSymbolTracker : _g1035
 				line = line.Remove(innerEnd, ".Invoke".Length);
 			}
 
-			if (_g2260._g2268(line, eventSymbol._g550, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, receiver, _g3748.Copyright_LorriVik_g3616._g2493(), eventSymbol._g1088, false, CodeOrigin.UserCode, null, false, false, false, false))
+			if (_g2260._g2268(line, eventSymbol._g550, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, receiver, TypeScope.Instance.GetTypeName(), eventSymbol._g1088, false, CodeOrigin.UserCode, null, false, false, false, false))
 			{
 				bool bPartiallyQualified = receiver.Length > 0;
 
@@ -2270,7 +2270,7 @@ internal sealed class UserSymbolTracker : _g1035
 						{
 							if (scope == Scope.Global)
 							{
-								if (_g3748.Copyright_LorriVik_g3616.Copyright_LorriVik_g2496.Length > 0)
+								if (TypeScope.Instance.OuterTypeName.Length > 0)
 								{
 									string sEventMethodName = "Raise" + sChangeTo + "Event";
 
@@ -2332,7 +2332,7 @@ internal sealed class UserSymbolTracker : _g1035
 				return;
 			}
 
-			if (_g2260._g2267(line, eventSymbol._g550, index, out string fullReceiver, out int _, out int _) && _g2260._g2273(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, fullReceiver, _g3748.Copyright_LorriVik_g3616._g2493(), false, CodeOrigin.UserCode, false))
+			if (_g2260._g2267(line, eventSymbol._g550, index, out string fullReceiver, out int _, out int _) && _g2260._g2273(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, fullReceiver, TypeScope.Instance.GetTypeName(), false, CodeOrigin.UserCode, false))
 			{
 				if (bEventRenamed)
 				{
@@ -2358,7 +2358,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			if (nsKey == namespaceName || StringHelper.EndsWith(nsKey, "." + namespaceName))
 			{
-				foreach (_g4224 symbol in eventsByNamespace[nsKey])
+				foreach (MemberIdentifier symbol in eventsByNamespace[nsKey])
 				{
 					if (symbol.Copyright_LorriVik_g4226 && symbol._g550 == eventName)
 					{
@@ -2392,7 +2392,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (sPostConversionName.Length == 0)
 			{
-				sPostConversionName = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g116(pascalName, 0);
+				sPostConversionName = CSConvert.Converter.Copyright_LorriVik_g116(pascalName, 0);
 			}
 		}
 
@@ -2416,7 +2416,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (sPostConversionName.Length == 0)
 			{
-				sPostConversionName = _g3615.Copyright_LorriVik_g3616.Copyright_LorriVik_g116(pascalName, 0);
+				sPostConversionName = CSConvert.Converter.Copyright_LorriVik_g116(pascalName, 0);
 			}
 		}
 
@@ -2427,13 +2427,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		if (IdentifierHelper.IsIdentifier(name))
 		{
-			string sInterfaceQualifiedAndDottedConsolidated = _g2753._g2797(interfaceName);
+			string sInterfaceQualifiedAndDottedConsolidated = ExpressionHelper._g2797(interfaceName);
 
-			if (_g2675.TryGetValue(name, out System.Collections.Generic.List<_g4000> localScopeMethods))
+			if (_g2675.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> localScopeMethods))
 			{
-				foreach (_g4000 method in localScopeMethods)
+				foreach (MemberConversionInfo method in localScopeMethods)
 				{
-					if (method._g157._g553 && sInterfaceQualifiedAndDottedConsolidated == _g2753._g2797(method._g2202))
+					if (method._g157._g553 && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(method._g2202))
 					{
 						propertyType = method._g4013._g564 + method._g4013._g3744 + method._g4013.Copyright_LorriVik_g566;
 
@@ -2444,15 +2444,15 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (_g2674.Count > 0)
 			{
-				string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+				string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 				if (_g2674.ContainsKey(currentNamespace))
 				{
-					System.Collections.Generic.IReadOnlyList<_g4000> methodSymbols = _g2674[currentNamespace];
+					System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
 
 					for (int i = 0; i < methodSymbols.Count; i++)
 					{
-						if (methodSymbols[i]._g157._g553 && sInterfaceQualifiedAndDottedConsolidated == _g2753._g2797(methodSymbols[i]._g2202) && methodSymbols[i]._g157._g550 == name)
+						if (methodSymbols[i]._g157._g553 && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(methodSymbols[i]._g2202) && methodSymbols[i]._g157._g550 == name)
 						{
 							propertyType = methodSymbols[i]._g4013._g564 + methodSymbols[i]._g4013._g3744 + methodSymbols[i]._g4013.Copyright_LorriVik_g566;
 
@@ -2475,7 +2475,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool ReturnsNothingOrTask(string name)
 	{
-		_g4000 localScopeMethod = _g2748(name, true, out bool firstFlag, out bool secondFlag);
+		MemberConversionInfo localScopeMethod = _g2748(name, true, out bool firstFlag, out bool secondFlag);
 
 		if (firstFlag || secondFlag)
 		{
@@ -2497,11 +2497,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsParameterDelegateType(string name, int parameterIndex)
 	{
-		_g4000 localScopeMethod = _g2748(name, false, out _, out _);
+		MemberConversionInfo localScopeMethod = _g2748(name, false, out _, out _);
 
 		if (localScopeMethod != null)
 		{
-			if (localScopeMethod._g158 != null && localScopeMethod._g158.Count > parameterIndex && _g4198._g3630(localScopeMethod._g158[parameterIndex]._g564, _g2163._g2172(localScopeMethod._g158[parameterIndex]._g3744)))
+			if (localScopeMethod._g158 != null && localScopeMethod._g158.Count > parameterIndex && TypeNameConversion.IsKnownMethod(localScopeMethod._g158[parameterIndex]._g564, GenericArguments.CountTypeArguments(localScopeMethod._g158[parameterIndex]._g3744)))
 			{
 				return true;
 			}
@@ -2553,13 +2553,13 @@ internal sealed class UserSymbolTracker : _g1035
 		return null;
 	}
 
-	private System.Collections.Generic.List<_g4000> GetInstanceMethodsNamed(string name)
+	private System.Collections.Generic.List<MemberConversionInfo> GetInstanceMethodsNamed(string name)
 	{
-		System.Collections.Generic.List<_g4000> localMethods = [];
+		System.Collections.Generic.List<MemberConversionInfo> localMethods = [];
 
 		if (_g2674.Count > 0 && IdentifierHelper.IsIdentifier(name))
 		{
-			string currentNamespace = _g3748.Copyright_LorriVik_g3616._g2502;
+			string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 			if (_g2674.TryGetValue(currentNamespace, out var possibleInvocables))
 			{
@@ -2596,32 +2596,32 @@ internal sealed class UserSymbolTracker : _g1035
 		switch (reason)
 		{
 			case VariableKind.SameNameAsType:
-				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since it may cause conflicts with calls to static members of the user-defined type with this name:");
+				Notes.Add(ErrorType.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since it may cause conflicts with calls to static members of the user-defined type with this name:");
 
 				break;
 
 			case VariableKind.FieldSameNameAsOtherClassMember:
-				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields to have the same case-insensitive name as other class members:");
+				Notes.Add(ErrorType.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields to have the same case-insensitive name as other class members:");
 
 				break;
 
 			case VariableKind.SameNameAsEnclosingMethod:
-				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The " + (isParameter ? "parameter " : "local variable ") + name.Replace("@", "") + " was renamed since Visual Basic will not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as their enclosing function or property:");
+				Notes.Add(ErrorType.Note, "The " + (isParameter ? "parameter " : "local variable ") + name.Replace("@", "") + " was renamed since Visual Basic will not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as their enclosing function or property:");
 
 				break;
 
 			case VariableKind.SameNameOtherLocal:
-				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The variable " + name.Replace("@", "") + " was renamed since Visual Basic will not allow local variables with the same case-insensitive name as parameters or other local variables:");
+				Notes.Add(ErrorType.Note, "The variable " + name.Replace("@", "") + " was renamed since Visual Basic will not allow local variables with the same case-insensitive name as parameters or other local variables:");
 
 				break;
 
 			case VariableKind.SameNameLocalAsMethodGenericTypeParameter:
-				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since Visual Basic does not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as method-level generic type parameters:");
+				Notes.Add(ErrorType.Note, "The " + (isParameter ? "parameter " : "variable ") + name.Replace("@", "") + " was renamed since Visual Basic does not allow " + (isParameter ? "parameters" : "local variables") + " with the same case-insensitive name as method-level generic type parameters:");
 
 				break;
 
 			case VariableKind.SameNameFieldAsClassGenericTypeParameter:
-				_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields with the same case-insensitive name as class-level generic type parameters:");
+				Notes.Add(ErrorType.Note, "The field " + name.Replace("@", "") + " was renamed since Visual Basic does not allow fields with the same case-insensitive name as class-level generic type parameters:");
 
 				break;
 
@@ -2629,11 +2629,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 				if (isProperty)
 				{
-					_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The property " + name.Replace("@", "") + " was renamed since Visual Basic does not allow properties with the same case-insensitive name:");
+					Notes.Add(ErrorType.Note, "The property " + name.Replace("@", "") + " was renamed since Visual Basic does not allow properties with the same case-insensitive name:");
 				}
 				else
 				{
-					_g2293.Copyright_LorriVik_g2316(ErrorType.Note, "The method " + name.Replace("@", "") + " was renamed since Visual Basic does not allow methods with the same case-insensitive signature:");
+					Notes.Add(ErrorType.Note, "The method " + name.Replace("@", "") + " was renamed since Visual Basic does not allow methods with the same case-insensitive signature:");
 				}
 
 				break;
@@ -2680,7 +2680,7 @@ internal sealed class UserSymbolTracker : _g1035
 					return;
 				}
 
-				System.Collections.Generic.IReadOnlyList<string> typeParamNames = _g3748.Copyright_LorriVik_g3616._g2483;
+				System.Collections.Generic.IReadOnlyList<string> typeParamNames = TypeScope.Instance.TypeParameters;
 
 				if (typeParamNames != null)
 				{
@@ -2695,7 +2695,7 @@ internal sealed class UserSymbolTracker : _g1035
 					}
 				}
 
-				if (StringHelper.Contains(name, '@') && _g3557._g3563(_g3748.Copyright_LorriVik_g3616._g2509))
+				if (StringHelper.Contains(name, '@') && Find.IsMyCode(TypeScope.Instance.FileName))
 				{
 					reason = VariableKind.KeywordFieldNameInDesignerFile;
 
@@ -2717,7 +2717,7 @@ internal sealed class UserSymbolTracker : _g1035
 				}
 				else
 				{
-					System.Collections.Generic.IReadOnlyList<string> methodTypeParamNames = _g3748.Copyright_LorriVik_g3616._g2472;
+					System.Collections.Generic.IReadOnlyList<string> methodTypeParamNames = TypeScope.Instance.MethodTypeParameters;
 
 					if (methodTypeParamNames != null)
 					{
@@ -2738,7 +2738,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool HasMatchingMethod(string name, int parameterCount)
 	{
-		foreach (_g4000 method in GetInstanceMethodsNamed(name))
+		foreach (MemberConversionInfo method in GetInstanceMethodsNamed(name))
 		{
 			if (method._g4009 && method._g157.Copyright_LorriVik_g556 == parameterCount)
 			{

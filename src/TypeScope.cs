@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+
+// the scope of the file being scanned or converted (one for the whole program), with what the conversion of a
+// type header adds: whether the type became a Module, is a value type, and the indentation of its header
+internal sealed class TypeScope : TypeScopeBase
+{
+	private TypeScope()
+	{
+	}
+
+	public static TypeScope Instance { get; } = new TypeScope();
+
+	// a converted type header: isModule when a static class became a Module
+	public void OpenType(string name, List<string> typeParameters, Dictionary<string, List<string>> constraints, TypeOrNamespaceType kind, bool isPartial, List<string> interfaces, bool isValueType, string indent, bool isModule)
+	{
+		TypeFrame frame = OpenTypeFrame(name, typeParameters, kind, interfaces);
+		frame.IsValueType = isValueType;
+		frame.Indent = indent;
+		frame.IsModule = isModule;
+	}
+
+	public bool IsModule
+	{
+		get
+		{
+			return CurrentType != null && CurrentType.IsModule;
+		}
+	}
+
+	public bool IsValueType
+	{
+		get
+		{
+			return CurrentType != null && CurrentType.IsValueType;
+		}
+	}
+
+	// the indentation of the innermost type's header
+	public string NamespaceIndent
+	{
+		get
+		{
+			return CurrentType == null ? "" : CurrentType.Indent;
+		}
+	}
+
+	// a copy of the open namespaces and types, taken at an #if whose branches declare a type
+	public TypeScope Snapshot
+	{
+		get
+		{
+			TypeScope copy = new TypeScope();
+			copy.CopyFrom(this);
+			return copy;
+		}
+	}
+
+	// at #else: the namespaces and types back as the latest snapshot has them
+	public static void RestoreTypes(Stack<TypeScope> snapshots)
+	{
+		Instance.CopyFrom(snapshots.Peek());
+	}
+}
