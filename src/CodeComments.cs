@@ -2,6 +2,24 @@
 // a line. After the first pass the code's comments carry the target language's token ("'" for VB).
 internal static class CodeComments
 {
+	private static readonly System.Collections.Generic.Stack<TypeScope> savedScopes = new System.Collections.Generic.Stack<TypeScope>();
+
+	// before a first pass: keeps the open namespaces and types of the conversion under way, which the passes of a
+	// further (nested) conversion change
+	public static void Save()
+	{
+		savedScopes.Push(TypeScope.Instance.Snapshot);
+	}
+
+	// after the first pass: the namespaces and types back as Save kept them; notes the first pass left pending belong to
+	// no converted line and are dropped
+	public static void Restore()
+	{
+		TypeScope.RestoreTypes(savedScopes);
+		savedScopes.Pop();
+		Notes._g2307();
+	}
+
 	// the token that starts a line comment in the target language
 	public static string LineCommentToken
 	{

@@ -15,9 +15,9 @@ internal sealed class
         bool isParams)
     {
         int typeArgumentCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
-        TypeAlias alias;
-        if (TypeAliasScope.Current.TryGetAlias(typeName, typeArgumentCount, out alias))
-            TypeName = alias.TargetName;
+        string aliasTarget = typeArgumentCount == 0 ? TypeScope.Instance.GetAliasTarget(typeName) : "";
+        if (aliasTarget.Length > 0)
+            TypeName = aliasTarget;
         else
             TypeName = typeName;
         TypeSuffix = typeSuffix;
@@ -42,11 +42,11 @@ internal sealed class
     public bool IsOut { get; }
     public TypeReference Reference { get; private set; }
     public bool IsParams { get; }
-    public TypeInfo FullType { get; private set; }
+    public Copyright_LorriVik_g4116 FullType { get; private set; }
 
     private void UpdateFullType()
     {
-        FullType = new TypeInfo(TypeName, TypeArguments, TypeSuffix);
+        FullType = new Copyright_LorriVik_g4116(TypeName, TypeArguments, TypeSuffix);
     }
 
     public VariableInfo Clone
@@ -55,7 +55,7 @@ internal sealed class
         {
             VariableInfo copy = (VariableInfo)MemberwiseClone();
             if (Usages != null)
-                copy.Usages = CollectionCloner.Clone(Usages, null);
+                copy.Usages = _g412._g413(Usages, null);
             if (Reference != null)
                 copy.Reference = Reference.Clone;
             return copy;
@@ -71,7 +71,7 @@ internal sealed class
     {
         if (Reference.PendingIndex > -1)
         {
-            string resolvedType = QueryScope.Current.GetResolvedType(Reference.PendingIndex);
+            string resolvedType = TypeScope.Instance.GetBaseTypeArgument(Reference.PendingIndex);
             if (resolvedType.Length > 0)
             {
                 Reference.ClearPending();

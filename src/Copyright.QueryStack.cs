@@ -29,7 +29,7 @@ internal sealed class
         (
             string id,
             IReadOnlyList<string> references,
-            SourceData data,
+            ConversionData data,
             bool isModule,
             IReadOnlyList<string> localFrames,
             bool inProject,
@@ -65,7 +65,7 @@ internal sealed class
         string id,
         IReadOnlyList<string> references,
         IReadOnlyDictionary<string, List<string>> memberLookup,
-        SourceData data,
+        ConversionData data,
         bool isModule,
         IReadOnlyList<string> localFrames,
         bool inProject,

@@ -333,7 +333,7 @@ internal static class
             {
                 if (App.IsCancelled) return;
             int afterSelect = selectPos + CsSelect.Length;
-            string selection = CodeParser.GetExpressionAt(line, afterSelect, ExpressionOptions.None);
+            string selection = ExpressionHelper.GetFollowingExpression(line, afterSelect, ExpressionOptions.None);
             if (selection.Length > 0)
             {
                 int selectionPos = StringHelper.IndexOf(line, selection, afterSelect);
@@ -350,7 +350,7 @@ internal static class
                     int intoEnd = StringHelper.IndexOf(line, CsInto, afterSelection) + CsInto.Length;
                     if (intoEnd < line.Length)
                     {
-                        string intoName = CodeParser.GetExpressionAt(line, intoEnd, ExpressionOptions.None);
+                        string intoName = ExpressionHelper.GetFollowingExpression(line, intoEnd, ExpressionOptions.None);
                         if (intoName.Length > 0)
                         {
                             int intoNameEnd = StringHelper.IndexOf(line, intoName, intoEnd) + intoName.Length;

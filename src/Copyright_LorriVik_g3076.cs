@@ -3,6 +3,13 @@ using System.Collections.Generic;
 // finding types and entries by a name that may be qualified by only part of its namespace
 internal static class Copyright_LorriVik_g3076
 {
+	// the key of a type name (its type arguments dropped) with a type parameter count: "List`1", or the name when 0
+	public static string _g3174(string typeName, int arity)
+	{
+		ExpressionHelper.SplitTypeArguments(typeName, out string name, out string _);
+		return arity > 0 ? name + "`" + arity : name;
+	}
+
 	// the entry for a type name, taking a partly qualified name for the fully qualified one and the other way round
 	public static T _g3175<T>(string fullName, IReadOnlyDictionary<string, T> entries) where T : class
 	{
@@ -36,5 +43,140 @@ internal static class Copyright_LorriVik_g3076
 		if (name.Length > otherName.Length)
 			return name.EndsWith("." + otherName, System.StringComparison.Ordinal);
 		return otherName.EndsWith("." + name, System.StringComparison.Ordinal);
+	}
+
+	// the C# type keywords with the .NET types they stand for
+	private static readonly Dictionary<string, string> DotNetNames = new Dictionary<string, string>
+	{
+		{"bool", "System.Boolean"}, {"byte", "System.Byte"}, {"sbyte", "System.SByte"}, {"char", "System.Char"},
+		{"short", "System.Int16"}, {"ushort", "System.UInt16"}, {"int", "System.Int32"}, {"uint", "System.UInt32"},
+		{"long", "System.Int64"}, {"ulong", "System.UInt64"}, {"float", "System.Single"}, {"double", "System.Double"},
+		{"decimal", "System.Decimal"}, {"string", "System.String"}, {"object", "System.Object"}, {"nint", "System.IntPtr"},
+		{"nuint", "System.UIntPtr"}
+	};
+
+	// the .NET types with the data type each holds
+	private static readonly Dictionary<string, DataType> DataTypes = new Dictionary<string, DataType>
+	{
+		{"System.Boolean", DataType.Boolean}, {"System.Byte", DataType.Byte}, {"System.SByte", DataType.SByte},
+		{"System.Char", DataType.Char}, {"System.Int16", DataType.Short}, {"System.UInt16", DataType.UnsignedShort},
+		{"System.Int32", DataType.Int}, {"System.UInt32", DataType.UnsignedInt}, {"System.Int64", DataType.Long},
+		{"System.UInt64", DataType.UnsignedLong}, {"System.Single", DataType.Float}, {"System.Double", DataType.Double},
+		{"System.Decimal", DataType.Decimal}, {"System.String", DataType.String}, {"System.Object", DataType.Object},
+		{"System.DateTime", DataType.Date}, {"System.IntPtr", DataType.IntPtr}, {"System.UIntPtr", DataType.UIntPtr}
+	};
+
+	// whether the data type is a number type
+	public static bool _g3130(DataType type)
+	{
+		switch (type)
+		{
+			case DataType.Int:
+			case DataType.UnsignedInt:
+			case DataType.Long:
+			case DataType.UnsignedLong:
+			case DataType.Short:
+			case DataType.UnsignedShort:
+			case DataType.Double:
+			case DataType.Float:
+			case DataType.Byte:
+			case DataType.SByte:
+			case DataType.Decimal:
+			case DataType.IntPtr:
+			case DataType.UIntPtr:
+				return true;
+			default:
+				return false;
+		}
+	}
+
+	// the .NET type a C# type keyword stands for ("int" gives "System.Int32"), "" for any other name
+	public static string _g3132(string typeName)
+	{
+		string dotNetName;
+		return DotNetNames.TryGetValue(typeName, out dotNetName) ? dotNetName : "";
+	}
+
+	// the VB type keywords with the .NET types they stand for
+	private static readonly Dictionary<string, string> VBDotNetNames = new Dictionary<string, string>
+	{
+		{"Boolean", "System.Boolean"}, {"Byte", "System.Byte"}, {"SByte", "System.SByte"}, {"Char", "System.Char"},
+		{"Short", "System.Int16"}, {"UShort", "System.UInt16"}, {"Integer", "System.Int32"}, {"UInteger", "System.UInt32"},
+		{"Long", "System.Int64"}, {"ULong", "System.UInt64"}, {"Single", "System.Single"}, {"Double", "System.Double"},
+		{"Decimal", "System.Decimal"}, {"String", "System.String"}, {"Object", "System.Object"}, {"Date", "System.DateTime"}
+	};
+
+	// the built-in type of a type name (C# or VB keyword, .NET name), a literal or a parameterless object creation
+	// ("int", "42" and "new Int32()" give Int, "\"a\"" String, "new object()" Object); None for anything else
+	public static DataType _g3139(string text)
+	{
+		text = text.Trim();
+		if ((StringHelper.StartsWith(text, "new ") || StringHelper.StartsWith(text, "New ")) && StringHelper.EndsWith(text, "()"))
+			text = text.Substring(4, text.Length - 6).Trim();
+
+		string dotNetName = _g3132(text);
+		if (dotNetName.Length == 0 && !VBDotNetNames.TryGetValue(text, out dotNetName))
+			dotNetName = StringHelper.StartsWith(text, "System.") ? text : "System." + text;
+		DataType type = _g3140(dotNetName);
+		if (type != DataType.None)
+			return type;
+
+		if (StringHelper.IsStringLiteral(text))
+			return DataType.String;
+		if (StringHelper.IsCharLiteral(text))
+			return DataType.Char;
+		if (text == "true" || text == "false" || text == "True" || text == "False")
+			return DataType.Boolean;
+		if (NumericHelper.TryGetIntegerKind(text, out type))
+			return type;
+		if (text.Length > 1 && char.IsDigit(text[0]) && double.TryParse(text.TrimEnd('f', 'F', 'd', 'D', 'm', 'M'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _))
+		{
+			char suffix = char.ToLowerInvariant(text[text.Length - 1]);
+			return suffix == 'f' ? DataType.Float : suffix == 'm' ? DataType.Decimal : DataType.Double;
+		}
+		return DataType.None;
+	}
+
+	// the data type of a .NET type name ("System.Int32" gives Int), None for any other type
+	public static DataType _g3140(string dotNetTypeName)
+	{
+		DataType type;
+		return DataTypes.TryGetValue(dotNetTypeName, out type) ? type : DataType.None;
+	}
+
+	// whether a type name is a nullable value type ("int?", "Nullable<int>", "System.Nullable<int>")
+	public static bool _g3185(string typeName)
+	{
+		typeName = typeName.Trim();
+		return StringHelper.EndsWith(typeName, '?') || StringHelper.StartsWith(typeName, "Nullable<") || StringHelper.StartsWith(typeName, "System.Nullable<");
+	}
+
+	// whether an expression is plainly a char: a char literal (C# 'x' or VB "x"c) or a ChrW call
+	public static bool Copyright_LorriVik_g3116(string expression)
+	{
+		expression = expression.Trim();
+		return StringHelper.IsCharLiteral(expression) || (StringHelper.StartsWith(expression, "ChrW(") && BracketHelper.FindClosingBracket(expression, 4) == expression.Length - 1);
+	}
+
+	// whether an expression is plainly a string: a string literal (verbatim and interpolated ones too), a ToString call,
+	// or a concatenation starting or ending with one
+	public static bool Copyright_LorriVik_g3121(string expression)
+	{
+		expression = expression.Trim();
+		if (StringHelper.IsStringLiteral(expression) || StringHelper.EndsWith(expression, ".ToString()"))
+		{
+			return true;
+		}
+
+		string[] operands = { ExpressionHelper.GetPrecedingExpression(expression, expression.Length, ExpressionOptions.UnaryOps).Trim(), ExpressionHelper.GetFollowingExpression(expression, -1, ExpressionOptions.UnaryOps).Trim() };
+		foreach (string operand in operands)
+		{
+			if (operand.Length > 0 && operand.Length < expression.Length && (StringHelper.IsStringLiteral(operand) || StringHelper.EndsWith(operand, ".ToString()")))
+			{
+				return true;
+			}
+		}
+
+		return false;
 	}
 }

@@ -415,8 +415,8 @@ internal static class LambdaConverter
                             CodeComments.SplitTrailingComment(ref current, out comment);
                             if (App.IsCancelled) return;
 
-                            _g624._g645(ref current, converter._g3913);
-                            _g624._g645(ref current, converter._g3914);
+                            _g624._g645(ref current, converter.Replacements);
+                            _g624._g645(ref current, converter.TypeMappings);
 
                             ExtractLambdaBodies(ref current, lines, index, ref position, converter, output);
 
@@ -591,7 +591,7 @@ internal static class LambdaConverter
         }
 
         Notes._g2307();
-        string converted = Copyright_LorriVik_g3891.Copyright_LorriVik_g3921(source, converter, isFunction, indent);
+        string converted = Copyright_LorriVik_g3891.ConvertLambdaBody(source, converter, isFunction, indent);
         converted = converted.TrimEnd().TrimStart('\n', '\r');
 
         bodyLines.Clear();

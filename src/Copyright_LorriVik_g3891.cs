@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal sealed partial class ConversionContext
+internal sealed partial class MainPass
 {
     public const string ConditionalFlagPrefix = "TangibleTempConditionalFlag_";
 
@@ -45,19 +45,27 @@ internal sealed partial class ConversionContext
 
     public string CurrentTypeName {get;private set;} = "";
 
+    // the member whose body is being converted: its name and whether it is static (Shared)
+    public string Copyright_LorriVik_g3596 {get;set;} = "";
+
+    public bool _g3915 {get;set;}
+
+    // get_Item calls are kept (a custom rule), not made Item
+    public bool KeepGetItem {get;set;}
+
     public Dictionary<string, string> Aliases {get;private set;} = new Dictionary<string, string>();
 
-    private static ConversionContext _current;
+    private static MainPass _current;
 
-    private ConversionContext()
+    private MainPass()
     {
     }
 
-    public ConversionContext Clone
+    public MainPass Clone
     {
         get
         {
-            ConversionContext result = (ConversionContext)this.MemberwiseClone();
+            MainPass result = (MainPass)this.MemberwiseClone();
 
             result.Replacements = _g412._g413(Replacements);
             result.TypeMappings = _g412._g413(TypeMappings);
@@ -78,12 +86,12 @@ internal sealed partial class ConversionContext
         _processedNames.Clear();
     }
 
-    public static string Convert(string source, bool includeHeader = true, ConversionContext state = null, bool isFragment = false)
+    public static string Convert(string source, bool includeHeader = true, MainPass state = null, bool isFragment = false)
     {
         try
         {
             _current = state == null ? null : state.Clone;
-            return _g1217(source, true, isFragment, includeHeader, "");
+            return Execute(source, true, isFragment, includeHeader, "");
         }
         finally
         {
@@ -91,7 +99,7 @@ internal sealed partial class ConversionContext
         }
     }
 
-    public static string ConvertLambdaBody(string source, ConversionContext state, bool isFunction, string lambdaText)
+    public static string ConvertLambdaBody(string source, MainPass state, bool isFunction, string lambdaText)
     {
         if (state == null)
         {
@@ -110,7 +118,7 @@ internal sealed partial class ConversionContext
             {
                 _current.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.SubLambdaBlock, _g777.HeaderState, lambdaText));
             }
-            return _g1217(source, true, true, true, "");
+            return Execute(source, true, true, true, "");
         }
         finally
         {

@@ -36,7 +36,7 @@ internal sealed class MemberConversionInfo
 
 	public _g549 Signature { get; }
 
-	public IReadOnlyList<_g3740> Parameters { get; private set; }
+	public IReadOnlyList<VariableInfo> Parameters { get; private set; }
 
 	public bool IsHidden { get; private set; }
 
@@ -58,7 +58,7 @@ internal sealed class MemberConversionInfo
 
 	public List<string> QualifyingTypeNames { get; private set; } = new List<string>();
 
-	public MemberConversionInfo(string pName, string pScopeName, string pDeclaringTypeName, bool pIsModuleLevel, bool pIsGlobalLevel, string pResultValue, string pResultDerivation, string pResultValueStringExtensionEnclosure, bool pIsMethod, bool pIsField, bool pNoAllowNumericTypeArgumentsOmit, bool pInIterator, bool pForceNotAppendageOp, bool pForceIntegerAppendage, bool pSuppressConversion, bool pIsOperator, bool pFormControlsUsed, string pSimpleAssignExpression, string pSimpleAssignCurrExpression, int pParameterCount, int pParamArrayIndex, IReadOnlyList<string> pTypeParameters, IReadOnlyList<_g3740> pParameters, bool pSkipFullParameterizedTest, bool pSuppressStringExtensionEnclosure, bool pVarsBecomeLocal, string pQualifier, string pQualifierReplacement, string pReplacementName, VariableKind pExtensionKind, bool pHandlesMethodEventArgument, bool pSkipLocalsCheck, bool pNoNamespace, bool pIgnoreExpressionOnNoDefaultMember)
+	public MemberConversionInfo(string pName, string pScopeName, string pDeclaringTypeName, bool pIsModuleLevel, bool pIsGlobalLevel, string pResultValue, string pResultDerivation, string pResultValueStringExtensionEnclosure, bool pIsMethod, bool pIsField, bool pNoAllowNumericTypeArgumentsOmit, bool pInIterator, bool pForceNotAppendageOp, bool pForceIntegerAppendage, bool pSuppressConversion, bool pIsOperator, bool pFormControlsUsed, string pSimpleAssignExpression, string pSimpleAssignCurrExpression, int pParameterCount, int pParamArrayIndex, IReadOnlyList<string> pTypeParameters, IReadOnlyList<VariableInfo> pParameters, bool pSkipFullParameterizedTest, bool pSuppressStringExtensionEnclosure, bool pVarsBecomeLocal, string pQualifier, string pQualifierReplacement, string pReplacementName, VariableKind pExtensionKind, bool pHandlesMethodEventArgument, bool pSkipLocalsCheck, bool pNoNamespace, bool pIgnoreExpressionOnNoDefaultMember)
 	{
 		Parameters = pParameters;
 		Signature = new _g549(pName, pIsMethod, pIsField, pInIterator, pParameterCount, pParamArrayIndex, pSkipFullParameterizedTest, pIsOperator, pIgnoreExpressionOnNoDefaultMember);
@@ -90,7 +90,7 @@ internal sealed class MemberConversionInfo
 			string typeName = TypeNameConversion.ConvertTypeName(pResultValue);
 			string derivation = GenericArguments.Copyright_LorriVik_g2176(pResultDerivation);
 			string enclosure = ExpressionHelper.Convert_Suffix(pResultValueStringExtensionEnclosure);
-			ResultType = new _g4067(typeName, derivation, enclosure, new Copyright_LorriVik_g2181(typeName, derivation), pSuppressStringExtensionEnclosure);
+			ResultType = new _g4067(typeName, derivation, enclosure, new TypeReference(typeName, derivation), pSuppressStringExtensionEnclosure);
 		}
 	}
 
@@ -99,7 +99,7 @@ internal sealed class MemberConversionInfo
 		get
 		{
 			MemberConversionInfo copy = (MemberConversionInfo)MemberwiseClone();
-			copy.Parameters = _g412._g413<_g3740>(Parameters, (_g3740 c) => c._g413);
+			copy.Parameters = _g412._g413<VariableInfo>(Parameters, (VariableInfo c) => c.Clone);
 			copy.QualifyingTypeNames = _g412._g413<string>(QualifyingTypeNames, (Func<string, string>)null);
 			copy.TypeParameters = _g412._g413<string>(TypeParameters, (Func<string, string>)null);
 			return copy;
@@ -132,7 +132,7 @@ internal sealed class MemberConversionInfo
 		return copy;
 	}
 
-	public static MemberConversionInfo CreateFromMember(_g3878 pDeclaration, string pScopeName, bool pSuppressStringExtensionEnclosure)
+	public static MemberConversionInfo CreateFromMember(Concrete_Function pDeclaration, string pScopeName, bool pSuppressStringExtensionEnclosure)
 	{
 		string resultValue;
 		string resultDerivation;
@@ -144,23 +144,23 @@ internal sealed class MemberConversionInfo
 			pSuppressStringExtensionEnclosure = false;
 		}
 		string qualifierName;
-		string replacement = UserSymbolTracker.Instance.GetTypeNameForIdentifier(pDeclaration._g149, out qualifierName);
-		return new MemberConversionInfo(pDeclaration._g149, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration._g159, pDeclaration._g160, false, pDeclaration._g150, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, qualifierName, replacement, "", VariableKind.None, false, false, true, false)
+		string replacement = UserSymbolTracker.Instance.GetTypeNameForIdentifier(pDeclaration.tokenized_identifier_name, out qualifierName);
+		return new MemberConversionInfo(pDeclaration.tokenized_identifier_name, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration._g159, pDeclaration._g160, false, pDeclaration.source_proprietary_code, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, qualifierName, replacement, "", VariableKind.None, false, false, true, false)
 		{
 			QualifyingTypeNames = 
 			{
-				pDeclaration._g152
+				pDeclaration.string_comparison_modifier
 			}
 		};
 	}
 
-	public static MemberConversionInfo CreateFromMethod(_g3878 pDeclaration, string pScopeName, bool pSuppressStringExtensionEnclosure)
+	public static MemberConversionInfo CreateFromMethod(Concrete_Function pDeclaration, string pScopeName, bool pSuppressStringExtensionEnclosure)
 	{
 		string resultValue;
 		string resultDerivation;
 		string resultEnclosure;
-		List<_g3740> parameters;
-		if (pDeclaration._g157.Copyright_LorriVik_g551)
+		List<VariableInfo> parameters;
+		if (pDeclaration.parameters.Copyright_LorriVik_g551)
 		{
 			bool resetSuppression;
 			pDeclaration.Copyright_LorriVik_g166(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
@@ -175,25 +175,25 @@ internal sealed class MemberConversionInfo
 			resultDerivation = "";
 			resultEnclosure = "";
 		}
-		if (pDeclaration._g158 == null)
+		if (pDeclaration.method_parameters == null)
 		{
 			parameters = null;
 		}
 		else
 		{
-			parameters = new List<_g3740>();
-			foreach (_g3740 item in pDeclaration._g158)
+			parameters = new List<VariableInfo>();
+			foreach (VariableInfo item in pDeclaration.method_parameters)
 			{
-				_g3740 parameter = item._g413;
+				VariableInfo parameter = item.Clone;
 				parameters.Add(parameter);
-				parameter.Copyright_LorriVik_g3746();
+				parameter.ResolvePendingType();
 			}
 		}
-		return new MemberConversionInfo(pDeclaration._g149, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration._g157.Copyright_LorriVik_g551, false, false, false, false, false, false, pDeclaration._g150, false, "", "", pDeclaration._g157.Copyright_LorriVik_g556, pDeclaration._g157._g557, pDeclaration._g3593, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", VariableKind.None, false, false, true, pDeclaration._g157._g559)
+		return new MemberConversionInfo(pDeclaration.tokenized_identifier_name, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration.parameters.Copyright_LorriVik_g551, false, false, false, false, false, false, pDeclaration.source_proprietary_code, false, "", "", pDeclaration.parameters.Copyright_LorriVik_g556, pDeclaration.parameters._g557, pDeclaration._implemented_interface_code, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", VariableKind.None, false, false, true, pDeclaration.parameters._g559)
 		{
 			QualifyingTypeNames = 
 			{
-				pDeclaration._g152
+				pDeclaration.string_comparison_modifier
 			}
 		};
 	}
@@ -210,7 +210,7 @@ internal sealed class MemberConversionInfo
 		ReplacementName = pReplacementName;
 	}
 
-	public bool ConvertGlobalReference(ref string text, ref int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	public bool ConvertGlobalReference(ref string text, ref int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
 		if (Signature._g552 || suppressConversion || ScopeName.Length <= 0)
 		{
@@ -257,7 +257,7 @@ internal sealed class MemberConversionInfo
 		}
 	}
 
-	public void ConvertQualifiedReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	public void ConvertQualifiedReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
 		if (qualifierReplacement.Length > 0)
 		{
@@ -281,7 +281,7 @@ internal sealed class MemberConversionInfo
 		}
 	}
 
-	public void ConvertReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	public void ConvertReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
 		if (Signature._g552)
 		{
@@ -300,7 +300,7 @@ internal sealed class MemberConversionInfo
 		}
 	}
 
-	public bool ConvertMeNewCall(ref string text, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	public bool ConvertMeNewCall(ref string text, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
 		if (_g2260._g2268(text, "Me.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "Me.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "Me.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
@@ -309,7 +309,7 @@ internal sealed class MemberConversionInfo
 		return false;
 	}
 
-	public bool ConvertMyBaseNewCall(ref string text, ref int pSearchStartPos, string pBaseName, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	public bool ConvertMyBaseNewCall(ref string text, ref int pSearchStartPos, string pBaseName, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
 		if (DeclaringTypeName == pBaseName && _g2260._g2268(text, "MyBase.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "MyBase.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "MyBase.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
@@ -318,7 +318,7 @@ internal sealed class MemberConversionInfo
 		return false;
 	}
 
-	public bool ConvertClassLevelCall(ref string text, string pSearchFor, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, _g2537 pCurrNodeScope)
+	public bool ConvertClassLevelCall(ref string text, string pSearchFor, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
 		if (Signature._g552 && ScopeName.Length > 0)
 		{
@@ -331,7 +331,7 @@ internal sealed class MemberConversionInfo
 		return false;
 	}
 
-	public bool ConvertCall(ref string text, string pSearchFor, string pLeftHandSide, string pStatementAppend, Scope pScope, Copyright_LorriVik_g3891 pLoopParserInfo, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, ref int pStatementStartPos, ref int pSearchStartPos, ref int pStatementEndPos, _g2537 pCurrNodeScope)
+	public bool ConvertCall(ref string text, string pSearchFor, string pLeftHandSide, string pStatementAppend, Scope pScope, MainPass pLoopParserInfo, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, ref int pStatementStartPos, ref int pSearchStartPos, ref int pStatementEndPos, _g2537 pCurrNodeScope)
 	{
 		if (ResultType != null && (!Signature._g553 || ForceNotAppendageOp))
 		{
@@ -345,7 +345,7 @@ internal sealed class MemberConversionInfo
 			string resultEnclosure = resultType.Copyright_LorriVik_g566;
 			if (GenericArguments._g2167(pStatementAppend, resultType._g3742, pLeftHandSide, ref resultValue, ref resultDerivation, ref resultEnclosure, false))
 			{
-				resultType = new _g4067(resultValue, resultDerivation, resultEnclosure, new Copyright_LorriVik_g2181(), false);
+				resultType = new _g4067(resultValue, resultDerivation, resultEnclosure, new TypeReference(), false);
 			}
 			int previousStatementStart = pStatementStartPos;
 			_g4067._g4103(resultType, ref text, ref pStatementStartPos, ref pStatementEndPos, pTargetExpression);
@@ -401,22 +401,22 @@ internal sealed class MemberConversionInfo
 						{
 							if (!hasEnclosure)
 							{
-								new Copyright_LorriVik_g4116(Parameters[Signature._g557]._g564, Parameters[Signature._g557]._g3744, "")._g4124(ref argument);
+								new Copyright_LorriVik_g4116(Parameters[Signature._g557].TypeName, Parameters[Signature._g557].TypeArguments, "")._g4124(ref argument);
 							}
 							newArgumentList += argument;
 							continue;
 						}
 					}
-					string parameterType = Parameters[i]._g564;
-					string parameterDerivation = Parameters[i]._g3744;
-					string parameterEnclosure = Parameters[i].Copyright_LorriVik_g566;
-					if (GenericArguments._g2167(pStatementAppend, Parameters[i]._g3742, pLeftHandSide, ref parameterType, ref parameterDerivation, ref parameterEnclosure, false))
+					string parameterType = Parameters[i].TypeName;
+					string parameterDerivation = Parameters[i].TypeArguments;
+					string parameterEnclosure = Parameters[i].TypeSuffix;
+					if (GenericArguments._g2167(pStatementAppend, Parameters[i].Reference, pLeftHandSide, ref parameterType, ref parameterDerivation, ref parameterEnclosure, false))
 					{
 						argumentConversion = new Copyright_LorriVik_g4116(parameterType, parameterDerivation, parameterEnclosure);
 					}
 					else
 					{
-						argumentConversion = Parameters[i]._g3745;
+						argumentConversion = Parameters[i].FullType;
 					}
 					if (pTrailingComments != null && StringHelper.StartsWith(argument, CSharpKeywords.Out + " "))
 					{
@@ -443,7 +443,7 @@ internal sealed class MemberConversionInfo
 							argument = CSharpKeywords.Out + " " + variableName;
 							arguments[i] = argument;
 							_g2752 lineState = ExpressionHelper.Find_Statement_Position(text);
-							string insertText = Copyright_LorriVik_g3891._g3920(declaredType + " " + variableName + ";", true, pLoopParserInfo, false);
+							string insertText = MainPass.Convert(declaredType + " " + variableName + ";", true, pLoopParserInfo, false);
 							bool patternFoundMultipleTimes;
 							ExpressionHelper.Copyright_LorriVik_g2831(ref text, lineState, pTrailingComments, insertText, pSourceLines, pFullSourceLineNum, out patternFoundMultipleTimes, pLoopParserInfo, "", pCurrNodeScope);
 							if (patternFoundMultipleTimes)
@@ -457,8 +457,8 @@ internal sealed class MemberConversionInfo
 								openParen = ExpressionHelper.Open_Parenthesis_Index(text, pSearchStartPos, pSearchFor, out unusedArguments);
 								pStatementEndPos = BracketHelper.FindClosingBracket(text, openParen) + 1;
 							}
-							int scopeDepth = ((!DeclarationAnalyzer.IsControlStatement(text)) ? pLoopParserInfo._g3912.Count : (pLoopParserInfo._g3912.Count - 1));
-							UserSymbolTracker.Instance.TrackLocal(variableName, false, typeName, scopeDepth, false, typeCharPunctuation, typeCharTrailingIdChar, true, pLoopParserInfo.Copyright_LorriVik_g3596, pLoopParserInfo.Copyright_LorriVik_g3916.Length > 0, false);
+							int scopeDepth = ((!DeclarationAnalyzer.IsControlStatement(text)) ? pLoopParserInfo.BlockStack.Count : (pLoopParserInfo.BlockStack.Count - 1));
+							UserSymbolTracker.Instance.TrackLocal(variableName, false, typeName, scopeDepth, false, typeCharPunctuation, typeCharTrailingIdChar, true, pLoopParserInfo.Copyright_LorriVik_g3596, pLoopParserInfo.CurrentTypeName.Length > 0, false);
 						}
 					}
 					if (StringHelper.StartsWith(argument, "in "))
@@ -486,7 +486,7 @@ internal sealed class MemberConversionInfo
 						}
 						if (isNamed)
 						{
-							newArgumentList = newArgumentList + Parameters[newIndex]._g550 + ":=" + convertedArguments[newIndex].Trim();
+							newArgumentList = newArgumentList + Parameters[newIndex].Name + ":=" + convertedArguments[newIndex].Trim();
 						}
 						else
 						{
@@ -519,7 +519,7 @@ internal sealed class MemberConversionInfo
 		return true;
 	}
 
-	public void ConvertAllReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pSearchFor, Scope pScope, bool pInsideMemberDeclaration, Copyright_LorriVik_g3891 pLoopParserInfo, bool pIsAltResultValue, _g2537 pCurrNodeScope)
+	public void ConvertAllReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pSearchFor, Scope pScope, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, bool pIsAltResultValue, _g2537 pCurrNodeScope)
 	{
 		if (suppressConversion)
 		{
@@ -594,7 +594,7 @@ internal sealed class MemberConversionInfo
 		}
 		for (int i = 0; i < Parameters.Count; i++)
 		{
-			Parameters[i].Copyright_LorriVik_g3746();
+			Parameters[i].ResolvePendingType();
 		}
 	}
 
@@ -611,7 +611,7 @@ internal sealed class MemberConversionInfo
 				ExpressionHelper.SplitTypeName(associatedValueExpression, out exprTypeName, out exprTypeCharPunctuation, out exprTypeCharTrailingIdChar);
 				string resultValue = TypeNameConversion.ConvertTypeName(exprTypeName);
 				_g3497._g3504(ref exprTypeCharPunctuation, ref exprTypeCharTrailingIdChar);
-				ResultType = new _g4067(resultValue, exprTypeCharPunctuation, exprTypeCharTrailingIdChar, new Copyright_LorriVik_g2181(), false);
+				ResultType = new _g4067(resultValue, exprTypeCharPunctuation, exprTypeCharTrailingIdChar, new TypeReference(), false);
 			}
 		}
 	}

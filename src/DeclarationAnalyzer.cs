@@ -123,7 +123,7 @@ internal static class DeclarationAnalyzer
 		}
 		else
 		{
-			var typeToEOL = TypeExtractor.GetTrailingType(prefix);
+			var typeToEOL = TypeNames.GetTrailingType(prefix);
 			var index = typeToEOL.IndexOf('[');
 
 			if (index > -1)
@@ -244,7 +244,7 @@ internal static class DeclarationAnalyzer
 			}
 
 			arguments = argumentText;
-			isUserMethodArgument = UserSymbolTracker.Instance.IsUserMethod(arguments);
+			isUserMethodArgument = UserSymbolTracker.Instance.HasInstanceMethodNamed(arguments);
 		}
 	}
 
@@ -256,8 +256,8 @@ internal static class DeclarationAnalyzer
 		{
 			foreach (var baseClassPosition in userBaseClassPositions[baseName])
 			{
-				if ((baseClassPosition.Position == position) &&
-					((baseClassPosition.Name == typeName) || TypeNameMangler.AreEquivalent(typeName, baseClassPosition.Name)))
+				if ((baseClassPosition.Arity == position) &&
+					((baseClassPosition.Name == typeName) || Copyright_LorriVik_g3076._g3179(typeName, baseClassPosition.Name)))
 				{
 					return true;
 				}
@@ -392,7 +392,7 @@ internal static class DeclarationAnalyzer
 						continue;
 					}
 
-					ConversionState.CurrentLine = line;
+					Conversion.Session.CurrentLine = line;
 
 					if (profileCode)
 					{
@@ -413,7 +413,7 @@ internal static class DeclarationAnalyzer
 
 					CodeComments.SplitTrailingComment(ref line, out var linePostscript);
 
-					ConversionState.CurrentCodeLine = line;
+					Conversion.Session.CurrentLine = line;
 					var trimmedLine = line.Trim();
 
 					if (App.SourceIsVB)
@@ -433,7 +433,7 @@ internal static class DeclarationAnalyzer
 
 					if (StringHelper.StartsWith(trimmedLine, '[')) // attribute
 					{
-						LinePreprocessor.RemoveAttributes(ref line);
+						AttributeText.RemoveAttributeCarrots(ref line, out _);
 						trimmedLine = line.Trim();
 
 						if (trimmedLine.Length == 0)
@@ -547,7 +547,7 @@ internal static class DeclarationAnalyzer
 						continue;
 					}
 
-					LinePreprocessor.NormalizeLine(ref line);
+					line = StringHelper.NormalizeLine(line);
 
 					if (App.SourceIsVB)
 					{
@@ -572,7 +572,7 @@ internal static class DeclarationAnalyzer
 						if ((scanType == ScanType.Members) &&
 							(enumTypeName.Length > 0) && (line.Trim().Length > 0) && (line.Trim() != "{"))
 						{
-							LinePreprocessor.RemoveEnumAttributes(ref line, out _);
+							AttributeText.RemoveAttributeCarrots(ref line, out _);
 
 							var pairs = StringHelper.Split(line.TrimEnd(',', ' '), ',', false);
 
@@ -584,7 +584,7 @@ internal static class DeclarationAnalyzer
 								{
 									if (StringHelper.StartsWith(assignmentStatement, '['))
 									{
-										AttributeParser.ExtractAttribute(ref assignmentStatement, out _, out _, out _, out _);
+										ConversionMethodAttribute.SetAttributesProperty(ref assignmentStatement, out _, out _, out _, out _);
 									}
 
 									if (!App.SourceIsJava)
@@ -714,7 +714,7 @@ internal static class DeclarationAnalyzer
 						case StatementType.AutomaticProperty:
 							if (scanType == ScanType.Members)
 							{
-								UserSymbolTracker.Instance.AddMember(line, sourceLines, I, StatementType.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
+								UserSymbolTracker.Instance.TrackMethod(line, sourceLines, I, _g648.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
 							}
 							break;
 
@@ -752,7 +752,7 @@ internal static class DeclarationAnalyzer
 									}
 									else
 									{
-										line = Comments.StripBody(line);
+										line = BlockScanner.StripBody(line);
 									}
 								}
 							}
@@ -818,11 +818,11 @@ internal static class DeclarationAnalyzer
 
 									if (isInterfaceType)
 									{
-										UserSymbolTracker.Instance.AddMember(line, sourceLines, I, type, currentInterfaceSource, true, TypeScope.Instance.IsModule);
+										UserSymbolTracker.Instance.TrackMethod(line, sourceLines, I, ToTrackingMode(type), currentInterfaceSource, true, TypeScope.Instance.IsModule);
 									}
 									else
 									{
-										UserSymbolTracker.Instance.AddMember(line, sourceLines, I, type, "", false, TypeScope.Instance.IsModule);
+										UserSymbolTracker.Instance.TrackMethod(line, sourceLines, I, ToTrackingMode(type), "", false, TypeScope.Instance.IsModule);
 									}
 								}
 
@@ -882,7 +882,7 @@ internal static class DeclarationAnalyzer
 										{
 											var type2 = UserSymbolTracker.Instance.CurrentType;
 
-											if (type2 != null && type2.Kind == TypeOrNamespaceType.ClassType)
+											if (type2 != null && type2._g308 == TypeOrNamespaceType.ClassType)
 											{
 												BaseClassMembers.AddBaseClass(baseClass, inheritsArguments, baseClassParameterCount);
 												type2.MarkBaseClassResolved();
@@ -944,7 +944,7 @@ internal static class DeclarationAnalyzer
 											CSConvert.Converter.AddTypeDependency(classAsClassName, classAsBaseName, currentType, 0);
 										}
 
-										UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceStack, currentType, "");
+										UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceName, currentType, "");
 									}
 									else if (scanType == ScanType.BaseClasses)
 									{
@@ -1022,7 +1022,7 @@ internal static class DeclarationAnalyzer
 										var declaredNamespaceAndType = (@namespace.Length > 0 ? @namespace + "." : "") + structName;
 
 										var templateTypeNamesCount = templateTypeNames == null ? 0 : templateTypeNames.Count;
-										var structType = UserSymbolTracker.Instance.Find(declaredNamespaceAndType, templateTypeNamesCount);
+										var structType = UserSymbolTracker.Instance.FindType(declaredNamespaceAndType, templateTypeNamesCount);
 
 										if (structType == null)
 										{
@@ -1038,7 +1038,7 @@ internal static class DeclarationAnalyzer
 											structType._g4045(GetAccessModifier(line));
 										}
 
-										UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceStack, structName, "");
+										UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceName, structName, "");
 
 										if (TypeScope.Instance.CurrentUsingName.Length > 0)
 										{
@@ -1164,7 +1164,7 @@ internal static class DeclarationAnalyzer
 							}
 							else
 							{
-								line = Comments.StripBody(line);
+								line = BlockScanner.StripBody(line);
 							}
 							break;
 
@@ -1210,7 +1210,7 @@ internal static class DeclarationAnalyzer
 										UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(enumTypeName);
 									}
 
-									UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceStack, enumTypeName, "");
+									UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceName, enumTypeName, "");
 								}
 								break;
 							}
@@ -1245,12 +1245,12 @@ internal static class DeclarationAnalyzer
 							{
 								ArrayBounds.RemoveBounds(ref line); // possible array bounds ()
 
-								FieldInitializers.Process(ref line, true);
+								LocalVariables.ConvertLocal(ref line, true);
 							}
 							break;
 
 						case StatementType.UsingDirective:
-							UsingDirectives.Process(ref line, delegateSignatures, aliasVariables, out _, out _, out _);
+							UsingTracker.Process(ref line, delegateSignatures, aliasVariables, out _, out _, out _);
 							break;
 
 						case StatementType.NamespaceStatement:
@@ -1266,7 +1266,7 @@ internal static class DeclarationAnalyzer
 							{
 								if (isInInitializeComponent && IsEventHandlerStatement(line, HandlerStatementType.AddHandlerStatement, true))
 								{
-									UserSymbolTracker.Instance.AddEventHandler(line, TypeScope.Instance.Variables);
+									UserSymbolTracker.Instance.TrackAddHandlerStatement(line, TypeScope.Instance.Variables);
 								}
 							}
 							break;
@@ -1283,6 +1283,24 @@ internal static class DeclarationAnalyzer
 			{
 				ConversionLog.Record(outputFileName, (Environment.TickCount - startTime), "ASD");
 			}
+		}
+	}
+
+	// the kind of member declaration that UserSymbolTracker.TrackMethod records
+	private static _g648 ToTrackingMode(StatementType type)
+	{
+		switch (type)
+		{
+			case StatementType.MethodHeader:
+				return _g648.MethodHeader;
+			case StatementType.AbstractMethodHeader:
+				return _g648.AbstractMethodHeader;
+			case StatementType.AutomaticProperty:
+				return _g648.AutomaticProperty;
+			case StatementType.EventDeclaration:
+				return _g648.EventDeclaration;
+			default:
+				return _g648.Statement;
 		}
 	}
 
@@ -1382,7 +1400,7 @@ internal static class DeclarationAnalyzer
 
 		if (test.IndexOf(' ') > -1 && TypeNames.IsDeclaration(test + ";", out _))
 		{
-			var name = TypeNames.GetTypeName(test, -1, ExpressionOptions.None);
+			var name = ExpressionHelper.GetFollowingExpression(test, -1, ExpressionOptions.None);
 
 			if (name.Length > 0 && (test.Substring(name.Length).TrimStart(Array.Empty<char>()).Length > 0))
 			{
@@ -1446,7 +1464,7 @@ internal static class DeclarationAnalyzer
 				{
 					var stringToTheLeftOfOperator = line.Substring(0, singleHandler).Trim();
 
-					TypeNameMangler.ParseQualifiedName(stringToTheLeftOfOperator, out _, out _, out _, false, false);
+					Copyright_LorriVik_g3076._g143(stringToTheLeftOfOperator, out _, out _, out _, false, false);
 
 					if (isLenient && (StringHelper.Split(parenthesisContents, ',', false).Length == 1))
 					{
@@ -1469,7 +1487,7 @@ internal static class DeclarationAnalyzer
 					}
 					else
 					{
-						if (UserSymbolTracker.Instance.IsUserMethod(parenthesisContents))
+						if (UserSymbolTracker.Instance.HasInstanceMethodNamed(parenthesisContents))
 						{
 							return true;
 						}
@@ -1512,7 +1530,7 @@ internal static class DeclarationAnalyzer
 				var nameToEOL = IdentifierHelper.GetWordAfter(stringToTheRightOfOperator, 0);
 
 				if (nameToEOL.Length > 0 && nameToEOL == stringToTheRightOfOperator.TrimEnd(';', ' ', ')') &&
-					UserSymbolTracker.Instance.IsUserMethod(nameToEOL) && !IsDelegateVariable(nameToEOL))
+					UserSymbolTracker.Instance.HasInstanceMethodNamed(nameToEOL) && !IsDelegateVariable(nameToEOL))
 				{
 					return true;
 				}
@@ -1676,7 +1694,7 @@ internal static class DeclarationAnalyzer
 	public static StatementType GetDeclarationType(string line, bool isBlockStart, string currentTypeName, out bool hasTupleType)
 	{
 		hasTupleType = false;
-		SyntaxHelper.NormalizeSpacing(ref line);
+		line = StringHelper.NormalizeLine(line);
 
 		if (App.SourceIsVB)
 		{
@@ -2138,7 +2156,7 @@ internal static class DeclarationAnalyzer
 					{
 						var className = line.Substring(0, openParenthesisPosition).Trim();
 
-						if (Keywords.IsBuiltInType(className) || LanguageKeywords.IsCSharpKeyword(className))
+						if (Copyright_LorriVik_g3076._g3132(className).Length > 0 || LanguageKeywords.IsCSharpKeyword(className))
 						{
 							return true;
 						}
@@ -2222,7 +2240,7 @@ internal static class DeclarationAnalyzer
 			return false;
 		}
 
-		SyntaxHelper.NormalizeSpacing(ref line);
+		line = StringHelper.NormalizeLine(line);
 		var name = GetMemberName(line);
 
 		if (name.Length == 0)
@@ -2681,7 +2699,7 @@ internal static class DeclarationAnalyzer
 				{
 					if (StringHelper.StartsWithAt(parameters[index], 0, '[', true))
 					{
-						LinePreprocessor.RemoveAttributes(ref parameters[index]);
+						AttributeText.RemoveAttributeCarrots(ref parameters[index], out _);
 					}
 
 					if (parameters[index].IndexOf('=') == -1) // not an optional parameter
@@ -2878,7 +2896,7 @@ internal static class DeclarationAnalyzer
 		}
 		else
 		{
-			SyntaxHelper.NormalizeSpacing(ref declaration);
+			declaration = StringHelper.NormalizeLine(declaration);
 		}
 
 		var parenthesisPosition = FindParameterListStart(declaration);
@@ -3111,7 +3129,7 @@ internal static class DeclarationAnalyzer
 					}
 				}
 
-				TypeNames.SplitTypeArguments(name, out var interfaceName, out var interfaceTypeArguments);
+				ExpressionHelper.SplitTypeArguments(name, out var interfaceName, out var interfaceTypeArguments);
 
 				var interfaceBaseName = ExpressionHelper._g2797(interfaceName);
 				var mangledName = TypeNameMangler.GetMangledName(interfaceName, GenericArguments.CountTypeArguments(interfaceTypeArguments));
@@ -3559,7 +3577,7 @@ internal static class DeclarationAnalyzer
 
 		_g4038 type;
 		return UserSymbolTracker.Instance.IsKnownType(typeName, out type) &&
-			(type.Kind == TypeOrNamespaceType.ClassType || type.Kind == TypeOrNamespaceType.InterfaceType);
+			(type._g308 == TypeOrNamespaceType.ClassType || type._g308 == TypeOrNamespaceType.InterfaceType);
 	}
 
 	public static bool IsDelegateVariable(string name)

@@ -141,6 +141,61 @@ internal static class ExpressionHelper
 		return -1;
 	}
 
+	// the start of the condition before the '?' at position: the whole expression binding tighter than "?:" if
+	// wholeExpression, else one operand; position itself if none stands there
+	public static void FindExpressionStart(string line, int position, bool wholeExpression, out int start)
+	{
+		string expression = GetPrecedingExpression(line, position, wholeExpression ? ExpressionOptions.None : ExpressionOptions.UnaryOps);
+		start = position - expression.Length;
+	}
+
+	// the ':' that closes the conditional operator whose '?' is at position (nested "?:" and brackets skipped), or -1
+	public static int FindColon(string line, int position)
+	{
+		List<Token> tokens = Tokenize(line);
+		int pending = 0;
+
+		for (int i = FirstTokenFrom(tokens, position + 1); i > -1 && i < tokens.Count; i++)
+		{
+			Token token = tokens[i];
+			if (token.Kind == TokenKind.Open && token.Match > -1)
+			{
+				i = token.Match;
+			}
+			else if (token.Kind == TokenKind.Close || token.Kind == TokenKind.Separator)
+			{
+				return -1;
+			}
+			else if (token.Kind == TokenKind.Operator && token.Text == "?")
+			{
+				pending++;
+			}
+			else if (token.Kind == TokenKind.Operator && token.Text == ":")
+			{
+				if (pending == 0)
+				{
+					return token.Start;
+				}
+
+				pending--;
+			}
+		}
+
+		return -1;
+	}
+
+	// the last character of the expression after the ':' at colon (the false part of a conditional operator)
+	public static void FindExpressionEnd(string line, int colon, out int end)
+	{
+		end = colon + GetFollowingExpression(line, colon, ExpressionOptions.None).Length;
+	}
+
+	// whether a result of a conditional operator can only stand as a statement (a throw expression)
+	public static bool RequiresStatement(string expression)
+	{
+		return StringHelper.StartsWithAt(expression.TrimStart(), 0, "throw", false, true) || StringHelper.StartsWithAt(expression.TrimStart(), 0, "Throw", false, true);
+	}
+
 	// splits a conditional expression "condition ? first : second" into its two results (trimmed) and their positions
 	public static bool _g2785(string value, out int firstStart, out string firstPart, out int secondStart, out string secondPart)
 	{
@@ -257,6 +312,80 @@ internal static class ExpressionHelper
 
 		name = typeText.Substring(0, open).TrimEnd();
 		typeArguments = typeText.Substring(open).Trim();
+	}
+
+	// splits "Type.Member(arguments)" into the qualifier, the last name and the argument list (without its parentheses
+	// unless keepParentheses; a trailing index "[...]" counts as arguments if allowIndex): "Math.Abs(x)" gives "Math",
+	// "Abs", "x"; a plain name "x" gives "x", "", "". False where the expression has another form
+	public static bool GetTypeDotMemberSeparateParenthesisSplit(string expression, out string type, out string member, out string arguments, bool allowIndex, bool keepParentheses)
+	{
+		type = "";
+		member = "";
+		arguments = "";
+		expression = expression.Trim();
+		int nameEnd = expression.Length;
+
+		if (StringHelper.EndsWith(expression, ')') || (allowIndex && StringHelper.EndsWith(expression, ']')))
+		{
+			int open = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
+			if (open < 1)
+			{
+				return false;
+			}
+
+			arguments = keepParentheses ? expression.Substring(open) : expression.Substring(open + 1, expression.Length - open - 2).Trim();
+			nameEnd = open;
+		}
+
+		string name = expression.Substring(0, nameEnd).TrimEnd();
+		if (!IdentifierHelper.IsQualifiedName(name))
+		{
+			return false;
+		}
+
+		int dot = name.LastIndexOf('.');
+		if (dot == -1)
+		{
+			type = name;
+		}
+		else
+		{
+			type = name.Substring(0, dot);
+			member = name.Substring(dot + 1);
+		}
+
+		return true;
+	}
+
+	// whether type.member gives a number: a member of a number type or of Math ("int.MaxValue", "Math.Abs"), or the
+	// length or count of anything
+	public static bool IsNumericMember(string type, string member)
+	{
+		if (member == "Length" || member == "LongLength" || member == "Count")
+		{
+			return true;
+		}
+
+		if (type == "Math" || type == "System.Math")
+		{
+			return member.Length > 0;
+		}
+
+		string dotNetName = Copyright_LorriVik_g3076._g3132(type);
+		if (dotNetName.Length == 0)
+		{
+			dotNetName = type.StartsWith("System.", StringComparison.Ordinal) ? type : "System." + type;
+		}
+
+		return member.Length > 0 && member != "Parse" && member != "TryParse" && Copyright_LorriVik_g3076._g3130(Copyright_LorriVik_g3076._g3140(dotNetName));
+	}
+
+	// the type name without its type argument list: "List<int>" and "List(Of Integer)" give "List"
+	public static string StripTypeArguments(string typeText)
+	{
+		string name, typeArguments;
+		SplitTypeArguments(typeText, out name, out typeArguments);
+		return name;
 	}
 
 	// splits a type name into the name, its type argument list ("<int>" or "(Of Integer)", with a nested type after it:

@@ -3,7 +3,7 @@ using System.Text;
 
 // Generic type argument and type parameter lists, written the C# way ("<int, string>") or the VB way
 // ("(Of Integer, String)"): their count, their items, their VB form.
-internal static class GenericArguments
+internal static partial class GenericArguments
 {
 	// how many type arguments the list holds ("<K, List<V>>" holds 2); 0 for ""
 	public static int CountTypeArguments(string typeArguments)
@@ -131,6 +131,13 @@ internal static class GenericArguments
 		return SplitList(ListContents(typeArguments));
 	}
 
+	// the type argument at a type parameter's position in a list ("<string, int>", 1 gives "int"), or "" where there is none
+	public static string Convert_Type_Name(string typeArguments, int index)
+	{
+		List<string> items = Copyright_LorriVik_g2171(typeArguments);
+		return index > -1 && index < items.Count ? items[index] : "";
+	}
+
 	// whether typeName (with no type arguments of its own) is one of the type parameters; typeIndex is its position
 	// among them, methodIndex -1 (the list is the declaring type's)
 	public static bool _g2170(IReadOnlyList<string> typeParameters, string typeName, string typeArguments, out int typeIndex, out int methodIndex)
@@ -153,6 +160,46 @@ internal static class GenericArguments
 		}
 
 		return false;
+	}
+
+	// a member's type that is a type parameter (reference) becomes the type argument given for it: the method's by the
+	// call's type arguments, the declaring type's by the type arguments of a receiver naming the type ("Box(Of Integer)");
+	// methodOnly leaves the declaring type's type parameters; the array suffix of the member's type stays
+	public static bool _g2167(string callTypeArguments, TypeReference reference, string receiver, ref string typeName, ref string typeArguments, ref string suffix, bool methodOnly)
+	{
+		if (reference == null)
+		{
+			return false;
+		}
+
+		string argument = "";
+		List<string> methodArguments = Copyright_LorriVik_g2171(callTypeArguments);
+
+		if (reference.MethodTypeParameterIndex > -1 && reference.MethodTypeParameterIndex < methodArguments.Count)
+		{
+			argument = methodArguments[reference.MethodTypeParameterIndex];
+		}
+		else if (!methodOnly && reference.PendingIndex > -1 && receiver.Length > 0)
+		{
+			ExpressionHelper.SplitTypeArguments(receiver, out string _, out string receiverTypeArguments);
+			List<string> typeParameterArguments = Copyright_LorriVik_g2171(receiverTypeArguments);
+
+			if (reference.PendingIndex < typeParameterArguments.Count)
+			{
+				argument = typeParameterArguments[reference.PendingIndex];
+			}
+		}
+
+		if (argument.Length == 0)
+		{
+			return false;
+		}
+
+		ExpressionHelper.SplitTypeName(argument, out string argumentName, out string argumentTypeArguments, out string argumentSuffix);
+		typeName = argumentName;
+		typeArguments = argumentTypeArguments;
+		suffix = argumentSuffix + suffix;
+		return true;
 	}
 
 	// the text inside a list "<...>", "(Of ...)" or "(...)" that makes up all of typeArguments, trimmed; "" otherwise

@@ -161,6 +161,33 @@ internal static class NumericHelper
 		return expression + " - 1";
 	}
 
+	// the expression one more than the given one: a number counts up, "n - 1" loses its "- 1", others get " + 1"
+	public static string GetIncrementedValue(string expression)
+	{
+		expression = expression.Trim();
+		if (TryGetIntegerKind(expression, out DataType kind) && kind != DataType.UnsignedLong)
+		{
+			return (ParseLong(expression) + 1).ToString(CultureInfo.InvariantCulture);
+		}
+
+		if (StringHelper.StartsWith(expression, '-') && TryGetIntegerKind(expression.Substring(1).TrimStart(), out kind) && kind != DataType.UnsignedLong)
+		{
+			return (1 - ParseLong(expression.Substring(1).TrimStart())).ToString(CultureInfo.InvariantCulture);
+		}
+
+		if (expression.EndsWith("- 1", StringComparison.Ordinal) || expression.EndsWith("-1", StringComparison.Ordinal))
+		{
+			string rest = expression.Substring(0, expression.LastIndexOf('-')).TrimEnd();
+			char last = rest.Length > 0 ? rest[rest.Length - 1] : '\0';
+			if (IdentifierHelper.IsIdentifierChar(last) || last == ')' || last == ']')
+			{
+				return rest;
+			}
+		}
+
+		return expression + " + 1";
+	}
+
 	private static DataType KindOf(ulong value)
 	{
 		if (value <= int.MaxValue)

@@ -123,4 +123,28 @@ internal static class UserSettings
 			Save();
 		}
 	}
+
+	private const string RecentConversionsKey = "recent_conversions";
+	private const int RecentConversionCount = 10;
+
+	// the latest conversions, newest first, one a line: source, target and the seconds taken (the time parts are differences of times of day)
+	public static void AddRecentConversion(string source, string target, int hours, int minutes, int seconds)
+	{
+		int totalSeconds = hours * 3600 + minutes * 60 + seconds;
+		if (totalSeconds < 0)
+		{
+			totalSeconds += 24 * 3600;
+		}
+
+		List<string> entries = new List<string>();
+		entries.Add(source + "|" + target + "|" + totalSeconds.ToString(CultureInfo.InvariantCulture));
+		foreach (string entry in GetString(RecentConversionsKey, "").Split('\n'))
+		{
+			if (entry.Length > 0 && entries.Count < RecentConversionCount && !entry.StartsWith(source + "|" + target + "|"))
+			{
+				entries.Add(entry);
+			}
+		}
+		SetString(RecentConversionsKey, string.Join("\n", entries));
+	}
 }

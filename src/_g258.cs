@@ -53,7 +53,7 @@ public static class GlobalUsings
 		int position = -1;
 		while ((position = StringHelper.IndexOf(projectText, "<Using Include=", position + 1)) > -1)
 		{
-			string namespaceName = SharedProjectFileConversion.Instance.Copyright_LorriVik_g741(projectText, "<Using Include", position);
+			string namespaceName = SharedProjectFileConversion.Instance.GetAttributeValue(projectText, "<Using Include", position);
 
 			int lineEnd = projectText.IndexOf('\n', position);
 			int staticPosition = StringHelper.IndexOf(projectText, "Static=\"True\"", position);
@@ -66,7 +66,7 @@ public static class GlobalUsings
 			string alias;
 			int aliasPosition = StringHelper.IndexOf(projectText, "Alias=", position);
 			if (aliasPosition > -1 && aliasPosition < lineEnd)
-				alias = SharedProjectFileConversion.Instance.Copyright_LorriVik_g741(projectText, "Alias", aliasPosition);
+				alias = SharedProjectFileConversion.Instance.GetAttributeValue(projectText, "Alias", aliasPosition);
 			else
 				alias = "";
 

@@ -62,6 +62,28 @@ internal sealed class AssemblyReferences
 			fileExists = false;
 	}
 
+	public void Clear()
+	{
+		assemblies.Clear();
+	}
+
+	// the assemblies the web files reference (gathered from web.config); info tells which of them could not be loaded
+	public void LoadReferencedAssemblies(out string info)
+	{
+		info = "";
+		foreach (string path in TempRegHelper.References)
+		{
+			if (!path.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) || !File.Exists(path))
+				continue;
+
+			string error = "";
+			if (AddAssembly(path, true, ref error))
+				DotNetTypeFilter.Instance.DefinitionQueue.Add(path);
+			else
+				info = info + (info.Length > 0 ? Environment.NewLine : "") + "The assembly " + path + " could not be loaded" + (error.Length > 0 ? ": " + error : ".");
+		}
+	}
+
 	private bool loadingComplete;
 
 	public bool IsLoadingComplete()

@@ -51,7 +51,7 @@ internal static class TypeNameConversion
 
 				while ((pos = StringHelper.IndexOfCode(code, key, pos + 1, true)) > -1)
 				{
-					if (App.CancelRequested) // if cancel button was clicked
+					if (App.IsCancelled) // if cancel button was clicked
 						return;
 
 					if (CodeAnalysis.IsQualifiedAt(code, pos, key, false) == false)
@@ -172,7 +172,7 @@ internal static class TypeNameConversion
 
 	public static string ConvertTypeName(string typeName)
 	{
-		if (Settings.TrackTypeUsage && typeName == CSharpKeywords.Object)
+		if (ConversionSettings.TrackTypeUsage && typeName == CSharpKeywords.Object)
 			SystemObjectQualified = true;
 
 		string ret;
@@ -191,8 +191,8 @@ internal static class TypeNameConversion
 			else
 				ret = typeName;
 
-			if (ret.Length > 0 && Settings.TrackTypeUsage)
-				UsedTypes.Add(ret);
+			if (ret.Length > 0 && ConversionSettings.TrackTypeUsage)
+				TypeUsageTracker.Register(ret);
 		}
 
 		return ret;
@@ -218,7 +218,7 @@ internal static class TypeNameConversion
 			case "ULong": return "UInt64";
 		}
 
-		return TypeNameParser.StripTypeArguments(typeName);
+		return ExpressionHelper.StripTypeArguments(typeName);
 	}
 
 	public static bool IsIntPtrAccess(string expression, string memberAccess)
@@ -274,7 +274,7 @@ internal static class TypeNameConversion
 
 	public static MethodSymbol FindMethod(string name, int arity, IReadOnlyDictionary<string, List<MethodSymbol>> methods)
 	{
-		string key = TypeNameParser.StripTypeArguments(name);
+		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
 			foreach (var method in methods[key])
@@ -286,7 +286,7 @@ internal static class TypeNameConversion
 
 	public static MethodSymbol FindMethodByArity(string name, int arity, IReadOnlyDictionary<string, List<MethodSymbol>> methods)
 	{
-		string key = TypeNameParser.StripTypeArguments(name);
+		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
 			return CodeAnalysis.FindByArity<MethodSymbol>(name, arity, methods[key]);
@@ -296,7 +296,7 @@ internal static class TypeNameConversion
 
 	public static bool ContainsMethod(string name, int arity, IReadOnlyDictionary<string, List<MethodSymbol>> methods)
 	{
-		string key = TypeNameParser.StripTypeArguments(name);
+		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
 			foreach (var method in methods[key])
@@ -376,7 +376,7 @@ internal static class TypeNameConversion
 		{
 			foreach (OverloadTarget overload in methodFound.Overloads)
 			{
-				if (App.CancelRequested)
+				if (App.IsCancelled)
 					break;
 
 				if (skipSelf && methodName == overload.Name && arity == overload.Arity)
@@ -483,7 +483,7 @@ internal static class TypeNameConversion
 		{
 			foreach (var method in methodFound.Overloads)
 			{
-				if (App.CancelRequested)
+				if (App.IsCancelled)
 					break;
 
 				if (skipSelf && methodName == method.Name && arity == method.Arity)

@@ -9,9 +9,9 @@ internal sealed class MemberIdentifier // member or variable identifier
 	public string DefaultValue {get;}
 	public bool IsOut {get;}
 	public bool IsParamArray {get;}
-	public DeclarationScope Scope {get;}
+	public _g549 Scope {get;}
 
-	public MemberIdentifier(string name, string typeName, bool isUsed, string alternateName, bool isByRef, string defaultValue, bool isOut, bool isParamArray, DeclarationScope scope)
+	public MemberIdentifier(string name, string typeName, bool isUsed, string alternateName, bool isByRef, string defaultValue, bool isOut, bool isParamArray, _g549 scope)
 	{
 		this.Name = name;
 		this.TypeName = typeName;
@@ -37,8 +37,8 @@ internal sealed class MemberIdentifier // member or variable identifier
 		{
 			var copy = (MemberIdentifier)MemberwiseClone();
 
-			copy.RaiseEventLines = ListExtensions.Clone(RaiseEventLines, null);
-			copy.Sources = ListExtensions.Clone(Sources, null);
+			copy.RaiseEventLines = _g412._g413(RaiseEventLines, null);
+			copy.Sources = _g412._g413(Sources, null);
 
 			return copy;
 		}
@@ -54,17 +54,17 @@ internal sealed class MemberIdentifier // member or variable identifier
 		return copy;
 	}
 
-	public static MemberIdentifier FromParameter(ParameterDeclaration parameter)
+	public static MemberIdentifier FromParameter(_g1084 parameter)
 	{
-		return (new MemberIdentifier(parameter.Name, parameter.TypeName, false, AttributeNames.Instance.CallerMemberName, false, "", false, false, parameter.Scope) // defaulting to System.Runtime.CompilerServices.CallerMemberName
+		return (new MemberIdentifier(parameter._g550, parameter.Copyright_LorriVik_g1086, false, TypeScope.Instance.CurrentNamespace, false, "", false, false, parameter._g157) // defaulting to System.Runtime.CompilerServices.CallerMemberName
 		{
-			Sources = {parameter.Source}
+			Sources = {parameter._g1085}
 		});
 	}
 
 	public static void MarkCallerMemberNameUsed(string name, IReadOnlyDictionary<string, List<MemberIdentifier>> parameters)
 	{
-		var csExpr = AttributeNames.Instance.CallerMemberName; // System.Runtime.CompilerServices.CallerMemberName
+		var csExpr = TypeScope.Instance.CurrentNamespace; // System.Runtime.CompilerServices.CallerMemberName
 
 		if (parameters.ContainsKey(csExpr))
 		{
@@ -102,7 +102,7 @@ internal sealed class MemberIdentifier // member or variable identifier
 				string argument = argumentList[i].Trim();
 				parameters += argument;
 
-				if (CodeAnalysis.TryGetExpressionType(argument, out string typeName, out string typeArguments, out string arraySuffix, false, false))
+				if (Copyright_LorriVik_g3076._g143(argument, out string typeName, out string typeArguments, out string arraySuffix, false, false))
 					parameters = parameters + " As " + typeName + typeArguments + arraySuffix;
 				else
 					return;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 internal static class MethodDeclarationConverter {
-    public static void ConvertDeclaration(ref string line, List<string> lines, int lineIndex, StringBuilder output, out BlockType blockType, string className, bool hasInlineAccessors, bool isSingleLine, bool isLocalFunction, out string vbReturnType, string returnAttributes, IReadOnlyList<string> implementedInterfaces, string baseTypeName, int baseTypeArity, out bool isConstructor, bool renameParameters, List<string> renamedParameters, out string memberName, out bool isExtensionMethod, bool isDelegate, Dictionary<string, string> typeParameterMap, out string trailingText, out ReturnTypeInfo returnTypeInfo) {
+    public static void ConvertDeclaration(ref string line, List<string> lines, int lineIndex, StringBuilder output, out BlockType blockType, string className, bool hasInlineAccessors, bool isSingleLine, bool isLocalFunction, out string vbReturnType, string returnAttributes, IReadOnlyList<string> implementedInterfaces, string baseTypeName, int baseTypeArity, out bool isConstructor, bool renameParameters, List<string> renamedParameters, out string memberName, out bool isExtensionMethod, bool isDelegate, Dictionary<string, string> typeParameterMap, out string trailingText, out Copyright_LorriVik_g4116 returnTypeInfo) {
         isConstructor = false;
         memberName = "";
         vbReturnType = "";
@@ -287,11 +287,11 @@ internal static class MethodDeclarationConverter {
                     vbReturnType = vbType + arraySuffix;
                 }
                 else {
-                    string convertedType = TypeConverter.Convert(baseType);
+                    string convertedType = TypeNameConversion.ConvertTypeName(baseType);
                     vbType = convertedType + arraySuffix;
                     vbReturnType = convertedType + returnTypeArguments + arraySuffix;
 
-                    returnTypeInfo = new ReturnTypeInfo(convertedType, returnTypeArguments, arraySuffix);
+                    returnTypeInfo = new Copyright_LorriVik_g4116(convertedType, returnTypeArguments, arraySuffix);
                 }
 
                 if (isOperator) {
@@ -388,14 +388,14 @@ internal static class MethodDeclarationConverter {
             }
 
             if (trailingText.Length > 0) {
-                PropertyDeclarations.ConvertInitializer(ref trailingText, baseType, returnTypeArguments, arraySuffix);
+                new Copyright_LorriVik_g4116(baseType, returnTypeArguments, arraySuffix)._g4124(ref trailingText);
             }
 
-            string convertedType = TypeConverter.Convert(baseType);
+            string convertedType = TypeNameConversion.ConvertTypeName(baseType);
             string vbType = convertedType + arraySuffix;
             vbReturnType = convertedType + returnTypeArguments + arraySuffix;
 
-            returnTypeInfo = new ReturnTypeInfo(convertedType, returnTypeArguments, arraySuffix);
+            returnTypeInfo = new Copyright_LorriVik_g4116(convertedType, returnTypeArguments, arraySuffix);
 
             if (hasInlineAccessors | isSingleLine | isLocalFunction) {
                 bool hasGetter, hasSetter;
@@ -498,8 +498,8 @@ internal static class MethodDeclarationConverter {
             }
         }
 
-        if (Options.ConversionOptions.AddHandlesClauses && UserSymbolTracker.Instance.HasEventHandlers(memberName)) {
-            IReadOnlyList<string> handledEvents = UserSymbolTracker.Instance.GetHandledEvents(memberName);
+        if (Options.ConversionOptions.AddHandlesClauses && UserSymbolTracker.Instance.HasAddHandlerStatements(memberName)) {
+            IReadOnlyList<string> handledEvents = UserSymbolTracker.Instance.GetAddHandlerStatements(memberName);
             if (handledEvents.Count > 0) {
                 int openBraceLine;
                 int nextLine = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
@@ -530,7 +530,7 @@ internal static class MethodDeclarationConverter {
                                 if (baseTypeName == "System.Windows.Forms.Form") {
                                     isForm = true;
                                 }
-                                else if (baseTypeName == "Form" && TypeResolver.IsImported("Form", "System.Windows.Forms.Form")) {
+                                else if (baseTypeName == "Form" && UsingTracker.IsImported("Form", "System.Windows.Forms.Form")) {
                                     isForm = true;
                                 }
                                 else {
@@ -539,7 +539,7 @@ internal static class MethodDeclarationConverter {
 
                                 bool isControl = false;
                                 string sourceType, sourceTypeArguments, sourceArraySuffix;
-                                if (isForm && TypeResolver.TryResolveMember(eventSource, out sourceType, out sourceTypeArguments, out sourceArraySuffix, false, false) && StringHelper.StartsWith(sourceType, "System.Windows.Forms") && IsControlType(sourceType, GenericArguments.CountTypeArguments(sourceTypeArguments))) {
+                                if (isForm && Copyright_LorriVik_g3076._g143(eventSource, out sourceType, out sourceTypeArguments, out sourceArraySuffix, false, false) && StringHelper.StartsWith(sourceType, "System.Windows.Forms") && IsControlType(sourceType, GenericArguments.CountTypeArguments(sourceTypeArguments))) {
                                     isControl = true;
                                 }
 
@@ -559,7 +559,7 @@ internal static class MethodDeclarationConverter {
                 }
 
                 line = line + handlesClause;
-                UserSymbolTracker.Instance.ClearHandledEvents(memberName);
+                UserSymbolTracker.Instance.RemoveAddHandlerStatements(memberName);
             }
         }
 
@@ -596,7 +596,7 @@ internal static class MethodDeclarationConverter {
 
                         bool isTypeParameter;
                         int typeParameterIndex, typeParameterOwner;
-                        if (GenericArguments._g2170(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+                        if (GenericArguments._g2170(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                             isTypeParameter = true;
                         }
                         else {
@@ -651,7 +651,7 @@ internal static class MethodDeclarationConverter {
 
                             convertedArguments = interfaceTypeList;
                             TypeParameters.ConvertArguments(ref convertedArguments);
-                            TypeArguments.Convert(ref convertedArguments);
+                            convertedArguments = TypeNameConversion.ReplaceTypeKeywords(convertedArguments);
 
                             interfaceArity = GenericArguments.CountTypeArguments(interfaceTypeList);
                         }
@@ -671,7 +671,7 @@ internal static class MethodDeclarationConverter {
 
                             bool isTypeParameter;
                             int typeParameterIndex, typeParameterOwner;
-                            if (GenericArguments._g2170(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+                            if (GenericArguments._g2170(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                                 isTypeParameter = true;
                             }
                             else {
@@ -713,7 +713,7 @@ internal static class MethodDeclarationConverter {
                             if (isGenericMember) {
                                 if (memberHasTypeParameters) {
                                     if (memberTypeParameters.Length > 0) {
-                                        TypeArguments.Convert(ref memberTypeParameters);
+                                        memberTypeParameters = TypeNameConversion.ReplaceTypeKeywords(memberTypeParameters);
                                         memberTypeArguments = "(Of " + Generics.FormatArguments(memberTypeParameters) + ")";
                                     }
                                     else {
@@ -760,7 +760,7 @@ internal static class MethodDeclarationConverter {
                                 }
 
                                 if (StringHelper.IndexOf(implementsClause, interfaceKey + "." + implementedMember) == -1) {
-                                    if (StringHelper.IndexOf(foundInterface, interfaceName) > -1 && TypeResolver.IsImported(interfaceName, foundInterface)) {
+                                    if (StringHelper.IndexOf(foundInterface, interfaceName) > -1 && UsingTracker.IsImported(interfaceName, foundInterface)) {
                                         foundInterface = interfaceName;
                                     }
 
@@ -777,7 +777,7 @@ internal static class MethodDeclarationConverter {
                     }
                 }
                 if (implementsClause.Length > 0) {
-                    if (StringHelper.IndexOf(implementsClause, "System.Collections.Generic.") > -1 && TypeResolver.IsImported("IList", "System.Collections.Generic.IList")) {
+                    if (StringHelper.IndexOf(implementsClause, "System.Collections.Generic.") > -1 && UsingTracker.IsImported("IList", "System.Collections.Generic.IList")) {
                         line = line + implementsClause.Replace("System.Collections.Generic.", "");
                     }
                     else {
@@ -824,7 +824,7 @@ internal static class MethodDeclarationConverter {
         }
 
         if (blockType == BlockType.PropertyBlock && !isSingleLine || blockType == BlockType.FunctionBlock) {
-            if (BlockScanner.ContainsInBlock(lines, "yield ", lineIndex + 1, false, true, out _, "", false)) {
+            if (BlockScanner.FindInBlock(lines, "yield ", lineIndex + 1, false, true, out _, "", false)) {
                 if (blockType == BlockType.PropertyBlock) {
                     line = StringHelper.ReplaceWord(line, VBKeywords.Property, "Iterator " + VBKeywords.Property, false, true);
                     return;
@@ -888,7 +888,7 @@ internal static class MethodDeclarationConverter {
 
             string attributes;
             if (StringHelper.StartsWith(modifiers, '[')) {
-                AttributeParser.Extract(ref modifiers, out attributes, out _, out _, out _);
+                ConversionMethodAttribute.SetAttributesProperty(ref modifiers, out attributes, out _, out _, out _);
 
                 if (StringHelper.IndexOf(attributes, "Optional") > -1) {
                     attributes = attributes.TrimStart('<').TrimEnd('>');
@@ -918,7 +918,7 @@ internal static class MethodDeclarationConverter {
 
             bool isTypeParameter;
             int typeParameterIndex, typeParameterOwner;
-            if (GenericArguments._g2170(ConversionScope.Instance.TypeParameterNames, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+            if (GenericArguments._g2170(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                 isTypeParameter = true;
             }
             else {
@@ -931,7 +931,7 @@ internal static class MethodDeclarationConverter {
 
             parameterTypes.Add(DeclarationAnalyzer.GetTypeKey(typeName, typeArguments, arraySuffix, isTypeParameter, typeParameterIndex, typeParameterOwner));
 
-            string vbType = TypeConverter.Convert(typeName);
+            string vbType = TypeNameConversion.ConvertTypeName(typeName);
             string parameter;
             if (typesOnly && name.Length == 0) {
                 parameter = vbType + typeArguments + arraySuffix;
@@ -944,8 +944,8 @@ internal static class MethodDeclarationConverter {
             }
 
             if (defaultValue.Length > 0) {
-                DefaultValueConverter converter = new DefaultValueConverter(vbType, typeArguments, arraySuffix);
-                converter.Convert(ref defaultValue);
+                Copyright_LorriVik_g4116 converter = new Copyright_LorriVik_g4116(vbType, typeArguments, arraySuffix);
+                converter._g4124(ref defaultValue);
                 parameter = "Optional " + parameter + " = " + defaultValue;
                 hasOptional = true;
             }
@@ -996,7 +996,7 @@ internal static class MethodDeclarationConverter {
         }
 
         if (!needsOverloads && baseTypeName.Length > 0) {
-            if (StringHelper.IndexOfWord(line, VBKeywords.Shared, 0, true) > -1 && UserSymbolTracker.Instance.BaseHasSharedMember(baseTypeName, memberName)) {
+            if (StringHelper.IndexOfWord(line, VBKeywords.Shared, 0, true) > -1 && UserSymbolTracker.Instance.HasSharedMethod(baseTypeName, memberName)) {
                 needsOverloads = true;
             }
             else {
@@ -1142,7 +1142,7 @@ internal static class MethodDeclarationConverter {
         }
         TypeEntry type = CSConvert.Converter.FindType(typeName, arity);
         if (type != null) {
-            if (App.IsStopping) {
+            if (App.IsCancelled) {
                 return false;
             }
             if (type.FullName == "System.Windows.Forms.Control") {

@@ -50,7 +50,7 @@ internal sealed class _g4067
         {
             _g3744 = generics;
             string adjustedGenerics = _g3744;
-            _g3530._g3538(ref adjustedGenerics);
+            StatementsCS.ConvertTypeRefs(ref adjustedGenerics);
             _g3744 = adjustedGenerics;
             _genericArity = GenericArguments.CountTypeArguments(_g3744);
         }
@@ -518,7 +518,7 @@ internal sealed class _g4067
             _resolvingIndexer = _g564 == shortName || StringHelper.EndsWith(_g564, '.' + shortName);
             try
             {
-                _g3497._g3504(ref indexerGenerics, ref indexerArray);
+                CSharpMethodsVB.ConvertPIAndPIMinus1(ref indexerGenerics, ref indexerArray);
                 string resolvedName = TypeNameConversion.ConvertTypeName(indexerTypeName);
                 _indexerType = new _g4067(resolvedName, indexerGenerics, indexerArray, new Copyright_LorriVik_g2181(), isSystemType);
             }
@@ -627,14 +627,14 @@ internal sealed class _g4067
 
                 if (type._isChar && type.Copyright_LorriVik_g566.Length == 0)
                 {
-                    _g3530._g3550(ref line, expression, ref start, ref end);
+                    StatementsCS.ConvertCharArithmetic(ref line, expression, ref start, ref end);
                 }
                 type._typeNameConverter._g4127(ref line, ref start, ref end);
                 if (type.Copyright_LorriVik_g566.Length > 0)
                 {
                     if (end < line.Length && StringHelper.NextChar(line, end) != '[')
                     {
-                        _g3530._g3552(ref line, expression, context, ref start, ref end);
+                        StatementsCS.ConvertEqualityOperators(ref line, expression, context, ref start, ref end);
                         return;
                     }
                 }
@@ -697,7 +697,7 @@ internal sealed class _g4067
                     {
                         if (!type._hasEqualityOperator)
                         {
-                            _g3530._g3552(ref line, expression, context, ref start, ref end);
+                            StatementsCS.ConvertEqualityOperators(ref line, expression, context, ref start, ref end);
                         }
                     }
                     else if (!type._isNullable && !type._isString)
@@ -888,7 +888,7 @@ internal sealed class _g4067
                 {
                     int indexedEnd = closeBracketIndex + 1;
                     int originalStart = start;
-                    _g3530._g3550(ref line, line.Substring(start, 1 + closeBracketIndex - start), ref start, ref indexedEnd);
+                    StatementsCS.ConvertCharArithmetic(ref line, line.Substring(start, 1 + closeBracketIndex - start), ref start, ref indexedEnd);
                     if (originalStart != start)
                     {
                         end = end + (start - originalStart);
@@ -1138,9 +1138,9 @@ internal sealed class _g4067
         {
             return;
         }
-        _g3530.Copyright_LorriVik_g3551(ref line, expression, "Is", "", "Equals", context, ref start, ref end);
-        _g3530.Copyright_LorriVik_g3551(ref line, expression, "==", "", "Equals", context, ref start, ref end);
-        _g3530.Copyright_LorriVik_g3551(ref line, expression, "!=", "", "Equals", context, ref start, ref end);
+        StatementsCS.ConvertComparisonOperator(ref line, expression, "Is", "", "Equals", context, ref start, ref end);
+        StatementsCS.ConvertComparisonOperator(ref line, expression, "==", "", "Equals", context, ref start, ref end);
+        StatementsCS.ConvertComparisonOperator(ref line, expression, "!=", "", "Equals", context, ref start, ref end);
     }
 
     private static void AppendToStringForConcatenation(ref string line, ref int start, ref int end)

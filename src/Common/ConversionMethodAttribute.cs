@@ -62,7 +62,7 @@ internal static class ConversionMethodAttribute
                         int pos;
                         while ((pos = StringHelper.IndexOf(newAttrProp, "Properties.Resources")) > -1)
                         {
-                            if (App.AppAbortConversion)
+                            if (App.IsCancelled)
 							{
 								return;
 							}
@@ -136,7 +136,7 @@ internal static class ConversionMethodAttribute
                             {
                                 addedName += ", ";
                             }
-                            item = CsToVbTranslator.TranslateStatementFromCsharpToVb(item + ";", true, null, false);
+                            item = MainPass.Convert(item + ";", true, null, false);
                             item = StringHelper.Replace(item, "=", ":=", false, true);
                             addedName += item;
                             hasEqual = true;
@@ -188,7 +188,7 @@ internal static class ConversionMethodAttribute
                 attrProp = attribute + "Attribute" + attrProp.Substring(pos);
             }
         }
-        attrProp = CsToVbTranslator.TranslateStatementFromCsharpToVb(DEFAULT_DELIM + attrProp + ";", true, null, false);
+        attrProp = MainPass.Convert(DEFAULT_DELIM + attrProp + ";", true, null, false);
         if (StringHelper.StartsWith(attrProp, DEFAULT_DELIM))
         {
             attrProp = attrProp.Substring(DEFAULT_DELIM.Length);

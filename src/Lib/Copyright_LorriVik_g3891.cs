@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 #endregion
 
-internal sealed partial class Copyright_LorriVik_g3891
+internal sealed partial class MainPass
 {
 #region Event Handling Methods
     private static void _g3964(ref string line, bool insideCInt)
@@ -192,7 +192,7 @@ internal sealed partial class Copyright_LorriVik_g3891
     }
 
     private static void _g3967(ref string line, StringBuilder output,
-        List<string> lines, int lineIndex, Copyright_LorriVik_g3891 converter, out bool linesInserted, _g2537 context)
+        List<string> lines, int lineIndex, MainPass converter, out bool linesInserted, _g2537 context)
     {
         linesInserted = false;
 
@@ -228,7 +228,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                     if (!StringHelper.Contains(right, '(') || !ExpressionHelper._g2798(right))
                     {
-                        if (converter._g3908 && blockType == _g2752.None &&
+                        if (converter._isLambdaBody && blockType == _g2752.None &&
                             StringHelper.StartsWith(right, "throw ") && leftIndex > 0 && StringHelper.PreviousChar(line, leftIndex - 1) == '=')
                         {
                             int equalsIndex = line.LastIndexOf('=', leftIndex - 1);
@@ -296,7 +296,7 @@ internal sealed partial class Copyright_LorriVik_g3891
                             else
                                 localVarDeclQuery = "var " + varName + " = " + left + ";";
 
-                            var convertedDeclaration = _g3920(localVarDeclQuery, true, null, false);
+                            var convertedDeclaration = Convert(localVarDeclQuery, true, null, false);
 
                             ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output,
                                 convertedDeclaration, lines, lineIndex, out var inserted, converter, assignment, context);
@@ -539,7 +539,7 @@ internal sealed partial class Copyright_LorriVik_g3891
         }
     }
 
-    private static void _g3969(ref string line, Copyright_LorriVik_g3891 converter, bool alreadyConverted,
+    private static void _g3969(ref string line, MainPass converter, bool alreadyConverted,
         bool isCustomEvent, List<string> lines, int lineIndex)
     {
         if (isCustomEvent && _g624._g640(ref line))
@@ -619,7 +619,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
         if (isCustomEvent)
         {
-            converter._g3909 = delegateType;
+            converter._prefixText = delegateType;
 
             int blockEnd = Copyright_LorriVik_g816._g822(lines, lineIndex);
 
@@ -639,12 +639,12 @@ internal sealed partial class Copyright_LorriVik_g3891
                         {
                             if (UserSymbolTracker.Instance.IsDelegateVariable(target))
                             {
-                                converter.Copyright_LorriVik_g3911 = target;
+                                converter._indentText = target;
                                 break;
                             }
                             else if (UserSymbolTracker.Instance.IsEventInCurrentNamespace(target))
                             {
-                                converter._g3910 = target;
+                                converter._suffixText = target;
                                 break;
                             }
                         }
@@ -829,7 +829,7 @@ internal sealed partial class Copyright_LorriVik_g3891
         }
     }
 
-    private static void Copyright_LorriVik_g3976(ref string line, Copyright_LorriVik_g3891 converter,
+    private static void Copyright_LorriVik_g3976(ref string line, MainPass converter,
         List<string> lines, int lineIndex)
     {
         line = StringHelper.ReplaceWord(line, CSharpKeywords.Catch, VBKeywords.Catch, false);
@@ -872,7 +872,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
                 line = StringHelper.ReplaceRange(line, openParen + 1, contents.Length, declaration);
 
-                UserSymbolTracker.Instance.TrackLocal(variableName, false, typeName, converter._g3912.Count + 1, false,
+                UserSymbolTracker.Instance.TrackLocal(variableName, false, typeName, converter.BlockStack.Count + 1, false,
                     typeArguments, "", true, "", false, false);
 
                 // Look at the next line to see if it contains a filter like "@when(StringValue = "Hello")"
@@ -927,9 +927,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 
             else
             {
-                converter.Copyright_LorriVik_g3896 += 1;
+                converter._currentCount += 1;
 
-                string exceptionDeclaration = "e" + converter.Copyright_LorriVik_g3896 + " As " + contents;
+                string exceptionDeclaration = "e" + converter._currentCount + " As " + contents;
 
                 line = StringHelper.ReplaceRange(line, openParen + 1, contents.Length, exceptionDeclaration);
             }

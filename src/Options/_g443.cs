@@ -1287,6 +1287,38 @@ namespace Options
         }
         private const string ConvertXamlKey = "convert_xaml";
         
+        // "Next i" rather than a bare "Next" closing a For loop
+        public static bool IncludeVariableInNext
+        {
+            get { return UserSettings.GetBool(IncludeVariableInNextKey, false); }
+            set  { UserSettings.SetBool(IncludeVariableInNextKey, value); }
+        }
+        private const string IncludeVariableInNextKey = "include_variable_in_next";
+        
+        // a blank line before the closing line of a block ("End If", "Next", ...)
+        public static bool BlankLineBeforeBlockEnd
+        {
+            get { return UserSettings.GetBool(BlankLineBeforeBlockEndKey, false); }
+            set  { UserSettings.SetBool(BlankLineBeforeBlockEndKey, value); }
+        }
+        private const string BlankLineBeforeBlockEndKey = "blank_line_before_block_end";
+        
+        // a property setter written with its parameter: "Set(value As T)"
+        public static bool ExplicitSetterParameter
+        {
+            get { return UserSettings.GetBool(ExplicitSetterParameterKey, true); }
+            set  { UserSettings.SetBool(ExplicitSetterParameterKey, value); }
+        }
+        private const string ExplicitSetterParameterKey = "explicit_setter_parameter";
+        
+        // a static class converted to a VB Module rather than a NotInheritable Class
+        public static bool ConvertStaticClassesToModules
+        {
+            get { return UserSettings.GetBool(ConvertStaticClassesToModulesKey, true); }
+            set  { UserSettings.SetBool(ConvertStaticClassesToModulesKey, value); }
+        }
+        private const string ConvertStaticClassesToModulesKey = "convert_static_classes_to_modules";
+        
         private static readonly string DefaultNoteMessage = (string.Concat(App.ProductName.ToUpper(), " NOTE: "));
         private static readonly string DefaultWarningMessage = (string.Concat(App.ProductName.ToUpper(), " WARNING: "));
         private static readonly string DefaultTaskMessage = (string.Concat(App.ProductName.ToUpper(), " TASK: "));

@@ -4,13 +4,19 @@ using System.Collections.Generic;
 
 public sealed class SharedProjectFileConversion : ProjectConverterBase
 {
-	private List<string> usings = new List<string>();
+	private readonly List<string> usings = new List<string>();
 	private List<string> definedConstants = new List<string>();
 	private Dictionary<string, bool> diiDict = new Dictionary<string, bool>();
 
 	private List<ProjectClassInfo> projectXamlClasses = new List<ProjectClassInfo>();
 
-	public string XamlProjectClass { get; private set; } = "";
+	public string XamlProjectClass { get; internal set; } = "";
+
+	// the namespaces whose using directives the converted files drop
+	public List<string> UsingsToRemove
+	{
+		get { return usings; }
+	}
 
 	private SharedProjectFileConversion()
 	{
@@ -44,6 +50,21 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 	public bool ContainsDefinedConstant(string definedConstant)
 	{
 		return definedConstants.Contains(definedConstant.ToUpper());
+	}
+
+	// the quoted value of the attribute that starts at position (e.g. "<Using Include" or "Alias")
+	public string GetAttributeValue(string projectText, string attributeName, int position)
+	{
+		int equalsIndex = projectText.IndexOf('=', position + attributeName.Length);
+		if (equalsIndex == -1)
+			return "";
+
+		int openQuoteIndex = projectText.IndexOf('"', equalsIndex);
+		int closeQuoteIndex = (openQuoteIndex > -1 ? projectText.IndexOf('"', openQuoteIndex + 1) : -1);
+		if (closeQuoteIndex == -1)
+			return "";
+
+		return projectText.Substring(openQuoteIndex + 1, closeQuoteIndex - openQuoteIndex - 1);
 	}
 
 	public void ClearDefinedConstants()

@@ -3,23 +3,23 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-internal sealed partial class Copyright_LorriVik_g3891
+internal sealed partial class MainPass
 {
-	private static void _g3922(Copyright_LorriVik_g3891 context)
+	private static void _g3922(MainPass context)
 	{
-		context._g3908 = false;
+		context._isLambdaBody = false;
 		context._g3915 = false;
 		context._g3917 = false;
 		context.Copyright_LorriVik_g3596 = "";
-		context.Copyright_LorriVik_g3916 = "";
-		context._g3902 = null;
-		context._g3918.Clear();
+		context.CurrentTypeName = "";
+		context._helper = null;
+		context.Aliases.Clear();
 
 		TypeScope.Instance.PopMember();
 		_g405.Copyright_LorriVik_g411();
 	}
 
-	private static void _g3923(ref string line, Copyright_LorriVik_g3891 context, bool keepOriginal, StringBuilder output, List<string> lines, int lineIndex, out bool declarationFlag, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool removeLine, out bool handled)
+	private static void _g3923(ref string line, MainPass context, bool keepOriginal, StringBuilder output, List<string> lines, int lineIndex, out bool declarationFlag, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool removeLine, out bool handled)
 	{
 		removeLine = false;
 		handled = false;
@@ -48,10 +48,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 
 		line = StringHelper.ReplaceWord(line, CSharpKeywords.Extern + " ", "", false, true);
-		context._g3908 = true;
+		context._isLambdaBody = true;
 		context._g3915 = StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1;
-		context.Copyright_LorriVik_g3896 = 0;
-		context._g3895 = 0;
+		context._currentCount = 0;
+		context._currentIndex = 0;
 
 		int pos = StringHelper.IndexOfWord(line, "partial ", 0, true);
 		if (pos > -1)
@@ -81,9 +81,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context._g3918, out outCommentParams, out lastAttribute);
+		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context.Aliases, out outCommentParams, out lastAttribute);
 
-		context.Copyright_LorriVik_g3916 = returnType;
+		context.CurrentTypeName = returnType;
 		context.Copyright_LorriVik_g3596 = rowColumnExpressions;
 
 
@@ -103,11 +103,11 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		if (lastAttribute != null)
 		{
-			context._g3902 = new Copyright_LorriVik_g4116(lastAttribute._g564, lastAttribute._g565, lastAttribute.Copyright_LorriVik_g566);
+			context._helper = new Copyright_LorriVik_g4116(lastAttribute._g564, lastAttribute._g565, lastAttribute.Copyright_LorriVik_g566);
 		}
 		else
 		{
-			context._g3902 = null;
+			context._helper = null;
 		}
 
 		foreach (string commentName in usedRemarkNames)
@@ -125,7 +125,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			pendingAttribute = "";
 			hasPendingAttribute = false;
 
-			context._g3908 = false;
+			context._isLambdaBody = false;
 
 			handled = true;
 			return;
@@ -137,7 +137,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 
 		pendingText = "";
-		context._g3912.Push(new Copyright_LorriVik_g3656(objectType, StringHelper.GetIndent(line)));
+		context.BlockStack.Push(new Copyright_LorriVik_g3656(objectType, StringHelper.GetIndent(line)));
 	}
 
 	private static void _g3924(ref string line, List<string> lines, int lineIndex, out bool hasPendingAttribute, out string pendingAttribute, out string trailingText, out bool attributeOnly, out string extraText)
@@ -146,7 +146,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 		_g83._g84 = line;
 
-		_g1199.Copyright_LorriVik_g1201(ref line, out pendingAttribute, out trailingText, out hasPendingAttribute, out extraText);
+		ConversionMethodAttribute.SetAttributesProperty(ref line, out pendingAttribute, out trailingText, out hasPendingAttribute, out extraText);
 
 		if (line.Trim().Length == 0)
 		{
@@ -170,7 +170,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3925(ref string line, Copyright_LorriVik_g3891 context, List<string> lines, int lineIndex, StringBuilder output, ref string pendingText, out bool declarationFlag, out bool removeLine)
+	private static void _g3925(ref string line, MainPass context, List<string> lines, int lineIndex, StringBuilder output, ref string pendingText, out bool declarationFlag, out bool removeLine)
 	{
 		declarationFlag = false;
 		removeLine = false;
@@ -186,7 +186,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		TypeScope.Instance.PushMember(StringHelper.GetLeadingAttributes(lines, lineIndex));
 
 
-		context.Copyright_LorriVik_g3906 = true;
+		context._isStatementStart = true;
 
 		BlockType objectType;
 		string returnType;
@@ -252,7 +252,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3927(ref string line, Copyright_LorriVik_g3891 context, StringBuilder output, List<string> lines, int lineIndex, bool hasPendingAttribute, string pendingAttribute, ref string pendingText, out bool declarationFlag, out bool expanded, out bool removeLine, _g2537 blockInfo)
+	private static void _g3927(ref string line, MainPass context, StringBuilder output, List<string> lines, int lineIndex, bool hasPendingAttribute, string pendingAttribute, ref string pendingText, out bool declarationFlag, out bool expanded, out bool removeLine, _g2537 blockInfo)
 	{
 		declarationFlag = false;
 		expanded = false;
@@ -405,13 +405,13 @@ internal sealed partial class Copyright_LorriVik_g3891
 		output.Append("\r\n" + newIndent + VBKeywords.EndProperty);
 	}
 
-	private static void _g3928(ref string line, Copyright_LorriVik_g3891 context, List<string> lines, int lineIndex, ref string trailingDeclarations, ref bool typeStarted, out bool handled)
+	private static void _g3928(ref string line, MainPass context, List<string> lines, int lineIndex, ref string trailingDeclarations, ref bool typeStarted, out bool handled)
 	{
 		handled = false;
 
 		_g405._g105();
 
-		context.Copyright_LorriVik_g3906 = true;
+		context._isStatementStart = true;
 
 		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
@@ -434,7 +434,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		string className = DeclarationAnalyzer.GetClassName(line);
 		DeclarationAnalyzer.CheckPrimaryConstructor(line, className);
 
-		_g4038 baseInfo = _g3935(className, typeParameterNames);
+		_g4038 baseInfo = FindStructType(className, typeParameterNames);
 		int baseDepth = baseInfo == null ? 0 : baseInfo._g232;
 
 		string rowColumnExpressions;
@@ -455,12 +455,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			isPreviouslyAmbiguous = true;
 			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ModuleBlock, StringHelper.GetIndent(line));
-			context._g3912.Push(blockType);
+			context.BlockStack.Push(blockType);
 		}
 		else
 		{
 			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ClassBlock, StringHelper.GetIndent(line));
-			context._g3912.Push(blockType);
+			context.BlockStack.Push(blockType);
 		}
 
 
@@ -484,9 +484,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + VBKeywords._g3422 + " " + visibility + rowColumnExpressions;
 			}
 
-			if (interfaceNames.Count > 0 && _g3894.Contains(TypeScope.Instance.CurrentNamespace) == false)
+			if (interfaceNames.Count > 0 && _processedNames.Contains(TypeScope.Instance.CurrentNamespace) == false)
 			{
-				_g3894.Add(TypeScope.Instance.CurrentNamespace);
+				_processedNames.Add(TypeScope.Instance.CurrentNamespace);
 
 				int classDimensions = rowColumnExpressions.Length > 0 ? GenericArguments.CountTypeArguments(rowColumnExpressions) : 0;
 
@@ -503,7 +503,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						{
 							string implementedInterface;
 							string declarationArgs;
-							if (UserSymbolTracker.Instance.CountEventsNamed(eventName_Raw) == 0 && _g3939(visibility, eventName_Raw, classDimensions, out implementedInterface, out declarationArgs))
+							if (UserSymbolTracker.Instance.CountEventsNamed(eventName_Raw) == 0 && TryResolveMember(visibility, eventName_Raw, classDimensions, out implementedInterface, out declarationArgs))
 							{
 								string simpleInterfaceName = ExpressionHelper._g2797(interfaceName);
 								if (implementedInterface.Length > 0)
@@ -544,12 +544,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 									outputEvents.Add(eventName);
 									string eventIndent = StringHelper.GetIndent(line);
 
-									if (context._g3903.Count > 0)
+									if (context._outputLines.Count > 0)
 									{
-										context._g3903.Add("\r\n");
+										context._outputLines.Add("\r\n");
 									}
 
-									context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " Event " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + " " + VBKeywords.As + " " + declarationArgs + " " + VBKeywords.Implements + " " + memberInterfaceName);
+									context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " Event " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + " " + VBKeywords.As + " " + declarationArgs + " " + VBKeywords.Implements + " " + memberInterfaceName);
 								}
 							}
 						}
@@ -614,9 +614,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 									outputEvents.Add(eventName);
 									string eventIndent = StringHelper.GetIndent(line);
 
-									if (context._g3903.Count > 0)
+									if (context._outputLines.Count > 0)
 									{
-										context._g3903.Add("\r\n");
+										context._outputLines.Add("\r\n");
 									}
 
 									string methodOrPropertyType;
@@ -647,66 +647,66 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 										if (member._g3602)
 										{
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + fullInterfaceName + ".Item");
+											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + fullInterfaceName + ".Item");
 										}
 										else
 										{
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
+											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
 										}
 									}
 									else if (member.Copyright_LorriVik_g551)
 									{
-										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
+										context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
 									}
 									else
 									{
-										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.Implements + " " + memberInterfaceName);
+										context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.Implements + " " + memberInterfaceName);
 									}
 
 									if (member.Copyright_LorriVik_g551)
 									{
-										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
+										context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
 									}
 									else if (member._g553)
 									{
 										if (member._g3600)
 										{
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Get);
+											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Get);
 
 											if (member._g3602)
 											{
-												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + ".Item(" + member._g3605 + ")");
+												context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + ".Item(" + member._g3605 + ")");
 											}
 											else
 											{
-												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw);
+												context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw);
 											}
 
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords._g3390);
+											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords._g3390);
 										}
 
 										if (member.Copyright_LorriVik_g3601)
 										{
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Set);
+											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Set);
 
 											if (member._g3602)
 											{
-												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + ".Item(" + member._g3605 + ") = " + CSharpKeywords.Value);
+												context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + ".Item(" + member._g3605 + ") = " + CSharpKeywords.Value);
 											}
 											else
 											{
-												context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + "." + eventName_Raw + " = " + CSharpKeywords.Value);
+												context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + "." + eventName_Raw + " = " + CSharpKeywords.Value);
 											}
 
-											context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords._g3398);
+											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords._g3398);
 										}
 									}
 									else
 									{
-										context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
+										context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
 									}
 
-									context._g3903.Add("\r\n" + eventIndent + _g3332._g3343 + "End " + methodOrPropertyType);
+									context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + "End " + methodOrPropertyType);
 								}
 							}
 						}
@@ -736,7 +736,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3929(ref string line, Copyright_LorriVik_g3891 context, StringBuilder output, List<string> lines, int lineIndex)
+	private static void _g3929(ref string line, MainPass context, StringBuilder output, List<string> lines, int lineIndex)
 	{
 		bool bracketOpen = false;
 		bool atEndOfStatement = false;
@@ -762,7 +762,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		string forCommentIntro;
 		bool isWhileBlock;
 		string trailingComment;
-		_g1235._g1238(ref line, lines, lineIndex, context._g3912.Count, bracketOpen || atEndOfStatement, out forCommentIntro, out isWhileBlock, out trailingComment);
+		LoopConverter.ConvertForToForNext(ref line, lines, lineIndex, context.BlockStack.Count, bracketOpen || atEndOfStatement, out forCommentIntro, out isWhileBlock, out trailingComment);
 
 
 		string rect;
@@ -772,7 +772,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		{
 			blockType = new Copyright_LorriVik_g3656(BlockType.WhileBlock, StringHelper.GetIndent(line));
 
-			_g1235._g1237(ref line, output, context, out rect);
+			LoopConverter.ConvertForToWhile(ref line, output, context, out rect);
 		}
 		else
 		{
@@ -782,6 +782,6 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 
 		blockType._g3669(trailingComment, forCommentIntro, rect);
-		context._g3912.Push(blockType);
+		context.BlockStack.Push(blockType);
 	}
 }

@@ -44,14 +44,14 @@ internal static class ConsoleConversion
 			{
 				string source = System.IO.Path.GetFullPath(arguments[0].Trim());
 				string dest = System.IO.Path.GetFullPath(arguments[1].Trim());
-				Copyright_LorriVik_g426._g430 = System.IO.Path.GetDirectoryName(source);
+				ConsoleFolders.SourceFileFolder = System.IO.Path.GetDirectoryName(source);
 				string text;
 				General.GetCodeFromFile(source, out text);
 
 				string csOrVBResult;
 				string messages;
 				bool stopForError;
-				_g422._g424(text, System.IO.Path.GetFileName(source), System.IO.Path.GetDirectoryName(source), RunConversion, out csOrVBResult, out messages, out stopForError);
+				SingleFileConversion.Convert(text, System.IO.Path.GetFileName(source), System.IO.Path.GetDirectoryName(source), RunConversion, out csOrVBResult, out messages, out stopForError);
 
 				if (messages.Length > 0)
 				{
@@ -64,7 +64,7 @@ internal static class ConsoleConversion
 					return;
 				}
 
-				_g422._g425(dest, csOrVBResult);
+				SingleFileConversion.WriteResult(dest, csOrVBResult);
 				Console.WriteLine(Notes.StatusMessage);
 				return;
 			}
@@ -72,7 +72,7 @@ internal static class ConsoleConversion
 		else if (count == 1) // a project group is passed in
 		{
 			string projectGroup = arguments[0].Trim();
-			if (_g2944._g3010(projectGroup))
+			if (ProjectGroupHelper.Exists(projectGroup))
 			{
 				ProjectSkippingMsg.ConvertProjectGroup(projectGroup);
 			}
@@ -165,7 +165,7 @@ internal static class ConsoleConversion
 					destProjectPath = StringHelper.Replace(destProjectPath, ".vbdproj", ".csdproj", false, false);
 				}
 
-				_g405._g53();
+				UserSymbolTracker.Instance.Reset();
 
 				if (!System.IO.Directory.Exists(destinationProjectFolder))
 				{
@@ -188,7 +188,7 @@ internal static class ConsoleConversion
 				}
 
 				string miFileFullname;
-				if (App.IsInstantVB && _g3332.Copyright_LorriVik_g3341(out miFileFullname))
+				if (App.IsInstantVB && WebControlDeclarations.WriteDeclarations(out miFileFullname))
 				{
 					Console.WriteLine(miFileFullname);
 				}
@@ -217,11 +217,11 @@ internal static class ConsoleConversion
 			return false;
 		}
 
-		Copyright_LorriVik_g426._g434 = sourceFolder;
-		Copyright_LorriVik_g426.Copyright_LorriVik_g436 = destinationFolder;
+		ConsoleFolders.SourceFolder = sourceFolder;
+		ConsoleFolders.TargetFolder = destinationFolder;
 
 		int totalLinesConverted = 0;
-		_g405._g53();
+		UserSymbolTracker.Instance.Reset();
 		SharedProjectFileConversion.Instance.ClearDefinedConstants();
 		Notes.Reset();
 
@@ -241,8 +241,8 @@ internal static class ConsoleConversion
 			return false;
 		}
 
-		CSConvert.Converter._g109();
-		SharedProjectFileConversion.Instance.Copyright_LorriVik_g731.Clear();
+		CSConvert.Converter._g107.Clear();
+		SharedProjectFileConversion.Instance.UsingsToRemove.Clear();
 
 		List<string> settingsInfo;
 		bool settingsFolderFound = Find.GetImports(sourceFolder, out settingsInfo);
@@ -261,14 +261,14 @@ internal static class ConsoleConversion
 		}
 
 		string updateInfo;
-		CSConvert.Converter._g108._g289(out updateInfo);
+		CSConvert.Converter._g108.LoadReferencedAssemblies(out updateInfo);
 		if (updateInfo.Length > 0)
 		{
 			Console.WriteLine(updateInfo);
 		}
 		ProjectSkippingMsg.WaitForDefinitionQueue();
 
-		CSConvert.Converter._g107._g273();
+		CSConvert.Converter._g107.StartLoading();
 		ProjectSkippingMsg.WaitForDefinitionRequests();
 
 		bool insideAppCode = false;
@@ -297,14 +297,14 @@ internal static class ConsoleConversion
 		}
 
 		string miFileFullname;
-		if (App.IsInstantVB && _g3332.Copyright_LorriVik_g3341(out miFileFullname))
+		if (App.IsInstantVB && WebControlDeclarations.WriteDeclarations(out miFileFullname))
 		{
 			Console.WriteLine(miFileFullname);
 		}
 
 		int linesConverted, projsConverted, filesConverted;
 		Notes._g2303(out linesConverted, out projsConverted, out filesConverted);
-		_g2882._g2930(sourceFolder, destinationFolder, linesConverted, projsConverted, filesConverted);
+		FolderConversionLog.Record(sourceFolder, destinationFolder, linesConverted, projsConverted, filesConverted);
 
 		Console.WriteLine(Notes.StatusMessage);
 
@@ -318,7 +318,7 @@ internal static class ConsoleConversion
 			System.IO.Directory.CreateDirectory(destinationFolder);
 		}
 
-		if (_g83.Copyright_LorriVik_g86)
+		if (LicenseState.IsFileLimit)
 		{
 			string[] files = System.IO.Directory.GetFiles(sourceFolder, "*.*");
 			if (files != null && files.Length > 0)
@@ -429,7 +429,7 @@ internal static class ConsoleConversion
 			if (codeFileFullpaths.Count > 0)
 			{
 				MyNamespaceConversionRunner conv = new MyNamespaceConversionRunner(true, codeFileFullpaths, destinationFolder, extraPaths);
-				conv.SetProgress(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
+				conv.SetProgress(new Progress<string>(ConsoleCommon.ReportProgress), null, null, null);
 				conv.Convert();
 
 				int numConvSourceCodeFiles = conv.ClassCount;
@@ -521,7 +521,7 @@ internal static class ConsoleConversion
 												if (endQuote0 > -1)
 												{
 													string controlName = codeContent.Substring(startQuote0 + 1, endQuote0 - startQuote0 - 1).Trim();
-													_g3332.Copyright_LorriVik_g3346(controlName, className, systemControlTypeName);
+													WebControlDeclarations.Add(controlName, className, systemControlTypeName);
 												}
 											}
 										}
@@ -536,7 +536,7 @@ internal static class ConsoleConversion
 			if (codebehindFilePaths.Count > 0)
 			{
 				MyNamespaceConversionRunner conv = new MyNamespaceConversionRunner(true, codebehindFilePaths, destinationFolder, extraPaths);
-				conv.SetProgress(new Progress<string>(ConsoleCommon.Copyright_LorriVik_g1766), null, null, null);
+				conv.SetProgress(new Progress<string>(ConsoleCommon.ReportProgress), null, null, null);
 				conv.Convert();
 
 				if (App.IsCancelled)
@@ -566,7 +566,7 @@ internal static class ConsoleConversion
 
 						if (StringHelper.EndsWith(files[index], "web.config"))
 						{
-							SharedProjectFileConversion.Instance.ConvertProjectClasses(ref text0);
+							Find.ReplaceCSConfigToVBConfig(ref text0);
 						}
 						else if (StringHelper.EndsWith(files[index], ".config")) // .config
 						{
@@ -778,7 +778,7 @@ internal static class ConsoleConversion
 		for (int index = 0; index < otherFiles.Count; index++)
 		{
 			string fileName = otherFiles[index];
-			if (!General.StringInList(firstExcludedFiles, fileName) && !General.StringInList(secondExcludedFiles, fileName) && !General.StringInList(thirdExcludedFiles, fileName) && !_g1020._g1024(fileName))
+			if (!General.StringInList(firstExcludedFiles, fileName) && !General.StringInList(secondExcludedFiles, fileName) && !General.StringInList(thirdExcludedFiles, fileName) && !ProjectFilteringHelper.IsExcludedProjectFile(fileName))
 			{
 				string destFileName;
 				int s = StringHelper.IndexOf(fileName, sourceFolder);

@@ -144,7 +144,7 @@ internal static class LocalVariables
 			return false;
 		}
 
-		typeName = TypeConverter.ConvertType(typeText);
+		typeName = TypeNameConversion.ConvertTypeName(typeText);
 		if (typeName == CSharpKeywords.Var)
 		{
 			declarators = new string[] {remainder};
@@ -222,12 +222,12 @@ internal static class LocalVariables
 			line = StringHelper.GetIndent(line) + modifiers;
 			for (int index = 0; index < names.Count; index++)
 			{
-				if (UserSymbolTracker.Instance.IsWithEvents(names[index]))
+				if (UserSymbolTracker.Instance.HasHandlerReceiver(names[index]))
 				{
 					line = line + " " + VBKeywords.WithEvents;
 					if (!register)
 					{
-						UserSymbolTracker.Instance.ClearWithEvents(names[index]);
+						UserSymbolTracker.Instance.RemoveHandlerReceiver(names[index]);
 					}
 				}
 
@@ -244,7 +244,7 @@ internal static class LocalVariables
 					if (initializers[index].Length > 0)
 					{
 						string initializer = initializers[index];
-						if (ArrayConversion.ConvertInitializer(ref initializer, typeName, typeArguments, arraySize))
+						if (new Copyright_LorriVik_g4116(typeName, typeArguments, arraySize)._g4124(ref initializer))
 						{
 							initializers[index] = initializer;
 						}
@@ -277,7 +277,7 @@ internal static class LocalVariables
 					{
 						isFriend = StringHelper.IndexOfWord(line, VBKeywords.Friend, 0, true) > - 1 && StringHelper.IndexOfWord(line, VBKeywords.Protected, 0, true) == - 1;
 					}
-					UserSymbolTracker.Instance.AddLocal(names[index], isPrivate, procedureName, typeName, StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1, isReadOnly, typeArguments, arraySize, true, isFriend, false);
+					UserSymbolTracker.Instance.TrackField(names[index], isPrivate, procedureName, typeName, StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1, isReadOnly, typeArguments, arraySize, true, isFriend, false);
 
 					if (isReadOnly)
 					{
@@ -339,7 +339,7 @@ internal static class LocalVariables
 			for (int index = 0; index < names.Count; index++)
 			{
 				int foundLine;
-				if (initializers[index].Length == 0 && LineSearch.FindInFollowingLines(lines, CSharpKeywords.Out + " " + names[index], lineIndex, false, false, out foundLine, "", false))
+				if (initializers[index].Length == 0 && BlockScanner.FindInBlock(lines, CSharpKeywords.Out + " " + names[index], lineIndex, false, false, out foundLine, "", false))
 				{
 					hasInitializer = true;
 					for (int other = 0; other < names.Count; other++)
@@ -362,7 +362,7 @@ internal static class LocalVariables
 				{
 					if (hasInitializer)
 					{
-						if (StringHelper.StartsWith(initializers[index], "Function(") && TypeConverter.IsSubDelegate(typeName, GenericArguments._g2180(typeArguments)))
+						if (StringHelper.StartsWith(initializers[index], "Function(") && TypeNameConversion.IsKnownMethod(typeName, GenericArguments.CountTypeArguments(typeArguments)))
 						{
 							initializers[index] = StringHelper.ReplaceWord(initializers[index], VBKeywords.Function, VBKeywords.Sub, false, true);
 						}
@@ -386,9 +386,9 @@ internal static class LocalVariables
 											if (memberName.Length > 0 && memberValue.Length > 0)
 											{
 												string memberType, memberTypeArguments, memberSize;
-												if (TypeInference.InferType(memberValue, out memberType, out memberTypeArguments, out memberSize, false, false))
+												if (Copyright_LorriVik_g3076._g143(memberValue, out memberType, out memberTypeArguments, out memberSize, false, false))
 												{
-													UserSymbolTracker.Instance.AddField(names[index] + "." + memberName, false, memberType, owner.Members.Count, false, memberTypeArguments, memberSize, false, owner.Name, owner.GenericParameters.Length > 0, false);
+													UserSymbolTracker.Instance.TrackLocal(names[index] + "." + memberName, false, memberType, owner.Members.Count, false, memberTypeArguments, memberSize, false, owner.Name, owner.GenericParameters.Length > 0, false);
 												}
 											}
 										}
@@ -397,7 +397,7 @@ internal static class LocalVariables
 							}
 							else
 							{
-								TypeInference.InferType(initializers[index], out inferredType, out inferredTypeArguments, out inferredSize, false, false);
+								Copyright_LorriVik_g3076._g143(initializers[index], out inferredType, out inferredTypeArguments, out inferredSize, false, false);
 							}
 						}
 					}
@@ -436,7 +436,7 @@ internal static class LocalVariables
 						if (initializers[index].Length > 0)
 						{
 							string initializer = initializers[index];
-							if (ArrayConversion.ConvertInitializer(ref initializer, typeName, typeArguments, arraySize))
+							if (new Copyright_LorriVik_g4116(typeName, typeArguments, arraySize)._g4124(ref initializer))
 							{
 								initializers[index] = initializer;
 							}
@@ -493,7 +493,7 @@ internal static class LocalVariables
 				}
 
 				bool isStatic = StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1;
-				UserSymbolTracker.Instance.AddField(names[index], false, fieldType, owner.Members.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Name, owner.GenericParameters.Length > 0, false);
+				UserSymbolTracker.Instance.TrackLocal(names[index], false, fieldType, owner.Members.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Name, owner.GenericParameters.Length > 0, false);
 			}
 
 

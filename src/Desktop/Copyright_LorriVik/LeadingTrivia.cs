@@ -132,7 +132,7 @@ sealed class Copyright_LorriVik_g3656
     {
         if (_g3662 == BlockType.WhileBlock)
             this._g3664 = whileFooter;
-        else if (Options.Copyright_LorriVik_g3821._g3832)
+        else if (Options.ConversionOptions.IncludeVariableInNext)
         {
             if (variableName.Length > 0)
                 customClosingLine = $"{VBKeywords._g3435} {variableName}";
@@ -145,7 +145,7 @@ sealed class Copyright_LorriVik_g3656
 
     public void _g3670(string blockVariableName, string defaultName)
     {
-        if (Options.Copyright_LorriVik_g3821._g3832)
+        if (Options.ConversionOptions.IncludeVariableInNext)
         {
             if (blockVariableName.Length > 0)
                 customClosingLine = $"{VBKeywords._g3435} {blockVariableName}";
@@ -180,7 +180,7 @@ sealed class Copyright_LorriVik_g3656
         if (includeClosingLine
             && closingLine.Length > 0)
         {
-            if (Options.Copyright_LorriVik_g3821._g3834)
+            if (Options.ConversionOptions.BlankLineBeforeBlockEnd)
                 output.Append("\r\n");
             bool lastDirectiveIsDifferent = currentDirectiveState != null
                 && directiveState != null

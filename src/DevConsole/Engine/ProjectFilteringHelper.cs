@@ -10,7 +10,7 @@ internal static class ProjectFilteringHelper
 
 	static ProjectFilteringHelper()
 	{
-		var comparer = App.IsVBSource ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal;
+		var comparer = App.SourceIsVB ? StringComparer.OrdinalIgnoreCase : StringComparer.Ordinal;
 
 		ObjectAndValueTypeMembers = new HashSet<string>(comparer)
 		{
@@ -32,12 +32,12 @@ internal static class ProjectFilteringHelper
 
 	public static bool IsTypeOf(string copiedCode, string typeName, int foundPos)
 	{
-		if (App.IsCSharpSource)
+		if (App.SourceIsCSharp)
 		{
 			if (StringHelper.EndsWith(copiedCode.Substring(0, foundPos).TrimEnd(), "typeof("))
 				return false;
 		}
-		else if (App.IsVBSource && StringHelper.EndsWith(copiedCode.Substring(0, foundPos).TrimEnd(), "GetType("))
+		else if (App.SourceIsVB && StringHelper.EndsWith(copiedCode.Substring(0, foundPos).TrimEnd(), "GetType("))
 		{
 			return false;
 		}
@@ -46,7 +46,7 @@ internal static class ProjectFilteringHelper
 		if (rightIndex + 1 < copiedCode.Length && copiedCode[rightIndex] == '.')
 		{
 			var memberName = IdentifierHelper.GetIdentifierAt(copiedCode, rightIndex + 1);
-			if (App.IsJavaSource)
+			if (App.SourceIsJava)
 			{
 				if (memberName == "forValue" || memberName == "valueOf")
 					return false;
@@ -57,7 +57,7 @@ internal static class ProjectFilteringHelper
 			{
 				if (copiedCode[parenthesisIndex] != '(' && copiedCode[parenthesisIndex] != '[')
 				{
-					if (!App.IsJavaSource || ((memberName != "getValue") && (memberName != "compareTo")))
+					if (!App.SourceIsJava || ((memberName != "getValue") && (memberName != "compareTo")))
 					{
 						if (memberName != "HasFlag" && memberName != "HasValue" && memberName != "CompareTo" && memberName != "Equals" && memberName != "GetHashCode" && memberName != "GetType" && memberName != "GetTypeCode" && memberName != "ToString")
 							return false;
@@ -82,7 +82,7 @@ internal static class ProjectFilteringHelper
 		{
 			return true;
 		}
-		if (App.IsVBSource && StringHelper.EndsWithIgnoreCase(path, "Application.myapp"))
+		if (App.SourceIsVB && StringHelper.EndsWithIgnoreCase(path, "Application.myapp"))
 		{
 			return true;
 		}
@@ -128,18 +128,18 @@ internal static class ProjectFilteringHelper
 	{
 		if (CodeLookupHelper.IsNamespaceMember(copiedCode)) return false;
 
-		if (App.IsVBSource)
+		if (App.SourceIsVB)
 		{
 			int ofIndex = StringHelper.IndexOfIgnoreCase(copiedCode, "(Of ");
 			if (ofIndex > -1)
 				copiedCode = copiedCode.Substring(0, ofIndex).TrimEnd();
 		}
-		else if (App.IsCSharpSource)
+		else if (App.SourceIsCSharp)
 		{
 			GenericArgsHelper.RemoveGenericTypeArgs(ref copiedCode);
 
 		}
-		var identifier = TypeNameHelper.GetIdentifier(copiedCode);
+		var identifier = IdentifierHelper.GetWordBefore(copiedCode, -1);
 
 		if (ProjectTypeFilter.Instance.HasMemberChanges(copiedCode, identifier, foundPos)) return true;
 		if (DotNetTypeFilter.Instance.HasMemberChanges(copiedCode, identifier, foundPos)) return true;
@@ -149,17 +149,17 @@ internal static class ProjectFilteringHelper
 
 	public static IReadOnlyList<MemberChangeProperties> GetMemberChanges(string copiedCode, int foundPos)
 	{
-		if (App.IsVBSource)
+		if (App.SourceIsVB)
 		{
 			int ofIndex = StringHelper.IndexOfIgnoreCase(copiedCode, "(Of ");
 			if (ofIndex > -1)
 				copiedCode = copiedCode.Substring(0, ofIndex).TrimEnd();
 		}
-		else if (App.IsCSharpSource)
+		else if (App.SourceIsCSharp)
 		{
 			GenericArgsHelper.RemoveGenericTypeArgs(ref copiedCode);
 		}
-		var identifier = TypeNameHelper.GetIdentifier(copiedCode);
+		var identifier = IdentifierHelper.GetWordBefore(copiedCode, -1);
 
 		var memberChanges = ProjectTypeFilter.Instance.GetMemberChanges(copiedCode, identifier, foundPos);
 		if (memberChanges != null)
@@ -211,7 +211,7 @@ internal static class ProjectFilteringHelper
 
 	public static bool IsDotNetStruct(string absComponentsName)
 	{
-		if (App.IsCppSource)
+		if (App.SourceIsCPlusPlus)
 		{
 			absComponentsName = absComponentsName.Replace(@"::", ".");
 		}
@@ -226,7 +226,7 @@ internal static class ProjectFilteringHelper
 
 	public static bool IsOmissibleProjectNamespace(string absComponentsName)
 	{
-		if (App.IsCppSource)
+		if (App.SourceIsCPlusPlus)
 		{
 			absComponentsName = absComponentsName.Replace(@"::", ".");
 		}
@@ -241,7 +241,7 @@ internal static class ProjectFilteringHelper
 
 	public static bool IsOmissibleProjectNamespace(string absComponentsName, out string omissibleProjectNameSpace)
 	{
-		if (App.IsCppSource)
+		if (App.SourceIsCPlusPlus)
 		{
 			absComponentsName = absComponentsName.Replace(@"::", ".");
 		}
@@ -278,7 +278,7 @@ internal static class ProjectFilteringHelper
 		if (prevTypeInfo.AbsName == namespaceComponentsName)
 			return;
 
-		int identLevel = (genArgsString.Length > 0 ? GenericArgsHelper.CountGenericArguments(genArgsString) : 0);
+		int identLevel = (genArgsString.Length > 0 ? GenericArguments.CountTypeArguments(genArgsString) : 0);
 		var typeInfo = ProjectTypeFilter.Instance.GetTypeInfo(copiedNamespaceName, identLevel);
 		if (typeInfo == null)
 			return;

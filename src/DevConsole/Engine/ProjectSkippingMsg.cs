@@ -14,21 +14,21 @@ internal static class ProjectSkippingMsg
 		var srcFile = new System.IO.FileInfo(path);
 		var srcProjectFolder = srcFile.DirectoryName;
 		string errMsg;
-		if (PathValidation.ValidateTargetFolder(targetPath, srcProjectFolder, out errMsg) == false)
+		if (General.ValidTargetFolder(targetPath, srcProjectFolder, out errMsg) == false)
 		{
 			Console.WriteLine(errMsg);
 			return false;
 		}
 
 		var destFileName = StringHelper.Replace(srcFile.Name, App.SourceProjectExtension, App.TargetProjectExtension, false, false);
-		if (App.IsVBTarget)
+		if (App.TargetIsVB)
 			destFileName = StringHelper.Replace(destFileName, ".csdproj", ".vbdproj", false, false);
 		else
 			destFileName = StringHelper.Replace(destFileName, ".vbdproj", ".csdproj", false, false);
 
 		var destFilePath = targetPath + System.IO.Path.DirectorySeparatorChar + destFileName;
 
-		Handler.ResetConversion();
+		UserSymbolTracker.Instance.Reset();
 		ReferenceManager.Instance.Reset();
 		Notes.Reset();
 		ProjectConversion.ConvertProject(srcProjectFolder, path, targetPath, destFilePath, false, false, out var extractedCount, out var extErrMsg, true, out var isLegacyProject, null);
@@ -38,14 +38,14 @@ internal static class ProjectSkippingMsg
 			return false;
 		}
 
-		if (App.ConversionCancelled)
+		if (App.IsCancelled)
 		{
 			Console.WriteLine("The project conversion was cancelled.");
 			return false;
 		}
 
 		string cliMsg;
-		if ((App.IsCSharpSource) && (CLIDetector.HasCliIncompatibility(out cliMsg)))
+		if ((App.SourceIsCSharp) && (CLIDetector.HasCliIncompatibility(out cliMsg)))
 			Console.WriteLine(cliMsg);
 
 		Console.WriteLine(Notes.StatusMessage);
@@ -86,14 +86,14 @@ internal static class ProjectSkippingMsg
 			var tgtProjectFolder = projects[i].TargetFolder;
 			ConvertProject(path, tgtProjectFolder, true);
 
-			if (App.ConversionCancelled)
+			if (App.IsCancelled)
 			{
 				Console.WriteLine("The group conversion was cancelled.");
 				return;
 			}
 
 			string cliMsg;
-			if ((App.IsCSharpSource) && (CLIDetector.HasCliIncompatibility(out cliMsg)))
+			if ((App.SourceIsCSharp) && (CLIDetector.HasCliIncompatibility(out cliMsg)))
 				Console.WriteLine(cliMsg);
 		}
 	}

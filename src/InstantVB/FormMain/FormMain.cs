@@ -62,7 +62,7 @@ public sealed class MyNamespaceConversionRunner
 
     public void Convert()
     {
-        AppContext.Save();
+        CodeComments.Save();
         var dictionary = new Dictionary<string, ConversionData>();
         GetTheSourceData(dictionary);
 
@@ -77,11 +77,11 @@ public sealed class MyNamespaceConversionRunner
             dictionary[key].SetCode(FirstPass.Convert(dictionary[key].Code, out int classCount, false, false, dictionary[key].ShortFileName, false));
             ClassCount += classCount;
 
-            if (App.Cancelled)
+            if (App.IsCancelled)
                 return;
         }
 
-        AppContext.Restore();
+        CodeComments.Restore();
 
         Progress1.Report("Second pass");
 
@@ -92,7 +92,7 @@ public sealed class MyNamespaceConversionRunner
 
             DeclarationAnalyzer.AcquireSourceData(dictionary[key].Code, ScanType.UserTypes, false, dictionary[key].Path, "");
 
-            if (App.Cancelled)
+            if (App.IsCancelled)
                 return;
         }
 
@@ -105,7 +105,7 @@ public sealed class MyNamespaceConversionRunner
 
             DeclarationAnalyzer.AcquireSourceData(dictionary[key].Code, ScanType.BaseClasses, false, dictionary[key].Path, "");
 
-            if (App.Cancelled)
+            if (App.IsCancelled)
                 return;
         }
 
@@ -118,7 +118,7 @@ public sealed class MyNamespaceConversionRunner
 
             DeclarationAnalyzer.AcquireSourceData(dictionary[key].Code, ScanType.Members, false, dictionary[key].Path, "");
 
-            if (App.Cancelled)
+            if (App.IsCancelled)
                 return;
         }
 
@@ -131,7 +131,7 @@ public sealed class MyNamespaceConversionRunner
 
             DeclarationAnalyzer.AcquireSourceData(dictionary[key].Code, ScanType.UserBaseClassMembers, false, dictionary[key].Path, "");
 
-            if (App.Cancelled)
+            if (App.IsCancelled)
                 return;
         }
 
@@ -142,9 +142,9 @@ public sealed class MyNamespaceConversionRunner
         {
             count++;
 
-            dictionary[key].SetCode(InitialSyntaxErrorCorrection.Convert(dictionary[key].Code, false, false, false, dictionary[key].Path));
+            dictionary[key].SetCode(MainPass.Execute(dictionary[key].Code, false, false, false, dictionary[key].Path));
 
-            if (App.Cancelled)
+            if (App.IsCancelled)
                 return;
         }
 
@@ -157,7 +157,7 @@ public sealed class MyNamespaceConversionRunner
 
             dictionary[key].SetCode(FinalPassConversionTransformation.Convert(dictionary[key].Code, dictionary[key].Path, false));
 
-            if (App.Cancelled)
+            if (App.IsCancelled)
                 return;
         }
 

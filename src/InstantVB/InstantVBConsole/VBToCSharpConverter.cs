@@ -22,7 +22,7 @@ internal static class GenericTypeConverter
         int open = -1;
         while ((open = StringHelper.IndexOfCode(line, '<', open + 1)) > -1)
         {
-			if (App.CancelRequested)
+			if (App.IsCancelled)
             	return;
             if (line[open + 1] == '<')
                 open++;
@@ -94,7 +94,7 @@ internal static class GenericTypeConverter
                             }
                             else
                                 typeArgument = argument;
-                            string identifier = Identifier.GetIdentifierAt(typeArgument, 0);
+                            string identifier = IdentifierHelper.GetIdentifierAt(typeArgument, 0);
                             if (ConversionSettings.TrackTypeUsage)
                                 TypeUsageTracker.Register(identifier);
                             if (identifier != typeArgument)
@@ -203,7 +203,7 @@ internal static class GenericTypeConverter
                     ConvertConstraints(ref typeParameters, constraints);
                     line = line.Substring(0, whereIndex).TrimEnd();
                 }
-                position = StatementParser.FindBodyStart(line);
+                position = DeclarationAnalyzer.FindParameterListStart(line);
             }
         }
     }

@@ -20,7 +20,7 @@ internal static class LoopConverter
                 ForStatementParser.ParseDeclaration(declarations[index], index == 0, out name, out type, out value);
                 if (index == 0 && type.Length > 0)
                     declaredType = type;
-                if (declaredType.Length > 0 && VariableTable.Instance.IsDeclared(name))
+                if (declaredType.Length > 0 && UserSymbolTracker.Instance.IsLocalName(name))
                     initializerCode = initializerCode + "\r\n" + indent + name + " = " + value + ";";
 				else
                 {
@@ -40,7 +40,7 @@ internal static class LoopConverter
 			                baseType = declaredType;
 		                }
 		                string vbType = TypeNameConversion.ConvertTypeName(baseType);
-		                VariableTable.Instance.AddVariable(name, false, vbType, context.Blocks.Count, false, typeArguments, "", true, "", false, false);
+		                UserSymbolTracker.Instance.TrackLocal(name, false, vbType, context.Blocks.Count, false, typeArguments, "", true, "", false, false);
 	                }
                     if (declaredType.Length > 0 && index > 0)
                         initializerCode = initializerCode + "\r\n" + indent + declaredType + " " + declarations[index].Trim();
@@ -131,7 +131,7 @@ internal static class LoopConverter
         else
         {
             ForStatementParser.ParseDeclaration(initializer, true, out loopVariable, out variableType, out startValue);
-            if (TypeInference.GetBuiltInType(variableType) == DataType.Date)
+            if (Copyright_LorriVik_g3076._g3139(variableType) == DataType.Date)
             {
                 cannotConvert = true;
                 return;
@@ -146,7 +146,7 @@ internal static class LoopConverter
             if (condition[lessIndex + 1] == '=')
                 endValue = condition.Substring(lessIndex + 2).Trim();
             else
-                endValue = ExpressionHelper.SubtractOne(condition.Substring(lessIndex + 1).Trim());
+                endValue = NumericHelper.GetDecrementedValue(condition.Substring(lessIndex + 1).Trim());
         }
         else if (StringHelper.StartsWithAt(condition, 0, loopVariable + " >", false, true) || StringHelper.StartsWithAt(condition, 0, loopVariable + ">", false, true))
         {
@@ -155,7 +155,7 @@ internal static class LoopConverter
             if (condition[greaterIndex + 1] == '=')
                 endValue = condition.Substring(greaterIndex + 2).Trim();
             else
-                endValue = ExpressionHelper.AddOne(condition.Substring(greaterIndex + 1).Trim());
+                endValue = NumericHelper.GetIncrementedValue(condition.Substring(greaterIndex + 1).Trim());
         }
         else
         {
@@ -217,9 +217,9 @@ internal static class LoopConverter
             string arraySuffix;
             ExpressionHelper.SplitTypeName(variableType, out baseType, out typeArguments, out arraySuffix);
             string vbType = TypeNameConversion.ConvertTypeName(baseType);
-            if (! VariableTable.Instance.IsDeclared(loopVariable))
+            if (! UserSymbolTracker.Instance.IsLocalName(loopVariable))
             {
-                VariableInfo variable = VariableTable.Instance.AddVariable(loopVariable, false, vbType, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
+                _g4053 variable = UserSymbolTracker.Instance.TrackLocal(loopVariable, false, vbType, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
                 if (variable != null && variable.Note.Length > 0)
                     variableNote = variable.Note;
             }
@@ -247,7 +247,7 @@ internal static class LoopConverter
         line = StringHelper.ReplaceRange(line, inIndex, 2, VBKeywords.In);
         int declarationStart = foreachIndex + CSharpKeywords.ForEach.Length + 1;
         string declaration = line.Substring(declarationStart, inIndex - declarationStart).Trim();
-        if (StatementParser.IsAssignment(declaration + "=foo;"))
+        if (DeclarationAnalyzer.GetDeclarationType(declaration + "=foo;", false, "", out bool _) == StatementType.Other)
         {
             line = StringHelper.ReplaceWord(line, CSharpKeywords.ForEach, VBKeywords.ForEach, false, true);
             loopVariable = declaration;
@@ -276,28 +276,28 @@ internal static class LoopConverter
             line = line.Substring(0, collectionStart) + " " + collection;
         }
         bool isImplicit = type == CSharpKeywords.Var;
-        if (! isImplicit && arraySuffix.Length == 0 && typeArguments.Length == 0 && TypeInference.GetBuiltInType(type) == DataType.Char)
+        if (! isImplicit && arraySuffix.Length == 0 && typeArguments.Length == 0 && Copyright_LorriVik_g3076._g3139(type) == DataType.Char)
         {
             string collectionType;
             string collectionTypeArguments;
             string collectionArraySuffix;
-            if (TypeInference.TryInferExpressionType(collection, out collectionType, out collectionTypeArguments, out collectionArraySuffix, false, false))
+            if (Copyright_LorriVik_g3076._g143(collection, out collectionType, out collectionTypeArguments, out collectionArraySuffix, false, false))
             {
                 if (collectionTypeArguments.Length > 0)
                 {
                     if (collectionTypeArguments == "(Of Byte)" || collectionTypeArguments == "(Of System.Byte)")
                         type = "Byte";
                 }
-                else if (collectionArraySuffix.Length > 0 && TypeInference.GetBuiltInType(collectionType) == DataType.Byte)
+                else if (collectionArraySuffix.Length > 0 && Copyright_LorriVik_g3076._g3139(collectionType) == DataType.Byte)
                     type = "Byte";
             }
         }
-        if (! VariableTable.Instance.IsDeclared(loopVariable))
+        if (! UserSymbolTracker.Instance.IsLocalName(loopVariable))
         {
             string inferredType;
             string inferredTypeArguments;
             string inferredArraySuffix;
-            if (isImplicit && TypeInference.TryInferExpressionType(collection, out inferredType, out inferredTypeArguments, out inferredArraySuffix, false, false))
+            if (isImplicit && Copyright_LorriVik_g3076._g143(collection, out inferredType, out inferredTypeArguments, out inferredArraySuffix, false, false))
             {
                 if (inferredArraySuffix.Length > 0)
                 {
@@ -306,7 +306,7 @@ internal static class LoopConverter
                 }
                 else if (inferredTypeArguments.Length > 0)
                 {
-                    if (DictionaryTypes.IsDictionaryType(inferredType))
+                    if (ProjectFilteringHelper.IsDictionaryType(inferredType))
                     {
                         type = "KeyValuePair";
                         typeArguments = inferredTypeArguments;
@@ -317,7 +317,7 @@ internal static class LoopConverter
                         string itemTypeArguments;
                         string itemArraySuffix;
                         ExpressionHelper.SplitTypeName(GenericArguments.GetFirst(inferredTypeArguments), out itemType, out itemTypeArguments, out itemArraySuffix);
-                        if (Identifier.IsValidIdentifier(itemType))
+                        if (IdentifierHelper.IsIdentifier(itemType))
                         {
                             type = itemType;
                             typeArguments = itemTypeArguments;
@@ -325,14 +325,14 @@ internal static class LoopConverter
                         }
                     }
                 }
-                else if (TypeInference.GetBuiltInType(inferredType) == DataType.String)
+                else if (Copyright_LorriVik_g3076._g3139(inferredType) == DataType.String)
                     type = "Char";
                 else
                 {
                     string elementType;
                     string elementTypeArguments;
                     string elementArraySuffix;
-                    if (TypeInference.TryInferExpressionType(collection + "[0]", out elementType, out elementTypeArguments, out elementArraySuffix, false, false))
+                    if (Copyright_LorriVik_g3076._g143(collection + "[0]", out elementType, out elementTypeArguments, out elementArraySuffix, false, false))
                     {
                         type = elementType;
                         typeArguments = elementTypeArguments;
@@ -340,7 +340,7 @@ internal static class LoopConverter
                     }
                 }
             }
-            VariableInfo variable = VariableTable.Instance.AddVariable(loopVariable, false, type, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
+            _g4053 variable = UserSymbolTracker.Instance.TrackLocal(loopVariable, false, type, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
             if (variable != null && variable.Note.Length > 0)
                 variableNote = variable.Note;
         }
@@ -395,7 +395,7 @@ internal static class LoopConverter
 
     private static bool IsLimitChangedInLoop(System.Collections.Generic.List<string> lines, string limit, int lineIndex)
     {
-        if (TypeNameParser.IsLiteral(limit))
+        if (CodeAnalysis.IsLiteral(limit))
             return false;
         int memberIndex = StringHelper.IndexOfCode(limit, ".Count", 0, true);
         if (memberIndex == -1)
@@ -409,9 +409,9 @@ internal static class LoopConverter
             limitVariable = ExpressionHelper.GetPrecedingExpression(limit, memberIndex, ExpressionOptions.None).Trim();
         else
             limitVariable = limit;
-        if (! Identifier.IsValidIdentifier(limitVariable))
+        if (! IdentifierHelper.IsIdentifier(limitVariable))
             return true;
-        BlockTracker tracker = new BlockTracker();
+        BlockCounter tracker = new BlockCounter(0);
         for (int index = lineIndex + 1; index < lines.Count; index++)
         {
             string codeLine = lines[index].Trim();
@@ -420,7 +420,7 @@ internal static class LoopConverter
                 string comment;
                 CodeComments.SplitTrailingComment(ref codeLine, out comment);
                 bool blockEnded;
-                if (tracker.Track(codeLine, out blockEnded))
+                if (tracker.CheckBlockEnd(codeLine, out blockEnded))
                 {
                     if (blockEnded)
                         break;

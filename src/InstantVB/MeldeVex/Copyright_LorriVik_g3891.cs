@@ -1,4 +1,4 @@
-internal sealed partial class Copyright_LorriVik_g3891
+internal sealed partial class MainPass
 {
 	private static void _g3977(ref string line, string context)
 	{
@@ -273,7 +273,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3982(ref string line, Copyright_LorriVik_g3891 converter)
+	private static void _g3982(ref string line, MainPass converter)
 	{
 		if (line.IndexOf('.') > -1)
 		{
@@ -285,7 +285,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 				line = StringHelper.ReplaceWord(line, SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties.Resources.", "My.Resources.", true, true);
 				line = StringHelper.ReplaceWord(line, SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties.Settings.", "My.Settings.", true, true);
 
-				if (converter != null && converter._g3899)
+				if (converter != null && converter.WasModified)
 				{
 					line = StringHelper.ReplaceWord(line, "Resources.", "My.Resources.", true, true);
 					line = StringHelper.ReplaceWord(line, "Settings.", "My.Settings.", true, true);
@@ -300,7 +300,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 
 			if (converter != null)
 			{
-				if (converter._g3897 == "Properties" || StringHelper.IndexOfCode(converter._g3897, ".Properties", 0, true) > -1)
+				if (converter._pendingText == "Properties" || StringHelper.IndexOfCode(converter._pendingText, ".Properties", 0, true) > -1)
 				{
 					line = StringHelper.ReplaceWord(line, "Resources.Culture.", "My.Resources.Culture.", true, true);
 					line = StringHelper.ReplaceWord(line, "Resources.ResourceManager.", "My.Resources.ResourceManager.", true, true);
@@ -326,7 +326,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3984(ref string line, Copyright_LorriVik_g3891 converter, out bool isKeywordLine, out bool isBlockKeyword1, out bool isBlockKeyword2, out bool isBlockKeyword3, out bool isAccessorKeyword1, out bool isAccessorKeyword2, out bool isBlockKeyword4, out bool isBlockKeyword5, out bool isChecked, out bool isUnchecked, out bool isUnsafe, out bool isOpeningBrace, out bool isClosingBrace, out bool isSwitchBreak, out bool isContinue, out bool isAddAccessor, out bool isRemoveAccessor)
+	private static void _g3984(ref string line, MainPass converter, out bool isKeywordLine, out bool isBlockKeyword1, out bool isBlockKeyword2, out bool isBlockKeyword3, out bool isAccessorKeyword1, out bool isAccessorKeyword2, out bool isBlockKeyword4, out bool isBlockKeyword5, out bool isChecked, out bool isUnchecked, out bool isUnsafe, out bool isOpeningBrace, out bool isClosingBrace, out bool isSwitchBreak, out bool isContinue, out bool isAddAccessor, out bool isRemoveAccessor)
 	{
 		string trimmedLine = line.TrimEnd(new char[] { ';', ' ' }).Trim();
 		isKeywordLine = true;
@@ -357,7 +357,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			isClosingBrace = true;
 			return;
 		}
-		else if (converter._g3905)
+		else if (converter._isContinuation)
 		{
 			isKeywordLine = false;
 			return;
@@ -455,7 +455,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			isContinue = true;
 
 			string forLoopName = "";
-			Copyright_LorriVik_g3656 block = _g3993(converter._g3912);
+			Copyright_LorriVik_g3656 block = _g3993(converter.BlockStack);
 			if (block != null)
 			{
 				switch (block._g3662)
@@ -514,7 +514,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		else if (trimmedLine == CSharpKeywords.Break)
 		{
 			string forLoopName = "";
-			Copyright_LorriVik_g3656 block = _g3994(converter._g3912);
+			Copyright_LorriVik_g3656 block = _g3994(converter.BlockStack);
 			if (block != null)
 			{
 				switch (block._g3662)
@@ -797,7 +797,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3990(ref string line, System.Text.StringBuilder builder, System.Collections.Generic.List<string> lines, int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
+	private static void _g3990(ref string line, System.Text.StringBuilder builder, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, _g2537 context)
 	{
 		int foundPosition = -1;
 		while ((foundPosition = StringHelper.IndexOfCode(line, '(', foundPosition + 1)) > -1)
@@ -843,15 +843,15 @@ internal sealed partial class Copyright_LorriVik_g3891
 							int lineNum;
 							if (DeclarationAnalyzer.IsControlStatement(line))
 							{
-								lineNum = converter._g3912.Count - 1;
+								lineNum = converter.BlockStack.Count - 1;
 							}
 							else
 							{
-								lineNum = converter._g3912.Count;
+								lineNum = converter.BlockStack.Count;
 							}
 
 							string lineStr = variableType + " " + variable + ";";
-							lineStr = _g3920(lineStr, true, null, false);
+							lineStr = Convert(lineStr, true, null, false);
 
 							UserSymbolTracker.Instance.TrackLocal(variable, false, variableType, lineNum, false, "", "", true, "", false, false);
 							_g2752 statementKind = ExpressionHelper.Find_Statement_Position(line);

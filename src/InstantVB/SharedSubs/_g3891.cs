@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using static InstantVB.Copyright_LorriVik_g91;
-using static InstantVB.Copyright_LorriVik_g91.Copyright_LorriVik_g2537;
-namespace InstantVB;
-internal sealed partial class Copyright_LorriVik_g3891
+internal sealed partial class MainPass
 {
-	private static void _g3957(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
+	private static void _g3957(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int lineIndex, MainPass converter, _g2537 context)
 	{
 		bool reportUnconverted = false;
 		if (line.IndexOf('=') > -1 && StringHelper.StartsWithAt(line, 0, '(', true))
@@ -28,7 +25,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						{
 							string assignment = target + " = " + value;
 							_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
-							assignment = _g3920(assignment, true, null, false);
+							assignment = Convert(assignment, true, null, false);
 							ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
 							line = StringHelper.GetIndent(line) + value + line.Substring(closeParen + 1);
 							Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
@@ -184,7 +181,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 									line = line.Substring(0, openPos) + prefix + target + suffix;
 								}
 								string extracted = target + " " + assignmentOperator + " " + value + ";";
-								extracted = _g3920(extracted, true, null, false);
+								extracted = Convert(extracted, true, null, false);
 								_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 								foreach (string extractedLine in new System.Collections.Generic.List<string>(StringHelper.SplitLines(extracted)))
 								{
@@ -214,7 +211,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 					{
 						string assignment = switchExpression + " = " + line.Substring(equalsPos + 1).TrimStart();
 						_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
-						assignment = _g3920(assignment, true, null, false);
+						assignment = Convert(assignment, true, null, false);
 						ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
 						line = StringHelper.GetIndent(line) + "Select Case " + switchExpression;
 						Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
@@ -290,7 +287,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3958(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
+	private static void _g3958(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, _g2537 context)
 	{
 		int isPos = line.Length;
 		while (isPos > 0 && (isPos = StringHelper.LastIndexOfWholeWord(line, "is", isPos - 1, true)) > -1)
@@ -395,7 +392,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 									{
 										testDeclaration = "bool " + tempName + " = " + operand.Trim() + " is " + patternType.Trim();
 									}
-									string convertedTest = _g3920(testDeclaration, true, converter, false);
+									string convertedTest = Convert(testDeclaration, true, converter, false);
 									ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, convertedTest, lines, lineIndex, out var insertedIf, converter, "", context);
 									if (insertedIf)
 									{
@@ -410,7 +407,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 									{
 										variableDeclaration = patternType + " " + variableName + " = " + tempName + " ? (" + patternType.Trim() + ")" + trimmedOperand + " : Nothing;";
 									}
-									string convertedDeclaration = _g3920(variableDeclaration, true, converter, false);
+									string convertedDeclaration = Convert(variableDeclaration, true, converter, false);
 									ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, convertedDeclaration, lines, lineIndex, out insertedIf, converter, "", context);
 									int operandPos = StringHelper.LastIndexOf(line, operand.Trim(), isPos);
 									variablePos = StringHelper.IndexOf(line, variableName, afterType);
@@ -419,7 +416,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 									ExpressionHelper.SplitTypeName(patternType, out var typePart, out var boundsPart, out var extraPart);
 									string convertedType = TypeNameConversion.ConvertTypeName(typePart);
 									string lowerBoundLeftExpr = GenericArguments.Copyright_LorriVik_g2176(boundsPart);
-									UserSymbolTracker.Instance.TrackLocal(variableName, false, convertedType, converter._g3912.Count, false, lowerBoundLeftExpr, extraPart, true, converter.Copyright_LorriVik_g3596, converter.Copyright_LorriVik_g3916.Length > 0, false);
+									UserSymbolTracker.Instance.TrackLocal(variableName, false, convertedType, converter.BlockStack.Count, false, lowerBoundLeftExpr, extraPart, true, converter.Copyright_LorriVik_g3596, converter.CurrentTypeName.Length > 0, false);
 									continue;
 								}
 							}
@@ -471,7 +468,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 			string attributes;
 			if (StringHelper.Contains(memberText, '['))
 			{
-				_g1199.Copyright_LorriVik_g1201(ref memberText, out attributes, out var _, out var _, out var _);
+				ConversionMethodAttribute.SetAttributesProperty(ref memberText, out attributes, out var _, out var _, out var _);
 			}
 			else
 			{
@@ -512,7 +509,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		converted = true;
 	}
 
-	private static void _g3960(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, Copyright_LorriVik_g3891 converter, _g2537 context)
+	private static void _g3960(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, _g2537 context)
 	{
 		string[] operators = new string[2] { "+", "-" };
 		foreach (string op in operators)
@@ -617,7 +614,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3962(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, Copyright_LorriVik_g3891 converter, _g2537 context)
+	private static void _g3962(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, _g2537 context)
 	{
 		if (operatorPos > 0)
 		{
@@ -680,7 +677,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 				line = line.Remove(operatorPos, 2);
 				string statement = $"{operand} {op}= 1";
 				_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
-				statement = _g3920(statement, true, null, false);
+				statement = Convert(statement, true, null, false);
 				ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, statement, lines, lineIndex, out var _, converter, statement, context);
 				Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 			}

@@ -70,6 +70,17 @@ public sealed class CSConvert : _g90
         return false;
     }
 
+    // whether the project's own references (not the framework's) declare a type of the name and arity
+    internal bool _g120(string typeName, int arity)
+    {
+        string source = ExpressionHelper._g2797(typeName);
+        foreach (var item in _g91.Assemblies)
+            if (item._g995(typeName, source, arity))
+                return true;
+
+        return false;
+    }
+
     internal bool MatchesSecondaryName(string name)
     {
         foreach (var item in _g92.Assemblies)

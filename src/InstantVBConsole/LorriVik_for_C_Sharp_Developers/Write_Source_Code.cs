@@ -2,491 +2,488 @@ using System.Collections.Generic;
 using System.Text;
 using Mono.Cecil;
 
-namespace LorriVik_for_C_Sharp_Developers
+internal sealed class Concrete_Function : Function
 {
-	internal sealed class Concrete_Function : Function
+	private _g4067 _write;
+
+	private readonly string _generic_class;
+	private readonly string _method_group_name;
+	private readonly string _type_suffix;
+
+	private readonly bool _append_return_type;
+
+	private bool _modifications_data_created;
+
+	public bool _can_transpile_all_statements { get; }
+
+	public bool _can_declare_with_arrow_expression_body { get; }
+
+	public IReadOnlyList<string> _implemented_interface_code { get; }
+
+	public bool _added_to_dependent_delegate_group { get; }
+
+	public TypeDefinition _appended_class_type_definition { get; }
+
+	public Concrete_Function(Function_Type param_function_type, string param_class, string param_generic_class,
+		bool param_ignore_declaration, bool param_is_static, TypeDefinition param_class_type_definition, string param_name,
+		string param_return_type, int param_access_modifier, bool param_is_readonly, bool param_is_static_constructor,
+		string param_method_group_name, string param_type_suffix, IReadOnlyList<VariableInfo> param_parameters,
+		int param_environment, TypeReference param_variance, bool param_is_in_interface_or_shared_member_and_is_from_conversion_list,
+		bool param_append_return_type, IReadOnlyList<string> param_implemented_interface_code,
+		bool param_can_transpile_all_statements, bool param_is_extension, bool param_added_to_dependent_delegate_group,
+		bool param_has_external_delegate_parameters) :
+		base(param_function_type, param_class, param_ignore_declaration, param_is_static, param_name,
+			param_return_type, param_access_modifier, param_is_readonly, param_is_static_constructor, param_parameters,
+			param_environment, param_variance, param_is_in_interface_or_shared_member_and_is_from_conversion_list,
+			param_is_extension, param_has_external_delegate_parameters)
 	{
-		private Source_Modification_Schedule.Write _write;
+		_generic_class = param_generic_class;
 
-		private readonly string _generic_class;
-		private readonly string _method_group_name;
-		private readonly string _type_suffix;
+		_append_return_type = param_append_return_type;
 
-		private readonly bool _append_return_type;
+		_method_group_name = param_method_group_name;
+		_type_suffix = param_type_suffix;
 
-		private bool _modifications_data_created;
+		_added_to_dependent_delegate_group = param_added_to_dependent_delegate_group;
 
-		public bool _can_transpile_all_statements { get; }
+		_appended_class_type_definition = param_class_type_definition;
 
-		public bool _can_declare_with_arrow_expression_body { get; }
-
-		public IReadOnlyList<string> _implemented_interface_code { get; }
-
-		public bool _added_to_dependent_delegate_group { get; }
-
-		public TypeDefinition _appended_class_type_definition { get; }
-
-		public Concrete_Function(Function_Type param_function_type, string param_class, string param_generic_class,
-			bool param_ignore_declaration, bool param_is_static, TypeDefinition param_class_type_definition, string param_name,
-			string param_return_type, int param_access_modifier, bool param_is_readonly, bool param_is_static_constructor,
-			string param_method_group_name, string param_type_suffix, IReadOnlyList<Method_Parameter> param_parameters,
-			int param_environment, Generic param_variance, bool param_is_in_interface_or_shared_member_and_is_from_conversion_list,
-			bool param_append_return_type, IReadOnlyList<string> param_implemented_interface_code,
-			bool param_can_transpile_all_statements, bool param_is_extension, bool param_added_to_dependent_delegate_group,
-			bool param_has_external_delegate_parameters) :
-			base(param_function_type, param_class, param_ignore_declaration, param_is_static, param_name,
-				param_return_type, param_access_modifier, param_is_readonly, param_is_static_constructor, param_parameters,
-				param_environment, param_variance, param_is_in_interface_or_shared_member_and_is_from_conversion_list,
-				param_is_extension, param_has_external_delegate_parameters)
+		if (param_function_type == Function_Type.Methods)
 		{
-			_generic_class = param_generic_class;
-
-			_append_return_type = param_append_return_type;
-
-			_method_group_name = param_method_group_name;
-			_type_suffix = param_type_suffix;
-
-			_added_to_dependent_delegate_group = param_added_to_dependent_delegate_group;
-
-			_appended_class_type_definition = param_class_type_definition;
-
-			if (param_function_type == Function_Type.Methods)
-			{
-				_can_declare_with_arrow_expression_body = !param_is_in_interface_or_shared_member_and_is_from_conversion_list ||
-					param_is_in_interface_or_shared_member_and_is_from_conversion_list &&
-					param_return_type == "System.Threading.Tasks.Task" && param_method_group_name.Length == 0;
-			}
-
-			_can_transpile_all_statements = param_can_transpile_all_statements;
-
-			_implemented_interface_code = param_implemented_interface_code;
+			_can_declare_with_arrow_expression_body = !param_is_in_interface_or_shared_member_and_is_from_conversion_list ||
+				param_is_in_interface_or_shared_member_and_is_from_conversion_list &&
+				param_return_type == "System.Threading.Tasks.Task" && param_method_group_name.Length == 0;
 		}
 
-		public override Source_Modification_Schedule.Write _modifications_data
+		_can_transpile_all_statements = param_can_transpile_all_statements;
+
+		_implemented_interface_code = param_implemented_interface_code;
+	}
+
+	public override _g4067 _modifications_data
+	{
+		get
 		{
-			get
+			if (is_included && !_modifications_data_created && _generic_class.Length > 0)
 			{
-				if (is_included && !_modifications_data_created && _generic_class.Length > 0)
-				{
-					string modified_class = ExpressionHelper.Convert_Suffix(_type_suffix);
-					string a_class = Type_Conversion.Convert_Generic_Arguments(_method_group_name);
-					_write = new Source_Modification_Schedule.Write(_generic_class, a_class, modified_class,
-						variance, _append_return_type);
-					_modifications_data_created = true;
-				}
-				return _write;
+				string modified_class = ExpressionHelper.Convert_Suffix(_type_suffix);
+				string a_class = GenericArguments.Copyright_LorriVik_g2176(_method_group_name);
+				_write = new _g4067(_generic_class, a_class, modified_class,
+					variance, _append_return_type);
+				_modifications_data_created = true;
+			}
+			return _write;
+		}
+	}
+
+	private _g4067 append_type(string type, string generic_arguments)
+	{
+		var write = _modifications_data;
+		string declaring_type = write._g564;
+		string a_class = write._g3744;
+		string suffix = write.Copyright_LorriVik_g566;
+		if (GenericArguments._g2167(generic_arguments, write._g3742, type, ref declaring_type, ref a_class,
+			ref suffix, false))
+		{
+			write = new _g4067(declaring_type, a_class, suffix, new TypeReference(), false);
+		}
+		return write;
+	}
+
+	public bool _try_append_type_for_var_declaration_and_modify(ref string output, bool manual_conversion,
+		bool is_outlined, string root_namespace, ref int end)
+	{
+		string fixed_string;
+		if (parameters_count <= 0 || !(tokenized_identifier_name == "Count"))
+		{
+			if (!CSConvert.Converter.TryGetConvertedType(tokenized_identifier_name, string_comparison_modifier, out fixed_string) &&
+				_g3530._g3540(ref output, ref end, tokenized_identifier_name, Scope.Global,
+					source_proprietary_code, string_comparison_modifier))
+			{
+				return true;
 			}
 		}
 
-		private Source_Modification_Schedule.Write append_type(string type, string generic_arguments)
+		string original_identifier;
+		int start, param_delta;
+		string generic_arguments;
+		if (parameters.Copyright_LorriVik_g551 && _g2260._g2268(output,
+			tokenized_identifier_name, end, parameters, out original_identifier, out start, out param_delta, out generic_arguments))
 		{
-			var write = _modifications_data;
-			string declaring_type = write.declaring_type;
-			string a_class = write.generic_arguments;
-			string suffix = write.suffix;
-			if (Type_Conversion.Try_Convert_Type(generic_arguments, write.identifier, type, ref declaring_type, ref a_class,
-				ref suffix, false))
+			if (_g2260._g2272(output, tokenized_identifier_name, end, Scope.Global,
+				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
+				root_namespace, parameters, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB,
+				method_parameters, manual_conversion_enabled, false, false, false))
 			{
-				write = new Source_Modification_Schedule.Write(declaring_type, a_class, suffix, new Generic(), false);
+				if (generic_arguments.Length == 0 && parameters.Copyright_LorriVik_g556 > 0)
+				{
+					generic_arguments = GenericArguments.Copyright_LorriVik_g2166(output, end, param_delta, method_parameters);
+				}
+				_g4067 modifications_data = append_type(original_identifier, generic_arguments);
+				int m = start;
+				_g4067._g4103(modifications_data, ref output, ref start, ref param_delta,
+					root_namespace);
+				end = end + (start - m);
+				return true;
 			}
-			return write;
 		}
+		return false;
+	}
 
-		public bool _try_append_type_for_var_declaration_and_modify(ref string output, bool manual_conversion,
-			bool is_outlined, string root_namespace, ref int end)
+	public bool _try_modify_shared_member_invocation(ref string output, bool manual_conversion, bool is_outlined, string root_namespace, ref int end)
+	{
+		if (!is_static)
 		{
-			string fixed_string;
-			if (parameters_count <= 0 || !(tokenized_identifier_name == "Count"))
-			{
-				if (!Conversion_Data.Instance.Try_Find_Fixed_String(tokenized_identifier_name, string_comparison_modifier, out fixed_string) &&
-					Member_Conversion.Try_Convert_Member(ref output, ref end, tokenized_identifier_name, Scope.Global,
-						source_proprietary_code, string_comparison_modifier))
-				{
-					return true;
-				}
-			}
-
-			string original_identifier;
-			int start, param_delta;
-			string generic_arguments;
-			if (parameters.can_attempt_match && Source_And_Tree_Matcher._find_identifier_with_parameters(output,
-				tokenized_identifier_name, end, parameters, out original_identifier, out start, out param_delta, out generic_arguments))
-			{
-				if (Source_And_Tree_Matcher._find_method_match(output, tokenized_identifier_name, end, Scope.Global,
-					source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
-					root_namespace, parameters, manual_conversion, is_outlined ? Match.Outlined : Match.Normal,
-					method_parameters, manual_conversion_enabled, false, false, false))
-				{
-					if (generic_arguments.Length == 0 && parameters.count > 0)
-					{
-						generic_arguments = Type_Conversion.Generic_Arguments_From_Invocation(output, end, param_delta, method_parameters);
-					}
-					Source_Modification_Schedule.Write modifications_data = append_type(original_identifier, generic_arguments);
-					int m = start;
-					Source_Modification_Schedule.Write._modify(modifications_data, ref output, ref start, ref param_delta,
-						root_namespace);
-					end = end + (start - m);
-					return true;
-				}
-			}
 			return false;
 		}
 
-		public bool _try_modify_shared_member_invocation(ref string output, bool manual_conversion, bool is_outlined, string root_namespace, ref int end)
+		string original_identifier;
+		int start, param_delta;
+		string generic_arguments;
+		if (_modifications_data._g4090)
 		{
-			if (!is_static)
+			string class_type_name;
+			if (IdentifierHelper.IsPartOfMemberAccess(output, end))
 			{
-				return false;
+				class_type_name = _g2260.Copyright_LorriVik_g2271(output, end);
 			}
-
-			string original_identifier;
-			int start, param_delta;
-			string generic_arguments;
-			if (_modifications_data.requires_parentheses)
+			else
 			{
-				string class_type_name;
-				if (Pair_Matcher.Is_Ref_Or_Out_Identifier(output, end))
+				class_type_name = "";
+			}
+			if (class_type_name.Length == 0 || !_g2260.Copyright_LorriVik_g2291(Scope.Global,
+				string_comparison_modifier, parameters_count, null, source_proprietary_code, class_type_name,
+				TypeScope.Instance.GetTypeName(), is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB, null))
+			{
+				int a_end = end + tokenized_identifier_name.Length;
+				if (a_end < output.Length && output[a_end] == '(')
 				{
-					class_type_name = Source_And_Tree_Matcher._find_ref_or_out_class_name(output, end);
-				}
-				else
-				{
-					class_type_name = "";
-				}
-				if (class_type_name.Length == 0 || !Source_And_Tree_Matcher._find_class_modification(Scope.Global,
-					string_comparison_modifier, parameters_count, null, source_proprietary_code, class_type_name,
-					Project_Manager.Instance.Project_Type_Definitions(), is_outlined ? Match.Outlined : Match.Normal, null))
-				{
-					int a_end = end + tokenized_identifier_name.Length;
-					if (a_end < output.Length && output[a_end] == '(')
+					int a_start = output.IndexOf('(', a_end);
+					int closing_parenthesis = BracketHelper.FindClosingBracket(output, a_start);
+					if (closing_parenthesis > -1)
 					{
-						int a_start = output.IndexOf('(', a_end);
-						int closing_parenthesis = Clean.Closing_Parenthesis(output, a_start);
-						if (closing_parenthesis > -1)
+						if (closing_parenthesis == output.Length - 1 || StringHelper.NextChar(output, closing_parenthesis + 1) != '(')
 						{
-							if (closing_parenthesis == output.Length - 1 || StringHelper.NextChar(output, closing_parenthesis + 1) != '(')
+							if (StringHelper.IndexOfWord(output, "Property", 0, true) == -1)
 							{
-								if (StringHelper.IndexOfWord(output, "Property", 0, true) == -1)
-								{
-									output = output.Insert(a_end, "()");
-								}
+								output = output.Insert(a_end, "()");
 							}
 						}
 					}
 				}
 			}
+		}
 
-			if (Source_And_Tree_Matcher._find_identifier_with_parameters(output, tokenized_identifier_name,
-				end, parameters, out original_identifier, out start, out param_delta, out generic_arguments))
+		if (_g2260._g2268(output, tokenized_identifier_name,
+			end, parameters, out original_identifier, out start, out param_delta, out generic_arguments))
+		{
+			if (_g2260._g2272(output, tokenized_identifier_name, end, Scope.Global,
+				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
+				root_namespace, parameters, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB,
+				null, false, false, false, false))
 			{
-				if (Source_And_Tree_Matcher._find_method_match(output, tokenized_identifier_name, end, Scope.Global,
-					source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
-					root_namespace, parameters, manual_conversion, is_outlined ? Match.Outlined : Match.Normal,
-					null, false, false, false, false))
+				_g4067 modifications_data = append_type(original_identifier, generic_arguments);
+				int m = start;
+				_g4067._g4103(modifications_data, ref output, ref start, ref param_delta, root_namespace);
+				end = end + (start - m);
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	public bool _try_modify_generic_invocation(ref string output, bool manual_conversion, bool is_outlined, string root_namespace, ref int end)
+	{
+		string original_identifier;
+		int start, param_delta;
+		if (_g2260._g2267(output, tokenized_identifier_name, end,
+			out original_identifier, out start, out param_delta))
+		{
+			if (_g2260._g2273(output, tokenized_identifier_name, end, Scope.Global,
+				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
+				root_namespace, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB, false))
+			{
+				_g4067 modifications_data = append_type(original_identifier, "");
+				int m = start;
+				_g4067._g4103(modifications_data, ref output, ref start, ref param_delta, root_namespace);
+				end = end + (start - m);
+				return true;
+			}
+		}
+		return false;
+	}
+
+	public bool _try_modify_constructor_arguments(ref string output, int end, string type_name, int open_parenthesis_index,
+		StringBuilder declarations, List<string> lines, int line_index, Copyright_LorriVik_g3891 writer, _g2537 locations)
+	{
+		if (Copyright_LorriVik_g3076._g3179(type_name, string_comparison_modifier))
+		{
+			string arguments_text = BracketHelper.GetTrimmedContents(output, open_parenthesis_index);
+			if (arguments_text.Length > 0)
+			{
+				int argument_count = StringHelper.Split(arguments_text, ',', false).Length;
+				if (argument_count <= parameters.Copyright_LorriVik_g556 && !(argument_count < parameters._g557) &&
+					_modify_when_ref_or_out_arguments_match(ref output, "", true, end, declarations, lines, line_index, writer, locations))
 				{
-					Source_Modification_Schedule.Write modifications_data = append_type(original_identifier, generic_arguments);
-					int m = start;
-					Source_Modification_Schedule.Write._modify(modifications_data, ref output, ref start, ref param_delta, root_namespace);
-					end = end + (start - m);
 					return true;
 				}
 			}
-
-			return false;
 		}
+		return false;
+	}
 
-		public bool _try_modify_generic_invocation(ref string output, bool manual_conversion, bool is_outlined, string root_namespace, ref int end)
+	public bool _try_modify_arguments_for_invocation(ref string output, int end, string root_namespace, bool manual_conversion,
+		StringBuilder declarations, List<string> lines, int line_index, bool is_outlined, Copyright_LorriVik_g3891 writer, _g2537 locations)
+	{
+		string original_identifier;
+		int start, param_delta;
+		string generic_arguments;
+		if (_g2260._g2268(output, tokenized_identifier_name, end, parameters,
+			out original_identifier, out start, out param_delta, out generic_arguments))
 		{
-			string original_identifier;
-			int start, param_delta;
-			if (Source_And_Tree_Matcher._find_generic_identifier(output, tokenized_identifier_name, end,
-				out original_identifier, out start, out param_delta))
+			if (_g2260._g2272(output, tokenized_identifier_name, end, Scope.Global,
+				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
+				root_namespace, parameters, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB,
+				method_parameters, manual_conversion_enabled, false, false, false))
 			{
-				if (Source_And_Tree_Matcher._find_generic_method_match(output, tokenized_identifier_name, end, Scope.Global,
-					source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
-					root_namespace, manual_conversion, is_outlined ? Match.Outlined : Match.Normal, false))
+				if (original_identifier.Length == 0)
 				{
-					Source_Modification_Schedule.Write modifications_data = append_type(original_identifier, "");
-					int m = start;
-					Source_Modification_Schedule.Write._modify(modifications_data, ref output, ref start, ref param_delta, root_namespace);
-					end = end + (start - m);
+					return false;
+				}
+				if (_modify_when_ref_or_out_arguments_match(ref output, original_identifier, false, end, declarations, lines, line_index, writer, locations))
+				{
 					return true;
 				}
 			}
+		}
+		return false;
+	}
+
+	private bool _modify_when_ref_or_out_arguments_match(ref string output, string original_type,
+		bool match_constructor_identifier, int end, StringBuilder declarations, List<string> lines, int line_index,
+		Copyright_LorriVik_g3891 writer, _g2537 locations)
+	{
+		string argument_modifier_symbol;
+		if (match_constructor_identifier)
+		{
+			argument_modifier_symbol = constructor_identifier;
+		}
+		else
+		{
+			argument_modifier_symbol = tokenized_identifier_name;
+		}
+		if (method_parameters == null)
+		{
 			return false;
 		}
-
-		public bool _try_modify_constructor_arguments(ref string output, int end, string type_name, int open_parenthesis_index,
-			StringBuilder declarations, List<string> lines, int line_index, Code_Writer writer, Locations locations)
+		int open_parenthesis_index;
+		string declaration_argument_modifier;
+		open_parenthesis_index = ExpressionHelper.Open_Parenthesis_Index(output, end, argument_modifier_symbol, out declaration_argument_modifier);
+		if (open_parenthesis_index == -1)
 		{
-			if (Declarations.Is_Type_Name(type_name, string_comparison_modifier))
-			{
-				string arguments_text = Clean.Arguments(output, open_parenthesis_index);
-				if (arguments_text.Length > 0)
-				{
-					int argument_count = StringHelper.Split(arguments_text, ',', false).Length;
-					if (argument_count <= parameters.count && !(argument_count < parameters.required_count) &&
-						_modify_when_ref_or_out_arguments_match(ref output, "", true, end, declarations, lines, line_index, writer, locations))
-					{
-						return true;
-					}
-				}
-			}
 			return false;
 		}
-
-		public bool _try_modify_arguments_for_invocation(ref string output, int end, string root_namespace, bool manual_conversion,
-			StringBuilder declarations, List<string> lines, int line_index, bool is_outlined, Code_Writer writer, Locations locations)
+		string original;
+		original = output;
+		string arguments_and_parenthetical = BracketHelper.GetTrimmedContents(output, open_parenthesis_index);
+		int arguments_length = arguments_and_parenthetical.Length;
+		bool has_named_arguments;
+		List<int> arguments_index_list;
+		bool cannot_reorder;
+		has_named_arguments = _g624.Copyright_LorriVik_g641(ref arguments_and_parenthetical, parameters.Copyright_LorriVik_g556, method_parameters, out arguments_index_list, out cannot_reorder);
+		if (cannot_reorder)
 		{
-			string original_identifier;
-			int start, param_delta;
-			string generic_arguments;
-			if (Source_And_Tree_Matcher._find_identifier_with_parameters(output, tokenized_identifier_name, end, parameters,
-				out original_identifier, out start, out param_delta, out generic_arguments))
-			{
-				if (Source_And_Tree_Matcher._find_method_match(output, tokenized_identifier_name, end, Scope.Global,
-					source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
-					root_namespace, parameters, manual_conversion, is_outlined ? Match.Outlined : Match.Normal,
-					method_parameters, manual_conversion_enabled, false, false, false))
-				{
-					if (original_identifier.Length == 0)
-					{
-						return false;
-					}
-					if (_modify_when_ref_or_out_arguments_match(ref output, original_identifier, false, end, declarations, lines, line_index, writer, locations))
-					{
-						return true;
-					}
-				}
-			}
 			return false;
 		}
-
-		private bool _modify_when_ref_or_out_arguments_match(ref string output, string original_type,
-			bool match_constructor_identifier, int end, StringBuilder declarations, List<string> lines, int line_index,
-			Code_Writer writer, Locations locations)
+		string[] arguments;
+		bool has_ref_arguments, has_out_arguments;
+		if (arguments_and_parenthetical.Trim().Length > 0)
 		{
-			string argument_modifier_symbol;
-			if (match_constructor_identifier)
+			arguments = StringHelper.Split(arguments_and_parenthetical, ',', false);
+			for (int i = 0;i < arguments.Length;i++)
 			{
-				argument_modifier_symbol = constructor_identifier;
+				arguments[i] = arguments[i].Trim();
 			}
-			else
+		}
+		else
+		{
+			arguments = null;
+		}
+		if (match_constructor_identifier && manual_conversion_enabled && parameters.Copyright_LorriVik_g556 > 0 && arguments != null && Manual.Is_Outlined_Call(arguments, parameters, method_parameters))
+		{
+			output = original;
+			return false;
+		}
+		has_ref_arguments = false;
+		has_out_arguments = false;
+		if (arguments == null)
+		{
+			return false;
+		}
+		if (arguments_and_parenthetical.Length > 0 | has_out_arguments)
+		{
+			for (int i = 0;i < arguments.Length;i++)
 			{
-				argument_modifier_symbol = tokenized_identifier_name;
-			}
-			if (method_parameters == null)
-			{
-				return false;
-			}
-			int open_parenthesis_index;
-			string declaration_argument_modifier;
-			open_parenthesis_index = ExpressionHelper.Open_Parenthesis_Index(output, end, argument_modifier_symbol, out declaration_argument_modifier);
-			if (open_parenthesis_index == -1)
-			{
-				return false;
-			}
-			string original;
-			original = output;
-			string arguments_and_parenthetical = Clean.Arguments(output, open_parenthesis_index);
-			int arguments_length = arguments_and_parenthetical.Length;
-			bool has_named_arguments;
-			List<int> arguments_index_list;
-			bool cannot_reorder;
-			has_named_arguments = Named_Arguments.Reorder(ref arguments_and_parenthetical, parameters.count, method_parameters, out arguments_index_list, out cannot_reorder);
-			if (cannot_reorder)
-			{
-				return false;
-			}
-			string[] arguments;
-			bool has_ref_arguments, has_out_arguments;
-			if (arguments_and_parenthetical.Trim().Length > 0)
-			{
-				arguments = StringHelper.Split(arguments_and_parenthetical, ',', false);
-				for (int i = 0;i < arguments.Length;i++)
+				string argument = arguments[i].Trim();
+				if (declarations != null && StringHelper.StartsWith(argument, CSharpKeywords.Out + " "))
 				{
-					arguments[i] = arguments[i].Trim();
-				}
-			}
-			else
-			{
-				arguments = null;
-			}
-			if (match_constructor_identifier && manual_conversion_enabled && parameters.count > 0 && arguments != null && Manual.Is_Outlined_Call(arguments, parameters, method_parameters))
-			{
-				output = original;
-				return false;
-			}
-			has_ref_arguments = false;
-			has_out_arguments = false;
-			if (arguments == null)
-			{
-				return false;
-			}
-			if (arguments_and_parenthetical.Length > 0 | has_out_arguments)
-			{
-				for (int i = 0;i < arguments.Length;i++)
-				{
-					string argument = arguments[i].Trim();
-					if (declarations != null && StringHelper.StartsWith(argument, Modifiers.out_modifier + " "))
+					string[] string_array = StringHelper.Split(argument, ' ', false);
+					if (string_array.Length == 3)
 					{
-						string[] string_array = StringHelper.Split(argument, ' ', false);
-						if (string_array.Length == 3)
+						has_ref_arguments = true;
+						string argument_declaration_type = string_array[1].Trim();
+						string out_declaring_type, out_generic_arguments, out_suffix, argument_name;
+						_g2752 statement_position;
+						string replacement_out_declaration;
+						bool out_declaration_inserted;
+						if (argument_declaration_type == "var")
 						{
-							has_ref_arguments = true;
-							string argument_declaration_type = string_array[1].Trim();
-							string out_declaring_type, out_generic_arguments, out_suffix, argument_name;
-							_g2752 statement_position;
-							string replacement_out_declaration;
-							bool out_declaration_inserted;
-							if (argument_declaration_type == "var")
+							if (declaration_argument_modifier.Length > 0 && argument_modifier_symbol == "TryParse")
 							{
-								if (declaration_argument_modifier.Length > 0 && argument_modifier_symbol == "TryParse")
+								argument_declaration_type = GenericArguments.GetFirst(declaration_argument_modifier);
+							}
+							else
+							{
+								string parsed_name, parsed_type, parsed_initializer;
+								if (method_parameters[i].Reference.is_generic_parameter && Copyright_LorriVik_g3076._g143(original_type, out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_type.Length > 0)
 								{
-									argument_declaration_type = Type_Conversion.TryParse_Out_Type(declaration_argument_modifier);
-								}
-								else
-								{
-									string parsed_name, parsed_type, parsed_initializer;
-									if (method_parameters[i].identifier.is_generic_parameter && Declarations.Try_Parse(original_type, out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_type.Length > 0)
+									string modified_declaring_type = GenericArguments.Convert_Type_Name(parsed_type, method_parameters[i].Reference.PendingIndex);
+									if (modified_declaring_type.Length > 0)
 									{
-										string modified_declaring_type = Type_Conversion.Convert_Type_Name(parsed_type, method_parameters[i].identifier.constraint);
-										if (modified_declaring_type.Length > 0)
-										{
-											argument_declaration_type = modified_declaring_type;
-										}
+										argument_declaration_type = modified_declaring_type;
 									}
 								}
-								if (argument_declaration_type == "var")
-								{
-									argument_declaration_type = method_parameters[i].declaring_type + method_parameters[i].generic_arguments + method_parameters[i].suffix;
-									out_declaring_type = method_parameters[i].declaring_type;
-									out_generic_arguments = method_parameters[i].generic_arguments;
-									out_suffix = method_parameters[i].suffix;
-								}
-								else
-								{
-									ExpressionHelper.SplitTypeName(argument_declaration_type, out out_declaring_type, out out_generic_arguments, out out_suffix);
-								}
+							}
+							if (argument_declaration_type == "var")
+							{
+								argument_declaration_type = method_parameters[i].TypeName + method_parameters[i].TypeArguments + method_parameters[i].TypeSuffix;
+								out_declaring_type = method_parameters[i].TypeName;
+								out_generic_arguments = method_parameters[i].TypeArguments;
+								out_suffix = method_parameters[i].TypeSuffix;
 							}
 							else
 							{
 								ExpressionHelper.SplitTypeName(argument_declaration_type, out out_declaring_type, out out_generic_arguments, out out_suffix);
 							}
-							argument_name = string_array[2].Trim();
-							argument = Modifiers.out_modifier + " " + argument_name;
-							arguments[i] = argument;
-							statement_position = ExpressionHelper.Find_Statement_Position(output);
-							replacement_out_declaration = Declarator.declarator + " " + argument_name + " " + Declarator.definition + " " + argument_declaration_type;
-							replacement_out_declaration = Code_Writer.Format_Statement(replacement_out_declaration, true, writer, false);
-							ExpressionHelper.Copyright_LorriVik_g2831(ref output, statement_position, declarations, replacement_out_declaration, lines, line_index, out out_declaration_inserted, writer, "", locations);
-							if (out_declaration_inserted)
-							{
-								end = StringHelper.IndexOfWord(output, argument_modifier_symbol, end + argument_modifier_symbol.Length, true);
-								if (end == -1)
-								{
-									return false;
-								}
-								open_parenthesis_index = Code_Text.Open_Parenthesis_Index(output, end, argument_modifier_symbol);
-								arguments_and_parenthetical = Clean.Arguments_Text(output, open_parenthesis_index);
-							}
-							Local_Variables.Instance.Add(argument_name, false, out_declaring_type, writer.pending_declarations.Count, false, out_generic_arguments, out_suffix, true, writer.current_method, (writer.indentation.Length > 0), false);
-						}
-					}
-				}
-				for (int i = 0;i < arguments.Length;i++)
-				{
-					Copyright_LorriVik_g4116 conversion;
-					string declaring_type, generic_arguments, suffix;
-					if (parameters.has_param_array)
-					{
-						bool is_declaration = false;
-						string parsed_name, parsed_type, parsed_initializer;
-						if (i == parameters.required_count && i == arguments.Length - 1 && Declarations.Try_Parse(arguments[i], out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_initializer.Length > 0)
-						{
-							is_declaration = true;
-						}
-						if (i >= parameters.required_count)
-						{
-							if (is_declaration || arguments[i] == null || !new Copyright_LorriVik_g4116(method_parameters[parameters.required_count].declaring_type, method_parameters[parameters.required_count].generic_arguments, "")._g4124(ref arguments[i]))
-							{
-								continue;
-							}
-							has_ref_arguments = true;
-							continue;
-						}
-					}
-
-					declaring_type = method_parameters[i].declaring_type;
-					generic_arguments = method_parameters[i].generic_arguments;
-					suffix = method_parameters[i].suffix;
-					if (Type_Conversion.Try_Convert_Type(declaration_argument_modifier, method_parameters[i].identifier, original_type, ref declaring_type, ref generic_arguments, ref suffix, false))
-					{
-						conversion = new Copyright_LorriVik_g4116(declaring_type, generic_arguments, suffix);
-					}
-					else
-					{
-						conversion = method_parameters[i].conversion;
-					}
-					if (conversion != null && arguments[i] != null && !method_parameters[i].is_by_ref && conversion._g4124(ref arguments[i]))
-					{
-						has_ref_arguments = true;
-					}
-				}
-			}
-
-			if (has_ref_arguments)
-			{
-				string modified_arguments;
-				modified_arguments = "";
-				for (int i = 0;i < arguments.Length;i++)
-				{
-					modified_arguments = modified_arguments + arguments[i];
-					if (i < arguments.Length - 1)
-					{
-						modified_arguments = modified_arguments + ", ";
-					}
-				}
-				if (has_named_arguments && arguments_index_list != null)
-				{
-					string[] result_arguments;
-					result_arguments = StringHelper.Split(modified_arguments, ',', false);
-					modified_arguments = "";
-					for (int i = 0;i < arguments_index_list.Count;i++)
-					{
-						int arg_index = arguments_index_list[i];
-						bool is_named_argument = !(arg_index == -1);
-						if (i > 0)
-						{
-							modified_arguments = modified_arguments + ", ";
-						}
-						if (is_named_argument)
-						{
-							modified_arguments = modified_arguments + method_parameters[arg_index].name + ":=" + result_arguments[arg_index].Trim();
 						}
 						else
 						{
-							modified_arguments = modified_arguments + result_arguments[i].Trim();
+							ExpressionHelper.SplitTypeName(argument_declaration_type, out out_declaring_type, out out_generic_arguments, out out_suffix);
 						}
+						argument_name = string_array[2].Trim();
+						argument = CSharpKeywords.Out + " " + argument_name;
+						arguments[i] = argument;
+						statement_position = ExpressionHelper.Find_Statement_Position(output);
+						replacement_out_declaration = VBKeywords.Dim + " " + argument_name + " " + VBKeywords.As + " " + argument_declaration_type;
+						replacement_out_declaration = Copyright_LorriVik_g3891._g3920(replacement_out_declaration, true, writer, false);
+						ExpressionHelper.Copyright_LorriVik_g2831(ref output, statement_position, declarations, replacement_out_declaration, lines, line_index, out out_declaration_inserted, writer, "", locations);
+						if (out_declaration_inserted)
+						{
+							end = StringHelper.IndexOfWord(output, argument_modifier_symbol, end + argument_modifier_symbol.Length, true);
+							if (end == -1)
+							{
+								return false;
+							}
+							open_parenthesis_index = ExpressionHelper.Open_Parenthesis_Index(output, end, argument_modifier_symbol, out _);
+							arguments_and_parenthetical = BracketHelper.GetContents(output, open_parenthesis_index);
+						}
+						UserSymbolTracker.Instance.TrackLocal(argument_name, false, out_declaring_type, writer._g3912.Count, false, out_generic_arguments, out_suffix, true, writer.Copyright_LorriVik_g3596, (writer.Copyright_LorriVik_g3916.Length > 0), false);
 					}
 				}
-				output = StringHelper.ReplaceRange(output, open_parenthesis_index + 1, arguments_length, modified_arguments);
-				if (StringHelper.IndexOfWord(output, argument_modifier_symbol, end) != end)
+			}
+			for (int i = 0;i < arguments.Length;i++)
+			{
+				Copyright_LorriVik_g4116 conversion;
+				string declaring_type, generic_arguments, suffix;
+				if (parameters._g558)
 				{
-					if (match_constructor_identifier)
+					bool is_declaration = false;
+					string parsed_name, parsed_type, parsed_initializer;
+					if (i == parameters._g557 && i == arguments.Length - 1 && Copyright_LorriVik_g3076._g143(arguments[i], out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_initializer.Length > 0)
 					{
-						if (argument_modifier_symbol != "String" && argument_modifier_symbol != "Decimal")
+						is_declaration = true;
+					}
+					if (i >= parameters._g557)
+					{
+						if (is_declaration || arguments[i] == null || !new Copyright_LorriVik_g4116(method_parameters[parameters._g557].TypeName, method_parameters[parameters._g557].TypeArguments, "")._g4124(ref arguments[i]))
 						{
-							output = StringHelper.ReplaceRange(output, end, argument_modifier_symbol.Length, argument_modifier_symbol);
+							continue;
 						}
+						has_ref_arguments = true;
+						continue;
+					}
+				}
+
+				declaring_type = method_parameters[i].TypeName;
+				generic_arguments = method_parameters[i].TypeArguments;
+				suffix = method_parameters[i].TypeSuffix;
+				if (GenericArguments._g2167(declaration_argument_modifier, method_parameters[i].Reference, original_type, ref declaring_type, ref generic_arguments, ref suffix, false))
+				{
+					conversion = new Copyright_LorriVik_g4116(declaring_type, generic_arguments, suffix);
+				}
+				else
+				{
+					conversion = method_parameters[i].FullType;
+				}
+				if (conversion != null && arguments[i] != null && !method_parameters[i].IsByRef && conversion._g4124(ref arguments[i]))
+				{
+					has_ref_arguments = true;
+				}
+			}
+		}
+
+		if (has_ref_arguments)
+		{
+			string modified_arguments;
+			modified_arguments = "";
+			for (int i = 0;i < arguments.Length;i++)
+			{
+				modified_arguments = modified_arguments + arguments[i];
+				if (i < arguments.Length - 1)
+				{
+					modified_arguments = modified_arguments + ", ";
+				}
+			}
+			if (has_named_arguments && arguments_index_list != null)
+			{
+				string[] result_arguments;
+				result_arguments = StringHelper.Split(modified_arguments, ',', false);
+				modified_arguments = "";
+				for (int i = 0;i < arguments_index_list.Count;i++)
+				{
+					int arg_index = arguments_index_list[i];
+					bool is_named_argument = !(arg_index == -1);
+					if (i > 0)
+					{
+						modified_arguments = modified_arguments + ", ";
+					}
+					if (is_named_argument)
+					{
+						modified_arguments = modified_arguments + method_parameters[arg_index].Name + ":=" + result_arguments[arg_index].Trim();
 					}
 					else
+					{
+						modified_arguments = modified_arguments + result_arguments[i].Trim();
+					}
+				}
+			}
+			output = StringHelper.ReplaceRange(output, open_parenthesis_index + 1, arguments_length, modified_arguments);
+			if (StringHelper.IndexOfWord(output, argument_modifier_symbol, end) != end)
+			{
+				if (match_constructor_identifier)
+				{
+					if (argument_modifier_symbol != "String" && argument_modifier_symbol != "Decimal")
 					{
 						output = StringHelper.ReplaceRange(output, end, argument_modifier_symbol.Length, argument_modifier_symbol);
 					}
 				}
+				else
+				{
+					output = StringHelper.ReplaceRange(output, end, argument_modifier_symbol.Length, argument_modifier_symbol);
+				}
 			}
-			return true;
 		}
+		return true;
 	}
 }

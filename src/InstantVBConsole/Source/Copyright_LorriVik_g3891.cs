@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 
-internal sealed partial class Copyright_LorriVik_g3891
+internal sealed partial class MainPass
 {
-	private static void _g3930(ref string line, Copyright_LorriVik_g3891 state, out bool isBraceLine, out bool skipLine, bool suppressFlush, StringBuilder output, List<string> lines, int lineIndex, ref int position, ref string pendingComment, ref bool modified, _g2537 context)
+	private static void _g3930(ref string line, MainPass state, out bool isBraceLine, out bool skipLine, bool suppressFlush, StringBuilder output, List<string> lines, int lineIndex, ref int position, ref string pendingComment, ref bool modified, _g2537 context)
 	{
 		skipLine = false;
 		bool isTry, isCatch, isFinally, isGet, isSet, isElse, isDoWhile, isChecked, isUnchecked, isUnsafe, isOpeningBrace, isClosingBrace, needsKeywordRewrite, emitsPendingText, isEventAdd, isEventRemove;
@@ -19,29 +19,29 @@ internal sealed partial class Copyright_LorriVik_g3891
 		if (isOpeningBrace)
 		{
 			Copyright_LorriVik_g3656 topBlock;
-			if (state._g3912.Count > 0)
+			if (state.BlockStack.Count > 0)
 			{
-				topBlock = state._g3912.Peek();
+				topBlock = state.BlockStack.Peek();
 			}
 			else
 			{
 				topBlock = new Copyright_LorriVik_g3656(BlockType.UnknownBlock, "", null);
 			}
 
-			if (state._g3912.Count > 0 && topBlock._g3663 != _g777.WaitingForClosingBrace && (topBlock._g3662 == BlockType.CheckedBlock || topBlock._g3662 == BlockType.UncheckedBlock || topBlock._g3662 == BlockType.FixedBlock))
+			if (state.BlockStack.Count > 0 && topBlock._g3663 != _g777.WaitingForClosingBrace && (topBlock._g3662 == BlockType.CheckedBlock || topBlock._g3662 == BlockType.UncheckedBlock || topBlock._g3662 == BlockType.FixedBlock))
 			{
 				topBlock._g3665();
 			}
-			else if (state._g3912.Count == 0 || topBlock._g3663 != _g777.WaitingForOpeningBrace)
+			else if (state.BlockStack.Count == 0 || topBlock._g3663 != _g777.WaitingForOpeningBrace)
 			{
-				if (!state._g3908 || (state._g3912.Count > 0 && topBlock._g3662 == BlockType.SwitchBlock))
+				if (!state._isLambdaBody || (state.BlockStack.Count > 0 && topBlock._g3662 == BlockType.SwitchBlock))
 				{
-					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.UnknownBlock, _g777.WaitingForClosingBrace, StringHelper.GetIndent(line)));
+					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.UnknownBlock, _g777.WaitingForClosingBrace, StringHelper.GetIndent(line)));
 				}
-				else if (state._g3908)
+				else if (state._isLambdaBody)
 				{
 					string indent = StringHelper.GetIndent(line);
-					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, _g777.WaitingForClosingBrace, indent));
+					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, _g777.WaitingForClosingBrace, indent));
 					output.Append("\r\n" + indent + VBKeywords.If + " True " + VBKeywords.Then);
 				}
 			}
@@ -59,28 +59,28 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 		else if (isClosingBrace)
 		{
-			if (state._g3912.Count > 0)
+			if (state.BlockStack.Count > 0)
 			{
 				bool closedClass, closedStruct, closedModule, closedMember, closedInterface, closedEventBlock, closedNamespace, needsRaiseMethod;
-				Copyright_LorriVik_g3656 closedBlock = Copyright_LorriVik_g3891._g3992(state, lines, lineIndex, true, out closedClass, out closedStruct, out closedModule, out closedMember, out closedInterface, out closedEventBlock, out closedNamespace, out needsRaiseMethod);
+				Copyright_LorriVik_g3656 closedBlock = MainPass._g3992(state, lines, lineIndex, true, out closedClass, out closedStruct, out closedModule, out closedMember, out closedInterface, out closedEventBlock, out closedNamespace, out needsRaiseMethod);
 				if (closedEventBlock)
 				{
-					Copyright_LorriVik_g3891._g3922(state);
+					MainPass._g3922(state);
 
 					if (needsRaiseMethod)
 					{
 						string parameterList;
-						int ofIndex = StringHelper.IndexOfCode(state._g3909, "(Of ", 0, true);
+						int ofIndex = StringHelper.IndexOfCode(state._prefixText, "(Of ", 0, true);
 						string typeArguments;
 						if (ofIndex > -1)
 						{
-							typeArguments = state._g3909.Substring(ofIndex);
-							parameterList = _g3632(state._g3909.Substring(0, ofIndex), GenericArguments.CountTypeArguments(typeArguments));
+							typeArguments = state._prefixText.Substring(ofIndex);
+							parameterList = _g3632(state._prefixText.Substring(0, ofIndex), GenericArguments.CountTypeArguments(typeArguments));
 						}
 						else
 						{
 							typeArguments = "";
-							parameterList = _g3632(state._g3909, 0);
+							parameterList = _g3632(state._prefixText, 0);
 						}
 
 						string bodyIndent = StringHelper.GetIndent(line) + _g3332._g3343;
@@ -109,7 +109,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 						}
 
 						output.Append("\r\n" + bodyIndent + VBKeywords.RaiseEvent + "(" + parameterList + ")");
-						if (state._g3910.Length > 0 || state.Copyright_LorriVik_g3911.Length > 0)
+						if (state._suffixText.Length > 0 || state._indentText.Length > 0)
 						{
 							string[] parameters = StringHelper.Split(parameterList, ',', false);
 							string allArgumentNames = "";
@@ -137,31 +137,31 @@ internal sealed partial class Copyright_LorriVik_g3891
 								}
 							}
 
-							if (state._g3910.Length > 0)
+							if (state._suffixText.Length > 0)
 							{
-								if (StringHelper.StartsWith(state._g3910, VBKeywords.MyBase + "."))
+								if (StringHelper.StartsWith(state._suffixText, VBKeywords.MyBase + "."))
 								{
-									int dotIndex = state._g3910.IndexOf('.');
-									string baseCall = VBKeywords.MyBase + ".On" + state._g3910.Substring(dotIndex + 1);
+									int dotIndex = state._suffixText.IndexOf('.');
+									string baseCall = VBKeywords.MyBase + ".On" + state._suffixText.Substring(dotIndex + 1);
 									output.Append("\r\n" + bodyIndent + _g3332._g3343 + baseCall + "(" + forwardedArgumentNames + ")");
 								}
-								else if (state._g3910.IndexOf('.') == -1 || StringHelper.StartsWith(state._g3910, VBKeywords.Me + "."))
+								else if (state._suffixText.IndexOf('.') == -1 || StringHelper.StartsWith(state._suffixText, VBKeywords.Me + "."))
 								{
-									string raisedEvent = IdentifierHelper.GetWordBefore(state._g3910, -1);
+									string raisedEvent = IdentifierHelper.GetWordBefore(state._suffixText, -1);
 									output.Append("\r\n" + bodyIndent + _g3332._g3343 + VBKeywords.RaiseEvent + " " + raisedEvent + "(" + allArgumentNames + ")");
 								}
 							}
-							else if (state.Copyright_LorriVik_g3911.Length > 0)
+							else if (state._indentText.Length > 0)
 							{
-								string delegateName = IdentifierHelper.GetWordBefore(state.Copyright_LorriVik_g3911, -1);
+								string delegateName = IdentifierHelper.GetWordBefore(state._indentText, -1);
 								UserSymbolTracker.Instance.GetRenameReason(true, delegateName, true, state.Copyright_LorriVik_g3596, false, 0, out var itemKind);
 								string invokeTarget;
 								if (itemKind != VariableKind.FieldItem)
 								{
-									int lastDot = state.Copyright_LorriVik_g3911.LastIndexOf('.');
+									int lastDot = state._indentText.LastIndexOf('.');
 									if (lastDot > -1)
 									{
-										invokeTarget = state.Copyright_LorriVik_g3911.Substring(0, lastDot) + "." + Options.ConversionOptions.ApplyRenamingToken(delegateName, RenameKind.None);
+										invokeTarget = state._indentText.Substring(0, lastDot) + "." + Options.ConversionOptions.ApplyRenamingToken(delegateName, RenameKind.None);
 									}
 									else
 									{
@@ -170,7 +170,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 								}
 								else
 								{
-									invokeTarget = state.Copyright_LorriVik_g3911;
+									invokeTarget = state._indentText;
 								}
 
 								output.Append("\r\n" + bodyIndent + _g3332._g3343 + "If " + invokeTarget + " IsNot Nothing Then");
@@ -180,19 +180,19 @@ internal sealed partial class Copyright_LorriVik_g3891
 						}
 
 						output.Append("\r\n" + bodyIndent + "End " + VBKeywords.RaiseEvent);
-						state._g3909 = "";
-						state._g3910 = "";
-						state.Copyright_LorriVik_g3911 = "";
+						state._prefixText = "";
+						state._suffixText = "";
+						state._indentText = "";
 					}
 				}
 
 				if (closedInterface)
 				{
-					state.Copyright_LorriVik_g3901 = "";
+					state._currentLine = "";
 				}
 				else if (closedMember)
 				{
-					state._g3905 = false;
+					state._isContinuation = false;
 				}
 
 				if (closedClass || closedStruct || closedModule || closedInterface)
@@ -207,9 +207,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 				else if (closedNamespace && TypeScope.Instance.NamespaceCount > 0)
 				{
 					string closedNamespaceName = TypeScope.Instance.CloseNamespace();
-					if (!_g83._g87 && TypeScope.Instance.NamespaceName.Length == 0 && state._g3900)
+					if (!_g83._g87 && TypeScope.Instance.NamespaceName.Length == 0 && state.HasWarnings)
 					{
-						state._g3900 = false;
+						state.HasWarnings = false;
 						if (closedNamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
 						{
 							skipLine = true;
@@ -228,21 +228,21 @@ internal sealed partial class Copyright_LorriVik_g3891
 					closedBlock.Copyright_LorriVik_g3671(lines, lineIndex, output, context, ref pendingComment);
 				}
 
-				UserSymbolTracker.Instance.TrimLocals(state._g3912.Count + 1);
+				UserSymbolTracker.Instance.TrimLocals(state.BlockStack.Count + 1);
 				skipLine = true;
 			}
 			else
 			{
-				UserSymbolTracker.Instance.TrimLocals(state._g3912.Count + 1);
+				UserSymbolTracker.Instance.TrimLocals(state.BlockStack.Count + 1);
 			}
 		}
 		else
 		{
-			if (state._g3912.Count > 0)
+			if (state.BlockStack.Count > 0)
 			{
 				if (emitsPendingText)
 				{
-					Copyright_LorriVik_g3656 pendingBlock = _g3993(state._g3912);
+					Copyright_LorriVik_g3656 pendingBlock = _g3993(state.BlockStack);
 					if (pendingBlock != null && pendingBlock._g3664.Length > 0)
 					{
 						output.Append("\r\n" + StringHelper.GetIndent(line) + pendingBlock._g3664.TrimStart());
@@ -260,10 +260,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 							return;
 						}
 
-						Copyright_LorriVik_g3656[] openBlocks = state._g3912.ToArray();
+						Copyright_LorriVik_g3656[] openBlocks = state.BlockStack.ToArray();
 						Copyright_LorriVik_g3656 innerBlock = openBlocks[0];
 						Copyright_LorriVik_g3656 outerBlock;
-						if (state._g3912.Count > 1)
+						if (state.BlockStack.Count > 1)
 						{
 							outerBlock = openBlocks[1];
 						}
@@ -294,52 +294,52 @@ internal sealed partial class Copyright_LorriVik_g3891
 				int previousIndex = ExpressionHelper.FindPreviousCodeLine(lines, lineIndex - 1);
 				if (previousIndex > -1 && StringHelper.StartsWithAt(lines[previousIndex], 0, "#If ", true, true))
 				{
-					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), null));
+					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), null));
 					return;
 				}
 
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), context));
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), context));
 			}
 			else if (isTry)
 			{
-				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.TryBlock, StringHelper.GetIndent(line), null));
+				state._isLambdaBody = true;
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.TryBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isCatch)
 			{
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.CatchBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.CatchBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isFinally)
 			{
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.FinallyBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.FinallyBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isGet)
 			{
-				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.GetBlock, StringHelper.GetIndent(line), null));
+				state._isLambdaBody = true;
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.GetBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isSet)
 			{
-				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.SetBlock, StringHelper.GetIndent(line), null));
+				state._isLambdaBody = true;
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.SetBlock, StringHelper.GetIndent(line), null));
 				string propertyType;
 				string arraySuffix = "";
-				if (StringHelper.EndsWith(state.Copyright_LorriVik_g3916, ']'))
+				if (StringHelper.EndsWith(state.CurrentTypeName, ']'))
 				{
-					int bracketIndex = BracketHelper.FindOpeningBracket(state.Copyright_LorriVik_g3916, state.Copyright_LorriVik_g3916.Length - 1);
+					int bracketIndex = BracketHelper.FindOpeningBracket(state.CurrentTypeName, state.CurrentTypeName.Length - 1);
 					if (bracketIndex > -1)
 					{
-						arraySuffix = state.Copyright_LorriVik_g3916.Substring(bracketIndex);
-						propertyType = state.Copyright_LorriVik_g3916.Substring(0, bracketIndex).TrimEnd();
+						arraySuffix = state.CurrentTypeName.Substring(bracketIndex);
+						propertyType = state.CurrentTypeName.Substring(0, bracketIndex).TrimEnd();
 					}
 					else
 					{
-						propertyType = state.Copyright_LorriVik_g3916;
+						propertyType = state.CurrentTypeName;
 					}
 				}
 				else
 				{
-					propertyType = state.Copyright_LorriVik_g3916;
+					propertyType = state.CurrentTypeName;
 				}
 
 				string typeArguments = "";
@@ -359,60 +359,60 @@ internal sealed partial class Copyright_LorriVik_g3891
 					baseTypeName = propertyType;
 				}
 
-				UserSymbolTracker.Instance.TrackLocal(CSharpKeywords.Value, true, baseTypeName, state._g3912.Count, false, typeArguments, arraySuffix, false, "", false, false);
-				if (state.Copyright_LorriVik_g3916.Length > 0)
+				UserSymbolTracker.Instance.TrackLocal(CSharpKeywords.Value, true, baseTypeName, state.BlockStack.Count, false, typeArguments, arraySuffix, false, "", false, false);
+				if (state.CurrentTypeName.Length > 0)
 				{
 					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
 					{
-						line = line + "(" + CSharpKeywords.Value + " " + VBKeywords.As + " " + state.Copyright_LorriVik_g3916 + ")";
+						line = line + "(" + CSharpKeywords.Value + " " + VBKeywords.As + " " + state.CurrentTypeName + ")";
 					}
 					else
 					{
-						line = line + "(" + VBKeywords.ByVal + " " + CSharpKeywords.Value + " " + VBKeywords.As + " " + state.Copyright_LorriVik_g3916 + ")";
+						line = line + "(" + VBKeywords.ByVal + " " + CSharpKeywords.Value + " " + VBKeywords.As + " " + state.CurrentTypeName + ")";
 					}
 				}
 			}
 			else if (isDoWhile)
 			{
-				state._g3908 = true;
+				state._isLambdaBody = true;
 				Copyright_LorriVik_g816.Copyright_LorriVik_g831(lines, lineIndex);
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.DoWhileBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.DoWhileBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isChecked)
 			{
-				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.CheckedBlock, StringHelper.GetIndent(line), null));
+				state._isLambdaBody = true;
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.CheckedBlock, StringHelper.GetIndent(line), null));
 				Notes.Add(ControlFlags.CheckedBlock);
 				line = CodeComments.CommentOut(line);
 			}
 			else if (isUnchecked)
 			{
-				state._g3908 = true;
-				state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.UncheckedBlock, StringHelper.GetIndent(line), null));
+				state._isLambdaBody = true;
+				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.UncheckedBlock, StringHelper.GetIndent(line), null));
 				Notes.Add(ControlFlags.UncheckedBlock);
 				line = CodeComments.CommentOut(line);
 			}
 			else if (isUnsafe)
 			{
-				state._g3908 = true;
+				state._isLambdaBody = true;
 				Notes.Add(ControlFlags.CSharpUnsafeCode);
 				Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
 			}
 			else if (isEventAdd || isEventRemove)
 			{
-				state._g3908 = true;
+				state._isLambdaBody = true;
 				string parameterClause;
-				if (state._g3909.Length > 0)
+				if (state._prefixText.Length > 0)
 				{
 					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
 					{
-						parameterClause = "(" + CSharpKeywords.Value + " " + VBKeywords.As + " " + state._g3909 + ")";
+						parameterClause = "(" + CSharpKeywords.Value + " " + VBKeywords.As + " " + state._prefixText + ")";
 					}
 					else
 					{
-						parameterClause = "(" + VBKeywords.ByVal + " " + CSharpKeywords.Value + " " + VBKeywords.As + " " + state._g3909 + ")";
+						parameterClause = "(" + VBKeywords.ByVal + " " + CSharpKeywords.Value + " " + VBKeywords.As + " " + state._prefixText + ")";
 					}
-					UserSymbolTracker.Instance.TrackLocal(CSharpKeywords.Value, true, state._g3909, 0, false, "", "", false, "", false, false);
+					UserSymbolTracker.Instance.TrackLocal(CSharpKeywords.Value, true, state._prefixText, 0, false, "", "", false, "", false, false);
 				}
 				else
 				{
@@ -422,12 +422,12 @@ internal sealed partial class Copyright_LorriVik_g3891
 				if (isEventAdd)
 				{
 					line = StringHelper.Replace(line, "add", VBKeywords.AddHandler + parameterClause, false, true);
-					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.EventAddHandlerBlock, StringHelper.GetIndent(line), null));
+					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.EventAddHandlerBlock, StringHelper.GetIndent(line), null));
 				}
 				else if (isEventRemove)
 				{
 					line = StringHelper.Replace(line, "remove", VBKeywords.RemoveHandler + parameterClause, false, true);
-					state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.EventRemoveHandlerBlock, StringHelper.GetIndent(line), null));
+					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.EventRemoveHandlerBlock, StringHelper.GetIndent(line), null));
 				}
 			}
 		}
@@ -448,25 +448,25 @@ internal sealed partial class Copyright_LorriVik_g3891
 		return null;
 	}
 
-	private static void Copyright_LorriVik_g3931(ref string line, Copyright_LorriVik_g3891 state, StringBuilder output, out bool skipLine)
+	private static void Copyright_LorriVik_g3931(ref string line, MainPass state, StringBuilder output, out bool skipLine)
 	{
 		skipLine = false;
-		state.Copyright_LorriVik_g3906 = true;
+		state._isStatementStart = true;
 		line = StringHelper.Replace(line, "namespace", "Namespace", false, true);
-		state._g3897 = line.Trim().Substring("namespace".Length).Trim();
-		TypeScope.Instance.OpenNamespace(state._g3897);
-		state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.NamespaceBlock, StringHelper.GetIndent(line), null));
-		if (!_g83._g87 && state._g3907 && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851 && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
+		state._pendingText = line.Trim().Substring("namespace".Length).Trim();
+		TypeScope.Instance.OpenNamespace(state._pendingText);
+		state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.NamespaceBlock, StringHelper.GetIndent(line), null));
+		if (!_g83._g87 && state._isSingleLine && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851 && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
 			output.Append("\r\nEnd Namespace\r\n");
 		}
 
-        state._g3907 = false;
+        state._isSingleLine = false;
 		if (!_g83._g87 && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
 			if (TypeScope.Instance.NamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass)
 			{
-				state._g3900 = true;
+				state.HasWarnings = true;
 				if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
 				{
 					skipLine = true;
@@ -475,9 +475,9 @@ internal sealed partial class Copyright_LorriVik_g3891
 			}
 			else
 			{
-				if (StringHelper.StartsWith(TypeScope.Instance.NamespaceName, SharedProjectFileConversion.Instance.XamlProjectClass + ".") && state._g3897 == TypeScope.Instance.NamespaceName)
+				if (StringHelper.StartsWith(TypeScope.Instance.NamespaceName, SharedProjectFileConversion.Instance.XamlProjectClass + ".") && state._pendingText == TypeScope.Instance.NamespaceName)
 				{
-					state._g3900 = true;
+					state.HasWarnings = true;
 					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
 					{
 						line = StringHelper.ReplaceWord(line, SharedProjectFileConversion.Instance.XamlProjectClass + ".", "", false, true);
@@ -487,16 +487,16 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3932(ref string line, Copyright_LorriVik_g3891 state, StringBuilder output, out bool skipLine)
+	private static void _g3932(ref string line, MainPass state, StringBuilder output, out bool skipLine)
 	{
 		skipLine = false;
-		int previousImportCount = state._g3913.Count;
+		int previousImportCount = state.Replacements.Count;
 		bool isIgnored;
 		string importedNamespace, extraText;
-		_g3530._g3535(ref line, state._g3914, state._g3913, out isIgnored, out importedNamespace, out extraText);
+		_g3530._g3535(ref line, state.TypeMappings, state.Replacements, out isIgnored, out importedNamespace, out extraText);
 		if (SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0 && importedNamespace == SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties")
 		{
-			state._g3899 = true;
+			state.WasModified = true;
 			skipLine = true;
 			return;
 		}
@@ -508,19 +508,19 @@ internal sealed partial class Copyright_LorriVik_g3891
 			return;
 		}
 
-		bool addedImport = state._g3913.Count > previousImportCount;
-		if (state._g3898.Contains(importedNamespace) && line.IndexOf('=') == -1)
+		bool addedImport = state.Replacements.Count > previousImportCount;
+		if (state._declaredNames.Contains(importedNamespace) && line.IndexOf('=') == -1)
 		{
 			skipLine = true;
 			return;
 		}
 
-		if (!state._g3898.Contains(importedNamespace))
+		if (!state._declaredNames.Contains(importedNamespace))
 		{
-			state._g3898.Add(importedNamespace);
+			state._declaredNames.Add(importedNamespace);
 		}
 
-		if (state.Copyright_LorriVik_g3906)
+		if (state._isStatementStart)
 		{
 			Notes.AppendPending(output);
 			if (addedImport)
@@ -585,10 +585,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 		}
 	}
 
-	private static void _g3933(ref string line, Copyright_LorriVik_g3891 state, List<string> lines, int lineIndex, ref string trailingText, out bool skipLine)
+	private static void _g3933(ref string line, MainPass state, List<string> lines, int lineIndex, ref string trailingText, out bool skipLine)
 	{
 		skipLine = false;
-		state.Copyright_LorriVik_g3906 = true;
+		state._isStatementStart = true;
 
 		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
@@ -601,18 +601,18 @@ internal sealed partial class Copyright_LorriVik_g3891
 		Dictionary<string, List<string>> constraints;
 		DeclarationAnalyzer.GetTypeParameters(GenericArguments._g2177(line), out typeParameters, out constraints);
 
-		state.Copyright_LorriVik_g3901 = DeclarationAnalyzer.GetInterfaceName(line);
-		_g4038 typeInfo = _g3935(state.Copyright_LorriVik_g3901, typeParameters);
+		state._currentLine = DeclarationAnalyzer.GetInterfaceName(line);
+		_g4038 typeInfo = FindStructType(state._currentLine, typeParameters);
 
 		string extraText;
 		_g1250._g1253(ref line, typeInfo, out extraText);
 
-		state._g3912.Push(new Copyright_LorriVik_g3656(BlockType.InterfaceBlock, StringHelper.GetIndent(line), null));
+		state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.InterfaceBlock, StringHelper.GetIndent(line), null));
 		if (extraText.Length > 0)
 		{
 			trailingText = trailingText + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + extraText;
 		}
 
-		TypeScope.Instance.OpenType(state.Copyright_LorriVik_g3901, typeParameters, constraints, TypeOrNamespaceType.InterfaceType, false, new List<string>(), false, StringHelper.GetIndent(line), false);
+		TypeScope.Instance.OpenType(state._currentLine, typeParameters, constraints, TypeOrNamespaceType.InterfaceType, false, new List<string>(), false, StringHelper.GetIndent(line), false);
 	}
 }

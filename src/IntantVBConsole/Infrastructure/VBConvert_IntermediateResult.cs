@@ -14,33 +14,33 @@ public sealed class VBConvertIntermediateResult
 
     public void Run()
     {
-        _g334._g338();
-        string converted = _g579._g598(_label, out int declarationStatementCount, true, _querySubstituted, _startupDirectory, false);
-        if (App.Cancelling)
+        CodeComments.Save();
+        string converted = FirstPass.Convert(_label, out int declarationStatementCount, true, _querySubstituted, _startupDirectory, false);
+        if (App.IsCancelled)
             return;
 
-        _g334._g339();
+        CodeComments.Restore();
         if (0 < converted.Length)
         {
             bool callSubstituted = DeclarationAnalyzer.IsDesignerCodeUnmodified(converted);
             DeclarationAnalyzer.AcquireSourceData(converted, ScanType.UserTypes, callSubstituted, _startupDirectory, "");
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return;
 
             DeclarationAnalyzer.AcquireSourceData(converted, ScanType.BaseClasses, callSubstituted, _startupDirectory, "");
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return;
 
             DeclarationAnalyzer.AcquireSourceData(converted, ScanType.Members, callSubstituted, _startupDirectory, "");
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return;
 
             DeclarationAnalyzer.AcquireSourceData(converted, ScanType.UserBaseClassMembers, callSubstituted, _startupDirectory, "");
-            if (App.Cancelling)
+            if (App.IsCancelled)
                 return;
 
-            converted = _g3891._g1217(converted, false, false, callSubstituted, _startupDirectory);
-            if (App.Cancelling)
+            converted = MainPass.Execute(converted, false, false, callSubstituted, _startupDirectory);
+            if (App.IsCancelled)
                 return;
 
             Result = FinalPassConversionTransformation.Convert(converted, _startupDirectory, _querySubstituted).TrimStart(new char[] { '\n', '\r' }).TrimEnd();

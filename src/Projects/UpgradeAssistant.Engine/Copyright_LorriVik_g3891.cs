@@ -9,17 +9,17 @@ internal sealed partial class MainPass
 		int TickCount = Environment.TickCount;
 		StringBuilder Converted = new StringBuilder();
 		MainPass cvm;
-		if (isNested && Shared != null)
+		if (isNested && _current != null)
 		{
-			cvm = Shared;
+			cvm = _current;
 		}
 		else
 		{
 			cvm = new MainPass();
-			cvm.InCodeBlock = startInCodeBlock;
+			cvm._isInsideBlock = startInCodeBlock;
 		}
 		Stack<MainPass> CVMs = new Stack<MainPass>();
-		Stack<ScopeTracker> Visiting = new Stack<ScopeTracker>();
+		Stack<TypeScope> Visiting = new Stack<TypeScope>();
 
 		List<string> Lines = new List<string>(StringHelper.SplitLines(code));
 		_g2537 CommentTracker = new _g2537();
@@ -39,7 +39,7 @@ internal sealed partial class MainPass
 				foreach (ReplacementRule rule in ReplacementRules.Rules)
 				{
 					string pattern = rule.Pattern;
-					HandleComments.Preprocess(ref pattern, cvm.Replacements, cvm.PreReplacements, out _, out _, out _);
+					StatementsCS.GetNamespaceStrings(ref pattern, cvm.TypeMappings, cvm.Replacements, out _, out _, out _);
 				}
 			}
 			else
@@ -53,7 +53,7 @@ internal sealed partial class MainPass
 		line = -1;
 		while (line < Lines.Count - 1)
 		{
-			if (App.Cancelled)
+			if (App.IsCancelled)
 			{
 				return "";
 			}
@@ -91,7 +91,7 @@ internal sealed partial class MainPass
 
 				if (!isNested)
 				{
-					CurrentLine.Original = theLine;
+					CurrentLine = theLine;
 				}
 
 				// Returns false when the line produces no output of its own.
@@ -114,9 +114,9 @@ internal sealed partial class MainPass
 						Notes.CurrentIndent = StringHelper.GetIndent(theLine);
 					}
 
-					if (!CurrentLine.IsSnippet && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
+					if (!IsSnippet && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 					{
-						if (cvm.RemoveNamespaceIndent)
+						if (cvm.HasWarnings)
 						{
 							if (TypeScope.Instance.NamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass
 							    && StringHelper.StartsWith(theLine, Indentation.Unit))
@@ -124,13 +124,13 @@ internal sealed partial class MainPass
 								theLine = theLine.Substring(Indentation.Unit.Length);
 							}
 						}
-						else if (theLine.Length > 0 && cvm.AddNamespace && !StringHelper.StartsWithAt(theLine, 0, "namespace ", true, true))
+						else if (theLine.Length > 0 && cvm._isSingleLine && !StringHelper.StartsWithAt(theLine, 0, "namespace ", true, true))
 						{
 							theLine = Indentation.Unit + theLine;
 						}
 					}
 
-					cvm.PendingLines.Clear();
+					cvm._outputLines.Clear();
 
 					if (StringHelper.StartsWithAt(theLine, 0, CodeComments.LineCommentToken, true, true))
 					{
@@ -142,14 +142,14 @@ internal sealed partial class MainPass
 						CommentTracker.Track(theLine);
 						if (StringHelper.StartsWithAt(theLine, 0, "#Region", true, true) || StringHelper.StartsWithAt(theLine, 0, "#End Region", true, true))
 						{
-							if (cvm.InCodeBlock)
+							if (cvm._isInsideBlock)
 							{
 								theLine = CodeComments.CommentOut(theLine);
 							}
 						}
 						else
 						{
-							ConvertPreprocessorDirective(ref theLine);
+							StatementsCS.GetPreprocessorStatements(ref theLine);
 						}
 
 						Indentation.ProcessDirective(theLine.TrimStart(), Lines, line, CVMs, ref cvm, Visiting);
@@ -163,8 +163,8 @@ internal sealed partial class MainPass
 
 					if (theLine.IndexOf('(') > -1 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine), "fixed("))
 					{
-						cvm.InCodeBlock = true;
-						cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.FixedBlock, StringHelper.GetIndent(theLine), null));
+						cvm._isInsideBlock = true;
+						cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.FixedBlock, StringHelper.GetIndent(theLine), null));
 						Notes.Add(ControlFlags.FixedBlock);
 						theLine = CodeComments.CommentOut(theLine);
 						return true;
@@ -186,19 +186,19 @@ internal sealed partial class MainPass
 					}
 
 					ConvertTuplesStructureToArray(ref theLine);
-					ConversionHelpers.ApplyReplacements(ref theLine, cvm.PreReplacements);
+					ConversionHelpers.ApplyReplacements(ref theLine, cvm.TypeMappings);
 					ConversionHelpers.ApplyReplacements(ref theLine, cvm.Replacements);
 					ConversionHelpers.JoinContinuation(ref theLine, Lines, line, ref TagPlusParams);
 
-					Interpolation.Convert(ref theLine);
+					StringInterpolation.ToStringFormat(ref theLine, Lines, line);
 
-					PatternMatching.Prepare(ref theLine, Lines, line, ref originalLine, cvm, Converted);
+					LambdaConverter.ExtractLambdaBodies(ref theLine, Lines, line, ref originalLine, cvm, Converted);
 
 					ConditionConverter.Prepare(ref theLine, out _);
 
 					if (theLine.IndexOf('[') > -1 && StringHelper.StartsWithAt(theLine, 0, '[', true))
 					{
-						ConvertAttributes(ref theLine, Lines, line, out hasAttributes, out attributeLines, out attribute, out bool doneStructToArray, out attributeComment);
+						_g3924(ref theLine, Lines, line, out hasAttributes, out attributeLines, out attribute, out bool doneStructToArray, out attributeComment);
 
 						if (doneStructToArray)
 						{
@@ -208,12 +208,12 @@ internal sealed partial class MainPass
 
 					if (!isNested)
 					{
-						CurrentLine.Text = theLine;
+						CurrentLine = theLine;
 					}
 
 					ConversionHelpers.PrepareLine(ref theLine);
 
-					ProcessDotNetApiLines(ref theLine, cvm, out bool handledMethod, out bool noReplacementCSharpCode, isNested, Converted, Lines, line, ref originalLine, ref TagPlusParams,
+					_g3930(ref theLine, cvm, out bool handledMethod, out bool noReplacementCSharpCode, isNested, Converted, Lines, line, ref originalLine, ref TagPlusParams,
 						ref changedToEndIf, CommentTracker);
 
 					if (noReplacementCSharpCode)
@@ -228,9 +228,9 @@ internal sealed partial class MainPass
 
 					bool isSub = false;
 					bool isFunction = false;
-					if (cvm.InEnumBlock)
+					if (cvm._isAfterHeader)
 					{
-						ConvertEnumMember(theLine, Converted, ref TagPlusParams, hasAttributes, attributeLines, out bool enumHandled);
+						_g3959(theLine, Converted, ref TagPlusParams, hasAttributes, attributeLines, out bool enumHandled);
 
 						if (enumHandled)
 						{
@@ -244,7 +244,7 @@ internal sealed partial class MainPass
 						{
 							return true;
 						}
-						StatementType ACVMSC = StatementClassifier.Classify(theLine, BlockBraces.HasBody(theLine, Lines, line), "", out _);
+						StatementType ACVMSC = DeclarationAnalyzer.GetDeclarationType(theLine, BlockScanner.IsBlockStart(theLine, Lines, line), "", out _);
 						if (ACVMSC == StatementType.FieldDeclaration)
 						{
 							theLine = CodeComments.CommentOut(theLine);
@@ -253,7 +253,7 @@ internal sealed partial class MainPass
 						}
 						if (ACVMSC == StatementType.MethodHeader)
 						{
-							BlockBraces.CommentOutBlock(ref theLine, Lines, line);
+							Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
 							if (StringHelper.IndexOfWord(theLine, CSharpKeywords.Static, 0, true) > -1)
 							{
 								Notes.Add(ControlFlags.NoEquivalentToInterfaceStaticMethods);
@@ -275,7 +275,7 @@ internal sealed partial class MainPass
 						}
 						if (ACVMSC == StatementType.EventDeclaration)
 						{
-							ConvertEventDeclaration(ref theLine, cvm, true, false, Lines, line);
+							_g3969(ref theLine, cvm, true, false, Lines, line);
 							ConversionHelpers.ApplyFinalReplacements(ref theLine, cvm.Replacements);
 							FinalReplacements.Apply(ref theLine);
 							return true;
@@ -297,7 +297,7 @@ internal sealed partial class MainPass
 								return true;
 							}
 
-							MethodConverter.ConvertHeader(ref theLine, Lines, line, Converted, out _, "", false, ACVMSC == StatementType.AutomaticProperty, true, out _, attribute, null, "", 0, out _, false, null, out _, out inExtension, false, null, out _, out _);
+							_g1242._g1243(ref theLine, Lines, line, Converted, out _, "", false, ACVMSC == StatementType.AutomaticProperty, true, out _, attribute, null, "", 0, out _, false, null, out _, out inExtension, false, null, out _, out _);
 
 							TypeScope.Instance.PopMember();
 							attribute = "";
@@ -331,7 +331,7 @@ internal sealed partial class MainPass
 					}
 
 					StatementType CSharpStatement;
-					if (cvm.InCodeBlock)
+					if (cvm._isInsideBlock)
 					{
 						CSharpStatement = StatementType.Other;
 					}
@@ -345,13 +345,13 @@ internal sealed partial class MainPass
 					}
 					else
 					{
-						bool hasBody = BlockBraces.HasBody(theLine, Lines, line);
-						CSharpStatement = StatementClassifier.Classify(theLine, hasBody, TypeScope.Instance.GetTypeName(), out bool isShared);
+						bool hasBody = BlockScanner.IsBlockStart(theLine, Lines, line);
+						CSharpStatement = DeclarationAnalyzer.GetDeclarationType(theLine, hasBody, TypeScope.Instance.GetTypeName(), out bool isShared);
 
 						switch (CSharpStatement)
 						{
 							case StatementType.PartialMethodDefinition:
-								ProccessPartialMethodDefinition(ref theLine, Lines, line, Converted, ref attribute, out inExtension, out partialMethodText, out bool partialDone);
+								ConvertMethodSignature(ref theLine, Lines, line, Converted, ref attribute, out inExtension, out partialMethodText, out bool partialDone);
 
 								if (partialDone)
 								{
@@ -360,7 +360,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.AbstractMethodHeader:
-								ProccessAbstractAndInterfaceMethodHeader(ref theLine, Lines, line, Converted, ref attribute, out inExtension, out bool abstractDone);
+								ConvertMethodHeader(ref theLine, Lines, line, Converted, ref attribute, out inExtension, out bool abstractDone);
 
 								if (abstractDone)
 								{
@@ -369,7 +369,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.AutomaticProperty:
-								DoAutomaticAndExpandaleProperty(ref theLine, cvm, Converted, Lines, line, hasAttributes, attributeLines, ref attribute, out inExtension, out bool propertyHandled, out bool propertyDone, CommentTracker);
+								_g3927(ref theLine, cvm, Converted, Lines, line, hasAttributes, attributeLines, ref attribute, out inExtension, out bool propertyHandled, out bool propertyDone, CommentTracker);
 
 								if (propertyDone)
 								{
@@ -384,7 +384,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.APIDeclaration:
-								DoAPIDeclaration(ref theLine, Lines, line, Converted, attributeComment, ref hasAttributes, ref attributeLines, ref attribute, out inExtension, out declareText, out bool declareDone);
+								Copyright_LorriVik_g3926(ref theLine, Lines, line, Converted, attributeComment, ref hasAttributes, ref attributeLines, ref attribute, out inExtension, out declareText, out bool declareDone);
 
 								if (declareDone)
 								{
@@ -393,8 +393,8 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.DelegateDeclaration:
-								InsertTypeSeparator(ref theLine, cvm, Converted);
-								ProcessDelegateDeclaration(ref theLine, cvm, Lines, line, Converted, ref attribute, out inExtension, out bool delegateDone);
+								BeginGlobalNamespace(ref theLine, cvm, Converted);
+								_g3925(ref theLine, cvm, Lines, line, Converted, ref attribute, out inExtension, out bool delegateDone);
 
 								if (delegateDone)
 								{
@@ -403,7 +403,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.MethodHeader:
-								ProcessMethods(ref theLine, cvm, hasBody, Converted, Lines, line, out inExtension, ref hasAttributes, ref attributeLines, ref attribute, out bool methodSkipped, out bool methodDone);
+								_g3923(ref theLine, cvm, hasBody, Converted, Lines, line, out inExtension, ref hasAttributes, ref attributeLines, ref attribute, out bool methodSkipped, out bool methodDone);
 
 								if (methodSkipped)
 								{
@@ -416,8 +416,8 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.ClassHeader:
-								InsertTypeSeparator(ref theLine, cvm, Converted);
-								ProcessClass(ref theLine, cvm, Lines, line, ref constraint, ref isClassLevel, out bool classDone);
+								BeginGlobalNamespace(ref theLine, cvm, Converted);
+								_g3928(ref theLine, cvm, Lines, line, ref constraint, ref isClassLevel, out bool classDone);
 
 								if (classDone)
 								{
@@ -426,8 +426,8 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.StructureHeader:
-								InsertTypeSeparator(ref theLine, cvm, Converted);
-								ProcessStructure(ref theLine, cvm, Lines, line, ref constraint, out bool doConvertStructToTuple);
+								BeginGlobalNamespace(ref theLine, cvm, Converted);
+								ConvertStructHeader(ref theLine, cvm, Lines, line, ref constraint, out bool doConvertStructToTuple);
 
 								if (doConvertStructToTuple)
 								{
@@ -436,8 +436,8 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.InterfaceHeader:
-								InsertTypeSeparator(ref theLine, cvm, Converted);
-								ProcessInterface(ref theLine, cvm, Lines, line, ref constraint, out bool interfaceDone);
+								BeginGlobalNamespace(ref theLine, cvm, Converted);
+								_g3933(ref theLine, cvm, Lines, line, ref constraint, out bool interfaceDone);
 
 								if (interfaceDone)
 								{
@@ -448,7 +448,7 @@ internal sealed partial class MainPass
 								Notes.Add(ControlFlags.RecordsNotConverted);
 								if (hasBody)
 								{
-									BlockBraces.CommentOutBlock(ref theLine, Lines, line);
+									Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
 								}
 								else
 								{
@@ -456,11 +456,11 @@ internal sealed partial class MainPass
 								}
 								return true;
 							case StatementType.EnumHeader:
-								InsertTypeSeparator(ref theLine, cvm, Converted);
-								cvm.InEnumBody = true;
-								cvm.InEnumBlock = true;
-								EnumConverter.ConvertHeader(ref theLine);
-								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
+								BeginGlobalNamespace(ref theLine, cvm, Converted);
+								cvm._hasPendingLine = true;
+								cvm._isAfterHeader = true;
+								_g1250._g1254(ref theLine);
+								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
 								break;
 							case StatementType.EventDeclaration:
 								ConversionHelpers.ConvertEventAccessors(ref theLine, Lines, line);
@@ -475,7 +475,7 @@ internal sealed partial class MainPass
 									return true;
 								}
 
-								ConvertEventDeclaration(ref theLine, cvm, false, false, Lines, line);
+								_g3969(ref theLine, cvm, false, false, Lines, line);
 
 								RegisterIdentifiers(theLine);
 								isDeclaration = true;
@@ -493,17 +493,17 @@ internal sealed partial class MainPass
 
 								if (StatementClassifier.ShouldCommentOut(theLine))
 								{
-									BlockBraces.CommentOutBlock(ref theLine, Lines, line);
+									Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
 									return true;
 								}
 
-								cvm.InCodeBlock = true;
-								cvm.AccessorCount = 0;
-								cvm.SwitchCaseCount = 0;
+								cvm._isInsideBlock = true;
+								cvm._currentCount = 0;
+								cvm._currentIndex = 0;
 
-								ConvertEventDeclaration(ref theLine, cvm, false, true, Lines, line);
+								_g3969(ref theLine, cvm, false, true, Lines, line);
 
-								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.CustomEventBlock, StringHelper.GetIndent(theLine), null));
+								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.CustomEventBlock, StringHelper.GetIndent(theLine), null));
 
 								break;
 							case StatementType.FieldDeclaration:
@@ -535,7 +535,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.UsingDirective:
-								ConvertUsing(ref theLine, cvm, Converted, out bool usingHandled);
+								_g3932(ref theLine, cvm, Converted, out bool usingHandled);
 
 								if (usingHandled == false)
 								{
@@ -544,7 +544,7 @@ internal sealed partial class MainPass
 
 								return false;
 							case StatementType.NamespaceStatement:
-								ConvertNamespaceStatement(ref theLine, cvm, Converted, out bool namespaceHandled);
+								Copyright_LorriVik_g3931(ref theLine, cvm, Converted, out bool namespaceHandled);
 
 								if (namespaceHandled == false)
 								{
@@ -562,7 +562,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other)
 					{
-						ConversionHelpers.ConvertObjectInitializers(ref theLine);
+						_g3968(ref theLine);
 
 						if (StringHelper.IndexOfWord(theLine, "@with {", 0, true) > -1 || StringHelper.IndexOfWord(theLine, "@with{", 0, true) > -1)
 						{
@@ -581,9 +581,9 @@ internal sealed partial class MainPass
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty)
 					{
 						ConversionHelpers.ConvertDeclarationPatterns(ref theLine);
-						PatternMatching.Convert(ref theLine, isExpandableProp, cvm);
+						LambdaConverter.ConvertInlineLambdas(ref theLine, isExpandableProp, cvm);
 						ConversionHelpers.ConvertNullables(ref theLine);
-						if (CurrentLine.IsSnippet)
+						if (IsSnippet)
 						{
 							SnippetConverter.Register(theLine);
 						}
@@ -591,7 +591,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other)
 					{
-						cvm.InCodeBlock = true;
+						cvm._isInsideBlock = true;
 
 						ConversionHelpers.ConvertChecked(ref theLine, out inUncheckedRange);
 
@@ -617,11 +617,11 @@ internal sealed partial class MainPass
 							int ifPos = ExpressionHelper.FindPreviousCodeLine(Lines, line - 1);
 							if (ifPos > -1 && StringHelper.StartsWithAt(Lines[ifPos], 0, "#Else", true, true))
 							{
-								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), null));
+								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), null));
 							}
 							else
 							{
-								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), CommentTracker));
+								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
 						else if (ConditionConverter.IsElseIf(theLine))
@@ -634,17 +634,17 @@ internal sealed partial class MainPass
 							int ifPos = ExpressionHelper.FindPreviousCodeLine(Lines, line - 1);
 							if (ifPos > -1 && StringHelper.StartsWithAt(Lines[ifPos], 0, "#If ", true, true))
 							{
-								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), null));
+								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), null));
 							}
 							else
 							{
-								cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
+								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
 						else if (ConditionConverter.IsElse(theLine))
 						{
 							BlockBraces.RemoveOpeningBrace(Lines, line);
-							ConvertElse(ref theLine, cvm, Converted, Lines, line);
+							_g3929(ref theLine, cvm, Converted, Lines, line);
 						}
 						else if (StatementClassifier.IsForEach(theLine, out bool awaitForEach))
 						{
@@ -655,12 +655,12 @@ internal sealed partial class MainPass
 							}
 
 							BlockBraces.RemoveOpeningBrace(Lines, line);
-							LoopConverter.ConvertForEach(ref theLine, cvm.Blocks.Count, out string GetKeyword, out string SetKeyword);
+							LoopConverter.ConvertForEach(ref theLine, cvm.BlockStack.Count, out string GetKeyword, out string SetKeyword);
 
 							Copyright_LorriVik_g3656 cvmsc = new Copyright_LorriVik_g3656(BlockType.ForEachBlock, StringHelper.GetIndent(theLine), null);
 
 							cvmsc._g3670(SetKeyword, GetKeyword);
-							cvm.Blocks.Push(cvmsc);
+							cvm.BlockStack.Push(cvmsc);
 							if (awaitForEach)
 							{
 								theLine = StringHelper.GetIndent(theLine) + "await " + theLine.TrimStart();
@@ -682,28 +682,28 @@ internal sealed partial class MainPass
 								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + "(", rep, false, true);
 								theLine = theLine.Remove(theLine.Length - 1, 1);
 								Copyright_LorriVik_g3656 cvmsc = new Copyright_LorriVik_g3656(BlockType.WhileBlock, StringHelper.GetIndent(theLine), null);
-								cvm.Blocks.Push(cvmsc);
+								cvm.BlockStack.Push(cvmsc);
 							}
-							else if (isDoWhileEnd && cvm.Blocks.Count > 0)
+							else if (isDoWhileEnd && cvm.BlockStack.Count > 0)
 							{
-								Copyright_LorriVik_g3656 MyCVMStackContainer = cvm.Blocks.Peek();
+								Copyright_LorriVik_g3656 MyCVMStackContainer = cvm.BlockStack.Peek();
 								if (MyCVMStackContainer._g3662 == BlockType.DoWhileBlock)
 								{
 									changedToEndIf = true;
-									LoopConverter.ConvertDoWhileEnd(ref theLine, StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine.TrimStart()), "}while"), MyCVMStackContainer.Header, Converted);
+									LoopConverter.ConvertLoopWhile(ref theLine, StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine.TrimStart()), "}while"), MyCVMStackContainer._g3664, Converted);
 								}
 							}
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, VBKeywords.Return, true, true))
 						{
-							if (cvm.ReturnConverter != null)
+							if (cvm._helper != null)
 							{
 								int index = StringHelper.IndexOfCode(theLine, VBKeywords.Return);
 								if (index > -1)
 								{
 									string exprssn = theLine.Substring(index + VBKeywords.Return.Length).TrimStart().TrimEnd(';', ' ');
 
-									bool removeParens = cvm.ReturnConverter.RemoveParentheses(ref exprssn);
+									bool removeParens = cvm._helper._g4124(ref exprssn);
 									if (removeParens)
 									{
 										theLine = StringHelper.GetIndent(theLine) + VBKeywords.Return + " " + exprssn;
@@ -713,8 +713,8 @@ internal sealed partial class MainPass
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Catch, true, true))
 						{
-							ConvertCatch(ref theLine, cvm, Lines, line);
-							cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.CatchBlock, StringHelper.GetIndent(theLine), null));
+							Copyright_LorriVik_g3976(ref theLine, cvm, Lines, line);
+							cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.CatchBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Finally, true, true))
 						{
@@ -736,20 +736,20 @@ internal sealed partial class MainPass
 							if (StringHelper.Split(BracketHelper.GetContents(theLine, parenIndex), ',', false).Length > 1)
 							{
 								Notes.Add(ControlFlags.SwitchOnTuplePattern);
-								theLine = CodeComments.CommentOut(CurrentLine.Text);
+								theLine = CodeComments.CommentOut(CurrentLine);
 								BlockBraces.CommentOutFollowingBlock(Lines, line);
 								return true;
 							}
 
 							ConvertSwitch(ref theLine);
-							cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.SwitchBlock, StringHelper.GetIndent(theLine), null));
+							cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.SwitchBlock, StringHelper.GetIndent(theLine), null));
 
-							ConversionHelpers.CountCases(Lines, line, ref cvm.SwitchCaseCount);
+							ConversionHelpers.CountCases(Lines, line, ref cvm._currentIndex);
 						}
 						else if (StringHelper.RemoveWhitespace(theLine) == CSharpKeywords.Default + ":")
 						{
-							PrepareDefaultCase(Lines, line);
-							if (IsEmptyDefaultCase(Lines, line))
+							IgnoreFollowingCaseLabels(Lines, line);
+							if (MoveCaseLabels(Lines, line))
 							{
 								line -= 1;
 								return false;
@@ -757,7 +757,7 @@ internal sealed partial class MainPass
 
 							theLine = StringHelper.Replace(theLine, CSharpKeywords.Default, VBKeywords.CaseElse, false, true);
 							theLine = theLine.TrimEnd(':');
-							CustomRules.Instance.SetIndentLevel(cvm.Blocks.Count);
+							UserSymbolTracker.Instance.TrimLocals(cvm.BlockStack.Count);
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, "yield", true, true))
 						{
@@ -767,8 +767,8 @@ internal sealed partial class MainPass
 						else if (StringHelper.StartsWithAt(theLine, 0, "lock", true, true))
 						{
 							BlockBraces.RemoveOpeningBrace(Lines, line);
-							ConvertLock(ref theLine);
-							cvm.Blocks.Push(new Copyright_LorriVik_g3656(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
+							Copyright_LorriVik_g3966(ref theLine);
+							cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Using, true, true))
 						{
@@ -778,10 +778,10 @@ internal sealed partial class MainPass
 							BlockBraces.RemoveOpeningBrace(Lines, line);
 							if (StringHelper.RemoveWhitespace(theLine) == "using(Nothing)")
 							{
-								if (BlockBraces.HasBody(theLine, Lines, line))
+								if (BlockScanner.IsBlockStart(theLine, Lines, line))
 								{
 									int pos = ExpressionHelper.FindNextCodeLine(Lines, line + 1, true);
-									int epos = BlockBraces.FindClosingBrace(Lines, pos);
+									int epos = Copyright_LorriVik_g816._g822(Lines, pos);
 									if (epos > -1)
 									{
 										Lines[pos] = "ignore";
@@ -800,7 +800,7 @@ internal sealed partial class MainPass
 								}
 
 								Copyright_LorriVik_g3656 MyCVMStackContainer = new Copyright_LorriVik_g3656(BlockType.UsingBlock, StringHelper.GetIndent(theLine), null);
-								cvm.Blocks.Push(MyCVMStackContainer);
+								cvm.BlockStack.Push(MyCVMStackContainer);
 							}
 
 							if (noChange)
@@ -812,10 +812,10 @@ internal sealed partial class MainPass
 								return true;
 							}
 						}
-						else if (BlockBraces.HasBody(theLine, Lines, line) && StatementClassifier.IsMethodHeader(theLine, ""))
+						else if (BlockScanner.IsBlockStart(theLine, Lines, line) && DeclarationAnalyzer.IsMethodHeader(theLine, ""))
 						{
 							Notes.Add(ControlFlags.LocalFunction);
-							BlockBraces.CommentOutBlock(ref theLine, Lines, line);
+							Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
 							processed = true;
 							return true;
 						}
@@ -825,7 +825,7 @@ internal sealed partial class MainPass
 							return true;
 						}
 
-						ConvertMethodCalls(ref theLine, Lines, line, Converted, cvm, CommentTracker);
+						_g3960(ref theLine, Lines, line, Converted, cvm, CommentTracker);
 
 						theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Beep + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Beep + "(", true, true);
 						theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Shell + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Shell + "(", true, true);
@@ -838,37 +838,37 @@ internal sealed partial class MainPass
 							theLine = StringHelper.Replace(theLine, "get_Item", "Item", true, true);
 						}
 
-						ConvertMyObject(ref theLine);
+						_g3982(ref theLine, cvm);
 
-						ConvertCompoundAssignment(ref theLine);
+						Copyright_LorriVik_g3991(ref theLine);
 
 						int zeqpos = theLine.IndexOf('=');
 						if (zeqpos > -1)
 						{
 							string left = theLine.Substring(0, zeqpos).Trim();
 
-							if (IdentifierHelper.IsIdentifier(left) && CustomRules.Instance.IsEvent(left))
+							if (IdentifierHelper.IsIdentifier(left) && UserSymbolTracker.Instance.HasEventNamed(left))
 							{
 								theLine = theLine.Insert(zeqpos, "+");
 							}
 						}
 
-						if (EventHandlers.IsStatement(theLine, HandlerStatementType.AddHandlerStatement, cvm.HandlesEvents, Converted))
+						if (EventWireupConverter.IsEventWireup(theLine, HandlerStatementType.AddHandlerStatement, cvm._g3917, Converted))
 						{
-							EventHandlers.ConvertAddHandler(ref theLine, cvm, Converted, out bool handlerDone);
+							EventWireupConverter.ConvertAddHandler(ref theLine, cvm, Converted, out bool handlerDone);
 
 							if (handlerDone)
 							{
 								return false;
 							}
 						}
-						else if (EventHandlers.IsStatement(theLine, HandlerStatementType.RemoveHandlerStatement, false, Converted))
+						else if (EventWireupConverter.IsEventWireup(theLine, HandlerStatementType.RemoveHandlerStatement, false, Converted))
 						{
-							EventHandlers.ConvertRemoveHandler(ref theLine);
+							EventWireupConverter.ConvertRemoveHandler(ref theLine);
 						}
 
 						RegisterIdentifiers(theLine);
-						ConvertOperators(ref theLine);
+						ConvertIntegerDivision(ref theLine);
 
 						// register the variable for later reference.
 						RegisterVariable(ref theLine, CSharpStatement);
@@ -893,7 +893,7 @@ internal sealed partial class MainPass
 						ExpressionConverter.ConvertStatement(ref theLine);
 					}
 
-					ConvertKeywords(ref theLine);
+					StatementsCS.ConvertKeywords(ref theLine);
 
 					if (StringHelper.IndexOfCode(theLine, "Assembly.GetManifestResourceNames", 0, true) > -1)
 					{
@@ -907,45 +907,45 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other)
 					{
-						QueryConverter.Instance.ConvertLocalStatement(ref theLine, isDeclaration || isExpandableProp, Lines, line);
+						CSConvert.Converter.ConvertMemberReferences(ref theLine, isDeclaration || isExpandableProp, Lines, line);
 					}
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.EventDeclaration)
 					{
-						CustomRules.Instance.ApplyStatementRules(ref theLine, CSharpStatement, Lines, line);
+						UserSymbolTracker.Instance.ConvertEventReferences(ref theLine, CSharpStatement == StatementType.EventDeclaration ? _g648.EventDeclaration : _g648.Statement, Lines, line);
 						if (theLine == "ignore")
 						{
-							if (cvm.Blocks.Count > 0 && cvm.Blocks.Peek()._g3662 == BlockType.IfBlock)
+							if (cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek()._g3662 == BlockType.IfBlock)
 							{
-								cvm.Blocks.Pop();
+								cvm.BlockStack.Pop();
 							}
 							return false;
 						}
 					}
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
-						ConvertTypeOf(ref theLine);
+						_g3985(ref theLine);
 
 						theLine = StringHelper.ReplaceWord(theLine, "GetType(", "Me.GetType(", true, true);
 
-						ConvertLambdas(ref theLine, Converted, Lines, line, cvm, CommentTracker);
+						_g3958(ref theLine, Converted, Lines, line, cvm, CommentTracker);
 
 						ConvertStringConcatenation(ref theLine);
 
 						string Identifier = TypeScope.Instance.GetTypeName();
 						if (StringHelper.IndexOfCode(theLine, "==") > -1 || StringHelper.IndexOfCode(theLine, "!=") > -1)
 						{
-							ConvertComparisons(ref theLine, Identifier);
+							_g3965(ref theLine, Identifier);
 						}
 
-						ConvertCharLiterals(ref theLine);
+						ConvertCharToString(ref theLine);
 
 						NullableConverter.ConvertNullConditional(ref theLine, Lines, line, false);
 
-						QueryConverter.Instance.ConvertQueries(ref theLine, Lines, line, Converted, cvm, CommentTracker);
+						CSConvert.Converter.ConvertObjectCreations(ref theLine, Lines, line, Converted, cvm, CommentTracker);
 
-						QueryConverter.Instance.ConvertQueryVariables(ref theLine, isDeclaration || isExpandableProp, Identifier, Converted, Lines, line, cvm, CommentTracker);
+						CSConvert.Converter.ConvertMethodCalls(ref theLine, isDeclaration || isExpandableProp, Identifier, Converted, Lines, line, cvm, CommentTracker);
 
-						QueryConverter.Instance.ConvertQueryIdentifiers(ref theLine, Identifier, isDeclaration || isExpandableProp);
+						CSConvert.Converter.MemberAccess(ref theLine, Identifier, isDeclaration || isExpandableProp);
 
 						ConvertIsOperator(ref theLine, Identifier);
 
@@ -954,7 +954,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
-						ConvertSetProperty(ref theLine, Converted, Lines, line, cvm, out bool setPropertyDone, CommentTracker);
+						_g3967(ref theLine, Converted, Lines, line, cvm, out bool setPropertyDone, CommentTracker);
 						if (setPropertyDone)
 						{
 							return false;
@@ -963,32 +963,32 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.MethodHeader)
 					{
-						CustomRules.Instance.ApplyMethodRules(ref theLine, isDeclaration || isExpandableProp, cvm);
+						UserSymbolTracker.Instance.RenameFieldsInCurrentNamespace(ref theLine, isDeclaration || isExpandableProp, cvm);
 					}
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
-						CustomRules.Instance.ApplyExpressionRules(ref theLine, isDeclaration || isExpandableProp, cvm);
-						CustomRules.Instance.ApplyMemberRules(ref theLine, isDeclaration || isExpandableProp, cvm);
+						UserSymbolTracker.Instance.RenameFieldsInEnclosingNamespace(ref theLine, isDeclaration || isExpandableProp, cvm);
+						UserSymbolTracker.Instance.RenameQualifiedFieldReferences(ref theLine, isDeclaration || isExpandableProp, cvm);
 
 						if (CSharpStatement == StatementType.Other)
 						{
-							CustomRules.Instance.ApplyLocalRules(ref theLine, isExpandableProp, cvm);
+							UserSymbolTracker.Instance.RenameLocals(ref theLine, isExpandableProp, cvm);
 						}
-						CustomRules.Instance.ApplyLineRules(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
-						CustomRules.Instance.ApplyBlockRules(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
-						CustomRules.Instance.ApplyCallRules(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
-						CustomRules.Instance.ApplyTypeRules(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
+						UserSymbolTracker.Instance.RenameMethodReferencesInCurrentNamespace(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
+						UserSymbolTracker.Instance.RenameMethodReferencesInEnclosingNamespace(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
+						UserSymbolTracker.Instance.RenameStaticMethodReferences(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
+						UserSymbolTracker.Instance.RenameQualifiedMethodReferences(ref theLine, Lines, line, Converted, isDeclaration || isExpandableProp, cvm, CommentTracker);
 
-						QueryConverter.Instance.FinishQueries(ref theLine);
+						CSConvert.Converter.AdjustMethodCalls(ref theLine);
 
 						List<string> idents = null;
 						string theCopy = theLine;
 
-						ExtractIdentifiers(ref theLine, ref idents, isDeclaration);
+						ConvertConditionalOperators(ref theLine, ref idents, isDeclaration);
 						if (idents != null)
 						{
-							ExpandIdentifiers(ref theLine, theCopy, idents, isExpandableProp, Lines, ref originalLine);
+							InsertAdditionalDeclarations(ref theLine, theCopy, idents, isExpandableProp, Lines, ref originalLine);
 
 							if (!isExpandableProp)
 							{
@@ -999,13 +999,13 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement != StatementType.Other)
 					{
-						if (TypeScope.Instance.IsModule || CurrentLine.IsSnippet && inExtension)
+						if (TypeScope.Instance.IsModule || IsSnippet && inExtension)
 						{
 							theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Public + " ", "", false, true);
 						}
 					}
 
-					ConvertStatementEnd(ref theLine, CSharpStatement, Converted, Lines, ref originalLine, cvm, CommentTracker);
+					ConvertExpressionLine(ref theLine, CSharpStatement, Converted, Lines, ref originalLine, cvm, CommentTracker);
 
 					if (theLine == "ignore")
 					{
@@ -1018,22 +1018,22 @@ internal sealed partial class MainPass
 					}
 
 					theLine = theLine.Replace("ConverterTempAmpersand", "&");
-					ConvertEscapes(ref theLine);
+					ConvertStringEscapes(ref theLine);
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
-						ConvertArrayInitializers(ref theLine);
+						_g3989(ref theLine);
 					}
 
-					bool inUnchecked = inUncheckedRange || cvm.Blocks.Count > 0 && cvm.Blocks.Peek()._g3662 == BlockType.UncheckedBlock;
+					bool inUnchecked = inUncheckedRange || cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek()._g3662 == BlockType.UncheckedBlock;
 
-					ConvertOverflowChecks(ref theLine, inUnchecked);
+					_g3964(ref theLine, inUnchecked);
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
 						ConvertIncrements(ref theLine);
 
-						ConversionHelpers.ConvertShifts(ref theLine);
+						_g3987(ref theLine);
 					}
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AbstractMethodHeader || CSharpStatement == StatementType.MethodHeader || CSharpStatement == StatementType.DelegateDeclaration)
@@ -1043,19 +1043,19 @@ internal sealed partial class MainPass
 
 					if (!isNested && CSharpStatement == StatementType.Other)
 					{
-						CustomRules.Instance.EndStatement();
+						UserSymbolTracker.Instance.RemoveOutOfScopeLocals();
 					}
 
 					if (CSharpStatement == StatementType.Other)
 					{
-						ConvertReferredVariables(ref theLine, Converted, Lines, line, cvm, CommentTracker);
+						_g3990(ref theLine, Converted, Lines, line, cvm, CommentTracker);
 					}
 
 					if (StringHelper.IndexOfWord(theLine, UnderscorePlaceholder, 0, true) > -1)
 					{
-						CurrentLine.Text = StringHelper.ReplaceWord(CurrentLine.Text, UnderscorePlaceholder, "_", true, true);
+						CurrentLine = StringHelper.ReplaceWord(CurrentLine, UnderscorePlaceholder, "_", true, true);
 						theLine = StringHelper.ReplaceWord(theLine, UnderscorePlaceholder, "underscore", true, true);
-						if (CustomRules.Instance.IsKnownIdentifier(UnderscorePlaceholder) || CustomRules.Instance.IsKnownMember(UnderscorePlaceholder))
+						if (UserSymbolTracker.Instance.IsOuterLocalName(UnderscorePlaceholder) || UserSymbolTracker.Instance.HasPropertyNamed(UnderscorePlaceholder))
 						{
 							Notes.Add(ControlFlags.UnderscoreIdentifier);
 						}
@@ -1118,11 +1118,11 @@ internal sealed partial class MainPass
 				{
 					if (processed)
 					{
-						Converted.Append("\r\n" + CodeComments.CommentOut(StringHelper.GetIndent(CurrentLine.Text) + attributeComment));
+						Converted.Append("\r\n" + CodeComments.CommentOut(StringHelper.GetIndent(CurrentLine) + attributeComment));
 					}
 					else
 					{
-						foreach (string param in SplitAttributes(attributeLines))
+						foreach (string param in GetAttributeBlocks(attributeLines))
 						{
 							if (Options.ConversionOptions.ImplicitLineContinuation)
 							{
@@ -1141,7 +1141,7 @@ internal sealed partial class MainPass
 					Converted.Append("\r\n" + StringHelper.GetIndent(theLine) + "<System.Runtime.CompilerServices.Extension> _");
 				}
 
-				if (!PatternMatching.TryAppend(ref theLine, Converted, cvm))
+				if (!LambdaConverter.ExpandLambdaTokens(ref theLine, Converted, cvm))
 				{
 					if (Converted.Length == 0)
 					{
@@ -1167,10 +1167,10 @@ internal sealed partial class MainPass
 					Converted.Append(partialMethodText);
 				}
 
-				if (changedToEndIf && cvm.Blocks.Count > 0)
+				if (changedToEndIf && cvm.BlockStack.Count > 0)
 				{
-					CloseBlocks(cvm, Lines, line, false, out _, out _, out _, out _, out _, out _, out _, out _);
-					CustomRules.Instance.SetIndentLevel(cvm.Blocks.Count + 1);
+					_g3992(cvm, Lines, line, false, out _, out _, out _, out _, out _, out _, out _, out _);
+					UserSymbolTracker.Instance.TrimLocals(cvm.BlockStack.Count + 1);
 				}
 
 				if (constraint.Length > 0)
@@ -1192,15 +1192,15 @@ internal sealed partial class MainPass
 					}
 				}
 
-				if (cvm.PendingLines.Count > 0)
+				if (cvm._outputLines.Count > 0)
 				{
-					foreach (string pending in cvm.PendingLines)
+					foreach (string pending in cvm._outputLines)
 					{
 						Converted.Append(pending);
 					}
 
 					Converted.Append("\r\n");
-					cvm.PendingLines.Clear();
+					cvm._outputLines.Clear();
 				}
 			}
 			catch (Exception ex)
@@ -1214,7 +1214,7 @@ internal sealed partial class MainPass
 			ConversionLog.Record(fileName, Environment.TickCount - TickCount, "MP");
 		}
 
-		if (!CurrentLine.IsSnippet && cvm.AddNamespace && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
+		if (!IsSnippet && cvm._isSingleLine && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
 			Converted.Append("\r\nEnd Namespace");
 		}

@@ -817,7 +817,7 @@ public static class LanguageKeywords
 			}
 		}
 
-		_g3530._g2252(ref code);
+		StatementsCS.RemoveKeywordEscapes(ref code);
 	}
 	internal static string NewKeyword
 	{

@@ -69,7 +69,7 @@ internal sealed class _g4053 {
 		oldQualifier = qualifierToReplace;
 		newQualifier = qualifierReplacement;
 
-		_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new Copyright_LorriVik_g2181(typeName, typeArguments), typeFlag);
+		_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new TypeReference(typeName, typeArguments), typeFlag);
 
 		if (_g4013._g4090) {
 			int typeArgCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
@@ -92,7 +92,7 @@ internal sealed class _g4053 {
 		get {
 			_g4053 clone = (_g4053)MemberwiseClone();
 			if (delegateMember != null) {
-				clone.delegateMember = delegateMember._g413;
+				clone.delegateMember = delegateMember.Copy;
 			}
 			clone._g4014 = _g412._g413(_g4014, null);
 			return clone;
@@ -106,7 +106,7 @@ internal sealed class _g4053 {
 		result._g153 = position;
 		return result;
 	}
-	public static _g4053 _g4060(_g3878 symbol, string containerName, bool typeFlag) {
+	public static _g4053 _g4060(Concrete_Function symbol, string containerName, bool typeFlag) {
 		symbol.Copyright_LorriVik_g166(out string typeText, out string typeArgText, out string typeSuffix, out bool clearTypeFlag);
 
 		if (clearTypeFlag) {
@@ -123,16 +123,16 @@ internal sealed class _g4053 {
 
 		string typeName = TypeNameConversion.ConvertTypeName(typeText);
 
-		return new _g4053(symbol._g149, true, containerName, TypeScope.Instance.CurrentNamespace, typeName, "", VariableKind.None, 0, false, symbol._g150, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
+		return new _g4053(symbol.tokenized_identifier_name, true, containerName, TypeScope.Instance.CurrentNamespace, typeName, "", VariableKind.None, 0, false, symbol.source_proprietary_code, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
 		{
-			_g4014 = { symbol._g152 }
+			_g4014 = { symbol.string_comparison_modifier }
 		};
 	}
 	public void _g4024(VariableKind kind, string replacementName) {
 		_g4015 = kind;
 		Copyright_LorriVik_g4016 = replacementName;
 	}
-	public bool Copyright_LorriVik_g4061(ref string line, ref int position, bool allowChange, Copyright_LorriVik_g3891 context) {
+	public bool Copyright_LorriVik_g4061(ref string line, ref int position, bool allowChange, MainPass context) {
 		if (_g2202.Length > 0) {
 			if (_g2260._g2267(line, _g550, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, _g550, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
 				ConvertOccurrence(ref line, Scope.Global, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref position, ref end);
@@ -146,28 +146,28 @@ internal sealed class _g4053 {
 
 		return false;
 	}
-	private bool ConvertDelegateInvocation(ref string line, Copyright_LorriVik_g3891 context, Scope scope, string currentName, bool allowChange, ref int position) {
+	private bool ConvertDelegateInvocation(ref string line, MainPass context, Scope scope, string currentName, bool allowChange, ref int position) {
 		if (delegateMember != null) {
-			if (_g2260._g2268(line, _g550 + ".Invoke", position, delegateMember._g157, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, _g550 + ".Invoke", position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember._g157, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
-				if (delegateMember._g4032(ref line, _g550 + ".Invoke", scopeText, suffix, scope, context, null, -1, null, currentName, ref start, ref position, ref end, null)) {
+			if (_g2260._g2268(line, _g550 + ".Invoke", position, delegateMember.Signature, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, _g550 + ".Invoke", position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
+				if (delegateMember.ConvertCall(ref line, _g550 + ".Invoke", scopeText, suffix, scope, context, null, -1, null, currentName, ref start, ref position, ref end, null)) {
 					return true;
 				}
 			}
-			else if (_g2260._g2268(line, _g550, position, delegateMember._g157, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, _g550, position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember._g157, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember._g4032(ref line, _g550, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
+			else if (_g2260._g2268(line, _g550, position, delegateMember.Signature, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, _g550, position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember.ConvertCall(ref line, _g550, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
 				return true;
 			}
 		}
 
 		return false;
 	}
-	public void _g4063(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
+	public void _g4063(ref string line, bool allowChange, MainPass context) {
 		ReplaceQualifier(ref line, false);
 
 		if (StringHelper.IndexOfCode(line, _g550, 0, true) > -1) {
 			ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
 		}
 	}
-	public void _g4064(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
+	public void _g4064(ref string line, bool allowChange, MainPass context) {
 		if (_g554) {
 			if (StringHelper.IndexOfCode(line, _g550, 0, true) > -1) {
 				ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
@@ -179,7 +179,7 @@ internal sealed class _g4053 {
 			}
 		}
 	}
-	public void _g4065(ref string line, bool allowChange, Copyright_LorriVik_g3891 context) {
+	public void _g4065(ref string line, bool allowChange, MainPass context) {
 		ReplaceQualifier(ref line, true);
 
 		if (StringHelper.IndexOfWord(line, _g550, 0, true) == -1) {
@@ -205,14 +205,14 @@ internal sealed class _g4053 {
 			}
 		}
 	}
-	private void ConvertOccurrence(ref string line, Scope scope, Copyright_LorriVik_g3891 context, string currentName, string scopeText, ref int start, ref int position, ref int end) {
+	private void ConvertOccurrence(ref string line, Scope scope, MainPass context, string currentName, string scopeText, ref int start, ref int position, ref int end) {
 		_g4067 typeInfo = _g4013;
 		string newName = typeInfo._g564;
 		string newScopeName1 = typeInfo._g3744;
 		string newScopeName2 = typeInfo.Copyright_LorriVik_g566;
 
 		if (GenericArguments._g2167("", typeInfo._g3742, scopeText, ref newName, ref newScopeName1, ref newScopeName2, false)) {
-			typeInfo = new _g4067(newName, newScopeName1, newScopeName2, new Copyright_LorriVik_g2181(), false);
+			typeInfo = new _g4067(newName, newScopeName1, newScopeName2, new TypeReference(), false);
 		}
 
 		int originalStart = start;
@@ -235,7 +235,7 @@ internal sealed class _g4053 {
 			line = StringHelper.ReplaceRange(line, position, _g550.Length, Copyright_LorriVik_g4016);
 		}
 	}
-	private void ConvertOccurrences(ref string line, Scope scope, bool allowChange, Copyright_LorriVik_g3891 context) {
+	private void ConvertOccurrences(ref string line, Scope scope, bool allowChange, MainPass context) {
 		int index = -1;
 
 		if (scope == Scope.Global) {
@@ -267,8 +267,8 @@ internal sealed class _g4053 {
 		}
 
 		if (delegateMember != null) {
-			delegateMember._g4033(ref line, null, -1, null, delegateMember._g157._g550 + ".Invoke", scope, allowChange, context, true, null);
-			delegateMember._g4033(ref line, null, -1, null, delegateMember._g157._g550, scope, allowChange, context, true, null);
+			delegateMember.ConvertAllReferences(ref line, null, -1, null, delegateMember.Signature._g550 + ".Invoke", scope, allowChange, context, true, null);
+			delegateMember.ConvertAllReferences(ref line, null, -1, null, delegateMember.Signature._g550, scope, allowChange, context, true, null);
 		}
 	}
 	public void _g4035() {
@@ -279,7 +279,7 @@ internal sealed class _g4053 {
 				ExpressionHelper.SplitTypeName(fullName, out string baseName, out string typeArguments, out string typeSuffix);
 				string typeName = TypeNameConversion.ConvertTypeName(baseName);
 				_g3497._g3504(ref typeArguments, ref typeSuffix);
-				_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new Copyright_LorriVik_g2181(), false);
+				_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new TypeReference(), false);
 			}
 		}
 	}

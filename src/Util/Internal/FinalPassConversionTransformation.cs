@@ -11,8 +11,8 @@ internal static class FinalPassConversionTransformation
 		int startTickCount = Environment.TickCount;
 
 		StringBuilder builder = new StringBuilder();
-		SwitchCasesTransformation switchTransformation = new SwitchCasesTransformation();
-		bool generateInitBlock = ConversionContext.IsSnippet || !Options.ConversionOptions.UseBaseFrameworkConversions || ConversionSettings.Instance.IsFormConversion;
+		NamespaceUsage switchTransformation = new NamespaceUsage();
+		bool generateInitBlock = MainPass.IsSnippet || !Options.ConversionOptions.UseBaseFrameworkConversions || ConversionSettings.Instance.IsFormConversion;
 		int initBlockInsertionPoint = -1;
 		Stack<string> functionStack = new Stack<string>();
 		List<string> lines = new List<string>(StringHelper.SplitLines(source));
@@ -24,7 +24,7 @@ internal static class FinalPassConversionTransformation
 		string result;
 		while (i < lines.Count - 1)
 		{
-			if (App.SpecialNETFileFormatCancelConversions)
+			if (App.IsCancelled)
 			{
 				return "";
 			}
@@ -63,7 +63,7 @@ internal static class FinalPassConversionTransformation
 						int lastIndex = line.Length;
 						while ((lastIndex = StringHelper.LastIndexOfWholeWord(line, "TangibleTempSpecialIfOperator(", lastIndex - 1, true)) > -1)
 						{
-							if (App.SpecialNETFileFormatCancelConversions)
+							if (App.IsCancelled)
 							{
 								return "";
 							}
@@ -106,7 +106,7 @@ internal static class FinalPassConversionTransformation
 							}
 						}
 
-						if (!useNETConversions && ConversionContext.TimeoutCheckEnabled)
+						if (!useNETConversions && MainPass.TimeoutCheckEnabled)
 						{
 							if (App.TimedOut(++callCount, builder))
 							{
@@ -126,7 +126,7 @@ internal static class FinalPassConversionTransformation
 
 						CodeComments.SplitTrailingComment(ref line, out afterLine);
 
-						ConversionContext.CurrentLine = line;
+						MainPass.CurrentLine = line;
 						if (generateInitBlock && initBlockInsertionPoint == -1 && StringHelper.StartsWithAt(line, 0, Keywords.StartOfInitBlockMarker + " ", true, true))
 						{
 							if (builder.Length == 0)
@@ -139,10 +139,10 @@ internal static class FinalPassConversionTransformation
 							}
 						}
 
-						switchTransformation.StandardTransform(ref line);
-						ExpressionConverter.Convert(ref line);
-						BlockConverter.Convert(ref line, lines, i);
-						if (StatementConverter.TryJoinStatement(line, lines, ref originalIndex, afterLine))
+						switchTransformation.RemoveQualifiers(ref line);
+						StatementsCS.ConvertBackTempPlaceholders(ref line);
+						StatementsCS.ConvertRawStringLiteral(ref line, lines, i);
+						if (MainPass.TryJoinStatement(line, lines, ref originalIndex, afterLine))
 						{
 							if (singleLineIfIndex == i)
 							{
@@ -187,7 +187,7 @@ internal static class FinalPassConversionTransformation
 									{
 										string functionName = functionStack.Peek();
 										List<string> additionalLines;
-										if (EventHandlerInserter.Instance.TryGetAdditionalLines(eventName, functionName, out additionalLines))
+										if (UserSymbolTracker.Instance.TryGetRaiseEventInfo(eventName, functionName, out additionalLines))
 										{
 											lines.InsertRange(i + 1, additionalLines);
 										}
@@ -205,7 +205,7 @@ internal static class FinalPassConversionTransformation
 							if (nextLineIndex > -1)
 							{
 								string nextLine = lines[nextLineIndex].TrimStart().Substring("Loop While ".Length).Trim();
-								if (StringHelper.StartsWith(nextLine, TempNames.LoopConditionPrefix) && IdentifierHelper.IsIdentifier(nextLine))
+								if (StringHelper.StartsWith(nextLine, MainPass.ConditionalFlagPrefix) && IdentifierHelper.IsIdentifier(nextLine))
 								{
 									string variableDeclaration = StringHelper.GetIndent(line) + "Dim " + nextLine + " As Boolean";
 									variableDeclaration = StringHelper.NormalizeLine(variableDeclaration);
@@ -236,7 +236,7 @@ internal static class FinalPassConversionTransformation
 						line = StringHelper.ReplaceWord(line, CSharpKeywords.Unsafe + " ", "", true, true);
 						line = StringHelper.ReplaceWord(line, CSharpKeywords.Volatile + " ", "", true, true);
 
-						KeywordConverter.Convert(ref line);
+						StatementsCS.ConvertKeywords(ref line);
 
 						line = StringHelper.ReplaceWord(line, "partial", "[partial]", true, true);
 						line = StringHelper.ReplaceWord(line, "global", "[global]", true, true);
@@ -252,9 +252,10 @@ internal static class FinalPassConversionTransformation
 
 						ConvertOpenParenthesesToCharAccess(ref line);
 
-						NumericHelper.ConvertLiterals(ref line);
+						StatementsCS.ConvertHexLiterals(ref line);
+						StatementsCS.ConvertBinaryLiterals(ref line);
 
-						StatementConverter.ConvertAssignments(ref line);
+						MainPass.ConvertAssignments(ref line);
 
 						ConvertModulusToMod(ref line);
 
@@ -328,7 +329,7 @@ internal static class FinalPassConversionTransformation
 
 				if (isCommentLine)
 				{
-					CommentConverter.Convert(ref line, ref afterLine);
+					StatementsCS.ConvertDocComment(ref line);
 				}
 
 				line = StringHelper.NormalizeLine(line);
@@ -374,14 +375,14 @@ internal static class FinalPassConversionTransformation
 		builder.Replace(TangibleTempSpecialIfOperator, VBKeywords.If);
 
 		result = builder.ToString();
-		if (!ConversionContext.IsSnippet && !StringHelper.EndsWith(result, "\r\n"))
+		if (!MainPass.IsSnippet && !StringHelper.EndsWith(result, "\r\n"))
 		{
 			result += "\r\n";
 		}
 
 		if (generateInitBlock)
 		{
-			string initBlock = switchTransformation.GetSwitchSupportCode(builder);
+			string initBlock = switchTransformation.Header(builder);
 			if (initBlock.Length > 0)
 			{
 				if (initBlockInsertionPoint > -1)
@@ -395,7 +396,7 @@ internal static class FinalPassConversionTransformation
 			}
 		}
 
-		if (ConversionContext.IsSnippet)
+		if (MainPass.IsSnippet)
 		{
 			string optionHeader = "";
 			if (Options.ConversionOptions.IncludeOptionInferOn)
@@ -413,7 +414,7 @@ internal static class FinalPassConversionTransformation
 			}
 		}
 
-		ResultPostProcessor.Process(ref result);
+		StringInterpolation.FromStringFormat(ref result);
 
 		if (loggingEnabled)
 		{
@@ -433,7 +434,7 @@ internal static class FinalPassConversionTransformation
 		int startIndex = -1;
 		while ((startIndex = StringHelper.IndexOfWord(line, "New ", startIndex + 1, true)) > -1)
 		{
-			if (App.SpecialNETFileFormatCancelConversions)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -672,7 +673,7 @@ internal static class FinalPassConversionTransformation
 		index = -1;
 		while ((index = StringHelper.IndexOfCode(line, "+ (\"", index + 1, true)) > -1)
 		{
-			if (App.SpecialNETFileFormatCancelConversions)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -703,7 +704,7 @@ internal static class FinalPassConversionTransformation
 		index = -1;
 		while ((index = StringHelper.IndexOfCode(line, "+ \"", index + 1, true)) > -1)
 		{
-			if (App.SpecialNETFileFormatCancelConversions)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -725,7 +726,7 @@ internal static class FinalPassConversionTransformation
 		index = -1;
 		while ((index = StringHelper.IndexOfCode(line, "+\"", index + 1, true)) > -1)
 		{
-			if (App.SpecialNETFileFormatCancelConversions)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -814,7 +815,7 @@ internal static class FinalPassConversionTransformation
 		int startIndex = -1;
 		while ((startIndex = StringHelper.IndexOfCode(line, "Nullable(Of ", startIndex + 1, false)) > -1)
 		{
-			if (App.SpecialNETFileFormatCancelConversions)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -960,7 +961,7 @@ internal static class FinalPassConversionTransformation
 			int assignmentIndex = -1;
 			while ((assignmentIndex = StringHelper.IndexOfCode(line, "= New", assignmentIndex + 1, true)) > -1)
 			{
-				if (App.SpecialNETFileFormatCancelConversions)
+				if (App.IsCancelled)
 				{
 					return;
 				}
@@ -991,7 +992,7 @@ internal static class FinalPassConversionTransformation
 								else if (nextChar == '.')
 								{
 									int dotIndex = line.IndexOf('.', closeIndex + 1);
-									string memberAccess = StatementConverter.GetExpression(line, dotIndex, ExpressionOptions.UnaryOps);
+									string memberAccess = ExpressionHelper.GetFollowingExpression(line, dotIndex, ExpressionOptions.UnaryOps);
 									if (StringHelper.EndsWith(memberAccess, "()"))
 									{
 										memberAccess = memberAccess.Substring(0, memberAccess.Length - "()".Length);
@@ -1042,7 +1043,7 @@ internal static class FinalPassConversionTransformation
 							int asIndex = assignmentIndex;
 							while ((asIndex = StringHelper.LastIndexOfWholeWord(line, VBKeywords.As, asIndex - 1, true)) > -1)
 							{
-								if (App.SpecialNETFileFormatCancelConversions)
+								if (App.IsCancelled)
 								{
 									return;
 								}
@@ -1109,7 +1110,7 @@ internal static class FinalPassConversionTransformation
 		int startIndex = -1;
 		while ((startIndex = StringHelper.IndexOf(line, "\"TangibleTempVerbatimOpenTag", startIndex + 1)) > -1)
 		{
-			if (App.SpecialNETFileFormatCancelConversions)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -1152,7 +1153,7 @@ internal static class FinalPassConversionTransformation
 		int newIndex = -1;
 		while ((newIndex = StringHelper.IndexOfWord(line, VBKeywords.New, newIndex + 1, true)) > -1)
 		{
-			if (App.SpecialNETFileFormatCancelConversions)
+			if (App.IsCancelled)
 			{
 				return;
 			}
@@ -1204,13 +1205,13 @@ internal static class FinalPassConversionTransformation
 		movedComment = "";
 		if (StringHelper.StartsWithAt(line, 0, "If ", true, true) && StringHelper.EndsWith(line, " Then"))
 		{
-			int statementIndex = StatementConverter.GetNextSignificantLine(lines, index + 1);
+			int statementIndex = ExpressionHelper.FindNextCodeLine(lines, index + 1);
 			if (statementIndex > -1)
 			{
 				string statement = lines[statementIndex].Trim();
 				if (statement != "Else" && !StringHelper.StartsWith(statement, "ElseIf") && !StringHelper.StartsWith(statement, "End If"))
 				{
-					int endIfIndex = StatementConverter.GetNextSignificantLine(lines, statementIndex + 1);
+					int endIfIndex = ExpressionHelper.FindNextCodeLine(lines, statementIndex + 1);
 					if (endIfIndex > -1 && lines[endIfIndex].Trim() == "End If")
 					{
 						joinedLineIndex = statementIndex;

@@ -44,4 +44,9 @@ internal static class BaseLanguages
 				new ErrorInfo("The following 'throw' expression is not converted by " + App.ProductName + ":", ErrorType.Task, true));
 		}
 	}
+
+	// the common base of the per-method and per-file results that the console collects
+	internal abstract class MethodBodyResult
+	{
+	}
 }

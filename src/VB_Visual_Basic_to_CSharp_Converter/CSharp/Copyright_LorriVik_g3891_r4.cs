@@ -1,26 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Copyright_LorriVik_g2180;
-using Copyright_LorriVik_g2197;
-using Copyright_LorriVik_g2565;
-using Copyright_LorriVik_g2644;
-using Copyright_LorriVik_g2696;
-using Copyright_LorriVik_g2705;
-using Copyright_LorriVik_g2722;
-using Copyright_LorriVik_g2732;
-using Copyright_LorriVik_g2752;
-using Copyright_LorriVik_g3379;
-using Copyright_LorriVik_g3420;
-using Copyright_LorriVik_g3606;
-using Copyright_LorriVik_g3657;
-using Copyright_LorriVik_g3668;
-using Copyright_LorriVik_g43;
 
-internal sealed partial class Copyright_LorriVik_g3891
+internal sealed partial class MainPass
 {
-	private static readonly HashSet<string> _g3894 = new HashSet<string>();
-
 	private static readonly IReadOnlyList<string> _g3943 = new List<string>
 	{
 		"Convert.ToString", "System.Convert.ToString"
@@ -338,7 +321,7 @@ internal sealed partial class Copyright_LorriVik_g3891
 		expression = StringHelper.NormalizeLine(expression);
 	}
 
-	private static Copyright_LorriVik_g3656 _g3992(Copyright_LorriVik_g3891 converter, List<string> lines, int lineIndex, bool onlyIfWaitingForBrace, out bool closesClass, out bool closesModule, out bool closesStruct, out bool closesEnum, out bool closesInterface, out bool closesMethod, out bool closesNamespace, out bool closesCustomEvent)
+	private static Copyright_LorriVik_g3656 _g3992(MainPass converter, List<string> lines, int lineIndex, bool onlyIfWaitingForBrace, out bool closesClass, out bool closesModule, out bool closesStruct, out bool closesEnum, out bool closesInterface, out bool closesMethod, out bool closesNamespace, out bool closesCustomEvent)
 	{
 		closesClass = false;
 		closesModule = false;
@@ -349,10 +332,10 @@ internal sealed partial class Copyright_LorriVik_g3891
 		closesNamespace = false;
 		closesCustomEvent = false;
 
-		if (converter._g3912.Count == 0)
+		if (converter.BlockStack.Count == 0)
 			return null;
 
-		var block = converter._g3912.Pop();
+		var block = converter.BlockStack.Pop();
 
 
 		bool writeEnd = true;

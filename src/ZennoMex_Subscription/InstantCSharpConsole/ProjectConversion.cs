@@ -28,7 +28,7 @@ internal static class ProjectConversion
 		bool containsAspx;
 		List<string> diagnosticLog;
 
-		containsAspx = ProjectFiles.FindWebPages(sourceFolder, out diagnosticLog);
+		containsAspx = Find.GetImports(sourceFolder, out diagnosticLog);
 
 		if (containsAspx)
 		{
@@ -107,7 +107,7 @@ internal static class ProjectConversion
 
 			if (Conversion.Session.IsSdkStyle)
 			{
-				SdkStyleProject.Prepare(targetProject);
+				LorriVik.GlobalUsings.ReadProjectFile(targetProject);
 			}
 
 			Conversion.Session.ConvertProjectFile(ref targetProject, isPartOfSolution || copyOtherFiles, additionalFiles, rootNamespace);
@@ -118,7 +118,7 @@ internal static class ProjectConversion
 				{
 					if (StringHelper.EndsWithIgnoreCase(Path.GetFileName(otherFiles[i]), ".xaml"))
 					{
-						FileHelper.ReadXamlNamespace(otherFiles[i], out string xamlRootNamespace);
+						Conversion.Session.ReadXamlNamespace(otherFiles[i], out string xamlRootNamespace);
 
 						Conversion.Session.AddXamlNamespace(xamlRootNamespace);
 					}
@@ -130,6 +130,7 @@ internal static class ProjectConversion
 				converter.Convert();
 
 				convertedFileCount = converter.ClassCount;
+				Notes.AddConvertedProject(convertedFileCount);
 
 				if (App.IsCancelled)
 				{
@@ -143,7 +144,7 @@ internal static class ProjectConversion
 
 			General.PutCodeInFile(targetProjectFile, targetProject, encoding);
 
-			ProjectFiles.CopyOtherFiles(otherFiles, targetFolder, sourceFolder, otherFileFolders, out copySummary);
+			Find.ConvertReferenceFiles(otherFiles, targetFolder, sourceFolder, otherFileFolders, out copySummary);
 
 			if (resourceFiles.Count > 0)
 			{
@@ -158,7 +159,7 @@ internal static class ProjectConversion
 				}
 			}
 
-			ResourceConverter.CopyRemainingFiles(sourceFolder, targetFolder, codeFiles, otherFiles, resourceFiles);
+			ConsoleConversion.CopyOtherFiles(sourceFolder, targetFolder, codeFiles, otherFiles, resourceFiles);
 
 			TimeHelper.GetTimeParts(out int endHours, out int endMinutes, out int endSeconds);
 			UserSettings.AddRecentConversion(sourceProjectFile, targetProjectFile, endHours - startHours, endMinutes - startMinutes, endSeconds - startSeconds);

@@ -20,6 +20,7 @@ public static class App
 	private static bool abortRequested;
 	private static bool cancelRequested;
 	private static DateTime? cancelTime;
+	private static DateTime passStartTime;
 
 	public static bool IsInstantCSharp { get; }
 	public static bool IsInstantVB { get; }
@@ -324,6 +325,34 @@ public static class App
 		{
 			return warningPaths;
 		}
+	}
+
+	// the time one final pass may take, in seconds (user setting; 0: no limit)
+	internal static int ConversionTimeLimit
+	{
+		get
+		{
+			return UserSettings.GetInt("conversion_time_limit", 300);
+		}
+	}
+
+	// the time limit check of a final pass, called once per converted line with the count of calls so far: the first
+	// call starts the clock; past the limit a note ends output and the pass stops
+	internal static bool TimedOut(int callCount, StringBuilder output)
+	{
+		if (callCount == 1)
+		{
+			passStartTime = DateTime.Now;
+			return false;
+		}
+
+		if ((DateTime.Now - passStartTime).TotalSeconds <= ConversionTimeLimit)
+		{
+			return false;
+		}
+
+		output.Append("\r\n" + CodeComments.LineCommentToken + "TODO: the conversion stopped here: it took longer than " + ConversionTimeLimit + " seconds");
+		return true;
 	}
 
 	public static void RequestCancel(out bool forceExit)

@@ -42,4 +42,6 @@ internal static partial class ConversionTables {
     public static System.Collections.Generic.IReadOnlyList<string> KnownNames {
         get;
     }
+    internal sealed class PendingEntry {
+    }
 }

@@ -359,7 +359,7 @@ internal static class _g1203
 			return;
 
 		List<string> types = new List<string>();
-		_g3497._g3502(types);
+		CSharpMethodsVB.AddVBExceptions(types);
 		foreach (string tr in types)
 		{
 			int which = -1;
@@ -410,9 +410,9 @@ internal static class _g1203
 
 				string parameter;
 				if (tr.IndexOf('.') > -1)
-					parameter = _g3497._g3529(tr);
+					parameter = CSharpMethodsVB.ConvertVBCastExceptionsFromVBToCS(tr);
 				else
-					parameter = _g3497._g3525(tr);
+					parameter = CSharpMethodsVB.ConvertTypeToArrayReferenceName(tr);
 				_g4067 typeInfo = new _g4067(parameter, "", "", new Copyright_LorriVik_g2181(), false);
 				_g4067._g4103(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
 			}
@@ -472,7 +472,7 @@ internal static class _g1203
 
 				string typeType, typeNullable, typePointerChars;
 				ExpressionHelper.SplitTypeName(StringHelper.Replace(StringHelper.Replace(args[1].Trim(), "[", "(", true, true), "]", ")", true, true), out typeType, out typeNullable, out typePointerChars);
-				_g3497._g3504(ref typeNullable, ref typePointerChars);
+				CSharpMethodsVB.ConvertPIAndPIMinus1(ref typeNullable, ref typePointerChars);
 				_g4067 typeInfo = new _g4067(TypeNameConversion.ConvertTypeName(typeType), typeNullable, typePointerChars, new Copyright_LorriVik_g2181(), false);
 				_g4067._g4103(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
 			}

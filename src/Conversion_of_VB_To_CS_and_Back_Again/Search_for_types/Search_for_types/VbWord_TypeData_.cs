@@ -6,9 +6,9 @@ internal sealed class _g3784 : _g168
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> classFullNamesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TypeEntry>> typeEntriesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TypeEntry>>();
 	private readonly System.Collections.Generic.Dictionary<string, TypeEntry> typeEntriesByFullName = new System.Collections.Generic.Dictionary<string, TypeEntry>();
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>> fieldsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>>();
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>> propertiesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>>();
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>> methodsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>> fieldsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>> propertiesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>> methodsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>>();
 	private readonly System.Collections.Generic.HashSet<string> typesWithCount = new System.Collections.Generic.HashSet<string>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g1084>> eventsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g1084>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>> overridableMethodsByType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>>();
@@ -16,8 +16,8 @@ internal sealed class _g3784 : _g168
 	private readonly System.Collections.Generic.HashSet<string> typesWithEqualityOperator = new System.Collections.Generic.HashSet<string>();
 	private readonly System.Collections.Generic.Dictionary<string, int> indexedGetterParameterCounts = new System.Collections.Generic.Dictionary<string, int>();
 	private readonly System.Collections.Generic.Dictionary<string, int> indexedSetterParameterCounts = new System.Collections.Generic.Dictionary<string, int>();
-	private readonly System.Collections.Generic.Dictionary<Mono.Cecil.TypeDefinition, System.Collections.Generic.List<_g3878>> membersByType = new System.Collections.Generic.Dictionary<Mono.Cecil.TypeDefinition, System.Collections.Generic.List<_g3878>>();
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>> simpleValueMembersByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3878>>();
+	private readonly System.Collections.Generic.Dictionary<Mono.Cecil.TypeDefinition, System.Collections.Generic.List<Concrete_Function>> membersByType = new System.Collections.Generic.Dictionary<Mono.Cecil.TypeDefinition, System.Collections.Generic.List<Concrete_Function>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>> simpleValueMembersByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>>();
 	public _g3784(string path) : base(path)
 	{
 	}
@@ -149,18 +149,18 @@ internal sealed class _g3784 : _g168
 
 	public bool _g3644(string text, string qualifier, string name)
 	{
-		System.Collections.Generic.List<_g3878> methods;
+		System.Collections.Generic.List<Concrete_Function> methods;
 		if (methodsByName.TryGetValue(name, out methods))
 		{
 			int position = StringHelper.IndexOfCode(text, name, 0, true);
-			foreach (_g3878 method in methods)
+			foreach (Concrete_Function method in methods)
 			{
 				string arguments;
 				int start, end;
 				string rest;
-				if (method._g3884 && _g2260._g2268(text, method._g149, position, method._g157, out arguments, out start, out end, out rest))
+				if (method._added_to_dependent_delegate_group && _g2260._g2268(text, method.tokenized_identifier_name, position, method.parameters, out arguments, out start, out end, out rest))
 				{
-					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
+					if (_g2260._g2272(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
 					{
 						return true;
 					}
@@ -255,12 +255,12 @@ internal sealed class _g3784 : _g168
 
 	public bool _g3805(ref string text, bool flag, string qualifier, string name, ref int position)
 	{
-		System.Collections.Generic.List<_g3878> methods;
+		System.Collections.Generic.List<Concrete_Function> methods;
 		if (methodsByName.TryGetValue(name, out methods))
 		{
-			foreach (_g3878 method in methods)
+			foreach (Concrete_Function method in methods)
 			{
-				if (method._g3805(ref text, flag, _g180, qualifier, ref position))
+				if (method._try_append_type_for_var_declaration_and_modify(ref text, flag, _g180, qualifier, ref position))
 				{
 					return true;
 				}
@@ -271,12 +271,12 @@ internal sealed class _g3784 : _g168
 
 	public bool Copyright_LorriVik_g3806(ref string text, bool flag, string qualifier, string name, ref int position)
 	{
-		System.Collections.Generic.List<_g3878> properties;
+		System.Collections.Generic.List<Concrete_Function> properties;
 		if (propertiesByName.TryGetValue(name, out properties))
 		{
-			foreach (_g3878 property in properties)
+			foreach (Concrete_Function property in properties)
 			{
-				if (property.Copyright_LorriVik_g3806(ref text, flag, _g180, qualifier, ref position))
+				if (property._try_modify_shared_member_invocation(ref text, flag, _g180, qualifier, ref position))
 				{
 					return true;
 				}
@@ -287,12 +287,12 @@ internal sealed class _g3784 : _g168
 
 	public bool _g3807(ref string text, bool flag, string qualifier, string name, ref int position)
 	{
-		System.Collections.Generic.List<_g3878> fields;
+		System.Collections.Generic.List<Concrete_Function> fields;
 		if (fieldsByName.TryGetValue(name, out fields))
 		{
-			foreach (_g3878 field in fields)
+			foreach (Concrete_Function field in fields)
 			{
-				if (field._g3807(ref text, flag, _g180, qualifier, ref position))
+				if (field._try_modify_generic_invocation(ref text, flag, _g180, qualifier, ref position))
 				{
 					return true;
 				}
@@ -303,21 +303,21 @@ internal sealed class _g3784 : _g168
 
 	public bool Copyright_LorriVik_g3641(string text, string qualifier, string name, int position)
 	{
-		System.Collections.Generic.List<_g3878> members;
+		System.Collections.Generic.List<Concrete_Function> members;
 		if (simpleValueMembersByName.TryGetValue(name, out members))
 		{
-			foreach (_g3878 member in members)
+			foreach (Concrete_Function member in members)
 			{
 				if (member._g147 == Function_Type.Methods)
 				{
 					string arguments;
 					int start, end;
 					string rest;
-					if (!_g2260._g2268(text, member._g149, position, member._g157, out arguments, out start, out end, out rest))
+					if (!_g2260._g2268(text, member.tokenized_identifier_name, position, member.parameters, out arguments, out start, out end, out rest))
 					{
 						continue;
 					}
-					if (!_g2260._g2272(text, member._g149, position, Scope.Global, member._g150, member._g152, member._g153, null, arguments, qualifier, member._g157, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, null, false, false, false, false))
+					if (!_g2260._g2272(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, arguments, qualifier, member.parameters, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, null, false, false, false, false))
 					{
 						continue;
 					}
@@ -327,9 +327,9 @@ internal sealed class _g3784 : _g168
 				{
 					string memberArguments;
 					int memberStart, memberEnd;
-					if (_g2260._g2267(text, member._g149, position, out memberArguments, out memberStart, out memberEnd))
+					if (_g2260._g2267(text, member.tokenized_identifier_name, position, out memberArguments, out memberStart, out memberEnd))
 					{
-						if (_g2260._g2273(text, member._g149, position, Scope.Global, member._g150, member._g152, member._g153, null, memberArguments, qualifier, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false) && memberEnd == text.Length)
+						if (_g2260._g2273(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, memberArguments, qualifier, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false) && memberEnd == text.Length)
 						{
 							return true;
 						}
@@ -465,7 +465,7 @@ internal sealed class _g3784 : _g168
 			bool hasReturn = false;
 			int parameterCount = 0;
 			int requiredCount = 0;
-			System.Collections.Generic.List<_g3740> parameterEntries = new System.Collections.Generic.List<_g3740>();
+			System.Collections.Generic.List<VariableInfo> parameterEntries = new System.Collections.Generic.List<VariableInfo>();
 			System.Collections.Generic.List<string> parameterTypes = null;
 			Mono.Cecil.MethodDefinition invoke = null;
 			foreach (Mono.Cecil.MethodDefinition method in type.Methods)
@@ -493,7 +493,7 @@ internal sealed class _g3784 : _g168
 						string parameterTypeName, typeArguments, arraySuffix;
 						_g927._g988(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
 						int genericIndex = _g927._g992(parameter.ParameterType, invoke);
-						parameterEntries.Add(new _g3740(parameter.Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffix, typeArguments, "", false, false, new Copyright_LorriVik_g2181(-1, genericIndex), false));
+						parameterEntries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffix, typeArguments, "", false, false, new TypeReference(-1, genericIndex), false));
 						string declaration = "ByVal " + parameter.Name + " As " + parameterTypeName + GenericArguments.Copyright_LorriVik_g2176(typeArguments) + ExpressionHelper.Convert_Suffix(arraySuffix);
 						if (hasPrevious)
 						{
@@ -533,7 +533,7 @@ internal sealed class _g3784 : _g168
 		{
 			try
 			{
-				System.Collections.Generic.List<_g3878> constructors = new System.Collections.Generic.List<_g3878>();
+				System.Collections.Generic.List<Concrete_Function> constructors = new System.Collections.Generic.List<Concrete_Function>();
 				System.Collections.Generic.List<Mono.Cecil.MethodDefinition> allMethods = new System.Collections.Generic.List<Mono.Cecil.MethodDefinition>(System.Linq.Enumerable.Select<Mono.Cecil.MethodDefinition, Mono.Cecil.MethodDefinition>(System.Linq.Enumerable.Cast<Mono.Cecil.MethodDefinition>(type.Methods), (Mono.Cecil.MethodDefinition method) => { return method; } ));
 				for (int index = 0; index < allMethods.Count; index++)
 				{
@@ -552,21 +552,21 @@ internal sealed class _g3784 : _g168
 						{
 							continue;
 						}
-						System.Collections.Generic.IReadOnlyList<_g3740> parameterEntries;
+						System.Collections.Generic.IReadOnlyList<VariableInfo> parameterEntries;
 						int requiredCount;
 						bool hasParamArray;
 						parameterEntries = _g927._g1017(parameters, typeGenericParameters, null, out requiredCount, out hasParamArray);
-						_g3878 constructor = new _g3878(Function_Type.Methods, name, name, false, allMethods[index].IsStatic, type, name, fullName, arity, false, false, "", "", parameterEntries, requiredCount, null, false, _g180, GetParameterTypeNames(parameters, false, typeGenericParameters, null), false, false, false, false);
+						Concrete_Function constructor = new Concrete_Function(Function_Type.Methods, name, name, false, allMethods[index].IsStatic, type, name, fullName, arity, false, false, "", "", parameterEntries, requiredCount, null, false, _g180, GetParameterTypeNames(parameters, false, typeGenericParameters, null), false, false, false, false);
 						constructor._g164(constructors);
 						constructors.Add(constructor);
-						System.Collections.Generic.List<_g3878> constructorEntries;
+						System.Collections.Generic.List<Concrete_Function> constructorEntries;
 						if (_g188.TryGetValue(name, out constructorEntries))
 						{
 							constructorEntries.Add(constructor);
 						}
 						else
 						{
-							_g188.Add(name, new System.Collections.Generic.List<_g3878>() { constructor });
+							_g188.Add(name, new System.Collections.Generic.List<Concrete_Function>() { constructor });
 						}
 					}
 					catch
@@ -613,9 +613,9 @@ internal sealed class _g3784 : _g168
 								bool isAbstract = false;
 								bool isInherited = false;
 								string propertyTypeName, typeArguments, arraySuffix;
-								Copyright_LorriVik_g2181 genericInfo;
-								_g3878 entry;
-								System.Collections.Generic.List<_g3878> entries;
+								TypeReference genericInfo;
+								Concrete_Function entry;
+								System.Collections.Generic.List<Concrete_Function> entries;
 								if (hasGetter)
 								{
 									Mono.Cecil.MethodDefinition getter = property.GetMethod;
@@ -669,8 +669,8 @@ internal sealed class _g3784 : _g168
 									AddOverridableProperty(fullName, propertyName, arity);
 								}
 								_g927._g988(property.PropertyType, out propertyTypeName, out typeArguments, out arraySuffix);
-								genericInfo = new Copyright_LorriVik_g2181(_g927.Copyright_LorriVik_g991(property.PropertyType, type), -1);
-								entry = new _g3878(Function_Type.Properties, propertyName, propertyTypeName, isProtected, isStatic, type, name, fullName, arity, hasGetter, hasSetter, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, isInherited, isAbstract, false, false);
+								genericInfo = new TypeReference(_g927.Copyright_LorriVik_g991(property.PropertyType, type), -1);
+								entry = new Concrete_Function(Function_Type.Properties, propertyName, propertyTypeName, isProtected, isStatic, type, name, fullName, arity, hasGetter, hasSetter, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, isInherited, isAbstract, false, false);
 								_g203(name, entry, isAbstract);
 								if (!isProtected)
 								{
@@ -681,14 +681,14 @@ internal sealed class _g3784 : _g168
 									}
 									if (property.PropertyType.ToString() == "System.String" || property.PropertyType.IsValueType || property.PropertyType.IsPrimitive)
 									{
-										System.Collections.Generic.List<_g3878> simpleEntries;
+										System.Collections.Generic.List<Concrete_Function> simpleEntries;
 										if (simpleValueMembersByName.TryGetValue(propertyName, out simpleEntries))
 										{
 											simpleEntries.Add(entry);
 										}
 										else
 										{
-											simpleValueMembersByName.Add(propertyName, new System.Collections.Generic.List<_g3878>() { entry });
+											simpleValueMembersByName.Add(propertyName, new System.Collections.Generic.List<Concrete_Function>() { entry });
 										}
 									}
 									if (propertiesByName.TryGetValue(propertyName, out entries))
@@ -697,7 +697,7 @@ internal sealed class _g3784 : _g168
 									}
 									else
 									{
-										propertiesByName.Add(propertyName, new System.Collections.Generic.List<_g3878>() { entry });
+										propertiesByName.Add(propertyName, new System.Collections.Generic.List<Concrete_Function>() { entry });
 									}
 								}
 							}
@@ -728,27 +728,27 @@ internal sealed class _g3784 : _g168
 							string fieldTypeName, typeArguments, arraySuffix;
 							_g927._g988(field.FieldType, out fieldTypeName, out typeArguments, out arraySuffix);
 							bool isProtected = field.IsFamily;
-							Copyright_LorriVik_g2181 genericInfo = new Copyright_LorriVik_g2181(_g927.Copyright_LorriVik_g991(field.FieldType, type), -1);
-							_g3878 entry = new _g3878(Function_Type.Fields, fieldName, fieldTypeName, isProtected, field.IsStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, false, false, false, false);
+							TypeReference genericInfo = new TypeReference(_g927.Copyright_LorriVik_g991(field.FieldType, type), -1);
+							Concrete_Function entry = new Concrete_Function(Function_Type.Fields, fieldName, fieldTypeName, isProtected, field.IsStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, false, false, false, false);
 							_g202(name, entry);
 							if (!isProtected)
 							{
 								Copyright_LorriVik_g201(entry);
-								if (entry._g150)
+								if (entry.source_proprietary_code)
 								{
 									container.Copyright_LorriVik_g316(fieldName, arraySuffix, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB);
 								}
-								System.Collections.Generic.List<_g3878> entries;
+								System.Collections.Generic.List<Concrete_Function> entries;
 								if (field.FieldType.ToString() == "System.String" || field.FieldType.IsValueType || field.FieldType.IsPrimitive)
 								{
-									System.Collections.Generic.List<_g3878> simpleEntries;
+									System.Collections.Generic.List<Concrete_Function> simpleEntries;
 									if (simpleValueMembersByName.TryGetValue(fieldName, out simpleEntries))
 									{
 										simpleEntries.Add(entry);
 									}
 									else
 									{
-										simpleValueMembersByName.Add(fieldName, new System.Collections.Generic.List<_g3878>() { entry });
+										simpleValueMembersByName.Add(fieldName, new System.Collections.Generic.List<Concrete_Function>() { entry });
 									}
 								}
 								if (fieldsByName.TryGetValue(fieldName, out entries))
@@ -757,7 +757,7 @@ internal sealed class _g3784 : _g168
 								}
 								else
 								{
-									fieldsByName.Add(fieldName, new System.Collections.Generic.List<_g3878>() { entry });
+									fieldsByName.Add(fieldName, new System.Collections.Generic.List<Concrete_Function>() { entry });
 								}
 							}
 						}
@@ -818,7 +818,7 @@ internal sealed class _g3784 : _g168
 						int parameterCount;
 						System.Collections.Generic.List<string> parameterTypes = null;
 						Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> parameters = method.Parameters;
-						System.Collections.Generic.List<_g3740> parameterEntries = new System.Collections.Generic.List<_g3740>();
+						System.Collections.Generic.List<VariableInfo> parameterEntries = new System.Collections.Generic.List<VariableInfo>();
 						string returnTypeName;
 						if (parameters == null)
 						{
@@ -837,11 +837,11 @@ internal sealed class _g3784 : _g168
 								string arraySuffixText = ExpressionHelper.Convert_Suffix(parameterArraySuffix);
 								int first, second, third, fourth;
 								_g927._g998(parameters[index], parameterTypeName, parameterTypeArguments, parameterArraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
-								Copyright_LorriVik_g2181 genericInfo = new Copyright_LorriVik_g2181(first, second, third, fourth);
+								TypeReference genericInfo = new TypeReference(first, second, third, fourth);
 								bool isParamArray = _g927._g972(parameters[index]);
 								bool isByRef, isOut;
 								_g927._g997(parameters[index], out isByRef, out isOut);
-								_g3740 parameterEntry = new _g3740(parameters[index].Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffixText, typeArgumentText, parameters[index].IsOptional ? _g927._g989(parameters[index]) : "", isByRef, isOut, genericInfo, isParamArray);
+								VariableInfo parameterEntry = new VariableInfo(parameters[index].Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffixText, typeArgumentText, parameters[index].IsOptional ? _g927._g989(parameters[index]) : "", isByRef, isOut, genericInfo, isParamArray);
 								parameterEntries.Add(parameterEntry);
 							}
 						}
@@ -996,7 +996,7 @@ internal sealed class _g3784 : _g168
 		{
 			methodGenericParameters = method.GenericParameters;
 		}
-		Copyright_LorriVik_g2181 genericInfo;
+		TypeReference genericInfo;
 		if (hasReturn)
 		{
 			genericInfo = CSConvert.Converter._g138(typeGenericParameters, methodGenericParameters, returnTypeName, typeArguments, arraySuffix);
@@ -1005,7 +1005,7 @@ internal sealed class _g3784 : _g168
 		{
 			genericInfo = null;
 		}
-		System.Collections.Generic.List<_g3740> parameterEntries;
+		System.Collections.Generic.List<VariableInfo> parameterEntries;
 		int requiredCount;
 		bool hasParamArray;
 		parameterEntries = _g927._g1017(parameters, methodGenericParameters, typeGenericParameters, out requiredCount, out hasParamArray);
@@ -1027,8 +1027,8 @@ internal sealed class _g3784 : _g168
 			AddOverridableMethod(fullName, methodName, arity);
 		}
 		bool isGeneric = methodGenericParameters != null && methodGenericParameters.Count > 0;
-		_g3878 entry = new _g3878(Function_Type.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, _g180, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType.FullName != fullName, method.IsAbstract, option, isGeneric);
-		System.Collections.Generic.List<_g3878> typeMembers;
+		Concrete_Function entry = new Concrete_Function(Function_Type.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, _g180, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType.FullName != fullName, method.IsAbstract, option, isGeneric);
+		System.Collections.Generic.List<Concrete_Function> typeMembers;
 		if (membersByType.TryGetValue(type, out typeMembers))
 		{
 			entry._g164(typeMembers);
@@ -1036,7 +1036,7 @@ internal sealed class _g3784 : _g168
 		}
 		else
 		{
-			typeMembers = new System.Collections.Generic.List<_g3878>() { entry };
+			typeMembers = new System.Collections.Generic.List<Concrete_Function>() { entry };
 			membersByType.Add(type, typeMembers);
 		}
 		_g204(name, entry, method.IsAbstract);
@@ -1052,27 +1052,27 @@ internal sealed class _g3784 : _g168
 		{
 			if (method.ReturnType.ToString() == "System.String" || method.ReturnType.IsValueType || method.ReturnType.IsPrimitive)
 			{
-				System.Collections.Generic.List<_g3878> simpleEntries;
+				System.Collections.Generic.List<Concrete_Function> simpleEntries;
 				if (simpleValueMembersByName.TryGetValue(methodName, out simpleEntries))
 				{
 					simpleEntries.Add(entry);
 				}
 				else
 				{
-					simpleValueMembersByName.Add(methodName, new System.Collections.Generic.List<_g3878>() { entry });
+					simpleValueMembersByName.Add(methodName, new System.Collections.Generic.List<Concrete_Function>() { entry });
 				}
 			}
 		}
-		System.Collections.Generic.List<_g3878> entries;
+		System.Collections.Generic.List<Concrete_Function> entries;
 		if (methodsByName.TryGetValue(methodName, out entries))
 		{
 			entries.Add(entry);
 		}
 		else
 		{
-			methodsByName.Add(methodName, new System.Collections.Generic.List<_g3878>() { entry });
+			methodsByName.Add(methodName, new System.Collections.Generic.List<Concrete_Function>() { entry });
 		}
-		if (entry._g150 && container != null)
+		if (entry.source_proprietary_code && container != null)
 		{
 			container._g314(methodName, hasReturn, parameterCount, requiredCount, arraySuffix, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, isGeneric);
 		}
@@ -1080,13 +1080,13 @@ internal sealed class _g3784 : _g168
 		{
 			if (!_g180 || !(fullName == "System.Convert") || !StringHelper.StartsWith(methodName, "To"))
 			{
-				System.Collections.Generic.List<_g3878> callEntries;
+				System.Collections.Generic.List<Concrete_Function> callEntries;
 				if (_g187.TryGetValue(methodName, out callEntries))
 				{
 					callEntries.Add(entry);
 					return;
 				}
-				_g187.Add(methodName, new System.Collections.Generic.List<_g3878>() { entry });
+				_g187.Add(methodName, new System.Collections.Generic.List<Concrete_Function>() { entry });
 			}
 		}
 	}
@@ -1098,11 +1098,11 @@ internal sealed class _g3784 : _g168
 		{
 			for (int index = 0; index < _g184[key].Count; index++)
 			{
-				if (_g184[key][index]._g3885)
+				if (_g184[key][index]._can_transpile_all_statements)
 				{
-					Mono.Cecil.TypeDefinition owner = _g184[key][index].Copyright_LorriVik_g3886;
+					Mono.Cecil.TypeDefinition owner = _g184[key][index]._appended_class_type_definition;
 					changedTypes.Add(owner);
-					System.Collections.Generic.List<_g3878> members;
+					System.Collections.Generic.List<Concrete_Function> members;
 					if (membersByType.TryGetValue(owner, out members))
 					{
 						members.Remove(_g184[key][index]);
@@ -1116,11 +1116,11 @@ internal sealed class _g3784 : _g168
 		{
 			for (int index = 0; index < Copyright_LorriVik_g191[key].Count; index++)
 			{
-				if (Copyright_LorriVik_g191[key][index]._g3885)
+				if (Copyright_LorriVik_g191[key][index]._can_transpile_all_statements)
 				{
-					Mono.Cecil.TypeDefinition owner = Copyright_LorriVik_g191[key][index].Copyright_LorriVik_g3886;
+					Mono.Cecil.TypeDefinition owner = Copyright_LorriVik_g191[key][index]._appended_class_type_definition;
 					changedTypes.Add(owner);
-					System.Collections.Generic.List<_g3878> members;
+					System.Collections.Generic.List<Concrete_Function> members;
 					if (membersByType.TryGetValue(owner, out members))
 					{
 						members.Remove(Copyright_LorriVik_g191[key][index]);
@@ -1134,11 +1134,11 @@ internal sealed class _g3784 : _g168
 		{
 			for (int index = 0; index < methodsByName[key].Count; index++)
 			{
-				if (methodsByName[key][index]._g3885)
+				if (methodsByName[key][index]._can_transpile_all_statements)
 				{
-					Mono.Cecil.TypeDefinition owner = methodsByName[key][index].Copyright_LorriVik_g3886;
+					Mono.Cecil.TypeDefinition owner = methodsByName[key][index]._appended_class_type_definition;
 					changedTypes.Add(owner);
-					System.Collections.Generic.List<_g3878> members;
+					System.Collections.Generic.List<Concrete_Function> members;
 					if (membersByType.TryGetValue(owner, out members))
 					{
 						members.Remove(methodsByName[key][index]);
@@ -1152,11 +1152,11 @@ internal sealed class _g3784 : _g168
 		{
 			for (int index = 0; index < _g187[key].Count; index++)
 			{
-				if (_g187[key][index]._g3885)
+				if (_g187[key][index]._can_transpile_all_statements)
 				{
-					Mono.Cecil.TypeDefinition owner = _g187[key][index].Copyright_LorriVik_g3886;
+					Mono.Cecil.TypeDefinition owner = _g187[key][index]._appended_class_type_definition;
 					changedTypes.Add(owner);
-					System.Collections.Generic.List<_g3878> members;
+					System.Collections.Generic.List<Concrete_Function> members;
 					if (membersByType.TryGetValue(owner, out members))
 					{
 						members.Remove(_g187[key][index]);
@@ -1168,13 +1168,13 @@ internal sealed class _g3784 : _g168
 		}
 		foreach (Mono.Cecil.TypeDefinition changedType in changedTypes)
 		{
-			System.Collections.Generic.List<_g3878> members;
+			System.Collections.Generic.List<Concrete_Function> members;
 			if (membersByType.TryGetValue(changedType, out members))
 			{
-				System.Collections.Generic.List<_g3878> previous = new System.Collections.Generic.List<_g3878>();
-				foreach (_g3878 member in members)
+				System.Collections.Generic.List<Concrete_Function> previous = new System.Collections.Generic.List<Concrete_Function>();
+				foreach (Concrete_Function member in members)
 				{
-					if (member.Copyright_LorriVik_g161)
+					if (member.manual_conversion_enabled)
 					{
 						member._g163();
 					}
@@ -1312,13 +1312,13 @@ internal sealed class _g3784 : _g168
 
 	public bool _g3815(ref string text, System.Collections.Generic.List<string> namespaces, int depth, Copyright_LorriVik_g3891 options, string name, System.Text.StringBuilder builder, string qualifier, int position, _g2537 state)
 	{
-		System.Collections.Generic.List<_g3878> constructors;
+		System.Collections.Generic.List<Concrete_Function> constructors;
 		if (_g188.TryGetValue(name, out constructors))
 		{
-			foreach (_g3878 constructor in constructors)
+			foreach (Concrete_Function constructor in constructors)
 			{
 				int start = StringHelper.LastIndexOf(text, name, position);
-				if (constructor._g3888(ref text, start, qualifier, position, builder, namespaces, depth, options, state))
+				if (constructor._try_modify_constructor_arguments(ref text, start, qualifier, position, builder, namespaces, depth, options, state))
 				{
 					return true;
 				}
@@ -1329,12 +1329,12 @@ internal sealed class _g3784 : _g168
 
 	public bool Copyright_LorriVik_g3816(ref string text, bool flag, string qualifier, string name, int position, System.Text.StringBuilder builder, System.Collections.Generic.List<string> namespaces, int depth, Copyright_LorriVik_g3891 options, _g2537 state)
 	{
-		System.Collections.Generic.List<_g3878> methods;
+		System.Collections.Generic.List<Concrete_Function> methods;
 		if (_g187.TryGetValue(name, out methods))
 		{
-			foreach (_g3878 method in methods)
+			foreach (Concrete_Function method in methods)
 			{
-				if (method._g3889(ref text, position, qualifier, flag, builder, namespaces, depth, _g180, options, state))
+				if (method._try_modify_arguments_for_invocation(ref text, position, qualifier, flag, builder, namespaces, depth, _g180, options, state))
 				{
 					return true;
 				}
@@ -1357,7 +1357,7 @@ internal sealed class _g3784 : _g168
 					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, TypeScope.Instance.GetTypeName(), flag, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false))
 					{
 						bool changed;
-						_g3530._g3539(ref text, name, name, arguments, ref position, namespaces, depth, out changed);
+						StatementsCS.ConvertInvocation(ref text, name, name, arguments, ref position, namespaces, depth, out changed);
 						return true;
 					}
 				}
@@ -1409,18 +1409,18 @@ internal sealed class _g3784 : _g168
 
 	public bool Copyright_LorriVik_g3631(string text, int parameterIndex, string qualifier)
 	{
-		System.Collections.Generic.List<_g3878> methods;
+		System.Collections.Generic.List<Concrete_Function> methods;
 		if (methodsByName.TryGetValue(text, out methods))
 		{
 			int position = StringHelper.IndexOfCode(text, text, 0, true);
-			foreach (_g3878 method in methods)
+			foreach (Concrete_Function method in methods)
 			{
 				string arguments;
 				int start, end;
 				string rest;
-				if (method._g158 != null && method._g158.Count > parameterIndex && TypeNameConversion.IsKnownMethod(method._g158[parameterIndex]._g564, GenericArguments.CountTypeArguments(method._g158[parameterIndex]._g3744)) && _g2260._g2268(text, method._g149, position, method._g157, out arguments, out start, out end, out rest))
+				if (method.method_parameters != null && method.method_parameters.Count > parameterIndex && TypeNameConversion.IsKnownMethod(method.method_parameters[parameterIndex].TypeName, GenericArguments.CountTypeArguments(method.method_parameters[parameterIndex].TypeArguments)) && _g2260._g2268(text, method.tokenized_identifier_name, position, method.parameters, out arguments, out start, out end, out rest))
 				{
-					if (_g2260._g2272(text, method._g149, position, Scope.Global, method._g150, method._g152, method._g153, null, arguments, qualifier, method._g157, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method._g158, method.Copyright_LorriVik_g161, false, false, false))
+					if (_g2260._g2272(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
 					{
 						return true;
 					}
@@ -1445,10 +1445,10 @@ internal sealed class _g3784 : _g168
 		string typeName = null;
 		string typeArguments = null;
 		string arraySuffix = null;
-		_g3878 member;
+		Concrete_Function member;
 		bool found;
 		member = _g222(text, Function_Type.Fields, name, ref typeName, ref typeArguments, ref arraySuffix, qualifier, false, out found);
-		return member != null && (member._g147 == Function_Type.Fields && member._g162._g4090);
+		return member != null && (member._g147 == Function_Type.Fields && member._modifications_data._g4090);
 	}
 
 	private sealed class TypeEntry : _g3067

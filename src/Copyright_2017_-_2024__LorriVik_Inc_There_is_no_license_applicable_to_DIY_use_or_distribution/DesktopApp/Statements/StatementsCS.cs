@@ -45,6 +45,7 @@ internal static class StatementsCS
                 string aliasToValidate = lineTxt.Substring(0, assignIndex).Trim().Substring(CSharpKeywords.Using.Length + 1).Trim();
                 if (!usingAliasesDict.ContainsKey(aliasToValidate))
                     usingAliasesDict.Add(aliasToValidate, savedTypeReference);
+                TypeScope.Instance.AddAlias(aliasToValidate, savedTypeReference);
                 convertedAliasOrStatic = true;
                 return;
             }
@@ -66,8 +67,9 @@ internal static class StatementsCS
             var typeRef = lineTxt.Substring(assignIndex + 1).Trim().TrimEnd(';');
             string aliasToValidate = lineTxt.Substring(0, assignIndex).Trim().Substring(CSharpKeywords.Using.Length + 1).Trim();
             var resolvedType = TypeNameResolver.ResolveAliasedName(typeRef, out var isAlias, out var qualifiedAlias);
-            var aliasedTypeArity = ClassConversionCS.GetGenericParameterCountFromTypeName(qualifiedAlias);
-            if (TypeInfoHelper.IsInterface(resolvedType, aliasedTypeArity))
+            ExpressionHelper.SplitTypeArguments(qualifiedAlias, out var aliasedTypeName, out var aliasedTypeArguments);
+            var aliasedTypeArity = GenericArguments.CountTypeArguments(aliasedTypeArguments);
+            if (DeclarationAnalyzer.IsInterface(resolvedType, aliasedTypeArity))
             {
                 Notes.Add(ControlFlags.VBDoesNotAllowAliasingInterfaces);
                 lineTxt = CodeComments.CommentOut(lineTxt);
@@ -78,6 +80,7 @@ internal static class StatementsCS
             
             if (!usingAliasesDict.ContainsKey(aliasToValidate))
                 usingAliasesDict.Add(aliasToValidate, typeRef);
+            TypeScope.Instance.AddAlias(aliasToValidate, typeRef);
         }
 
         if (usingStatic)
@@ -193,7 +196,7 @@ internal static class StatementsCS
 
     public static void ConvertTypeRefs(ref string lineTxt)
     {
-        lineTxt = TypeRefConversion.ConvertTypeRefs(lineTxt);
+        lineTxt = TypeNameConversion.ReplaceTypeKeywords(GenericArguments.Copyright_LorriVik_g2176(lineTxt));
     }
 
     public static void ConvertInvocation(ref string pattern, string name, string escapedName, string escapedPrefix,
@@ -368,7 +371,7 @@ internal static class StatementsCS
                     return;
                 if (BracketHelper.GetContents(pattern, openIndex, closeIndex) == eventFieldName)
                 {
-                    string delegateType = MemberAccessExpressionHelper.GetPrecedingPrefix(pattern, openIndex - 1);
+                    string delegateType = IdentifierHelper.GetQualifiedWordBefore(pattern, openIndex - 1);
                     if (delegateType.Length > -1)
                     {
                         int delegateTypeIndex = StringHelper.LastIndexOf(pattern, delegateType, openIndex);
@@ -388,7 +391,7 @@ internal static class StatementsCS
         bool convertingMethodBlock, string methodBlockName)
     {
         char charAfterString = StringHelper.NextChar(pattern, startIndex + escapedName.Length);
-        if (charAfterString == '[' || charAfterString == '.' || ConversionHelper.IsVariableCharacter(charAfterString))
+        if (charAfterString == '[' || charAfterString == '.' || IdentifierHelper.IsIdentifierChar(charAfterString))
         {
             return false;
         }
@@ -396,7 +399,7 @@ internal static class StatementsCS
         if (startIndex > 0)
         {
             char charBefore = StringHelper.PreviousChar(pattern, startIndex - 1);
-            if (ConversionHelper.IsVariableCharacter(charBefore) && charBefore != '=')
+            if (IdentifierHelper.IsIdentifierChar(charBefore) && charBefore != '=')
             {
                 return false;
             }
@@ -445,7 +448,7 @@ internal static class StatementsCS
 
         int prefixIndex = startIndex;
 
-        bool convertingGlobal = MemberAccessExpressionHelper.IsGlobalRef(pattern, startIndex);
+        bool convertingGlobal = IdentifierHelper.IsPartOfMemberAccess(pattern, startIndex);
         if (scope == Scope.Global && !convertingGlobal)
         {
             return false;
@@ -456,12 +459,12 @@ internal static class StatementsCS
         }
         if (convertingGlobal)
         {
-            var markedPrefix = MemberAccessExpressionHelper.GetPrecedingPrefix(pattern, startIndex - 2);
+            var markedPrefix = IdentifierHelper.GetQualifiedWordBefore(pattern, startIndex - 2);
             if (markedPrefix.Length > 0)
             {
                 if (convertingMethodBlock &&
                     (markedPrefix == methodBlockName ||
-                     ExpressionHelper.IsThrowExceptionName(markedPrefix, methodBlockName)))
+                     Copyright_LorriVik_g3076._g3179(markedPrefix, methodBlockName)))
                 {
                     prefixIndex = startIndex - markedPrefix.Length - 1;
                 }
@@ -473,7 +476,7 @@ internal static class StatementsCS
                         out var member, out var args, false, false))
                 {
                     if (type == methodBlockName ||
-                        ExpressionHelper.IsThrowExceptionName(type, methodBlockName))
+                        Copyright_LorriVik_g3076._g3179(type, methodBlockName))
                     {
                         prefixIndex = startIndex - markedPrefix.Length - 1;
                     }
@@ -520,7 +523,7 @@ internal static class StatementsCS
                         if (typeArray.Length == 2)
                         {
                             if (typeArray[1].Trim() != methodBlockName &&
-                                !ExpressionHelper.IsThrowExceptionName(typeArray[1].Trim(), methodBlockName))
+                                !Copyright_LorriVik_g3076._g3179(typeArray[1].Trim(), methodBlockName))
                             {
                                 return false;
                             }
@@ -554,7 +557,7 @@ internal static class StatementsCS
             }
 
             if (charAfterString != ')' && charAfterString != ',' &&
-                SymbolHelper.IsFieldOrVariable(escapedName))
+                (UserSymbolTracker.Instance.HasFieldNamed(escapedName) || UserSymbolTracker.Instance.IsLocalName(escapedName)))
             {
                 return false;
             }
@@ -600,6 +603,17 @@ internal static class StatementsCS
         foreach (var item in _csToVbKeywordsDict)
         {
             pattern = StringHelper.ReplaceWord(pattern, item.Value, item.Key, true, true);
+        }
+    }
+
+    // drops the '@' of the verbatim identifiers that are left (@value gives value), outside string literals
+    public static void RemoveKeywordEscapes(ref string code)
+    {
+        int atIndex = -1;
+        while ((atIndex = StringHelper.IndexOfOutsideStrings(code, "@", atIndex + 1, true)) > -1)
+        {
+            if (atIndex + 1 < code.Length && IdentifierHelper.IsIdentifierStart(code[atIndex + 1]) && (atIndex == 0 || !IdentifierHelper.IsIdentifierChar(code[atIndex - 1])))
+                code = code.Remove(atIndex, 1);
         }
     }
 
@@ -756,7 +770,7 @@ internal static class StatementsCS
             int openIndex = BracketHelper.FindOpeningBracket(line, line.Length - 1);
             if (openIndex > -1)
             {
-                string methodName = MemberAccessExpressionHelper.GetPrecedingName(line, openIndex - 1);
+                string methodName = IdentifierHelper.GetWordBefore(line, openIndex - 1);
                 if (methodName.Length == 0)
                     return false;
                 if (StringHelper.StartsWith(methodName, "Set") || StringHelper.StartsWith(methodName, "set"))
@@ -804,9 +818,9 @@ internal static class StatementsCS
         int singleQuoteIndex = -1;
         while ((singleQuoteIndex = StringHelper.IndexOfOutsideStrings(str, "'", singleQuoteIndex + 1, true)) > -1)
         {
-            if (App.TaskCancelled)
+            if (App.IsCancelled)
                 return;
-            int commentMarkIndex = StringHelper.IndexOfCode(str, LanguageConversion.CommentStartStr, 0, true);
+            int commentMarkIndex = StringHelper.IndexOfCode(str, CodeComments.SourceLineCommentToken, 0, true);
             if (commentMarkIndex > -1 && singleQuoteIndex > commentMarkIndex)
                 return; // comment
             else if (singleQuoteIndex == str.Length - 1)
@@ -894,7 +908,7 @@ internal static class StatementsCS
         int backSlashIndex = -1;
         while (backSlashIndex + 1 < str.Length && (backSlashIndex = StringHelper.IndexOf(str, @"\", backSlashIndex + 1)) > 0)
         {
-            if (App.TaskCancelled)
+            if (App.IsCancelled)
                 return;
             if (str.Length < backSlashIndex + 2)
                 return;//backslash is last char
@@ -1011,7 +1025,7 @@ internal static class StatementsCS
                     return str.Substring(hexIndex, 8);
                 }
             }
-            if (CharDetection.VbHexChars.IndexOf(str[i]) == -1)
+            if (!Uri.IsHexDigit(str[i]))
             {
                 return str.Substring(hexIndex, i - hexIndex);
             }
@@ -1068,7 +1082,7 @@ internal static class StatementsCS
                                 {
                                     int plusIndex = str.LastIndexOf('+', charIndex);
                                     string assignee = str.Substring(0, plusIndex).Trim();
-                                    needsAscW = assignee.Length > 0 && ExpressionHelper.GetValueKind(assignee) != DataType.String;
+                                    needsAscW = assignee.Length > 0 && CodeAnalysis.GetLiteralType(assignee) != DataType.String;
                                 }
                                 break;
                             case '-':
@@ -1095,7 +1109,7 @@ internal static class StatementsCS
                             break;
                         int operatorIndex = str.LastIndexOf(precedingChar, charIndex);
                         string left = ExpressionHelper.GetPrecedingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
-                        needsAscW = left.Length > 0 && ExpressionHelper.GetValueKind(left) != DataType.String;
+                        needsAscW = left.Length > 0 && CodeAnalysis.GetLiteralType(left) != DataType.String;
                         break;
                     }
                     case '-':
@@ -1175,7 +1189,7 @@ internal static class StatementsCS
                         {
                             int operatorIndex = str.IndexOf(followingChar, charIndex);
                             string right = ExpressionHelper.GetFollowingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
-                            needsAscW = right.Length > 0 && ExpressionHelper.GetValueKind(right) != DataType.String;
+                            needsAscW = right.Length > 0 && CodeAnalysis.GetLiteralType(right) != DataType.String;
                             break;
                         }
                         case '-':
@@ -1230,7 +1244,7 @@ internal static class StatementsCS
 
     private static bool IsNumericOperand(string expression)
     {
-        if (ExpressionHelper.IsNumericExpression(expression))
+        if (Copyright_LorriVik_g3076._g3130(CodeAnalysis.GetLiteralType(expression)))
             return true;
         return ExpressionHelper.GetTypeDotMemberSeparateParenthesisSplit(expression, out var type, out var member, out var args, false, false) &&
                ExpressionHelper.IsNumericMember(type, member);
@@ -1261,7 +1275,7 @@ internal static class StatementsCS
                 if (right.Length == 0)
                     return;
                 if (ExpressionHelper.GetTypeDotMemberSeparateParenthesisSplit(right, out var rightType, out var rightMember, out var rightArgs, false, false) &&
-                    rightMember.Length == 0 && rightArgs.Length == 0 && TypeRefConversion.IsTypeName(rightType))
+                    rightMember.Length == 0 && rightArgs.Length == 0 && TypeNameConversion.IsKnownType(rightType, 0))
                     return;
                 if (startIndex > 0)
                 {
@@ -1269,8 +1283,8 @@ internal static class StatementsCS
                     if (operatorsToHandle.Contains(charBefore))
                         return;
                 }
-                string rightExpressionType = ConversionHelper.GetExpressionType(right);
-                if (rightExpressionType.Length > 0 && TypeHelper.IsValueType(rightExpressionType))
+                if (Copyright_LorriVik_g3076._g143(right, out var rightExpressionType, out var rightTypeArguments, out var rightArraySuffix, false, false) &&
+                    rightArraySuffix.Length == 0 && TypeHelper.IsValueType(rightExpressionType))
                     return;
 
                 converted = true;
@@ -1313,14 +1327,13 @@ internal static class StatementsCS
 
                 string left = ExpressionHelper.GetPrecedingExpression(line, operatorIndex - 1, ExpressionOptions.None).Trim();
                 if (ExpressionHelper.GetTypeDotMemberSeparateParenthesisSplit(left, out var leftType, out var leftMember, out var leftArgs, false, false) &&
-                    leftMember.Length == 0 && leftArgs.Length == 0 && TypeRefConversion.IsTypeName(leftType))
+                    leftMember.Length == 0 && leftArgs.Length == 0 && TypeNameConversion.IsKnownType(leftType, 0))
                     return;
                 if (StringHelper.Contains(left, '(') &&
-                    InvocationParser.TryParseInvocation(ref left, 0, out int argumentsIndex, out string invokedName, out string invocationArguments) &&
-                    TypeRefConversion.IsTypeName(TypeRefConversion.GetBaseName(invokedName)))
+                    TypeNameConversion.IsKnownType(IdentifierHelper.GetQualifiedWordBefore(left, left.IndexOf('(') - 1), 0))
                     return;
                 if (name != VBKeywords.Nothing && left.Length > 0 && left.IndexOf('.') > -1 && methodName != "Equals" &&
-                    OperatorOverloadLookup.Instance.HasOverloadedOperator(left, typeName))
+                    (TypeNameConversion.HasEqualityOperator(typeName) || UserSymbolTracker.Instance.HasEqualityOperator(typeName)))
                     return;
 
                 if (line[operatorIndex + operatorLength] != ' ')
@@ -1358,8 +1371,8 @@ internal static class StatementsCS
                 {
                     if (name != VBKeywords.Nothing)
                     {
-                        string leftExpressionType = ConversionHelper.GetExpressionType(left);
-                        if (leftExpressionType.Length > 0 && TypeHelper.IsValueType(leftExpressionType))
+                        if (Copyright_LorriVik_g3076._g143(left, out var leftExpressionType, out var leftTypeArguments, out var leftArraySuffix, false, false) &&
+                            leftArraySuffix.Length == 0 && TypeHelper.IsValueType(leftExpressionType))
                             return;
                     }
                     if (vbOperator != VBKeywords.IsNot)
@@ -1397,7 +1410,7 @@ internal static class StatementsCS
         int hexIndex = -1;
         while ((hexIndex = StringHelper.IndexOfOutsideStrings(str, "0X", hexIndex + 1, false)) > -1)
         {
-            if (App.TaskCancelled)
+            if (App.IsCancelled)
                 return;
             if (hexIndex == 0)
                 continue;
@@ -1436,7 +1449,7 @@ internal static class StatementsCS
         int binaryIndex = -1;
         while ((binaryIndex = StringHelper.IndexOfOutsideStrings(str, "0b", binaryIndex + 1, false)) > -1)
         {
-            if (App.TaskCancelled)
+            if (App.IsCancelled)
                 return;
             if (binaryIndex == 0)
                 continue;
@@ -1457,7 +1470,7 @@ internal static class StatementsCS
         qualifier = "";
         if (prefix.Length > 0)
             return false;
-        if (NameCollectionHelper.Instance.IsClassField(name) || NameCollectionHelper.Instance.IsClassMethod(name))
+        if (UserSymbolTracker.Instance.HasFieldNamed(name) || UserSymbolTracker.Instance.HasInstanceMethodNamed(name))
         {
             if (inSharedMember | inModule)
                 qualifier = className;

@@ -15,7 +15,7 @@ sealed class MethodDeclaration : BaseLanguages.MethodBodyResult
     public int MethodEnd
     { get; }
 
-    public IReadOnlyList<Parameter> Parameters
+    public IReadOnlyList<VariableInfo> Parameters
     { get; }
 
     public IReadOnlyList<string> ParamTypes
@@ -32,7 +32,7 @@ sealed class MethodDeclaration : BaseLanguages.MethodBodyResult
 
     public MethodDeclaration(string methodName, bool returnsValue, string returnType,
       int startIndex, int paramCount, int methodEnd,
-      IReadOnlyList<Parameter> parameters, IReadOnlyList<string> paramTypes)
+      IReadOnlyList<VariableInfo> parameters, IReadOnlyList<string> paramTypes)
     {
         MethodName = methodName;
         StartIndex = startIndex;
@@ -53,7 +53,7 @@ sealed class MethodDetails
     public int ParamCount
     { get; }
 
-    public IReadOnlyList<Parameter> Parameters
+    public IReadOnlyList<VariableInfo> Parameters
     { get; }
 
     public List<string> ParamTypes
@@ -86,7 +86,7 @@ sealed class MethodDetails
     public string ParameterNames
     { get; } = "";
 
-    public MethodDetails(string methodName, IReadOnlyList<Parameter> parameters, string returnType,
+    public MethodDetails(string methodName, IReadOnlyList<VariableInfo> parameters, string returnType,
       bool isStaticMethod, bool isUserDefinedMethod, bool isOverride, string baseMethodName)
     {
         MethodName = methodName;
@@ -113,16 +113,16 @@ sealed class MethodDetails
                 }
                 ParameterNames += Parameters[i].Name;
                 ParamTypes.Add(Parameters[i].DefaultValue);
-                if (Parameters[i].IsOptional)
+                if (Parameters[i].HasDefaultValue)
                     ParameterDeclarations += "Optional ";
                 if (Parameters[i].IsByRef)
                     ParameterDeclarations += VBKeywords.ByRef;
                 else
                     ParameterDeclarations += VBKeywords.ByVal;
-                string typeWithoutHelpers = InstantVBHelpers.ConvertHelperType(Parameters[i].Type);
+                string typeWithoutHelpers = TypeNameConversion.ConvertTypeName(Parameters[i].TypeName);
                 ParameterDeclarations += " " + Parameters[i].Name + " " + VBKeywords.As + " " + typeWithoutHelpers +
-                  Parameters[i].TypeSuffix + Parameters[i].DeclarationSuffix;
-                if (Parameters[i].IsOptional && Parameters[i].DefaultValue.Length > 0)
+                  Parameters[i].TypeArguments + Parameters[i].TypeSuffix;
+                if (Parameters[i].HasDefaultValue && Parameters[i].DefaultValue.Length > 0)
                     ParameterDeclarations += " = " + Parameters[i].DefaultValue;
             }
         }
@@ -197,9 +197,9 @@ sealed class FileConversionResult : BaseLanguages.MethodBodyResult
             UsingDirectives.Add(usingDirective);
     }
 
-    public void AddMethod(string methodName, int genericParameterCount, IReadOnlyList<string> paramTypes, string returnType, IReadOnlyList<Parameter> parameters, bool isStaticMethod, bool isUserDefinedMethod, bool isOverride, string baseMethodName)
+    public void AddMethod(string methodName, int genericParameterCount, IReadOnlyList<string> paramTypes, string returnType, IReadOnlyList<VariableInfo> parameters, bool isStaticMethod, bool isUserDefinedMethod, bool isOverride, string baseMethodName)
     {
-        string methodID = InstantVBHelpers.GetMethodID(methodName, genericParameterCount, paramTypes, returnType);
+        string methodID = TypeNameConversion.BuildSignatureKey(methodName, genericParameterCount, paramTypes, returnType);
         if (!Methods.ContainsKey(methodID))
             Methods.Add(methodID, new MethodDetails(methodName, parameters, returnType, isStaticMethod, isUserDefinedMethod, isOverride, baseMethodName));
     }

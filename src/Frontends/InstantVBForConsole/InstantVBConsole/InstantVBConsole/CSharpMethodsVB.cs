@@ -44,18 +44,19 @@ internal static class CSharpMethodsVB
 
     public static void ConvertPIAndPIMinus1(ref string constant, ref string constants)
     {
-        if (App.indicatesVB)
+        if (App.TargetIsVB)
         {
-            constant = ConstantConversion.ConvertPIAndPIMinus1ToVBEquivalent(constant);
-            if (App.indicatesWindows)
+            StatementsCS.ConvertTypeRefs(ref constant);
+            if (App.SourceIsCSharp)
             {
-                constants = StringConstantConversion.ReplaceVBStringPIAndPIMinus1ToConstants(constants);
+                constants = constants.Replace('[', '(').Replace(']', ')');
             }
         }
-        else if (App.isConversionDirectionFromVB)
+        else if (App.SourceIsVB)
         {
-            constant = ConstantConversion.ConvertPIAndPIMinus1ToCSharpEquivalent(constant);
-            constants = StringConstantConversion.ReplaceCSharpStringPIAndPIMinus1ToConstants(constants);
+            if (constant.Length > 0)
+                constant = "<" + string.Join(", ", GenericArguments.Copyright_LorriVik_g2171(constant)) + ">";
+            constants = constants.Replace('(', '[').Replace(')', ']');
         }
     }
 
@@ -564,7 +565,7 @@ internal static class CSharpMethodsVB
 
             if (isPrivateSearch)
             {
-                if (App.isConversionDirectionFromVB)
+                if (App.SourceIsVB)
                 {
                     if (string.Equals(trimmedLine, a_sub, StringComparison.OrdinalIgnoreCase))
                     {
@@ -581,11 +582,11 @@ internal static class CSharpMethodsVB
             }
             else if (internalOrPrivateSearch)
             {
-                if (StringHelper.StartsWithAt(trimmedLine, 0, a_sub, false, !App.isConversionDirectionFromVB))
+                if (StringHelper.StartsWithAt(trimmedLine, 0, a_sub, false, !App.SourceIsVB))
                 {
                     if (prefixToStripFromSub.Length > 0)
                     {
-                        if (!StringHelper.StartsWithAt(trimmedLine, 0, prefixToStripFromSub, false, !App.isConversionDirectionFromVB))
+                        if (!StringHelper.StartsWithAt(trimmedLine, 0, prefixToStripFromSub, false, !App.SourceIsVB))
                         {
                             currentIndex = i;
                             return true;
@@ -598,7 +599,7 @@ internal static class CSharpMethodsVB
                     }
                 }
             }
-            else if (StringHelper.IndexOfCode(trimmedLine, a_sub, 0, !App.isConversionDirectionFromVB) > - 1)
+            else if (StringHelper.IndexOfCode(trimmedLine, a_sub, 0, !App.SourceIsVB) > - 1)
             {
                 currentIndex = i;
                 return true;
@@ -826,7 +827,7 @@ internal static class CSharpMethodsVB
             return includeMidBlockKeywords;
         }
 
-        if (App.isConversionDirectionFromVB)
+        if (App.SourceIsVB)
         {
             if (string.Equals(trimmedLine, "Try", StringComparison.OrdinalIgnoreCase))
             {
@@ -865,10 +866,10 @@ internal static class CSharpMethodsVB
         {
             int endParenthesisIndex = source.IndexOf(')', (indexOfToCompare + toCompare.Length));
 
-            int typeBeginIndex = ConversionHelperVB.IndexOfCharToLeftIgnoreWhitespace(source, endParenthesisIndex);
+            int typeBeginIndex = BracketHelper.FindOpeningBracket(source, endParenthesisIndex);
             if (typeBeginIndex > -1)
             {
-                string typeString = VariableNameHelper.ExtractVariableNameOrVariableTypeEndingAtIndex(source, (typeBeginIndex - 1));
+                string typeString = IdentifierHelper.GetQualifiedWordBefore(source, typeBeginIndex - 1);
 
                 if (typeString.Length == 0)
                 {
@@ -991,7 +992,7 @@ internal static class CSharpMethodsVB
                 int methodNameIndex = -1;
                 while ((methodNameIndex = StringHelper.IndexOfWord(line, methodType, methodNameIndex + 1, true)) > -1)
                 {
-                    if (App.StopConverting)
+                    if (App.IsCancelled)
                     {
                         return;
                     }
@@ -999,7 +1000,7 @@ internal static class CSharpMethodsVB
                     if (StringHelper.NextChar(line, (methodNameIndex + methodType.Length)) == '(')
                     {
                         int startParenthesis = line.IndexOf('(', methodNameIndex);
-                        int endParenthesis = ConversionHelperVB.GetBlockEndIndex(line, startParenthesis);
+                        int endParenthesis = BracketHelper.FindClosingBracket(line, startParenthesis);
 
                         if (endParenthesis > -1)
                         {

@@ -269,7 +269,7 @@ internal sealed partial class StatementConverter
             int position = -1;
             while ((position = StringHelper.IndexOfWord(line, conversion, position + 1, true)) > -1)
             {
-                if (App.CancelRequested)
+                if (App.IsCancelled)
                 {
                     return;
                 }
@@ -283,9 +283,9 @@ internal sealed partial class StatementConverter
                         string argumentType;
                         string genericArguments;
                         string extra;
-                        if (ExpressionTyper.TryGetType(argument, out argumentType, out genericArguments, out extra, false, false))
+                        if (Copyright_LorriVik_g3076._g143(argument, out argumentType, out genericArguments, out extra, false, false))
                         {
-                            if (ExpressionTyper.GetBuiltInType(argumentType) == DataType.Char && extra.Length > 0)
+                            if (Copyright_LorriVik_g3076._g3139(argumentType) == DataType.Char && extra.Length > 0)
                             {
                                 line = StringHelper.ReplaceRange(line, position, 1 + closeParen - position, "(" + argument + ").ToString()");
                             }
@@ -303,7 +303,7 @@ internal sealed partial class StatementConverter
         int end;
         for (; (start = line.IndexOf('<', start + 1)) > -1 ; start = end)
         {
-            if (App.CancelRequested)
+            if (App.IsCancelled)
             {
                 return null;
             }
@@ -364,7 +364,7 @@ internal sealed partial class StatementConverter
         int position = line.Length;
         while (position > 0 && (position = StringHelper.LastIndexOfWholeWord(line, '?', position - 1)) > -1)
         {
-            if (App.CancelRequested)
+            if (App.IsCancelled)
             {
                 return;
             }
@@ -414,7 +414,7 @@ internal sealed partial class StatementConverter
             position = originalLine.Length;
             while (position > 0 && (position = StringHelper.LastIndexOfWholeWord(originalLine, '?', position - 1)) > -1)
             {
-                if (App.CancelRequested)
+                if (App.IsCancelled)
                 {
                     return;
                 }
@@ -482,7 +482,7 @@ internal sealed partial class StatementConverter
         int position = -1;
         while ((position = StringHelper.IndexOfCode(line, '/', position + 1)) > -1)
         {
-            if (App.CancelRequested)
+            if (App.IsCancelled)
             {
                 return;
             }
@@ -492,9 +492,9 @@ internal sealed partial class StatementConverter
                 string leftType;
                 string leftGenericArguments;
                 string leftExtra;
-                if (ExpressionTyper.TryGetType(leftOperand, out leftType, out leftGenericArguments, out leftExtra, false, false))
+                if (Copyright_LorriVik_g3076._g143(leftOperand, out leftType, out leftGenericArguments, out leftExtra, false, false))
                 {
-                    if (!ExpressionTyper.IsIntegerType(leftType))
+                    if (!TypeInference.IsIntegerType(leftType))
                     {
                         continue;
                     }
@@ -518,9 +518,9 @@ internal sealed partial class StatementConverter
                     string rightType;
                     string rightGenericArguments;
                     string rightExtra;
-                    if (ExpressionTyper.TryGetType(rightOperand, out rightType, out rightGenericArguments, out rightExtra, false, false))
+                    if (Copyright_LorriVik_g3076._g143(rightOperand, out rightType, out rightGenericArguments, out rightExtra, false, false))
                     {
-                        if (!ExpressionTyper.IsIntegerType(rightType))
+                        if (!TypeInference.IsIntegerType(rightType))
                         {
                             continue;
                         }
@@ -541,7 +541,7 @@ internal sealed partial class StatementConverter
         int position = -1;
         while ((position = StringHelper.IndexOfOutsideStrings(line, "\"", position + 1, true)) > -1)
         {
-            if (App.CancelRequested)
+            if (App.IsCancelled)
             {
                 return;
             }
@@ -568,7 +568,7 @@ internal sealed partial class StatementConverter
         int openBracket = -1;
         while ((openBracket = StringHelper.IndexOfCode(line, '[', openBracket + 1)) > -1)
         {
-            if (App.CancelRequested)
+            if (App.IsCancelled)
             {
                 return;
             }
@@ -582,7 +582,7 @@ internal sealed partial class StatementConverter
                     string targetType;
                     string genericArguments;
                     string extra;
-                    if (!ExpressionTyper.TryGetType(target, out targetType, out genericArguments, out extra, false, false) || genericArguments.Length <= 0 || !StringHelper.StartsWith(genericArguments, "(Of Char") && !StringHelper.StartsWith(genericArguments, "(Of System.Char"))
+                    if (!Copyright_LorriVik_g3076._g143(target, out targetType, out genericArguments, out extra, false, false) || genericArguments.Length <= 0 || !StringHelper.StartsWith(genericArguments, "(Of Char") && !StringHelper.StartsWith(genericArguments, "(Of System.Char"))
                     {
                         string[] parts = StringHelper.Split(contents, ',', false);
                         string converted = "";

@@ -66,7 +66,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			foreach (MemberIdentifier eventSymbol in listVBSymbols)
 			{
-				if (!eventSymbol._g868)
+				if (!eventSymbol.IsOut)
 				{
 					string sSymbolName = (aliasQualifier.Length > 0 ? aliasQualifier + "." : "") + (aliasName.Length > 0 ? aliasName + "." : "") + typeName;
 					MemberIdentifier sSymbol = MemberIdentifier.CopyWith(eventSymbol, sSymbolName, sourceNamespace);
@@ -94,7 +94,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < lstEvents.Count; i++)
 			{
-				if (lstEvents[i]._g550 == name)
+				if (lstEvents[i].Name == name)
 				{
 					return true;
 				}
@@ -114,7 +114,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 				for (int i = 0; i < lstEvents.Count; i++)
 				{
-					if (lstEvents[i]._g550 == name)
+					if (lstEvents[i].Name == name)
 					{
 						return true;
 					}
@@ -135,7 +135,7 @@ internal sealed class UserSymbolTracker : _g1035
 				{
 					foreach (MemberConversionInfo method in _g2674[namespaceKey])
 					{
-						if (!method._g868 && !method._g157._g552 && method._g157._g550 == "get_Item")
+						if (!method.IsModuleLevel && !method.Signature._g552 && method.Signature._g550 == "get_Item")
 						{
 							return true;
 						}
@@ -157,7 +157,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i]._g157._g550 == name && !methodSymbols[i].Copyright_LorriVik_g4006 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount)
+				if (methodSymbols[i].Signature._g550 == name && !methodSymbols[i].FormControlsUsed && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount)
 				{
 					return true;
 				}
@@ -177,11 +177,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i]._g157._g550 == name && methodSymbols[i].Copyright_LorriVik_g4006 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount && _g3332._g3363<string>(methodSymbols[i]._g3593, parameterTypes))
+				if (methodSymbols[i].Signature._g550 == name && methodSymbols[i].FormControlsUsed && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount && _g3332._g3363<string>(methodSymbols[i].TypeParameters, parameterTypes))
 				{
-					if (methodSymbols[i]._g4007 == interfaceName || StringHelper.EndsWith(methodSymbols[i]._g4007, "." + interfaceName) || StringHelper.EndsWith(interfaceName, "." + methodSymbols[i]._g4007))
+					if (methodSymbols[i].SimpleAssignExpression == interfaceName || StringHelper.EndsWith(methodSymbols[i].SimpleAssignExpression, "." + interfaceName) || StringHelper.EndsWith(interfaceName, "." + methodSymbols[i].SimpleAssignExpression))
 					{
-						if (StringHelper.RemoveWhitespace(methodSymbols[i]._g4008) == StringHelper.RemoveWhitespace(returnType))
+						if (StringHelper.RemoveWhitespace(methodSymbols[i].SimpleAssignCurrExpression) == StringHelper.RemoveWhitespace(returnType))
 						{
 							return true;
 						}
@@ -203,9 +203,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < eventSymbols.Count; i++)
 			{
-				if (eventSymbols[i]._g550 == name && eventSymbols[i].Copyright_LorriVik_g4006)
+				if (eventSymbols[i].Name == name && eventSymbols[i].HasDefaultValue)
 				{
-					if (eventSymbols[i]._g4007 == interfaceName || StringHelper.EndsWith(eventSymbols[i]._g4007, "." + interfaceName) || StringHelper.EndsWith(interfaceName, "." + eventSymbols[i]._g4007))
+					if (eventSymbols[i].DefaultValue == interfaceName || StringHelper.EndsWith(eventSymbols[i].DefaultValue, "." + interfaceName) || StringHelper.EndsWith(interfaceName, "." + eventSymbols[i].DefaultValue))
 					{
 						return true;
 					}
@@ -226,7 +226,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i]._g157._g552 && StringHelper.EqualsIgnoreCase(methodSymbols[i]._g157._g550, name))
+				if (!methodSymbols[i].Signature._g552 && StringHelper.EqualsIgnoreCase(methodSymbols[i].Signature._g550, name))
 				{
 					return true;
 				}
@@ -246,7 +246,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i]._g157._g552 && methodSymbols[i]._g157.Copyright_LorriVik_g556 == parameterCount && StringHelper.EqualsIgnoreCase(methodSymbols[i]._g157._g550, name))
+				if (!methodSymbols[i].Signature._g552 && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount && StringHelper.EqualsIgnoreCase(methodSymbols[i].Signature._g550, name))
 				{
 					return true;
 				}
@@ -266,7 +266,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i]._g157._g553 && StringHelper.EqualsIgnoreCase(methodSymbols[i]._g157._g550, name))
+				if (methodSymbols[i].Signature._g553 && StringHelper.EqualsIgnoreCase(methodSymbols[i].Signature._g550, name))
 				{
 					return true;
 				}
@@ -364,7 +364,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < eventSymbols.Count; i++)
 			{
-				if (StringHelper.EqualsIgnoreCase(eventSymbols[i]._g550, name))
+				if (StringHelper.EqualsIgnoreCase(eventSymbols[i].Name, name))
 				{
 					return true;
 				}
@@ -593,7 +593,7 @@ internal sealed class UserSymbolTracker : _g1035
 			return;
 		}
 
-		_g4038 typeInfo = _g2687(typeName, 0);
+		_g4038 typeInfo = FindType(typeName, 0);
 
 		if (typeInfo != null)
 		{
@@ -633,13 +633,13 @@ internal sealed class UserSymbolTracker : _g1035
 			return null;
 		}
 
-		_g1230._g1232(ref header);
+		TypeParameters.ConvertArguments(ref header);
 
 		if (mode != _g648.AutomaticProperty)
 		{
 			header = StringHelper.Replace(header, "." + CSharpKeywords.This, "." + VBKeywords.Me, false, true);
 			int headerNameIndex = DeclarationAnalyzer.FindParameterListStart(header);
-			_g1230._g1234(ref header, ref headerNameIndex, null, out string _);
+			TypeParameters.Extract(ref header, ref headerNameIndex, null, out string _);
 		}
 
 		string name = DeclarationAnalyzer.GetMemberName(header);
@@ -696,7 +696,7 @@ internal sealed class UserSymbolTracker : _g1035
 		int requiredParameterCount;
 		bool hasParamArray;
 		System.Collections.Generic.List<string> parameterTypes;
-		System.Collections.Generic.List<_g3740> parameters;
+		System.Collections.Generic.List<VariableInfo> parameters;
 
 		if (isProperty && !isIndexer)
 		{
@@ -715,9 +715,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (isExtension)
 		{
-			receiverType = parameters[0]._g564;
-			receiverSuffix = parameters[0].Copyright_LorriVik_g566;
-			receiverRank = parameters[0]._g3744;
+			receiverType = parameters[0].TypeName;
+			receiverSuffix = parameters[0].TypeSuffix;
+			receiverRank = parameters[0].TypeArguments;
 			ownerType = receiverType;
 			isStatic = false;
 			parameters.RemoveAt(0);
@@ -882,7 +882,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (isExtension)
 		{
-			newMethod._g4023(receiverType, receiverSuffix, receiverRank);
+			newMethod.SetLocalType(receiverType, receiverSuffix, receiverRank);
 		}
 
 		_g2440.Copyright_LorriVik_g2441(newMethod, _g2674);
@@ -915,18 +915,18 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (!isConstructor && HasInstanceMethodNamed(name, parameterCount))
 		{
-			newMethod._g4024(VariableKind.SameSignatureMethods, Options.ConversionOptions.ApplyRenamingToken(newMethod._g157._g550, RenameKind.None));
+			newMethod.SetExtension(VariableKind.SameSignatureMethods, Options.ConversionOptions.ApplyRenamingToken(newMethod.Signature._g550, RenameKind.None));
 		}
 
 		if (TypeScope.Instance.CurrentNamespace.Length > 0)
 		{
 			if (mode == _g648.MethodHeader || mode == _g648.AutomaticProperty)
 			{
-				_g4038 typeInfo = _g2685;
+				_g4038 typeInfo = CurrentType;
 
 				if (typeInfo != null)
 				{
-					bool isPartialWithNoParameters = !isExternal && _g1242.Copyright_LorriVik_g1246(header, out int _);
+					bool isPartialWithNoParameters = !isExternal && MethodDeclarationConverter.FindNewModifier(header, out int _);
 
 					typeInfo._g4049(name, isStatic, noAccessModifier, isPartialWithNoParameters, isExtension);
 				}
@@ -1065,13 +1065,13 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < methodList.Count; ++i)
 			{
-				if (!methodList[i]._g868 && !methodList[i]._g157._g554)
+				if (!methodList[i].IsModuleLevel && !methodList[i].Signature._g554)
 				{
-					if (methodList[i]._g157._g550 == name || (methodList[i]._g157._g550 == "Me" && name == "get_Item"))
+					if (methodList[i].Signature._g550 == name || (methodList[i].Signature._g550 == "Me" && name == "get_Item"))
 					{
-						if (methodList[i].Copyright_LorriVik_g4006)
+						if (methodList[i].FormControlsUsed)
 						{
-							interfaceName = methodList[i]._g4007;
+							interfaceName = methodList[i].SimpleAssignExpression;
 						}
 
 						return true;
@@ -1108,7 +1108,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < methodList.Count; ++i)
 			{
-				if (methodList[i]._g157._g554 && !methodList[i]._g868 && methodList[i]._g157._g550 == name)
+				if (methodList[i].Signature._g554 && !methodList[i].IsModuleLevel && methodList[i].Signature._g550 == name)
 				{
 					return true;
 				}
@@ -1145,9 +1145,9 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < invocables.Count; ++i)
 			{
-				if (invocables[i]._g4014.Count == 0)
+				if (invocables[i].QualifyingTypeNames.Count == 0)
 				{
-					if (invocables[i]._g157._g550 == name || (invocables[i]._g157._g550 == "Me" && name == "get_Item"))
+					if (invocables[i].Signature._g550 == name || (invocables[i].Signature._g550 == "Me" && name == "get_Item"))
 					{
 						returnList.Add(invocables[i]);
 					}
@@ -1168,20 +1168,20 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < invocables.Count; i++)
 			{
-				if (invocables[i]._g157.Copyright_LorriVik_g556 == parameterCount && invocables[i]._g157._g550 == name)
+				if (invocables[i].Signature.Copyright_LorriVik_g556 == parameterCount && invocables[i].Signature._g550 == name)
 				{
 					for (int j = 0; j < invocables.Count; j++)
 					{
-						if (j != i && invocables[j]._g157.Copyright_LorriVik_g556 == parameterCount && invocables[j]._g157._g550 == name)
+						if (j != i && invocables[j].Signature.Copyright_LorriVik_g556 == parameterCount && invocables[j].Signature._g550 == name)
 						{
 							bool bAllPairwiseMatchParamTypes = true;
 							bool bAnyParamModifierDifferents = false;
 
-							for (int k = 0; k < invocables[i]._g157.Copyright_LorriVik_g556; k++)
+							for (int k = 0; k < invocables[i].Signature.Copyright_LorriVik_g556; k++)
 							{
-								if (invocables[i]._g158[k]._g564 == invocables[j]._g158[k]._g564)
+								if (invocables[i].Parameters[k].TypeName == invocables[j].Parameters[k].TypeName)
 								{
-									if (invocables[i]._g158[k]._g3373 != invocables[j]._g158[k]._g3373)
+									if ((invocables[i].Parameters[k].IsByRef || invocables[i].Parameters[k].IsOut) != (invocables[j].Parameters[k].IsByRef || invocables[j].Parameters[k].IsOut))
 									{
 										bAnyParamModifierDifferents = true;
 									}
@@ -1232,7 +1232,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < matchingEvents.Count; ++i)
 			{
-				if (matchingEvents[i]._g550 == name)
+				if (matchingEvents[i].Name == name)
 				{
 					return matchingEvents[i];
 				}
@@ -1269,7 +1269,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < matchingEvents.Count; ++i)
 			{
-				if (matchingEvents[i]._g4014.Count == 0 && matchingEvents[i]._g550 == name)
+				if (matchingEvents[i].Sources.Count == 0 && matchingEvents[i].Name == name)
 				{
 					cMatchingEvents++;
 				}
@@ -1281,7 +1281,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackAddHandlerStatement(string statement, string receiverType)
 	{
-		_g1209._g1213(statement, HandlerStatementType.AddHandlerStatement, out string sStatementParsedVb, out string sHandlerKey, out bool bIgnoreElement, out int _, out int _);
+		EventWireupConverter.ParseWireup(statement, HandlerStatementType.AddHandlerStatement, out string sStatementParsedVb, out string sHandlerKey, out bool bIgnoreElement, out int _, out int _);
 
 		if (sHandlerKey != null && sHandlerKey.Length > 0 && !bIgnoreElement)
 		{
@@ -1338,12 +1338,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 		int returnTypeRank = cbsRankSpecsParsedCs.Length > 0 ? GenericArguments.CountTypeArguments(cbsRankSpecsParsedCs) : 0;
 
-		_g1230._g1232(ref declaration);
+		TypeParameters.ConvertArguments(ref declaration);
 
 		int iDelegateKeywordIndex = StringHelper.IndexOfWord(declaration, "delegate", 0, true);
 		string sPostDelegateKeyword = IdentifierHelper.GetWordAfter(declaration, iDelegateKeywordIndex + "delegate".Length);
 
-		ParseParameters(declaration, false, out int cParsedParams, out int cRequiredSignatureMatchingParams, out bool _, out System.Collections.Generic.List<string> parameterTypes, null, out System.Collections.Generic.List<_g3740> varParams);
+		ParseParameters(declaration, false, out int cParsedParams, out int cRequiredSignatureMatchingParams, out bool _, out System.Collections.Generic.List<string> parameterTypes, null, out System.Collections.Generic.List<VariableInfo> varParams);
 
 		string sCurrentNamespace = TypeScope.Instance.CurrentNamespace;
 		string sCurrentNamespaceDelegateKey;
@@ -1368,7 +1368,7 @@ internal sealed class UserSymbolTracker : _g1035
 					sVbParams += ", ";
 				}
 
-				if (varParams[i]._g3373)
+				if (varParams[i].IsByRef || varParams[i].IsOut)
 				{
 					sVbParams += VBKeywords.ByRef;
 				}
@@ -1377,9 +1377,9 @@ internal sealed class UserSymbolTracker : _g1035
 					sVbParams += VBKeywords.ByVal;
 				}
 
-				string tempForRefactor = TypeNameConversion.GetFrameworkTypeName(varParams[i]._g564);
+				string tempForRefactor = TypeNameConversion.GetFrameworkTypeName(varParams[i].TypeName);
 
-				sVbParams = sVbParams + " " + varParams[i]._g550 + " " + VBKeywords.As + " " + tempForRefactor + varParams[i]._g3744 + varParams[i].Copyright_LorriVik_g566;
+				sVbParams = sVbParams + " " + varParams[i].Name + " " + VBKeywords.As + " " + tempForRefactor + varParams[i].TypeArguments + varParams[i].TypeSuffix;
 			}
 		}
 
@@ -1402,11 +1402,11 @@ internal sealed class UserSymbolTracker : _g1035
 			return;
 		}
 
-		_g1230._g1232(ref header);
+		TypeParameters.ConvertArguments(ref header);
 
 		DeclarationAnalyzer.AnalyzeIndexer(header, out bool isProperty, out bool isIndexer);
 
-		ParseParameters(header, isIndexer, out int parameterCount, out int _, out bool _, out System.Collections.Generic.List<string> parameterTypes, typeParameters, out System.Collections.Generic.List<_g3740> parameters);
+		ParseParameters(header, isIndexer, out int parameterCount, out int _, out bool _, out System.Collections.Generic.List<string> parameterTypes, typeParameters, out System.Collections.Generic.List<VariableInfo> parameters);
 
 		bool hasGetter = false;
 		bool hasSetter = false;
@@ -1445,7 +1445,7 @@ internal sealed class UserSymbolTracker : _g1035
 		else
 		{
 			int nameIndex = DeclarationAnalyzer.FindParameterListStart(header);
-			_g1230._g1234(ref header, ref nameIndex, null, out key);
+			TypeParameters.Extract(ref header, ref nameIndex, null, out key);
 		}
 
 		externalType.AddMethod(name, parameterCount, parameterTypes, returnType, parameters, isProperty, hasGetter, hasSetter, key);
@@ -1464,7 +1464,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackExternalType(string declaration, string typeName, string namespaceName, int typeParameterCount, System.Collections.Generic.List<string> typeParameters)
 	{
-		_g4038 classInfo = _g2687(namespaceName, typeParameterCount);
+		_g4038 classInfo = FindType(namespaceName, typeParameterCount);
 
 		if (classInfo == null)
 		{
@@ -1472,7 +1472,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			_g4038 generatedClassSymbol = new _g4038(typeName, namespaceName, TypeOrNamespaceType.InterfaceType, bProbablyPartial, DeclarationAnalyzer.GetAccessModifier(declaration), false, typeParameters);
 
-			_g759(typeName, generatedClassSymbol);
+			Add(typeName, generatedClassSymbol);
 
 			System.Collections.Generic.List<Copyright_LorriVik_g3606> typeArgs = [];
 
@@ -1543,7 +1543,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			externalTypesByName[typeName].Add(methodsByName);
 
-			_g753._g773(TypeScope.Instance.NamespaceName, typeName, "");
+			UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceName, typeName, "");
 		}
 		else
 		{
@@ -1551,7 +1551,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void RenameFieldsInCurrentNamespace(ref string line, bool isDeclaration, Copyright_LorriVik_g3891 context)
+	public void RenameFieldsInCurrentNamespace(ref string line, bool isDeclaration, MainPass context)
 	{
 		if (_g2672.Count == 0)
 		{
@@ -1567,7 +1567,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void RenameFieldsInEnclosingNamespace(ref string line, bool isDeclaration, Copyright_LorriVik_g3891 context)
+	public void RenameFieldsInEnclosingNamespace(ref string line, bool isDeclaration, MainPass context)
 	{
 		if (_g2672.Count == 0)
 		{
@@ -1591,7 +1591,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void RenameLocals(ref string line, bool isDeclaration, Copyright_LorriVik_g3891 context)
+	public void RenameLocals(ref string line, bool isDeclaration, MainPass context)
 	{
 		foreach (_g4053 typeSymbol in Copyright_LorriVik_g2671)
 		{
@@ -1599,7 +1599,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void RenameQualifiedFieldReferences(ref string line, bool isDeclaration, Copyright_LorriVik_g3891 context)
+	public void RenameQualifiedFieldReferences(ref string line, bool isDeclaration, MainPass context)
 	{
 		if (_g2673.Count == 0)
 		{
@@ -1637,7 +1637,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void RenameMethodReferencesInCurrentNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, Copyright_LorriVik_g3891 context, _g2537 lineInfo)
+	public void RenameMethodReferencesInCurrentNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
 	{
 		if (_g2674.Count == 0)
 		{
@@ -1648,15 +1648,15 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 			{
-				if (!methodForNamespace._g157._g552)
+				if (!methodForNamespace.Signature._g552)
 				{
-					methodForNamespace._g4027(ref line, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo);
+					methodForNamespace.ConvertQualifiedReferences(ref line, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo);
 				}
 			}
 		}
 	}
 
-	public void RenameMethodReferencesInEnclosingNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, Copyright_LorriVik_g3891 context, _g2537 lineInfo)
+	public void RenameMethodReferencesInEnclosingNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
 	{
 		if (_g2674.Count == 0)
 		{
@@ -1674,13 +1674,13 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 				{
-					methodForNamespace._g4028(ref line, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo);
+					methodForNamespace.ConvertReferences(ref line, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo);
 				}
 			}
 		}
 	}
 
-	public void RenameStaticMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, Copyright_LorriVik_g3891 context, _g2537 lineInfo)
+	public void RenameStaticMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
 	{
 		if (_g2674.Count == 0)
 		{
@@ -1695,7 +1695,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 			{
-				if (methodForNamespace._g157._g552 && methodForNamespace._g4029(ref line, indexReceiverStartsWithMe, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+				if (methodForNamespace.Signature._g552 && methodForNamespace.ConvertMeNewCall(ref line, indexReceiverStartsWithMe, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
 				{
 					break;
 				}
@@ -1714,7 +1714,7 @@ internal sealed class UserSymbolTracker : _g1035
 				{
 					foreach (MemberConversionInfo baseMethodForNamespace in baseMethodsForNamespace)
 					{
-						if (baseMethodForNamespace._g157._g552 && baseMethodForNamespace._g4030(ref line, ref indexMyBaseReceiver, TypeScope.Instance.BaseTypeArguments, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+						if (baseMethodForNamespace.Signature._g552 && baseMethodForNamespace.ConvertMyBaseNewCall(ref line, ref indexMyBaseReceiver, TypeScope.Instance.BaseTypeArguments, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
 						{
 							break;
 						}
@@ -1747,11 +1747,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 					foreach (MemberConversionInfo invocable in _g2674[possibleNamespace])
 					{
-						if (invocable._g157._g552)
+						if (invocable.Signature._g552)
 						{
-							if (!invocable._g868 || possibleNamespace == TypeScope.Instance.CurrentNamespace)
+							if (!invocable.IsModuleLevel || possibleNamespace == TypeScope.Instance.CurrentNamespace)
 							{
-								if (nameNoAlias == invocable._g157._g550)
+								if (nameNoAlias == invocable.Signature._g550)
 								{
 									if (insensitivelyMatchingNamespaces == null)
 									{
@@ -1760,7 +1760,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 									if (insensitivelyMatchingNamespaces == true)
 									{
-										if (invocable.Copyright_LorriVik_g4031(ref line, nameNoAlias, nameStart, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+										if (invocable.ConvertClassLevelCall(ref line, nameNoAlias, nameStart, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
 										{
 											bInnerLoopBreak = true;
 
@@ -1781,7 +1781,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void RenameQualifiedMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, Copyright_LorriVik_g3891 context, _g2537 lineInfo)
+	public void RenameQualifiedMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
 	{
 		if (_g2675.Count == 0)
 		{
@@ -1805,9 +1805,9 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 				{
-					if (methodForNamespace._g152 != TypeScope.Instance.CurrentNamespace)
+					if (methodForNamespace.DeclaringTypeName != TypeScope.Instance.CurrentNamespace)
 					{
-						if (methodForNamespace._g4025(ref line, ref innerStart, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo))
+						if (methodForNamespace.ConvertGlobalReference(ref line, ref innerStart, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo))
 						{
 							index = innerStart;
 
@@ -1819,7 +1819,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	private void ParseParameters(string header, bool isIndexer, out int parameterCount, out int requiredParameterCount, out bool hasParamArray, out System.Collections.Generic.List<string> parameterTypes, System.Collections.Generic.IReadOnlyList<string> typeParameters, out System.Collections.Generic.List<_g3740> parameters)
+	private void ParseParameters(string header, bool isIndexer, out int parameterCount, out int requiredParameterCount, out bool hasParamArray, out System.Collections.Generic.List<string> parameterTypes, System.Collections.Generic.IReadOnlyList<string> typeParameters, out System.Collections.Generic.List<VariableInfo> parameters)
 	{
 		parameterCount = 0;
 		requiredParameterCount = 0;
@@ -1886,9 +1886,9 @@ internal sealed class UserSymbolTracker : _g1035
 						isOut = true;
 					}
 
-					Copyright_LorriVik_g2181 declarationInfo = new Copyright_LorriVik_g2181(typeName, rankSpecifier);
+					TypeReference declarationInfo = new TypeReference(typeName, rankSpecifier);
 
-					parameters.Add(new _g3740(parameterName, TypeNameConversion.ConvertTypeName(typeName), ExpressionHelper.Convert_Suffix(typeSuffix), rankSpecifier, isOptional ? defaultValue : "", isByRef, isOut, declarationInfo, isParamArray));
+					parameters.Add(new VariableInfo(parameterName, TypeNameConversion.ConvertTypeName(typeName), ExpressionHelper.Convert_Suffix(typeSuffix), rankSpecifier, isOptional ? defaultValue : "", isByRef, isOut, declarationInfo, isParamArray));
 
 					bool isTypeParameter = GenericArguments._g2170(typeParameters, typeName, rankSpecifier, out int typeParamCount, out int typeRank);
 
@@ -1903,7 +1903,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void TrackReferencedMethod(_g3878 member, string namespaceName, bool isStatic)
+	public void TrackReferencedMethod(Concrete_Function member, string namespaceName, bool isStatic)
 	{
 		MemberConversionInfo method = MemberConversionInfo.CreateFromMethod(member, namespaceName, isStatic);
 
@@ -1916,30 +1916,30 @@ internal sealed class UserSymbolTracker : _g1035
 
 		_g2674[namespaceQualifiedName].Add(method);
 
-		if (!method.Copyright_LorriVik_g4011)
+		if (!method.IsGlobalLevel)
 		{
-			if (_g2675.TryGetValue(method._g157._g550, out System.Collections.Generic.List<MemberConversionInfo> localMethods))
+			if (_g2675.TryGetValue(method.Signature._g550, out System.Collections.Generic.List<MemberConversionInfo> localMethods))
 			{
 				localMethods.Add(method);
 			}
 			else
 			{
-				_g2675.Add(method._g157._g550, [method]);
+				_g2675.Add(method.Signature._g550, [method]);
 			}
 		}
 
-		if (member._g150)
+		if (member.source_proprietary_code)
 		{
-			_g4038 typeInfo = _g2685;
+			_g4038 typeInfo = CurrentType;
 
 			if (typeInfo != null)
 			{
-				typeInfo.Copyright_LorriVik_g4046(member._g149, member._g157.Copyright_LorriVik_g551, member._g157.Copyright_LorriVik_g556, member._g157._g557, member._g157.Copyright_LorriVik_g551 && member._g162.Copyright_LorriVik_g566.Length > 0, CodeOrigin.CustomAssemblyCode, false, member._g157._g559);
+				typeInfo.Copyright_LorriVik_g4046(member.tokenized_identifier_name, member.parameters.Copyright_LorriVik_g551, member.parameters.Copyright_LorriVik_g556, member.parameters._g557, member.parameters.Copyright_LorriVik_g551 && member._modifications_data.Copyright_LorriVik_g566.Length > 0, CodeOrigin.CustomAssemblyCode, false, member.parameters._g559);
 			}
 		}
 	}
 
-	public void TrackReferencedProperty(_g3878 member, string namespaceName, bool isStatic)
+	public void TrackReferencedProperty(Concrete_Function member, string namespaceName, bool isStatic)
 	{
 		MemberConversionInfo method = MemberConversionInfo.CreateFromMember(member, namespaceName, isStatic);
 
@@ -1952,30 +1952,30 @@ internal sealed class UserSymbolTracker : _g1035
 
 		_g2674[namespaceQualifiedName].Add(method);
 
-		if (!method.Copyright_LorriVik_g4011)
+		if (!method.IsGlobalLevel)
 		{
-			if (_g2675.TryGetValue(member._g149, out var classLevelMethods))
+			if (_g2675.TryGetValue(member.tokenized_identifier_name, out var classLevelMethods))
 			{
 				classLevelMethods.Add(method);
 			}
 			else
 			{
-				_g2675.Add(member._g149, [method]);
+				_g2675.Add(member.tokenized_identifier_name, [method]);
 			}
 		}
 
-		if (member._g150)
+		if (member.source_proprietary_code)
 		{
-			_g4038 typeInfo = _g2685;
+			_g4038 typeInfo = CurrentType;
 
 			if (typeInfo != null)
 			{
-				typeInfo._g4047(member._g149, (member._g162.Copyright_LorriVik_g566.Length > 0), CodeOrigin.CustomAssemblyCode, false);
+				typeInfo._g4047(member.tokenized_identifier_name, (member._modifications_data.Copyright_LorriVik_g566.Length > 0), CodeOrigin.CustomAssemblyCode, false);
 			}
 		}
 	}
 
-	public void TrackReferencedField(_g3878 member, string namespaceName, bool isStatic)
+	public void TrackReferencedField(Concrete_Function member, string namespaceName, bool isStatic)
 	{
 		_g4053 symbol = _g4053._g4060(member, namespaceName, isStatic);
 
@@ -1992,23 +1992,23 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (!symbol.Copyright_LorriVik_g4011)
 		{
-			if (_g2673.TryGetValue(member._g149, out var localTypeSymbols))
+			if (_g2673.TryGetValue(member.tokenized_identifier_name, out var localTypeSymbols))
 			{
 				localTypeSymbols.Add(symbol);
 			}
 			else
 			{
-				_g2673.Add(member._g149, [symbol]);
+				_g2673.Add(member.tokenized_identifier_name, [symbol]);
 			}
 		}
 
-		if (member._g150)
+		if (member.source_proprietary_code)
 		{
-			_g4038 typeInfo = _g2685;
+			_g4038 typeInfo = CurrentType;
 
 			if (typeInfo != null)
 			{
-				typeInfo._g4048(member._g149, (member._g162.Copyright_LorriVik_g566.Length > 0), CodeOrigin.CustomAssemblyCode, false);
+				typeInfo._g4048(member.tokenized_identifier_name, (member._modifications_data.Copyright_LorriVik_g566.Length > 0), CodeOrigin.CustomAssemblyCode, false);
 			}
 		}
 	}
@@ -2081,7 +2081,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool BaseTypesDeclareOverridable(string name)
 	{
-		foreach (_g4038 currentClass in _g2750(_g2685))
+		foreach (_g4038 currentClass in _g2750(CurrentType))
 		{
 			if (_g2674.ContainsKey(currentClass._g309))
 			{
@@ -2091,14 +2091,14 @@ internal sealed class UserSymbolTracker : _g1035
 				{
 					for (int i = 0; i < possibleShadowsMethodList.Count; i++)
 					{
-						if (possibleShadowsMethodList[i]._g157._g550 == name)
+						if (possibleShadowsMethodList[i].Signature._g550 == name)
 						{
-							if (possibleShadowsMethodList[i]._g4003 && possibleShadowsMethodList[i]._g4004)
+							if (possibleShadowsMethodList[i].HandlesMethodEventArgument && possibleShadowsMethodList[i].SkipLocalsCheck)
 							{
 								return true;
 							}
 
-							if (!possibleShadowsMethodList[i].Copyright_LorriVik_g866)
+							if (!possibleShadowsMethodList[i].VarsBecomeLocal)
 							{
 								return false;
 							}
@@ -2136,7 +2136,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < possibleShadowsMethodList.Count; i++)
 			{
-				if (possibleShadowsMethodList[i]._g4003 && !possibleShadowsMethodList[i]._g4004 && possibleShadowsMethodList[i]._g157._g550 == name)
+				if (possibleShadowsMethodList[i].HandlesMethodEventArgument && !possibleShadowsMethodList[i].SkipLocalsCheck && possibleShadowsMethodList[i].Signature._g550 == name)
 				{
 					return true;
 				}
@@ -2171,7 +2171,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < possibleOverridesMethodList.Count; i++)
 			{
-				if (!possibleOverridesMethodList[i]._g4003 && possibleOverridesMethodList[i]._g4004 && possibleOverridesMethodList[i]._g157._g550 == name)
+				if (!possibleOverridesMethodList[i].HandlesMethodEventArgument && possibleOverridesMethodList[i].SkipLocalsCheck && possibleOverridesMethodList[i].Signature._g550 == name)
 				{
 					return true;
 				}
@@ -2187,7 +2187,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			foreach (MemberIdentifier symbol in eventsByNamespace[nsKey])
 			{
-				if (symbol._g152 == TypeScope.Instance.CurrentNamespace)
+				if (symbol.AlternateName == TypeScope.Instance.CurrentNamespace)
 				{
 					ConvertEventReference(ref line, mode, symbol, Scope.ClassLevel, typeParameters, scopeDepth);
 				}
@@ -2205,48 +2205,48 @@ internal sealed class UserSymbolTracker : _g1035
 
 		string sChangeTo;
 
-		if (eventSymbol._g4228)
+		if (eventSymbol.IsUsed)
 		{
 			if (mode == _g648.EventDeclaration || mode == _g648.Statement)
 			{
-				sChangeTo = Options.ConversionOptions.ApplyRenamingToken(eventSymbol._g550, RenameKind.None);
+				sChangeTo = Options.ConversionOptions.ApplyRenamingToken(eventSymbol.Name, RenameKind.None);
 
 				bEventRenamed = true;
 			}
 			else
 			{
-				sChangeTo = eventSymbol._g550;
+				sChangeTo = eventSymbol.Name;
 			}
 		}
 		else
 		{
-			sChangeTo = eventSymbol._g550;
+			sChangeTo = eventSymbol.Name;
 		}
 
-		line = StringHelper.Replace(line, eventSymbol._g550 + " (", eventSymbol._g550 + "(", true, true);
+		line = StringHelper.Replace(line, eventSymbol.Name + " (", eventSymbol.Name + "(", true, true);
 
-		line = StringHelper.Replace(line, eventSymbol._g550 + "+=", eventSymbol._g550 + " +=", true, true);
+		line = StringHelper.Replace(line, eventSymbol.Name + "+=", eventSymbol.Name + " +=", true, true);
 
-		line = StringHelper.Replace(line, eventSymbol._g550 + "-=", eventSymbol._g550 + " -=", true, true);
+		line = StringHelper.Replace(line, eventSymbol.Name + "-=", eventSymbol.Name + " -=", true, true);
 
 		int index = -1;
 
-		while ((index = StringHelper.IndexOfCode(line, eventSymbol._g550, index + 1, true)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, eventSymbol.Name, index + 1, true)) > -1)
 		{
-			int innerEnd = index + eventSymbol._g550.Length;
+			int innerEnd = index + eventSymbol.Name.Length;
 
 			if (StringHelper.StartsWithAt(line, innerEnd, ".Invoke(", false, true))
 			{
 				line = line.Remove(innerEnd, ".Invoke".Length);
 			}
 
-			if (_g2260._g2268(line, eventSymbol._g550, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, receiver, TypeScope.Instance.GetTypeName(), eventSymbol._g1088, false, CodeOrigin.UserCode, null, false, false, false, false))
+			if (_g2260._g2268(line, eventSymbol.Name, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol.Name, index, scope, eventSymbol.IsByRef, eventSymbol.AlternateName, 0, null, receiver, TypeScope.Instance.GetTypeName(), eventSymbol.Scope, false, CodeOrigin.UserCode, null, false, false, false, false))
 			{
 				bool bPartiallyQualified = receiver.Length > 0;
 
 				if (bEventRenamed)
 				{
-					line = StringHelper.ReplaceRange(line, index, eventSymbol._g550.Length, sChangeTo);
+					line = StringHelper.ReplaceRange(line, index, eventSymbol.Name.Length, sChangeTo);
 				}
 
 				string renamedQualified;
@@ -2274,9 +2274,9 @@ internal sealed class UserSymbolTracker : _g1035
 								{
 									string sEventMethodName = "Raise" + sChangeTo + "Event";
 
-									if (!eventSymbol.Copyright_LorriVik_g4226)
+									if (!eventSymbol.HasRaiseEventMethod)
 									{
-										eventSymbol._g4232(line, parenOpen, sChangeTo, sEventMethodName);
+										eventSymbol.CreateRaiseEventMethod(line, parenOpen, sChangeTo, sEventMethodName);
 									}
 
 									line = StringHelper.ReplaceRange(line, index, sChangeTo.Length, sEventMethodName);
@@ -2325,23 +2325,23 @@ internal sealed class UserSymbolTracker : _g1035
 
 		index = -1;
 
-		while ((index = StringHelper.IndexOfCode(line, eventSymbol._g550, index + 1, true)) > -1)
+		while ((index = StringHelper.IndexOfCode(line, eventSymbol.Name, index + 1, true)) > -1)
 		{
 			if (App.IsCancelled)
 			{
 				return;
 			}
 
-			if (_g2260._g2267(line, eventSymbol._g550, index, out string fullReceiver, out int _, out int _) && _g2260._g2273(line, eventSymbol._g550, index, scope, eventSymbol._g554, eventSymbol._g152, 0, null, fullReceiver, TypeScope.Instance.GetTypeName(), false, CodeOrigin.UserCode, false))
+			if (_g2260._g2267(line, eventSymbol.Name, index, out string fullReceiver, out int _, out int _) && _g2260._g2273(line, eventSymbol.Name, index, scope, eventSymbol.IsByRef, eventSymbol.AlternateName, 0, null, fullReceiver, TypeScope.Instance.GetTypeName(), false, CodeOrigin.UserCode, false))
 			{
 				if (bEventRenamed)
 				{
-					line = StringHelper.ReplaceRange(line, index, eventSymbol._g550.Length, sChangeTo);
+					line = StringHelper.ReplaceRange(line, index, eventSymbol.Name.Length, sChangeTo);
 				}
 
 				if (mode == _g648.Statement)
 				{
-					_g3530._g3539(ref line, eventSymbol._g550, sChangeTo, fullReceiver, ref index, typeParameters, scopeDepth, out bool bInArgFiltered);
+					_g3530._g3539(ref line, eventSymbol.Name, sChangeTo, fullReceiver, ref index, typeParameters, scopeDepth, out bool bInArgFiltered);
 
 					if (bInArgFiltered)
 					{
@@ -2360,9 +2360,9 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				foreach (MemberIdentifier symbol in eventsByNamespace[nsKey])
 				{
-					if (symbol.Copyright_LorriVik_g4226 && symbol._g550 == eventName)
+					if (symbol.HasRaiseEventMethod && symbol.Name == eventName)
 					{
-						raiseEventInfo = symbol._g4227;
+						raiseEventInfo = symbol.RaiseEventLines;
 
 						return true;
 					}
@@ -2385,7 +2385,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			pascalName = char.ToUpper(identifier[0]) + identifier.Substring(1);
 
-			if (_g2688(pascalName, out _g4038 typeInstance) && typeInstance._g309.Length > pascalName.Length)
+			if (IsKnownType(pascalName, out _g4038 typeInstance) && typeInstance._g309.Length > pascalName.Length)
 			{
 				sPostConversionName = typeInstance._g309;
 			}
@@ -2409,7 +2409,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			pascalName = char.ToUpper(identifier[0]) + identifier.Substring(1);
 
-			if (_g2688(pascalName, out _g4038 typeInstance) && typeInstance._g309.Length > pascalName.Length)
+			if (IsKnownType(pascalName, out _g4038 typeInstance) && typeInstance._g309.Length > pascalName.Length)
 			{
 				sPostConversionName = typeInstance._g309;
 			}
@@ -2433,9 +2433,9 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				foreach (MemberConversionInfo method in localScopeMethods)
 				{
-					if (method._g157._g553 && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(method._g2202))
+					if (method.Signature._g553 && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(method.ScopeName))
 					{
-						propertyType = method._g4013._g564 + method._g4013._g3744 + method._g4013.Copyright_LorriVik_g566;
+						propertyType = method.ResultType._g564 + method.ResultType._g3744 + method.ResultType.Copyright_LorriVik_g566;
 
 						return true;
 					}
@@ -2452,9 +2452,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 					for (int i = 0; i < methodSymbols.Count; i++)
 					{
-						if (methodSymbols[i]._g157._g553 && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(methodSymbols[i]._g2202) && methodSymbols[i]._g157._g550 == name)
+						if (methodSymbols[i].Signature._g553 && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(methodSymbols[i].ScopeName) && methodSymbols[i].Signature._g550 == name)
 						{
-							propertyType = methodSymbols[i]._g4013._g564 + methodSymbols[i]._g4013._g3744 + methodSymbols[i]._g4013.Copyright_LorriVik_g566;
+							propertyType = methodSymbols[i].ResultType._g564 + methodSymbols[i].ResultType._g3744 + methodSymbols[i].ResultType.Copyright_LorriVik_g566;
 
 							return true;
 						}
@@ -2484,12 +2484,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (localScopeMethod != null)
 		{
-			if (localScopeMethod._g4013 == null)
+			if (localScopeMethod.ResultType == null)
 			{
 				return true;
 			}
 
-			return localScopeMethod._g4013._g564 == "System.Threading.Tasks.Task" && localScopeMethod._g4013._g3744.Length == 0;
+			return localScopeMethod.ResultType._g564 == "System.Threading.Tasks.Task" && localScopeMethod.ResultType._g3744.Length == 0;
 		}
 
 		return false;
@@ -2501,7 +2501,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (localScopeMethod != null)
 		{
-			if (localScopeMethod._g158 != null && localScopeMethod._g158.Count > parameterIndex && TypeNameConversion.IsKnownMethod(localScopeMethod._g158[parameterIndex]._g564, GenericArguments.CountTypeArguments(localScopeMethod._g158[parameterIndex]._g3744)))
+			if (localScopeMethod.Parameters != null && localScopeMethod.Parameters.Count > parameterIndex && TypeNameConversion.IsKnownMethod(localScopeMethod.Parameters[parameterIndex].TypeName, GenericArguments.CountTypeArguments(localScopeMethod.Parameters[parameterIndex].TypeArguments)))
 			{
 				return true;
 			}
@@ -2536,7 +2536,7 @@ internal sealed class UserSymbolTracker : _g1035
 		return typeMapping != null && !typeMapping.Copyright_LorriVik_g551;
 	}
 
-	public System.Collections.Generic.IReadOnlyList<_g567> GetTypeParameters(string typeName, int typeParameterCount)
+	public System.Collections.Generic.IReadOnlyList<InterfaceWithType> GetTypeParameters(string typeName, int typeParameterCount)
 	{
 		if (typeName.Length == 0)
 		{
@@ -2580,7 +2580,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 				for (int i = 0; i < possibleInvocables.Count; i++)
 				{
-					if (!possibleInvocables[i]._g157._g552 && possibleInvocables[i]._g157._g550 == relevantPart)
+					if (!possibleInvocables[i].Signature._g552 && possibleInvocables[i].Signature._g550 == relevantPart)
 					{
 						localMethods.Add(possibleInvocables[i]);
 					}
@@ -2740,7 +2740,117 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		foreach (MemberConversionInfo method in GetInstanceMethodsNamed(name))
 		{
-			if (method._g4009 && method._g157.Copyright_LorriVik_g556 == parameterCount)
+			if (method.NoAllowNumericTypeArgumentsOmit && method.Signature.Copyright_LorriVik_g556 == parameterCount)
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	// the methods and properties of the current type and of the types enclosing it, innermost first
+	private System.Collections.Generic.IEnumerable<MemberConversionInfo> MembersInScope()
+	{
+		foreach (string scopeName in TypeScope.Instance.EnclosingNamespaces)
+		{
+			if (_g2674.TryGetValue(scopeName, out var members))
+			{
+				foreach (MemberConversionInfo member in members)
+				{
+					yield return member;
+				}
+			}
+		}
+	}
+
+	// a property of the current type or of a type enclosing it has the name (in any case, as VB sees it)
+	public bool _g2714(string name)
+	{
+		foreach (MemberConversionInfo member in MembersInScope())
+		{
+			if (member.Signature._g553 && StringHelper.EqualsIgnoreCase(member.Signature._g550, name))
+			{
+				return true;
+			}
+		}
+
+		return false;
+	}
+
+	// a method (not a property or constructor) of the current type has the name
+	public bool _g2722(string name)
+	{
+		if (_g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out var members))
+		{
+			foreach (MemberConversionInfo member in members)
+			{
+				if (!member.Signature._g552 && !member.Signature._g553 && member.Signature._g550 == name)
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	// a field of the current type or of a type enclosing it has the name (in any case, as VB sees it)
+	public bool _g2725(string name)
+	{
+		foreach (string scopeName in TypeScope.Instance.EnclosingNamespaces)
+		{
+			if (_g2672.TryGetValue(scopeName, out var fields))
+			{
+				foreach (_g4053 field in fields)
+				{
+					if (StringHelper.EqualsIgnoreCase(field._g550, name))
+					{
+						return true;
+					}
+				}
+			}
+		}
+
+		return false;
+	}
+
+	// a method of the user's code named so (the name may carry its argument list) returns nothing: it is a Sub
+	public bool _g2742(string name)
+	{
+		int parenthesis = name.IndexOf('(');
+		string methodName = parenthesis > -1 ? name.Substring(0, parenthesis).Trim() : name.Trim();
+
+		foreach (System.Collections.Generic.List<MemberConversionInfo> members in _g2674.Values)
+		{
+			foreach (MemberConversionInfo member in members)
+			{
+				if (!member.Signature._g552 && !member.Signature._g553 && member.Signature._g550 == methodName && member.ResultType == null)
+				{
+					return true;
+				}
+			}
+		}
+
+		return false;
+	}
+
+	// a method of the current type or of a type enclosing it has the name, which may start with "this." or "base."
+	public bool _g2743(string name)
+	{
+		string methodName = name;
+		if (StringHelper.StartsWith(name, LanguageKeywords.ThisKeyword + "."))
+		{
+			methodName = name.Substring(LanguageKeywords.ThisKeyword.Length + 1);
+		}
+		else if (StringHelper.StartsWith(name, LanguageKeywords.BaseKeyword + "."))
+		{
+			methodName = name.Substring(LanguageKeywords.BaseKeyword.Length + 1);
+		}
+
+		foreach (MemberConversionInfo member in MembersInScope())
+		{
+			if (!member.Signature._g552 && !member.Signature._g553 && member.Signature._g550 == methodName)
 			{
 				return true;
 			}

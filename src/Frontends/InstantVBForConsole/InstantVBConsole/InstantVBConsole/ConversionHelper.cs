@@ -1,0 +1,49 @@
+// names of the built-in data types in the converted code
+internal static class ConversionHelper
+{
+	// the VB name of a built-in data type ("Integer" for Int), "" for None
+	public static string ConvertDataType(DataType type)
+	{
+		switch (type)
+		{
+			case DataType.Int:
+				return "Integer";
+			case DataType.UnsignedInt:
+				return "UInteger";
+			case DataType.Long:
+				return "Long";
+			case DataType.UnsignedLong:
+				return "ULong";
+			case DataType.Short:
+				return "Short";
+			case DataType.UnsignedShort:
+				return "UShort";
+			case DataType.Boolean:
+				return "Boolean";
+			case DataType.String:
+				return "String";
+			case DataType.Double:
+				return "Double";
+			case DataType.Float:
+				return "Single";
+			case DataType.Char:
+				return "Char";
+			case DataType.Date:
+				return "Date";
+			case DataType.Byte:
+				return "Byte";
+			case DataType.SByte:
+				return "SByte";
+			case DataType.Decimal:
+				return "Decimal";
+			case DataType.Object:
+				return "Object";
+			case DataType.IntPtr:
+				return "IntPtr";
+			case DataType.UIntPtr:
+				return "UIntPtr";
+			default:
+				return "";
+		}
+	}
+}

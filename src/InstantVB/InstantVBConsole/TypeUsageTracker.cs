@@ -1,0 +1,16 @@
+using System;
+using System.Collections.Generic;
+
+// the type names the converted code names, gathered while ConversionSettings.TrackTypeUsage is on
+internal static class TypeUsageTracker
+{
+	private static readonly HashSet<string> usedTypes = new HashSet<string>(StringComparer.Ordinal);
+
+	public static void Register(string typeName)
+	{
+		if (typeName.Length > 0)
+		{
+			usedTypes.Add(typeName);
+		}
+	}
+}

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+
+// statement fixes of the final pass: statements left across two lines, compound assignments VB has no operator for
+internal sealed partial class MainPass
+{
+	private static readonly string[] continuationEndings = { ",", "(", "=", "&", "+", "AndAlso", "OrElse", "And", "Or" };
+
+	// a statement that line leaves open (it ends in a comma, an open parenthesis or a binary operator) goes in front of
+	// the next code line, with its trailing comment after that line; the line itself is then not written
+	public static bool TryJoinStatement(string line, List<string> lines, ref int index, string trailingComment)
+	{
+		string code = line.TrimEnd();
+		if (code.Trim().Length == 0 || StringHelper.StartsWithAt(code, 0, CodeComments.LineCommentToken, true, true) || !EndsOpen(code))
+		{
+			return false;
+		}
+
+		int next = ExpressionHelper.FindNextCodeLine(lines, index + 1, true);
+		if (next == -1)
+		{
+			return false;
+		}
+
+		string joined = code + " " + lines[next].Trim();
+		if (trailingComment.Length > 0)
+		{
+			joined += " " + CodeComments.LineCommentToken + trailingComment;
+		}
+
+		lines[next] = joined;
+		index = next;
+		return true;
+	}
+
+	private static bool EndsOpen(string code)
+	{
+		foreach (string ending in continuationEndings)
+		{
+			if (char.IsLetter(ending[0]) ? StringHelper.EndsWith(code, " " + ending) : StringHelper.EndsWith(code, ending))
+			{
+				return !StringHelper.EndsWith(code, "==") && !StringHelper.EndsWith(code, "<=") && !StringHelper.EndsWith(code, ">=");
+			}
+		}
+
+		return false;
+	}
+
+	// "x ??= y" becomes "x = If(x, y)" and "x |= y" becomes "x = x Or y": VB has neither assignment operator
+	public static void ConvertAssignments(ref string line)
+	{
+		int index = StringHelper.IndexOfCode(line, "??=", 0, true);
+		if (index > -1)
+		{
+			string target = line.Substring(0, index).Trim();
+			string value = line.Substring(index + 3).Trim();
+			line = StringHelper.GetIndent(line) + target + " = " + VBKeywords.If + "(" + target + ", " + value + ")";
+			return;
+		}
+
+		index = StringHelper.IndexOfCode(line, "|=", 0, true);
+		if (index > -1)
+		{
+			string target = line.Substring(0, index).Trim();
+			string value = line.Substring(index + 2).Trim();
+			line = StringHelper.GetIndent(line) + target + " = " + target + " Or " + value;
+		}
+	}
+}
