@@ -14,7 +14,7 @@ internal static class LambdaConverter
         lambdaBodies.Clear();
     }
 
-    public static void ConvertInlineLambdas(ref string line, bool isStatement, Copyright_LorriVik_g3891 converter)
+    public static void ConvertInlineLambdas(ref string line, bool isStatement, MainPass converter)
     {
         int arrowIndex = -1;
         while ((arrowIndex = StringHelper.IndexOfWord(line, "=>", arrowIndex + 1, true)) > -1)
@@ -160,7 +160,7 @@ internal static class LambdaConverter
                                 string memberName = bodyHead.Substring(headParenClose + 2);
                                 if (UserSymbolTracker.Instance._g2742(memberName))
                                     lambdaKeyword = VBKeywords.Sub;
-                                else if (_g3530._g3543(memberName))
+                                else if (StatementsCS.IsVoidMethodCall(memberName))
                                     lambdaKeyword = VBKeywords.Sub;
                             }
                         }
@@ -225,10 +225,10 @@ internal static class LambdaConverter
                                         {
                                             string handlerStatement = body.TrimEnd(')');
                                             string originalStatement = handlerStatement;
-                                            if (_g1209._g659(handlerStatement, HandlerStatementType.AddHandlerStatement, converter._g3917, null))
+                                            if (EventWireupConverter.IsEventWireup(handlerStatement, HandlerStatementType.AddHandlerStatement, converter._g3917, null))
                                             {
                                                 bool converted;
-                                                _g1209.Copyright_LorriVik_g1211(ref handlerStatement, converter, null, out converted);
+                                                EventWireupConverter.ConvertAddHandler(ref handlerStatement, converter, null, out converted);
                                                 line = StringHelper.ReplaceWord(line, originalStatement, handlerStatement, false, true);
                                             }
 
@@ -238,9 +238,9 @@ internal static class LambdaConverter
                                         {
                                             string removeStatement = body.TrimEnd(')');
                                             string originalRemove = removeStatement;
-                                            if (_g1209._g659(removeStatement, HandlerStatementType.RemoveHandlerStatement, converter._g3917, null))
+                                            if (EventWireupConverter.IsEventWireup(removeStatement, HandlerStatementType.RemoveHandlerStatement, converter._g3917, null))
                                             {
-                                                _g1209._g1210(ref removeStatement);
+                                                EventWireupConverter.ConvertRemoveHandler(ref removeStatement);
                                                 line = StringHelper.ReplaceWord(line, originalRemove, removeStatement, false, true);
                                             }
 
@@ -340,7 +340,7 @@ internal static class LambdaConverter
             else
             {
                 List<string> parameterNames;
-                parameters = _g1242._g1244(parameterText, true, new List<string>(), out parameterNames, out convertedCount, "", false, false, true, parameterCount, false);
+                parameters = MethodDeclarationConverter.ConvertParameters(parameterText, true, new List<string>(), out parameterNames, out convertedCount, "", false, false, true, parameterCount, false);
                 parameters = StringHelper.ReplaceWord(parameters, VBKeywords.ByVal + " ", "", true, true);
             }
         }
@@ -350,7 +350,7 @@ internal static class LambdaConverter
         return parameters;
     }
 
-    public static void ExtractLambdaBodies(ref string line, List<string> lines, int lineIndex, ref int position, Copyright_LorriVik_g3891 converter, StringBuilder output)
+    public static void ExtractLambdaBodies(ref string line, List<string> lines, int lineIndex, ref int position, MainPass converter, StringBuilder output)
     {
         string arrow = "=>";
         int arrowIndex = -1;
@@ -376,14 +376,14 @@ internal static class LambdaConverter
                     line = StringHelper.ReplaceRange(line, braceIndex, 1 + closeBrace - braceIndex, token);
 
                     LanguageKeywords.RemoveKeywordEscapes(ref body);
-                    body = _g579._g598(body, out _, true, false, "", true);
+                    body = FirstPass.Convert(body, out _, true, false, "", true);
 
                     List<string> bodyLines = new List<string>(StringHelper.SplitLines(body));
                     List<string> blockLines = new List<string>();
                     string indent = StringHelper.GetIndent(line);
                     blockLines.Add(indent + "{");
                     foreach (string bodyLine in bodyLines)
-                        blockLines.Add(indent + _g3332._g3343 + bodyLine);
+                        blockLines.Add(indent + Indentation.Unit + bodyLine);
                     blockLines.Add(indent + "}");
 
                     lambdaBodies.Add(token, blockLines);
@@ -518,7 +518,7 @@ internal static class LambdaConverter
         }
     }
 
-    public static bool ExpandLambdaTokens(ref string line, StringBuilder output, Copyright_LorriVik_g3891 converter)
+    public static bool ExpandLambdaTokens(ref string line, StringBuilder output, MainPass converter)
     {
         Stack<List<string>> expandedBodies = null;
 
@@ -579,7 +579,7 @@ internal static class LambdaConverter
             return false;
     }
 
-    private static void ConvertLambdaBody(List<string> bodyLines, Copyright_LorriVik_g3891 converter, bool isFunction, string indent)
+    private static void ConvertLambdaBody(List<string> bodyLines, MainPass converter, bool isFunction, string indent)
     {
         string source = "";
         for (int i = 0; i < bodyLines.Count; i++)
@@ -591,14 +591,14 @@ internal static class LambdaConverter
         }
 
         Notes._g2307();
-        string converted = Copyright_LorriVik_g3891.ConvertLambdaBody(source, converter, isFunction, indent);
+        string converted = MainPass.ConvertLambdaBody(source, converter, isFunction, indent);
         converted = converted.TrimEnd().TrimStart('\n', '\r');
 
         bodyLines.Clear();
         bodyLines.AddRange(StringHelper.SplitLines(converted));
     }
 
-    private static bool ConvertLambdaHeader(ref string line, bool isFunction, Copyright_LorriVik_g3891 converter)
+    private static bool ConvertLambdaHeader(ref string line, bool isFunction, MainPass converter)
     {
         if (StringHelper.EndsWith(line, "=>"))
         {
@@ -648,6 +648,6 @@ internal static class LambdaConverter
 
     private static bool IsVoidCall(string expression, string targetVersion)
     {
-        return UserSymbolTracker.Instance.ReturnsNothingOrTask(expression) || _g3530._g3543(expression) || CSConvert.Converter.IsKnownQualifiedMember(expression, targetVersion);
+        return UserSymbolTracker.Instance.ReturnsNothingOrTask(expression) || StatementsCS.IsVoidMethodCall(expression) || CSConvert.Converter.IsKnownQualifiedMember(expression, targetVersion);
     }
 }

@@ -62,7 +62,7 @@ internal sealed class MemberConversionInfo
 	{
 		Parameters = pParameters;
 		Signature = new _g549(pName, pIsMethod, pIsField, pInIterator, pParameterCount, pParamArrayIndex, pSkipFullParameterizedTest, pIsOperator, pIgnoreExpressionOnNoDefaultMember);
-		NamespacePrefix = (pNoNamespace ? "" : _g83._g85.Trim());
+		NamespacePrefix = (pNoNamespace ? "" : Conversion.Session.RootNamespace.Trim());
 		IsModuleLevel = pIsModuleLevel;
 		IsGlobalLevel = pIsGlobalLevel;
 		TypeArgumentCount = TypeScope.Instance.TypeParameterCount;
@@ -224,7 +224,7 @@ internal sealed class MemberConversionInfo
 		{
 			return true;
 		}
-		if (!Signature._g552 && !Signature._g553 && (TypeArgumentCount <= 0 || !(Signature._g550 == "Count")) && _g3530._g3540(ref text, ref pSearchStartPos, Signature._g550, Scope.Global, Signature._g554, DeclaringTypeName))
+		if (!Signature._g552 && !Signature._g553 && (TypeArgumentCount <= 0 || !(Signature._g550 == "Count")) && StatementsCS.ConvertParameterlessRef(ref text, ref pSearchStartPos, Signature._g550, Scope.Global, Signature._g554, DeclaringTypeName))
 		{
 			if (ReplacementName.Length > 0)
 			{
@@ -507,7 +507,7 @@ internal sealed class MemberConversionInfo
 		if (!Signature._g552 && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == TypeScope.Instance.BaseClassName)))
 		{
 			string newLeftHandSide;
-			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && _g3530._g3555(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature._g554, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
+			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && StatementsCS.AddMemberQualifier(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature._g554, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
 			{
 				pLeftHandSide = newLeftHandSide;
 			}
@@ -576,7 +576,7 @@ internal sealed class MemberConversionInfo
 				}
 				if (!StringHelper.EndsWithAt(text, referencePos - 1, "To", true, true))
 				{
-					_g3530._g3540(ref text, ref referencePos, pSearchFor, pScope, Signature._g554, DeclaringTypeName);
+					StatementsCS.ConvertParameterlessRef(ref text, ref referencePos, pSearchFor, pScope, Signature._g554, DeclaringTypeName);
 				}
 			}
 		}
@@ -610,7 +610,7 @@ internal sealed class MemberConversionInfo
 				string exprTypeCharTrailingIdChar;
 				ExpressionHelper.SplitTypeName(associatedValueExpression, out exprTypeName, out exprTypeCharPunctuation, out exprTypeCharTrailingIdChar);
 				string resultValue = TypeNameConversion.ConvertTypeName(exprTypeName);
-				_g3497._g3504(ref exprTypeCharPunctuation, ref exprTypeCharTrailingIdChar);
+				CSharpMethodsVB.ConvertPIAndPIMinus1(ref exprTypeCharPunctuation, ref exprTypeCharTrailingIdChar);
 				ResultType = new _g4067(resultValue, exprTypeCharPunctuation, exprTypeCharTrailingIdChar, new TypeReference(), false);
 			}
 		}

@@ -272,7 +272,7 @@ internal static class TypeNameConversion
 	}
 
 
-	public static MethodSymbol FindMethod(string name, int arity, IReadOnlyDictionary<string, List<MethodSymbol>> methods)
+	public static _g3609 FindMethod(string name, int arity, IReadOnlyDictionary<string, List<_g3609>> methods)
 	{
 		string key = ExpressionHelper.StripTypeArguments(name);
 
@@ -284,17 +284,17 @@ internal static class TypeNameConversion
 		return null;
 	}
 
-	public static MethodSymbol FindMethodByArity(string name, int arity, IReadOnlyDictionary<string, List<MethodSymbol>> methods)
+	public static _g3609 FindMethodByArity(string name, int arity, IReadOnlyDictionary<string, List<_g3609>> methods)
 	{
 		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
-			return CodeAnalysis.FindByArity<MethodSymbol>(name, arity, methods[key]);
+			return CodeAnalysis.FindByArity<_g3609>(name, arity, methods[key]);
 
 		return null;
 	}
 
-	public static bool ContainsMethod(string name, int arity, IReadOnlyDictionary<string, List<MethodSymbol>> methods)
+	public static bool ContainsMethod(string name, int arity, IReadOnlyDictionary<string, List<_g3609>> methods)
 	{
 		string key = ExpressionHelper.StripTypeArguments(name);
 
@@ -307,7 +307,7 @@ internal static class TypeNameConversion
 	}
 
 
-	public static bool TryResolveMethodCall(bool searchCurrentFile, string methodName, string typeArguments, int arity, string containingType, int parameterCount, IReadOnlyList<string> parameterTypes, string returnType, out bool foundOverload, out string resolvedName, out bool isOverload, out string resolvedTypeArguments, out List<string> substitutionParameters, out string firstTypeArgument, bool skipSelf, IReadOnlyDictionary<string, List<MethodSymbol>> methods)
+	public static bool TryResolveMethodCall(bool searchCurrentFile, string methodName, string typeArguments, int arity, string containingType, int parameterCount, IReadOnlyList<string> parameterTypes, string returnType, out bool foundOverload, out string resolvedName, out bool isOverload, out string resolvedTypeArguments, out List<string> substitutionParameters, out string firstTypeArgument, bool skipSelf, IReadOnlyDictionary<string, List<_g3609>> methods)
 	{
 		substitutionParameters = null; // method-call substitution parameters or the object created by a new-call
 		firstTypeArgument = ""; // first type argument (substitution) for a Func or Action lambda (in this case, second substitution type parameter is type arg 1)
@@ -464,7 +464,7 @@ internal static class TypeNameConversion
 		return false;
 	}
 
-	public static bool TryResolveDelegateType(bool searchCurrentFile, string methodName, string delegateType, int arity, out string resolvedName, bool skipSelf, IReadOnlyDictionary<string, List<MethodSymbol>> methods)
+	public static bool TryResolveDelegateType(bool searchCurrentFile, string methodName, string delegateType, int arity, out string resolvedName, bool skipSelf, IReadOnlyDictionary<string, List<_g3609>> methods)
 	{
 		var methodFound = FindMethodByArity(methodName, arity, methods);
 

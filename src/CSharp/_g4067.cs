@@ -32,7 +32,7 @@ internal sealed class _g4067
 
     public System.Collections.Generic.IReadOnlyList<_g1068> _g1090 { get; }
 
-    public Copyright_LorriVik_g2181 _g3742 { get; }
+    public TypeReference _g3742 { get; }
 
     public bool _g4092 { get; private set; }
 
@@ -42,7 +42,7 @@ internal sealed class _g4067
 
     public string _g3744 { get; private set; } = "";
 
-    public _g4067(string name, string generics, string arrayDimensions, Copyright_LorriVik_g2181 context, bool isSystemType)
+    public _g4067(string name, string generics, string arrayDimensions, TypeReference context, bool isSystemType)
     {
         _g564 = name;
         _g3742 = context;
@@ -64,7 +64,7 @@ internal sealed class _g4067
         string dotNetTypeName;
         string importedTypeName;
         ResolveType(isSystemType, out projectType, out dotNetType, out dotNetTypeName, out importedTypeName);
-        _g567 baseType;
+        InterfaceWithType baseType;
         if (projectType != null)
         {
             baseType = projectType._g310;
@@ -333,7 +333,7 @@ internal sealed class _g4067
         }
     }
 
-    private void CheckBaseTypes(_g567 baseType, string typeName, int arity, bool isProjectType)
+    private void CheckBaseTypes(InterfaceWithType baseType, string typeName, int arity, bool isProjectType)
     {
         if (baseType != null)
         {
@@ -344,9 +344,9 @@ internal sealed class _g4067
                 _g4038 baseProjectType;
                 if (UserSymbolTracker.Instance._g2688(baseType._g570, baseType._g232, out baseProjectType))
                 {
-                    System.Collections.Generic.HashSet<_g567> implementedTypes = new System.Collections.Generic.HashSet<_g567>();
+                    System.Collections.Generic.HashSet<InterfaceWithType> implementedTypes = new System.Collections.Generic.HashSet<InterfaceWithType>();
                     UserSymbolTracker.Instance._g2693(baseProjectType._g309, baseProjectType._g232, implementedTypes);
-                    foreach (_g567 implementedType in implementedTypes)
+                    foreach (InterfaceWithType implementedType in implementedTypes)
                     {
                         string implementedName = TypeNameConversion.ConvertTypeName(implementedType._g570);
                         CheckEnumerable(implementedName, implementedType._g232, false);
@@ -373,9 +373,9 @@ internal sealed class _g4067
         }
         if (isProjectType)
         {
-            System.Collections.Generic.HashSet<_g567> implementedTypes = new System.Collections.Generic.HashSet<_g567>();
+            System.Collections.Generic.HashSet<InterfaceWithType> implementedTypes = new System.Collections.Generic.HashSet<InterfaceWithType>();
             UserSymbolTracker.Instance._g2692(typeName, arity, implementedTypes);
-            foreach (_g567 implementedType in implementedTypes)
+            foreach (InterfaceWithType implementedType in implementedTypes)
             {
                 string implementedName = TypeNameConversion.ConvertTypeName(implementedType._g570);
                 CheckEnumerable(implementedName, implementedType._g232, false);
@@ -505,7 +505,7 @@ internal sealed class _g4067
                 string itemGenerics;
                 string itemArray;
                 ExpressionHelper.SplitTypeName(itemTypeText, out itemName, out itemGenerics, out itemArray);
-                _collectionItemType = new _g4067(itemName, itemGenerics, itemArray, new Copyright_LorriVik_g2181(), isSystemType);
+                _collectionItemType = new _g4067(itemName, itemGenerics, itemArray, new TypeReference(), isSystemType);
             }
         }
         else if (_g4092 && !_resolvingIndexer && _g1090 != null)
@@ -520,7 +520,7 @@ internal sealed class _g4067
             {
                 CSharpMethodsVB.ConvertPIAndPIMinus1(ref indexerGenerics, ref indexerArray);
                 string resolvedName = TypeNameConversion.ConvertTypeName(indexerTypeName);
-                _indexerType = new _g4067(resolvedName, indexerGenerics, indexerArray, new Copyright_LorriVik_g2181(), isSystemType);
+                _indexerType = new _g4067(resolvedName, indexerGenerics, indexerArray, new TypeReference(), isSystemType);
             }
             finally
             {

@@ -468,7 +468,7 @@ public sealed class CSConvert : _g90
         return false;
     }
 
-    internal void ConvertObjectCreations(ref string line, List<string> lines, int lineIndex, StringBuilder output, Copyright_LorriVik_g3891 converter, _g2537 context)
+    internal void ConvertObjectCreations(ref string line, List<string> lines, int lineIndex, StringBuilder output, MainPass converter, _g2537 context)
     {
         int openingParenIndex = -1;
         while ((openingParenIndex = StringHelper.IndexOfCode(line, '(', openingParenIndex + 1)) > -1)
@@ -521,7 +521,7 @@ public sealed class CSConvert : _g90
         }
     }
 
-    internal void ConvertMethodCalls(ref string line, bool inStaticContext, string typeName, StringBuilder output, List<string> lines, int lineIndex, Copyright_LorriVik_g3891 converter, _g2537 context)
+    internal void ConvertMethodCalls(ref string line, bool inStaticContext, string typeName, StringBuilder output, List<string> lines, int lineIndex, MainPass converter, _g2537 context)
     {
         if (line.IndexOf('(') == -1)
             return;

@@ -97,7 +97,7 @@ internal sealed class Concrete_Function : Function
 		if (parameters_count <= 0 || !(tokenized_identifier_name == "Count"))
 		{
 			if (!CSConvert.Converter.TryGetConvertedType(tokenized_identifier_name, string_comparison_modifier, out fixed_string) &&
-				_g3530._g3540(ref output, ref end, tokenized_identifier_name, Scope.Global,
+				StatementsCS.ConvertParameterlessRef(ref output, ref end, tokenized_identifier_name, Scope.Global,
 					source_proprietary_code, string_comparison_modifier))
 			{
 				return true;
@@ -215,7 +215,7 @@ internal sealed class Concrete_Function : Function
 	}
 
 	public bool _try_modify_constructor_arguments(ref string output, int end, string type_name, int open_parenthesis_index,
-		StringBuilder declarations, List<string> lines, int line_index, Copyright_LorriVik_g3891 writer, _g2537 locations)
+		StringBuilder declarations, List<string> lines, int line_index, MainPass writer, _g2537 locations)
 	{
 		if (Copyright_LorriVik_g3076._g3179(type_name, string_comparison_modifier))
 		{
@@ -234,7 +234,7 @@ internal sealed class Concrete_Function : Function
 	}
 
 	public bool _try_modify_arguments_for_invocation(ref string output, int end, string root_namespace, bool manual_conversion,
-		StringBuilder declarations, List<string> lines, int line_index, bool is_outlined, Copyright_LorriVik_g3891 writer, _g2537 locations)
+		StringBuilder declarations, List<string> lines, int line_index, bool is_outlined, MainPass writer, _g2537 locations)
 	{
 		string original_identifier;
 		int start, param_delta;
@@ -262,7 +262,7 @@ internal sealed class Concrete_Function : Function
 
 	private bool _modify_when_ref_or_out_arguments_match(ref string output, string original_type,
 		bool match_constructor_identifier, int end, StringBuilder declarations, List<string> lines, int line_index,
-		Copyright_LorriVik_g3891 writer, _g2537 locations)
+		MainPass writer, _g2537 locations)
 	{
 		string argument_modifier_symbol;
 		if (match_constructor_identifier)
@@ -376,7 +376,7 @@ internal sealed class Concrete_Function : Function
 						arguments[i] = argument;
 						statement_position = ExpressionHelper.Find_Statement_Position(output);
 						replacement_out_declaration = VBKeywords.Dim + " " + argument_name + " " + VBKeywords.As + " " + argument_declaration_type;
-						replacement_out_declaration = Copyright_LorriVik_g3891._g3920(replacement_out_declaration, true, writer, false);
+						replacement_out_declaration = MainPass.Convert(replacement_out_declaration, true, writer, false);
 						ExpressionHelper.Copyright_LorriVik_g2831(ref output, statement_position, declarations, replacement_out_declaration, lines, line_index, out out_declaration_inserted, writer, "", locations);
 						if (out_declaration_inserted)
 						{

@@ -186,9 +186,9 @@ internal sealed partial class MainPass
 					}
 
 					ConvertTuplesStructureToArray(ref theLine);
-					ConversionHelpers.ApplyReplacements(ref theLine, cvm.TypeMappings);
-					ConversionHelpers.ApplyReplacements(ref theLine, cvm.Replacements);
-					ConversionHelpers.JoinContinuation(ref theLine, Lines, line, ref TagPlusParams);
+					LinePreprocessor.ReplaceTrackedVariables(ref theLine, cvm.TypeMappings);
+					LinePreprocessor.ReplaceTrackedVariables(ref theLine, cvm.Replacements);
+					LinePreprocessor.AppendContinuation(ref theLine, Lines, line, ref TagPlusParams);
 
 					StringInterpolation.ToStringFormat(ref theLine, Lines, line);
 
@@ -1038,7 +1038,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AbstractMethodHeader || CSharpStatement == StatementType.MethodHeader || CSharpStatement == StatementType.DelegateDeclaration)
 					{
-						ParameterConverter.Finish(ref theLine);
+						Copyright_LorriVik_g3986(ref theLine);
 					}
 
 					if (!isNested && CSharpStatement == StatementType.Other)

@@ -221,7 +221,7 @@ internal sealed class _g4053 {
 
 		if (scopeText.Length == 0) {
 			if (scope == Scope.ClassLevel || _g2202.Length > 0 && _g2202 == TypeScope.Instance.BaseClassName) {
-				if (position < line.Length && StringHelper.StartsWithAt(line, position, _g550, false, true) && _g3530._g3555(ref line, _g550, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
+				if (position < line.Length && StringHelper.StartsWithAt(line, position, _g550, false, true) && StatementsCS.AddMemberQualifier(ref line, _g550, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
 					scopeText = _rhsScopeText;
 				}
 			}
@@ -278,7 +278,7 @@ internal sealed class _g4053 {
 			if (fullName.Length > 0) {
 				ExpressionHelper.SplitTypeName(fullName, out string baseName, out string typeArguments, out string typeSuffix);
 				string typeName = TypeNameConversion.ConvertTypeName(baseName);
-				_g3497._g3504(ref typeArguments, ref typeSuffix);
+				CSharpMethodsVB.ConvertPIAndPIMinus1(ref typeArguments, ref typeSuffix);
 				_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new TypeReference(), false);
 			}
 		}

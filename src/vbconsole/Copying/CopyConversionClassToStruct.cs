@@ -298,7 +298,7 @@ internal static class _g1203
 					return "DirectCast(" + expression + ", " + typeName + ")";
 				string conversionType, conversionNullable, conversionPointerChars;
 				ExpressionHelper.SplitTypeName(typeName, out conversionType, out conversionNullable, out conversionPointerChars);
-				if (_g83._g87)
+				if (Conversion.Session.IsWebConversion)
 					Copyright_LorriVik_g326._g329(conversionType);
 				if (objectKeyword.Length > 0 && UserSymbolTracker.Instance._g2694(objectKeyword, sufLength, conversionType, GenericArguments.CountTypeArguments(conversionNullable)))
 					return "DirectCast(" + expression + ", " + typeName + ")";
@@ -413,7 +413,7 @@ internal static class _g1203
 					parameter = CSharpMethodsVB.ConvertVBCastExceptionsFromVBToCS(tr);
 				else
 					parameter = CSharpMethodsVB.ConvertTypeToArrayReferenceName(tr);
-				_g4067 typeInfo = new _g4067(parameter, "", "", new Copyright_LorriVik_g2181(), false);
+				_g4067 typeInfo = new _g4067(parameter, "", "", new TypeReference(), false);
 				_g4067._g4103(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
 			}
 		}
@@ -473,7 +473,7 @@ internal static class _g1203
 				string typeType, typeNullable, typePointerChars;
 				ExpressionHelper.SplitTypeName(StringHelper.Replace(StringHelper.Replace(args[1].Trim(), "[", "(", true, true), "]", ")", true, true), out typeType, out typeNullable, out typePointerChars);
 				CSharpMethodsVB.ConvertPIAndPIMinus1(ref typeNullable, ref typePointerChars);
-				_g4067 typeInfo = new _g4067(TypeNameConversion.ConvertTypeName(typeType), typeNullable, typePointerChars, new Copyright_LorriVik_g2181(), false);
+				_g4067 typeInfo = new _g4067(TypeNameConversion.ConvertTypeName(typeType), typeNullable, typePointerChars, new TypeReference(), false);
 				_g4067._g4103(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
 			}
 		}

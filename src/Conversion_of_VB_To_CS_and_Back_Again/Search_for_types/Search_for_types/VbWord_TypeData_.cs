@@ -1310,7 +1310,7 @@ internal sealed class _g3784 : _g168
 		return typeNames;
 	}
 
-	public bool _g3815(ref string text, System.Collections.Generic.List<string> namespaces, int depth, Copyright_LorriVik_g3891 options, string name, System.Text.StringBuilder builder, string qualifier, int position, _g2537 state)
+	public bool _g3815(ref string text, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, string name, System.Text.StringBuilder builder, string qualifier, int position, _g2537 state)
 	{
 		System.Collections.Generic.List<Concrete_Function> constructors;
 		if (_g188.TryGetValue(name, out constructors))
@@ -1327,7 +1327,7 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public bool Copyright_LorriVik_g3816(ref string text, bool flag, string qualifier, string name, int position, System.Text.StringBuilder builder, System.Collections.Generic.List<string> namespaces, int depth, Copyright_LorriVik_g3891 options, _g2537 state)
+	public bool Copyright_LorriVik_g3816(ref string text, bool flag, string qualifier, string name, int position, System.Text.StringBuilder builder, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, _g2537 state)
 	{
 		System.Collections.Generic.List<Concrete_Function> methods;
 		if (_g187.TryGetValue(name, out methods))

@@ -27,7 +27,7 @@ internal static class EventWireupConverter
     }
 
     public static void ConvertAddHandler(
-        ref string line, Copyright_LorriVik_g3891 context,
+        ref string line, MainPass context,
         StringBuilder notes, out bool handled)
     {
         handled = false;

@@ -2,7 +2,7 @@ using System;
 
 internal sealed partial class StatementConverter
 {
-    private static void ConvertStructHeader(ref string line, StatementConverter converter, System.Collections.Generic.List<string> lines, int index, ref string pendingText, out bool handled)
+    private static void ConvertStructHeader(ref string line, MainPass converter, System.Collections.Generic.List<string> lines, int index, ref string pendingText, out bool handled)
     {
         handled = false;
         TypeCounter.Increment();
@@ -150,7 +150,7 @@ internal sealed partial class StatementConverter
         }
     }
 
-    private static void ConvertCaseLabel(ref string line, StatementConverter converter, System.Collections.Generic.List<string> lines, int index, out bool defaultFollows)
+    private static void ConvertCaseLabel(ref string line, MainPass converter, System.Collections.Generic.List<string> lines, int index, out bool defaultFollows)
     {
         defaultFollows = false;
         bool hasPatternVariable;
@@ -216,7 +216,7 @@ internal sealed partial class StatementConverter
         return false;
     }
 
-    private static void BeginGlobalNamespace(ref string line, StatementConverter converter, System.Text.StringBuilder output)
+    private static void BeginGlobalNamespace(ref string line, MainPass converter, System.Text.StringBuilder output)
     {
         if (TypeScope.Instance.NestingDepth == 0)
         {
@@ -828,7 +828,7 @@ internal sealed partial class StatementConverter
         }
     }
 
-    private static void ConvertExpressionLine(ref string line, StatementType lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, StatementConverter converter, BlockContext context)
+    private static void ConvertExpressionLine(ref string line, StatementType lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, MainPass converter, BlockContext context)
     {
         if (!StringHelper.StartsWith(line, "foo = New "))
         {

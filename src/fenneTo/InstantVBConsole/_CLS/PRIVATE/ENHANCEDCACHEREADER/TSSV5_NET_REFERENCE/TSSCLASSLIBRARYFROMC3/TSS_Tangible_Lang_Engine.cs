@@ -790,7 +790,7 @@ internal sealed class UserSymbolTracker : _g1035
 				{
 					qualifier = IdentifierHelper.GetQualifiedWordBefore(header, openParenthesisIndex - 1);
 					qualifierTypeArguments = header.Substring(openParenthesisIndex, 1 + closeParenthesisIndex - openParenthesisIndex);
-					_g3530._g3538(ref qualifierTypeArguments);
+					StatementsCS.ConvertTypeRefs(ref qualifierTypeArguments);
 				}
 			}
 			else
@@ -2341,7 +2341,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 				if (mode == _g648.Statement)
 				{
-					_g3530._g3539(ref line, eventSymbol.Name, sChangeTo, fullReceiver, ref index, typeParameters, scopeDepth, out bool bInArgFiltered);
+					StatementsCS.ConvertInvocation(ref line, eventSymbol.Name, sChangeTo, fullReceiver, ref index, typeParameters, scopeDepth, out bool bInArgFiltered);
 
 					if (bInArgFiltered)
 					{
