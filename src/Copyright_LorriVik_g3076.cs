@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 // finding types and entries by a name that may be qualified by only part of its namespace
-internal static class Copyright_LorriVik_g3076
+internal static partial class Copyright_LorriVik_g3076
 {
 	// the key of a type name (its type arguments dropped) with a type parameter count: "List`1", or the name when 0
 	public static string _g3174(string typeName, int arity)
@@ -149,6 +149,66 @@ internal static class Copyright_LorriVik_g3076
 	{
 		typeName = typeName.Trim();
 		return StringHelper.EndsWith(typeName, '?') || StringHelper.StartsWith(typeName, "Nullable<") || StringHelper.StartsWith(typeName, "System.Nullable<");
+	}
+
+	// whether a type (name and type arguments) is a nullable char: "char?", "Nullable<char>", "Nullable(Of Char)"
+	public static bool _g3192(string typeName, string typeArguments)
+	{
+		string underlying = NullableUnderlyingType(typeName, typeArguments);
+		return underlying.Length > 0 && _g3139(underlying) == DataType.Char;
+	}
+
+	// whether a type (name and type arguments) is an integral type or a nullable one ("int", "long?", "Nullable<byte>")
+	public static bool _g3190(string typeName, string typeArguments)
+	{
+		string underlying = NullableUnderlyingType(typeName, typeArguments);
+		switch (_g3139(underlying.Length > 0 ? underlying : typeName))
+		{
+			case DataType.Int:
+			case DataType.UnsignedInt:
+			case DataType.Long:
+			case DataType.UnsignedLong:
+			case DataType.Short:
+			case DataType.UnsignedShort:
+			case DataType.Byte:
+			case DataType.SByte:
+				return true;
+			default:
+				return false;
+		}
+	}
+
+	// the type a nullable type holds ("int?" and "Nullable<int>" give "int"), "" for a type that is not nullable
+	private static string NullableUnderlyingType(string typeName, string typeArguments)
+	{
+		typeName = typeName.Trim();
+		if (StringHelper.EndsWith(typeName, '?'))
+			return typeName.TrimEnd('?').Trim();
+		return typeName == "Nullable" || typeName == "System.Nullable" ? GenericArguments._g2178(typeArguments) : "";
+	}
+
+	// notes an operator next to a nullable instance (line from start to end) that VB takes otherwise: a relational
+	// comparison needs Option Strict Off, a bitwise operator is not supported on nullable types
+	public static void _g3184(string line, int start, int end)
+	{
+		foreach (string op in new[] { OperatorAt(line, end, 1), OperatorAt(line, start - 1, -1) })
+		{
+			if (op == "<" || op == ">" || op == "<=" || op == ">=")
+				Notes.Add(ControlFlags.ComparisonInvolvingNullableTypeInstances);
+			else if (op == "&" || op == "|" || op == "^")
+				Notes.Add(ControlFlags.BitwiseOperatorsAppliedToNullableTypes);
+		}
+	}
+
+	// the operator characters next to a position, read forward (step 1) or backward (step -1), spaces skipped
+	private static string OperatorAt(string line, int index, int step)
+	{
+		while (index >= 0 && index < line.Length && line[index] == ' ')
+			index += step;
+		int first = index;
+		while (index >= 0 && index < line.Length && "<>=&|^!".IndexOf(line[index]) > -1)
+			index += step;
+		return step > 0 ? line.Substring(first, index - first) : line.Substring(index + 1, first - index);
 	}
 
 	// whether an expression is plainly a char: a char literal (C# 'x' or VB "x"c) or a ChrW call

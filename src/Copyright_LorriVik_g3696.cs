@@ -415,8 +415,8 @@ internal static class LambdaConverter
                             CodeComments.SplitTrailingComment(ref current, out comment);
                             if (App.IsCancelled) return;
 
-                            _g624._g645(ref current, converter.Replacements);
-                            _g624._g645(ref current, converter.TypeMappings);
+                            LinePreprocessor.ReplaceTrackedVariables(ref current, converter.Replacements);
+                            LinePreprocessor.ReplaceTrackedVariables(ref current, converter.TypeMappings);
 
                             ExtractLambdaBodies(ref current, lines, index, ref position, converter, output);
 
@@ -636,7 +636,7 @@ internal static class LambdaConverter
 
             if (closeIndex > -1)
             {
-                string parameters = GetLambdaParameters(line, openIndex, converter._g3912.Count);
+                string parameters = GetLambdaParameters(line, openIndex, converter.BlockStack.Count);
 
                 line = line.Substring(0, openIndex) + (isFunction ? VBKeywords.Function : VBKeywords.Sub) + "(" + parameters + ")";
 

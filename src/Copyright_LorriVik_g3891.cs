@@ -7,6 +7,9 @@ internal sealed partial class MainPass
 
     public const string UnderscorePlaceholder = "TangibleTempUnderscore";
 
+    // stands for the ':' of a conditional operator already looked at while the line's further ones are sought
+    private const string _g3892 = "TangibleTempConditionalColon";
+
     private int _currentIndex, _currentCount;
 
     private string _pendingText = "";
@@ -45,8 +48,22 @@ internal sealed partial class MainPass
 
     public string CurrentTypeName {get;private set;} = "";
 
-    // the member whose body is being converted: its name and whether it is static (Shared)
-    public string Copyright_LorriVik_g3596 {get;set;} = "";
+    // the member whose body is being converted: its name and whether it is static (Shared); MemberContext gives it to
+    // code that has no hold of the pass
+    public string Copyright_LorriVik_g3596
+    {
+        get
+        {
+            return _memberName;
+        }
+        set
+        {
+            _memberName = value;
+            MemberContext.Instance.MemberName = value;
+        }
+    }
+
+    private string _memberName = "";
 
     public bool _g3915 {get;set;}
 

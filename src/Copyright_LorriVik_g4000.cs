@@ -600,9 +600,9 @@ internal sealed class MemberConversionInfo
 
 	public void ResolveResultType()
 	{
-		if (ResultType._g3742._g1069 > -1)
+		if (ResultType._g3742.PendingIndex > -1)
 		{
-			string associatedValueExpression = TypeScope.Instance.GetBaseTypeArgument(ResultType._g3742._g1069);
+			string associatedValueExpression = TypeScope.Instance.GetBaseTypeArgument(ResultType._g3742.PendingIndex);
 			if (associatedValueExpression.Length > 0)
 			{
 				string exprTypeName;

@@ -256,8 +256,8 @@ internal static class DeclarationAnalyzer
 		{
 			foreach (var baseClassPosition in userBaseClassPositions[baseName])
 			{
-				if ((baseClassPosition.Arity == position) &&
-					((baseClassPosition.Name == typeName) || Copyright_LorriVik_g3076._g3179(typeName, baseClassPosition.Name)))
+				if ((baseClassPosition._g232 == position) &&
+					((baseClassPosition._g309 == typeName) || Copyright_LorriVik_g3076._g3179(typeName, baseClassPosition._g309)))
 				{
 					return true;
 				}
@@ -409,7 +409,7 @@ internal static class DeclarationAnalyzer
 						continue;
 					}
 
-					StatementState.Reset();
+					Notes._g2307();
 
 					CodeComments.SplitTrailingComment(ref line, out var linePostscript);
 
@@ -612,7 +612,7 @@ internal static class DeclarationAnalyzer
 											memberName = assignmentStatement;
 										}
 
-										UserSymbolTracker.Instance.AddEnumMember(memberName, enumTypeName, typeMemberKey);
+										UserSymbolTracker.Instance.TrackTypeMember(memberName, enumTypeName, typeMemberKey);
 									}
 								}
 							}
@@ -632,7 +632,7 @@ internal static class DeclarationAnalyzer
 
 							if (scanType == ScanType.UserTypes)
 							{
-								UserSymbolTracker.Instance.AddInterfaceEvent(line, currentInterface, TypeScope.Instance.ParameterNames == null ? 0 : TypeScope.Instance.ParameterNames.Count);
+								UserSymbolTracker.Instance.TrackExternalMemberName(line, currentInterface, TypeScope.Instance.ParameterNames == null ? 0 : TypeScope.Instance.ParameterNames.Count);
 								continue;
 							}
 						}
@@ -655,7 +655,7 @@ internal static class DeclarationAnalyzer
 									{
 										TypeScope.Instance.BeginFunction(line);
 
-										UserSymbolTracker.Instance.AddInterfaceMethod(line, currentInterface, TypeScope.Instance.ParameterNames != null ? TypeScope.Instance.ParameterNames : new List<string>());
+										UserSymbolTracker.Instance.TrackExternalMethod(line, currentInterface, TypeScope.Instance.ParameterNames != null ? TypeScope.Instance.ParameterNames : new List<string>());
 										TypeScope.Instance.EndFunction();
 									}
 
@@ -726,7 +726,7 @@ internal static class DeclarationAnalyzer
 								{
 									if (ConversionState.RecordTypeNames)
 									{
-										TypeRecorder.Record(associatedDelegateType);
+										TypeUsageTracker.Register(associatedDelegateType);
 									}
 
 									TypeScope.Instance.BeginFunction(line);
@@ -835,7 +835,7 @@ internal static class DeclarationAnalyzer
 								var currentType = GetClassName(line);
 								GetTypeParameters(line, out var templateTypeNames, out var templateConstraints);
 
-								if ((scanType == ScanType.UserTypes) && (TypeScope.Instance.CurrentUsingName.Length > 0))
+								if ((scanType == ScanType.UserTypes) && (TypeScope.Instance.TypePath.Length > 0))
 								{
 									UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(currentType);
 								}
@@ -896,7 +896,7 @@ internal static class DeclarationAnalyzer
 									{
 										if (ConversionState.RecordTypeNames)
 										{
-											TypeRecorder.Record(currentType);
+											TypeUsageTracker.Register(currentType);
 										}
 
 										var type2 = UserSymbolTracker.Instance.CurrentType;
@@ -910,7 +910,7 @@ internal static class DeclarationAnalyzer
 										bool isClassAs;
 										var classAsClassName = "";
 
-										if (ClassAsMappings.Current.IsEnabled && ClassAsMappings.Current.TryGetClassAs(@namespace, out var fileName, out classAsClassName))
+										if ((SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0) && SharedProjectFileConversion.Instance.TryGetXamlProjectClass(@namespace, out var fileName, out classAsClassName))
 										{
 											isPartial = true;
 
@@ -977,13 +977,13 @@ internal static class DeclarationAnalyzer
 
 												if (ConversionState.RecordTypeNames)
 												{
-													TypeRecorder.Record(baseClass);
+													TypeUsageTracker.Register(baseClass);
 
 													if (interfaces != null)
 													{
 														foreach (var interfaceWithType in interfaces)
 														{
-															TypeRecorder.Record(interfaceWithType.BaseName);
+															TypeUsageTracker.Register(interfaceWithType.BaseName);
 														}
 													}
 												}
@@ -1015,7 +1015,7 @@ internal static class DeclarationAnalyzer
 									{
 										if (ConversionState.RecordTypeNames)
 										{
-											TypeRecorder.Record(structName);
+											TypeUsageTracker.Register(structName);
 										}
 
 										var @namespace = TypeScope.Instance.CurrentNamespace;
@@ -1040,7 +1040,7 @@ internal static class DeclarationAnalyzer
 
 										UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceName, structName, "");
 
-										if (TypeScope.Instance.CurrentUsingName.Length > 0)
+										if (TypeScope.Instance.TypePath.Length > 0)
 										{
 											UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(structName);
 										}
@@ -1096,14 +1096,14 @@ internal static class DeclarationAnalyzer
 									{
 										if (ConversionState.RecordTypeNames)
 										{
-											TypeRecorder.Record(currentInterfaceSource);
+											TypeUsageTracker.Register(currentInterfaceSource);
 										}
 
 										var templateTypeNamesCount = templateTypeNames == null ? 0 : templateTypeNames.Count;
 
-										UserSymbolTracker.Instance.AddInterfaceType(line, currentInterfaceSource, currentInterface, templateTypeNamesCount, templateTypeNames);
+										UserSymbolTracker.Instance.TrackExternalType(line, currentInterfaceSource, currentInterface, templateTypeNamesCount, templateTypeNames);
 
-										if (TypeScope.Instance.CurrentUsingName.Length > 0)
+										if (TypeScope.Instance.TypePath.Length > 0)
 										{
 											UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(currentInterfaceSource);
 										}
@@ -1147,7 +1147,7 @@ internal static class DeclarationAnalyzer
 
 													if (ConversionState.RecordTypeNames)
 													{
-														TypeRecorder.Record(interfaceWithType.BaseName);
+														TypeUsageTracker.Register(interfaceWithType.BaseName);
 													}
 												}
 											}
@@ -1177,7 +1177,7 @@ internal static class DeclarationAnalyzer
 								{
 									if (ConversionState.RecordTypeNames)
 									{
-										TypeRecorder.Record(enumTypeName);
+										TypeUsageTracker.Register(enumTypeName);
 									}
 
 									var @namespace = TypeScope.Instance.CurrentNamespace;
@@ -1205,7 +1205,7 @@ internal static class DeclarationAnalyzer
 										enumType.Copyright_LorriVik_g4046("valueOf", true, 1, 1, false, CodeOrigin.UserCode, false, false);
 									}
 
-									if (TypeScope.Instance.CurrentUsingName.Length > 0)
+									if (TypeScope.Instance.TypePath.Length > 0)
 									{
 										UserSymbolTracker.Instance.AddTypeAccessibleThroughUsing(enumTypeName);
 									}
@@ -1224,7 +1224,7 @@ internal static class DeclarationAnalyzer
 							}
 							else
 							{
-								LinePreprocessor.NormalizeEvent(ref line, sourceLines, I);
+								MainPass.SplitEventDeclarators(ref line, sourceLines, I);
 							}
 
 							if (scanType == ScanType.Members)
@@ -1266,7 +1266,7 @@ internal static class DeclarationAnalyzer
 							{
 								if (isInInitializeComponent && IsEventHandlerStatement(line, HandlerStatementType.AddHandlerStatement, true))
 								{
-									UserSymbolTracker.Instance.TrackAddHandlerStatement(line, TypeScope.Instance.Variables);
+									UserSymbolTracker.Instance.TrackAddHandlerStatement(line, TypeScope.Instance.GetTypeName());
 								}
 							}
 							break;
@@ -3519,12 +3519,12 @@ internal static class DeclarationAnalyzer
 			return false;
 		}
 
-		if (CSConvert.Converter.IsGenericInterface(typeName, typeArgumentCount))
+		if (CSConvert.Converter.IsPrimaryStaticMember(typeName, typeArgumentCount))
 		{
 			return true;
 		}
 
-		if (CSConvert.Converter.IsInterface(typeName, typeArgumentCount))
+		if (CSConvert.Converter.IsSecondaryStaticMember(typeName, typeArgumentCount))
 		{
 			return true;
 		}
@@ -3582,14 +3582,7 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsDelegateVariable(string name)
 	{
-		var variable = UserSymbolTracker.Instance.FindVariable(name, false, out var isExtension, out var isStructure);
-
-		if (isExtension || isStructure)
-		{
-			return false;
-		}
-
-		return variable != null && variable.Type.IsDelegate;
+		return UserSymbolTracker.Instance.IsDelegateVariable(name);
 	}
 
 	public static string GetFullTypeName(string typeName)

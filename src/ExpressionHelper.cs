@@ -861,6 +861,32 @@ internal static class ExpressionHelper
 		handled = true;
 	}
 
+	// puts a converted declaration (an out variable's Dim) before the statement of the line being converted: into the
+	// line itself, ahead of it (inserted: the line's text moved on), or, before an ElseIf, into the output ahead of the
+	// If line that opens the block; indent "" takes the line's indent
+	public static void Copyright_LorriVik_g2831(ref string line, _g2752 position, System.Text.StringBuilder output, string declaration, List<string> lines, int lineIndex, out bool inserted, MainPass converter, string indent, _g2537 directiveState)
+	{
+		if (indent.Length == 0)
+		{
+			indent = StringHelper.GetIndent(line);
+		}
+
+		inserted = false;
+		if (position == _g2752.IfBlock && StartsWithKeyword(line.TrimStart(), "ElseIf", "else if"))
+		{
+			string text = output.ToString();
+			int ifLine = text.LastIndexOf("\n" + indent + "If ", StringComparison.Ordinal);
+			if (ifLine > -1)
+			{
+				output.Insert(ifLine + 1, indent + declaration + "\r\n");
+				return;
+			}
+		}
+
+		line = indent + declaration + "\r\n" + line;
+		inserted = true;
+	}
+
 	// expression without enclosing parentheses and a leading sign: "(-5)" gives "5"
 	public static string _g2834(string expression)
 	{

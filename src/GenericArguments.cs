@@ -97,6 +97,15 @@ internal static partial class GenericArguments
 		return ListContents(typeArguments);
 	}
 
+	// the items of a type argument list, or of a bare list, as an "(Of ...)" list holds them: "<int, List<string>>" and
+	// "int, List<string>" both give "int, List(Of string)"
+	public static string FormatArguments(string typeArguments)
+	{
+		string list = Copyright_LorriVik_g2176(typeArguments);
+		string contents = ListContents(list);
+		return contents.Length > 0 ? contents : list;
+	}
+
 	// the first type argument of the list ("(Of Integer, String)" gives "Integer"), or ""
 	public static string GetFirst(string typeArguments)
 	{

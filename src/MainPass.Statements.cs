@@ -65,4 +65,37 @@ internal sealed partial class MainPass
 			line = StringHelper.GetIndent(line) + target + " = " + target + " Or " + value;
 		}
 	}
+
+	// "switch (expression)" becomes "Select Case expression"
+	private static void ConvertSwitch(ref string line)
+	{
+		int open = line.IndexOf('(');
+		int close = open == -1 ? -1 : BracketHelper.FindClosingBracket(line, open);
+		string expression = close == -1 ? line.Trim().Substring("switch".Length).Trim() : BracketHelper.GetTrimmedContents(line, open, close);
+		line = StringHelper.GetIndent(line) + "Select Case " + expression;
+	}
+
+	// a statement that only increments or decrements a variable ("i++;", "--i;") becomes "i += 1" or "i -= 1"
+	private static void ConvertIncrements(ref string line)
+	{
+		string code = line.Trim().TrimEnd(';').TrimEnd();
+		foreach (string op in new[] { "++", "--" })
+		{
+			string operand = "";
+			if (StringHelper.StartsWith(code, op))
+			{
+				operand = code.Substring(op.Length).Trim();
+			}
+			else if (StringHelper.EndsWith(code, op))
+			{
+				operand = code.Substring(0, code.Length - op.Length).Trim();
+			}
+
+			if (operand.Length > 0 && operand.IndexOf(' ') == -1 && operand.IndexOf('=') == -1)
+			{
+				line = StringHelper.GetIndent(line) + operand + (op == "++" ? " += 1" : " -= 1");
+				return;
+			}
+		}
+	}
 }

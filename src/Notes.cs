@@ -9,6 +9,7 @@ internal static class Notes
 	private static readonly List<string> pending = new List<string>();
 	private static Dictionary<ControlFlags, ErrorInfo> messages;
 	private static int lineCount;
+	private static int sourceLineCount;
 	private static int fileCount;
 	private static int projectCount;
 
@@ -48,6 +49,22 @@ internal static class Notes
 		{
 			pending.Add(note);
 		}
+	}
+
+	// ends the note just added ("There is no VB equivalent to 'volatile':") with the line it speaks of as the source
+	// had it, commented out, since the converted line no longer shows what the note is about; written once, after the
+	// notes of the line
+	public static void EndNote()
+	{
+		string original = MainPass.CurrentLine.Trim();
+		if (pending.Count == 0 || original.Length == 0)
+		{
+			return;
+		}
+
+		string originalLine = CodeComments.LineCommentToken + "ORIGINAL LINE: " + original;
+		pending.Remove(originalLine);
+		pending.Add(originalLine);
 	}
 
 	// whether the target language reports issue
@@ -122,6 +139,17 @@ internal static class Notes
 		lineCount++;
 	}
 
+	// the main pass takes a new source line of a file: every thousandth line of the run is written to the log, so a
+	// long conversion shows where it stands
+	public static void UpdateProgress()
+	{
+		sourceLineCount++;
+		if (sourceLineCount % 1000 == 0)
+		{
+			Log.Write("main pass: " + Count(sourceLineCount, "source line") + " taken");
+		}
+	}
+
 	// a project was converted, with convertedFileCount code files
 	public static void AddConvertedProject(int convertedFileCount)
 	{
@@ -133,6 +161,7 @@ internal static class Notes
 	public static void Reset()
 	{
 		lineCount = 0;
+		sourceLineCount = 0;
 		fileCount = 0;
 		projectCount = 0;
 		pending.Clear();

@@ -302,4 +302,70 @@ internal static class NumericHelper
 
 		return int.MaxValue;
 	}
+
+	// the C# type suffixes of the number literals on a VB line take their VB form: m (decimal) D, d (double) R,
+	// u UI, ul UL; hex and binary literals (&H, &B) and string literals are left as they are
+	public static void ConvertLiterals(ref string line)
+	{
+		int i = 0;
+		while (i < line.Length)
+		{
+			char c = line[i];
+			if (c == '"')
+			{
+				int close = StringHelper.SkipStringLiteral(line, i);
+				i = close == -1 ? line.Length : close + 1;
+				continue;
+			}
+
+			if (!char.IsDigit(c) || (i > 0 && (char.IsLetterOrDigit(line[i - 1]) || line[i - 1] == '_' || line[i - 1] == '&' || line[i - 1] == '.')))
+			{
+				i++;
+				continue;
+			}
+
+			int end = i;
+			while (end < line.Length && (char.IsDigit(line[end]) || line[end] == '_' || line[end] == '.'
+				|| ((line[end] == 'e' || line[end] == 'E') && end + 1 < line.Length && (char.IsDigit(line[end + 1]) || line[end + 1] == '-' || line[end + 1] == '+'))
+				|| ((line[end] == '-' || line[end] == '+') && (line[end - 1] == 'e' || line[end - 1] == 'E'))))
+			{
+				end++;
+			}
+
+			int suffixEnd = end;
+			while (suffixEnd < line.Length && char.IsLetter(line[suffixEnd]))
+			{
+				suffixEnd++;
+			}
+
+			string suffix = line.Substring(end, suffixEnd - end);
+			string vbSuffix = VBSuffix(suffix);
+			if (vbSuffix != suffix)
+			{
+				line = line.Substring(0, end) + vbSuffix + line.Substring(suffixEnd);
+			}
+			i = end + vbSuffix.Length;
+		}
+	}
+
+	private static string VBSuffix(string suffix)
+	{
+		switch (suffix.ToUpperInvariant())
+		{
+			case "M":
+				return "D";
+			case "D":
+				return "R";
+			case "U":
+				return "UI";
+			case "UL":
+			case "LU":
+				return "UL";
+			case "L":
+			case "F":
+				return suffix.ToUpperInvariant();
+			default:
+				return suffix;
+		}
+	}
 }

@@ -6,6 +6,11 @@ internal static class Program
 		bool useOptionsFile;
 		ConsoleCommon.InitializeConsoleApp(args, out exitRequested, out useOptionsFile);
 
+		if (!exitRequested)
+		{
+			ConsoleConversion.Run(args, useOptionsFile);
+		}
+
 		Log.Flush();
 	}
 }

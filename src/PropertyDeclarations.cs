@@ -29,4 +29,30 @@ internal static class PropertyDeclarations
 		line = line.Remove(index, index + length < line.Length && line[index + length] == ' ' ? length + 1 : length);
 		return true;
 	}
+
+	// a property header made ready for conversion: C# 11's 'required' modifier ("public required string Name { get; set; }")
+	// is removed from the modifiers before the property's name, VB having none
+	public static void PrepareProperty(ref string line)
+	{
+		int index = StringHelper.IndexOfWord(line, "required", 0, true);
+
+		if (index == -1)
+		{
+			return;
+		}
+
+		int brace = StringHelper.IndexOfCode(line, '{', 0);
+		int arrow = StringHelper.IndexOfCode(line, "=>", 0, true);
+		int body = brace == -1 ? arrow : (arrow == -1 ? brace : System.Math.Min(brace, arrow));
+		string header = (body == -1 ? line : line.Substring(0, body)).TrimEnd();
+
+		// the modifier stands before the type and the name: at least two words follow it in the header
+		if (StringHelper.Split(header.Substring(index).Trim(), ' ', true).Length < 3)
+		{
+			return;
+		}
+
+		int length = "required".Length;
+		line = line.Remove(index, index + length < line.Length && line[index + length] == ' ' ? length + 1 : length);
+	}
 }

@@ -130,7 +130,7 @@ sealed class NamespaceUsage
                         line = line.Remove(index, (ns.Name + "." + match2).Length + 1);
                     else
                         line = line.Remove(index, (ns.Name).Length + 1);
-                    if (!Options.Copyright_LorriVik_g3821._g3855 || nullable == false || noNullable)
+                    if (!Options.ConversionOptions.UseNullableShorthand || nullable == false || noNullable)
                         used = true;
                 }
             }
@@ -224,7 +224,7 @@ sealed class NamespaceUsage
             IsSystem = name == "System";
             foreach (string definedName in definedNames)
             {
-                if (!UserSymbolTracker.Instance._g2688(definedName, 0) && !CSConvert.Converter._g120(definedName, 0))
+                if (!UserSymbolTracker.Instance.IsKnownType(definedName, 0) && !CSConvert.Converter._g120(definedName, 0))
                 {
                     DefinedNames.Add(definedName);
                 }

@@ -44,6 +44,34 @@ internal sealed class TypeScope : TypeScopeBase
 		}
 	}
 
+	// the first line inside the innermost type's body was dealt with (outside types there is nothing to deal with)
+	public bool TopLevelHandled
+	{
+		get
+		{
+			return CurrentType == null || CurrentType.TopLevelHandled;
+		}
+	}
+
+	public void MarkTopLevelHandled()
+	{
+		if (CurrentType != null)
+		{
+			CurrentType.TopLevelHandled = true;
+		}
+	}
+
+	// the type is the class "Program" of a C# program written with top-level statements: the compiler generates its
+	// Main, VB needs one written (an outermost class Program that declares no Main of its own)
+	public bool NeedsMain
+	{
+		get
+		{
+			return types.Count == 1 && CurrentType.Kind == TypeOrNamespaceType.ClassType && CurrentType.Name == "Program"
+				&& !UserSymbolTracker.Instance._g1040(VBKeywords.Main);
+		}
+	}
+
 	// a copy of the open namespaces and types, taken at an #if whose branches declare a type
 	public TypeScope Snapshot
 	{

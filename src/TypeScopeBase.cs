@@ -19,6 +19,7 @@ internal class TypeScopeBase
 		public bool IsModule;
 		public bool IsValueType;
 		public string Indent = "";
+		public bool TopLevelHandled;
 
 		public TypeFrame Copy()
 		{

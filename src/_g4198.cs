@@ -45,7 +45,7 @@ internal static class TypeNameConversion
 	public static void QualifyReservedTypeNames(ref string code)
 	{
 		foreach (var key in ReservedTypeNames.Keys)
-			if (StringHelper.IndexOfIgnoreCase(code, key) > -1 && CurrentFileSymbols.Instance.IsTypeDeclared(key) == false)
+			if (StringHelper.IndexOfIgnoreCase(code, key) > -1 && UserSymbolTracker.Instance.IsKnownType(key, 0) == false)
 			{
 				int pos = -1;
 
@@ -54,7 +54,7 @@ internal static class TypeNameConversion
 					if (App.IsCancelled) // if cancel button was clicked
 						return;
 
-					if (CodeAnalysis.IsQualifiedAt(code, pos, key, false) == false)
+					if (IdentifierHelper.IsPartOfMemberAccess(code, pos) == false)
 						code = StringHelper.ReplaceWord(code, key, ReservedTypeNames[key], true, true);
 				}
 			}
@@ -62,7 +62,7 @@ internal static class TypeNameConversion
 
 	public static bool IsReferenceTypeExpression(string expression)
 	{
-		switch (CodeAnalysis.GetLiteralType(expression))
+		switch (Copyright_LorriVik_g3076._g3139(expression))
 		{
 			case DataType.String:
 			case DataType.Object:
@@ -72,10 +72,10 @@ internal static class TypeNameConversion
 				if (CodeAnalysis.IsLiteral(expression)) // a literal like Nothing, 5, or "abc" or when using option strict off: MyObject
 					return false;
 
-				if (TypeNames.IsEnumMember(expression)) // an enum member
+				if (UserSymbolTracker.Instance.IsDelegateVariable(expression)) // an enum member
 					return true;
 
-				if (ReferencedSymbols.Instance.IsEnumMember(expression))
+				if (CSConvert.Converter.IsKnownMemberAccess(expression))
 					return true;
 
 				break;
@@ -86,7 +86,7 @@ internal static class TypeNameConversion
 
 	public static bool IsValueExpression(string expression)
 	{
-		switch (CodeAnalysis.GetLiteralType(expression))
+		switch (Copyright_LorriVik_g3076._g3139(expression))
 		{
 			case DataType.String:
 			case DataType.Object:
@@ -96,13 +96,13 @@ internal static class TypeNameConversion
 				if (CodeAnalysis.IsLiteral(expression)) // a literal like Nothing, 5, or "abc" or when using option strict off: MyObject
 					return true;
 
-				if (CurrentFileSymbols.Instance.IsDeclaredVariable(expression) || CurrentFileSymbols.Instance.IsDeclaredMethod(expression)) // an out-of-order local declaration or a local method
+				if (UserSymbolTracker.Instance._g2749(expression) != null || UserSymbolTracker.Instance._g1040(expression)) // an out-of-order local declaration or a local method
 					return true;
 
-				if (ReferencedSymbols.Instance.IsDeclaredVariable(expression))
+				if (CSConvert.Converter.HasKnownMemberAfterDot(expression, TypeScope.Instance.GetTypeName()))
 					return true;
 
-				if (ReferencedSymbols.Instance.IsDeclaredMethod(expression))
+				if (CSConvert.Converter.IsKnownQualifiedMember(expression, TypeScope.Instance.GetTypeName()))
 					return true;
 
 				return false;
@@ -150,10 +150,10 @@ internal static class TypeNameConversion
 
 	public static bool IsKnownMethod(string name, int arity)
 	{
-		if (CurrentFileSymbols.Instance.HasMethod(name, arity)) // method in current file
+		if (UserSymbolTracker.Instance.IsDelegateType(name, arity)) // method in current file
 			return true;
 
-		if (ReferencedSymbols.Instance.HasMethod(name, arity))
+		if (CSConvert.Converter.HasExtensionMethod(name, arity))
 			return true;
 
 		return false;
@@ -161,10 +161,10 @@ internal static class TypeNameConversion
 
 	public static bool IsKnownType(string name, int arity)
 	{
-		if (CurrentFileSymbols.Instance.HasType(name, arity))
+		if (UserSymbolTracker.Instance.IsKnownType(name, arity))
 			return true;
 
-		if (ReferencedSymbols.Instance.HasType(name, arity))
+		if (CSConvert.Converter.IsKnownTypeAt(name, arity))
 			return true;
 
 		return false;
@@ -172,7 +172,7 @@ internal static class TypeNameConversion
 
 	public static string ConvertTypeName(string typeName)
 	{
-		if (ConversionSettings.TrackTypeUsage && typeName == CSharpKeywords.Object)
+		if (ConversionState.RecordTypeNames && typeName == CSharpKeywords.Object)
 			SystemObjectQualified = true;
 
 		string ret;
@@ -186,12 +186,12 @@ internal static class TypeNameConversion
 				ret = "Object";
 				MarkDynamicType();
 			}
-			else if (ReservedTypeNames.ContainsKey(typeName) && CurrentFileSymbols.Instance.IsTypeDeclared(typeName) == false)
+			else if (ReservedTypeNames.ContainsKey(typeName) && UserSymbolTracker.Instance.IsKnownType(typeName, 0) == false)
 				ret = ReservedTypeNames[typeName];
 			else
 				ret = typeName;
 
-			if (ret.Length > 0 && ConversionSettings.TrackTypeUsage)
+			if (ret.Length > 0 && ConversionState.RecordTypeNames)
 				TypeUsageTracker.Register(ret);
 		}
 
@@ -278,7 +278,7 @@ internal static class TypeNameConversion
 
 		if (methods.ContainsKey(key))
 			foreach (var method in methods[key])
-				if (method.Arity == arity && method.Name == name)
+				if (method._g232 == arity && method._g309 == name)
 					return method;
 
 		return null;
@@ -289,7 +289,7 @@ internal static class TypeNameConversion
 		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
-			return CodeAnalysis.FindByArity<_g3609>(name, arity, methods[key]);
+			return Copyright_LorriVik_g3076._g3175<_g3609>(name, arity, methods[key]);
 
 		return null;
 	}
@@ -300,7 +300,7 @@ internal static class TypeNameConversion
 
 		if (methods.ContainsKey(key))
 			foreach (var method in methods[key])
-				if (method.Arity == arity && method.Name == name)
+				if (method._g232 == arity && method._g309 == name)
 					return true;
 
 		return false;
@@ -325,7 +325,7 @@ internal static class TypeNameConversion
 		string signatureKey = BuildSignatureKey(containingType, parameterCount, parameterTypes, returnType);
 
 		string matchingKey = "";
-		if (methodFound.Signatures.ContainsKey(signatureKey))
+		if (methodFound._g2674.ContainsKey(signatureKey))
 			matchingKey = signatureKey;
 		else
 		{
@@ -338,13 +338,13 @@ internal static class TypeNameConversion
 				foreach (string s in StringHelper.Split(typeArguments, ',', false))
 				{
 					ExpressionHelper.SplitTypeName(s.Trim(), out string baseName, out string genericPart, out string arrayPart);
-					typeArgumentNames.Add(TypeNames.Normalize(baseName) + (genericPart.Length > 0 ? "`" : ""));
+					typeArgumentNames.Add(DeclarationAnalyzer.GetFrameworkTypeName(baseName) + (genericPart.Length > 0 ? "`" : ""));
 				}
 			}
 
 			if (typeArgumentNames != null && typeArgumentNames.Count > 0)
-				foreach (string candidateKey in methodFound.Signatures.Keys)
-					if (methodFound.Signatures[candidateKey].ParameterCount == parameterCount && methodFound.Signatures[candidateKey].ContainingType == containingType)
+				foreach (string candidateKey in methodFound._g2674.Keys)
+					if (methodFound._g2674[candidateKey].ParameterCount == parameterCount && methodFound._g2674[candidateKey].Copyright_LorriVik_g3596 == containingType)
 					{
 						string temp = candidateKey;
 						for (int i = 0; i < typeArgumentNames.Count; i++)
@@ -360,21 +360,21 @@ internal static class TypeNameConversion
 					}
 		}
 
-		if (matchingKey.Length > 0 && methodFound.Signatures.ContainsKey(matchingKey))
+		if (matchingKey.Length > 0 && methodFound._g2674.ContainsKey(matchingKey))
 		{
-			resolvedName = methodFound.Name;
+			resolvedName = methodFound._g309;
 
 			resolvedTypeArguments = "";
 
-			substitutionParameters = methodFound.Signatures[matchingKey].SubstitutionParameters;
+			substitutionParameters = methodFound._g2674[matchingKey].SubstitutionParameters;
 
-			firstTypeArgument = methodFound.Signatures[matchingKey].FirstTypeArgument;
+			firstTypeArgument = methodFound._g2674[matchingKey].FirstTypeArgument;
 
 			return true;
 		}
 		else
 		{
-			foreach (OverloadTarget overload in methodFound.Overloads)
+			foreach (Copyright_LorriVik_g3606 overload in methodFound.BaseInterfaces)
 			{
 				if (App.IsCancelled)
 					break;
@@ -384,9 +384,9 @@ internal static class TypeNameConversion
 
 				string targetTypeArguments;
 
-				if (overload.TargetTypeArguments.Length > 0)
+				if (overload.TypeArguments.Length > 0)
 				{
-					targetTypeArguments = overload.TargetTypeArguments;
+					targetTypeArguments = overload.TypeArguments;
 
 					if (typeArguments.Length > 0)
 					{
@@ -406,13 +406,13 @@ internal static class TypeNameConversion
 				else
 					targetTypeArguments = typeArguments;
 
-				if (searchCurrentFile && CurrentFileSymbols.Instance.TryResolveMethodCall(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true))
+				if (searchCurrentFile && UserSymbolTracker.Instance.TryGetExternalMethod(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true))
 				{
 					foundOverload = true;
 
 					isOverload = overload.Arity > 0;
 
-					resolvedTypeArguments = overload.TargetTypeArguments;
+					resolvedTypeArguments = overload.TypeArguments;
 
 					if (typeArguments.Length > 0 && resolvedTypeArguments.Length > 0)
 					{
@@ -431,13 +431,13 @@ internal static class TypeNameConversion
 
 					return true;
 				}
-				else if (ReferencedSymbols.Instance.TryResolveMethodCall(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true) || ReferencedSymbols.Instance.TryResolveExtensionMethodCall(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true))
+				else if (CSConvert.Converter.TryResolvePrimaryIdentifier(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true) || CSConvert.Converter.TryResolveSecondaryIdentifier(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true))
 				{
 					foundOverload = true;
 
 					isOverload = overload.Arity > 0;
 
-					resolvedTypeArguments = overload.TargetTypeArguments;
+					resolvedTypeArguments = overload.TypeArguments;
 
 					if (typeArguments.Length > 0 && resolvedTypeArguments.Length > 0)
 					{
@@ -473,15 +473,15 @@ internal static class TypeNameConversion
 			resolvedName = "";
 			return false;
 		}
-		else if (methodFound.DelegateTypes.Contains(delegateType))
+		else if (methodFound._g3610.Contains(delegateType))
 		{
-			resolvedName = methodFound.Name;
+			resolvedName = methodFound._g309;
 
 			return true;
 		}
 		else
 		{
-			foreach (var method in methodFound.Overloads)
+			foreach (var method in methodFound.BaseInterfaces)
 			{
 				if (App.IsCancelled)
 					break;
@@ -489,11 +489,11 @@ internal static class TypeNameConversion
 				if (skipSelf && methodName == method.Name && arity == method.Arity)
 					continue;
 
-				if (searchCurrentFile && CurrentFileSymbols.Instance.TryResolveDelegateType(method.Name, delegateType, method.Arity, out resolvedName, true))
+				if (searchCurrentFile && UserSymbolTracker.Instance.TryGetExternalProperty(method.Name, delegateType, method.Arity, out resolvedName, true))
 				{
 					return true;
 				}
-				else if (ReferencedSymbols.Instance.TryResolveDelegateType(method.Name, delegateType, method.Arity, out resolvedName, true) || ReferencedSymbols.Instance.TryResolveExtensionDelegateType(method.Name, delegateType, method.Arity, out resolvedName, true))
+				else if (CSConvert.Converter.TryGetPrimaryTypeInfo(method.Name, delegateType, method.Arity, out resolvedName, true) || CSConvert.Converter.TryGetSecondaryTypeInfo(method.Name, delegateType, method.Arity, out resolvedName, true))
 					return true;
 			}
 		}

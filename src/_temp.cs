@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 internal static class MethodDeclarationConverter {
-    public static void ConvertDeclaration(ref string line, List<string> lines, int lineIndex, StringBuilder output, out BlockType blockType, string className, bool hasInlineAccessors, bool isSingleLine, bool isLocalFunction, out string vbReturnType, string returnAttributes, IReadOnlyList<string> implementedInterfaces, string baseTypeName, int baseTypeArity, out bool isConstructor, bool renameParameters, List<string> renamedParameters, out string memberName, out bool isExtensionMethod, bool isDelegate, Dictionary<string, string> typeParameterMap, out string trailingText, out Copyright_LorriVik_g4116 returnTypeInfo) {
+    public static void ConvertDeclaration(ref string line, List<string> lines, int lineIndex, StringBuilder output, out BlockType blockType, string className, bool hasInlineAccessors, bool isSingleLine, bool isLocalFunction, out string vbReturnType, string returnAttributes, IReadOnlyList<string> implementedInterfaces, string baseTypeName, int baseTypeArity, out bool isConstructor, bool renameParameters, List<string> renamedParameters, out string memberName, out bool isExtensionMethod, bool isDelegate, Dictionary<string, string> typeParameterMap, out string trailingText, out _g563 returnTypeInfo) {
         isConstructor = false;
         memberName = "";
         vbReturnType = "";
@@ -291,7 +291,7 @@ internal static class MethodDeclarationConverter {
                     vbType = convertedType + arraySuffix;
                     vbReturnType = convertedType + returnTypeArguments + arraySuffix;
 
-                    returnTypeInfo = new Copyright_LorriVik_g4116(convertedType, returnTypeArguments, arraySuffix);
+                    returnTypeInfo = new _g563(convertedType, returnTypeArguments, arraySuffix);
                 }
 
                 if (isOperator) {
@@ -395,7 +395,7 @@ internal static class MethodDeclarationConverter {
             string vbType = convertedType + arraySuffix;
             vbReturnType = convertedType + returnTypeArguments + arraySuffix;
 
-            returnTypeInfo = new Copyright_LorriVik_g4116(convertedType, returnTypeArguments, arraySuffix);
+            returnTypeInfo = new _g563(convertedType, returnTypeArguments, arraySuffix);
 
             if (hasInlineAccessors | isSingleLine | isLocalFunction) {
                 bool hasGetter, hasSetter;
@@ -415,7 +415,7 @@ internal static class MethodDeclarationConverter {
 
                 if (!hasSetter) {
                     bool accessorAdded = false;
-                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && UserSymbolTracker.Instance.IsInheritedProperty(memberName)) {
+                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && UserSymbolTracker.Instance.BaseTypesDeclareOverridable(memberName)) {
                         int insertLine = BlockScanner.FindAccessorInsertLine(lines, lineIndex);
                         if (insertLine > -1) {
                             lines.Insert(insertLine, indentation + Indentation.Unit + "}");
@@ -432,7 +432,7 @@ internal static class MethodDeclarationConverter {
                 }
                 else if (!hasGetter) {
                     bool accessorAdded = false;
-                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && UserSymbolTracker.Instance.IsInheritedProperty(memberName)) {
+                    if (baseTypeName.Length > 0 && StringHelper.IndexOfWord(line, VBKeywords.Overrides, 0, true) > -1 && UserSymbolTracker.Instance.BaseTypesDeclareOverridable(memberName)) {
                         int insertLine = BlockScanner.FindAccessorInsertLine(lines, lineIndex);
                         if (insertLine > -1) {
                             lines.Insert(insertLine, indentation + Indentation.Unit + "}");
@@ -714,7 +714,7 @@ internal static class MethodDeclarationConverter {
                                 if (memberHasTypeParameters) {
                                     if (memberTypeParameters.Length > 0) {
                                         memberTypeParameters = TypeNameConversion.ReplaceTypeKeywords(memberTypeParameters);
-                                        memberTypeArguments = "(Of " + Generics.FormatArguments(memberTypeParameters) + ")";
+                                        memberTypeArguments = "(Of " + GenericArguments.FormatArguments(memberTypeParameters) + ")";
                                     }
                                     else {
                                         memberTypeArguments = convertedArguments;
@@ -728,7 +728,7 @@ internal static class MethodDeclarationConverter {
                                 memberTypeArguments = convertedArguments;
                             }
 
-                            if (!UserSymbolTracker.Instance.IsImplementedElsewhere(memberName, foundInterface, memberTypeArguments, parameterCount, parameterTypes)) {
+                            if (!UserSymbolTracker.Instance.HasExplicitMethodImplementation(memberName, foundInterface, memberTypeArguments, parameterCount, parameterTypes)) {
                                 if (!isIndexer) {
                                     ApplyOptionalParameters(ref line, defaultValues, parameterCount);
                                 }
@@ -738,7 +738,7 @@ internal static class MethodDeclarationConverter {
                                 string interfaceKey;
                                 if (memberTypeArguments.Length > 0) {
                                     if (memberTypeParameters.Length > 0) {
-                                        string typeArgumentList = "(Of " + Generics.FormatArguments(memberTypeParameters) + ")";
+                                        string typeArgumentList = "(Of " + GenericArguments.FormatArguments(memberTypeParameters) + ")";
                                         interfaceKey = ExpressionHelper._g2797(foundInterface) + typeArgumentList;
                                         foundInterface += typeArgumentList;
                                     }
@@ -796,8 +796,8 @@ internal static class MethodDeclarationConverter {
                 shadowName = memberName;
             }
 
-            MemberNameSet shadowedMembers = UserSymbolTracker.Instance.ShadowedMembers;
-            if (shadowedMembers != null && shadowedMembers.Contains(shadowName)) {
+            _g4038 currentType = UserSymbolTracker.Instance.CurrentType;
+            if (currentType != null && currentType._g4052(shadowName)) {
                 int overloadsIndex = StringHelper.IndexOfWord(line, VBKeywords.Overloads, 0, true);
                 if (overloadsIndex > -1) {
                     line = StringHelper.ReplaceRange(line, overloadsIndex, VBKeywords.Overloads.Length, VBKeywords.Shadows);
@@ -819,7 +819,7 @@ internal static class MethodDeclarationConverter {
             }
         }
 
-        if (blockType == BlockType.PropertyBlock && UserSymbolTracker.Instance.NeedsPropertyRename(memberName, parameterCount)) {
+        if (blockType == BlockType.PropertyBlock && UserSymbolTracker.Instance.HasMatchingMethod(memberName, parameterCount)) {
             line = StringHelper.ReplaceWord(line, memberName + "(", Options.ConversionOptions.ApplyRenamingToken(memberName) + "(", false, true);
         }
 
@@ -955,9 +955,9 @@ internal static class MethodDeclarationConverter {
             }
 
             if (renameParameters && name.Length > 0) {
-                ParameterRename rename = UserSymbolTracker.Instance.FindParameterRename(name, true, vbType, isLambda ? lambdaIndex : 0, false, typeArguments, arraySuffix, true, methodName, hasReturnValue, false);
-                if (rename != null && rename.NewName.Length > 0) {
-                    parameter = StringHelper.ReplaceWord(parameter, name, rename.NewName, false, true);
+                _g4053 rename = UserSymbolTracker.Instance.TrackLocal(name, true, vbType, isLambda ? lambdaIndex : 0, false, typeArguments, arraySuffix, true, methodName, hasReturnValue, false);
+                if (rename != null && rename.Copyright_LorriVik_g4016.Length > 0) {
+                    parameter = StringHelper.ReplaceWord(parameter, name, rename.Copyright_LorriVik_g4016, false, true);
                     if (renamedParameters != null) {
                         renamedParameters.Add(name);
                     }
@@ -986,9 +986,9 @@ internal static class MethodDeclarationConverter {
         }
 
         bool needsOverloads = false;
-        if (MethodNames.IsOverloadedFrameworkName(memberName) || ConversionSettings.CheckBaseOverloads && baseTypeName.Length > 0) {
-            foreach (SourceMember member in UserSymbolTracker.Instance.GetMembers(memberName)) {
-                if (member.IsOverride) {
+        if (ProjectFilteringHelper.IsObjectOrValueTypeMember(memberName) || UserSymbolTracker.Instance.CurrentType != null && UserSymbolTracker.Instance.CurrentType.BaseClassResolved && baseTypeName.Length > 0) {
+            foreach (MemberConversionInfo member in UserSymbolTracker.Instance.GetMethodsNamed(memberName)) {
+                if (member.VarsBecomeLocal) {
                     needsOverloads = true;
                     break;
                 }
@@ -1000,7 +1000,7 @@ internal static class MethodDeclarationConverter {
                 needsOverloads = true;
             }
             else {
-                if (UserSymbolTracker.Instance.BaseHasMember(baseTypeName, memberName, out _) || CSConvert.Converter.BaseHasMember(baseTypeName, memberName, baseTypeArity))
+                if (UserSymbolTracker.Instance.TryGetMethod(baseTypeName, memberName, out _) || CSConvert.Converter.IsKnownMember(baseTypeName, memberName, baseTypeArity))
                 {
                     needsOverloads = true;
                 }
@@ -1140,15 +1140,15 @@ internal static class MethodDeclarationConverter {
         if (typeName == "System.Object") {
             return false;
         }
-        TypeEntry type = CSConvert.Converter.FindType(typeName, arity);
+        _g304 type = CSConvert.Converter._g113(typeName, arity);
         if (type != null) {
             if (App.IsCancelled) {
                 return false;
             }
-            if (type.FullName == "System.Windows.Forms.Control") {
+            if (type._g309 == "System.Windows.Forms.Control") {
                 return true;
             }
-            return IsControlType(type.BaseType.FullName, type.BaseType.Arity);
+            return type._g310 != null && IsControlType(type._g310.BaseName, type._g310.TypeArgumentCount);
         }
         return false;
     }

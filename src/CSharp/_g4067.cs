@@ -226,11 +226,11 @@ internal sealed class _g4067
                     }
                     if (dotNetTypeName.Length > 0)
                     {
-                        _g1090 = CSConvert.Converter.GetSecondaryExtensionMethods(dotNetTypeName, _genericArity);
+                        _g1090 = CSConvert.Converter._g125(dotNetTypeName, _genericArity);
                     }
                     else if (importedTypeName.Length > 0)
                     {
-                        _g1090 = CSConvert.Converter.GetPrimaryExtensionMethods(importedTypeName, _genericArity);
+                        _g1090 = CSConvert.Converter.Copyright_LorriVik_g126(importedTypeName, _genericArity);
                     }
                     else if (projectType != null)
                     {
@@ -274,7 +274,7 @@ internal sealed class _g4067
                 dotNetTypeName = aliasedName;
                 dotNetType = CSConvert.Converter._g113(dotNetTypeName, _genericArity);
             }
-            else if (!UserSymbolTracker.Instance._g2688(typeName, _genericArity, out projectType))
+            else if (!UserSymbolTracker.Instance.IsKnownType(typeName, _genericArity, out projectType))
             {
                 dotNetType = CSConvert.Converter._g115(typeName, _genericArity);
                 if (dotNetType != null)
@@ -337,19 +337,19 @@ internal sealed class _g4067
     {
         if (baseType != null)
         {
-            string baseTypeName = TypeNameConversion.ConvertTypeName(baseType._g570);
-            CheckEnumerable(baseTypeName, baseType._g232, false);
+            string baseTypeName = TypeNameConversion.ConvertTypeName(baseType.BaseName);
+            CheckEnumerable(baseTypeName, baseType.TypeArgumentCount, false);
             if (!StringHelper.StartsWith(baseTypeName, "System."))
             {
                 _g4038 baseProjectType;
-                if (UserSymbolTracker.Instance._g2688(baseType._g570, baseType._g232, out baseProjectType))
+                if (UserSymbolTracker.Instance.IsKnownType(baseType.BaseName, baseType.TypeArgumentCount, out baseProjectType))
                 {
                     System.Collections.Generic.HashSet<InterfaceWithType> implementedTypes = new System.Collections.Generic.HashSet<InterfaceWithType>();
                     UserSymbolTracker.Instance._g2693(baseProjectType._g309, baseProjectType._g232, implementedTypes);
                     foreach (InterfaceWithType implementedType in implementedTypes)
                     {
-                        string implementedName = TypeNameConversion.ConvertTypeName(implementedType._g570);
-                        CheckEnumerable(implementedName, implementedType._g232, false);
+                        string implementedName = TypeNameConversion.ConvertTypeName(implementedType.BaseName);
+                        CheckEnumerable(implementedName, implementedType.TypeArgumentCount, false);
                     }
                     if (App.IsCancelled)
                     {
@@ -359,7 +359,7 @@ internal sealed class _g4067
                 }
                 else
                 {
-                    System.Collections.Generic.HashSet<_g1092> baseInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(baseType._g570, baseType._g232);
+                    System.Collections.Generic.HashSet<_g1092> baseInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(baseType.BaseName, baseType.TypeArgumentCount);
                     if (baseInterfaces != null)
                     {
                         foreach (_g1092 baseInterface in baseInterfaces)
@@ -377,11 +377,11 @@ internal sealed class _g4067
             UserSymbolTracker.Instance._g2692(typeName, arity, implementedTypes);
             foreach (InterfaceWithType implementedType in implementedTypes)
             {
-                string implementedName = TypeNameConversion.ConvertTypeName(implementedType._g570);
-                CheckEnumerable(implementedName, implementedType._g232, false);
+                string implementedName = TypeNameConversion.ConvertTypeName(implementedType.BaseName);
+                CheckEnumerable(implementedName, implementedType.TypeArgumentCount, false);
                 if (!StringHelper.StartsWith(implementedName, "System."))
                 {
-                    System.Collections.Generic.HashSet<_g1092> inheritedInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(implementedName, implementedType._g232);
+                    System.Collections.Generic.HashSet<_g1092> inheritedInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(implementedName, implementedType.TypeArgumentCount);
                     if (inheritedInterfaces != null)
                     {
                         foreach (_g1092 inheritedInterface in inheritedInterfaces)

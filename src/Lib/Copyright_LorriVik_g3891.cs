@@ -85,7 +85,7 @@ internal sealed partial class MainPass
 
             int keywordEnd = keywordIndex + VBKeywords.Nothing.Length;
 
-            _g3530._g3552(ref line, VBKeywords.Nothing, context, ref keywordIndex, ref keywordEnd);
+            StatementsCS.ConvertEqualityOperators(ref line, VBKeywords.Nothing, context, ref keywordIndex, ref keywordEnd);
         }
 
         if (!TypeScope.Instance.IsValueType && !UserSymbolTracker.Instance.HasEqualityOperator(context))
@@ -98,7 +98,7 @@ internal sealed partial class MainPass
 
                 int meEnd = meIndex + "Me".Length;
 
-                _g3530._g3552(ref line, "Me", context, ref meIndex, ref meEnd);
+                StatementsCS.ConvertEqualityOperators(ref line, "Me", context, ref meIndex, ref meEnd);
             }
         }
 
@@ -110,7 +110,7 @@ internal sealed partial class MainPass
 
             int dbNullEnd = dbNullIndex + "DBNull.Value".Length;
 
-            _g3530._g3552(ref line, "DBNull.Value", context, ref dbNullIndex, ref dbNullEnd);
+            StatementsCS.ConvertEqualityOperators(ref line, "DBNull.Value", context, ref dbNullIndex, ref dbNullEnd);
         }
 
         int getTypeIndex = -1;
@@ -139,7 +139,7 @@ internal sealed partial class MainPass
 
                 string expression = line.Substring(start, end - start);
 
-                _g3530._g3552(ref line, expression, context, ref start, ref end);
+                StatementsCS.ConvertEqualityOperators(ref line, expression, context, ref start, ref end);
             }
         }
 
@@ -163,7 +163,7 @@ internal sealed partial class MainPass
 
             string expression = line.Substring(start, cursorEnd - start);
 
-            _g3530._g3552(ref line, expression, context, ref start, ref cursorEnd);
+            StatementsCS.ConvertEqualityOperators(ref line, expression, context, ref start, ref cursorEnd);
         }
     }
 
@@ -241,27 +241,27 @@ internal sealed partial class MainPass
 
                                 if (StringHelper.EndsWith(left, ')'))
                                 {
-                                    string varName = _g3332.Copyright_LorriVik_g3356;
+                                    string varName = Formatting.TempVariableName;
 
                                     lines.Insert(lineIndex + 1, indentation + "var " + varName + " = " + left + ";");
 
                                     lines.Insert(lineIndex + 2, indentation + "if (" + varName + " != Nothing)");
 
-                                    lines.Insert(lineIndex + 3, indentation + _g3332._g3343 + label + " = " + varName + ";");
+                                    lines.Insert(lineIndex + 3, indentation + Indentation.Unit + label + " = " + varName + ";");
 
                                     lines.Insert(lineIndex + 4, indentation + "else");
 
-                                    lines.Insert(lineIndex + 5, indentation + _g3332._g3343 + right + ";");
+                                    lines.Insert(lineIndex + 5, indentation + Indentation.Unit + right + ";");
                                 }
                                 else
                                 {
                                     lines.Insert(lineIndex + 1, indentation + "if (" + left + " != Nothing)");
 
-                                    lines.Insert(lineIndex + 2, indentation + _g3332._g3343 + label + " = " + left + ";");
+                                    lines.Insert(lineIndex + 2, indentation + Indentation.Unit + label + " = " + left + ";");
 
                                     lines.Insert(lineIndex + 3, indentation + "else");
 
-                                    lines.Insert(lineIndex + 4, indentation + _g3332._g3343 + right + ";");
+                                    lines.Insert(lineIndex + 4, indentation + Indentation.Unit + right + ";");
                                 }
 
                                 linesInserted = true;
@@ -284,7 +284,7 @@ internal sealed partial class MainPass
 
                         if (useTempVariable)
                         {
-                            varName = _g3332.Copyright_LorriVik_g3356;
+                            varName = Formatting.TempVariableName;
 
                             string assignment = varName + " = " + left + ";";
 
@@ -325,7 +325,7 @@ internal sealed partial class MainPass
                         line = StringHelper.Replace(line, left + " ?? " + right, replacement, false, true);
                     }
 
-                    _g83._g84 = line;
+                    Conversion.Session.CurrentLine = line;
 
                     continue;
                 }
@@ -392,8 +392,8 @@ internal sealed partial class MainPass
                     if (!IdentifierHelper.IsIdentifier(typeName))
                         continue;
 
-                    if (_g83._g87)
-                        Copyright_LorriVik_g326._g329(typeName);
+                    if (Conversion.Session.IsWebConversion)
+                        TypeUsageTracker.Register(typeName);
 
                     if (typeArguments.Length == 0)
                         skipInitializer = TypeNameConversion.IsNonGenericCollection(typeName);
@@ -412,8 +412,8 @@ internal sealed partial class MainPass
 
                     skipInitializer = TypeNameConversion.IsNonGenericCollection(typeText);
 
-                    if (_g83._g87)
-                        Copyright_LorriVik_g326._g329(typeText);
+                    if (Conversion.Session.IsWebConversion)
+                        TypeUsageTracker.Register(typeText);
                 }
 
                 if (!skipInitializer)
@@ -670,7 +670,7 @@ internal sealed partial class MainPass
 
                 foreach (string interfaceName in interfaces)
                 {
-                    string baseName = _g1230.Copyright_LorriVik_g1231(interfaceName, out var isGeneric, out var typeArguments);
+                    string baseName = TypeParameters.SplitGenericName(interfaceName, out var isGeneric, out var typeArguments);
 
                     int typeArgumentCount;
 

@@ -1319,6 +1319,22 @@ namespace Options
         }
         private const string ConvertStaticClassesToModulesKey = "convert_static_classes_to_modules";
         
+        // calls of an indexer's accessor method ("get_Item(...)") kept as written rather than made "Item(...)"
+        public static bool KeepGetItem
+        {
+            get { return UserSettings.GetBool(KeepGetItemKey, false); }
+            set  { UserSettings.SetBool(KeepGetItemKey, value); }
+        }
+        private const string KeepGetItemKey = "keep_get_item";
+        
+        // a char escape ('\n', '\t', ...) converted to a ChrW call ("ChrW(10)") rather than a ControlChars constant
+        public static bool UseChrWForChars
+        {
+            get { return UserSettings.GetBool(UseChrWForCharsKey, false); }
+            set  { UserSettings.SetBool(UseChrWForCharsKey, value); }
+        }
+        private const string UseChrWForCharsKey = "use_chrw_for_chars";
+        
         private static readonly string DefaultNoteMessage = (string.Concat(App.ProductName.ToUpper(), " NOTE: "));
         private static readonly string DefaultWarningMessage = (string.Concat(App.ProductName.ToUpper(), " WARNING: "));
         private static readonly string DefaultTaskMessage = (string.Concat(App.ProductName.ToUpper(), " TASK: "));

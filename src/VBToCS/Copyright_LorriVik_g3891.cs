@@ -16,7 +16,7 @@ internal sealed partial class MainPass
 		context.Aliases.Clear();
 
 		TypeScope.Instance.PopMember();
-		_g405.Copyright_LorriVik_g411();
+		UserSymbolTracker.Instance.ClearLocals();
 	}
 
 	private static void _g3923(ref string line, MainPass context, bool keepOriginal, StringBuilder output, List<string> lines, int lineIndex, out bool declarationFlag, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool removeLine, out bool handled)
@@ -81,7 +81,7 @@ internal sealed partial class MainPass
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context.Aliases, out outCommentParams, out lastAttribute);
+		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context.Aliases, out outCommentParams, out lastAttribute);
 
 		context.CurrentTypeName = returnType;
 		context.Copyright_LorriVik_g3596 = rowColumnExpressions;
@@ -89,7 +89,7 @@ internal sealed partial class MainPass
 
 		string singleDimensionName;
 		VariableKind whichType;
-		if (isArray == false && UserSymbolTracker.Instance._g2717(out singleDimensionName, out whichType))
+		if (isArray == false && UserSymbolTracker.Instance._g2717(context.Copyright_LorriVik_g3596, out singleDimensionName, out whichType))
 		{
 			if (whichType != VariableKind._g4131)
 			{
@@ -118,7 +118,7 @@ internal sealed partial class MainPass
 
 		if (isArray && TypeScope.Instance.NestingDepth > 0 && TypeScope.Instance.IsModule && !context._g3915)
 		{
-			line = _g83._g84;
+			line = Conversion.Session.CurrentLine;
 
 			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
 
@@ -137,14 +137,14 @@ internal sealed partial class MainPass
 
 
 		pendingText = "";
-		context.BlockStack.Push(new Copyright_LorriVik_g3656(objectType, StringHelper.GetIndent(line)));
+		context.BlockStack.Push(new Copyright_LorriVik_g3656(objectType, StringHelper.GetIndent(line), null));
 	}
 
 	private static void _g3924(ref string line, List<string> lines, int lineIndex, out bool hasPendingAttribute, out string pendingAttribute, out string trailingText, out bool attributeOnly, out string extraText)
 	{
 		attributeOnly = false;
 
-		_g83._g84 = line;
+		Conversion.Session.CurrentLine = line;
 
 		ConversionMethodAttribute.SetAttributesProperty(ref line, out pendingAttribute, out trailingText, out hasPendingAttribute, out extraText);
 
@@ -160,7 +160,7 @@ internal sealed partial class MainPass
 				int index = ExpressionHelper.GetNextNonEmptyLine(lines, lineIndex + 1);
 				if (index > -1 && StringHelper.StartsWithAt(lines[index], 0, "#", true, true) && !StringHelper.StartsWithAt(lines[index], 0, "#Region", true, false))
 				{
-					line = pendingAttribute + (Options.Copyright_LorriVik_g3821._g3830 ? "" : " _");
+					line = pendingAttribute + (Options.ConversionOptions.ImplicitLineContinuation ? "" : " _");
 				}
 			}
 
@@ -197,7 +197,7 @@ internal sealed partial class MainPass
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, true, null, out outCommentParams, out lastAttribute);
+		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, true, null, out outCommentParams, out lastAttribute);
 
 		TypeScope.Instance.PopMember();
 
@@ -232,7 +232,7 @@ internal sealed partial class MainPass
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
+		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
 
 		pendingText = "";
 
@@ -333,7 +333,7 @@ internal sealed partial class MainPass
 		string outCommentParams;
 		_g563 lastAttribute;
 
-		_g1242._g1243(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, true, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
+		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, true, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
 
 		UserSymbolTracker.Instance.RenameMethodReferencesInCurrentNamespace(ref line, lines, lineIndex, output, false, context, blockInfo);
 
@@ -375,7 +375,7 @@ internal sealed partial class MainPass
 
 		if (hasPendingAttribute)
 		{
-			if (Options.Copyright_LorriVik_g3821._g3830)
+			if (Options.ConversionOptions.ImplicitLineContinuation)
 			{
 				output.Append("\r\n" + newIndent + pendingAttribute);
 			}
@@ -390,16 +390,16 @@ internal sealed partial class MainPass
 
 		if (hasGetter)
 		{
-			output.Append("\r\n" + newIndent + _g3332._g3343 + (getModifier.Length > 0 ? getModifier + " " : "") + "Get");
-			output.Append("\r\n" + newIndent + _g3332._g3343 + _g3332._g3343 + "Return " + privatePropertyName);
-			output.Append("\r\n" + newIndent + _g3332._g3343 + "End Get");
+			output.Append("\r\n" + newIndent + Indentation.Unit + (getModifier.Length > 0 ? getModifier + " " : "") + "Get");
+			output.Append("\r\n" + newIndent + Indentation.Unit + Indentation.Unit + "Return " + privatePropertyName);
+			output.Append("\r\n" + newIndent + Indentation.Unit + "End Get");
 		}
 
 		if (hasSetter)
 		{
-			output.Append("\r\n" + newIndent + _g3332._g3343 + (setModifier.Length > 0 ? setModifier + " " : "") + "Set(ByVal value As " + returnType + ")");
-			output.Append("\r\n" + newIndent + _g3332._g3343 + _g3332._g3343 + privatePropertyName + " = value");
-			output.Append("\r\n" + newIndent + _g3332._g3343 + "End Set");
+			output.Append("\r\n" + newIndent + Indentation.Unit + (setModifier.Length > 0 ? setModifier + " " : "") + "Set(ByVal value As " + returnType + ")");
+			output.Append("\r\n" + newIndent + Indentation.Unit + Indentation.Unit + privatePropertyName + " = value");
+			output.Append("\r\n" + newIndent + Indentation.Unit + "End Set");
 		}
 
 		output.Append("\r\n" + newIndent + VBKeywords.EndProperty);
@@ -409,7 +409,7 @@ internal sealed partial class MainPass
 	{
 		handled = false;
 
-		_g405._g105();
+		UserSymbolTracker.Instance.ClearLocals();
 
 		context._isStatementStart = true;
 
@@ -444,7 +444,7 @@ internal sealed partial class MainPass
 		_g1250.Copyright_LorriVik_g1251(ref line, className, baseDepth, usedRemarkNames, interfaceNames, baseInfo, out visibility, out rowColumnExpressions, out isPartialType);
 
 		bool isPreviouslyAmbiguous = false;
-		if (TypeScope.Instance.NestingDepth == 0 && baseDepth == 0 && ((Options.Copyright_LorriVik_g3821._g3877 && baseInfo != null && baseInfo.Copyright_LorriVik_g4041 && !baseInfo._g4042) || (baseInfo != null && baseInfo.Copyright_LorriVik_g4051)))
+		if (TypeScope.Instance.NestingDepth == 0 && baseDepth == 0 && ((Options.ConversionOptions.ConvertStaticClassesToModules && baseInfo != null && baseInfo.Copyright_LorriVik_g4041 && !baseInfo._g4042) || (baseInfo != null && baseInfo.Copyright_LorriVik_g4051)))
 		{
 			line = StringHelper.ReplaceWord(line, VBKeywords.NotInheritable + " " + VBKeywords.Class, VBKeywords._g3430, false, true);
 
@@ -454,12 +454,12 @@ internal sealed partial class MainPass
 			}
 
 			isPreviouslyAmbiguous = true;
-			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ModuleBlock, StringHelper.GetIndent(line));
+			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ModuleBlock, StringHelper.GetIndent(line), null);
 			context.BlockStack.Push(blockType);
 		}
 		else
 		{
-			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ClassBlock, StringHelper.GetIndent(line));
+			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ClassBlock, StringHelper.GetIndent(line), null);
 			context.BlockStack.Push(blockType);
 		}
 
@@ -479,9 +479,9 @@ internal sealed partial class MainPass
 
 		if (visibility.Length > 0)
 		{
-			if (_g83._g84.IndexOf(':') > -1)
+			if (Conversion.Session.CurrentLine.IndexOf(':') > -1)
 			{
-				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + VBKeywords._g3422 + " " + visibility + rowColumnExpressions;
+				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + Indentation.Unit + VBKeywords._g3422 + " " + visibility + rowColumnExpressions;
 			}
 
 			if (interfaceNames.Count > 0 && _processedNames.Contains(TypeScope.Instance.CurrentNamespace) == false)
@@ -549,7 +549,7 @@ internal sealed partial class MainPass
 										context._outputLines.Add("\r\n");
 									}
 
-									context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " Event " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + " " + VBKeywords.As + " " + declarationArgs + " " + VBKeywords.Implements + " " + memberInterfaceName);
+									context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " Event " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + " " + VBKeywords.As + " " + declarationArgs + " " + VBKeywords.Implements + " " + memberInterfaceName);
 								}
 							}
 						}
@@ -647,66 +647,66 @@ internal sealed partial class MainPass
 
 										if (member._g3602)
 										{
-											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + fullInterfaceName + ".Item");
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + fullInterfaceName + ".Item");
 										}
 										else
 										{
-											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
 										}
 									}
 									else if (member.Copyright_LorriVik_g551)
 									{
-										context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
+										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
 									}
 									else
 									{
-										context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.Implements + " " + memberInterfaceName);
+										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.Implements + " " + memberInterfaceName);
 									}
 
 									if (member.Copyright_LorriVik_g551)
 									{
-										context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
+										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
 									}
 									else if (member._g553)
 									{
 										if (member._g3600)
 										{
-											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Get);
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.Get);
 
 											if (member._g3602)
 											{
-												context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + ".Item(" + member._g3605 + ")");
+												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.Return + " " + VBKeywords.MyBase + ".Item(" + member._g3605 + ")");
 											}
 											else
 											{
-												context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw);
+												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw);
 											}
 
-											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords._g3390);
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords._g3390);
 										}
 
 										if (member.Copyright_LorriVik_g3601)
 										{
-											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.Set);
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.Set);
 
 											if (member._g3602)
 											{
-												context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + ".Item(" + member._g3605 + ") = " + CSharpKeywords.Value);
+												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.MyBase + ".Item(" + member._g3605 + ") = " + CSharpKeywords.Value);
 											}
 											else
 											{
-												context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + "." + eventName_Raw + " = " + CSharpKeywords.Value);
+												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.MyBase + "." + eventName_Raw + " = " + CSharpKeywords.Value);
 											}
 
-											context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords._g3398);
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords._g3398);
 										}
 									}
 									else
 									{
-										context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + _g3332._g3343 + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
+										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
 									}
 
-									context._outputLines.Add("\r\n" + eventIndent + _g3332._g3343 + "End " + methodOrPropertyType);
+									context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + "End " + methodOrPropertyType);
 								}
 							}
 						}
@@ -717,7 +717,7 @@ internal sealed partial class MainPass
 
 		if (usedRemarkNames.Count > 0)
 		{
-			if (_g83._g84.IndexOf(':') > -1)
+			if (Conversion.Session.CurrentLine.IndexOf(':') > -1)
 			{
 				string paramNames = "";
 				foreach (string name in usedRemarkNames)
@@ -731,7 +731,7 @@ internal sealed partial class MainPass
 						paramNames = paramNames + ", " + name;
 					}
 				}
-				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + VBKeywords.Implements + " " + paramNames;
+				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + Indentation.Unit + VBKeywords.Implements + " " + paramNames;
 			}
 		}
 	}
@@ -770,14 +770,14 @@ internal sealed partial class MainPass
 		Copyright_LorriVik_g3656 blockType;
 		if (isWhileBlock)
 		{
-			blockType = new Copyright_LorriVik_g3656(BlockType.WhileBlock, StringHelper.GetIndent(line));
+			blockType = new Copyright_LorriVik_g3656(BlockType.WhileBlock, StringHelper.GetIndent(line), null);
 
 			LoopConverter.ConvertForToWhile(ref line, output, context, out rect);
 		}
 		else
 		{
 			rect = "";
-			blockType = new Copyright_LorriVik_g3656(BlockType.ForBlock, StringHelper.GetIndent(line));
+			blockType = new Copyright_LorriVik_g3656(BlockType.ForBlock, StringHelper.GetIndent(line), null);
 		}
 
 

@@ -55,7 +55,7 @@ internal static class LocalVariables
 				else if (IsUnsupportedModifier(word))
 				{
 					Notes.Add(ErrorType.Task, "There is no VB equivalent to '" + word + "':");
-					ConversionNotes.EndNote();
+					Notes.EndNote();
 					declaration = declaration.Substring(word.Length + 1);
 				}
 				else
@@ -89,7 +89,7 @@ internal static class LocalVariables
 				else if (IsUnsupportedModifier(staticWord))
 				{
 					Notes.Add(ErrorType.Task, "There is no VB equivalent to '" + staticWord + "':");
-					ConversionNotes.EndNote();
+					Notes.EndNote();
 					declaration = declaration.Substring(staticWord.Length + 1);
 				}
 				else
@@ -183,7 +183,7 @@ internal static class LocalVariables
 	}
 	public static void ConvertLocal(ref string line, bool register)
 	{
-		string procedureName = Procedures.Instance.CurrentName();
+		string procedureName = TypeScope.Instance.CurrentNamespace;
 		ArrayConversion.ConvertDeclaration(ref line);
 		VisibilityKeywords.UpdateVisibilityKeyword(ref line, false, true);
 
@@ -281,10 +281,10 @@ internal static class LocalVariables
 
 					if (isReadOnly)
 					{
-						ProcedureInfo procedure = UserSymbolTracker.Instance.CurrentProcedure;
+						_g4038 procedure = UserSymbolTracker.Instance.CurrentType;
 						if (procedure != null)
 						{
-							procedure.AddVariable(names[index], arraySize.Length > 0, CodeOrigin.UserCode, isPrivate);
+							procedure._g4048(names[index], arraySize.Length > 0, CodeOrigin.UserCode, isPrivate);
 						}
 					}
 				}
@@ -294,7 +294,7 @@ internal static class LocalVariables
 					VariableKind variableKind;
 					if (UserSymbolTracker.Instance.TryGetVariable(names[index], out variableType, out variableKind) && variableKind != VariableKind.None)
 					{
-						UserSymbolTracker.Instance.UpdateVariable(names[index], false, false, variableKind);
+						UserSymbolTracker.Instance.AddRenameNote(names[index], false, false, variableKind);
 					}
 				}
 			}
@@ -310,7 +310,7 @@ internal static class LocalVariables
 		}
 
 	}
-	public static void ConvertField(ref string line, TypeDeclaration owner, System.Collections.Generic.List<string> lines, ref int lineIndex)
+	public static void ConvertField(ref string line, MainPass owner, System.Collections.Generic.List<string> lines, ref int lineIndex)
 	{
 		string modifiers, typeName, arraySize;
 		System.Collections.Generic.List<string> names;
@@ -388,7 +388,7 @@ internal static class LocalVariables
 												string memberType, memberTypeArguments, memberSize;
 												if (Copyright_LorriVik_g3076._g143(memberValue, out memberType, out memberTypeArguments, out memberSize, false, false))
 												{
-													UserSymbolTracker.Instance.TrackLocal(names[index] + "." + memberName, false, memberType, owner.Members.Count, false, memberTypeArguments, memberSize, false, owner.Name, owner.GenericParameters.Length > 0, false);
+													UserSymbolTracker.Instance.TrackLocal(names[index] + "." + memberName, false, memberType, owner.BlockStack.Count, false, memberTypeArguments, memberSize, false, owner.Copyright_LorriVik_g3596, owner.CurrentTypeName.Length > 0, false);
 												}
 											}
 										}
@@ -463,9 +463,9 @@ internal static class LocalVariables
 				{
 					fieldType = inferredType;
 				}
-				else if (owner.TypeAliases != null && owner.TypeAliases.ContainsKey(typeName))
+				else if (owner.Aliases != null && owner.Aliases.ContainsKey(typeName))
 				{
-					fieldType = owner.TypeAliases[typeName];
+					fieldType = owner.Aliases[typeName];
 				}
 				else
 				{
@@ -493,7 +493,7 @@ internal static class LocalVariables
 				}
 
 				bool isStatic = StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1;
-				UserSymbolTracker.Instance.TrackLocal(names[index], false, fieldType, owner.Members.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Name, owner.GenericParameters.Length > 0, false);
+				UserSymbolTracker.Instance.TrackLocal(names[index], false, fieldType, owner.BlockStack.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Copyright_LorriVik_g3596, owner.CurrentTypeName.Length > 0, false);
 			}
 
 
@@ -513,7 +513,7 @@ internal static class LocalVariables
 				int openBrace = line.IndexOf('{', equalsIndex + 1);
 				int closeBrace = BracketHelper.FindClosingBracket(line, openBrace);
 
-				ArrayConversion.ConvertArrayInitializer(ref line, typeName, ElementKind.ArrayType, openBrace, ref closeBrace);
+				_g624._g644(ref line, typeName, ElementKind.ArrayType, openBrace, ref closeBrace);
 			}
 		}
 	}
@@ -586,7 +586,7 @@ internal static class LocalVariables
 						string tupleType;
 						System.Collections.Generic.List<string> elementNames;
 						int elementCount;
-						tupleType = TupleConversion.ConvertElements(BracketHelper.GetContents(line, openParen, closeParen), true, null, out elementNames, out elementCount, "", false, false, false, - 1, true);
+						tupleType = MethodDeclarationConverter.ConvertParameters(BracketHelper.GetContents(line, openParen, closeParen), true, null, out elementNames, out elementCount, "", false, false, false, - 1, true);
 						string initializer;
 						if (nextChar == '=')
 						{

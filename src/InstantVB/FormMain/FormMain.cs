@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 
-using LorriVik_Utility_Methods;
-using LorriVik_Utility_Objects;
 
 public sealed class MyNamespaceConversionRunner
 {

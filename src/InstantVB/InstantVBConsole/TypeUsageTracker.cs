@@ -13,4 +13,10 @@ internal static class TypeUsageTracker
 			usedTypes.Add(typeName);
 		}
 	}
+
+	// a new file: the names gathered for the previous one are dropped
+	public static void Clear()
+	{
+		usedTypes.Clear();
+	}
 }

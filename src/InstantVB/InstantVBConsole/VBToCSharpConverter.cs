@@ -54,13 +54,13 @@ internal static class GenericTypeConverter
                                         string elementType = element.Substring(0, spaceIndex).TrimEnd();
                                         string elementName = element.Substring(spaceIndex).TrimStart();
                                         arguments = arguments + elementName + " As " + elementType;
-                                        if (ConversionSettings.TrackTypeUsage)
+                                        if (ConversionState.RecordTypeNames)
                                             TypeUsageTracker.Register(elementType);
                                     }
                                     else
                                     {
                                         arguments += element;
-                                        if (ConversionSettings.TrackTypeUsage)
+                                        if (ConversionState.RecordTypeNames)
                                             TypeUsageTracker.Register(element);
                                     }
                                 }
@@ -95,7 +95,7 @@ internal static class GenericTypeConverter
                             else
                                 typeArgument = argument;
                             string identifier = IdentifierHelper.GetIdentifierAt(typeArgument, 0);
-                            if (ConversionSettings.TrackTypeUsage)
+                            if (ConversionState.RecordTypeNames)
                                 TypeUsageTracker.Register(identifier);
                             if (identifier != typeArgument)
                             {

@@ -1,6 +1,6 @@
 internal static class LoopConverter
 {
-    public static void ConvertForToWhile(ref string line, System.Text.StringBuilder output, BlockContext context, out string iteratorStatements)
+    public static void ConvertForToWhile(ref string line, System.Text.StringBuilder output, MainPass context, out string iteratorStatements)
     {
         string initializer;
         string condition;
@@ -40,7 +40,7 @@ internal static class LoopConverter
 			                baseType = declaredType;
 		                }
 		                string vbType = TypeNameConversion.ConvertTypeName(baseType);
-		                UserSymbolTracker.Instance.TrackLocal(name, false, vbType, context.Blocks.Count, false, typeArguments, "", true, "", false, false);
+		                UserSymbolTracker.Instance.TrackLocal(name, false, vbType, context.BlockStack.Count, false, typeArguments, "", true, "", false, false);
 	                }
                     if (declaredType.Length > 0 && index > 0)
                         initializerCode = initializerCode + "\r\n" + indent + declaredType + " " + declarations[index].Trim();
@@ -48,7 +48,7 @@ internal static class LoopConverter
                         initializerCode = initializerCode + "\r\n" + indent + declarations[index].Trim();
                 }
             }
-            output.Append("\r\n" + BlockContext.ConvertCode(initializerCode, true, null, false));
+            output.Append("\r\n" + MainPass.Convert(initializerCode, true, null, false));
         }
         iteratorStatements = "";
         if (iterator.Length > 0)
@@ -56,7 +56,7 @@ internal static class LoopConverter
             foreach (string part in StringHelper.Split(iterator, ',', false))
             {
                 string statement = part.Trim();
-                iteratorStatements = iteratorStatements + "\r\n" + indent + LoopMarkers.IteratorPrefix + BlockContext.ConvertCode(statement, true, null, false);
+                iteratorStatements = iteratorStatements + "\r\n" + indent + Indentation.Unit + MainPass.Convert(statement, true, null, false);
             }
         }
         if (condition.Length == 0)
@@ -220,8 +220,8 @@ internal static class LoopConverter
             if (! UserSymbolTracker.Instance.IsLocalName(loopVariable))
             {
                 _g4053 variable = UserSymbolTracker.Instance.TrackLocal(loopVariable, false, vbType, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
-                if (variable != null && variable.Note.Length > 0)
-                    variableNote = variable.Note;
+                if (variable != null && variable.Copyright_LorriVik_g4016.Length > 0)
+                    variableNote = variable.Copyright_LorriVik_g4016;
             }
             forStatement = VBKeywords.For + " " + loopVariable + " " + VBKeywords.As + " " + vbType + typeArguments + arraySuffix + " = " + startValue + " " + VBKeywords.To + " " + endValue;
         }
@@ -261,7 +261,7 @@ internal static class LoopConverter
         System.Collections.Generic.List<string> initializers;
         bool appendTypeArguments;
         string typeArguments;
-        if (DeclarationParser.TryParse(declaration, false, out declarationPrefix, out type, out arraySuffix, out names, out isMultiple, out initializers, out appendTypeArguments, out typeArguments))
+        if (LocalVariables.ParseDeclaration(declaration, false, out declarationPrefix, out type, out arraySuffix, out names, out isMultiple, out initializers, out appendTypeArguments, out typeArguments))
             loopVariable = names[0];
         else
         {
@@ -341,8 +341,8 @@ internal static class LoopConverter
                 }
             }
             _g4053 variable = UserSymbolTracker.Instance.TrackLocal(loopVariable, false, type, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
-            if (variable != null && variable.Note.Length > 0)
-                variableNote = variable.Note;
+            if (variable != null && variable.Copyright_LorriVik_g4016.Length > 0)
+                variableNote = variable.Copyright_LorriVik_g4016;
         }
         bool declareType;
         if (isImplicit)

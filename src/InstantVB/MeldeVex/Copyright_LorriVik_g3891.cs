@@ -59,7 +59,7 @@ internal sealed partial class MainPass
 
 						if (ExpressionHelper.Copyright_LorriVik_g2806(ref line, ref foundPosition, ref classPos2, out startPos, out setPos))
 						{
-							_g4067 conversion = new _g4067(TypeNameConversion.ConvertTypeName(expression), typeArgs, "", new Copyright_LorriVik_g2181(), false);
+							_g4067 conversion = new _g4067(TypeNameConversion.ConvertTypeName(expression), typeArgs, "", new TypeReference(), false);
 
 							int assignPos = setPos + 1;
 							_g4067._g4103(conversion, ref line, ref startPos, ref assignPos, context);
@@ -211,7 +211,7 @@ internal sealed partial class MainPass
 				if (expr.Length > 0)
 				{
 					DataType elementType = Copyright_LorriVik_g3076._g3139(expr);
-					if (Copyright_LorriVik_g3076._g3134(elementType) && elementType != DataType.Decimal || elementType == DataType.Char)
+					if (Copyright_LorriVik_g3076._g3130(elementType) && elementType != DataType.Decimal || elementType == DataType.Char)
 					{
 						line = StringHelper.ReplaceRange(line, foundPosition, 1 + rightParenPos - foundPosition, "Len(New " + expr + "())");
 						noConversionAvailable = false;
@@ -589,16 +589,16 @@ internal sealed partial class MainPass
 
 			string original = typeName;
 
-			_g3530._g3538(ref typeName);
+			StatementsCS.ConvertTypeRefs(ref typeName);
 
 			if (typeName != original)
 			{
 				line = StringHelper.ReplaceRange(line, pos + 1, pos2 - pos - 1, typeName);
 			}
 
-			if (_g83._g87)
+			if (Conversion.Session.IsWebConversion)
 			{
-				Copyright_LorriVik_g326._g329(typeName);
+				TypeUsageTracker.Register(typeName);
 			}
 		}
 	}

@@ -351,9 +351,9 @@ internal sealed partial class MainPass
 			else
 			{
 				string patternType = typeName;
-				if (_g83._g87)
+				if (Conversion.Session.IsWebConversion)
 				{
-					Copyright_LorriVik_g326._g329(patternType.Trim());
+					TypeUsageTracker.Register(patternType.Trim());
 				}
 				int typePos = StringHelper.IndexOf(line, patternType, afterIs);
 				string operand = ExpressionHelper.GetPrecedingExpression(line, isPos, ExpressionOptions.None);
@@ -382,7 +382,7 @@ internal sealed partial class MainPass
 								}
 								else
 								{
-									string tempName = _g3332.Copyright_LorriVik_g3356;
+									string tempName = Formatting.TempVariableName;
 									string testDeclaration;
 									if (negated)
 									{
@@ -450,7 +450,7 @@ internal sealed partial class MainPass
 		string indent = StringHelper.GetIndent(line);
 		if (writeHeader)
 		{
-			if (Options.Copyright_LorriVik_g3821._g3830)
+			if (Options.ConversionOptions.ImplicitLineContinuation)
 			{
 				output.Append("\r\n" + indent + header);
 			}
@@ -497,7 +497,7 @@ internal sealed partial class MainPass
 			}
 			if (attributes.Length > 0)
 			{
-				output.Append("\r\n" + indent + attributes + (Options.Copyright_LorriVik_g3821._g3830 ? "" : " _"));
+				output.Append("\r\n" + indent + attributes + (Options.ConversionOptions.ImplicitLineContinuation ? "" : " _"));
 			}
 			output.Append("\r\n" + indent + memberText);
 		}

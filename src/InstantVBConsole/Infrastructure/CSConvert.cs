@@ -3,8 +3,32 @@ using System.Text;
 
 public sealed class CSConvert : _g90
 {
+    // the user types that derive from or implement each referenced type, by the referenced type's name and arity
+    private readonly Dictionary<string, List<string>> dependentTypes = new Dictionary<string, List<string>>();
+
     private CSConvert()
     {
+    }
+
+    // a user type (dependentType) names the referenced type as its base class or an interface
+    internal void AddTypeDependency(string name, string nameNoAlias, string dependentType, int arity)
+    {
+        if (dependentType.Length == 0 || !IsKnownType(nameNoAlias))
+        {
+            return;
+        }
+
+        string key = TypeNameMangler.GetMangledName(nameNoAlias, arity);
+        if (!dependentTypes.TryGetValue(key, out List<string> types))
+        {
+            types = new List<string>();
+            dependentTypes.Add(key, types);
+        }
+
+        if (!types.Contains(dependentType))
+        {
+            types.Add(dependentType);
+        }
     }
 
     internal bool IsKnownType(string typeName)
@@ -79,6 +103,39 @@ public sealed class CSConvert : _g90
                 return true;
 
         return false;
+    }
+
+    // the type parameter names of a referenced class of this full name and arity
+    internal bool TryGetTypeParameterNames(string fullName, int arity, out List<string> typeParameters)
+    {
+        typeParameters = FindTypeParameterNames(fullName, arity, false);
+        return typeParameters != null;
+    }
+
+    // the type parameter names of a referenced interface of this full name and arity
+    internal bool TryGetInterfaceTypeParameterNames(string fullName, int arity, out List<string> typeParameters)
+    {
+        typeParameters = FindTypeParameterNames(fullName, arity, true);
+        return typeParameters != null;
+    }
+
+    private List<string> FindTypeParameterNames(string fullName, int arity, bool interfaces)
+    {
+        foreach (var item in _g91.Assemblies)
+        {
+            var names = item.GetTypeParameterNames(fullName, arity, interfaces);
+            if (names != null)
+                return names;
+        }
+
+        foreach (var item in _g92.Assemblies)
+        {
+            var names = item.GetTypeParameterNames(fullName, arity, interfaces);
+            if (names != null)
+                return names;
+        }
+
+        return null;
     }
 
     internal bool MatchesSecondaryName(string name)

@@ -346,7 +346,7 @@ internal sealed class Concrete_Function : Function
 							else
 							{
 								string parsed_name, parsed_type, parsed_initializer;
-								if (method_parameters[i].Reference.is_generic_parameter && Copyright_LorriVik_g3076._g143(original_type, out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_type.Length > 0)
+								if (method_parameters[i].Reference.PendingIndex > -1 && Copyright_LorriVik_g3076._g143(original_type, out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_type.Length > 0)
 								{
 									string modified_declaring_type = GenericArguments.Convert_Type_Name(parsed_type, method_parameters[i].Reference.PendingIndex);
 									if (modified_declaring_type.Length > 0)
@@ -388,7 +388,7 @@ internal sealed class Concrete_Function : Function
 							open_parenthesis_index = ExpressionHelper.Open_Parenthesis_Index(output, end, argument_modifier_symbol, out _);
 							arguments_and_parenthetical = BracketHelper.GetContents(output, open_parenthesis_index);
 						}
-						UserSymbolTracker.Instance.TrackLocal(argument_name, false, out_declaring_type, writer._g3912.Count, false, out_generic_arguments, out_suffix, true, writer.Copyright_LorriVik_g3596, (writer.Copyright_LorriVik_g3916.Length > 0), false);
+						UserSymbolTracker.Instance.TrackLocal(argument_name, false, out_declaring_type, writer.BlockStack.Count, false, out_generic_arguments, out_suffix, true, writer.Copyright_LorriVik_g3596, (writer.CurrentTypeName.Length > 0), false);
 					}
 				}
 			}

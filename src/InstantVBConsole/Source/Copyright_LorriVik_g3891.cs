@@ -83,7 +83,7 @@ internal sealed partial class MainPass
 							parameterList = _g3632(state._prefixText, 0);
 						}
 
-						string bodyIndent = StringHelper.GetIndent(line) + _g3332._g3343;
+						string bodyIndent = StringHelper.GetIndent(line) + Indentation.Unit;
 						if (parameterList == null)
 						{
 							parameterList = "ByVal sender As Object, ByVal e As EventArgs";
@@ -143,12 +143,12 @@ internal sealed partial class MainPass
 								{
 									int dotIndex = state._suffixText.IndexOf('.');
 									string baseCall = VBKeywords.MyBase + ".On" + state._suffixText.Substring(dotIndex + 1);
-									output.Append("\r\n" + bodyIndent + _g3332._g3343 + baseCall + "(" + forwardedArgumentNames + ")");
+									output.Append("\r\n" + bodyIndent + Indentation.Unit + baseCall + "(" + forwardedArgumentNames + ")");
 								}
 								else if (state._suffixText.IndexOf('.') == -1 || StringHelper.StartsWith(state._suffixText, VBKeywords.Me + "."))
 								{
 									string raisedEvent = IdentifierHelper.GetWordBefore(state._suffixText, -1);
-									output.Append("\r\n" + bodyIndent + _g3332._g3343 + VBKeywords.RaiseEvent + " " + raisedEvent + "(" + allArgumentNames + ")");
+									output.Append("\r\n" + bodyIndent + Indentation.Unit + VBKeywords.RaiseEvent + " " + raisedEvent + "(" + allArgumentNames + ")");
 								}
 							}
 							else if (state._indentText.Length > 0)
@@ -173,9 +173,9 @@ internal sealed partial class MainPass
 									invokeTarget = state._indentText;
 								}
 
-								output.Append("\r\n" + bodyIndent + _g3332._g3343 + "If " + invokeTarget + " IsNot Nothing Then");
-								output.Append("\r\n" + bodyIndent + _g3332._g3343 + _g3332._g3343 + invokeTarget + ".Invoke(" + allArgumentNames + ")");
-								output.Append("\r\n" + bodyIndent + _g3332._g3343 + "End If");
+								output.Append("\r\n" + bodyIndent + Indentation.Unit + "If " + invokeTarget + " IsNot Nothing Then");
+								output.Append("\r\n" + bodyIndent + Indentation.Unit + Indentation.Unit + invokeTarget + ".Invoke(" + allArgumentNames + ")");
+								output.Append("\r\n" + bodyIndent + Indentation.Unit + "End If");
 							}
 						}
 
@@ -202,15 +202,15 @@ internal sealed partial class MainPass
 
 				if (closedClass || closedStruct || closedModule)
 				{
-					_g405._g105();
+					UserSymbolTracker.Instance.ClearLocals();
 				}
 				else if (closedNamespace && TypeScope.Instance.NamespaceCount > 0)
 				{
 					string closedNamespaceName = TypeScope.Instance.CloseNamespace();
-					if (!_g83._g87 && TypeScope.Instance.NamespaceName.Length == 0 && state.HasWarnings)
+					if (!Conversion.Session.IsWebConversion && TypeScope.Instance.NamespaceName.Length == 0 && state.HasWarnings)
 					{
 						state.HasWarnings = false;
-						if (closedNamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
+						if (closedNamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass && Options.ConversionOptions.RemoveXamlProjectClassNamespaces)
 						{
 							skipLine = true;
 							return;
@@ -362,7 +362,7 @@ internal sealed partial class MainPass
 				UserSymbolTracker.Instance.TrackLocal(CSharpKeywords.Value, true, baseTypeName, state.BlockStack.Count, false, typeArguments, arraySuffix, false, "", false, false);
 				if (state.CurrentTypeName.Length > 0)
 				{
-					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
+					if (Options.ConversionOptions.ExplicitSetterParameter)
 					{
 						line = line + "(" + CSharpKeywords.Value + " " + VBKeywords.As + " " + state.CurrentTypeName + ")";
 					}
@@ -404,7 +404,7 @@ internal sealed partial class MainPass
 				string parameterClause;
 				if (state._prefixText.Length > 0)
 				{
-					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3826)
+					if (Options.ConversionOptions.ExplicitSetterParameter)
 					{
 						parameterClause = "(" + CSharpKeywords.Value + " " + VBKeywords.As + " " + state._prefixText + ")";
 					}
@@ -456,18 +456,18 @@ internal sealed partial class MainPass
 		state._pendingText = line.Trim().Substring("namespace".Length).Trim();
 		TypeScope.Instance.OpenNamespace(state._pendingText);
 		state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.NamespaceBlock, StringHelper.GetIndent(line), null));
-		if (!_g83._g87 && state._isSingleLine && Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851 && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
+		if (!Conversion.Session.IsWebConversion && state._isSingleLine && Options.ConversionOptions.RemoveXamlProjectClassNamespaces && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
 			output.Append("\r\nEnd Namespace\r\n");
 		}
 
         state._isSingleLine = false;
-		if (!_g83._g87 && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
+		if (!Conversion.Session.IsWebConversion && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
 			if (TypeScope.Instance.NamespaceName == SharedProjectFileConversion.Instance.XamlProjectClass)
 			{
 				state.HasWarnings = true;
-				if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
+				if (Options.ConversionOptions.RemoveXamlProjectClassNamespaces)
 				{
 					skipLine = true;
 					return;
@@ -478,7 +478,7 @@ internal sealed partial class MainPass
 				if (StringHelper.StartsWith(TypeScope.Instance.NamespaceName, SharedProjectFileConversion.Instance.XamlProjectClass + ".") && state._pendingText == TypeScope.Instance.NamespaceName)
 				{
 					state.HasWarnings = true;
-					if (Options.Copyright_LorriVik_g3821.Copyright_LorriVik_g3851)
+					if (Options.ConversionOptions.RemoveXamlProjectClassNamespaces)
 					{
 						line = StringHelper.ReplaceWord(line, SharedProjectFileConversion.Instance.XamlProjectClass + ".", "", false, true);
 					}
@@ -493,7 +493,7 @@ internal sealed partial class MainPass
 		int previousImportCount = state.Replacements.Count;
 		bool isIgnored;
 		string importedNamespace, extraText;
-		_g3530._g3535(ref line, state.TypeMappings, state.Replacements, out isIgnored, out importedNamespace, out extraText);
+		StatementsCS.GetNamespaceStrings(ref line, state.TypeMappings, state.Replacements, out isIgnored, out importedNamespace, out extraText);
 		if (SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0 && importedNamespace == SharedProjectFileConversion.Instance.XamlProjectClass + ".Properties")
 		{
 			state.WasModified = true;
@@ -529,7 +529,7 @@ internal sealed partial class MainPass
 			}
 			else
 			{
-				if (!addedImport && !_g753._g772(importedNamespace))
+				if (!addedImport && !UsingTracker._g772(importedNamespace))
 				{
 					string currentNamespace = TypeScope.Instance.NamespaceName;
 					bool found = false;
@@ -542,11 +542,11 @@ internal sealed partial class MainPass
 						}
 
 						string qualifiedName = candidatePrefix + "." + importedNamespace;
-						if (_g753._g772(qualifiedName))
+						if (UsingTracker._g772(qualifiedName))
 						{
 							line = StringHelper.ReplaceWord(line, importedNamespace, qualifiedName, false, true);
-							_g753._g774(importedNamespace);
-							_g753._g765(qualifiedName);
+							UsingTracker._g774(importedNamespace);
+							UsingTracker._g765(qualifiedName);
 							found = true;
 						}
 						else
@@ -610,7 +610,7 @@ internal sealed partial class MainPass
 		state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.InterfaceBlock, StringHelper.GetIndent(line), null));
 		if (extraText.Length > 0)
 		{
-			trailingText = trailingText + "\r\n" + StringHelper.GetIndent(line) + _g3332._g3343 + extraText;
+			trailingText = trailingText + "\r\n" + StringHelper.GetIndent(line) + Indentation.Unit + extraText;
 		}
 
 		TypeScope.Instance.OpenType(state._currentLine, typeParameters, constraints, TypeOrNamespaceType.InterfaceType, false, new List<string>(), false, StringHelper.GetIndent(line), false);

@@ -30,21 +30,23 @@ internal sealed partial class MainPass
 		if (!isNested) // not reusing it.
 		{
 			TypeScope.Instance.Reset(false, fileName);
-			cvm.KeepGetItem = CustomRules.Instance.KeepGetItem;
+			cvm.KeepGetItem = Options.ConversionOptions.KeepGetItem;
 			ConversionState.Initialize();
 			ConversionState.ClearTypes();
 			ConversionState.LoadDefaults();
-			if (ProjectSettings.Instance.RulesLoaded)
+			// the project's global usings: where the converted project imports them (SharedProjectFileConversion.ConvertOptions)
+			// they are only registered, else they become the file's own
+			if (App.IsInstantCSharp && LorriVik.GlobalUsings.HasUsings)
 			{
-				foreach (ReplacementRule rule in ReplacementRules.Rules)
+				foreach (LorriVik.UsingDirective rule in LorriVik.GlobalUsings.Usings)
 				{
-					string pattern = rule.Pattern;
+					string pattern = rule.Text;
 					StatementsCS.GetNamespaceStrings(ref pattern, cvm.TypeMappings, cvm.Replacements, out _, out _, out _);
 				}
 			}
 			else
 			{
-				ReplacementRules.Load(Lines);
+				LorriVik.GlobalUsings.InsertUsings(Lines);
 			}
 		}
 
@@ -102,7 +104,7 @@ internal sealed partial class MainPass
 						return true;
 					}
 
-					HandleComments.Normalize(ref theLine);
+					NormalizeComment(ref theLine);
 
 					if (TrackVariables)
 					{
@@ -139,7 +141,6 @@ internal sealed partial class MainPass
 
 					if (theLine.IndexOf('#') > -1 && StringHelper.StartsWithAt(theLine, 0, '#', true))
 					{
-						CommentTracker.Track(theLine);
 						if (StringHelper.StartsWithAt(theLine, 0, "#Region", true, true) || StringHelper.StartsWithAt(theLine, 0, "#End Region", true, true))
 						{
 							if (cvm._isInsideBlock)
@@ -152,7 +153,8 @@ internal sealed partial class MainPass
 							StatementsCS.GetPreprocessorStatements(ref theLine);
 						}
 
-						Indentation.ProcessDirective(theLine.TrimStart(), Lines, line, CVMs, ref cvm, Visiting);
+						CommentTracker._g2548(theLine.TrimStart());
+						ProcessDirective(theLine.TrimStart(), CVMs, ref cvm, Visiting);
 						return true;
 					}
 
@@ -182,7 +184,7 @@ internal sealed partial class MainPass
 
 					if (Options.ConversionOptions.JoinContinuedLines)
 					{
-						Options.Current.JoinLines(theLine, Lines, line, ref originalLine);
+						JoinContinuedLines(ref theLine, Lines, line, ref originalLine);
 					}
 
 					ConvertTuplesStructureToArray(ref theLine);
@@ -194,7 +196,7 @@ internal sealed partial class MainPass
 
 					LambdaConverter.ExtractLambdaBodies(ref theLine, Lines, line, ref originalLine, cvm, Converted);
 
-					ConditionConverter.Prepare(ref theLine, out _);
+					PrepareCondition(ref theLine, out _);
 
 					if (theLine.IndexOf('[') > -1 && StringHelper.StartsWithAt(theLine, 0, '[', true))
 					{
@@ -211,7 +213,7 @@ internal sealed partial class MainPass
 						CurrentLine = theLine;
 					}
 
-					ConversionHelpers.PrepareLine(ref theLine);
+					PrepareLine(ref theLine);
 
 					_g3930(ref theLine, cvm, out bool handledMethod, out bool noReplacementCSharpCode, isNested, Converted, Lines, line, ref originalLine, ref TagPlusParams,
 						ref changedToEndIf, CommentTracker);
@@ -268,7 +270,7 @@ internal sealed partial class MainPass
 							}
 							return true;
 						}
-						if (StatementClassifier.ShouldCommentOut(theLine))
+						if (DeclarationAnalyzer.IsUnsafe(theLine))
 						{
 							theLine = CodeComments.CommentOut(theLine);
 							return true;
@@ -276,13 +278,13 @@ internal sealed partial class MainPass
 						if (ACVMSC == StatementType.EventDeclaration)
 						{
 							_g3969(ref theLine, cvm, true, false, Lines, line);
-							ConversionHelpers.ApplyFinalReplacements(ref theLine, cvm.Replacements);
-							FinalReplacements.Apply(ref theLine);
+							LinePreprocessor.ReplaceTrackedVariables(ref theLine, cvm.Replacements);
+							ConvertToVBFunctions(ref theLine);
 							return true;
 						}
-						if (!StatementClassifier.IsBlockHeader(ACVMSC))
+						if (!DeclarationAnalyzer.IsTypeDeclarationType(ACVMSC))
 						{
-							if (StatementClassifier.IsInterfaceNestedType(theLine))
+							if (DeclarationAnalyzer.IsDelegateDeclaration(theLine))
 							{
 								Notes.Add(ControlFlags.InterfaceNestedTypes);
 								theLine = CodeComments.CommentOut(theLine);
@@ -291,13 +293,13 @@ internal sealed partial class MainPass
 
 							TypeScope.Instance.PushMember(StringHelper.GetLeadingAttributes(Lines, line));
 
-							ConversionHelpers.ConvertAbstract(ref theLine, out bool isAbstract);
+							ConvertAbstract(ref theLine, out bool isAbstract);
 							if (isAbstract)
 							{
 								return true;
 							}
 
-							_g1242._g1243(ref theLine, Lines, line, Converted, out _, "", false, ACVMSC == StatementType.AutomaticProperty, true, out _, attribute, null, "", 0, out _, false, null, out _, out inExtension, false, null, out _, out _);
+							MethodDeclarationConverter.ConvertDeclaration(ref theLine, Lines, line, Converted, out _, "", false, ACVMSC == StatementType.AutomaticProperty, true, out _, attribute, null, "", 0, out _, false, null, out _, out inExtension, false, null, out _, out _);
 
 							TypeScope.Instance.PopMember();
 							attribute = "";
@@ -463,13 +465,13 @@ internal sealed partial class MainPass
 								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
 								break;
 							case StatementType.EventDeclaration:
-								ConversionHelpers.ConvertEventAccessors(ref theLine, Lines, line);
+								SplitEventDeclarators(ref theLine, Lines, line);
 								if (StringHelper.EndsWith(theLine, ';'))
 								{
 									theLine = theLine.TrimEnd(';');
 								}
 
-								if (StatementClassifier.ShouldCommentOut(theLine))
+								if (DeclarationAnalyzer.IsUnsafe(theLine))
 								{
 									theLine = CodeComments.CommentOut(theLine);
 									return true;
@@ -491,7 +493,7 @@ internal sealed partial class MainPass
 								break;
 							case StatementType.CustomEventHeader:
 
-								if (StatementClassifier.ShouldCommentOut(theLine))
+								if (DeclarationAnalyzer.IsUnsafe(theLine))
 								{
 									Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
 									return true;
@@ -508,7 +510,7 @@ internal sealed partial class MainPass
 								break;
 							case StatementType.FieldDeclaration:
 
-								if (StatementClassifier.ShouldCommentOut(theLine))
+								if (DeclarationAnalyzer.IsUnsafe(theLine))
 								{
 									theLine = CodeComments.CommentOut(theLine);
 									return true;
@@ -520,15 +522,15 @@ internal sealed partial class MainPass
 									return true;
 								}
 
-								ConversionHelpers.ConvertChecked(ref theLine, out inUncheckedRange);
+								ConvertChecked(ref theLine, out inUncheckedRange);
 
 								if (isShared)
 								{
-									FieldConverter.ConvertDeclaration(ref theLine, true);
+									LocalVariables.ConvertTupleDeclaration(ref theLine, true);
 								}
 								else
 								{
-									FieldConverter.ConvertField(ref theLine, false);
+									LocalVariables.ConvertLocal(ref theLine, false);
 								}
 
 								isDeclaration = true;
@@ -557,7 +559,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
-						ConvertTypeReferences(ref theLine, cvm);
+						StatementsCS.ConvertTypeRefs(ref theLine);
 					}
 
 					if (CSharpStatement == StatementType.Other)
@@ -576,13 +578,13 @@ internal sealed partial class MainPass
 					}
 
 					bool doNothing = false;
-					isExpandableProp = CSharpStatement == StatementType.Other && Lookahead.IsLocalDeclaration(theLine, out doNothing);
+					isExpandableProp = CSharpStatement == StatementType.Other && IsLocalDeclaration(theLine, out doNothing);
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty)
 					{
-						ConversionHelpers.ConvertDeclarationPatterns(ref theLine);
+						ConvertDeclarationPatterns(ref theLine);
 						LambdaConverter.ConvertInlineLambdas(ref theLine, isExpandableProp, cvm);
-						ConversionHelpers.ConvertNullables(ref theLine);
+						ConvertNullables(ref theLine);
 						if (IsSnippet)
 						{
 							SnippetConverter.Register(theLine);
@@ -593,22 +595,22 @@ internal sealed partial class MainPass
 					{
 						cvm._isInsideBlock = true;
 
-						ConversionHelpers.ConvertChecked(ref theLine, out inUncheckedRange);
+						ConvertChecked(ref theLine, out inUncheckedRange);
 
 						if (isExpandableProp)
 						{
 							if (doNothing)
 							{
-								FieldConverter.ConvertDeclaration(ref theLine, false);
+								LocalVariables.ConvertTupleDeclaration(ref theLine, false);
 							}
 							else
 							{
-								FieldConverter.ConvertLocalDeclaration(ref theLine, cvm, Lines, ref originalLine);
+								LocalVariables.ConvertField(ref theLine, cvm, Lines, ref originalLine);
 							}
 						}
-						else if (ConditionConverter.IsIf(theLine))
+						else if (IsIf(theLine))
 						{
-							BlockBraces.RemoveOpeningBrace(Lines, line);
+							RemoveOpeningBrace(Lines, line);
 							theLine = StringHelper.Replace(theLine, CSharpKeywords.If + " (", VBKeywords.If + " ", false, true);
 							theLine = StringHelper.Replace(theLine, CSharpKeywords.If + "(", VBKeywords.If + " ", false, true);
 
@@ -624,7 +626,7 @@ internal sealed partial class MainPass
 								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
-						else if (ConditionConverter.IsElseIf(theLine))
+						else if (IsElseIf(theLine))
 						{
 							theLine = StringHelper.Replace(theLine, CSharpKeywords.ElseIf + " (", VBKeywords.ElseIf + " ", false, true);
 							theLine = StringHelper.Replace(theLine, CSharpKeywords.ElseIf + "(", VBKeywords.ElseIf + " ", false, true);
@@ -641,12 +643,12 @@ internal sealed partial class MainPass
 								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
-						else if (ConditionConverter.IsElse(theLine))
+						else if (IsElse(theLine))
 						{
-							BlockBraces.RemoveOpeningBrace(Lines, line);
+							RemoveOpeningBrace(Lines, line);
 							_g3929(ref theLine, cvm, Converted, Lines, line);
 						}
-						else if (StatementClassifier.IsForEach(theLine, out bool awaitForEach))
+						else if (IsForEach(theLine, out bool awaitForEach))
 						{
 							if (awaitForEach)
 							{
@@ -654,7 +656,7 @@ internal sealed partial class MainPass
 								Notes.Add(ControlFlags.NoEquivalentToAwaitForEach);
 							}
 
-							BlockBraces.RemoveOpeningBrace(Lines, line);
+							RemoveOpeningBrace(Lines, line);
 							LoopConverter.ConvertForEach(ref theLine, cvm.BlockStack.Count, out string GetKeyword, out string SetKeyword);
 
 							Copyright_LorriVik_g3656 cvmsc = new Copyright_LorriVik_g3656(BlockType.ForEachBlock, StringHelper.GetIndent(theLine), null);
@@ -666,7 +668,7 @@ internal sealed partial class MainPass
 								theLine = StringHelper.GetIndent(theLine) + "await " + theLine.TrimStart();
 							}
 						}
-						else if (ConditionConverter.IsWhile(theLine, out bool isWhileStart, out bool isDoWhileEnd))
+						else if (IsWhile(theLine, out bool isWhileStart, out bool isDoWhileEnd))
 						{
 							if (isWhileStart)
 							{
@@ -676,7 +678,7 @@ internal sealed partial class MainPass
 									endsWithSemicolon = false;
 								}
 
-								BlockBraces.RemoveOpeningBrace(Lines, line);
+								RemoveOpeningBrace(Lines, line);
 								string rep = VBKeywords.DoWhile + " ";
 								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + " (", rep, false, true);
 								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + "(", rep, false, true);
@@ -737,14 +739,14 @@ internal sealed partial class MainPass
 							{
 								Notes.Add(ControlFlags.SwitchOnTuplePattern);
 								theLine = CodeComments.CommentOut(CurrentLine);
-								BlockBraces.CommentOutFollowingBlock(Lines, line);
+								CommentOutFollowingBlock(Lines, line);
 								return true;
 							}
 
 							ConvertSwitch(ref theLine);
 							cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.SwitchBlock, StringHelper.GetIndent(theLine), null));
 
-							ConversionHelpers.CountCases(Lines, line, ref cvm._currentIndex);
+							CountCases(Lines, line, ref cvm._currentIndex);
 						}
 						else if (StringHelper.RemoveWhitespace(theLine) == CSharpKeywords.Default + ":")
 						{
@@ -766,16 +768,16 @@ internal sealed partial class MainPass
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, "lock", true, true))
 						{
-							BlockBraces.RemoveOpeningBrace(Lines, line);
+							RemoveOpeningBrace(Lines, line);
 							Copyright_LorriVik_g3966(ref theLine);
 							cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Using, true, true))
 						{
-							ConversionHelpers.ConvertUsingDeclaration(ref theLine, Lines, line);
+							ConvertUsingDeclaration(ref theLine, Lines, line);
 
 							bool noChange = false;
-							BlockBraces.RemoveOpeningBrace(Lines, line);
+							RemoveOpeningBrace(Lines, line);
 							if (StringHelper.RemoveWhitespace(theLine) == "using(Nothing)")
 							{
 								if (BlockScanner.IsBlockStart(theLine, Lines, line))
@@ -820,7 +822,7 @@ internal sealed partial class MainPass
 							return true;
 						}
 
-						if (StatementClassifier.IsBlockEnd(theLine))
+						if (IsBlockEnd(theLine))
 						{
 							return true;
 						}
@@ -876,21 +878,22 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AbstractMethodHeader || CSharpStatement == StatementType.MethodHeader || CSharpStatement == StatementType.DelegateDeclaration)
 					{
-						ParameterConverter.Convert(ref theLine, isDeclaration || isExpandableProp);
+						ConvertArgumentModifiers(ref theLine, isDeclaration || isExpandableProp);
 					}
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty)
 					{
-						ConvertLiterals(ref theLine);
-						StatementClassifier.Inspect(theLine);
-						ConvertNullChecks(ref theLine);
+						StatementsCS.ConvertHexLiterals(ref theLine);
+						StatementsCS.ConvertBinaryLiterals(ref theLine);
+						DeclarationAnalyzer.CheckThrowExpression(theLine);
+						_g3979(ref theLine);
 
 						ConvertIndexers(ref theLine);
 					}
 
 					if (CSharpStatement == StatementType.Other)
 					{
-						ExpressionConverter.ConvertStatement(ref theLine);
+						ConvertStatementExpressions(ref theLine);
 					}
 
 					StatementsCS.ConvertKeywords(ref theLine);
@@ -929,7 +932,7 @@ internal sealed partial class MainPass
 
 						_g3958(ref theLine, Converted, Lines, line, cvm, CommentTracker);
 
-						ConvertStringConcatenation(ref theLine);
+						ConvertObjectCreationArguments(ref theLine);
 
 						string Identifier = TypeScope.Instance.GetTypeName();
 						if (StringHelper.IndexOfCode(theLine, "==") > -1 || StringHelper.IndexOfCode(theLine, "!=") > -1)
@@ -939,7 +942,7 @@ internal sealed partial class MainPass
 
 						ConvertCharToString(ref theLine);
 
-						NullableConverter.ConvertNullConditional(ref theLine, Lines, line, false);
+						_g1203._g1204(ref theLine, Lines, line, false);
 
 						CSConvert.Converter.ConvertObjectCreations(ref theLine, Lines, line, Converted, cvm, CommentTracker);
 
@@ -947,9 +950,9 @@ internal sealed partial class MainPass
 
 						CSConvert.Converter.MemberAccess(ref theLine, Identifier, isDeclaration || isExpandableProp);
 
-						ConvertIsOperator(ref theLine, Identifier);
+						_g3977(ref theLine, Identifier);
 
-						NullableConverter.ConvertNullCoalescing(ref theLine, Identifier);
+						ConvertNullCoalescingAssignment(ref theLine);
 					}
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
@@ -1014,7 +1017,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement != StatementType.MethodHeader)
 					{
-						ConvertGenerics(ref theLine);
+						GenericTypeConverter.ConvertAngleBrackets(ref theLine);
 					}
 
 					theLine = theLine.Replace("ConverterTempAmpersand", "&");
@@ -1084,8 +1087,8 @@ internal sealed partial class MainPass
 						UseTypeInference(ref theLine);
 					}
 
-					ConversionHelpers.ApplyFinalReplacements(ref theLine, cvm.Replacements);
-					FinalReplacements.Apply(ref theLine);
+					LinePreprocessor.ReplaceTrackedVariables(ref theLine, cvm.Replacements);
+					ConvertToVBFunctions(ref theLine);
 
 					return true;
 				}
@@ -1220,5 +1223,75 @@ internal sealed partial class MainPass
 		}
 
 		return Converted.ToString();
+	}
+
+	// the conversion state and the open types at a conditional directive: "#If" keeps them, each "#ElseIf" and "#Else"
+	// branch starts again from them (the branches may each open the same type or block), "#End If" drops them
+	private static void ProcessDirective(string directive, Stack<MainPass> saved, ref MainPass current, Stack<TypeScope> savedScopes)
+	{
+		if (StringHelper.StartsWithAt(directive, 0, "#If ", false, true))
+		{
+			saved.Push(current.Clone);
+			savedScopes.Push(TypeScope.Instance.Snapshot);
+		}
+		else if (saved.Count > 0 && (StringHelper.StartsWithAt(directive, 0, "#ElseIf ", false, true) || StringHelper.StartsWithAt(directive, 0, "#Else", false, true)))
+		{
+			current = saved.Peek().Clone;
+			TypeScope.RestoreTypes(savedScopes);
+		}
+		else if (saved.Count > 0 && StringHelper.StartsWithAt(directive, 0, "#End If", false, true))
+		{
+			saved.Pop();
+			savedScopes.Pop();
+		}
+	}
+
+	// the statement without the ';' that ended it in C#
+	private static void TrimStatement(ref string line)
+	{
+		line = line.TrimEnd();
+		if (StringHelper.EndsWith(line, ';'))
+		{
+			line = line.Substring(0, line.Length - 1).TrimEnd();
+		}
+	}
+
+	// "Me." before a member is dropped (not where it qualifies a call of Me's own New)
+	private static void RemoveThisQualifier(ref string line)
+	{
+		int index = -1;
+		while ((index = StringHelper.IndexOfWord(line, VBKeywords.Me + ".", index + 1, true)) > -1)
+		{
+			if ((index > 0 && line[index - 1] == '.') || StringHelper.StartsWithAt(line, index + VBKeywords.Me.Length + 1, VBKeywords.New, false, true))
+			{
+				continue;
+			}
+			line = line.Remove(index, VBKeywords.Me.Length + 1);
+		}
+	}
+
+	// "Dim x As T = New T(...)" becomes "Dim x = New T(...)": the type is inferred from the object created
+	private static void UseTypeInference(ref string line)
+	{
+		string code = line.TrimStart();
+		if (!StringHelper.StartsWithAt(code, 0, VBKeywords.Dim + " ", false, true))
+		{
+			return;
+		}
+
+		int asIndex = StringHelper.IndexOfWord(line, VBKeywords.As, 0, true);
+		int equalsIndex = line.IndexOf('=');
+		if (asIndex == -1 || equalsIndex < asIndex || line.IndexOf(',') > -1 && line.IndexOf(',') < equalsIndex)
+		{
+			return;
+		}
+
+		string typeName = line.Substring(asIndex + VBKeywords.As.Length, equalsIndex - asIndex - VBKeywords.As.Length).Trim();
+		string value = line.Substring(equalsIndex + 1).TrimStart();
+		if (typeName.Length > 0 && StringHelper.StartsWithAt(value, 0, VBKeywords.New + " " + typeName, false, true)
+			&& (value.Length == (VBKeywords.New + " " + typeName).Length || value[(VBKeywords.New + " " + typeName).Length] == '('))
+		{
+			line = line.Substring(0, asIndex).TrimEnd() + " = " + value;
+		}
 	}
 }

@@ -5,13 +5,19 @@ using System.Collections.Generic;
 internal class _g2552 : _g304
 {
 	private readonly List<InterfaceWithType> interfaces = new List<InterfaceWithType>();
+	private readonly List<_g1068> indexers = new List<_g1068>();
 
 	public _g2552(string name, string fullName, TypeOrNamespaceType kind, IReadOnlyList<string> typeParameters) : base(fullName, typeParameters == null ? 0 : typeParameters.Count, kind)
 	{
+		_g2202 = name;
+		TypeParameters = typeParameters ?? new List<string>();
 	}
 
-	// the base class, null where the base list names none
-	public InterfaceWithType _g310 { get; private set; }
+	// the type's name as declared, without its namespace
+	public string _g2202 { get; }
+
+	// the names of the type's type parameters, as declared
+	public IReadOnlyList<string> TypeParameters { get; }
 
 	// the interfaces of the base list
 	public IReadOnlyList<InterfaceWithType> _g2553
@@ -22,14 +28,20 @@ internal class _g2552 : _g304
 	// the base class scan has recorded the base class's members for this type
 	public bool BaseClassResolved { get; private set; }
 
-	public void SetBaseClass(string name, string mangledName, string typeArguments)
-	{
-		_g310 = new InterfaceWithType(ExpressionHelper._g2797(name), name, mangledName, typeArguments);
-	}
-
 	public void AddInterface(InterfaceWithType implementedInterface)
 	{
 		interfaces.Add(implementedInterface);
+	}
+
+	// the indexers the declaration scan finds, by the type of the value each gives
+	public IReadOnlyList<_g1068> Indexers
+	{
+		get { return indexers; }
+	}
+
+	public void AddIndexer(string typeName)
+	{
+		indexers.Add(new _g1068(typeName));
 	}
 
 	public void MarkBaseClassResolved()

@@ -272,8 +272,8 @@ internal sealed class _g4053 {
 		}
 	}
 	public void _g4035() {
-		if (_g4013._g3742._g1069 > -1) {
-			string fullName = TypeScope.Instance.GetBaseTypeArgument(_g4013._g3742._g1069);
+		if (_g4013._g3742.PendingIndex > -1) {
+			string fullName = TypeScope.Instance.GetBaseTypeArgument(_g4013._g3742.PendingIndex);
 
 			if (fullName.Length > 0) {
 				ExpressionHelper.SplitTypeName(fullName, out string baseName, out string typeArguments, out string typeSuffix);

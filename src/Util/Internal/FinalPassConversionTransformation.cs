@@ -6,13 +6,31 @@ internal static class FinalPassConversionTransformation
 {
 	public const string TangibleTempSpecialIfOperator = "TangibleTempSpecialIfOperator";
 
+	// "[New]": a member named New (".New(" is written so), not an object creation
+	private const string NewExclusionPrefix = "[";
+
+	// C# keywords that XML documentation names with <see langword="..."/>, and the VB keywords for them
+	private static readonly Dictionary<string, string> LangwordKeywords = new Dictionary<string, string>()
+	{
+		{ "null", VBKeywords.Nothing },
+		{ "true", "True" },
+		{ "false", "False" },
+		{ "static", VBKeywords.Shared },
+		{ "virtual", "Overridable" },
+		{ "abstract", "MustOverride" },
+		{ "sealed", VBKeywords.NotInheritable },
+		{ "this", VBKeywords.Me },
+		{ "base", "MyBase" },
+		{ "void", VBKeywords.Sub }
+	};
+
 	public static string Convert(string source, string csharpMethodComment, bool useNETConversions = false)
 	{
 		int startTickCount = Environment.TickCount;
 
 		StringBuilder builder = new StringBuilder();
 		NamespaceUsage switchTransformation = new NamespaceUsage();
-		bool generateInitBlock = MainPass.IsSnippet || !Options.ConversionOptions.UseBaseFrameworkConversions || ConversionSettings.Instance.IsFormConversion;
+		bool generateInitBlock = MainPass.IsSnippet || !Options.ConversionOptions.UseBaseFrameworkConversions || Conversion.Session.IsWebConversion;
 		int initBlockInsertionPoint = -1;
 		Stack<string> functionStack = new Stack<string>();
 		List<string> lines = new List<string>(StringHelper.SplitLines(source));
@@ -127,7 +145,7 @@ internal static class FinalPassConversionTransformation
 						CodeComments.SplitTrailingComment(ref line, out afterLine);
 
 						MainPass.CurrentLine = line;
-						if (generateInitBlock && initBlockInsertionPoint == -1 && StringHelper.StartsWithAt(line, 0, Keywords.StartOfInitBlockMarker + " ", true, true))
+						if (generateInitBlock && initBlockInsertionPoint == -1 && StringHelper.StartsWithAt(line, 0, VBKeywords.Imports + " ", true, true))
 						{
 							if (builder.Length == 0)
 							{
@@ -252,8 +270,7 @@ internal static class FinalPassConversionTransformation
 
 						ConvertOpenParenthesesToCharAccess(ref line);
 
-						StatementsCS.ConvertHexLiterals(ref line);
-						StatementsCS.ConvertBinaryLiterals(ref line);
+						NumericHelper.ConvertLiterals(ref line);
 
 						MainPass.ConvertAssignments(ref line);
 
@@ -319,7 +336,7 @@ internal static class FinalPassConversionTransformation
 				if (isCommentLine)
 				{
 					line = line.Replace(", TangibleStringInterpolationMarker", "");
-					line = Options.Instance.ProcessComment(line);
+					line = ProcessComment(line);
 				}
 
 				if (line.IndexOf('.') > -1 && line.Length > "TangibleGlobalScope".Length)
@@ -360,7 +377,7 @@ internal static class FinalPassConversionTransformation
 
 				if (afterLine.Length > 0)
 				{
-					builder.Append(" " + Options.Instance.ProcessComment(CodeComments.LineCommentToken + afterLine));
+					builder.Append(" " + ProcessComment(CodeComments.LineCommentToken + afterLine));
 				}
 			}
 			catch
@@ -1143,6 +1160,29 @@ internal static class FinalPassConversionTransformation
 		}
 	}
 
+	// a comment of the converted code: the C# keywords its XML documentation names (<see langword="null"/>) become the
+	// VB keywords
+	private static string ProcessComment(string comment)
+	{
+		int index = -1;
+		while ((index = StringHelper.IndexOf(comment, "langword=\"", index + 1)) > -1)
+		{
+			int start = index + "langword=\"".Length;
+			int end = comment.IndexOf('"', start);
+			if (end == -1)
+			{
+				break;
+			}
+
+			if (LangwordKeywords.TryGetValue(comment.Substring(start, end - start), out string keyword))
+			{
+				comment = StringHelper.ReplaceRange(comment, start, end - start, keyword);
+			}
+		}
+
+		return comment;
+	}
+
 	private static void RemoveEmptyConstructorParentheses(ref string line)
 	{
 		if (line.IndexOf('(') == -1)
@@ -1158,7 +1198,7 @@ internal static class FinalPassConversionTransformation
 				return;
 			}
 
-			if (StringHelper.EndsWithAt(line, newIndex - 1, Keywords.NewExclusionPrefix, true, true))
+			if (StringHelper.EndsWithAt(line, newIndex - 1, NewExclusionPrefix, true, true))
 			{
 				return;
 			}

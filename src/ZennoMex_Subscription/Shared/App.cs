@@ -351,7 +351,7 @@ public static class App
 			return false;
 		}
 
-		output.Append("\r\n" + CodeComments.LineCommentToken + "TODO: the conversion stopped here: it took longer than " + ConversionTimeLimit + " seconds");
+		output.Append("\r\n" + CodeComments.LineCommentToken + Options.ConversionOptions.TaskMessage + "the conversion stopped here: it took longer than " + ConversionTimeLimit + " seconds");
 		return true;
 	}
 

@@ -299,7 +299,7 @@ internal static class _g1203
 				string conversionType, conversionNullable, conversionPointerChars;
 				ExpressionHelper.SplitTypeName(typeName, out conversionType, out conversionNullable, out conversionPointerChars);
 				if (Conversion.Session.IsWebConversion)
-					Copyright_LorriVik_g326._g329(conversionType);
+					TypeUsageTracker.Register(conversionType);
 				if (objectKeyword.Length > 0 && UserSymbolTracker.Instance._g2694(objectKeyword, sufLength, conversionType, GenericArguments.CountTypeArguments(conversionNullable)))
 					return "DirectCast(" + expression + ", " + typeName + ")";
 				else if (conversionType.Length > 0)

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 // C# casts "(Type)operand" found in a line being converted
-internal static class _g778
+internal static partial class _g778
 {
 	// words after which a '(' opens an expression rather than an argument list
 	private static readonly HashSet<string> ExpressionKeywords = new HashSet<string>(StringComparer.Ordinal) { "return", "in", "case", "await", "yield", "throw", "else", "Return", "In", "Case", "Await", "Throw", "Else", "Not", "And", "Or", "AndAlso", "OrElse", "Xor", "Is", "IsNot", "Mod" };

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-// a type of a referenced assembly: its kind, nested types and the shared (static) members that code can call on the type name
+// a type of a referenced assembly: its kind, base class, nested types and the shared (static) members that code can call on the type name
 internal class _g304
 {
 	private readonly HashSet<string> nestedTypes = new HashSet<string>();
@@ -18,6 +18,14 @@ internal class _g304
 	public TypeOrNamespaceType _g308 { get; }
 	public string _g309 { get; }
 	public int _g232 { get; }
+
+	// the base class, null where there is none (an interface, System.Object, a type of the code whose base list names none)
+	public InterfaceWithType _g310 { get; private set; }
+
+	public void SetBaseClass(string name, string mangledName, string typeArguments)
+	{
+		_g310 = new InterfaceWithType(ExpressionHelper._g2797(name), name, mangledName, typeArguments);
+	}
 
 	public void _g313(string nestedTypeName)
 	{

@@ -8,6 +8,8 @@ internal static class StatementsCS
 
     private const string TangibleTempDoubleQuote = "TangibleTempDoubleQuote";
     private const string TangibleTempBackslash = "TangibleTempBackslash";
+    // the mark of a line that a preprocessor directive was moved in front of a comment on
+    private const string PreCommentPreProcessorMarker = "TangibleTempPreCommentPreProcessor";
 
     public static void ConvertDocComment(ref String line)
     {
@@ -333,8 +335,8 @@ internal static class StatementsCS
                                 if (truePattern)
                                 {
                                     pattern = "ignore";
-                                    if (StringHelper.StartsWith(convertedLine[currentIndex], Statements.PreCommentPreProcessorMarker))
-                                        convertedLine[currentIndex] = convertedLine[currentIndex].Substring(Statements.PreCommentPreProcessorMarker.Length);
+                                    if (StringHelper.StartsWith(convertedLine[currentIndex], PreCommentPreProcessorMarker))
+                                        convertedLine[currentIndex] = convertedLine[currentIndex].Substring(PreCommentPreProcessorMarker.Length);
                                     if (nextLine)
                                     {
                                         convertedLine[functionIndex] = "ignore";
@@ -562,7 +564,7 @@ internal static class StatementsCS
                 return false;
             }
 
-            if (NameCollectionHelper.Instance.IsForeachName(escapedName))
+            if (UserSymbolTracker.Instance.IsLocalName(escapedName))
             {
                 return false;
             }
@@ -1082,7 +1084,7 @@ internal static class StatementsCS
                                 {
                                     int plusIndex = str.LastIndexOf('+', charIndex);
                                     string assignee = str.Substring(0, plusIndex).Trim();
-                                    needsAscW = assignee.Length > 0 && CodeAnalysis.GetLiteralType(assignee) != DataType.String;
+                                    needsAscW = assignee.Length > 0 && Copyright_LorriVik_g3076._g3139(assignee) != DataType.String;
                                 }
                                 break;
                             case '-':
@@ -1109,7 +1111,7 @@ internal static class StatementsCS
                             break;
                         int operatorIndex = str.LastIndexOf(precedingChar, charIndex);
                         string left = ExpressionHelper.GetPrecedingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
-                        needsAscW = left.Length > 0 && CodeAnalysis.GetLiteralType(left) != DataType.String;
+                        needsAscW = left.Length > 0 && Copyright_LorriVik_g3076._g3139(left) != DataType.String;
                         break;
                     }
                     case '-':
@@ -1189,7 +1191,7 @@ internal static class StatementsCS
                         {
                             int operatorIndex = str.IndexOf(followingChar, charIndex);
                             string right = ExpressionHelper.GetFollowingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
-                            needsAscW = right.Length > 0 && CodeAnalysis.GetLiteralType(right) != DataType.String;
+                            needsAscW = right.Length > 0 && Copyright_LorriVik_g3076._g3139(right) != DataType.String;
                             break;
                         }
                         case '-':
@@ -1244,7 +1246,7 @@ internal static class StatementsCS
 
     private static bool IsNumericOperand(string expression)
     {
-        if (Copyright_LorriVik_g3076._g3130(CodeAnalysis.GetLiteralType(expression)))
+        if (Copyright_LorriVik_g3076._g3130(Copyright_LorriVik_g3076._g3139(expression)))
             return true;
         return ExpressionHelper.GetTypeDotMemberSeparateParenthesisSplit(expression, out var type, out var member, out var args, false, false) &&
                ExpressionHelper.IsNumericMember(type, member);
@@ -1511,7 +1513,7 @@ internal static class StatementsCS
         }
         else
         {
-            if (ConversionSettings.Instance.UseChrWForChars)
+            if (Options.ConversionOptions.UseChrWForChars)
             {
                 switch (charDecoder)
                 {

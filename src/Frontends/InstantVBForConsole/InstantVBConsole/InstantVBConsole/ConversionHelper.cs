@@ -1,4 +1,6 @@
-// names of the built-in data types in the converted code
+using System.Text.RegularExpressions;
+
+// names of the built-in data types in the converted code, and line continuations in trivia
 internal static class ConversionHelper
 {
 	// the VB name of a built-in data type ("Integer" for Int), "" for None
@@ -45,5 +47,11 @@ internal static class ConversionHelper
 			default:
 				return "";
 		}
+	}
+
+	// a VB line continuation (" _" at the end of a line) in a directive or comment joined to the line it continues
+	public static string ReplaceTriviaLineContinuations(string text)
+	{
+		return Regex.Replace(text, @"\s+_[ \t]*\r?\n\s*", " ");
 	}
 }

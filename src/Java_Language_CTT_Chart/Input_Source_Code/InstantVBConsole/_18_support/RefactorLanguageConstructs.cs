@@ -31,7 +31,7 @@ internal static class EventWireupConverter
         StringBuilder notes, out bool handled)
     {
         handled = false;
-        if (context._g3917 && Options.Copyright_LorriVik_g3821._g3844)
+        if (context._g3917 && Options.ConversionOptions.AddHandlesClauses)
         {
             Notes.Add(ControlFlags.InitializeComponentEventWireupsConvertedToHandles);
             Notes.AppendPending(notes);

@@ -1,15 +1,15 @@
 using System;
 
-internal sealed partial class StatementConverter
+internal sealed partial class MainPass
 {
     private static void ConvertStructHeader(ref string line, MainPass converter, System.Collections.Generic.List<string> lines, int index, ref string pendingText, out bool handled)
     {
         handled = false;
-        TypeCounter.Increment();
-        converter.Copyright_LorriVik_g3906 = true;
-        if (DeclarationParser.IsPointerDeclaration(line))
+        UserSymbolTracker.Instance.ClearLocals();
+        converter._isStatementStart = true;
+        if (DeclarationAnalyzer.IsUnsafe(line))
         {
-            PointerConverter.ConvertBlock(ref line, lines, index);
+            Copyright_LorriVik_g816._g819(ref line, lines, index);
             handled = true;
             return;
         }
@@ -20,7 +20,7 @@ internal sealed partial class StatementConverter
         System.Collections.Generic.List<string> baseTypes = new System.Collections.Generic.List<string>();
         string typeName = DeclarationAnalyzer.GetStructName(line);
         DeclarationAnalyzer.CheckPrimaryConstructor(line, typeName);
-        TypeInfo typeInfo = FindStructType(typeName, typeParameters);
+        _g4038 typeInfo = FindStructType(typeName, typeParameters);
         _g1250._g1252(ref line, typeInfo, implementedInterfaces, baseTypes);
         converter.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.StructBlock, StringHelper.GetIndent(line), null));
         TypeScope.Instance.OpenType(typeName, typeParameters, constraints, TypeOrNamespaceType.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
@@ -43,7 +43,7 @@ internal sealed partial class StatementConverter
         }
     }
 
-    private static TypeInfo FindStructType(string typeName, System.Collections.Generic.List<string> typeParameters)
+    private static _g4038 FindStructType(string typeName, System.Collections.Generic.List<string> typeParameters)
     {
         int parameterCount;
         string fullName;
@@ -89,7 +89,7 @@ internal sealed partial class StatementConverter
             skipped = true;
             return;
         }
-        if (DeclarationParser.IsPointerDeclaration(line))
+        if (DeclarationAnalyzer.IsUnsafe(line))
         {
             line = CodeComments.CommentOut(line);
             skipped = true;
@@ -101,8 +101,8 @@ internal sealed partial class StatementConverter
         bool headerFlag;
         string extraDeclarations;
         string returnTypeName;
-        HeaderDetails details;
-        MethodHeaderConverter.Convert(ref line, lines, index, output, out blockType, TypeScope.Instance.GetTypeName(), true, false, false, out headerName, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
+        _g563 details;
+        MethodDeclarationConverter.ConvertDeclaration(ref line, lines, index, output, out blockType, TypeScope.Instance.GetTypeName(), true, false, false, out headerName, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
         TypeScope.Instance.PopMember();
         pendingText = "";
     }
@@ -119,7 +119,7 @@ internal sealed partial class StatementConverter
             skipped = true;
             return;
         }
-        if (DeclarationParser.IsPointerDeclaration(line))
+        if (DeclarationAnalyzer.IsUnsafe(line))
         {
             line = CodeComments.CommentOut(line);
             skipped = true;
@@ -131,8 +131,8 @@ internal sealed partial class StatementConverter
         bool headerFlag;
         string extraDeclarations;
         string returnTypeName;
-        HeaderDetails details;
-        MethodHeaderConverter.Convert(ref line, lines, index, output, out blockType, "", false, false, false, out headerName, pendingText, null, "", 0, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
+        _g563 details;
+        MethodDeclarationConverter.ConvertDeclaration(ref line, lines, index, output, out blockType, "", false, false, false, out headerName, pendingText, null, "", 0, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
         TypeScope.Instance.PopMember();
         pendingText = "";
         line = StringHelper.ReplaceWord(line, "partial", VBKeywords.Partial + " " + VBKeywords.Private, false, true);
@@ -200,14 +200,14 @@ internal sealed partial class StatementConverter
     {
         declaringType = "";
         resolvedName = "";
-        MemberInfo member = UserSymbolTracker.Instance.FindMember(expression, memberName);
+        MemberIdentifier member = UserSymbolTracker.Instance.FindEvent(expression, memberName);
         if (member != null)
         {
-            declaringType = member.DeclaringType;
-            resolvedName = member.FullName;
+            declaringType = member.DefaultValue;
+            resolvedName = member.TypeName;
             return true;
         }
-        string referencedName = ReferenceCatalog.Instance.ResolveMember(expression, memberName, position);
+        string referencedName = CSConvert.Converter.GetTargetMember(expression, memberName, position);
         if (referencedName.Length > 0)
         {
             resolvedName = referencedName;
@@ -220,8 +220,8 @@ internal sealed partial class StatementConverter
     {
         if (TypeScope.Instance.NestingDepth == 0)
         {
-            converter._g3907 = true;
-            if (!ConversionSettings.IsSnippet && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
+            converter._isSingleLine = true;
+            if (!IsSnippet && Options.ConversionOptions.UseRootNamespace && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
             {
                 if (output.Length == 0)
                 {
@@ -251,7 +251,7 @@ internal sealed partial class StatementConverter
         string baseTypeName = TypeScope.Instance.BaseClassName;
         if (baseTypeName == "Form" || StringHelper.EndsWith(baseTypeName, ".Form"))
         {
-            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance.ContainsMember("DialogResult") && !ReferenceCatalog.Instance.ContainsType("DialogResult"))
+            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance._g1040("DialogResult") && !CSConvert.Converter._g120("DialogResult", 0))
             {
                 line = StringHelper.ReplaceWord(line, "DialogResult.", "System.Windows.Forms.DialogResult.", true, true);
             }
@@ -360,7 +360,7 @@ internal sealed partial class StatementConverter
             return;
         }
         bool needsStatement = false;
-        string originalLine = ConversionSettings.OriginalLine;
+        string originalLine = CurrentLine;
         int position = line.Length;
         while (position > 0 && (position = StringHelper.LastIndexOfWholeWord(line, '?', position - 1)) > -1)
         {
@@ -494,7 +494,7 @@ internal sealed partial class StatementConverter
                 string leftExtra;
                 if (Copyright_LorriVik_g3076._g143(leftOperand, out leftType, out leftGenericArguments, out leftExtra, false, false))
                 {
-                    if (!TypeInference.IsIntegerType(leftType))
+                    if (!Copyright_LorriVik_g3076._g3190(leftType, leftGenericArguments))
                     {
                         continue;
                     }
@@ -520,7 +520,7 @@ internal sealed partial class StatementConverter
                     string rightExtra;
                     if (Copyright_LorriVik_g3076._g143(rightOperand, out rightType, out rightGenericArguments, out rightExtra, false, false))
                     {
-                        if (!TypeInference.IsIntegerType(rightType))
+                        if (!Copyright_LorriVik_g3076._g3190(rightType, rightGenericArguments))
                         {
                             continue;
                         }
@@ -594,7 +594,7 @@ internal sealed partial class StatementConverter
                                 converted += ", ";
                             }
                             string part = parts[i].Trim();
-                            if (IndexConverter.AdjustIndex(ref part))
+                            if (Copyright_LorriVik_g4116._g4128(ref part))
                             {
                                 changed = true;
                             }
@@ -638,7 +638,7 @@ internal sealed partial class StatementConverter
                         {
                             part = previousType + " " + part;
                         }
-                        declaration = ConvertDeclaration(part, true, null, false).TrimStart();
+                        declaration = Convert(part, true, null, false).TrimStart();
                         if (StringHelper.StartsWithAt(declaration, 0, VBKeywords.Dim, false, true))
                         {
                             declaration = declaration.Substring(4);
@@ -828,13 +828,13 @@ internal sealed partial class StatementConverter
         }
     }
 
-    private static void ConvertExpressionLine(ref string line, StatementType lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, MainPass converter, BlockContext context)
+    private static void ConvertExpressionLine(ref string line, StatementType lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, MainPass converter, _g2537 context)
     {
         if (!StringHelper.StartsWith(line, "foo = New "))
         {
             if (lineKind != StatementType.MethodHeader && lineKind != StatementType.AbstractMethodHeader && lineKind != StatementType.DelegateDeclaration)
             {
-                ConvertStatement(ref line, output, lines, ref index, converter, context);
+                _g3957(ref line, output, lines, ref index, converter, context);
                 if (line == "ignore")
                 {
                     return;
@@ -843,6 +843,6 @@ internal sealed partial class StatementConverter
             line = StringHelper.Replace(line, "!=", "<>", true, true);
             line = StringHelper.Replace(line, "==", "=", true, true);
         }
-        ConvertOperators(ref line);
+        Copyright_LorriVik_g3991(ref line);
     }
 }

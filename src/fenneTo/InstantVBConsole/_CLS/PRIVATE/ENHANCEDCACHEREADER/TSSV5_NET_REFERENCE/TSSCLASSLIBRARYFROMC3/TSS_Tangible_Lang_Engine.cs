@@ -15,6 +15,7 @@ internal sealed class UserSymbolTracker : _g1035
 	private readonly System.Collections.Generic.Dictionary<string, string> handlerReceivers = [];
 
 	private readonly System.Collections.Generic.List<string> typesWithEqualityOperator = [];
+	private readonly System.Collections.Generic.Dictionary<string, int> convertedHeaderCounts = [];
 
 	#endregion
 	#region Constructor
@@ -33,6 +34,7 @@ internal sealed class UserSymbolTracker : _g1035
 		typesWithEqualityOperator.Clear();
 		handlerReceivers.Clear();
 		addHandlerStatements.Clear();
+		convertedHeaderCounts.Clear();
 		Copyright_LorriVik_g1036();
 	}
 
@@ -177,7 +179,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i].Signature._g550 == name && methodSymbols[i].FormControlsUsed && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount && _g3332._g3363<string>(methodSymbols[i].TypeParameters, parameterTypes))
+				if (methodSymbols[i].Signature._g550 == name && methodSymbols[i].FormControlsUsed && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount && System.Linq.Enumerable.SequenceEqual(methodSymbols[i].TypeParameters ?? [], parameterTypes ?? []))
 				{
 					if (methodSymbols[i].SimpleAssignExpression == interfaceName || StringHelper.EndsWith(methodSymbols[i].SimpleAssignExpression, "." + interfaceName) || StringHelper.EndsWith(interfaceName, "." + methodSymbols[i].SimpleAssignExpression))
 					{
@@ -856,7 +858,7 @@ internal sealed class UserSymbolTracker : _g1035
 			if (StringHelper.EqualsIgnoreCase(matchedTypeName, currentNamespace + "." + name))
 			{
 				matchesTypeName = true;
-				convertedName = Options.Copyright_LorriVik_g3821._g3847(name);
+				convertedName = Options.ConversionOptions.ApplyRenamingToken(name);
 			}
 		}
 		else
@@ -2392,7 +2394,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (sPostConversionName.Length == 0)
 			{
-				sPostConversionName = CSConvert.Converter.Copyright_LorriVik_g116(pascalName, 0);
+				sPostConversionName = TypeNameResolver.GetFullName(pascalName, 0);
 			}
 		}
 
@@ -2416,7 +2418,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (sPostConversionName.Length == 0)
 			{
-				sPostConversionName = CSConvert.Converter.Copyright_LorriVik_g116(pascalName, 0);
+				sPostConversionName = TypeNameResolver.GetFullName(pascalName, 0);
 			}
 		}
 
@@ -2778,6 +2780,47 @@ internal sealed class UserSymbolTracker : _g1035
 		return false;
 	}
 
+	// the member header named so that is converted now, in the current type: the scan gave it a new name when VB would
+	// take it for another member (same case-insensitive signature); the headers of one name are met in the order the
+	// scan recorded them
+	public bool _g2717(string memberName, out string newName, out VariableKind reason)
+	{
+		newName = "";
+		reason = VariableKind.None;
+
+		string key = TypeScope.Instance.CurrentNamespace + "." + memberName;
+		convertedHeaderCounts.TryGetValue(key, out int seen);
+		convertedHeaderCounts[key] = seen + 1;
+
+		if (!_g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out var members))
+		{
+			return false;
+		}
+
+		int index = 0;
+		foreach (MemberConversionInfo member in members)
+		{
+			if (member.Signature._g550 != memberName)
+			{
+				continue;
+			}
+
+			if (index++ == seen)
+			{
+				if (member.ReplacementName.Length == 0 || member.ReplacementName == memberName)
+				{
+					return false;
+				}
+
+				newName = member.ReplacementName;
+				reason = member.ExtensionKind;
+				return true;
+			}
+		}
+
+		return false;
+	}
+
 	// a method (not a property or constructor) of the current type has the name
 	public bool _g2722(string name)
 	{
@@ -2857,6 +2900,45 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 
 		return false;
+	}
+
+	// a project type of this name and type parameter count is an interface
+	public bool IsInterface(string name, int typeParameterCount)
+	{
+		return IsKnownType(name, typeParameterCount, out _g4038 type) && type._g308 == TypeOrNamespaceType.InterfaceType;
+	}
+
+	// an indexer of the current type: kept with the type's members as a member taking parameters
+	public void AddIndexer(int parameterCount, int requiredParameterCount, string name, string returnType, bool isStatic)
+	{
+		CurrentType?.Copyright_LorriVik_g4046(name, returnType.Length > 0, parameterCount, requiredParameterCount, StringHelper.EndsWith(returnType, ']'), CodeOrigin.UserCode, false, isStatic);
+		CurrentType?.AddIndexer(returnType);
+	}
+
+	// a type declared inside the open types (TypeScope.TypePath) is reached from other files through a using of its
+	// namespace, qualified by those types
+	public void AddTypeAccessibleThroughUsing(string typeName)
+	{
+		UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceName, typeName, TypeScope.Instance.TypePath);
+	}
+
+	// the local, parameter or field that name means at the current line: its type name and why it was renamed
+	public bool TryGetVariable(string name, out string typeName, out VariableKind renameReason)
+	{
+		_g4053 variable = _g2749(name);
+		typeName = variable == null ? "" : variable._g4013._g564;
+		renameReason = variable == null ? VariableKind.None : variable._g4015;
+		return variable != null;
+	}
+
+	// the type of the local, parameter or field that name means at the current line: its name, type arguments and array suffix
+	public bool TryGetFullTypeName(string name, out string typeName, out string typeArguments, out string arraySuffix)
+	{
+		_g4053 variable = _g2749(name);
+		typeName = variable == null ? "" : variable._g4013._g564;
+		typeArguments = variable == null ? "" : variable._g4013._g3744;
+		arraySuffix = variable == null ? "" : variable._g4013.Copyright_LorriVik_g566;
+		return variable != null;
 	}
 
 	public static UserSymbolTracker Instance { get; } = new UserSymbolTracker();

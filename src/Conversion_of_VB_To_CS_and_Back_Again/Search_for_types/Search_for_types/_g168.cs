@@ -1,0 +1,347 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Mono.Cecil;
+
+// one referenced assembly read through Mono.Cecil: its types by name, their members, delegates and events
+internal abstract class _g168
+{
+	protected readonly bool _g180; // an assembly of the shared framework (.NET or .NET Framework)
+	protected readonly bool Copyright_LorriVik_g181; // an assembly that Microsoft ships (System.*, Microsoft.*, mscorlib, netstandard)
+	protected readonly AssemblyDefinition _g183;
+	protected readonly Dictionary<string, List<Concrete_Function>> _g184 = new Dictionary<string, List<Concrete_Function>>(); // fields and properties by type name
+	private readonly Dictionary<string, List<Concrete_Function>> membersByName = new Dictionary<string, List<Concrete_Function>>();
+	private readonly Dictionary<string, _g304> typesByFullName = new Dictionary<string, _g304>();
+	protected readonly Dictionary<string, List<Concrete_Function>> _g187 = new Dictionary<string, List<Concrete_Function>>(); // methods taking arguments by method name
+	protected readonly Dictionary<string, List<Concrete_Function>> _g188 = new Dictionary<string, List<Concrete_Function>>(); // constructors taking arguments by type name
+	private readonly Dictionary<string, List<_g1084>> eventsByTypeName = new Dictionary<string, List<_g1084>>();
+	private readonly Dictionary<string, List<_g3592>> delegatesByName = new Dictionary<string, List<_g3592>>();
+	protected readonly Dictionary<string, List<Concrete_Function>> Copyright_LorriVik_g191 = new Dictionary<string, List<Concrete_Function>>(); // methods by type name
+	private readonly Dictionary<string, string> structNames = new Dictionary<string, string>();
+	private readonly Dictionary<string, string> enumNames = new Dictionary<string, string>();
+	private readonly Dictionary<string, List<_g304>> typesByName = new Dictionary<string, List<_g304>>(); // by name without namespace
+	private readonly Dictionary<string, HashSet<_g1092>> interfacesByType = new Dictionary<string, HashSet<_g1092>>(); // by full name`arity
+	private readonly Dictionary<string, List<_g1068>> indexersByType = new Dictionary<string, List<_g1068>>(); // by full name`arity
+
+	protected _g168(string path)
+	{
+		string message = "";
+		_g183 = Read(path, ref message);
+		_g198 = _g183 != null ? _g183.FullName : path;
+	}
+
+	protected _g168(string path, bool isShared, out bool success, ref string message)
+	{
+		_g180 = isShared;
+		_g183 = Read(path, ref message);
+		success = _g183 != null;
+		_g198 = success ? _g183.FullName : path;
+		if (success)
+		{
+			string name = _g183.Name.Name;
+			Copyright_LorriVik_g181 = name.StartsWith("System", StringComparison.Ordinal) || name.StartsWith("Microsoft.", StringComparison.Ordinal) || name == "mscorlib" || name == "netstandard";
+		}
+	}
+
+	private static AssemblyDefinition Read(string path, ref string message)
+	{
+		try
+		{
+			DefaultAssemblyResolver resolver = new DefaultAssemblyResolver();
+			resolver.AddSearchDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
+			resolver.AddSearchDirectory(Path.GetDirectoryName(typeof(object).Assembly.Location));
+			return AssemblyDefinition.ReadAssembly(path, new ReaderParameters { AssemblyResolver = resolver });
+		}
+		catch (Exception exception) when (exception is BadImageFormatException || exception is IOException || exception is UnauthorizedAccessException || exception is ArgumentException)
+		{
+			message = "The assembly '" + path + "' could not be read: " + exception.Message;
+			return null;
+		}
+	}
+
+	// the assembly's identity (its full name)
+	public string _g198 { get; }
+
+	// a user's assembly rather than one that Microsoft ships
+	public bool Copyright_LorriVik_g196 { get { return !_g180 && !Copyright_LorriVik_g181; } }
+
+	protected abstract void _g192(TypeDefinition type, string name, string fullName, int arity);
+
+	protected abstract void _g193(TypeDefinition type, _g304 container, string name, string fullName, Mono.Collections.Generic.Collection<GenericParameter> typeGenericParameters, int arity, bool skipInterface);
+
+	// first pass: the types
+	public void _g199()
+	{
+		if (_g183 == null)
+			return;
+		foreach (TypeDefinition type in _g927._g1008(_g183))
+		{
+			if (App.IsCancelled)
+				return;
+			if (!_g927._g995(type))
+				continue;
+			string name, fullName;
+			_g927._g993(type, out name, out fullName);
+			_g192(type, name, fullName, type.GenericParameters.Count);
+		}
+	}
+
+	// second pass: the members of the types
+	public void _g200()
+	{
+		if (_g183 == null)
+			return;
+		foreach (TypeDefinition type in _g927._g1008(_g183))
+		{
+			if (App.IsCancelled)
+				return;
+			if (!_g927._g995(type))
+				continue;
+			string name, fullName;
+			_g927._g993(type, out name, out fullName);
+			int arity = type.GenericParameters.Count;
+			AddInterfacesAndIndexers(type, fullName + "`" + arity.ToString());
+			_g193(type, _g210(fullName, arity), name, fullName, type.GenericParameters, arity, false);
+		}
+	}
+
+	// the interfaces the type implements (through its base types too) and the types of its indexers
+	private void AddInterfacesAndIndexers(TypeDefinition type, string key)
+	{
+		string name, typeArguments, arraySuffix;
+		HashSet<_g1092> interfaces = new HashSet<_g1092>();
+		for (TypeDefinition current = type; current != null; current = current.BaseType == null ? null : _g927._g999(current.BaseType))
+		{
+			foreach (InterfaceImplementation implementation in _g927._g1004(current))
+			{
+				_g927._g988(implementation.InterfaceType, out name, out typeArguments, out arraySuffix);
+				interfaces.Add(new _g1092(name, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0));
+			}
+		}
+		if (interfaces.Count > 0)
+			interfacesByType[key] = interfaces;
+
+		List<string> defaultMembers = _g927.Copyright_LorriVik_g1006(type);
+		foreach (PropertyDefinition property in _g927._g1000(type))
+		{
+			if (property.HasParameters && defaultMembers.Contains(property.Name))
+			{
+				_g927._g988(property.PropertyType, out name, out typeArguments, out arraySuffix);
+				Add(indexersByType, key, new _g1068(name + typeArguments + arraySuffix));
+			}
+		}
+	}
+
+	// the type of this full name and type parameter count, null where the assembly declares none
+	public _g304 FindType(string fullName, int arity)
+	{
+		_g304 type;
+		return typesByFullName.TryGetValue(fullName + "`" + arity.ToString(), out type) ? type : null;
+	}
+
+	// the type that a name means in the current file (qualified, imported or aliased), null where the assembly declares none
+	public _g304 FindImportedType(string name, int arity)
+	{
+		_g304 type = FindType(name, arity);
+		List<_g304> sameName;
+		if (type != null || !typesByName.TryGetValue(name.Substring(name.LastIndexOf('.') + 1), out sameName))
+			return type;
+		foreach (_g304 candidate in sameName)
+		{
+			if (candidate._g232 == arity && (UsingTracker.IsImported(name, candidate._g309) || Copyright_LorriVik_g3076._g3179(name, candidate._g309) && name.IndexOf('.') > -1))
+				return candidate;
+		}
+		return null;
+	}
+
+	// the type parameter names of the class (with interfaces: the interface) of this full name and arity, null where the
+	// assembly declares no such type
+	public List<string> GetTypeParameterNames(string fullName, int arity, bool interfaces)
+	{
+		TypeDefinition type = _g183 == null ? null : _g183.MainModule.GetType(arity > 0 ? fullName + "`" + arity.ToString() : fullName);
+		if (type == null || type.IsInterface != interfaces)
+			return null;
+		List<string> names = new List<string>();
+		foreach (GenericParameter parameter in type.GenericParameters)
+			names.Add(parameter.Name);
+		return names;
+	}
+
+	// the interfaces that the type a name means implements, null where the assembly declares no such type
+	public HashSet<_g1092> GetInterfaces(string name, int arity)
+	{
+		_g304 type = FindImportedType(name, arity);
+		HashSet<_g1092> interfaces;
+		if (type == null)
+			return null;
+		return interfacesByType.TryGetValue(type._g309 + "`" + arity.ToString(), out interfaces) ? interfaces : new HashSet<_g1092>();
+	}
+
+	// the indexers of the type of this full name, null where it has none
+	public IReadOnlyList<_g1068> Copyright_LorriVik_g216(string fullName, int arity)
+	{
+		List<_g1068> indexers;
+		return indexersByType.TryGetValue(fullName + "`" + arity.ToString(), out indexers) ? indexers : null;
+	}
+
+	private static void Add<T>(Dictionary<string, List<T>> entries, string key, T entry)
+	{
+		List<T> list;
+		if (entries.TryGetValue(key, out list))
+			list.Add(entry);
+		else
+			entries.Add(key, new List<T>() { entry });
+	}
+
+	// a public member that returns a value, found by its name
+	protected void Copyright_LorriVik_g201(Concrete_Function entry)
+	{
+		Add(membersByName, entry.tokenized_identifier_name, entry);
+	}
+
+	protected void _g202(string typeName, Concrete_Function field)
+	{
+		Add(_g184, typeName, field);
+	}
+
+	protected void _g203(string typeName, Concrete_Function property, bool isAbstract)
+	{
+		Add(_g184, typeName, property);
+	}
+
+	protected void _g204(string typeName, Concrete_Function method, bool isAbstract)
+	{
+		Add(Copyright_LorriVik_g191, typeName, method);
+	}
+
+	protected void _g207(string typeName, _g1084 eventEntry)
+	{
+		Add(eventsByTypeName, typeName, eventEntry);
+	}
+
+	// the type record of a type, made on first use
+	protected _g304 _g210(string fullName, int arity)
+	{
+		return GetType(fullName, arity, TypeOrNamespaceType.ClassType);
+	}
+
+	private _g304 GetType(string fullName, int arity, TypeOrNamespaceType kind)
+	{
+		string key = fullName + "`" + arity.ToString();
+		_g304 type;
+		if (!typesByFullName.TryGetValue(key, out type))
+		{
+			type = new _g304(fullName, arity, kind);
+			typesByFullName.Add(key, type);
+			Add(typesByName, fullName.Substring(fullName.LastIndexOf('.') + 1), type);
+		}
+		return type;
+	}
+
+	protected void _g214(TypeDefinition type, string name, string fullName)
+	{
+		TypeOrNamespaceType kind = type.IsInterface ? TypeOrNamespaceType.InterfaceType : type.IsValueType ? TypeOrNamespaceType.DotNetStructType : _g927._g985(type, name) ? TypeOrNamespaceType._g985 : TypeOrNamespaceType.ClassType;
+		_g304 record = GetType(fullName, type.GenericParameters.Count, kind);
+		if (type.BaseType != null)
+		{
+			string baseName, baseTypeArguments, baseArraySuffix;
+			_g927._g988(type.BaseType, out baseName, out baseTypeArguments, out baseArraySuffix);
+			record.SetBaseClass(baseName, baseName, baseTypeArguments);
+		}
+	}
+
+	protected void _g217(string fullName, string name)
+	{
+		structNames[fullName] = name;
+	}
+
+	protected void _g219(string fullName, string name)
+	{
+		enumNames[fullName] = name;
+		GetType(fullName, 0, TypeOrNamespaceType.EnumType);
+	}
+
+	// names that a compiler makes and that code cannot use
+	public static bool Copyright_LorriVik_g221(string name)
+	{
+		return name.IndexOf('$') > -1 || name.IndexOf('<') > -1 || name.StartsWith("_Closure", StringComparison.Ordinal) || name.StartsWith("_Lambda", StringComparison.Ordinal);
+	}
+
+	// the member of the kind given, of that name, on the type the qualifier names (or on any type where there is no qualifier)
+	protected Concrete_Function _g222(string text, Function_Type kind, string name, ref string typeName, ref string typeArguments, ref string arraySuffix, string qualifier, bool isStatic, out bool found)
+	{
+		found = false;
+		List<Concrete_Function> members;
+		if (!membersByName.TryGetValue(name, out members))
+			return null;
+		foreach (Concrete_Function member in members)
+		{
+			if (member._g147 != kind || (isStatic && !member.source_proprietary_code))
+				continue;
+			if (qualifier.Length > 0 && !Copyright_LorriVik_g3076._g3179(qualifier, member.string_comparison_modifier))
+				continue;
+			found = true;
+			string resultValue, resultDerivation, resultEnclosure;
+			bool resetSuppression;
+			member.Copyright_LorriVik_g166(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
+			typeName = resultValue;
+			typeArguments = resultDerivation;
+			arraySuffix = resultEnclosure;
+			return member;
+		}
+		return null;
+	}
+
+	// the enum or struct name that a name stands for in this assembly
+	public bool _g223(string name, string typeName, out string converted)
+	{
+		string match;
+		if (enumNames.TryGetValue(typeName, out match) || structNames.TryGetValue(typeName, out match))
+		{
+			if (match == name || typeName.EndsWith("." + name, StringComparison.Ordinal))
+			{
+				converted = typeName;
+				return true;
+			}
+		}
+		converted = "";
+		return false;
+	}
+
+	protected void _g224(string name, _g3592 delegateEntry)
+	{
+		Add(delegatesByName, name, delegateEntry);
+	}
+
+	// the delegate of that name and type parameter count
+	public _g3592 Copyright_LorriVik_g226(string name, int arity)
+	{
+		List<_g3592> delegates;
+		if (delegatesByName.TryGetValue(name, out delegates))
+			return Copyright_LorriVik_g3076._g3175<_g3592>(name, arity, delegates);
+		List<_g3592> matches = null;
+		foreach (List<_g3592> list in delegatesByName.Values)
+		{
+			foreach (_g3592 entry in list)
+			{
+				if (entry._g309 == name)
+				{
+					matches = matches ?? new List<_g3592>();
+					matches.Add(entry);
+				}
+			}
+		}
+		return matches == null ? null : Copyright_LorriVik_g3076._g3175<_g3592>(name, arity, matches);
+	}
+
+	// a delegate of that name, whatever its type parameter count
+	public bool _g227(string name)
+	{
+		return delegatesByName.ContainsKey(name);
+	}
+
+	public bool _g228(string name, int arity)
+	{
+		return Copyright_LorriVik_g226(name, arity) != null;
+	}
+}

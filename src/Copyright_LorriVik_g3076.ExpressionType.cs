@@ -1,0 +1,97 @@
+// the type an expression plainly has (needs the symbols of the code being converted: UserSymbolTracker)
+internal static partial class Copyright_LorriVik_g3076
+{
+	// the type of an expression as a declaration writes it (name, type arguments, array suffix): a local, parameter or
+	// field of the code being converted ("this." allowed), an element of one ("items[0]"), and unless symbolsOnly a
+	// literal, a cast or an object or array creation; fullName gives a type of the code by its full name
+	public static bool _g143(string expression, out string typeName, out string typeArguments, out string arraySuffix, bool symbolsOnly, bool fullName)
+	{
+		typeName = "";
+		typeArguments = "";
+		arraySuffix = "";
+		expression = expression.Trim();
+		if (expression.Length == 0)
+			return false;
+
+		if (expression[0] == '(')
+		{
+			int close = BracketHelper.FindClosingBracket(expression, 0);
+			if (close == expression.Length - 1)
+				return _g143(expression.Substring(1, close - 1), out typeName, out typeArguments, out arraySuffix, symbolsOnly, fullName);
+			if (!symbolsOnly && close > 1)
+				ExpressionHelper.SplitTypeName(expression.Substring(1, close - 1).Trim(), out typeName, out typeArguments, out arraySuffix);
+		}
+		else if (expression[expression.Length - 1] == ']')
+		{
+			int open = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
+			if (open > 0 && _g143(expression.Substring(0, open), out typeName, out typeArguments, out arraySuffix, symbolsOnly, false))
+			{
+				if (arraySuffix.Length > 0)
+				{
+					int rankEnd = arraySuffix.IndexOf(']');
+					arraySuffix = rankEnd > -1 ? arraySuffix.Substring(rankEnd + 1) : "";
+				}
+				else
+				{
+					_g4053 collection = UserSymbolTracker.Instance._g2749(StripThis(expression.Substring(0, open).Trim()));
+					if (collection == null || !collection._g4013._g4099(false, out typeName, out typeArguments, out arraySuffix))
+						typeName = "";
+				}
+			}
+		}
+		else if (StringHelper.StartsWith(expression, "new ") && !symbolsOnly)
+		{
+			string created = expression.Substring(4).TrimStart();
+			int end = created.IndexOfAny(new[] { '(', '[', '{' });
+			ExpressionHelper.SplitTypeName(end > -1 ? created.Substring(0, end).Trim() : created, out typeName, out typeArguments, out arraySuffix);
+			if (end > -1 && created[end] == '[')
+				arraySuffix = "[" + new string(',', StringHelper.CountChar(BracketHelper.GetContents(created, end), ',')) + "]" + arraySuffix;
+		}
+		else
+		{
+			_g4053 symbol = UserSymbolTracker.Instance._g2749(StripThis(expression));
+			if (symbol != null)
+			{
+				typeName = symbol._g4013._g564;
+				typeArguments = symbol._g4013._g3744;
+				arraySuffix = symbol._g4013.Copyright_LorriVik_g566;
+			}
+			else if (!symbolsOnly)
+			{
+				typeName = ConversionHelper.ConvertDataType(_g3139(expression));
+			}
+		}
+
+		if (fullName && typeName.Length > 0)
+		{
+			_g4038 type = UserSymbolTracker.Instance.Copyright_LorriVik_g2686(typeName, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0);
+			if (type != null)
+				typeName = type._g309;
+		}
+
+		return typeName.Length > 0;
+	}
+
+	// the VB name of the type an expression has (see _g143): a built-in type by its VB keyword ("short", "System.Int16"
+	// and "Short" give "Short"), another type as declared with its type arguments and array suffix; "" when unknown
+	public static string _g2699(string expression, bool symbolsOnly)
+	{
+		string typeName, typeArguments, arraySuffix;
+		if (!_g143(expression, out typeName, out typeArguments, out arraySuffix, symbolsOnly, false))
+			return "";
+
+		if (typeArguments.Length == 0 && arraySuffix.Length == 0)
+		{
+			string builtIn = ConversionHelper.ConvertDataType(_g3139(typeName));
+			if (builtIn.Length > 0)
+				return builtIn;
+		}
+
+		return typeName + typeArguments + arraySuffix;
+	}
+
+	private static string StripThis(string name)
+	{
+		return StringHelper.StartsWith(name, CSharpKeywords.This + ".") ? name.Substring(CSharpKeywords.This.Length + 1) : name;
+	}
+}

@@ -1,0 +1,100 @@
+using Mono.Cecil;
+using Mono.Collections.Generic;
+
+// the referenced assemblies of the conversion, in two sets: the project's own references (primary) and the framework's (secondary)
+public abstract class _g90
+{
+	internal readonly AssemblyReferences _g91 = new AssemblyReferences();
+	internal readonly AssemblyReferences _g92 = new AssemblyReferences();
+
+	internal AssemblyReferences _g107 { get { return _g91; } }
+	internal AssemblyReferences _g108 { get { return _g92; } }
+
+	// whether an assembly belongs to one of the sets
+	internal bool _g110(_g3784 assembly)
+	{
+		return _g91.ContainsAssembly(assembly) || _g92.ContainsAssembly(assembly);
+	}
+
+	// the framework type of this full name and type parameter count, null where none
+	internal _g304 _g113(string fullName, int arity)
+	{
+		foreach (var item in _g92.Assemblies)
+		{
+			_g304 type = item.FindType(fullName, arity);
+			if (type != null)
+				return type;
+		}
+		return null;
+	}
+
+	// the framework type that a name means in the current file, null where none
+	internal _g304 _g114(string name, int arity)
+	{
+		return FindImportedType(_g92, name, arity);
+	}
+
+	// the type of the project's own references that a name means in the current file, null where none
+	internal _g304 _g115(string name, int arity)
+	{
+		return FindImportedType(_g91, name, arity);
+	}
+
+	private static _g304 FindImportedType(AssemblyReferences references, string name, int arity)
+	{
+		foreach (var item in references.Assemblies)
+		{
+			_g304 type = item.FindImportedType(name, arity);
+			if (type != null)
+				return type;
+		}
+		return null;
+	}
+
+	// the indexers of the framework type of this full name, null where none
+	internal System.Collections.Generic.IReadOnlyList<_g1068> _g125(string fullName, int arity)
+	{
+		return FindIndexers(_g92, fullName, arity);
+	}
+
+	// the indexers of the type of this full name of the project's own references, null where none
+	internal System.Collections.Generic.IReadOnlyList<_g1068> Copyright_LorriVik_g126(string fullName, int arity)
+	{
+		return FindIndexers(_g91, fullName, arity);
+	}
+
+	private static System.Collections.Generic.IReadOnlyList<_g1068> FindIndexers(AssemblyReferences references, string fullName, int arity)
+	{
+		foreach (var item in references.Assemblies)
+		{
+			System.Collections.Generic.IReadOnlyList<_g1068> indexers = item.Copyright_LorriVik_g216(fullName, arity);
+			if (indexers != null)
+				return indexers;
+		}
+		return null;
+	}
+
+	// the interfaces that the referenced type a name means implements, null where no referenced assembly declares it
+	internal System.Collections.Generic.HashSet<_g1092> Copyright_LorriVik_g136(string name, int arity)
+	{
+		foreach (AssemblyReferences references in new[] { _g91, _g92 })
+		{
+			foreach (var item in references.Assemblies)
+			{
+				System.Collections.Generic.HashSet<_g1092> interfaces = item.GetInterfaces(name, arity);
+				if (interfaces != null)
+					return interfaces;
+			}
+		}
+		return null;
+	}
+
+	// where a member's type is one of the type parameters: of the method (first, third) or of its type (second, fourth), as the type itself or as a type argument of it
+	internal TypeReference _g138(Collection<GenericParameter> typeGenericParameters, Collection<GenericParameter> methodGenericParameters, string typeName, string typeArguments, string arraySuffix)
+	{
+		int first, second, third, fourth;
+		if (_g927._g998(null, typeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth))
+			return new TypeReference(first, second, third, fourth);
+		return null;
+	}
+}
