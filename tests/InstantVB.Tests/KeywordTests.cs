@@ -21,4 +21,27 @@ public class KeywordTests
 		Assert.False(VisibilityKeywords.StartsWithVisibilityKeyword("Dim PublicValue As Integer"));
 		Assert.False(VisibilityKeywords.StartsWithVisibilityKeyword("Dim s = \"Public\""));
 	}
+
+	[Fact]
+	public void CSharpIdentifierThatIsAVBKeywordIsRecognizedIgnoringCase()
+	{
+		Assert.True(LanguageKeywords.IsVbKeywordIgnoreCase("Dim"));
+		Assert.True(LanguageKeywords.IsVbKeywordIgnoreCase("dim"));
+		Assert.True(LanguageKeywords.IsTargetKeyword("Error"));
+		Assert.False(LanguageKeywords.IsVbKeywordIgnoreCase("count"));
+		Assert.True(LanguageKeywords.IsCSharpContextualKeyword("yield"));
+		Assert.False(LanguageKeywords.IsCSharpKeyword("yield"));
+	}
+
+	[Fact]
+	public void VerbatimIdentifierIsConvertedToItsVBForm()
+	{
+		string code = "int @class = @value + @count;";
+		LanguageKeywords.ConvertVerbatimIdentifiers(ref code);
+		Assert.Equal("int [class] = value + count;", code);
+
+		string call = "@this.@New(1)";
+		LanguageKeywords.ConvertVerbatimIdentifiers(ref call);
+		Assert.Equal("this.[New](1)", call);
+	}
 }

@@ -1,9 +1,28 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Xunit;
 
 public class ProjectFileTests
 {
+	[Fact]
+	public void SolutionProjectLinePointsAtTheVBProject()
+	{
+		string solution = "Microsoft Visual Studio Solution File, Format Version 12.00\r\n"
+			+ "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"App\", \"App\\App.csproj\", \"{11111111-2222-3333-4444-555555555555}\"\r\n"
+			+ "EndProject";
+		List<string> projects = new List<string>();
+		List<string> subfolders = new List<string>();
+
+		Find.FindProjectReferences(ref solution, projects, subfolders);
+
+		Assert.Contains("\"App\\App.vbproj\"", solution);
+		Assert.Contains("{F184B08F-C81C-45F6-A57F-5ABD9991F28F}", solution);
+		Assert.DoesNotContain("FAE04EC0", solution);
+		Assert.Equal(new[] { "App\\App.csproj" }, projects);
+		Assert.Equal(new[] { "App" }, subfolders);
+	}
+
 	[Fact]
 	public void TargetFolderInsideTheSourceFolderIsRefused()
 	{
