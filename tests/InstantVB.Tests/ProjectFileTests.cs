@@ -24,6 +24,29 @@ public class ProjectFileTests
 	}
 
 	[Fact]
+	public void CSharpProjectTextBecomesVBProjectText()
+	{
+		string project = "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">\r\n"
+			+ "  <PropertyGroup>\r\n    <OutputType>Exe</OutputType>\r\n"
+			+ "    <ProjectTypeGuids>{60dc8134-eba5-43b8-bcc9-bb4bc16c2548};{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}</ProjectTypeGuids>\r\n"
+			+ "    <DefineConstants>DEBUG;TRACE</DefineConstants>\r\n  </PropertyGroup>\r\n"
+			+ "  <ItemGroup>\r\n    <Compile Include=\"Program.cs\" />\r\n    <ProjectReference Include=\"..\\Lib\\Lib.csproj\" />\r\n  </ItemGroup>\r\n"
+			+ "  <Import Project=\"$(MSBuildToolsPath)\\Microsoft.CSharp.targets\" />\r\n</Project>";
+
+		Conversion.Session.ReadProjectSettings(project);
+		Conversion.Session.ConvertProjectFile(ref project, true, null, "App");
+
+		Assert.Contains("{F184B08F-C81C-45F6-A57F-5ABD9991F28F}</ProjectTypeGuids>", project);
+		Assert.Contains("<Compile Include=\"Program.vb\" />", project);
+		Assert.Contains("<ProjectReference Include=\"..\\Lib\\Lib.vbproj\" />", project);
+		Assert.Contains("<DefineDebug>true</DefineDebug>", project);
+		Assert.Contains("<DefineTrace>true</DefineTrace>", project);
+		Assert.Contains("<OptionStrict>Off</OptionStrict>", project);
+		Assert.Contains("Microsoft.VisualBasic.targets", project);
+		Assert.DoesNotContain("DefineConstants", project);
+	}
+
+	[Fact]
 	public void TargetFolderInsideTheSourceFolderIsRefused()
 	{
 		string source = Directory.CreateTempSubdirectory().FullName;
