@@ -19,7 +19,7 @@ public class ProjectFileTests
 		Assert.Contains("\"App\\App.vbproj\"", solution);
 		Assert.Contains("{F184B08F-C81C-45F6-A57F-5ABD9991F28F}", solution);
 		Assert.DoesNotContain("FAE04EC0", solution);
-		Assert.Equal(new[] { "App\\App.csproj" }, projects);
+		Assert.Equal("App/App.csproj", Assert.Single(projects).Replace('\\', '/'));
 		Assert.Equal(new[] { "App" }, subfolders);
 	}
 
