@@ -105,6 +105,12 @@ internal static class BracketHelper
 			return -1;
 		}
 
+		// a list follows its type's name ("List<int>"); after a space or an operator the '<' compares ("c <> d")
+		if (openIndex > 0 && !IdentifierHelper.IsIdentifierChar(text[openIndex - 1]))
+		{
+			return -1;
+		}
+
 		int depth = 0;
 		int parentheses = 0;
 		for (int i = openIndex; i < text.Length; i++)

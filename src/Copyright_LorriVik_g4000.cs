@@ -356,7 +356,7 @@ internal sealed class MemberConversionInfo
 			int openParen = ExpressionHelper.Open_Parenthesis_Index(text, pSearchStartPos, pSearchFor, out pStatementAppend);
 			if (openParen == -1)
 			{
-				if (!ResultType._g4090)
+				if (ResultType == null || !ResultType._g4090)
 				{
 					return false;
 				}

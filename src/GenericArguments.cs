@@ -11,8 +11,9 @@ internal static partial class GenericArguments
 		return SplitList(ListContents(typeArguments)).Count;
 	}
 
-	// the type argument list in VB form: "<int, List<string>>" gives "(Of int, List(Of string))"; the type names in it
-	// stay as they are written
+	// the type argument lists in VB form: "<int, List<string>>" gives "(Of int, List(Of string))"; the type names in it
+	// stay as they are written. In a statement line only the lists change: a '<' or '>' of a comparison, a shift or a
+	// lambda ("=>"), string literals and indexers ("a[i]") stay as they are
 	public static string Copyright_LorriVik_g2176(string typeArguments)
 	{
 		if (typeArguments.Length == 0 || StringHelper.StartsWith(typeArguments, "(Of "))
@@ -21,21 +22,36 @@ internal static partial class GenericArguments
 		}
 
 		StringBuilder builder = new StringBuilder(typeArguments.Length + 8);
-		foreach (char c in typeArguments)
+		List<int> closes = new List<int>();
+		for (int i = 0; i < typeArguments.Length; i++)
 		{
-			if (c == '<')
+			char c = typeArguments[i];
+			int close;
+			if (c == '"' || c == '\'')
 			{
+				int end = StringHelper.SkipStringLiteral(typeArguments, i);
+				if (end > -1)
+				{
+					builder.Append(typeArguments, i, end + 1 - i);
+					i = end;
+					continue;
+				}
+			}
+
+			if (c == '<' && (close = BracketHelper.FindClosingAngleBracket(typeArguments, i)) > -1)
+			{
+				closes.Add(close);
 				builder.Append("(Of ");
 			}
-			else if (c == '>')
+			else if (c == '>' && closes.Remove(i))
 			{
 				builder.Append(')');
 			}
-			else if (c == '[')
+			else if (c == '[' && closes.Count > 0)
 			{
 				builder.Append('(');
 			}
-			else if (c == ']')
+			else if (c == ']' && closes.Count > 0)
 			{
 				builder.Append(')');
 			}
@@ -43,7 +59,7 @@ internal static partial class GenericArguments
 			{
 				builder.Append(", ");
 			}
-			else if (c != ' ' || (builder.Length > 0 && builder[builder.Length - 1] != ' '))
+			else if (c != ' ' || builder.Length == 0 || builder[builder.Length - 1] != ' ' || (closes.Count == 0 && typeArguments[i - 1] != ','))
 			{
 				builder.Append(c);
 			}

@@ -61,10 +61,10 @@ internal sealed partial class MainPass
 		return StartsWithKeywordAndParenthesis(line, CSharpKeywords.ElseIf);
 	}
 
-	// "else" followed by its statement on the same line ("else" alone is a keyword line)
-	private static bool IsElse(string line)
+	// "for (...)" opening a for loop (a line "else" alone is a keyword line of its own)
+	private static bool IsFor(string line)
 	{
-		return StringHelper.StartsWithAt(line, 0, CSharpKeywords.Else, true, true) && !IsElseIf(line);
+		return StartsWithKeywordAndParenthesis(line, CSharpKeywords.For);
 	}
 
 	// "while (...)" opening a loop, or "} while (...)" ending a do loop
@@ -89,9 +89,11 @@ internal sealed partial class MainPass
 		return StringHelper.StartsWithAt(code, 0, "End", false, true) || StringHelper.StartsWithAt(code, 0, "Loop", false, true) || StringHelper.StartsWithAt(code, 0, "Next", false, true);
 	}
 
-	// verbatim identifiers: "@class" becomes "[class]" where the name is a VB keyword, else the plain name
+	// verbatim identifiers: "@class" becomes "[class]" where the name is a VB keyword, else the plain name; the
+	// keyword "return" is VB's "Return" already here (the statement conversions that follow look for "Return")
 	private static void PrepareLine(ref string line)
 	{
+		line = StringHelper.ReplaceWord(line, CSharpKeywords.Return, VBKeywords.Return, true, true);
 		int index = -1;
 		while ((index = StringHelper.IndexOfCode(line, '@', index + 1)) > -1)
 		{
@@ -247,14 +249,26 @@ internal sealed partial class MainPass
 		lines.Insert(lineIndex + 1, indent + "{");
 	}
 
-	// the '{' on the line after a block header: the header's block was pushed already
+	// the body of a block header is a block in braces: the '{' on the line after the header moves the header's block
+	// (pushed just after) to wait for its '}'; a body without braces (a statement, or a header with its own block) is
+	// put in braces here
 	private static void RemoveOpeningBrace(List<string> lines, int lineIndex)
 	{
 		int next = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
-		if (next > -1 && lines[next].Trim() == "{")
+		if (next == -1 || lines[next].Trim() == "{" || lines[next].Trim() == "}")
 		{
-			lines[next] = "ignore";
+			return;
 		}
+
+		int end = Copyright_LorriVik_g816._g822(lines, next);
+		if (end == -1)
+		{
+			end = next;
+		}
+
+		string indent = StringHelper.GetIndent(lines[lineIndex]);
+		lines.Insert(end + 1, indent + "}");
+		lines.Insert(next, indent + "{");
 	}
 
 	// the block following the line (already commented out) is commented out too
@@ -305,11 +319,12 @@ internal sealed partial class MainPass
 				end++;
 			}
 			string typeName = code.Substring(0, end);
-			if (typeName.Length == 0 || LanguageKeywords.IsCSharpKeyword(typeName) && !IsPredefinedTypeName(typeName))
+			if (typeName.Length == 0 || LanguageKeywords.IsCSharpKeyword(typeName) && !IsPredefinedTypeName(typeName) || typeName == VBKeywords.Return)
 			{
 				return false;
 			}
-			if (end < code.Length && code[end] == '<')
+			// the type arguments, in VB form already where the type names were converted ("List(Of Integer) list")
+			if (end < code.Length && (code[end] == '<' || StringHelper.StartsWithAt(code, end, "(Of ", false, true)))
 			{
 				end = BracketHelper.FindClosingBracket(code, end);
 				if (end == -1)
@@ -445,11 +460,16 @@ internal sealed partial class MainPass
 			}
 		}
 	}
-	// the C# operators that VB writes otherwise, for a statement: sizeof(T) and a call on an awaited result
+	// the C# operators that VB writes otherwise, for a statement: sizeof(T) and a call on an awaited result; a
+	// statement "throw e" becomes "Throw e"
 	private static void ConvertStatementExpressions(ref string line)
 	{
 		_g3980(ref line);
 		_g3983(ref line);
+		if (StringHelper.StartsWithAt(line, 0, CSharpKeywords.Throw, true, true))
+		{
+			line = StringHelper.Replace(line, CSharpKeywords.Throw, VBKeywords.Throw, false, true);
+		}
 	}
 
 	// "ref", "out" and "in" before arguments are dropped (VB passes ByRef where the parameter is ByRef); in a

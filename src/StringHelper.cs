@@ -58,6 +58,12 @@ internal static class StringHelper
 		return string.Equals(first, second, StringComparison.OrdinalIgnoreCase);
 	}
 
+	// whether two names clash in VB only: the same ignoring case, yet not the same name (a member never clashes with itself)
+	public static bool _g2617(string first, string second)
+	{
+		return EqualsIgnoreCase(first, second) && !string.Equals(first, second, StringComparison.Ordinal);
+	}
+
 	// ordinal position of value in text from start, or -1
 	public static int IndexOf(string text, string value)
 	{

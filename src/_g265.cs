@@ -93,6 +93,7 @@ internal sealed class AssemblyReferences
 
 	public void StartLoading()
 	{
+		loadingComplete = false;
 		System.Threading.Thread loader = new System.Threading.Thread(LoadAll);
 		loader.Start();
 	}

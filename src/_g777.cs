@@ -2,6 +2,7 @@
 internal enum _g777
 {
 	HeaderState,
-	WaitingForOpeningBrace,
+	// the header state is the wait for the '{' (LeadingTrivia.cs and the brace handling name it either way)
+	WaitingForOpeningBrace = HeaderState,
 	WaitingForClosingBrace
 }

@@ -1054,7 +1054,7 @@ internal static class MethodDeclarationConverter {
         }
     }
     public static bool FindNewModifier(string line, out int position) {
-        int newIndex = StringHelper.IndexOfWord(line, VBKeywords.New, 0, true);
+        int newIndex = StringHelper.IndexOfWord(line, VBKeywords.New, 0, false);
         if (newIndex > -1) {
             int equalsIndex = line.IndexOf('=');
             if (equalsIndex == -1 || newIndex < equalsIndex) {

@@ -22,6 +22,7 @@ internal static class AttributeText
 			rest = rest.Substring(close + 1).TrimStart();
 		}
 
-		text = rest;
+		// the declaration after the attributes keeps the line's indentation
+		text = rest.Length > 0 ? StringHelper.GetIndent(text) + rest : rest;
 	}
 }

@@ -33,7 +33,7 @@ internal static class VisibilityKeywords
 
 	public static void UpdateVisibilityKeyword(ref string result, bool handleOverridable, bool replaceFriendFirst)
 	{
-		if (!string.IsNullOrWhiteSpace(result))
+		if (!DeclarationAnalyzer.HasAccessModifier(result))
 		{
 			if (replaceFriendFirst)
 			{
@@ -44,26 +44,26 @@ internal static class VisibilityKeywords
 				}
 				if (handleOverridable)
 				{
-					result = StringHelper.GetIndent(result) + VBKeywords.NotInheritable + " " + result.Trim();
+					result = StringHelper.GetIndent(result) + VBKeywords.Friend + " " + result.Trim();
 					return;
 				}
-				result = StringHelper.GetIndent(result) + VBKeywords.NotOverridable + " " + result.Trim();
+				result = StringHelper.GetIndent(result) + VBKeywords.Private + " " + result.Trim();
 				return;
 			}
 		}
 		else
 		{
-			if (StringHelper.IndexOfCode(result, CSharpKeywords.Sealed + " " + CSharpKeywords.Internal,
+			if (StringHelper.IndexOfCode(result, CSharpKeywords.Private + " " + CSharpKeywords.Protected,
 				0, true) > -1)
 			{
 				result = StringHelper.Replace(result,
-					CSharpKeywords.Sealed + " " + CSharpKeywords.Internal, VBKeywords.NotOverridable + " " + VBKeywords.Friend, false, true);
+					CSharpKeywords.Private + " " + CSharpKeywords.Protected, VBKeywords.Private + " " + VBKeywords.Protected, false, true);
 				return;
 			}
-			result = StringHelper.Replace(result, CSharpKeywords.New, VBKeywords.Shadows, false, true);
+			result = StringHelper.Replace(result, CSharpKeywords.Public, VBKeywords.Public, false, true);
+			result = StringHelper.Replace(result, CSharpKeywords.Protected, VBKeywords.Protected, false, true);
 			result = StringHelper.Replace(result, CSharpKeywords.Internal, VBKeywords.Friend, false, true);
-			result = StringHelper.Replace(result, CSharpKeywords.Sealed, VBKeywords.NotInheritable, false, true);
-			result = StringHelper.Replace(result, CSharpKeywords.Sealed, VBKeywords.NotOverridable, false, true);
+			result = StringHelper.Replace(result, CSharpKeywords.Private, VBKeywords.Private, false, true);
 		}
 	}
 }

@@ -325,7 +325,7 @@ internal sealed partial class MainPass
                         line = StringHelper.Replace(line, left + " ?? " + right, replacement, false, true);
                     }
 
-                    Conversion.Session.CurrentLine = line;
+                    MainPass.CurrentLine = line;
 
                     continue;
                 }

@@ -118,7 +118,7 @@ internal sealed partial class MainPass
 
 		if (isArray && TypeScope.Instance.NestingDepth > 0 && TypeScope.Instance.IsModule && !context._g3915)
 		{
-			line = Conversion.Session.CurrentLine;
+			line = MainPass.CurrentLine;
 
 			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
 
@@ -144,7 +144,7 @@ internal sealed partial class MainPass
 	{
 		attributeOnly = false;
 
-		Conversion.Session.CurrentLine = line;
+		MainPass.CurrentLine = line;
 
 		ConversionMethodAttribute.SetAttributesProperty(ref line, out pendingAttribute, out trailingText, out hasPendingAttribute, out extraText);
 
@@ -479,7 +479,7 @@ internal sealed partial class MainPass
 
 		if (visibility.Length > 0)
 		{
-			if (Conversion.Session.CurrentLine.IndexOf(':') > -1)
+			if (MainPass.CurrentLine.IndexOf(':') > -1)
 			{
 				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + Indentation.Unit + VBKeywords._g3422 + " " + visibility + rowColumnExpressions;
 			}
@@ -717,7 +717,7 @@ internal sealed partial class MainPass
 
 		if (usedRemarkNames.Count > 0)
 		{
-			if (Conversion.Session.CurrentLine.IndexOf(':') > -1)
+			if (MainPass.CurrentLine.IndexOf(':') > -1)
 			{
 				string paramNames = "";
 				foreach (string name in usedRemarkNames)

@@ -1,16 +1,113 @@
 using System;
-using System.IO;
+using System.Collections.Generic;
+using System.Text;
 using Xunit;
 
 public class StatementTests
 {
-	[Fact]
-	public void Explore()
+	// a nested statement conversion, then the final pass, as the program converts a statement
+	private static string ConvertStatement(string code)
 	{
-		foreach (string file in Directory.GetFiles("/tmp/W2", "*.cs"))
-		{
-			SingleFileConversion.Convert(File.ReadAllText(file), Path.GetFileName(file), "/tmp/W2", c => c.Run(), out string result, out string messages, out bool stop);
-			File.WriteAllText(file + ".vb", result + "\n---MESSAGES---\n" + messages + "\n---NOTES---\n" + Notes.StatusMessage);
-		}
+		UserSymbolTracker.Instance.Reset();
+		Notes._g2307();
+		return FinalPassConversionTransformation.Convert(MainPass.Convert(code, true, null, false), "", false).Trim();
+	}
+
+	[Fact]
+	public void CountingForLoopBecomesForNextAndOtherForLoopBecomesWhile()
+	{
+		UserSymbolTracker.Instance.Reset();
+		string line = "for (int i = 0; i < 10; i++)";
+		LoopConverter.ConvertForToForNext(ref line, new List<string> { line, "{", "Go(i);", "}" }, 0, 0, true, out string variable, out bool cannotConvert, out _);
+		Assert.False(cannotConvert);
+		Assert.Equal("i", variable);
+		Assert.Equal("For i As Integer = 0 To 9", line);
+
+		line = "for (int j = 10; j >= 0; j -= 2)";
+		LoopConverter.ConvertForToForNext(ref line, new List<string> { line, "{", "}" }, 0, 0, true, out _, out cannotConvert, out _);
+		Assert.Equal("For j As Integer = 10 To 0 Step -2", line);
+
+		// a limit the body changes, or a condition with && cannot be a For/Next: the caller makes it a While loop
+		line = "for (int n = 0; n < items.Count; n++)";
+		LoopConverter.ConvertForToForNext(ref line, new List<string> { line, "{", "items.Add(1);", "}" }, 0, 0, true, out _, out cannotConvert, out _);
+		Assert.True(cannotConvert);
+
+		UserSymbolTracker.Instance.Reset();
+		line = "for (int k = 0; k < n && ok; k++)";
+		LoopConverter.ConvertForToForNext(ref line, new List<string> { line, "{", "}" }, 0, 0, true, out _, out cannotConvert, out _);
+		Assert.True(cannotConvert);
+		StringBuilder output = new StringBuilder();
+		LoopConverter.ConvertForToWhile(ref line, output, (MainPass)Activator.CreateInstance(typeof(MainPass), true), out string iterator);
+		Assert.Equal("Do While k < n && ok", line);
+		Assert.Equal("\r\nDim k As Integer = 0", output.ToString());
+		Assert.Equal("\r\n" + Indentation.Unit + "k += 1", iterator);
+	}
+
+	[Fact]
+	public void ForEachBecomesForEach()
+	{
+		UserSymbolTracker.Instance.Reset();
+		string line = "foreach (var item in items)";
+		LoopConverter.ConvertForEach(ref line, 0, out string variable, out _);
+		Assert.Equal("For Each item In items", line);
+		Assert.Equal("item", variable);
+
+		line = "foreach (string s in names)";
+		LoopConverter.ConvertForEach(ref line, 0, out variable, out _);
+		Assert.Equal("For Each s As String In names", line);
+	}
+
+	[Fact]
+	public void CSharpOperatorsBecomeTheirVBForms()
+	{
+		Assert.Equal("Dim a As Integer = If(n > 0, 1, 2)", ConvertStatement("int a = n > 0 ? 1 : 2;"));
+		Assert.Equal("Dim s As String = If(o, \"none\")", ConvertStatement("string s = o ?? \"none\";"));
+		Assert.Equal("Dim b As Boolean = a = 1", ConvertStatement("bool b = a == 1;"));
+		Assert.Equal("Dim b As Boolean = x AndAlso y OrElse Not z", ConvertStatement("bool b = x && y || !z;"));
+		Assert.Equal("Dim m As Integer = a Mod 2", ConvertStatement("int m = a % 2;"));
+		Assert.Equal("i += 1", ConvertStatement("i++;"));
+	}
+
+	[Fact]
+	public void HexAndBinaryLiteralsBecomeVBLiterals()
+	{
+		string line = "int h = 0x1F + 0xff;";
+		StatementsCS.ConvertHexLiterals(ref line);
+		Assert.Equal("int h = &H1F + &Hff;", line);
+
+		line = "int b = 0b1010;";
+		StatementsCS.ConvertBinaryLiterals(ref line);
+		Assert.Equal("int b = &B1010;", line);
+	}
+
+	[Fact]
+	public void CastsBecomeConversionFunctionsOrCType()
+	{
+		string line = "t = (string)o; f = (Foo)bar; d = (double)i;";
+		_g1203._g1204(ref line, new List<string> { line }, 0, false);
+		Assert.Equal("t = CStr(o); f = CType(bar, Foo); d = CDbl(i);", line);
+	}
+
+	[Fact]
+	public void GenericTypeNamesBecomeOfLists()
+	{
+		string line = "List<int> x = new Dictionary<string, List<Foo>>();";
+		GenericTypeConverter.ConvertAngleBrackets(ref line);
+		Assert.Equal("List(Of int) x = new Dictionary(Of string, List(Of Foo))();", line);
+
+		line = "if (a < b && c > d)";
+		GenericTypeConverter.ConvertAngleBrackets(ref line);
+		Assert.Equal("if (a < b && c > d)", line);
+	}
+
+	[Fact]
+	public void CSharpTypeKeywordsBecomeVBTypeNames()
+	{
+		Assert.Equal("Integer", TypeNameConversion.ConvertTypeName("int"));
+		Assert.Equal("UInteger", TypeNameConversion.ConvertTypeName("uint"));
+		Assert.Equal("Single", TypeNameConversion.ConvertTypeName("float"));
+		Assert.Equal("Object", TypeNameConversion.ConvertTypeName("dynamic"));
+		Assert.Equal("Foo", TypeNameConversion.ConvertTypeName("Foo"));
+		Assert.Equal("Dictionary(Of String, Integer) x; String interior", TypeNameConversion.ReplaceTypeKeywords("Dictionary(Of string, int) x; string interior"));
 	}
 }

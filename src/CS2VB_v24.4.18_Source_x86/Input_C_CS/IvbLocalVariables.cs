@@ -23,7 +23,7 @@ internal static class LocalVariables
 		declaration = declaration.Trim();
 		if (StringHelper.IndexOfWord(declaration, CSharpKeywords.Static, 0, true) > - 1) //static
 		{
-			declaration = StringHelper.ReplaceWord(declaration, CSharpKeywords.Static, VBKeywords.Static, false, true);
+			declaration = StringHelper.ReplaceWord(declaration, CSharpKeywords.Static, VBKeywords.Shared, false, true);
 		}
 
 		string typeText, remainder;
@@ -40,7 +40,7 @@ internal static class LocalVariables
 				}
 				int wordLength = position;
 				word = declaration.Substring(0, wordLength);
-				if (word == VBKeywords.Public || word == VBKeywords.Private || word == VBKeywords.Protected || word == VBKeywords.Friend || word == VBKeywords.Const || word == VBKeywords.Static || word == VBKeywords.ReadOnly || word == VBKeywords.Shadows || word == VBKeywords.Dim)
+				if (word == VBKeywords.Public || word == VBKeywords.Private || word == VBKeywords.Protected || word == VBKeywords.Friend || word == VBKeywords.Const || word == VBKeywords.Shared || word == VBKeywords.ReadOnly || word == VBKeywords.Shadows || word == VBKeywords.Dim)
 				{
 					if (modifiers.Length == 0)
 					{
@@ -74,7 +74,7 @@ internal static class LocalVariables
 				}
 				int wordLength = position;
 				string staticWord = declaration.Substring(0, wordLength);
-				if (staticWord == VBKeywords.Static)
+				if (staticWord == VBKeywords.Shared)
 				{
 					if (modifiers.Length == 0)
 					{
@@ -103,6 +103,15 @@ internal static class LocalVariables
 		if (typeText.Length == 0)
 		{
 			return false;
+		}
+		// the type name takes its C# type arguments along ("List<string>"): the generics are made VB later on the whole line
+		if (typeText.Length < declaration.Length && declaration[typeText.Length] == '<')
+		{
+			int closeAngle = BracketHelper.FindClosingAngleBracket(declaration, typeText.Length);
+			if (closeAngle > -1)
+			{
+				typeText = declaration.Substring(0, closeAngle + 1);
+			}
 		}
 
 
@@ -277,7 +286,7 @@ internal static class LocalVariables
 					{
 						isFriend = StringHelper.IndexOfWord(line, VBKeywords.Friend, 0, true) > - 1 && StringHelper.IndexOfWord(line, VBKeywords.Protected, 0, true) == - 1;
 					}
-					UserSymbolTracker.Instance.TrackField(names[index], isPrivate, procedureName, typeName, StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1, isReadOnly, typeArguments, arraySize, true, isFriend, false);
+					UserSymbolTracker.Instance.TrackField(names[index], isPrivate, procedureName, typeName, StringHelper.IndexOfWord(modifiers, VBKeywords.Shared, 0, true) > - 1, isReadOnly, typeArguments, arraySize, true, isFriend, false);
 
 					if (isReadOnly)
 					{
@@ -322,7 +331,7 @@ internal static class LocalVariables
 		{
 			if (modifiers.Length > 0)
 			{
-				if (StringHelper.StartsWithAt(modifiers, 0, VBKeywords.Static, false, true))
+				if (StringHelper.StartsWithAt(modifiers, 0, VBKeywords.Shared, false, true))
 				{
 					line = StringHelper.GetIndent(line) + modifiers;
 				}
@@ -492,7 +501,7 @@ internal static class LocalVariables
 					fieldSize = arraySize;
 				}
 
-				bool isStatic = StringHelper.IndexOfWord(modifiers, VBKeywords.Static, 0, true) > - 1;
+				bool isStatic = StringHelper.IndexOfWord(modifiers, VBKeywords.Shared, 0, true) > - 1;
 				UserSymbolTracker.Instance.TrackLocal(names[index], false, fieldType, owner.BlockStack.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Copyright_LorriVik_g3596, owner.CurrentTypeName.Length > 0, false);
 			}
 

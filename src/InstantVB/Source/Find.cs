@@ -104,8 +104,8 @@ public static class Find
                             destinationFolder = "";
                         else
                             destinationFolder = subfolders2.Substring(0, lastIndexOfBackslash);
-                        projects.Add(relativePath);
-                        subfolders.Add(destinationFolder);
+                        projects.Add(relativePath.Replace('\\', Path.DirectorySeparatorChar));
+                        subfolders.Add(destinationFolder.Replace('\\', Path.DirectorySeparatorChar));
 
                         SwitchProjectGUIDs(ref line);
                     }

@@ -95,7 +95,7 @@ internal static class FirstPass
 				parenthesisDepth--;
 			}
 
-			if (c == '{' && (parenthesisDepth > 0 || inlineBraceDepth > 0 || IsInitializerBrace(current.ToString())))
+			if (c == '{' && (parenthesisDepth > 0 || inlineBraceDepth > 0 || IsInitializerBrace(current.ToString()) || IsAccessorList(code, i)))
 			{
 				inlineBraceDepth++;
 				current.Append(c);
@@ -104,6 +104,11 @@ internal static class FirstPass
 			{
 				inlineBraceDepth--;
 				current.Append(c);
+				// an automatic property ("{ get; set; }") stays on its line, which ends there unless an initializer follows
+				if (inlineBraceDepth == 0 && parenthesisDepth == 0 && NextCodeChar(code, i + 1) != '=' && IsAccessorList(code, code.LastIndexOf('{', i)))
+				{
+					Flush(lines, current, depth, ref classCount);
+				}
 			}
 			else if (c == '{' || c == '}')
 			{
@@ -118,6 +123,12 @@ internal static class FirstPass
 				current.Append(c);
 				Flush(lines, current, depth, ref classCount);
 			}
+			else if (c == ':' && parenthesisDepth == 0 && inlineBraceDepth == 0 && IsCaseLabel(current.ToString(), code, i))
+			{
+				// a case label ("case 1:", "default:") stands on a line of its own
+				current.Append(c);
+				Flush(lines, current, depth, ref classCount);
+			}
 			else if (c != '\r')
 			{
 				current.Append(c);
@@ -125,6 +136,7 @@ internal static class FirstPass
 			i++;
 		}
 		Flush(lines, current, depth, ref classCount);
+		IndentCaseBodies(lines);
 
 		if (ConversionLog.Enabled)
 		{
@@ -145,11 +157,104 @@ internal static class FirstPass
 			return;
 		}
 
+		// a control statement and its body statement ("if (a) x = 1;", "else x = 2;") go on lines of their own, the
+		// body in braces
+		int bodyStart = EmbeddedStatementStart(text);
+		if (bodyStart > 0)
+		{
+			string indent = StringHelper.Repeat(System.Math.Max(depth, 0), Indentation.Unit);
+			lines.Add(indent + text.Substring(0, bodyStart).TrimEnd());
+			lines.Add(indent + "{");
+			current.Append(text.Substring(bodyStart).TrimStart());
+			Flush(lines, current, depth + 1, ref classCount);
+			lines.Add(indent + "}");
+			return;
+		}
+
 		if (IsTypeDeclaration(text))
 		{
 			classCount++;
 		}
 		lines.Add(StringHelper.Repeat(System.Math.Max(depth, 0), Indentation.Unit) + text);
+	}
+
+	// the statements under a case label stand one level deeper than the label
+	private static void IndentCaseBodies(List<string> lines)
+	{
+		List<int> labelIndents = new List<int>();
+		for (int i = 0; i < lines.Count; i++)
+		{
+			string code = lines[i].Trim();
+			if (code.Length == 0)
+			{
+				continue;
+			}
+
+			int indent = StringHelper.GetIndent(lines[i]).Length;
+			bool isLabel = StringHelper.EndsWith(code, ':') && (StringHelper.StartsWithAt(code, 0, "case", false, true) || StringHelper.RemoveWhitespace(code) == "default:");
+			while (labelIndents.Count > 0 && (labelIndents[labelIndents.Count - 1] > indent || labelIndents[labelIndents.Count - 1] == indent && (isLabel || code == "}")))
+			{
+				labelIndents.RemoveAt(labelIndents.Count - 1);
+			}
+
+			if (labelIndents.Count > 0)
+			{
+				lines[i] = StringHelper.Repeat(labelIndents.Count, Indentation.Unit) + lines[i];
+			}
+
+			if (isLabel)
+			{
+				labelIndents.Add(indent);
+			}
+		}
+	}
+
+	// the ':' at colonIndex ends the case label written before it in the switch ("case 1", "default"), not a "::" or
+	// the ':' of a conditional expression in the label
+	private static bool IsCaseLabel(string textBefore, string code, int colonIndex)
+	{
+		string text = textBefore.Trim();
+		if ((colonIndex + 1 < code.Length && code[colonIndex + 1] == ':') || (colonIndex > 0 && code[colonIndex - 1] == ':'))
+		{
+			return false;
+		}
+
+		if (text == "default")
+		{
+			return true;
+		}
+
+		return StringHelper.StartsWithAt(text, 0, "case", false, true) && text.Length > "case".Length && StringHelper.IndexOfCode(text, '?', 0) == -1;
+	}
+
+	// where the body statement of a control statement written on its line starts, or -1
+	private static int EmbeddedStatementStart(string text)
+	{
+		if (!StringHelper.EndsWith(text, ';'))
+		{
+			return -1;
+		}
+
+		if (StringHelper.StartsWithAt(text, 0, "else", false, true) && !StringHelper.StartsWithAt(text, "else".Length, "if", true, true))
+		{
+			return text.Substring("else".Length).Trim().Length > 0 ? "else".Length : -1;
+		}
+
+		foreach (string keyword in new[] { "else if", "if", "while", "foreach", "for", "lock", "using", "fixed" })
+		{
+			int open = keyword.Length;
+			if (StringHelper.StartsWithAt(text, 0, keyword, false, true) && StringHelper.StartsWithAt(text, open, '(', true))
+			{
+				int close = BracketHelper.FindClosingBracket(text, text.IndexOf('(', open));
+				if (close > -1 && text.Substring(close + 1).Trim().TrimEnd(';').Trim().Length > 0)
+				{
+					return close + 1;
+				}
+				return -1;
+			}
+		}
+
+		return -1;
 	}
 
 	private static bool IsTypeDeclaration(string line)
@@ -177,12 +282,47 @@ internal static class FirstPass
 		}
 
 		char last = text[text.Length - 1];
-		if (last == '=' || last == ',' || last == '(' || last == '[' || last == ']' || last == '?' || StringHelper.EndsWith(text, "=>"))
+		if (last == '=' || last == ',' || last == '(' || last == '[' || last == '?' || StringHelper.EndsWith(text, "=>"))
 		{
 			return true;
 		}
 
 		return last != ')' && StringHelper.LastIndexOfWord(text, "new", -1, true) > -1;
+	}
+
+	// the brace at openIndex opens an automatic property's accessor list: "{ get; private set; }", "{ get; init; }"
+	private static bool IsAccessorList(string code, int openIndex)
+	{
+		int closeIndex = openIndex < 0 ? -1 : code.IndexOf('}', openIndex);
+		if (closeIndex == -1)
+		{
+			return false;
+		}
+
+		string body = code.Substring(openIndex + 1, closeIndex - openIndex - 1).Trim();
+		if (body.IndexOf('{') > -1 || !StringHelper.EndsWith(body, ';'))
+		{
+			return false;
+		}
+
+		foreach (string accessor in body.TrimEnd(';').Split(';'))
+		{
+			string[] words = accessor.Trim().Split(new char[] { ' ', '\t', '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+			if (words.Length == 0 || (words[words.Length - 1] != "get" && words[words.Length - 1] != "set" && words[words.Length - 1] != "init"))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	private static char NextCodeChar(string code, int index)
+	{
+		while (index < code.Length && char.IsWhiteSpace(code[index]))
+		{
+			index++;
+		}
+		return index < code.Length ? code[index] : '\0';
 	}
 
 	private static int SkipVerbatimString(string code, int quoteIndex)

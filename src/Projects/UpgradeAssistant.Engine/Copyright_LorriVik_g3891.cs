@@ -16,7 +16,7 @@ internal sealed partial class MainPass
 		else
 		{
 			cvm = new MainPass();
-			cvm._isInsideBlock = startInCodeBlock;
+			cvm._isLambdaBody = startInCodeBlock;
 		}
 		Stack<MainPass> CVMs = new Stack<MainPass>();
 		Stack<TypeScope> Visiting = new Stack<TypeScope>();
@@ -143,7 +143,7 @@ internal sealed partial class MainPass
 					{
 						if (StringHelper.StartsWithAt(theLine, 0, "#Region", true, true) || StringHelper.StartsWithAt(theLine, 0, "#End Region", true, true))
 						{
-							if (cvm._isInsideBlock)
+							if (cvm._isLambdaBody)
 							{
 								theLine = CodeComments.CommentOut(theLine);
 							}
@@ -165,7 +165,7 @@ internal sealed partial class MainPass
 
 					if (theLine.IndexOf('(') > -1 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine), "fixed("))
 					{
-						cvm._isInsideBlock = true;
+						cvm._isLambdaBody = true;
 						cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.FixedBlock, StringHelper.GetIndent(theLine), null));
 						Notes.Add(ControlFlags.FixedBlock);
 						theLine = CodeComments.CommentOut(theLine);
@@ -230,7 +230,7 @@ internal sealed partial class MainPass
 
 					bool isSub = false;
 					bool isFunction = false;
-					if (cvm._isAfterHeader)
+					if (cvm._isContinuation)
 					{
 						_g3959(theLine, Converted, ref TagPlusParams, hasAttributes, attributeLines, out bool enumHandled);
 
@@ -333,7 +333,7 @@ internal sealed partial class MainPass
 					}
 
 					StatementType CSharpStatement;
-					if (cvm._isInsideBlock)
+					if (cvm._isLambdaBody)
 					{
 						CSharpStatement = StatementType.Other;
 					}
@@ -460,7 +460,7 @@ internal sealed partial class MainPass
 							case StatementType.EnumHeader:
 								BeginGlobalNamespace(ref theLine, cvm, Converted);
 								cvm._hasPendingLine = true;
-								cvm._isAfterHeader = true;
+								cvm._isContinuation = true;
 								_g1250._g1254(ref theLine);
 								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
 								break;
@@ -499,7 +499,7 @@ internal sealed partial class MainPass
 									return true;
 								}
 
-								cvm._isInsideBlock = true;
+								cvm._isLambdaBody = true;
 								cvm._currentCount = 0;
 								cvm._currentIndex = 0;
 
@@ -583,6 +583,7 @@ internal sealed partial class MainPass
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty)
 					{
 						ConvertDeclarationPatterns(ref theLine);
+						QueryConversion.ConvertQuerySyntax(ref theLine);
 						LambdaConverter.ConvertInlineLambdas(ref theLine, isExpandableProp, cvm);
 						ConvertNullables(ref theLine);
 						if (IsSnippet)
@@ -593,7 +594,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other)
 					{
-						cvm._isInsideBlock = true;
+						cvm._isLambdaBody = true;
 
 						ConvertChecked(ref theLine, out inUncheckedRange);
 
@@ -643,7 +644,7 @@ internal sealed partial class MainPass
 								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
-						else if (IsElse(theLine))
+						else if (IsFor(theLine))
 						{
 							RemoveOpeningBrace(Lines, line);
 							_g3929(ref theLine, cvm, Converted, Lines, line);
@@ -761,6 +762,16 @@ internal sealed partial class MainPass
 							theLine = theLine.TrimEnd(':');
 							UserSymbolTracker.Instance.TrimLocals(cvm.BlockStack.Count);
 						}
+						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Case, true, true))
+						{
+							// "case 1:" and the labels after it become "Case 1, 2"; labels that share the default's
+							// statements are left to its "Case Else"
+							ConvertCaseLabel(ref theLine, cvm, Lines, line, out bool defaultFollows);
+							if (defaultFollows)
+							{
+								return false;
+							}
+						}
 						else if (StringHelper.StartsWithAt(theLine, 0, "yield", true, true))
 						{
 							theLine = StringHelper.ReplaceWord(theLine, "yield Return", VBKeywords.Yield, false, true);
@@ -842,7 +853,7 @@ internal sealed partial class MainPass
 
 						_g3982(ref theLine, cvm);
 
-						Copyright_LorriVik_g3991(ref theLine);
+						ConvertAssignments(ref theLine);
 
 						int zeqpos = theLine.IndexOf('=');
 						if (zeqpos > -1)
@@ -941,8 +952,10 @@ internal sealed partial class MainPass
 						}
 
 						ConvertCharToString(ref theLine);
+						StatementsCS.HandleCharacters(ref theLine);
 
 						_g1203._g1204(ref theLine, Lines, line, false);
+						_g1203._g1207(ref theLine);
 
 						CSConvert.Converter.ConvertObjectCreations(ref theLine, Lines, line, Converted, cvm, CommentTracker);
 
@@ -1004,7 +1017,7 @@ internal sealed partial class MainPass
 					{
 						if (TypeScope.Instance.IsModule || IsSnippet && inExtension)
 						{
-							theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Public + " ", "", false, true);
+							theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Shared + " ", "", false, true);
 						}
 					}
 

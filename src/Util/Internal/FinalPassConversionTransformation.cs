@@ -219,8 +219,13 @@ internal static class FinalPassConversionTransformation
 
 						if (line.Trim() == "Do")
 						{
-							int nextLineIndex = ExpressionHelper.FindNextCodeLine(lines, i);
-							if (nextLineIndex > -1)
+							// the "Loop While" line closing this Do (at its indent)
+							int nextLineIndex = i + 1;
+							while (nextLineIndex < lines.Count && !(StringHelper.GetIndent(lines[nextLineIndex]) == StringHelper.GetIndent(line) && StringHelper.StartsWith(lines[nextLineIndex].TrimStart(), "Loop")))
+							{
+								nextLineIndex++;
+							}
+							if (nextLineIndex < lines.Count && StringHelper.StartsWith(lines[nextLineIndex].TrimStart(), "Loop While "))
 							{
 								string nextLine = lines[nextLineIndex].TrimStart().Substring("Loop While ".Length).Trim();
 								if (StringHelper.StartsWith(nextLine, MainPass.ConditionalFlagPrefix) && IdentifierHelper.IsIdentifier(nextLine))

@@ -474,10 +474,10 @@ internal sealed partial class MainPass
 				switch (blocks[i]._g3662)
 				{
 
-					case BlockType.FunctionLambdaBlock:
-					case BlockType.SubLambdaBlock:
-					case BlockType.FunctionLocalDeclBlockConverted:
-					case BlockType.SubLocalDeclBlockConverted:
+					case BlockType.ForBlock:
+					case BlockType.ForEachBlock:
+					case BlockType.WhileBlock:
+					case BlockType.DoWhileBlock:
 						return blocks[i];
 				}
 			}
@@ -496,11 +496,11 @@ internal sealed partial class MainPass
 			{
 				switch (blocks[i]._g3662)
 				{
-					case BlockType.ParameterLambdaBlock:
-					case BlockType.FunctionLambdaBlock:
-					case BlockType.SubLambdaBlock:
-					case BlockType.FunctionLocalDeclBlockConverted:
-					case BlockType.SubLocalDeclBlockConverted:
+					case BlockType.SwitchBlock:
+					case BlockType.ForBlock:
+					case BlockType.ForEachBlock:
+					case BlockType.WhileBlock:
+					case BlockType.DoWhileBlock:
 						return blocks[i];
 				}
 			}

@@ -228,7 +228,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i].Signature._g552 && StringHelper.EqualsIgnoreCase(methodSymbols[i].Signature._g550, name))
+				if (!methodSymbols[i].Signature._g552 && StringHelper._g2617(methodSymbols[i].Signature._g550, name))
 				{
 					return true;
 				}
@@ -248,7 +248,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i].Signature._g552 && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount && StringHelper.EqualsIgnoreCase(methodSymbols[i].Signature._g550, name))
+				if (!methodSymbols[i].Signature._g552 && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount && StringHelper._g2617(methodSymbols[i].Signature._g550, name))
 				{
 					return true;
 				}
@@ -268,7 +268,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i].Signature._g553 && StringHelper.EqualsIgnoreCase(methodSymbols[i].Signature._g550, name))
+				if (methodSymbols[i].Signature._g553 && StringHelper._g2617(methodSymbols[i].Signature._g550, name))
 				{
 					return true;
 				}
@@ -288,7 +288,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
-				if (StringHelper.EqualsIgnoreCase(typeSymbols[i]._g550, name))
+				if (StringHelper._g2617(typeSymbols[i]._g550, name))
 				{
 					field = typeSymbols[i];
 					return true;
@@ -310,7 +310,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
-				if (StringHelper.EqualsIgnoreCase(typeSymbols[i]._g550, name))
+				if (StringHelper._g2617(typeSymbols[i]._g550, name))
 				{
 					return true;
 				}
@@ -329,7 +329,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
 		{
-			if (StringHelper.EqualsIgnoreCase(Copyright_LorriVik_g2671[i]._g550, name))
+			if (StringHelper._g2617(Copyright_LorriVik_g2671[i]._g550, name))
 			{
 				return true;
 			}
@@ -347,7 +347,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
 		{
-			if (Copyright_LorriVik_g2671[i]._g4058 == 0 && StringHelper.EqualsIgnoreCase(Copyright_LorriVik_g2671[i]._g550, name))
+			if (Copyright_LorriVik_g2671[i]._g4058 == 0 && StringHelper._g2617(Copyright_LorriVik_g2671[i]._g550, name))
 			{
 				return true;
 			}
@@ -366,7 +366,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			for (int i = 0; i < eventSymbols.Count; i++)
 			{
-				if (StringHelper.EqualsIgnoreCase(eventSymbols[i].Name, name))
+				if (StringHelper._g2617(eventSymbols[i].Name, name))
 				{
 					return true;
 				}
@@ -855,7 +855,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			matchedTypeName = GetTypeNameForIdentifier(name, out pascalName);
 
-			if (StringHelper.EqualsIgnoreCase(matchedTypeName, currentNamespace + "." + name))
+			if (StringHelper._g2617(matchedTypeName, currentNamespace + "." + name))
 			{
 				matchesTypeName = true;
 				convertedName = Options.ConversionOptions.ApplyRenamingToken(name);
@@ -2688,7 +2688,7 @@ internal sealed class UserSymbolTracker : _g1035
 				{
 					foreach (string typeParamName in typeParamNames)
 					{
-						if (StringHelper.EqualsIgnoreCase(name, typeParamName))
+						if (StringHelper._g2617(name, typeParamName))
 						{
 							reason = VariableKind.SameNameFieldAsClassGenericTypeParameter;
 
@@ -2725,7 +2725,7 @@ internal sealed class UserSymbolTracker : _g1035
 					{
 						foreach (string sTypeParam in methodTypeParamNames)
 						{
-							if (StringHelper.EqualsIgnoreCase(name, sTypeParam))
+							if (StringHelper._g2617(name, sTypeParam))
 							{
 								reason = VariableKind.SameNameLocalAsMethodGenericTypeParameter;
 

@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Mono.Cecil;
+using Xunit;
+
+public class AssemblyReferenceTests
+{
+	// the framework assemblies go into the program's framework set and are loaded on its loading thread
+	[Fact]
+	public void FrameworkAssemblyTypesMembersAndExtensionMethodsBecomeKnown()
+	{
+		AssemblyReferences shared = CSConvert.Converter._g108;
+		try
+		{
+			string error = "";
+			Assert.True(shared.TryAddAssembly(typeof(object).Assembly.Location, true, ref error), error);
+			Assert.True(shared.TryAddAssembly(typeof(Enumerable).Assembly.Location, true, ref error), error);
+			shared.StartLoading();
+			Stopwatch clock = Stopwatch.StartNew();
+			while (!shared.IsLoadingComplete() && clock.Elapsed < TimeSpan.FromMinutes(2))
+				Thread.Sleep(50);
+			Assert.True(shared.IsLoadingComplete());
+
+			// public types and their members
+			Assert.True(CSConvert.Converter.MatchesSecondaryName("System.Linq.Enumerable"));
+			Assert.True(CSConvert.Converter.IsKnownType("Stream"));
+			Assert.False(CSConvert.Converter.IsKnownType("NoSuchTypeAnywhere"));
+			Assert.NotNull(CSConvert.Converter._g113("System.Collections.Generic.List", 1));
+
+			// an overridable method of a class that is not sealed
+			Assert.True(CSConvert.Converter.IsKnownMember("System.IO.Stream", "Read", 0));
+			Assert.Contains("Read", CSConvert.Converter.GetSecondaryRelatedTypes("System.IO.Stream", 0));
+			Assert.False(CSConvert.Converter.IsKnownMember("System.String", "Trim", 0));
+
+			// Enumerable's extension methods are found for a type that implements the interface they extend
+			using AssemblyDefinition collections = AssemblyDefinition.ReadAssembly(typeof(HashSet<>).Assembly.Location);
+			IReadOnlyList<LorriVik.ExtensionMethodMatch> matches = ExtensionMethodRegistry.GetSharedExtensionMethods(collections.MainModule.GetType("System.Collections.Generic.HashSet`1"));
+			Assert.All(matches, match => Assert.Equal("System.Collections.Generic.HashSet", match.FullTypeName));
+			Assert.Contains(matches.SelectMany(match => match.Methods), method => method.Name == "Cast" && method.DeclaringType.FullName == "System.Linq.Enumerable");
+		}
+		finally
+		{
+			shared.Clear();
+		}
+	}
+
+	[Fact]
+	public void PathThatIsNotAnAssemblyIsRefused()
+	{
+		string path = Path.Combine(Path.GetTempPath(), "ivb-not-an-assembly-" + Guid.NewGuid().ToString("N") + ".dll");
+		File.WriteAllText(path, "not an assembly");
+		try
+		{
+			AssemblyReferences references = new AssemblyReferences();
+			string error = "";
+			Assert.False(references.TryAddAssembly(path, false, ref error));
+			Assert.StartsWith("The assembly '" + path + "' could not be read: ", error);
+			Assert.Empty(references.Assemblies);
+		}
+		finally
+		{
+			File.Delete(path);
+		}
+	}
+}
