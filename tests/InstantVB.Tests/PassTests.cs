@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using Xunit;
+
+public class PassTests
+{
+	[Fact]
+	public void CSharpFileGoesThroughAllPassesToVB()
+	{
+		string code = @"using System;
+using System.Linq;
+
+namespace Demo
+{
+    public class Counter
+    {
+        private int total;
+
+        public event EventHandler Changed;
+
+        public int Total
+        {
+            get { return total; }
+            set { total = value; }
+        }
+
+        public Counter(int start)
+        {
+            total = start;
+            Changed += OnChanged;
+        }
+
+        private void OnChanged(object sender, EventArgs e)
+        {
+            total = 0;
+        }
+
+        public int Sum(int[] values)
+        {
+            for (int i = 0; i < values.Length; i++)
+            {
+                if (values[i] > 0)
+                {
+                    total += values[i];
+                }
+                else
+                {
+                    total -= 1;
+                }
+            }
+            foreach (int v in values)
+            {
+                switch (v)
+                {
+                    case 1:
+                    case 2:
+                        total++;
+                        break;
+                    default:
+                        break;
+                }
+            }
+            Func<int, int> twice = x => x * 2;
+            var big = from v in values where v > 3 select v;
+            return twice(total) + big.Count();
+        }
+    }
+}
+";
+		UserSymbolTracker.Instance.Reset();
+		VBConvertIntermediateResult conversion = new VBConvertIntermediateResult(code, false, "");
+		conversion.Run();
+		string vb = conversion.Result;
+
+		Assert.Contains("Imports System.Linq", vb);
+		Assert.Contains("Namespace Demo", vb);
+		Assert.Contains("\tPublic Class Counter", vb);
+		Assert.Contains("Public Property Total() As Integer", vb);
+		Assert.Contains("Public Sub New(start As Integer)", vb);
+		Assert.Contains("AddHandler Me.Changed, AddressOf OnChanged", vb);
+		Assert.Contains("Private Sub OnChanged(sender As Object, e As EventArgs)", vb);
+		Assert.Contains("Public Function Sum(values() As Integer) As Integer", vb);
+		Assert.Contains("For i As Integer = 0 To values.Length - 1", vb);
+		Assert.Contains("If values(i) > 0 Then", vb);
+		Assert.Contains("\t\t\t\tElse", vb);
+		Assert.Contains("End If", vb);
+		Assert.Contains("For Each v As Integer In values", vb);
+		Assert.Contains("Select Case v", vb);
+		Assert.Contains("Case 1, 2", vb);
+		Assert.Contains("End Select", vb);
+		Assert.Contains("Function(x) x * 2", vb);
+		Assert.Contains("Dim big = From v In values Where v > 3 Select v", vb);
+		Assert.Contains("End Function", vb);
+		Assert.Contains("\tEnd Class", vb);
+		Assert.EndsWith("End Namespace", vb.TrimEnd());
+	}
+
+	[Fact]
+	public void FilesRunnerConvertsATypeUsedByAnotherFileAsItsMembers()
+	{
+		string source = Directory.CreateTempSubdirectory().FullName;
+		string target = Directory.CreateTempSubdirectory().FullName;
+		File.WriteAllText(Path.Combine(source, "Shape.cs"), "namespace Demo\n{\n    public class Shape\n    {\n        public int Area { get; set; }\n        public void Scale(int factor) { Area = Area * factor; }\n    }\n}\n");
+		File.WriteAllText(Path.Combine(source, "Use.cs"), "namespace Demo\n{\n    public class Use\n    {\n        public int Run()\n        {\n            Shape s = new Shape();\n            s.Scale(2);\n            return s.Area;\n        }\n    }\n}\n");
+
+		MyNamespaceConversionRunner runner = new MyNamespaceConversionRunner(false, new[] { Path.Combine(source, "Shape.cs"), Path.Combine(source, "Use.cs") }, target, new[] { "", "" });
+		runner.SetProgress(new Progress<string>(_ => { }), null, null, null);
+		runner.Convert();
+		Assert.Contains("Public Sub Scale(factor As Integer)", File.ReadAllText(Path.Combine(target, "Shape.vb")));
+		string use = File.ReadAllText(Path.Combine(target, "Use.vb"));
+		Assert.Contains("Dim s = New Shape()", use);
+		Assert.Contains("s.Scale(2)", use);
+		Assert.Contains("Return s.Area", use);
+	}
+}
