@@ -150,13 +150,13 @@ internal static class TypeNameConversion
 
 	public static bool IsKnownMethod(string name, int arity)
 	{
-		if (UserSymbolTracker.Instance.IsDelegateType(name, arity)) // method in current file
+		if (UserSymbolTracker.Instance.IsSubDelegate(name, arity)) // method in current file
 			return true;
 
-		if (CSConvert.Converter.HasExtensionMethod(name, arity))
+		if (CSConvert.Converter.HasIndexer(name, arity))
 			return true;
 
-		return false;
+		return name == "Action" || name == "System.Action"; // framework Sub delegate when no references are loaded
 	}
 
 	public static bool IsKnownType(string name, int arity)

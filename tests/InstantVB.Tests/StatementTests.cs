@@ -110,4 +110,37 @@ public class StatementTests
 		Assert.Equal("Foo", TypeNameConversion.ConvertTypeName("Foo"));
 		Assert.Equal("Dictionary(Of String, Integer) x; String interior", TypeNameConversion.ReplaceTypeKeywords("Dictionary(Of string, int) x; string interior"));
 	}
+
+	// a snippet through all passes, as the single-file job converts it
+	private static string ConvertSnippet(string code)
+	{
+		UserSymbolTracker.Instance.Reset();
+		Notes._g2307();
+		VBConvertIntermediateResult conversion = new VBConvertIntermediateResult(code, false, "");
+		conversion.Run();
+		return conversion.Result.Trim();
+	}
+
+	[Fact]
+	public void SwitchWithGroupedAndDefaultLabelsBecomesSelectCase()
+	{
+		Assert.Equal("Select Case n\r\n\tCase 1, 2\r\n\t\tGo()\r\n\tCase Else\r\n\t\tStop2()\r\nEnd Select",
+			ConvertSnippet("switch (n) { case 1: case 2: Go(); break; default: Stop2(); break; }").Replace(Indentation.Unit, "\t"));
+		Assert.Equal("If a <> b Then\r\n\tx = 1\r\nEnd If", ConvertSnippet("if (a != b) { x = 1; }").Replace(Indentation.Unit, "\t"));
+	}
+
+	[Fact]
+	public void CharAndEscapedStringLiteralsBecomeVBLiterals()
+	{
+		Assert.Equal("Dim c As Char = \"x\"c", ConvertSnippet("char c = 'x';"));
+		Assert.EndsWith("Dim e As String = \"a\" & vbTab & \"b\"\"c\"", ConvertSnippet("string e = \"a\\tb\\\"c\";"));
+		Assert.Equal("Dim q = \"c:\\temp\"", ConvertSnippet("var q = @\"c:\\temp\";"));
+		Assert.Equal("Dim w As String = \"say \"\"hi\"\"\"", ConvertSnippet("string w = @\"say \"\"hi\"\"\";"));
+	}
+
+	[Fact]
+	public void AsOperatorBecomesTryCast()
+	{
+		Assert.Equal("Dim u As String = TryCast(o, String)", ConvertSnippet("string u = o as string;"));
+	}
 }

@@ -33,7 +33,14 @@ internal static class FirstPass
 				{
 					end = code.Length - 1;
 				}
-				current.Append(code, i, end + 1 - i);
+				if (c == '@')
+				{
+					current.Append(MarkVerbatimString(code.Substring(i + 2, end - i - 2)));
+				}
+				else
+				{
+					current.Append(code, i, end + 1 - i);
+				}
 				i = end + 1;
 				continue;
 			}
@@ -323,6 +330,14 @@ internal static class FirstPass
 			index++;
 		}
 		return index < code.Length ? code[index] : '\0';
+	}
+
+	// a verbatim string's text in the marked form the final pass turns into a VB string: its doubled quotes and line
+	// breaks marked, its backslashes escaped so that the escape conversion leaves them as they are
+	private static string MarkVerbatimString(string text)
+	{
+		text = text.Replace("\"\"", "TangibleTempVerbatimDoubleQuote").Replace("\\", "\\\\").Replace("\r\n", "\n").Replace("\n", "TangibleTempVerbatimStringLiteralLineJoin");
+		return "\"TangibleTempVerbatimOpenTag" + text + "TangibleTempVerbatimCloseTag\"";
 	}
 
 	private static int SkipVerbatimString(string code, int quoteIndex)
