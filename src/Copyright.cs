@@ -202,6 +202,15 @@ internal static class
         }
     }
 
+    /// <summary>
+    /// Whether a Visual Basic line holds a query (From ... In), which needs the System.Linq import.
+    /// </summary>
+    public static bool IsQuery(string line)
+    {
+        int fromPos = StringHelper.IndexOfWord(line, VbFrom, 0, true);
+        return fromPos > -1 && StringHelper.NextChar(line, fromPos + VbFrom.Length) != '{' && StringHelper.IndexOfWord(line, VbIn, fromPos, true) > -1;
+    }
+
     private static int FindQuerySelect(string line, int fromPos)
     {
         int selectPos = fromPos;

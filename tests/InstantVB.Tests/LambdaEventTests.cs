@@ -9,6 +9,46 @@ public class LambdaEventTests
 		return (MainPass)Activator.CreateInstance(typeof(MainPass), true);
 	}
 
+	// a small C# file through all passes, as ConsoleConversion converts it
+	private static string ConvertFile(string members)
+	{
+		UserSymbolTracker.Instance.Reset();
+		VBConvertIntermediateResult conversion = new VBConvertIntermediateResult("using System;\nclass A\n{\n" + members + "}\n", false, "");
+		conversion.Run();
+		return conversion.Result;
+	}
+
+	[Fact]
+	public void BlockLambdaAssignedToActionBecomesSubLambda()
+	{
+		string vb = ConvertFile("    void M()\n    {\n        Action<int> act = n => { Console.WriteLine(n); };\n    }\n");
+		Assert.Contains("Dim act As Action(Of Integer) = Sub(n)\r\n\t\t\tConsole.WriteLine(n)\r\n\t\tEnd Sub", vb);
+	}
+
+	[Fact]
+	public void CallThroughDelegateFieldIsKept()
+	{
+		string vb = ConvertFile("    private Func<int,int> handler;\n    int M(int x)\n    {\n        return handler(x);\n    }\n");
+		Assert.Contains("Private handler As Func(Of Integer, Integer)", vb);
+		Assert.Contains("Return handler(x)", vb);
+	}
+
+	[Fact]
+	public void QueryWithoutUsingSystemLinqAddsTheImport()
+	{
+		string vb = ConvertFile("    object M(int[] values)\n    {\n        return from v in values where v > 3 select v;\n    }\n");
+		Assert.Contains("Return From v In values Where v > 3 Select v", vb);
+		Assert.StartsWith("Imports System.Linq\r\n", vb);
+	}
+
+	[Fact]
+	public void HandlerAddAndRemoveBecomeAddHandlerAndRemoveHandler()
+	{
+		string vb = ConvertFile("    public event EventHandler Changed;\n    void M()\n    {\n        Changed += OnChanged;\n        Changed -= OnChanged;\n    }\n    void OnChanged(object s, EventArgs e) { }\n");
+		Assert.Contains("AddHandler Me.Changed, AddressOf OnChanged", vb);
+		Assert.Contains("RemoveHandler Me.Changed, AddressOf OnChanged", vb);
+	}
+
 	[Fact]
 	public void ExpressionLambdaBecomesFunctionOrSubLambda()
 	{

@@ -158,6 +158,10 @@ internal static class FinalPassConversionTransformation
 						}
 
 						switchTransformation.RemoveQualifiers(ref line);
+						if (QueryConversion.IsQuery(line) && StringHelper.IndexOfCode(builder.ToString(), VBKeywords.Imports + " System.Linq\r\n", 0, true) == -1)
+						{
+							NamespaceUsage.MarkLinqUsed();
+						}
 						StatementsCS.ConvertBackTempPlaceholders(ref line);
 						StatementsCS.ConvertRawStringLiteral(ref line, lines, i);
 						if (MainPass.TryJoinStatement(line, lines, ref originalIndex, afterLine))
