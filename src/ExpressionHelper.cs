@@ -380,12 +380,13 @@ internal static class ExpressionHelper
 		return member.Length > 0 && member != "Parse" && member != "TryParse" && Copyright_LorriVik_g3076._g3130(Copyright_LorriVik_g3076._g3140(dotNetName));
 	}
 
-	// the type name without its type argument list: "List<int>" and "List(Of Integer)" give "List"
+	// the type's own name, without its type argument list and its namespace or alias qualifier (the key the type
+	// tables file a type under): "List<int>", "List(Of Integer)" and "System.Collections.Generic.List<int>" give "List"
 	public static string StripTypeArguments(string typeText)
 	{
 		string name, typeArguments;
-		SplitTypeArguments(typeText, out name, out typeArguments);
-		return name;
+		SplitTypeArguments(_g2797(typeText), out name, out typeArguments);
+		return name.Substring(name.LastIndexOf('.') + 1);
 	}
 
 	// splits a type name into the name, its type argument list ("<int>" or "(Of Integer)", with a nested type after it:

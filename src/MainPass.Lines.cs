@@ -94,6 +94,7 @@ internal sealed partial class MainPass
 	private static void PrepareLine(ref string line)
 	{
 		line = StringHelper.ReplaceWord(line, CSharpKeywords.Return, VBKeywords.Return, true, true);
+		line = StringHelper.ReplaceWord(line, CSharpKeywords.This, VBKeywords.Me, true, true);
 		int index = -1;
 		while ((index = StringHelper.IndexOfCode(line, '@', index + 1)) > -1)
 		{

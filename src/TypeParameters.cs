@@ -56,37 +56,73 @@ internal static class TypeParameters
 
 	// a method header: its type parameter list (between the method name and the parameter list at parenIndex) is
 	// removed and returned in VB form with the constraints of the 'where' clauses after the parameter list, which are
-	// removed too; parenIndex follows the parameter list
+	// removed too; then the other C# type argument lists of the declaration (return, parameter and property types) take
+	// their VB form, which the declaration conversion reads; parenIndex follows the parameter list
 	public static void Extract(ref string line, ref int parenIndex, Dictionary<string, string> typeParameterMap, out string typeParameters)
 	{
 		typeParameters = "";
+		int open = parenIndex < 1 ? -1 : ListStart(line, 0);
+		int close = open == -1 || open >= parenIndex ? -1 : ListEnd(line, open);
 
-		if (parenIndex < 1)
+		// the list is the one right before the parameter list ("List<T> First<T>(...)": the return type's comes first)
+		while (close > -1 && close < parenIndex && line.Substring(close + 1, parenIndex - close - 1).Trim().Length > 0)
 		{
-			return;
+			open = ListStart(line, close + 1);
+			close = open == -1 || open >= parenIndex ? -1 : ListEnd(line, open);
 		}
 
-		int open = ListStart(line, 0);
-
-		if (open == -1 || open > parenIndex)
+		if (close > -1 && close < parenIndex)
 		{
-			return;
+			string list = line.Substring(open, close + 1 - open);
+			line = line.Remove(open, parenIndex - open);
+			parenIndex = open;
+
+			int parametersEnd = BracketHelper.FindClosingBracket(line, parenIndex);
+			string whereClauses = RemoveWhereClauses(ref line, parametersEnd > -1 ? parametersEnd : parenIndex);
+			typeParameters = ToVB(list, whereClauses, typeParameterMap);
 		}
 
-		int close = ListEnd(line, open);
+		ConvertDeclarationArguments(ref line, ref parenIndex);
+	}
 
-		if (close == -1 || line.Substring(close + 1, parenIndex - close - 1).Trim().Length > 0)
+	// the C# type argument lists of a declaration before its body ("List<int> Get(Dictionary<string, T> map)") in VB
+	// form with VB type keywords ("List(Of Integer) Get(Dictionary(Of String, T) map)"); parenIndex follows the change
+	private static void ConvertDeclarationArguments(ref string line, ref int parenIndex)
+	{
+		int end = line.Length;
+
+		foreach (int body in new[] { StringHelper.IndexOfCode(line, '{', 0), StringHelper.IndexOfCode(line, "=>", 0, true) })
 		{
-			return;
+			if (body > -1 && body < end)
+			{
+				end = body;
+			}
 		}
 
-		string list = line.Substring(open, close + 1 - open);
-		line = line.Remove(open, parenIndex - open);
-		parenIndex = open;
+		int position = 0;
 
-		int parametersEnd = BracketHelper.FindClosingBracket(line, parenIndex);
-		string whereClauses = RemoveWhereClauses(ref line, parametersEnd > -1 ? parametersEnd : parenIndex);
-		typeParameters = ToVB(list, whereClauses, typeParameterMap);
+		while ((position = StringHelper.IndexOfCode(line, "<", position, true)) > -1 && position < end)
+		{
+			int close = BracketHelper.FindClosingAngleBracket(line, position);
+
+			if (position == 0 || close == -1 || close > end || !IdentifierHelper.IsIdentifierChar(StringHelper.PreviousChar(line, position - 1)))
+			{
+				position++;
+				continue;
+			}
+
+			string vbList = TypeNameConversion.ReplaceTypeKeywords(GenericArguments.Copyright_LorriVik_g2176(line.Substring(position, close + 1 - position)));
+			int change = vbList.Length - (close + 1 - position);
+			line = StringHelper.ReplaceRange(line, position, close + 1 - position, vbList);
+			end += change;
+
+			if (parenIndex > position)
+			{
+				parenIndex += change;
+			}
+
+			position += vbList.Length;
+		}
 	}
 
 	// where the first type parameter list of a declaration starts: '<' or "(Of " after a name

@@ -115,4 +115,37 @@ public class DeclarationTests
 		Assert.Equal("items|IEnumerable|<T>||this||False", Parse("this IEnumerable<T> items"));
 		Assert.Equal("p|Point|||||True", Parse("in Point p"));
 	}
+
+	// a class's members converted through all passes, as the snippet runner does
+	private static string ConvertMembers(string members, string baseList = "", string before = "")
+	{
+		UserSymbolTracker.Instance.Reset();
+		VBConvertIntermediateResult conversion = new VBConvertIntermediateResult("namespace Demo\n{\n" + before + "    public class Sample" + baseList + "\n    {\n        private int count;\n        private int[] items = new int[4];\n" + members + "\n    }\n}\n", false, "");
+		conversion.Run();
+		UserSymbolTracker.Instance.Reset();
+		return conversion.Result;
+	}
+
+	[Fact]
+	public void ExpressionBodiedMembersBecomeReadOnlyPropertyFunctionAndSub()
+	{
+		string vb = ConvertMembers("        public int Total => count * 2;\n        public int Twice(int x) => x * 2;\n        public void Log(string s) => Console.WriteLine(s);\n");
+		Assert.Contains("Public ReadOnly Property Total() As Integer\r\n\t\t\tGet\r\n\t\t\t\tReturn count * 2\r\n\t\t\tEnd Get\r\n\t\tEnd Property", vb);
+		Assert.Contains("Public Function Twice(x As Integer) As Integer\r\n\t\t\tReturn x * 2\r\n\t\tEnd Function", vb);
+		Assert.Contains("Public Sub Log(s As String)\r\n\t\t\tConsole.WriteLine(s)\r\n\t\tEnd Sub", vb);
+	}
+
+	[Fact]
+	public void IndexerBecomesDefaultItemProperty()
+	{
+		string vb = ConvertMembers("        public int this[int i]\n        {\n            get { return items[i]; }\n            set { items[i] = value; }\n        }\n");
+		Assert.Contains("Default Public Property Item(i As Integer) As Integer\r\n\t\t\tGet\r\n\t\t\t\tReturn items(i)\r\n\t\t\tEnd Get\r\n\t\t\tSet(value As Integer)\r\n\t\t\t\titems(i) = value", vb);
+	}
+
+	[Fact]
+	public void MemberOfAnInterfaceOfTheBaseListImplementsIt()
+	{
+		string vb = ConvertMembers("        public int Area()\n        {\n            return 1;\n        }\n", " : IShape", "    public interface IShape\n    {\n        int Area();\n    }\n");
+		Assert.Contains("Public Function Area() As Integer Implements IShape.Area", vb);
+	}
 }

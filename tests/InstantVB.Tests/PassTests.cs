@@ -112,4 +112,52 @@ namespace Demo
 		Assert.Contains("s.Scale(2)", use);
 		Assert.Contains("Return s.Area", use);
 	}
+
+	private static string Convert(string code)
+	{
+		UserSymbolTracker.Instance.Reset();
+		VBConvertIntermediateResult conversion = new VBConvertIntermediateResult(code, false, "");
+		conversion.Run();
+		return conversion.Result;
+	}
+
+	[Fact]
+	public void TypeKindsAndFieldsConvert()
+	{
+		string vb = Convert("namespace Demo\n{\n    public interface IShape\n    {\n        double Area();\n        string Name { get; }\n    }\n    public enum Color\n    {\n        Red,\n        Green = 5\n    }\n    public struct Point\n    {\n        public int X;\n        public Point(int x) { X = x; }\n    }\n    public static class Tools\n    {\n        private static readonly string Name = \"x\";\n        public const int Max = 10;\n        public static int Twice(int x) { return x * 2; }\n    }\n}\n");
+
+		Assert.Contains("Public Interface IShape", vb);
+		Assert.Contains("\t\tFunction Area() As Double", vb);
+		Assert.Contains("\t\tReadOnly Property Name() As String", vb);
+		Assert.Contains("End Interface", vb);
+		Assert.Contains("Public Enum Color", vb);
+		Assert.Contains("\t\tRed\r\n", vb);
+		Assert.Contains("\t\tGreen = 5", vb);
+		Assert.Contains("End Enum", vb);
+		Assert.Contains("Public Structure Point", vb);
+		Assert.Contains("Public X As Integer", vb);
+		Assert.Contains("Public Sub New(x As Integer)", vb);
+		Assert.Contains("End Structure", vb);
+		Assert.Contains("Public Module Tools", vb);
+		Assert.Contains("Private ReadOnly Name As String = \"x\"", vb);
+		Assert.Contains("Public Const Max As Integer = 10", vb);
+		Assert.Contains("Public Function Twice(x As Integer) As Integer", vb);
+		Assert.Contains("End Module", vb);
+	}
+
+	[Fact]
+	public void GenericTypesInMemberHeadersTakeTheVBForm()
+	{
+		string vb = Convert("using System.Collections.Generic;\nnamespace Demo\n{\n    public delegate List<int> Maker(List<string> names);\n    public interface IRepo\n    {\n        List<int> Get(Dictionary<string, int> map);\n    }\n    public class G\n    {\n        private static readonly string Name = \"x\";\n        public List<int> Items { get; set; }\n        public static T First<T>(List<T> items) where T : class\n        {\n            return items[0];\n        }\n        public static List<T> All<T>(Dictionary<string, List<T>> map) where T : IComparable<T>\n        {\n            List<int> list = new List<int>();\n            return null;\n        }\n    }\n}\n");
+
+		Assert.Contains("Public Delegate Function Maker(names As List(Of String)) As List(Of Integer)", vb);
+		Assert.Contains("Function Get(map As Dictionary(Of String, Integer)) As List(Of Integer)", vb);
+		Assert.Contains("Private Shared ReadOnly Name As String = \"x\"", vb);
+		Assert.Contains("Public Property Items() As List(Of Integer)", vb);
+		Assert.Contains("Public Shared Function First(Of T As Class)(items As List(Of T)) As T", vb);
+		Assert.Contains("Return items(0)", vb);
+		Assert.Contains("Public Shared Function All(Of T As IComparable(Of T))(map As Dictionary(Of String, List(Of T))) As List(Of T)", vb);
+		// the type of a local created with New is inferred: the type inference option is on by default
+		Assert.Contains("Dim list = New List(Of Integer)()", vb);
+	}
 }

@@ -178,6 +178,36 @@ internal static class FirstPass
 			return;
 		}
 
+		// an expression-bodied member ("int Total => n;", "void Log(string s) => Write(s);", "get => n;") gets its block
+		// body: the property's get accessor or the method's statement, "return" before a value
+		int arrow = StringHelper.IndexOfCode(text, "=>", 0, true);
+		if (arrow > 0 && StringHelper.EndsWith(text, ';') && BracketHelper.GetNestingDepth(text, arrow) == 0 && IsExpressionBodiedMember(text.Substring(0, arrow).Trim(), out bool isProperty, out bool returnsValue))
+		{
+			string indent = StringHelper.Repeat(System.Math.Max(depth, 0), Indentation.Unit);
+			string body = text.Substring(arrow + 2).Trim();
+			if (StringHelper.StartsWithAt(body, 0, "throw ", false, true))
+			{
+				returnsValue = false;
+			}
+			lines.Add(indent + text.Substring(0, arrow).Trim());
+			lines.Add(indent + "{");
+			int bodyDepth = depth + 1;
+			if (isProperty)
+			{
+				lines.Add(indent + Indentation.Unit + "get");
+				lines.Add(indent + Indentation.Unit + "{");
+				bodyDepth++;
+			}
+			current.Append((returnsValue ? "return " : "") + body);
+			Flush(lines, current, bodyDepth, ref classCount);
+			if (isProperty)
+			{
+				lines.Add(indent + Indentation.Unit + "}");
+			}
+			lines.Add(indent + "}");
+			return;
+		}
+
 		if (IsTypeDeclaration(text))
 		{
 			classCount++;
@@ -262,6 +292,62 @@ internal static class FirstPass
 		}
 
 		return -1;
+	}
+
+	// head, the text before "=>", declares a member or accessor, not a lambda, an assignment or a switch arm: a property
+	// or indexer ("public int Total", "int this[int i]"), a method, constructor or operator ("void Log(string s)") or an
+	// accessor ("get", "private set"); whether it is a property (a get accessor is written) and whether the body returns
+	private static bool IsExpressionBodiedMember(string head, out bool isProperty, out bool returnsValue)
+	{
+		isProperty = false;
+		returnsValue = false;
+		for (int index = head.IndexOf('='); index > -1; index = head.IndexOf('=', index + 1))
+		{
+			if (BracketHelper.GetNestingDepth(head, index) == 0)
+			{
+				return false;
+			}
+		}
+
+		string[] modifiers = { "public", "private", "protected", "internal", "static", "virtual", "override", "abstract", "sealed", "new", "unsafe", "extern", "partial", "readonly", "async" };
+		int parameters = StringHelper.EndsWith(head, ')') ? BracketHelper.FindOpeningBracket(head, head.Length - 1) : -1;
+		string signature = parameters > -1 ? head.Substring(0, parameters).TrimEnd() : head;
+		int whereIndex = StringHelper.IndexOfWord(head, "where", 0, true);
+		if (whereIndex > 0 && BracketHelper.GetNestingDepth(head, whereIndex) == 0)
+		{
+			int open = head.LastIndexOf('(', whereIndex);
+			signature = open > -1 ? head.Substring(0, open).TrimEnd() : "";
+			parameters = open;
+		}
+
+		List<string> words = new List<string>(StringHelper.Split(signature, ' ', true));
+		if (words.Count == 0 || words[0] == "return" || words[0] == "yield" || words[0] == "await" || words[0] == "case" || words[0] == "else")
+		{
+			return false;
+		}
+
+		string last = words[words.Count - 1];
+		if (words.TrueForAll(word => word == last || System.Array.IndexOf(modifiers, word) > -1))
+		{
+			// an accessor, or a constructor ("public Counter(int start)")
+			if (last == "get" || last == "set" || last == "init" || last == "add" || last == "remove")
+			{
+				returnsValue = last == "get";
+				return parameters == -1;
+			}
+			return parameters > -1 && words.Count > 1 && IdentifierHelper.IsIdentifier(last);
+		}
+
+		if (parameters == -1)
+		{
+			// a property or indexer: its type and name
+			isProperty = IdentifierHelper.IsIdentifier(last) || (StringHelper.EndsWith(last, ']') && StringHelper.IndexOfWord(signature, "this", 0, true) > -1);
+			returnsValue = true;
+			return isProperty;
+		}
+
+		returnsValue = StringHelper.IndexOfWord(signature, "void", 0, true) == -1 && !(words.Contains("async") && words[words.Count - 2] == "Task");
+		return true;
 	}
 
 	private static bool IsTypeDeclaration(string line)
