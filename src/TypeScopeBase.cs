@@ -95,14 +95,6 @@ internal class TypeScopeBase
 		}
 	}
 
-	public IReadOnlyList<string> NamespaceStack
-	{
-		get
-		{
-			return namespaces;
-		}
-	}
-
 	// the namespaces and types around the line: "Company.Product.Outer.Inner"
 	public string CurrentNamespace
 	{
