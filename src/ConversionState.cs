@@ -6,10 +6,11 @@ internal static class ConversionState
 	// on while the type names are gathered: the declaration scan and the type name conversion register them
 	public static bool RecordTypeNames { get; set; }
 
-	// a new file: none of the previous file's namespace imports stands
+	// the main pass of a file: the namespace imports are the file's own, as the declaration scan of it gathered them
+	// (the previous file's no longer stand)
 	public static void Initialize()
 	{
-		UsingTracker.Clear();
+		UsingTracker.SelectFile();
 	}
 
 	// a new file: the type names gathered for the previous one are dropped

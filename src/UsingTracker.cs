@@ -5,12 +5,24 @@ using System.Collections.Generic;
 internal static class UsingTracker
 {
 	private static readonly Dictionary<string, HashSet<string>> declaredNamespaces = new Dictionary<string, HashSet<string>>();
-	private static readonly HashSet<string> imports = new HashSet<string>();
+	private static readonly Dictionary<string, HashSet<string>> importsByFile = new Dictionary<string, HashSet<string>>();
+	private static HashSet<string> imports = new HashSet<string>();
 
-	// a new file: no namespace imported yet
+	// a new file is scanned (the type scope's file): no namespace imported yet; the imports the scan meets stay the
+	// file's for its main pass
 	public static void Clear()
 	{
-		imports.Clear();
+		imports = new HashSet<string>();
+		importsByFile[TypeScope.Instance.FileName] = imports;
+	}
+
+	// the main pass of the type scope's file starts: the file imports what the declaration scan of it met
+	public static void SelectFile()
+	{
+		if (!importsByFile.TryGetValue(TypeScope.Instance.FileName, out imports))
+		{
+			imports = new HashSet<string>();
+		}
 	}
 
 	// a type the code declares in namespaceName (qualifier: the types it is nested in, "" for none); the namespace and

@@ -160,4 +160,45 @@ namespace Demo
 		// the type of a local created with New is inferred: the type inference option is on by default
 		Assert.Contains("Dim list = New List(Of Integer)()", vb);
 	}
+
+	[Fact]
+	public void BaseListAndAutoPropertyInitializerTakeVBTypeKeywords()
+	{
+		string vb = Convert("using System.Collections.Generic;\nnamespace Demo\n{\n    public class Bag : IEnumerable<int>\n    {\n        public List<int> Items { get; set; } = new List<int>();\n    }\n}\n");
+
+		Assert.Contains("Implements IEnumerable(Of Integer)", vb);
+		Assert.Contains("Public Property Items() As New List(Of Integer)()", vb);
+		Assert.DoesNotContain("(Of int)", vb);
+	}
+
+	[Fact]
+	public void FieldThatDiffersFromAParameterOnlyByCaseIsQualifiedWithMe()
+	{
+		string vb = Convert("namespace Demo\n{\n    public struct Point\n    {\n        public int X;\n        public Point(int x) { X = x; }\n    }\n}\n");
+
+		Assert.Contains("Me.X = x", vb);
+	}
+
+	[Fact]
+	public void ImportsOfTheFileAreKnownInTheMainPass()
+	{
+		AssemblyReferences shared = CSConvert.Converter._g108;
+		try
+		{
+			string error = "";
+			Assert.True(shared.TryAddAssembly(typeof(object).Assembly.Location, true, ref error), error);
+			shared.StartLoading();
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			while (!shared.IsLoadingComplete() && clock.Elapsed < TimeSpan.FromMinutes(2))
+				System.Threading.Thread.Sleep(50);
+
+			string vb = Convert("using System;\nnamespace Demo\n{\n    public class R : IDisposable\n    {\n        public void Dispose() { }\n    }\n}\n");
+
+			Assert.Contains("Public Sub Dispose() Implements IDisposable.Dispose", vb);
+		}
+		finally
+		{
+			shared.Clear();
+		}
+	}
 }

@@ -557,7 +557,7 @@ internal sealed partial class MainPass
 						}
 					}
 
-					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty)
 					{
 						StatementsCS.ConvertTypeRefs(ref theLine);
 					}

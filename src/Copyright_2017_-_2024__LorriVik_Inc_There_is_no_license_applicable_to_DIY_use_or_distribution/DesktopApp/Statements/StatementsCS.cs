@@ -1472,7 +1472,7 @@ internal static class StatementsCS
         qualifier = "";
         if (prefix.Length > 0)
             return false;
-        if ((UserSymbolTracker.Instance.HasFieldNamed(name) || UserSymbolTracker.Instance.HasInstanceMethodNamed(name)) && !StringHelper.StartsWithAt(line, startIndex + name.Length, " " + VBKeywords.As + " ", false, true))
+        if ((UserSymbolTracker.Instance.IsLocalName(name) || UserSymbolTracker.Instance.HasInstanceMethodNamed(name)) && !StringHelper.StartsWithAt(line, startIndex + name.Length, " " + VBKeywords.As + " ", false, true))
         {
             if (inSharedMember | inModule)
                 qualifier = className;
