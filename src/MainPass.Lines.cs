@@ -82,11 +82,12 @@ internal sealed partial class MainPass
 		return awaitForEach || StringHelper.StartsWithAt(code, 0, CSharpKeywords.ForEach, false, true);
 	}
 
-	// a VB closing line made from the C# line ("Loop While ...", "End ..."): nothing left to convert in it
+	// a VB closing line made from the C# line ("Loop", "End ..."): nothing left to convert in it ("Loop While ..." still
+	// has its condition to convert)
 	private static bool IsBlockEnd(string line)
 	{
 		string code = line.TrimStart();
-		return StringHelper.StartsWithAt(code, 0, "End", false, true) || StringHelper.StartsWithAt(code, 0, "Loop", false, true) || StringHelper.StartsWithAt(code, 0, "Next", false, true);
+		return StringHelper.StartsWithAt(code, 0, "End", false, true) || (StringHelper.StartsWithAt(code, 0, "Loop", false, true) && !StringHelper.StartsWithAt(code, 0, VBKeywords.LoopWhile, false, true)) || StringHelper.StartsWithAt(code, 0, "Next", false, true);
 	}
 
 	// verbatim identifiers: "@class" becomes "[class]" where the name is a VB keyword, else the plain name; the
@@ -172,10 +173,27 @@ internal sealed partial class MainPass
 		}
 	}
 
-	// the null-forgiving operator ("name!.Member", "name!") has no VB equivalent: it is dropped
+	// the null-forgiving operator ("name!.Member", "name!") has no VB equivalent: it is dropped; a nullable type in a
+	// declaration ("Integer? n = ...") becomes Nullable(Of T), which the final pass writes as "n? As T"
 	private static void ConvertNullables(ref string line)
 	{
 		int index = -1;
+		while ((index = StringHelper.IndexOfCode(line, '?', index + 1)) > -1)
+		{
+			string typeName = index > 0 && IdentifierHelper.IsIdentifierChar(line[index - 1]) ? IdentifierHelper.GetQualifiedWordBefore(line, index - 1) : "";
+			string declared = index + 1 < line.Length && line[index + 1] == ' ' ? IdentifierHelper.GetWordAfter(line, index + 1) : "";
+			string after = declared.Length > 0 ? line.Substring(line.IndexOf(declared, index + 1) + declared.Length).TrimStart() : "";
+			if (typeName.Length > 0 && declared.Length > 0 && declared.IndexOf('.') == -1
+				&& (after.Length == 0 || after[0] == '=' || after[0] == ',' || after[0] == ';' || after[0] == ')'))
+			{
+				int typeStart = index - typeName.Length;
+				string replacement = typeName == "String" || typeName == "Object" ? typeName : "Nullable(Of " + typeName + ")";
+				line = StringHelper.ReplaceRange(line, typeStart, typeName.Length + 1, replacement);
+				index = typeStart + replacement.Length - 1;
+			}
+		}
+
+		index = -1;
 		while ((index = StringHelper.IndexOfCode(line, '!', index + 1)) > -1)
 		{
 			char previous = index > 0 ? line[index - 1] : ' ';

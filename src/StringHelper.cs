@@ -203,6 +203,20 @@ internal static class StringHelper
 		return line.Substring(0, length);
 	}
 
+	// the last whitespace-delimited word of text (for a member header, its name or the operator symbol)
+	public static string GetLastWord(string text)
+	{
+		string trimmed = text.TrimEnd();
+		int start = trimmed.Length;
+
+		while (start > 0 && !char.IsWhiteSpace(trimmed[start - 1]))
+		{
+			start--;
+		}
+
+		return trimmed.Substring(start);
+	}
+
 	// the lines of text, split at "\r\n", "\n" and "\r"
 	public static string[] SplitLines(string text)
 	{

@@ -159,7 +159,7 @@ internal static class MethodDeclarationConverter {
         parenIndex = DeclarationAnalyzer.FindParameterListStart(line);
         if (parenIndex > -1) {
             string header = line.Substring(0, parenIndex).Trim();
-            memberName = IdentifierHelper.GetQualifiedWordBefore(header);
+            memberName = StringHelper.GetLastWord(header);
             bool isStrayConstructor = false;
             int wordCount = StringHelper.Split(header, ' ', false).Length;
             if (className.Length == 0 && wordCount <= 2) {

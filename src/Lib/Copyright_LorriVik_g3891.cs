@@ -341,7 +341,7 @@ internal sealed partial class MainPass
     {
         int keywordIndex = -1;
 
-        while ((keywordIndex = StringHelper.IndexOfWord(line, VBKeywords.New, keywordIndex + 1)) > -1)
+        while ((keywordIndex = StringHelper.IndexOfWord(line, VBKeywords.New, keywordIndex + 1, false)) > -1)
         {
             if (App.IsCancelled) return;
 

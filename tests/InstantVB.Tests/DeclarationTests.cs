@@ -148,4 +148,56 @@ public class DeclarationTests
 		string vb = ConvertMembers("        public int Area()\n        {\n            return 1;\n        }\n", " : IShape", "    public interface IShape\n    {\n        int Area();\n    }\n");
 		Assert.Contains("Public Function Area() As Integer Implements IShape.Area", vb);
 	}
+
+	[Fact]
+	public void OperatorOverloadBecomesSharedOperator()
+	{
+		string vb = ConvertMembers("        public static Sample operator +(Sample a, Sample b)\n        {\n            return a;\n        }\n");
+		Assert.Contains("Public Shared Operator +(a As Sample, b As Sample) As Sample\r\n\t\t\tReturn a\r\n\t\tEnd Operator", vb);
+	}
+
+	[Fact]
+	public void UsingAliasBecomesImportsAliasOfTheVBType()
+	{
+		UserSymbolTracker.Instance.Reset();
+		VBConvertIntermediateResult conversion = new VBConvertIntermediateResult("using Map = System.Collections.Generic.Dictionary<string, int>;\n\nnamespace Demo\n{\n    public class Sample\n    {\n    }\n}\n", false, "");
+		conversion.Run();
+		UserSymbolTracker.Instance.Reset();
+		Assert.StartsWith("Imports Map = System.Collections.Generic.Dictionary(Of String, Integer)\r\n", conversion.Result);
+	}
+
+	[Fact]
+	public void DoWhileBecomesDoLoopWhileWithTheConditionConverted()
+	{
+		string vb = ConvertMembers("        public void Drain(bool more)\n        {\n            do\n            {\n                count++;\n            } while (more && count < 10);\n        }\n");
+		Assert.Contains("\t\t\tDo\r\n\t\t\t\tcount += 1\r\n\t\t\tLoop While more AndAlso count < 10", vb);
+	}
+
+	[Fact]
+	public void PartialNestedFlagsAndConstrainedGenericTypesKeepTheirModifiers()
+	{
+		string vb = ConvertMembers("        public class Entry\n        {\n        }\n", "", "    [Flags]\n    public enum Access\n    {\n        None = 0,\n        Read = 1\n    }\n    public partial class Store\n    {\n    }\n    public class Box<T> where T : new()\n    {\n    }\n");
+		Assert.Contains("\t<Flags>\r\n\tPublic Enum Access\r\n", vb);
+		Assert.Contains("\tPartial Public Class Store\r\n", vb);
+		Assert.Contains("\tPublic Class Box(Of T As New)\r\n", vb);
+		Assert.Contains("\t\tPublic Class Entry\r\n\t\tEnd Class", vb);
+	}
+
+	[Fact]
+	public void ExtensionMethodBecomesModuleFunctionWithExtensionAttribute()
+	{
+		string vb = ConvertMembers("", "", "    public static class IntExtensions\n    {\n        public static int Twice(this int x)\n        {\n            return x * 2;\n        }\n    }\n");
+		Assert.Contains("\tPublic Module IntExtensions\r\n\t\t<System.Runtime.CompilerServices.Extension> _\r\n\t\tPublic Function Twice(x As Integer) As Integer\r\n", vb);
+	}
+
+	[Fact]
+	public void AsyncAndIteratorMethodsWithContinueAndBreak()
+	{
+		string vb = ConvertMembers("        public async Task<int> LoadAsync()\n        {\n            return count;\n        }\n        public IEnumerable<int> Numbers(int n)\n        {\n            for (int i = 0; i < n; i++)\n            {\n                if (i == 3)\n                {\n                    continue;\n                }\n                if (i == 8)\n                {\n                    break;\n                }\n                yield return i;\n            }\n        }\n");
+		Assert.Contains("Public Async Function LoadAsync() As Task(Of Integer)", vb);
+		Assert.Contains("Public Iterator Function Numbers(n As Integer) As IEnumerable(Of Integer)", vb);
+		Assert.Contains("\t\t\t\t\tContinue For\r\n", vb);
+		Assert.Contains("\t\t\t\t\tExit For\r\n", vb);
+		Assert.Contains("\t\t\t\tYield i\r\n\t\t\tNext", vb);
+	}
 }

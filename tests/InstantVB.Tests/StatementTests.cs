@@ -143,4 +143,44 @@ public class StatementTests
 	{
 		Assert.Equal("Dim u As String = TryCast(o, String)", ConvertSnippet("string u = o as string;"));
 	}
+
+	[Fact]
+	public void ObjectAndCollectionInitializersTakeWithAndFrom()
+	{
+		Assert.Equal("Dim p = New Person With {.Name = \"a\", .Age = 3}", ConvertSnippet("var p = new Person { Name = \"a\", Age = 3 };"));
+		Assert.Equal("Dim list = New List(Of Integer) From {1, 2}", ConvertSnippet("var list = new List<int> { 1, 2 };"));
+	}
+
+	[Fact]
+	public void TypeofBecomesGetTypeAndOnlyAnUnqualifiedGetTypeCallTakesMe()
+	{
+		Assert.Equal("Dim t As Type = GetType(Person)", ConvertSnippet("Type t = typeof(Person);"));
+		Assert.Equal("Dim t As Type = Me.GetType()", ConvertSnippet("Type t = GetType();"));
+		Assert.Equal("Dim b As Boolean = TypeOf x Is Person", ConvertSnippet("bool b = x is Person;"));
+	}
+
+	[Fact]
+	public void NullableLocalAndNullConditionalOperatorsConvert()
+	{
+		Assert.Equal("Dim n? As Integer = a?.Length", ConvertSnippet("int? n = a?.Length;"));
+		Assert.Equal("Dim m As Integer = If(a?.Length, 0)", ConvertSnippet("int m = a?.Length ?? 0;"));
+	}
+
+	[Fact]
+	public void InterpolatedStringUsingAndLockConvert()
+	{
+		Assert.Equal("Dim g As String = $\"Hi {name}!\"", ConvertSnippet("string g = $\"Hi {name}!\";"));
+		Assert.Equal("Using r = New StreamReader(p)\r\n\tr.ReadToEnd()\r\nEnd Using", ConvertSnippet("using (var r = new StreamReader(p)) { r.ReadToEnd(); }").Replace(Indentation.Unit, "\t"));
+		Assert.Equal("SyncLock sync\r\n\tcount += 1\r\nEnd SyncLock", ConvertSnippet("lock (sync) { count++; }").Replace(Indentation.Unit, "\t"));
+	}
+
+	[Fact]
+	public void AbstractVirtualAndOverrideMembersConvert()
+	{
+		string vb = ConvertSnippet("public abstract class Shape { public abstract double Area(); public virtual string Describe() { return \"s\"; } } public class Sq : Shape { public override double Area() { return 4; } }");
+		Assert.Contains("Public MustInherit Class Shape", vb);
+		Assert.Contains("Public MustOverride Function Area() As Double", vb);
+		Assert.Contains("Public Overridable Function Describe() As String", vb);
+		Assert.Contains("Public Overrides Function Area() As Double", vb);
+	}
 }

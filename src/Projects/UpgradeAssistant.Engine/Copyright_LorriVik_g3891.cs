@@ -939,7 +939,7 @@ internal sealed partial class MainPass
 					{
 						_g3985(ref theLine);
 
-						theLine = StringHelper.ReplaceWord(theLine, "GetType(", "Me.GetType(", true, true);
+						theLine = StringHelper.ReplaceWord(theLine, "GetType()", "Me.GetType()", true, true);
 
 						_g3958(ref theLine, Converted, Lines, line, cvm, CommentTracker);
 

@@ -83,6 +83,10 @@ internal static class StatementsCS
             if (!usingAliasesDict.ContainsKey(aliasToValidate))
                 usingAliasesDict.Add(aliasToValidate, typeRef);
             TypeScope.Instance.AddAlias(aliasToValidate, typeRef);
+            // the alias target is a C# type reference: VB's "(Of ...)" and type names
+            string vbTypeRef = typeRef;
+            ConvertTypeRefs(ref vbTypeRef);
+            lineTxt = lineTxt.Substring(0, assignIndex + 1) + " " + vbTypeRef;
         }
 
         if (usingStatic)
