@@ -187,8 +187,9 @@ internal sealed partial class MainPass
 				&& (after.Length == 0 || after[0] == '=' || after[0] == ',' || after[0] == ';' || after[0] == ')'))
 			{
 				int typeStart = index - typeName.Length;
+				typeName = TypeNameConversion.ConvertTypeName(typeName);
 				string replacement = typeName == "String" || typeName == "Object" ? typeName : "Nullable(Of " + typeName + ")";
-				line = StringHelper.ReplaceRange(line, typeStart, typeName.Length + 1, replacement);
+				line = StringHelper.ReplaceRange(line, typeStart, index + 1 - typeStart, replacement);
 				index = typeStart + replacement.Length - 1;
 			}
 		}

@@ -183,4 +183,24 @@ public class StatementTests
 		Assert.Contains("Public Overridable Function Describe() As String", vb);
 		Assert.Contains("Public Overrides Function Area() As Double", vb);
 	}
+
+	[Fact]
+	public void AwaitInAsyncMethodBecomesAwait()
+	{
+		Assert.Contains("Dim n = Await LoadAsync()", ConvertSnippet("class A { async Task Go() { var n = await LoadAsync(); } }"));
+	}
+
+	[Fact]
+	public void NullableFieldsAndParametersTakeTheVBNullableForm()
+	{
+		string vb = ConvertSnippet("class A { private int? f; void Go(int? z) { } }");
+		Assert.Contains("Private f? As Integer", vb);
+		Assert.Contains("Private Sub Go(z? As Integer)", vb);
+	}
+
+	[Fact]
+	public void NullConditionalInvokeOfAnEventBecomesRaiseEvent()
+	{
+		Assert.Contains("RaiseEvent Changed(Me, e)", ConvertSnippet("class A { public event EventHandler Changed; void Raise(EventArgs e) { Changed?.Invoke(this, e); } }"));
+	}
 }

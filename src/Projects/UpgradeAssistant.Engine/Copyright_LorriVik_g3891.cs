@@ -350,6 +350,12 @@ internal sealed partial class MainPass
 						bool hasBody = BlockScanner.IsBlockStart(theLine, Lines, line);
 						CSharpStatement = DeclarationAnalyzer.GetDeclarationType(theLine, hasBody, TypeScope.Instance.GetTypeName(), out bool isShared);
 
+						if (CSharpStatement != StatementType.Other)
+						{
+							// the declaration converters below take a nullable type in its Nullable(Of T) form
+							ConvertNullables(ref theLine);
+						}
+
 						switch (CSharpStatement)
 						{
 							case StatementType.PartialMethodDefinition:
@@ -1040,6 +1046,8 @@ internal sealed partial class MainPass
 					{
 						_g3989(ref theLine);
 					}
+
+					_g3988(ref theLine, CSharpStatement == StatementType.Other ? _g648.Subroutine : _g648.Statement);
 
 					bool inUnchecked = inUncheckedRange || cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek()._g3662 == BlockType.UncheckedBlock;
 

@@ -2241,6 +2241,11 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				line = line.Remove(innerEnd, ".Invoke".Length);
 			}
+			else if (StringHelper.StartsWithAt(line, innerEnd, "?.Invoke(", false, true))
+			{
+				// RaiseEvent does the null check itself
+				line = line.Remove(innerEnd, "?.Invoke".Length);
+			}
 
 			if (_g2260._g2268(line, eventSymbol.Name, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol.Name, index, scope, eventSymbol.IsByRef, eventSymbol.AlternateName, 0, null, receiver, TypeScope.Instance.GetTypeName(), eventSymbol.Scope, false, CodeOrigin.UserCode, null, false, false, false, false))
 			{
