@@ -111,54 +111,7 @@ internal static class BracketHelper
 			return -1;
 		}
 
-		int depth = 0;
-		int parentheses = 0;
-		for (int i = openIndex; i < text.Length; i++)
-		{
-			char c = text[i];
-			if (c == '<')
-			{
-				depth++;
-			}
-			else if (c == '>')
-			{
-				depth--;
-				if (depth == 0)
-				{
-					return parentheses == 0 ? i : -1;
-				}
-			}
-			else if (c == '(')
-			{
-				parentheses++;
-			}
-			else if (c == ')')
-			{
-				if (parentheses == 0)
-				{
-					return -1;
-				}
-
-				parentheses--;
-			}
-			else if (c == ':')
-			{
-				if (i + 1 < text.Length && text[i + 1] == ':')
-				{
-					i++;
-				}
-				else
-				{
-					return -1;
-				}
-			}
-			else if (!IsTypeArgumentChar(c))
-			{
-				return -1;
-			}
-		}
-
-		return -1;
+		return MatchAngle(text, openIndex, 1);
 	}
 
 	// the position of the '<' opening the generic type argument list that closes with the '>' at closeIndex,
@@ -170,16 +123,27 @@ internal static class BracketHelper
 			return -1;
 		}
 
+		return MatchAngle(text, closeIndex, -1);
+	}
+
+	// the angle bracket matching the one at index, scanning forward (step 1) or backward (step -1) over type argument
+	// text only: names, commas, dots, "::", brackets, parentheses; -1 at anything else
+	private static int MatchAngle(string text, int index, int step)
+	{
+		char same = step > 0 ? '<' : '>';
+		char other = step > 0 ? '>' : '<';
+		char openParenthesis = step > 0 ? '(' : ')';
+		char closeParenthesis = step > 0 ? ')' : '(';
 		int depth = 0;
 		int parentheses = 0;
-		for (int i = closeIndex; i >= 0; i--)
+		for (int i = index; i >= 0 && i < text.Length; i += step)
 		{
 			char c = text[i];
-			if (c == '>')
+			if (c == same)
 			{
 				depth++;
 			}
-			else if (c == '<')
+			else if (c == other)
 			{
 				depth--;
 				if (depth == 0)
@@ -187,11 +151,11 @@ internal static class BracketHelper
 					return parentheses == 0 ? i : -1;
 				}
 			}
-			else if (c == ')')
+			else if (c == openParenthesis)
 			{
 				parentheses++;
 			}
-			else if (c == '(')
+			else if (c == closeParenthesis)
 			{
 				if (parentheses == 0)
 				{
@@ -202,9 +166,9 @@ internal static class BracketHelper
 			}
 			else if (c == ':')
 			{
-				if (i > 0 && text[i - 1] == ':')
+				if (i + step >= 0 && i + step < text.Length && text[i + step] == ':')
 				{
-					i--;
+					i += step;
 				}
 				else
 				{

@@ -72,22 +72,22 @@ internal abstract class _g168
 	// first pass: the types
 	public void _g199()
 	{
-		if (_g183 == null)
-			return;
-		foreach (TypeDefinition type in _g927._g1008(_g183))
-		{
-			if (App.IsCancelled)
-				return;
-			if (!_g927._g995(type))
-				continue;
-			string name, fullName;
-			_g927._g993(type, out name, out fullName);
-			_g192(type, name, fullName, type.GenericParameters.Count);
-		}
+		ForEachType((type, name, fullName) => _g192(type, name, fullName, type.GenericParameters.Count));
 	}
 
 	// second pass: the members of the types
 	public void _g200()
+	{
+		ForEachType((type, name, fullName) =>
+		{
+			int arity = type.GenericParameters.Count;
+			AddInterfacesAndIndexers(type, fullName + "`" + arity.ToString());
+			_g193(type, _g210(fullName, arity), name, fullName, type.GenericParameters, arity, false);
+		});
+	}
+
+	// each type of the assembly that code can name, with its name and full name
+	private void ForEachType(System.Action<TypeDefinition, string, string> action)
 	{
 		if (_g183 == null)
 			return;
@@ -99,9 +99,7 @@ internal abstract class _g168
 				continue;
 			string name, fullName;
 			_g927._g993(type, out name, out fullName);
-			int arity = type.GenericParameters.Count;
-			AddInterfacesAndIndexers(type, fullName + "`" + arity.ToString());
-			_g193(type, _g210(fullName, arity), name, fullName, type.GenericParameters, arity, false);
+			action(type, name, fullName);
 		}
 	}
 
