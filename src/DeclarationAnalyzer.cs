@@ -2290,7 +2290,7 @@ internal static class DeclarationAnalyzer
 				return true;
 			}
 
-			if (StringHelper.IndexOfCode(sourceReordered, CSharpKeywords.Get + ";}=") > -1 || StringHelper.IndexOfCode(sourceReordered, CSharpKeywords.Set + ";}=") > -1)
+			if (StringHelper.IndexOfOutsideStrings(sourceReordered, CSharpKeywords.Get + ";}=", 0, true) > -1 || StringHelper.IndexOfOutsideStrings(sourceReordered, CSharpKeywords.Set + ";}=", 0, true) > -1)
 			{
 				return true;
 			}

@@ -57,7 +57,8 @@ internal static partial class GenericArguments
 			}
 			else if (c == ',')
 			{
-				builder.Append(", ");
+				// a rank specifier ("[,]") takes no space
+				builder.Append(StringHelper.NextChar(typeArguments, i + 1) == ']' || StringHelper.NextChar(typeArguments, i + 1) == ',' ? "," : ", ");
 			}
 			else if (c != ' ' || builder.Length == 0 || builder[builder.Length - 1] != ' ' || (closes.Count == 0 && typeArguments[i - 1] != ','))
 			{

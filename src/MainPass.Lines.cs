@@ -90,8 +90,9 @@ internal sealed partial class MainPass
 		return StringHelper.StartsWithAt(code, 0, "End", false, true) || (StringHelper.StartsWithAt(code, 0, "Loop", false, true) && !StringHelper.StartsWithAt(code, 0, VBKeywords.LoopWhile, false, true)) || StringHelper.StartsWithAt(code, 0, "Next", false, true);
 	}
 
-	// verbatim identifiers: "@class" becomes "[class]" where the name is a VB keyword, else the plain name; the
-	// keyword "return" is VB's "Return" already here (the statement conversions that follow look for "Return")
+	// verbatim identifiers: "@class" keeps its mark where the name is a VB keyword (the final pass writes "[class]"),
+	// else it becomes the plain name; the keyword "return" is VB's "Return" already here (the statement conversions
+	// that follow look for "Return")
 	private static void PrepareLine(ref string line)
 	{
 		line = StringHelper.ReplaceWord(line, CSharpKeywords.Return, VBKeywords.Return, true, true);
@@ -111,7 +112,10 @@ internal sealed partial class MainPass
 			}
 
 			string name = line.Substring(index + 1, end - index - 1);
-			line = StringHelper.ReplaceRange(line, index, end - index, LanguageKeywords.IsVbKeywordIgnoreCase(name.ToLower()) ? "[" + name + "]" : name);
+			if (!LanguageKeywords.IsVbKeywordIgnoreCase(name))
+			{
+				line = StringHelper.ReplaceRange(line, index, end - index, name);
+			}
 		}
 	}
 
@@ -355,7 +359,7 @@ internal sealed partial class MainPass
 			}
 		}
 
-		while (end < code.Length && (code[end] == '?' || code[end] == '[' || code[end] == ']' || code[end] == ','))
+		while (end < code.Length && (code[end] == '?' || code[end] == '[' || code[end] == ']' || code[end] == ',' || code[end] == ' ' && code.LastIndexOf('[', end) > code.LastIndexOf(']', end)))
 		{
 			end++;
 		}
@@ -367,15 +371,8 @@ internal sealed partial class MainPass
 			return false;
 		}
 
-		rest = rest.TrimStart();
-		int nameEnd = 0;
-		while (nameEnd < rest.Length && IdentifierHelper.IsIdentifierChar(rest[nameEnd]))
-		{
-			nameEnd++;
-		}
-
-		string name = rest.Substring(0, nameEnd);
-		string after = rest.Substring(nameEnd).TrimStart();
+		string name = IdentifierHelper.GetIdentifierAt(rest, 0);
+		string after = rest.TrimStart().Substring(name.Length).TrimStart();
 		bool declares = name.Length > 0 && !LanguageKeywords.IsCSharpKeyword(name) && (after.Length == 0 || after[0] == ',' || after[0] == '=' && !StringHelper.StartsWith(after, "=="));
 		if (!declares)
 		{

@@ -98,6 +98,14 @@ internal sealed class AssemblyReferences
 		loader.Start();
 	}
 
+	// the types and members of the assemblies, loaded on the loading thread while the caller waits
+	public void LoadTypes()
+	{
+		StartLoading();
+		while (!IsLoadingComplete())
+			Thread.Sleep(50);
+	}
+
 	private void LoadAll()
 	{
 		loadingComplete = false;

@@ -159,6 +159,12 @@ internal static class TypeNameConversion
 		return name == "Action" || name == "System.Action"; // framework Sub delegate when no references are loaded
 	}
 
+	// a delegate type of the name, declared in the converted code or in a referenced assembly
+	public static bool IsDelegateType(string name, int arity)
+	{
+		return UserSymbolTracker.Instance.IsDelegateType(name, arity) || CSConvert.Converter.HasExtensionMethod(name, arity);
+	}
+
 	public static bool IsKnownType(string name, int arity)
 	{
 		if (UserSymbolTracker.Instance.IsKnownType(name, arity))

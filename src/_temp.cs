@@ -263,6 +263,18 @@ internal static class MethodDeclarationConverter {
                 }
             }
 
+            if (isConstructor) {
+                // a constructor initializer, ": base(...)" or ": this(...)", becomes the first statement of the body
+                string initializer = line.Substring(BracketHelper.FindClosingBracket(line, parenIndex) + 1).Trim();
+                int braceLine = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
+                if (StringHelper.StartsWith(initializer, ':') && braceLine > -1 && lines[braceLine].Trim() == "{") {
+                    initializer = initializer.Substring(1).Trim();
+                    string target = IdentifierHelper.GetWordAfter(initializer, 0);
+                    string call = target == CSharpKeywords.Base ? VBKeywords.MyBase : VBKeywords.Me;
+                    lines.Insert(braceLine + 1, indentation + Indentation.Unit + call + ".New" + initializer.Substring(target.Length).Trim() + ";");
+                }
+            }
+
             if (isConstructor || csReturnType == CSharpKeywords.Void) {
                 blockType = BlockType.SubBlock;
                 line = indentation + (modifiers.Length > 0 ? modifiers + " " : "") + VBKeywords.Sub + " " + memberName + typeParameters + "(" + parameters + ")";

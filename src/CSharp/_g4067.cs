@@ -193,7 +193,7 @@ internal sealed class _g4067
                     {
                         _isInterface = true;
                     }
-                    else if (TypeNameConversion.IsKnownType(_g564, _genericArity))
+                    else if (TypeNameConversion.IsDelegateType(_g564, _genericArity))
                     {
                         _g4090 = true;
                     }

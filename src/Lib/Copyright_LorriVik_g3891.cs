@@ -603,7 +603,7 @@ internal sealed partial class MainPass
         {
             delegateType = ExpressionHelper.GetPrecedingExpression(line, spaceIndex, ExpressionOptions.None);
 
-            if (UserSymbolTracker.Instance.IsSubDelegate(delegateType, 0))
+            if (UserSymbolTracker.Instance.GetDelegateMapping(delegateType, 0)?.Copyright_LorriVik_g551 == true)
                 Notes.Add(ControlFlags.EventWithNonVoidDelegateType);
 
             if (isCustomEvent)

@@ -14,6 +14,8 @@ public class AssemblyReferenceTests
 	public void FrameworkAssemblyTypesMembersAndExtensionMethodsBecomeKnown()
 	{
 		AssemblyReferences shared = CSConvert.Converter._g108;
+		// a project conversion keeps the framework set it read
+		shared.Clear();
 		try
 		{
 			string error = "";
@@ -36,10 +38,11 @@ public class AssemblyReferenceTests
 			Assert.Contains("Read", CSConvert.Converter.GetSecondaryRelatedTypes("System.IO.Stream", 0));
 			Assert.False(CSConvert.Converter.IsKnownMember("System.String", "Trim", 0));
 
-			// Enumerable's extension methods are found for a type that implements the interface they extend
-			using AssemblyDefinition collections = AssemblyDefinition.ReadAssembly(typeof(HashSet<>).Assembly.Location);
-			IReadOnlyList<LorriVik.ExtensionMethodMatch> matches = ExtensionMethodRegistry.GetSharedExtensionMethods(collections.MainModule.GetType("System.Collections.Generic.HashSet`1"));
-			Assert.All(matches, match => Assert.Equal("System.Collections.Generic.HashSet", match.FullTypeName));
+			// Enumerable's extension methods are found for a type that implements the interface they extend (one that no
+			// earlier loading of the framework set has matched already)
+			using AssemblyDefinition tests = AssemblyDefinition.ReadAssembly(typeof(Bag).Assembly.Location);
+			IReadOnlyList<LorriVik.ExtensionMethodMatch> matches = ExtensionMethodRegistry.GetSharedExtensionMethods(tests.MainModule.GetType("Bag"));
+			Assert.All(matches, match => Assert.Equal("Bag", match.FullTypeName));
 			Assert.Contains(matches.SelectMany(match => match.Methods), method => method.Name == "Cast" && method.DeclaringType.FullName == "System.Linq.Enumerable");
 		}
 		finally
@@ -65,5 +68,13 @@ public class AssemblyReferenceTests
 		{
 			File.Delete(path);
 		}
+	}
+}
+
+public class Bag : System.Collections.IEnumerable
+{
+	public System.Collections.IEnumerator GetEnumerator()
+	{
+		return null;
 	}
 }

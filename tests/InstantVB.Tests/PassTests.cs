@@ -151,7 +151,7 @@ namespace Demo
 		string vb = Convert("using System.Collections.Generic;\nnamespace Demo\n{\n    public delegate List<int> Maker(List<string> names);\n    public interface IRepo\n    {\n        List<int> Get(Dictionary<string, int> map);\n    }\n    public class G\n    {\n        private static readonly string Name = \"x\";\n        public List<int> Items { get; set; }\n        public static T First<T>(List<T> items) where T : class\n        {\n            return items[0];\n        }\n        public static List<T> All<T>(Dictionary<string, List<T>> map) where T : IComparable<T>\n        {\n            List<int> list = new List<int>();\n            return null;\n        }\n    }\n}\n");
 
 		Assert.Contains("Public Delegate Function Maker(names As List(Of String)) As List(Of Integer)", vb);
-		Assert.Contains("Function Get(map As Dictionary(Of String, Integer)) As List(Of Integer)", vb);
+		Assert.Contains("Function [Get](map As Dictionary(Of String, Integer)) As List(Of Integer)", vb);
 		Assert.Contains("Private Shared ReadOnly Name As String = \"x\"", vb);
 		Assert.Contains("Public Property Items() As List(Of Integer)", vb);
 		Assert.Contains("Public Shared Function First(Of T As Class)(items As List(Of T)) As T", vb);

@@ -160,7 +160,8 @@ internal static class LocalVariables
 		}
 		else
 		{
-			declarators = StringHelper.Split(remainder, ',', false);
+			// the commas of a generic type's arguments ("new Dictionary<string, T>()") do not separate declarators
+			declarators = StringHelper.Split(GenericArguments.Copyright_LorriVik_g2176(remainder), ',', false);
 		}
 
 		for (int index = 0; index < declarators.Length; index++)

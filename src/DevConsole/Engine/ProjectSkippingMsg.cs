@@ -30,6 +30,7 @@ internal static class ProjectSkippingMsg
 
 		UserSymbolTracker.Instance.Reset();
 		ReferenceManager.Instance.Reset();
+		LoadProjectReferences(path, srcProjectFolder, "", false, targetPath, out _);
 		Notes.Reset();
 		ProjectConversion.ConvertProject(srcProjectFolder, path, targetPath, destFilePath, false, false, out var extractedCount, out var extErrMsg, true, out var isLegacyProject, null);
 		if (isLegacyProject == true)
@@ -180,6 +181,7 @@ internal static class ProjectSkippingMsg
 				WaitForDefinitionQueue();
 				DotNetTypeFilter.Instance.DefinitionRequestQueue.StopAdding();
 				WaitForDefinitionRequests();
+				CSConvert.Converter._g107.LoadTypes();
 			}
 		}
 	}

@@ -23,6 +23,8 @@ internal sealed class ReferenceManager
 		ReferenceNames.Clear();
 		ExcludesSystemCore = false;
 		UsesDefaultSharedAssemblies = false;
+		CSConvert.Converter._g107.Clear();
+		ExtensionMethodRegistry.Clear();
 		DotNetTypeFilter.Instance.Reset();
 	}
 
@@ -38,10 +40,14 @@ internal sealed class ReferenceManager
 		}
 	}
 
-	// the assemblies of the running .NET runtime, as the framework set of the conversion
+	// the assemblies of the running .NET runtime, as the framework set of the conversion: read once, kept for the
+	// projects that follow
 	public void LoadSharedAssemblies(string setName, out string errorMessage)
 	{
 		errorMessage = "";
+		if (CSConvert.Converter._g108.Assemblies.Count > 0)
+			return;
+
 		string runtimeFolder = Path.GetDirectoryName(typeof(object).Assembly.Location);
 		foreach (string path in Directory.GetFiles(runtimeFolder, "System*.dll"))
 		{
@@ -51,5 +57,6 @@ internal sealed class ReferenceManager
 			else if (error.Length > 0)
 				errorMessage = setName + ": " + error;
 		}
+		CSConvert.Converter._g108.LoadTypes();
 	}
 }

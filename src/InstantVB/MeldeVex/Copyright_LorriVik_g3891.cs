@@ -110,7 +110,7 @@ internal sealed partial class MainPass
 					typeArgs = "";
 				}
 
-				if (TypeNameConversion.IsKnownType(nameInsideParentheses, GenericArguments.CountTypeArguments(typeArgs)))
+				if (TypeNameConversion.IsDelegateType(nameInsideParentheses, GenericArguments.CountTypeArguments(typeArgs)))
 				{
 					string expressionInsideParentheses = BracketHelper.GetContents(line, pos);
 					if (expressionInsideParentheses.Trim().Length > 0)

@@ -50,11 +50,13 @@ internal static class FirstPass
 				bool trailing = current.ToString().Trim().Length > 0 || EndsOnSameLine(code, i);
 				int end = code[i + 1] == '/' ? code.IndexOf('\n', i) : code.IndexOf("*/", i + 2);
 				end = end == -1 ? code.Length : end;
-				string text = code.Substring(i + 2, end - i - 2).TrimEnd('\r');
+				// a documentation comment keeps its "///": the main pass makes it VB's "'''"
+				int markLength = string.CompareOrdinal(code, i, "///", 0, 3) == 0 && (i + 3 == code.Length || code[i + 3] != '/') ? 3 : 2;
+				string text = code.Substring(i + markLength, end - i - markLength).TrimEnd('\r');
 				i = code[i + 1] == '*' ? System.Math.Min(end + 2, code.Length) : end;
 				foreach (string commentLine in StringHelper.SplitLines(text))
 				{
-					string comment = CodeComments.LineCommentToken + commentLine.TrimEnd();
+					string comment = (markLength == 3 ? "///" : CodeComments.LineCommentToken) + commentLine.TrimEnd();
 					if (trailing && current.ToString().Trim().Length == 0 && lines.Count > 0)
 					{
 						lines[lines.Count - 1] += " " + comment;
@@ -135,6 +137,17 @@ internal static class FirstPass
 				// a case label ("case 1:", "default:") stands on a line of its own
 				current.Append(c);
 				Flush(lines, current, depth, ref classCount);
+			}
+			else if (IdentifierHelper.IsIdentifierStart(c) && (i == 0 || !IdentifierHelper.IsIdentifierChar(code[i - 1]) && code[i - 1] != '@' && code[i - 1] != '.'))
+			{
+				// a name that is a VB keyword ("Next", "end", "loop") gets the verbatim mark: the final pass writes it "[Next]";
+				// a C# keyword stays, and so do a VB type keyword naming its .NET type ("String.Empty") and a function-style
+				// keyword the main pass reads as a call ("GetType()")
+				string word = IdentifierHelper.GetIdentifierAt(code, i);
+				bool isVBKeyword = LanguageKeywords.IsVbKeywordIgnoreCase(word) && !LanguageKeywords.IsCSharpKeyword(word) && !LanguageKeywords.IsCSharpContextualKeyword(word) && !LanguageKeywords.IsFunctionStyleKeyword(word) && Copyright_LorriVik_g3076._g3140("System." + word) == DataType.None;
+				current.Append(isVBKeyword ? "@" + word : word);
+				i += word.Length;
+				continue;
 			}
 			else if (c != '\r')
 			{

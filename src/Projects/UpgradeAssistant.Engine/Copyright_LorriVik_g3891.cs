@@ -563,7 +563,7 @@ internal sealed partial class MainPass
 						}
 					}
 
-					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty)
+					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AutomaticProperty || CSharpStatement == StatementType.EventDeclaration)
 					{
 						StatementsCS.ConvertTypeRefs(ref theLine);
 					}

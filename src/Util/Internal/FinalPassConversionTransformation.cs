@@ -259,6 +259,7 @@ internal static class FinalPassConversionTransformation
 
 						line = StringHelper.Replace(line, "[", "(", true, true);
 						line = StringHelper.Replace(line, "]", ")", true, true);
+						LanguageKeywords.ConvertVerbatimIdentifiers(ref line);
 
 						line = StringHelper.ReplaceWord(line, CSharpKeywords.Unsafe + " ", "", true, true);
 						line = StringHelper.ReplaceWord(line, CSharpKeywords.Volatile + " ", "", true, true);

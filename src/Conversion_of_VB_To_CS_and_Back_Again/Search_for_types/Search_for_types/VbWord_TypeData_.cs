@@ -1304,7 +1304,8 @@ internal sealed class _g3784 : _g168
 				{
 					typeNames = new System.Collections.Generic.List<string>();
 				}
-				typeNames.Add(DeclarationAnalyzer.GetTypeKey(parameterTypeName, typeArguments, arraySuffix, isGeneric, firstIndex, secondIndex));
+				// the key names the type without its namespace, as the return type's and the source's keys do
+				typeNames.Add(DeclarationAnalyzer.GetTypeKey(IdentifierHelper.GetWordBefore(parameterTypeName, -1), typeArguments, arraySuffix, isGeneric, firstIndex, secondIndex));
 			}
 		}
 		return typeNames;

@@ -7,7 +7,7 @@ internal sealed class _g3595
 	{
 		Copyright_LorriVik_g3596 = name;
 		ParameterCount = parameterCount;
-		SubstitutionParameters = parameterTypes;
+		SubstitutionParameters = parameters == null ? null : parameters.ConvertAll(parameter => parameter.DefaultValue);
 		FirstTypeArgument = typeParameters;
 		_g3599 = returnType;
 		_g553 = isProperty;
@@ -31,7 +31,7 @@ internal sealed class _g3595
 
 	public string Copyright_LorriVik_g3596 { get; }
 	public int ParameterCount { get; }
-	public List<string> SubstitutionParameters { get; } // the parameter types
+	public List<string> SubstitutionParameters { get; } // the default value of each parameter, "" for one without
 	public string FirstTypeArgument { get; } // the member's type parameter list (TypeParameters.Extract)
 	public string _g3599 { get; } // the return or property type
 	public bool _g553 { get; } // a property

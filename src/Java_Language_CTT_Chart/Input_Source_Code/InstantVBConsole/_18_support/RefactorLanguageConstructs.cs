@@ -129,7 +129,7 @@ internal static class EventWireupConverter
                     string declaredType;
                     string typeArguments;
                     string declaredName;
-                    if (Copyright_LorriVik_g3076._g143(lhs, out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsKnownType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
+                    if (Copyright_LorriVik_g3076._g143(lhs, out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsDelegateType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
                         return false;
 
                     if (allowLooseMatch)
@@ -156,7 +156,7 @@ internal static class EventWireupConverter
                         }
                     }
 
-                    if (TypeNameConversion.IsKnownType(delegateTypeName, genericArgCount))
+                    if (TypeNameConversion.IsDelegateType(delegateTypeName, genericArgCount))
                         return true;
                     if (StringHelper.EndsWith(delegateTypeName, "EventHandler"))
                         return true;
@@ -186,7 +186,7 @@ internal static class EventWireupConverter
                 string declaredType;
                 string typeArguments;
                 string declaredName;
-                if (Copyright_LorriVik_g3076._g143(line.Substring(0, operatorIndex).Trim(), out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsKnownType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
+                if (Copyright_LorriVik_g3076._g143(line.Substring(0, operatorIndex).Trim(), out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsDelegateType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
                     return false;
                 if (IsLambdaStart(rightSide))
                     return true;
