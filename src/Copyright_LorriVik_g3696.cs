@@ -248,7 +248,7 @@ internal static class LambdaConverter
                                         }
                                         else if (StringHelper.StartsWith(afterHead, "*=") || StringHelper.StartsWith(afterHead, "/="))
                                             lambdaKeyword = VBKeywords.Sub;
-                                        else if (StringHelper.Contains(afterHead, '=') && !StringHelper.StartsWith(afterHead, "=="))
+                                        else if (StringHelper.StartsWith(afterHead, '=') && !StringHelper.StartsWith(afterHead, "=="))
                                             lambdaKeyword = VBKeywords.Sub;
                                     }
                                 }

@@ -28,6 +28,9 @@ internal sealed partial class MainPass
 
     private List<string> _outputLines = new List<string>();
 
+    // the converted statements that go before the line being converted, after its notes (ExpressionHelper puts them)
+    internal List<string> StatementsBeforeLine {get;} = new List<string>();
+
     private bool _hasPendingLine, _isContinuation, _isStatementStart;
 
     private bool _isSingleLine, _isLambdaBody;

@@ -606,7 +606,8 @@ internal static class ExpressionHelper
 		bool rightAssociative = false;
 		int at = FirstTokenFrom(tokens, index);
 
-		if (options == ExpressionOptions.None && at > -1 && tokens[at].Start == index)
+		// an operator that is not binary ("++") stands after one operand
+		if (options == ExpressionOptions.None && at > -1 && tokens[at].Start == index && BinaryPrecedence(tokens[at]) > 0)
 		{
 			operatorPrecedence = BinaryPrecedence(tokens[at]);
 			rightAssociative = operatorPrecedence <= 3;
@@ -661,6 +662,7 @@ internal static class ExpressionHelper
 		List<Token> tokens = Tokenize(text);
 		int operatorPrecedence = OperandOnly;
 		bool rightAssociative = false;
+		bool afterArrow = false;
 
 		if (options == ExpressionOptions.None && index >= 0)
 		{
@@ -675,6 +677,7 @@ internal static class ExpressionHelper
 					}
 
 					rightAssociative = operatorPrecedence <= 3;
+					afterArrow = token.Text == "=>";
 					break;
 				}
 			}
@@ -708,7 +711,8 @@ internal static class ExpressionHelper
 			}
 
 			int precedence = BinaryPrecedence(tokens[i]);
-			if (precedence == 0 || operatorPrecedence == OperandOnly || precedence < operatorPrecedence || (precedence == operatorPrecedence && !rightAssociative))
+			// a lambda's body stops before an assignment: the assignment makes the body a statement
+			if (precedence == 0 || operatorPrecedence == OperandOnly || precedence < operatorPrecedence || (precedence == operatorPrecedence && (!rightAssociative || afterArrow && tokens[i].Text != "=>")))
 			{
 				break;
 			}
@@ -862,16 +866,13 @@ internal static class ExpressionHelper
 		handled = true;
 	}
 
-	// puts a converted declaration (an out variable's Dim) before the statement of the line being converted: into the
-	// line itself, ahead of it (inserted: the line's text moved on), or, before an ElseIf, into the output ahead of the
-	// If line that opens the block; indent "" takes the line's indent
-	public static void Copyright_LorriVik_g2831(ref string line, _g2752 position, System.Text.StringBuilder output, string declaration, List<string> lines, int lineIndex, out bool inserted, MainPass converter, string indent, _g2537 directiveState)
+	// puts a converted statement (an out variable's Dim, an extracted assignment) before the statement of the line being
+	// converted: among the statements the pass writes between the line's notes and the line, in the order put; without
+	// a pass, into the line itself ahead of it (inserted: the line's text moved on); before an ElseIf, into the output
+	// ahead of the If line that opens the block
+	public static void Copyright_LorriVik_g2831(ref string line, _g2752 position, System.Text.StringBuilder output, string declaration, List<string> lines, int lineIndex, out bool inserted, MainPass converter, string statement, _g2537 directiveState)
 	{
-		if (indent.Length == 0)
-		{
-			indent = StringHelper.GetIndent(line);
-		}
-
+		string indent = StringHelper.GetIndent(line);
 		inserted = false;
 		if (position == _g2752.IfBlock && StartsWithKeyword(line.TrimStart(), "ElseIf", "else if"))
 		{
@@ -884,7 +885,13 @@ internal static class ExpressionHelper
 			}
 		}
 
-		line = indent + declaration + "\r\n" + line;
+		if (converter != null)
+		{
+			converter.StatementsBeforeLine.Add(indent + declaration.Trim());
+			return;
+		}
+
+		line = indent + declaration.Trim() + "\r\n" + line;
 		inserted = true;
 	}
 
@@ -1317,6 +1324,8 @@ internal static class ExpressionHelper
 				return 10;
 			case "Mod":
 				return 13;
+			case _g4067._g4068: // the '+' of a string concatenation, marked until the line is converted
+				return 12;
 			default:
 				return 0;
 		}

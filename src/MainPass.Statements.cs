@@ -98,4 +98,23 @@ internal sealed partial class MainPass
 			}
 		}
 	}
+
+	// "default(T)" becomes the type's default value ("0", "False"), or Nothing
+	private static void ConvertDefaultValues(ref string line)
+	{
+		int index = -1;
+		while ((index = StringHelper.IndexOfWord(line, CSharpKeywords.Default + "(", index + 1, true)) > -1)
+		{
+			int open = index + CSharpKeywords.Default.Length;
+			int close = BracketHelper.FindClosingBracket(line, open);
+			if (close == -1)
+			{
+				return;
+			}
+
+			string value = CSharpKeywords.Default;
+			new Copyright_LorriVik_g4116(BracketHelper.GetTrimmedContents(line, open, close), "", "")._g4124(ref value);
+			line = StringHelper.ReplaceRange(line, index, close + 1 - index, value);
+		}
+	}
 }

@@ -38,6 +38,10 @@ internal static class Notes
 		if (Messages.TryGetValue(issue, out info))
 		{
 			Add(info.Type, info.Text);
+			if (info.ShowsOriginalLine)
+			{
+				EndNote();
+			}
 		}
 	}
 

@@ -495,7 +495,7 @@ internal sealed class _g4067
                     _isIndexedCollection = false;
                     return;
                 }
-                if (StringHelper.Contains(itemTypeText, '('))
+                if (StringHelper.StartsWith(itemTypeText, '('))
                 {
                     _isIndexedCollection = false;
                     return;
@@ -707,7 +707,7 @@ internal sealed class _g4067
                             return;
                         }
                     }
-                    if (end < line.Length && line[end] == '.' && type._flaggedMemberNames != null && type._flaggedMemberNames.Count > 0 && !StringHelper.Contains(expression, '(') && start > 0 && line.Substring(0, start).Trim().Length > 0)
+                    if (end < line.Length && line[end] == '.' && type._flaggedMemberNames != null && type._flaggedMemberNames.Count > 0 && !StringHelper.StartsWith(expression, '(') && start > 0 && line.Substring(0, start).Trim().Length > 0)
                     {
                         string nameAfterPeriod = IdentifierHelper.GetIdentifierAt(line, end + 1);
                         if (nameAfterPeriod.Length > 0)

@@ -226,7 +226,7 @@ internal sealed partial class MainPass
                     int leftIndex = StringHelper.LastIndexOf(line, left, operatorIndex);
                     var blockType = ExpressionHelper.Find_Statement_Position(line);
 
-                    if (!StringHelper.Contains(right, '(') || !ExpressionHelper._g2798(right))
+                    if (!StringHelper.StartsWith(right, '(') || !ExpressionHelper._g2798(right))
                     {
                         if (converter._isLambdaBody && blockType == _g2752.None &&
                             StringHelper.StartsWith(right, "throw ") && leftIndex > 0 && StringHelper.PreviousChar(line, leftIndex - 1) == '=')
@@ -603,7 +603,7 @@ internal sealed partial class MainPass
         {
             delegateType = ExpressionHelper.GetPrecedingExpression(line, spaceIndex, ExpressionOptions.None);
 
-            if (UserSymbolTracker.Instance.GetDelegateMapping(delegateType, 0)?.Copyright_LorriVik_g551 == true)
+            if (UserSymbolTracker.Instance.IsFunctionDelegate(delegateType, 0))
                 Notes.Add(ControlFlags.EventWithNonVoidDelegateType);
 
             if (isCustomEvent)

@@ -198,7 +198,7 @@ static class StringInterpolation
                     }
                     else
                     {
-                        param = colonParts[0].Trim();
+                        param = StringHelper.Split(colonParts[0], ',', false)[0].Trim();
                         indexString = _index + argument.Substring(param.Length).TrimStart();
                     }
                     line = StringHelper.ReplaceRange(line, braceIndex + 1, stringEndPos - braceIndex - 1, indexString);
@@ -376,8 +376,8 @@ static class StringInterpolation
                                         }
                                         else
                                         {
-                                            parameter = parameters2[0].Trim();
-                                            commaIndex = parameter2.IndexOf(':');
+                                            parameter = StringHelper.Split(parameters2[0], ',', false)[0].Trim();
+                                            commaIndex = parameter.Length;
                                         }
                                         try
                                         {

@@ -6,7 +6,7 @@ using Xunit;
 public class DeclarationFileTests
 {
 	// the VB file that the file job writes for the C# code
-	private static string ConvertFile(string code)
+	internal static string ConvertFile(string code)
 	{
 		string folder = Directory.CreateTempSubdirectory().FullName;
 		File.WriteAllText(Path.Combine(folder, "A.cs"), code);

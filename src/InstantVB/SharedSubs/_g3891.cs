@@ -466,7 +466,7 @@ internal sealed partial class MainPass
 		{
 			string memberText = member.Trim();
 			string attributes;
-			if (StringHelper.Contains(memberText, '['))
+			if (StringHelper.StartsWith(memberText, '['))
 			{
 				ConversionMethodAttribute.SetAttributesProperty(ref memberText, out attributes, out var _, out var _, out var _);
 			}

@@ -291,6 +291,7 @@ internal sealed partial class MainPass
 
 			if (isElse)
 			{
+				RemoveOpeningBrace(lines, lineIndex);
 				int previousIndex = ExpressionHelper.FindPreviousCodeLine(lines, lineIndex - 1);
 				if (previousIndex > -1 && StringHelper.StartsWithAt(lines[previousIndex], 0, "#If ", true, true))
 				{

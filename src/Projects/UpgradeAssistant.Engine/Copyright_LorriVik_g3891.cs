@@ -133,6 +133,10 @@ internal sealed partial class MainPass
 					}
 
 					cvm._outputLines.Clear();
+					if (!isNested)
+					{
+						cvm.StatementsBeforeLine.Clear();
+					}
 
 					if (StringHelper.StartsWithAt(theLine, 0, CodeComments.LineCommentToken, true, true))
 					{
@@ -913,6 +917,7 @@ internal sealed partial class MainPass
 						ConvertStatementExpressions(ref theLine);
 					}
 
+					ConvertDefaultValues(ref theLine);
 					StatementsCS.ConvertKeywords(ref theLine);
 
 					if (StringHelper.IndexOfCode(theLine, "Assembly.GetManifestResourceNames", 0, true) > -1)
@@ -1136,6 +1141,10 @@ internal sealed partial class MainPass
 				if (!isNested)
 				{
 					Notes.AppendPending(Converted);
+					foreach (string statement in cvm.StatementsBeforeLine)
+					{
+						Converted.Append("\r\n" + statement);
+					}
 				}
 
 				if (hasAttributes)

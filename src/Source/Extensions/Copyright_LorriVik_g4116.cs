@@ -93,7 +93,7 @@ internal sealed class Copyright_LorriVik_g4116
 			return true;
 		}
 
-		if (StringHelper.Contains(value, '[') && StringHelper.EndsWith(value, ']'))
+		if (StringHelper.StartsWith(value, '[') && StringHelper.EndsWith(value, ']'))
 		{
 			if (this._isList)
 			{

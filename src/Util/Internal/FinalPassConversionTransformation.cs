@@ -818,6 +818,22 @@ internal static class FinalPassConversionTransformation
 				line = StringHelper.ReplaceCharAt(line, index + 1, " & ");
 			}
 		}
+
+		// VB's "&" binds more loosely than "+": the chain that a concatenation starts concatenates each operand after it
+		// ("a & b + c" becomes "a & b & c", as C# adds from the left)
+		index = -1;
+		while ((index = StringHelper.IndexOfCode(line, " & ", index + 1, true)) > -1)
+		{
+			int end = index + 2 + ExpressionHelper.GetFollowingExpression(line, index + 1, ExpressionOptions.None).Length;
+			int plusIndex = index;
+			while ((plusIndex = StringHelper.IndexOfCode(line, " + ", plusIndex + 1, true)) > -1 && plusIndex < end)
+			{
+				if (BracketHelper.GetNestingDepth(line, plusIndex) == BracketHelper.GetNestingDepth(line, index))
+				{
+					line = StringHelper.ReplaceCharAt(line, plusIndex + 1, '&');
+				}
+			}
+		}
 	}
 
 	private static void ConvertOpenParenthesesToCharAccess(ref string line)

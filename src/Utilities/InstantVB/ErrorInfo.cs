@@ -5,13 +5,13 @@ internal sealed class ErrorInfo
 	public string Text { get; }
 	public ErrorType Type { get; }
 
-	// the third value of each table entry; no part of the program that stands reads it yet (its meaning is not known)
-	private readonly bool tableFlag;
+	// the note speaks of "the following" statement, which is shown as the source had it (Notes.EndNote)
+	public bool ShowsOriginalLine { get; }
 
-	public ErrorInfo(string text, ErrorType type, bool tableFlag)
+	public ErrorInfo(string text, ErrorType type, bool showsOriginalLine)
 	{
 		Text = text;
 		Type = type;
-		this.tableFlag = tableFlag;
+		ShowsOriginalLine = showsOriginalLine;
 	}
 }

@@ -65,7 +65,7 @@ internal sealed partial class MainPass
 							if (!needsParentheses && rightEnd < expression.Length)
 							{
 								var textAfter = expression.Substring(rightEnd).TrimStart();
-								needsParentheses = StringHelper.StartsWith(textAfter, "&&") || StringHelper.StartsWith(textAfter, "||") || StringHelper.Contains(textAfter, '|');
+								needsParentheses = StringHelper.StartsWith(textAfter, "&&") || StringHelper.StartsWith(textAfter, "||") || StringHelper.StartsWith(textAfter, '|');
 							}
 							if (needsParentheses)
 							{ // Example like: "(a && b*3 ^ 2 && c)" needs "(b*3 ^ 2)".

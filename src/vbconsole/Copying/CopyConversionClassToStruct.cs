@@ -236,7 +236,7 @@ internal static class _g1203
 					else if (objectKeyword.Length > 0 && Copyright_LorriVik_g3076._g3190(IdentifierHelper.GetWordAfter(objectKeyword, 0), value))
 						result = "ChrW";
 				}
-				if (!StringHelper.Contains(expression, '&') && !forceAscW && !usedCSharpIntegralLiteralLogic)
+				if (!StringHelper.StartsWith(expression, '&') && !forceAscW && !usedCSharpIntegralLiteralLogic)
 				{
 					if ((result == "CSByte" || result == "CShort" || result == "CInt" || result == "CLng" || result == "CByte" || result == "CUShort" || result == "CUInt" || result == "CULng") && targetNumericType != DataType.IntPtr && targetNumericType != DataType.UIntPtr)
 					{
@@ -256,7 +256,7 @@ internal static class _g1203
 				return "CULng(" + expression + ")";
 			if (targetNumericType == DataType.None && !isLegacyProject)
 			{
-				if (StringHelper.Contains(typeName, '(') && StringHelper.EndsWith(typeName, ')'))
+				if (StringHelper.StartsWith(typeName, '(') && StringHelper.EndsWith(typeName, ')'))
 				{
 					string parenTypes = typeName.Substring(1, typeName.Length - 2).Trim();
 					if (parenTypes.Length > 0)

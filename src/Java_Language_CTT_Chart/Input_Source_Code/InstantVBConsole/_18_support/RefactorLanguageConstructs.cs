@@ -191,7 +191,7 @@ internal static class EventWireupConverter
                 if (IsLambdaStart(rightSide))
                     return true;
 
-                if (StringHelper.Contains(rightSide, '('))
+                if (StringHelper.StartsWith(rightSide, '('))
                 {
                     int closeIndex = BracketHelper.FindClosingBracket(rightSide, 0);
                     if (closeIndex > -1 && closeIndex + 1 < rightSide.Length && IsLambdaStart(rightSide.Substring(closeIndex + 1).TrimStart()))
@@ -346,7 +346,7 @@ internal static class EventWireupConverter
                     eventName = line.Substring(0, index).Trim();
                     handler = rightSide;
                 }
-                else if (StringHelper.Contains(rightSide, '('))
+                else if (StringHelper.StartsWith(rightSide, '('))
                 {
                     int closeIndex = BracketHelper.FindClosingBracket(rightSide, 0);
                     if (closeIndex > -1 && closeIndex + 1 < rightSide.Length && IsLambdaStart(rightSide.Substring(closeIndex + 1).TrimStart()))

@@ -2702,7 +2702,7 @@ internal sealed class UserSymbolTracker : _g1035
 					}
 				}
 
-				if (StringHelper.Contains(name, '@') && Find.IsMyCode(TypeScope.Instance.FileName))
+				if (StringHelper.StartsWith(name, '@') && Find.IsMyCode(TypeScope.Instance.FileName))
 				{
 					reason = VariableKind.KeywordFieldNameInDesignerFile;
 

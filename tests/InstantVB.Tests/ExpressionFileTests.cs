@@ -1,0 +1,64 @@
+using Xunit;
+
+// expressions and statements of a C# file converted by the file job, as Main runs it once the licence check has passed
+public class ExpressionFileTests
+{
+	private static string Convert(string members)
+	{
+		return DeclarationFileTests.ConvertFile("using System;\nusing System.Collections.Generic;\nusing System.Linq;\nusing System.Text;\npublic class Ex\n{\n    private string name;\n    private int hits;\n" + members + "}\n");
+	}
+
+	[Fact]
+	public void ConcatenationKeepsItsOperandsInConditionalsAndChains()
+	{
+		string vb = Convert("    public string Hello(string name) { return string.IsNullOrEmpty(name) ? \"Hello\" : \"Hello, \" + name; }\n    public string Chain(bool flag, int casted, string str, int[] grid) { StringBuilder sb = new StringBuilder(); return sb.ToString() + flag + casted + str + grid.Length + typeof(Ex).Name; }\n    public int Sum(int a, int b, string s) { return (a + b + s).Length; }\n");
+
+		Assert.Contains("Return If(String.IsNullOrEmpty(name), \"Hello\", \"Hello, \" & name)", vb);
+		Assert.Contains("Return sb.ToString() & flag & casted & str & grid.Length & GetType(Ex).Name", vb);
+		// the additions before the first string operand stay additions
+		Assert.Contains("Return (a + b & s).Length", vb);
+	}
+
+	[Fact]
+	public void LambdaWithAValueIsAFunctionAndAnAssignmentASub()
+	{
+		string vb = Convert("    public IEnumerable<int> Evens(int[] numbers) { return numbers.Where(n => n % 2 == 0).Select(n => n * 10); }\n    public void Add(List<int> xs) { xs.ForEach(x => hits += x); var f = xs.Select(x => { return x + 1; }); }\n");
+
+		Assert.Contains("Return numbers.Where(Function(n) n Mod 2 = 0).Select(Function(n) n * 10)", vb);
+		Assert.Contains("xs.ForEach(Sub(x) hits += x)", vb);
+		Assert.Contains("Dim f = xs.Select(Function(x)", vb);
+	}
+
+	[Fact]
+	public void PatternVariableAndThrowExpressionKeepTheBlocksBalanced()
+	{
+		string vb = Convert("    public Ex(string name)\n    {\n        this.name = name ?? throw new ArgumentNullException(\"name\");\n    }\n    public string Pattern(object o)\n    {\n        if (o is int i && i > 10) return \"big \" + i;\n        return \"small\";\n    }\n");
+
+		Assert.Contains("\t\tIf name IsNot Nothing Then\r\n\t\t\tMe.name = name\r\n\t\tElse\r\n\t\t\tThrow New ArgumentNullException(\"name\")\r\n\t\tEnd If\r\n\tEnd Sub", vb);
+		Assert.Contains("\t\tDim tempVar As Boolean = TypeOf o Is Integer\r\n\t\tDim i As Integer = If(tempVar, DirectCast(o, Integer), Nothing)\r\n\t\tIf tempVar AndAlso i > 10 Then\r\n\t\t\tReturn \"big \" & i\r\n\t\tEnd If", vb);
+		Assert.DoesNotContain("could not convert", vb);
+		Assert.DoesNotContain("local function", vb);
+	}
+
+	[Fact]
+	public void DefaultValueAndInterpolationAlignmentTakeTheVBForm()
+	{
+		string vb = Convert("    public T First<T>(int n) { int d = default(int); bool b = default(bool); return default(T); }\n    public string Show(KeyValuePair<string, double> pair) { return $\"{pair.Key}={pair.Value,5:N1} {pair.Value,-3}\"; }\n");
+
+		Assert.Contains("Dim d As Integer = 0", vb);
+		Assert.Contains("Dim b As Boolean = False", vb);
+		Assert.Contains("Return Nothing", vb);
+		Assert.Contains("Return $\"{pair.Key}={pair.Value,5:N1} {pair.Value,-3}\"", vb);
+	}
+
+	[Fact]
+	public void IncrementInADeclarationIsExtractedUnderTheOriginalLine()
+	{
+		string vb = Convert("    public int Next(ref int counter)\n    {\n        int before = counter++;\n        int after = ++counter;\n        int n = ++hits;\n        return before + after + n;\n    }\n");
+
+		string warning = "\t\t'INSTANT VB WARNING: An assignment within expression was extracted from the following statement:\r\n";
+		Assert.Contains(warning + "\t\t'ORIGINAL LINE: int before = counter++;\r\n\t\tDim before As Integer = counter\r\n\t\tcounter += 1\r\n", vb);
+		Assert.Contains(warning + "\t\t'ORIGINAL LINE: int after = ++counter;\r\n\t\tcounter += 1\r\n\t\tDim after As Integer = counter\r\n", vb);
+		Assert.Contains("\t\thits += 1\r\n\t\tDim n As Integer = hits\r\n", vb);
+	}
+}
