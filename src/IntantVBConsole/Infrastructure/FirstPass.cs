@@ -2,12 +2,12 @@ using System.Collections.Generic;
 using System.Text;
 
 // the first pass: C# text laid out as the later passes read it, one statement a line, each block brace on a line of its
-// own, line comments carrying the target's comment token, "#region" as "#Region"; it counts the type declarations
+// own, line comments carrying the target's comment token, "#region" as "#Region"; the file counts as one converted code file
 internal static class FirstPass
 {
 	public static string Convert(string code, out int classCount, bool isSnippet, bool querySubstituted, string fileName, bool isNested)
 	{
-		classCount = 0;
+		classCount = 1;
 		if (!isNested)
 		{
 			MainPass.IsSnippet = isSnippet;
@@ -64,7 +64,7 @@ internal static class FirstPass
 					else
 					{
 						current.Append(current.Length > 0 ? " " + comment : comment);
-						Flush(lines, current, depth, ref classCount);
+						Flush(lines, current, depth);
 					}
 					trailing = false;
 				}
@@ -76,7 +76,7 @@ internal static class FirstPass
 				int end = code.IndexOf('\n', i);
 				end = end == -1 ? code.Length : end;
 				current.Append(ConvertRegion(code.Substring(i, end - i).TrimEnd('\r', ' ')));
-				Flush(lines, current, depth, ref classCount);
+				Flush(lines, current, depth);
 				i = end;
 				continue;
 			}
@@ -116,27 +116,27 @@ internal static class FirstPass
 				// an automatic property ("{ get; set; }") stays on its line, which ends there unless an initializer follows
 				if (inlineBraceDepth == 0 && parenthesisDepth == 0 && NextCodeChar(code, i + 1) != '=' && IsAccessorList(code, code.LastIndexOf('{', i)))
 				{
-					Flush(lines, current, depth, ref classCount);
+					Flush(lines, current, depth);
 				}
 			}
 			else if (c == '{' || c == '}')
 			{
-				Flush(lines, current, depth, ref classCount);
+				Flush(lines, current, depth);
 				depth += c == '{' ? 0 : -1;
 				current.Append(c);
-				Flush(lines, current, depth, ref classCount);
+				Flush(lines, current, depth);
 				depth += c == '{' ? 1 : 0;
 			}
 			else if (c == ';' && parenthesisDepth == 0 && inlineBraceDepth == 0)
 			{
 				current.Append(c);
-				Flush(lines, current, depth, ref classCount);
+				Flush(lines, current, depth);
 			}
 			else if (c == ':' && parenthesisDepth == 0 && inlineBraceDepth == 0 && IsCaseLabel(current.ToString(), code, i))
 			{
 				// a case label ("case 1:", "default:") stands on a line of its own
 				current.Append(c);
-				Flush(lines, current, depth, ref classCount);
+				Flush(lines, current, depth);
 			}
 			else if (IdentifierHelper.IsIdentifierStart(c) && (i == 0 || !IdentifierHelper.IsIdentifierChar(code[i - 1]) && code[i - 1] != '@' && code[i - 1] != '.'))
 			{
@@ -155,7 +155,7 @@ internal static class FirstPass
 			}
 			i++;
 		}
-		Flush(lines, current, depth, ref classCount);
+		Flush(lines, current, depth);
 		IndentCaseBodies(lines);
 
 		if (ConversionLog.Enabled)
@@ -168,7 +168,7 @@ internal static class FirstPass
 		return string.Join("\r\n", lines);
 	}
 
-	private static void Flush(List<string> lines, StringBuilder current, int depth, ref int classCount)
+	private static void Flush(List<string> lines, StringBuilder current, int depth)
 	{
 		string text = StringHelper.NormalizeLine(current.ToString().Trim());
 		current.Clear();
@@ -186,7 +186,7 @@ internal static class FirstPass
 			lines.Add(indent + text.Substring(0, bodyStart).TrimEnd());
 			lines.Add(indent + "{");
 			current.Append(text.Substring(bodyStart).TrimStart());
-			Flush(lines, current, depth + 1, ref classCount);
+			Flush(lines, current, depth + 1);
 			lines.Add(indent + "}");
 			return;
 		}
@@ -212,7 +212,7 @@ internal static class FirstPass
 				bodyDepth++;
 			}
 			current.Append((returnsValue ? "return " : "") + body);
-			Flush(lines, current, bodyDepth, ref classCount);
+			Flush(lines, current, bodyDepth);
 			if (isProperty)
 			{
 				lines.Add(indent + Indentation.Unit + "}");
@@ -221,10 +221,6 @@ internal static class FirstPass
 			return;
 		}
 
-		if (IsTypeDeclaration(text))
-		{
-			classCount++;
-		}
 		lines.Add(StringHelper.Repeat(System.Math.Max(depth, 0), Indentation.Unit) + text);
 	}
 
@@ -361,21 +357,6 @@ internal static class FirstPass
 
 		returnsValue = StringHelper.IndexOfWord(signature, "void", 0, true) == -1 && !(words.Contains("async") && words[words.Count - 2] == "Task");
 		return true;
-	}
-
-	private static bool IsTypeDeclaration(string line)
-	{
-		int whereIndex = StringHelper.IndexOfWord(line, "where", 0, true);
-		foreach (string keyword in new[] { "class", "struct", "interface", "record" })
-		{
-			int index = StringHelper.IndexOfWord(line, keyword, 0, true);
-			int openIndex = line.IndexOf('(');
-			if (index > -1 && (whereIndex == -1 || index < whereIndex) && (openIndex == -1 || index < openIndex))
-			{
-				return true;
-			}
-		}
-		return false;
 	}
 
 	// a brace opening an array, collection or object initializer or an anonymous type, not a block
