@@ -46,7 +46,7 @@ public class ConsoleJobTests
 		string source = Path.Combine(folder, "P");
 		Directory.CreateDirectory(Path.Combine(source, "Properties"));
 		File.WriteAllText(Path.Combine(source, "P.csproj"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">\n  <ItemGroup>\n    <Compile Include=\"A.cs\" />\n    <Compile Include=\"Properties\\AssemblyInfo.cs\" />\n  </ItemGroup>\n</Project>\n");
-		File.WriteAllText(Path.Combine(source, "A.cs"), ClassA + "public class B\n{\n}\n");
+		File.WriteAllText(Path.Combine(source, "A.cs"), ClassA);
 		File.WriteAllText(Path.Combine(source, "Properties", "AssemblyInfo.cs"), "using System.Reflection;\n[assembly: AssemblyTitle(\"P\")]\n");
 
 		string output = Run(false, Path.Combine(source, "P.csproj"), Path.Combine(folder, "Out"));
