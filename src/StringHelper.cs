@@ -899,7 +899,8 @@ internal static class StringHelper
 		{
 			char before = text[index - 1];
 
-			if (IdentifierHelper.IsIdentifierChar(before) || (word == WordMatch.UnqualifiedWord && before == '.'))
+			// a name marked as verbatim ("@Stop") is not the word that it spells
+			if (IdentifierHelper.IsIdentifierChar(before) || before == '@' || (word == WordMatch.UnqualifiedWord && before == '.'))
 			{
 				return false;
 			}

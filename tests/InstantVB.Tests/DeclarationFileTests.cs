@@ -57,7 +57,7 @@ public class DeclarationFileTests
 	[Fact]
 	public void NamesThatAreVBKeywordsAreBracketedAtEachUse()
 	{
-		string vb = ConvertFile("namespace Lib { public class Step { public int Next(int end) { int loop = end; string error = \"e\"; return loop + error.Length; } public string Text() { return String.Empty + GetType().Name; } } }");
+		string vb = ConvertFile("namespace Lib { public class Step { public int Next(int end) { int loop = end; string error = \"e\"; return loop + error.Length; } public string Text() { Stop(); return String.Empty + GetType().Name; } public void Stop() { } } }");
 
 		Assert.Contains("Namespace [Lib]", vb);
 		Assert.Contains("Public Class [Step]", vb);
@@ -65,6 +65,8 @@ public class DeclarationFileTests
 		Assert.Contains("Dim [loop] As Integer = [end]", vb);
 		Assert.Contains("Dim [error] As String = \"e\"", vb);
 		Assert.Contains("Return [loop] + [error].Length", vb);
+		// a statement keyword's conversion leaves a marked name alone
+		Assert.Contains("\t\t\t[Stop]()\r\n", vb);
 		// a VB type keyword naming its .NET type and a call the converter reads stay as they are
 		Assert.Contains("Return String.Empty & Me.GetType().Name", vb);
 	}
