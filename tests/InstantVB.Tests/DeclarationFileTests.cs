@@ -50,8 +50,8 @@ public class DeclarationFileTests
 		Assert.Contains("\t\tPrivate Set(ByVal value As String)\r\n", vb);
 		// the commas of the created generic type's arguments do not separate declarators
 		Assert.Contains("Private ReadOnly items As New Dictionary(Of String, T)()\r\n", vb);
-		// a local of a multi-dimensional array type is declared
-		Assert.Contains("Dim grid(,) As Integer = New Integer(2, 3){}", vb);
+		// a local of a multi-dimensional array type is declared with the upper bounds of the array created
+		Assert.Contains("Dim grid(2, 3) As Integer\r\n", vb);
 	}
 
 	[Fact]

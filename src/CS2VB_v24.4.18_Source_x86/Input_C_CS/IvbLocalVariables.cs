@@ -435,13 +435,24 @@ internal static class LocalVariables
 					}
 					else
 					{
+						// an array created with its sizes alone ("int[,] grid = new int[3, 4]") is declared with its upper
+						// bounds ("Dim grid(2, 3) As Integer")
+						string nameSize = arraySize;
+						string creation = CSharpKeywords.New + " " + typeName + typeArguments + "[";
+						if (!Options.ConversionOptions.ArrayBoundsOnType && arraySize.Replace(",", "").Replace(" ", "") == "[]" && StringHelper.StartsWithAt(initializers[index], 0, creation, false, false) && BracketHelper.FindClosingBracket(initializers[index], creation.Length - 1) == initializers[index].Length - 1)
+						{
+							string[] sizes = StringHelper.Split(BracketHelper.GetContents(initializers[index], creation.Length - 1), ',', false);
+							nameSize = "[" + string.Join(", ", System.Array.ConvertAll(sizes, NumericHelper.GetDecrementedValue)) + "]";
+							initializers[index] = "";
+						}
+
 						if (Options.ConversionOptions.ArrayBoundsOnType)
 						{
 							line = line + " " + names[index] + " " + VBKeywords.As + " " + typeName + typeArguments + arraySize;
 						}
 						else
 						{
-							line = line + " " + names[index] + arraySize + " " + VBKeywords.As + " " + typeName + typeArguments;
+							line = line + " " + names[index] + nameSize + " " + VBKeywords.As + " " + typeName + typeArguments;
 						}
 						if (initializers[index].Length > 0)
 						{
