@@ -828,7 +828,7 @@ internal static class FinalPassConversionTransformation
 			int plusIndex = index;
 			while ((plusIndex = StringHelper.IndexOfCode(line, " + ", plusIndex + 1, true)) > -1 && plusIndex < end)
 			{
-				if (BracketHelper.GetNestingDepth(line, plusIndex) == BracketHelper.GetNestingDepth(line, index))
+				if (BracketHelper.IsSameLevel(line, index, plusIndex))
 				{
 					line = StringHelper.ReplaceCharAt(line, plusIndex + 1, '&');
 				}
