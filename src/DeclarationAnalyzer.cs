@@ -632,7 +632,7 @@ internal static class DeclarationAnalyzer
 
 							if (scanType == ScanType.UserTypes)
 							{
-								UserSymbolTracker.Instance.TrackExternalMemberName(line, currentInterface, TypeScope.Instance.ParameterNames == null ? 0 : TypeScope.Instance.ParameterNames.Count);
+								UserSymbolTracker.Instance.TrackExternalMemberName(line, currentInterface, TypeScope.Instance.OwnTypeParameters == null ? 0 : TypeScope.Instance.OwnTypeParameters.Count);
 								continue;
 							}
 						}
@@ -655,7 +655,7 @@ internal static class DeclarationAnalyzer
 									{
 										TypeScope.Instance.BeginFunction(line);
 
-										UserSymbolTracker.Instance.TrackExternalMethod(line, currentInterface, TypeScope.Instance.ParameterNames != null ? TypeScope.Instance.ParameterNames : new List<string>());
+										UserSymbolTracker.Instance.TrackExternalMethod(line, currentInterface, TypeScope.Instance.OwnTypeParameters != null ? TypeScope.Instance.OwnTypeParameters : new List<string>());
 										TypeScope.Instance.EndFunction();
 									}
 

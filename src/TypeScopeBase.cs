@@ -32,7 +32,6 @@ internal class TypeScopeBase
 
 	private sealed class MemberFrame
 	{
-		public List<string> ParameterNames = new List<string>();
 		public List<string> TypeParameters = new List<string>();
 		public bool IsOpen;
 	}
@@ -369,7 +368,7 @@ internal class TypeScopeBase
 		}
 	}
 
-	// a member header seen by the scan: its parameter and type parameter names are known until EndFunction,
+	// a member header seen by the scan: its type parameter names are known until EndFunction,
 	// or until CloseFunction if the member has a body
 	public void BeginFunction(string header)
 	{
@@ -377,25 +376,6 @@ internal class TypeScopeBase
 		int open = FindParameterList(header);
 		if (open > -1)
 		{
-			int close = BracketHelper.FindClosingBracket(header, open);
-			if (close > open)
-			{
-				foreach (string parameter in SplitTypeList(header.Substring(open + 1, close - open - 1)))
-				{
-					string declaration = parameter;
-					int equals = declaration.IndexOf('=');
-					if (equals > -1)
-					{
-						declaration = declaration.Substring(0, equals);
-					}
-					string name = IdentifierHelper.GetWordBefore(declaration, declaration.Length - 1);
-					if (name.Length > 0)
-					{
-						frame.ParameterNames.Add(name);
-					}
-				}
-			}
-
 			int typeParametersEnd = open - 1;
 			while (typeParametersEnd > -1 && char.IsWhiteSpace(header[typeParametersEnd]))
 			{
@@ -447,14 +427,6 @@ internal class TypeScopeBase
 				}
 			}
 			return count;
-		}
-	}
-
-	public List<string> ParameterNames
-	{
-		get
-		{
-			return members.Count == 0 ? null : members[members.Count - 1].ParameterNames;
 		}
 	}
 

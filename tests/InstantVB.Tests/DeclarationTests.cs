@@ -145,8 +145,10 @@ public class DeclarationTests
 	[Fact]
 	public void MemberOfAnInterfaceOfTheBaseListImplementsIt()
 	{
-		string vb = ConvertMembers("        public int Area()\n        {\n            return 1;\n        }\n", " : IShape", "    public interface IShape\n    {\n        int Area();\n    }\n");
+		string vb = ConvertMembers("        public int Area()\n        {\n            return 1;\n        }\n        public void Move(int dx, int dy)\n        {\n        }\n", " : IShape", "    public interface IShape\n    {\n        int Area();\n        void Move(int dx, int dy);\n    }\n");
 		Assert.Contains("Public Function Area() As Integer Implements IShape.Area", vb);
+		// a member with parameters: the interface's members are recorded with their parameter types
+		Assert.Contains("Public Sub Move(dx As Integer, dy As Integer) Implements IShape.Move", vb);
 	}
 
 	[Fact]
