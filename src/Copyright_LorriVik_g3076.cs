@@ -97,6 +97,15 @@ internal static partial class Copyright_LorriVik_g3076
 		return DotNetNames.TryGetValue(typeName, out dotNetName) ? dotNetName : "";
 	}
 
+	// the C# type keyword for a .NET type ("System.Int32" gives "int"), the name itself for any other type
+	public static string GetTypeKeyword(string dotNetName)
+	{
+		foreach (KeyValuePair<string, string> pair in DotNetNames)
+			if (pair.Value == dotNetName)
+				return pair.Key;
+		return dotNetName;
+	}
+
 	// the VB type keywords with the .NET types they stand for
 	private static readonly Dictionary<string, string> VBDotNetNames = new Dictionary<string, string>
 	{

@@ -501,7 +501,7 @@ internal sealed partial class MainPass
 				string before = line.Substring(0, index).TrimEnd();
 				char previous = before.Length > 0 ? before[before.Length - 1] : ' ';
 				string argument = ExpressionHelper.GetFollowingExpression(line, index + modifier.Length - 1, ExpressionOptions.None).Trim();
-				bool declaresVariable = argument.IndexOf(' ') > -1;
+				bool declaresVariable = IdentifierHelper.GetWordAfter(line, line.IndexOf(argument, index + modifier.Length, System.StringComparison.Ordinal) + argument.Length).Length > 0;
 				if ((previous == '(' || previous == ',' || isDeclaration && previous == '=') && !declaresVariable)
 				{
 					line = line.Remove(index, modifier.Length);

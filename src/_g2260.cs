@@ -87,7 +87,8 @@ internal static class _g2260
 	// unqualified name, a hidden or shadowed member is only reached through MyBase, named arguments name its parameters
 	public static bool _g2272(string line, string name, int position, Scope scope, bool isStatic, string declaringType, int typeParameterCount, List<string> qualifyingTypeNames, string receiver, string currentTypeName, _g549 signature, bool isDeclarationLine, CodeOrigin origin, IReadOnlyList<VariableInfo> parameters, bool isHidden, bool isShadowed, bool isExtension, bool requiresArguments)
 	{
-		if ((isHidden || isShadowed) && !IsBaseReceiver(receiver))
+		// a referenced assembly's member passes whether it is overloaded in its type here: its argument count settles that (_g2268)
+		if ((isHidden || isShadowed) && origin == CodeOrigin.UserCode && !IsBaseReceiver(receiver))
 		{
 			return false;
 		}
@@ -192,6 +193,7 @@ internal static class _g2260
 		}
 
 		ExpressionHelper.SplitTypeArguments(receiver, out string receiverName, out string receiverTypeArguments);
+		receiverName = TypeNameConversion.GetFrameworkTypeName(receiverName); // a VB type keyword ("Integer.TryParse")
 
 		if (receiverTypeArguments.Length > 0 && GenericArguments.CountTypeArguments(receiverTypeArguments) != typeParameterCount)
 		{

@@ -7,7 +7,7 @@ using Xunit;
 public class ConsoleJobTests
 {
 	private const string ClassA = "public class A\n{\n\tpublic int X(int y)\n\t{\n\t\treturn y + 1;\n\t}\n}\n";
-	private const string SdkProject = "<Project Sdk=\"Microsoft.NET.Sdk\">\n  <PropertyGroup>\n    <TargetFramework>net8.0</TargetFramework>\n  </PropertyGroup>\n</Project>\n";
+	internal const string SdkProject = "<Project Sdk=\"Microsoft.NET.Sdk\">\n  <PropertyGroup>\n    <TargetFramework>net8.0</TargetFramework>\n  </PropertyGroup>\n</Project>\n";
 
 	internal static string Run(bool useOptionsFile, params string[] args)
 	{

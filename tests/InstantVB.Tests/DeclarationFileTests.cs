@@ -15,7 +15,7 @@ public class DeclarationFileTests
 	}
 
 	// the VB file that the project job writes for a project of the one code file
-	private static string ConvertProject(string projectText, string code, string referencedAssembly = null)
+	internal static string ConvertProject(string projectText, string code, string referencedAssembly = null)
 	{
 		string folder = Directory.CreateTempSubdirectory().FullName;
 		string source = Path.Combine(folder, "P");

@@ -61,4 +61,15 @@ public class ExpressionFileTests
 		Assert.Contains(warning + "\t\t'ORIGINAL LINE: int after = ++counter;\r\n\t\tcounter += 1\r\n\t\tDim after As Integer = counter\r\n", vb);
 		Assert.Contains("\t\thits += 1\r\n\t\tDim n As Integer = hits\r\n", vb);
 	}
+
+	[Fact]
+	public void OutVariableDeclaredInACallIsDeclaredBeforeTheStatement()
+	{
+		// a project: the framework's methods are known with their parameter types
+		string vb = DeclarationFileTests.ConvertProject(ConsoleJobTests.SdkProject, "using System.Collections.Generic;\npublic class Finder\n{\n    private Dictionary<string, int> map = new Dictionary<string, int>();\n    public static bool TryGet(string key, out int value) { value = 1; return true; }\n    public int Find(string key)\n    {\n        if (TryGet(key, out int found)) return found;\n        if (map.TryGetValue(key, out int other)) return other;\n        int.TryParse(key, out var parsed);\n        return parsed;\n    }\n}\n");
+
+		Assert.Contains("\t\tDim found As Integer\r\n\t\tIf TryGet(key, found) Then", vb);
+		Assert.Contains("\t\tDim other As Integer\r\n\t\tIf map.TryGetValue(key, other) Then", vb);
+		Assert.Contains("\t\tDim parsed As Integer\r\n\t\tInteger.TryParse(key, parsed)", vb);
+	}
 }

@@ -1078,6 +1078,7 @@ internal sealed partial class MainPass
 					if (CSharpStatement == StatementType.Other)
 					{
 						_g3990(ref theLine, Converted, Lines, line, cvm, CommentTracker);
+						ConvertArgumentModifiers(ref theLine, false); // the "out x" left by the declarations taken out of calls
 					}
 
 					if (StringHelper.IndexOfWord(theLine, UnderscorePlaceholder, 0, true) > -1)

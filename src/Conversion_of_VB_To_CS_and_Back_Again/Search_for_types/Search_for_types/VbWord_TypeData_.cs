@@ -626,7 +626,7 @@ internal sealed class _g3784 : _g168
 											isProtected = getter.IsFamily;
 											isStatic = getter.IsStatic;
 											isAbstract = getter.IsAbstract;
-											isInherited = getter.DeclaringType.FullName != fullName;
+											isInherited = getter.DeclaringType != type;
 											getterUsed = true;
 											if (!_g180 && !Copyright_LorriVik_g181)
 											{
@@ -651,7 +651,7 @@ internal sealed class _g3784 : _g168
 												isProtected = setter.IsFamily;
 												isStatic = setter.IsStatic;
 												isAbstract = setter.IsAbstract;
-												isInherited = setter.DeclaringType.FullName != fullName;
+												isInherited = setter.DeclaringType != type;
 												if (!_g180 && !Copyright_LorriVik_g181)
 												{
 													Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> setterParameters = setter.Parameters;
@@ -1027,7 +1027,7 @@ internal sealed class _g3784 : _g168
 			AddOverridableMethod(fullName, methodName, arity);
 		}
 		bool isGeneric = methodGenericParameters != null && methodGenericParameters.Count > 0;
-		Concrete_Function entry = new Concrete_Function(Function_Type.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, _g180, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType.FullName != fullName, method.IsAbstract, option, isGeneric);
+		Concrete_Function entry = new Concrete_Function(Function_Type.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, _g180, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType != type, method.IsAbstract, option, isGeneric);
 		System.Collections.Generic.List<Concrete_Function> typeMembers;
 		if (membersByType.TryGetValue(type, out typeMembers))
 		{

@@ -391,7 +391,7 @@ internal static class _g927
 				requiredCount++;
 			bool isByRef, isOut;
 			_g997(parameter, out isByRef, out isOut);
-			entries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(typeName), ExpressionHelper.Convert_Suffix(arraySuffix), GenericArguments.Copyright_LorriVik_g2176(typeArguments), parameter.IsOptional ? _g989(parameter) : "", isByRef, isOut, new TypeReference(first, second, third, fourth), isParamArray));
+			entries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(Copyright_LorriVik_g3076.GetTypeKeyword(typeName)), ExpressionHelper.Convert_Suffix(arraySuffix), GenericArguments.Copyright_LorriVik_g2176(typeArguments), parameter.IsOptional ? _g989(parameter) : "", isByRef, isOut, new TypeReference(first, second, third, fourth), isParamArray));
 		}
 		return entries;
 	}
