@@ -2630,7 +2630,19 @@ internal static class DeclarationAnalyzer
 
 			if (!BracketHelper.IsInsideBrackets(line, parenthesisPosition, BracketKind.Curly))
 			{
-				break;
+				// a tuple type is followed by the member's name: "(int count, string name) Info()", "(int, int)[] Pairs()"
+				var closingPosition = BracketHelper.FindClosingBracket(line, parenthesisPosition);
+				while (closingPosition > -1 && StringHelper.NextChar(line, closingPosition + 1) == '[')
+				{
+					closingPosition = BracketHelper.FindClosingBracket(line, line.IndexOf('[', closingPosition + 1));
+				}
+				var nextWord = closingPosition > -1 ? IdentifierHelper.GetWordAfter(line, closingPosition + 1) : "";
+				if (App.SourceIsVB || parenthesisPosition > 0 && !char.IsWhiteSpace(line[parenthesisPosition - 1]) || nextWord.Length == 0 || nextWord == "where")
+				{
+					break;
+				}
+
+				parenthesisPosition = closingPosition;
 			}
 		}
 

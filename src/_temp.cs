@@ -944,6 +944,9 @@ internal static class MethodDeclarationConverter {
             parameterTypes.Add(DeclarationAnalyzer.GetTypeKey(typeName, typeArguments, arraySuffix, isTypeParameter, typeParameterIndex, typeParameterOwner));
 
             string vbType = TypeNameConversion.ConvertTypeName(typeName);
+            if (StringHelper.StartsWith(typeName, '(')) {
+                vbType = "(" + ConvertParameters(BracketHelper.GetContents(typeName, 0), false, null, out _, out _, "", false, false, false, -1, true) + ")";
+            }
             string parameter;
             if (typesOnly && name.Length == 0) {
                 parameter = vbType + typeArguments + arraySuffix;

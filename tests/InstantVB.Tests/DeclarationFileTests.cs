@@ -93,6 +93,16 @@ public class DeclarationFileTests
 	}
 
 	[Fact]
+	public void TupleTypesOfMemberHeadersNameTheirElementsTheVBWay()
+	{
+		string vb = ConvertFile("public class Pairs\n{\n    public (int count, string name) Info() { return (2, \"pairs\"); }\n    public int Total((int a, int b) pair) { return pair.a + pair.b; }\n    public (int, string)[] Many() { return null; }\n}\n");
+
+		Assert.Contains("Public Function Info() As (count As Integer, name As String)\r\n", vb);
+		Assert.Contains("Public Function Total(pair As (a As Integer, b As Integer)) As Integer\r\n", vb);
+		Assert.Contains("Public Function Many() As (Integer, String)()\r\n", vb);
+	}
+
+	[Fact]
 	public void MembersImplementingInterfacesOfReferencedAssembliesGetImplementsClauses()
 	{
 		// an SDK-style project: the framework's interfaces
