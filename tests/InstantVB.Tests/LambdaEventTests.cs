@@ -34,6 +34,16 @@ public class LambdaEventTests
 	}
 
 	[Fact]
+	public void AddingToAFieldOfAGenericFrameworkDelegateTypeCombinesTheDelegates()
+	{
+		// a project: the framework's delegate types are known
+		string vb = DeclarationFileTests.ConvertProject(ConsoleJobTests.SdkProject, "using System;\npublic class Hub\n{\n    private Action<int> onValue;\n    private Func<int, int> twice;\n    public void Wire(Action<int> a)\n    {\n        onValue += a;\n        twice += x => x * 2;\n    }\n}\n");
+
+		Assert.Contains("onValue = DirectCast(System.Delegate.Combine(onValue, DirectCast(a, Action(Of Integer))), Action(Of Integer))", vb);
+		Assert.Contains("twice = DirectCast(System.Delegate.Combine(twice, DirectCast(Function(x) x * 2, Func(Of Integer, Integer))), Func(Of Integer, Integer))", vb);
+	}
+
+	[Fact]
 	public void QueryWithoutUsingSystemLinqAddsTheImport()
 	{
 		string vb = ConvertFile("    object M(int[] values)\n    {\n        return from v in values where v > 3 select v;\n    }\n");

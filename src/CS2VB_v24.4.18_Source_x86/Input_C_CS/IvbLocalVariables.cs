@@ -104,13 +104,17 @@ internal static class LocalVariables
 		{
 			return false;
 		}
-		// the type name takes its C# type arguments along ("List<string>"): the generics are made VB later on the whole line
+		// C# type arguments ("List<string>") are taken as the VB ones ("(Of String)")
 		if (typeText.Length < declaration.Length && declaration[typeText.Length] == '<')
 		{
 			int closeAngle = BracketHelper.FindClosingAngleBracket(declaration, typeText.Length);
 			if (closeAngle > -1)
 			{
-				typeText = declaration.Substring(0, closeAngle + 1);
+				typeArguments = declaration.Substring(typeText.Length, closeAngle + 1 - typeText.Length);
+				declaration = declaration.Remove(typeText.Length, typeArguments.Length);
+				GenericTypeConverter.ConvertAngleBrackets(ref typeArguments);
+				typeArguments = TypeNameConversion.ReplaceTypeKeywords(typeArguments);
+				hasTypeArguments = true;
 			}
 		}
 
