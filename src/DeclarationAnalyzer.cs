@@ -1942,7 +1942,7 @@ internal static class DeclarationAnalyzer
 				}
 				else
 				{
-					if (StringHelper.EndsWith(line, ");"))
+					if (StringHelper.EndsWith(line.TrimEnd(';'), ')') && IdentifierHelper.GetWordAfter(line, index + "record".Length).Length > 0)
 					{
 						return true;
 					}

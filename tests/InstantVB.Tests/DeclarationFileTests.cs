@@ -103,6 +103,17 @@ public class DeclarationFileTests
 	}
 
 	[Fact]
+	public void RecordsAreCommentedOutUnderTheirTaskNoteAndTheTypesAfterThemConvert()
+	{
+		string vb = ConvertFile("public record Person(string Name, int Age);\npublic record Point\n{\n    public int X { get; init; }\n}\npublic class Directory\n{\n    public string Find(string name) { return name; }\n}\n");
+
+		Assert.Contains("'INSTANT VB TASK: C# records are not converted by Instant VB:\r\n'ORIGINAL LINE: public record Person(string Name, int Age);\r\n'public record Person", vb);
+		Assert.Contains("'INSTANT VB TASK: C# records are not converted by Instant VB:\r\n'ORIGINAL LINE: public record Point\r\n'public record Point\r\n'{\r\n", vb);
+		Assert.Contains("Public Class Directory\r\n\tPublic Function Find(name As String) As String\r\n", vb);
+		Assert.DoesNotContain("local function", vb);
+	}
+
+	[Fact]
 	public void MembersImplementingInterfacesOfReferencedAssembliesGetImplementsClauses()
 	{
 		// an SDK-style project: the framework's interfaces
