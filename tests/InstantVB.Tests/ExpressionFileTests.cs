@@ -72,4 +72,14 @@ public class ExpressionFileTests
 		Assert.Contains("\t\tDim other As Integer\r\n\t\tIf map.TryGetValue(key, other) Then", vb);
 		Assert.Contains("\t\tDim parsed As Integer\r\n\t\tInteger.TryParse(key, parsed)", vb);
 	}
+
+	[Fact]
+	public void SwitchExpressionIsCommentedOutUnderItsTaskNote()
+	{
+		string vb = Convert("    public string Word(int n)\n    {\n        string result = n switch\n        {\n            0 => \"none\", 1 => \"one\",\n            _ => \"many\"\n        };\n        return result;\n    }\n    public int Next(int n) { return n + 1; }\n");
+
+		Assert.Contains("\t\t'INSTANT VB TASK: The following 'switch expression' was not converted by Instant VB:\r\n\t\t'string result = n switch\r\n\t\t'{\r\n\t\t\t'0 => \"none\",\r\n\t\t\t'1 => \"one\",\r\n", vb);
+		Assert.DoesNotContain(vb.Split('\n'), line => !line.TrimStart().StartsWith("'") && (line.Contains("=>") || line.Contains("switch")));
+		Assert.Contains("\tPublic Function [Next](n As Integer) As Integer\r\n\t\tReturn n + 1\r\n", vb);
+	}
 }

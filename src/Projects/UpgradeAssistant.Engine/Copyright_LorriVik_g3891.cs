@@ -608,6 +608,16 @@ internal sealed partial class MainPass
 
 						ConvertChecked(ref theLine, out inUncheckedRange);
 
+						if (BlockScanner.IsBlockStart(theLine, Lines, line) && StringHelper.EndsWithAt(theLine, theLine.Length - 1, CSharpKeywords.Switch, false, true))
+						{
+							// a switch expression: its arms are set one a line and it is commented out
+							DeclarationAnalyzer.AnalyzeSwitchExpression(theLine, Lines, ExpressionHelper.FindNextCodeLine(Lines, line + 1, true), out _, out _, out _);
+							Notes.Add(ControlFlags.SwitchExpressionNotConverted);
+							theLine = CodeComments.CommentOut(CurrentLine);
+							CommentOutFollowingBlock(Lines, line);
+							return true;
+						}
+
 						if (isExpandableProp)
 						{
 							if (doNothing)
