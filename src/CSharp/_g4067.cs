@@ -1092,7 +1092,7 @@ internal sealed class _g4067
                 {
                     line = line.Insert(plusIndex + 1, " ");
                 }
-                startingIndex = line.IndexOf('+');
+                startingIndex = line.IndexOf('+', end);
                 isAssignment = false;
             }
             if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetFollowingExpression(line, startingIndex, ExpressionOptions.None).Trim()))
@@ -1128,6 +1128,8 @@ internal sealed class _g4067
                     end = end + 1;
                 }
                 line = StringHelper.ReplaceRange(line, plusIndex, 1, _g4069);
+                start = start + _g4069.Length - 1;
+                end = end + _g4069.Length - 1;
             }
         }
     }
@@ -1168,7 +1170,7 @@ internal sealed class _g4067
                 {
                     line = line.Insert(plusIndex + 1, " ");
                 }
-                startingIndex = line.IndexOf('+');
+                startingIndex = line.IndexOf('+', end);
             }
             if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetFollowingExpression(line, startingIndex, ExpressionOptions.None).Trim()))
             {
