@@ -73,6 +73,10 @@ internal static class ConversionMethodAttribute
                                 {
                                     newAttrProp = StringHelper.ReplaceRange(newAttrProp, quotePos + 1, pos - quotePos - 1 + "Properties.Resources".Length, "My.Resources.Resources");
                                 }
+                                else
+                                {
+                                    newAttrProp = StringHelper.ReplaceRange(newAttrProp, pos, "Properties.Resources".Length, "My.Resources.Resources");
+                                }
                             }
                             else
                             {
