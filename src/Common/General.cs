@@ -436,8 +436,8 @@ public static class General
 	{
 		startingFolder = startingFolder.Replace('/', Path.DirectorySeparatorChar);
 		fileName = fileName.Replace('/', Path.DirectorySeparatorChar);
-		string currentFolderFullName = "";
-		while (StringHelper.IndexOf(fileName, ".." + Path.DirectorySeparatorChar, 0) > -1)
+		string currentFolderFullName = startingFolder;
+		while (StringHelper.StartsWith(fileName, ".." + Path.DirectorySeparatorChar))
 		{
 			if (fileName == "..")
 			{
@@ -617,6 +617,10 @@ public static class General
 		{
 			//remote with one folder which must be the same
 			return true;
+		}
+		else if (pos5 == -1 || pos6 == -1)
+		{
+			return false;
 		}
 		string s5 = s3.Substring(0, pos5).Trim();
 		string s6 = s4.Substring(0, pos6).Trim();
