@@ -77,9 +77,9 @@ internal sealed class _g3784 : _g168
 	public bool _g3642(string fullName, string memberName, int arity)
 	{
 		System.Collections.Generic.HashSet<string> methods = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
-		if (methods != null)
+		if (methods != null && methods.Contains(memberName))
 		{
-			return methods.Contains(memberName);
+			return true;
 		}
 		System.Collections.Generic.HashSet<string> properties = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridablePropertiesByType);
 		return properties != null && properties.Contains(memberName);
