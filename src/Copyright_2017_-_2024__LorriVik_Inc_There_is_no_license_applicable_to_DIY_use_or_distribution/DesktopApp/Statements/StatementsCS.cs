@@ -434,7 +434,7 @@ internal static class StatementsCS
                     {
                         int casterParenthesis = pattern.IndexOf(')', closeParenthesisIndex + 1);
                         int casterIndex = BracketHelper.FindOpeningBracket(pattern, casterParenthesis);
-                        string casterString = pattern.Substring(0, casterIndex).TrimEnd();
+                        string casterString = casterIndex > 0 ? pattern.Substring(0, casterIndex).TrimEnd() : "";
                         if (casterIndex > 0 &&
                             (StringHelper.EndsWithAt(casterString, casterString.Length - 1, "CType", false, true) ||
                              StringHelper.EndsWithAt(casterString, casterString.Length - 1, "DirectCast", false, true) ||
