@@ -14,6 +14,17 @@ internal static class ExtensionMethodRegistry
 	private static readonly Dictionary<string, HashSet<string>> coreMatched = new Dictionary<string, HashSet<string>>();
 	private static readonly Dictionary<string, HashSet<string>> sharedFrameworkMatched = new Dictionary<string, HashSet<string>>();
 	private static readonly Dictionary<string, HashSet<string>> frameworkMatched = new Dictionary<string, HashSet<string>>();
+	private static readonly Dictionary<_g3784, int> assemblyIds = new Dictionary<_g3784, int>();
+
+	private static int GetAssemblyId(_g3784 assembly)
+	{
+		if (!assemblyIds.TryGetValue(assembly, out int id))
+		{
+			id = assemblyIds.Count;
+			assemblyIds.Add(assembly, id);
+		}
+		return id;
+	}
 
 	public static void Clear()
 	{
@@ -180,25 +191,26 @@ internal static class ExtensionMethodRegistry
 						typeKey = MakeKey(fullTypeName, typeParameterCount);
 
 					HashSet<string> checkedTypes = null;
+					string matchedKey = GetAssemblyId(assembly).ToString() + "|" + key;
 
 					if (_g927._g962)
 					{
 						if (isShared)
 						{
-							if (!sharedFrameworkMatched.TryGetValue(key, out checkedTypes))
+							if (!sharedFrameworkMatched.TryGetValue(matchedKey, out checkedTypes))
 							{
 								checkedTypes = new HashSet<string>();
-								sharedFrameworkMatched.Add(key, checkedTypes);
+								sharedFrameworkMatched.Add(matchedKey, checkedTypes);
 							}
 							else if (checkedTypes.Contains(typeKey))
 								continue;
 						}
 						else
 						{
-							if (!frameworkMatched.TryGetValue(key, out checkedTypes))
+							if (!frameworkMatched.TryGetValue(matchedKey, out checkedTypes))
 							{
 								checkedTypes = new HashSet<string>();
-								frameworkMatched.Add(key, checkedTypes);
+								frameworkMatched.Add(matchedKey, checkedTypes);
 							}
 							else if (checkedTypes.Contains(typeKey))
 								continue;
@@ -208,20 +220,20 @@ internal static class ExtensionMethodRegistry
 					{
 						if (isShared)
 						{
-							if (!sharedCoreMatched.TryGetValue(key, out checkedTypes))
+							if (!sharedCoreMatched.TryGetValue(matchedKey, out checkedTypes))
 							{
 								checkedTypes = new HashSet<string>();
-								sharedCoreMatched.Add(key, checkedTypes);
+								sharedCoreMatched.Add(matchedKey, checkedTypes);
 							}
 							else if (checkedTypes.Contains(typeKey))
 								continue;
 						}
 						else
 						{
-							if (!coreMatched.TryGetValue(key, out checkedTypes))
+							if (!coreMatched.TryGetValue(matchedKey, out checkedTypes))
 							{
 								checkedTypes = new HashSet<string>();
-								coreMatched.Add(key, checkedTypes);
+								coreMatched.Add(matchedKey, checkedTypes);
 							}
 							else if (checkedTypes.Contains(typeKey))
 								continue;
