@@ -21,7 +21,7 @@ internal static partial class Copyright_LorriVik_g3076
 			if (!symbolsOnly && close > 1)
 				ExpressionHelper.SplitTypeName(expression.Substring(1, close - 1).Trim(), out typeName, out typeArguments, out arraySuffix);
 		}
-		else if (expression[expression.Length - 1] == ']')
+		else if (expression[expression.Length - 1] == ']' && (symbolsOnly || !StringHelper.StartsWith(expression, "new ")))
 		{
 			int open = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
 			if (open > 0 && _g143(expression.Substring(0, open), out typeName, out typeArguments, out arraySuffix, symbolsOnly, false))
