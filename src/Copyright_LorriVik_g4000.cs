@@ -401,7 +401,7 @@ internal sealed class MemberConversionInfo
 						{
 							if (!hasEnclosure)
 							{
-								new Copyright_LorriVik_g4116(Parameters[Signature._g557].TypeName, Parameters[Signature._g557].TypeArguments, "")._g4124(ref argument);
+								changed |= new Copyright_LorriVik_g4116(Parameters[Signature._g557].TypeName, Parameters[Signature._g557].TypeArguments, "")._g4124(ref argument);
 							}
 							newArgumentList += argument;
 							continue;
