@@ -2701,7 +2701,7 @@ internal static class DeclarationAnalyzer
 				return;
 			}
 
-			if (StringHelper.IndexOfCode(foundStatement, ",") > -1)
+			if (foundStatement.Trim().Length > 0)
 			{
 				var parameters = StringHelper.Split(foundStatement, ',', false);
 
