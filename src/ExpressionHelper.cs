@@ -35,7 +35,7 @@ internal static class ExpressionHelper
 	// the scan of a whole operand, whatever the operator next to it
 	private const int OperandOnly = int.MaxValue;
 
-	private static readonly string[] Operators = { ">>>=", ">>>", "<<=", ">>=", "??=", "??", "=>", "==", "!=", "<>", "<=", ">=", "&&", "||", "++", "--", "+=", "-=", "*=", "/=", "%=", "&=", "|=", "^=", "\\=", "->" };
+	private static readonly string[] Operators = { ">>>=", ">>>", "<<=", ">>=", "<<", ">>", "??=", "??", "=>", "==", "!=", "<>", "<=", ">=", "&&", "||", "++", "--", "+=", "-=", "*=", "/=", "%=", "&=", "|=", "^=", "\\=", "->" };
 
 	// keywords that start an operand and belong to it
 	private static readonly HashSet<string> PrefixKeywords = new HashSet<string>(StringComparer.Ordinal) { "new", "New", "await", "Await", "Not", "AddressOf", "TypeOf", "stackalloc" };
