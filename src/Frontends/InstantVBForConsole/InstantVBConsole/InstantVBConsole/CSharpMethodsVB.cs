@@ -293,7 +293,7 @@ internal static class CSharpMethodsVB
             {
                 CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
-                if (StringHelper.StartsWithAt(trimmedLine, 0, "Loop While", false, true))
+                if (StringHelper.StartsWithAt(trimmedLine, 0, "Loop", false, true))
                 {
                     nextLoopCounter--;
                     if (nextLoopCounter == 0)
@@ -301,7 +301,7 @@ internal static class CSharpMethodsVB
                         return j;
                     }
                 }
-                else if (trimmedLine == "Do")
+                else if ((trimmedLine == "Do") || StringHelper.StartsWithAt(trimmedLine, 0, "Do While", false, true) || StringHelper.StartsWithAt(trimmedLine, 0, "Do Until", false, true))
                 {
                     nextLoopCounter++;
                     continue;
@@ -412,7 +412,7 @@ internal static class CSharpMethodsVB
                         return j;
                     }
                 }
-                else if (StringHelper.StartsWithAt(trimmedLine, 0, "If", false, true))
+                else if (StringHelper.StartsWithAt(trimmedLine, 0, "If", false, true) && (StringHelper.EndsWithAt(trimmedLine, trimmedLine.Length - 1, "Then", false, true) || StringHelper.IndexOfWord(trimmedLine, "Then", 0, true) == -1))
                 {
                     nextIfCounter++;
                     continue;
@@ -441,7 +441,7 @@ internal static class CSharpMethodsVB
             {
                 CodeComments.SplitTrailingComment(ref trimmedLine, out _);
 
-                if ((trimmedLine == "Loop") || (trimmedLine == "End While"))
+                if (StringHelper.StartsWithAt(trimmedLine, 0, "Loop", false, true) || (trimmedLine == "End While"))
                 {
                     nextLoopCounter--;
                     if (nextLoopCounter == 0)
@@ -449,7 +449,7 @@ internal static class CSharpMethodsVB
                         return j;
                     }
                 }
-                else if (StringHelper.StartsWithAt(trimmedLine, 0, "While", false, true) || StringHelper.StartsWithAt(trimmedLine, 0, "Do While", false, true) || StringHelper.StartsWithAt(trimmedLine, 0, "Do Until", false, true))
+                else if (StringHelper.StartsWithAt(trimmedLine, 0, "While", false, true) || StringHelper.StartsWithAt(trimmedLine, 0, "Do", false, true))
                 {
                     nextLoopCounter++;
                     continue;
@@ -812,7 +812,7 @@ internal static class CSharpMethodsVB
 
     public static bool BlockStarts(string trimmedLine, bool includeMidBlockKeywords)
     {
-        if (StringHelper.StartsWithAt(trimmedLine, 0, "If", false, true))
+        if (StringHelper.StartsWithAt(trimmedLine, 0, "If", false, true) && (StringHelper.EndsWithAt(trimmedLine, trimmedLine.Length - 1, "Then", false, true) || StringHelper.IndexOfWord(trimmedLine, "Then", 0, true) == -1))
         {
             return true;
         }
