@@ -24,7 +24,7 @@ internal static class GenericTypeConverter
         {
 			if (App.IsCancelled)
             	return;
-            if (line[open + 1] == '<')
+            if (open + 1 < line.Length && line[open + 1] == '<')
                 open++;
             else
             {
