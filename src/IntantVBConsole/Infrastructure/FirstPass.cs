@@ -374,7 +374,17 @@ internal static class FirstPass
 			return true;
 		}
 
-		return last != ')' && StringHelper.LastIndexOfWord(text, "new", -1, true) > -1;
+		if (last == ')')
+		{
+			int open = BracketHelper.FindOpeningBracket(text, text.Length - 1);
+			string before = open > 0 ? text.Substring(0, open).TrimEnd() : "";
+			int newIndex = StringHelper.LastIndexOfWord(before, "new", -1, true);
+			// "where T : class, new()" is a constraint ending a type or method header
+			string beforeNew = newIndex > -1 ? before.Substring(0, newIndex).TrimEnd() : "";
+			return newIndex > -1 && before.IndexOfAny(new[] { '(', ')', '=', ';' }, newIndex) == -1 && !StringHelper.EndsWith(beforeNew, ':') && !StringHelper.EndsWith(beforeNew, ',');
+		}
+
+		return StringHelper.LastIndexOfWord(text, "new", -1, true) > -1;
 	}
 
 	// the brace at openIndex opens an automatic property's accessor list: "{ get; private set; }", "{ get; init; }"
@@ -445,7 +455,7 @@ internal static class FirstPass
 
 	private static bool IsBlankLine(string code, int newlineIndex)
 	{
-		int previous = code.LastIndexOf('\n', System.Math.Max(newlineIndex - 1, 0));
+		int previous = newlineIndex == 0 ? -1 : code.LastIndexOf('\n', newlineIndex - 1);
 		return previous > -1 && code.Substring(previous + 1, newlineIndex - previous - 1).Trim().Length == 0;
 	}
 
