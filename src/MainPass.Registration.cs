@@ -13,6 +13,11 @@ internal sealed partial class MainPass
 	private static void JoinContinuedLines(ref string line, List<string> lines, int index, ref int lastLine)
 	{
 		string code = line.TrimEnd();
+		CodeComments.SplitTrailingComment(ref code, out string lineComment);
+		if (lineComment.Length > 0)
+		{
+			return;
+		}
 		if (code.Trim().Length == 0 || StringHelper.StartsWithAt(code, 0, '#', true) || StringHelper.StartsWithAt(code, 0, '[', true))
 		{
 			return;
