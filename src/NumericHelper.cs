@@ -121,8 +121,9 @@ internal static class NumericHelper
 	public static DataType _g2430(string literal, out bool invalid)
 	{
 		int digits = _g2432(literal) - 2;
+		string hex = digits > 0 ? literal.Substring(2, digits).Replace("_", "") : "";
 		ulong value = 0;
-		invalid = digits <= 0 || digits > 16 || !ulong.TryParse(literal.Substring(2, digits).Replace("_", ""), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value);
+		invalid = hex.Length == 0 || hex.Length > 16 || !ulong.TryParse(hex, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value);
 
 		return invalid ? DataType.None : KindOf(value);
 	}
