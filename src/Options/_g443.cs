@@ -661,6 +661,10 @@ namespace Options
                                 insertIndex += 1;
                                 lines.Insert(insertIndex, lastLine);
                             }
+                            else if (isIfStatement)
+                            {
+                                line = (line + " " + VBKeywords.Then);
+                            }
                         }
                     }
                 }
