@@ -613,7 +613,7 @@ internal sealed partial class MainPass
 							// a switch expression: its arms are set one a line and it is commented out
 							DeclarationAnalyzer.AnalyzeSwitchExpression(theLine, Lines, ExpressionHelper.FindNextCodeLine(Lines, line + 1, true), out _, out _, out _);
 							Notes.Add(ControlFlags.SwitchExpressionNotConverted);
-							theLine = CodeComments.CommentOut(CurrentLine);
+							theLine = CodeComments.CommentOut(isNested ? theLine : CurrentLine);
 							CommentOutFollowingBlock(Lines, line);
 							return true;
 						}
@@ -759,7 +759,7 @@ internal sealed partial class MainPass
 							if (StringHelper.Split(BracketHelper.GetContents(theLine, parenIndex), ',', false).Length > 1)
 							{
 								Notes.Add(ControlFlags.SwitchOnTuplePattern);
-								theLine = CodeComments.CommentOut(CurrentLine);
+								theLine = CodeComments.CommentOut(isNested ? theLine : CurrentLine);
 								CommentOutFollowingBlock(Lines, line);
 								return true;
 							}
@@ -1303,7 +1303,9 @@ internal sealed partial class MainPass
 		int index = -1;
 		while ((index = StringHelper.IndexOfWord(line, VBKeywords.Me + ".", index + 1, true)) > -1)
 		{
-			if ((index > 0 && line[index - 1] == '.') || StringHelper.StartsWithAt(line, index + VBKeywords.Me.Length + 1, VBKeywords.New, false, true))
+			string name = IdentifierHelper.GetIdentifierAt(line, index + VBKeywords.Me.Length + 1);
+			if ((index > 0 && line[index - 1] == '.') || StringHelper.StartsWithAt(line, index + VBKeywords.Me.Length + 1, VBKeywords.New, false, true)
+				|| (name.Length > 0 && StringHelper.IndexOfWord(line, name, 0, false) > -1))
 			{
 				continue;
 			}
