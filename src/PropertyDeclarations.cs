@@ -47,7 +47,7 @@ internal static class PropertyDeclarations
 		string header = (body == -1 ? line : line.Substring(0, body)).TrimEnd();
 
 		// the modifier stands before the type and the name: at least two words follow it in the header
-		if (StringHelper.Split(header.Substring(index).Trim(), ' ', true).Length < 3)
+		if (index >= header.Length || StringHelper.Split(header.Substring(index).Trim(), ' ', true).Length < 3)
 		{
 			return;
 		}
