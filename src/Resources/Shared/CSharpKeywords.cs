@@ -884,7 +884,7 @@ public static class LanguageKeywords
 			else if (App.TargetFormat == CodeFormat.CPlusCode)
 				return "nullptr";
 			else
-				return App.TargetFormat == CodeFormat.VBCode ? "Nothing" : "null";
+				return App.TargetFormat == CodeFormat.VBCode ? "Nothing" : App.TargetFormat == CodeFormat.PythonCode ? "None" : "null";
 		}
 	}
 }
