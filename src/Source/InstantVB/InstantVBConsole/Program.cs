@@ -112,7 +112,7 @@ sealed class MethodDetails
                     ParameterDeclarations += ", ";
                 }
                 ParameterNames += Parameters[i].Name;
-                ParamTypes.Add(Parameters[i].DefaultValue);
+                ParamTypes.Add(Parameters[i].TypeName);
                 if (Parameters[i].HasDefaultValue)
                     ParameterDeclarations += "Optional ";
                 if (Parameters[i].IsByRef)
