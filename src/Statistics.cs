@@ -37,6 +37,14 @@ sealed class NamespaceUsage
                 new NamespaceInfo("System.Numerics", new List<string>(){ "Complex" })
             };
         }
+        else if (App.IsJavaToCSharp)
+        {
+            Namespaces = new List<NamespaceInfo>()
+            {
+                new NamespaceInfo("System.Collections.Generic", new List<string>()),
+                new NamespaceInfo("System.Runtime.InteropServices", new List<string>())
+            };
+        }
     }
     public NamespaceUsage Clone => (NamespaceUsage)MemberwiseClone();
 
