@@ -176,11 +176,11 @@ internal static class FinalPassConversionTransformation
 						ConvertArrayCreationBounds(ref line);
 
 						int functionStatementIndex = -1;
-						if (StringHelper.IndexOfWord(line, VBKeywords.Sub, 0, true) > -1)
+						if (StringHelper.IndexOfWord(line, VBKeywords.Sub + " ", 0, true) > -1)
 						{
 							functionStatementIndex = StringHelper.IndexOfWord(line, VBKeywords.Sub + " ", 0, true) + VBKeywords.Sub.Length + 1;
 						}
-						else if (StringHelper.IndexOfWord(line, VBKeywords.Function, 0, true) > -1)
+						else if (StringHelper.IndexOfWord(line, VBKeywords.Function + " ", 0, true) > -1)
 						{
 							functionStatementIndex = StringHelper.IndexOfWord(line, VBKeywords.Function + " ", 0, true) + VBKeywords.Function.Length + 1;
 						}
@@ -615,7 +615,7 @@ internal static class FinalPassConversionTransformation
 									{
 										initializer = "-1";
 									}
-									else if (!StringHelper.Contains(initializer, ", "))
+									else if (initializer.Replace(",", "").Trim().Length == 0)
 									{
 										initializer = initializer.Replace(",", "-1,");
 										initializer += "-1";
