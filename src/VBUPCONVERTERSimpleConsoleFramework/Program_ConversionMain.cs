@@ -703,7 +703,7 @@ internal static class ConsoleConversion
 			General.PutCodeInFile(destFile, text, encoding);
 		}
 
-		string[] projFilesInFolder = System.IO.Directory.GetFiles(sourceFolder, "*.cs*proj");
+		string[] projFilesInFolder = System.IO.Directory.GetFiles(sourceFolder, App.IsInstantVB ? "*.cs*proj" : "*" + App.SourceProjectExtension);
 		projectCount = projectCount + projFilesInFolder.Length;
 		for (int index = 0; index < projFilesInFolder.Length; index++)
 		{
