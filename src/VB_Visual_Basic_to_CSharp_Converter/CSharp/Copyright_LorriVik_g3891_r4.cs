@@ -335,13 +335,15 @@ internal sealed partial class MainPass
 		if (converter.BlockStack.Count == 0)
 			return null;
 
-		var block = converter.BlockStack.Pop();
+		var block = converter.BlockStack.Peek();
 
 
 		bool writeEnd = true;
 
 		if (onlyIfWaitingForBrace && block._g3663 != _g777.WaitingForClosingBrace)
 			return null;
+
+		converter.BlockStack.Pop();
 
 		switch (block._g3662)
 		{
