@@ -14,21 +14,26 @@ internal sealed class BlockCounter
 	{
 		closed = false;
 		bool hasBraces = false;
-		int position = -1;
-		while ((position = StringHelper.IndexOfOutsideStrings(line, "{", position + 1, true)) > -1)
+		int position = StringHelper.IndexOfOutsideStrings(line, "{", 0, true);
+		int closing = StringHelper.IndexOfOutsideStrings(line, "}", 0, true);
+		while (position > -1 || closing > -1)
 		{
-			Depth++;
 			hasBraces = true;
+			if (closing == -1 || (position > -1 && position < closing))
+			{
+				Depth++;
+				position = StringHelper.IndexOfOutsideStrings(line, "{", position + 1, true);
+			}
+			else
+			{
+				Depth--;
+				if (Depth <= 0)
+					closed = true;
+				closing = StringHelper.IndexOfOutsideStrings(line, "}", closing + 1, true);
+			}
 		}
 
-		position = -1;
-		while ((position = StringHelper.IndexOfOutsideStrings(line, "}", position + 1, true)) > -1)
-		{
-			Depth--;
-			hasBraces = true;
-		}
-
-		closed = hasBraces && Depth <= 0;
+		closed = closed || (hasBraces && Depth <= 0);
 		return hasBraces;
 	}
 }
