@@ -346,7 +346,7 @@ public static class App
 			return false;
 		}
 
-		if ((DateTime.Now - passStartTime).TotalSeconds <= ConversionTimeLimit)
+		if (ConversionTimeLimit == 0 || (DateTime.Now - passStartTime).TotalSeconds <= ConversionTimeLimit)
 		{
 			return false;
 		}
