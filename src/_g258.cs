@@ -43,7 +43,7 @@ public static class GlobalUsings
 				index++;
 			}
 
-			if (!StringHelper.StartsWith(lines[index], "using "))
+			if (index < lines.Count && !StringHelper.StartsWith(lines[index], "using "))
 				lines.Insert(index, "");
 		}
 	}
