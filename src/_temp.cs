@@ -294,7 +294,7 @@ internal static class MethodDeclarationConverter {
                 if (StringHelper.StartsWith(baseType, '(')) {
                     string tupleElements;
                     int tupleCount;
-                    tupleElements = ConvertParameters(BracketHelper.GetContents(baseType, 0), false, null, out parameterTypes, out tupleCount, "", false, false, false, -1, true);
+                    tupleElements = ConvertParameters(BracketHelper.GetContents(baseType, 0), false, null, out _, out tupleCount, "", false, false, false, -1, true);
                     vbType = "(" + tupleElements + ")" + arraySuffix;
                     vbReturnType = vbType + arraySuffix;
                 }
