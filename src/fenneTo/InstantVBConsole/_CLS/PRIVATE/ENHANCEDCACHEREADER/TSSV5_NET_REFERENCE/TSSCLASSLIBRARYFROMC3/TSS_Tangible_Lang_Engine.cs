@@ -137,7 +137,7 @@ internal sealed class UserSymbolTracker : _g1035
 				{
 					foreach (MemberConversionInfo method in _g2674[namespaceKey])
 					{
-						if (!method.IsModuleLevel && !method.Signature._g552 && method.Signature._g550 == "get_Item")
+						if (!method.IsModuleLevel && !method.Signature._g552 && (method.Signature._g550 == "get_Item" || method.Signature._g550 == VBKeywords.Me))
 						{
 							return true;
 						}
@@ -887,6 +887,8 @@ internal sealed class UserSymbolTracker : _g1035
 			newMethod.SetLocalType(receiverType, receiverSuffix, receiverRank);
 		}
 
+		bool hasSameSignatureMethod = !isConstructor && HasInstanceMethodNamed(name, parameterCount);
+
 		_g2440.Copyright_LorriVik_g2441(newMethod, _g2674);
 
 		if (!_g2674.ContainsKey(currentNamespace))
@@ -915,7 +917,7 @@ internal sealed class UserSymbolTracker : _g1035
 			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field._g550, RenameKind.None));
 		}
 
-		if (!isConstructor && HasInstanceMethodNamed(name, parameterCount))
+		if (hasSameSignatureMethod)
 		{
 			newMethod.SetExtension(VariableKind.SameSignatureMethods, Options.ConversionOptions.ApplyRenamingToken(newMethod.Signature._g550, RenameKind.None));
 		}
