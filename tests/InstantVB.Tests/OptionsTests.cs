@@ -29,5 +29,7 @@ public class OptionsTests
 			Options.ConversionOptions.PreviewStringConcatenation(false, false, 10));
 		Assert.Equal("If One _\r\n\tAndAlso Two Then",
 			Options.ConversionOptions.PreviewVbControlStructure(true, true, 2, 5).Replace(Indentation.Unit, "\t"));
+		// too few conditions to break: the line keeps its Then
+		Assert.Equal("If One AndAlso Two Then", Options.ConversionOptions.PreviewVbControlStructure(true, true, 3, 5));
 	}
 }

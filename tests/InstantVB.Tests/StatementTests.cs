@@ -78,6 +78,9 @@ public class StatementTests
 		line = "int b = 0b1010;";
 		StatementsCS.ConvertBinaryLiterals(ref line);
 		Assert.Equal("int b = &B1010;", line);
+
+		// digit separators are not digits: sixteen hex digits still make an unsigned long
+		Assert.Equal("Dim h As ULong = &HFFFF_FFFF_FFFF_FFFFUL", ConvertSnippet("ulong h = 0xFFFF_FFFF_FFFF_FFFF;"));
 	}
 
 	[Fact]
@@ -149,6 +152,8 @@ public class StatementTests
 	{
 		Assert.Equal("Dim p = New Person With {.Name = \"a\", .Age = 3}", ConvertSnippet("var p = new Person { Name = \"a\", Age = 3 };"));
 		Assert.Equal("Dim list = New List(Of Integer) From {1, 2}", ConvertSnippet("var list = new List<int> { 1, 2 };"));
+		// after a constructor call, also where the brace opens the next line
+		Assert.Equal("Dim q = New Person(1) With {.Name = \"a\"}", ConvertSnippet("var q = new Person(1)\n{\n    Name = \"a\"\n};"));
 	}
 
 	[Fact]
