@@ -167,7 +167,7 @@ internal static class ConversionMethodAttribute
         {
             int posColon = attrProp.IndexOf(':');
             delimIndex = attrProp.Substring(0, posColon);
-            attrProp = attrProp.Substring(posColon + 1).TrimStart(new char[] { });
+            attrProp = attrProp.Substring(posColon + 1).TrimStart();
         }
         bool hasAttribute = false;
         pos = attrProp.IndexOf('(');
@@ -185,7 +185,7 @@ internal static class ConversionMethodAttribute
         else
         {
             addedOutMethod = false;
-            string attribute = attrProp.Substring(0, pos).TrimEnd(new char[] { });
+            string attribute = attrProp.Substring(0, pos).TrimEnd();
             if (!StringHelper.EndsWith(attribute, "Attribute"))
             {
                 hasAttribute = true;
@@ -202,7 +202,7 @@ internal static class ConversionMethodAttribute
         {
             if (hasAttribute)
             {
-                string sub = attrProp.Substring(0, pos).TrimEnd(new char[] { });
+                string sub = attrProp.Substring(0, pos).TrimEnd();
                 if (StringHelper.EndsWith(sub, "Attribute"))
                 {
                     attrProp = sub.Substring(0, sub.Length - "Attribute".Length) +

@@ -11,7 +11,7 @@ internal static class DeclarationAnalyzer
 		if (equalSignPosition > -1 && !BracketHelper.IsInsideBrackets(parameter, equalSignPosition, BracketKind.Round))
 		{
 			defaultValue = parameter.Substring(equalSignPosition + 1).Trim();
-			parameter = parameter.Substring(0, equalSignPosition).TrimEnd(Array.Empty<char>());
+			parameter = parameter.Substring(0, equalSignPosition).TrimEnd();
 		}
 		else
 		{
@@ -1362,7 +1362,7 @@ internal static class DeclarationAnalyzer
 		isDeclarationPattern = false;
 		isTuplePattern = false;
 		var f = StringHelper.IndexOfCode(line, CSharpKeywords.Case, 0);
-		var test = line.Substring(f + CSharpKeywords.Case.Length).TrimStart(Array.Empty<char>()).TrimEnd(':', ' ');
+		var test = line.Substring(f + CSharpKeywords.Case.Length).TrimStart().TrimEnd(':', ' ');
 
 		if (StringHelper.StartsWith(test, '('))
 		{
@@ -1393,16 +1393,16 @@ internal static class DeclarationAnalyzer
 
 		var p2 = StringHelper.IndexOfWord(test, when, 0, true);
 
-		if (p2 > -1 && (test.Substring(p2 + when.Length).TrimStart(Array.Empty<char>()).TrimEnd(':', ' ').Length > 0))
+		if (p2 > -1 && (test.Substring(p2 + when.Length).TrimStart().TrimEnd(':', ' ').Length > 0))
 		{
-			test = test.Substring(0, p2).TrimEnd(Array.Empty<char>());
+			test = test.Substring(0, p2).TrimEnd();
 		}
 
 		if (test.IndexOf(' ') > -1 && TypeNames.IsDeclaration(test + ";", out _))
 		{
 			var name = ExpressionHelper.GetFollowingExpression(test, -1, ExpressionOptions.None);
 
-			if (name.Length > 0 && (test.Substring(name.Length).TrimStart(Array.Empty<char>()).Length > 0))
+			if (name.Length > 0 && (test.Substring(name.Length).TrimStart().Length > 0))
 			{
 				isDeclarationPattern = true;
 			}
@@ -1569,7 +1569,7 @@ internal static class DeclarationAnalyzer
 			}
 		}
 		else if (StringHelper.StartsWithAt(line, 0, "var", true, true) &&
-			(StringHelper.NextChar(line.TrimStart(Array.Empty<char>()), "var".Length) == '('))
+			(StringHelper.NextChar(line.TrimStart(), "var".Length) == '('))
 		{
 			var leftParen = line.IndexOf('(');
 			var rightParen = BracketHelper.FindClosingBracket(line, leftParen);
@@ -1621,7 +1621,7 @@ internal static class DeclarationAnalyzer
 			if (!isFileConversion)
 			{
 				var index = trimmedLine.IndexOf('}');
-				var remainder = trimmedLine.Substring(index + 1).TrimStart(Array.Empty<char>());
+				var remainder = trimmedLine.Substring(index + 1).TrimStart();
 
 				if (!StringHelper.StartsWithAt(remainder, 0, "while", false, true))
 				{
@@ -2594,7 +2594,7 @@ internal static class DeclarationAnalyzer
 
 			if (x > -1)
 			{
-				line = line.Substring(0, x).TrimEnd(Array.Empty<char>());
+				line = line.Substring(0, x).TrimEnd();
 			}
 		}
 
@@ -3045,12 +3045,12 @@ internal static class DeclarationAnalyzer
 				if (lastOpenAngleBracket > -1)
 				{
 					typeParameters = declaration.Substring(lastOpenAngleBracket, lastCloseAngleBracket - lastOpenAngleBracket + 1);
-					declarationWithoutTypeParameters = declaration.Substring(0, lastOpenAngleBracket).TrimEnd(Array.Empty<char>());
+					declarationWithoutTypeParameters = declaration.Substring(0, lastOpenAngleBracket).TrimEnd();
 				}
 			}
 			else
 			{
-				declarationWithoutTypeParameters = declaration.Substring(0, baseListPosition).TrimEnd(Array.Empty<char>());
+				declarationWithoutTypeParameters = declaration.Substring(0, baseListPosition).TrimEnd();
 			}
 		}
 		else
@@ -3067,7 +3067,7 @@ internal static class DeclarationAnalyzer
 
 					if (templateTypesCloseAngleBracket < declaration.Length - 1)
 					{
-						declarationWithoutTypeParameters = declaration.Substring(0, templateTypesOpenAngleBracket).TrimEnd(Array.Empty<char>());
+						declarationWithoutTypeParameters = declaration.Substring(0, templateTypesOpenAngleBracket).TrimEnd();
 						constraints = declaration.Substring(templateTypesCloseAngleBracket + 1).Trim();
 						return;
 					}
@@ -3130,7 +3130,7 @@ internal static class DeclarationAnalyzer
 						if (start > -1)
 						{
 							baseTypeParameterNames = GetTypeParameterList(name);
-							baseClass = name.Substring(0, start).TrimEnd(Array.Empty<char>());
+							baseClass = name.Substring(0, start).TrimEnd();
 						}
 						else
 						{
@@ -3263,9 +3263,9 @@ internal static class DeclarationAnalyzer
 
 			for (var i = startIndex; i < lines.Count; i++)
 			{
-				var curStatement = lines[i].TrimEnd(Array.Empty<char>());
+				var curStatement = lines[i].TrimEnd();
 
-				if (!StringHelper.StartsWithAt(curStatement, 0, CodeComments.LineCommentToken, true, true) && (curStatement.TrimStart(Array.Empty<char>()).Length != 0))
+				if (!StringHelper.StartsWithAt(curStatement, 0, CodeComments.LineCommentToken, true, true) && (curStatement.TrimStart().Length != 0))
 				{
 					CodeComments.SplitTrailingComment(ref curStatement, out var commentStr);
 
@@ -3273,11 +3273,11 @@ internal static class DeclarationAnalyzer
 					{
 						if (i == startIndex)
 						{
-							if (curStatement.TrimStart(Array.Empty<char>()) != "{")
+							if (curStatement.TrimStart() != "{")
 							{
 								var curlyPosition = curStatement.IndexOf('{');
 
-								var curlyRest = curStatement.Substring(curlyPosition + 1).TrimStart(Array.Empty<char>());
+								var curlyRest = curStatement.Substring(curlyPosition + 1).TrimStart();
 
 								curStatement = curStatement.Substring(0, curlyPosition + 1);
 
@@ -3298,9 +3298,9 @@ internal static class DeclarationAnalyzer
 						var offset = 1;
 
 						while (StringHelper.EndsWith(curStatement, " or") ||
-							(i + offset < lines.Count && StringHelper.StartsWith(lines[i + offset].TrimStart(Array.Empty<char>()), "or ")))
+							(i + offset < lines.Count && StringHelper.StartsWith(lines[i + offset].TrimStart(), "or ")))
 						{
-							curStatement = curStatement + " " + lines[i + offset].TrimStart(Array.Empty<char>());
+							curStatement = curStatement + " " + lines[i + offset].TrimStart();
 							lines[i + offset] = "ignore";
 							offset++;
 						}
@@ -3339,7 +3339,7 @@ internal static class DeclarationAnalyzer
 								var curlyPosition = curStatement.LastIndexOf('}');
 								lines.Insert(i + 1, StringHelper.GetIndent(curStatement) + curStatement.Substring(curlyPosition));
 
-								curStatement = curStatement.Substring(0, curlyPosition).TrimEnd(Array.Empty<char>());
+								curStatement = curStatement.Substring(0, curlyPosition).TrimEnd();
 							}
 
 							foreach (var pattern in StringHelper.Split(StringHelper.Replace(curStatement.Substring(0, indexOfArrowOperator).Trim(), " or ", ", ", true, true), ',', false))
@@ -3374,7 +3374,7 @@ internal static class DeclarationAnalyzer
 
 							while ((commaPosition = StringHelper.IndexOfCode(argumentsAfterArrow, ',', commaPosition + 1)) > -1)
 							{
-								if (commaPosition == argumentsAfterArrow.TrimEnd(Array.Empty<char>()).Length - 1)
+								if (commaPosition == argumentsAfterArrow.TrimEnd().Length - 1)
 								{
 									break;
 								}
@@ -3382,7 +3382,7 @@ internal static class DeclarationAnalyzer
 								if (BracketHelper.GetNestingDepth(argumentsAfterArrow, commaPosition) == 0)
 								{
 									curStatement = curStatement.Substring(0, indexOfArrowOperator + "=>".Length) + argumentsAfterArrow.Substring(0, commaPosition + 1);
-									var remainder = argumentsAfterArrow.Substring(commaPosition + 1).TrimStart(Array.Empty<char>());
+									var remainder = argumentsAfterArrow.Substring(commaPosition + 1).TrimStart();
 
 									lines.Insert(i + 1, StringHelper.GetIndent(curStatement) + remainder);
 
@@ -3485,7 +3485,7 @@ internal static class DeclarationAnalyzer
 	public static bool IsUsingStatement(string line, out bool isAwaitUsing)
 	{
 		isAwaitUsing = false;
-		var source = line.TrimStart(Array.Empty<char>());
+		var source = line.TrimStart();
 
 		if (StringHelper.StartsWith(source, CSharpKeywords.Using + " (") || StringHelper.StartsWith(source, CSharpKeywords.Using + "("))
 		{
@@ -3557,7 +3557,7 @@ internal static class DeclarationAnalyzer
 
 		for (var i = startIndex + 1; i < lines.Count; i++)
 		{
-			var curStatement = lines[i].TrimStart(Array.Empty<char>());
+			var curStatement = lines[i].TrimStart();
 
 			if (curStatement.Length > 0)
 			{

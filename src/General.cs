@@ -603,8 +603,8 @@ public static class General
 			//definitely not the same level
 			return false;
 		}
-		string s3 = fromProjectItemConnUri.Substring(pos1 + 1).TrimStart(new char[] { });
-		string s4 = docPathBeingAdded.Substring(pos2 + 1).TrimStart(new char[] { });
+		string s3 = fromProjectItemConnUri.Substring(pos1 + 1).TrimStart();
+		string s4 = docPathBeingAdded.Substring(pos2 + 1).TrimStart();
 		int pos3 = s3.IndexOf(Path.DirectorySeparatorChar);
 		int pos4 = s4.IndexOf(Path.DirectorySeparatorChar);
 		if (pos3 == -1 || pos4 == -1)

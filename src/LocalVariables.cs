@@ -184,7 +184,7 @@ internal static class LocalVariables
 			if (StringHelper.StartsWithAt(rest, 0, '=', true))
 			{
 				int equalsPosition = rest.IndexOf('=');
-				initializers.Add(rest.Substring(equalsPosition + 1).TrimStart(new char[] {}).TrimEnd(';'));
+				initializers.Add(rest.Substring(equalsPosition + 1).TrimStart().TrimEnd(';'));
 				hasInitializer = true;
 			}
 			else

@@ -284,7 +284,7 @@ internal static class MethodDeclarationConverter {
                 if (StringHelper.EndsWith(csReturnType, ']')) {
                     int openBracket = BracketHelper.FindOpeningBracket(csReturnType, csReturnType.Length - 1);
                     arraySuffix = csReturnType.Substring(openBracket);
-                    baseType = csReturnType.Substring(0, openBracket).TrimEnd(Array.Empty<char>());
+                    baseType = csReturnType.Substring(0, openBracket).TrimEnd();
                 }
                 else {
                     arraySuffix = "";
@@ -392,7 +392,7 @@ internal static class MethodDeclarationConverter {
             if (StringHelper.EndsWith(csReturnType, ']')) {
                 int openBracket = BracketHelper.FindOpeningBracket(csReturnType, csReturnType.Length - 1);
                 arraySuffix = csReturnType.Substring(openBracket);
-                baseType = csReturnType.Substring(0, openBracket).TrimEnd(Array.Empty<char>());
+                baseType = csReturnType.Substring(0, openBracket).TrimEnd();
             }
             else {
                 arraySuffix = "";
@@ -474,7 +474,7 @@ internal static class MethodDeclarationConverter {
             if (isSingleLine) {
                 int equalsIndex = line.IndexOf('=');
                 if (equalsIndex > -1) {
-                    line = line.Substring(0, equalsIndex).TrimEnd(Array.Empty<char>()) + returnTypeArguments + " " + line.Substring(equalsIndex);
+                    line = line.Substring(0, equalsIndex).TrimEnd() + returnTypeArguments + " " + line.Substring(equalsIndex);
                     insertedBeforeEquals = true;
                 }
             }
@@ -1126,7 +1126,7 @@ internal static class MethodDeclarationConverter {
                                         int equalsIndex = parameter.IndexOf('=');
                                         if (equalsIndex > -1) {
                                             parameterChanged = true;
-                                            parameter = parameter.Substring(0, equalsIndex).TrimEnd(Array.Empty<char>());
+                                            parameter = parameter.Substring(0, equalsIndex).TrimEnd();
                                             parameter = parameter.Substring("Optional ".Length);
                                         }
                                     }
