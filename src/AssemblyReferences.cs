@@ -14,9 +14,9 @@ internal sealed class AssemblyReferences
 
 	public bool TryAddAssembly(string path, bool isShared, ref string error, bool option = true)
 	{
-		_g3784 assembly;
+		ReferencedAssembly assembly;
 		bool loaded;
-		assembly = new _g3784(path, isShared, out loaded, ref error);
+		assembly = new ReferencedAssembly(path, isShared, out loaded, ref error);
 		if (loaded && assembly != null)
 		{
 			if (!ContainsAssembly(assembly))
@@ -26,15 +26,15 @@ internal sealed class AssemblyReferences
 		return false;
 	}
 
-	private readonly List<_g3784> assemblies = new List<_g3784>();
+	private readonly List<ReferencedAssembly> assemblies = new List<ReferencedAssembly>();
 
-	internal IReadOnlyList<_g3784> Assemblies { get { return assemblies;} }
+	internal IReadOnlyList<ReferencedAssembly> Assemblies { get { return assemblies;} }
 
-	internal bool ContainsAssembly(_g3784 assembly)
+	internal bool ContainsAssembly(ReferencedAssembly assembly)
 	{
 		foreach (var existing in assemblies)
 		{
-			if (existing._g198 == assembly._g198)
+			if (existing.AssemblyFullName == assembly.AssemblyFullName)
 				return true;
 		}
 		return false;
@@ -116,22 +116,22 @@ internal sealed class AssemblyReferences
 
 			foreach (var assembly in assemblies)
 			{
-				assembly._g199();
+				assembly.LoadTypes();
 			}
 			foreach (var assembly in assemblies)
 			{
-				assembly._g200();
-				assembly._g3810();
+				assembly.LoadMembers();
+				assembly.RemoveInheritedMembers();
 			}
 			foreach (var assembly in assemblies)
 			{
-				assembly._g3812();
-				assembly.Copyright_LorriVik_g3811();
+				assembly.LoadExtensionMethods();
+				assembly.LoadSharedExtensionMethods();
 			}
 
 			foreach (var assembly in CSConvert.Converter._g108.Assemblies)
 			{
-				assembly._g3812();
+				assembly.LoadExtensionMethods();
 			}
 		}
 		catch (Exception)

@@ -35,11 +35,11 @@ public sealed class CSConvert : _g90
     {
         string source = ExpressionHelper._g2797(typeName);
         foreach (var item in _g91.Assemblies)
-            if (item._g719(typeName, source))
+            if (item.HasClassOrInterface(typeName, source))
                 return true;
 
         foreach (var item in _g92.Assemblies)
-            if (item._g719(typeName, source))
+            if (item.HasClassOrInterface(typeName, source))
                 return true;
 
         return false;
@@ -49,11 +49,11 @@ public sealed class CSConvert : _g90
     {
         string source = ExpressionHelper._g2797(typeName);
         foreach (var item in _g92.Assemblies)
-            if (item._g223(name, source, out convertedType))
+            if (item.TryGetFieldType(name, source, out convertedType))
                 return true;
 
         foreach (var item in _g91.Assemblies)
-            if (item._g223(name, source, out convertedType))
+            if (item.TryGetFieldType(name, source, out convertedType))
                 return true;
 
         convertedType = "";
@@ -63,7 +63,7 @@ public sealed class CSConvert : _g90
     internal bool TryGetPrimaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
     {
         foreach (var item in _g91.Assemblies)
-            if (item._g3804(name, typeName, lineIndex, out typeInfo, exactMatch))
+            if (item.TryFindInterfaceDeclaringMember(name, typeName, lineIndex, out typeInfo, exactMatch))
                 return true;
 
         typeInfo = "";
@@ -73,7 +73,7 @@ public sealed class CSConvert : _g90
     internal bool TryGetSecondaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
     {
         foreach (var item in _g92.Assemblies)
-            if (item._g3804(name, typeName, lineIndex, out typeInfo, exactMatch))
+            if (item.TryFindInterfaceDeclaringMember(name, typeName, lineIndex, out typeInfo, exactMatch))
                 return true;
 
         typeInfo = "";
@@ -84,11 +84,11 @@ public sealed class CSConvert : _g90
     {
         string source = ExpressionHelper._g2797(typeName);
         foreach (var item in _g91.Assemblies)
-            if (item._g995(typeName, source, lineIndex))
+            if (item.IsPublicType(typeName, source, lineIndex))
                 return true;
 
         foreach (var item in _g92.Assemblies)
-            if (item._g995(typeName, source, lineIndex))
+            if (item.IsPublicType(typeName, source, lineIndex))
                 return true;
 
         return false;
@@ -99,7 +99,7 @@ public sealed class CSConvert : _g90
     {
         string source = ExpressionHelper._g2797(typeName);
         foreach (var item in _g91.Assemblies)
-            if (item._g995(typeName, source, arity))
+            if (item.IsPublicType(typeName, source, arity))
                 return true;
 
         return false;
@@ -141,7 +141,7 @@ public sealed class CSConvert : _g90
     internal bool MatchesSecondaryName(string name)
     {
         foreach (var item in _g92.Assemblies)
-            if (item._g3820(name))
+            if (item.DeclaresPublicType(name))
                 return true;
 
         return false;
@@ -150,7 +150,7 @@ public sealed class CSConvert : _g90
     internal bool MatchesPrimaryName(string name)
     {
         foreach (var item in _g91.Assemblies)
-            if (item._g3820(name))
+            if (item.DeclaresPublicType(name))
                 return true;
 
         return false;
@@ -160,14 +160,14 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g91.Assemblies)
         {
-            var types = item.Copyright_LorriVik_g3621(name, lineIndex);
+            var types = item.FindOverridableMethods(name, lineIndex);
             if (types != null)
                 return types;
         }
 
         foreach (var item in _g92.Assemblies)
         {
-            var types = item.Copyright_LorriVik_g3621(name, lineIndex);
+            var types = item.FindOverridableMethods(name, lineIndex);
             if (types != null)
                 return types;
         }
@@ -179,7 +179,7 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g92.Assemblies)
         {
-            var types = item._g3802(name, lineIndex);
+            var types = item.GetOverridableMethodsExact(name, lineIndex);
             if (types != null)
                 return types;
         }
@@ -191,7 +191,7 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g91.Assemblies)
         {
-            var types = item._g3802(name, lineIndex);
+            var types = item.GetOverridableMethodsExact(name, lineIndex);
             if (types != null)
                 return types;
         }
@@ -202,7 +202,7 @@ public sealed class CSConvert : _g90
     internal bool HasSecondaryMatch(string name, int lineIndex)
     {
         foreach (var item in _g92.Assemblies)
-            if (item._g3818(name))
+            if (item.HasEqualityOperator(name))
                 return true;
 
         return false;
@@ -211,7 +211,7 @@ public sealed class CSConvert : _g90
     internal bool HasPrimaryMatch(string name, int lineIndex)
     {
         foreach (var item in _g91.Assemblies)
-            if (item._g3818(name))
+            if (item.HasEqualityOperator(name))
                 return true;
 
         return false;
@@ -221,14 +221,14 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g91.Assemblies)
         {
-            var extensionMethods = item.Copyright_LorriVik_g226(name, lineIndex);
+            var extensionMethods = item.FindDelegate(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
 
         foreach (var item in _g92.Assemblies)
         {
-            var extensionMethods = item.Copyright_LorriVik_g226(name, lineIndex);
+            var extensionMethods = item.FindDelegate(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
@@ -240,7 +240,7 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g92.Assemblies)
         {
-            var extensionMethods = item.Copyright_LorriVik_g226(name, lineIndex);
+            var extensionMethods = item.FindDelegate(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
@@ -252,7 +252,7 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g91.Assemblies)
         {
-            var extensionMethods = item.Copyright_LorriVik_g226(name, lineIndex);
+            var extensionMethods = item.FindDelegate(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
@@ -263,11 +263,11 @@ public sealed class CSConvert : _g90
     internal bool HasExtensionMethod(string name, int lineIndex)
     {
         foreach (var item in _g91.Assemblies)
-            if (item._g228(name, lineIndex))
+            if (item.IsDelegateType(name, lineIndex))
                 return true;
 
         foreach (var item in _g92.Assemblies)
-            if (item._g228(name, lineIndex))
+            if (item.IsDelegateType(name, lineIndex))
                 return true;
 
         return false;
@@ -276,7 +276,7 @@ public sealed class CSConvert : _g90
     internal bool HasSecondaryExtension(string name)
     {
         foreach (var item in _g92.Assemblies)
-            if (item._g227(name))
+            if (item.HasDelegateNamed(name))
                 return true;
 
         return false;
@@ -285,7 +285,7 @@ public sealed class CSConvert : _g90
     internal bool HasPrimaryExtension(string name)
     {
         foreach (var item in _g91.Assemblies)
-            if (item._g227(name))
+            if (item.HasDelegateNamed(name))
                 return true;
 
         return false;
@@ -294,11 +294,11 @@ public sealed class CSConvert : _g90
     internal bool HasIndexer(string name, int lineIndex)
     {
         foreach (var item in _g91.Assemblies)
-            if (item._g3630(name, lineIndex))
+            if (item.IsSubDelegate(name, lineIndex))
                 return true;
 
         foreach (var item in _g92.Assemblies)
-            if (item._g3630(name, lineIndex))
+            if (item.IsSubDelegate(name, lineIndex))
                 return true;
 
         return false;
@@ -307,11 +307,11 @@ public sealed class CSConvert : _g90
     internal bool HasMember(string name, int lineIndex, string memberName)
     {
         foreach (var item in _g91.Assemblies)
-            if (item.Copyright_LorriVik_g3631(name, lineIndex, memberName))
+            if (item.IsParameterDelegateType(name, lineIndex, memberName))
                 return true;
 
         foreach (var item in _g92.Assemblies)
-            if (item.Copyright_LorriVik_g3631(name, lineIndex, memberName))
+            if (item.IsParameterDelegateType(name, lineIndex, memberName))
                 return true;
 
         return false;
@@ -321,14 +321,14 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g91.Assemblies)
         {
-            string key = item._g3632(name, lineIndex);
+            string key = item.GetDelegateParameterList(name, lineIndex);
             if (key != null && key.Length > 0)
                 return key;
         }
 
         foreach (var item in _g92.Assemblies)
         {
-            string key = item._g3632(name, lineIndex);
+            string key = item.GetDelegateParameterList(name, lineIndex);
             if (key != null && key.Length > 0)
                 return key;
         }
@@ -339,7 +339,7 @@ public sealed class CSConvert : _g90
     internal bool IsSecondaryStaticMember(string name, int lineIndex)
     {
         foreach (var item in _g92.Assemblies)
-            if (item._g717(name, lineIndex))
+            if (item.IsInterface(name, lineIndex))
                 return true;
 
         return false;
@@ -348,7 +348,7 @@ public sealed class CSConvert : _g90
     internal bool IsPrimaryStaticMember(string name, int lineIndex)
     {
         foreach (var item in _g91.Assemblies)
-            if (item._g717(name, lineIndex))
+            if (item.IsInterface(name, lineIndex))
                 return true;
 
         return false;
@@ -357,7 +357,7 @@ public sealed class CSConvert : _g90
     internal bool HasSecondaryField(string name, int lineIndex)
     {
         foreach (var item in _g92.Assemblies)
-            if (item._g3808(name, lineIndex))
+            if (item.IsInterfaceByFullName(name, lineIndex))
                 return true;
 
         return false;
@@ -366,7 +366,7 @@ public sealed class CSConvert : _g90
     internal bool HasPrimaryField(string name, int lineIndex)
     {
         foreach (var item in _g91.Assemblies)
-            if (item._g3808(name, lineIndex))
+            if (item.IsInterfaceByFullName(name, lineIndex))
                 return true;
 
         return false;
@@ -376,14 +376,14 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g91.Assemblies)
         {
-            IReadOnlyDictionary<string, _g3595> names = item._g3637(name, lineIndex);
+            IReadOnlyDictionary<string, _g3595> names = item.GetInterfaceMembers(name, lineIndex);
             if (names != null)
                 return names;
         }
 
         foreach (var item in _g92.Assemblies)
         {
-            IReadOnlyDictionary<string, _g3595> names = item._g3637(name, lineIndex);
+            IReadOnlyDictionary<string, _g3595> names = item.GetInterfaceMembers(name, lineIndex);
             if (names != null)
                 return names;
         }
@@ -395,7 +395,7 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g92.Assemblies)
         {
-            if (item._g3803(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
+            if (item.TryFindInterfaceDeclaringMethod(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
                 return true;
         }
 
@@ -412,7 +412,7 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g91.Assemblies)
         {
-            if (item._g3803(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
+            if (item.TryFindInterfaceDeclaringMethod(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
                 return true;
         }
 
@@ -435,11 +435,11 @@ public sealed class CSConvert : _g90
             return false;
 
         foreach (var item in _g91.Assemblies)
-            if (item._g3640(identifier, lastTryWord, beforeDot))
+            if (item.IsDelegateField(identifier, lastTryWord, beforeDot))
                 return true;
 
         foreach (var item in _g92.Assemblies)
-            if (item._g3640(identifier, lastTryWord, beforeDot))
+            if (item.IsDelegateField(identifier, lastTryWord, beforeDot))
                 return true;
 
         return false;
@@ -461,11 +461,11 @@ public sealed class CSConvert : _g90
             {
                 int index = dotIndex + 1;
                 foreach (var item in _g92.Assemblies)
-                    if (item.Copyright_LorriVik_g3641(expression, typeName, afterDot, index))
+                    if (item.IsSimpleValueMemberAccess(expression, typeName, afterDot, index))
                         return true;
 
                 foreach (var item in _g91.Assemblies)
-                    if (item.Copyright_LorriVik_g3641(expression, typeName, afterDot, index))
+                    if (item.IsSimpleValueMemberAccess(expression, typeName, afterDot, index))
                         return true;
             }
         }
@@ -476,11 +476,11 @@ public sealed class CSConvert : _g90
     internal bool IsKnownMember(string name, string typeName, int lineIndex)
     {
         foreach (var item in _g92.Assemblies)
-            if (item._g3642(name, typeName, lineIndex))
+            if (item.HasOverridableMember(name, typeName, lineIndex))
                 return true;
 
         foreach (var item in _g91.Assemblies)
-            if (item._g3642(name, typeName, lineIndex))
+            if (item.HasOverridableMember(name, typeName, lineIndex))
                 return true;
 
         return false;
@@ -490,14 +490,14 @@ public sealed class CSConvert : _g90
     {
         foreach (var item in _g92.Assemblies)
         {
-            var targetMember = item._g3643(name, typeName, lineIndex);
+            var targetMember = item.GetEventType(name, typeName, lineIndex);
             if (targetMember.Length > 0)
                 return targetMember;
         }
 
         foreach (var item in _g91.Assemblies)
         {
-            var targetMember = item._g3643(name, typeName, lineIndex);
+            var targetMember = item.GetEventType(name, typeName, lineIndex);
             if (targetMember.Length > 0)
                 return targetMember;
         }
@@ -557,7 +557,7 @@ public sealed class CSConvert : _g90
                         bool found = false;
                         foreach (var item in _g91.Assemblies)
                         {
-                            if (item._g3815(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
+                            if (item.TryConvertConstructorCall(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
                             {
                                 found = true;
                                 break;
@@ -568,7 +568,7 @@ public sealed class CSConvert : _g90
                         {
                             foreach (var item in _g92.Assemblies)
                             {
-                                if (item._g3815(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
+                                if (item.TryConvertConstructorCall(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
                                     break;
                             }
                         }
@@ -602,7 +602,7 @@ public sealed class CSConvert : _g90
                         bool didSubstitution = false;
                         foreach (var item in _g91.Assemblies)
                         {
-                            if (item.Copyright_LorriVik_g3816(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
+                            if (item.TryConvertMethodCall(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
                             {
                                 indexBeforeDot++;
                                 didSubstitution = true;
@@ -614,7 +614,7 @@ public sealed class CSConvert : _g90
                         {
                             foreach (var item in _g92.Assemblies)
                             {
-                                if (item.Copyright_LorriVik_g3816(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
+                                if (item.TryConvertMethodCall(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
                                 {
                                     indexBeforeDot++;
                                     break;
@@ -636,10 +636,10 @@ public sealed class CSConvert : _g90
             return;
 
         foreach (var item in _g91.Assemblies)
-            item._g3647(ref line);
+            item.ConvertIndexedPropertyAccessorCalls(ref line);
 
         foreach (var item in _g92.Assemblies)
-            item._g3647(ref line);
+            item.ConvertIndexedPropertyAccessorCalls(ref line);
     }
 
     internal void ConvertMemberReferences(ref string line, bool inStaticContext, List<string> lines, int lineIndex)
@@ -656,7 +656,7 @@ public sealed class CSConvert : _g90
                 bool found = false;
                 foreach (var item in _g91.Assemblies)
                 {
-                    if (item._g3817(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
+                    if (item.TryConvertEventReference(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
                     {
                         found = true;
                         break;
@@ -667,7 +667,7 @@ public sealed class CSConvert : _g90
                 {
                     foreach (var item in _g92.Assemblies)
                     {
-                        if (item._g3817(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
+                        if (item.TryConvertEventReference(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
                             break;
                     }
                 }
@@ -692,7 +692,7 @@ public sealed class CSConvert : _g90
                 bool substitutionDone = false;
                 foreach (var item in _g91.Assemblies)
                 {
-                    if (item._g3805(ref line, inStaticContext, typeName, name, ref startOfName))
+                    if (item.TryConvertMethodReference(ref line, inStaticContext, typeName, name, ref startOfName))
                     {
                         if (startOfName > indexBeforeDot)
                             indexBeforeDot = startOfName - 1;
@@ -701,7 +701,7 @@ public sealed class CSConvert : _g90
                         substitutionDone = true;
                         break;
                     }
-                    else if (item.Copyright_LorriVik_g3806(ref line, inStaticContext, typeName, name, ref startOfName))
+                    else if (item.TryConvertPropertyReference(ref line, inStaticContext, typeName, name, ref startOfName))
                     {
                         if (startOfName > indexBeforeDot)
                             indexBeforeDot = startOfName - 1;
@@ -710,7 +710,7 @@ public sealed class CSConvert : _g90
                         substitutionDone = true;
                         break;
                     }
-                    else if (!directlyFollowedByOpeningParenthesis && item._g3807(ref line, inStaticContext, typeName, name, ref startOfName))
+                    else if (!directlyFollowedByOpeningParenthesis && item.TryConvertFieldReference(ref line, inStaticContext, typeName, name, ref startOfName))
                     {
                         if (startOfName > indexBeforeDot)
                             indexBeforeDot = startOfName - 1;
@@ -725,7 +725,7 @@ public sealed class CSConvert : _g90
                 {
                     foreach (var item in _g92.Assemblies)
                     {
-                        if (item._g3805(ref line, inStaticContext, typeName, name, ref startOfName))
+                        if (item.TryConvertMethodReference(ref line, inStaticContext, typeName, name, ref startOfName))
                         {
                             if (startOfName > indexBeforeDot)
                                 indexBeforeDot = startOfName - 1;
@@ -733,7 +733,7 @@ public sealed class CSConvert : _g90
                                 indexBeforeDot = line.Length;
                             break;
                         }
-                        else if (item.Copyright_LorriVik_g3806(ref line, inStaticContext, typeName, name, ref startOfName))
+                        else if (item.TryConvertPropertyReference(ref line, inStaticContext, typeName, name, ref startOfName))
                         {
                             if (startOfName > indexBeforeDot)
                                 indexBeforeDot = startOfName - 1;
@@ -741,7 +741,7 @@ public sealed class CSConvert : _g90
                                 indexBeforeDot = line.Length;
                             break;
                         }
-                        else if (!directlyFollowedByOpeningParenthesis && item._g3807(ref line, inStaticContext, typeName, name, ref startOfName))
+                        else if (!directlyFollowedByOpeningParenthesis && item.TryConvertFieldReference(ref line, inStaticContext, typeName, name, ref startOfName))
                         {
                             if (startOfName > indexBeforeDot)
                                 indexBeforeDot = startOfName - 1;

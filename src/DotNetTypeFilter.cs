@@ -72,7 +72,7 @@ internal sealed class DotNetTypeFilter : NonMemberFiltering
 		else if (type.IsValueType)
 			kind = TypeOrNamespaceType.DotNetStructType;
 		else if (type.BaseType != null && type.BaseType.FullName == "System.MulticastDelegate")
-			kind = TypeOrNamespaceType._g985;
+			kind = TypeOrNamespaceType.DelegateType;
 		else
 			kind = TypeOrNamespaceType.ClassType;
 

@@ -5,18 +5,18 @@ using System.Linq;
 
 internal static class ExtensionMethodRegistry
 {
-	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> sharedCoreMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
-	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> coreMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
-	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> sharedFrameworkMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
-	private static readonly Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> frameworkMethods = new Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
+	private static readonly Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> sharedCoreMethods = new Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
+	private static readonly Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> coreMethods = new Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
+	private static readonly Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> sharedFrameworkMethods = new Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
+	private static readonly Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> frameworkMethods = new Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>>();
 
 	private static readonly Dictionary<string, HashSet<string>> sharedCoreMatched = new Dictionary<string, HashSet<string>>();
 	private static readonly Dictionary<string, HashSet<string>> coreMatched = new Dictionary<string, HashSet<string>>();
 	private static readonly Dictionary<string, HashSet<string>> sharedFrameworkMatched = new Dictionary<string, HashSet<string>>();
 	private static readonly Dictionary<string, HashSet<string>> frameworkMatched = new Dictionary<string, HashSet<string>>();
-	private static readonly Dictionary<_g3784, int> assemblyIds = new Dictionary<_g3784, int>();
+	private static readonly Dictionary<ReferencedAssembly, int> assemblyIds = new Dictionary<ReferencedAssembly, int>();
 
-	private static int GetAssemblyId(_g3784 assembly)
+	private static int GetAssemblyId(ReferencedAssembly assembly)
 	{
 		if (!assemblyIds.TryGetValue(assembly, out int id))
 		{
@@ -56,33 +56,33 @@ internal static class ExtensionMethodRegistry
 
 	private static bool IsExtensionContainer(Mono.Cecil.TypeDefinition type)
 	{
-		return _g927._g968(type) && !type.HasGenericParameters && !type.IsNested;
+		return CecilHelper.IsStaticClass(type) && !type.HasGenericParameters && !type.IsNested;
 	}
 
-	public static void AddExtensionMethods(_g3784 assembly, Mono.Cecil.TypeDefinition type, bool isShared)
+	public static void AddExtensionMethods(ReferencedAssembly assembly, Mono.Cecil.TypeDefinition type, bool isShared)
 	{
 		if (!IsExtensionContainer(type))
 			return;
-		if (!_g927._g970(type))
+		if (!CecilHelper.IsExtensionClass(type))
 			return;
 
-		List<Mono.Cecil.MethodDefinition> methods = _g927.Copyright_LorriVik_g1001(type);
+		List<Mono.Cecil.MethodDefinition> methods = CecilHelper.GetAllMethods(type);
 		for (int i = 0; i < methods.Count; i++)
 		{
 			if (methods[i].IsPublic || methods[i].IsFamily || methods[i].IsFamilyOrAssembly)
 			{
-				if ( !methods[i].IsConstructor && methods[i].IsStatic && _g927.Copyright_LorriVik_g971(methods[i]))
+				if ( !methods[i].IsConstructor && methods[i].IsStatic && CecilHelper.IsExtensionMethod(methods[i]))
 				{
 					Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> parameters = methods[i].Parameters;
 					if (parameters == null || parameters.Count == 0)
 						break;
 
 					string targetName, typeArguments, remainder;
-					_g927._g988(parameters[0].ParameterType, out targetName, out typeArguments, out remainder);
+					CecilHelper.SplitTypeName(parameters[0].ParameterType, out targetName, out typeArguments, out remainder);
 					int targetTypeParameterCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
 					string key = MakeKey(targetName, targetTypeParameterCount);
 
-					if (_g927._g962)
+					if (CecilHelper.ConvertingDotNetFrameworkCode)
 					{
 						if (isShared)
 						{
@@ -101,7 +101,7 @@ internal static class ExtensionMethodRegistry
 							frameworkMethods[assembly][key].Add(methods[i]);
 						}
 					}
-					else if (_g927.ConvertingDotNetCoreCode)
+					else if (CecilHelper.ConvertingDotNetCoreCode)
 					{
 						if (isShared)
 						{
@@ -127,10 +127,10 @@ internal static class ExtensionMethodRegistry
 
 	public static IReadOnlyList<ExtensionMethodMatch> GetExtensionMethods(Mono.Cecil.TypeDefinition type)
 	{
-		Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source;
-		if (_g927._g962)
+		Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source;
+		if (CecilHelper.ConvertingDotNetFrameworkCode)
 			source = frameworkMethods;
-		else if (_g927.ConvertingDotNetCoreCode)
+		else if (CecilHelper.ConvertingDotNetCoreCode)
 			source = coreMethods;
 		else
 			return null;
@@ -139,23 +139,23 @@ internal static class ExtensionMethodRegistry
 
 	public static IReadOnlyList<ExtensionMethodMatch> GetSharedExtensionMethods(Mono.Cecil.TypeDefinition type)
 	{
-		Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source;
-		if (_g927._g962)
+		Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source;
+		if (CecilHelper.ConvertingDotNetFrameworkCode)
 			source = sharedFrameworkMethods;
-		else if (_g927.ConvertingDotNetCoreCode)
+		else if (CecilHelper.ConvertingDotNetCoreCode)
 			source = sharedCoreMethods;
 		else
 			return null;
 		return FindExtensionMethods(type, source, true);
 	}
 
-	private static IReadOnlyList<ExtensionMethodMatch> FindExtensionMethods(Mono.Cecil.TypeDefinition type, Dictionary<_g3784, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source, bool isShared)
+	private static IReadOnlyList<ExtensionMethodMatch> FindExtensionMethods(Mono.Cecil.TypeDefinition type, Dictionary<ReferencedAssembly, Dictionary<string, List<Mono.Cecil.MethodDefinition>>> source, bool isShared)
 	{
-		if (_g927._g968(type))
+		if (CecilHelper.IsStaticClass(type))
 			return null;
 
 		string fullTypeName, typeName;
-		_g927._g993(type, out typeName, out fullTypeName);
+		CecilHelper.GetTypeNames(type, out typeName, out fullTypeName);
 
 		if (fullTypeName.Length == 0)
 			return null;
@@ -175,7 +175,7 @@ internal static class ExtensionMethodRegistry
 		string typeKey = null;
 		List<ExtensionMethodMatch> matches = new List<ExtensionMethodMatch>();
 
-		foreach (_g3784 assembly in source.Keys)
+		foreach (ReferencedAssembly assembly in source.Keys)
 		{
 			if (App.IsCancelled)
 				return null;
@@ -193,7 +193,7 @@ internal static class ExtensionMethodRegistry
 					HashSet<string> checkedTypes = null;
 					string matchedKey = GetAssemblyId(assembly).ToString() + "|" + key;
 
-					if (_g927._g962)
+					if (CecilHelper.ConvertingDotNetFrameworkCode)
 					{
 						if (isShared)
 						{
@@ -216,7 +216,7 @@ internal static class ExtensionMethodRegistry
 								continue;
 						}
 					}
-					else if (_g927.ConvertingDotNetCoreCode)
+					else if (CecilHelper.ConvertingDotNetCoreCode)
 					{
 						if (isShared)
 						{
@@ -243,11 +243,11 @@ internal static class ExtensionMethodRegistry
 					checkedTypes.Add(typeKey);
 
 					ParseKey(key, out var targetName, out var targetTypeParameterCount);
-					if (_g927._g969(type, fullTypeName, typeParameterCount, targetName, targetTypeParameterCount))
+					if (CecilHelper.IsAssignableTo(type, fullTypeName, typeParameterCount, targetName, targetTypeParameterCount))
 					{
 
 						var methods = source[assembly][key].ToArray();
-						matches.Add(new ExtensionMethodMatch(typeName, fullTypeName, typeParameterCount, typeParameters, methods, !assembly.Copyright_LorriVik_g196));
+						matches.Add(new ExtensionMethodMatch(typeName, fullTypeName, typeParameterCount, typeParameters, methods, !assembly.IsUserAssembly));
 
 						break;
 					}

@@ -5,5 +5,5 @@ internal enum TypeOrNamespaceType
 	DotNetStructType,
 	EnumType,
 	InterfaceType,
-	_g985	// a delegate type (a reference type whose IsDelegate is set)
+	DelegateType	// a delegate type (a reference type whose IsDelegate is set)
 }

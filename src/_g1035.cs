@@ -128,7 +128,7 @@ internal abstract class _g1035
 
 	// the type of a field of a type of the code being converted (its type arguments kept, for "New T" before a nested
 	// initializer of the field, ".Items = {...}")
-	public bool _g223(string name, string typeName, out string fieldType)
+	public bool TryGetFieldType(string name, string typeName, out string fieldType)
 	{
 		fieldType = "";
 		_g4038 type = Copyright_LorriVik_g2686(typeName, 0);
@@ -250,7 +250,7 @@ internal abstract class _g1035
 	}
 
 	// the indexers of the project type of this full name, null where it has none
-	public IReadOnlyList<_g1068> Copyright_LorriVik_g216(string fullName, int arity)
+	public IReadOnlyList<_g1068> GetIndexers(string fullName, int arity)
 	{
 		_g4038 type = FindType(fullName, arity);
 		return type == null || type.Indexers.Count == 0 ? null : type.Indexers;

@@ -4,42 +4,42 @@ using System.IO;
 using Mono.Cecil;
 
 // one referenced assembly read through Mono.Cecil: its types by name, their members, delegates and events
-internal abstract class _g168
+internal abstract class ReferencedAssemblyBase
 {
-	protected readonly bool _g180; // an assembly of the shared framework (.NET or .NET Framework)
-	protected readonly bool Copyright_LorriVik_g181; // an assembly that Microsoft ships (System.*, Microsoft.*, mscorlib, netstandard)
-	protected readonly AssemblyDefinition _g183;
-	protected readonly Dictionary<string, List<Concrete_Function>> _g184 = new Dictionary<string, List<Concrete_Function>>(); // fields and properties by type name
+	protected readonly bool isSharedAssembly; // an assembly of the shared framework (.NET or .NET Framework)
+	protected readonly bool isMicrosoftAssembly; // an assembly that Microsoft ships (System.*, Microsoft.*, mscorlib, netstandard)
+	protected readonly AssemblyDefinition assemblyDefinition;
+	protected readonly Dictionary<string, List<Concrete_Function>> fieldsAndPropertiesByTypeName = new Dictionary<string, List<Concrete_Function>>(); // fields and properties by type name
 	private readonly Dictionary<string, List<Concrete_Function>> membersByName = new Dictionary<string, List<Concrete_Function>>();
 	private readonly Dictionary<string, _g304> typesByFullName = new Dictionary<string, _g304>();
-	protected readonly Dictionary<string, List<Concrete_Function>> _g187 = new Dictionary<string, List<Concrete_Function>>(); // methods taking arguments by method name
-	protected readonly Dictionary<string, List<Concrete_Function>> _g188 = new Dictionary<string, List<Concrete_Function>>(); // constructors taking arguments by type name
+	protected readonly Dictionary<string, List<Concrete_Function>> methodsWithParametersByName = new Dictionary<string, List<Concrete_Function>>(); // methods taking arguments by method name
+	protected readonly Dictionary<string, List<Concrete_Function>> constructorsWithParametersByTypeName = new Dictionary<string, List<Concrete_Function>>(); // constructors taking arguments by type name
 	private readonly Dictionary<string, List<_g1084>> eventsByTypeName = new Dictionary<string, List<_g1084>>();
 	private readonly Dictionary<string, List<_g3592>> delegatesByName = new Dictionary<string, List<_g3592>>();
-	protected readonly Dictionary<string, List<Concrete_Function>> Copyright_LorriVik_g191 = new Dictionary<string, List<Concrete_Function>>(); // methods by type name
+	protected readonly Dictionary<string, List<Concrete_Function>> methodsByTypeName = new Dictionary<string, List<Concrete_Function>>(); // methods by type name
 	private readonly Dictionary<string, string> structNames = new Dictionary<string, string>();
 	private readonly Dictionary<string, string> enumNames = new Dictionary<string, string>();
 	private readonly Dictionary<string, List<_g304>> typesByName = new Dictionary<string, List<_g304>>(); // by name without namespace
 	private readonly Dictionary<string, HashSet<_g1092>> interfacesByType = new Dictionary<string, HashSet<_g1092>>(); // by full name`arity
 	private readonly Dictionary<string, List<_g1068>> indexersByType = new Dictionary<string, List<_g1068>>(); // by full name`arity
 
-	protected _g168(string path)
+	protected ReferencedAssemblyBase(string path)
 	{
 		string message = "";
-		_g183 = Read(path, ref message);
-		_g198 = _g183 != null ? _g183.FullName : path;
+		assemblyDefinition = Read(path, ref message);
+		AssemblyFullName = assemblyDefinition != null ? assemblyDefinition.FullName : path;
 	}
 
-	protected _g168(string path, bool isShared, out bool success, ref string message)
+	protected ReferencedAssemblyBase(string path, bool isShared, out bool success, ref string message)
 	{
-		_g180 = isShared;
-		_g183 = Read(path, ref message);
-		success = _g183 != null;
-		_g198 = success ? _g183.FullName : path;
+		isSharedAssembly = isShared;
+		assemblyDefinition = Read(path, ref message);
+		success = assemblyDefinition != null;
+		AssemblyFullName = success ? assemblyDefinition.FullName : path;
 		if (success)
 		{
-			string name = _g183.Name.Name;
-			Copyright_LorriVik_g181 = name.StartsWith("System", StringComparison.Ordinal) || name.StartsWith("Microsoft.", StringComparison.Ordinal) || name == "mscorlib" || name == "netstandard";
+			string name = assemblyDefinition.Name.Name;
+			isMicrosoftAssembly = name.StartsWith("System", StringComparison.Ordinal) || name.StartsWith("Microsoft.", StringComparison.Ordinal) || name == "mscorlib" || name == "netstandard";
 		}
 	}
 
@@ -60,45 +60,45 @@ internal abstract class _g168
 	}
 
 	// the assembly's identity (its full name)
-	public string _g198 { get; }
+	public string AssemblyFullName { get; }
 
 	// a user's assembly rather than one that Microsoft ships
-	public bool Copyright_LorriVik_g196 { get { return !_g180 && !Copyright_LorriVik_g181; } }
+	public bool IsUserAssembly { get { return !isSharedAssembly && !isMicrosoftAssembly; } }
 
-	protected abstract void _g192(TypeDefinition type, string name, string fullName, int arity);
+	protected abstract void RegisterType(TypeDefinition type, string name, string fullName, int arity);
 
-	protected abstract void _g193(TypeDefinition type, _g304 container, string name, string fullName, Mono.Collections.Generic.Collection<GenericParameter> typeGenericParameters, int arity, bool skipInterface);
+	protected abstract void RegisterTypeMembers(TypeDefinition type, _g304 container, string name, string fullName, Mono.Collections.Generic.Collection<GenericParameter> typeGenericParameters, int arity, bool skipInterface);
 
 	// first pass: the types
-	public void _g199()
+	public void LoadTypes()
 	{
-		ForEachType((type, name, fullName) => _g192(type, name, fullName, type.GenericParameters.Count));
+		ForEachType((type, name, fullName) => RegisterType(type, name, fullName, type.GenericParameters.Count));
 	}
 
 	// second pass: the members of the types
-	public void _g200()
+	public void LoadMembers()
 	{
 		ForEachType((type, name, fullName) =>
 		{
 			int arity = type.GenericParameters.Count;
 			AddInterfacesAndIndexers(type, fullName + "`" + arity.ToString());
-			_g193(type, _g210(fullName, arity), name, fullName, type.GenericParameters, arity, false);
+			RegisterTypeMembers(type, GetTypeRecord(fullName, arity), name, fullName, type.GenericParameters, arity, false);
 		});
 	}
 
 	// each type of the assembly that code can name, with its name and full name
 	private void ForEachType(System.Action<TypeDefinition, string, string> action)
 	{
-		if (_g183 == null)
+		if (assemblyDefinition == null)
 			return;
-		foreach (TypeDefinition type in _g927._g1008(_g183))
+		foreach (TypeDefinition type in CecilHelper.GetPublicTypes(assemblyDefinition))
 		{
 			if (App.IsCancelled)
 				return;
-			if (!_g927._g995(type))
+			if (!CecilHelper.IsPublicType(type))
 				continue;
 			string name, fullName;
-			_g927._g993(type, out name, out fullName);
+			CecilHelper.GetTypeNames(type, out name, out fullName);
 			action(type, name, fullName);
 		}
 	}
@@ -108,23 +108,23 @@ internal abstract class _g168
 	{
 		string name, typeArguments, arraySuffix;
 		HashSet<_g1092> interfaces = new HashSet<_g1092>();
-		for (TypeDefinition current = type; current != null; current = current.BaseType == null ? null : _g927._g999(current.BaseType))
+		for (TypeDefinition current = type; current != null; current = current.BaseType == null ? null : CecilHelper.ResolveType(current.BaseType))
 		{
-			foreach (InterfaceImplementation implementation in _g927._g1004(current))
+			foreach (InterfaceImplementation implementation in CecilHelper.GetInterfaceImplementations(current))
 			{
-				_g927._g988(implementation.InterfaceType, out name, out typeArguments, out arraySuffix);
+				CecilHelper.SplitTypeName(implementation.InterfaceType, out name, out typeArguments, out arraySuffix);
 				interfaces.Add(new _g1092(name, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0));
 			}
 		}
 		if (interfaces.Count > 0)
 			interfacesByType[key] = interfaces;
 
-		List<string> defaultMembers = _g927.Copyright_LorriVik_g1006(type);
-		foreach (PropertyDefinition property in _g927._g1000(type))
+		List<string> defaultMembers = CecilHelper.GetDefaultMemberNames(type);
+		foreach (PropertyDefinition property in CecilHelper.GetAllProperties(type))
 		{
 			if (property.HasParameters && defaultMembers.Contains(property.Name))
 			{
-				_g927._g988(property.PropertyType, out name, out typeArguments, out arraySuffix);
+				CecilHelper.SplitTypeName(property.PropertyType, out name, out typeArguments, out arraySuffix);
 				Add(indexersByType, key, new _g1068(name + typeArguments + arraySuffix));
 			}
 		}
@@ -156,7 +156,7 @@ internal abstract class _g168
 	// assembly declares no such type
 	public List<string> GetTypeParameterNames(string fullName, int arity, bool interfaces)
 	{
-		TypeDefinition type = _g183 == null ? null : _g183.MainModule.GetType(arity > 0 ? fullName + "`" + arity.ToString() : fullName);
+		TypeDefinition type = assemblyDefinition == null ? null : assemblyDefinition.MainModule.GetType(arity > 0 ? fullName + "`" + arity.ToString() : fullName);
 		if (type == null || type.IsInterface != interfaces)
 			return null;
 		List<string> names = new List<string>();
@@ -176,7 +176,7 @@ internal abstract class _g168
 	}
 
 	// the indexers of the type of this full name, null where it has none
-	public IReadOnlyList<_g1068> Copyright_LorriVik_g216(string fullName, int arity)
+	public IReadOnlyList<_g1068> GetIndexers(string fullName, int arity)
 	{
 		List<_g1068> indexers;
 		return indexersByType.TryGetValue(fullName + "`" + arity.ToString(), out indexers) ? indexers : null;
@@ -192,33 +192,33 @@ internal abstract class _g168
 	}
 
 	// a public member that returns a value, found by its name
-	protected void Copyright_LorriVik_g201(Concrete_Function entry)
+	protected void AddValueMember(Concrete_Function entry)
 	{
 		Add(membersByName, entry.tokenized_identifier_name, entry);
 	}
 
-	protected void _g202(string typeName, Concrete_Function field)
+	protected void AddField(string typeName, Concrete_Function field)
 	{
-		Add(_g184, typeName, field);
+		Add(fieldsAndPropertiesByTypeName, typeName, field);
 	}
 
-	protected void _g203(string typeName, Concrete_Function property, bool isAbstract)
+	protected void AddProperty(string typeName, Concrete_Function property, bool isAbstract)
 	{
-		Add(_g184, typeName, property);
+		Add(fieldsAndPropertiesByTypeName, typeName, property);
 	}
 
-	protected void _g204(string typeName, Concrete_Function method, bool isAbstract)
+	protected void AddMethod(string typeName, Concrete_Function method, bool isAbstract)
 	{
-		Add(Copyright_LorriVik_g191, typeName, method);
+		Add(methodsByTypeName, typeName, method);
 	}
 
-	protected void _g207(string typeName, _g1084 eventEntry)
+	protected void AddEvent(string typeName, _g1084 eventEntry)
 	{
 		Add(eventsByTypeName, typeName, eventEntry);
 	}
 
 	// the type record of a type, made on first use
-	protected _g304 _g210(string fullName, int arity)
+	protected _g304 GetTypeRecord(string fullName, int arity)
 	{
 		return GetType(fullName, arity, TypeOrNamespaceType.ClassType);
 	}
@@ -236,37 +236,37 @@ internal abstract class _g168
 		return type;
 	}
 
-	protected void _g214(TypeDefinition type, string name, string fullName)
+	protected void AddTypeRecord(TypeDefinition type, string name, string fullName)
 	{
-		TypeOrNamespaceType kind = type.IsInterface ? TypeOrNamespaceType.InterfaceType : type.IsValueType ? TypeOrNamespaceType.DotNetStructType : _g927._g985(type, name) ? TypeOrNamespaceType._g985 : TypeOrNamespaceType.ClassType;
+		TypeOrNamespaceType kind = type.IsInterface ? TypeOrNamespaceType.InterfaceType : type.IsValueType ? TypeOrNamespaceType.DotNetStructType : CecilHelper.DelegateType(type, name) ? TypeOrNamespaceType.DelegateType : TypeOrNamespaceType.ClassType;
 		_g304 record = GetType(fullName, type.GenericParameters.Count, kind);
 		if (type.BaseType != null)
 		{
 			string baseName, baseTypeArguments, baseArraySuffix;
-			_g927._g988(type.BaseType, out baseName, out baseTypeArguments, out baseArraySuffix);
+			CecilHelper.SplitTypeName(type.BaseType, out baseName, out baseTypeArguments, out baseArraySuffix);
 			record.SetBaseClass(baseName, baseName, baseTypeArguments);
 		}
 	}
 
-	protected void _g217(string fullName, string name)
+	protected void AddStructName(string fullName, string name)
 	{
 		structNames[fullName] = name;
 	}
 
-	protected void _g219(string fullName, string name)
+	protected void AddEnumName(string fullName, string name)
 	{
 		enumNames[fullName] = name;
 		GetType(fullName, 0, TypeOrNamespaceType.EnumType);
 	}
 
 	// names that a compiler makes and that code cannot use
-	public static bool Copyright_LorriVik_g221(string name)
+	public static bool IsCompilerGeneratedName(string name)
 	{
 		return name.IndexOf('$') > -1 || name.IndexOf('<') > -1 || name.StartsWith("_Closure", StringComparison.Ordinal) || name.StartsWith("_Lambda", StringComparison.Ordinal);
 	}
 
 	// the member of the kind given, of that name, on the type the qualifier names (or on any type where there is no qualifier)
-	protected Concrete_Function _g222(string text, Function_Type kind, string name, ref string typeName, ref string typeArguments, ref string arraySuffix, string qualifier, bool isStatic, out bool found)
+	protected Concrete_Function FindMember(string text, Function_Type kind, string name, ref string typeName, ref string typeArguments, ref string arraySuffix, string qualifier, bool isStatic, out bool found)
 	{
 		found = false;
 		List<Concrete_Function> members;
@@ -291,7 +291,7 @@ internal abstract class _g168
 	}
 
 	// the enum or struct name that a name stands for in this assembly
-	public bool _g223(string name, string typeName, out string converted)
+	public bool TryGetFieldType(string name, string typeName, out string converted)
 	{
 		string match;
 		if (enumNames.TryGetValue(typeName, out match) || structNames.TryGetValue(typeName, out match))
@@ -306,13 +306,13 @@ internal abstract class _g168
 		return false;
 	}
 
-	protected void _g224(string name, _g3592 delegateEntry)
+	protected void AddDelegate(string name, _g3592 delegateEntry)
 	{
 		Add(delegatesByName, name, delegateEntry);
 	}
 
 	// the delegate of that name and type parameter count
-	public _g3592 Copyright_LorriVik_g226(string name, int arity)
+	public _g3592 FindDelegate(string name, int arity)
 	{
 		List<_g3592> delegates;
 		if (delegatesByName.TryGetValue(name, out delegates))
@@ -333,13 +333,13 @@ internal abstract class _g168
 	}
 
 	// a delegate of that name, whatever its type parameter count
-	public bool _g227(string name)
+	public bool HasDelegateNamed(string name)
 	{
 		return delegatesByName.ContainsKey(name);
 	}
 
-	public bool _g228(string name, int arity)
+	public bool IsDelegateType(string name, int arity)
 	{
-		return Copyright_LorriVik_g226(name, arity) != null;
+		return FindDelegate(name, arity) != null;
 	}
 }

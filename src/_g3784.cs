@@ -1,6 +1,6 @@
 using LorriVik;
 
-internal sealed class _g3784 : _g168
+internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 {
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>> interfacesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> classFullNamesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>>();
@@ -18,14 +18,14 @@ internal sealed class _g3784 : _g168
 	private readonly System.Collections.Generic.Dictionary<string, int> indexedSetterParameterCounts = new System.Collections.Generic.Dictionary<string, int>();
 	private readonly System.Collections.Generic.Dictionary<Mono.Cecil.TypeDefinition, System.Collections.Generic.List<Concrete_Function>> membersByType = new System.Collections.Generic.Dictionary<Mono.Cecil.TypeDefinition, System.Collections.Generic.List<Concrete_Function>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>> simpleValueMembersByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>>();
-	public _g3784(string path) : base(path)
+	public ReferencedAssembly(string path) : base(path)
 	{
 	}
 
-	public _g3784(string path, bool option, out bool success, ref string message) : base(path, option, out success, ref message)
+	public ReferencedAssembly(string path, bool option, out bool success, ref string message) : base(path, option, out success, ref message)
 	{
 	}
-	public bool _g719(string fullName, string name)
+	public bool HasClassOrInterface(string fullName, string name)
 	{
 		System.Collections.Generic.List<string> fullNames;
 		if (classFullNamesByName.TryGetValue(name, out fullNames))
@@ -74,7 +74,7 @@ internal sealed class _g3784 : _g168
 		overridablePropertiesByType[fullName].Add(memberName);
 	}
 
-	public bool _g3642(string fullName, string memberName, int arity)
+	public bool HasOverridableMember(string fullName, string memberName, int arity)
 	{
 		System.Collections.Generic.HashSet<string> methods = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
 		if (methods != null && methods.Contains(memberName))
@@ -85,7 +85,7 @@ internal sealed class _g3784 : _g168
 		return properties != null && properties.Contains(memberName);
 	}
 
-	public System.Collections.Generic.HashSet<string> Copyright_LorriVik_g3621(string fullName, int arity)
+	public System.Collections.Generic.HashSet<string> FindOverridableMethods(string fullName, int arity)
 	{
 		System.Collections.Generic.HashSet<string> methods = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
 		if (methods != null)
@@ -108,7 +108,7 @@ internal sealed class _g3784 : _g168
 		return null;
 	}
 
-	public System.Collections.Generic.HashSet<string> _g3802(string fullName, int arity)
+	public System.Collections.Generic.HashSet<string> GetOverridableMethodsExact(string fullName, int arity)
 	{
 		System.Collections.Generic.HashSet<string> methods;
 		if (overridableMethodsByType.TryGetValue(fullName, out methods))
@@ -131,7 +131,7 @@ internal sealed class _g3784 : _g168
 		return null;
 	}
 
-	public string _g3643(string fullName, string eventName, int arity)
+	public string GetEventType(string fullName, string eventName, int arity)
 	{
 		System.Collections.Generic.List<_g1084> events;
 		if (eventsByName.TryGetValue(eventName, out events))
@@ -160,7 +160,7 @@ internal sealed class _g3784 : _g168
 				string rest;
 				if (method._added_to_dependent_delegate_group && _g2260._g2268(text, method.tokenized_identifier_name, position, method.parameters, out arguments, out start, out end, out rest))
 				{
-					if (_g2260._g2272(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
+					if (_g2260._g2272(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
 					{
 						return true;
 					}
@@ -170,7 +170,7 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public void _g3647(ref string code)
+	public void ConvertIndexedPropertyAccessorCalls(ref string code)
 	{
 		foreach (string property in indexedGetterParameterCounts.Keys)
 		{
@@ -233,7 +233,7 @@ internal sealed class _g3784 : _g168
 		}
 	}
 
-	public System.Collections.Generic.IReadOnlyDictionary<string, _g3595> _g3637(string name, int arity)
+	public System.Collections.Generic.IReadOnlyDictionary<string, _g3595> GetInterfaceMembers(string name, int arity)
 	{
 		_g3609 interfaceEntry = TypeNameConversion.FindMethodByArity(name, arity, interfacesByName);
 		if (interfaceEntry != null)
@@ -243,24 +243,24 @@ internal sealed class _g3784 : _g168
 		return null;
 	}
 
-	public bool _g3803(string interfaceName, string memberName, int arity, string text, int position, System.Collections.Generic.IReadOnlyList<string> arguments, string qualifier, out bool found, out string returnType, out bool isProperty, out string returnTypeArguments, out System.Collections.Generic.List<string> parameterTypes, out string returnArraySuffix, bool option)
+	public bool TryFindInterfaceDeclaringMethod(string interfaceName, string memberName, int arity, string text, int position, System.Collections.Generic.IReadOnlyList<string> arguments, string qualifier, out bool found, out string returnType, out bool isProperty, out string returnTypeArguments, out System.Collections.Generic.List<string> parameterTypes, out string returnArraySuffix, bool option)
 	{
 		return TypeNameConversion.TryResolveMethodCall(false, interfaceName, memberName, arity, text, position, arguments, qualifier, out found, out returnType, out isProperty, out returnTypeArguments, out parameterTypes, out returnArraySuffix, option, interfacesByName);
 	}
 
-	public bool _g3804(string interfaceName, string memberName, int arity, out string returnType, bool option)
+	public bool TryFindInterfaceDeclaringMember(string interfaceName, string memberName, int arity, out string returnType, bool option)
 	{
 		return TypeNameConversion.TryResolveDelegateType(false, interfaceName, memberName, arity, out returnType, option, interfacesByName);
 	}
 
-	public bool _g3805(ref string text, bool flag, string qualifier, string name, ref int position)
+	public bool TryConvertMethodReference(ref string text, bool flag, string qualifier, string name, ref int position)
 	{
 		System.Collections.Generic.List<Concrete_Function> methods;
 		if (methodsByName.TryGetValue(name, out methods))
 		{
 			foreach (Concrete_Function method in methods)
 			{
-				if (method._try_append_type_for_var_declaration_and_modify(ref text, flag, _g180, qualifier, ref position))
+				if (method._try_append_type_for_var_declaration_and_modify(ref text, flag, isSharedAssembly, qualifier, ref position))
 				{
 					return true;
 				}
@@ -269,14 +269,14 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public bool Copyright_LorriVik_g3806(ref string text, bool flag, string qualifier, string name, ref int position)
+	public bool TryConvertPropertyReference(ref string text, bool flag, string qualifier, string name, ref int position)
 	{
 		System.Collections.Generic.List<Concrete_Function> properties;
 		if (propertiesByName.TryGetValue(name, out properties))
 		{
 			foreach (Concrete_Function property in properties)
 			{
-				if (property._try_modify_shared_member_invocation(ref text, flag, _g180, qualifier, ref position))
+				if (property._try_modify_shared_member_invocation(ref text, flag, isSharedAssembly, qualifier, ref position))
 				{
 					return true;
 				}
@@ -285,14 +285,14 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public bool _g3807(ref string text, bool flag, string qualifier, string name, ref int position)
+	public bool TryConvertFieldReference(ref string text, bool flag, string qualifier, string name, ref int position)
 	{
 		System.Collections.Generic.List<Concrete_Function> fields;
 		if (fieldsByName.TryGetValue(name, out fields))
 		{
 			foreach (Concrete_Function field in fields)
 			{
-				if (field._try_modify_generic_invocation(ref text, flag, _g180, qualifier, ref position))
+				if (field._try_modify_generic_invocation(ref text, flag, isSharedAssembly, qualifier, ref position))
 				{
 					return true;
 				}
@@ -301,7 +301,7 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public bool Copyright_LorriVik_g3641(string text, string qualifier, string name, int position)
+	public bool IsSimpleValueMemberAccess(string text, string qualifier, string name, int position)
 	{
 		System.Collections.Generic.List<Concrete_Function> members;
 		if (simpleValueMembersByName.TryGetValue(name, out members))
@@ -317,7 +317,7 @@ internal sealed class _g3784 : _g168
 					{
 						continue;
 					}
-					if (!_g2260._g2272(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, arguments, qualifier, member.parameters, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, null, false, false, false, false))
+					if (!_g2260._g2272(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, arguments, qualifier, member.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, null, false, false, false, false))
 					{
 						continue;
 					}
@@ -329,7 +329,7 @@ internal sealed class _g3784 : _g168
 					int memberStart, memberEnd;
 					if (_g2260._g2267(text, member.tokenized_identifier_name, position, out memberArguments, out memberStart, out memberEnd))
 					{
-						if (_g2260._g2273(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, memberArguments, qualifier, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false) && memberEnd == text.Length)
+						if (_g2260._g2273(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, memberArguments, qualifier, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, false) && memberEnd == text.Length)
 						{
 							return true;
 						}
@@ -340,54 +340,54 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public bool _g717(string name, int arity)
+	public bool IsInterface(string name, int arity)
 	{
 		return DeclarationAnalyzer.IsUserBaseClassAt(name, arity, interfacesByName);
 	}
 
-	public bool _g3808(string name, int arity)
+	public bool IsInterfaceByFullName(string name, int arity)
 	{
 		return TypeNameConversion.ContainsMethod(name, arity, interfacesByName);
 	}
 
-	protected override void _g192(Mono.Cecil.TypeDefinition type, string name, string fullName, int arity)
+	protected override void RegisterType(Mono.Cecil.TypeDefinition type, string name, string fullName, int arity)
 	{
 		if (type.IsEnum)
 		{
-			_g219(fullName, name);
+			AddEnumName(fullName, name);
 		}
 		else if (type.IsValueType)
 		{
 			if (!type.IsPrimitive)
 			{
-				_g217(fullName, name);
-				_g214(type, name, fullName);
+				AddStructName(fullName, name);
+				AddTypeRecord(type, name, fullName);
 			}
 		}
 		else if (type.IsInterface || type.IsClass)
 		{
-			if (!_g180 || !(fullName == "System.String"))
+			if (!isSharedAssembly || !(fullName == "System.String"))
 			{
 				AddClassFullName(fullName, name);
-				_g214(type, name, fullName);
+				AddTypeRecord(type, name, fullName);
 				if (type.IsClass)
 				{
-					ExtensionMethodRegistry.AddExtensionMethods(this, type, _g180);
+					ExtensionMethodRegistry.AddExtensionMethods(this, type, isSharedAssembly);
 					Mono.Collections.Generic.Collection<Mono.Cecil.TypeDefinition> nestedTypes = type.NestedTypes;
 					if (nestedTypes != null)
 					{
 						_g304 container;
 						if (type.IsGenericInstance)
 						{
-							container = _g210(fullName, arity);
+							container = GetTypeRecord(fullName, arity);
 						}
 						else if (type.HasGenericParameters)
 						{
-							container = _g210(fullName, arity);
+							container = GetTypeRecord(fullName, arity);
 						}
 						else
 						{
-							container = _g210(fullName, 0);
+							container = GetTypeRecord(fullName, 0);
 						}
 						foreach (Mono.Cecil.TypeDefinition nestedType in nestedTypes)
 						{
@@ -395,22 +395,22 @@ internal sealed class _g3784 : _g168
 						}
 					}
 				}
-				System.Collections.Generic.List<Mono.Cecil.EventDefinition> events = _g927._g1003(type);
+				System.Collections.Generic.List<Mono.Cecil.EventDefinition> events = CecilHelper.GetAllEvents(type);
 				if (events != null && events.Count > 0)
 				{
 					foreach (Mono.Cecil.EventDefinition eventDefinition in events)
 					{
 						string eventTypeName, eventTypeArguments, eventArraySuffix;
-						_g927._g988(eventDefinition.EventType, out eventTypeName, out eventTypeArguments, out eventArraySuffix);
+						CecilHelper.SplitTypeName(eventDefinition.EventType, out eventTypeName, out eventTypeArguments, out eventArraySuffix);
 						bool eventHasReturn = false;
 						int eventParameterCount = 0;
 						int eventRequiredCount = 0;
 						try
 						{
-							Mono.Cecil.TypeDefinition delegateType = _g927._g999(eventDefinition.EventType);
+							Mono.Cecil.TypeDefinition delegateType = CecilHelper.ResolveType(eventDefinition.EventType);
 							if (delegateType != null)
 							{
-								if (_g927._g985(delegateType, name))
+								if (CecilHelper.DelegateType(delegateType, name))
 								{
 									Mono.Cecil.MethodDefinition eventInvoke = null;
 									foreach (Mono.Cecil.MethodDefinition delegateMethod in delegateType.Methods)
@@ -440,7 +440,7 @@ internal sealed class _g3784 : _g168
 								}
 								_g549 signature = new _g549(eventDefinition.Name, eventHasReturn, false, false, eventParameterCount, eventRequiredCount, false, false, false);
 								_g1084 eventEntry = new _g1084(eventDefinition.Name, fullName, eventTypeName, eventTypeArguments, signature);
-								_g207(name, eventEntry);
+								AddEvent(name, eventEntry);
 								System.Collections.Generic.List<_g1084> eventEntries;
 								if (eventsByName.TryGetValue(eventDefinition.Name, out eventEntries))
 								{
@@ -459,7 +459,7 @@ internal sealed class _g3784 : _g168
 				}
 			}
 		}
-		if (_g927._g985(type, name))
+		if (CecilHelper.DelegateType(type, name))
 		{
 			string parameterList = "";
 			bool hasReturn = false;
@@ -491,8 +491,8 @@ internal sealed class _g3784 : _g168
 							requiredCount++;
 						}
 						string parameterTypeName, typeArguments, arraySuffix;
-						_g927._g988(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
-						int genericIndex = _g927._g992(parameter.ParameterType, invoke);
+						CecilHelper.SplitTypeName(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
+						int genericIndex = CecilHelper.GetInvokeTypeParameterIndex(parameter.ParameterType, invoke);
 						parameterEntries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffix, typeArguments, "", false, false, new TypeReference(-1, genericIndex), false));
 						string declaration = "ByVal " + parameter.Name + " As " + parameterTypeName + GenericArguments.Copyright_LorriVik_g2176(typeArguments) + ExpressionHelper.Convert_Suffix(arraySuffix);
 						if (hasPrevious)
@@ -508,22 +508,22 @@ internal sealed class _g3784 : _g168
 				}
 				hasReturn = invoke.ReturnType.Name != "Void";
 			}
-			_g224(name, new _g3592(fullName, hasReturn, parameterList, arity, parameterCount, requiredCount, parameterEntries, parameterTypes));
+			AddDelegate(name, new _g3592(fullName, hasReturn, parameterList, arity, parameterCount, requiredCount, parameterEntries, parameterTypes));
 		}
 	}
 
-	protected override void _g193(Mono.Cecil.TypeDefinition type, _g304 container, string name, string fullName, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, int arity, bool skipInterface)
+	protected override void RegisterTypeMembers(Mono.Cecil.TypeDefinition type, _g304 container, string name, string fullName, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, int arity, bool skipInterface)
 	{
-		if (!_g180 || !type.HasGenericParameters || !(type.FullName == "System.Collections.Generic.IEnumerable`1"))
+		if (!isSharedAssembly || !type.HasGenericParameters || !(type.FullName == "System.Collections.Generic.IEnumerable`1"))
 		{
-			if (_g927._g995(type))
+			if (CecilHelper.IsPublicType(type))
 			{
 				AddTypeEntry(fullName, name, arity);
 			}
 		}
 		if (!type.IsEnum)
 		{
-			System.Collections.Generic.List<Mono.Cecil.MethodDefinition> methods = _g927.Copyright_LorriVik_g1001(type);
+			System.Collections.Generic.List<Mono.Cecil.MethodDefinition> methods = CecilHelper.GetAllMethods(type);
 			for (int index = 0; index < methods.Count; index++)
 			{
 				RegisterMethod(type, false, methods[index], fullName, name, arity, container, typeGenericParameters, false);
@@ -555,18 +555,18 @@ internal sealed class _g3784 : _g168
 						System.Collections.Generic.IReadOnlyList<VariableInfo> parameterEntries;
 						int requiredCount;
 						bool hasParamArray;
-						parameterEntries = _g927._g1017(parameters, typeGenericParameters, null, out requiredCount, out hasParamArray);
-						Concrete_Function constructor = new Concrete_Function(Function_Type.Methods, name, name, false, allMethods[index].IsStatic, type, name, fullName, arity, false, false, "", "", parameterEntries, requiredCount, null, false, _g180, GetParameterTypeNames(parameters, false, typeGenericParameters, null), false, false, false, false);
+						parameterEntries = CecilHelper.GetParameterEntries(parameters, typeGenericParameters, null, out requiredCount, out hasParamArray);
+						Concrete_Function constructor = new Concrete_Function(Function_Type.Methods, name, name, false, allMethods[index].IsStatic, type, name, fullName, arity, false, false, "", "", parameterEntries, requiredCount, null, false, isSharedAssembly, GetParameterTypeNames(parameters, false, typeGenericParameters, null), false, false, false, false);
 						constructor._g164(constructors);
 						constructors.Add(constructor);
 						System.Collections.Generic.List<Concrete_Function> constructorEntries;
-						if (_g188.TryGetValue(name, out constructorEntries))
+						if (constructorsWithParametersByTypeName.TryGetValue(name, out constructorEntries))
 						{
 							constructorEntries.Add(constructor);
 						}
 						else
 						{
-							_g188.Add(name, new System.Collections.Generic.List<Concrete_Function>() { constructor });
+							constructorsWithParametersByTypeName.Add(name, new System.Collections.Generic.List<Concrete_Function>() { constructor });
 						}
 					}
 					catch
@@ -580,16 +580,16 @@ internal sealed class _g3784 : _g168
 		}
 		if (!type.IsEnum)
 		{
-			System.Collections.Generic.List<string> excludedNames = _g927.Copyright_LorriVik_g1006(type);
-			foreach (Mono.Cecil.PropertyDefinition property in _g927._g1000(type))
+			System.Collections.Generic.List<string> excludedNames = CecilHelper.GetDefaultMemberNames(type);
+			foreach (Mono.Cecil.PropertyDefinition property in CecilHelper.GetAllProperties(type))
 			{
 				if (!excludedNames.Contains(property.Name) || !property.HasParameters)
 				{
-					if (_g180 || !_g168.Copyright_LorriVik_g221(property.Name))
+					if (isSharedAssembly || !ReferencedAssemblyBase.IsCompilerGeneratedName(property.Name))
 					{
 						Mono.Cecil.MethodDefinition accessor;
 						bool hasGetter, hasSetter;
-						accessor = _g927._g990(property, out hasGetter, out hasSetter);
+						accessor = CecilHelper.GetAccessor(property, out hasGetter, out hasSetter);
 						if (accessor != null)
 						{
 							if (accessor.IsPublic || accessor.IsFamily || accessor.IsFamilyOrAssembly)
@@ -628,7 +628,7 @@ internal sealed class _g3784 : _g168
 											isAbstract = getter.IsAbstract;
 											isInherited = getter.DeclaringType != type;
 											getterUsed = true;
-											if (!_g180 && !Copyright_LorriVik_g181)
+											if (!isSharedAssembly && !isMicrosoftAssembly)
 											{
 												Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> getterParameters = getter.Parameters;
 												if (getterParameters != null && getterParameters.Count > 0 && !indexedGetterParameterCounts.ContainsKey(propertyName))
@@ -641,7 +641,7 @@ internal sealed class _g3784 : _g168
 								}
 								if (hasSetter)
 								{
-									if (!getterUsed || !_g180)
+									if (!getterUsed || !isSharedAssembly)
 									{
 										Mono.Cecil.MethodDefinition setter = property.SetMethod;
 										if (setter != null)
@@ -652,7 +652,7 @@ internal sealed class _g3784 : _g168
 												isStatic = setter.IsStatic;
 												isAbstract = setter.IsAbstract;
 												isInherited = setter.DeclaringType != type;
-												if (!_g180 && !Copyright_LorriVik_g181)
+												if (!isSharedAssembly && !isMicrosoftAssembly)
 												{
 													Mono.Collections.Generic.Collection<Mono.Cecil.ParameterDefinition> setterParameters = setter.Parameters;
 													if (setterParameters != null && setterParameters.Count > 1 && !indexedSetterParameterCounts.ContainsKey(propertyName))
@@ -668,16 +668,16 @@ internal sealed class _g3784 : _g168
 								{
 									AddOverridableProperty(fullName, propertyName, arity);
 								}
-								_g927._g988(property.PropertyType, out propertyTypeName, out typeArguments, out arraySuffix);
-								genericInfo = new TypeReference(_g927.Copyright_LorriVik_g991(property.PropertyType, type), -1);
-								entry = new Concrete_Function(Function_Type.Properties, propertyName, propertyTypeName, isProtected, isStatic, type, name, fullName, arity, hasGetter, hasSetter, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, isInherited, isAbstract, false, false);
-								_g203(name, entry, isAbstract);
+								CecilHelper.SplitTypeName(property.PropertyType, out propertyTypeName, out typeArguments, out arraySuffix);
+								genericInfo = new TypeReference(CecilHelper.GetTypeParameterIndex(property.PropertyType, type), -1);
+								entry = new Concrete_Function(Function_Type.Properties, propertyName, propertyTypeName, isProtected, isStatic, type, name, fullName, arity, hasGetter, hasSetter, typeArguments, arraySuffix, null, 0, genericInfo, false, isSharedAssembly, null, isInherited, isAbstract, false, false);
+								AddProperty(name, entry, isAbstract);
 								if (!isProtected)
 								{
-									Copyright_LorriVik_g201(entry);
+									AddValueMember(entry);
 									if (isStatic)
 									{
-										container._g315(propertyName, arraySuffix, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB);
+										container._g315(propertyName, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB);
 									}
 									if (property.PropertyType.ToString() == "System.String" || property.PropertyType.IsValueType || property.PropertyType.IsPrimitive)
 									{
@@ -708,13 +708,13 @@ internal sealed class _g3784 : _g168
 		}
 		if (!type.IsInterface)
 		{
-			foreach (Mono.Cecil.FieldDefinition field in _g927._g1002(type))
+			foreach (Mono.Cecil.FieldDefinition field in CecilHelper.GetAllFields(type))
 			{
 				if (!field.IsSpecialName)
 				{
 					if (field.IsPublic || field.IsFamily || field.IsFamilyOrAssembly)
 					{
-						if (_g180 || !_g168.Copyright_LorriVik_g221(field.Name))
+						if (isSharedAssembly || !ReferencedAssemblyBase.IsCompilerGeneratedName(field.Name))
 						{
 							string fieldName;
 							if (LanguageKeywords.IsTargetKeyword(field.Name) || LanguageKeywords.IsSourceKeyword(field.Name))
@@ -726,17 +726,17 @@ internal sealed class _g3784 : _g168
 								fieldName = field.Name;
 							}
 							string fieldTypeName, typeArguments, arraySuffix;
-							_g927._g988(field.FieldType, out fieldTypeName, out typeArguments, out arraySuffix);
+							CecilHelper.SplitTypeName(field.FieldType, out fieldTypeName, out typeArguments, out arraySuffix);
 							bool isProtected = field.IsFamily;
-							TypeReference genericInfo = new TypeReference(_g927.Copyright_LorriVik_g991(field.FieldType, type), -1);
-							Concrete_Function entry = new Concrete_Function(Function_Type.Fields, fieldName, fieldTypeName, isProtected, field.IsStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, null, 0, genericInfo, false, _g180, null, false, false, false, false);
-							_g202(name, entry);
+							TypeReference genericInfo = new TypeReference(CecilHelper.GetTypeParameterIndex(field.FieldType, type), -1);
+							Concrete_Function entry = new Concrete_Function(Function_Type.Fields, fieldName, fieldTypeName, isProtected, field.IsStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, null, 0, genericInfo, false, isSharedAssembly, null, false, false, false, false);
+							AddField(name, entry);
 							if (!isProtected)
 							{
-								Copyright_LorriVik_g201(entry);
+								AddValueMember(entry);
 								if (entry.source_proprietary_code)
 								{
-									container.Copyright_LorriVik_g316(fieldName, arraySuffix, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB);
+									container.Copyright_LorriVik_g316(fieldName, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB);
 								}
 								System.Collections.Generic.List<Concrete_Function> entries;
 								if (field.FieldType.ToString() == "System.String" || field.FieldType.IsValueType || field.FieldType.IsPrimitive)
@@ -768,10 +768,10 @@ internal sealed class _g3784 : _g168
 		if (type.IsInterface && !skipInterface)
 		{
 			System.Collections.Generic.List<Copyright_LorriVik_g3606> baseInterfaces = new System.Collections.Generic.List<Copyright_LorriVik_g3606>();
-			foreach (Mono.Cecil.InterfaceImplementation implementation in _g927._g1004(type))
+			foreach (Mono.Cecil.InterfaceImplementation implementation in CecilHelper.GetInterfaceImplementations(type))
 			{
 				string typeArgumentList, interfaceTypeName, typeArguments, arraySuffix;
-				_g927._g988(implementation.InterfaceType, out interfaceTypeName, out typeArguments, out arraySuffix);
+				CecilHelper.SplitTypeName(implementation.InterfaceType, out interfaceTypeName, out typeArguments, out arraySuffix);
 				if (typeArguments.Length > 0)
 				{
 					typeArgumentList = GenericArguments._g2178(typeArguments);
@@ -783,7 +783,7 @@ internal sealed class _g3784 : _g168
 				string baseName;
 				if (implementation.InterfaceType.HasGenericParameters)
 				{
-					baseName = _g927._g984(interfaceTypeName);
+					baseName = CecilHelper.StripArityMarker(interfaceTypeName);
 				}
 				else
 				{
@@ -832,22 +832,22 @@ internal sealed class _g3784 : _g168
 							for (int index = 0; index < parameters.Count; index++)
 							{
 								string parameterTypeName, parameterTypeArguments, parameterArraySuffix;
-								_g927._g988(parameters[index].ParameterType, out parameterTypeName, out parameterTypeArguments, out parameterArraySuffix);
+								CecilHelper.SplitTypeName(parameters[index].ParameterType, out parameterTypeName, out parameterTypeArguments, out parameterArraySuffix);
 								string typeArgumentText = GenericArguments.Copyright_LorriVik_g2176(parameterTypeArguments);
 								string arraySuffixText = ExpressionHelper.Convert_Suffix(parameterArraySuffix);
 								int first, second, third, fourth;
-								_g927._g998(parameters[index], parameterTypeName, parameterTypeArguments, parameterArraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
+								CecilHelper.UsesTypeParameter(parameters[index], parameterTypeName, parameterTypeArguments, parameterArraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
 								TypeReference genericInfo = new TypeReference(first, second, third, fourth);
-								bool isParamArray = _g927._g972(parameters[index]);
+								bool isParamArray = CecilHelper.IsParamArray(parameters[index]);
 								bool isByRef, isOut;
-								_g927._g997(parameters[index], out isByRef, out isOut);
-								VariableInfo parameterEntry = new VariableInfo(parameters[index].Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffixText, typeArgumentText, parameters[index].IsOptional ? _g927._g989(parameters[index]) : "", isByRef, isOut, genericInfo, isParamArray);
+								CecilHelper.GetPassingMode(parameters[index], out isByRef, out isOut);
+								VariableInfo parameterEntry = new VariableInfo(parameters[index].Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffixText, typeArgumentText, parameters[index].IsOptional ? CecilHelper.GetDefaultValueCode(parameters[index]) : "", isByRef, isOut, genericInfo, isParamArray);
 								parameterEntries.Add(parameterEntry);
 							}
 						}
 						if (method.ReturnType.IsGenericParameter)
 						{
-							int genericIndex = _g927.Copyright_LorriVik_g991(method.ReturnType, type);
+							int genericIndex = CecilHelper.GetTypeParameterIndex(method.ReturnType, type);
 							if (genericIndex > -1)
 							{
 								returnTypeName = "T" + genericIndex.ToString();
@@ -874,7 +874,7 @@ internal sealed class _g3784 : _g168
 			{
 				Mono.Cecil.MethodDefinition accessor;
 				bool hasGetter, hasSetter;
-				accessor = _g927._g990(property, out hasGetter, out hasSetter);
+				accessor = CecilHelper.GetAccessor(property, out hasGetter, out hasSetter);
 				if (accessor != null)
 				{
 					if (accessor.IsPublic || accessor.IsFamily || accessor.IsFamilyOrAssembly)
@@ -891,7 +891,7 @@ internal sealed class _g3784 : _g168
 						string propertyTypeName;
 						if (property.PropertyType.IsGenericParameter)
 						{
-							int genericIndex = _g927.Copyright_LorriVik_g991(property.PropertyType, type);
+							int genericIndex = CecilHelper.GetTypeParameterIndex(property.PropertyType, type);
 							if (genericIndex > -1)
 							{
 								propertyTypeName = "T" + genericIndex.ToString();
@@ -934,7 +934,7 @@ internal sealed class _g3784 : _g168
 		}
 		if (_g1020._g1029(method.Name))
 		{
-			if (!_g180 || !(fullName == "System.Convert") || !(method.Name == "ToString"))
+			if (!isSharedAssembly || !(fullName == "System.Convert") || !(method.Name == "ToString"))
 			{
 				if (method.Name != "GetType")
 				{
@@ -942,13 +942,13 @@ internal sealed class _g3784 : _g168
 				}
 			}
 		}
-		if (!_g180 && _g168.Copyright_LorriVik_g221(method.Name))
+		if (!isSharedAssembly && ReferencedAssemblyBase.IsCompilerGeneratedName(method.Name))
 		{
 			return;
 		}
 		if (method.IsSpecialName)
 		{
-			if (type.IsClass && method.Name == "op_Equality" && _g927._g985(type, name) && !typesWithEqualityOperator.Contains(fullName))
+			if (type.IsClass && method.Name == "op_Equality" && CecilHelper.DelegateType(type, name) && !typesWithEqualityOperator.Contains(fullName))
 			{
 				typesWithEqualityOperator.Add(fullName);
 			}
@@ -968,7 +968,7 @@ internal sealed class _g3784 : _g168
 		string returnTypeName, typeArguments, arraySuffix;
 		if (hasReturn)
 		{
-			_g927._g988(method.ReturnType, out returnTypeName, out typeArguments, out arraySuffix);
+			CecilHelper.SplitTypeName(method.ReturnType, out returnTypeName, out typeArguments, out arraySuffix);
 		}
 		else
 		{
@@ -1008,7 +1008,7 @@ internal sealed class _g3784 : _g168
 		System.Collections.Generic.List<VariableInfo> parameterEntries;
 		int requiredCount;
 		bool hasParamArray;
-		parameterEntries = _g927._g1017(parameters, methodGenericParameters, typeGenericParameters, out requiredCount, out hasParamArray);
+		parameterEntries = CecilHelper.GetParameterEntries(parameters, methodGenericParameters, typeGenericParameters, out requiredCount, out hasParamArray);
 		int parameterCount = parameterEntries != null ? parameterEntries.Count : 0;
 		bool isStatic;
 		if (isExtension)
@@ -1027,7 +1027,7 @@ internal sealed class _g3784 : _g168
 			AddOverridableMethod(fullName, methodName, arity);
 		}
 		bool isGeneric = methodGenericParameters != null && methodGenericParameters.Count > 0;
-		Concrete_Function entry = new Concrete_Function(Function_Type.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, _g180, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType != type, method.IsAbstract, option, isGeneric);
+		Concrete_Function entry = new Concrete_Function(Function_Type.Methods, methodName, returnTypeName, isProtected, isStatic, type, name, fullName, arity, false, false, typeArguments, arraySuffix, parameterEntries, requiredCount, genericInfo, hasReturn, isSharedAssembly, GetParameterTypeNames(parameters, isExtension, typeGenericParameters, methodGenericParameters), method.DeclaringType != type, method.IsAbstract, option, isGeneric);
 		System.Collections.Generic.List<Concrete_Function> typeMembers;
 		if (membersByType.TryGetValue(type, out typeMembers))
 		{
@@ -1039,14 +1039,14 @@ internal sealed class _g3784 : _g168
 			typeMembers = new System.Collections.Generic.List<Concrete_Function>() { entry };
 			membersByType.Add(type, typeMembers);
 		}
-		_g204(name, entry, method.IsAbstract);
+		AddMethod(name, entry, method.IsAbstract);
 		if (isProtected)
 		{
 			return;
 		}
 		if (hasReturn && methodName != "ToString")
 		{
-			Copyright_LorriVik_g201(entry);
+			AddValueMember(entry);
 		}
 		if (hasReturn)
 		{
@@ -1074,58 +1074,58 @@ internal sealed class _g3784 : _g168
 		}
 		if (entry.source_proprietary_code && container != null)
 		{
-			container._g314(methodName, hasReturn, parameterCount, requiredCount, arraySuffix, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, isGeneric);
+			container._g314(methodName, hasReturn, parameterCount, requiredCount, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, isGeneric);
 		}
 		if (parameterCount > 0)
 		{
-			if (!_g180 || !(fullName == "System.Convert") || !StringHelper.StartsWith(methodName, "To"))
+			if (!isSharedAssembly || !(fullName == "System.Convert") || !StringHelper.StartsWith(methodName, "To"))
 			{
 				System.Collections.Generic.List<Concrete_Function> callEntries;
-				if (_g187.TryGetValue(methodName, out callEntries))
+				if (methodsWithParametersByName.TryGetValue(methodName, out callEntries))
 				{
 					callEntries.Add(entry);
 					return;
 				}
-				_g187.Add(methodName, new System.Collections.Generic.List<Concrete_Function>() { entry });
+				methodsWithParametersByName.Add(methodName, new System.Collections.Generic.List<Concrete_Function>() { entry });
 			}
 		}
 	}
 
-	public void _g3810()
+	public void RemoveInheritedMembers()
 	{
 		System.Collections.Generic.HashSet<Mono.Cecil.TypeDefinition> changedTypes = new System.Collections.Generic.HashSet<Mono.Cecil.TypeDefinition>();
-		foreach (string key in _g184.Keys)
+		foreach (string key in fieldsAndPropertiesByTypeName.Keys)
 		{
-			for (int index = 0; index < _g184[key].Count; index++)
+			for (int index = 0; index < fieldsAndPropertiesByTypeName[key].Count; index++)
 			{
-				if (_g184[key][index]._can_transpile_all_statements)
+				if (fieldsAndPropertiesByTypeName[key][index]._can_transpile_all_statements)
 				{
-					Mono.Cecil.TypeDefinition owner = _g184[key][index]._appended_class_type_definition;
+					Mono.Cecil.TypeDefinition owner = fieldsAndPropertiesByTypeName[key][index]._appended_class_type_definition;
 					changedTypes.Add(owner);
 					System.Collections.Generic.List<Concrete_Function> members;
 					if (membersByType.TryGetValue(owner, out members))
 					{
-						members.Remove(_g184[key][index]);
+						members.Remove(fieldsAndPropertiesByTypeName[key][index]);
 					}
-					_g184[key].RemoveAt(index);
+					fieldsAndPropertiesByTypeName[key].RemoveAt(index);
 					index--;
 				}
 			}
 		}
-		foreach (string key in Copyright_LorriVik_g191.Keys)
+		foreach (string key in methodsByTypeName.Keys)
 		{
-			for (int index = 0; index < Copyright_LorriVik_g191[key].Count; index++)
+			for (int index = 0; index < methodsByTypeName[key].Count; index++)
 			{
-				if (Copyright_LorriVik_g191[key][index]._can_transpile_all_statements)
+				if (methodsByTypeName[key][index]._can_transpile_all_statements)
 				{
-					Mono.Cecil.TypeDefinition owner = Copyright_LorriVik_g191[key][index]._appended_class_type_definition;
+					Mono.Cecil.TypeDefinition owner = methodsByTypeName[key][index]._appended_class_type_definition;
 					changedTypes.Add(owner);
 					System.Collections.Generic.List<Concrete_Function> members;
 					if (membersByType.TryGetValue(owner, out members))
 					{
-						members.Remove(Copyright_LorriVik_g191[key][index]);
+						members.Remove(methodsByTypeName[key][index]);
 					}
-					Copyright_LorriVik_g191[key].RemoveAt(index);
+					methodsByTypeName[key].RemoveAt(index);
 					index--;
 				}
 			}
@@ -1148,20 +1148,20 @@ internal sealed class _g3784 : _g168
 				}
 			}
 		}
-		foreach (string key in _g187.Keys)
+		foreach (string key in methodsWithParametersByName.Keys)
 		{
-			for (int index = 0; index < _g187[key].Count; index++)
+			for (int index = 0; index < methodsWithParametersByName[key].Count; index++)
 			{
-				if (_g187[key][index]._can_transpile_all_statements)
+				if (methodsWithParametersByName[key][index]._can_transpile_all_statements)
 				{
-					Mono.Cecil.TypeDefinition owner = _g187[key][index]._appended_class_type_definition;
+					Mono.Cecil.TypeDefinition owner = methodsWithParametersByName[key][index]._appended_class_type_definition;
 					changedTypes.Add(owner);
 					System.Collections.Generic.List<Concrete_Function> members;
 					if (membersByType.TryGetValue(owner, out members))
 					{
-						members.Remove(_g187[key][index]);
+						members.Remove(methodsWithParametersByName[key][index]);
 					}
-					_g187[key].RemoveAt(index);
+					methodsWithParametersByName[key].RemoveAt(index);
 					index--;
 				}
 			}
@@ -1188,9 +1188,9 @@ internal sealed class _g3784 : _g168
 		}
 	}
 
-	public void Copyright_LorriVik_g3811()
+	public void LoadSharedExtensionMethods()
 	{
-		if (_g183 == null)
+		if (assemblyDefinition == null)
 		{
 			return;
 		}
@@ -1198,11 +1198,11 @@ internal sealed class _g3784 : _g168
 		{
 			return;
 		}
-		if (!_g180)
+		if (!isSharedAssembly)
 		{
 			return;
 		}
-		foreach (Mono.Cecil.TypeDefinition type in _g927._g1008(_g183))
+		foreach (Mono.Cecil.TypeDefinition type in CecilHelper.GetPublicTypes(assemblyDefinition))
 		{
 			if (App.IsCancelled)
 			{
@@ -1219,9 +1219,9 @@ internal sealed class _g3784 : _g168
 		}
 	}
 
-	public void _g3812()
+	public void LoadExtensionMethods()
 	{
-		if (_g183 == null)
+		if (assemblyDefinition == null)
 		{
 			return;
 		}
@@ -1229,7 +1229,7 @@ internal sealed class _g3784 : _g168
 		{
 			return;
 		}
-		foreach (Mono.Cecil.TypeDefinition type in _g927._g1008(_g183))
+		foreach (Mono.Cecil.TypeDefinition type in CecilHelper.GetPublicTypes(assemblyDefinition))
 		{
 			if (App.IsCancelled)
 			{
@@ -1275,10 +1275,10 @@ internal sealed class _g3784 : _g168
 			{
 				Mono.Cecil.ParameterDefinition parameter = parameters[index];
 				string parameterTypeName, typeArguments, arraySuffix;
-				_g927._g988(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
+				CecilHelper.SplitTypeName(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
 				bool isGeneric;
 				int first, second, third, fourth;
-				isGeneric = _g927._g998(parameter, parameterTypeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
+				isGeneric = CecilHelper.UsesTypeParameter(parameter, parameterTypeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
 				int firstIndex = -1;
 				int secondIndex = -1;
 				if (isGeneric)
@@ -1311,10 +1311,10 @@ internal sealed class _g3784 : _g168
 		return typeNames;
 	}
 
-	public bool _g3815(ref string text, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, string name, System.Text.StringBuilder builder, string qualifier, int position, _g2537 state)
+	public bool TryConvertConstructorCall(ref string text, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, string name, System.Text.StringBuilder builder, string qualifier, int position, _g2537 state)
 	{
 		System.Collections.Generic.List<Concrete_Function> constructors;
-		if (_g188.TryGetValue(name, out constructors))
+		if (constructorsWithParametersByTypeName.TryGetValue(name, out constructors))
 		{
 			foreach (Concrete_Function constructor in constructors)
 			{
@@ -1328,14 +1328,14 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public bool Copyright_LorriVik_g3816(ref string text, bool flag, string qualifier, string name, int position, System.Text.StringBuilder builder, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, _g2537 state)
+	public bool TryConvertMethodCall(ref string text, bool flag, string qualifier, string name, int position, System.Text.StringBuilder builder, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, _g2537 state)
 	{
 		System.Collections.Generic.List<Concrete_Function> methods;
-		if (_g187.TryGetValue(name, out methods))
+		if (methodsWithParametersByName.TryGetValue(name, out methods))
 		{
 			foreach (Concrete_Function method in methods)
 			{
-				if (method._try_modify_arguments_for_invocation(ref text, position, qualifier, flag, builder, namespaces, depth, _g180, options, state))
+				if (method._try_modify_arguments_for_invocation(ref text, position, qualifier, flag, builder, namespaces, depth, isSharedAssembly, options, state))
 				{
 					return true;
 				}
@@ -1344,7 +1344,7 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public bool _g3817(ref string text, bool flag, System.Collections.Generic.List<string> namespaces, int depth, string name, int position)
+	public bool TryConvertEventReference(ref string text, bool flag, System.Collections.Generic.List<string> namespaces, int depth, string name, int position)
 	{
 		System.Collections.Generic.List<_g1084> events;
 		if (eventsByName.TryGetValue(name, out events))
@@ -1355,7 +1355,7 @@ internal sealed class _g3784 : _g168
 				int start, end;
 				if (_g2260._g2267(text, name, position, out arguments, out start, out end))
 				{
-					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, TypeScope.Instance.GetTypeName(), flag, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, false))
+					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, TypeScope.Instance.GetTypeName(), flag, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, false))
 					{
 						bool changed;
 						StatementsCS.ConvertInvocation(ref text, name, name, arguments, ref position, namespaces, depth, out changed);
@@ -1367,7 +1367,7 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public bool _g3818(string fullName)
+	public bool HasEqualityOperator(string fullName)
 	{
 		return typesWithEqualityOperator.Contains(fullName);
 	}
@@ -1391,24 +1391,24 @@ internal sealed class _g3784 : _g168
 		}
 	}
 
-	public bool _g995(string fullName, string name, int arity)
+	public bool IsPublicType(string fullName, string name, int arity)
 	{
 		System.Collections.Generic.List<TypeEntry> entries;
 		return typeEntriesByName.TryGetValue(name, out entries) && Copyright_LorriVik_g3076._g3175<TypeEntry>(fullName, arity, entries) != null;
 	}
 
-	public bool _g3820(string fullName)
+	public bool DeclaresPublicType(string fullName)
 	{
 		return typeEntriesByFullName.ContainsKey(fullName);
 	}
 
-	public bool _g3630(string name, int arity)
+	public bool IsSubDelegate(string name, int arity)
 	{
-		_g3592 delegateEntry = Copyright_LorriVik_g226(name, arity);
+		_g3592 delegateEntry = FindDelegate(name, arity);
 		return delegateEntry != null && !delegateEntry.Copyright_LorriVik_g551;
 	}
 
-	public bool Copyright_LorriVik_g3631(string text, int parameterIndex, string qualifier)
+	public bool IsParameterDelegateType(string text, int parameterIndex, string qualifier)
 	{
 		System.Collections.Generic.List<Concrete_Function> methods;
 		if (methodsByName.TryGetValue(text, out methods))
@@ -1421,7 +1421,7 @@ internal sealed class _g3784 : _g168
 				string rest;
 				if (method.method_parameters != null && method.method_parameters.Count > parameterIndex && TypeNameConversion.IsKnownMethod(method.method_parameters[parameterIndex].TypeName, GenericArguments.CountTypeArguments(method.method_parameters[parameterIndex].TypeArguments)) && _g2260._g2268(text, method.tokenized_identifier_name, position, method.parameters, out arguments, out start, out end, out rest))
 				{
-					if (_g2260._g2272(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, _g180 ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
+					if (_g2260._g2272(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
 					{
 						return true;
 					}
@@ -1431,9 +1431,9 @@ internal sealed class _g3784 : _g168
 		return false;
 	}
 
-	public string _g3632(string name, int arity)
+	public string GetDelegateParameterList(string name, int arity)
 	{
-		_g3592 delegateEntry = Copyright_LorriVik_g226(name, arity);
+		_g3592 delegateEntry = FindDelegate(name, arity);
 		if (delegateEntry != null)
 		{
 			return delegateEntry._g3594;
@@ -1441,14 +1441,14 @@ internal sealed class _g3784 : _g168
 		return null;
 	}
 
-	public bool _g3640(string text, string name, string qualifier)
+	public bool IsDelegateField(string text, string name, string qualifier)
 	{
 		string typeName = null;
 		string typeArguments = null;
 		string arraySuffix = null;
 		Concrete_Function member;
 		bool found;
-		member = _g222(text, Function_Type.Fields, name, ref typeName, ref typeArguments, ref arraySuffix, qualifier, false, out found);
+		member = FindMember(text, Function_Type.Fields, name, ref typeName, ref typeArguments, ref arraySuffix, qualifier, false, out found);
 		return member != null && (member._g147 == Function_Type.Fields && member._modifications_data._g4090);
 	}
 

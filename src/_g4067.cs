@@ -143,7 +143,7 @@ internal sealed class _g4067
                             _isInterface = true;
                             _isReferenceType = true;
                             break;
-                        case TypeOrNamespaceType._g985:
+                        case TypeOrNamespaceType.DelegateType:
                             _g4090 = true;
                             _isReferenceType = true;
                             break;
@@ -177,7 +177,7 @@ internal sealed class _g4067
                             _isInterface = true;
                             _isReferenceType = true;
                             break;
-                        case TypeOrNamespaceType._g985:
+                        case TypeOrNamespaceType.DelegateType:
                             _g4090 = true;
                             _isReferenceType = true;
                             break;
@@ -234,7 +234,7 @@ internal sealed class _g4067
                     }
                     else if (projectType != null)
                     {
-                        _g1090 = UserSymbolTracker.Instance.Copyright_LorriVik_g216(projectType._g309, _genericArity);
+                        _g1090 = UserSymbolTracker.Instance.GetIndexers(projectType._g309, _genericArity);
                     }
                     _g4092 = _g1090 != null && _g1090.Count > 0;
                     CheckEnumerable(_g564, _genericArity, true, projectType != null ? projectType._g309 : "", dotNetTypeName, importedTypeName);

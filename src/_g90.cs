@@ -11,7 +11,7 @@ public abstract class _g90
 	internal AssemblyReferences _g108 { get { return _g92; } }
 
 	// whether an assembly belongs to one of the sets
-	internal bool _g110(_g3784 assembly)
+	internal bool _g110(ReferencedAssembly assembly)
 	{
 		return _g91.ContainsAssembly(assembly) || _g92.ContainsAssembly(assembly);
 	}
@@ -67,7 +67,7 @@ public abstract class _g90
 	{
 		foreach (var item in references.Assemblies)
 		{
-			System.Collections.Generic.IReadOnlyList<_g1068> indexers = item.Copyright_LorriVik_g216(fullName, arity);
+			System.Collections.Generic.IReadOnlyList<_g1068> indexers = item.GetIndexers(fullName, arity);
 			if (indexers != null)
 				return indexers;
 		}
@@ -93,7 +93,7 @@ public abstract class _g90
 	internal TypeReference _g138(Collection<GenericParameter> typeGenericParameters, Collection<GenericParameter> methodGenericParameters, string typeName, string typeArguments, string arraySuffix)
 	{
 		int first, second, third, fourth;
-		if (_g927._g998(null, typeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth))
+		if (CecilHelper.UsesTypeParameter(null, typeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth))
 			return new TypeReference(first, second, third, fourth);
 		return null;
 	}

@@ -3,23 +3,23 @@ using Mono.Cecil;
 using Mono.Collections.Generic;
 
 // reading a referenced assembly through Mono.Cecil: its types, their members (inherited ones too), parameters and type names
-internal static class _g927
+internal static class CecilHelper
 {
 	// whether the code being converted targets the .NET Framework, or .NET (Core): extension methods are kept per target;
 	// code targets .NET unless its project says .NET Framework
-	public static bool _g962 { get; set; }
+	public static bool ConvertingDotNetFrameworkCode { get; set; }
 	public static bool ConvertingDotNetCoreCode { get; set; } = true;
 
 	private const string ExtensionAttribute = "System.Runtime.CompilerServices.ExtensionAttribute";
 
 	// a static class
-	public static bool _g968(TypeDefinition type)
+	public static bool IsStaticClass(TypeDefinition type)
 	{
 		return type.IsClass && type.IsAbstract && type.IsSealed;
 	}
 
 	// whether the type (of the full name and type parameter count given) is the target type or derives from it or implements it
-	public static bool _g969(TypeDefinition type, string fullName, int typeParameterCount, string targetName, int targetTypeParameterCount)
+	public static bool IsAssignableTo(TypeDefinition type, string fullName, int typeParameterCount, string targetName, int targetTypeParameterCount)
 	{
 		if (fullName == targetName && typeParameterCount == targetTypeParameterCount)
 			return true;
@@ -27,43 +27,43 @@ internal static class _g927
 		Queue<Mono.Cecil.TypeReference> pending = new Queue<Mono.Cecil.TypeReference>();
 		if (type.BaseType != null)
 			pending.Enqueue(type.BaseType);
-		foreach (InterfaceImplementation implementation in _g1004(type))
+		foreach (InterfaceImplementation implementation in GetInterfaceImplementations(type))
 			pending.Enqueue(implementation.InterfaceType);
 		while (pending.Count > 0)
 		{
 			Mono.Cecil.TypeReference reference = pending.Dequeue();
 			string name, typeArguments, arraySuffix;
-			_g988(reference, out name, out typeArguments, out arraySuffix);
+			SplitTypeName(reference, out name, out typeArguments, out arraySuffix);
 			int count = reference is GenericInstanceType instance ? instance.GenericArguments.Count : reference.GenericParameters.Count;
 			if (name == targetName && count == targetTypeParameterCount)
 				return true;
 			if (!seen.Add(reference.FullName))
 				continue;
-			TypeDefinition definition = _g999(reference);
+			TypeDefinition definition = ResolveType(reference);
 			if (definition == null)
 				continue;
 			if (definition.BaseType != null)
 				pending.Enqueue(definition.BaseType);
-			foreach (InterfaceImplementation implementation in _g1004(definition))
+			foreach (InterfaceImplementation implementation in GetInterfaceImplementations(definition))
 				pending.Enqueue(implementation.InterfaceType);
 		}
 		return false;
 	}
 
 	// a class marked as holding extension methods
-	public static bool _g970(TypeDefinition type)
+	public static bool IsExtensionClass(TypeDefinition type)
 	{
 		return HasAttribute(type.CustomAttributes, ExtensionAttribute);
 	}
 
 	// an extension method
-	public static bool Copyright_LorriVik_g971(MethodDefinition method)
+	public static bool IsExtensionMethod(MethodDefinition method)
 	{
 		return HasAttribute(method.CustomAttributes, ExtensionAttribute);
 	}
 
 	// a 'params' parameter
-	public static bool _g972(ParameterDefinition parameter)
+	public static bool IsParamArray(ParameterDefinition parameter)
 	{
 		return HasAttribute(parameter.CustomAttributes, "System.ParamArrayAttribute");
 	}
@@ -79,20 +79,20 @@ internal static class _g927
 	}
 
 	// a name without its type parameter count marker (List`1 -> List)
-	public static string _g984(string name)
+	public static string StripArityMarker(string name)
 	{
 		int tick = name.IndexOf('`');
 		return tick > -1 ? name.Substring(0, tick) : name;
 	}
 
 	// a delegate type
-	public static bool _g985(TypeDefinition type, string name)
+	public static bool DelegateType(TypeDefinition type, string name)
 	{
 		return type.BaseType != null && (type.BaseType.FullName == "System.MulticastDelegate" || type.BaseType.FullName == "System.Delegate") && name.Length > 0;
 	}
 
 	// splits a type into its name (namespace-qualified, without the type parameter count marker), its type arguments ("<A, B>") and its array part ("[]", "[,]")
-	public static void _g988(Mono.Cecil.TypeReference type, out string name, out string typeArguments, out string arraySuffix)
+	public static void SplitTypeName(Mono.Cecil.TypeReference type, out string name, out string typeArguments, out string arraySuffix)
 	{
 		arraySuffix = "";
 		while (type is ArrayType || type is ByReferenceType || type is PointerType || type is RequiredModifierType || type is OptionalModifierType)
@@ -108,7 +108,7 @@ internal static class _g927
 			foreach (Mono.Cecil.TypeReference argument in instance.GenericArguments)
 			{
 				string argumentName, argumentTypeArguments, argumentArraySuffix;
-				_g988(argument, out argumentName, out argumentTypeArguments, out argumentArraySuffix);
+				SplitTypeName(argument, out argumentName, out argumentTypeArguments, out argumentArraySuffix);
 				arguments.Add(argumentName + argumentTypeArguments + argumentArraySuffix);
 			}
 			typeArguments = "<" + string.Join(", ", arguments) + ">";
@@ -126,15 +126,15 @@ internal static class _g927
 		else if (type.IsNested)
 		{
 			string declaringName, declaringTypeArguments, declaringArraySuffix;
-			_g988(type.DeclaringType, out declaringName, out declaringTypeArguments, out declaringArraySuffix);
-			name = declaringName + "." + _g984(type.Name);
+			SplitTypeName(type.DeclaringType, out declaringName, out declaringTypeArguments, out declaringArraySuffix);
+			name = declaringName + "." + StripArityMarker(type.Name);
 		}
 		else
-			name = type.Namespace.Length > 0 ? type.Namespace + "." + _g984(type.Name) : _g984(type.Name);
+			name = type.Namespace.Length > 0 ? type.Namespace + "." + StripArityMarker(type.Name) : StripArityMarker(type.Name);
 	}
 
 	// the default value of an optional parameter as code
-	public static string _g989(ParameterDefinition parameter)
+	public static string GetDefaultValueCode(ParameterDefinition parameter)
 	{
 		if (!parameter.HasConstant)
 			return "Nothing";
@@ -151,7 +151,7 @@ internal static class _g927
 	}
 
 	// the accessor that tells a property's access: the getter, or else the setter
-	public static MethodDefinition _g990(PropertyDefinition property, out bool hasGetter, out bool hasSetter)
+	public static MethodDefinition GetAccessor(PropertyDefinition property, out bool hasGetter, out bool hasSetter)
 	{
 		hasGetter = property.GetMethod != null;
 		hasSetter = property.SetMethod != null;
@@ -159,7 +159,7 @@ internal static class _g927
 	}
 
 	// the position of a type parameter of the declaring type, or -1
-	public static int Copyright_LorriVik_g991(Mono.Cecil.TypeReference type, TypeDefinition declaringType)
+	public static int GetTypeParameterIndex(Mono.Cecil.TypeReference type, TypeDefinition declaringType)
 	{
 		if (type is GenericParameter parameter && parameter.Type == GenericParameterType.Type)
 		{
@@ -173,7 +173,7 @@ internal static class _g927
 	}
 
 	// the position of a type parameter that a delegate's Invoke parameter has as its type, or -1
-	public static int _g992(Mono.Cecil.TypeReference type, MethodDefinition invoke)
+	public static int GetInvokeTypeParameterIndex(Mono.Cecil.TypeReference type, MethodDefinition invoke)
 	{
 		if (type is GenericParameter parameter)
 		{
@@ -188,15 +188,15 @@ internal static class _g927
 	}
 
 	// a type's simple name and its namespace-qualified name, both without the type parameter count marker
-	public static void _g993(TypeDefinition type, out string name, out string fullName)
+	public static void GetTypeNames(TypeDefinition type, out string name, out string fullName)
 	{
 		string typeArguments, arraySuffix;
-		_g988(type, out fullName, out typeArguments, out arraySuffix);
-		name = _g984(type.Name);
+		SplitTypeName(type, out fullName, out typeArguments, out arraySuffix);
+		name = StripArityMarker(type.Name);
 	}
 
 	// a type that code can name: public (a nested type in public types), and not made by the compiler
-	public static bool _g995(TypeDefinition type)
+	public static bool IsPublicType(TypeDefinition type)
 	{
 		if (type.Name.IndexOf('<') > -1)
 			return false;
@@ -209,14 +209,14 @@ internal static class _g927
 		return type.IsPublic;
 	}
 
-	public static void _g997(ParameterDefinition parameter, out bool isByRef, out bool isOut)
+	public static void GetPassingMode(ParameterDefinition parameter, out bool isByRef, out bool isOut)
 	{
 		isOut = parameter.IsOut;
 		isByRef = parameter.ParameterType.IsByReference && !isOut;
 	}
 
 	// whether a parameter's type is, or has as a type argument, a type parameter: its position among the type's (first, third) or the method's (second, fourth) type parameters
-	public static bool _g998(ParameterDefinition parameter, string typeName, string typeArguments, string arraySuffix, Collection<GenericParameter> methodGenericParameters, Collection<GenericParameter> typeGenericParameters, out int first, out int second, out int third, out int fourth)
+	public static bool UsesTypeParameter(ParameterDefinition parameter, string typeName, string typeArguments, string arraySuffix, Collection<GenericParameter> methodGenericParameters, Collection<GenericParameter> typeGenericParameters, out int first, out int second, out int third, out int fourth)
 	{
 		first = IndexOf(typeName, typeGenericParameters);
 		second = IndexOf(typeName, methodGenericParameters);
@@ -249,7 +249,7 @@ internal static class _g927
 	}
 
 	// the definition of a referenced type, or null where its assembly cannot be read
-	public static TypeDefinition _g999(Mono.Cecil.TypeReference type)
+	public static TypeDefinition ResolveType(Mono.Cecil.TypeReference type)
 	{
 		try
 		{
@@ -268,13 +268,13 @@ internal static class _g927
 		while (type != null && !types.Contains(type))
 		{
 			types.Add(type);
-			type = type.BaseType == null ? null : _g999(type.BaseType);
+			type = type.BaseType == null ? null : ResolveType(type.BaseType);
 		}
 		return types;
 	}
 
 	// properties, the inherited ones too where the type does not declare one of that name
-	public static List<PropertyDefinition> _g1000(TypeDefinition type)
+	public static List<PropertyDefinition> GetAllProperties(TypeDefinition type)
 	{
 		List<PropertyDefinition> properties = new List<PropertyDefinition>();
 		HashSet<string> names = new HashSet<string>();
@@ -290,7 +290,7 @@ internal static class _g927
 	}
 
 	// methods, the inherited ones too where the type does not declare one of that signature
-	public static List<MethodDefinition> Copyright_LorriVik_g1001(TypeDefinition type)
+	public static List<MethodDefinition> GetAllMethods(TypeDefinition type)
 	{
 		List<MethodDefinition> methods = new List<MethodDefinition>();
 		HashSet<string> signatures = new HashSet<string>();
@@ -310,7 +310,7 @@ internal static class _g927
 		return methods;
 	}
 
-	public static List<FieldDefinition> _g1002(TypeDefinition type)
+	public static List<FieldDefinition> GetAllFields(TypeDefinition type)
 	{
 		List<FieldDefinition> fields = new List<FieldDefinition>();
 		HashSet<string> names = new HashSet<string>();
@@ -325,7 +325,7 @@ internal static class _g927
 		return fields;
 	}
 
-	public static List<EventDefinition> _g1003(TypeDefinition type)
+	public static List<EventDefinition> GetAllEvents(TypeDefinition type)
 	{
 		List<EventDefinition> events = new List<EventDefinition>();
 		HashSet<string> names = new HashSet<string>();
@@ -340,13 +340,13 @@ internal static class _g927
 		return events;
 	}
 
-	public static Collection<InterfaceImplementation> _g1004(TypeDefinition type)
+	public static Collection<InterfaceImplementation> GetInterfaceImplementations(TypeDefinition type)
 	{
 		return type.Interfaces;
 	}
 
 	// the names of the default members (indexers) of the type and its base types
-	public static List<string> Copyright_LorriVik_g1006(TypeDefinition type)
+	public static List<string> GetDefaultMemberNames(TypeDefinition type)
 	{
 		List<string> names = new List<string>();
 		foreach (TypeDefinition current in TypeAndBaseTypes(type))
@@ -361,20 +361,20 @@ internal static class _g927
 	}
 
 	// the types of the assembly that code can name, nested ones too
-	public static IEnumerable<TypeDefinition> _g1008(AssemblyDefinition assembly)
+	public static IEnumerable<TypeDefinition> GetPublicTypes(AssemblyDefinition assembly)
 	{
 		foreach (ModuleDefinition module in assembly.Modules)
 		{
 			foreach (TypeDefinition type in module.GetTypes())
 			{
-				if (_g995(type))
+				if (IsPublicType(type))
 					yield return type;
 			}
 		}
 	}
 
 	// the parameters of a method as parameter entries
-	public static List<VariableInfo> _g1017(Collection<ParameterDefinition> parameters, Collection<GenericParameter> methodGenericParameters, Collection<GenericParameter> typeGenericParameters, out int requiredCount, out bool hasParamArray)
+	public static List<VariableInfo> GetParameterEntries(Collection<ParameterDefinition> parameters, Collection<GenericParameter> methodGenericParameters, Collection<GenericParameter> typeGenericParameters, out int requiredCount, out bool hasParamArray)
 	{
 		requiredCount = 0;
 		hasParamArray = false;
@@ -382,16 +382,16 @@ internal static class _g927
 		foreach (ParameterDefinition parameter in parameters)
 		{
 			string typeName, typeArguments, arraySuffix;
-			_g988(parameter.ParameterType, out typeName, out typeArguments, out arraySuffix);
+			SplitTypeName(parameter.ParameterType, out typeName, out typeArguments, out arraySuffix);
 			int first, second, third, fourth;
-			_g998(parameter, typeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
-			bool isParamArray = _g972(parameter);
+			UsesTypeParameter(parameter, typeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
+			bool isParamArray = IsParamArray(parameter);
 			hasParamArray |= isParamArray;
 			if (!parameter.IsOptional && !isParamArray)
 				requiredCount++;
 			bool isByRef, isOut;
-			_g997(parameter, out isByRef, out isOut);
-			entries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(Copyright_LorriVik_g3076.GetTypeKeyword(typeName)), ExpressionHelper.Convert_Suffix(arraySuffix), GenericArguments.Copyright_LorriVik_g2176(typeArguments), parameter.IsOptional ? _g989(parameter) : "", isByRef, isOut, new TypeReference(first, second, third, fourth), isParamArray));
+			GetPassingMode(parameter, out isByRef, out isOut);
+			entries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(Copyright_LorriVik_g3076.GetTypeKeyword(typeName)), ExpressionHelper.Convert_Suffix(arraySuffix), GenericArguments.Copyright_LorriVik_g2176(typeArguments), parameter.IsOptional ? GetDefaultValueCode(parameter) : "", isByRef, isOut, new TypeReference(first, second, third, fourth), isParamArray));
 		}
 		return entries;
 	}

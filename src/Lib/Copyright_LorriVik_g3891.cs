@@ -469,7 +469,7 @@ internal sealed partial class MainPass
 
                                         if (typeName.Length > 0 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(items[itemIndex]), "." + fieldName + "={"))
                                         {
-                                            if (UserSymbolTracker.Instance._g223(fieldName, typeName, out var recordType) ||
+                                            if (UserSymbolTracker.Instance.TryGetFieldType(fieldName, typeName, out var recordType) ||
                                                 CSConvert.Converter.TryGetConvertedType(fieldName, typeName, out recordType))
                                             {
                                                 int braceIndex = items[itemIndex].IndexOf('{');

@@ -75,12 +75,12 @@ internal sealed partial class MainPass
 						if (ofIndex > -1)
 						{
 							typeArguments = state._prefixText.Substring(ofIndex);
-							parameterList = _g3632(state._prefixText.Substring(0, ofIndex), GenericArguments.CountTypeArguments(typeArguments));
+							parameterList = GetDelegateParameterList(state._prefixText.Substring(0, ofIndex), GenericArguments.CountTypeArguments(typeArguments));
 						}
 						else
 						{
 							typeArguments = "";
-							parameterList = _g3632(state._prefixText, 0);
+							parameterList = GetDelegateParameterList(state._prefixText, 0);
 						}
 
 						string bodyIndent = StringHelper.GetIndent(line) + Indentation.Unit;
@@ -434,7 +434,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static string _g3632(string delegateName, int typeParameterCount)
+	private static string GetDelegateParameterList(string delegateName, int typeParameterCount)
 	{
 		if (UserSymbolTracker.Instance.IsDelegateType(delegateName, typeParameterCount))
 		{
