@@ -6,13 +6,13 @@ internal static class BaseClassMembers
 	// type's own too (a derived type implements what its base implements)
 	public static void AddFromType(_g4038 type)
 	{
-		if (type == null || type._g310 == null)
+		if (type == null || type.BaseClass == null)
 		{
 			return;
 		}
 
 		_g4038 baseType;
-		if (UserSymbolTracker.Instance.IsKnownType(type._g310.BaseName, type._g310.TypeArgumentCount, out baseType) && baseType != type)
+		if (UserSymbolTracker.Instance.IsKnownType(type.BaseClass.BaseName, type.BaseClass.TypeArgumentCount, out baseType) && baseType != type)
 		{
 			foreach (InterfaceWithType implementedInterface in baseType._g2553)
 			{

@@ -217,7 +217,7 @@ public sealed class CSConvert : _g90
         return false;
     }
 
-    internal _g3592 GetExtensionMethods(string name, int lineIndex)
+    internal DelegateEntry GetExtensionMethods(string name, int lineIndex)
     {
         foreach (var item in _g91.Assemblies)
         {
@@ -236,7 +236,7 @@ public sealed class CSConvert : _g90
         return null;
     }
 
-    internal _g3592 GetSecondaryExtensionMethods(string name, int lineIndex)
+    internal DelegateEntry GetSecondaryExtensionMethods(string name, int lineIndex)
     {
         foreach (var item in _g92.Assemblies)
         {
@@ -248,7 +248,7 @@ public sealed class CSConvert : _g90
         return null;
     }
 
-    internal _g3592 GetPrimaryExtensionMethods(string name, int lineIndex)
+    internal DelegateEntry GetPrimaryExtensionMethods(string name, int lineIndex)
     {
         foreach (var item in _g91.Assemblies)
         {
@@ -372,18 +372,18 @@ public sealed class CSConvert : _g90
         return false;
     }
 
-    internal IReadOnlyDictionary<string, _g3595> GetMemberNames(string name, int lineIndex)
+    internal IReadOnlyDictionary<string, InterfaceMember> GetMemberNames(string name, int lineIndex)
     {
         foreach (var item in _g91.Assemblies)
         {
-            IReadOnlyDictionary<string, _g3595> names = item.GetInterfaceMembers(name, lineIndex);
+            IReadOnlyDictionary<string, InterfaceMember> names = item.GetInterfaceMembers(name, lineIndex);
             if (names != null)
                 return names;
         }
 
         foreach (var item in _g92.Assemblies)
         {
-            IReadOnlyDictionary<string, _g3595> names = item.GetInterfaceMembers(name, lineIndex);
+            IReadOnlyDictionary<string, InterfaceMember> names = item.GetInterfaceMembers(name, lineIndex);
             if (names != null)
                 return names;
         }

@@ -107,7 +107,7 @@ internal sealed class Concrete_Function : Function
 		string original_identifier;
 		int start, param_delta;
 		string generic_arguments;
-		if (parameters.Copyright_LorriVik_g551 && _g2260._g2268(output,
+		if (parameters.ReturnsValue && _g2260._g2268(output,
 			tokenized_identifier_name, end, parameters, out original_identifier, out start, out param_delta, out generic_arguments))
 		{
 			if (_g2260._g2272(output, tokenized_identifier_name, end, Scope.Global,
@@ -115,7 +115,7 @@ internal sealed class Concrete_Function : Function
 				root_namespace, parameters, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB,
 				method_parameters, manual_conversion_enabled, false, false, false))
 			{
-				if (generic_arguments.Length == 0 && parameters.Copyright_LorriVik_g556 > 0)
+				if (generic_arguments.Length == 0 && parameters.ParameterCount > 0)
 				{
 					generic_arguments = GenericArguments.Copyright_LorriVik_g2166(output, end, param_delta, method_parameters);
 				}
@@ -223,7 +223,7 @@ internal sealed class Concrete_Function : Function
 			if (arguments_text.Length > 0)
 			{
 				int argument_count = StringHelper.Split(arguments_text, ',', false).Length;
-				if (argument_count <= parameters.Copyright_LorriVik_g556 && !(argument_count < parameters._g557) &&
+				if (argument_count <= parameters.ParameterCount && !(argument_count < parameters.RequiredParameterCount) &&
 					_modify_when_ref_or_out_arguments_match(ref output, "", true, end, declarations, lines, line_index, writer, locations))
 				{
 					return true;
@@ -291,7 +291,7 @@ internal sealed class Concrete_Function : Function
 		bool has_named_arguments;
 		List<int> arguments_index_list;
 		bool cannot_reorder;
-		has_named_arguments = _g624.Copyright_LorriVik_g641(ref arguments_and_parenthetical, parameters.Copyright_LorriVik_g556, method_parameters, out arguments_index_list, out cannot_reorder);
+		has_named_arguments = _g624.Copyright_LorriVik_g641(ref arguments_and_parenthetical, parameters.ParameterCount, method_parameters, out arguments_index_list, out cannot_reorder);
 		if (cannot_reorder)
 		{
 			return false;
@@ -310,7 +310,7 @@ internal sealed class Concrete_Function : Function
 		{
 			arguments = null;
 		}
-		if (match_constructor_identifier && manual_conversion_enabled && parameters.Copyright_LorriVik_g556 > 0 && arguments != null && Manual.Is_Outlined_Call(arguments, parameters, method_parameters))
+		if (match_constructor_identifier && manual_conversion_enabled && parameters.ParameterCount > 0 && arguments != null && Manual.Is_Outlined_Call(arguments, parameters, method_parameters))
 		{
 			output = original;
 			return false;
@@ -388,7 +388,7 @@ internal sealed class Concrete_Function : Function
 							open_parenthesis_index = ExpressionHelper.Open_Parenthesis_Index(output, end, argument_modifier_symbol, out _);
 							arguments_and_parenthetical = BracketHelper.GetContents(output, open_parenthesis_index);
 						}
-						UserSymbolTracker.Instance.TrackLocal(argument_name, false, out_declaring_type, writer.BlockStack.Count, false, out_generic_arguments, out_suffix, true, writer.Copyright_LorriVik_g3596, (writer.CurrentTypeName.Length > 0), false);
+						UserSymbolTracker.Instance.TrackLocal(argument_name, false, out_declaring_type, writer.BlockStack.Count, false, out_generic_arguments, out_suffix, true, writer.MemberName, (writer.CurrentTypeName.Length > 0), false);
 					}
 				}
 			}
@@ -400,13 +400,13 @@ internal sealed class Concrete_Function : Function
 				{
 					bool is_declaration = false;
 					string parsed_name, parsed_type, parsed_initializer;
-					if (i == parameters._g557 && i == arguments.Length - 1 && Copyright_LorriVik_g3076._g143(arguments[i], out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_initializer.Length > 0)
+					if (i == parameters.RequiredParameterCount && i == arguments.Length - 1 && Copyright_LorriVik_g3076._g143(arguments[i], out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_initializer.Length > 0)
 					{
 						is_declaration = true;
 					}
-					if (i >= parameters._g557)
+					if (i >= parameters.RequiredParameterCount)
 					{
-						if (is_declaration || arguments[i] == null || !new Copyright_LorriVik_g4116(method_parameters[parameters._g557].TypeName, method_parameters[parameters._g557].TypeArguments, "")._g4124(ref arguments[i]))
+						if (is_declaration || arguments[i] == null || !new Copyright_LorriVik_g4116(method_parameters[parameters.RequiredParameterCount].TypeName, method_parameters[parameters.RequiredParameterCount].TypeArguments, "")._g4124(ref arguments[i]))
 						{
 							continue;
 						}

@@ -33,7 +33,7 @@ internal static partial class Copyright_LorriVik_g3076
 				}
 				else
 				{
-					_g4053 collection = UserSymbolTracker.Instance._g2749(StripThis(expression.Substring(0, open).Trim()));
+					_g4053 collection = UserSymbolTracker.Instance.FindVariable(StripThis(expression.Substring(0, open).Trim()));
 					if (collection == null || !collection._g4013._g4099(false, out typeName, out typeArguments, out arraySuffix))
 						typeName = "";
 				}
@@ -49,7 +49,7 @@ internal static partial class Copyright_LorriVik_g3076
 		}
 		else
 		{
-			_g4053 symbol = UserSymbolTracker.Instance._g2749(StripThis(expression));
+			_g4053 symbol = UserSymbolTracker.Instance.FindVariable(StripThis(expression));
 			if (symbol != null)
 			{
 				typeName = symbol._g4013._g564;
@@ -64,9 +64,9 @@ internal static partial class Copyright_LorriVik_g3076
 
 		if (fullName && typeName.Length > 0)
 		{
-			_g4038 type = UserSymbolTracker.Instance.Copyright_LorriVik_g2686(typeName, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0);
+			_g4038 type = UserSymbolTracker.Instance.ResolveType(typeName, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0);
 			if (type != null)
-				typeName = type._g309;
+				typeName = type.FullName;
 		}
 
 		return typeName.Length > 0;

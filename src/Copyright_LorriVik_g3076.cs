@@ -25,11 +25,11 @@ internal static partial class Copyright_LorriVik_g3076
 	}
 
 	// the entry of that name and type parameter count
-	public static T _g3175<T>(string name, int arity, IReadOnlyList<T> entries) where T : _g3067
+	public static T _g3175<T>(string name, int arity, IReadOnlyList<T> entries) where T : NamedEntry
 	{
 		foreach (T entry in entries)
 		{
-			if (entry._g232 == arity && _g3179(name, entry._g309))
+			if (entry.Arity == arity && _g3179(name, entry.FullName))
 				return entry;
 		}
 		return null;

@@ -1,7 +1,7 @@
 // a base interface of an interface: its name, its type argument list and how many type arguments it has
-internal sealed class Copyright_LorriVik_g3606
+internal sealed class BaseInterface
 {
-	public Copyright_LorriVik_g3606(string name, string typeArguments, int arity)
+	public BaseInterface(string name, string typeArguments, int arity)
 	{
 		Name = name;
 		TypeArguments = typeArguments;

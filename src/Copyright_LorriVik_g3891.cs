@@ -53,7 +53,7 @@ internal sealed partial class MainPass
 
     // the member whose body is being converted: its name and whether it is static (Shared); MemberContext gives it to
     // code that has no hold of the pass
-    public string Copyright_LorriVik_g3596
+    public string MemberName
     {
         get
         {

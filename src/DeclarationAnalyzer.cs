@@ -248,7 +248,7 @@ internal static class DeclarationAnalyzer
 		}
 	}
 
-	public static bool IsUserBaseClassAt(string typeName, int position, IReadOnlyDictionary<string, List<_g3609>> userBaseClassPositions)
+	public static bool IsUserBaseClassAt(string typeName, int position, IReadOnlyDictionary<string, List<InterfaceEntry>> userBaseClassPositions)
 	{
 		var baseName = ExpressionHelper._g2797(typeName);
 
@@ -256,8 +256,8 @@ internal static class DeclarationAnalyzer
 		{
 			foreach (var baseClassPosition in userBaseClassPositions[baseName])
 			{
-				if ((baseClassPosition._g232 == position) &&
-					((baseClassPosition._g309 == typeName) || Copyright_LorriVik_g3076._g3179(typeName, baseClassPosition._g309)))
+				if ((baseClassPosition.Arity == position) &&
+					((baseClassPosition.FullName == typeName) || Copyright_LorriVik_g3076._g3179(typeName, baseClassPosition.FullName)))
 				{
 					return true;
 				}
@@ -882,7 +882,7 @@ internal static class DeclarationAnalyzer
 										{
 											var type2 = UserSymbolTracker.Instance.CurrentType;
 
-											if (type2 != null && type2._g308 == TypeOrNamespaceType.ClassType)
+											if (type2 != null && type2.Kind == TypeOrNamespaceType.ClassType)
 											{
 												BaseClassMembers.AddBaseClass(baseClass, inheritsArguments, baseClassParameterCount);
 												type2.MarkBaseClassResolved();
@@ -3589,7 +3589,7 @@ internal static class DeclarationAnalyzer
 
 		_g4038 type;
 		return UserSymbolTracker.Instance.IsKnownType(typeName, out type) &&
-			(type._g308 == TypeOrNamespaceType.ClassType || type._g308 == TypeOrNamespaceType.InterfaceType);
+			(type.Kind == TypeOrNamespaceType.ClassType || type.Kind == TypeOrNamespaceType.InterfaceType);
 	}
 
 	public static bool IsDelegateVariable(string name)

@@ -47,7 +47,7 @@ sealed class DeclarationInfo
             if (arguments.Count > _initializerMatch)
                 actualValue = arguments[_initializerMatch];
         }
-        UserSymbolTracker.Instance.Copyright_LorriVik_g1041(_match, _declaratorCount, _dataType, actualValue, _isField);
+        UserSymbolTracker.Instance.RegisterDeclaration(_match, _declaratorCount, _dataType, actualValue, _isField);
     }
 
     public bool IsMatch(int match)
@@ -98,7 +98,7 @@ sealed class TypeDeclarationInfo
         AccessModifier = accessModifierName;
     }
 }
-sealed class LambdaInfo : _g3067
+sealed class LambdaInfo : NamedEntry
 {
     public int Match
     {

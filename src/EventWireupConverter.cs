@@ -16,7 +16,7 @@ internal static class EventWireupConverter
 
         if (!UserSymbolTracker.Instance.IsDelegateVariable(eventName))
         {
-            if (UserSymbolTracker.Instance.IsDelegateVariable(handler) && !UserSymbolTracker.Instance._g2722(handler))
+            if (UserSymbolTracker.Instance.IsDelegateVariable(handler) && !UserSymbolTracker.Instance.IsMethodOfCurrentType(handler))
             {
                 line = StringHelper.ReplaceRange(line, start, (1 + end) - start, VBKeywords.RemoveHandler + " " + eventName + ", " + handler);
                 return;
@@ -52,7 +52,7 @@ internal static class EventWireupConverter
 
         if (!UserSymbolTracker.Instance.IsDelegateVariable(eventName) && !CSConvert.Converter.IsKnownMemberAccess(eventName))
         {
-            if (UserSymbolTracker.Instance.IsDelegateVariable(handler) && !UserSymbolTracker.Instance._g2722(handler))
+            if (UserSymbolTracker.Instance.IsDelegateVariable(handler) && !UserSymbolTracker.Instance.IsMethodOfCurrentType(handler))
             {
                 line = StringHelper.ReplaceRange(line, start, (1 + end) - start, VBKeywords.AddHandler + " " + eventName + ", " + handler);
                 return;
@@ -161,7 +161,7 @@ internal static class EventWireupConverter
                     if (StringHelper.EndsWith(delegateTypeName, "EventHandler"))
                         return true;
 
-                    if (UserSymbolTracker.Instance._g2743(lambdaParameters))
+                    if (UserSymbolTracker.Instance.IsMethodInScope(lambdaParameters))
                         return true;
 
                     string lastSegment = IdentifierHelper.GetWordBefore(lhs, -1);
@@ -201,7 +201,7 @@ internal static class EventWireupConverter
                 string handlerName = IdentifierHelper.GetWordAfter(rightSide, 0);
                 if (handlerName.Length > 0 && handlerName == rightSide.TrimEnd(';', ' ', ')'))
                 {
-                    if (UserSymbolTracker.Instance._g2743(handlerName) && !DeclarationAnalyzer.IsDelegateVariable(handlerName))
+                    if (UserSymbolTracker.Instance.IsMethodInScope(handlerName) && !DeclarationAnalyzer.IsDelegateVariable(handlerName))
                         return true;
 
                     if (notes != null && Notes._g2312(ControlFlags.PossibleButUnconfirmedEventWireup) && !UserSymbolTracker.Instance.IsDelegateVariable(handlerName))
@@ -279,7 +279,7 @@ internal static class EventWireupConverter
                 eventName = StringHelper.ReplaceWord(eventName, VBKeywords.Me + ".", "", false, true);
                 eventName = StringHelper.ReplaceWord(eventName, VBKeywords.MyBase + ".", "", false, true);
             }
-            else if (StringHelper.CountChar(eventName, '.') == 0 && !UserSymbolTracker.Instance._g2704(eventName))
+            else if (StringHelper.CountChar(eventName, '.') == 0 && !UserSymbolTracker.Instance.IsLocalInScope(eventName))
             {
                 eventName = VBKeywords.Me + "." + eventName;
             }
@@ -360,7 +360,7 @@ internal static class EventWireupConverter
                 {
                     string method;
                     method = IdentifierHelper.GetWordAfter(rightSide, 0);
-                    if (UserSymbolTracker.Instance._g2743(method))
+                    if (UserSymbolTracker.Instance.IsMethodInScope(method))
                     {
                         if (BracketHelper.IsInsideBrackets(line, index, BracketKind.Round))
                         {
@@ -384,7 +384,7 @@ internal static class EventWireupConverter
                     eventName = StringHelper.ReplaceWord(eventName, VBKeywords.MyBase + ".", "", false, true);
                     return;
                 }
-                else if (StringHelper.CountChar(eventName, '.') == 0 && !UserSymbolTracker.Instance._g2704(eventName))
+                else if (StringHelper.CountChar(eventName, '.') == 0 && !UserSymbolTracker.Instance.IsLocalInScope(eventName))
                 {
                     eventName = VBKeywords.Me + "." + eventName;
                 }

@@ -50,7 +50,7 @@ internal abstract class Function
 	// a member with a type: a property, a field, or a method that returns a value
 	public bool is_included
 	{
-		get { return parameters.Copyright_LorriVik_g551; }
+		get { return parameters.ReturnsValue; }
 	}
 
 	// the type of the member as VB writes it

@@ -158,7 +158,7 @@ internal static class LambdaConverter
                             if (headParenClose > -1 && headParenClose < bodyHead.Length - 1 && bodyHead[headParenClose + 1] == '.')
                             {
                                 string memberName = bodyHead.Substring(headParenClose + 2);
-                                if (UserSymbolTracker.Instance._g2742(memberName))
+                                if (UserSymbolTracker.Instance.IsSubMethod(memberName))
                                     lambdaKeyword = VBKeywords.Sub;
                                 else if (StatementsCS.IsVoidMethodCall(memberName))
                                     lambdaKeyword = VBKeywords.Sub;

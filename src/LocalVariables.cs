@@ -402,7 +402,7 @@ internal static class LocalVariables
 												string memberType, memberTypeArguments, memberSize;
 												if (Copyright_LorriVik_g3076._g143(memberValue, out memberType, out memberTypeArguments, out memberSize, false, false))
 												{
-													UserSymbolTracker.Instance.TrackLocal(names[index] + "." + memberName, false, memberType, owner.BlockStack.Count, false, memberTypeArguments, memberSize, false, owner.Copyright_LorriVik_g3596, owner.CurrentTypeName.Length > 0, false);
+													UserSymbolTracker.Instance.TrackLocal(names[index] + "." + memberName, false, memberType, owner.BlockStack.Count, false, memberTypeArguments, memberSize, false, owner.MemberName, owner.CurrentTypeName.Length > 0, false);
 												}
 											}
 										}
@@ -518,7 +518,7 @@ internal static class LocalVariables
 				}
 
 				bool isStatic = StringHelper.IndexOfWord(modifiers, VBKeywords.Shared, 0, true) > - 1;
-				UserSymbolTracker.Instance.TrackLocal(names[index], false, fieldType, owner.BlockStack.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.Copyright_LorriVik_g3596, owner.CurrentTypeName.Length > 0, false);
+				UserSymbolTracker.Instance.TrackLocal(names[index], false, fieldType, owner.BlockStack.Count, isStatic, fieldTypeArguments, fieldSize, true, owner.MemberName, owner.CurrentTypeName.Length > 0, false);
 			}
 
 

@@ -182,7 +182,7 @@ internal sealed partial class MainPass
 					continue;
 				}
 
-				if (StringHelper.PreviousChar(line, index - 1) != '.' && UserSymbolTracker.Instance.Copyright_LorriVik_g2686(name, 0) != null)
+				if (StringHelper.PreviousChar(line, index - 1) != '.' && UserSymbolTracker.Instance.ResolveType(name, 0) != null)
 				{
 					TypeUsageTracker.Register(name);
 				}
@@ -206,7 +206,7 @@ internal sealed partial class MainPass
 
 		int nameStart = StringHelper.IndexOfWord(line, VBKeywords.Dim, 0, true) + VBKeywords.Dim.Length;
 		string name = IdentifierHelper.GetWordAfter(line, nameStart);
-		if (name.Length == 0 || UserSymbolTracker.Instance._g2704(name))
+		if (name.Length == 0 || UserSymbolTracker.Instance.IsLocalInScope(name))
 		{
 			return;
 		}

@@ -8,7 +8,7 @@ internal static class Manual
 	// the parameter is passed by value (or a plain argument where it is passed by reference)
 	public static bool Is_Outlined_Call(string[] arguments, _g549 parameters, IReadOnlyList<VariableInfo> method_parameters)
 	{
-		if (arguments.Length > parameters.Copyright_LorriVik_g556 && !parameters._g558)
+		if (arguments.Length > parameters.ParameterCount && !parameters._g558)
 		{
 			return true;
 		}

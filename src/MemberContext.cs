@@ -1,5 +1,5 @@
 // the member whose body the main pass is converting, for code that has no hold of the pass (LoopConverter): kept by
-// MainPass as it sets its member name (Copyright_LorriVik_g3596), "" between members
+// MainPass as it sets its member name (MemberName), "" between members
 internal sealed class MemberContext
 {
 	public static MemberContext Instance { get; } = new MemberContext();

@@ -160,7 +160,7 @@ internal sealed class MemberConversionInfo
 		string resultDerivation;
 		string resultEnclosure;
 		List<VariableInfo> parameters;
-		if (pDeclaration.parameters.Copyright_LorriVik_g551)
+		if (pDeclaration.parameters.ReturnsValue)
 		{
 			bool resetSuppression;
 			pDeclaration.Copyright_LorriVik_g166(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
@@ -189,7 +189,7 @@ internal sealed class MemberConversionInfo
 				parameter.ResolvePendingType();
 			}
 		}
-		return new MemberConversionInfo(pDeclaration.tokenized_identifier_name, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration.parameters.Copyright_LorriVik_g551, false, false, false, false, false, false, pDeclaration.source_proprietary_code, false, "", "", pDeclaration.parameters.Copyright_LorriVik_g556, pDeclaration.parameters._g557, pDeclaration._implemented_interface_code, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", VariableKind.None, false, false, true, pDeclaration.parameters._g559)
+		return new MemberConversionInfo(pDeclaration.tokenized_identifier_name, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration.parameters.ReturnsValue, false, false, false, false, false, false, pDeclaration.source_proprietary_code, false, "", "", pDeclaration.parameters.ParameterCount, pDeclaration.parameters.RequiredParameterCount, pDeclaration._implemented_interface_code, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", VariableKind.None, false, false, true, pDeclaration.parameters._g559)
 		{
 			QualifyingTypeNames = 
 			{
@@ -216,19 +216,19 @@ internal sealed class MemberConversionInfo
 		{
 			return false;
 		}
-		if (Signature._g553 && ResultType._g4090)
+		if (Signature.IsProperty && ResultType._g4090)
 		{
 			AddEmptyArgumentList(ref text, pSearchStartPos, Scope.Global);
 		}
-		if (_g2260._g2268(text, Signature._g550, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature._g550, pSearchStartPos, Scope.Global, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (_g2260._g2268(text, Signature.Name, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature.Name, pSearchStartPos, Scope.Global, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature.Name, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
-		if (!Signature._g552 && !Signature._g553 && (TypeArgumentCount <= 0 || !(Signature._g550 == "Count")) && StatementsCS.ConvertParameterlessRef(ref text, ref pSearchStartPos, Signature._g550, Scope.Global, Signature._g554, DeclaringTypeName))
+		if (!Signature._g552 && !Signature.IsProperty && (TypeArgumentCount <= 0 || !(Signature.Name == "Count")) && StatementsCS.ConvertParameterlessRef(ref text, ref pSearchStartPos, Signature.Name, Scope.Global, Signature._g554, DeclaringTypeName))
 		{
 			if (ReplacementName.Length > 0)
 			{
-				text = StringHelper.ReplaceRange(text, pSearchStartPos, Signature._g550.Length, ReplacementName);
+				text = StringHelper.ReplaceRange(text, pSearchStartPos, Signature.Name.Length, ReplacementName);
 			}
 			return true;
 		}
@@ -244,7 +244,7 @@ internal sealed class MemberConversionInfo
 		}
 		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature._g554, memberName, TypeScope.Instance.GetTypeName(), CodeOrigin.UserCode, null))
 		{
-			int afterName = pSearchStartPos + Signature._g550.Length;
+			int afterName = pSearchStartPos + Signature.Name.Length;
 			if (afterName < text.Length && text[afterName] == '(')
 			{
 				int openParen = text.IndexOf('(', afterName);
@@ -268,16 +268,16 @@ internal sealed class MemberConversionInfo
 				{
 					return;
 				}
-				if (!UserSymbolTracker.Instance._g2710(qualifier))
+				if (!UserSymbolTracker.Instance.IsFieldInScope(qualifier))
 				{
 					text = StringHelper.ReplaceRange(text, position, qualifier.Length, qualifierReplacement);
 					position += qualifierReplacement.Length - qualifier.Length;
 				}
 			}
 		}
-		if (StringHelper.IndexOfCode(text, Signature._g550, 0, true) > -1)
+		if (StringHelper.IndexOfCode(text, Signature.Name, 0, true) > -1)
 		{
-			ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.ClassLevel, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
+			ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature.Name, Scope.ClassLevel, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
 		}
 	}
 
@@ -289,14 +289,14 @@ internal sealed class MemberConversionInfo
 		}
 		if (Signature._g554)
 		{
-			if (StringHelper.IndexOfCode(text, Signature._g550, 0, true) > -1)
+			if (StringHelper.IndexOfCode(text, Signature.Name, 0, true) > -1)
 			{
-				ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.ClassLevel, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
+				ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature.Name, Scope.ClassLevel, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
 			}
 		}
-		else if ((IsModuleLevel || IsGlobalLevel) && StringHelper.IndexOfCode(text, Signature._g550, 0, true) > -1)
+		else if ((IsModuleLevel || IsGlobalLevel) && StringHelper.IndexOfCode(text, Signature.Name, 0, true) > -1)
 		{
-			ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature._g550, Scope.Global, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
+			ConvertAllReferences(ref text, pSourceLines, pFullSourceLineNum, pTrailingComments, Signature.Name, Scope.Global, pInsideMemberDeclaration, pLoopParserInfo, false, pCurrNodeScope);
 		}
 	}
 
@@ -333,9 +333,9 @@ internal sealed class MemberConversionInfo
 
 	public bool ConvertCall(ref string text, string pSearchFor, string pLeftHandSide, string pStatementAppend, Scope pScope, MainPass pLoopParserInfo, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, ref int pStatementStartPos, ref int pSearchStartPos, ref int pStatementEndPos, _g2537 pCurrNodeScope)
 	{
-		if (ResultType != null && (!Signature._g553 || ForceNotAppendageOp))
+		if (ResultType != null && (!Signature.IsProperty || ForceNotAppendageOp))
 		{
-			if (Signature.Copyright_LorriVik_g551 && pStatementAppend.Length == 0 && Signature.Copyright_LorriVik_g556 > 0)
+			if (Signature.ReturnsValue && pStatementAppend.Length == 0 && Signature.ParameterCount > 0)
 			{
 				pStatementAppend = GenericArguments.Copyright_LorriVik_g2166(text, pSearchStartPos, pStatementEndPos, Parameters);
 			}
@@ -371,7 +371,7 @@ internal sealed class MemberConversionInfo
 			{
 				List<int> newArgIndexes;
 				bool nameColonMissing;
-				bool reordered = _g624.Copyright_LorriVik_g641(ref argumentList, Signature.Copyright_LorriVik_g556, Parameters, out newArgIndexes, out nameColonMissing);
+				bool reordered = _g624.Copyright_LorriVik_g641(ref argumentList, Signature.ParameterCount, Parameters, out newArgIndexes, out nameColonMissing);
 				if (nameColonMissing)
 				{
 					return false;
@@ -393,15 +393,15 @@ internal sealed class MemberConversionInfo
 						string argValue;
 						string argDerivation;
 						string argEnclosure;
-						if (i == Signature._g557 && i == arguments.Length - 1 && Copyright_LorriVik_g3076._g143(argument, out argValue, out argDerivation, out argEnclosure, false, false) && argEnclosure.Length > 0)
+						if (i == Signature.RequiredParameterCount && i == arguments.Length - 1 && Copyright_LorriVik_g3076._g143(argument, out argValue, out argDerivation, out argEnclosure, false, false) && argEnclosure.Length > 0)
 						{
 							hasEnclosure = true;
 						}
-						if (i >= Signature._g557)
+						if (i >= Signature.RequiredParameterCount)
 						{
 							if (!hasEnclosure)
 							{
-								changed |= new Copyright_LorriVik_g4116(Parameters[Signature._g557].TypeName, Parameters[Signature._g557].TypeArguments, "")._g4124(ref argument);
+								changed |= new Copyright_LorriVik_g4116(Parameters[Signature.RequiredParameterCount].TypeName, Parameters[Signature.RequiredParameterCount].TypeArguments, "")._g4124(ref argument);
 							}
 							newArgumentList += argument;
 							continue;
@@ -458,7 +458,7 @@ internal sealed class MemberConversionInfo
 								pStatementEndPos = BracketHelper.FindClosingBracket(text, openParen) + 1;
 							}
 							int scopeDepth = ((!DeclarationAnalyzer.IsControlStatement(text)) ? pLoopParserInfo.BlockStack.Count : (pLoopParserInfo.BlockStack.Count - 1));
-							UserSymbolTracker.Instance.TrackLocal(variableName, false, typeName, scopeDepth, false, typeCharPunctuation, typeCharTrailingIdChar, true, pLoopParserInfo.Copyright_LorriVik_g3596, pLoopParserInfo.CurrentTypeName.Length > 0, false);
+							UserSymbolTracker.Instance.TrackLocal(variableName, false, typeName, scopeDepth, false, typeCharPunctuation, typeCharTrailingIdChar, true, pLoopParserInfo.MemberName, pLoopParserInfo.CurrentTypeName.Length > 0, false);
 						}
 					}
 					if (StringHelper.StartsWith(argument, "in "))
@@ -525,7 +525,7 @@ internal sealed class MemberConversionInfo
 		{
 			return;
 		}
-		if (Signature._g553 && ResultType._g4090)
+		if (Signature.IsProperty && ResultType._g4090)
 		{
 			int position = -1;
 			while ((position = StringHelper.IndexOfCode(text, pSearchFor, position + 1, true)) > -1)
@@ -546,10 +546,10 @@ internal sealed class MemberConversionInfo
 			}
 			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false))
 			{
-				ConvertCall(ref text, Signature._g550, leftHandSide, statementAppend, pScope, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref searchPosition, ref statementEnd, pCurrNodeScope);
+				ConvertCall(ref text, Signature.Name, leftHandSide, statementAppend, pScope, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref searchPosition, ref statementEnd, pCurrNodeScope);
 			}
 		}
-		if (Signature._g552 || Signature._g553 || pIsAltResultValue || (TypeArgumentCount > 0 && pSearchFor == "Count"))
+		if (Signature._g552 || Signature.IsProperty || pIsAltResultValue || (TypeArgumentCount > 0 && pSearchFor == "Count"))
 		{
 			return;
 		}
@@ -558,7 +558,7 @@ internal sealed class MemberConversionInfo
 		text = StringHelper.Replace(text, "=" + VBKeywords.Me + "." + pSearchFor, "= " + VBKeywords.Me + "." + pSearchFor, false, true);
 		if (pScope == Scope.ClassLevel && (StringHelper.EndsWith(text, "= " + pSearchFor) || StringHelper.EndsWith(text, "= " + VBKeywords.Me + "." + pSearchFor)))
 		{
-			if (!UserSymbolTracker.Instance._g2704(pSearchFor))
+			if (!UserSymbolTracker.Instance.IsLocalInScope(pSearchFor))
 			{
 				int equalsPos = text.LastIndexOf('=');
 				text = text.Insert(equalsPos + 2, VBKeywords.AddressOf + " ");

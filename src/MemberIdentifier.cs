@@ -54,11 +54,11 @@ internal sealed class MemberIdentifier // member or variable identifier
 		return copy;
 	}
 
-	public static MemberIdentifier FromParameter(_g1084 parameter)
+	public static MemberIdentifier FromParameter(EventEntry parameter)
 	{
-		return (new MemberIdentifier(parameter._g550, parameter.Copyright_LorriVik_g1086, false, TypeScope.Instance.CurrentNamespace, false, "", false, false, parameter._g157) // defaulting to System.Runtime.CompilerServices.CallerMemberName
+		return (new MemberIdentifier(parameter.Name, parameter.TypeName, false, TypeScope.Instance.CurrentNamespace, false, "", false, false, parameter.Signature) // defaulting to System.Runtime.CompilerServices.CallerMemberName
 		{
-			Sources = {parameter._g1085}
+			Sources = {parameter.DeclaringTypeName}
 		});
 	}
 

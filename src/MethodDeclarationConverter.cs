@@ -1155,15 +1155,15 @@ internal static class MethodDeclarationConverter {
         if (typeName == "System.Object") {
             return false;
         }
-        _g304 type = CSConvert.Converter._g113(typeName, arity);
+        ReferencedType type = CSConvert.Converter._g113(typeName, arity);
         if (type != null) {
             if (App.IsCancelled) {
                 return false;
             }
-            if (type._g309 == "System.Windows.Forms.Control") {
+            if (type.FullName == "System.Windows.Forms.Control") {
                 return true;
             }
-            return type._g310 != null && IsControlType(type._g310.BaseName, type._g310.TypeArgumentCount);
+            return type.BaseClass != null && IsControlType(type.BaseClass.BaseName, type.BaseClass.TypeArgumentCount);
         }
         return false;
     }

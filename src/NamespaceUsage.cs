@@ -110,7 +110,7 @@ sealed class NamespaceUsage
                         {
                             if (nameToCheck == name)
                             {
-                                if (!UserSymbolTracker.Instance._g2704(name) && !UserSymbolTracker.Instance._g2722(name) && !UserSymbolTracker.Instance._g2710(name) && !UserSymbolTracker.Instance._g2725(name) && !UserSymbolTracker.Instance._g2714(name) && !UserSymbolTracker.Instance.IsEventInCurrentNamespace(name) && !UserSymbolTracker.Instance.IsEventInAnyEnclosingNamespace(name))
+                                if (!UserSymbolTracker.Instance.IsLocalInScope(name) && !UserSymbolTracker.Instance.IsMethodOfCurrentType(name) && !UserSymbolTracker.Instance.IsFieldInScope(name) && !UserSymbolTracker.Instance.IsFieldInScopeIgnoringCase(name) && !UserSymbolTracker.Instance.IsPropertyInScopeIgnoringCase(name) && !UserSymbolTracker.Instance.IsEventInCurrentNamespace(name) && !UserSymbolTracker.Instance.IsEventInAnyEnclosingNamespace(name))
                                 {
                                     if (name == "Nullable")
                                         nullable = true;

@@ -20,7 +20,7 @@ internal static class SnippetConverter
 		}
 
 		string typeName = declaration.Substring(0, declaration.Length - name.Length).Trim();
-		if (!IdentifierHelper.IsQualifiedName(typeName.TrimEnd('?')) || UserSymbolTracker.Instance._g2704(name))
+		if (!IdentifierHelper.IsQualifiedName(typeName.TrimEnd('?')) || UserSymbolTracker.Instance.IsLocalInScope(name))
 		{
 			return;
 		}

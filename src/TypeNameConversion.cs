@@ -96,7 +96,7 @@ internal static class TypeNameConversion
 				if (CodeAnalysis.IsLiteral(expression)) // a literal like Nothing, 5, or "abc" or when using option strict off: MyObject
 					return true;
 
-				if (UserSymbolTracker.Instance._g2749(expression) != null || UserSymbolTracker.Instance._g1040(expression)) // an out-of-order local declaration or a local method
+				if (UserSymbolTracker.Instance.FindVariable(expression) != null || UserSymbolTracker.Instance.IsMemberOfCurrentType(expression)) // an out-of-order local declaration or a local method
 					return true;
 
 				if (CSConvert.Converter.HasKnownMemberAfterDot(expression, TypeScope.Instance.GetTypeName()))
@@ -278,42 +278,42 @@ internal static class TypeNameConversion
 	}
 
 
-	public static _g3609 FindMethod(string name, int arity, IReadOnlyDictionary<string, List<_g3609>> methods)
+	public static InterfaceEntry FindMethod(string name, int arity, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
 	{
 		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
 			foreach (var method in methods[key])
-				if (method._g232 == arity && method._g309 == name)
+				if (method.Arity == arity && method.FullName == name)
 					return method;
 
 		return null;
 	}
 
-	public static _g3609 FindMethodByArity(string name, int arity, IReadOnlyDictionary<string, List<_g3609>> methods)
+	public static InterfaceEntry FindMethodByArity(string name, int arity, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
 	{
 		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
-			return Copyright_LorriVik_g3076._g3175<_g3609>(name, arity, methods[key]);
+			return Copyright_LorriVik_g3076._g3175<InterfaceEntry>(name, arity, methods[key]);
 
 		return null;
 	}
 
-	public static bool ContainsMethod(string name, int arity, IReadOnlyDictionary<string, List<_g3609>> methods)
+	public static bool ContainsMethod(string name, int arity, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
 	{
 		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
 			foreach (var method in methods[key])
-				if (method._g232 == arity && method._g309 == name)
+				if (method.Arity == arity && method.FullName == name)
 					return true;
 
 		return false;
 	}
 
 
-	public static bool TryResolveMethodCall(bool searchCurrentFile, string methodName, string typeArguments, int arity, string containingType, int parameterCount, IReadOnlyList<string> parameterTypes, string returnType, out bool foundOverload, out string resolvedName, out bool isOverload, out string resolvedTypeArguments, out List<string> substitutionParameters, out string firstTypeArgument, bool skipSelf, IReadOnlyDictionary<string, List<_g3609>> methods)
+	public static bool TryResolveMethodCall(bool searchCurrentFile, string methodName, string typeArguments, int arity, string containingType, int parameterCount, IReadOnlyList<string> parameterTypes, string returnType, out bool foundOverload, out string resolvedName, out bool isOverload, out string resolvedTypeArguments, out List<string> substitutionParameters, out string firstTypeArgument, bool skipSelf, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
 	{
 		substitutionParameters = null; // method-call substitution parameters or the object created by a new-call
 		firstTypeArgument = ""; // first type argument (substitution) for a Func or Action lambda (in this case, second substitution type parameter is type arg 1)
@@ -331,7 +331,7 @@ internal static class TypeNameConversion
 		string signatureKey = BuildSignatureKey(containingType, parameterCount, parameterTypes, returnType);
 
 		string matchingKey = "";
-		if (methodFound._g2674.ContainsKey(signatureKey))
+		if (methodFound.Methods.ContainsKey(signatureKey))
 			matchingKey = signatureKey;
 		else
 		{
@@ -349,8 +349,8 @@ internal static class TypeNameConversion
 			}
 
 			if (typeArgumentNames != null && typeArgumentNames.Count > 0)
-				foreach (string candidateKey in methodFound._g2674.Keys)
-					if (methodFound._g2674[candidateKey].ParameterCount == parameterCount && methodFound._g2674[candidateKey].Copyright_LorriVik_g3596 == containingType)
+				foreach (string candidateKey in methodFound.Methods.Keys)
+					if (methodFound.Methods[candidateKey].ParameterCount == parameterCount && methodFound.Methods[candidateKey].MemberName == containingType)
 					{
 						string temp = candidateKey;
 						for (int i = 0; i < typeArgumentNames.Count; i++)
@@ -366,21 +366,21 @@ internal static class TypeNameConversion
 					}
 		}
 
-		if (matchingKey.Length > 0 && methodFound._g2674.ContainsKey(matchingKey))
+		if (matchingKey.Length > 0 && methodFound.Methods.ContainsKey(matchingKey))
 		{
-			resolvedName = methodFound._g309;
+			resolvedName = methodFound.FullName;
 
 			resolvedTypeArguments = "";
 
-			substitutionParameters = methodFound._g2674[matchingKey].SubstitutionParameters;
+			substitutionParameters = methodFound.Methods[matchingKey].SubstitutionParameters;
 
-			firstTypeArgument = methodFound._g2674[matchingKey].FirstTypeArgument;
+			firstTypeArgument = methodFound.Methods[matchingKey].FirstTypeArgument;
 
 			return true;
 		}
 		else
 		{
-			foreach (Copyright_LorriVik_g3606 overload in methodFound.BaseInterfaces)
+			foreach (BaseInterface overload in methodFound.BaseInterfaces)
 			{
 				if (App.IsCancelled)
 					break;
@@ -470,7 +470,7 @@ internal static class TypeNameConversion
 		return false;
 	}
 
-	public static bool TryResolveDelegateType(bool searchCurrentFile, string methodName, string delegateType, int arity, out string resolvedName, bool skipSelf, IReadOnlyDictionary<string, List<_g3609>> methods)
+	public static bool TryResolveDelegateType(bool searchCurrentFile, string methodName, string delegateType, int arity, out string resolvedName, bool skipSelf, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
 	{
 		var methodFound = FindMethodByArity(methodName, arity, methods);
 
@@ -479,9 +479,9 @@ internal static class TypeNameConversion
 			resolvedName = "";
 			return false;
 		}
-		else if (methodFound._g3610.Contains(delegateType))
+		else if (methodFound.MemberNames.Contains(delegateType))
 		{
-			resolvedName = methodFound._g309;
+			resolvedName = methodFound.FullName;
 
 			return true;
 		}

@@ -68,7 +68,7 @@ internal sealed class TypeScope : TypeScopeBase
 		get
 		{
 			return types.Count == 1 && CurrentType.Kind == TypeOrNamespaceType.ClassType && CurrentType.Name == "Program"
-				&& !UserSymbolTracker.Instance._g1040(VBKeywords.Main);
+				&& !UserSymbolTracker.Instance.IsMemberOfCurrentType(VBKeywords.Main);
 		}
 	}
 

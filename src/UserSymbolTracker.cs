@@ -1,14 +1,14 @@
-internal sealed class UserSymbolTracker : _g1035
+internal sealed class UserSymbolTracker : UserSymbolTable
 {
 	private bool trackingProjectField;
 
 	#region User Symbols
 
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3592>> delegateTypeMappings = [];
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<DelegateEntry>> delegateTypeMappings = [];
 
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<MemberIdentifier>> eventsByNamespace = [];
 
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>> externalTypesByName = [];
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<InterfaceEntry>> externalTypesByName = [];
 
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> addHandlerStatements = [];
 
@@ -35,16 +35,16 @@ internal sealed class UserSymbolTracker : _g1035
 		handlerReceivers.Clear();
 		addHandlerStatements.Clear();
 		convertedHeaderCounts.Clear();
-		Copyright_LorriVik_g1036();
+		ClearSymbols();
 	}
 
 	public void RemoveOutOfScopeLocals()
 	{
-		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
+		for (int i = 0; i < Locals.Count; i++)
 		{
-			if (Copyright_LorriVik_g2671[i]._g4058 == -1)
+			if (Locals[i]._g4058 == -1)
 			{
-				Copyright_LorriVik_g2671.RemoveAt(i);
+				Locals.RemoveAt(i);
 				i--;
 			}
 		}
@@ -52,12 +52,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrimLocals(int scopeDepth)
 	{
-		Copyright_LorriVik_g816._g817(scopeDepth, Copyright_LorriVik_g2671);
+		Copyright_LorriVik_g816._g817(scopeDepth, Locals);
 	}
 
 	public void ClearLocals()
 	{
-		Copyright_LorriVik_g2671.Clear();
+		Locals.Clear();
 	}
 
 	public void ImportAliasedEvents(string sourceNamespace, string aliasQualifier, string aliasName, string typeName)
@@ -131,13 +131,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		get
 		{
-			if (_g2674.Count > 0)
+			if (Methods.Count > 0)
 			{
-				foreach (string namespaceKey in _g2674.Keys)
+				foreach (string namespaceKey in Methods.Keys)
 				{
-					foreach (MemberConversionInfo method in _g2674[namespaceKey])
+					foreach (MemberConversionInfo method in Methods[namespaceKey])
 					{
-						if (!method.IsModuleLevel && !method.Signature._g552 && (method.Signature._g550 == "get_Item" || method.Signature._g550 == VBKeywords.Me))
+						if (!method.IsModuleLevel && !method.Signature._g552 && (method.Signature.Name == "get_Item" || method.Signature.Name == VBKeywords.Me))
 						{
 							return true;
 						}
@@ -153,13 +153,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2674.ContainsKey(currentNamespace))
+		if (Methods.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = Methods[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i].Signature._g550 == name && !methodSymbols[i].FormControlsUsed && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount)
+				if (methodSymbols[i].Signature.Name == name && !methodSymbols[i].FormControlsUsed && methodSymbols[i].Signature.ParameterCount == parameterCount)
 				{
 					return true;
 				}
@@ -173,13 +173,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2674.ContainsKey(currentNamespace))
+		if (Methods.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = Methods[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i].Signature._g550 == name && methodSymbols[i].FormControlsUsed && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount && System.Linq.Enumerable.SequenceEqual(methodSymbols[i].TypeParameters ?? [], parameterTypes ?? []))
+				if (methodSymbols[i].Signature.Name == name && methodSymbols[i].FormControlsUsed && methodSymbols[i].Signature.ParameterCount == parameterCount && System.Linq.Enumerable.SequenceEqual(methodSymbols[i].TypeParameters ?? [], parameterTypes ?? []))
 				{
 					if (methodSymbols[i].SimpleAssignExpression == interfaceName || StringHelper.EndsWith(methodSymbols[i].SimpleAssignExpression, "." + interfaceName) || StringHelper.EndsWith(interfaceName, "." + methodSymbols[i].SimpleAssignExpression))
 					{
@@ -222,13 +222,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2674.ContainsKey(currentNamespace))
+		if (Methods.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = Methods[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i].Signature._g552 && StringHelper._g2617(methodSymbols[i].Signature._g550, name))
+				if (!methodSymbols[i].Signature._g552 && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
 				{
 					return true;
 				}
@@ -242,13 +242,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2674.ContainsKey(currentNamespace))
+		if (Methods.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = Methods[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i].Signature._g552 && methodSymbols[i].Signature.Copyright_LorriVik_g556 == parameterCount && StringHelper._g2617(methodSymbols[i].Signature._g550, name))
+				if (!methodSymbols[i].Signature._g552 && methodSymbols[i].Signature.ParameterCount == parameterCount && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
 				{
 					return true;
 				}
@@ -262,13 +262,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2674.ContainsKey(currentNamespace))
+		if (Methods.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
+			System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = Methods[currentNamespace];
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i].Signature._g553 && StringHelper._g2617(methodSymbols[i].Signature._g550, name))
+				if (methodSymbols[i].Signature.IsProperty && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
 				{
 					return true;
 				}
@@ -282,13 +282,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2672.ContainsKey(currentNamespace))
+		if (FieldsByType.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.List<_g4053> typeSymbols = _g2672[currentNamespace];
+			System.Collections.Generic.List<_g4053> typeSymbols = FieldsByType[currentNamespace];
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
-				if (StringHelper._g2617(typeSymbols[i]._g550, name))
+				if (StringHelper._g2617(typeSymbols[i].Name, name))
 				{
 					field = typeSymbols[i];
 					return true;
@@ -304,13 +304,13 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2672.ContainsKey(currentNamespace))
+		if (FieldsByType.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.List<_g4053> typeSymbols = _g2672[currentNamespace];
+			System.Collections.Generic.List<_g4053> typeSymbols = FieldsByType[currentNamespace];
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
-				if (StringHelper._g2617(typeSymbols[i]._g550, name))
+				if (StringHelper._g2617(typeSymbols[i].Name, name))
 				{
 					return true;
 				}
@@ -327,9 +327,9 @@ internal sealed class UserSymbolTracker : _g1035
 			return false;
 		}
 
-		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
+		for (int i = 0; i < Locals.Count; i++)
 		{
-			if (StringHelper._g2617(Copyright_LorriVik_g2671[i]._g550, name))
+			if (StringHelper._g2617(Locals[i].Name, name))
 			{
 				return true;
 			}
@@ -345,9 +345,9 @@ internal sealed class UserSymbolTracker : _g1035
 			return false;
 		}
 
-		for (int i = 0; i < Copyright_LorriVik_g2671.Count; i++)
+		for (int i = 0; i < Locals.Count; i++)
 		{
-			if (Copyright_LorriVik_g2671[i]._g4058 == 0 && StringHelper._g2617(Copyright_LorriVik_g2671[i]._g550, name))
+			if (Locals[i]._g4058 == 0 && StringHelper._g2617(Locals[i].Name, name))
 			{
 				return true;
 			}
@@ -391,7 +391,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (HasFieldNamed(eventName, out _g4053 field))
 		{
-			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field._g550, RenameKind.None));
+			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field.Name, RenameKind.None));
 		}
 
 		int index = StringHelper.IndexOf(declaration, "." + eventName);
@@ -430,17 +430,17 @@ internal sealed class UserSymbolTracker : _g1035
 
 		int rank = sReturnTypeRankSpecifier.Length > 0 ? GenericArguments.CountTypeArguments(sReturnTypeRankSpecifier) : 0;
 
-		_g3592 delegateMapping = FindDelegateMapping(sReturnType, rank);
+		DelegateEntry delegateMapping = FindDelegateMapping(sReturnType, rank);
 
 		_g549 delegateInfo;
 
 		if (delegateMapping != null)
 		{
-			delegateInfo = new _g549(eventName, delegateMapping.Copyright_LorriVik_g551, false, false, delegateMapping.Copyright_LorriVik_g556, delegateMapping._g557, false, isStatic, false);
+			delegateInfo = new _g549(eventName, delegateMapping.ReturnsValue, false, false, delegateMapping.ParameterCount, delegateMapping.RequiredParameterCount, false, isStatic, false);
 		}
-		else if (CSConvert.Converter.GetExtensionMethods(sReturnType, rank) is _g3592 libraryMapping)
+		else if (CSConvert.Converter.GetExtensionMethods(sReturnType, rank) is DelegateEntry libraryMapping)
 		{
-			delegateInfo = new _g549(eventName, libraryMapping.Copyright_LorriVik_g551, false, false, libraryMapping.Copyright_LorriVik_g556, libraryMapping._g557, false, isStatic, false);
+			delegateInfo = new _g549(eventName, libraryMapping.ReturnsValue, false, false, libraryMapping.ParameterCount, libraryMapping.RequiredParameterCount, false, isStatic, false);
 		}
 		else
 		{
@@ -480,7 +480,7 @@ internal sealed class UserSymbolTracker : _g1035
 			return null;
 		}
 
-		if (_g2704(name))
+		if (IsLocalInScope(name))
 		{
 			return null;
 		}
@@ -501,12 +501,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 		_g4053 symbol = new _g4053(name, false, "", "", typeName, sPostConversionName, result, scopeDepth, isConstant, false, initializer, cbsAnnotation, false, false, isImplicitlyTyped, pascalName, matchedTypeName);
 
-		if (_g2704(name))
+		if (IsLocalInScope(name))
 		{
-			_g778._g804(name, Copyright_LorriVik_g2671);
+			_g778._g804(name, Locals);
 		}
 
-		Copyright_LorriVik_g2671.Add(symbol);
+		Locals.Add(symbol);
 
 		return symbol;
 	}
@@ -557,28 +557,28 @@ internal sealed class UserSymbolTracker : _g1035
 			expectedTypeParamCount = TypeScope.Instance.TypeParameterCount;
 		}
 
-		if (_g2672.TryGetValue(namespaceKey, out System.Collections.Generic.List<_g4053> typeSymbols))
+		if (FieldsByType.TryGetValue(namespaceKey, out System.Collections.Generic.List<_g4053> typeSymbols))
 		{
 			typeSymbols.Add(symbol);
 		}
 		else
 		{
-			_g2672.Add(namespaceKey, [symbol]);
+			FieldsByType.Add(namespaceKey, [symbol]);
 		}
 
 		if (!isExternal && !isEvent)
 		{
-			if (_g2673.TryGetValue(name, out System.Collections.Generic.List<_g4053> shortNameTypeSymbols))
+			if (FieldsByName.TryGetValue(name, out System.Collections.Generic.List<_g4053> shortNameTypeSymbols))
 			{
 				shortNameTypeSymbols.Add(symbol);
 			}
 			else
 			{
-				_g2673.Add(name, [symbol]);
+				FieldsByName.Add(name, [symbol]);
 			}
 		}
 
-		_g4038 typeSymbol = Copyright_LorriVik_g2686(namespaceKey, expectedTypeParamCount);
+		_g4038 typeSymbol = ResolveType(namespaceKey, expectedTypeParamCount);
 
 		if (typeSymbol != null)
 		{
@@ -599,27 +599,27 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (typeInfo != null)
 		{
-			typeInfo.Copyright_LorriVik_g316(name, false, CodeOrigin.UserCode, false);
+			typeInfo.AddField(name, false, CodeOrigin.UserCode, false);
 		}
 
 		_g4053 memberSymbol = new _g4053(name, true, declaringNamespace, typeName, typeName, "", VariableKind.None, 0, true, true, "", "", false, false, false, "", "");
 
-		if (_g2672.TryGetValue(typeName, out System.Collections.Generic.List<_g4053> typeSymbols))
+		if (FieldsByType.TryGetValue(typeName, out System.Collections.Generic.List<_g4053> typeSymbols))
 		{
 			typeSymbols.Add(memberSymbol);
 		}
 		else
 		{
-			_g2672.Add(typeName, [memberSymbol]);
+			FieldsByType.Add(typeName, [memberSymbol]);
 		}
 
-		if (_g2673.TryGetValue(name, out System.Collections.Generic.List<_g4053> shortNameTypeSymbols))
+		if (FieldsByName.TryGetValue(name, out System.Collections.Generic.List<_g4053> shortNameTypeSymbols))
 		{
 			shortNameTypeSymbols.Add(memberSymbol);
 		}
 		else
 		{
-			_g2673.Add(name, [memberSymbol]);
+			FieldsByName.Add(name, [memberSymbol]);
 		}
 	}
 
@@ -889,24 +889,24 @@ internal sealed class UserSymbolTracker : _g1035
 
 		bool hasSameSignatureMethod = !isConstructor && HasInstanceMethodNamed(name, parameterCount);
 
-		_g2440.Copyright_LorriVik_g2441(newMethod, _g2674);
+		MethodShadowing.MarkHiddenAndShadowed(newMethod, Methods);
 
-		if (!_g2674.ContainsKey(currentNamespace))
+		if (!Methods.ContainsKey(currentNamespace))
 		{
-			_g2674.Add(currentNamespace, []);
+			Methods.Add(currentNamespace, []);
 		}
 
-		_g2674[currentNamespace].Add(newMethod);
+		Methods[currentNamespace].Add(newMethod);
 
 		if (!noAccessModifier && !isOverride)
 		{
-			if (_g2675.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> namedMethods))
+			if (MethodsByName.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> namedMethods))
 			{
 				namedMethods.Add(newMethod);
 			}
 			else
 			{
-				_g2675.Add(name, [newMethod]);
+				MethodsByName.Add(name, [newMethod]);
 			}
 		}
 
@@ -914,12 +914,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 		if (HasFieldNamed(name, out _g4053 field))
 		{
-			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field._g550, RenameKind.None));
+			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field.Name, RenameKind.None));
 		}
 
 		if (hasSameSignatureMethod)
 		{
-			newMethod.SetExtension(VariableKind.SameSignatureMethods, Options.ConversionOptions.ApplyRenamingToken(newMethod.Signature._g550, RenameKind.None));
+			newMethod.SetExtension(VariableKind.SameSignatureMethods, Options.ConversionOptions.ApplyRenamingToken(newMethod.Signature.Name, RenameKind.None));
 		}
 
 		if (TypeScope.Instance.CurrentNamespace.Length > 0)
@@ -940,13 +940,13 @@ internal sealed class UserSymbolTracker : _g1035
 		return newMethod;
 	}
 
-	public System.Collections.Generic.IReadOnlyDictionary<string, _g3595> GetExternalMethods(string typeName, int typeParameterCount)
+	public System.Collections.Generic.IReadOnlyDictionary<string, InterfaceMember> GetExternalMethods(string typeName, int typeParameterCount)
 	{
-		_g3609 externalType = TypeNameConversion.FindMethodByArity(typeName, typeParameterCount, externalTypesByName);
+		InterfaceEntry externalType = TypeNameConversion.FindMethodByArity(typeName, typeParameterCount, externalTypesByName);
 
 		if (externalType != null)
 		{
-			return externalType._g2674;
+			return externalType.Methods;
 		}
 
 		return null;
@@ -954,11 +954,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public System.Collections.Generic.HashSet<string> GetExternalMemberNames(string typeName, int typeParameterCount)
 	{
-		_g3609 externalType = TypeNameConversion.FindMethodByArity(typeName, typeParameterCount, externalTypesByName);
+		InterfaceEntry externalType = TypeNameConversion.FindMethodByArity(typeName, typeParameterCount, externalTypesByName);
 
 		if (externalType != null)
 		{
-			return externalType._g3610;
+			return externalType.MemberNames;
 		}
 
 		return null;
@@ -1048,17 +1048,17 @@ internal sealed class UserSymbolTracker : _g1035
 
 		System.Collections.Generic.List<MemberConversionInfo> methodList = null;
 
-		if (_g2674.ContainsKey(namespaceName))
+		if (Methods.ContainsKey(namespaceName))
 		{
-			methodList = _g2674[namespaceName];
+			methodList = Methods[namespaceName];
 		}
 		else
 		{
-			foreach (string partialVariationNamespace in _g2674.Keys)
+			foreach (string partialVariationNamespace in Methods.Keys)
 			{
 				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
 				{
-					methodList = _g2674[partialVariationNamespace];
+					methodList = Methods[partialVariationNamespace];
 
 					break;
 				}
@@ -1071,7 +1071,7 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				if (!methodList[i].IsModuleLevel && !methodList[i].Signature._g554)
 				{
-					if (methodList[i].Signature._g550 == name || (methodList[i].Signature._g550 == "Me" && name == "get_Item"))
+					if (methodList[i].Signature.Name == name || (methodList[i].Signature.Name == "Me" && name == "get_Item"))
 					{
 						if (methodList[i].FormControlsUsed)
 						{
@@ -1091,17 +1091,17 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		System.Collections.Generic.List<MemberConversionInfo> methodList = null;
 
-		if (_g2674.ContainsKey(namespaceName))
+		if (Methods.ContainsKey(namespaceName))
 		{
-			methodList = _g2674[namespaceName];
+			methodList = Methods[namespaceName];
 		}
 		else
 		{
-			foreach (string partialVariationNamespace in _g2674.Keys)
+			foreach (string partialVariationNamespace in Methods.Keys)
 			{
 				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
 				{
-					methodList = _g2674[partialVariationNamespace];
+					methodList = Methods[partialVariationNamespace];
 
 					break;
 				}
@@ -1112,7 +1112,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < methodList.Count; ++i)
 			{
-				if (methodList[i].Signature._g554 && !methodList[i].IsModuleLevel && methodList[i].Signature._g550 == name)
+				if (methodList[i].Signature._g554 && !methodList[i].IsModuleLevel && methodList[i].Signature.Name == name)
 				{
 					return true;
 				}
@@ -1128,17 +1128,17 @@ internal sealed class UserSymbolTracker : _g1035
 
 		System.Collections.Generic.List<MemberConversionInfo> invocables = null;
 
-		if (_g2674.ContainsKey(TypeScope.Instance.CurrentNamespace))
+		if (Methods.ContainsKey(TypeScope.Instance.CurrentNamespace))
 		{
-			invocables = _g2674[TypeScope.Instance.CurrentNamespace];
+			invocables = Methods[TypeScope.Instance.CurrentNamespace];
 		}
 		else
 		{
-			foreach (string partialVariationNamespace in _g2674.Keys)
+			foreach (string partialVariationNamespace in Methods.Keys)
 			{
 				if (Copyright_LorriVik_g3076._g3179(TypeScope.Instance.CurrentNamespace, partialVariationNamespace))
 				{
-					invocables = _g2674[partialVariationNamespace];
+					invocables = Methods[partialVariationNamespace];
 
 					break;
 				}
@@ -1151,7 +1151,7 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				if (invocables[i].QualifyingTypeNames.Count == 0)
 				{
-					if (invocables[i].Signature._g550 == name || (invocables[i].Signature._g550 == "Me" && name == "get_Item"))
+					if (invocables[i].Signature.Name == name || (invocables[i].Signature.Name == "Me" && name == "get_Item"))
 					{
 						returnList.Add(invocables[i]);
 					}
@@ -1166,22 +1166,22 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2674.ContainsKey(currentNamespace))
+		if (Methods.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.List<MemberConversionInfo> invocables = _g2674[currentNamespace];
+			System.Collections.Generic.List<MemberConversionInfo> invocables = Methods[currentNamespace];
 
 			for (int i = 0; i < invocables.Count; i++)
 			{
-				if (invocables[i].Signature.Copyright_LorriVik_g556 == parameterCount && invocables[i].Signature._g550 == name)
+				if (invocables[i].Signature.ParameterCount == parameterCount && invocables[i].Signature.Name == name)
 				{
 					for (int j = 0; j < invocables.Count; j++)
 					{
-						if (j != i && invocables[j].Signature.Copyright_LorriVik_g556 == parameterCount && invocables[j].Signature._g550 == name)
+						if (j != i && invocables[j].Signature.ParameterCount == parameterCount && invocables[j].Signature.Name == name)
 						{
 							bool bAllPairwiseMatchParamTypes = true;
 							bool bAnyParamModifierDifferents = false;
 
-							for (int k = 0; k < invocables[i].Signature.Copyright_LorriVik_g556; k++)
+							for (int k = 0; k < invocables[i].Signature.ParameterCount; k++)
 							{
 								if (invocables[i].Parameters[k].TypeName == invocables[j].Parameters[k].TypeName)
 								{
@@ -1387,7 +1387,7 @@ internal sealed class UserSymbolTracker : _g1035
 			}
 		}
 
-		_g3592 delegateSignatureMapping = new _g3592(sCurrentNamespaceDelegateKey, sPostDelegateKeyword != "void", sVbParams, returnTypeRank, cParsedParams, cRequiredSignatureMatchingParams, varParams, parameterTypes);
+		DelegateEntry delegateSignatureMapping = new DelegateEntry(sCurrentNamespaceDelegateKey, sPostDelegateKeyword != "void", sVbParams, returnTypeRank, cParsedParams, cRequiredSignatureMatchingParams, varParams, parameterTypes);
 
 		if (!delegateTypeMappings.ContainsKey(delegateName))
 		{
@@ -1399,7 +1399,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackExternalMethod(string header, string typeName, System.Collections.Generic.IReadOnlyList<string> typeParameters)
 	{
-		_g3609 externalType = TypeNameConversion.FindMethod(typeName, typeParameters.Count, externalTypesByName);
+		InterfaceEntry externalType = TypeNameConversion.FindMethod(typeName, typeParameters.Count, externalTypesByName);
 
 		if (externalType == null)
 		{
@@ -1457,12 +1457,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void TrackExternalMemberName(string declaration, string typeName, int typeParameterCount)
 	{
-		_g3609 externalType = TypeNameConversion.FindMethod(typeName, typeParameterCount, externalTypesByName);
+		InterfaceEntry externalType = TypeNameConversion.FindMethod(typeName, typeParameterCount, externalTypesByName);
 
 		if (externalType != null)
 		{
 			string memberName = DeclarationAnalyzer.GetDeclaredName(declaration);
-			externalType.Copyright_LorriVik_g3611(memberName);
+			externalType.AddMemberName(memberName);
 		}
 	}
 
@@ -1478,7 +1478,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			Add(typeName, generatedClassSymbol);
 
-			System.Collections.Generic.List<Copyright_LorriVik_g3606> typeArgs = [];
+			System.Collections.Generic.List<BaseInterface> typeArgs = [];
 
 			int iOfIndex = DeclarationAnalyzer.FindBaseListColon(declaration);
 
@@ -1534,11 +1534,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 					int rankSpecifier = GenericArguments.CountTypeArguments(typeArgLast);
 
-					typeArgs.Add(new Copyright_LorriVik_g3606(scTypeArgMost, constraintPart, rankSpecifier));
+					typeArgs.Add(new BaseInterface(scTypeArgMost, constraintPart, rankSpecifier));
 				}
 			}
 
-			_g3609 methodsByName = new _g3609(namespaceName, typeArgs, typeParameters != null ? typeParameters.Count : 0);
+			InterfaceEntry methodsByName = new InterfaceEntry(namespaceName, typeArgs, typeParameters != null ? typeParameters.Count : 0);
 
 			if (!externalTypesByName.ContainsKey(typeName))
 			{
@@ -1557,12 +1557,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void RenameFieldsInCurrentNamespace(ref string line, bool isDeclaration, MainPass context)
 	{
-		if (_g2672.Count == 0)
+		if (FieldsByType.Count == 0)
 		{
 			return;
 		}
 
-		if (_g2672.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<_g4053> typeSymbols))
+		if (FieldsByType.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<_g4053> typeSymbols))
 		{
 			foreach (_g4053 typeSymbol in typeSymbols)
 			{
@@ -1573,7 +1573,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void RenameFieldsInEnclosingNamespace(ref string line, bool isDeclaration, MainPass context)
 	{
-		if (_g2672.Count == 0)
+		if (FieldsByType.Count == 0)
 		{
 			return;
 		}
@@ -1585,7 +1585,7 @@ internal sealed class UserSymbolTracker : _g1035
 			int iLastPeriod = namespaceQualifiedName.LastIndexOf('.');
 			string sEnclosingNamespace = namespaceQualifiedName.Substring(0, iLastPeriod);
 
-			if (_g2672.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<_g4053> typeSymbols))
+			if (FieldsByType.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<_g4053> typeSymbols))
 			{
 				foreach (_g4053 typeSymbol in typeSymbols)
 				{
@@ -1597,7 +1597,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void RenameLocals(ref string line, bool isDeclaration, MainPass context)
 	{
-		foreach (_g4053 typeSymbol in Copyright_LorriVik_g2671)
+		foreach (_g4053 typeSymbol in Locals)
 		{
 			typeSymbol._g4065(ref line, isDeclaration, context);
 		}
@@ -1605,7 +1605,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void RenameQualifiedFieldReferences(ref string line, bool isDeclaration, MainPass context)
 	{
-		if (_g2673.Count == 0)
+		if (FieldsByName.Count == 0)
 		{
 			return;
 		}
@@ -1623,7 +1623,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			string name = IdentifierHelper.GetIdentifierAt(line, innerStart);
 
-			if (name.Length > 0 && _g2673.TryGetValue(name, out System.Collections.Generic.List<_g4053> typeSymbols))
+			if (name.Length > 0 && FieldsByName.TryGetValue(name, out System.Collections.Generic.List<_g4053> typeSymbols))
 			{
 				foreach (_g4053 typeSymbol in typeSymbols)
 				{
@@ -1643,12 +1643,12 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void RenameMethodReferencesInCurrentNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
 	{
-		if (_g2674.Count == 0)
+		if (Methods.Count == 0)
 		{
 			return;
 		}
 
-		if (_g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
+		if (Methods.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
 		{
 			foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 			{
@@ -1662,7 +1662,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void RenameMethodReferencesInEnclosingNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
 	{
-		if (_g2674.Count == 0)
+		if (Methods.Count == 0)
 		{
 			return;
 		}
@@ -1674,7 +1674,7 @@ internal sealed class UserSymbolTracker : _g1035
 			int iLastPeriod = namespaceQualifiedName.LastIndexOf('.');
 			string sEnclosingNamespace = namespaceQualifiedName.Substring(0, iLastPeriod);
 
-			if (_g2674.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
+			if (Methods.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
 			{
 				foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 				{
@@ -1686,7 +1686,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void RenameStaticMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
 	{
-		if (_g2674.Count == 0)
+		if (Methods.Count == 0)
 		{
 			return;
 		}
@@ -1695,7 +1695,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		int indexReceiverStartsWithMe = StringHelper.IndexOfWord(line, "Me.New", 0, true);
 
-		if (indexReceiverStartsWithMe > -1 && _g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
+		if (indexReceiverStartsWithMe > -1 && Methods.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
 		{
 			foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 			{
@@ -1706,7 +1706,7 @@ internal sealed class UserSymbolTracker : _g1035
 			}
 		}
 
-		if (_g2675.Count > 0)
+		if (MethodsByName.Count > 0)
 		{
 			string sParentClassIfDefined = TypeScope.Instance.BaseClassName;
 
@@ -1714,7 +1714,7 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				int indexMyBaseReceiver = StringHelper.IndexOfWord(line, "MyBase.New(", 0, true);
 
-				if (indexMyBaseReceiver > -1 && _g2675.TryGetValue(sParentClassIfDefined, out System.Collections.Generic.List<MemberConversionInfo> baseMethodsForNamespace))
+				if (indexMyBaseReceiver > -1 && MethodsByName.TryGetValue(sParentClassIfDefined, out System.Collections.Generic.List<MemberConversionInfo> baseMethodsForNamespace))
 				{
 					foreach (MemberConversionInfo baseMethodForNamespace in baseMethodsForNamespace)
 					{
@@ -1743,19 +1743,19 @@ internal sealed class UserSymbolTracker : _g1035
 			{
 				string nameNoAlias = ExpressionHelper._g2797(name);
 
-				foreach (string possibleNamespace in _g2674.Keys)
+				foreach (string possibleNamespace in Methods.Keys)
 				{
 					System.Nullable<bool> insensitivelyMatchingNamespaces = null;
 
 					bool bInnerLoopBreak = false;
 
-					foreach (MemberConversionInfo invocable in _g2674[possibleNamespace])
+					foreach (MemberConversionInfo invocable in Methods[possibleNamespace])
 					{
 						if (invocable.Signature._g552)
 						{
 							if (!invocable.IsModuleLevel || possibleNamespace == TypeScope.Instance.CurrentNamespace)
 							{
-								if (nameNoAlias == invocable.Signature._g550)
+								if (nameNoAlias == invocable.Signature.Name)
 								{
 									if (insensitivelyMatchingNamespaces == null)
 									{
@@ -1787,7 +1787,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public void RenameQualifiedMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
 	{
-		if (_g2675.Count == 0)
+		if (MethodsByName.Count == 0)
 		{
 			return;
 		}
@@ -1805,7 +1805,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			string name = IdentifierHelper.GetIdentifierAt(line, innerStart);
 
-			if (name.Length > 0 && _g2675.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
+			if (name.Length > 0 && MethodsByName.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> methodsForNamespace))
 			{
 				foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 				{
@@ -1913,22 +1913,22 @@ internal sealed class UserSymbolTracker : _g1035
 
 		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
-		if (!_g2674.ContainsKey(namespaceQualifiedName))
+		if (!Methods.ContainsKey(namespaceQualifiedName))
 		{
-			_g2674.Add(namespaceQualifiedName, []);
+			Methods.Add(namespaceQualifiedName, []);
 		}
 
-		_g2674[namespaceQualifiedName].Add(method);
+		Methods[namespaceQualifiedName].Add(method);
 
 		if (!method.IsGlobalLevel)
 		{
-			if (_g2675.TryGetValue(method.Signature._g550, out System.Collections.Generic.List<MemberConversionInfo> localMethods))
+			if (MethodsByName.TryGetValue(method.Signature.Name, out System.Collections.Generic.List<MemberConversionInfo> localMethods))
 			{
 				localMethods.Add(method);
 			}
 			else
 			{
-				_g2675.Add(method.Signature._g550, [method]);
+				MethodsByName.Add(method.Signature.Name, [method]);
 			}
 		}
 
@@ -1938,7 +1938,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 			if (typeInfo != null)
 			{
-				typeInfo.Copyright_LorriVik_g4046(member.tokenized_identifier_name, member.parameters.Copyright_LorriVik_g551, member.parameters.Copyright_LorriVik_g556, member.parameters._g557, member.parameters.Copyright_LorriVik_g551 && member._modifications_data.Copyright_LorriVik_g566.Length > 0, CodeOrigin.CustomAssemblyCode, false, member.parameters._g559);
+				typeInfo.Copyright_LorriVik_g4046(member.tokenized_identifier_name, member.parameters.ReturnsValue, member.parameters.ParameterCount, member.parameters.RequiredParameterCount, member.parameters.ReturnsValue && member._modifications_data.Copyright_LorriVik_g566.Length > 0, CodeOrigin.CustomAssemblyCode, false, member.parameters._g559);
 			}
 		}
 	}
@@ -1949,22 +1949,22 @@ internal sealed class UserSymbolTracker : _g1035
 
 		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
-		if (!_g2674.ContainsKey(namespaceQualifiedName))
+		if (!Methods.ContainsKey(namespaceQualifiedName))
 		{
-			_g2674.Add(namespaceQualifiedName, new System.Collections.Generic.List<MemberConversionInfo>());
+			Methods.Add(namespaceQualifiedName, new System.Collections.Generic.List<MemberConversionInfo>());
 		}
 
-		_g2674[namespaceQualifiedName].Add(method);
+		Methods[namespaceQualifiedName].Add(method);
 
 		if (!method.IsGlobalLevel)
 		{
-			if (_g2675.TryGetValue(member.tokenized_identifier_name, out var classLevelMethods))
+			if (MethodsByName.TryGetValue(member.tokenized_identifier_name, out var classLevelMethods))
 			{
 				classLevelMethods.Add(method);
 			}
 			else
 			{
-				_g2675.Add(member.tokenized_identifier_name, [method]);
+				MethodsByName.Add(member.tokenized_identifier_name, [method]);
 			}
 		}
 
@@ -1985,24 +1985,24 @@ internal sealed class UserSymbolTracker : _g1035
 
 		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
-		if (_g2672.TryGetValue(namespaceQualifiedName, out var exemplarTypeSymbols))
+		if (FieldsByType.TryGetValue(namespaceQualifiedName, out var exemplarTypeSymbols))
 		{
 			exemplarTypeSymbols.Add(symbol);
 		}
 		else
 		{
-			_g2672.Add(namespaceQualifiedName, [symbol]);
+			FieldsByType.Add(namespaceQualifiedName, [symbol]);
 		}
 
 		if (!symbol.Copyright_LorriVik_g4011)
 		{
-			if (_g2673.TryGetValue(member.tokenized_identifier_name, out var localTypeSymbols))
+			if (FieldsByName.TryGetValue(member.tokenized_identifier_name, out var localTypeSymbols))
 			{
 				localTypeSymbols.Add(symbol);
 			}
 			else
 			{
-				_g2673.Add(member.tokenized_identifier_name, [symbol]);
+				FieldsByName.Add(member.tokenized_identifier_name, [symbol]);
 			}
 		}
 
@@ -2017,7 +2017,7 @@ internal sealed class UserSymbolTracker : _g1035
 		}
 	}
 
-	public void TrackReferencedEvent(_g1084 member)
+	public void TrackReferencedEvent(EventEntry member)
 	{
 		MemberIdentifier symbol = MemberIdentifier.FromParameter(member);
 
@@ -2035,18 +2035,18 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsDelegateVariable(string name)
 	{
-		_g4053 symbol = _g2749(name);
+		_g4053 symbol = FindVariable(name);
 
 		return symbol != null && symbol._g4013._g4090;
 	}
 
-	public _g3592 GetDelegateMapping(string typeName, int typeParameterCount)
+	public DelegateEntry GetDelegateMapping(string typeName, int typeParameterCount)
 	{
 		string qualifiedNoAlias = ExpressionHelper._g2797(typeName);
 
 		if (delegateTypeMappings.ContainsKey(qualifiedNoAlias))
 		{
-			_g3592 matchMapping = Copyright_LorriVik_g3076._g3175<_g3592>(typeName, typeParameterCount, delegateTypeMappings[qualifiedNoAlias]);
+			DelegateEntry matchMapping = Copyright_LorriVik_g3076._g3175<DelegateEntry>(typeName, typeParameterCount, delegateTypeMappings[qualifiedNoAlias]);
 
 			if (matchMapping != null)
 			{
@@ -2064,11 +2064,11 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsDelegateType(string typeName, int typeParameterCount, out string qualifiedName)
 	{
-		_g3592 typeMapping = GetDelegateMapping(typeName, typeParameterCount);
+		DelegateEntry typeMapping = GetDelegateMapping(typeName, typeParameterCount);
 
 		if (typeMapping != null)
 		{
-			qualifiedName = typeMapping._g309;
+			qualifiedName = typeMapping.FullName;
 
 			return true;
 		}
@@ -2078,24 +2078,24 @@ internal sealed class UserSymbolTracker : _g1035
 		return false;
 	}
 
-	public _g3592 FindDelegateMapping(string typeName, int typeParameterCount)
+	public DelegateEntry FindDelegateMapping(string typeName, int typeParameterCount)
 	{
 		return GetDelegateMapping(typeName, typeParameterCount);
 	}
 
 	public bool BaseTypesDeclareOverridable(string name)
 	{
-		foreach (_g4038 currentClass in _g2750(CurrentType))
+		foreach (_g4038 currentClass in TypeAndBaseClasses(CurrentType))
 		{
-			if (_g2674.ContainsKey(currentClass._g309))
+			if (Methods.ContainsKey(currentClass.FullName))
 			{
-				System.Collections.Generic.List<MemberConversionInfo> possibleShadowsMethodList = _g2674[currentClass._g309];
+				System.Collections.Generic.List<MemberConversionInfo> possibleShadowsMethodList = Methods[currentClass.FullName];
 
 				if (possibleShadowsMethodList != null)
 				{
 					for (int i = 0; i < possibleShadowsMethodList.Count; i++)
 					{
-						if (possibleShadowsMethodList[i].Signature._g550 == name)
+						if (possibleShadowsMethodList[i].Signature.Name == name)
 						{
 							if (possibleShadowsMethodList[i].HandlesMethodEventArgument && possibleShadowsMethodList[i].SkipLocalsCheck)
 							{
@@ -2119,17 +2119,17 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		System.Collections.Generic.List<MemberConversionInfo> possibleShadowsMethodList = null;
 
-		if (_g2674.ContainsKey(namespaceName))
+		if (Methods.ContainsKey(namespaceName))
 		{
-			possibleShadowsMethodList = _g2674[namespaceName];
+			possibleShadowsMethodList = Methods[namespaceName];
 		}
 		else
 		{
-			foreach (string partialVariationNamespace in _g2674.Keys)
+			foreach (string partialVariationNamespace in Methods.Keys)
 			{
 				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
 				{
-					possibleShadowsMethodList = _g2674[partialVariationNamespace];
+					possibleShadowsMethodList = Methods[partialVariationNamespace];
 
 					break;
 				}
@@ -2140,7 +2140,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < possibleShadowsMethodList.Count; i++)
 			{
-				if (possibleShadowsMethodList[i].HandlesMethodEventArgument && !possibleShadowsMethodList[i].SkipLocalsCheck && possibleShadowsMethodList[i].Signature._g550 == name)
+				if (possibleShadowsMethodList[i].HandlesMethodEventArgument && !possibleShadowsMethodList[i].SkipLocalsCheck && possibleShadowsMethodList[i].Signature.Name == name)
 				{
 					return true;
 				}
@@ -2154,17 +2154,17 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		System.Collections.Generic.List<MemberConversionInfo> possibleOverridesMethodList = null;
 
-		if (_g2674.ContainsKey(namespaceName))
+		if (Methods.ContainsKey(namespaceName))
 		{
-			possibleOverridesMethodList = _g2674[namespaceName];
+			possibleOverridesMethodList = Methods[namespaceName];
 		}
 		else
 		{
-			foreach (string partialVariationNamespace in _g2674.Keys)
+			foreach (string partialVariationNamespace in Methods.Keys)
 			{
 				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
 				{
-					possibleOverridesMethodList = _g2674[partialVariationNamespace];
+					possibleOverridesMethodList = Methods[partialVariationNamespace];
 
 					break;
 				}
@@ -2175,7 +2175,7 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			for (int i = 0; i < possibleOverridesMethodList.Count; i++)
 			{
-				if (!possibleOverridesMethodList[i].HandlesMethodEventArgument && possibleOverridesMethodList[i].SkipLocalsCheck && possibleOverridesMethodList[i].Signature._g550 == name)
+				if (!possibleOverridesMethodList[i].HandlesMethodEventArgument && possibleOverridesMethodList[i].SkipLocalsCheck && possibleOverridesMethodList[i].Signature.Name == name)
 				{
 					return true;
 				}
@@ -2394,9 +2394,9 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			pascalName = char.ToUpper(identifier[0]) + identifier.Substring(1);
 
-			if (IsKnownType(pascalName, out _g4038 typeInstance) && typeInstance._g309.Length > pascalName.Length)
+			if (IsKnownType(pascalName, out _g4038 typeInstance) && typeInstance.FullName.Length > pascalName.Length)
 			{
-				sPostConversionName = typeInstance._g309;
+				sPostConversionName = typeInstance.FullName;
 			}
 
 			if (sPostConversionName.Length == 0)
@@ -2418,9 +2418,9 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			pascalName = char.ToUpper(identifier[0]) + identifier.Substring(1);
 
-			if (IsKnownType(pascalName, out _g4038 typeInstance) && typeInstance._g309.Length > pascalName.Length)
+			if (IsKnownType(pascalName, out _g4038 typeInstance) && typeInstance.FullName.Length > pascalName.Length)
 			{
-				sPostConversionName = typeInstance._g309;
+				sPostConversionName = typeInstance.FullName;
 			}
 
 			if (sPostConversionName.Length == 0)
@@ -2438,11 +2438,11 @@ internal sealed class UserSymbolTracker : _g1035
 		{
 			string sInterfaceQualifiedAndDottedConsolidated = ExpressionHelper._g2797(interfaceName);
 
-			if (_g2675.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> localScopeMethods))
+			if (MethodsByName.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> localScopeMethods))
 			{
 				foreach (MemberConversionInfo method in localScopeMethods)
 				{
-					if (method.Signature._g553 && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(method.ScopeName))
+					if (method.Signature.IsProperty && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(method.ScopeName))
 					{
 						propertyType = method.ResultType._g564 + method.ResultType._g3744 + method.ResultType.Copyright_LorriVik_g566;
 
@@ -2451,17 +2451,17 @@ internal sealed class UserSymbolTracker : _g1035
 				}
 			}
 
-			if (_g2674.Count > 0)
+			if (Methods.Count > 0)
 			{
 				string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-				if (_g2674.ContainsKey(currentNamespace))
+				if (Methods.ContainsKey(currentNamespace))
 				{
-					System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = _g2674[currentNamespace];
+					System.Collections.Generic.IReadOnlyList<MemberConversionInfo> methodSymbols = Methods[currentNamespace];
 
 					for (int i = 0; i < methodSymbols.Count; i++)
 					{
-						if (methodSymbols[i].Signature._g553 && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(methodSymbols[i].ScopeName) && methodSymbols[i].Signature._g550 == name)
+						if (methodSymbols[i].Signature.IsProperty && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(methodSymbols[i].ScopeName) && methodSymbols[i].Signature.Name == name)
 						{
 							propertyType = methodSymbols[i].ResultType._g564 + methodSymbols[i].ResultType._g3744 + methodSymbols[i].ResultType.Copyright_LorriVik_g566;
 
@@ -2484,7 +2484,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool ReturnsNothingOrTask(string name)
 	{
-		MemberConversionInfo localScopeMethod = _g2748(name, true, out bool firstFlag, out bool secondFlag);
+		MemberConversionInfo localScopeMethod = FindCalledMethod(name, true, out bool firstFlag, out bool secondFlag);
 
 		if (firstFlag || secondFlag)
 		{
@@ -2506,7 +2506,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsParameterDelegateType(string name, int parameterIndex)
 	{
-		MemberConversionInfo localScopeMethod = _g2748(name, false, out _, out _);
+		MemberConversionInfo localScopeMethod = FindCalledMethod(name, false, out _, out _);
 
 		if (localScopeMethod != null)
 		{
@@ -2521,18 +2521,18 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsFunctionDelegate(string typeName, int typeParameterCount)
 	{
-		_g3592 typeMapping = GetDelegateMapping(typeName, typeParameterCount);
+		DelegateEntry typeMapping = GetDelegateMapping(typeName, typeParameterCount);
 
-		return typeMapping != null && typeMapping.Copyright_LorriVik_g551;
+		return typeMapping != null && typeMapping.ReturnsValue;
 	}
 
 	public string GetDelegateParameters(string typeName, int typeParameterCount)
 	{
-		_g3592 mappedReturnValue = GetDelegateMapping(typeName, typeParameterCount);
+		DelegateEntry mappedReturnValue = GetDelegateMapping(typeName, typeParameterCount);
 
 		if (mappedReturnValue != null)
 		{
-			return mappedReturnValue._g3594;
+			return mappedReturnValue.ParameterList;
 		}
 
 		return null;
@@ -2540,9 +2540,9 @@ internal sealed class UserSymbolTracker : _g1035
 
 	public bool IsSubDelegate(string typeName, int typeParameterCount)
 	{
-		_g3592 typeMapping = GetDelegateMapping(typeName, typeParameterCount);
+		DelegateEntry typeMapping = GetDelegateMapping(typeName, typeParameterCount);
 
-		return typeMapping != null && !typeMapping.Copyright_LorriVik_g551;
+		return typeMapping != null && !typeMapping.ReturnsValue;
 	}
 
 	public System.Collections.Generic.IReadOnlyList<InterfaceWithType> GetTypeParameters(string typeName, int typeParameterCount)
@@ -2552,7 +2552,7 @@ internal sealed class UserSymbolTracker : _g1035
 			return null;
 		}
 
-		_g4038 matchedType = Copyright_LorriVik_g2686(typeName, typeParameterCount);
+		_g4038 matchedType = ResolveType(typeName, typeParameterCount);
 
 		if (matchedType != null)
 		{
@@ -2566,11 +2566,11 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		System.Collections.Generic.List<MemberConversionInfo> localMethods = [];
 
-		if (_g2674.Count > 0 && IdentifierHelper.IsIdentifier(name))
+		if (Methods.Count > 0 && IdentifierHelper.IsIdentifier(name))
 		{
 			string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
-			if (_g2674.TryGetValue(currentNamespace, out var possibleInvocables))
+			if (Methods.TryGetValue(currentNamespace, out var possibleInvocables))
 			{
 				string relevantPart;
 
@@ -2589,7 +2589,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 				for (int i = 0; i < possibleInvocables.Count; i++)
 				{
-					if (!possibleInvocables[i].Signature._g552 && possibleInvocables[i].Signature._g550 == relevantPart)
+					if (!possibleInvocables[i].Signature._g552 && possibleInvocables[i].Signature.Name == relevantPart)
 					{
 						localMethods.Add(possibleInvocables[i]);
 					}
@@ -2671,7 +2671,7 @@ internal sealed class UserSymbolTracker : _g1035
 				sFlip = firstUpper + name.Substring(1);
 			}
 
-			_g4038 matchedType = Copyright_LorriVik_g2686(sFlip, 0);
+			_g4038 matchedType = ResolveType(sFlip, 0);
 
 			if (matchedType != null && matchedType._g4044)
 			{
@@ -2749,7 +2749,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		foreach (MemberConversionInfo method in GetInstanceMethodsNamed(name))
 		{
-			if (method.NoAllowNumericTypeArgumentsOmit && method.Signature.Copyright_LorriVik_g556 == parameterCount)
+			if (method.NoAllowNumericTypeArgumentsOmit && method.Signature.ParameterCount == parameterCount)
 			{
 				return true;
 			}
@@ -2763,7 +2763,7 @@ internal sealed class UserSymbolTracker : _g1035
 	{
 		foreach (string scopeName in TypeScope.Instance.EnclosingNamespaces)
 		{
-			if (_g2674.TryGetValue(scopeName, out var members))
+			if (Methods.TryGetValue(scopeName, out var members))
 			{
 				foreach (MemberConversionInfo member in members)
 				{
@@ -2774,11 +2774,11 @@ internal sealed class UserSymbolTracker : _g1035
 	}
 
 	// a property of the current type or of a type enclosing it has the name (in any case, as VB sees it)
-	public bool _g2714(string name)
+	public bool IsPropertyInScopeIgnoringCase(string name)
 	{
 		foreach (MemberConversionInfo member in MembersInScope())
 		{
-			if (member.Signature._g553 && StringHelper.EqualsIgnoreCase(member.Signature._g550, name))
+			if (member.Signature.IsProperty && StringHelper.EqualsIgnoreCase(member.Signature.Name, name))
 			{
 				return true;
 			}
@@ -2790,7 +2790,7 @@ internal sealed class UserSymbolTracker : _g1035
 	// the member header named so that is converted now, in the current type: the scan gave it a new name when VB would
 	// take it for another member (same case-insensitive signature); the headers of one name are met in the order the
 	// scan recorded them
-	public bool _g2717(string memberName, out string newName, out VariableKind reason)
+	public bool TryGetMemberRename(string memberName, out string newName, out VariableKind reason)
 	{
 		newName = "";
 		reason = VariableKind.None;
@@ -2799,7 +2799,7 @@ internal sealed class UserSymbolTracker : _g1035
 		convertedHeaderCounts.TryGetValue(key, out int seen);
 		convertedHeaderCounts[key] = seen + 1;
 
-		if (!_g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out var members))
+		if (!Methods.TryGetValue(TypeScope.Instance.CurrentNamespace, out var members))
 		{
 			return false;
 		}
@@ -2807,7 +2807,7 @@ internal sealed class UserSymbolTracker : _g1035
 		int index = 0;
 		foreach (MemberConversionInfo member in members)
 		{
-			if (member.Signature._g550 != memberName)
+			if (member.Signature.Name != memberName)
 			{
 				continue;
 			}
@@ -2829,13 +2829,13 @@ internal sealed class UserSymbolTracker : _g1035
 	}
 
 	// a method (not a property or constructor) of the current type has the name
-	public bool _g2722(string name)
+	public bool IsMethodOfCurrentType(string name)
 	{
-		if (_g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out var members))
+		if (Methods.TryGetValue(TypeScope.Instance.CurrentNamespace, out var members))
 		{
 			foreach (MemberConversionInfo member in members)
 			{
-				if (!member.Signature._g552 && !member.Signature._g553 && member.Signature._g550 == name)
+				if (!member.Signature._g552 && !member.Signature.IsProperty && member.Signature.Name == name)
 				{
 					return true;
 				}
@@ -2846,15 +2846,15 @@ internal sealed class UserSymbolTracker : _g1035
 	}
 
 	// a field of the current type or of a type enclosing it has the name (in any case, as VB sees it)
-	public bool _g2725(string name)
+	public bool IsFieldInScopeIgnoringCase(string name)
 	{
 		foreach (string scopeName in TypeScope.Instance.EnclosingNamespaces)
 		{
-			if (_g2672.TryGetValue(scopeName, out var fields))
+			if (FieldsByType.TryGetValue(scopeName, out var fields))
 			{
 				foreach (_g4053 field in fields)
 				{
-					if (StringHelper.EqualsIgnoreCase(field._g550, name))
+					if (StringHelper.EqualsIgnoreCase(field.Name, name))
 					{
 						return true;
 					}
@@ -2866,16 +2866,16 @@ internal sealed class UserSymbolTracker : _g1035
 	}
 
 	// a method of the user's code named so (the name may carry its argument list) returns nothing: it is a Sub
-	public bool _g2742(string name)
+	public bool IsSubMethod(string name)
 	{
 		int parenthesis = name.IndexOf('(');
 		string methodName = parenthesis > -1 ? name.Substring(0, parenthesis).Trim() : name.Trim();
 
-		foreach (System.Collections.Generic.List<MemberConversionInfo> members in _g2674.Values)
+		foreach (System.Collections.Generic.List<MemberConversionInfo> members in Methods.Values)
 		{
 			foreach (MemberConversionInfo member in members)
 			{
-				if (!member.Signature._g552 && !member.Signature._g553 && member.Signature._g550 == methodName && member.ResultType == null)
+				if (!member.Signature._g552 && !member.Signature.IsProperty && member.Signature.Name == methodName && member.ResultType == null)
 				{
 					return true;
 				}
@@ -2886,7 +2886,7 @@ internal sealed class UserSymbolTracker : _g1035
 	}
 
 	// a method of the current type or of a type enclosing it has the name, which may start with "this." or "base."
-	public bool _g2743(string name)
+	public bool IsMethodInScope(string name)
 	{
 		string methodName = name;
 		if (StringHelper.StartsWith(name, LanguageKeywords.ThisKeyword + "."))
@@ -2900,7 +2900,7 @@ internal sealed class UserSymbolTracker : _g1035
 
 		foreach (MemberConversionInfo member in MembersInScope())
 		{
-			if (!member.Signature._g552 && !member.Signature._g553 && member.Signature._g550 == methodName)
+			if (!member.Signature._g552 && !member.Signature.IsProperty && member.Signature.Name == methodName)
 			{
 				return true;
 			}
@@ -2912,7 +2912,7 @@ internal sealed class UserSymbolTracker : _g1035
 	// a project type of this name and type parameter count is an interface
 	public bool IsInterface(string name, int typeParameterCount)
 	{
-		return IsKnownType(name, typeParameterCount, out _g4038 type) && type._g308 == TypeOrNamespaceType.InterfaceType;
+		return IsKnownType(name, typeParameterCount, out _g4038 type) && type.Kind == TypeOrNamespaceType.InterfaceType;
 	}
 
 	// an indexer of the current type: kept with the type's members as a member taking parameters
@@ -2932,7 +2932,7 @@ internal sealed class UserSymbolTracker : _g1035
 	// the local, parameter or field that name means at the current line: its type name and why it was renamed
 	public bool TryGetVariable(string name, out string typeName, out VariableKind renameReason)
 	{
-		_g4053 variable = _g2749(name);
+		_g4053 variable = FindVariable(name);
 		typeName = variable == null ? "" : variable._g4013._g564;
 		renameReason = variable == null ? VariableKind.None : variable._g4015;
 		return variable != null;
@@ -2941,7 +2941,7 @@ internal sealed class UserSymbolTracker : _g1035
 	// the type of the local, parameter or field that name means at the current line: its name, type arguments and array suffix
 	public bool TryGetFullTypeName(string name, out string typeName, out string typeArguments, out string arraySuffix)
 	{
-		_g4053 variable = _g2749(name);
+		_g4053 variable = FindVariable(name);
 		typeName = variable == null ? "" : variable._g4013._g564;
 		typeArguments = variable == null ? "" : variable._g4013._g3744;
 		arraySuffix = variable == null ? "" : variable._g4013.Copyright_LorriVik_g566;

@@ -1,7 +1,7 @@
 // the methods every type has from System.Object
-internal static class _g1020
+internal static class ObjectMethods
 {
-	public static bool _g1029(string name)
+	public static bool IsObjectMethod(string name)
 	{
 		switch (name)
 		{

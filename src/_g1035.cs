@@ -1,26 +1,26 @@
 using System.Collections.Generic;
 
 // the symbols of the code being converted: its types, the fields and methods of each type, and the locals in scope
-internal abstract class _g1035
+internal abstract class UserSymbolTable
 {
 	private readonly Dictionary<string, List<_g4038>> typesByFullName = new Dictionary<string, List<_g4038>>();
 	private readonly Dictionary<string, List<_g4038>> typesByName = new Dictionary<string, List<_g4038>>();
 
-	protected List<_g4053> Copyright_LorriVik_g2671 { get; } = new List<_g4053>(); // locals and parameters in scope
-	protected Dictionary<string, List<_g4053>> _g2672 { get; } = new Dictionary<string, List<_g4053>>(); // fields by declaring type
-	protected Dictionary<string, List<_g4053>> _g2673 { get; } = new Dictionary<string, List<_g4053>>(); // fields by name
-	protected Dictionary<string, List<MemberConversionInfo>> _g2674 { get; } = new Dictionary<string, List<MemberConversionInfo>>(); // methods by declaring type
-	protected Dictionary<string, List<MemberConversionInfo>> _g2675 { get; } = new Dictionary<string, List<MemberConversionInfo>>(); // methods by name
+	protected List<_g4053> Locals { get; } = new List<_g4053>(); // locals and parameters in scope
+	protected Dictionary<string, List<_g4053>> FieldsByType { get; } = new Dictionary<string, List<_g4053>>(); // fields by declaring type
+	protected Dictionary<string, List<_g4053>> FieldsByName { get; } = new Dictionary<string, List<_g4053>>(); // fields by name
+	protected Dictionary<string, List<MemberConversionInfo>> Methods { get; } = new Dictionary<string, List<MemberConversionInfo>>(); // methods by declaring type
+	protected Dictionary<string, List<MemberConversionInfo>> MethodsByName { get; } = new Dictionary<string, List<MemberConversionInfo>>(); // methods by name
 
-	protected void Copyright_LorriVik_g1036()
+	protected void ClearSymbols()
 	{
 		typesByFullName.Clear();
 		typesByName.Clear();
-		Copyright_LorriVik_g2671.Clear();
-		_g2672.Clear();
-		_g2673.Clear();
-		_g2674.Clear();
-		_g2675.Clear();
+		Locals.Clear();
+		FieldsByType.Clear();
+		FieldsByName.Clear();
+		Methods.Clear();
+		MethodsByName.Clear();
 	}
 
 	// the type whose body holds the current line
@@ -31,7 +31,7 @@ internal abstract class _g1035
 
 	public void Add(string name, _g4038 type)
 	{
-		AddTo(typesByFullName, type._g309, type);
+		AddTo(typesByFullName, type.FullName, type);
 		AddTo(typesByName, name, type);
 	}
 
@@ -51,7 +51,7 @@ internal abstract class _g1035
 	{
 		foreach (_g4038 type in types)
 		{
-			if (type._g232 == arity)
+			if (type.Arity == arity)
 			{
 				return type;
 			}
@@ -67,7 +67,7 @@ internal abstract class _g1035
 	}
 
 	// the type that a full, partly qualified or simple name means at the current line
-	public _g4038 Copyright_LorriVik_g2686(string name, int arity, out string qualifiedName)
+	public _g4038 ResolveType(string name, int arity, out string qualifiedName)
 	{
 		_g4038 type = FindType(name, arity);
 
@@ -89,18 +89,18 @@ internal abstract class _g1035
 			type = WithArity(sameName, arity);
 		}
 
-		qualifiedName = type == null ? "" : type._g309;
+		qualifiedName = type == null ? "" : type.FullName;
 		return type;
 	}
 
-	public _g4038 Copyright_LorriVik_g2686(string name, int arity)
+	public _g4038 ResolveType(string name, int arity)
 	{
-		return Copyright_LorriVik_g2686(name, arity, out string _);
+		return ResolveType(name, arity, out string _);
 	}
 
 	public bool IsKnownType(string name, int arity, out _g4038 type)
 	{
-		type = Copyright_LorriVik_g2686(name, arity);
+		type = ResolveType(name, arity);
 		return type != null;
 	}
 
@@ -131,13 +131,13 @@ internal abstract class _g1035
 	public bool TryGetFieldType(string name, string typeName, out string fieldType)
 	{
 		fieldType = "";
-		_g4038 type = Copyright_LorriVik_g2686(typeName, 0);
+		_g4038 type = ResolveType(typeName, 0);
 
-		if (_g2672.TryGetValue(type == null ? typeName : type._g309, out List<_g4053> fields))
+		if (FieldsByType.TryGetValue(type == null ? typeName : type.FullName, out List<_g4053> fields))
 		{
 			foreach (_g4053 field in fields)
 			{
-				if (field._g550 == name && field._g4013.Copyright_LorriVik_g566.Length == 0)
+				if (field.Name == name && field._g4013.Copyright_LorriVik_g566.Length == 0)
 				{
 					fieldType = field._g4013._g564 + field._g4013._g3744;
 					return true;
@@ -150,37 +150,37 @@ internal abstract class _g1035
 
 	// a constant of the code being converted: a local or field constant in scope, or a member of a project enum
 	// ("Color.Red"), so that "x is Name" compares with it
-	public bool _g1039(string name)
+	public bool IsConstant(string name)
 	{
-		_g4053 symbol = _g2749(name);
+		_g4053 symbol = FindVariable(name);
 		if (symbol != null)
 		{
 			return symbol._g4057;
 		}
 
 		int dot = name.LastIndexOf('.');
-		return dot > 0 && IsKnownType(name.Substring(0, dot), 0, out _g4038 type) && type._g308 == TypeOrNamespaceType.EnumType;
+		return dot > 0 && IsKnownType(name.Substring(0, dot), 0, out _g4038 type) && type.Kind == TypeOrNamespaceType.EnumType;
 	}
 
 	// the type and its user-declared base classes, nearest first
-	protected IEnumerable<_g4038> _g2750(_g4038 type)
+	protected IEnumerable<_g4038> TypeAndBaseClasses(_g4038 type)
 	{
 		while (type != null)
 		{
 			yield return type;
 
-			type = type._g310 == null ? null : Copyright_LorriVik_g2686(type._g310.BaseName, type._g310.TypeArgumentCount);
+			type = type.BaseClass == null ? null : ResolveType(type.BaseClass.BaseName, type.BaseClass.TypeArgumentCount);
 		}
 	}
 
 	// the interfaces that the project type this name means implements, and the ones they extend
-	public void _g2692(string name, int arity, HashSet<InterfaceWithType> interfaces)
+	public void CollectInterfaces(string name, int arity, HashSet<InterfaceWithType> interfaces)
 	{
-		AddInterfaces(Copyright_LorriVik_g2686(name, arity), interfaces);
+		AddInterfaces(ResolveType(name, arity), interfaces);
 	}
 
 	// the same for the project type of this full name
-	public void _g2693(string fullName, int arity, HashSet<InterfaceWithType> interfaces)
+	public void CollectInterfacesByFullName(string fullName, int arity, HashSet<InterfaceWithType> interfaces)
 	{
 		AddInterfaces(FindType(fullName, arity), interfaces);
 	}
@@ -196,17 +196,17 @@ internal abstract class _g1035
 		{
 			if (interfaces.Add(implemented))
 			{
-				AddInterfaces(Copyright_LorriVik_g2686(implemented.BaseName, implemented.TypeArgumentCount), interfaces);
+				AddInterfaces(ResolveType(implemented.BaseName, implemented.TypeArgumentCount), interfaces);
 			}
 		}
 	}
 
 	// whether the project type this name means, or one of its project base classes, implements an interface of that name
-	public bool _g137(string name, int arity, string interfaceName)
+	public bool ImplementsInterface(string name, int arity, string interfaceName)
 	{
 		HashSet<InterfaceWithType> interfaces = new HashSet<InterfaceWithType>();
 
-		foreach (_g4038 type in _g2750(Copyright_LorriVik_g2686(name, arity)))
+		foreach (_g4038 type in TypeAndBaseClasses(ResolveType(name, arity)))
 		{
 			AddInterfaces(type, interfaces);
 		}
@@ -223,11 +223,11 @@ internal abstract class _g1035
 	}
 
 	// whether the project type this name means derives from or implements the other type (a cast between them is a DirectCast)
-	public bool _g2694(string name, int arity, string otherName, int otherArity)
+	public bool DerivesFromOrImplements(string name, int arity, string otherName, int otherArity)
 	{
-		foreach (_g4038 type in _g2750(Copyright_LorriVik_g2686(name, arity)))
+		foreach (_g4038 type in TypeAndBaseClasses(ResolveType(name, arity)))
 		{
-			if (IsNamed(type._g310, otherName, otherArity))
+			if (IsNamed(type.BaseClass, otherName, otherArity))
 			{
 				return true;
 			}
@@ -250,18 +250,18 @@ internal abstract class _g1035
 	}
 
 	// the indexers of the project type of this full name, null where it has none
-	public IReadOnlyList<_g1068> GetIndexers(string fullName, int arity)
+	public IReadOnlyList<IndexerEntry> GetIndexers(string fullName, int arity)
 	{
 		_g4038 type = FindType(fullName, arity);
 		return type == null || type.Indexers.Count == 0 ? null : type.Indexers;
 	}
 
 	// a local or parameter of exactly this name is in scope
-	public bool _g2704(string name)
+	public bool IsLocalInScope(string name)
 	{
-		for (int i = Copyright_LorriVik_g2671.Count - 1; i >= 0; i--)
+		for (int i = Locals.Count - 1; i >= 0; i--)
 		{
-			if (Copyright_LorriVik_g2671[i]._g550 == name)
+			if (Locals[i].Name == name)
 			{
 				return true;
 			}
@@ -271,15 +271,15 @@ internal abstract class _g1035
 	}
 
 	// the current type or a type enclosing it has a field of exactly this name
-	public bool _g2710(string name)
+	public bool IsFieldInScope(string name)
 	{
 		foreach (string scope in TypeScope.Instance.EnclosingNamespaces)
 		{
-			if (_g2672.TryGetValue(scope, out List<_g4053> fields))
+			if (FieldsByType.TryGetValue(scope, out List<_g4053> fields))
 			{
 				foreach (_g4053 field in fields)
 				{
-					if (field._g550 == name)
+					if (field.Name == name)
 					{
 						return true;
 					}
@@ -294,19 +294,19 @@ internal abstract class _g1035
 	// initial value and whether they are fields
 	private readonly Dictionary<int, (int DeclaratorCount, string DataType, string Value, bool IsField)> registeredDeclarations = new Dictionary<int, (int, string, string, bool)>();
 
-	public void Copyright_LorriVik_g1041(int match, int declaratorCount, string dataType, string value, bool isField)
+	public void RegisterDeclaration(int match, int declaratorCount, string dataType, string value, bool isField)
 	{
 		registeredDeclarations[match] = (declaratorCount, dataType, value, isField);
 	}
 
 	// the current type has a method or property of exactly this name
-	public bool _g1040(string name)
+	public bool IsMemberOfCurrentType(string name)
 	{
-		if (_g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out List<MemberConversionInfo> methods))
+		if (Methods.TryGetValue(TypeScope.Instance.CurrentNamespace, out List<MemberConversionInfo> methods))
 		{
 			foreach (MemberConversionInfo method in methods)
 			{
-				if (method.Signature._g550 == name)
+				if (method.Signature.Name == name)
 				{
 					return true;
 				}
@@ -317,23 +317,23 @@ internal abstract class _g1035
 	}
 
 	// the local, parameter or field that this name means at the current line
-	public _g4053 _g2749(string name)
+	public _g4053 FindVariable(string name)
 	{
-		for (int i = Copyright_LorriVik_g2671.Count - 1; i >= 0; i--)
+		for (int i = Locals.Count - 1; i >= 0; i--)
 		{
-			if (Copyright_LorriVik_g2671[i]._g550 == name)
+			if (Locals[i].Name == name)
 			{
-				return Copyright_LorriVik_g2671[i];
+				return Locals[i];
 			}
 		}
 
 		foreach (string scope in TypeScope.Instance.EnclosingNamespaces)
 		{
-			if (_g2672.TryGetValue(scope, out List<_g4053> fields))
+			if (FieldsByType.TryGetValue(scope, out List<_g4053> fields))
 			{
 				foreach (_g4053 field in fields)
 				{
-					if (field._g550 == name)
+					if (field.Name == name)
 					{
 						return field;
 					}
@@ -346,7 +346,7 @@ internal abstract class _g1035
 
 	// the method of the current type that a name (possibly after this. or base.) calls;
 	// isOverloaded when a single match is required and there are several, isVariable when a local or field hides the methods
-	protected MemberConversionInfo _g2748(string name, bool requireSingle, out bool isOverloaded, out bool isVariable)
+	protected MemberConversionInfo FindCalledMethod(string name, bool requireSingle, out bool isOverloaded, out bool isVariable)
 	{
 		isOverloaded = false;
 		string memberName = name;
@@ -359,15 +359,15 @@ internal abstract class _g1035
 			}
 		}
 
-		isVariable = memberName == name && _g2749(memberName) != null;
+		isVariable = memberName == name && FindVariable(memberName) != null;
 
 		MemberConversionInfo found = null;
 
-		if (!isVariable && _g2674.TryGetValue(TypeScope.Instance.CurrentNamespace, out List<MemberConversionInfo> methods))
+		if (!isVariable && Methods.TryGetValue(TypeScope.Instance.CurrentNamespace, out List<MemberConversionInfo> methods))
 		{
 			foreach (MemberConversionInfo method in methods)
 			{
-				if (method.Signature._g550 == memberName)
+				if (method.Signature.Name == memberName)
 				{
 					if (found != null)
 					{

@@ -1,10 +1,10 @@
 // an indexer of a type: the type of the value it gives, as code (type arguments and array suffix included)
-internal sealed class _g1068
+internal sealed class IndexerEntry
 {
-	public _g1068(string typeName)
+	public IndexerEntry(string typeName)
 	{
-		Copyright_LorriVik_g1071 = typeName;
+		TypeName = typeName;
 	}
 
-	public string Copyright_LorriVik_g1071 { get; }
+	public string TypeName { get; }
 }

@@ -300,12 +300,12 @@ internal static class _g1203
 				ExpressionHelper.SplitTypeName(typeName, out conversionType, out conversionNullable, out conversionPointerChars);
 				if (Conversion.Session.IsWebConversion)
 					TypeUsageTracker.Register(conversionType);
-				if (objectKeyword.Length > 0 && UserSymbolTracker.Instance._g2694(objectKeyword, sufLength, conversionType, GenericArguments.CountTypeArguments(conversionNullable)))
+				if (objectKeyword.Length > 0 && UserSymbolTracker.Instance.DerivesFromOrImplements(objectKeyword, sufLength, conversionType, GenericArguments.CountTypeArguments(conversionNullable)))
 					return "DirectCast(" + expression + ", " + typeName + ")";
 				else if (conversionType.Length > 0)
 				{
 					int sufLen = (conversionNullable.Length > 0 ? GenericArguments.CountTypeArguments(conversionNullable) : 0);
-					if (UserSymbolTracker.Instance._g2694(conversionType, sufLen, objectKeyword, sufLength))
+					if (UserSymbolTracker.Instance.DerivesFromOrImplements(conversionType, sufLen, objectKeyword, sufLength))
 						return "DirectCast(" + expression + ", " + typeName + ")";
 				}
 			}

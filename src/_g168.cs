@@ -11,17 +11,17 @@ internal abstract class ReferencedAssemblyBase
 	protected readonly AssemblyDefinition assemblyDefinition;
 	protected readonly Dictionary<string, List<Concrete_Function>> fieldsAndPropertiesByTypeName = new Dictionary<string, List<Concrete_Function>>(); // fields and properties by type name
 	private readonly Dictionary<string, List<Concrete_Function>> membersByName = new Dictionary<string, List<Concrete_Function>>();
-	private readonly Dictionary<string, _g304> typesByFullName = new Dictionary<string, _g304>();
+	private readonly Dictionary<string, ReferencedType> typesByFullName = new Dictionary<string, ReferencedType>();
 	protected readonly Dictionary<string, List<Concrete_Function>> methodsWithParametersByName = new Dictionary<string, List<Concrete_Function>>(); // methods taking arguments by method name
 	protected readonly Dictionary<string, List<Concrete_Function>> constructorsWithParametersByTypeName = new Dictionary<string, List<Concrete_Function>>(); // constructors taking arguments by type name
-	private readonly Dictionary<string, List<_g1084>> eventsByTypeName = new Dictionary<string, List<_g1084>>();
-	private readonly Dictionary<string, List<_g3592>> delegatesByName = new Dictionary<string, List<_g3592>>();
+	private readonly Dictionary<string, List<EventEntry>> eventsByTypeName = new Dictionary<string, List<EventEntry>>();
+	private readonly Dictionary<string, List<DelegateEntry>> delegatesByName = new Dictionary<string, List<DelegateEntry>>();
 	protected readonly Dictionary<string, List<Concrete_Function>> methodsByTypeName = new Dictionary<string, List<Concrete_Function>>(); // methods by type name
 	private readonly Dictionary<string, string> structNames = new Dictionary<string, string>();
 	private readonly Dictionary<string, string> enumNames = new Dictionary<string, string>();
-	private readonly Dictionary<string, List<_g304>> typesByName = new Dictionary<string, List<_g304>>(); // by name without namespace
-	private readonly Dictionary<string, HashSet<_g1092>> interfacesByType = new Dictionary<string, HashSet<_g1092>>(); // by full name`arity
-	private readonly Dictionary<string, List<_g1068>> indexersByType = new Dictionary<string, List<_g1068>>(); // by full name`arity
+	private readonly Dictionary<string, List<ReferencedType>> typesByName = new Dictionary<string, List<ReferencedType>>(); // by name without namespace
+	private readonly Dictionary<string, HashSet<ImplementedInterface>> interfacesByType = new Dictionary<string, HashSet<ImplementedInterface>>(); // by full name`arity
+	private readonly Dictionary<string, List<IndexerEntry>> indexersByType = new Dictionary<string, List<IndexerEntry>>(); // by full name`arity
 
 	protected ReferencedAssemblyBase(string path)
 	{
@@ -67,7 +67,7 @@ internal abstract class ReferencedAssemblyBase
 
 	protected abstract void RegisterType(TypeDefinition type, string name, string fullName, int arity);
 
-	protected abstract void RegisterTypeMembers(TypeDefinition type, _g304 container, string name, string fullName, Mono.Collections.Generic.Collection<GenericParameter> typeGenericParameters, int arity, bool skipInterface);
+	protected abstract void RegisterTypeMembers(TypeDefinition type, ReferencedType container, string name, string fullName, Mono.Collections.Generic.Collection<GenericParameter> typeGenericParameters, int arity, bool skipInterface);
 
 	// first pass: the types
 	public void LoadTypes()
@@ -107,13 +107,13 @@ internal abstract class ReferencedAssemblyBase
 	private void AddInterfacesAndIndexers(TypeDefinition type, string key)
 	{
 		string name, typeArguments, arraySuffix;
-		HashSet<_g1092> interfaces = new HashSet<_g1092>();
+		HashSet<ImplementedInterface> interfaces = new HashSet<ImplementedInterface>();
 		for (TypeDefinition current = type; current != null; current = current.BaseType == null ? null : CecilHelper.ResolveType(current.BaseType))
 		{
 			foreach (InterfaceImplementation implementation in CecilHelper.GetInterfaceImplementations(current))
 			{
 				CecilHelper.SplitTypeName(implementation.InterfaceType, out name, out typeArguments, out arraySuffix);
-				interfaces.Add(new _g1092(name, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0));
+				interfaces.Add(new ImplementedInterface(name, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0));
 			}
 		}
 		if (interfaces.Count > 0)
@@ -125,28 +125,28 @@ internal abstract class ReferencedAssemblyBase
 			if (property.HasParameters && defaultMembers.Contains(property.Name))
 			{
 				CecilHelper.SplitTypeName(property.PropertyType, out name, out typeArguments, out arraySuffix);
-				Add(indexersByType, key, new _g1068(name + typeArguments + arraySuffix));
+				Add(indexersByType, key, new IndexerEntry(name + typeArguments + arraySuffix));
 			}
 		}
 	}
 
 	// the type of this full name and type parameter count, null where the assembly declares none
-	public _g304 FindType(string fullName, int arity)
+	public ReferencedType FindType(string fullName, int arity)
 	{
-		_g304 type;
+		ReferencedType type;
 		return typesByFullName.TryGetValue(fullName + "`" + arity.ToString(), out type) ? type : null;
 	}
 
 	// the type that a name means in the current file (qualified, imported or aliased), null where the assembly declares none
-	public _g304 FindImportedType(string name, int arity)
+	public ReferencedType FindImportedType(string name, int arity)
 	{
-		_g304 type = FindType(name, arity);
-		List<_g304> sameName;
+		ReferencedType type = FindType(name, arity);
+		List<ReferencedType> sameName;
 		if (type != null || !typesByName.TryGetValue(name.Substring(name.LastIndexOf('.') + 1), out sameName))
 			return type;
-		foreach (_g304 candidate in sameName)
+		foreach (ReferencedType candidate in sameName)
 		{
-			if (candidate._g232 == arity && (UsingTracker.IsImported(name, candidate._g309) || Copyright_LorriVik_g3076._g3179(name, candidate._g309) && name.IndexOf('.') > -1))
+			if (candidate.Arity == arity && (UsingTracker.IsImported(name, candidate.FullName) || Copyright_LorriVik_g3076._g3179(name, candidate.FullName) && name.IndexOf('.') > -1))
 				return candidate;
 		}
 		return null;
@@ -166,19 +166,19 @@ internal abstract class ReferencedAssemblyBase
 	}
 
 	// the interfaces that the type a name means implements, null where the assembly declares no such type
-	public HashSet<_g1092> GetInterfaces(string name, int arity)
+	public HashSet<ImplementedInterface> GetInterfaces(string name, int arity)
 	{
-		_g304 type = FindImportedType(name, arity);
-		HashSet<_g1092> interfaces;
+		ReferencedType type = FindImportedType(name, arity);
+		HashSet<ImplementedInterface> interfaces;
 		if (type == null)
 			return null;
-		return interfacesByType.TryGetValue(type._g309 + "`" + arity.ToString(), out interfaces) ? interfaces : new HashSet<_g1092>();
+		return interfacesByType.TryGetValue(type.FullName + "`" + arity.ToString(), out interfaces) ? interfaces : new HashSet<ImplementedInterface>();
 	}
 
 	// the indexers of the type of this full name, null where it has none
-	public IReadOnlyList<_g1068> GetIndexers(string fullName, int arity)
+	public IReadOnlyList<IndexerEntry> GetIndexers(string fullName, int arity)
 	{
-		List<_g1068> indexers;
+		List<IndexerEntry> indexers;
 		return indexersByType.TryGetValue(fullName + "`" + arity.ToString(), out indexers) ? indexers : null;
 	}
 
@@ -212,24 +212,24 @@ internal abstract class ReferencedAssemblyBase
 		Add(methodsByTypeName, typeName, method);
 	}
 
-	protected void AddEvent(string typeName, _g1084 eventEntry)
+	protected void AddEvent(string typeName, EventEntry eventEntry)
 	{
 		Add(eventsByTypeName, typeName, eventEntry);
 	}
 
 	// the type record of a type, made on first use
-	protected _g304 GetTypeRecord(string fullName, int arity)
+	protected ReferencedType GetTypeRecord(string fullName, int arity)
 	{
 		return GetType(fullName, arity, TypeOrNamespaceType.ClassType);
 	}
 
-	private _g304 GetType(string fullName, int arity, TypeOrNamespaceType kind)
+	private ReferencedType GetType(string fullName, int arity, TypeOrNamespaceType kind)
 	{
 		string key = fullName + "`" + arity.ToString();
-		_g304 type;
+		ReferencedType type;
 		if (!typesByFullName.TryGetValue(key, out type))
 		{
-			type = new _g304(fullName, arity, kind);
+			type = new ReferencedType(fullName, arity, kind);
 			typesByFullName.Add(key, type);
 			Add(typesByName, fullName.Substring(fullName.LastIndexOf('.') + 1), type);
 		}
@@ -239,7 +239,7 @@ internal abstract class ReferencedAssemblyBase
 	protected void AddTypeRecord(TypeDefinition type, string name, string fullName)
 	{
 		TypeOrNamespaceType kind = type.IsInterface ? TypeOrNamespaceType.InterfaceType : type.IsValueType ? TypeOrNamespaceType.DotNetStructType : CecilHelper.DelegateType(type, name) ? TypeOrNamespaceType.DelegateType : TypeOrNamespaceType.ClassType;
-		_g304 record = GetType(fullName, type.GenericParameters.Count, kind);
+		ReferencedType record = GetType(fullName, type.GenericParameters.Count, kind);
 		if (type.BaseType != null)
 		{
 			string baseName, baseTypeArguments, baseArraySuffix;
@@ -306,30 +306,30 @@ internal abstract class ReferencedAssemblyBase
 		return false;
 	}
 
-	protected void AddDelegate(string name, _g3592 delegateEntry)
+	protected void AddDelegate(string name, DelegateEntry delegateEntry)
 	{
 		Add(delegatesByName, name, delegateEntry);
 	}
 
 	// the delegate of that name and type parameter count
-	public _g3592 FindDelegate(string name, int arity)
+	public DelegateEntry FindDelegate(string name, int arity)
 	{
-		List<_g3592> delegates;
+		List<DelegateEntry> delegates;
 		if (delegatesByName.TryGetValue(name, out delegates))
-			return Copyright_LorriVik_g3076._g3175<_g3592>(name, arity, delegates);
-		List<_g3592> matches = null;
-		foreach (List<_g3592> list in delegatesByName.Values)
+			return Copyright_LorriVik_g3076._g3175<DelegateEntry>(name, arity, delegates);
+		List<DelegateEntry> matches = null;
+		foreach (List<DelegateEntry> list in delegatesByName.Values)
 		{
-			foreach (_g3592 entry in list)
+			foreach (DelegateEntry entry in list)
 			{
-				if (entry._g309 == name)
+				if (entry.FullName == name)
 				{
-					matches = matches ?? new List<_g3592>();
+					matches = matches ?? new List<DelegateEntry>();
 					matches.Add(entry);
 				}
 			}
 		}
-		return matches == null ? null : Copyright_LorriVik_g3076._g3175<_g3592>(name, arity, matches);
+		return matches == null ? null : Copyright_LorriVik_g3076._g3175<DelegateEntry>(name, arity, matches);
 	}
 
 	// a delegate of that name, whatever its type parameter count

@@ -69,11 +69,11 @@ internal static class _g2260
 			return false;
 		}
 
-		if (signature != null && !signature._g553)
+		if (signature != null && !signature.IsProperty)
 		{
 			int argumentCount = CountArguments(BracketHelper.GetTrimmedContents(line, openParen, closeParen));
 
-			if (argumentCount < signature._g557 || (argumentCount > signature.Copyright_LorriVik_g556 && !signature._g558))
+			if (argumentCount < signature.RequiredParameterCount || (argumentCount > signature.ParameterCount && !signature._g558))
 			{
 				return false;
 			}
@@ -221,7 +221,7 @@ internal static class _g2260
 			return false;
 		}
 
-		_g4053 variable = UserSymbolTracker.Instance._g2749(receiverName);
+		_g4053 variable = UserSymbolTracker.Instance.FindVariable(receiverName);
 		return variable != null && NamesType(variable._g4013._g564, declaringType, matchCase);
 	}
 
@@ -258,7 +258,7 @@ internal static class _g2260
 			return false;
 		}
 
-		return scope == Scope.Local || !IdentifierHelper.IsIdentifier(name) || !UserSymbolTracker.Instance._g2704(name);
+		return scope == Scope.Local || !IdentifierHelper.IsIdentifier(name) || !UserSymbolTracker.Instance.IsLocalInScope(name);
 	}
 
 	// each named argument of the call names one of the parameters

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 // a method being recorded against the methods already known: a method it overrides or hides in the base class is
 // reached only through MyBase from now on, one of the same name in an enclosing type is shadowed
-internal static class _g2440
+internal static class MethodShadowing
 {
-	public static void Copyright_LorriVik_g2441(MemberConversionInfo method, Dictionary<string, List<MemberConversionInfo>> methodsByType)
+	public static void MarkHiddenAndShadowed(MemberConversionInfo method, Dictionary<string, List<MemberConversionInfo>> methodsByType)
 	{
 		string currentType = TypeScope.Instance.CurrentNamespace;
 		string baseClass = TypeScope.Instance.BaseClassName;
@@ -21,12 +21,12 @@ internal static class _g2440
 
 			foreach (MemberConversionInfo known in entry.Value)
 			{
-				if (known.Signature._g550 != method.Signature._g550 || known.Signature._g552)
+				if (known.Signature.Name != method.Signature.Name || known.Signature._g552)
 				{
 					continue;
 				}
 
-				if (isBase && known.Signature.Copyright_LorriVik_g556 == method.Signature.Copyright_LorriVik_g556)
+				if (isBase && known.Signature.ParameterCount == method.Signature.ParameterCount)
 				{
 					known.MarkHidden();
 				}

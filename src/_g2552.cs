@@ -2,10 +2,10 @@ using System.Collections.Generic;
 
 // a type declared in the code being converted: besides what a referenced type records, its base class and the
 // interfaces its base list names, and the members the declaration scan finds
-internal class _g2552 : _g304
+internal class _g2552 : ReferencedType
 {
 	private readonly List<InterfaceWithType> interfaces = new List<InterfaceWithType>();
-	private readonly List<_g1068> indexers = new List<_g1068>();
+	private readonly List<IndexerEntry> indexers = new List<IndexerEntry>();
 
 	public _g2552(string name, string fullName, TypeOrNamespaceType kind, IReadOnlyList<string> typeParameters) : base(fullName, typeParameters == null ? 0 : typeParameters.Count, kind)
 	{
@@ -34,14 +34,14 @@ internal class _g2552 : _g304
 	}
 
 	// the indexers the declaration scan finds, by the type of the value each gives
-	public IReadOnlyList<_g1068> Indexers
+	public IReadOnlyList<IndexerEntry> Indexers
 	{
 		get { return indexers; }
 	}
 
 	public void AddIndexer(string typeName)
 	{
-		indexers.Add(new _g1068(typeName));
+		indexers.Add(new IndexerEntry(typeName));
 	}
 
 	public void MarkBaseClassResolved()
@@ -50,20 +50,20 @@ internal class _g2552 : _g304
 	}
 
 	// a method: returnsArray where its return type is an array
-	public void _g314(string name, bool hasReturn, int parameterCount, int requiredCount, bool returnsArray, CodeOrigin origin, bool isPrivate, bool isStatic)
+	public void AddMethod(string name, bool hasReturn, int parameterCount, int requiredCount, bool returnsArray, CodeOrigin origin, bool isPrivate, bool isStatic)
 	{
-		_g314(name, hasReturn, parameterCount, requiredCount, returnsArray ? "[]" : "", origin, false);
+		AddMethod(name, hasReturn, parameterCount, requiredCount, returnsArray ? "[]" : "", origin, false);
 	}
 
 	// a property: isArray where its type is an array
-	public void _g315(string name, bool isArray, CodeOrigin origin, bool isPrivate)
+	public void AddProperty(string name, bool isArray, CodeOrigin origin, bool isPrivate)
 	{
-		_g315(name, isArray ? "[]" : "", origin);
+		AddProperty(name, isArray ? "[]" : "", origin);
 	}
 
 	// a field: isArray where its type is an array
-	public void Copyright_LorriVik_g316(string name, bool isArray, CodeOrigin origin, bool isPrivate)
+	public void AddField(string name, bool isArray, CodeOrigin origin, bool isPrivate)
 	{
-		Copyright_LorriVik_g316(name, isArray ? "[]" : "", origin);
+		AddField(name, isArray ? "[]" : "", origin);
 	}
 }

@@ -1,24 +1,24 @@
 using System.Collections.Generic;
 
 // an interface of a referenced assembly or of the user's code: its base interfaces and members
-internal sealed class _g3609 : _g3067
+internal sealed class InterfaceEntry : NamedEntry
 {
-	private readonly Dictionary<string, _g3595> membersByName = new Dictionary<string, _g3595>();
+	private readonly Dictionary<string, InterfaceMember> membersByName = new Dictionary<string, InterfaceMember>();
 
-	public _g3609(string fullName, List<Copyright_LorriVik_g3606> baseInterfaces, int arity)
+	public InterfaceEntry(string fullName, List<BaseInterface> baseInterfaces, int arity)
 	{
-		_g309 = fullName;
+		FullName = fullName;
 		BaseInterfaces = baseInterfaces;
-		_g232 = arity;
+		Arity = arity;
 	}
 
-	public List<Copyright_LorriVik_g3606> BaseInterfaces { get; }
-	public IReadOnlyDictionary<string, _g3595> _g2674 { get { return membersByName; } }
-	public HashSet<string> _g3610 { get; } = new HashSet<string>(); // the member names
+	public List<BaseInterface> BaseInterfaces { get; }
+	public IReadOnlyDictionary<string, InterfaceMember> Methods { get { return membersByName; } }
+	public HashSet<string> MemberNames { get; } = new HashSet<string>(); // the member names
 
-	public void Copyright_LorriVik_g3611(string memberName)
+	public void AddMemberName(string memberName)
 	{
-		_g3610.Add(memberName);
+		MemberNames.Add(memberName);
 	}
 
 	// a member by its signature key (TypeNameConversion.BuildSignatureKey: name, parameter count and types, return type);
@@ -27,7 +27,7 @@ internal sealed class _g3609 : _g3067
 	{
 		string memberKey = TypeNameConversion.BuildSignatureKey(name, parameterCount, parameterTypes, returnType);
 		if (!membersByName.ContainsKey(memberKey))
-			membersByName.Add(memberKey, new _g3595(name, parameterCount, parameterTypes, returnType, parameters, isProperty, hasGetter, hasSetter, typeParameters));
-		_g3610.Add(name);
+			membersByName.Add(memberKey, new InterfaceMember(name, parameterCount, parameterTypes, returnType, parameters, isProperty, hasGetter, hasSetter, typeParameters));
+		MemberNames.Add(name);
 	}
 }

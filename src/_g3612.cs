@@ -6,10 +6,10 @@ internal sealed class _g3612
 	{
 		_g3613 = entry;
 		_g3614 = name;
-		_g232 = typeArgumentCount;
+		Arity = typeArgumentCount;
 	}
 
 	public string _g3613 { get; }
 	public string _g3614 { get; }
-	public int _g232 { get; }
+	public int Arity { get; }
 }

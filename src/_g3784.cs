@@ -2,7 +2,7 @@ using LorriVik;
 
 internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 {
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>> interfacesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g3609>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<InterfaceEntry>> interfacesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<InterfaceEntry>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> classFullNamesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TypeEntry>> typeEntriesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<TypeEntry>>();
 	private readonly System.Collections.Generic.Dictionary<string, TypeEntry> typeEntriesByFullName = new System.Collections.Generic.Dictionary<string, TypeEntry>();
@@ -10,7 +10,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>> propertiesByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>> methodsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Concrete_Function>>();
 	private readonly System.Collections.Generic.HashSet<string> typesWithCount = new System.Collections.Generic.HashSet<string>();
-	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g1084>> eventsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<_g1084>>();
+	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<EventEntry>> eventsByName = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<EventEntry>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>> overridableMethodsByType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>>();
 	private readonly System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>> overridablePropertiesByType = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.HashSet<string>>();
 	private readonly System.Collections.Generic.HashSet<string> typesWithEqualityOperator = new System.Collections.Generic.HashSet<string>();
@@ -133,14 +133,14 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 
 	public string GetEventType(string fullName, string eventName, int arity)
 	{
-		System.Collections.Generic.List<_g1084> events;
+		System.Collections.Generic.List<EventEntry> events;
 		if (eventsByName.TryGetValue(eventName, out events))
 		{
-			foreach (_g1084 eventEntry in events)
+			foreach (EventEntry eventEntry in events)
 			{
-				if (Copyright_LorriVik_g3076._g3179(fullName, eventEntry._g1085))
+				if (Copyright_LorriVik_g3076._g3179(fullName, eventEntry.DeclaringTypeName))
 				{
-					return eventEntry.Copyright_LorriVik_g1086 + eventEntry._g1087;
+					return eventEntry.TypeName + eventEntry.TypeArguments;
 				}
 			}
 		}
@@ -233,12 +233,12 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		}
 	}
 
-	public System.Collections.Generic.IReadOnlyDictionary<string, _g3595> GetInterfaceMembers(string name, int arity)
+	public System.Collections.Generic.IReadOnlyDictionary<string, InterfaceMember> GetInterfaceMembers(string name, int arity)
 	{
-		_g3609 interfaceEntry = TypeNameConversion.FindMethodByArity(name, arity, interfacesByName);
+		InterfaceEntry interfaceEntry = TypeNameConversion.FindMethodByArity(name, arity, interfacesByName);
 		if (interfaceEntry != null)
 		{
-			return interfaceEntry._g2674;
+			return interfaceEntry.Methods;
 		}
 		return null;
 	}
@@ -376,7 +376,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 					Mono.Collections.Generic.Collection<Mono.Cecil.TypeDefinition> nestedTypes = type.NestedTypes;
 					if (nestedTypes != null)
 					{
-						_g304 container;
+						ReferencedType container;
 						if (type.IsGenericInstance)
 						{
 							container = GetTypeRecord(fullName, arity);
@@ -391,7 +391,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 						}
 						foreach (Mono.Cecil.TypeDefinition nestedType in nestedTypes)
 						{
-							container._g313(nestedType.Name);
+							container.AddNestedType(nestedType.Name);
 						}
 					}
 				}
@@ -439,16 +439,16 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 									}
 								}
 								_g549 signature = new _g549(eventDefinition.Name, eventHasReturn, false, false, eventParameterCount, eventRequiredCount, false, false, false);
-								_g1084 eventEntry = new _g1084(eventDefinition.Name, fullName, eventTypeName, eventTypeArguments, signature);
+								EventEntry eventEntry = new EventEntry(eventDefinition.Name, fullName, eventTypeName, eventTypeArguments, signature);
 								AddEvent(name, eventEntry);
-								System.Collections.Generic.List<_g1084> eventEntries;
+								System.Collections.Generic.List<EventEntry> eventEntries;
 								if (eventsByName.TryGetValue(eventDefinition.Name, out eventEntries))
 								{
 									eventEntries.Add(eventEntry);
 								}
 								else
 								{
-									eventsByName.Add(eventDefinition.Name, new System.Collections.Generic.List<_g1084>() { eventEntry });
+									eventsByName.Add(eventDefinition.Name, new System.Collections.Generic.List<EventEntry>() { eventEntry });
 								}
 							}
 						}
@@ -508,11 +508,11 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 				}
 				hasReturn = invoke.ReturnType.Name != "Void";
 			}
-			AddDelegate(name, new _g3592(fullName, hasReturn, parameterList, arity, parameterCount, requiredCount, parameterEntries, parameterTypes));
+			AddDelegate(name, new DelegateEntry(fullName, hasReturn, parameterList, arity, parameterCount, requiredCount, parameterEntries, parameterTypes));
 		}
 	}
 
-	protected override void RegisterTypeMembers(Mono.Cecil.TypeDefinition type, _g304 container, string name, string fullName, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, int arity, bool skipInterface)
+	protected override void RegisterTypeMembers(Mono.Cecil.TypeDefinition type, ReferencedType container, string name, string fullName, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, int arity, bool skipInterface)
 	{
 		if (!isSharedAssembly || !type.HasGenericParameters || !(type.FullName == "System.Collections.Generic.IEnumerable`1"))
 		{
@@ -677,7 +677,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 									AddValueMember(entry);
 									if (isStatic)
 									{
-										container._g315(propertyName, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB);
+										container.AddProperty(propertyName, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB);
 									}
 									if (property.PropertyType.ToString() == "System.String" || property.PropertyType.IsValueType || property.PropertyType.IsPrimitive)
 									{
@@ -736,7 +736,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 								AddValueMember(entry);
 								if (entry.source_proprietary_code)
 								{
-									container.Copyright_LorriVik_g316(fieldName, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB);
+									container.AddField(fieldName, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB);
 								}
 								System.Collections.Generic.List<Concrete_Function> entries;
 								if (field.FieldType.ToString() == "System.String" || field.FieldType.IsValueType || field.FieldType.IsPrimitive)
@@ -767,7 +767,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		}
 		if (type.IsInterface && !skipInterface)
 		{
-			System.Collections.Generic.List<Copyright_LorriVik_g3606> baseInterfaces = new System.Collections.Generic.List<Copyright_LorriVik_g3606>();
+			System.Collections.Generic.List<BaseInterface> baseInterfaces = new System.Collections.Generic.List<BaseInterface>();
 			foreach (Mono.Cecil.InterfaceImplementation implementation in CecilHelper.GetInterfaceImplementations(type))
 			{
 				string typeArgumentList, interfaceTypeName, typeArguments, arraySuffix;
@@ -790,14 +790,14 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 					baseName = interfaceTypeName;
 				}
 				int typeArgumentCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
-				baseInterfaces.Add(new Copyright_LorriVik_g3606(baseName, typeArgumentList, typeArgumentCount));
+				baseInterfaces.Add(new BaseInterface(baseName, typeArgumentList, typeArgumentCount));
 			}
-			_g3609 interfaceEntry = new _g3609(fullName, baseInterfaces, arity);
+			InterfaceEntry interfaceEntry = new InterfaceEntry(fullName, baseInterfaces, arity);
 			foreach (Mono.Cecil.EventDefinition eventDefinition in type.Events)
 			{
 				if (eventDefinition.AddMethod == null || eventDefinition.AddMethod.IsPublic || eventDefinition.AddMethod.IsFamily || eventDefinition.AddMethod.IsFamilyOrAssembly)
 				{
-					interfaceEntry.Copyright_LorriVik_g3611(eventDefinition.Name);
+					interfaceEntry.AddMemberName(eventDefinition.Name);
 				}
 			}
 			foreach (Mono.Cecil.MethodDefinition method in type.Methods)
@@ -916,13 +916,13 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 			}
 			if (!interfacesByName.ContainsKey(name))
 			{
-				interfacesByName.Add(name, new System.Collections.Generic.List<_g3609>());
+				interfacesByName.Add(name, new System.Collections.Generic.List<InterfaceEntry>());
 			}
 			interfacesByName[name].Add(interfaceEntry);
 		}
 	}
 
-	private void RegisterMethod(Mono.Cecil.TypeDefinition type, bool isExtension, Mono.Cecil.MethodDefinition method, string fullName, string name, int arity, _g304 container, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, bool option)
+	private void RegisterMethod(Mono.Cecil.TypeDefinition type, bool isExtension, Mono.Cecil.MethodDefinition method, string fullName, string name, int arity, ReferencedType container, Mono.Collections.Generic.Collection<Mono.Cecil.GenericParameter> typeGenericParameters, bool option)
 	{
 		if (!method.IsPublic && !method.IsFamily && !method.IsFamilyOrAssembly)
 		{
@@ -932,7 +932,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		{
 			return;
 		}
-		if (_g1020._g1029(method.Name))
+		if (ObjectMethods.IsObjectMethod(method.Name))
 		{
 			if (!isSharedAssembly || !(fullName == "System.Convert") || !(method.Name == "ToString"))
 			{
@@ -1074,7 +1074,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		}
 		if (entry.source_proprietary_code && container != null)
 		{
-			container._g314(methodName, hasReturn, parameterCount, requiredCount, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, isGeneric);
+			container.AddMethod(methodName, hasReturn, parameterCount, requiredCount, arraySuffix, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, isGeneric);
 		}
 		if (parameterCount > 0)
 		{
@@ -1346,16 +1346,16 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 
 	public bool TryConvertEventReference(ref string text, bool flag, System.Collections.Generic.List<string> namespaces, int depth, string name, int position)
 	{
-		System.Collections.Generic.List<_g1084> events;
+		System.Collections.Generic.List<EventEntry> events;
 		if (eventsByName.TryGetValue(name, out events))
 		{
-			foreach (_g1084 eventEntry in events)
+			foreach (EventEntry eventEntry in events)
 			{
 				string arguments;
 				int start, end;
 				if (_g2260._g2267(text, name, position, out arguments, out start, out end))
 				{
-					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry._g1085, 0, null, arguments, TypeScope.Instance.GetTypeName(), flag, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, false))
+					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry.DeclaringTypeName, 0, null, arguments, TypeScope.Instance.GetTypeName(), flag, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, false))
 					{
 						bool changed;
 						StatementsCS.ConvertInvocation(ref text, name, name, arguments, ref position, namespaces, depth, out changed);
@@ -1404,8 +1404,8 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 
 	public bool IsSubDelegate(string name, int arity)
 	{
-		_g3592 delegateEntry = FindDelegate(name, arity);
-		return delegateEntry != null && !delegateEntry.Copyright_LorriVik_g551;
+		DelegateEntry delegateEntry = FindDelegate(name, arity);
+		return delegateEntry != null && !delegateEntry.ReturnsValue;
 	}
 
 	public bool IsParameterDelegateType(string text, int parameterIndex, string qualifier)
@@ -1433,10 +1433,10 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 
 	public string GetDelegateParameterList(string name, int arity)
 	{
-		_g3592 delegateEntry = FindDelegate(name, arity);
+		DelegateEntry delegateEntry = FindDelegate(name, arity);
 		if (delegateEntry != null)
 		{
-			return delegateEntry._g3594;
+			return delegateEntry.ParameterList;
 		}
 		return null;
 	}
@@ -1452,12 +1452,12 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		return member != null && (member._g147 == Function_Type.Fields && member._modifications_data._g4090);
 	}
 
-	private sealed class TypeEntry : _g3067
+	private sealed class TypeEntry : NamedEntry
 	{
 		public TypeEntry(string fullName, int arity)
 		{
-			_g309 = fullName;
-			_g232 = arity;
+			FullName = fullName;
+			Arity = arity;
 		}
 	}
 }

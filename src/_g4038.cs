@@ -13,21 +13,21 @@ internal sealed class _g4038 : _g2552 {
 		}
 	}
 	public void Copyright_LorriVik_g4046(string code, bool option, int start, int end, bool flag, CodeOrigin origin, bool isSafe, bool extraFlag) {
-		_g314(code, option, start, end, flag, origin, isSafe, extraFlag);
+		AddMethod(code, option, start, end, flag, origin, isSafe, extraFlag);
 
 		if (!isSafe) {
 			_g4044 = true;
 		}
 	}
 	public void _g4047(string code, bool option, CodeOrigin origin, bool isSafe) {
-		_g315(code, option, origin, isSafe);
+		AddProperty(code, option, origin, isSafe);
 
 		if (!isSafe) {
 			_g4044 = true;
 		}
 	}
 	public void _g4048(string code, bool option, CodeOrigin origin, bool isSafe) {
-		Copyright_LorriVik_g316(code, option, origin, isSafe);
+		AddField(code, option, origin, isSafe);
 
 		if (!isSafe) {
 			_g4044 = true;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 internal sealed class _g4053 {
-	public string _g550 {
+	public string Name {
 		get;
 	}
 	public bool _g554 {
@@ -57,7 +57,7 @@ internal sealed class _g4053 {
 	public _g4053(string name, bool isExplicit, string containerName, string location, string typeName, string replacementName, VariableKind replacementKind, int index, bool flag, bool isMember, string typeArguments, string typeSuffix, bool isGlobal, bool isShared, bool typeFlag, string qualifierToReplace, string qualifierReplacement) {
 		_g4024(replacementKind, replacementName);
 
-		_g550 = name;
+		Name = name;
 		_g554 = isMember;
 		_g4057 = flag;
 		_g4058 = index;
@@ -73,16 +73,16 @@ internal sealed class _g4053 {
 
 		if (_g4013._g4090) {
 			int typeArgCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
-			_g3592 knownType = UserSymbolTracker.Instance.FindDelegateMapping(typeName, typeArgCount);
+			DelegateEntry knownType = UserSymbolTracker.Instance.FindDelegateMapping(typeName, typeArgCount);
 
 			if (knownType != null) {
-				delegateMember = new MemberConversionInfo(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, knownType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", knownType.Copyright_LorriVik_g556, knownType.Copyright_LorriVik_g556, knownType._g3593, knownType._g158, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (knownType._g232 > 0));
+				delegateMember = new MemberConversionInfo(Name, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, knownType.ReturnsValue, false, false, false, false, false, false, false, false, "", "", knownType.ParameterCount, knownType.ParameterCount, knownType.ParameterTypes, knownType.Parameters, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (knownType.Arity > 0));
 			}
 			else {
-				_g3592 libraryType = CSConvert.Converter.GetExtensionMethods(typeName, typeArgCount);
+				DelegateEntry libraryType = CSConvert.Converter.GetExtensionMethods(typeName, typeArgCount);
 
 				if (libraryType != null) {
-					delegateMember = new MemberConversionInfo(_g550, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, libraryType.Copyright_LorriVik_g551, false, false, false, false, false, false, false, false, "", "", libraryType.Copyright_LorriVik_g556, libraryType.Copyright_LorriVik_g556, libraryType._g3593, libraryType._g158, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (libraryType._g232 > 0));
+					delegateMember = new MemberConversionInfo(Name, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, libraryType.ReturnsValue, false, false, false, false, false, false, false, false, "", "", libraryType.ParameterCount, libraryType.ParameterCount, libraryType.ParameterTypes, libraryType.Parameters, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (libraryType.Arity > 0));
 				}
 			}
 		}
@@ -134,7 +134,7 @@ internal sealed class _g4053 {
 	}
 	public bool Copyright_LorriVik_g4061(ref string line, ref int position, bool allowChange, MainPass context) {
 		if (_g2202.Length > 0) {
-			if (_g2260._g2267(line, _g550, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, _g550, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
+			if (_g2260._g2267(line, Name, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, Name, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
 				ConvertOccurrence(ref line, Scope.Global, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref position, ref end);
 
 				return true;
@@ -148,12 +148,12 @@ internal sealed class _g4053 {
 	}
 	private bool ConvertDelegateInvocation(ref string line, MainPass context, Scope scope, string currentName, bool allowChange, ref int position) {
 		if (delegateMember != null) {
-			if (_g2260._g2268(line, _g550 + ".Invoke", position, delegateMember.Signature, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, _g550 + ".Invoke", position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
-				if (delegateMember.ConvertCall(ref line, _g550 + ".Invoke", scopeText, suffix, scope, context, null, -1, null, currentName, ref start, ref position, ref end, null)) {
+			if (_g2260._g2268(line, Name + ".Invoke", position, delegateMember.Signature, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, Name + ".Invoke", position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
+				if (delegateMember.ConvertCall(ref line, Name + ".Invoke", scopeText, suffix, scope, context, null, -1, null, currentName, ref start, ref position, ref end, null)) {
 					return true;
 				}
 			}
-			else if (_g2260._g2268(line, _g550, position, delegateMember.Signature, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, _g550, position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember.ConvertCall(ref line, _g550, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
+			else if (_g2260._g2268(line, Name, position, delegateMember.Signature, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, Name, position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember.ConvertCall(ref line, Name, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
 				return true;
 			}
 		}
@@ -163,18 +163,18 @@ internal sealed class _g4053 {
 	public void _g4063(ref string line, bool allowChange, MainPass context) {
 		ReplaceQualifier(ref line, false);
 
-		if (StringHelper.IndexOfCode(line, _g550, 0, true) > -1) {
+		if (StringHelper.IndexOfCode(line, Name, 0, true) > -1) {
 			ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
 		}
 	}
 	public void _g4064(ref string line, bool allowChange, MainPass context) {
 		if (_g554) {
-			if (StringHelper.IndexOfCode(line, _g550, 0, true) > -1) {
+			if (StringHelper.IndexOfCode(line, Name, 0, true) > -1) {
 				ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
 			}
 		}
 		else if (_g868 || Copyright_LorriVik_g4011) {
-			if (StringHelper.IndexOfCode(line, _g550, 0, true) > -1) {
+			if (StringHelper.IndexOfCode(line, Name, 0, true) > -1) {
 				ConvertOccurrences(ref line, Scope.Global, allowChange, context);
 			}
 		}
@@ -182,7 +182,7 @@ internal sealed class _g4053 {
 	public void _g4065(ref string line, bool allowChange, MainPass context) {
 		ReplaceQualifier(ref line, true);
 
-		if (StringHelper.IndexOfWord(line, _g550, 0, true) == -1) {
+		if (StringHelper.IndexOfWord(line, Name, 0, true) == -1) {
 			return;
 		}
 
@@ -196,8 +196,8 @@ internal sealed class _g4053 {
 					return;
 				}
 
-				if (!UserSymbolTracker.Instance._g1040(oldQualifier)) {
-					if (!isLocal || !UserSymbolTracker.Instance._g2710(oldQualifier)) {
+				if (!UserSymbolTracker.Instance.IsMemberOfCurrentType(oldQualifier)) {
+					if (!isLocal || !UserSymbolTracker.Instance.IsFieldInScope(oldQualifier)) {
 						line = StringHelper.ReplaceRange(line, index, oldQualifier.Length, newQualifier);
 						index += newQualifier.Length - oldQualifier.Length;
 					}
@@ -221,45 +221,45 @@ internal sealed class _g4053 {
 
 		if (scopeText.Length == 0) {
 			if (scope == Scope.ClassLevel || _g2202.Length > 0 && _g2202 == TypeScope.Instance.BaseClassName) {
-				if (position < line.Length && StringHelper.StartsWithAt(line, position, _g550, false, true) && StatementsCS.AddMemberQualifier(ref line, _g550, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
+				if (position < line.Length && StringHelper.StartsWithAt(line, position, Name, false, true) && StatementsCS.AddMemberQualifier(ref line, Name, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
 					scopeText = _rhsScopeText;
 				}
 			}
 		}
 
-		if (Copyright_LorriVik_g4016.Length > 0 && position < line.Length && StringHelper.StartsWithAt(line, position, _g550, false, true)) {
+		if (Copyright_LorriVik_g4016.Length > 0 && position < line.Length && StringHelper.StartsWithAt(line, position, Name, false, true)) {
 			if (_g4015 == VariableKind.KeywordFieldNameInDesignerFile) {
-				line = line.Replace(_g550 + ".Name = \"" + _g550.TrimStart(new char[]{'@'}) + "\"", _g550 + ".Name = \"" + Options.ConversionOptions.ApplyRenamingToken(_g550.TrimStart(new char[]{'@'}), RenameKind.None) + "\"");
+				line = line.Replace(Name + ".Name = \"" + Name.TrimStart(new char[]{'@'}) + "\"", Name + ".Name = \"" + Options.ConversionOptions.ApplyRenamingToken(Name.TrimStart(new char[]{'@'}), RenameKind.None) + "\"");
 			}
 
-			line = StringHelper.ReplaceRange(line, position, _g550.Length, Copyright_LorriVik_g4016);
+			line = StringHelper.ReplaceRange(line, position, Name.Length, Copyright_LorriVik_g4016);
 		}
 	}
 	private void ConvertOccurrences(ref string line, Scope scope, bool allowChange, MainPass context) {
 		int index = -1;
 
 		if (scope == Scope.Global) {
-			while ((index = StringHelper.IndexOfWord(line, _g550, index + 1, true)) > -1) {
+			while ((index = StringHelper.IndexOfWord(line, Name, index + 1, true)) > -1) {
 				if (App.IsCancelled) {
 					return;
 				}
 
 				int start = index;
-				int newEnd = index + _g550.Length;
+				int newEnd = index + Name.Length;
 
-				if (_g2260._g2274(line, _g550, index, allowChange, false)) {
+				if (_g2260._g2274(line, Name, index, allowChange, false)) {
 					ConvertOccurrence(ref line, scope, context, TypeScope.Instance.GetTypeName(), "", ref start, ref index, ref newEnd);
 				}
 			}
 		}
 		else {
-			while ((index = StringHelper.IndexOfCode(line, _g550, index + 1, true)) > -1) {
+			while ((index = StringHelper.IndexOfCode(line, Name, index + 1, true)) > -1) {
 				if (App.IsCancelled) {
 					return;
 				}
 
-				if (_g2260._g2267(line, _g550, index, out string scopeText, out int start, out int end)) {
-					if (_g2260._g2273(line, _g550, index, scope, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
+				if (_g2260._g2267(line, Name, index, out string scopeText, out int start, out int end)) {
+					if (_g2260._g2273(line, Name, index, scope, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
 						ConvertOccurrence(ref line, scope, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref index, ref end);
 					}
 				}
@@ -267,8 +267,8 @@ internal sealed class _g4053 {
 		}
 
 		if (delegateMember != null) {
-			delegateMember.ConvertAllReferences(ref line, null, -1, null, delegateMember.Signature._g550 + ".Invoke", scope, allowChange, context, true, null);
-			delegateMember.ConvertAllReferences(ref line, null, -1, null, delegateMember.Signature._g550, scope, allowChange, context, true, null);
+			delegateMember.ConvertAllReferences(ref line, null, -1, null, delegateMember.Signature.Name + ".Invoke", scope, allowChange, context, true, null);
+			delegateMember.ConvertAllReferences(ref line, null, -1, null, delegateMember.Signature.Name, scope, allowChange, context, true, null);
 		}
 	}
 	public void _g4035() {

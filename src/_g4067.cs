@@ -30,7 +30,7 @@ internal sealed class _g4067
 
     public bool Copyright_LorriVik_g4091 { get; }
 
-    public System.Collections.Generic.IReadOnlyList<_g1068> _g1090 { get; }
+    public System.Collections.Generic.IReadOnlyList<IndexerEntry> _g1090 { get; }
 
     public TypeReference _g3742 { get; }
 
@@ -60,14 +60,14 @@ internal sealed class _g4067
             _arrayDepth = StringHelper.CountChar(Copyright_LorriVik_g566, '(');
         }
         _g4038 projectType;
-        _g304 dotNetType;
+        ReferencedType dotNetType;
         string dotNetTypeName;
         string importedTypeName;
         ResolveType(isSystemType, out projectType, out dotNetType, out dotNetTypeName, out importedTypeName);
         InterfaceWithType baseType;
         if (projectType != null)
         {
-            baseType = projectType._g310;
+            baseType = projectType.BaseClass;
         }
         else
         {
@@ -128,7 +128,7 @@ internal sealed class _g4067
                 }
                 else if (dotNetType != null)
                 {
-                    switch (dotNetType._g308)
+                    switch (dotNetType.Kind)
                     {
                         case TypeOrNamespaceType.ClassType:
                             _isReferenceType = true;
@@ -162,7 +162,7 @@ internal sealed class _g4067
                 }
                 else if (projectType != null)
                 {
-                    switch (projectType._g308)
+                    switch (projectType.Kind)
                     {
                         case TypeOrNamespaceType.ClassType:
                             _isReferenceType = true;
@@ -234,10 +234,10 @@ internal sealed class _g4067
                     }
                     else if (projectType != null)
                     {
-                        _g1090 = UserSymbolTracker.Instance.GetIndexers(projectType._g309, _genericArity);
+                        _g1090 = UserSymbolTracker.Instance.GetIndexers(projectType.FullName, _genericArity);
                     }
                     _g4092 = _g1090 != null && _g1090.Count > 0;
-                    CheckEnumerable(_g564, _genericArity, true, projectType != null ? projectType._g309 : "", dotNetTypeName, importedTypeName);
+                    CheckEnumerable(_g564, _genericArity, true, projectType != null ? projectType.FullName : "", dotNetTypeName, importedTypeName);
                     if (dotNetTypeName.Length == 0)
                     {
                         CheckBaseTypes(baseType, _g564, _genericArity, projectType != null);
@@ -253,7 +253,7 @@ internal sealed class _g4067
         }
     }
 
-    private void ResolveType(bool isSystemType, out _g4038 projectType, out _g304 dotNetType, out string dotNetTypeName, out string importedTypeName)
+    private void ResolveType(bool isSystemType, out _g4038 projectType, out ReferencedType dotNetType, out string dotNetTypeName, out string importedTypeName)
     {
         projectType = null;
         dotNetType = null;
@@ -279,14 +279,14 @@ internal sealed class _g4067
                 dotNetType = CSConvert.Converter._g115(typeName, _genericArity);
                 if (dotNetType != null)
                 {
-                    importedTypeName = dotNetType._g309;
+                    importedTypeName = dotNetType.FullName;
                 }
                 else
                 {
                     dotNetType = CSConvert.Converter._g114(typeName, _genericArity);
                     if (dotNetType != null)
                     {
-                        dotNetTypeName = dotNetType._g309;
+                        dotNetTypeName = dotNetType.FullName;
                     }
                 }
             }
@@ -295,7 +295,7 @@ internal sealed class _g4067
         {
             if (projectType != null)
             {
-                _g564 = projectType._g309;
+                _g564 = projectType.FullName;
             }
             else if (dotNetTypeName.Length == 0 && importedTypeName.Length == 0)
             {
@@ -345,7 +345,7 @@ internal sealed class _g4067
                 if (UserSymbolTracker.Instance.IsKnownType(baseType.BaseName, baseType.TypeArgumentCount, out baseProjectType))
                 {
                     System.Collections.Generic.HashSet<InterfaceWithType> implementedTypes = new System.Collections.Generic.HashSet<InterfaceWithType>();
-                    UserSymbolTracker.Instance._g2693(baseProjectType._g309, baseProjectType._g232, implementedTypes);
+                    UserSymbolTracker.Instance.CollectInterfacesByFullName(baseProjectType.FullName, baseProjectType.Arity, implementedTypes);
                     foreach (InterfaceWithType implementedType in implementedTypes)
                     {
                         string implementedName = TypeNameConversion.ConvertTypeName(implementedType.BaseName);
@@ -355,17 +355,17 @@ internal sealed class _g4067
                     {
                         return;
                     }
-                    CheckBaseTypes(baseProjectType._g310, baseProjectType._g309, baseProjectType._g232, true);
+                    CheckBaseTypes(baseProjectType.BaseClass, baseProjectType.FullName, baseProjectType.Arity, true);
                 }
                 else
                 {
-                    System.Collections.Generic.HashSet<_g1092> baseInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(baseType.BaseName, baseType.TypeArgumentCount);
+                    System.Collections.Generic.HashSet<ImplementedInterface> baseInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(baseType.BaseName, baseType.TypeArgumentCount);
                     if (baseInterfaces != null)
                     {
-                        foreach (_g1092 baseInterface in baseInterfaces)
+                        foreach (ImplementedInterface baseInterface in baseInterfaces)
                         {
-                            string interfaceName = TypeNameConversion.ConvertTypeName(baseInterface._g309);
-                            CheckEnumerable(interfaceName, baseInterface._g232, false);
+                            string interfaceName = TypeNameConversion.ConvertTypeName(baseInterface.FullName);
+                            CheckEnumerable(interfaceName, baseInterface.Arity, false);
                         }
                     }
                 }
@@ -374,20 +374,20 @@ internal sealed class _g4067
         if (isProjectType)
         {
             System.Collections.Generic.HashSet<InterfaceWithType> implementedTypes = new System.Collections.Generic.HashSet<InterfaceWithType>();
-            UserSymbolTracker.Instance._g2692(typeName, arity, implementedTypes);
+            UserSymbolTracker.Instance.CollectInterfaces(typeName, arity, implementedTypes);
             foreach (InterfaceWithType implementedType in implementedTypes)
             {
                 string implementedName = TypeNameConversion.ConvertTypeName(implementedType.BaseName);
                 CheckEnumerable(implementedName, implementedType.TypeArgumentCount, false);
                 if (!StringHelper.StartsWith(implementedName, "System."))
                 {
-                    System.Collections.Generic.HashSet<_g1092> inheritedInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(implementedName, implementedType.TypeArgumentCount);
+                    System.Collections.Generic.HashSet<ImplementedInterface> inheritedInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(implementedName, implementedType.TypeArgumentCount);
                     if (inheritedInterfaces != null)
                     {
-                        foreach (_g1092 inheritedInterface in inheritedInterfaces)
+                        foreach (ImplementedInterface inheritedInterface in inheritedInterfaces)
                         {
-                            string interfaceName = TypeNameConversion.ConvertTypeName(inheritedInterface._g309);
-                            CheckEnumerable(interfaceName, inheritedInterface._g232, false);
+                            string interfaceName = TypeNameConversion.ConvertTypeName(inheritedInterface.FullName);
+                            CheckEnumerable(interfaceName, inheritedInterface.Arity, false);
                         }
                     }
                 }
@@ -395,13 +395,13 @@ internal sealed class _g4067
         }
         else if (!StringHelper.StartsWith(typeName, "System."))
         {
-            System.Collections.Generic.HashSet<_g1092> typeInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(typeName, arity);
+            System.Collections.Generic.HashSet<ImplementedInterface> typeInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(typeName, arity);
             if (typeInterfaces != null)
             {
-                foreach (_g1092 typeInterface in typeInterfaces)
+                foreach (ImplementedInterface typeInterface in typeInterfaces)
                 {
-                    string interfaceName = TypeNameConversion.ConvertTypeName(typeInterface._g309);
-                    CheckEnumerable(interfaceName, typeInterface._g232, false);
+                    string interfaceName = TypeNameConversion.ConvertTypeName(typeInterface.FullName);
+                    CheckEnumerable(interfaceName, typeInterface.Arity, false);
                 }
             }
         }
@@ -415,7 +415,7 @@ internal sealed class _g4067
             {
                 if (projectTypeName.Length > 0)
                 {
-                    _isEnumerable = UserSymbolTracker.Instance._g137(projectTypeName, arity, "IEnumerable");
+                    _isEnumerable = UserSymbolTracker.Instance.ImplementsInterface(projectTypeName, arity, "IEnumerable");
                 }
                 else if (dotNetTypeName.Length > 0)
                 {
@@ -430,7 +430,7 @@ internal sealed class _g4067
                     _isEnumerable = true;
                 }
             }
-            else if (arity == 1 && typeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && typeName == "System.Collections.IEnumerable") || (CSConvert.Converter.IsKnownTypeAt(typeName, arity) || UserSymbolTracker.Instance._g137(typeName, arity, "IEnumerable") || (arity < 2 && typeName == "IEnumerable")))
+            else if (arity == 1 && typeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && typeName == "System.Collections.IEnumerable") || (CSConvert.Converter.IsKnownTypeAt(typeName, arity) || UserSymbolTracker.Instance.ImplementsInterface(typeName, arity, "IEnumerable") || (arity < 2 && typeName == "IEnumerable")))
             {
                 _isEnumerable = true;
             }
@@ -513,7 +513,7 @@ internal sealed class _g4067
             string indexerTypeName;
             string indexerGenerics;
             string indexerArray;
-            ExpressionHelper.SplitTypeName(_g1090[0].Copyright_LorriVik_g1071, out indexerTypeName, out indexerGenerics, out indexerArray);
+            ExpressionHelper.SplitTypeName(_g1090[0].TypeName, out indexerTypeName, out indexerGenerics, out indexerArray);
             string shortName = ExpressionHelper._g2797(indexerTypeName);
             _resolvingIndexer = _g564 == shortName || StringHelper.EndsWith(_g564, '.' + shortName);
             try

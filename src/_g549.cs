@@ -3,24 +3,24 @@ internal sealed class _g549
 {
 	public _g549(string name, bool hasReturn, bool isVariable, bool isProperty, int parameterCount, int paramArrayIndex, bool hasParamArray, bool isStatic, bool isGeneric)
 	{
-		_g550 = name;
-		Copyright_LorriVik_g551 = hasReturn;
+		Name = name;
+		ReturnsValue = hasReturn;
 		_g552 = isVariable;
-		_g553 = isProperty;
+		IsProperty = isProperty;
 		_g554 = isStatic;
-		Copyright_LorriVik_g556 = parameterCount;
-		_g557 = paramArrayIndex;
+		ParameterCount = parameterCount;
+		RequiredParameterCount = paramArrayIndex;
 		_g558 = hasParamArray;
 		_g559 = isGeneric;
 	}
 
-	public string _g550 { get; }
-	public bool Copyright_LorriVik_g551 { get; } // returns a value
+	public string Name { get; }
+	public bool ReturnsValue { get; } // returns a value
 	public bool _g552 { get; } // a variable (field or event), not called
-	public bool _g553 { get; } // a property
+	public bool IsProperty { get; } // a property
 	public bool _g554 { get; } // shared (static)
-	public int Copyright_LorriVik_g556 { get; } // parameter count
-	public int _g557 { get; } // required parameter count: where a ParamArray starts
+	public int ParameterCount { get; } // parameter count
+	public int RequiredParameterCount { get; } // required parameter count: where a ParamArray starts
 	public bool _g558 { get; } // the last parameter is a ParamArray
 	public bool _g559 { get; } // generic: its type depends on the method's type parameters
 

@@ -5,6 +5,6 @@ internal static partial class _g778
 	// a local declared again under a name that is in scope: the earlier declarations of that name leave the locals in scope
 	public static void _g804(string name, List<_g4053> locals)
 	{
-		locals.RemoveAll(local => local._g550 == name);
+		locals.RemoveAll(local => local.Name == name);
 	}
 }

@@ -17,11 +17,11 @@ public abstract class _g90
 	}
 
 	// the framework type of this full name and type parameter count, null where none
-	internal _g304 _g113(string fullName, int arity)
+	internal ReferencedType _g113(string fullName, int arity)
 	{
 		foreach (var item in _g92.Assemblies)
 		{
-			_g304 type = item.FindType(fullName, arity);
+			ReferencedType type = item.FindType(fullName, arity);
 			if (type != null)
 				return type;
 		}
@@ -29,22 +29,22 @@ public abstract class _g90
 	}
 
 	// the framework type that a name means in the current file, null where none
-	internal _g304 _g114(string name, int arity)
+	internal ReferencedType _g114(string name, int arity)
 	{
 		return FindImportedType(_g92, name, arity);
 	}
 
 	// the type of the project's own references that a name means in the current file, null where none
-	internal _g304 _g115(string name, int arity)
+	internal ReferencedType _g115(string name, int arity)
 	{
 		return FindImportedType(_g91, name, arity);
 	}
 
-	private static _g304 FindImportedType(AssemblyReferences references, string name, int arity)
+	private static ReferencedType FindImportedType(AssemblyReferences references, string name, int arity)
 	{
 		foreach (var item in references.Assemblies)
 		{
-			_g304 type = item.FindImportedType(name, arity);
+			ReferencedType type = item.FindImportedType(name, arity);
 			if (type != null)
 				return type;
 		}
@@ -52,22 +52,22 @@ public abstract class _g90
 	}
 
 	// the indexers of the framework type of this full name, null where none
-	internal System.Collections.Generic.IReadOnlyList<_g1068> _g125(string fullName, int arity)
+	internal System.Collections.Generic.IReadOnlyList<IndexerEntry> _g125(string fullName, int arity)
 	{
 		return FindIndexers(_g92, fullName, arity);
 	}
 
 	// the indexers of the type of this full name of the project's own references, null where none
-	internal System.Collections.Generic.IReadOnlyList<_g1068> Copyright_LorriVik_g126(string fullName, int arity)
+	internal System.Collections.Generic.IReadOnlyList<IndexerEntry> Copyright_LorriVik_g126(string fullName, int arity)
 	{
 		return FindIndexers(_g91, fullName, arity);
 	}
 
-	private static System.Collections.Generic.IReadOnlyList<_g1068> FindIndexers(AssemblyReferences references, string fullName, int arity)
+	private static System.Collections.Generic.IReadOnlyList<IndexerEntry> FindIndexers(AssemblyReferences references, string fullName, int arity)
 	{
 		foreach (var item in references.Assemblies)
 		{
-			System.Collections.Generic.IReadOnlyList<_g1068> indexers = item.GetIndexers(fullName, arity);
+			System.Collections.Generic.IReadOnlyList<IndexerEntry> indexers = item.GetIndexers(fullName, arity);
 			if (indexers != null)
 				return indexers;
 		}
@@ -75,13 +75,13 @@ public abstract class _g90
 	}
 
 	// the interfaces that the referenced type a name means implements, null where no referenced assembly declares it
-	internal System.Collections.Generic.HashSet<_g1092> Copyright_LorriVik_g136(string name, int arity)
+	internal System.Collections.Generic.HashSet<ImplementedInterface> Copyright_LorriVik_g136(string name, int arity)
 	{
 		foreach (AssemblyReferences references in new[] { _g91, _g92 })
 		{
 			foreach (var item in references.Assemblies)
 			{
-				System.Collections.Generic.HashSet<_g1092> interfaces = item.GetInterfaces(name, arity);
+				System.Collections.Generic.HashSet<ImplementedInterface> interfaces = item.GetInterfaces(name, arity);
 				if (interfaces != null)
 					return interfaces;
 			}

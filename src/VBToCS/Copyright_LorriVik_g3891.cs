@@ -10,7 +10,7 @@ internal sealed partial class MainPass
 		context._isLambdaBody = false;
 		context._g3915 = false;
 		context._g3917 = false;
-		context.Copyright_LorriVik_g3596 = "";
+		context.MemberName = "";
 		context.CurrentTypeName = "";
 		context._helper = null;
 		context.Aliases.Clear();
@@ -84,20 +84,20 @@ internal sealed partial class MainPass
 		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context.Aliases, out outCommentParams, out lastAttribute);
 
 		context.CurrentTypeName = returnType;
-		context.Copyright_LorriVik_g3596 = rowColumnExpressions;
+		context.MemberName = rowColumnExpressions;
 
 
 		string singleDimensionName;
 		VariableKind whichType;
-		if (isArray == false && UserSymbolTracker.Instance._g2717(context.Copyright_LorriVik_g3596, out singleDimensionName, out whichType))
+		if (isArray == false && UserSymbolTracker.Instance.TryGetMemberRename(context.MemberName, out singleDimensionName, out whichType))
 		{
 			if (whichType != VariableKind._g4131)
 			{
-				UserSymbolTracker.Instance.AddRenameNote(context.Copyright_LorriVik_g3596, objectType == BlockType.PropertyBlock, false, whichType);
+				UserSymbolTracker.Instance.AddRenameNote(context.MemberName, objectType == BlockType.PropertyBlock, false, whichType);
 			}
 
-			line = StringHelper.ReplaceWord(line, context.Copyright_LorriVik_g3596, singleDimensionName, false, true);
-			context.Copyright_LorriVik_g3596 = singleDimensionName;
+			line = StringHelper.ReplaceWord(line, context.MemberName, singleDimensionName, false, true);
+			context.MemberName = singleDimensionName;
 		}
 
 
@@ -435,7 +435,7 @@ internal sealed partial class MainPass
 		DeclarationAnalyzer.CheckPrimaryConstructor(line, className);
 
 		_g4038 baseInfo = FindStructType(className, typeParameterNames);
-		int baseDepth = baseInfo == null ? 0 : baseInfo._g232;
+		int baseDepth = baseInfo == null ? 0 : baseInfo.Arity;
 
 		string rowColumnExpressions;
 		string visibility;
@@ -494,7 +494,7 @@ internal sealed partial class MainPass
 				for (int interfaceNameIndex = 0; interfaceNameIndex < interfaceNames.Count; interfaceNameIndex++)
 				{
 					string interfaceName = interfaceNames[interfaceNameIndex]._g3614;
-					int interfaceTypeArgsCount = interfaceNames[interfaceNameIndex]._g232;
+					int interfaceTypeArgsCount = interfaceNames[interfaceNameIndex].Arity;
 
 					HashSet<string> interfaceEventNames = UserSymbolTracker.Instance.GetExternalMemberNames(interfaceName, interfaceTypeArgsCount);
 					if (interfaceEventNames != null)
@@ -517,7 +517,7 @@ internal sealed partial class MainPass
 										continue;
 									}
 								}
-								else if (UserSymbolTracker.Instance._g137(visibility, classDimensions, interfaceName))
+								else if (UserSymbolTracker.Instance.ImplementsInterface(visibility, classDimensions, interfaceName))
 								{
 									continue;
 								}
@@ -555,7 +555,7 @@ internal sealed partial class MainPass
 						}
 					}
 
-					IReadOnlyDictionary<string, _g3595> interfaceMembersByName = CSConvert.Converter.GetMemberNames(interfaceName, interfaceTypeArgsCount);
+					IReadOnlyDictionary<string, InterfaceMember> interfaceMembersByName = CSConvert.Converter.GetMemberNames(interfaceName, interfaceTypeArgsCount);
 					if (interfaceMembersByName == null)
 					{
 						interfaceMembersByName = UserSymbolTracker.Instance.GetExternalMethods(interfaceName, interfaceTypeArgsCount);
@@ -563,9 +563,9 @@ internal sealed partial class MainPass
 
 					if (interfaceMembersByName != null)
 					{
-						foreach (_g3595 member in interfaceMembersByName.Values)
+						foreach (InterfaceMember member in interfaceMembersByName.Values)
 						{
-							string eventName_Raw = member.Copyright_LorriVik_g3596;
+							string eventName_Raw = member.MemberName;
 
 							if (UserSymbolTracker.Instance.GetMethodsNamed(eventName_Raw).Count > 0)
 							{
@@ -587,7 +587,7 @@ internal sealed partial class MainPass
 										continue;
 									}
 								}
-								else if (UserSymbolTracker.Instance._g137(visibility, classDimensions, interfaceName))
+								else if (UserSymbolTracker.Instance.ImplementsInterface(visibility, classDimensions, interfaceName))
 								{
 									continue;
 								}
@@ -608,7 +608,7 @@ internal sealed partial class MainPass
 
 								string memberInterfaceName = fullInterfaceName + "." + eventName_Raw;
 
-								string eventName = memberInterfaceName + member._g3604;
+								string eventName = memberInterfaceName + member.ParameterDeclarations;
 								if (outputEvents.Contains(eventName) == false)
 								{
 									outputEvents.Add(eventName);
@@ -620,11 +620,11 @@ internal sealed partial class MainPass
 									}
 
 									string methodOrPropertyType;
-									if (member.Copyright_LorriVik_g551)
+									if (member.ReturnsValue)
 									{
 										methodOrPropertyType = VBKeywords.Function;
 									}
-									else if (member._g553)
+									else if (member.IsProperty)
 									{
 										methodOrPropertyType = VBKeywords.Property;
 									}
@@ -633,49 +633,49 @@ internal sealed partial class MainPass
 										methodOrPropertyType = VBKeywords.Sub;
 									}
 
-									if (member._g553)
+									if (member.IsProperty)
 									{
 										string accessorCharacteristics = "";
-										if (member._g3600 == false)
+										if (member.HasGetter == false)
 										{
 											accessorCharacteristics = VBKeywords.WriteOnly;
 										}
-										else if (member.Copyright_LorriVik_g3601 == false)
+										else if (member.HasSetter == false)
 										{
 											accessorCharacteristics = VBKeywords.ReadOnly;
 										}
 
-										if (member._g3602)
+										if (member.IsParameterizedProperty)
 										{
-											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + fullInterfaceName + ".Item");
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_Item(" + member.ParameterDeclarations + ") " + VBKeywords.As + " " + member.ReturnType + " " + VBKeywords.Implements + " " + fullInterfaceName + ".Item");
 										}
 										else
 										{
-											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + (accessorCharacteristics.Length > 0 ? accessorCharacteristics + " " : "") + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member.ParameterDeclarations + ") " + VBKeywords.As + " " + member.ReturnType + " " + VBKeywords.Implements + " " + memberInterfaceName);
 										}
 									}
-									else if (member.Copyright_LorriVik_g551)
+									else if (member.ReturnsValue)
 									{
-										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.As + " " + member._g3599 + " " + VBKeywords.Implements + " " + memberInterfaceName);
+										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member.ParameterDeclarations + ") " + VBKeywords.As + " " + member.ReturnType + " " + VBKeywords.Implements + " " + memberInterfaceName);
 									}
 									else
 									{
-										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member._g3604 + ") " + VBKeywords.Implements + " " + memberInterfaceName);
+										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + VBKeywords.Private + " " + methodOrPropertyType + " " + simpleInterfaceName + "_" + eventName_Raw.TrimStart('@') + "(" + member.ParameterDeclarations + ") " + VBKeywords.Implements + " " + memberInterfaceName);
 									}
 
-									if (member.Copyright_LorriVik_g551)
+									if (member.ReturnsValue)
 									{
-										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
+										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw + "(" + member.ParameterNames + ")");
 									}
-									else if (member._g553)
+									else if (member.IsProperty)
 									{
-										if (member._g3600)
+										if (member.HasGetter)
 										{
 											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.Get);
 
-											if (member._g3602)
+											if (member.IsParameterizedProperty)
 											{
-												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.Return + " " + VBKeywords.MyBase + ".Item(" + member._g3605 + ")");
+												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.Return + " " + VBKeywords.MyBase + ".Item(" + member.ParameterNames + ")");
 											}
 											else
 											{
@@ -685,13 +685,13 @@ internal sealed partial class MainPass
 											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords._g3390);
 										}
 
-										if (member.Copyright_LorriVik_g3601)
+										if (member.HasSetter)
 										{
 											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.Set);
 
-											if (member._g3602)
+											if (member.IsParameterizedProperty)
 											{
-												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.MyBase + ".Item(" + member._g3605 + ") = " + CSharpKeywords.Value);
+												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.MyBase + ".Item(" + member.ParameterNames + ") = " + CSharpKeywords.Value);
 											}
 											else
 											{
@@ -703,7 +703,7 @@ internal sealed partial class MainPass
 									}
 									else
 									{
-										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.MyBase + "." + eventName_Raw + "(" + member._g3605 + ")");
+										context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.MyBase + "." + eventName_Raw + "(" + member.ParameterNames + ")");
 									}
 
 									context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + "End " + methodOrPropertyType);

@@ -319,7 +319,7 @@ internal sealed partial class MainPass
 					line = line.Insert(afterIs, " @not");
 				}
 			}
-			else if (UserSymbolTracker.Instance._g1039(typeName))
+			else if (UserSymbolTracker.Instance.IsConstant(typeName))
 			{
 				if (negated)
 				{
@@ -416,7 +416,7 @@ internal sealed partial class MainPass
 									ExpressionHelper.SplitTypeName(patternType, out var typePart, out var boundsPart, out var extraPart);
 									string convertedType = TypeNameConversion.ConvertTypeName(typePart);
 									string lowerBoundLeftExpr = GenericArguments.Copyright_LorriVik_g2176(boundsPart);
-									UserSymbolTracker.Instance.TrackLocal(variableName, false, convertedType, converter.BlockStack.Count, false, lowerBoundLeftExpr, extraPart, true, converter.Copyright_LorriVik_g3596, converter.CurrentTypeName.Length > 0, false);
+									UserSymbolTracker.Instance.TrackLocal(variableName, false, convertedType, converter.BlockStack.Count, false, lowerBoundLeftExpr, extraPart, true, converter.MemberName, converter.CurrentTypeName.Length > 0, false);
 									continue;
 								}
 							}

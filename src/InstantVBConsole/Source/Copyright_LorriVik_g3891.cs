@@ -154,7 +154,7 @@ internal sealed partial class MainPass
 							else if (state._indentText.Length > 0)
 							{
 								string delegateName = IdentifierHelper.GetWordBefore(state._indentText, -1);
-								UserSymbolTracker.Instance.GetRenameReason(true, delegateName, true, state.Copyright_LorriVik_g3596, false, 0, out var itemKind);
+								UserSymbolTracker.Instance.GetRenameReason(true, delegateName, true, state.MemberName, false, 0, out var itemKind);
 								string invokeTarget;
 								if (itemKind != VariableKind.FieldItem)
 								{

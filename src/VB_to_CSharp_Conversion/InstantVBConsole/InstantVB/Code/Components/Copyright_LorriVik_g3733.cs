@@ -251,7 +251,7 @@ internal sealed partial class MainPass
         string baseTypeName = TypeScope.Instance.BaseClassName;
         if (baseTypeName == "Form" || StringHelper.EndsWith(baseTypeName, ".Form"))
         {
-            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance._g1040("DialogResult") && !CSConvert.Converter._g120("DialogResult", 0))
+            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance.IsMemberOfCurrentType("DialogResult") && !CSConvert.Converter._g120("DialogResult", 0))
             {
                 line = StringHelper.ReplaceWord(line, "DialogResult.", "System.Windows.Forms.DialogResult.", true, true);
             }
