@@ -4,17 +4,17 @@ internal static class BaseClassMembers
 {
 	// the interfaces of the type's base class, when that base class is a type of the code being converted, become the
 	// type's own too (a derived type implements what its base implements)
-	public static void AddFromType(_g4038 type)
+	public static void AddFromType(ProjectType type)
 	{
 		if (type == null || type.BaseClass == null)
 		{
 			return;
 		}
 
-		_g4038 baseType;
+		ProjectType baseType;
 		if (UserSymbolTracker.Instance.IsKnownType(type.BaseClass.BaseName, type.BaseClass.TypeArgumentCount, out baseType) && baseType != type)
 		{
-			foreach (InterfaceWithType implementedInterface in baseType._g2553)
+			foreach (InterfaceWithType implementedInterface in baseType.Interfaces)
 			{
 				type.AddInterface(implementedInterface);
 			}

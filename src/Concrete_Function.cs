@@ -4,7 +4,7 @@ using Mono.Cecil;
 
 internal sealed class Concrete_Function : Function
 {
-	private _g4067 _write;
+	private TypeConversionInfo _write;
 
 	private readonly string _generic_class;
 	private readonly string _method_group_name;
@@ -60,7 +60,7 @@ internal sealed class Concrete_Function : Function
 		_implemented_interface_code = param_implemented_interface_code;
 	}
 
-	public override _g4067 _modifications_data
+	public override TypeConversionInfo _modifications_data
 	{
 		get
 		{
@@ -68,7 +68,7 @@ internal sealed class Concrete_Function : Function
 			{
 				string modified_class = ExpressionHelper.Convert_Suffix(_type_suffix);
 				string a_class = GenericArguments.Copyright_LorriVik_g2176(_method_group_name);
-				_write = new _g4067(_generic_class, a_class, modified_class,
+				_write = new TypeConversionInfo(_generic_class, a_class, modified_class,
 					variance, _append_return_type);
 				_modifications_data_created = true;
 			}
@@ -76,16 +76,16 @@ internal sealed class Concrete_Function : Function
 		}
 	}
 
-	private _g4067 append_type(string type, string generic_arguments)
+	private TypeConversionInfo append_type(string type, string generic_arguments)
 	{
 		var write = _modifications_data;
-		string declaring_type = write._g564;
-		string a_class = write._g3744;
-		string suffix = write.Copyright_LorriVik_g566;
-		if (GenericArguments._g2167(generic_arguments, write._g3742, type, ref declaring_type, ref a_class,
+		string declaring_type = write.TypeName;
+		string a_class = write.TypeArguments;
+		string suffix = write.ArraySuffix;
+		if (GenericArguments._g2167(generic_arguments, write.TypeParameterReference, type, ref declaring_type, ref a_class,
 			ref suffix, false))
 		{
-			write = new _g4067(declaring_type, a_class, suffix, new TypeReference(), false);
+			write = new TypeConversionInfo(declaring_type, a_class, suffix, new TypeReference(), false);
 		}
 		return write;
 	}
@@ -119,9 +119,9 @@ internal sealed class Concrete_Function : Function
 				{
 					generic_arguments = GenericArguments.Copyright_LorriVik_g2166(output, end, param_delta, method_parameters);
 				}
-				_g4067 modifications_data = append_type(original_identifier, generic_arguments);
+				TypeConversionInfo modifications_data = append_type(original_identifier, generic_arguments);
 				int m = start;
-				_g4067._g4103(modifications_data, ref output, ref start, ref param_delta,
+				TypeConversionInfo.ConvertUsage(modifications_data, ref output, ref start, ref param_delta,
 					root_namespace);
 				end = end + (start - m);
 				return true;
@@ -140,7 +140,7 @@ internal sealed class Concrete_Function : Function
 		string original_identifier;
 		int start, param_delta;
 		string generic_arguments;
-		if (_modifications_data._g4090)
+		if (_modifications_data.IsDelegate)
 		{
 			string class_type_name;
 			if (IdentifierHelper.IsPartOfMemberAccess(output, end))
@@ -182,9 +182,9 @@ internal sealed class Concrete_Function : Function
 				root_namespace, parameters, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB,
 				null, false, false, false, false))
 			{
-				_g4067 modifications_data = append_type(original_identifier, generic_arguments);
+				TypeConversionInfo modifications_data = append_type(original_identifier, generic_arguments);
 				int m = start;
-				_g4067._g4103(modifications_data, ref output, ref start, ref param_delta, root_namespace);
+				TypeConversionInfo.ConvertUsage(modifications_data, ref output, ref start, ref param_delta, root_namespace);
 				end = end + (start - m);
 				return true;
 			}
@@ -204,9 +204,9 @@ internal sealed class Concrete_Function : Function
 				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
 				root_namespace, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB, false))
 			{
-				_g4067 modifications_data = append_type(original_identifier, "");
+				TypeConversionInfo modifications_data = append_type(original_identifier, "");
 				int m = start;
-				_g4067._g4103(modifications_data, ref output, ref start, ref param_delta, root_namespace);
+				TypeConversionInfo.ConvertUsage(modifications_data, ref output, ref start, ref param_delta, root_namespace);
 				end = end + (start - m);
 				return true;
 			}
@@ -394,7 +394,7 @@ internal sealed class Concrete_Function : Function
 			}
 			for (int i = 0;i < arguments.Length;i++)
 			{
-				Copyright_LorriVik_g4116 conversion;
+				ValueConverter conversion;
 				string declaring_type, generic_arguments, suffix;
 				if (parameters._g558)
 				{
@@ -406,7 +406,7 @@ internal sealed class Concrete_Function : Function
 					}
 					if (i >= parameters.RequiredParameterCount)
 					{
-						if (is_declaration || arguments[i] == null || !new Copyright_LorriVik_g4116(method_parameters[parameters.RequiredParameterCount].TypeName, method_parameters[parameters.RequiredParameterCount].TypeArguments, "")._g4124(ref arguments[i]))
+						if (is_declaration || arguments[i] == null || !new ValueConverter(method_parameters[parameters.RequiredParameterCount].TypeName, method_parameters[parameters.RequiredParameterCount].TypeArguments, "").ConvertValue(ref arguments[i]))
 						{
 							continue;
 						}
@@ -420,13 +420,13 @@ internal sealed class Concrete_Function : Function
 				suffix = method_parameters[i].TypeSuffix;
 				if (GenericArguments._g2167(declaration_argument_modifier, method_parameters[i].Reference, original_type, ref declaring_type, ref generic_arguments, ref suffix, false))
 				{
-					conversion = new Copyright_LorriVik_g4116(declaring_type, generic_arguments, suffix);
+					conversion = new ValueConverter(declaring_type, generic_arguments, suffix);
 				}
 				else
 				{
 					conversion = method_parameters[i].FullType;
 				}
-				if (conversion != null && arguments[i] != null && !method_parameters[i].IsByRef && conversion._g4124(ref arguments[i]))
+				if (conversion != null && arguments[i] != null && !method_parameters[i].IsByRef && conversion.ConvertValue(ref arguments[i]))
 				{
 					has_ref_arguments = true;
 				}

@@ -33,8 +33,8 @@ internal static partial class Copyright_LorriVik_g3076
 				}
 				else
 				{
-					_g4053 collection = UserSymbolTracker.Instance.FindVariable(StripThis(expression.Substring(0, open).Trim()));
-					if (collection == null || !collection._g4013._g4099(false, out typeName, out typeArguments, out arraySuffix))
+					VariableConversionInfo collection = UserSymbolTracker.Instance.FindVariable(StripThis(expression.Substring(0, open).Trim()));
+					if (collection == null || !collection.VariableType.TryGetIndexerType(false, out typeName, out typeArguments, out arraySuffix))
 						typeName = "";
 				}
 			}
@@ -49,12 +49,12 @@ internal static partial class Copyright_LorriVik_g3076
 		}
 		else
 		{
-			_g4053 symbol = UserSymbolTracker.Instance.FindVariable(StripThis(expression));
+			VariableConversionInfo symbol = UserSymbolTracker.Instance.FindVariable(StripThis(expression));
 			if (symbol != null)
 			{
-				typeName = symbol._g4013._g564;
-				typeArguments = symbol._g4013._g3744;
-				arraySuffix = symbol._g4013.Copyright_LorriVik_g566;
+				typeName = symbol.VariableType.TypeName;
+				typeArguments = symbol.VariableType.TypeArguments;
+				arraySuffix = symbol.VariableType.ArraySuffix;
 			}
 			else if (!symbolsOnly)
 			{
@@ -64,7 +64,7 @@ internal static partial class Copyright_LorriVik_g3076
 
 		if (fullName && typeName.Length > 0)
 		{
-			_g4038 type = UserSymbolTracker.Instance.ResolveType(typeName, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0);
+			ProjectType type = UserSymbolTracker.Instance.ResolveType(typeName, typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0);
 			if (type != null)
 				typeName = type.FullName;
 		}

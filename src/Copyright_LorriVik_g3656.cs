@@ -16,7 +16,7 @@ sealed class Copyright_LorriVik_g3656
         this.leadingTrivia = leadingTrivia;
         if (directiveState != null)
             if (p == BlockType.IfBlock || p == BlockType.ElseIfBlock)
-                this.directiveState = directiveState._g413;
+                this.directiveState = directiveState.Clone;
     }
     public Copyright_LorriVik_g3656(BlockType p, _g777 s, string leadingTrivia)
     {
@@ -36,13 +36,13 @@ sealed class Copyright_LorriVik_g3656
             _g3662 = BlockType.ElseBlock;
     }
 
-    public Copyright_LorriVik_g3656 _g413
+    public Copyright_LorriVik_g3656 Clone
     {
         get
         {
             Copyright_LorriVik_g3656 clone = (Copyright_LorriVik_g3656)MemberwiseClone();
             if (directiveState != null)
-                clone.directiveState = directiveState._g413;
+                clone.directiveState = directiveState.Clone;
             return clone;
         }
     }
@@ -73,14 +73,14 @@ sealed class Copyright_LorriVik_g3656
             case BlockType.IfBlock:
             case BlockType.ElseIfBlock:
             case BlockType.ElseBlock:
-                return VBKeywords.Copyright_LorriVik_g3391;
+                return VBKeywords.EndIf;
             case BlockType.SwitchBlock:
-                return VBKeywords._g3397;
+                return VBKeywords.EndSelect;
             case BlockType.ForBlock:
             case BlockType.ForEachBlock:
-                return VBKeywords._g3435;
+                return VBKeywords.Next;
             case BlockType.WhileBlock:
-                return VBKeywords.Copyright_LorriVik_g3426;
+                return VBKeywords.Loop;
             case BlockType.SubBlock:
                 return VBKeywords.EndSub;
             case BlockType.FunctionBlock:
@@ -88,41 +88,41 @@ sealed class Copyright_LorriVik_g3656
             case BlockType.PropertyBlock:
                 return VBKeywords.EndProperty;
             case BlockType.OperatorBlock:
-                return VBKeywords._g3395;
+                return VBKeywords.EndOperator;
             case BlockType.GetBlock:
-                return VBKeywords._g3390;
+                return VBKeywords.EndGet;
             case BlockType.SetBlock:
-                return VBKeywords._g3398;
+                return VBKeywords.EndSet;
             case BlockType.CustomEventBlock:
                 return VBKeywords.EndEvent;
             case BlockType.EventAddHandlerBlock:
-                return VBKeywords._g3389 + " " + VBKeywords.AddHandler;
+                return VBKeywords.End + " " + VBKeywords.AddHandler;
             case BlockType.EventRemoveHandlerBlock:
-                return VBKeywords._g3389 + " " + VBKeywords.RemoveHandler;
+                return VBKeywords.End + " " + VBKeywords.RemoveHandler;
             case BlockType.TryBlock:
             case BlockType.CatchBlock:
             case BlockType.FinallyBlock:
-                return VBKeywords._g3402;
+                return VBKeywords.EndTry;
             case BlockType.NamespaceBlock:
-                return VBKeywords._g3394;
+                return VBKeywords.EndNamespace;
             case BlockType.ClassBlock:
-                return VBKeywords._g3385;
+                return VBKeywords.EndClass;
             case BlockType.ModuleBlock:
-                return VBKeywords._g3393;
+                return VBKeywords.EndModule;
             case BlockType.StructBlock:
-                return VBKeywords._g3400;
+                return VBKeywords.EndStructure;
             case BlockType.EnumBlock:
-                return VBKeywords.Copyright_LorriVik_g3386;
+                return VBKeywords.EndEnum;
             case BlockType.InterfaceBlock:
-                return VBKeywords._g3392;
+                return VBKeywords.EndInterface;
             case BlockType.FunctionLambdaBlock:
                 return VBKeywords.EndFunction;
             case BlockType.SubLambdaBlock:
                 return VBKeywords.EndSub;
             case BlockType.LockBlock:
-                return VBKeywords.Copyright_LorriVik_g3401;
+                return VBKeywords.EndSyncLock;
             case BlockType.UsingBlock:
-                return VBKeywords._g3403;
+                return VBKeywords.EndUsing;
             default:
                 return "";
         }
@@ -135,12 +135,12 @@ sealed class Copyright_LorriVik_g3656
         else if (Options.ConversionOptions.IncludeVariableInNext)
         {
             if (variableName.Length > 0)
-                customClosingLine = $"{VBKeywords._g3435} {variableName}";
+                customClosingLine = $"{VBKeywords.Next} {variableName}";
             else
-                customClosingLine = $"{VBKeywords._g3435} {defaultName}";
+                customClosingLine = $"{VBKeywords.Next} {defaultName}";
         }
         else
-            customClosingLine = $"{VBKeywords._g3435}";
+            customClosingLine = $"{VBKeywords.Next}";
     }
 
     public void _g3670(string blockVariableName, string defaultName)
@@ -148,12 +148,12 @@ sealed class Copyright_LorriVik_g3656
         if (Options.ConversionOptions.IncludeVariableInNext)
         {
             if (blockVariableName.Length > 0)
-                customClosingLine = $"{VBKeywords._g3435} {blockVariableName}";
+                customClosingLine = $"{VBKeywords.Next} {blockVariableName}";
             else
-                customClosingLine = $"{VBKeywords._g3435} {defaultName}";
+                customClosingLine = $"{VBKeywords.Next} {defaultName}";
         }
         else
-            customClosingLine = $"{VBKeywords._g3435}";
+            customClosingLine = $"{VBKeywords.Next}";
     }
 
     public void Copyright_LorriVik_g3671(System.Collections.Generic.List<string> lines,

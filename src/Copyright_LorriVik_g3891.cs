@@ -24,7 +24,7 @@ internal sealed partial class MainPass
 
     private string _currentLine = "";
 
-    private Copyright_LorriVik_g4116 _helper;
+    private ValueConverter _helper;
 
     private List<string> _outputLines = new List<string>();
 
@@ -87,15 +87,15 @@ internal sealed partial class MainPass
         {
             MainPass result = (MainPass)this.MemberwiseClone();
 
-            result.Replacements = _g412._g413(Replacements);
-            result.TypeMappings = _g412._g413(TypeMappings);
+            result.Replacements = _g412.Clone(Replacements);
+            result.TypeMappings = _g412.Clone(TypeMappings);
 
-            result.BlockStack = _g412._g413(BlockStack, c => c._g413);
+            result.BlockStack = _g412.Clone(BlockStack, c => c.Clone);
 
-            result.Aliases = _g412._g413(Aliases);
+            result.Aliases = _g412.Clone(Aliases);
 
-            result._declaredNames = _g412._g413(_declaredNames, (Func<string, string>)null);
-            result._outputLines = _g412._g413(_outputLines, (Func<string, string>)null);
+            result._declaredNames = _g412.Clone(_declaredNames, (Func<string, string>)null);
+            result._outputLines = _g412.Clone(_outputLines, (Func<string, string>)null);
             return result;
         }
     }

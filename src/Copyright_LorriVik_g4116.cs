@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-internal sealed class Copyright_LorriVik_g4116
+internal sealed class ValueConverter
 {
 	private readonly string _typeName;
 	private readonly string _arraySuffix;
@@ -14,27 +14,27 @@ internal sealed class Copyright_LorriVik_g4116
 	private readonly int _arrayRank;
 	private readonly bool _isNullable;
 
-	public DataType _g4123 {get;}
+	public DataType BuiltInType {get;}
 
-	public Copyright_LorriVik_g4116(string typeName, string genericArguments, string arraySuffix)
+	public ValueConverter(string typeName, string genericArguments, string arraySuffix)
 	{
 		this._typeName = typeName;
 		this._genericArguments = genericArguments;
 		this._arraySuffix = arraySuffix;
 
 		if (this._arraySuffix.Length > 0 || this._genericArguments.Length > 0 || StringHelper.EndsWith(this._typeName, ')'))
-			this._g4123 = DataType.None;
+			this.BuiltInType = DataType.None;
 		else
-			this._g4123 = Copyright_LorriVik_g3076._g3139(this._typeName);
+			this.BuiltInType = Copyright_LorriVik_g3076._g3139(this._typeName);
 
-		if (this._arraySuffix.Length == 0 && this._g4123 == DataType.None && this._genericArguments.Length > 0)
+		if (this._arraySuffix.Length == 0 && this.BuiltInType == DataType.None && this._genericArguments.Length > 0)
 			this._isNullable = Copyright_LorriVik_g3076._g3185(this._typeName);
 
 		if (this._isNullable)
 		{
 			string underlyingType = GenericArguments._g2178(_genericArguments);
-			this._g4123 = Copyright_LorriVik_g3076._g3139(underlyingType);
-			if (this._g4123 != DataType.None)
+			this.BuiltInType = Copyright_LorriVik_g3076._g3139(underlyingType);
+			if (this.BuiltInType != DataType.None)
 			{
 				this._typeName = underlyingType;
 				this._genericArguments = "";
@@ -43,7 +43,7 @@ internal sealed class Copyright_LorriVik_g4116
 
 		if (this._arraySuffix.Length == 0)
 		{
-			if (this._g4123 == DataType.None)
+			if (this.BuiltInType == DataType.None)
 			{
 				if (this._genericArguments.Length > 0)
 				{
@@ -69,7 +69,7 @@ internal sealed class Copyright_LorriVik_g4116
 					}
 				}
 			}
-			else if (Copyright_LorriVik_g3076._g3130(this._g4123))
+			else if (Copyright_LorriVik_g3076._g3130(this.BuiltInType))
 			{
 				this._isNumeric = true;
 				return;
@@ -82,7 +82,7 @@ internal sealed class Copyright_LorriVik_g4116
 		}
 	}
 
-	public bool _g4124(ref string value)
+	public bool ConvertValue(ref string value)
 	{
 		if (this.TryConvertConditional(ref value))
 			return true;
@@ -172,7 +172,7 @@ internal sealed class Copyright_LorriVik_g4116
 			if (this._isNullable)
 				defaultValue = LanguageKeywords.NullKeyword;
 			else
-				defaultValue = GetDefaultValue(this._g4123);
+				defaultValue = GetDefaultValue(this.BuiltInType);
 			if (defaultValue.Length > 0)
 			{
 				value = defaultValue;
@@ -182,16 +182,16 @@ internal sealed class Copyright_LorriVik_g4116
 
 		if (this._isNumeric)
 		{
-			if (Copyright_LorriVik_g4116._g4128(ref value))
+			if (ValueConverter.WrapCharInAscW(ref value))
 				return true;
 
-			if (this._g4123 == DataType.UnsignedLong && NumericHelper.Copyright_LorriVik_g2371(value) && NumericHelper._g2399(value) > 9223372036854775807ul)
+			if (this.BuiltInType == DataType.UnsignedLong && NumericHelper.Copyright_LorriVik_g2371(value) && NumericHelper._g2399(value) > 9223372036854775807ul)
 			{
 				value = value + "UL";
 				return true;
 			}
 		}
-		else if (this._g4123 == DataType.Object && StringHelper.StartsWith(value, "JsonConvert.DeserializeObject(") && !StringHelper.StartsWith(value, "JsonConvert.DeserializeObject(Of "))
+		else if (this.BuiltInType == DataType.Object && StringHelper.StartsWith(value, "JsonConvert.DeserializeObject(") && !StringHelper.StartsWith(value, "JsonConvert.DeserializeObject(Of "))
 		{
 			int parenIndex = value.IndexOf('(');
 			value = value.Insert(parenIndex, "(Of System.Dynamic.ExpandoObject)");
@@ -242,7 +242,7 @@ internal sealed class Copyright_LorriVik_g4116
 			if (!ExpressionHelper._g2798(secondPart))
 			{
 				int secondLength = secondPart.Length;
-				if (this._g4124(ref secondPart))
+				if (this.ConvertValue(ref secondPart))
 				{
 					secondChanged = true;
 					value = StringHelper.ReplaceRange(value, secondStart, secondLength, secondPart);
@@ -253,7 +253,7 @@ internal sealed class Copyright_LorriVik_g4116
 			if (!ExpressionHelper._g2798(firstPart))
 			{
 				int firstLength = firstPart.Length;
-				if (this._g4124(ref firstPart))
+				if (this.ConvertValue(ref firstPart))
 				{
 					firstChanged = true;
 					value = StringHelper.ReplaceRange(value, firstStart, firstLength, firstPart);
@@ -278,10 +278,10 @@ internal sealed class Copyright_LorriVik_g4116
 						firstPart = parts[0].Trim();
 						secondPart = parts[1].Trim();
 						bool firstChanged = false;
-						if (!ExpressionHelper._g2798(firstPart) && this._g4124(ref firstPart))
+						if (!ExpressionHelper._g2798(firstPart) && this.ConvertValue(ref firstPart))
 							firstChanged = true;
 						bool secondChanged = false;
-						if (!ExpressionHelper._g2798(secondPart) && this._g4124(ref secondPart))
+						if (!ExpressionHelper._g2798(secondPart) && this.ConvertValue(ref secondPart))
 							secondChanged = true;
 						if (firstChanged || secondChanged)
 						{
@@ -295,10 +295,10 @@ internal sealed class Copyright_LorriVik_g4116
 						firstPart = parts[1].Trim();
 						secondPart = parts[2].Trim();
 						bool firstChanged = false;
-						if (!ExpressionHelper._g2798(firstPart) && this._g4124(ref firstPart))
+						if (!ExpressionHelper._g2798(firstPart) && this.ConvertValue(ref firstPart))
 							firstChanged = true;
 						bool secondChanged = false;
-						if (!ExpressionHelper._g2798(secondPart) && this._g4124(ref secondPart))
+						if (!ExpressionHelper._g2798(secondPart) && this.ConvertValue(ref secondPart))
 							secondChanged = true;
 						if (firstChanged || secondChanged)
 						{
@@ -313,7 +313,7 @@ internal sealed class Copyright_LorriVik_g4116
 		return false;
 	}
 
-	public void _g4127(ref string line, ref int start, ref int end)
+	public void ConvertOtherOperand(ref string line, ref int start, ref int end)
 	{
 		if (start > 0 && StringHelper.PreviousChar(line, start - 1) == ')')
 			return;
@@ -330,7 +330,7 @@ internal sealed class Copyright_LorriVik_g4116
 				if (valueLength == 0)
 					return;
 				int valueIndex = StringHelper.IndexOf(line, valueText, valueStart);
-				if (this._g4124(ref valueText))
+				if (this.ConvertValue(ref valueText))
 					line = StringHelper.ReplaceRange(line, valueIndex, valueLength, valueText);
 				return;
 			}
@@ -350,7 +350,7 @@ internal sealed class Copyright_LorriVik_g4116
 				if (precedingLength == 0)
 					return;
 				int precedingIndex = StringHelper.LastIndexOf(line, precedingValue, operatorIndex);
-				if (this._g4124(ref precedingValue))
+				if (this.ConvertValue(ref precedingValue))
 				{
 					line = StringHelper.ReplaceRange(line, precedingIndex, precedingLength, precedingValue);
 					start += precedingValue.Length - precedingLength;
@@ -360,7 +360,7 @@ internal sealed class Copyright_LorriVik_g4116
 		}
 	}
 
-	public static bool _g4128(ref string value)
+	public static bool WrapCharInAscW(ref string value)
 	{
 		if (value.Length > 0 && Copyright_LorriVik_g3076.Copyright_LorriVik_g3116(value))
 		{

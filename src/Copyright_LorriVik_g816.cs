@@ -5,9 +5,9 @@ using System.Collections.Generic;
 internal static class Copyright_LorriVik_g816
 {
 	// the locals declared deeper than scopeDepth go out of scope
-	public static void _g817(int scopeDepth, List<_g4053> locals)
+	public static void _g817(int scopeDepth, List<VariableConversionInfo> locals)
 	{
-		locals.RemoveAll(local => local._g4058 > scopeDepth);
+		locals.RemoveAll(local => local.ScopeDepth > scopeDepth);
 	}
 
 	// the line is commented out, and with it the block it opens (on its own line or the next one), to its closing brace

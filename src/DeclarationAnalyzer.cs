@@ -803,7 +803,7 @@ internal static class DeclarationAnalyzer
 											var returnType = GetReturnType(line);
 											CountParameters(line, false, out var parameterCount, out var requiredParameterCount);
 
-											currentType.Copyright_LorriVik_g4046(name, (returnType.Length > 0), parameterCount, requiredParameterCount, StringHelper.EndsWith(returnType, ']'), CodeOrigin.UserCode, IsPrivate(line), TypeScope.Instance.IsModule);
+											currentType.AddSharedMethod(name, (returnType.Length > 0), parameterCount, requiredParameterCount, StringHelper.EndsWith(returnType, ']'), CodeOrigin.UserCode, IsPrivate(line), TypeScope.Instance.IsModule);
 										}
 									}
 								}
@@ -928,12 +928,12 @@ internal static class DeclarationAnalyzer
 
 										if (type2 == null)
 										{
-											type2 = new _g4038(currentType, @namespace, TypeOrNamespaceType.ClassType, isPartial, modifier, isStatic, GetTypeParameterList(line));
+											type2 = new ProjectType(currentType, @namespace, TypeOrNamespaceType.ClassType, isPartial, modifier, isStatic, GetTypeParameterList(line));
 											UserSymbolTracker.Instance.Add(currentType, type2);
 										}
 										else
 										{
-											type2._g4045(modifier);
+											type2.MergeAccessModifier(modifier);
 										}
 
 										if (isClassAs && (classAsClassName.Length > 0))
@@ -1029,13 +1029,13 @@ internal static class DeclarationAnalyzer
 											var isPartial = StringHelper.IndexOfWord(line, "partial ", 0, true) > -1;
 											var isStatic = StringHelper.IndexOfWord(line, CSharpKeywords.Static + " ", 0, true) > -1;
 
-											structType = new _g4038(structName, declaredNamespaceAndType, TypeOrNamespaceType.DotNetStructType, isPartial, GetAccessModifier(line), isStatic, GetTypeParameterList(line));
+											structType = new ProjectType(structName, declaredNamespaceAndType, TypeOrNamespaceType.DotNetStructType, isPartial, GetAccessModifier(line), isStatic, GetTypeParameterList(line));
 
 											UserSymbolTracker.Instance.Add(structName, structType);
 										}
 										else
 										{
-											structType._g4045(GetAccessModifier(line));
+											structType.MergeAccessModifier(GetAccessModifier(line));
 										}
 
 										UsingTracker.AddToUsingEntry(TypeScope.Instance.NamespaceName, structName, "");
@@ -1193,16 +1193,16 @@ internal static class DeclarationAnalyzer
 										declaredNamespaceAndType = enumTypeName;
 									}
 
-									var enumType = new _g4038(enumTypeName, declaredNamespaceAndType, TypeOrNamespaceType.EnumType, false, GetAccessModifier(line), false, null);
+									var enumType = new ProjectType(enumTypeName, declaredNamespaceAndType, TypeOrNamespaceType.EnumType, false, GetAccessModifier(line), false, null);
 
 									UserSymbolTracker.Instance.Add(enumTypeName, enumType);
 
 									if (App.SourceIsJava && (enumType != null))
 									{
-										enumType.Copyright_LorriVik_g4046("forValue", true, 1, 1, false, CodeOrigin.UserCode, false, false);
-										enumType.Copyright_LorriVik_g4046("getValue", true, 0, 0, false, CodeOrigin.UserCode, false, false);
-										enumType.Copyright_LorriVik_g4046("values", true, 0, 0, false, CodeOrigin.UserCode, false, false);
-										enumType.Copyright_LorriVik_g4046("valueOf", true, 1, 1, false, CodeOrigin.UserCode, false, false);
+										enumType.AddSharedMethod("forValue", true, 1, 1, false, CodeOrigin.UserCode, false, false);
+										enumType.AddSharedMethod("getValue", true, 0, 0, false, CodeOrigin.UserCode, false, false);
+										enumType.AddSharedMethod("values", true, 0, 0, false, CodeOrigin.UserCode, false, false);
+										enumType.AddSharedMethod("valueOf", true, 1, 1, false, CodeOrigin.UserCode, false, false);
 									}
 
 									if (TypeScope.Instance.TypePath.Length > 0)
@@ -3587,7 +3587,7 @@ internal static class DeclarationAnalyzer
 			return false;
 		}
 
-		_g4038 type;
+		ProjectType type;
 		return UserSymbolTracker.Instance.IsKnownType(typeName, out type) &&
 			(type.Kind == TypeOrNamespaceType.ClassType || type.Kind == TypeOrNamespaceType.InterfaceType);
 	}

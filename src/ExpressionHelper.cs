@@ -1324,7 +1324,7 @@ internal static class ExpressionHelper
 				return 10;
 			case "Mod":
 				return 13;
-			case _g4067._g4068: // the '+' of a string concatenation, marked until the line is converted
+			case TypeConversionInfo.TempAmpersand: // the '+' of a string concatenation, marked until the line is converted
 				return 12;
 			default:
 				return 0;

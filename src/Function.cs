@@ -54,7 +54,7 @@ internal abstract class Function
 	}
 
 	// the type of the member as VB writes it
-	public abstract _g4067 _modifications_data { get; }
+	public abstract TypeConversionInfo _modifications_data { get; }
 
 	public void _g163()
 	{
@@ -78,10 +78,10 @@ internal abstract class Function
 	// type parameters
 	public void Copyright_LorriVik_g166(out string type_name, out string generic_arguments, out string suffix, out bool is_generic)
 	{
-		_g4067 type = _modifications_data;
-		type_name = type != null ? type._g564 : "";
-		generic_arguments = type != null ? type._g3744 : "";
-		suffix = type != null ? type.Copyright_LorriVik_g566 : "";
+		TypeConversionInfo type = _modifications_data;
+		type_name = type != null ? type.TypeName : "";
+		generic_arguments = type != null ? type.TypeArguments : "";
+		suffix = type != null ? type.ArraySuffix : "";
 		is_generic = parameters._g559;
 	}
 }

@@ -768,7 +768,7 @@ public static class LanguageKeywords
 			{
 				code = StringHelper.ReplaceWord(code, "[" + VBKeywords.Return + "] [" + VBKeywords.Return + "]", VBKeywords.Return + " [" + VBKeywords.Return + "]", false, true);
 				code = StringHelper.ReplaceWord(code, "[" + VBKeywords.Case + "] [" + VBKeywords.Case + "]", VBKeywords.Case + " [" + VBKeywords.Case + "]", false, true);
-				code = StringHelper.ReplaceWord(code, "[" + VBKeywords._g3458 + "] [" + VBKeywords._g3458 + "]", VBKeywords._g3458 + " [" + VBKeywords._g3458 + "]", false, true);
+				code = StringHelper.ReplaceWord(code, "[" + VBKeywords.SyncLock + "] [" + VBKeywords.SyncLock + "]", VBKeywords.SyncLock + " [" + VBKeywords.SyncLock + "]", false, true);
 				code = StringHelper.ReplaceWord(code, "[" + VBKeywords.Using + "] [" + VBKeywords.Using + "]", VBKeywords.Using + " [" + VBKeywords.Using + "]", false, true);
 			}
 		}

@@ -258,7 +258,7 @@ internal static class LocalVariables
 					if (initializers[index].Length > 0)
 					{
 						string initializer = initializers[index];
-						if (new Copyright_LorriVik_g4116(typeName, typeArguments, arraySize)._g4124(ref initializer))
+						if (new ValueConverter(typeName, typeArguments, arraySize).ConvertValue(ref initializer))
 						{
 							initializers[index] = initializer;
 						}
@@ -295,10 +295,10 @@ internal static class LocalVariables
 
 					if (isReadOnly)
 					{
-						_g4038 procedure = UserSymbolTracker.Instance.CurrentType;
+						ProjectType procedure = UserSymbolTracker.Instance.CurrentType;
 						if (procedure != null)
 						{
-							procedure._g4048(names[index], arraySize.Length > 0, CodeOrigin.UserCode, isPrivate);
+							procedure.AddSharedField(names[index], arraySize.Length > 0, CodeOrigin.UserCode, isPrivate);
 						}
 					}
 				}
@@ -461,7 +461,7 @@ internal static class LocalVariables
 						if (initializers[index].Length > 0)
 						{
 							string initializer = initializers[index];
-							if (new Copyright_LorriVik_g4116(typeName, typeArguments, arraySize)._g4124(ref initializer))
+							if (new ValueConverter(typeName, typeArguments, arraySize).ConvertValue(ref initializer))
 							{
 								initializers[index] = initializer;
 							}

@@ -219,9 +219,9 @@ internal static class LoopConverter
             string vbType = TypeNameConversion.ConvertTypeName(baseType);
             if (! UserSymbolTracker.Instance.IsLocalName(loopVariable))
             {
-                _g4053 variable = UserSymbolTracker.Instance.TrackLocal(loopVariable, false, vbType, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
-                if (variable != null && variable.Copyright_LorriVik_g4016.Length > 0)
-                    variableNote = variable.Copyright_LorriVik_g4016;
+                VariableConversionInfo variable = UserSymbolTracker.Instance.TrackLocal(loopVariable, false, vbType, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
+                if (variable != null && variable.ReplacementName.Length > 0)
+                    variableNote = variable.ReplacementName;
             }
             forStatement = VBKeywords.For + " " + loopVariable + " " + VBKeywords.As + " " + vbType + typeArguments + arraySuffix + " = " + startValue + " " + VBKeywords.To + " " + endValue;
         }
@@ -340,9 +340,9 @@ internal static class LoopConverter
                     }
                 }
             }
-            _g4053 variable = UserSymbolTracker.Instance.TrackLocal(loopVariable, false, type, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
-            if (variable != null && variable.Copyright_LorriVik_g4016.Length > 0)
-                variableNote = variable.Copyright_LorriVik_g4016;
+            VariableConversionInfo variable = UserSymbolTracker.Instance.TrackLocal(loopVariable, false, type, depth + 1, false, typeArguments, arraySuffix, true, "", false, false);
+            if (variable != null && variable.ReplacementName.Length > 0)
+                variableNote = variable.ReplacementName;
         }
         bool declareType;
         if (isImplicit)

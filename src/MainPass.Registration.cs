@@ -221,10 +221,10 @@ internal sealed partial class MainPass
 			typeName = (equals == -1 ? line.Substring(typeStart) : line.Substring(typeStart, equals - typeStart)).Trim();
 		}
 
-		_g4053 symbol = UserSymbolTracker.Instance.TrackLocal(name, false, typeName, 1, false, "", "", true, "", false, typeName.Length == 0);
-		if (symbol != null && symbol.Copyright_LorriVik_g4016.Length > 0)
+		VariableConversionInfo symbol = UserSymbolTracker.Instance.TrackLocal(name, false, typeName, 1, false, "", "", true, "", false, typeName.Length == 0);
+		if (symbol != null && symbol.ReplacementName.Length > 0)
 		{
-			line = StringHelper.ReplaceRange(line, nameIndex, name.Length, symbol.Copyright_LorriVik_g4016);
+			line = StringHelper.ReplaceRange(line, nameIndex, name.Length, symbol.ReplacementName);
 		}
 	}
 }

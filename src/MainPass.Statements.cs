@@ -113,7 +113,7 @@ internal sealed partial class MainPass
 			}
 
 			string value = CSharpKeywords.Default;
-			new Copyright_LorriVik_g4116(BracketHelper.GetTrimmedContents(line, open, close), "", "")._g4124(ref value);
+			new ValueConverter(BracketHelper.GetTrimmedContents(line, open, close), "", "").ConvertValue(ref value);
 			line = StringHelper.ReplaceRange(line, index, close + 1 - index, value);
 		}
 	}

@@ -42,7 +42,7 @@ internal sealed class MemberConversionInfo
 
 	public bool IsShadowed { get; private set; }
 
-	public _g4067 ResultType { get; private set; }
+	public TypeConversionInfo ResultType { get; private set; }
 
 	public string ScopeName { get; private set; }
 
@@ -90,7 +90,7 @@ internal sealed class MemberConversionInfo
 			string typeName = TypeNameConversion.ConvertTypeName(pResultValue);
 			string derivation = GenericArguments.Copyright_LorriVik_g2176(pResultDerivation);
 			string enclosure = ExpressionHelper.Convert_Suffix(pResultValueStringExtensionEnclosure);
-			ResultType = new _g4067(typeName, derivation, enclosure, new TypeReference(typeName, derivation), pSuppressStringExtensionEnclosure);
+			ResultType = new TypeConversionInfo(typeName, derivation, enclosure, new TypeReference(typeName, derivation), pSuppressStringExtensionEnclosure);
 		}
 	}
 
@@ -99,9 +99,9 @@ internal sealed class MemberConversionInfo
 		get
 		{
 			MemberConversionInfo copy = (MemberConversionInfo)MemberwiseClone();
-			copy.Parameters = _g412._g413<VariableInfo>(Parameters, (VariableInfo c) => c.Clone);
-			copy.QualifyingTypeNames = _g412._g413<string>(QualifyingTypeNames, (Func<string, string>)null);
-			copy.TypeParameters = _g412._g413<string>(TypeParameters, (Func<string, string>)null);
+			copy.Parameters = _g412.Clone<VariableInfo>(Parameters, (VariableInfo c) => c.Clone);
+			copy.QualifyingTypeNames = _g412.Clone<string>(QualifyingTypeNames, (Func<string, string>)null);
+			copy.TypeParameters = _g412.Clone<string>(TypeParameters, (Func<string, string>)null);
 			return copy;
 		}
 	}
@@ -216,15 +216,15 @@ internal sealed class MemberConversionInfo
 		{
 			return false;
 		}
-		if (Signature.IsProperty && ResultType._g4090)
+		if (Signature.IsProperty && ResultType.IsDelegate)
 		{
 			AddEmptyArgumentList(ref text, pSearchStartPos, Scope.Global);
 		}
-		if (_g2260._g2268(text, Signature.Name, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature.Name, pSearchStartPos, Scope.Global, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature.Name, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (_g2260._g2268(text, Signature.Name, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature.Name, pSearchStartPos, Scope.Global, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature.Name, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
-		if (!Signature._g552 && !Signature.IsProperty && (TypeArgumentCount <= 0 || !(Signature.Name == "Count")) && StatementsCS.ConvertParameterlessRef(ref text, ref pSearchStartPos, Signature.Name, Scope.Global, Signature._g554, DeclaringTypeName))
+		if (!Signature._g552 && !Signature.IsProperty && (TypeArgumentCount <= 0 || !(Signature.Name == "Count")) && StatementsCS.ConvertParameterlessRef(ref text, ref pSearchStartPos, Signature.Name, Scope.Global, Signature.IsStatic, DeclaringTypeName))
 		{
 			if (ReplacementName.Length > 0)
 			{
@@ -242,7 +242,7 @@ internal sealed class MemberConversionInfo
 		{
 			memberName = _g2260.Copyright_LorriVik_g2271(text, pSearchStartPos);
 		}
-		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature._g554, memberName, TypeScope.Instance.GetTypeName(), CodeOrigin.UserCode, null))
+		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature.IsStatic, memberName, TypeScope.Instance.GetTypeName(), CodeOrigin.UserCode, null))
 		{
 			int afterName = pSearchStartPos + Signature.Name.Length;
 			if (afterName < text.Length && text[afterName] == '(')
@@ -287,7 +287,7 @@ internal sealed class MemberConversionInfo
 		{
 			return;
 		}
-		if (Signature._g554)
+		if (Signature.IsStatic)
 		{
 			if (StringHelper.IndexOfCode(text, Signature.Name, 0, true) > -1)
 			{
@@ -302,7 +302,7 @@ internal sealed class MemberConversionInfo
 
 	public bool ConvertMeNewCall(ref string text, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
-		if (_g2260._g2268(text, "Me.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "Me.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "Me.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (_g2260._g2268(text, "Me.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "Me.New", pSearchStartPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "Me.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
@@ -311,7 +311,7 @@ internal sealed class MemberConversionInfo
 
 	public bool ConvertMyBaseNewCall(ref string text, ref int pSearchStartPos, string pBaseName, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
 	{
-		if (DeclaringTypeName == pBaseName && _g2260._g2268(text, "MyBase.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "MyBase.New", pSearchStartPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "MyBase.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (DeclaringTypeName == pBaseName && _g2260._g2268(text, "MyBase.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "MyBase.New", pSearchStartPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "MyBase.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
@@ -323,7 +323,7 @@ internal sealed class MemberConversionInfo
 		if (Signature._g552 && ScopeName.Length > 0)
 		{
 			int foundPos = StringHelper.IndexOfCode(text, pSearchFor, pSearchStartPos, true);
-			if (_g2260._g2268(text, pSearchFor, foundPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, foundPos, Scope.ClassLevel, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, pSearchFor, leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref foundPos, ref statementEnd, pCurrNodeScope))
+			if (_g2260._g2268(text, pSearchFor, foundPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, foundPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, pSearchFor, leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref foundPos, ref statementEnd, pCurrNodeScope))
 			{
 				return true;
 			}
@@ -339,16 +339,16 @@ internal sealed class MemberConversionInfo
 			{
 				pStatementAppend = GenericArguments.Copyright_LorriVik_g2166(text, pSearchStartPos, pStatementEndPos, Parameters);
 			}
-			_g4067 resultType = ResultType;
-			string resultValue = resultType._g564;
-			string resultDerivation = resultType._g3744;
-			string resultEnclosure = resultType.Copyright_LorriVik_g566;
-			if (GenericArguments._g2167(pStatementAppend, resultType._g3742, pLeftHandSide, ref resultValue, ref resultDerivation, ref resultEnclosure, false))
+			TypeConversionInfo resultType = ResultType;
+			string resultValue = resultType.TypeName;
+			string resultDerivation = resultType.TypeArguments;
+			string resultEnclosure = resultType.ArraySuffix;
+			if (GenericArguments._g2167(pStatementAppend, resultType.TypeParameterReference, pLeftHandSide, ref resultValue, ref resultDerivation, ref resultEnclosure, false))
 			{
-				resultType = new _g4067(resultValue, resultDerivation, resultEnclosure, new TypeReference(), false);
+				resultType = new TypeConversionInfo(resultValue, resultDerivation, resultEnclosure, new TypeReference(), false);
 			}
 			int previousStatementStart = pStatementStartPos;
-			_g4067._g4103(resultType, ref text, ref pStatementStartPos, ref pStatementEndPos, pTargetExpression);
+			TypeConversionInfo.ConvertUsage(resultType, ref text, ref pStatementStartPos, ref pStatementEndPos, pTargetExpression);
 			pSearchStartPos += pStatementStartPos - previousStatementStart;
 		}
 		if (Parameters != null && pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true))
@@ -356,7 +356,7 @@ internal sealed class MemberConversionInfo
 			int openParen = ExpressionHelper.Open_Parenthesis_Index(text, pSearchStartPos, pSearchFor, out pStatementAppend);
 			if (openParen == -1)
 			{
-				if (ResultType == null || !ResultType._g4090)
+				if (ResultType == null || !ResultType.IsDelegate)
 				{
 					return false;
 				}
@@ -386,7 +386,7 @@ internal sealed class MemberConversionInfo
 						newArgumentList += ", ";
 					}
 					string argument = arguments[i].Trim();
-					Copyright_LorriVik_g4116 argumentConversion;
+					ValueConverter argumentConversion;
 					if (Signature._g558)
 					{
 						bool hasEnclosure = false;
@@ -401,7 +401,7 @@ internal sealed class MemberConversionInfo
 						{
 							if (!hasEnclosure)
 							{
-								changed |= new Copyright_LorriVik_g4116(Parameters[Signature.RequiredParameterCount].TypeName, Parameters[Signature.RequiredParameterCount].TypeArguments, "")._g4124(ref argument);
+								changed |= new ValueConverter(Parameters[Signature.RequiredParameterCount].TypeName, Parameters[Signature.RequiredParameterCount].TypeArguments, "").ConvertValue(ref argument);
 							}
 							newArgumentList += argument;
 							continue;
@@ -412,7 +412,7 @@ internal sealed class MemberConversionInfo
 					string parameterEnclosure = Parameters[i].TypeSuffix;
 					if (GenericArguments._g2167(pStatementAppend, Parameters[i].Reference, pLeftHandSide, ref parameterType, ref parameterDerivation, ref parameterEnclosure, false))
 					{
-						argumentConversion = new Copyright_LorriVik_g4116(parameterType, parameterDerivation, parameterEnclosure);
+						argumentConversion = new ValueConverter(parameterType, parameterDerivation, parameterEnclosure);
 					}
 					else
 					{
@@ -466,7 +466,7 @@ internal sealed class MemberConversionInfo
 						argument = argument.Substring("in ".Length);
 						changed = true;
 					}
-					if (argumentConversion != null && argumentConversion._g4124(ref argument))
+					if (argumentConversion != null && argumentConversion.ConvertValue(ref argument))
 					{
 						changed = true;
 					}
@@ -507,7 +507,7 @@ internal sealed class MemberConversionInfo
 		if (!Signature._g552 && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == TypeScope.Instance.BaseClassName)))
 		{
 			string newLeftHandSide;
-			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && StatementsCS.AddMemberQualifier(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature._g554, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
+			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && StatementsCS.AddMemberQualifier(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature.IsStatic, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
 			{
 				pLeftHandSide = newLeftHandSide;
 			}
@@ -525,7 +525,7 @@ internal sealed class MemberConversionInfo
 		{
 			return;
 		}
-		if (Signature.IsProperty && ResultType._g4090)
+		if (Signature.IsProperty && ResultType.IsDelegate)
 		{
 			int position = -1;
 			while ((position = StringHelper.IndexOfCode(text, pSearchFor, position + 1, true)) > -1)
@@ -544,7 +544,7 @@ internal sealed class MemberConversionInfo
 			{
 				return;
 			}
-			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature._g554, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false))
+			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false))
 			{
 				ConvertCall(ref text, Signature.Name, leftHandSide, statementAppend, pScope, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref searchPosition, ref statementEnd, pCurrNodeScope);
 			}
@@ -576,7 +576,7 @@ internal sealed class MemberConversionInfo
 				}
 				if (!StringHelper.EndsWithAt(text, referencePos - 1, "To", true, true))
 				{
-					StatementsCS.ConvertParameterlessRef(ref text, ref referencePos, pSearchFor, pScope, Signature._g554, DeclaringTypeName);
+					StatementsCS.ConvertParameterlessRef(ref text, ref referencePos, pSearchFor, pScope, Signature.IsStatic, DeclaringTypeName);
 				}
 			}
 		}
@@ -600,9 +600,9 @@ internal sealed class MemberConversionInfo
 
 	public void ResolveResultType()
 	{
-		if (ResultType._g3742.PendingIndex > -1)
+		if (ResultType.TypeParameterReference.PendingIndex > -1)
 		{
-			string associatedValueExpression = TypeScope.Instance.GetBaseTypeArgument(ResultType._g3742.PendingIndex);
+			string associatedValueExpression = TypeScope.Instance.GetBaseTypeArgument(ResultType.TypeParameterReference.PendingIndex);
 			if (associatedValueExpression.Length > 0)
 			{
 				string exprTypeName;
@@ -611,7 +611,7 @@ internal sealed class MemberConversionInfo
 				ExpressionHelper.SplitTypeName(associatedValueExpression, out exprTypeName, out exprTypeCharPunctuation, out exprTypeCharTrailingIdChar);
 				string resultValue = TypeNameConversion.ConvertTypeName(exprTypeName);
 				CSharpMethodsVB.ConvertPIAndPIMinus1(ref exprTypeCharPunctuation, ref exprTypeCharTrailingIdChar);
-				ResultType = new _g4067(resultValue, exprTypeCharPunctuation, exprTypeCharTrailingIdChar, new TypeReference(), false);
+				ResultType = new TypeConversionInfo(resultValue, exprTypeCharPunctuation, exprTypeCharTrailingIdChar, new TypeReference(), false);
 			}
 		}
 	}

@@ -37,8 +37,8 @@ internal sealed class MemberIdentifier // member or variable identifier
 		{
 			var copy = (MemberIdentifier)MemberwiseClone();
 
-			copy.RaiseEventLines = _g412._g413(RaiseEventLines, null);
-			copy.Sources = _g412._g413(Sources, null);
+			copy.RaiseEventLines = _g412.Clone(RaiseEventLines, null);
+			copy.Sources = _g412.Clone(Sources, null);
 
 			return copy;
 		}

@@ -400,7 +400,7 @@ internal static class MethodDeclarationConverter {
             }
 
             if (trailingText.Length > 0) {
-                new Copyright_LorriVik_g4116(baseType, returnTypeArguments, arraySuffix)._g4124(ref trailingText);
+                new ValueConverter(baseType, returnTypeArguments, arraySuffix).ConvertValue(ref trailingText);
             }
 
             string convertedType = TypeNameConversion.ConvertTypeName(baseType);
@@ -808,8 +808,8 @@ internal static class MethodDeclarationConverter {
                 shadowName = memberName;
             }
 
-            _g4038 currentType = UserSymbolTracker.Instance.CurrentType;
-            if (currentType != null && currentType._g4052(shadowName)) {
+            ProjectType currentType = UserSymbolTracker.Instance.CurrentType;
+            if (currentType != null && currentType.HasNewModifier(shadowName)) {
                 int overloadsIndex = StringHelper.IndexOfWord(line, VBKeywords.Overloads, 0, true);
                 if (overloadsIndex > -1) {
                     line = StringHelper.ReplaceRange(line, overloadsIndex, VBKeywords.Overloads.Length, VBKeywords.Shadows);
@@ -959,8 +959,8 @@ internal static class MethodDeclarationConverter {
             }
 
             if (defaultValue.Length > 0) {
-                Copyright_LorriVik_g4116 converter = new Copyright_LorriVik_g4116(vbType, typeArguments, arraySuffix);
-                converter._g4124(ref defaultValue);
+                ValueConverter converter = new ValueConverter(vbType, typeArguments, arraySuffix);
+                converter.ConvertValue(ref defaultValue);
                 parameter = "Optional " + parameter + " = " + defaultValue;
                 hasOptional = true;
             }
@@ -970,9 +970,9 @@ internal static class MethodDeclarationConverter {
             }
 
             if (renameParameters && name.Length > 0) {
-                _g4053 rename = UserSymbolTracker.Instance.TrackLocal(name, true, vbType, isLambda ? lambdaIndex : 0, false, typeArguments, arraySuffix, true, methodName, hasReturnValue, false);
-                if (rename != null && rename.Copyright_LorriVik_g4016.Length > 0) {
-                    parameter = StringHelper.ReplaceWord(parameter, name, rename.Copyright_LorriVik_g4016, false, true);
+                VariableConversionInfo rename = UserSymbolTracker.Instance.TrackLocal(name, true, vbType, isLambda ? lambdaIndex : 0, false, typeArguments, arraySuffix, true, methodName, hasReturnValue, false);
+                if (rename != null && rename.ReplacementName.Length > 0) {
+                    parameter = StringHelper.ReplaceWord(parameter, name, rename.ReplacementName, false, true);
                     if (renamedParameters != null) {
                         renamedParameters.Add(name);
                     }

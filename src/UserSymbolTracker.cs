@@ -42,7 +42,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 	{
 		for (int i = 0; i < Locals.Count; i++)
 		{
-			if (Locals[i]._g4058 == -1)
+			if (Locals[i].ScopeDepth == -1)
 			{
 				Locals.RemoveAt(i);
 				i--;
@@ -278,13 +278,13 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		return false;
 	}
 
-	private bool HasFieldNamed(string name, out _g4053 field)
+	private bool HasFieldNamed(string name, out VariableConversionInfo field)
 	{
 		string currentNamespace = TypeScope.Instance.CurrentNamespace;
 
 		if (FieldsByType.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.List<_g4053> typeSymbols = FieldsByType[currentNamespace];
+			System.Collections.Generic.List<VariableConversionInfo> typeSymbols = FieldsByType[currentNamespace];
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
@@ -306,7 +306,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		if (FieldsByType.ContainsKey(currentNamespace))
 		{
-			System.Collections.Generic.List<_g4053> typeSymbols = FieldsByType[currentNamespace];
+			System.Collections.Generic.List<VariableConversionInfo> typeSymbols = FieldsByType[currentNamespace];
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
@@ -347,7 +347,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		for (int i = 0; i < Locals.Count; i++)
 		{
-			if (Locals[i]._g4058 == 0 && StringHelper._g2617(Locals[i].Name, name))
+			if (Locals[i].ScopeDepth == 0 && StringHelper._g2617(Locals[i].Name, name))
 			{
 				return true;
 			}
@@ -389,9 +389,9 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			hasNameConflict = true;
 		}
 
-		if (HasFieldNamed(eventName, out _g4053 field))
+		if (HasFieldNamed(eventName, out VariableConversionInfo field))
 		{
-			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field.Name, RenameKind.None));
+			field.SetRename(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field.Name, RenameKind.None));
 		}
 
 		int index = StringHelper.IndexOf(declaration, "." + eventName);
@@ -473,7 +473,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 	}
 
-	public _g4053 TrackLocal(string name, bool isParameter, string typeName, int scopeDepth, bool isConstant, string initializer, string declaredType, bool checkConflicts, string enclosingMemberName, bool inNamedMember, bool isImplicitlyTyped)
+	public VariableConversionInfo TrackLocal(string name, bool isParameter, string typeName, int scopeDepth, bool isConstant, string initializer, string declaredType, bool checkConflicts, string enclosingMemberName, bool inNamedMember, bool isImplicitlyTyped)
 	{
 		if (name.Length == 0)
 		{
@@ -499,7 +499,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		string matchedTypeName = GetPascalTypeName(name, out string pascalName);
 
-		_g4053 symbol = new _g4053(name, false, "", "", typeName, sPostConversionName, result, scopeDepth, isConstant, false, initializer, cbsAnnotation, false, false, isImplicitlyTyped, pascalName, matchedTypeName);
+		VariableConversionInfo symbol = new VariableConversionInfo(name, false, "", "", typeName, sPostConversionName, result, scopeDepth, isConstant, false, initializer, cbsAnnotation, false, false, isImplicitlyTyped, pascalName, matchedTypeName);
 
 		if (IsLocalInScope(name))
 		{
@@ -511,7 +511,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		return symbol;
 	}
 
-	public _g4053 TrackField(string name, bool isExternal, string namespaceName, string typeName, bool isStatic, bool isConstant, string initializer, string declaredType, bool checkConflicts, bool isEvent, bool isReadOnly)
+	public VariableConversionInfo TrackField(string name, bool isExternal, string namespaceName, string typeName, bool isStatic, bool isConstant, string initializer, string declaredType, bool checkConflicts, bool isEvent, bool isReadOnly)
 	{
 		if (name.Length == 0)
 		{
@@ -541,7 +541,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			matchedTypeName = "";
 		}
 
-		_g4053 symbol = new _g4053(name, true, namespaceName, TypeScope.Instance.CurrentNamespace, typeName, sPostConversionName, result, 0, isStatic, isConstant, initializer, cbsAnnotation, isExternal, isEvent, isReadOnly, pascalName, matchedTypeName);
+		VariableConversionInfo symbol = new VariableConversionInfo(name, true, namespaceName, TypeScope.Instance.CurrentNamespace, typeName, sPostConversionName, result, 0, isStatic, isConstant, initializer, cbsAnnotation, isExternal, isEvent, isReadOnly, pascalName, matchedTypeName);
 
 		string namespaceKey;
 		int expectedTypeParamCount;
@@ -557,7 +557,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			expectedTypeParamCount = TypeScope.Instance.TypeParameterCount;
 		}
 
-		if (FieldsByType.TryGetValue(namespaceKey, out System.Collections.Generic.List<_g4053> typeSymbols))
+		if (FieldsByType.TryGetValue(namespaceKey, out System.Collections.Generic.List<VariableConversionInfo> typeSymbols))
 		{
 			typeSymbols.Add(symbol);
 		}
@@ -568,7 +568,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		if (!isExternal && !isEvent)
 		{
-			if (FieldsByName.TryGetValue(name, out System.Collections.Generic.List<_g4053> shortNameTypeSymbols))
+			if (FieldsByName.TryGetValue(name, out System.Collections.Generic.List<VariableConversionInfo> shortNameTypeSymbols))
 			{
 				shortNameTypeSymbols.Add(symbol);
 			}
@@ -578,11 +578,11 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			}
 		}
 
-		_g4038 typeSymbol = ResolveType(namespaceKey, expectedTypeParamCount);
+		ProjectType typeSymbol = ResolveType(namespaceKey, expectedTypeParamCount);
 
 		if (typeSymbol != null)
 		{
-			typeSymbol._g4050(isConstant, isExternal);
+			typeSymbol.RecordFieldModifiers(isConstant, isExternal);
 		}
 
 		return symbol;
@@ -595,16 +595,16 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			return;
 		}
 
-		_g4038 typeInfo = FindType(typeName, 0);
+		ProjectType typeInfo = FindType(typeName, 0);
 
 		if (typeInfo != null)
 		{
 			typeInfo.AddField(name, false, CodeOrigin.UserCode, false);
 		}
 
-		_g4053 memberSymbol = new _g4053(name, true, declaringNamespace, typeName, typeName, "", VariableKind.None, 0, true, true, "", "", false, false, false, "", "");
+		VariableConversionInfo memberSymbol = new VariableConversionInfo(name, true, declaringNamespace, typeName, typeName, "", VariableKind.None, 0, true, true, "", "", false, false, false, "", "");
 
-		if (FieldsByType.TryGetValue(typeName, out System.Collections.Generic.List<_g4053> typeSymbols))
+		if (FieldsByType.TryGetValue(typeName, out System.Collections.Generic.List<VariableConversionInfo> typeSymbols))
 		{
 			typeSymbols.Add(memberSymbol);
 		}
@@ -613,7 +613,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			FieldsByType.Add(typeName, [memberSymbol]);
 		}
 
-		if (FieldsByName.TryGetValue(name, out System.Collections.Generic.List<_g4053> shortNameTypeSymbols))
+		if (FieldsByName.TryGetValue(name, out System.Collections.Generic.List<VariableConversionInfo> shortNameTypeSymbols))
 		{
 			shortNameTypeSymbols.Add(memberSymbol);
 		}
@@ -912,9 +912,9 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		MemberIdentifier.MarkCallerMemberNameUsed(name, eventsByNamespace);
 
-		if (HasFieldNamed(name, out _g4053 field))
+		if (HasFieldNamed(name, out VariableConversionInfo field))
 		{
-			field._g4024(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field.Name, RenameKind.None));
+			field.SetRename(VariableKind.FieldSameNameAsOtherClassMember, Options.ConversionOptions.ApplyRenamingToken(field.Name, RenameKind.None));
 		}
 
 		if (hasSameSignatureMethod)
@@ -926,13 +926,13 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			if (mode == _g648.MethodHeader || mode == _g648.AutomaticProperty)
 			{
-				_g4038 typeInfo = CurrentType;
+				ProjectType typeInfo = CurrentType;
 
 				if (typeInfo != null)
 				{
 					bool isPartialWithNoParameters = !isExternal && MethodDeclarationConverter.FindNewModifier(header, out int _);
 
-					typeInfo._g4049(name, isStatic, noAccessModifier, isPartialWithNoParameters, isExtension);
+					typeInfo.RecordMemberModifiers(name, isStatic, noAccessModifier, isPartialWithNoParameters, isExtension);
 				}
 			}
 		}
@@ -1069,7 +1069,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			for (int i = 0; i < methodList.Count; ++i)
 			{
-				if (!methodList[i].IsModuleLevel && !methodList[i].Signature._g554)
+				if (!methodList[i].IsModuleLevel && !methodList[i].Signature.IsStatic)
 				{
 					if (methodList[i].Signature.Name == name || (methodList[i].Signature.Name == "Me" && name == "get_Item"))
 					{
@@ -1112,7 +1112,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			for (int i = 0; i < methodList.Count; ++i)
 			{
-				if (methodList[i].Signature._g554 && !methodList[i].IsModuleLevel && methodList[i].Signature.Name == name)
+				if (methodList[i].Signature.IsStatic && !methodList[i].IsModuleLevel && methodList[i].Signature.Name == name)
 				{
 					return true;
 				}
@@ -1468,13 +1468,13 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 	public void TrackExternalType(string declaration, string typeName, string namespaceName, int typeParameterCount, System.Collections.Generic.List<string> typeParameters)
 	{
-		_g4038 classInfo = FindType(namespaceName, typeParameterCount);
+		ProjectType classInfo = FindType(namespaceName, typeParameterCount);
 
 		if (classInfo == null)
 		{
 			bool bProbablyPartial = StringHelper.IndexOfWord(declaration, "partial ", 0, true) > -1;
 
-			_g4038 generatedClassSymbol = new _g4038(typeName, namespaceName, TypeOrNamespaceType.InterfaceType, bProbablyPartial, DeclarationAnalyzer.GetAccessModifier(declaration), false, typeParameters);
+			ProjectType generatedClassSymbol = new ProjectType(typeName, namespaceName, TypeOrNamespaceType.InterfaceType, bProbablyPartial, DeclarationAnalyzer.GetAccessModifier(declaration), false, typeParameters);
 
 			Add(typeName, generatedClassSymbol);
 
@@ -1551,7 +1551,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 		else
 		{
-			classInfo._g4045(DeclarationAnalyzer.GetAccessModifier(declaration));
+			classInfo.MergeAccessModifier(DeclarationAnalyzer.GetAccessModifier(declaration));
 		}
 	}
 
@@ -1562,11 +1562,11 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			return;
 		}
 
-		if (FieldsByType.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<_g4053> typeSymbols))
+		if (FieldsByType.TryGetValue(TypeScope.Instance.CurrentNamespace, out System.Collections.Generic.List<VariableConversionInfo> typeSymbols))
 		{
-			foreach (_g4053 typeSymbol in typeSymbols)
+			foreach (VariableConversionInfo typeSymbol in typeSymbols)
 			{
-				typeSymbol._g4063(ref line, isDeclaration, context);
+				typeSymbol.ConvertQualifiedReferences(ref line, isDeclaration, context);
 			}
 		}
 	}
@@ -1585,11 +1585,11 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			int iLastPeriod = namespaceQualifiedName.LastIndexOf('.');
 			string sEnclosingNamespace = namespaceQualifiedName.Substring(0, iLastPeriod);
 
-			if (FieldsByType.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<_g4053> typeSymbols))
+			if (FieldsByType.TryGetValue(sEnclosingNamespace, out System.Collections.Generic.List<VariableConversionInfo> typeSymbols))
 			{
-				foreach (_g4053 typeSymbol in typeSymbols)
+				foreach (VariableConversionInfo typeSymbol in typeSymbols)
 				{
-					typeSymbol._g4064(ref line, isDeclaration, context);
+					typeSymbol.ConvertReferences(ref line, isDeclaration, context);
 				}
 			}
 		}
@@ -1597,9 +1597,9 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 	public void RenameLocals(ref string line, bool isDeclaration, MainPass context)
 	{
-		foreach (_g4053 typeSymbol in Locals)
+		foreach (VariableConversionInfo typeSymbol in Locals)
 		{
-			typeSymbol._g4065(ref line, isDeclaration, context);
+			typeSymbol.ConvertLocalReferences(ref line, isDeclaration, context);
 		}
 	}
 
@@ -1623,13 +1623,13 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			string name = IdentifierHelper.GetIdentifierAt(line, innerStart);
 
-			if (name.Length > 0 && FieldsByName.TryGetValue(name, out System.Collections.Generic.List<_g4053> typeSymbols))
+			if (name.Length > 0 && FieldsByName.TryGetValue(name, out System.Collections.Generic.List<VariableConversionInfo> typeSymbols))
 			{
-				foreach (_g4053 typeSymbol in typeSymbols)
+				foreach (VariableConversionInfo typeSymbol in typeSymbols)
 				{
-					if (typeSymbol._g152 != TypeScope.Instance.CurrentNamespace)
+					if (typeSymbol.DeclaringTypeName != TypeScope.Instance.CurrentNamespace)
 					{
-						if (typeSymbol.Copyright_LorriVik_g4061(ref line, ref innerStart, isDeclaration, context))
+						if (typeSymbol.ConvertGlobalReference(ref line, ref innerStart, isDeclaration, context))
 						{
 							index = innerStart;
 
@@ -1934,11 +1934,11 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		if (member.source_proprietary_code)
 		{
-			_g4038 typeInfo = CurrentType;
+			ProjectType typeInfo = CurrentType;
 
 			if (typeInfo != null)
 			{
-				typeInfo.Copyright_LorriVik_g4046(member.tokenized_identifier_name, member.parameters.ReturnsValue, member.parameters.ParameterCount, member.parameters.RequiredParameterCount, member.parameters.ReturnsValue && member._modifications_data.Copyright_LorriVik_g566.Length > 0, CodeOrigin.CustomAssemblyCode, false, member.parameters._g559);
+				typeInfo.AddSharedMethod(member.tokenized_identifier_name, member.parameters.ReturnsValue, member.parameters.ParameterCount, member.parameters.RequiredParameterCount, member.parameters.ReturnsValue && member._modifications_data.ArraySuffix.Length > 0, CodeOrigin.CustomAssemblyCode, false, member.parameters._g559);
 			}
 		}
 	}
@@ -1970,18 +1970,18 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		if (member.source_proprietary_code)
 		{
-			_g4038 typeInfo = CurrentType;
+			ProjectType typeInfo = CurrentType;
 
 			if (typeInfo != null)
 			{
-				typeInfo._g4047(member.tokenized_identifier_name, (member._modifications_data.Copyright_LorriVik_g566.Length > 0), CodeOrigin.CustomAssemblyCode, false);
+				typeInfo.AddSharedProperty(member.tokenized_identifier_name, (member._modifications_data.ArraySuffix.Length > 0), CodeOrigin.CustomAssemblyCode, false);
 			}
 		}
 	}
 
 	public void TrackReferencedField(Concrete_Function member, string namespaceName, bool isStatic)
 	{
-		_g4053 symbol = _g4053._g4060(member, namespaceName, isStatic);
+		VariableConversionInfo symbol = VariableConversionInfo.CreateFromMember(member, namespaceName, isStatic);
 
 		string namespaceQualifiedName = TypeScope.Instance.CurrentNamespace;
 
@@ -2008,11 +2008,11 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		if (member.source_proprietary_code)
 		{
-			_g4038 typeInfo = CurrentType;
+			ProjectType typeInfo = CurrentType;
 
 			if (typeInfo != null)
 			{
-				typeInfo._g4048(member.tokenized_identifier_name, (member._modifications_data.Copyright_LorriVik_g566.Length > 0), CodeOrigin.CustomAssemblyCode, false);
+				typeInfo.AddSharedField(member.tokenized_identifier_name, (member._modifications_data.ArraySuffix.Length > 0), CodeOrigin.CustomAssemblyCode, false);
 			}
 		}
 	}
@@ -2035,9 +2035,9 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 	public bool IsDelegateVariable(string name)
 	{
-		_g4053 symbol = FindVariable(name);
+		VariableConversionInfo symbol = FindVariable(name);
 
-		return symbol != null && symbol._g4013._g4090;
+		return symbol != null && symbol.VariableType.IsDelegate;
 	}
 
 	public DelegateEntry GetDelegateMapping(string typeName, int typeParameterCount)
@@ -2085,7 +2085,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 	public bool BaseTypesDeclareOverridable(string name)
 	{
-		foreach (_g4038 currentClass in TypeAndBaseClasses(CurrentType))
+		foreach (ProjectType currentClass in TypeAndBaseClasses(CurrentType))
 		{
 			if (Methods.ContainsKey(currentClass.FullName))
 			{
@@ -2394,7 +2394,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			pascalName = char.ToUpper(identifier[0]) + identifier.Substring(1);
 
-			if (IsKnownType(pascalName, out _g4038 typeInstance) && typeInstance.FullName.Length > pascalName.Length)
+			if (IsKnownType(pascalName, out ProjectType typeInstance) && typeInstance.FullName.Length > pascalName.Length)
 			{
 				sPostConversionName = typeInstance.FullName;
 			}
@@ -2418,7 +2418,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			pascalName = char.ToUpper(identifier[0]) + identifier.Substring(1);
 
-			if (IsKnownType(pascalName, out _g4038 typeInstance) && typeInstance.FullName.Length > pascalName.Length)
+			if (IsKnownType(pascalName, out ProjectType typeInstance) && typeInstance.FullName.Length > pascalName.Length)
 			{
 				sPostConversionName = typeInstance.FullName;
 			}
@@ -2444,7 +2444,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 				{
 					if (method.Signature.IsProperty && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(method.ScopeName))
 					{
-						propertyType = method.ResultType._g564 + method.ResultType._g3744 + method.ResultType.Copyright_LorriVik_g566;
+						propertyType = method.ResultType.TypeName + method.ResultType.TypeArguments + method.ResultType.ArraySuffix;
 
 						return true;
 					}
@@ -2463,7 +2463,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 					{
 						if (methodSymbols[i].Signature.IsProperty && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(methodSymbols[i].ScopeName) && methodSymbols[i].Signature.Name == name)
 						{
-							propertyType = methodSymbols[i].ResultType._g564 + methodSymbols[i].ResultType._g3744 + methodSymbols[i].ResultType.Copyright_LorriVik_g566;
+							propertyType = methodSymbols[i].ResultType.TypeName + methodSymbols[i].ResultType.TypeArguments + methodSymbols[i].ResultType.ArraySuffix;
 
 							return true;
 						}
@@ -2498,7 +2498,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 				return true;
 			}
 
-			return localScopeMethod.ResultType._g564 == "System.Threading.Tasks.Task" && localScopeMethod.ResultType._g3744.Length == 0;
+			return localScopeMethod.ResultType.TypeName == "System.Threading.Tasks.Task" && localScopeMethod.ResultType.TypeArguments.Length == 0;
 		}
 
 		return false;
@@ -2552,11 +2552,11 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 			return null;
 		}
 
-		_g4038 matchedType = ResolveType(typeName, typeParameterCount);
+		ProjectType matchedType = ResolveType(typeName, typeParameterCount);
 
 		if (matchedType != null)
 		{
-			return matchedType._g2553;
+			return matchedType.Interfaces;
 		}
 
 		return null;
@@ -2671,9 +2671,9 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 				sFlip = firstUpper + name.Substring(1);
 			}
 
-			_g4038 matchedType = ResolveType(sFlip, 0);
+			ProjectType matchedType = ResolveType(sFlip, 0);
 
-			if (matchedType != null && matchedType._g4044)
+			if (matchedType != null && matchedType.HasAccessibleSharedMembers)
 			{
 				reason = VariableKind.SameNameAsType;
 
@@ -2852,7 +2852,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			if (FieldsByType.TryGetValue(scopeName, out var fields))
 			{
-				foreach (_g4053 field in fields)
+				foreach (VariableConversionInfo field in fields)
 				{
 					if (StringHelper.EqualsIgnoreCase(field.Name, name))
 					{
@@ -2912,13 +2912,13 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 	// a project type of this name and type parameter count is an interface
 	public bool IsInterface(string name, int typeParameterCount)
 	{
-		return IsKnownType(name, typeParameterCount, out _g4038 type) && type.Kind == TypeOrNamespaceType.InterfaceType;
+		return IsKnownType(name, typeParameterCount, out ProjectType type) && type.Kind == TypeOrNamespaceType.InterfaceType;
 	}
 
 	// an indexer of the current type: kept with the type's members as a member taking parameters
 	public void AddIndexer(int parameterCount, int requiredParameterCount, string name, string returnType, bool isStatic)
 	{
-		CurrentType?.Copyright_LorriVik_g4046(name, returnType.Length > 0, parameterCount, requiredParameterCount, StringHelper.EndsWith(returnType, ']'), CodeOrigin.UserCode, false, isStatic);
+		CurrentType?.AddSharedMethod(name, returnType.Length > 0, parameterCount, requiredParameterCount, StringHelper.EndsWith(returnType, ']'), CodeOrigin.UserCode, false, isStatic);
 		CurrentType?.AddIndexer(returnType);
 	}
 
@@ -2932,19 +2932,19 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 	// the local, parameter or field that name means at the current line: its type name and why it was renamed
 	public bool TryGetVariable(string name, out string typeName, out VariableKind renameReason)
 	{
-		_g4053 variable = FindVariable(name);
-		typeName = variable == null ? "" : variable._g4013._g564;
-		renameReason = variable == null ? VariableKind.None : variable._g4015;
+		VariableConversionInfo variable = FindVariable(name);
+		typeName = variable == null ? "" : variable.VariableType.TypeName;
+		renameReason = variable == null ? VariableKind.None : variable.RenameReason;
 		return variable != null;
 	}
 
 	// the type of the local, parameter or field that name means at the current line: its name, type arguments and array suffix
 	public bool TryGetFullTypeName(string name, out string typeName, out string typeArguments, out string arraySuffix)
 	{
-		_g4053 variable = FindVariable(name);
-		typeName = variable == null ? "" : variable._g4013._g564;
-		typeArguments = variable == null ? "" : variable._g4013._g3744;
-		arraySuffix = variable == null ? "" : variable._g4013.Copyright_LorriVik_g566;
+		VariableConversionInfo variable = FindVariable(name);
+		typeName = variable == null ? "" : variable.VariableType.TypeName;
+		typeArguments = variable == null ? "" : variable.VariableType.TypeArguments;
+		arraySuffix = variable == null ? "" : variable.VariableType.ArraySuffix;
 		return variable != null;
 	}
 

@@ -42,11 +42,11 @@ internal sealed class
     public bool IsOut { get; }
     public TypeReference Reference { get; private set; }
     public bool IsParams { get; }
-    public Copyright_LorriVik_g4116 FullType { get; private set; }
+    public ValueConverter FullType { get; private set; }
 
     private void UpdateFullType()
     {
-        FullType = new Copyright_LorriVik_g4116(TypeName, TypeArguments, TypeSuffix);
+        FullType = new ValueConverter(TypeName, TypeArguments, TypeSuffix);
     }
 
     public VariableInfo Clone
@@ -55,7 +55,7 @@ internal sealed class
         {
             VariableInfo copy = (VariableInfo)MemberwiseClone();
             if (Usages != null)
-                copy.Usages = _g412._g413(Usages, null);
+                copy.Usages = _g412.Clone(Usages, null);
             if (Reference != null)
                 copy.Reference = Reference.Clone;
             return copy;

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 // the symbols of the code being converted: its types, the fields and methods of each type, and the locals in scope
 internal abstract class UserSymbolTable
 {
-	private readonly Dictionary<string, List<_g4038>> typesByFullName = new Dictionary<string, List<_g4038>>();
-	private readonly Dictionary<string, List<_g4038>> typesByName = new Dictionary<string, List<_g4038>>();
+	private readonly Dictionary<string, List<ProjectType>> typesByFullName = new Dictionary<string, List<ProjectType>>();
+	private readonly Dictionary<string, List<ProjectType>> typesByName = new Dictionary<string, List<ProjectType>>();
 
-	protected List<_g4053> Locals { get; } = new List<_g4053>(); // locals and parameters in scope
-	protected Dictionary<string, List<_g4053>> FieldsByType { get; } = new Dictionary<string, List<_g4053>>(); // fields by declaring type
-	protected Dictionary<string, List<_g4053>> FieldsByName { get; } = new Dictionary<string, List<_g4053>>(); // fields by name
+	protected List<VariableConversionInfo> Locals { get; } = new List<VariableConversionInfo>(); // locals and parameters in scope
+	protected Dictionary<string, List<VariableConversionInfo>> FieldsByType { get; } = new Dictionary<string, List<VariableConversionInfo>>(); // fields by declaring type
+	protected Dictionary<string, List<VariableConversionInfo>> FieldsByName { get; } = new Dictionary<string, List<VariableConversionInfo>>(); // fields by name
 	protected Dictionary<string, List<MemberConversionInfo>> Methods { get; } = new Dictionary<string, List<MemberConversionInfo>>(); // methods by declaring type
 	protected Dictionary<string, List<MemberConversionInfo>> MethodsByName { get; } = new Dictionary<string, List<MemberConversionInfo>>(); // methods by name
 
@@ -24,32 +24,32 @@ internal abstract class UserSymbolTable
 	}
 
 	// the type whose body holds the current line
-	public _g4038 CurrentType
+	public ProjectType CurrentType
 	{
 		get { return FindType(TypeScope.Instance.CurrentNamespace, TypeScope.Instance.TypeParameterCount); }
 	}
 
-	public void Add(string name, _g4038 type)
+	public void Add(string name, ProjectType type)
 	{
 		AddTo(typesByFullName, type.FullName, type);
 		AddTo(typesByName, name, type);
 	}
 
-	private static void AddTo(Dictionary<string, List<_g4038>> types, string key, _g4038 type)
+	private static void AddTo(Dictionary<string, List<ProjectType>> types, string key, ProjectType type)
 	{
-		if (types.TryGetValue(key, out List<_g4038> list))
+		if (types.TryGetValue(key, out List<ProjectType> list))
 		{
 			list.Add(type);
 		}
 		else
 		{
-			types.Add(key, new List<_g4038> { type });
+			types.Add(key, new List<ProjectType> { type });
 		}
 	}
 
-	private static _g4038 WithArity(List<_g4038> types, int arity)
+	private static ProjectType WithArity(List<ProjectType> types, int arity)
 	{
-		foreach (_g4038 type in types)
+		foreach (ProjectType type in types)
 		{
 			if (type.Arity == arity)
 			{
@@ -61,15 +61,15 @@ internal abstract class UserSymbolTable
 	}
 
 	// the type of this full name and type parameter count
-	public _g4038 FindType(string fullName, int arity)
+	public ProjectType FindType(string fullName, int arity)
 	{
-		return typesByFullName.TryGetValue(fullName, out List<_g4038> types) ? WithArity(types, arity) : null;
+		return typesByFullName.TryGetValue(fullName, out List<ProjectType> types) ? WithArity(types, arity) : null;
 	}
 
 	// the type that a full, partly qualified or simple name means at the current line
-	public _g4038 ResolveType(string name, int arity, out string qualifiedName)
+	public ProjectType ResolveType(string name, int arity, out string qualifiedName)
 	{
-		_g4038 type = FindType(name, arity);
+		ProjectType type = FindType(name, arity);
 
 		if (type == null)
 		{
@@ -84,7 +84,7 @@ internal abstract class UserSymbolTable
 			}
 		}
 
-		if (type == null && typesByName.TryGetValue(name, out List<_g4038> sameName))
+		if (type == null && typesByName.TryGetValue(name, out List<ProjectType> sameName))
 		{
 			type = WithArity(sameName, arity);
 		}
@@ -93,32 +93,32 @@ internal abstract class UserSymbolTable
 		return type;
 	}
 
-	public _g4038 ResolveType(string name, int arity)
+	public ProjectType ResolveType(string name, int arity)
 	{
 		return ResolveType(name, arity, out string _);
 	}
 
-	public bool IsKnownType(string name, int arity, out _g4038 type)
+	public bool IsKnownType(string name, int arity, out ProjectType type)
 	{
 		type = ResolveType(name, arity);
 		return type != null;
 	}
 
-	public bool IsKnownType(string name, out _g4038 type)
+	public bool IsKnownType(string name, out ProjectType type)
 	{
 		return IsKnownType(name, 0, out type);
 	}
 
 	public bool IsKnownType(string name, int arity)
 	{
-		return IsKnownType(name, arity, out _g4038 _);
+		return IsKnownType(name, arity, out ProjectType _);
 	}
 
 	// the type parameter names of the type of this full name (of any arity)
 	public bool TryGetTypeParameterNames(string fullName, out List<string> typeParameters)
 	{
 		typeParameters = null;
-		if (typesByFullName.TryGetValue(fullName, out List<_g4038> types) && types.Count > 0)
+		if (typesByFullName.TryGetValue(fullName, out List<ProjectType> types) && types.Count > 0)
 		{
 			typeParameters = new List<string>(types[0].TypeParameters);
 		}
@@ -131,15 +131,15 @@ internal abstract class UserSymbolTable
 	public bool TryGetFieldType(string name, string typeName, out string fieldType)
 	{
 		fieldType = "";
-		_g4038 type = ResolveType(typeName, 0);
+		ProjectType type = ResolveType(typeName, 0);
 
-		if (FieldsByType.TryGetValue(type == null ? typeName : type.FullName, out List<_g4053> fields))
+		if (FieldsByType.TryGetValue(type == null ? typeName : type.FullName, out List<VariableConversionInfo> fields))
 		{
-			foreach (_g4053 field in fields)
+			foreach (VariableConversionInfo field in fields)
 			{
-				if (field.Name == name && field._g4013.Copyright_LorriVik_g566.Length == 0)
+				if (field.Name == name && field.VariableType.ArraySuffix.Length == 0)
 				{
-					fieldType = field._g4013._g564 + field._g4013._g3744;
+					fieldType = field.VariableType.TypeName + field.VariableType.TypeArguments;
 					return true;
 				}
 			}
@@ -152,18 +152,18 @@ internal abstract class UserSymbolTable
 	// ("Color.Red"), so that "x is Name" compares with it
 	public bool IsConstant(string name)
 	{
-		_g4053 symbol = FindVariable(name);
+		VariableConversionInfo symbol = FindVariable(name);
 		if (symbol != null)
 		{
-			return symbol._g4057;
+			return symbol.IsConstant;
 		}
 
 		int dot = name.LastIndexOf('.');
-		return dot > 0 && IsKnownType(name.Substring(0, dot), 0, out _g4038 type) && type.Kind == TypeOrNamespaceType.EnumType;
+		return dot > 0 && IsKnownType(name.Substring(0, dot), 0, out ProjectType type) && type.Kind == TypeOrNamespaceType.EnumType;
 	}
 
 	// the type and its user-declared base classes, nearest first
-	protected IEnumerable<_g4038> TypeAndBaseClasses(_g4038 type)
+	protected IEnumerable<ProjectType> TypeAndBaseClasses(ProjectType type)
 	{
 		while (type != null)
 		{
@@ -185,14 +185,14 @@ internal abstract class UserSymbolTable
 		AddInterfaces(FindType(fullName, arity), interfaces);
 	}
 
-	private void AddInterfaces(_g4038 type, HashSet<InterfaceWithType> interfaces)
+	private void AddInterfaces(ProjectType type, HashSet<InterfaceWithType> interfaces)
 	{
 		if (type == null)
 		{
 			return;
 		}
 
-		foreach (InterfaceWithType implemented in type._g2553)
+		foreach (InterfaceWithType implemented in type.Interfaces)
 		{
 			if (interfaces.Add(implemented))
 			{
@@ -206,7 +206,7 @@ internal abstract class UserSymbolTable
 	{
 		HashSet<InterfaceWithType> interfaces = new HashSet<InterfaceWithType>();
 
-		foreach (_g4038 type in TypeAndBaseClasses(ResolveType(name, arity)))
+		foreach (ProjectType type in TypeAndBaseClasses(ResolveType(name, arity)))
 		{
 			AddInterfaces(type, interfaces);
 		}
@@ -225,14 +225,14 @@ internal abstract class UserSymbolTable
 	// whether the project type this name means derives from or implements the other type (a cast between them is a DirectCast)
 	public bool DerivesFromOrImplements(string name, int arity, string otherName, int otherArity)
 	{
-		foreach (_g4038 type in TypeAndBaseClasses(ResolveType(name, arity)))
+		foreach (ProjectType type in TypeAndBaseClasses(ResolveType(name, arity)))
 		{
 			if (IsNamed(type.BaseClass, otherName, otherArity))
 			{
 				return true;
 			}
 
-			foreach (InterfaceWithType implemented in type._g2553)
+			foreach (InterfaceWithType implemented in type.Interfaces)
 			{
 				if (IsNamed(implemented, otherName, otherArity))
 				{
@@ -252,7 +252,7 @@ internal abstract class UserSymbolTable
 	// the indexers of the project type of this full name, null where it has none
 	public IReadOnlyList<IndexerEntry> GetIndexers(string fullName, int arity)
 	{
-		_g4038 type = FindType(fullName, arity);
+		ProjectType type = FindType(fullName, arity);
 		return type == null || type.Indexers.Count == 0 ? null : type.Indexers;
 	}
 
@@ -275,9 +275,9 @@ internal abstract class UserSymbolTable
 	{
 		foreach (string scope in TypeScope.Instance.EnclosingNamespaces)
 		{
-			if (FieldsByType.TryGetValue(scope, out List<_g4053> fields))
+			if (FieldsByType.TryGetValue(scope, out List<VariableConversionInfo> fields))
 			{
-				foreach (_g4053 field in fields)
+				foreach (VariableConversionInfo field in fields)
 				{
 					if (field.Name == name)
 					{
@@ -317,7 +317,7 @@ internal abstract class UserSymbolTable
 	}
 
 	// the local, parameter or field that this name means at the current line
-	public _g4053 FindVariable(string name)
+	public VariableConversionInfo FindVariable(string name)
 	{
 		for (int i = Locals.Count - 1; i >= 0; i--)
 		{
@@ -329,9 +329,9 @@ internal abstract class UserSymbolTable
 
 		foreach (string scope in TypeScope.Instance.EnclosingNamespaces)
 		{
-			if (FieldsByType.TryGetValue(scope, out List<_g4053> fields))
+			if (FieldsByType.TryGetValue(scope, out List<VariableConversionInfo> fields))
 			{
-				foreach (_g4053 field in fields)
+				foreach (VariableConversionInfo field in fields)
 				{
 					if (field.Name == name)
 					{

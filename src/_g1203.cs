@@ -413,8 +413,8 @@ internal static class _g1203
 					parameter = CSharpMethodsVB.ConvertVBCastExceptionsFromVBToCS(tr);
 				else
 					parameter = CSharpMethodsVB.ConvertTypeToArrayReferenceName(tr);
-				_g4067 typeInfo = new _g4067(parameter, "", "", new TypeReference(), false);
-				_g4067._g4103(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
+				TypeConversionInfo typeInfo = new TypeConversionInfo(parameter, "", "", new TypeReference(), false);
+				TypeConversionInfo.ConvertUsage(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
 			}
 		}
 
@@ -473,8 +473,8 @@ internal static class _g1203
 				string typeType, typeNullable, typePointerChars;
 				ExpressionHelper.SplitTypeName(StringHelper.Replace(StringHelper.Replace(args[1].Trim(), "[", "(", true, true), "]", ")", true, true), out typeType, out typeNullable, out typePointerChars);
 				CSharpMethodsVB.ConvertPIAndPIMinus1(ref typeNullable, ref typePointerChars);
-				_g4067 typeInfo = new _g4067(TypeNameConversion.ConvertTypeName(typeType), typeNullable, typePointerChars, new TypeReference(), false);
-				_g4067._g4103(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
+				TypeConversionInfo typeInfo = new TypeConversionInfo(TypeNameConversion.ConvertTypeName(typeType), typeNullable, typePointerChars, new TypeReference(), false);
+				TypeConversionInfo.ConvertUsage(typeInfo, ref _p0, ref which, ref index, Copyright_LorriVik_p1);
 			}
 		}
 	}

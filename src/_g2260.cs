@@ -221,8 +221,8 @@ internal static class _g2260
 			return false;
 		}
 
-		_g4053 variable = UserSymbolTracker.Instance.FindVariable(receiverName);
-		return variable != null && NamesType(variable._g4013._g564, declaringType, matchCase);
+		VariableConversionInfo variable = UserSymbolTracker.Instance.FindVariable(receiverName);
+		return variable != null && NamesType(variable.VariableType.TypeName, declaringType, matchCase);
 	}
 
 	// splits a qualified expression at its last dot; direct when it is a plain dotted name, converted when its qualifier

@@ -32,7 +32,7 @@ internal sealed class _g2537
 		return condition;
 	}
 
-	public _g2537 _g413
+	public _g2537 Clone
 	{
 		get
 		{

@@ -2,25 +2,25 @@ using System.Collections.Generic;
 
 // a type declared in the code being converted: besides what a referenced type records, its base class and the
 // interfaces its base list names, and the members the declaration scan finds
-internal class _g2552 : ReferencedType
+internal class DeclaredType : ReferencedType
 {
 	private readonly List<InterfaceWithType> interfaces = new List<InterfaceWithType>();
 	private readonly List<IndexerEntry> indexers = new List<IndexerEntry>();
 
-	public _g2552(string name, string fullName, TypeOrNamespaceType kind, IReadOnlyList<string> typeParameters) : base(fullName, typeParameters == null ? 0 : typeParameters.Count, kind)
+	public DeclaredType(string name, string fullName, TypeOrNamespaceType kind, IReadOnlyList<string> typeParameters) : base(fullName, typeParameters == null ? 0 : typeParameters.Count, kind)
 	{
-		_g2202 = name;
+		ClassName = name;
 		TypeParameters = typeParameters ?? new List<string>();
 	}
 
 	// the type's name as declared, without its namespace
-	public string _g2202 { get; }
+	public string ClassName { get; }
 
 	// the names of the type's type parameters, as declared
 	public IReadOnlyList<string> TypeParameters { get; }
 
 	// the interfaces of the base list
-	public IReadOnlyList<InterfaceWithType> _g2553
+	public IReadOnlyList<InterfaceWithType> Interfaces
 	{
 		get { return interfaces; }
 	}

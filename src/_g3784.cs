@@ -1449,7 +1449,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		Concrete_Function member;
 		bool found;
 		member = FindMember(text, Function_Type.Fields, name, ref typeName, ref typeArguments, ref arraySuffix, qualifier, false, out found);
-		return member != null && (member._g147 == Function_Type.Fields && member._modifications_data._g4090);
+		return member != null && (member._g147 == Function_Type.Fields && member._modifications_data.IsDelegate);
 	}
 
 	private sealed class TypeEntry : NamedEntry

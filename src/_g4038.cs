@@ -1,41 +1,41 @@
 using System;
 using System.Collections.Generic;
 
-internal sealed class _g4038 : _g2552 {
-	public _g4038(string name, string scopeName, TypeOrNamespaceType kind, bool flag, string text, bool trackFlag, IReadOnlyList<string> items) : base(name, scopeName, kind, items) {
-		_g4042 = flag;
-		_g4043 = text;
-		Copyright_LorriVik_g4041 = trackFlag;
+internal sealed class ProjectType : DeclaredType {
+	public ProjectType(string name, string scopeName, TypeOrNamespaceType kind, bool flag, string text, bool trackFlag, IReadOnlyList<string> items) : base(name, scopeName, kind, items) {
+		IsPartial = flag;
+		AccessModifier = text;
+		IsStatic = trackFlag;
 	}
-	public void _g4045(string text) {
-		if (text.Length > 0 && _g4043.Length == 0) {
-			_g4043 = text;
+	public void MergeAccessModifier(string text) {
+		if (text.Length > 0 && AccessModifier.Length == 0) {
+			AccessModifier = text;
 		}
 	}
-	public void Copyright_LorriVik_g4046(string code, bool option, int start, int end, bool flag, CodeOrigin origin, bool isSafe, bool extraFlag) {
+	public void AddSharedMethod(string code, bool option, int start, int end, bool flag, CodeOrigin origin, bool isSafe, bool extraFlag) {
 		AddMethod(code, option, start, end, flag, origin, isSafe, extraFlag);
 
 		if (!isSafe) {
-			_g4044 = true;
+			HasAccessibleSharedMembers = true;
 		}
 	}
-	public void _g4047(string code, bool option, CodeOrigin origin, bool isSafe) {
+	public void AddSharedProperty(string code, bool option, CodeOrigin origin, bool isSafe) {
 		AddProperty(code, option, origin, isSafe);
 
 		if (!isSafe) {
-			_g4044 = true;
+			HasAccessibleSharedMembers = true;
 		}
 	}
-	public void _g4048(string code, bool option, CodeOrigin origin, bool isSafe) {
+	public void AddSharedField(string code, bool option, CodeOrigin origin, bool isSafe) {
 		AddField(code, option, origin, isSafe);
 
 		if (!isSafe) {
-			_g4044 = true;
+			HasAccessibleSharedMembers = true;
 		}
 	}
-	public void _g4049(string name, bool isUsage, bool isSafe, bool record, bool markFlag) {
+	public void RecordMemberModifiers(string name, bool isUsage, bool isSafe, bool record, bool markFlag) {
 		if (isUsage && !isSafe) {
-			_g4044 = true;
+			HasAccessibleSharedMembers = true;
 		}
 
 		if (markFlag) {
@@ -46,35 +46,35 @@ internal sealed class _g4038 : _g2552 {
 			recordedNames.Add(name);
 		}
 	}
-	public void _g4050(bool isUsage, bool isSafe) {
+	public void RecordFieldModifiers(bool isUsage, bool isSafe) {
 		if (isUsage && !isSafe) {
-			_g4044 = true;
+			HasAccessibleSharedMembers = true;
 		}
 	}
-	public bool Copyright_LorriVik_g4051 {
+	public bool HasExtensionMethods {
 		get {
-			return Copyright_LorriVik_g4041 && flagSeen;
+			return IsStatic && flagSeen;
 		}
 	}
-	public bool _g4052(string name) {
+	public bool HasNewModifier(string name) {
 		return recordedNames.Contains(name);
 	}
 	private bool flagSeen;
-	public bool Copyright_LorriVik_g4041 {
+	public bool IsStatic {
 		get;
 	}
-	public bool _g4042 {
+	public bool IsPartial {
 		get;
 	}
 
-	public string _g4043 {
+	public string AccessModifier {
 		get;
 		private set;
 	}
 
 	private readonly HashSet<string> recordedNames = new HashSet<string>();
 
-	public bool _g4044 {
+	public bool HasAccessibleSharedMembers {
 		get;
 		private set;
 	}

@@ -1,16 +1,16 @@
 using System.Collections.Generic;
 
-internal sealed class _g4053 {
+internal sealed class VariableConversionInfo {
 	public string Name {
 		get;
 	}
-	public bool _g554 {
+	public bool IsStatic {
 		get;
 	}
-	public bool _g4057 {
+	public bool IsConstant {
 		get;
 	}
-	public int _g4058 {
+	public int ScopeDepth {
 		get;
 	}
 	public bool _g868 {
@@ -19,33 +19,33 @@ internal sealed class _g4053 {
 	public bool Copyright_LorriVik_g4011 {
 		get;
 	}
-	public _g4067 _g4013 {
+	public TypeConversionInfo VariableType {
 		get;
 		private set;
 	}
-	public string _g2202 {
+	public string ClassName {
 		get;
 		private set;
 	}
-	public string _g152 {
+	public string DeclaringTypeName {
 		get;
 		private set;
 	}
-	public int _g153 {
+	public int TypeParameterCount {
 		get;
 		private set;
 	}
-	public List<string> _g4014 {
+	public List<string> QualifyingTypeNames {
 		get;
 		private set;
 	} = new List<string>();
 
-	public VariableKind _g4015 {
+	public VariableKind RenameReason {
 		get;
 		private set;
 	}
 
-	public string Copyright_LorriVik_g4016 {
+	public string ReplacementName {
 		get;
 		private set;
 	}
@@ -54,24 +54,24 @@ internal sealed class _g4053 {
 
 	private MemberConversionInfo delegateMember;
 
-	public _g4053(string name, bool isExplicit, string containerName, string location, string typeName, string replacementName, VariableKind replacementKind, int index, bool flag, bool isMember, string typeArguments, string typeSuffix, bool isGlobal, bool isShared, bool typeFlag, string qualifierToReplace, string qualifierReplacement) {
-		_g4024(replacementKind, replacementName);
+	public VariableConversionInfo(string name, bool isExplicit, string containerName, string location, string typeName, string replacementName, VariableKind replacementKind, int index, bool flag, bool isMember, string typeArguments, string typeSuffix, bool isGlobal, bool isShared, bool typeFlag, string qualifierToReplace, string qualifierReplacement) {
+		SetRename(replacementKind, replacementName);
 
 		Name = name;
-		_g554 = isMember;
-		_g4057 = flag;
-		_g4058 = index;
+		IsStatic = isMember;
+		IsConstant = flag;
+		ScopeDepth = index;
 		_g868 = isGlobal;
 		Copyright_LorriVik_g4011 = isShared;
-		_g153 = TypeScope.Instance.TypeParameterCount;
-		_g2202 = containerName;
-		_g152 = location;
+		TypeParameterCount = TypeScope.Instance.TypeParameterCount;
+		ClassName = containerName;
+		DeclaringTypeName = location;
 		oldQualifier = qualifierToReplace;
 		newQualifier = qualifierReplacement;
 
-		_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new TypeReference(typeName, typeArguments), typeFlag);
+		VariableType = new TypeConversionInfo(typeName, typeArguments, typeSuffix, new TypeReference(typeName, typeArguments), typeFlag);
 
-		if (_g4013._g4090) {
+		if (VariableType.IsDelegate) {
 			int typeArgCount = typeArguments.Length > 0 ? GenericArguments.CountTypeArguments(typeArguments) : 0;
 			DelegateEntry knownType = UserSymbolTracker.Instance.FindDelegateMapping(typeName, typeArgCount);
 
@@ -88,25 +88,25 @@ internal sealed class _g4053 {
 		}
 	}
 
-	public _g4053 _g413 {
+	public VariableConversionInfo Clone {
 		get {
-			_g4053 clone = (_g4053)MemberwiseClone();
+			VariableConversionInfo clone = (VariableConversionInfo)MemberwiseClone();
 			if (delegateMember != null) {
 				clone.delegateMember = delegateMember.Copy;
 			}
-			clone._g4014 = _g412._g413(_g4014, null);
+			clone.QualifyingTypeNames = _g412.Clone(QualifyingTypeNames, null);
 			return clone;
 		}
 	}
-	public static _g4053 _g4059(_g4053 source, string containerName, int position, string location, string extraLocation) {
-		_g4053 result = source._g413;
-		result._g4014.Add(extraLocation);
-		result._g2202 = containerName;
-		result._g152 = location;
-		result._g153 = position;
+	public static VariableConversionInfo CreateCopy(VariableConversionInfo source, string containerName, int position, string location, string extraLocation) {
+		VariableConversionInfo result = source.Clone;
+		result.QualifyingTypeNames.Add(extraLocation);
+		result.ClassName = containerName;
+		result.DeclaringTypeName = location;
+		result.TypeParameterCount = position;
 		return result;
 	}
-	public static _g4053 _g4060(Concrete_Function symbol, string containerName, bool typeFlag) {
+	public static VariableConversionInfo CreateFromMember(Concrete_Function symbol, string containerName, bool typeFlag) {
 		symbol.Copyright_LorriVik_g166(out string typeText, out string typeArgText, out string typeSuffix, out bool clearTypeFlag);
 
 		if (clearTypeFlag) {
@@ -123,18 +123,18 @@ internal sealed class _g4053 {
 
 		string typeName = TypeNameConversion.ConvertTypeName(typeText);
 
-		return new _g4053(symbol.tokenized_identifier_name, true, containerName, TypeScope.Instance.CurrentNamespace, typeName, "", VariableKind.None, 0, false, symbol.source_proprietary_code, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
+		return new VariableConversionInfo(symbol.tokenized_identifier_name, true, containerName, TypeScope.Instance.CurrentNamespace, typeName, "", VariableKind.None, 0, false, symbol.source_proprietary_code, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
 		{
-			_g4014 = { symbol.string_comparison_modifier }
+			QualifyingTypeNames = { symbol.string_comparison_modifier }
 		};
 	}
-	public void _g4024(VariableKind kind, string replacementName) {
-		_g4015 = kind;
-		Copyright_LorriVik_g4016 = replacementName;
+	public void SetRename(VariableKind kind, string replacementName) {
+		RenameReason = kind;
+		ReplacementName = replacementName;
 	}
-	public bool Copyright_LorriVik_g4061(ref string line, ref int position, bool allowChange, MainPass context) {
-		if (_g2202.Length > 0) {
-			if (_g2260._g2267(line, Name, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, Name, position, Scope.Global, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
+	public bool ConvertGlobalReference(ref string line, ref int position, bool allowChange, MainPass context) {
+		if (ClassName.Length > 0) {
+			if (_g2260._g2267(line, Name, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, Name, position, Scope.Global, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
 				ConvertOccurrence(ref line, Scope.Global, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref position, ref end);
 
 				return true;
@@ -148,27 +148,27 @@ internal sealed class _g4053 {
 	}
 	private bool ConvertDelegateInvocation(ref string line, MainPass context, Scope scope, string currentName, bool allowChange, ref int position) {
 		if (delegateMember != null) {
-			if (_g2260._g2268(line, Name + ".Invoke", position, delegateMember.Signature, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, Name + ".Invoke", position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
+			if (_g2260._g2268(line, Name + ".Invoke", position, delegateMember.Signature, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, Name + ".Invoke", position, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
 				if (delegateMember.ConvertCall(ref line, Name + ".Invoke", scopeText, suffix, scope, context, null, -1, null, currentName, ref start, ref position, ref end, null)) {
 					return true;
 				}
 			}
-			else if (_g2260._g2268(line, Name, position, delegateMember.Signature, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, Name, position, scope, _g554, _g152, _g153, _g4014, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember.ConvertCall(ref line, Name, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
+			else if (_g2260._g2268(line, Name, position, delegateMember.Signature, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, Name, position, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember.ConvertCall(ref line, Name, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
 				return true;
 			}
 		}
 
 		return false;
 	}
-	public void _g4063(ref string line, bool allowChange, MainPass context) {
+	public void ConvertQualifiedReferences(ref string line, bool allowChange, MainPass context) {
 		ReplaceQualifier(ref line, false);
 
 		if (StringHelper.IndexOfCode(line, Name, 0, true) > -1) {
 			ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
 		}
 	}
-	public void _g4064(ref string line, bool allowChange, MainPass context) {
-		if (_g554) {
+	public void ConvertReferences(ref string line, bool allowChange, MainPass context) {
+		if (IsStatic) {
 			if (StringHelper.IndexOfCode(line, Name, 0, true) > -1) {
 				ConvertOccurrences(ref line, Scope.ClassLevel, allowChange, context);
 			}
@@ -179,7 +179,7 @@ internal sealed class _g4053 {
 			}
 		}
 	}
-	public void _g4065(ref string line, bool allowChange, MainPass context) {
+	public void ConvertLocalReferences(ref string line, bool allowChange, MainPass context) {
 		ReplaceQualifier(ref line, true);
 
 		if (StringHelper.IndexOfWord(line, Name, 0, true) == -1) {
@@ -206,33 +206,33 @@ internal sealed class _g4053 {
 		}
 	}
 	private void ConvertOccurrence(ref string line, Scope scope, MainPass context, string currentName, string scopeText, ref int start, ref int position, ref int end) {
-		_g4067 typeInfo = _g4013;
-		string newName = typeInfo._g564;
-		string newScopeName1 = typeInfo._g3744;
-		string newScopeName2 = typeInfo.Copyright_LorriVik_g566;
+		TypeConversionInfo typeInfo = VariableType;
+		string newName = typeInfo.TypeName;
+		string newScopeName1 = typeInfo.TypeArguments;
+		string newScopeName2 = typeInfo.ArraySuffix;
 
-		if (GenericArguments._g2167("", typeInfo._g3742, scopeText, ref newName, ref newScopeName1, ref newScopeName2, false)) {
-			typeInfo = new _g4067(newName, newScopeName1, newScopeName2, new TypeReference(), false);
+		if (GenericArguments._g2167("", typeInfo.TypeParameterReference, scopeText, ref newName, ref newScopeName1, ref newScopeName2, false)) {
+			typeInfo = new TypeConversionInfo(newName, newScopeName1, newScopeName2, new TypeReference(), false);
 		}
 
 		int originalStart = start;
-		_g4067._g4103(typeInfo, ref line, ref start, ref end, currentName);
+		TypeConversionInfo.ConvertUsage(typeInfo, ref line, ref start, ref end, currentName);
 		position = position + (start - originalStart);
 
 		if (scopeText.Length == 0) {
-			if (scope == Scope.ClassLevel || _g2202.Length > 0 && _g2202 == TypeScope.Instance.BaseClassName) {
-				if (position < line.Length && StringHelper.StartsWithAt(line, position, Name, false, true) && StatementsCS.AddMemberQualifier(ref line, Name, scopeText, ref position, _g554, context._g3915, currentName, out string _rhsScopeText)) {
+			if (scope == Scope.ClassLevel || ClassName.Length > 0 && ClassName == TypeScope.Instance.BaseClassName) {
+				if (position < line.Length && StringHelper.StartsWithAt(line, position, Name, false, true) && StatementsCS.AddMemberQualifier(ref line, Name, scopeText, ref position, IsStatic, context._g3915, currentName, out string _rhsScopeText)) {
 					scopeText = _rhsScopeText;
 				}
 			}
 		}
 
-		if (Copyright_LorriVik_g4016.Length > 0 && position < line.Length && StringHelper.StartsWithAt(line, position, Name, false, true)) {
-			if (_g4015 == VariableKind.KeywordFieldNameInDesignerFile) {
+		if (ReplacementName.Length > 0 && position < line.Length && StringHelper.StartsWithAt(line, position, Name, false, true)) {
+			if (RenameReason == VariableKind.KeywordFieldNameInDesignerFile) {
 				line = line.Replace(Name + ".Name = \"" + Name.TrimStart(new char[]{'@'}) + "\"", Name + ".Name = \"" + Options.ConversionOptions.ApplyRenamingToken(Name.TrimStart(new char[]{'@'}), RenameKind.None) + "\"");
 			}
 
-			line = StringHelper.ReplaceRange(line, position, Name.Length, Copyright_LorriVik_g4016);
+			line = StringHelper.ReplaceRange(line, position, Name.Length, ReplacementName);
 		}
 	}
 	private void ConvertOccurrences(ref string line, Scope scope, bool allowChange, MainPass context) {
@@ -259,7 +259,7 @@ internal sealed class _g4053 {
 				}
 
 				if (_g2260._g2267(line, Name, index, out string scopeText, out int start, out int end)) {
-					if (_g2260._g2273(line, Name, index, scope, _g554, _g152, _g153, _g4014, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
+					if (_g2260._g2273(line, Name, index, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
 						ConvertOccurrence(ref line, scope, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref index, ref end);
 					}
 				}
@@ -271,15 +271,15 @@ internal sealed class _g4053 {
 			delegateMember.ConvertAllReferences(ref line, null, -1, null, delegateMember.Signature.Name, scope, allowChange, context, true, null);
 		}
 	}
-	public void _g4035() {
-		if (_g4013._g3742.PendingIndex > -1) {
-			string fullName = TypeScope.Instance.GetBaseTypeArgument(_g4013._g3742.PendingIndex);
+	public void ResolveVariableType() {
+		if (VariableType.TypeParameterReference.PendingIndex > -1) {
+			string fullName = TypeScope.Instance.GetBaseTypeArgument(VariableType.TypeParameterReference.PendingIndex);
 
 			if (fullName.Length > 0) {
 				ExpressionHelper.SplitTypeName(fullName, out string baseName, out string typeArguments, out string typeSuffix);
 				string typeName = TypeNameConversion.ConvertTypeName(baseName);
 				CSharpMethodsVB.ConvertPIAndPIMinus1(ref typeArguments, ref typeSuffix);
-				_g4013 = new _g4067(typeName, typeArguments, typeSuffix, new TypeReference(), false);
+				VariableType = new TypeConversionInfo(typeName, typeArguments, typeSuffix, new TypeReference(), false);
 			}
 		}
 	}

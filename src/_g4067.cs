@@ -1,9 +1,9 @@
-internal sealed class _g4067
+internal sealed class TypeConversionInfo
 {
-    public const string _g4068 = "ConverterTempAmpersand";
-    public const string _g4069 = "InstantVBTempAddition";
-    public const string _g4070 = "InstantVBTempAdditionEquals";
-    private readonly Copyright_LorriVik_g4116 _typeNameConverter;
+    public const string TempAmpersand = "ConverterTempAmpersand";
+    public const string TempAddition = "InstantVBTempAddition";
+    public const string TempAdditionEquals = "InstantVBTempAdditionEquals";
+    private readonly ValueConverter _typeNameConverter;
     private readonly bool _isReferenceType;
     private readonly bool _hasEqualityOperator;
     private readonly bool _needsEqualsComparison;
@@ -19,47 +19,47 @@ internal sealed class _g4067
     private readonly System.Collections.Generic.HashSet<string> _flaggedMemberNames;
     private readonly int _arrayDepth;
     private readonly int _genericArity;
-    private readonly _g4067 _elementType;
+    private readonly TypeConversionInfo _elementType;
     private bool _isIndexedCollection;
-    private _g4067 _collectionItemType;
-    private _g4067 _indexerType;
+    private TypeConversionInfo _collectionItemType;
+    private TypeConversionInfo _indexerType;
     private bool _isEnumerable;
     private static bool _resolvingIndexer;
 
-    public bool _g4090 { get; }
+    public bool IsDelegate { get; }
 
-    public bool Copyright_LorriVik_g4091 { get; }
+    public bool IsEnum { get; }
 
-    public System.Collections.Generic.IReadOnlyList<IndexerEntry> _g1090 { get; }
+    public System.Collections.Generic.IReadOnlyList<IndexerEntry> Indexers { get; }
 
-    public TypeReference _g3742 { get; }
+    public TypeReference TypeParameterReference { get; }
 
-    public bool _g4092 { get; private set; }
+    public bool HasIndexer { get; private set; }
 
-    public string Copyright_LorriVik_g566 { get; } = "";
+    public string ArraySuffix { get; } = "";
 
-    public string _g564 { get; private set; } = "";
+    public string TypeName { get; private set; } = "";
 
-    public string _g3744 { get; private set; } = "";
+    public string TypeArguments { get; private set; } = "";
 
-    public _g4067(string name, string generics, string arrayDimensions, TypeReference context, bool isSystemType)
+    public TypeConversionInfo(string name, string generics, string arrayDimensions, TypeReference context, bool isSystemType)
     {
-        _g564 = name;
-        _g3742 = context;
+        TypeName = name;
+        TypeParameterReference = context;
         if (generics.Length > 0)
         {
-            _g3744 = generics;
-            string adjustedGenerics = _g3744;
+            TypeArguments = generics;
+            string adjustedGenerics = TypeArguments;
             StatementsCS.ConvertTypeRefs(ref adjustedGenerics);
-            _g3744 = adjustedGenerics;
-            _genericArity = GenericArguments.CountTypeArguments(_g3744);
+            TypeArguments = adjustedGenerics;
+            _genericArity = GenericArguments.CountTypeArguments(TypeArguments);
         }
         if (arrayDimensions.Length > 0)
         {
-            Copyright_LorriVik_g566 = arrayDimensions;
-            _arrayDepth = StringHelper.CountChar(Copyright_LorriVik_g566, '(');
+            ArraySuffix = arrayDimensions;
+            _arrayDepth = StringHelper.CountChar(ArraySuffix, '(');
         }
-        _g4038 projectType;
+        ProjectType projectType;
         ReferencedType dotNetType;
         string dotNetTypeName;
         string importedTypeName;
@@ -73,14 +73,14 @@ internal sealed class _g4067
         {
             baseType = null;
         }
-        if (Copyright_LorriVik_g566.Length == 0)
+        if (ArraySuffix.Length == 0)
         {
             DataType builtInType;
             if (projectType != null)
             {
                 builtInType = DataType.None;
             }
-            else if (Copyright_LorriVik_g566.Length > 0 || _g3744.Length > 0)
+            else if (ArraySuffix.Length > 0 || TypeArguments.Length > 0)
             {
                 builtInType = DataType.None;
             }
@@ -90,7 +90,7 @@ internal sealed class _g4067
             }
             else
             {
-                builtInType = Copyright_LorriVik_g3076._g3139(_g564);
+                builtInType = Copyright_LorriVik_g3076._g3139(TypeName);
             }
             if (builtInType != DataType.None)
             {
@@ -134,7 +134,7 @@ internal sealed class _g4067
                             _isReferenceType = true;
                             break;
                         case TypeOrNamespaceType.EnumType:
-                            Copyright_LorriVik_g4091 = true;
+                            IsEnum = true;
                             break;
                         case TypeOrNamespaceType.DotNetStructType:
                             isStruct = true;
@@ -144,7 +144,7 @@ internal sealed class _g4067
                             _isReferenceType = true;
                             break;
                         case TypeOrNamespaceType.DelegateType:
-                            _g4090 = true;
+                            IsDelegate = true;
                             _isReferenceType = true;
                             break;
                     }
@@ -168,7 +168,7 @@ internal sealed class _g4067
                             _isReferenceType = true;
                             break;
                         case TypeOrNamespaceType.EnumType:
-                            Copyright_LorriVik_g4091 = true;
+                            IsEnum = true;
                             break;
                         case TypeOrNamespaceType.DotNetStructType:
                             isStruct = true;
@@ -178,40 +178,40 @@ internal sealed class _g4067
                             _isReferenceType = true;
                             break;
                         case TypeOrNamespaceType.DelegateType:
-                            _g4090 = true;
+                            IsDelegate = true;
                             _isReferenceType = true;
                             break;
                     }
                     if (_isReferenceType)
                     {
-                        _hasEqualityOperator = UserSymbolTracker.Instance.HasEqualityOperator(projectType._g2202);
+                        _hasEqualityOperator = UserSymbolTracker.Instance.HasEqualityOperator(projectType.ClassName);
                     }
                 }
                 else
                 {
-                    if (DeclarationAnalyzer.IsInterface(_g564, _genericArity))
+                    if (DeclarationAnalyzer.IsInterface(TypeName, _genericArity))
                     {
                         _isInterface = true;
                     }
-                    else if (TypeNameConversion.IsDelegateType(_g564, _genericArity))
+                    else if (TypeNameConversion.IsDelegateType(TypeName, _genericArity))
                     {
-                        _g4090 = true;
+                        IsDelegate = true;
                     }
-                    if (_isInterface || _g4090)
+                    if (_isInterface || IsDelegate)
                     {
                         _isReferenceType = true;
-                        _hasEqualityOperator = UserSymbolTracker.Instance.HasEqualityOperator(_g564);
+                        _hasEqualityOperator = UserSymbolTracker.Instance.HasEqualityOperator(TypeName);
                     }
                 }
-                if (Copyright_LorriVik_g4091)
+                if (IsEnum)
                 {
                     _needsToStringInConcatenation = true;
                 }
-                else if (!_g4090 && !_isNullable && builtInType == DataType.None)
+                else if (!IsDelegate && !_isNullable && builtInType == DataType.None)
                 {
-                    _needsTempAddition = TypeNameConversion.IsXNamespace(_g564);
-                    _needsEqualsComparison = TypeNameConversion.IsXElement(_g564);
-                    _needsToStringInConcatenation = isStruct || TypeNameConversion.HasEqualityOperator(_g564);
+                    _needsTempAddition = TypeNameConversion.IsXNamespace(TypeName);
+                    _needsEqualsComparison = TypeNameConversion.IsXElement(TypeName);
+                    _needsToStringInConcatenation = isStruct || TypeNameConversion.HasEqualityOperator(TypeName);
                     if (dotNetTypeName.Length > 0)
                     {
                         _flaggedMemberNames = CSConvert.Converter.GetSecondaryRelatedTypes(dotNetTypeName, _genericArity);
@@ -222,45 +222,45 @@ internal sealed class _g4067
                     }
                     else if (projectType == null)
                     {
-                        _flaggedMemberNames = CSConvert.Converter.GetTypes(_g564, _genericArity);
+                        _flaggedMemberNames = CSConvert.Converter.GetTypes(TypeName, _genericArity);
                     }
                     if (dotNetTypeName.Length > 0)
                     {
-                        _g1090 = CSConvert.Converter._g125(dotNetTypeName, _genericArity);
+                        Indexers = CSConvert.Converter._g125(dotNetTypeName, _genericArity);
                     }
                     else if (importedTypeName.Length > 0)
                     {
-                        _g1090 = CSConvert.Converter.Copyright_LorriVik_g126(importedTypeName, _genericArity);
+                        Indexers = CSConvert.Converter.Copyright_LorriVik_g126(importedTypeName, _genericArity);
                     }
                     else if (projectType != null)
                     {
-                        _g1090 = UserSymbolTracker.Instance.GetIndexers(projectType.FullName, _genericArity);
+                        Indexers = UserSymbolTracker.Instance.GetIndexers(projectType.FullName, _genericArity);
                     }
-                    _g4092 = _g1090 != null && _g1090.Count > 0;
-                    CheckEnumerable(_g564, _genericArity, true, projectType != null ? projectType.FullName : "", dotNetTypeName, importedTypeName);
+                    HasIndexer = Indexers != null && Indexers.Count > 0;
+                    CheckEnumerable(TypeName, _genericArity, true, projectType != null ? projectType.FullName : "", dotNetTypeName, importedTypeName);
                     if (dotNetTypeName.Length == 0)
                     {
-                        CheckBaseTypes(baseType, _g564, _genericArity, projectType != null);
+                        CheckBaseTypes(baseType, TypeName, _genericArity, projectType != null);
                     }
                     ResolveIndexedTypes(isSystemType);
                 }
             }
         }
-        _typeNameConverter = new Copyright_LorriVik_g4116(_g564, _g3744, Copyright_LorriVik_g566);
-        if (Copyright_LorriVik_g566.Length > 0)
+        _typeNameConverter = new ValueConverter(TypeName, TypeArguments, ArraySuffix);
+        if (ArraySuffix.Length > 0)
         {
-            _elementType = new _g4067(_g564, _g3744, "", _g3742, isSystemType);
+            _elementType = new TypeConversionInfo(TypeName, TypeArguments, "", TypeParameterReference, isSystemType);
         }
     }
 
-    private void ResolveType(bool isSystemType, out _g4038 projectType, out ReferencedType dotNetType, out string dotNetTypeName, out string importedTypeName)
+    private void ResolveType(bool isSystemType, out ProjectType projectType, out ReferencedType dotNetType, out string dotNetTypeName, out string importedTypeName)
     {
         projectType = null;
         dotNetType = null;
         dotNetTypeName = "";
         importedTypeName = "";
 
-        string typeName = _g564;
+        string typeName = TypeName;
         if (isSystemType || StringHelper.StartsWith(typeName, "System."))
         {
             dotNetTypeName = typeName;
@@ -295,7 +295,7 @@ internal sealed class _g4067
         {
             if (projectType != null)
             {
-                _g564 = projectType.FullName;
+                TypeName = projectType.FullName;
             }
             else if (dotNetTypeName.Length == 0 && importedTypeName.Length == 0)
             {
@@ -306,23 +306,23 @@ internal sealed class _g4067
 
     private bool ApplyTypeAlias()
     {
-        string aliasTarget = TypeScope.Instance.GetAliasTarget(_g564);
+        string aliasTarget = TypeScope.Instance.GetAliasTarget(TypeName);
         if (aliasTarget.Length > 0)
         {
             string targetName;
             string targetGenerics;
             string targetArray;
             ExpressionHelper.SplitTypeName(aliasTarget, out targetName, out targetGenerics, out targetArray);
-            if (targetGenerics.Length > 0 && _g564 == GenericArguments._g2178(targetGenerics))
+            if (targetGenerics.Length > 0 && TypeName == GenericArguments._g2178(targetGenerics))
             {
                 return false;
             }
             else
             {
-                _g564 = TypeNameConversion.ConvertTypeName(targetName);
+                TypeName = TypeNameConversion.ConvertTypeName(targetName);
                 if (targetGenerics.Length > 0)
                 {
-                    _g3744 = GenericArguments.Copyright_LorriVik_g2176(targetGenerics);
+                    TypeArguments = GenericArguments.Copyright_LorriVik_g2176(targetGenerics);
                 }
                 return true;
             }
@@ -341,7 +341,7 @@ internal sealed class _g4067
             CheckEnumerable(baseTypeName, baseType.TypeArgumentCount, false);
             if (!StringHelper.StartsWith(baseTypeName, "System."))
             {
-                _g4038 baseProjectType;
+                ProjectType baseProjectType;
                 if (UserSymbolTracker.Instance.IsKnownType(baseType.BaseName, baseType.TypeArgumentCount, out baseProjectType))
                 {
                     System.Collections.Generic.HashSet<InterfaceWithType> implementedTypes = new System.Collections.Generic.HashSet<InterfaceWithType>();
@@ -437,36 +437,36 @@ internal sealed class _g4067
         }
     }
 
-    public bool _g4097
+    public bool IsIndexable
     {
         get
         {
-            return _isString || Copyright_LorriVik_g566.Length > 0 || _g4092;
+            return _isString || ArraySuffix.Length > 0 || HasIndexer;
         }
     }
 
-    public bool _g4098
+    public bool HasEnumItems
     {
         get
         {
-            return _collectionItemType != null && _collectionItemType.Copyright_LorriVik_g4091;
+            return _collectionItemType != null && _collectionItemType.IsEnum;
         }
     }
 
-    public bool _g4099(bool nested, out string typeName, out string generics, out string arrayDimensions)
+    public bool TryGetIndexerType(bool nested, out string typeName, out string generics, out string arrayDimensions)
     {
         if (_indexerType != null)
         {
             if (nested && _indexerType._indexerType != null)
             {
-                typeName = _indexerType._indexerType._g564;
-                generics = _indexerType._indexerType._g3744;
+                typeName = _indexerType._indexerType.TypeName;
+                generics = _indexerType._indexerType.TypeArguments;
                 arrayDimensions = "";
             }
             else
             {
-                typeName = _indexerType._g564;
-                generics = _indexerType._g3744;
+                typeName = _indexerType.TypeName;
+                generics = _indexerType.TypeArguments;
                 arrayDimensions = "";
             }
             return true;
@@ -479,17 +479,17 @@ internal sealed class _g4067
 
     private void ResolveIndexedTypes(bool isSystemType)
     {
-        if (_g3744.Length > 0)
+        if (TypeArguments.Length > 0)
         {
-            _isIndexedCollection = ExpressionHelper._g2773(_g564);
+            _isIndexedCollection = ExpressionHelper._g2773(TypeName);
             if (_isIndexedCollection)
             {
-                if (StringHelper.EndsWith(_g3744, ".Enumerator") || StringHelper.EndsWith(_g3744, ".KeyCollection") || StringHelper.EndsWith(_g3744, ".ValueCollection"))
+                if (StringHelper.EndsWith(TypeArguments, ".Enumerator") || StringHelper.EndsWith(TypeArguments, ".KeyCollection") || StringHelper.EndsWith(TypeArguments, ".ValueCollection"))
                 {
                     _isIndexedCollection = false;
                     return;
                 }
-                string itemTypeText = GenericArguments._g2178(_g3744);
+                string itemTypeText = GenericArguments._g2178(TypeArguments);
                 if (itemTypeText.Length == 0)
                 {
                     _isIndexedCollection = false;
@@ -500,27 +500,27 @@ internal sealed class _g4067
                     _isIndexedCollection = false;
                     return;
                 }
-                _g4092 = true;
+                HasIndexer = true;
                 string itemName;
                 string itemGenerics;
                 string itemArray;
                 ExpressionHelper.SplitTypeName(itemTypeText, out itemName, out itemGenerics, out itemArray);
-                _collectionItemType = new _g4067(itemName, itemGenerics, itemArray, new TypeReference(), isSystemType);
+                _collectionItemType = new TypeConversionInfo(itemName, itemGenerics, itemArray, new TypeReference(), isSystemType);
             }
         }
-        else if (_g4092 && !_resolvingIndexer && _g1090 != null)
+        else if (HasIndexer && !_resolvingIndexer && Indexers != null)
         {
             string indexerTypeName;
             string indexerGenerics;
             string indexerArray;
-            ExpressionHelper.SplitTypeName(_g1090[0].TypeName, out indexerTypeName, out indexerGenerics, out indexerArray);
+            ExpressionHelper.SplitTypeName(Indexers[0].TypeName, out indexerTypeName, out indexerGenerics, out indexerArray);
             string shortName = ExpressionHelper._g2797(indexerTypeName);
-            _resolvingIndexer = _g564 == shortName || StringHelper.EndsWith(_g564, '.' + shortName);
+            _resolvingIndexer = TypeName == shortName || StringHelper.EndsWith(TypeName, '.' + shortName);
             try
             {
                 CSharpMethodsVB.ConvertPIAndPIMinus1(ref indexerGenerics, ref indexerArray);
                 string resolvedName = TypeNameConversion.ConvertTypeName(indexerTypeName);
-                _indexerType = new _g4067(resolvedName, indexerGenerics, indexerArray, new TypeReference(), isSystemType);
+                _indexerType = new TypeConversionInfo(resolvedName, indexerGenerics, indexerArray, new TypeReference(), isSystemType);
             }
             finally
             {
@@ -529,10 +529,10 @@ internal sealed class _g4067
         }
     }
 
-    private _g4067 GetIndexedType(ref string line, ref string expression, ref int index, out _g414 exprType)
+    private TypeConversionInfo GetIndexedType(ref string line, ref string expression, ref int index, out _g414 exprType)
     {
         exprType = _g414.None;
-        if (Copyright_LorriVik_g566.Length > 0)
+        if (ArraySuffix.Length > 0)
         {
             if (index < line.Length && StringHelper.NextChar(line, index) == '[')
             {
@@ -597,7 +597,7 @@ internal sealed class _g4067
         return null;
     }
 
-    public static void _g4103(_g4067 type, ref string line, ref int start, ref int end, string context)
+    public static void ConvertUsage(TypeConversionInfo type, ref string line, ref int start, ref int end, string context)
     {
         bool isWrapped = ExpressionHelper.Copyright_LorriVik_g2786(line, start, end);
         if (isWrapped)
@@ -609,7 +609,7 @@ internal sealed class _g4067
         {
             string expression = line.Substring(start, end - start);
             bool isFirst = true;
-            while (isFirst || type._isIndexedCollection || type._indexerType != null || type.Copyright_LorriVik_g566.Length > 0)
+            while (isFirst || type._isIndexedCollection || type._indexerType != null || type.ArraySuffix.Length > 0)
             {
                 if (isFirst)
                 {
@@ -625,12 +625,12 @@ internal sealed class _g4067
                     }
                 }
 
-                if (type._isChar && type.Copyright_LorriVik_g566.Length == 0)
+                if (type._isChar && type.ArraySuffix.Length == 0)
                 {
                     StatementsCS.ConvertCharArithmetic(ref line, expression, ref start, ref end);
                 }
-                type._typeNameConverter._g4127(ref line, ref start, ref end);
-                if (type.Copyright_LorriVik_g566.Length > 0)
+                type._typeNameConverter.ConvertOtherOperand(ref line, ref start, ref end);
+                if (type.ArraySuffix.Length > 0)
                 {
                     if (end < line.Length && StringHelper.NextChar(line, end) != '[')
                     {
@@ -649,9 +649,9 @@ internal sealed class _g4067
                     {
                         ConvertStringUsage(ref line, expression, ref start, ref end);
                     }
-                    else if (type._g4090)
+                    else if (type.IsDelegate)
                     {
-                        ConvertDelegateAssignment(ref line, expression, type._g564, type._g3744, ref start, ref end);
+                        ConvertDelegateAssignment(ref line, expression, type.TypeName, type.TypeArguments, ref start, ref end);
                     }
                     else if (type._isNumericType)
                     {
@@ -912,7 +912,7 @@ internal sealed class _g4067
             if (line.Substring(0, start).Trim() != VBKeywords.Return)
             {
                 int plusIndex = line.IndexOf('+', end);
-                line = StringHelper.ReplaceRange(line, plusIndex, 1, _g4068);
+                line = StringHelper.ReplaceRange(line, plusIndex, 1, TempAmpersand);
             }
         }
         if (StringHelper.PreviousChar(line, start - 1) == '+')
@@ -1100,12 +1100,12 @@ internal sealed class _g4067
                 if (isAssignment)
                 {
                     int assignmentIndex = StringHelper.IndexOf(line, "+=", end);
-                    line = StringHelper.ReplaceRange(line, assignmentIndex, "+=".Length, _g4070);
+                    line = StringHelper.ReplaceRange(line, assignmentIndex, "+=".Length, TempAdditionEquals);
                 }
                 else
                 {
                     int additionIndex = line.IndexOf('+', end);
-                    line = StringHelper.ReplaceRange(line, additionIndex, 1, _g4069);
+                    line = StringHelper.ReplaceRange(line, additionIndex, 1, TempAddition);
                 }
             }
         }
@@ -1127,9 +1127,9 @@ internal sealed class _g4067
                     start = start + 1;
                     end = end + 1;
                 }
-                line = StringHelper.ReplaceRange(line, plusIndex, 1, _g4069);
-                start = start + _g4069.Length - 1;
-                end = end + _g4069.Length - 1;
+                line = StringHelper.ReplaceRange(line, plusIndex, 1, TempAddition);
+                start = start + TempAddition.Length - 1;
+                end = end + TempAddition.Length - 1;
             }
         }
     }

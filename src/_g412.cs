@@ -4,7 +4,7 @@ using System.Collections.Generic;
 // copies of collections, the items copied too where a copier is given (null: the same items)
 internal static class _g412
 {
-	public static List<T> _g413<T>(IReadOnlyList<T> items, Func<T, T> copyItem)
+	public static List<T> Clone<T>(IReadOnlyList<T> items, Func<T, T> copyItem)
 	{
 		if (items == null)
 		{
@@ -20,7 +20,7 @@ internal static class _g412
 		return copy;
 	}
 
-	public static HashSet<T> _g413<T>(HashSet<T> items, Func<T, T> copyItem)
+	public static HashSet<T> Clone<T>(HashSet<T> items, Func<T, T> copyItem)
 	{
 		if (items == null)
 		{
@@ -37,7 +37,7 @@ internal static class _g412
 	}
 
 	// the copy keeps the order: its top is the original's top
-	public static Stack<T> _g413<T>(Stack<T> items, Func<T, T> copyItem)
+	public static Stack<T> Clone<T>(Stack<T> items, Func<T, T> copyItem)
 	{
 		if (items == null)
 		{
@@ -54,7 +54,7 @@ internal static class _g412
 		return copy;
 	}
 
-	public static Dictionary<TKey, TValue> _g413<TKey, TValue>(Dictionary<TKey, TValue> items)
+	public static Dictionary<TKey, TValue> Clone<TKey, TValue>(Dictionary<TKey, TValue> items)
 	{
 		return items == null ? null : new Dictionary<TKey, TValue>(items, items.Comparer);
 	}

@@ -7,7 +7,7 @@ internal sealed class _g549
 		ReturnsValue = hasReturn;
 		_g552 = isVariable;
 		IsProperty = isProperty;
-		_g554 = isStatic;
+		IsStatic = isStatic;
 		ParameterCount = parameterCount;
 		RequiredParameterCount = paramArrayIndex;
 		_g558 = hasParamArray;
@@ -18,7 +18,7 @@ internal sealed class _g549
 	public bool ReturnsValue { get; } // returns a value
 	public bool _g552 { get; } // a variable (field or event), not called
 	public bool IsProperty { get; } // a property
-	public bool _g554 { get; } // shared (static)
+	public bool IsStatic { get; } // shared (static)
 	public int ParameterCount { get; } // parameter count
 	public int RequiredParameterCount { get; } // required parameter count: where a ParamArray starts
 	public bool _g558 { get; } // the last parameter is a ParamArray

@@ -3,12 +3,12 @@ internal sealed class _g563
 {
 	public _g563(string typeName, string typeArguments, string arraySuffix)
 	{
-		_g564 = typeName;
+		TypeName = typeName;
 		_g565 = typeArguments;
-		Copyright_LorriVik_g566 = arraySuffix;
+		ArraySuffix = arraySuffix;
 	}
 
-	public string _g564 { get; }
+	public string TypeName { get; }
 	public string _g565 { get; }
-	public string Copyright_LorriVik_g566 { get; }
+	public string ArraySuffix { get; }
 }

@@ -117,7 +117,7 @@ internal static class _g624
 	public static void _g644(ref string line, string elementType, ElementKind kind, int openBrace, ref int closeBrace)
 	{
 		ExpressionHelper.SplitTypeName(elementType, out string typeName, out string typeArguments, out string suffix);
-		Copyright_LorriVik_g4116 converter = new Copyright_LorriVik_g4116(typeName, typeArguments, suffix);
+		ValueConverter converter = new ValueConverter(typeName, typeArguments, suffix);
 
 		string[] items = StringHelper.Split(BracketHelper.GetContents(line, openBrace, closeBrace), ',', false);
 		for (int i = 0; i < items.Length; i++)
@@ -134,7 +134,7 @@ internal static class _g624
 						if (pair.Length == 2)
 						{
 							string value = pair[1].Trim();
-							converter._g4124(ref value);
+							converter.ConvertValue(ref value);
 							item = "{" + pair[0].Trim() + ", " + value + "}";
 						}
 					}
@@ -146,7 +146,7 @@ internal static class _g624
 			}
 			else if (item.Length > 0 && kind != ElementKind.DictionaryType)
 			{
-				converter._g4124(ref item);
+				converter.ConvertValue(ref item);
 			}
 
 			items[i] = item;

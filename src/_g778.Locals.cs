@@ -3,7 +3,7 @@ using System.Collections.Generic;
 internal static partial class _g778
 {
 	// a local declared again under a name that is in scope: the earlier declarations of that name leave the locals in scope
-	public static void _g804(string name, List<_g4053> locals)
+	public static void _g804(string name, List<VariableConversionInfo> locals)
 	{
 		locals.RemoveAll(local => local.Name == name);
 	}

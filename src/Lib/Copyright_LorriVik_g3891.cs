@@ -169,7 +169,7 @@ internal sealed partial class MainPass
 
     private static void Copyright_LorriVik_g3966(ref string line)
     {
-        line = StringHelper.ReplaceWord(line, "lock", VBKeywords._g3458, false);
+        line = StringHelper.ReplaceWord(line, "lock", VBKeywords.SyncLock, false);
 
         // This line removes the unnecessary parenthesis
         int openParen = line.IndexOf('(');
@@ -607,7 +607,7 @@ internal sealed partial class MainPass
                 Notes.Add(ControlFlags.EventWithNonVoidDelegateType);
 
             if (isCustomEvent)
-                line = StringHelper.Replace(line, "event", VBKeywords.Copyright_LorriVik_g3380, false);
+                line = StringHelper.Replace(line, "event", VBKeywords.CustomEvent, false);
             else
                 line = StringHelper.Replace(line, "event", VBKeywords.Event, false);
 

@@ -103,7 +103,7 @@ internal sealed partial class MainPass
 
 		if (lastAttribute != null)
 		{
-			context._helper = new Copyright_LorriVik_g4116(lastAttribute._g564, lastAttribute._g565, lastAttribute.Copyright_LorriVik_g566);
+			context._helper = new ValueConverter(lastAttribute.TypeName, lastAttribute._g565, lastAttribute.ArraySuffix);
 		}
 		else
 		{
@@ -203,7 +203,7 @@ internal sealed partial class MainPass
 
 		pendingText = "";
 
-		line = StringHelper.Replace(line, "delegate", VBKeywords.Copyright_LorriVik_g3381, false, true);
+		line = StringHelper.Replace(line, "delegate", VBKeywords.Delegate, false, true);
 		line = StringHelper.ReplaceWord(line, VBKeywords.ParamArray, "<@ParamArray>", false, true);
 	}
 
@@ -434,7 +434,7 @@ internal sealed partial class MainPass
 		string className = DeclarationAnalyzer.GetClassName(line);
 		DeclarationAnalyzer.CheckPrimaryConstructor(line, className);
 
-		_g4038 baseInfo = FindStructType(className, typeParameterNames);
+		ProjectType baseInfo = FindStructType(className, typeParameterNames);
 		int baseDepth = baseInfo == null ? 0 : baseInfo.Arity;
 
 		string rowColumnExpressions;
@@ -444,11 +444,11 @@ internal sealed partial class MainPass
 		_g1250.Copyright_LorriVik_g1251(ref line, className, baseDepth, usedRemarkNames, interfaceNames, baseInfo, out visibility, out rowColumnExpressions, out isPartialType);
 
 		bool isPreviouslyAmbiguous = false;
-		if (TypeScope.Instance.NestingDepth == 0 && baseDepth == 0 && ((Options.ConversionOptions.ConvertStaticClassesToModules && baseInfo != null && baseInfo.Copyright_LorriVik_g4041 && !baseInfo._g4042) || (baseInfo != null && baseInfo.Copyright_LorriVik_g4051)))
+		if (TypeScope.Instance.NestingDepth == 0 && baseDepth == 0 && ((Options.ConversionOptions.ConvertStaticClassesToModules && baseInfo != null && baseInfo.IsStatic && !baseInfo.IsPartial) || (baseInfo != null && baseInfo.HasExtensionMethods)))
 		{
-			line = StringHelper.ReplaceWord(line, VBKeywords.NotInheritable + " " + VBKeywords.Class, VBKeywords._g3430, false, true);
+			line = StringHelper.ReplaceWord(line, VBKeywords.NotInheritable + " " + VBKeywords.Class, VBKeywords.Module, false, true);
 
-			if (baseInfo._g4042 && className != "Partial")
+			if (baseInfo.IsPartial && className != "Partial")
 			{
 				line = StringHelper.ReplaceWord(line, "Partial ", "", false, true);
 			}
@@ -481,7 +481,7 @@ internal sealed partial class MainPass
 		{
 			if (MainPass.CurrentLine.IndexOf(':') > -1)
 			{
-				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + Indentation.Unit + VBKeywords._g3422 + " " + visibility + rowColumnExpressions;
+				trailingDeclarations = trailingDeclarations + "\r\n" + StringHelper.GetIndent(line) + Indentation.Unit + VBKeywords.Inherits + " " + visibility + rowColumnExpressions;
 			}
 
 			if (interfaceNames.Count > 0 && _processedNames.Contains(TypeScope.Instance.CurrentNamespace) == false)
@@ -682,7 +682,7 @@ internal sealed partial class MainPass
 												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.Return + " " + VBKeywords.MyBase + "." + eventName_Raw);
 											}
 
-											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords._g3390);
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.EndGet);
 										}
 
 										if (member.HasSetter)
@@ -698,7 +698,7 @@ internal sealed partial class MainPass
 												context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + Indentation.Unit + VBKeywords.MyBase + "." + eventName_Raw + " = " + CSharpKeywords.Value);
 											}
 
-											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords._g3398);
+											context._outputLines.Add("\r\n" + eventIndent + Indentation.Unit + Indentation.Unit + VBKeywords.EndSet);
 										}
 									}
 									else

@@ -59,10 +59,10 @@ internal sealed partial class MainPass
 
 						if (ExpressionHelper.Copyright_LorriVik_g2806(ref line, ref foundPosition, ref classPos2, out startPos, out setPos))
 						{
-							_g4067 conversion = new _g4067(TypeNameConversion.ConvertTypeName(expression), typeArgs, "", new TypeReference(), false);
+							TypeConversionInfo conversion = new TypeConversionInfo(TypeNameConversion.ConvertTypeName(expression), typeArgs, "", new TypeReference(), false);
 
 							int assignPos = setPos + 1;
-							_g4067._g4103(conversion, ref line, ref startPos, ref assignPos, context);
+							TypeConversionInfo.ConvertUsage(conversion, ref line, ref startPos, ref assignPos, context);
 						}
 					}
 				}
@@ -463,13 +463,13 @@ internal sealed partial class MainPass
 					case BlockType.ForBlock:
 					case BlockType.ForEachBlock:
 						{
-							forLoopName = VBKeywords._g3377;
+							forLoopName = VBKeywords.ContinueFor;
 							break;
 						}
 					case BlockType.WhileBlock:
 					case BlockType.DoWhileBlock:
 						{
-							forLoopName = VBKeywords.Copyright_LorriVik_g3376;
+							forLoopName = VBKeywords.ContinueDo;
 							break;
 						}
 				}
@@ -522,13 +522,13 @@ internal sealed partial class MainPass
 					case BlockType.ForBlock:
 					case BlockType.ForEachBlock:
 						{
-							forLoopName = VBKeywords._g3410;
+							forLoopName = VBKeywords.ExitFor;
 							break;
 						}
 					case BlockType.WhileBlock:
 					case BlockType.DoWhileBlock:
 						{
-							forLoopName = VBKeywords._g3409;
+							forLoopName = VBKeywords.ExitDo;
 							break;
 						}
 					case BlockType.SwitchBlock:

@@ -203,9 +203,9 @@ internal sealed partial class MainPass
 					}
 					reportUnconverted = true;
 				}
-				else if (StringHelper.StartsWithAt(line, 0, VBKeywords._g3452, true, true))
+				else if (StringHelper.StartsWithAt(line, 0, VBKeywords.SelectCase, true, true))
 				{
-					string switchExpression = line.Substring(0, equalsPos).Trim().Substring(VBKeywords._g3452.Length)
+					string switchExpression = line.Substring(0, equalsPos).Trim().Substring(VBKeywords.SelectCase.Length)
 						.Trim();
 					if (!ExpressionHelper._g2823(switchExpression))
 					{
@@ -435,7 +435,7 @@ internal sealed partial class MainPass
 				{
 					line = StringHelper.ReplaceRange(line, isPos, "is".Length, "Is");
 				}
-				line = line.Insert(isPos - operand.Length, VBKeywords.Copyright_LorriVik_g3461 + " ");
+				line = line.Insert(isPos - operand.Length, VBKeywords.TypeOf + " ");
 			}
 		}
 	}
@@ -726,7 +726,7 @@ internal sealed partial class MainPass
 			{
 				extract = true;
 			}
-			else if (StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords.LoopWhile, false, true) || StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords._g3452, false, true))
+			else if (StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords.LoopWhile, false, true) || StringHelper.StartsWithAt(trimmedLine, 0, VBKeywords.SelectCase, false, true))
 			{
 				Notes.Add(ControlFlags.AssignmentsWithinExpressions);
 			}

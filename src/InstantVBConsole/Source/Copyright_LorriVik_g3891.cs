@@ -284,7 +284,7 @@ internal sealed partial class MainPass
 							return;
 						}
 
-						line = StringHelper.ReplaceWord(line, CSharpKeywords.Break, VBKeywords._g3414, false, true);
+						line = StringHelper.ReplaceWord(line, CSharpKeywords.Break, VBKeywords.ExitSelect, false, true);
 					}
 				}
 			}
@@ -603,7 +603,7 @@ internal sealed partial class MainPass
 		DeclarationAnalyzer.GetTypeParameters(GenericArguments._g2177(line), out typeParameters, out constraints);
 
 		state._currentLine = DeclarationAnalyzer.GetInterfaceName(line);
-		_g4038 typeInfo = FindStructType(state._currentLine, typeParameters);
+		ProjectType typeInfo = FindStructType(state._currentLine, typeParameters);
 
 		string extraText;
 		_g1250._g1253(ref line, typeInfo, out extraText);

@@ -726,7 +726,7 @@ internal sealed partial class MainPass
 								{
 									string exprssn = theLine.Substring(index + VBKeywords.Return.Length).TrimStart().TrimEnd(';', ' ');
 
-									bool removeParens = cvm._helper._g4124(ref exprssn);
+									bool removeParens = cvm._helper.ConvertValue(ref exprssn);
 									if (removeParens)
 									{
 										theLine = StringHelper.GetIndent(theLine) + VBKeywords.Return + " " + exprssn;

@@ -45,7 +45,7 @@ internal sealed partial class MainPass
 			{ // operator assignment
 				var assignTarget = ExpressionHelper.GetPrecedingExpression(expression, caretIndex, ExpressionOptions.None).Trim();
 
-				expression = StringHelper.ReplaceRange(expression, caretIndex, 2, " = " + assignTarget + " " + VBKeywords.Copyright_LorriVik_g3466 + " ");
+				expression = StringHelper.ReplaceRange(expression, caretIndex, 2, " = " + assignTarget + " " + VBKeywords.Xor + " ");
 				expression = StringHelper.NormalizeLine(expression);
 			}
 			else
@@ -77,7 +77,7 @@ internal sealed partial class MainPass
 					}
 				}
 
-				expression = StringHelper.ReplaceCharAt(expression, caretIndex, " " + VBKeywords.Copyright_LorriVik_g3466 + " ");
+				expression = StringHelper.ReplaceCharAt(expression, caretIndex, " " + VBKeywords.Xor + " ");
 			}
 		}
 
@@ -109,12 +109,12 @@ internal sealed partial class MainPass
 					{
 						string spacing = ((expression[ampersandIndex + 2] != ' ') ? " " : "");
 
-						expression = StringHelper.ReplaceRange(expression, ampersandIndex, 2, "= " + assignTarget + " " + VBKeywords._g3370 + spacing);
+						expression = StringHelper.ReplaceRange(expression, ampersandIndex, 2, "= " + assignTarget + " " + VBKeywords.And + spacing);
 					}
 				}
 				else
 				{ // regular "AND" operator
-					expression = StringHelper.ReplaceCharAt(expression, ampersandIndex, " " + VBKeywords._g3370 + " ");
+					expression = StringHelper.ReplaceCharAt(expression, ampersandIndex, " " + VBKeywords.And + " ");
 				}
 			}
 		}
@@ -133,7 +133,7 @@ internal sealed partial class MainPass
 				{
 					string spacing = ((expression[pipeIndex + 2] != ' ') ? " " : "");
 
-					expression = StringHelper.ReplaceRange(expression, pipeIndex, 2, "= " + assignTarget + " " + VBKeywords.Copyright_LorriVik_g3441 + spacing);
+					expression = StringHelper.ReplaceRange(expression, pipeIndex, 2, "= " + assignTarget + " " + VBKeywords.Or + spacing);
 				}
 			}
 			else
@@ -166,7 +166,7 @@ internal sealed partial class MainPass
 					}
 				}
 
-				expression = StringHelper.ReplaceCharAt(expression, pipeIndex, " " + VBKeywords.Copyright_LorriVik_g3441 + " ");
+				expression = StringHelper.ReplaceCharAt(expression, pipeIndex, " " + VBKeywords.Or + " ");
 			}
 		}
 

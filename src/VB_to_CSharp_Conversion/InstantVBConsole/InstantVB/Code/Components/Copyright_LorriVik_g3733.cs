@@ -20,7 +20,7 @@ internal sealed partial class MainPass
         System.Collections.Generic.List<string> baseTypes = new System.Collections.Generic.List<string>();
         string typeName = DeclarationAnalyzer.GetStructName(line);
         DeclarationAnalyzer.CheckPrimaryConstructor(line, typeName);
-        _g4038 typeInfo = FindStructType(typeName, typeParameters);
+        ProjectType typeInfo = FindStructType(typeName, typeParameters);
         _g1250._g1252(ref line, typeInfo, implementedInterfaces, baseTypes);
         converter.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.StructBlock, StringHelper.GetIndent(line), null));
         TypeScope.Instance.OpenType(typeName, typeParameters, constraints, TypeOrNamespaceType.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
@@ -43,7 +43,7 @@ internal sealed partial class MainPass
         }
     }
 
-    private static _g4038 FindStructType(string typeName, System.Collections.Generic.List<string> typeParameters)
+    private static ProjectType FindStructType(string typeName, System.Collections.Generic.List<string> typeParameters)
     {
         int parameterCount;
         string fullName;
@@ -594,7 +594,7 @@ internal sealed partial class MainPass
                                 converted += ", ";
                             }
                             string part = parts[i].Trim();
-                            if (Copyright_LorriVik_g4116._g4128(ref part))
+                            if (ValueConverter.WrapCharInAscW(ref part))
                             {
                                 changed = true;
                             }
