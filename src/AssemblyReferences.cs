@@ -129,7 +129,7 @@ internal sealed class AssemblyReferences
 				assembly.LoadSharedExtensionMethods();
 			}
 
-			foreach (var assembly in CSConvert.Converter._g108.Assemblies)
+			foreach (var assembly in CSConvert.Converter.FrameworkReferences.Assemblies)
 			{
 				assembly.LoadExtensionMethods();
 			}

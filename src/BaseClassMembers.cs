@@ -23,7 +23,7 @@ internal static class BaseClassMembers
 
 	public static void AddBaseClass(string baseClass, string typeArguments, int arity)
 	{
-		string name = ExpressionHelper._g2797(baseClass);
+		string name = ExpressionHelper.RemoveAliasQualifier(baseClass);
 		UserSymbolTracker.Instance.CurrentType.SetBaseClass(name, TypeNameMangler.GetMangledName(name, arity), typeArguments);
 	}
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Text;
 
-public sealed class CSConvert : _g90
+public sealed class CSConvert : ReferencedAssemblies
 {
     // the user types that derive from or implement each referenced type, by the referenced type's name and arity
     private readonly Dictionary<string, List<string>> dependentTypes = new Dictionary<string, List<string>>();
@@ -33,12 +33,12 @@ public sealed class CSConvert : _g90
 
     internal bool IsKnownType(string typeName)
     {
-        string source = ExpressionHelper._g2797(typeName);
-        foreach (var item in _g91.Assemblies)
+        string source = ExpressionHelper.RemoveAliasQualifier(typeName);
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.HasClassOrInterface(typeName, source))
                 return true;
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.HasClassOrInterface(typeName, source))
                 return true;
 
@@ -47,12 +47,12 @@ public sealed class CSConvert : _g90
 
     internal bool TryGetConvertedType(string name, string typeName, out string convertedType)
     {
-        string source = ExpressionHelper._g2797(typeName);
-        foreach (var item in _g92.Assemblies)
+        string source = ExpressionHelper.RemoveAliasQualifier(typeName);
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.TryGetFieldType(name, source, out convertedType))
                 return true;
 
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.TryGetFieldType(name, source, out convertedType))
                 return true;
 
@@ -62,7 +62,7 @@ public sealed class CSConvert : _g90
 
     internal bool TryGetPrimaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.TryFindInterfaceDeclaringMember(name, typeName, lineIndex, out typeInfo, exactMatch))
                 return true;
 
@@ -72,7 +72,7 @@ public sealed class CSConvert : _g90
 
     internal bool TryGetSecondaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.TryFindInterfaceDeclaringMember(name, typeName, lineIndex, out typeInfo, exactMatch))
                 return true;
 
@@ -82,12 +82,12 @@ public sealed class CSConvert : _g90
 
     internal bool IsKnownTypeAt(string typeName, int lineIndex)
     {
-        string source = ExpressionHelper._g2797(typeName);
-        foreach (var item in _g91.Assemblies)
+        string source = ExpressionHelper.RemoveAliasQualifier(typeName);
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsPublicType(typeName, source, lineIndex))
                 return true;
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsPublicType(typeName, source, lineIndex))
                 return true;
 
@@ -95,10 +95,10 @@ public sealed class CSConvert : _g90
     }
 
     // whether the project's own references (not the framework's) declare a type of the name and arity
-    internal bool _g120(string typeName, int arity)
+    internal bool IsKnownPrimaryType(string typeName, int arity)
     {
-        string source = ExpressionHelper._g2797(typeName);
-        foreach (var item in _g91.Assemblies)
+        string source = ExpressionHelper.RemoveAliasQualifier(typeName);
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsPublicType(typeName, source, arity))
                 return true;
 
@@ -121,14 +121,14 @@ public sealed class CSConvert : _g90
 
     private List<string> FindTypeParameterNames(string fullName, int arity, bool interfaces)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             var names = item.GetTypeParameterNames(fullName, arity, interfaces);
             if (names != null)
                 return names;
         }
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             var names = item.GetTypeParameterNames(fullName, arity, interfaces);
             if (names != null)
@@ -140,7 +140,7 @@ public sealed class CSConvert : _g90
 
     internal bool MatchesSecondaryName(string name)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.DeclaresPublicType(name))
                 return true;
 
@@ -149,7 +149,7 @@ public sealed class CSConvert : _g90
 
     internal bool MatchesPrimaryName(string name)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.DeclaresPublicType(name))
                 return true;
 
@@ -158,14 +158,14 @@ public sealed class CSConvert : _g90
 
     internal HashSet<string> GetTypes(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             var types = item.FindOverridableMethods(name, lineIndex);
             if (types != null)
                 return types;
         }
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             var types = item.FindOverridableMethods(name, lineIndex);
             if (types != null)
@@ -177,7 +177,7 @@ public sealed class CSConvert : _g90
 
     internal HashSet<string> GetSecondaryRelatedTypes(string name, int lineIndex)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             var types = item.GetOverridableMethodsExact(name, lineIndex);
             if (types != null)
@@ -189,7 +189,7 @@ public sealed class CSConvert : _g90
 
     internal HashSet<string> GetPrimaryRelatedTypes(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             var types = item.GetOverridableMethodsExact(name, lineIndex);
             if (types != null)
@@ -201,7 +201,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasSecondaryMatch(string name, int lineIndex)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.HasEqualityOperator(name))
                 return true;
 
@@ -210,7 +210,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasPrimaryMatch(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.HasEqualityOperator(name))
                 return true;
 
@@ -219,14 +219,14 @@ public sealed class CSConvert : _g90
 
     internal DelegateEntry GetExtensionMethods(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             var extensionMethods = item.FindDelegate(name, lineIndex);
             if (extensionMethods != null)
                 return extensionMethods;
         }
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             var extensionMethods = item.FindDelegate(name, lineIndex);
             if (extensionMethods != null)
@@ -238,7 +238,7 @@ public sealed class CSConvert : _g90
 
     internal DelegateEntry GetSecondaryExtensionMethods(string name, int lineIndex)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             var extensionMethods = item.FindDelegate(name, lineIndex);
             if (extensionMethods != null)
@@ -250,7 +250,7 @@ public sealed class CSConvert : _g90
 
     internal DelegateEntry GetPrimaryExtensionMethods(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             var extensionMethods = item.FindDelegate(name, lineIndex);
             if (extensionMethods != null)
@@ -262,11 +262,11 @@ public sealed class CSConvert : _g90
 
     internal bool HasExtensionMethod(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsDelegateType(name, lineIndex))
                 return true;
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsDelegateType(name, lineIndex))
                 return true;
 
@@ -275,7 +275,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasSecondaryExtension(string name)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.HasDelegateNamed(name))
                 return true;
 
@@ -284,7 +284,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasPrimaryExtension(string name)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.HasDelegateNamed(name))
                 return true;
 
@@ -293,11 +293,11 @@ public sealed class CSConvert : _g90
 
     internal bool HasIndexer(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsSubDelegate(name, lineIndex))
                 return true;
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsSubDelegate(name, lineIndex))
                 return true;
 
@@ -306,11 +306,11 @@ public sealed class CSConvert : _g90
 
     internal bool HasMember(string name, int lineIndex, string memberName)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsParameterDelegateType(name, lineIndex, memberName))
                 return true;
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsParameterDelegateType(name, lineIndex, memberName))
                 return true;
 
@@ -319,14 +319,14 @@ public sealed class CSConvert : _g90
 
     internal string GetLookupKey(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             string key = item.GetDelegateParameterList(name, lineIndex);
             if (key != null && key.Length > 0)
                 return key;
         }
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             string key = item.GetDelegateParameterList(name, lineIndex);
             if (key != null && key.Length > 0)
@@ -338,7 +338,7 @@ public sealed class CSConvert : _g90
 
     internal bool IsSecondaryStaticMember(string name, int lineIndex)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsInterface(name, lineIndex))
                 return true;
 
@@ -347,7 +347,7 @@ public sealed class CSConvert : _g90
 
     internal bool IsPrimaryStaticMember(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsInterface(name, lineIndex))
                 return true;
 
@@ -356,7 +356,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasSecondaryField(string name, int lineIndex)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsInterfaceByFullName(name, lineIndex))
                 return true;
 
@@ -365,7 +365,7 @@ public sealed class CSConvert : _g90
 
     internal bool HasPrimaryField(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsInterfaceByFullName(name, lineIndex))
                 return true;
 
@@ -374,14 +374,14 @@ public sealed class CSConvert : _g90
 
     internal IReadOnlyDictionary<string, InterfaceMember> GetMemberNames(string name, int lineIndex)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             IReadOnlyDictionary<string, InterfaceMember> names = item.GetInterfaceMembers(name, lineIndex);
             if (names != null)
                 return names;
         }
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             IReadOnlyDictionary<string, InterfaceMember> names = item.GetInterfaceMembers(name, lineIndex);
             if (names != null)
@@ -393,7 +393,7 @@ public sealed class CSConvert : _g90
 
     internal bool TryResolveSecondaryIdentifier(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             if (item.TryFindInterfaceDeclaringMethod(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
                 return true;
@@ -410,7 +410,7 @@ public sealed class CSConvert : _g90
 
     internal bool TryResolvePrimaryIdentifier(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
     {
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             if (item.TryFindInterfaceDeclaringMethod(identifier, typeName, identifierIndex, expression, lineIndex, typeArguments, containingType, out nameIsType, out identifierConversion, out isProperty, out equivalentTypeName, out arguments, out heritageClauses, isDeclaration))
                 return true;
@@ -427,18 +427,18 @@ public sealed class CSConvert : _g90
 
     internal bool IsKnownMemberAccess(string identifier)
     {
-        _g2260._g2283(ref identifier, out string beforeDot, out string lastTryWord, out bool direct, out bool isConverted);
+        MemberReferences.SplitAtLastDot(ref identifier, out string beforeDot, out string lastTryWord, out bool direct, out bool isConverted);
         if (!direct || "" == beforeDot)
             return false;
 
         if (isConverted)
             return false;
 
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsDelegateField(identifier, lastTryWord, beforeDot))
                 return true;
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsDelegateField(identifier, lastTryWord, beforeDot))
                 return true;
 
@@ -460,11 +460,11 @@ public sealed class CSConvert : _g90
             if ("" != afterDot)
             {
                 int index = dotIndex + 1;
-                foreach (var item in _g92.Assemblies)
+                foreach (var item in SecondaryReferences.Assemblies)
                     if (item.IsSimpleValueMemberAccess(expression, typeName, afterDot, index))
                         return true;
 
-                foreach (var item in _g91.Assemblies)
+                foreach (var item in PrimaryReferences.Assemblies)
                     if (item.IsSimpleValueMemberAccess(expression, typeName, afterDot, index))
                         return true;
             }
@@ -475,11 +475,11 @@ public sealed class CSConvert : _g90
 
     internal bool IsKnownMember(string name, string typeName, int lineIndex)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item.HasOverridableMember(name, typeName, lineIndex))
                 return true;
 
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item.HasOverridableMember(name, typeName, lineIndex))
                 return true;
 
@@ -488,14 +488,14 @@ public sealed class CSConvert : _g90
 
     internal string GetTargetMember(string name, string typeName, int lineIndex)
     {
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
         {
             var targetMember = item.GetEventType(name, typeName, lineIndex);
             if (targetMember.Length > 0)
                 return targetMember;
         }
 
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
         {
             var targetMember = item.GetEventType(name, typeName, lineIndex);
             if (targetMember.Length > 0)
@@ -510,22 +510,22 @@ public sealed class CSConvert : _g90
         if (expression.IndexOf('.') == -1)
             return false;
 
-        _g2260._g2283(ref expression, out string beforeDot, out string lastTryWord, out bool direct, out _);
+        MemberReferences.SplitAtLastDot(ref expression, out string beforeDot, out string lastTryWord, out bool direct, out _);
         if (!direct || "" == beforeDot)
             return false;
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             if (item._g3644(expression, typeName, beforeDot))
                 return true;
 
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             if (item._g3644(expression, typeName, beforeDot))
                 return true;
 
         return false;
     }
 
-    internal void ConvertObjectCreations(ref string line, List<string> lines, int lineIndex, StringBuilder output, MainPass converter, _g2537 context)
+    internal void ConvertObjectCreations(ref string line, List<string> lines, int lineIndex, StringBuilder output, MainPass converter, DirectiveState context)
     {
         int openingParenIndex = -1;
         while ((openingParenIndex = StringHelper.IndexOfCode(line, '(', openingParenIndex + 1)) > -1)
@@ -553,9 +553,9 @@ public sealed class CSConvert : _g90
 
                     if (!(openingParenIndex + 1 < line.Length && StringHelper.NextChar(line, openingParenIndex + 1) == ')'))
                     {
-                        string safeSource = ExpressionHelper._g2797(identifier);
+                        string safeSource = ExpressionHelper.RemoveAliasQualifier(identifier);
                         bool found = false;
-                        foreach (var item in _g91.Assemblies)
+                        foreach (var item in PrimaryReferences.Assemblies)
                         {
                             if (item.TryConvertConstructorCall(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
                             {
@@ -566,7 +566,7 @@ public sealed class CSConvert : _g90
 
                         if (!found)
                         {
-                            foreach (var item in _g92.Assemblies)
+                            foreach (var item in SecondaryReferences.Assemblies)
                             {
                                 if (item.TryConvertConstructorCall(ref line, lines, lineIndex, converter, safeSource, output, identifier, openingParenIndex, context))
                                     break;
@@ -578,7 +578,7 @@ public sealed class CSConvert : _g90
         }
     }
 
-    internal void ConvertMethodCalls(ref string line, bool inStaticContext, string typeName, StringBuilder output, List<string> lines, int lineIndex, MainPass converter, _g2537 context)
+    internal void ConvertMethodCalls(ref string line, bool inStaticContext, string typeName, StringBuilder output, List<string> lines, int lineIndex, MainPass converter, DirectiveState context)
     {
         if (line.IndexOf('(') == -1)
             return;
@@ -600,7 +600,7 @@ public sealed class CSConvert : _g90
                     if (!(parenIndex + 1 < line.Length && StringHelper.NextChar(line, parenIndex + 1) == ')'))
                     {
                         bool didSubstitution = false;
-                        foreach (var item in _g91.Assemblies)
+                        foreach (var item in PrimaryReferences.Assemblies)
                         {
                             if (item.TryConvertMethodCall(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
                             {
@@ -612,7 +612,7 @@ public sealed class CSConvert : _g90
 
                         if (!didSubstitution)
                         {
-                            foreach (var item in _g92.Assemblies)
+                            foreach (var item in SecondaryReferences.Assemblies)
                             {
                                 if (item.TryConvertMethodCall(ref line, inStaticContext, typeName, name, startOfName, output, lines, lineIndex, converter, context))
                                 {
@@ -635,10 +635,10 @@ public sealed class CSConvert : _g90
         if (line.IndexOf('.') == -1)
             return;
 
-        foreach (var item in _g91.Assemblies)
+        foreach (var item in PrimaryReferences.Assemblies)
             item.ConvertIndexedPropertyAccessorCalls(ref line);
 
-        foreach (var item in _g92.Assemblies)
+        foreach (var item in SecondaryReferences.Assemblies)
             item.ConvertIndexedPropertyAccessorCalls(ref line);
     }
 
@@ -654,7 +654,7 @@ public sealed class CSConvert : _g90
             if ("" != member)
             {
                 bool found = false;
-                foreach (var item in _g91.Assemblies)
+                foreach (var item in PrimaryReferences.Assemblies)
                 {
                     if (item.TryConvertEventReference(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
                     {
@@ -665,7 +665,7 @@ public sealed class CSConvert : _g90
 
                 if (!found)
                 {
-                    foreach (var item in _g92.Assemblies)
+                    foreach (var item in SecondaryReferences.Assemblies)
                     {
                         if (item.TryConvertEventReference(ref line, inStaticContext, lines, lineIndex, member, dotIndex + 1))
                             break;
@@ -690,7 +690,7 @@ public sealed class CSConvert : _g90
                 int indexAfterName = startOfName + name.Length;
                 bool directlyFollowedByOpeningParenthesis = indexAfterName < line.Length && StringHelper.NextChar(line, indexAfterName) == '(';
                 bool substitutionDone = false;
-                foreach (var item in _g91.Assemblies)
+                foreach (var item in PrimaryReferences.Assemblies)
                 {
                     if (item.TryConvertMethodReference(ref line, inStaticContext, typeName, name, ref startOfName))
                     {
@@ -723,7 +723,7 @@ public sealed class CSConvert : _g90
 
                 if (!substitutionDone)
                 {
-                    foreach (var item in _g92.Assemblies)
+                    foreach (var item in SecondaryReferences.Assemblies)
                     {
                         if (item.TryConvertMethodReference(ref line, inStaticContext, typeName, name, ref startOfName))
                         {

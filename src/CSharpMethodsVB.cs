@@ -55,7 +55,7 @@ internal static class CSharpMethodsVB
         else if (App.SourceIsVB)
         {
             if (constant.Length > 0)
-                constant = "<" + string.Join(", ", GenericArguments.Copyright_LorriVik_g2171(constant)) + ">";
+                constant = "<" + string.Join(", ", GenericArguments.GetTypeArguments(constant)) + ">";
             constants = constants.Replace('(', '[').Replace(')', ']');
         }
     }

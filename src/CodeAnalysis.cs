@@ -23,6 +23,6 @@ internal static class CodeAnalysis
 		if (expression.StartsWith('-'))
 			expression = expression.Substring(1).TrimStart();
 
-		return expression.Length > 0 && (char.IsDigit(expression[0]) || expression[0] == '&' || expression[0] == '.') && Copyright_LorriVik_g3076._g3139(expression) != DataType.None;
+		return expression.Length > 0 && (char.IsDigit(expression[0]) || expression[0] == '&' || expression[0] == '.') && TypeNameHelper.GetDataType(expression) != DataType.None;
 	}
 }

@@ -67,7 +67,7 @@ internal sealed class Concrete_Function : Function
 			if (is_included && !_modifications_data_created && _generic_class.Length > 0)
 			{
 				string modified_class = ExpressionHelper.Convert_Suffix(_type_suffix);
-				string a_class = GenericArguments.Copyright_LorriVik_g2176(_method_group_name);
+				string a_class = GenericArguments.ConvertToVB(_method_group_name);
 				_write = new TypeConversionInfo(_generic_class, a_class, modified_class,
 					variance, _append_return_type);
 				_modifications_data_created = true;
@@ -82,7 +82,7 @@ internal sealed class Concrete_Function : Function
 		string declaring_type = write.TypeName;
 		string a_class = write.TypeArguments;
 		string suffix = write.ArraySuffix;
-		if (GenericArguments._g2167(generic_arguments, write.TypeParameterReference, type, ref declaring_type, ref a_class,
+		if (GenericArguments.SubstituteTypeParameter(generic_arguments, write.TypeParameterReference, type, ref declaring_type, ref a_class,
 			ref suffix, false))
 		{
 			write = new TypeConversionInfo(declaring_type, a_class, suffix, new TypeReference(), false);
@@ -107,17 +107,17 @@ internal sealed class Concrete_Function : Function
 		string original_identifier;
 		int start, param_delta;
 		string generic_arguments;
-		if (parameters.ReturnsValue && _g2260._g2268(output,
+		if (parameters.ReturnsValue && MemberReferences.FindCallReference(output,
 			tokenized_identifier_name, end, parameters, out original_identifier, out start, out param_delta, out generic_arguments))
 		{
-			if (_g2260._g2272(output, tokenized_identifier_name, end, Scope.Global,
+			if (MemberReferences.RefersToMethod(output, tokenized_identifier_name, end, Scope.Global,
 				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
 				root_namespace, parameters, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB,
 				method_parameters, manual_conversion_enabled, false, false, false))
 			{
 				if (generic_arguments.Length == 0 && parameters.ParameterCount > 0)
 				{
-					generic_arguments = GenericArguments.Copyright_LorriVik_g2166(output, end, param_delta, method_parameters);
+					generic_arguments = GenericArguments.InferTypeArguments(output, end, param_delta, method_parameters);
 				}
 				TypeConversionInfo modifications_data = append_type(original_identifier, generic_arguments);
 				int m = start;
@@ -145,13 +145,13 @@ internal sealed class Concrete_Function : Function
 			string class_type_name;
 			if (IdentifierHelper.IsPartOfMemberAccess(output, end))
 			{
-				class_type_name = _g2260.Copyright_LorriVik_g2271(output, end);
+				class_type_name = MemberReferences.GetReceiver(output, end);
 			}
 			else
 			{
 				class_type_name = "";
 			}
-			if (class_type_name.Length == 0 || !_g2260.Copyright_LorriVik_g2291(Scope.Global,
+			if (class_type_name.Length == 0 || !MemberReferences.ReceiverFits(Scope.Global,
 				string_comparison_modifier, parameters_count, null, source_proprietary_code, class_type_name,
 				TypeScope.Instance.GetTypeName(), is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB, null))
 			{
@@ -174,10 +174,10 @@ internal sealed class Concrete_Function : Function
 			}
 		}
 
-		if (_g2260._g2268(output, tokenized_identifier_name,
+		if (MemberReferences.FindCallReference(output, tokenized_identifier_name,
 			end, parameters, out original_identifier, out start, out param_delta, out generic_arguments))
 		{
-			if (_g2260._g2272(output, tokenized_identifier_name, end, Scope.Global,
+			if (MemberReferences.RefersToMethod(output, tokenized_identifier_name, end, Scope.Global,
 				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
 				root_namespace, parameters, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB,
 				null, false, false, false, false))
@@ -197,10 +197,10 @@ internal sealed class Concrete_Function : Function
 	{
 		string original_identifier;
 		int start, param_delta;
-		if (_g2260._g2267(output, tokenized_identifier_name, end,
+		if (MemberReferences.FindReference(output, tokenized_identifier_name, end,
 			out original_identifier, out start, out param_delta))
 		{
-			if (_g2260._g2273(output, tokenized_identifier_name, end, Scope.Global,
+			if (MemberReferences.RefersToFieldOrProperty(output, tokenized_identifier_name, end, Scope.Global,
 				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
 				root_namespace, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB, false))
 			{
@@ -215,9 +215,9 @@ internal sealed class Concrete_Function : Function
 	}
 
 	public bool _try_modify_constructor_arguments(ref string output, int end, string type_name, int open_parenthesis_index,
-		StringBuilder declarations, List<string> lines, int line_index, MainPass writer, _g2537 locations)
+		StringBuilder declarations, List<string> lines, int line_index, MainPass writer, DirectiveState locations)
 	{
-		if (Copyright_LorriVik_g3076._g3179(type_name, string_comparison_modifier))
+		if (TypeNameHelper.NamesMatch(type_name, string_comparison_modifier))
 		{
 			string arguments_text = BracketHelper.GetTrimmedContents(output, open_parenthesis_index);
 			if (arguments_text.Length > 0)
@@ -234,15 +234,15 @@ internal sealed class Concrete_Function : Function
 	}
 
 	public bool _try_modify_arguments_for_invocation(ref string output, int end, string root_namespace, bool manual_conversion,
-		StringBuilder declarations, List<string> lines, int line_index, bool is_outlined, MainPass writer, _g2537 locations)
+		StringBuilder declarations, List<string> lines, int line_index, bool is_outlined, MainPass writer, DirectiveState locations)
 	{
 		string original_identifier;
 		int start, param_delta;
 		string generic_arguments;
-		if (_g2260._g2268(output, tokenized_identifier_name, end, parameters,
+		if (MemberReferences.FindCallReference(output, tokenized_identifier_name, end, parameters,
 			out original_identifier, out start, out param_delta, out generic_arguments))
 		{
-			if (_g2260._g2272(output, tokenized_identifier_name, end, Scope.Global,
+			if (MemberReferences.RefersToMethod(output, tokenized_identifier_name, end, Scope.Global,
 				source_proprietary_code, string_comparison_modifier, parameters_count, null, original_identifier,
 				root_namespace, parameters, manual_conversion, is_outlined ? CodeOrigin.CSharp : CodeOrigin.VB,
 				method_parameters, manual_conversion_enabled, false, false, false))
@@ -262,7 +262,7 @@ internal sealed class Concrete_Function : Function
 
 	private bool _modify_when_ref_or_out_arguments_match(ref string output, string original_type,
 		bool match_constructor_identifier, int end, StringBuilder declarations, List<string> lines, int line_index,
-		MainPass writer, _g2537 locations)
+		MainPass writer, DirectiveState locations)
 	{
 		string argument_modifier_symbol;
 		if (match_constructor_identifier)
@@ -346,7 +346,7 @@ internal sealed class Concrete_Function : Function
 							else
 							{
 								string parsed_name, parsed_type, parsed_initializer;
-								if (method_parameters[i].Reference.PendingIndex > -1 && Copyright_LorriVik_g3076._g143(original_type, out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_type.Length > 0)
+								if (method_parameters[i].Reference.PendingIndex > -1 && TypeNameHelper.TryGetExpressionType(original_type, out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_type.Length > 0)
 								{
 									string modified_declaring_type = GenericArguments.Convert_Type_Name(parsed_type, method_parameters[i].Reference.PendingIndex);
 									if (modified_declaring_type.Length > 0)
@@ -377,7 +377,7 @@ internal sealed class Concrete_Function : Function
 						statement_position = ExpressionHelper.Find_Statement_Position(output);
 						replacement_out_declaration = VBKeywords.Dim + " " + argument_name + " " + VBKeywords.As + " " + argument_declaration_type;
 						replacement_out_declaration = MainPass.Convert(replacement_out_declaration, true, writer, false);
-						ExpressionHelper.Copyright_LorriVik_g2831(ref output, statement_position, declarations, replacement_out_declaration, lines, line_index, out out_declaration_inserted, writer, "", locations);
+						ExpressionHelper.InsertConvertedStatement(ref output, statement_position, declarations, replacement_out_declaration, lines, line_index, out out_declaration_inserted, writer, "", locations);
 						if (out_declaration_inserted)
 						{
 							end = StringHelper.IndexOfWord(output, argument_modifier_symbol, end + argument_modifier_symbol.Length, true);
@@ -396,11 +396,11 @@ internal sealed class Concrete_Function : Function
 			{
 				ValueConverter conversion;
 				string declaring_type, generic_arguments, suffix;
-				if (parameters._g558)
+				if (parameters.HasParamArray)
 				{
 					bool is_declaration = false;
 					string parsed_name, parsed_type, parsed_initializer;
-					if (i == parameters.RequiredParameterCount && i == arguments.Length - 1 && Copyright_LorriVik_g3076._g143(arguments[i], out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_initializer.Length > 0)
+					if (i == parameters.RequiredParameterCount && i == arguments.Length - 1 && TypeNameHelper.TryGetExpressionType(arguments[i], out parsed_name, out parsed_type, out parsed_initializer, false, false) && parsed_initializer.Length > 0)
 					{
 						is_declaration = true;
 					}
@@ -418,7 +418,7 @@ internal sealed class Concrete_Function : Function
 				declaring_type = method_parameters[i].TypeName;
 				generic_arguments = method_parameters[i].TypeArguments;
 				suffix = method_parameters[i].TypeSuffix;
-				if (GenericArguments._g2167(declaration_argument_modifier, method_parameters[i].Reference, original_type, ref declaring_type, ref generic_arguments, ref suffix, false))
+				if (GenericArguments.SubstituteTypeParameter(declaration_argument_modifier, method_parameters[i].Reference, original_type, ref declaring_type, ref generic_arguments, ref suffix, false))
 				{
 					conversion = new ValueConverter(declaring_type, generic_arguments, suffix);
 				}

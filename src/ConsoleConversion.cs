@@ -241,7 +241,7 @@ internal static class ConsoleConversion
 			return false;
 		}
 
-		CSConvert.Converter._g107.Clear();
+		CSConvert.Converter.ProjectReferences.Clear();
 		SharedProjectFileConversion.Instance.UsingsToRemove.Clear();
 
 		List<string> settingsInfo;
@@ -261,14 +261,14 @@ internal static class ConsoleConversion
 		}
 
 		string updateInfo;
-		CSConvert.Converter._g108.LoadReferencedAssemblies(out updateInfo);
+		CSConvert.Converter.FrameworkReferences.LoadReferencedAssemblies(out updateInfo);
 		if (updateInfo.Length > 0)
 		{
 			Console.WriteLine(updateInfo);
 		}
 		ProjectSkippingMsg.WaitForDefinitionQueue();
 
-		CSConvert.Converter._g107.StartLoading();
+		CSConvert.Converter.ProjectReferences.StartLoading();
 		ProjectSkippingMsg.WaitForDefinitionRequests();
 
 		bool insideAppCode = false;

@@ -1,10 +1,10 @@
 // the type an expression plainly has (needs the symbols of the code being converted: UserSymbolTracker)
-internal static partial class Copyright_LorriVik_g3076
+internal static partial class TypeNameHelper
 {
 	// the type of an expression as a declaration writes it (name, type arguments, array suffix): a local, parameter or
 	// field of the code being converted ("this." allowed), an element of one ("items[0]"), and unless symbolsOnly a
 	// literal, a cast or an object or array creation; fullName gives a type of the code by its full name
-	public static bool _g143(string expression, out string typeName, out string typeArguments, out string arraySuffix, bool symbolsOnly, bool fullName)
+	public static bool TryGetExpressionType(string expression, out string typeName, out string typeArguments, out string arraySuffix, bool symbolsOnly, bool fullName)
 	{
 		typeName = "";
 		typeArguments = "";
@@ -17,14 +17,14 @@ internal static partial class Copyright_LorriVik_g3076
 		{
 			int close = BracketHelper.FindClosingBracket(expression, 0);
 			if (close == expression.Length - 1)
-				return _g143(expression.Substring(1, close - 1), out typeName, out typeArguments, out arraySuffix, symbolsOnly, fullName);
+				return TryGetExpressionType(expression.Substring(1, close - 1), out typeName, out typeArguments, out arraySuffix, symbolsOnly, fullName);
 			if (!symbolsOnly && close > 1)
 				ExpressionHelper.SplitTypeName(expression.Substring(1, close - 1).Trim(), out typeName, out typeArguments, out arraySuffix);
 		}
 		else if (expression[expression.Length - 1] == ']' && (symbolsOnly || !StringHelper.StartsWith(expression, "new ")))
 		{
 			int open = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
-			if (open > 0 && _g143(expression.Substring(0, open), out typeName, out typeArguments, out arraySuffix, symbolsOnly, false))
+			if (open > 0 && TryGetExpressionType(expression.Substring(0, open), out typeName, out typeArguments, out arraySuffix, symbolsOnly, false))
 			{
 				if (arraySuffix.Length > 0)
 				{
@@ -58,7 +58,7 @@ internal static partial class Copyright_LorriVik_g3076
 			}
 			else if (!symbolsOnly)
 			{
-				typeName = ConversionHelper.ConvertDataType(_g3139(expression));
+				typeName = ConversionHelper.ConvertDataType(GetDataType(expression));
 			}
 		}
 
@@ -72,17 +72,17 @@ internal static partial class Copyright_LorriVik_g3076
 		return typeName.Length > 0;
 	}
 
-	// the VB name of the type an expression has (see _g143): a built-in type by its VB keyword ("short", "System.Int16"
+	// the VB name of the type an expression has (see TryGetExpressionType): a built-in type by its VB keyword ("short", "System.Int16"
 	// and "Short" give "Short"), another type as declared with its type arguments and array suffix; "" when unknown
-	public static string _g2699(string expression, bool symbolsOnly)
+	public static string GetExpressionVBType(string expression, bool symbolsOnly)
 	{
 		string typeName, typeArguments, arraySuffix;
-		if (!_g143(expression, out typeName, out typeArguments, out arraySuffix, symbolsOnly, false))
+		if (!TryGetExpressionType(expression, out typeName, out typeArguments, out arraySuffix, symbolsOnly, false))
 			return "";
 
 		if (typeArguments.Length == 0 && arraySuffix.Length == 0)
 		{
-			string builtIn = ConversionHelper.ConvertDataType(_g3139(typeName));
+			string builtIn = ConversionHelper.ConvertDataType(GetDataType(typeName));
 			if (builtIn.Length > 0)
 				return builtIn;
 		}

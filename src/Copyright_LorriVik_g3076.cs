@@ -1,42 +1,42 @@
 using System.Collections.Generic;
 
 // finding types and entries by a name that may be qualified by only part of its namespace
-internal static partial class Copyright_LorriVik_g3076
+internal static partial class TypeNameHelper
 {
 	// the key of a type name (its type arguments dropped) with a type parameter count: "List`1", or the name when 0
-	public static string _g3174(string typeName, int arity)
+	public static string GetArityKey(string typeName, int arity)
 	{
 		ExpressionHelper.SplitTypeArguments(typeName, out string name, out string _);
 		return arity > 0 ? name + "`" + arity : name;
 	}
 
 	// the entry for a type name, taking a partly qualified name for the fully qualified one and the other way round
-	public static T _g3175<T>(string fullName, IReadOnlyDictionary<string, T> entries) where T : class
+	public static T FindEntry<T>(string fullName, IReadOnlyDictionary<string, T> entries) where T : class
 	{
 		T entry;
 		if (entries.TryGetValue(fullName, out entry))
 			return entry;
 		foreach (KeyValuePair<string, T> pair in entries)
 		{
-			if (_g3179(fullName, pair.Key))
+			if (NamesMatch(fullName, pair.Key))
 				return pair.Value;
 		}
 		return null;
 	}
 
 	// the entry of that name and type parameter count
-	public static T _g3175<T>(string name, int arity, IReadOnlyList<T> entries) where T : NamedEntry
+	public static T FindEntry<T>(string name, int arity, IReadOnlyList<T> entries) where T : NamedEntry
 	{
 		foreach (T entry in entries)
 		{
-			if (entry.Arity == arity && _g3179(name, entry.FullName))
+			if (entry.Arity == arity && NamesMatch(name, entry.FullName))
 				return entry;
 		}
 		return null;
 	}
 
 	// whether two type or namespace names are the same, one of them being qualified by more of the namespace
-	public static bool _g3179(string name, string otherName)
+	public static bool NamesMatch(string name, string otherName)
 	{
 		if (name == otherName)
 			return true;
@@ -67,7 +67,7 @@ internal static partial class Copyright_LorriVik_g3076
 	};
 
 	// whether the data type is a number type
-	public static bool _g3130(DataType type)
+	public static bool IsNumericType(DataType type)
 	{
 		switch (type)
 		{
@@ -91,7 +91,7 @@ internal static partial class Copyright_LorriVik_g3076
 	}
 
 	// the .NET type a C# type keyword stands for ("int" gives "System.Int32"), "" for any other name
-	public static string _g3132(string typeName)
+	public static string GetDotNetName(string typeName)
 	{
 		string dotNetName;
 		return DotNetNames.TryGetValue(typeName, out dotNetName) ? dotNetName : "";
@@ -117,16 +117,16 @@ internal static partial class Copyright_LorriVik_g3076
 
 	// the built-in type of a type name (C# or VB keyword, .NET name), a literal or a parameterless object creation
 	// ("int", "42" and "new Int32()" give Int, "\"a\"" String, "new object()" Object); None for anything else
-	public static DataType _g3139(string text)
+	public static DataType GetDataType(string text)
 	{
 		text = text.Trim();
 		if ((StringHelper.StartsWith(text, "new ") || StringHelper.StartsWith(text, "New ")) && StringHelper.EndsWith(text, "()"))
 			text = text.Substring(4, text.Length - 6).Trim();
 
-		string dotNetName = _g3132(text);
+		string dotNetName = GetDotNetName(text);
 		if (dotNetName.Length == 0 && !VBDotNetNames.TryGetValue(text, out dotNetName))
 			dotNetName = StringHelper.StartsWith(text, "System.") ? text : "System." + text;
-		DataType type = _g3140(dotNetName);
+		DataType type = GetDataTypeFromDotNetName(dotNetName);
 		if (type != DataType.None)
 			return type;
 
@@ -147,31 +147,31 @@ internal static partial class Copyright_LorriVik_g3076
 	}
 
 	// the data type of a .NET type name ("System.Int32" gives Int), None for any other type
-	public static DataType _g3140(string dotNetTypeName)
+	public static DataType GetDataTypeFromDotNetName(string dotNetTypeName)
 	{
 		DataType type;
 		return DataTypes.TryGetValue(dotNetTypeName, out type) ? type : DataType.None;
 	}
 
 	// whether a type name is a nullable value type ("int?", "Nullable<int>", "System.Nullable<int>")
-	public static bool _g3185(string typeName)
+	public static bool IsNullableType(string typeName)
 	{
 		typeName = typeName.Trim();
 		return StringHelper.EndsWith(typeName, '?') || StringHelper.StartsWith(typeName, "Nullable<") || StringHelper.StartsWith(typeName, "System.Nullable<");
 	}
 
 	// whether a type (name and type arguments) is a nullable char: "char?", "Nullable<char>", "Nullable(Of Char)"
-	public static bool _g3192(string typeName, string typeArguments)
+	public static bool IsNullableChar(string typeName, string typeArguments)
 	{
 		string underlying = NullableUnderlyingType(typeName, typeArguments);
-		return underlying.Length > 0 && _g3139(underlying) == DataType.Char;
+		return underlying.Length > 0 && GetDataType(underlying) == DataType.Char;
 	}
 
 	// whether a type (name and type arguments) is an integral type or a nullable one ("int", "long?", "Nullable<byte>")
-	public static bool _g3190(string typeName, string typeArguments)
+	public static bool IsIntegralType(string typeName, string typeArguments)
 	{
 		string underlying = NullableUnderlyingType(typeName, typeArguments);
-		switch (_g3139(underlying.Length > 0 ? underlying : typeName))
+		switch (GetDataType(underlying.Length > 0 ? underlying : typeName))
 		{
 			case DataType.Int:
 			case DataType.UnsignedInt:
@@ -193,12 +193,12 @@ internal static partial class Copyright_LorriVik_g3076
 		typeName = typeName.Trim();
 		if (StringHelper.EndsWith(typeName, '?'))
 			return typeName.TrimEnd('?').Trim();
-		return typeName == "Nullable" || typeName == "System.Nullable" ? GenericArguments._g2178(typeArguments) : "";
+		return typeName == "Nullable" || typeName == "System.Nullable" ? GenericArguments.GetListContents(typeArguments) : "";
 	}
 
 	// notes an operator next to a nullable instance (line from start to end) that VB takes otherwise: a relational
 	// comparison needs Option Strict Off, a bitwise operator is not supported on nullable types
-	public static void _g3184(string line, int start, int end)
+	public static void NoteNullableOperator(string line, int start, int end)
 	{
 		foreach (string op in new[] { OperatorAt(line, end, 1), OperatorAt(line, start - 1, -1) })
 		{
@@ -221,7 +221,7 @@ internal static partial class Copyright_LorriVik_g3076
 	}
 
 	// whether an expression is plainly a char: a char literal (C# 'x' or VB "x"c) or a ChrW call
-	public static bool Copyright_LorriVik_g3116(string expression)
+	public static bool IsCharExpression(string expression)
 	{
 		expression = expression.Trim();
 		return StringHelper.IsCharLiteral(expression) || (StringHelper.StartsWith(expression, "ChrW(") && BracketHelper.FindClosingBracket(expression, 4) == expression.Length - 1);
@@ -229,7 +229,7 @@ internal static partial class Copyright_LorriVik_g3076
 
 	// whether an expression is plainly a string: a string literal (verbatim and interpolated ones too), a ToString call,
 	// or a concatenation starting or ending with one
-	public static bool Copyright_LorriVik_g3121(string expression)
+	public static bool IsStringExpression(string expression)
 	{
 		expression = expression.Trim();
 		if (StringHelper.IsStringLiteral(expression) || StringHelper.EndsWith(expression, ".ToString()"))

@@ -1,53 +1,53 @@
-sealed class Copyright_LorriVik_g3656
+sealed class OpenBlock
 {
     private bool includeClosingLine;
-    private _g2537 directiveState;
-    public BlockType _g3662 { get; private set; }
-    public _g777 _g3663 { get; private set; }
+    private DirectiveState directiveState;
+    public BlockType BlockType { get; private set; }
+    public _g777 State { get; private set; }
     private readonly string leadingTrivia = "";
     private string customClosingLine = "";
     private string closingLine = "";
-    public string _g3664 { get; private set; } = "";
-    public Copyright_LorriVik_g3656(BlockType p,
-        string leadingTrivia, _g2537 directiveState)
+    public string WhileFooter { get; private set; } = "";
+    public OpenBlock(BlockType p,
+        string leadingTrivia, DirectiveState directiveState)
     {
-        _g3662 = p;
-        _g3663 = _g777.HeaderState;
+        BlockType = p;
+        State = _g777.HeaderState;
         this.leadingTrivia = leadingTrivia;
         if (directiveState != null)
             if (p == BlockType.IfBlock || p == BlockType.ElseIfBlock)
                 this.directiveState = directiveState.Clone;
     }
-    public Copyright_LorriVik_g3656(BlockType p, _g777 s, string leadingTrivia)
+    public OpenBlock(BlockType p, _g777 s, string leadingTrivia)
     {
-        _g3662 = p;
-        _g3663 = s;
+        BlockType = p;
+        State = s;
         this.leadingTrivia = leadingTrivia;
     }
 
-    public void _g3665()
+    public void SetWaitingForClosingBrace()
     {
-        _g3663 = _g777.WaitingForClosingBrace;
+        State = _g777.WaitingForClosingBrace;
     }
 
-    public void Copyright_LorriVik_g3666()
+    public void ChangeElseIfToElse()
     {
-        if (_g3662 == BlockType.ElseIfBlock)
-            _g3662 = BlockType.ElseBlock;
+        if (BlockType == BlockType.ElseIfBlock)
+            BlockType = BlockType.ElseBlock;
     }
 
-    public Copyright_LorriVik_g3656 Clone
+    public OpenBlock Clone
     {
         get
         {
-            Copyright_LorriVik_g3656 clone = (Copyright_LorriVik_g3656)MemberwiseClone();
+            OpenBlock clone = (OpenBlock)MemberwiseClone();
             if (directiveState != null)
                 clone.directiveState = directiveState.Clone;
             return clone;
         }
     }
 
-    public void _g3667(bool includeClosingLine)
+    public void SetIncludeClosingLine(bool includeClosingLine)
     {
         this.includeClosingLine = includeClosingLine;
         if (this.includeClosingLine)
@@ -56,7 +56,7 @@ sealed class Copyright_LorriVik_g3656
             if (customClosingLine.Length > 0)
                 blockHeader = customClosingLine;
             else
-                blockHeader = GetClosingKeyword(_g3662);
+                blockHeader = GetClosingKeyword(BlockType);
             if (blockHeader.Length > 0)
                 closingLine = leadingTrivia + blockHeader;
             else
@@ -128,10 +128,10 @@ sealed class Copyright_LorriVik_g3656
         }
     }
 
-    public void _g3669(string variableName, string defaultName, string whileFooter)
+    public void SetLoopClosing(string variableName, string defaultName, string whileFooter)
     {
-        if (_g3662 == BlockType.WhileBlock)
-            this._g3664 = whileFooter;
+        if (BlockType == BlockType.WhileBlock)
+            this.WhileFooter = whileFooter;
         else if (Options.ConversionOptions.IncludeVariableInNext)
         {
             if (variableName.Length > 0)
@@ -143,7 +143,7 @@ sealed class Copyright_LorriVik_g3656
             customClosingLine = $"{VBKeywords.Next}";
     }
 
-    public void _g3670(string blockVariableName, string defaultName)
+    public void SetNextClosing(string blockVariableName, string defaultName)
     {
         if (Options.ConversionOptions.IncludeVariableInNext)
         {
@@ -156,9 +156,9 @@ sealed class Copyright_LorriVik_g3656
             customClosingLine = $"{VBKeywords.Next}";
     }
 
-    public void Copyright_LorriVik_g3671(System.Collections.Generic.List<string> lines,
+    public void WriteClosingLine(System.Collections.Generic.List<string> lines,
         int lineIndex, System.Text.StringBuilder output,
-        _g2537 currentDirectiveState, ref string trailingComment)
+        DirectiveState currentDirectiveState, ref string trailingComment)
     {
         int recentIfIndex;
         if (closingLine.Trim() == "End If"
@@ -168,14 +168,14 @@ sealed class Copyright_LorriVik_g3656
             output.Append("\r\n" + lines[recentIfIndex]);
             if (lines[recentIfIndex].Trim() == "#End If")
             {
-                currentDirectiveState._g2548(lines[recentIfIndex].Trim());
+                currentDirectiveState.ApplyDirective(lines[recentIfIndex].Trim());
                 directiveState = null;
             }
             lines[recentIfIndex] = "ignore";
         }
 
-        if (_g3664.Length > 0)
-            output.Append(_g3664);
+        if (WhileFooter.Length > 0)
+            output.Append(WhileFooter);
 
         if (includeClosingLine
             && closingLine.Length > 0)
@@ -185,10 +185,10 @@ sealed class Copyright_LorriVik_g3656
             bool lastDirectiveIsDifferent = currentDirectiveState != null
                 && directiveState != null
                 && closingLine.TrimStart() == "End If"
-                && directiveState._g2547.Length > 0
-                && currentDirectiveState._g2547 != directiveState._g2547;
+                && directiveState.InnermostCondition.Length > 0
+                && currentDirectiveState.InnermostCondition != directiveState.InnermostCondition;
             if (lastDirectiveIsDifferent)
-                output.Append("\r\n#If " + directiveState._g2547 + " Then");
+                output.Append("\r\n#If " + directiveState.InnermostCondition + " Then");
             output.Append("\r\n" + closingLine);
             if (lastDirectiveIsDifferent)
                 output.Append("\r\n#End If");

@@ -41,7 +41,7 @@ internal sealed partial class MainPass
 
     private string _indentText = "";
 
-    public Stack<Copyright_LorriVik_g3656> BlockStack {get;private set;} = new Stack<Copyright_LorriVik_g3656>();
+    public Stack<OpenBlock> BlockStack {get;private set;} = new Stack<OpenBlock>();
 
     public Dictionary<string, string> Replacements {get;private set;} = new Dictionary<string, string>();
 
@@ -132,11 +132,11 @@ internal sealed partial class MainPass
             _current._isLambdaBody = true;
             if (isFunction)
             {
-                _current.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.FunctionLambdaBlock, _g777.HeaderState, lambdaText));
+                _current.BlockStack.Push(new OpenBlock(BlockType.FunctionLambdaBlock, _g777.HeaderState, lambdaText));
             }
             else
             {
-                _current.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.SubLambdaBlock, _g777.HeaderState, lambdaText));
+                _current.BlockStack.Push(new OpenBlock(BlockType.SubLambdaBlock, _g777.HeaderState, lambdaText));
             }
             return Execute(source, true, true, true, "");
         }

@@ -25,15 +25,15 @@ internal sealed class ValueConverter
 		if (this._arraySuffix.Length > 0 || this._genericArguments.Length > 0 || StringHelper.EndsWith(this._typeName, ')'))
 			this.BuiltInType = DataType.None;
 		else
-			this.BuiltInType = Copyright_LorriVik_g3076._g3139(this._typeName);
+			this.BuiltInType = TypeNameHelper.GetDataType(this._typeName);
 
 		if (this._arraySuffix.Length == 0 && this.BuiltInType == DataType.None && this._genericArguments.Length > 0)
-			this._isNullable = Copyright_LorriVik_g3076._g3185(this._typeName);
+			this._isNullable = TypeNameHelper.IsNullableType(this._typeName);
 
 		if (this._isNullable)
 		{
-			string underlyingType = GenericArguments._g2178(_genericArguments);
-			this.BuiltInType = Copyright_LorriVik_g3076._g3139(underlyingType);
+			string underlyingType = GenericArguments.GetListContents(_genericArguments);
+			this.BuiltInType = TypeNameHelper.GetDataType(underlyingType);
 			if (this.BuiltInType != DataType.None)
 			{
 				this._typeName = underlyingType;
@@ -69,7 +69,7 @@ internal sealed class ValueConverter
 					}
 				}
 			}
-			else if (Copyright_LorriVik_g3076._g3130(this.BuiltInType))
+			else if (TypeNameHelper.IsNumericType(this.BuiltInType))
 			{
 				this._isNumeric = true;
 				return;
@@ -185,7 +185,7 @@ internal sealed class ValueConverter
 			if (ValueConverter.WrapCharInAscW(ref value))
 				return true;
 
-			if (this.BuiltInType == DataType.UnsignedLong && NumericHelper.Copyright_LorriVik_g2371(value) && NumericHelper._g2399(value) > 9223372036854775807ul)
+			if (this.BuiltInType == DataType.UnsignedLong && NumericHelper.IsDigitsOnly(value) && NumericHelper.ParseULong(value) > 9223372036854775807ul)
 			{
 				value = value + "UL";
 				return true;
@@ -236,10 +236,10 @@ internal sealed class ValueConverter
 		int firstStart;
 		string firstPart, secondPart;
 		int secondStart;
-		if (ExpressionHelper._g2785(value, out firstStart, out firstPart, out secondStart, out secondPart))
+		if (ExpressionHelper.SplitConditional(value, out firstStart, out firstPart, out secondStart, out secondPart))
 		{
 			bool secondChanged = false;
-			if (!ExpressionHelper._g2798(secondPart))
+			if (!ExpressionHelper.IsMethodCall(secondPart))
 			{
 				int secondLength = secondPart.Length;
 				if (this.ConvertValue(ref secondPart))
@@ -250,7 +250,7 @@ internal sealed class ValueConverter
 			}
 			
 			bool firstChanged = false;
-			if (!ExpressionHelper._g2798(firstPart))
+			if (!ExpressionHelper.IsMethodCall(firstPart))
 			{
 				int firstLength = firstPart.Length;
 				if (this.ConvertValue(ref firstPart))
@@ -278,10 +278,10 @@ internal sealed class ValueConverter
 						firstPart = parts[0].Trim();
 						secondPart = parts[1].Trim();
 						bool firstChanged = false;
-						if (!ExpressionHelper._g2798(firstPart) && this.ConvertValue(ref firstPart))
+						if (!ExpressionHelper.IsMethodCall(firstPart) && this.ConvertValue(ref firstPart))
 							firstChanged = true;
 						bool secondChanged = false;
-						if (!ExpressionHelper._g2798(secondPart) && this.ConvertValue(ref secondPart))
+						if (!ExpressionHelper.IsMethodCall(secondPart) && this.ConvertValue(ref secondPart))
 							secondChanged = true;
 						if (firstChanged || secondChanged)
 						{
@@ -295,10 +295,10 @@ internal sealed class ValueConverter
 						firstPart = parts[1].Trim();
 						secondPart = parts[2].Trim();
 						bool firstChanged = false;
-						if (!ExpressionHelper._g2798(firstPart) && this.ConvertValue(ref firstPart))
+						if (!ExpressionHelper.IsMethodCall(firstPart) && this.ConvertValue(ref firstPart))
 							firstChanged = true;
 						bool secondChanged = false;
-						if (!ExpressionHelper._g2798(secondPart) && this.ConvertValue(ref secondPart))
+						if (!ExpressionHelper.IsMethodCall(secondPart) && this.ConvertValue(ref secondPart))
 							secondChanged = true;
 						if (firstChanged || secondChanged)
 						{
@@ -321,7 +321,7 @@ internal sealed class ValueConverter
 		if (end < line.Length)
 		{
 			bool isCompound;
-			string operatorText = ExpressionHelper._g2809(line, end, out isCompound);
+			string operatorText = ExpressionHelper.GetFollowingOperator(line, end, out isCompound);
 			if (operatorText.Length > 0)
 			{
 				int valueStart = StringHelper.IndexOf(line, operatorText, end) + operatorText.Length;
@@ -341,7 +341,7 @@ internal sealed class ValueConverter
 			if (end < line.Length && StringHelper.NextChar(line, end) == '.')
 				return;
 
-			string precedingOperator = ExpressionHelper._g2808(line, start);
+			string precedingOperator = ExpressionHelper.GetPrecedingOperator(line, start);
 			if (precedingOperator.Length > 0)
 			{
 				int operatorIndex = StringHelper.LastIndexOf(line, precedingOperator, start - 1);
@@ -362,7 +362,7 @@ internal sealed class ValueConverter
 
 	public static bool WrapCharInAscW(ref string value)
 	{
-		if (value.Length > 0 && Copyright_LorriVik_g3076.Copyright_LorriVik_g3116(value))
+		if (value.Length > 0 && TypeNameHelper.IsCharExpression(value))
 		{
 			value = "AscW(" + value + ")";
 			return true;

@@ -250,14 +250,14 @@ internal static class DeclarationAnalyzer
 
 	public static bool IsUserBaseClassAt(string typeName, int position, IReadOnlyDictionary<string, List<InterfaceEntry>> userBaseClassPositions)
 	{
-		var baseName = ExpressionHelper._g2797(typeName);
+		var baseName = ExpressionHelper.RemoveAliasQualifier(typeName);
 
 		if (userBaseClassPositions.ContainsKey(baseName))
 		{
 			foreach (var baseClassPosition in userBaseClassPositions[baseName])
 			{
 				if ((baseClassPosition.Arity == position) &&
-					((baseClassPosition.FullName == typeName) || Copyright_LorriVik_g3076._g3179(typeName, baseClassPosition.FullName)))
+					((baseClassPosition.FullName == typeName) || TypeNameHelper.NamesMatch(typeName, baseClassPosition.FullName)))
 				{
 					return true;
 				}
@@ -860,7 +860,7 @@ internal static class DeclarationAnalyzer
 
 										TypeScope.Instance.AddBaseClass(baseClass, baseClassParameterCount);
 
-										var baseClassNoParameters = ExpressionHelper._g2797(baseClass);
+										var baseClassNoParameters = ExpressionHelper.RemoveAliasQualifier(baseClass);
 
 										if (scanType == ScanType.UserBaseClassMembers)
 										{
@@ -939,7 +939,7 @@ internal static class DeclarationAnalyzer
 										if (isClassAs && (classAsClassName.Length > 0))
 										{
 											type2.SetBaseClass(classAsClassName, classAsClassName, "");
-											var classAsBaseName = ExpressionHelper._g2797(classAsClassName);
+											var classAsBaseName = ExpressionHelper.RemoveAliasQualifier(classAsClassName);
 
 											CSConvert.Converter.AddTypeDependency(classAsClassName, classAsBaseName, currentType, 0);
 										}
@@ -1464,7 +1464,7 @@ internal static class DeclarationAnalyzer
 				{
 					var stringToTheLeftOfOperator = line.Substring(0, singleHandler).Trim();
 
-					Copyright_LorriVik_g3076._g143(stringToTheLeftOfOperator, out _, out _, out _, false, false);
+					TypeNameHelper.TryGetExpressionType(stringToTheLeftOfOperator, out _, out _, out _, false, false);
 
 					if (isLenient && (StringHelper.Split(parenthesisContents, ',', false).Length == 1))
 					{
@@ -2156,7 +2156,7 @@ internal static class DeclarationAnalyzer
 					{
 						var className = line.Substring(0, openParenthesisPosition).Trim();
 
-						if (Copyright_LorriVik_g3076._g3132(className).Length > 0 || LanguageKeywords.IsCSharpKeyword(className))
+						if (TypeNameHelper.GetDotNetName(className).Length > 0 || LanguageKeywords.IsCSharpKeyword(className))
 						{
 							return true;
 						}
@@ -3143,7 +3143,7 @@ internal static class DeclarationAnalyzer
 
 				ExpressionHelper.SplitTypeArguments(name, out var interfaceName, out var interfaceTypeArguments);
 
-				var interfaceBaseName = ExpressionHelper._g2797(interfaceName);
+				var interfaceBaseName = ExpressionHelper.RemoveAliasQualifier(interfaceName);
 				var mangledName = TypeNameMangler.GetMangledName(interfaceName, GenericArguments.CountTypeArguments(interfaceTypeArguments));
 
 				var interfaceWithType = new InterfaceWithType(interfaceBaseName, interfaceName, mangledName, interfaceTypeArguments);
@@ -3195,7 +3195,7 @@ internal static class DeclarationAnalyzer
 			case "ulong":
 				return "UInt64";
 			default:
-				return ExpressionHelper._g2797(typeName);
+				return ExpressionHelper.RemoveAliasQualifier(typeName);
 		}
 	}
 
@@ -3541,7 +3541,7 @@ internal static class DeclarationAnalyzer
 			return true;
 		}
 
-		var commonTypeName = ExpressionHelper._g2797(typeName);
+		var commonTypeName = ExpressionHelper.RemoveAliasQualifier(typeName);
 
 		if ((commonTypeName.Length > 2) && StringHelper.StartsWith(commonTypeName, 'I') && char.IsUpper(commonTypeName[1]) && !char.IsUpper(commonTypeName[2]))
 		{

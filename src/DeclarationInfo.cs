@@ -27,14 +27,14 @@ sealed class DeclarationInfo
         {
             if (!StringHelper.EndsWith(Initializer, ')'))
             {
-                _initializerIsObject = Copyright_LorriVik_g3076._g3139(Initializer) == DataType.Object;
+                _initializerIsObject = TypeNameHelper.GetDataType(Initializer) == DataType.Object;
             }
         }
         else
         {
             if (!StringHelper.EndsWith(Initializer, '>') && !StringHelper.EndsWith(Initializer, ']'))
             {
-                _initializerIsObject = Copyright_LorriVik_g3076._g3139(Initializer) == DataType.Object;
+                _initializerIsObject = TypeNameHelper.GetDataType(Initializer) == DataType.Object;
             }
         }
     }
@@ -43,7 +43,7 @@ sealed class DeclarationInfo
         string actualValue = Initializer;
         if (_initializerMatch > -1 && argumentString.Length > 0)
         {
-            var arguments = GenericArguments._g2180(argumentString);
+            var arguments = GenericArguments.SplitArguments(argumentString);
             if (arguments.Count > _initializerMatch)
                 actualValue = arguments[_initializerMatch];
         }
@@ -85,11 +85,11 @@ sealed class TypeDeclarationInfo
     {
         get;
     }
-    public _g549 AccessModifier
+    public MemberSignature AccessModifier
     {
         get;
     }
-    public TypeDeclarationInfo(string dataType, string name, string dataTypeAndGenerics, string baseTypes, _g549 accessModifierName)
+    public TypeDeclarationInfo(string dataType, string name, string dataTypeAndGenerics, string baseTypes, MemberSignature accessModifierName)
     {
         DataType = dataType;
         Name = name;

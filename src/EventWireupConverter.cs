@@ -129,7 +129,7 @@ internal static class EventWireupConverter
                     string declaredType;
                     string typeArguments;
                     string declaredName;
-                    if (Copyright_LorriVik_g3076._g143(lhs, out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsDelegateType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
+                    if (TypeNameHelper.TryGetExpressionType(lhs, out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsDelegateType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
                         return false;
 
                     if (allowLooseMatch)
@@ -186,7 +186,7 @@ internal static class EventWireupConverter
                 string declaredType;
                 string typeArguments;
                 string declaredName;
-                if (Copyright_LorriVik_g3076._g143(line.Substring(0, operatorIndex).Trim(), out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsDelegateType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
+                if (TypeNameHelper.TryGetExpressionType(line.Substring(0, operatorIndex).Trim(), out declaredType, out typeArguments, out declaredName, false, false) && TypeNameConversion.IsDelegateType(declaredType, GenericArguments.CountTypeArguments(typeArguments)))
                     return false;
                 if (IsLambdaStart(rightSide))
                     return true;

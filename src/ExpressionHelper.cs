@@ -48,13 +48,13 @@ internal static class ExpressionHelper
 	private static readonly string[] CollectionNamespaces = { "", "System.Collections.Generic.", "System.Collections.ObjectModel.", "System.Collections.Immutable." };
 
 	// whether c is an operator character that joins a following '=' into one operator (+=, ==, <=, !=, ...)
-	public static bool _g683(char c)
+	public static bool IsCompoundOperatorChar(char c)
 	{
 		return "+-*/%&|^<>!=?\\".IndexOf(c) > -1;
 	}
 
 	// whether typeName is a generic collection read by index (List, IList, Collection, ...), its items being its type argument
-	public static bool _g2773(string typeName)
+	public static bool IsIndexedCollection(string typeName)
 	{
 		foreach (string prefix in CollectionNamespaces)
 		{
@@ -69,7 +69,7 @@ internal static class ExpressionHelper
 
 	// whether a delegate constructor argument is a value rather than a method name (so it takes no AddressOf):
 	// a literal, Nothing/Me/True/False, a call or index result, a lambda or an AddressOf expression
-	public static bool _g2777(string argument)
+	public static bool IsValueArgument(string argument)
 	{
 		switch (argument)
 		{
@@ -94,7 +94,7 @@ internal static class ExpressionHelper
 
 	// the position of the '{' of the initializer that follows the "New" at keywordIndex and its type (New Foo(1) {,
 	// New List(Of Integer) From {, New With {, New {), or -1 where something else follows the type
-	public static int _g2783(string line, int keywordIndex)
+	public static int FindInitializerBrace(string line, int keywordIndex)
 	{
 		List<Token> tokens = Tokenize(line);
 		int i = FirstTokenFrom(tokens, keywordIndex);
@@ -197,7 +197,7 @@ internal static class ExpressionHelper
 	}
 
 	// splits a conditional expression "condition ? first : second" into its two results (trimmed) and their positions
-	public static bool _g2785(string value, out int firstStart, out string firstPart, out int secondStart, out string secondPart)
+	public static bool SplitConditional(string value, out int firstStart, out string firstPart, out int secondStart, out string secondPart)
 	{
 		firstStart = -1;
 		firstPart = "";
@@ -243,7 +243,7 @@ internal static class ExpressionHelper
 	}
 
 	// whether the expression between start and end stands alone inside a pair of parentheses ("(x)", not a call "f(x)")
-	public static bool Copyright_LorriVik_g2786(string line, int start, int end)
+	public static bool IsWrappedInParentheses(string line, int start, int end)
 	{
 		if (start < 1 || end >= line.Length || line[start - 1] != '(' || line[end] != ')' || BracketHelper.FindClosingBracket(line, start - 1) != end)
 		{
@@ -371,13 +371,13 @@ internal static class ExpressionHelper
 			return member.Length > 0;
 		}
 
-		string dotNetName = Copyright_LorriVik_g3076._g3132(type);
+		string dotNetName = TypeNameHelper.GetDotNetName(type);
 		if (dotNetName.Length == 0)
 		{
 			dotNetName = type.StartsWith("System.", StringComparison.Ordinal) ? type : "System." + type;
 		}
 
-		return member.Length > 0 && member != "Parse" && member != "TryParse" && Copyright_LorriVik_g3076._g3130(Copyright_LorriVik_g3076._g3140(dotNetName));
+		return member.Length > 0 && member != "Parse" && member != "TryParse" && TypeNameHelper.IsNumericType(TypeNameHelper.GetDataTypeFromDotNetName(dotNetName));
 	}
 
 	// the type's own name, without its type argument list and its namespace or alias qualifier (the key the type
@@ -385,7 +385,7 @@ internal static class ExpressionHelper
 	public static string StripTypeArguments(string typeText)
 	{
 		string name, typeArguments;
-		SplitTypeArguments(_g2797(typeText), out name, out typeArguments);
+		SplitTypeArguments(RemoveAliasQualifier(typeText), out name, out typeArguments);
 		return name.Substring(name.LastIndexOf('.') + 1);
 	}
 
@@ -442,7 +442,7 @@ internal static class ExpressionHelper
 
 	// the name without its alias qualifier: "global::System.String" and "Global.System.String" give "System.String",
 	// "Alias::Name" gives "Name"
-	public static string _g2797(string name)
+	public static string RemoveAliasQualifier(string name)
 	{
 		int alias = name.LastIndexOf("::", StringComparison.Ordinal);
 
@@ -460,7 +460,7 @@ internal static class ExpressionHelper
 	}
 
 	// whether expression is one method call: a name (or member chain) with argument lists, not new, typeof, If, a cast ...
-	public static bool _g2798(string expression)
+	public static bool IsMethodCall(string expression)
 	{
 		expression = expression.Trim();
 		if (!StringHelper.EndsWith(expression, ')'))
@@ -469,7 +469,7 @@ internal static class ExpressionHelper
 		}
 
 		int open = BracketHelper.FindOpeningBracket(expression, expression.Length - 1);
-		if (open < 1 || _g2823(expression))
+		if (open < 1 || NeedsParentheses(expression))
 		{
 			return false;
 		}
@@ -535,7 +535,7 @@ internal static class ExpressionHelper
 	// the extent of the object creation whose "New" is at newPosition and whose arguments open at openParen: from the
 	// "New" (startPos) to the last character of its arguments or of the initializer after them (endPos); false where the
 	// arguments do not close or the new object is used at once (New Foo().Bar)
-	public static bool Copyright_LorriVik_g2806(ref string line, ref int newPosition, ref int openParen, out int startPos, out int endPos)
+	public static bool FindObjectCreationExtent(ref string line, ref int newPosition, ref int openParen, out int startPos, out int endPos)
 	{
 		startPos = newPosition;
 		endPos = BracketHelper.FindClosingBracket(line, openParen);
@@ -545,7 +545,7 @@ internal static class ExpressionHelper
 			return false;
 		}
 
-		int brace = _g2783(line, newPosition);
+		int brace = FindInitializerBrace(line, newPosition);
 		if (brace > endPos)
 		{
 			int closeBrace = BracketHelper.FindClosingBracket(line, brace);
@@ -560,7 +560,7 @@ internal static class ExpressionHelper
 	}
 
 	// the comparison or assignment operator standing just before start (skipping spaces), or ""
-	public static string _g2808(string line, int start)
+	public static string GetPrecedingOperator(string line, int start)
 	{
 		List<Token> tokens = Tokenize(line);
 		int i = LastTokenBefore(tokens, start);
@@ -575,7 +575,7 @@ internal static class ExpressionHelper
 
 	// the assignment or comparison operator standing just after end (skipping spaces), or ""; isCompound tells a
 	// compound assignment (+=, -=, ...)
-	public static string _g2809(string line, int end, out bool isCompound)
+	public static string GetFollowingOperator(string line, int end, out bool isCompound)
 	{
 		isCompound = false;
 		List<Token> tokens = Tokenize(line);
@@ -752,7 +752,7 @@ internal static class ExpressionHelper
 
 	// whether expression needs parentheses to be used as an operand: it holds an operator, a keyword operand (new,
 	// await), a cast or a lambda outside brackets, or parts standing apart
-	public static bool _g2823(string expression)
+	public static bool NeedsParentheses(string expression)
 	{
 		List<Token> tokens = Tokenize(expression.Trim());
 
@@ -838,7 +838,7 @@ internal static class ExpressionHelper
 	// puts the C# statement into the source lines, to be converted in its turn: after the current line (after), or
 	// before it, the current line then going after the statement to be converted again (line becomes "ignore");
 	// after a block header (position not None) the statement opens the block's body
-	public static void _g2832(ref string line, _g2752 position, List<string> lines, int lineIndex, string statement, ref bool handled, bool after)
+	public static void InsertSourceStatement(ref string line, _g2752 position, List<string> lines, int lineIndex, string statement, ref bool handled, bool after)
 	{
 		string indent = StringHelper.GetIndent(line);
 
@@ -870,7 +870,7 @@ internal static class ExpressionHelper
 	// converted: among the statements the pass writes between the line's notes and the line, in the order put; without
 	// a pass, into the line itself ahead of it (inserted: the line's text moved on); before an ElseIf, into the output
 	// ahead of the If line that opens the block
-	public static void Copyright_LorriVik_g2831(ref string line, _g2752 position, System.Text.StringBuilder output, string declaration, List<string> lines, int lineIndex, out bool inserted, MainPass converter, string statement, _g2537 directiveState)
+	public static void InsertConvertedStatement(ref string line, _g2752 position, System.Text.StringBuilder output, string declaration, List<string> lines, int lineIndex, out bool inserted, MainPass converter, string statement, DirectiveState directiveState)
 	{
 		string indent = StringHelper.GetIndent(line);
 		inserted = false;
@@ -896,7 +896,7 @@ internal static class ExpressionHelper
 	}
 
 	// expression without enclosing parentheses and a leading sign: "(-5)" gives "5"
-	public static string _g2834(string expression)
+	public static string StripParenthesesAndSign(string expression)
 	{
 		string stripped = RemoveOuterParentheses(expression);
 

@@ -180,7 +180,7 @@ internal static class ExtensionMethodRegistry
 			if (App.IsCancelled)
 				return null;
 
-			if (CSConvert.Converter._g110(assembly))
+			if (CSConvert.Converter.ContainsAssembly(assembly))
 			{
 				foreach (string key in source[assembly].Keys)
 				{

@@ -144,7 +144,7 @@ internal static class FirstPass
 				// a C# keyword stays, and so do a VB type keyword naming its .NET type ("String.Empty") and a function-style
 				// keyword the main pass reads as a call ("GetType()")
 				string word = IdentifierHelper.GetIdentifierAt(code, i);
-				bool isVBKeyword = LanguageKeywords.IsVbKeywordIgnoreCase(word) && !LanguageKeywords.IsCSharpKeyword(word) && !LanguageKeywords.IsCSharpContextualKeyword(word) && !LanguageKeywords.IsFunctionStyleKeyword(word) && Copyright_LorriVik_g3076._g3140("System." + word) == DataType.None;
+				bool isVBKeyword = LanguageKeywords.IsVbKeywordIgnoreCase(word) && !LanguageKeywords.IsCSharpKeyword(word) && !LanguageKeywords.IsCSharpContextualKeyword(word) && !LanguageKeywords.IsFunctionStyleKeyword(word) && TypeNameHelper.GetDataTypeFromDotNetName("System." + word) == DataType.None;
 				current.Append(isVBKeyword ? "@" + word : word);
 				i += word.Length;
 				continue;

@@ -9,42 +9,42 @@ internal abstract class Function
 		IReadOnlyList<VariableInfo> param_parameters, int param_required_count, TypeReference param_variance,
 		bool param_has_return, bool param_is_abstract, bool param_is_generic)
 	{
-		_g147 = param_function_type;
+		Kind = param_function_type;
 		tokenized_identifier_name = param_name;
-		_g154 = param_is_protected;
+		IsProtected = param_is_protected;
 		source_proprietary_code = param_is_static;
 		constructor_identifier = param_type_name;
 		string_comparison_modifier = param_full_type_name;
 		parameters_count = param_arity;
-		_g159 = param_has_getter;
-		_g160 = param_has_setter;
+		HasGetter = param_has_getter;
+		HasSetter = param_has_setter;
 		method_parameters = param_parameters;
 		variance = param_variance;
-		Copyright_LorriVik_g866 = param_is_abstract;
-		parameters = new _g549(param_name, param_has_return || param_function_type != Function_Type.Methods,
+		IsAbstract = param_is_abstract;
+		parameters = new MemberSignature(param_name, param_has_return || param_function_type != Function_Type.Methods,
 			param_function_type == Function_Type.Fields, param_function_type == Function_Type.Properties,
 			param_parameters != null ? param_parameters.Count : 0, param_required_count, false, param_is_static, param_is_generic);
 	}
 
-	public Function_Type _g147 { get; }
+	public Function_Type Kind { get; }
 	public string tokenized_identifier_name { get; }
-	public bool _g154 { get; } // protected
+	public bool IsProtected { get; } // protected
 	public bool source_proprietary_code { get; } // shared (static)
 	public string constructor_identifier { get; } // the name of the type, as a constructor call writes it
 	public string string_comparison_modifier { get; } // the full name of the type
 	public int parameters_count { get; } // the type parameter count of the type
-	public bool _g159 { get; } // has a getter
-	public bool _g160 { get; } // has a setter
+	public bool HasGetter { get; } // has a getter
+	public bool HasSetter { get; } // has a setter
 	public IReadOnlyList<VariableInfo> method_parameters { get; }
 	public TypeReference variance { get; } // where the member's type is one of the type parameters
-	public bool Copyright_LorriVik_g866 { get; } // abstract
-	public _g549 parameters { get; }
+	public bool IsAbstract { get; } // abstract
+	public MemberSignature parameters { get; }
 	public bool manual_conversion_enabled { get; private set; } // overloaded in its type
 
 	// a property: a call of it without arguments gets the parentheses VB needs to index its result
 	public bool is_static
 	{
-		get { return _g147 == Function_Type.Properties; }
+		get { return Kind == Function_Type.Properties; }
 	}
 
 	// a member with a type: a property, a field, or a method that returns a value
@@ -56,17 +56,17 @@ internal abstract class Function
 	// the type of the member as VB writes it
 	public abstract TypeConversionInfo _modifications_data { get; }
 
-	public void _g163()
+	public void ClearOverloaded()
 	{
 		manual_conversion_enabled = false;
 	}
 
 	// marks this member and the earlier members of its type that have its name and kind as overloads
-	public void _g164(IReadOnlyList<Function> earlier_members)
+	public void MarkOverloads(IReadOnlyList<Function> earlier_members)
 	{
 		foreach (Function member in earlier_members)
 		{
-			if (member.tokenized_identifier_name == tokenized_identifier_name && member._g147 == _g147)
+			if (member.tokenized_identifier_name == tokenized_identifier_name && member.Kind == Kind)
 			{
 				member.manual_conversion_enabled = true;
 				manual_conversion_enabled = true;
@@ -76,12 +76,12 @@ internal abstract class Function
 
 	// the type of the member (name, type arguments, array part; "" for none) and whether it depends on the method's own
 	// type parameters
-	public void Copyright_LorriVik_g166(out string type_name, out string generic_arguments, out string suffix, out bool is_generic)
+	public void GetMemberType(out string type_name, out string generic_arguments, out string suffix, out bool is_generic)
 	{
 		TypeConversionInfo type = _modifications_data;
 		type_name = type != null ? type.TypeName : "";
 		generic_arguments = type != null ? type.TypeArguments : "";
 		suffix = type != null ? type.ArraySuffix : "";
-		is_generic = parameters._g559;
+		is_generic = parameters.IsGeneric;
 	}
 }

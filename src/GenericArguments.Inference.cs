@@ -4,7 +4,7 @@ internal static partial class GenericArguments
 {
 	// the type arguments of a generic method call that gives none ("Max(1, 2)" gives "(Of Integer)"), from the arguments
 	// passed for parameters typed by the method's type parameters; "" unless each type parameter gets a type
-	public static string Copyright_LorriVik_g2166(string text, int searchStart, int statementEnd, IReadOnlyList<VariableInfo> parameters)
+	public static string InferTypeArguments(string text, int searchStart, int statementEnd, IReadOnlyList<VariableInfo> parameters)
 	{
 		int openParen = text.IndexOf('(', searchStart);
 

@@ -14,7 +14,7 @@ internal static partial class GenericArguments
 	// the type argument lists in VB form: "<int, List<string>>" gives "(Of int, List(Of string))"; the type names in it
 	// stay as they are written. In a statement line only the lists change: a '<' or '>' of a comparison, a shift or a
 	// lambda ("=>"), string literals and indexers ("a[i]") stay as they are
-	public static string Copyright_LorriVik_g2176(string typeArguments)
+	public static string ConvertToVB(string typeArguments)
 	{
 		if (typeArguments.Length == 0 || StringHelper.StartsWith(typeArguments, "(Of "))
 		{
@@ -71,7 +71,7 @@ internal static partial class GenericArguments
 
 	// the type parameter list of the type or method declared on line, with its C# constraints ("<T> where T : class"),
 	// or the VB list "(Of T As Class)"; "" where it declares none
-	public static string _g2177(string line)
+	public static string GetTypeParameterClause(string line)
 	{
 		int position = 0;
 		while ((position = StringHelper.IndexOfCode(line, "<", position, true)) > -1)
@@ -109,7 +109,7 @@ internal static partial class GenericArguments
 	}
 
 	// the text inside the type argument list ("<int, string>" gives "int, string"), or "" where the text is no single list
-	public static string _g2178(string typeArguments)
+	public static string GetListContents(string typeArguments)
 	{
 		return ListContents(typeArguments);
 	}
@@ -118,7 +118,7 @@ internal static partial class GenericArguments
 	// "int, List<string>" both give "int, List(Of string)"
 	public static string FormatArguments(string typeArguments)
 	{
-		string list = Copyright_LorriVik_g2176(typeArguments);
+		string list = ConvertToVB(typeArguments);
 		string contents = ListContents(list);
 		return contents.Length > 0 ? contents : list;
 	}
@@ -131,7 +131,7 @@ internal static partial class GenericArguments
 	}
 
 	// the arguments of an argument list, split at its top-level commas and trimmed; enclosing parentheses are dropped
-	public static List<string> _g2180(string arguments)
+	public static List<string> SplitArguments(string arguments)
 	{
 		string text = arguments.Trim();
 		if (StringHelper.StartsWith(text, '(') && BracketHelper.FindClosingBracket(text, 0) == text.Length - 1)
@@ -152,7 +152,7 @@ internal static partial class GenericArguments
 	}
 
 	// the type arguments of a list ("(Of A, B)" or "<A, B>"), trimmed
-	public static List<string> Copyright_LorriVik_g2171(string typeArguments)
+	public static List<string> GetTypeArguments(string typeArguments)
 	{
 		return SplitList(ListContents(typeArguments));
 	}
@@ -160,13 +160,13 @@ internal static partial class GenericArguments
 	// the type argument at a type parameter's position in a list ("<string, int>", 1 gives "int"), or "" where there is none
 	public static string Convert_Type_Name(string typeArguments, int index)
 	{
-		List<string> items = Copyright_LorriVik_g2171(typeArguments);
+		List<string> items = GetTypeArguments(typeArguments);
 		return index > -1 && index < items.Count ? items[index] : "";
 	}
 
 	// whether typeName (with no type arguments of its own) is one of the type parameters; typeIndex is its position
 	// among them, methodIndex -1 (the list is the declaring type's)
-	public static bool _g2170(IReadOnlyList<string> typeParameters, string typeName, string typeArguments, out int typeIndex, out int methodIndex)
+	public static bool IsTypeParameter(IReadOnlyList<string> typeParameters, string typeName, string typeArguments, out int typeIndex, out int methodIndex)
 	{
 		methodIndex = -1;
 		typeIndex = -1;
@@ -191,7 +191,7 @@ internal static partial class GenericArguments
 	// a member's type that is a type parameter (reference) becomes the type argument given for it: the method's by the
 	// call's type arguments, the declaring type's by the type arguments of a receiver naming the type ("Box(Of Integer)");
 	// methodOnly leaves the declaring type's type parameters; the array suffix of the member's type stays
-	public static bool _g2167(string callTypeArguments, TypeReference reference, string receiver, ref string typeName, ref string typeArguments, ref string suffix, bool methodOnly)
+	public static bool SubstituteTypeParameter(string callTypeArguments, TypeReference reference, string receiver, ref string typeName, ref string typeArguments, ref string suffix, bool methodOnly)
 	{
 		if (reference == null)
 		{
@@ -199,7 +199,7 @@ internal static partial class GenericArguments
 		}
 
 		string argument = "";
-		List<string> methodArguments = Copyright_LorriVik_g2171(callTypeArguments);
+		List<string> methodArguments = GetTypeArguments(callTypeArguments);
 
 		if (reference.MethodTypeParameterIndex > -1 && reference.MethodTypeParameterIndex < methodArguments.Count)
 		{
@@ -208,7 +208,7 @@ internal static partial class GenericArguments
 		else if (!methodOnly && reference.PendingIndex > -1 && receiver.Length > 0)
 		{
 			ExpressionHelper.SplitTypeArguments(receiver, out string _, out string receiverTypeArguments);
-			List<string> typeParameterArguments = Copyright_LorriVik_g2171(receiverTypeArguments);
+			List<string> typeParameterArguments = GetTypeArguments(receiverTypeArguments);
 
 			if (reference.PendingIndex < typeParameterArguments.Count)
 			{

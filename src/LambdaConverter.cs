@@ -201,7 +201,7 @@ internal static class LambdaConverter
                             if (callParen > -1)
                             {
                                 string methodName, methodTypeArgs, methodQualifier;
-                                if (Copyright_LorriVik_g3076._g143(bodyHead.Substring(0, callParen).TrimEnd(), out methodName, out methodTypeArgs, out methodQualifier, false, false))
+                                if (TypeNameHelper.TryGetExpressionType(bodyHead.Substring(0, callParen).TrimEnd(), out methodName, out methodTypeArgs, out methodQualifier, false, false))
                                 {
                                     if (TypeNameConversion.IsKnownMethod(methodName, GenericArguments.CountTypeArguments(methodTypeArgs)))
                                         lambdaKeyword = VBKeywords.Sub;

@@ -165,7 +165,7 @@ internal static class LocalVariables
 		else
 		{
 			// the commas of a generic type's arguments ("new Dictionary<string, T>()") do not separate declarators
-			declarators = StringHelper.Split(GenericArguments.Copyright_LorriVik_g2176(remainder), ',', false);
+			declarators = StringHelper.Split(GenericArguments.ConvertToVB(remainder), ',', false);
 		}
 
 		for (int index = 0; index < declarators.Length; index++)
@@ -400,7 +400,7 @@ internal static class LocalVariables
 											if (memberName.Length > 0 && memberValue.Length > 0)
 											{
 												string memberType, memberTypeArguments, memberSize;
-												if (Copyright_LorriVik_g3076._g143(memberValue, out memberType, out memberTypeArguments, out memberSize, false, false))
+												if (TypeNameHelper.TryGetExpressionType(memberValue, out memberType, out memberTypeArguments, out memberSize, false, false))
 												{
 													UserSymbolTracker.Instance.TrackLocal(names[index] + "." + memberName, false, memberType, owner.BlockStack.Count, false, memberTypeArguments, memberSize, false, owner.MemberName, owner.CurrentTypeName.Length > 0, false);
 												}
@@ -411,7 +411,7 @@ internal static class LocalVariables
 							}
 							else
 							{
-								Copyright_LorriVik_g3076._g143(initializers[index], out inferredType, out inferredTypeArguments, out inferredSize, false, false);
+								TypeNameHelper.TryGetExpressionType(initializers[index], out inferredType, out inferredTypeArguments, out inferredSize, false, false);
 							}
 						}
 					}

@@ -131,7 +131,7 @@ internal static class LoopConverter
         else
         {
             ForStatementParser.ParseDeclaration(initializer, true, out loopVariable, out variableType, out startValue);
-            if (Copyright_LorriVik_g3076._g3139(variableType) == DataType.Date)
+            if (TypeNameHelper.GetDataType(variableType) == DataType.Date)
             {
                 cannotConvert = true;
                 return;
@@ -276,19 +276,19 @@ internal static class LoopConverter
             line = line.Substring(0, collectionStart) + " " + collection;
         }
         bool isImplicit = type == CSharpKeywords.Var;
-        if (! isImplicit && arraySuffix.Length == 0 && typeArguments.Length == 0 && Copyright_LorriVik_g3076._g3139(type) == DataType.Char)
+        if (! isImplicit && arraySuffix.Length == 0 && typeArguments.Length == 0 && TypeNameHelper.GetDataType(type) == DataType.Char)
         {
             string collectionType;
             string collectionTypeArguments;
             string collectionArraySuffix;
-            if (Copyright_LorriVik_g3076._g143(collection, out collectionType, out collectionTypeArguments, out collectionArraySuffix, false, false))
+            if (TypeNameHelper.TryGetExpressionType(collection, out collectionType, out collectionTypeArguments, out collectionArraySuffix, false, false))
             {
                 if (collectionTypeArguments.Length > 0)
                 {
                     if (collectionTypeArguments == "(Of Byte)" || collectionTypeArguments == "(Of System.Byte)")
                         type = "Byte";
                 }
-                else if (collectionArraySuffix.Length > 0 && Copyright_LorriVik_g3076._g3139(collectionType) == DataType.Byte)
+                else if (collectionArraySuffix.Length > 0 && TypeNameHelper.GetDataType(collectionType) == DataType.Byte)
                     type = "Byte";
             }
         }
@@ -297,7 +297,7 @@ internal static class LoopConverter
             string inferredType;
             string inferredTypeArguments;
             string inferredArraySuffix;
-            if (isImplicit && Copyright_LorriVik_g3076._g143(collection, out inferredType, out inferredTypeArguments, out inferredArraySuffix, false, false))
+            if (isImplicit && TypeNameHelper.TryGetExpressionType(collection, out inferredType, out inferredTypeArguments, out inferredArraySuffix, false, false))
             {
                 if (inferredArraySuffix.Length > 0)
                 {
@@ -325,14 +325,14 @@ internal static class LoopConverter
                         }
                     }
                 }
-                else if (Copyright_LorriVik_g3076._g3139(inferredType) == DataType.String)
+                else if (TypeNameHelper.GetDataType(inferredType) == DataType.String)
                     type = "Char";
                 else
                 {
                     string elementType;
                     string elementTypeArguments;
                     string elementArraySuffix;
-                    if (Copyright_LorriVik_g3076._g143(collection + "[0]", out elementType, out elementTypeArguments, out elementArraySuffix, false, false))
+                    if (TypeNameHelper.TryGetExpressionType(collection + "[0]", out elementType, out elementTypeArguments, out elementArraySuffix, false, false))
                     {
                         type = elementType;
                         typeArguments = elementTypeArguments;

@@ -425,7 +425,7 @@ internal sealed partial class MainPass
 
 		line = StringHelper.Replace(line, CSharpKeywords.Try, VBKeywords.Try, false, true);
 		RemoveOpeningBrace(lines, lineIndex);
-		converter.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.TryBlock, StringHelper.GetIndent(line), null));
+		converter.BlockStack.Push(new OpenBlock(BlockType.TryBlock, StringHelper.GetIndent(line), null));
 	}
 
 	// the arguments of object creations VB writes otherwise: a delegate created from a method name gets AddressOf,

@@ -6,9 +6,9 @@ internal static class Manual
 	// whether a call's arguments fall outside this overload, so that another overload is meant: more arguments than
 	// parameters without a ParamArray, a required parameter left without argument, or an out or ref argument where
 	// the parameter is passed by value (or a plain argument where it is passed by reference)
-	public static bool Is_Outlined_Call(string[] arguments, _g549 parameters, IReadOnlyList<VariableInfo> method_parameters)
+	public static bool Is_Outlined_Call(string[] arguments, MemberSignature parameters, IReadOnlyList<VariableInfo> method_parameters)
 	{
-		if (arguments.Length > parameters.ParameterCount && !parameters._g558)
+		if (arguments.Length > parameters.ParameterCount && !parameters.HasParamArray)
 		{
 			return true;
 		}

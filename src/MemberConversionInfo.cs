@@ -34,7 +34,7 @@ internal sealed class MemberConversionInfo
 
 	public bool IsGlobalLevel { get; }
 
-	public _g549 Signature { get; }
+	public MemberSignature Signature { get; }
 
 	public IReadOnlyList<VariableInfo> Parameters { get; private set; }
 
@@ -61,7 +61,7 @@ internal sealed class MemberConversionInfo
 	public MemberConversionInfo(string pName, string pScopeName, string pDeclaringTypeName, bool pIsModuleLevel, bool pIsGlobalLevel, string pResultValue, string pResultDerivation, string pResultValueStringExtensionEnclosure, bool pIsMethod, bool pIsField, bool pNoAllowNumericTypeArgumentsOmit, bool pInIterator, bool pForceNotAppendageOp, bool pForceIntegerAppendage, bool pSuppressConversion, bool pIsOperator, bool pFormControlsUsed, string pSimpleAssignExpression, string pSimpleAssignCurrExpression, int pParameterCount, int pParamArrayIndex, IReadOnlyList<string> pTypeParameters, IReadOnlyList<VariableInfo> pParameters, bool pSkipFullParameterizedTest, bool pSuppressStringExtensionEnclosure, bool pVarsBecomeLocal, string pQualifier, string pQualifierReplacement, string pReplacementName, VariableKind pExtensionKind, bool pHandlesMethodEventArgument, bool pSkipLocalsCheck, bool pNoNamespace, bool pIgnoreExpressionOnNoDefaultMember)
 	{
 		Parameters = pParameters;
-		Signature = new _g549(pName, pIsMethod, pIsField, pInIterator, pParameterCount, pParamArrayIndex, pSkipFullParameterizedTest, pIsOperator, pIgnoreExpressionOnNoDefaultMember);
+		Signature = new MemberSignature(pName, pIsMethod, pIsField, pInIterator, pParameterCount, pParamArrayIndex, pSkipFullParameterizedTest, pIsOperator, pIgnoreExpressionOnNoDefaultMember);
 		NamespacePrefix = (pNoNamespace ? "" : Conversion.Session.RootNamespace.Trim());
 		IsModuleLevel = pIsModuleLevel;
 		IsGlobalLevel = pIsGlobalLevel;
@@ -88,7 +88,7 @@ internal sealed class MemberConversionInfo
 		if (pResultValue.Length > 0)
 		{
 			string typeName = TypeNameConversion.ConvertTypeName(pResultValue);
-			string derivation = GenericArguments.Copyright_LorriVik_g2176(pResultDerivation);
+			string derivation = GenericArguments.ConvertToVB(pResultDerivation);
 			string enclosure = ExpressionHelper.Convert_Suffix(pResultValueStringExtensionEnclosure);
 			ResultType = new TypeConversionInfo(typeName, derivation, enclosure, new TypeReference(typeName, derivation), pSuppressStringExtensionEnclosure);
 		}
@@ -138,14 +138,14 @@ internal sealed class MemberConversionInfo
 		string resultDerivation;
 		string resultEnclosure;
 		bool resetSuppression;
-		pDeclaration.Copyright_LorriVik_g166(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
+		pDeclaration.GetMemberType(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
 		if (resetSuppression)
 		{
 			pSuppressStringExtensionEnclosure = false;
 		}
 		string qualifierName;
 		string replacement = UserSymbolTracker.Instance.GetTypeNameForIdentifier(pDeclaration.tokenized_identifier_name, out qualifierName);
-		return new MemberConversionInfo(pDeclaration.tokenized_identifier_name, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration._g159, pDeclaration._g160, false, pDeclaration.source_proprietary_code, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, qualifierName, replacement, "", VariableKind.None, false, false, true, false)
+		return new MemberConversionInfo(pDeclaration.tokenized_identifier_name, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration.IsProtected, resultValue, resultDerivation, resultEnclosure, false, false, false, true, pDeclaration.HasGetter, pDeclaration.HasSetter, false, pDeclaration.source_proprietary_code, false, "", "", 0, 0, null, null, false, pSuppressStringExtensionEnclosure, pDeclaration.IsAbstract, qualifierName, replacement, "", VariableKind.None, false, false, true, false)
 		{
 			QualifyingTypeNames = 
 			{
@@ -163,7 +163,7 @@ internal sealed class MemberConversionInfo
 		if (pDeclaration.parameters.ReturnsValue)
 		{
 			bool resetSuppression;
-			pDeclaration.Copyright_LorriVik_g166(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
+			pDeclaration.GetMemberType(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
 			if (resetSuppression)
 			{
 				pSuppressStringExtensionEnclosure = false;
@@ -189,7 +189,7 @@ internal sealed class MemberConversionInfo
 				parameter.ResolvePendingType();
 			}
 		}
-		return new MemberConversionInfo(pDeclaration.tokenized_identifier_name, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration._g154, resultValue, resultDerivation, resultEnclosure, pDeclaration.parameters.ReturnsValue, false, false, false, false, false, false, pDeclaration.source_proprietary_code, false, "", "", pDeclaration.parameters.ParameterCount, pDeclaration.parameters.RequiredParameterCount, pDeclaration._implemented_interface_code, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.Copyright_LorriVik_g866, "", "", "", VariableKind.None, false, false, true, pDeclaration.parameters._g559)
+		return new MemberConversionInfo(pDeclaration.tokenized_identifier_name, pScopeName, TypeScope.Instance.CurrentNamespace, false, pDeclaration.IsProtected, resultValue, resultDerivation, resultEnclosure, pDeclaration.parameters.ReturnsValue, false, false, false, false, false, false, pDeclaration.source_proprietary_code, false, "", "", pDeclaration.parameters.ParameterCount, pDeclaration.parameters.RequiredParameterCount, pDeclaration._implemented_interface_code, parameters, false, pSuppressStringExtensionEnclosure, pDeclaration.IsAbstract, "", "", "", VariableKind.None, false, false, true, pDeclaration.parameters.IsGeneric)
 		{
 			QualifyingTypeNames = 
 			{
@@ -201,7 +201,7 @@ internal sealed class MemberConversionInfo
 	public void SetLocalType(string pLocalName, string pTypeName, string pSourceCorrespondingTypeName)
 	{
 		TypeArgumentCount = GenericArguments.CountTypeArguments(pSourceCorrespondingTypeName);
-		Signature._g562(pLocalName, pTypeName);
+		Signature.SetExtensionReceiver(pLocalName, pTypeName);
 	}
 
 	public void SetExtension(VariableKind pExtensionKind, string pReplacementName)
@@ -210,9 +210,9 @@ internal sealed class MemberConversionInfo
 		ReplacementName = pReplacementName;
 	}
 
-	public bool ConvertGlobalReference(ref string text, ref int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
+	public bool ConvertGlobalReference(ref string text, ref int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, DirectiveState pCurrNodeScope)
 	{
-		if (Signature._g552 || suppressConversion || ScopeName.Length <= 0)
+		if (Signature.IsVariable || suppressConversion || ScopeName.Length <= 0)
 		{
 			return false;
 		}
@@ -220,11 +220,11 @@ internal sealed class MemberConversionInfo
 		{
 			AddEmptyArgumentList(ref text, pSearchStartPos, Scope.Global);
 		}
-		if (_g2260._g2268(text, Signature.Name, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, Signature.Name, pSearchStartPos, Scope.Global, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature.Name, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (MemberReferences.FindCallReference(text, Signature.Name, pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && MemberReferences.RefersToMethod(text, Signature.Name, pSearchStartPos, Scope.Global, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, Signature.Name, leftHandSide, statementAppend, Scope.Global, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
-		if (!Signature._g552 && !Signature.IsProperty && (TypeArgumentCount <= 0 || !(Signature.Name == "Count")) && StatementsCS.ConvertParameterlessRef(ref text, ref pSearchStartPos, Signature.Name, Scope.Global, Signature.IsStatic, DeclaringTypeName))
+		if (!Signature.IsVariable && !Signature.IsProperty && (TypeArgumentCount <= 0 || !(Signature.Name == "Count")) && StatementsCS.ConvertParameterlessRef(ref text, ref pSearchStartPos, Signature.Name, Scope.Global, Signature.IsStatic, DeclaringTypeName))
 		{
 			if (ReplacementName.Length > 0)
 			{
@@ -240,9 +240,9 @@ internal sealed class MemberConversionInfo
 		string memberName = "";
 		if (IdentifierHelper.IsPartOfMemberAccess(text, pSearchStartPos))
 		{
-			memberName = _g2260.Copyright_LorriVik_g2271(text, pSearchStartPos);
+			memberName = MemberReferences.GetReceiver(text, pSearchStartPos);
 		}
-		if (memberName.Length == 0 || !_g2260.Copyright_LorriVik_g2291(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature.IsStatic, memberName, TypeScope.Instance.GetTypeName(), CodeOrigin.UserCode, null))
+		if (memberName.Length == 0 || !MemberReferences.ReceiverFits(pScope, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, Signature.IsStatic, memberName, TypeScope.Instance.GetTypeName(), CodeOrigin.UserCode, null))
 		{
 			int afterName = pSearchStartPos + Signature.Name.Length;
 			if (afterName < text.Length && text[afterName] == '(')
@@ -257,7 +257,7 @@ internal sealed class MemberConversionInfo
 		}
 	}
 
-	public void ConvertQualifiedReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
+	public void ConvertQualifiedReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, DirectiveState pCurrNodeScope)
 	{
 		if (qualifierReplacement.Length > 0)
 		{
@@ -281,9 +281,9 @@ internal sealed class MemberConversionInfo
 		}
 	}
 
-	public void ConvertReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
+	public void ConvertReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, DirectiveState pCurrNodeScope)
 	{
-		if (Signature._g552)
+		if (Signature.IsVariable)
 		{
 			return;
 		}
@@ -300,30 +300,30 @@ internal sealed class MemberConversionInfo
 		}
 	}
 
-	public bool ConvertMeNewCall(ref string text, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
+	public bool ConvertMeNewCall(ref string text, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, DirectiveState pCurrNodeScope)
 	{
-		if (_g2260._g2268(text, "Me.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "Me.New", pSearchStartPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "Me.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (MemberReferences.FindCallReference(text, "Me.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && MemberReferences.RefersToMethod(text, "Me.New", pSearchStartPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "Me.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
 		return false;
 	}
 
-	public bool ConvertMyBaseNewCall(ref string text, ref int pSearchStartPos, string pBaseName, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
+	public bool ConvertMyBaseNewCall(ref string text, ref int pSearchStartPos, string pBaseName, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, DirectiveState pCurrNodeScope)
 	{
-		if (DeclaringTypeName == pBaseName && _g2260._g2268(text, "MyBase.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, "MyBase.New", pSearchStartPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "MyBase.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
+		if (DeclaringTypeName == pBaseName && MemberReferences.FindCallReference(text, "MyBase.New", pSearchStartPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && MemberReferences.RefersToMethod(text, "MyBase.New", pSearchStartPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, "MyBase.New", leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref pSearchStartPos, ref statementEnd, pCurrNodeScope))
 		{
 			return true;
 		}
 		return false;
 	}
 
-	public bool ConvertClassLevelCall(ref string text, string pSearchFor, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, _g2537 pCurrNodeScope)
+	public bool ConvertClassLevelCall(ref string text, string pSearchFor, int pSearchStartPos, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, DirectiveState pCurrNodeScope)
 	{
-		if (Signature._g552 && ScopeName.Length > 0)
+		if (Signature.IsVariable && ScopeName.Length > 0)
 		{
 			int foundPos = StringHelper.IndexOfCode(text, pSearchFor, pSearchStartPos, true);
-			if (_g2260._g2268(text, pSearchFor, foundPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, foundPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, pSearchFor, leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref foundPos, ref statementEnd, pCurrNodeScope))
+			if (MemberReferences.FindCallReference(text, pSearchFor, foundPos, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && MemberReferences.RefersToMethod(text, pSearchFor, foundPos, Scope.ClassLevel, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, pTargetExpression, Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false) && ConvertCall(ref text, pSearchFor, leftHandSide, statementAppend, Scope.ClassLevel, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, pTargetExpression, ref statementStart, ref foundPos, ref statementEnd, pCurrNodeScope))
 			{
 				return true;
 			}
@@ -331,19 +331,19 @@ internal sealed class MemberConversionInfo
 		return false;
 	}
 
-	public bool ConvertCall(ref string text, string pSearchFor, string pLeftHandSide, string pStatementAppend, Scope pScope, MainPass pLoopParserInfo, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, ref int pStatementStartPos, ref int pSearchStartPos, ref int pStatementEndPos, _g2537 pCurrNodeScope)
+	public bool ConvertCall(ref string text, string pSearchFor, string pLeftHandSide, string pStatementAppend, Scope pScope, MainPass pLoopParserInfo, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pTargetExpression, ref int pStatementStartPos, ref int pSearchStartPos, ref int pStatementEndPos, DirectiveState pCurrNodeScope)
 	{
 		if (ResultType != null && (!Signature.IsProperty || ForceNotAppendageOp))
 		{
 			if (Signature.ReturnsValue && pStatementAppend.Length == 0 && Signature.ParameterCount > 0)
 			{
-				pStatementAppend = GenericArguments.Copyright_LorriVik_g2166(text, pSearchStartPos, pStatementEndPos, Parameters);
+				pStatementAppend = GenericArguments.InferTypeArguments(text, pSearchStartPos, pStatementEndPos, Parameters);
 			}
 			TypeConversionInfo resultType = ResultType;
 			string resultValue = resultType.TypeName;
 			string resultDerivation = resultType.TypeArguments;
 			string resultEnclosure = resultType.ArraySuffix;
-			if (GenericArguments._g2167(pStatementAppend, resultType.TypeParameterReference, pLeftHandSide, ref resultValue, ref resultDerivation, ref resultEnclosure, false))
+			if (GenericArguments.SubstituteTypeParameter(pStatementAppend, resultType.TypeParameterReference, pLeftHandSide, ref resultValue, ref resultDerivation, ref resultEnclosure, false))
 			{
 				resultType = new TypeConversionInfo(resultValue, resultDerivation, resultEnclosure, new TypeReference(), false);
 			}
@@ -387,13 +387,13 @@ internal sealed class MemberConversionInfo
 					}
 					string argument = arguments[i].Trim();
 					ValueConverter argumentConversion;
-					if (Signature._g558)
+					if (Signature.HasParamArray)
 					{
 						bool hasEnclosure = false;
 						string argValue;
 						string argDerivation;
 						string argEnclosure;
-						if (i == Signature.RequiredParameterCount && i == arguments.Length - 1 && Copyright_LorriVik_g3076._g143(argument, out argValue, out argDerivation, out argEnclosure, false, false) && argEnclosure.Length > 0)
+						if (i == Signature.RequiredParameterCount && i == arguments.Length - 1 && TypeNameHelper.TryGetExpressionType(argument, out argValue, out argDerivation, out argEnclosure, false, false) && argEnclosure.Length > 0)
 						{
 							hasEnclosure = true;
 						}
@@ -410,7 +410,7 @@ internal sealed class MemberConversionInfo
 					string parameterType = Parameters[i].TypeName;
 					string parameterDerivation = Parameters[i].TypeArguments;
 					string parameterEnclosure = Parameters[i].TypeSuffix;
-					if (GenericArguments._g2167(pStatementAppend, Parameters[i].Reference, pLeftHandSide, ref parameterType, ref parameterDerivation, ref parameterEnclosure, false))
+					if (GenericArguments.SubstituteTypeParameter(pStatementAppend, Parameters[i].Reference, pLeftHandSide, ref parameterType, ref parameterDerivation, ref parameterEnclosure, false))
 					{
 						argumentConversion = new ValueConverter(parameterType, parameterDerivation, parameterEnclosure);
 					}
@@ -445,7 +445,7 @@ internal sealed class MemberConversionInfo
 							_g2752 lineState = ExpressionHelper.Find_Statement_Position(text);
 							string insertText = MainPass.Convert(declaredType + " " + variableName + ";", true, pLoopParserInfo, false);
 							bool patternFoundMultipleTimes;
-							ExpressionHelper.Copyright_LorriVik_g2831(ref text, lineState, pTrailingComments, insertText, pSourceLines, pFullSourceLineNum, out patternFoundMultipleTimes, pLoopParserInfo, "", pCurrNodeScope);
+							ExpressionHelper.InsertConvertedStatement(ref text, lineState, pTrailingComments, insertText, pSourceLines, pFullSourceLineNum, out patternFoundMultipleTimes, pLoopParserInfo, "", pCurrNodeScope);
 							if (patternFoundMultipleTimes)
 							{
 								pSearchStartPos = StringHelper.LastIndexOfWholeWord(text, pSearchFor, pSearchStartPos + pSearchFor.Length, true);
@@ -504,7 +504,7 @@ internal sealed class MemberConversionInfo
 				}
 			}
 		}
-		if (!Signature._g552 && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == TypeScope.Instance.BaseClassName)))
+		if (!Signature.IsVariable && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == TypeScope.Instance.BaseClassName)))
 		{
 			string newLeftHandSide;
 			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && StatementsCS.AddMemberQualifier(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature.IsStatic, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
@@ -512,14 +512,14 @@ internal sealed class MemberConversionInfo
 				pLeftHandSide = newLeftHandSide;
 			}
 		}
-		if (!Signature._g552 && ReplacementName.Length > 0 && pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true))
+		if (!Signature.IsVariable && ReplacementName.Length > 0 && pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true))
 		{
 			text = StringHelper.ReplaceRange(text, pSearchStartPos, pSearchFor.Length, ReplacementName);
 		}
 		return true;
 	}
 
-	public void ConvertAllReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pSearchFor, Scope pScope, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, bool pIsAltResultValue, _g2537 pCurrNodeScope)
+	public void ConvertAllReferences(ref string text, List<string> pSourceLines, int pFullSourceLineNum, StringBuilder pTrailingComments, string pSearchFor, Scope pScope, bool pInsideMemberDeclaration, MainPass pLoopParserInfo, bool pIsAltResultValue, DirectiveState pCurrNodeScope)
 	{
 		if (suppressConversion)
 		{
@@ -544,12 +544,12 @@ internal sealed class MemberConversionInfo
 			{
 				return;
 			}
-			if (_g2260._g2268(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && _g2260._g2272(text, pSearchFor, searchPosition, pScope, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false))
+			if (MemberReferences.FindCallReference(text, pSearchFor, searchPosition, Signature, out var leftHandSide, out var statementStart, out var statementEnd, out var statementAppend) && MemberReferences.RefersToMethod(text, pSearchFor, searchPosition, pScope, Signature.IsStatic, DeclaringTypeName, TypeArgumentCount, QualifyingTypeNames, leftHandSide, TypeScope.Instance.GetTypeName(), Signature, pInsideMemberDeclaration, CodeOrigin.UserCode, Parameters, IsHidden, IsShadowed, false, false))
 			{
 				ConvertCall(ref text, Signature.Name, leftHandSide, statementAppend, pScope, pLoopParserInfo, pSourceLines, pFullSourceLineNum, pTrailingComments, TypeScope.Instance.GetTypeName(), ref statementStart, ref searchPosition, ref statementEnd, pCurrNodeScope);
 			}
 		}
-		if (Signature._g552 || Signature.IsProperty || pIsAltResultValue || (TypeArgumentCount > 0 && pSearchFor == "Count"))
+		if (Signature.IsVariable || Signature.IsProperty || pIsAltResultValue || (TypeArgumentCount > 0 && pSearchFor == "Count"))
 		{
 			return;
 		}

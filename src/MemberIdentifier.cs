@@ -9,9 +9,9 @@ internal sealed class MemberIdentifier // member or variable identifier
 	public string DefaultValue {get;}
 	public bool IsOut {get;}
 	public bool IsParamArray {get;}
-	public _g549 Scope {get;}
+	public MemberSignature Scope {get;}
 
-	public MemberIdentifier(string name, string typeName, bool isUsed, string alternateName, bool isByRef, string defaultValue, bool isOut, bool isParamArray, _g549 scope)
+	public MemberIdentifier(string name, string typeName, bool isUsed, string alternateName, bool isByRef, string defaultValue, bool isOut, bool isParamArray, MemberSignature scope)
 	{
 		this.Name = name;
 		this.TypeName = typeName;
@@ -102,7 +102,7 @@ internal sealed class MemberIdentifier // member or variable identifier
 				string argument = argumentList[i].Trim();
 				parameters += argument;
 
-				if (Copyright_LorriVik_g3076._g143(argument, out string typeName, out string typeArguments, out string arraySuffix, false, false))
+				if (TypeNameHelper.TryGetExpressionType(argument, out string typeName, out string typeArguments, out string arraySuffix, false, false))
 					parameters = parameters + " As " + typeName + typeArguments + arraySuffix;
 				else
 					return;

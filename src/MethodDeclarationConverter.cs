@@ -551,7 +551,7 @@ internal static class MethodDeclarationConverter {
 
                                 bool isControl = false;
                                 string sourceType, sourceTypeArguments, sourceArraySuffix;
-                                if (isForm && Copyright_LorriVik_g3076._g143(eventSource, out sourceType, out sourceTypeArguments, out sourceArraySuffix, false, false) && StringHelper.StartsWith(sourceType, "System.Windows.Forms") && IsControlType(sourceType, GenericArguments.CountTypeArguments(sourceTypeArguments))) {
+                                if (isForm && TypeNameHelper.TryGetExpressionType(eventSource, out sourceType, out sourceTypeArguments, out sourceArraySuffix, false, false) && StringHelper.StartsWith(sourceType, "System.Windows.Forms") && IsControlType(sourceType, GenericArguments.CountTypeArguments(sourceTypeArguments))) {
                                     isControl = true;
                                 }
 
@@ -608,7 +608,7 @@ internal static class MethodDeclarationConverter {
 
                         bool isTypeParameter;
                         int typeParameterIndex, typeParameterOwner;
-                        if (GenericArguments._g2170(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+                        if (GenericArguments.IsTypeParameter(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                             isTypeParameter = true;
                         }
                         else {
@@ -683,7 +683,7 @@ internal static class MethodDeclarationConverter {
 
                             bool isTypeParameter;
                             int typeParameterIndex, typeParameterOwner;
-                            if (GenericArguments._g2170(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+                            if (GenericArguments.IsTypeParameter(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                                 isTypeParameter = true;
                             }
                             else {
@@ -745,22 +745,22 @@ internal static class MethodDeclarationConverter {
                                     ApplyOptionalParameters(ref line, defaultValues, parameterCount);
                                 }
 
-                                ExpressionHelper._g2797(foundInterface);
+                                ExpressionHelper.RemoveAliasQualifier(foundInterface);
 
                                 string interfaceKey;
                                 if (memberTypeArguments.Length > 0) {
                                     if (memberTypeParameters.Length > 0) {
                                         string typeArgumentList = "(Of " + GenericArguments.FormatArguments(memberTypeParameters) + ")";
-                                        interfaceKey = ExpressionHelper._g2797(foundInterface) + typeArgumentList;
+                                        interfaceKey = ExpressionHelper.RemoveAliasQualifier(foundInterface) + typeArgumentList;
                                         foundInterface += typeArgumentList;
                                     }
                                     else {
-                                        interfaceKey = ExpressionHelper._g2797(foundInterface) + interfaceTypeList;
+                                        interfaceKey = ExpressionHelper.RemoveAliasQualifier(foundInterface) + interfaceTypeList;
                                         foundInterface += interfaceTypeList;
                                     }
                                 }
                                 else {
-                                    interfaceKey = ExpressionHelper._g2797(foundInterface);
+                                    interfaceKey = ExpressionHelper.RemoveAliasQualifier(foundInterface);
                                 }
 
                                 string implementedMember;
@@ -930,7 +930,7 @@ internal static class MethodDeclarationConverter {
 
             bool isTypeParameter;
             int typeParameterIndex, typeParameterOwner;
-            if (GenericArguments._g2170(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
+            if (GenericArguments.IsTypeParameter(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeParameterIndex, out typeParameterOwner)) {
                 isTypeParameter = true;
             }
             else {
@@ -1155,7 +1155,7 @@ internal static class MethodDeclarationConverter {
         if (typeName == "System.Object") {
             return false;
         }
-        ReferencedType type = CSConvert.Converter._g113(typeName, arity);
+        ReferencedType type = CSConvert.Converter.FindFrameworkType(typeName, arity);
         if (type != null) {
             if (App.IsCancelled) {
                 return false;

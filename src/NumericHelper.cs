@@ -6,7 +6,7 @@ using System.Globalization;
 internal static class NumericHelper
 {
 	// whether text is a plain decimal integer: digits only
-	public static bool Copyright_LorriVik_g2371(string text)
+	public static bool IsDigitsOnly(string text)
 	{
 		if (text.Length == 0)
 		{
@@ -25,7 +25,7 @@ internal static class NumericHelper
 	}
 
 	// whether text is a decimal integer literal (with a type suffix if any)
-	public static bool _g2372(string text)
+	public static bool IsDecimalIntegerLiteral(string text)
 	{
 		return TryParse(text, out _, out _, out _) && char.IsDigit(text[0]) && !IsPrefixed(text, "0x") && !IsPrefixed(text, "0b");
 	}
@@ -93,34 +93,34 @@ internal static class NumericHelper
 	}
 
 	// the value of an unsigned decimal integer (digits only)
-	public static ulong _g2399(string text)
+	public static ulong ParseULong(string text)
 	{
 		return ulong.Parse(text, NumberStyles.None, CultureInfo.InvariantCulture);
 	}
 
 	// whether text is a hex literal (0x1F, &H1F)
-	public static bool _g2409(string text)
+	public static bool IsHexLiteral(string text)
 	{
 		return (IsPrefixed(text, "0x") || IsPrefixed(text, "&H")) && TryParse(text, out _, out _, out _);
 	}
 
 	// whether text is a VB octal literal (&O17)
-	public static bool _g2410(string text)
+	public static bool IsOctalLiteral(string text)
 	{
 		return IsPrefixed(text, "&O") && TryParse(text, out _, out _, out _);
 	}
 
 	// whether text is a binary literal (0b101, &B101)
-	public static bool Copyright_LorriVik_g2411(string text)
+	public static bool IsBinaryLiteral(string text)
 	{
 		return (IsPrefixed(text, "0b") || IsPrefixed(text, "&B")) && TryParse(text, out _, out _, out _);
 	}
 
 	// the type of a hex literal by the C# rules (int, uint, long, ulong by its value); invalid where it has no digits
 	// or more than 16
-	public static DataType _g2430(string literal, out bool invalid)
+	public static DataType GetHexLiteralType(string literal, out bool invalid)
 	{
-		int digits = _g2432(literal) - 2;
+		int digits = GetHexLiteralLength(literal) - 2;
 		string hex = digits > 0 ? literal.Substring(2, digits).Replace("_", "") : "";
 		ulong value = 0;
 		invalid = hex.Length == 0 || hex.Length > 16 || !ulong.TryParse(hex, NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out value);
@@ -129,7 +129,7 @@ internal static class NumericHelper
 	}
 
 	// the length of the hex literal at the start of text: its prefix (&H, 0x) and digits, without a suffix; 0 if none
-	public static int _g2432(string text)
+	public static int GetHexLiteralLength(string text)
 	{
 		if (!IsPrefixed(text, "&H") && !IsPrefixed(text, "0x"))
 		{

@@ -58,7 +58,7 @@ internal static class ProjectReferenceLoader
 
 	private static bool LoadAssembly(string path, ref string errorMessage)
 	{
-		if (!File.Exists(path) || !CSConvert.Converter._g107.AddAssembly(path, false, ref errorMessage))
+		if (!File.Exists(path) || !CSConvert.Converter.ProjectReferences.AddAssembly(path, false, ref errorMessage))
 			return false;
 
 		DotNetTypeFilter.Instance.DefinitionQueue.Add(path);

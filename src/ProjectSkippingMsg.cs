@@ -181,7 +181,7 @@ internal static class ProjectSkippingMsg
 				WaitForDefinitionQueue();
 				DotNetTypeFilter.Instance.DefinitionRequestQueue.StopAdding();
 				WaitForDefinitionRequests();
-				CSConvert.Converter._g107.LoadTypes();
+				CSConvert.Converter.ProjectReferences.LoadTypes();
 			}
 		}
 	}

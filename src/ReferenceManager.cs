@@ -23,7 +23,7 @@ internal sealed class ReferenceManager
 		ReferenceNames.Clear();
 		ExcludesSystemCore = false;
 		UsesDefaultSharedAssemblies = false;
-		CSConvert.Converter._g107.Clear();
+		CSConvert.Converter.ProjectReferences.Clear();
 		ExtensionMethodRegistry.Clear();
 		DotNetTypeFilter.Instance.Reset();
 	}
@@ -45,18 +45,18 @@ internal sealed class ReferenceManager
 	public void LoadSharedAssemblies(string setName, out string errorMessage)
 	{
 		errorMessage = "";
-		if (CSConvert.Converter._g108.Assemblies.Count > 0)
+		if (CSConvert.Converter.FrameworkReferences.Assemblies.Count > 0)
 			return;
 
 		string runtimeFolder = Path.GetDirectoryName(typeof(object).Assembly.Location);
 		foreach (string path in Directory.GetFiles(runtimeFolder, "System*.dll"))
 		{
 			string error = "";
-			if (CSConvert.Converter._g108.AddAssembly(path, true, ref error))
+			if (CSConvert.Converter.FrameworkReferences.AddAssembly(path, true, ref error))
 				DotNetTypeFilter.Instance.DefinitionQueue.Add(path);
 			else if (error.Length > 0)
 				errorMessage = setName + ": " + error;
 		}
-		CSConvert.Converter._g108.LoadTypes();
+		CSConvert.Converter.FrameworkReferences.LoadTypes();
 	}
 }

@@ -202,7 +202,7 @@ internal static class StatementsCS
 
     public static void ConvertTypeRefs(ref string lineTxt)
     {
-        lineTxt = TypeNameConversion.ReplaceTypeKeywords(GenericArguments.Copyright_LorriVik_g2176(lineTxt));
+        lineTxt = TypeNameConversion.ReplaceTypeKeywords(GenericArguments.ConvertToVB(lineTxt));
     }
 
     public static void ConvertInvocation(ref string pattern, string name, string escapedName, string escapedPrefix,
@@ -470,7 +470,7 @@ internal static class StatementsCS
             {
                 if (convertingMethodBlock &&
                     (markedPrefix == methodBlockName ||
-                     Copyright_LorriVik_g3076._g3179(markedPrefix, methodBlockName)))
+                     TypeNameHelper.NamesMatch(markedPrefix, methodBlockName)))
                 {
                     prefixIndex = startIndex - markedPrefix.Length - 1;
                 }
@@ -482,7 +482,7 @@ internal static class StatementsCS
                         out var member, out var args, false, false))
                 {
                     if (type == methodBlockName ||
-                        Copyright_LorriVik_g3076._g3179(type, methodBlockName))
+                        TypeNameHelper.NamesMatch(type, methodBlockName))
                     {
                         prefixIndex = startIndex - markedPrefix.Length - 1;
                     }
@@ -529,7 +529,7 @@ internal static class StatementsCS
                         if (typeArray.Length == 2)
                         {
                             if (typeArray[1].Trim() != methodBlockName &&
-                                !Copyright_LorriVik_g3076._g3179(typeArray[1].Trim(), methodBlockName))
+                                !TypeNameHelper.NamesMatch(typeArray[1].Trim(), methodBlockName))
                             {
                                 return false;
                             }
@@ -1088,7 +1088,7 @@ internal static class StatementsCS
                                 {
                                     int plusIndex = str.LastIndexOf('+', charIndex);
                                     string assignee = str.Substring(0, plusIndex).Trim();
-                                    needsAscW = assignee.Length > 0 && Copyright_LorriVik_g3076._g3139(assignee) != DataType.String;
+                                    needsAscW = assignee.Length > 0 && TypeNameHelper.GetDataType(assignee) != DataType.String;
                                 }
                                 break;
                             case '-':
@@ -1115,7 +1115,7 @@ internal static class StatementsCS
                             break;
                         int operatorIndex = str.LastIndexOf(precedingChar, charIndex);
                         string left = ExpressionHelper.GetPrecedingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
-                        needsAscW = left.Length > 0 && Copyright_LorriVik_g3076._g3139(left) != DataType.String;
+                        needsAscW = left.Length > 0 && TypeNameHelper.GetDataType(left) != DataType.String;
                         break;
                     }
                     case '-':
@@ -1195,7 +1195,7 @@ internal static class StatementsCS
                         {
                             int operatorIndex = str.IndexOf(followingChar, charIndex);
                             string right = ExpressionHelper.GetFollowingExpression(str, operatorIndex, ExpressionOptions.None).Trim();
-                            needsAscW = right.Length > 0 && Copyright_LorriVik_g3076._g3139(right) != DataType.String;
+                            needsAscW = right.Length > 0 && TypeNameHelper.GetDataType(right) != DataType.String;
                             break;
                         }
                         case '-':
@@ -1250,7 +1250,7 @@ internal static class StatementsCS
 
     private static bool IsNumericOperand(string expression)
     {
-        if (Copyright_LorriVik_g3076._g3130(Copyright_LorriVik_g3076._g3139(expression)))
+        if (TypeNameHelper.IsNumericType(TypeNameHelper.GetDataType(expression)))
             return true;
         return ExpressionHelper.GetTypeDotMemberSeparateParenthesisSplit(expression, out var type, out var member, out var args, false, false) &&
                ExpressionHelper.IsNumericMember(type, member);
@@ -1289,7 +1289,7 @@ internal static class StatementsCS
                     if (operatorsToHandle.Contains(charBefore))
                         return;
                 }
-                if (Copyright_LorriVik_g3076._g143(right, out var rightExpressionType, out var rightTypeArguments, out var rightArraySuffix, false, false) &&
+                if (TypeNameHelper.TryGetExpressionType(right, out var rightExpressionType, out var rightTypeArguments, out var rightArraySuffix, false, false) &&
                     rightArraySuffix.Length == 0 && TypeHelper.IsValueType(rightExpressionType))
                     return;
 
@@ -1377,7 +1377,7 @@ internal static class StatementsCS
                 {
                     if (name != VBKeywords.Nothing)
                     {
-                        if (Copyright_LorriVik_g3076._g143(left, out var leftExpressionType, out var leftTypeArguments, out var leftArraySuffix, false, false) &&
+                        if (TypeNameHelper.TryGetExpressionType(left, out var leftExpressionType, out var leftTypeArguments, out var leftArraySuffix, false, false) &&
                             leftArraySuffix.Length == 0 && TypeHelper.IsValueType(leftExpressionType))
                             return;
                     }

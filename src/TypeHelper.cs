@@ -11,18 +11,18 @@ internal static class TypeHelper
 	public static bool IsValueType(string typeName)
 	{
 		typeName = typeName.Trim();
-		if (VBValueTypes.Contains(typeName) || Copyright_LorriVik_g3076._g3185(typeName))
+		if (VBValueTypes.Contains(typeName) || TypeNameHelper.IsNullableType(typeName))
 		{
 			return true;
 		}
 
-		string dotNetName = Copyright_LorriVik_g3076._g3132(typeName);
+		string dotNetName = TypeNameHelper.GetDotNetName(typeName);
 		if (dotNetName.Length == 0)
 		{
 			dotNetName = typeName.StartsWith("System.", StringComparison.Ordinal) ? typeName : "System." + typeName;
 		}
 
-		DataType type = Copyright_LorriVik_g3076._g3140(dotNetName);
+		DataType type = TypeNameHelper.GetDataTypeFromDotNetName(dotNetName);
 		return type != DataType.None && type != DataType.String && type != DataType.Object;
 	}
 }

@@ -4,7 +4,7 @@ internal static class TypeInference
 	// whether a type name (C# or VB keyword, .NET name) is an unsigned integral type: byte, ushort, uint, ulong
 	public static bool IsUnsignedType(string typeName)
 	{
-		switch (Copyright_LorriVik_g3076._g3139(typeName))
+		switch (TypeNameHelper.GetDataType(typeName))
 		{
 			case DataType.Byte:
 			case DataType.UnsignedShort:

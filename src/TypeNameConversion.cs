@@ -62,7 +62,7 @@ internal static class TypeNameConversion
 
 	public static bool IsReferenceTypeExpression(string expression)
 	{
-		switch (Copyright_LorriVik_g3076._g3139(expression))
+		switch (TypeNameHelper.GetDataType(expression))
 		{
 			case DataType.String:
 			case DataType.Object:
@@ -86,7 +86,7 @@ internal static class TypeNameConversion
 
 	public static bool IsValueExpression(string expression)
 	{
-		switch (Copyright_LorriVik_g3076._g3139(expression))
+		switch (TypeNameHelper.GetDataType(expression))
 		{
 			case DataType.String:
 			case DataType.Object:
@@ -295,7 +295,7 @@ internal static class TypeNameConversion
 		string key = ExpressionHelper.StripTypeArguments(name);
 
 		if (methods.ContainsKey(key))
-			return Copyright_LorriVik_g3076._g3175<InterfaceEntry>(name, arity, methods[key]);
+			return TypeNameHelper.FindEntry<InterfaceEntry>(name, arity, methods[key]);
 
 		return null;
 	}

@@ -28,7 +28,7 @@ internal static class TypeParameters
 				continue;
 			}
 
-			string vbList = GenericArguments.Copyright_LorriVik_g2176(text.Substring(position, close + 1 - position));
+			string vbList = GenericArguments.ConvertToVB(text.Substring(position, close + 1 - position));
 			text = StringHelper.ReplaceRange(text, position, close + 1 - position, vbList);
 			position += vbList.Length;
 		}
@@ -111,7 +111,7 @@ internal static class TypeParameters
 				continue;
 			}
 
-			string vbList = TypeNameConversion.ReplaceTypeKeywords(GenericArguments.Copyright_LorriVik_g2176(line.Substring(position, close + 1 - position)));
+			string vbList = TypeNameConversion.ReplaceTypeKeywords(GenericArguments.ConvertToVB(line.Substring(position, close + 1 - position)));
 			int change = vbList.Length - (close + 1 - position);
 			line = StringHelper.ReplaceRange(line, position, close + 1 - position, vbList);
 			end += change;
@@ -195,7 +195,7 @@ internal static class TypeParameters
 		Dictionary<string, List<string>> constraints = ParseWhereClauses(whereClauses);
 		List<string> items = new List<string>();
 
-		foreach (string item in GenericArguments.Copyright_LorriVik_g2171(list))
+		foreach (string item in GenericArguments.GetTypeArguments(list))
 		{
 			string name = item;
 			string variance = "";
@@ -231,7 +231,7 @@ internal static class TypeParameters
 	private static Dictionary<string, List<string>> ParseWhereClauses(string whereClauses)
 	{
 		Dictionary<string, List<string>> constraints = new Dictionary<string, List<string>>();
-		string clauses = GenericArguments.Copyright_LorriVik_g2176(whereClauses);
+		string clauses = GenericArguments.ConvertToVB(whereClauses);
 		int where = StringHelper.IndexOfWord(clauses, "where", 0, true);
 
 		while (where > -1)

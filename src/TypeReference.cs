@@ -25,7 +25,7 @@ internal sealed class TypeReference
 	public TypeReference(string typeName, string typeArguments)
 	{
 		int typeIndex, methodIndex;
-		GenericArguments._g2170(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeIndex, out methodIndex);
+		GenericArguments.IsTypeParameter(TypeScope.Instance.TypeParameters, typeName, typeArguments, out typeIndex, out methodIndex);
 		PendingIndex = typeIndex;
 		MethodTypeParameterIndex = methodIndex;
 		TypeArgumentIndex = -1;

@@ -137,7 +137,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 				{
 					foreach (MemberConversionInfo method in Methods[namespaceKey])
 					{
-						if (!method.IsModuleLevel && !method.Signature._g552 && (method.Signature.Name == "get_Item" || method.Signature.Name == VBKeywords.Me))
+						if (!method.IsModuleLevel && !method.Signature.IsVariable && (method.Signature.Name == "get_Item" || method.Signature.Name == VBKeywords.Me))
 						{
 							return true;
 						}
@@ -228,7 +228,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i].Signature._g552 && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
+				if (!methodSymbols[i].Signature.IsVariable && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
 				{
 					return true;
 				}
@@ -248,7 +248,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i].Signature._g552 && methodSymbols[i].Signature.ParameterCount == parameterCount && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
+				if (!methodSymbols[i].Signature.IsVariable && methodSymbols[i].Signature.ParameterCount == parameterCount && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
 				{
 					return true;
 				}
@@ -432,15 +432,15 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		DelegateEntry delegateMapping = FindDelegateMapping(sReturnType, rank);
 
-		_g549 delegateInfo;
+		MemberSignature delegateInfo;
 
 		if (delegateMapping != null)
 		{
-			delegateInfo = new _g549(eventName, delegateMapping.ReturnsValue, false, false, delegateMapping.ParameterCount, delegateMapping.RequiredParameterCount, false, isStatic, false);
+			delegateInfo = new MemberSignature(eventName, delegateMapping.ReturnsValue, false, false, delegateMapping.ParameterCount, delegateMapping.RequiredParameterCount, false, isStatic, false);
 		}
 		else if (CSConvert.Converter.GetExtensionMethods(sReturnType, rank) is DelegateEntry libraryMapping)
 		{
-			delegateInfo = new _g549(eventName, libraryMapping.ReturnsValue, false, false, libraryMapping.ParameterCount, libraryMapping.RequiredParameterCount, false, isStatic, false);
+			delegateInfo = new MemberSignature(eventName, libraryMapping.ReturnsValue, false, false, libraryMapping.ParameterCount, libraryMapping.RequiredParameterCount, false, isStatic, false);
 		}
 		else
 		{
@@ -1056,7 +1056,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (string partialVariationNamespace in Methods.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				if (TypeNameHelper.NamesMatch(namespaceName, partialVariationNamespace))
 				{
 					methodList = Methods[partialVariationNamespace];
 
@@ -1099,7 +1099,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (string partialVariationNamespace in Methods.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				if (TypeNameHelper.NamesMatch(namespaceName, partialVariationNamespace))
 				{
 					methodList = Methods[partialVariationNamespace];
 
@@ -1136,7 +1136,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (string partialVariationNamespace in Methods.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(TypeScope.Instance.CurrentNamespace, partialVariationNamespace))
+				if (TypeNameHelper.NamesMatch(TypeScope.Instance.CurrentNamespace, partialVariationNamespace))
 				{
 					invocables = Methods[partialVariationNamespace];
 
@@ -1223,7 +1223,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (string partialVariationNamespace in eventsByNamespace.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				if (TypeNameHelper.NamesMatch(namespaceName, partialVariationNamespace))
 				{
 					matchingEvents = eventsByNamespace[partialVariationNamespace];
 
@@ -1260,7 +1260,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (string partialVariationNamespace in eventsByNamespace.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(TypeScope.Instance.CurrentNamespace, partialVariationNamespace))
+				if (TypeNameHelper.NamesMatch(TypeScope.Instance.CurrentNamespace, partialVariationNamespace))
 				{
 					matchingEvents = eventsByNamespace[partialVariationNamespace];
 
@@ -1318,18 +1318,18 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 					if (TypeScope.Instance.OwnTypeParameters != null)
 					{
-						typeArgLevelIfGeneric = Copyright_LorriVik_g3076._g3174(receiverType, TypeScope.Instance.OwnTypeParameters.Count);
+						typeArgLevelIfGeneric = TypeNameHelper.GetArityKey(receiverType, TypeScope.Instance.OwnTypeParameters.Count);
 					}
 					else
 					{
-						typeArgLevelIfGeneric = Copyright_LorriVik_g3076._g3174(receiverType, 0);
+						typeArgLevelIfGeneric = TypeNameHelper.GetArityKey(receiverType, 0);
 					}
 
 					string sReceiverTypeLocalKey = TypeScope.Instance.TypeKey + typeArgLevelIfGeneric + sReceiver;
 
 					if (!handlerReceivers.ContainsKey(sReceiverTypeLocalKey))
 					{
-						handlerReceivers.Add(sReceiverTypeLocalKey, ExpressionHelper._g2797(receiverType));
+						handlerReceivers.Add(sReceiverTypeLocalKey, ExpressionHelper.RemoveAliasQualifier(receiverType));
 					}
 				}
 			}
@@ -1435,7 +1435,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			ExpressionHelper.SplitTypeName(returnTypeText, out string typeVal, out string typeRankSpecifier, out string typeSuffix);
 
-			bool isTypeParameter = GenericArguments._g2170(typeParameters, typeVal, typeRankSpecifier, out int typeParamCount, out int typeRank);
+			bool isTypeParameter = GenericArguments.IsTypeParameter(typeParameters, typeVal, typeRankSpecifier, out int typeParamCount, out int typeRank);
 
 			returnType = DeclarationAnalyzer.GetTypeKey(typeVal, typeRankSpecifier, typeSuffix, isTypeParameter, typeParamCount, typeRank);
 		}
@@ -1641,7 +1641,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 	}
 
-	public void RenameMethodReferencesInCurrentNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
+	public void RenameMethodReferencesInCurrentNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, DirectiveState lineInfo)
 	{
 		if (Methods.Count == 0)
 		{
@@ -1652,7 +1652,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 			{
-				if (!methodForNamespace.Signature._g552)
+				if (!methodForNamespace.Signature.IsVariable)
 				{
 					methodForNamespace.ConvertQualifiedReferences(ref line, typeParameters, scopeDepth, output, isDeclaration, context, lineInfo);
 				}
@@ -1660,7 +1660,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 	}
 
-	public void RenameMethodReferencesInEnclosingNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
+	public void RenameMethodReferencesInEnclosingNamespace(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, DirectiveState lineInfo)
 	{
 		if (Methods.Count == 0)
 		{
@@ -1684,7 +1684,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 	}
 
-	public void RenameStaticMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
+	public void RenameStaticMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, DirectiveState lineInfo)
 	{
 		if (Methods.Count == 0)
 		{
@@ -1699,7 +1699,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (MemberConversionInfo methodForNamespace in methodsForNamespace)
 			{
-				if (methodForNamespace.Signature._g552 && methodForNamespace.ConvertMeNewCall(ref line, indexReceiverStartsWithMe, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+				if (methodForNamespace.Signature.IsVariable && methodForNamespace.ConvertMeNewCall(ref line, indexReceiverStartsWithMe, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
 				{
 					break;
 				}
@@ -1718,7 +1718,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 				{
 					foreach (MemberConversionInfo baseMethodForNamespace in baseMethodsForNamespace)
 					{
-						if (baseMethodForNamespace.Signature._g552 && baseMethodForNamespace.ConvertMyBaseNewCall(ref line, ref indexMyBaseReceiver, TypeScope.Instance.BaseTypeArguments, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
+						if (baseMethodForNamespace.Signature.IsVariable && baseMethodForNamespace.ConvertMyBaseNewCall(ref line, ref indexMyBaseReceiver, TypeScope.Instance.BaseTypeArguments, typeParameters, scopeDepth, output, currentType, isDeclaration, context, lineInfo))
 						{
 							break;
 						}
@@ -1741,7 +1741,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			if (name.Length > 0)
 			{
-				string nameNoAlias = ExpressionHelper._g2797(name);
+				string nameNoAlias = ExpressionHelper.RemoveAliasQualifier(name);
 
 				foreach (string possibleNamespace in Methods.Keys)
 				{
@@ -1751,7 +1751,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 					foreach (MemberConversionInfo invocable in Methods[possibleNamespace])
 					{
-						if (invocable.Signature._g552)
+						if (invocable.Signature.IsVariable)
 						{
 							if (!invocable.IsModuleLevel || possibleNamespace == TypeScope.Instance.CurrentNamespace)
 							{
@@ -1759,7 +1759,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 								{
 									if (insensitivelyMatchingNamespaces == null)
 									{
-										insensitivelyMatchingNamespaces = Copyright_LorriVik_g3076._g3179(name, possibleNamespace);
+										insensitivelyMatchingNamespaces = TypeNameHelper.NamesMatch(name, possibleNamespace);
 									}
 
 									if (insensitivelyMatchingNamespaces == true)
@@ -1785,7 +1785,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 	}
 
-	public void RenameQualifiedMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, _g2537 lineInfo)
+	public void RenameQualifiedMethodReferences(ref string line, System.Collections.Generic.List<string> typeParameters, int scopeDepth, System.Text.StringBuilder output, bool isDeclaration, MainPass context, DirectiveState lineInfo)
 	{
 		if (MethodsByName.Count == 0)
 		{
@@ -1894,7 +1894,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 					parameters.Add(new VariableInfo(parameterName, TypeNameConversion.ConvertTypeName(typeName), ExpressionHelper.Convert_Suffix(typeSuffix), rankSpecifier, isOptional ? defaultValue : "", isByRef, isOut, declarationInfo, isParamArray));
 
-					bool isTypeParameter = GenericArguments._g2170(typeParameters, typeName, rankSpecifier, out int typeParamCount, out int typeRank);
+					bool isTypeParameter = GenericArguments.IsTypeParameter(typeParameters, typeName, rankSpecifier, out int typeParamCount, out int typeRank);
 
 					if (parameterTypes == null)
 					{
@@ -1938,7 +1938,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			if (typeInfo != null)
 			{
-				typeInfo.AddSharedMethod(member.tokenized_identifier_name, member.parameters.ReturnsValue, member.parameters.ParameterCount, member.parameters.RequiredParameterCount, member.parameters.ReturnsValue && member._modifications_data.ArraySuffix.Length > 0, CodeOrigin.CustomAssemblyCode, false, member.parameters._g559);
+				typeInfo.AddSharedMethod(member.tokenized_identifier_name, member.parameters.ReturnsValue, member.parameters.ParameterCount, member.parameters.RequiredParameterCount, member.parameters.ReturnsValue && member._modifications_data.ArraySuffix.Length > 0, CodeOrigin.CustomAssemblyCode, false, member.parameters.IsGeneric);
 			}
 		}
 	}
@@ -2042,11 +2042,11 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 	public DelegateEntry GetDelegateMapping(string typeName, int typeParameterCount)
 	{
-		string qualifiedNoAlias = ExpressionHelper._g2797(typeName);
+		string qualifiedNoAlias = ExpressionHelper.RemoveAliasQualifier(typeName);
 
 		if (delegateTypeMappings.ContainsKey(qualifiedNoAlias))
 		{
-			DelegateEntry matchMapping = Copyright_LorriVik_g3076._g3175<DelegateEntry>(typeName, typeParameterCount, delegateTypeMappings[qualifiedNoAlias]);
+			DelegateEntry matchMapping = TypeNameHelper.FindEntry<DelegateEntry>(typeName, typeParameterCount, delegateTypeMappings[qualifiedNoAlias]);
 
 			if (matchMapping != null)
 			{
@@ -2127,7 +2127,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (string partialVariationNamespace in Methods.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				if (TypeNameHelper.NamesMatch(namespaceName, partialVariationNamespace))
 				{
 					possibleShadowsMethodList = Methods[partialVariationNamespace];
 
@@ -2162,7 +2162,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (string partialVariationNamespace in Methods.Keys)
 			{
-				if (Copyright_LorriVik_g3076._g3179(namespaceName, partialVariationNamespace))
+				if (TypeNameHelper.NamesMatch(namespaceName, partialVariationNamespace))
 				{
 					possibleOverridesMethodList = Methods[partialVariationNamespace];
 
@@ -2249,7 +2249,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 				line = line.Remove(innerEnd, "?.Invoke".Length);
 			}
 
-			if (_g2260._g2268(line, eventSymbol.Name, index, null, out string receiver, out int _, out int _, out string _) && _g2260._g2272(line, eventSymbol.Name, index, scope, eventSymbol.IsByRef, eventSymbol.AlternateName, 0, null, receiver, TypeScope.Instance.GetTypeName(), eventSymbol.Scope, false, CodeOrigin.UserCode, null, false, false, false, false))
+			if (MemberReferences.FindCallReference(line, eventSymbol.Name, index, null, out string receiver, out int _, out int _, out string _) && MemberReferences.RefersToMethod(line, eventSymbol.Name, index, scope, eventSymbol.IsByRef, eventSymbol.AlternateName, 0, null, receiver, TypeScope.Instance.GetTypeName(), eventSymbol.Scope, false, CodeOrigin.UserCode, null, false, false, false, false))
 			{
 				bool bPartiallyQualified = receiver.Length > 0;
 
@@ -2341,7 +2341,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 				return;
 			}
 
-			if (_g2260._g2267(line, eventSymbol.Name, index, out string fullReceiver, out int _, out int _) && _g2260._g2273(line, eventSymbol.Name, index, scope, eventSymbol.IsByRef, eventSymbol.AlternateName, 0, null, fullReceiver, TypeScope.Instance.GetTypeName(), false, CodeOrigin.UserCode, false))
+			if (MemberReferences.FindReference(line, eventSymbol.Name, index, out string fullReceiver, out int _, out int _) && MemberReferences.RefersToFieldOrProperty(line, eventSymbol.Name, index, scope, eventSymbol.IsByRef, eventSymbol.AlternateName, 0, null, fullReceiver, TypeScope.Instance.GetTypeName(), false, CodeOrigin.UserCode, false))
 			{
 				if (bEventRenamed)
 				{
@@ -2436,13 +2436,13 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 	{
 		if (IdentifierHelper.IsIdentifier(name))
 		{
-			string sInterfaceQualifiedAndDottedConsolidated = ExpressionHelper._g2797(interfaceName);
+			string sInterfaceQualifiedAndDottedConsolidated = ExpressionHelper.RemoveAliasQualifier(interfaceName);
 
 			if (MethodsByName.TryGetValue(name, out System.Collections.Generic.List<MemberConversionInfo> localScopeMethods))
 			{
 				foreach (MemberConversionInfo method in localScopeMethods)
 				{
-					if (method.Signature.IsProperty && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(method.ScopeName))
+					if (method.Signature.IsProperty && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper.RemoveAliasQualifier(method.ScopeName))
 					{
 						propertyType = method.ResultType.TypeName + method.ResultType.TypeArguments + method.ResultType.ArraySuffix;
 
@@ -2461,7 +2461,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 					for (int i = 0; i < methodSymbols.Count; i++)
 					{
-						if (methodSymbols[i].Signature.IsProperty && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper._g2797(methodSymbols[i].ScopeName) && methodSymbols[i].Signature.Name == name)
+						if (methodSymbols[i].Signature.IsProperty && sInterfaceQualifiedAndDottedConsolidated == ExpressionHelper.RemoveAliasQualifier(methodSymbols[i].ScopeName) && methodSymbols[i].Signature.Name == name)
 						{
 							propertyType = methodSymbols[i].ResultType.TypeName + methodSymbols[i].ResultType.TypeArguments + methodSymbols[i].ResultType.ArraySuffix;
 
@@ -2589,7 +2589,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 				for (int i = 0; i < possibleInvocables.Count; i++)
 				{
-					if (!possibleInvocables[i].Signature._g552 && possibleInvocables[i].Signature.Name == relevantPart)
+					if (!possibleInvocables[i].Signature.IsVariable && possibleInvocables[i].Signature.Name == relevantPart)
 					{
 						localMethods.Add(possibleInvocables[i]);
 					}
@@ -2835,7 +2835,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (MemberConversionInfo member in members)
 			{
-				if (!member.Signature._g552 && !member.Signature.IsProperty && member.Signature.Name == name)
+				if (!member.Signature.IsVariable && !member.Signature.IsProperty && member.Signature.Name == name)
 				{
 					return true;
 				}
@@ -2875,7 +2875,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			foreach (MemberConversionInfo member in members)
 			{
-				if (!member.Signature._g552 && !member.Signature.IsProperty && member.Signature.Name == methodName && member.ResultType == null)
+				if (!member.Signature.IsVariable && !member.Signature.IsProperty && member.Signature.Name == methodName && member.ResultType == null)
 				{
 					return true;
 				}
@@ -2900,7 +2900,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		foreach (MemberConversionInfo member in MembersInScope())
 		{
-			if (!member.Signature._g552 && !member.Signature.IsProperty && member.Signature.Name == methodName)
+			if (!member.Signature.IsVariable && !member.Signature.IsProperty && member.Signature.Name == methodName)
 			{
 				return true;
 			}

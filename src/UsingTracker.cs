@@ -121,13 +121,13 @@ internal static class UsingTracker
 		if (equals > -1)
 		{
 			alias = text.Substring(0, equals).Trim();
-			namespaceName = ExpressionHelper._g2797(text.Substring(equals + 1).Trim());
+			namespaceName = ExpressionHelper.RemoveAliasQualifier(text.Substring(equals + 1).Trim());
 			aliasVariables[alias] = namespaceName;
 			TypeScope.Instance.AddAlias(alias, namespaceName);
 		}
 		else
 		{
-			namespaceName = ExpressionHelper._g2797(text);
+			namespaceName = ExpressionHelper.RemoveAliasQualifier(text);
 			imports.Add(namespaceName);
 		}
 	}

@@ -213,7 +213,7 @@ internal abstract class UserSymbolTable
 
 		foreach (InterfaceWithType implemented in interfaces)
 		{
-			if (Copyright_LorriVik_g3076._g3179(interfaceName, implemented.BaseName))
+			if (TypeNameHelper.NamesMatch(interfaceName, implemented.BaseName))
 			{
 				return true;
 			}
@@ -246,7 +246,7 @@ internal abstract class UserSymbolTable
 
 	private static bool IsNamed(InterfaceWithType type, string name, int arity)
 	{
-		return type != null && type.TypeArgumentCount == arity && Copyright_LorriVik_g3076._g3179(name, type.BaseName);
+		return type != null && type.TypeArgumentCount == arity && TypeNameHelper.NamesMatch(name, type.BaseName);
 	}
 
 	// the indexers of the project type of this full name, null where it has none

@@ -1,7 +1,7 @@
 // an event of a type of a referenced assembly
 internal sealed class EventEntry
 {
-	public EventEntry(string name, string declaringTypeName, string typeName, string typeArguments, _g549 signature)
+	public EventEntry(string name, string declaringTypeName, string typeName, string typeArguments, MemberSignature signature)
 	{
 		Name = name;
 		DeclaringTypeName = declaringTypeName;
@@ -14,5 +14,5 @@ internal sealed class EventEntry
 	public string DeclaringTypeName { get; } // full name of the declaring type
 	public string TypeName { get; } // the event's delegate type
 	public string TypeArguments { get; } // its type arguments
-	public _g549 Signature { get; } // the delegate's signature
+	public MemberSignature Signature { get; } // the delegate's signature
 }

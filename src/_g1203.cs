@@ -84,7 +84,7 @@ internal static class _g1203
 			ExpressionHelper.SplitTypeName(castType, out innerType, out innerNullable, out ptrs);
 			string newCastType = TypeNameConversion.ConvertTypeName(innerType);
 			string asOperand;
-			if (Copyright_LorriVik_g3076._g3185(innerType))
+			if (TypeNameHelper.IsNullableType(innerType))
 				asOperand = "CType";
 			else
 				asOperand = "TryCast";
@@ -121,9 +121,9 @@ internal static class _g1203
 		else
 		{
 			string objectKeyword, value, literalSuffix;
-			bool isNumericLiteral = Copyright_LorriVik_g3076._g143(expression, out objectKeyword, out value, out literalSuffix, false, false);
+			bool isNumericLiteral = TypeNameHelper.TryGetExpressionType(expression, out objectKeyword, out value, out literalSuffix, false, false);
 			if (objectKeyword.Length > 0)
-				numericType = Copyright_LorriVik_g3076._g3139(objectKeyword);
+				numericType = TypeNameHelper.GetDataType(objectKeyword);
 			else
 				numericType = DataType.None;
 			int sufLength = (value.Length > 0 ? GenericArguments.CountTypeArguments(value) : 0);
@@ -133,18 +133,18 @@ internal static class _g1203
 			if (StringHelper.EndsWith(typeName, '>') || StringHelper.EndsWith(typeName, ']'))
 				targetNumericType = DataType.None;
 			else
-				targetNumericType = Copyright_LorriVik_g3076._g3139(typeName);
+				targetNumericType = TypeNameHelper.GetDataType(typeName);
 			if (targetNumericType == DataType.Object && !isLegacyProject)
 				return "DirectCast(" + expression + ", " + typeName + ")";
 			string result = "";
 			bool usedCSharpIntegralLiteralLogic = false;
-			if (Copyright_LorriVik_g3076._g3130(targetNumericType))
+			if (TypeNameHelper.IsNumericType(targetNumericType))
 			{
 				if (numericType == DataType.Char)
 					result = "AscW";
 				else
 				{
-					string stripped = ExpressionHelper._g2834(expression);
+					string stripped = ExpressionHelper.StripParenthesesAndSign(expression);
 					if (stripped.Length > 0 && StringHelper.IsNumber(stripped))
 					{
 						switch (targetNumericType)
@@ -178,7 +178,7 @@ internal static class _g1203
 					}
 					else if (objectKeyword.Length > 0)
 					{
-						if (Copyright_LorriVik_g3076._g3192(objectKeyword, value))
+						if (TypeNameHelper.IsNullableChar(objectKeyword, value))
 							result = "AscW";
 						else if (numericType == DataType.String)
 						{
@@ -231,9 +231,9 @@ internal static class _g1203
 				{
 					if (StringHelper.IndexOfWord(expression, "AscW(", 0, true) > -1)
 						result = "ChrW";
-					else if (NumericHelper._g2372(expression) || NumericHelper._g2409(expression) || NumericHelper._g2410(expression) || NumericHelper.Copyright_LorriVik_g2411(expression))
+					else if (NumericHelper.IsDecimalIntegerLiteral(expression) || NumericHelper.IsHexLiteral(expression) || NumericHelper.IsOctalLiteral(expression) || NumericHelper.IsBinaryLiteral(expression))
 						result = "ChrW";
-					else if (objectKeyword.Length > 0 && Copyright_LorriVik_g3076._g3190(IdentifierHelper.GetWordAfter(objectKeyword, 0), value))
+					else if (objectKeyword.Length > 0 && TypeNameHelper.IsIntegralType(IdentifierHelper.GetWordAfter(objectKeyword, 0), value))
 						result = "ChrW";
 				}
 				if (!StringHelper.StartsWith(expression, '&') && !forceAscW && !usedCSharpIntegralLiteralLogic)
@@ -278,7 +278,7 @@ internal static class _g1203
 									string partType, partNullable, partPointerChars;
 									ExpressionHelper.SplitTypeName(propertyName, out partType, out partNullable, out partPointerChars);
 									string partConvertedType = TypeNameConversion.ConvertTypeName(partType);
-									string partConvertedNullable = GenericArguments.Copyright_LorriVik_g2176(partNullable);
+									string partConvertedNullable = GenericArguments.ConvertToVB(partNullable);
 									string partConvertedPointerChars = ExpressionHelper.Convert_Suffix(partPointerChars);
 									vbTypeName += noNamedArgument + " As " + partConvertedType + partConvertedNullable + partConvertedPointerChars;
 								}
@@ -316,7 +316,7 @@ internal static class _g1203
 	{
 		if (StringHelper.EndsWith(typeName, '>') || StringHelper.EndsWith(typeName, ']'))
 			return "";
-		switch (Copyright_LorriVik_g3076._g3139(typeName))
+		switch (TypeNameHelper.GetDataType(typeName))
 		{
 			case DataType.Int:
 				return "CInt";

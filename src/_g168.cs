@@ -146,7 +146,7 @@ internal abstract class ReferencedAssemblyBase
 			return type;
 		foreach (ReferencedType candidate in sameName)
 		{
-			if (candidate.Arity == arity && (UsingTracker.IsImported(name, candidate.FullName) || Copyright_LorriVik_g3076._g3179(name, candidate.FullName) && name.IndexOf('.') > -1))
+			if (candidate.Arity == arity && (UsingTracker.IsImported(name, candidate.FullName) || TypeNameHelper.NamesMatch(name, candidate.FullName) && name.IndexOf('.') > -1))
 				return candidate;
 		}
 		return null;
@@ -274,14 +274,14 @@ internal abstract class ReferencedAssemblyBase
 			return null;
 		foreach (Concrete_Function member in members)
 		{
-			if (member._g147 != kind || (isStatic && !member.source_proprietary_code))
+			if (member.Kind != kind || (isStatic && !member.source_proprietary_code))
 				continue;
-			if (qualifier.Length > 0 && !Copyright_LorriVik_g3076._g3179(qualifier, member.string_comparison_modifier))
+			if (qualifier.Length > 0 && !TypeNameHelper.NamesMatch(qualifier, member.string_comparison_modifier))
 				continue;
 			found = true;
 			string resultValue, resultDerivation, resultEnclosure;
 			bool resetSuppression;
-			member.Copyright_LorriVik_g166(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
+			member.GetMemberType(out resultValue, out resultDerivation, out resultEnclosure, out resetSuppression);
 			typeName = resultValue;
 			typeArguments = resultDerivation;
 			arraySuffix = resultEnclosure;
@@ -316,7 +316,7 @@ internal abstract class ReferencedAssemblyBase
 	{
 		List<DelegateEntry> delegates;
 		if (delegatesByName.TryGetValue(name, out delegates))
-			return Copyright_LorriVik_g3076._g3175<DelegateEntry>(name, arity, delegates);
+			return TypeNameHelper.FindEntry<DelegateEntry>(name, arity, delegates);
 		List<DelegateEntry> matches = null;
 		foreach (List<DelegateEntry> list in delegatesByName.Values)
 		{
@@ -329,7 +329,7 @@ internal abstract class ReferencedAssemblyBase
 				}
 			}
 		}
-		return matches == null ? null : Copyright_LorriVik_g3076._g3175<DelegateEntry>(name, arity, matches);
+		return matches == null ? null : TypeNameHelper.FindEntry<DelegateEntry>(name, arity, matches);
 	}
 
 	// a delegate of that name, whatever its type parameter count

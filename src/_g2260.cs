@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 // where a member's name stands in a line being converted: the receiver before it, the span of the reference and its
 // type arguments, and whether the reference means a given member (by scope, qualifier, arguments and hiding locals)
-internal static class _g2260
+internal static class MemberReferences
 {
 	// words after which a name is a type or a declared name, never a reference to a member
 	private static readonly string[] typeKeywords = { VBKeywords.As, VBKeywords.New, "Of", VBKeywords.Implements, VBKeywords.Handles };
@@ -10,7 +10,7 @@ internal static class _g2260
 
 	// the reference to name at position: its receiver (the expression before the dot, "" when unqualified), and the
 	// span from the receiver's start to the name's end
-	public static bool _g2267(string line, string name, int position, out string receiver, out int start, out int end)
+	public static bool FindReference(string line, string name, int position, out string receiver, out int start, out int end)
 	{
 		receiver = "";
 		start = position;
@@ -32,7 +32,7 @@ internal static class _g2260
 			return false;
 		}
 
-		receiver = Copyright_LorriVik_g2271(line, position);
+		receiver = GetReceiver(line, position);
 
 		if (receiver.Length == 0 && FollowsKeyword(line, position, typeKeywords))
 		{
@@ -43,13 +43,13 @@ internal static class _g2260
 		return true;
 	}
 
-	// as _g2267 for a call or a method group: the span runs to the end of the argument list, which must fit the
+	// as FindReference for a call or a method group: the span runs to the end of the argument list, which must fit the
 	// signature's parameter counts; typeArguments are the call's own ("(Of T)" or "<T>")
-	public static bool _g2268(string line, string name, int position, _g549 signature, out string receiver, out int start, out int end, out string typeArguments)
+	public static bool FindCallReference(string line, string name, int position, MemberSignature signature, out string receiver, out int start, out int end, out string typeArguments)
 	{
 		typeArguments = "";
 
-		if (!_g2267(line, name, position, out receiver, out start, out end))
+		if (!FindReference(line, name, position, out receiver, out start, out end))
 		{
 			return false;
 		}
@@ -73,7 +73,7 @@ internal static class _g2260
 		{
 			int argumentCount = CountArguments(BracketHelper.GetTrimmedContents(line, openParen, closeParen));
 
-			if (argumentCount < signature.RequiredParameterCount || (argumentCount > signature.ParameterCount && !signature._g558))
+			if (argumentCount < signature.RequiredParameterCount || (argumentCount > signature.ParameterCount && !signature.HasParamArray))
 			{
 				return false;
 			}
@@ -83,11 +83,11 @@ internal static class _g2260
 		return true;
 	}
 
-	// whether the reference found by _g2268 means the member: the receiver fits the declaring type, no local hides an
+	// whether the reference found by FindCallReference means the member: the receiver fits the declaring type, no local hides an
 	// unqualified name, a hidden or shadowed member is only reached through MyBase, named arguments name its parameters
-	public static bool _g2272(string line, string name, int position, Scope scope, bool isStatic, string declaringType, int typeParameterCount, List<string> qualifyingTypeNames, string receiver, string currentTypeName, _g549 signature, bool isDeclarationLine, CodeOrigin origin, IReadOnlyList<VariableInfo> parameters, bool isHidden, bool isShadowed, bool isExtension, bool requiresArguments)
+	public static bool RefersToMethod(string line, string name, int position, Scope scope, bool isStatic, string declaringType, int typeParameterCount, List<string> qualifyingTypeNames, string receiver, string currentTypeName, MemberSignature signature, bool isDeclarationLine, CodeOrigin origin, IReadOnlyList<VariableInfo> parameters, bool isHidden, bool isShadowed, bool isExtension, bool requiresArguments)
 	{
-		// a referenced assembly's member passes whether it is overloaded in its type here: its argument count settles that (_g2268)
+		// a referenced assembly's member passes whether it is overloaded in its type here: its argument count settles that (FindCallReference)
 		if ((isHidden || isShadowed) && origin == CodeOrigin.UserCode && !IsBaseReceiver(receiver))
 		{
 			return false;
@@ -98,7 +98,7 @@ internal static class _g2260
 			return false;
 		}
 
-		if (!isExtension && !Copyright_LorriVik_g2291(scope, declaringType, typeParameterCount, qualifyingTypeNames, isStatic, receiver, currentTypeName, origin, signature))
+		if (!isExtension && !ReceiverFits(scope, declaringType, typeParameterCount, qualifyingTypeNames, isStatic, receiver, currentTypeName, origin, signature))
 		{
 			return false;
 		}
@@ -111,31 +111,31 @@ internal static class _g2260
 		return parameters == null || NamedArgumentsFit(line, position, name, parameters, origin);
 	}
 
-	// as _g2272 for a field, property or event
-	public static bool _g2273(string line, string name, int position, Scope scope, bool isStatic, string declaringType, int typeParameterCount, List<string> qualifyingTypeNames, string receiver, string currentTypeName, bool isDeclarationLine, CodeOrigin origin, bool isShadowed)
+	// as RefersToMethod for a field, property or event
+	public static bool RefersToFieldOrProperty(string line, string name, int position, Scope scope, bool isStatic, string declaringType, int typeParameterCount, List<string> qualifyingTypeNames, string receiver, string currentTypeName, bool isDeclarationLine, CodeOrigin origin, bool isShadowed)
 	{
 		if (isShadowed && !IsBaseReceiver(receiver))
 		{
 			return false;
 		}
 
-		return Copyright_LorriVik_g2291(scope, declaringType, typeParameterCount, qualifyingTypeNames, isStatic, receiver, currentTypeName, origin, null) && IsReference(line, name, position, scope, receiver, isDeclarationLine);
+		return ReceiverFits(scope, declaringType, typeParameterCount, qualifyingTypeNames, isStatic, receiver, currentTypeName, origin, null) && IsReference(line, name, position, scope, receiver, isDeclarationLine);
 	}
 
 	// an unqualified reference to a global or module-level name at index
-	public static bool _g2274(string line, string name, int index, bool isDeclarationLine, bool isShadowed)
+	public static bool IsGlobalReference(string line, string name, int index, bool isDeclarationLine, bool isShadowed)
 	{
 		if (isShadowed || IdentifierHelper.IsPartOfMemberAccess(line, index))
 		{
 			return false;
 		}
 
-		return _g2267(line, name, index, out string _, out int _, out int _) && IsReference(line, name, index, Scope.Global, "", isDeclarationLine);
+		return FindReference(line, name, index, out string _, out int _, out int _) && IsReference(line, name, index, Scope.Global, "", isDeclarationLine);
 	}
 
 	// the receiver of the member access whose name starts at position: the expression before the dot ("" when the name
 	// is not preceded by a dot), e.g. "Me", "items(0)", "Outer.Inner", "GetList(Of T)()"
-	public static string Copyright_LorriVik_g2271(string text, int position)
+	public static string GetReceiver(string text, int position)
 	{
 		if (!IdentifierHelper.IsPartOfMemberAccess(text, position))
 		{
@@ -177,7 +177,7 @@ internal static class _g2260
 	// whether a reference with this receiver can mean a member of declaringType: unqualified or through Me/MyBase
 	// inside the type (or a type nested in it or derived from it), or qualified by the type's name or one of the
 	// qualifying type names (shared members), or through a local or field of the type (instance members)
-	public static bool Copyright_LorriVik_g2291(Scope scope, string declaringType, int typeParameterCount, List<string> qualifyingTypeNames, bool isStatic, string receiver, string currentTypeName, CodeOrigin origin, _g549 signature)
+	public static bool ReceiverFits(Scope scope, string declaringType, int typeParameterCount, List<string> qualifyingTypeNames, bool isStatic, string receiver, string currentTypeName, CodeOrigin origin, MemberSignature signature)
 	{
 		bool matchCase = origin != CodeOrigin.VB;
 		receiver = receiver.Trim();
@@ -187,7 +187,7 @@ internal static class _g2260
 			return scope == Scope.Local || receiver.Length == 0 && scope == Scope.Global || IsInsideType(declaringType, currentTypeName, matchCase);
 		}
 
-		if (signature != null && signature._g552)
+		if (signature != null && signature.IsVariable)
 		{
 			return false;
 		}
@@ -227,7 +227,7 @@ internal static class _g2260
 
 	// splits a qualified expression at its last dot; direct when it is a plain dotted name, converted when its qualifier
 	// is already VB's Me, MyBase or MyClass (then it is no type name)
-	public static void _g2283(ref string expression, out string beforeDot, out string lastWord, out bool direct, out bool isConverted)
+	public static void SplitAtLastDot(ref string expression, out string beforeDot, out string lastWord, out bool direct, out bool isConverted)
 	{
 		expression = StringHelper.RemoveWhitespace(expression);
 

@@ -21,7 +21,7 @@ internal static class MethodShadowing
 
 			foreach (MemberConversionInfo known in entry.Value)
 			{
-				if (known.Signature.Name != method.Signature.Name || known.Signature._g552)
+				if (known.Signature.Name != method.Signature.Name || known.Signature.IsVariable)
 				{
 					continue;
 				}

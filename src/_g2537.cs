@@ -1,18 +1,18 @@
 using System.Collections.Generic;
 
 // the #If directives open at a line: their conditions, innermost last
-internal sealed class _g2537
+internal sealed class DirectiveState
 {
 	private List<string> conditions = new List<string>();
 
 	// the condition of the innermost open #If (or #ElseIf, #Else) directive, or ""
-	public string _g2547
+	public string InnermostCondition
 	{
 		get { return conditions.Count > 0 ? conditions[conditions.Count - 1] : ""; }
 	}
 
 	// takes in a directive line (#If, #ElseIf, #Else, #End If)
-	public void _g2548(string directive)
+	public void ApplyDirective(string directive)
 	{
 		if (StringHelper.StartsWithAt(directive, 0, "#If ", false, false))
 			conditions.Add(Condition(directive, 4));
@@ -32,11 +32,11 @@ internal sealed class _g2537
 		return condition;
 	}
 
-	public _g2537 Clone
+	public DirectiveState Clone
 	{
 		get
 		{
-			_g2537 copy = (_g2537)MemberwiseClone();
+			DirectiveState copy = (DirectiveState)MemberwiseClone();
 			copy.conditions = new List<string>(conditions);
 			return copy;
 		}

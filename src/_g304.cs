@@ -4,7 +4,7 @@ using System.Collections.Generic;
 internal class ReferencedType
 {
 	private readonly HashSet<string> nestedTypes = new HashSet<string>();
-	private readonly Dictionary<string, List<_g549>> methods = new Dictionary<string, List<_g549>>();
+	private readonly Dictionary<string, List<MemberSignature>> methods = new Dictionary<string, List<MemberSignature>>();
 	private readonly Dictionary<string, string> properties = new Dictionary<string, string>();
 	private readonly Dictionary<string, string> fields = new Dictionary<string, string>();
 
@@ -24,7 +24,7 @@ internal class ReferencedType
 
 	public void SetBaseClass(string name, string mangledName, string typeArguments)
 	{
-		BaseClass = new InterfaceWithType(ExpressionHelper._g2797(name), name, mangledName, typeArguments);
+		BaseClass = new InterfaceWithType(ExpressionHelper.RemoveAliasQualifier(name), name, mangledName, typeArguments);
 	}
 
 	public void AddNestedType(string nestedTypeName)
@@ -34,13 +34,13 @@ internal class ReferencedType
 
 	public void AddMethod(string name, bool hasReturn, int parameterCount, int requiredCount, string arraySuffix, CodeOrigin origin, bool isGeneric)
 	{
-		List<_g549> overloads;
+		List<MemberSignature> overloads;
 		if (!methods.TryGetValue(name, out overloads))
 		{
-			overloads = new List<_g549>();
+			overloads = new List<MemberSignature>();
 			methods.Add(name, overloads);
 		}
-		overloads.Add(new _g549(name, hasReturn, false, false, parameterCount, requiredCount, false, false, isGeneric));
+		overloads.Add(new MemberSignature(name, hasReturn, false, false, parameterCount, requiredCount, false, false, isGeneric));
 	}
 
 	public void AddProperty(string name, string arraySuffix, CodeOrigin origin)

@@ -1,4 +1,4 @@
-// an entry found by its name and type parameter count (Copyright_LorriVik_g3076._g3175)
+// an entry found by its name and type parameter count (TypeNameHelper.FindEntry)
 internal abstract class NamedEntry
 {
 	public string FullName { get; protected set; }

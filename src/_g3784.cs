@@ -36,7 +36,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 				{
 					return true;
 				}
-				if (Copyright_LorriVik_g3076._g3179(fullName, candidate))
+				if (TypeNameHelper.NamesMatch(fullName, candidate))
 				{
 					return true;
 				}
@@ -76,21 +76,21 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 
 	public bool HasOverridableMember(string fullName, string memberName, int arity)
 	{
-		System.Collections.Generic.HashSet<string> methods = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
+		System.Collections.Generic.HashSet<string> methods = TypeNameHelper.FindEntry<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
 		if (methods != null && methods.Contains(memberName))
 		{
 			return true;
 		}
-		System.Collections.Generic.HashSet<string> properties = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridablePropertiesByType);
+		System.Collections.Generic.HashSet<string> properties = TypeNameHelper.FindEntry<System.Collections.Generic.HashSet<string>>(fullName, overridablePropertiesByType);
 		return properties != null && properties.Contains(memberName);
 	}
 
 	public System.Collections.Generic.HashSet<string> FindOverridableMethods(string fullName, int arity)
 	{
-		System.Collections.Generic.HashSet<string> methods = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
+		System.Collections.Generic.HashSet<string> methods = TypeNameHelper.FindEntry<System.Collections.Generic.HashSet<string>>(fullName, overridableMethodsByType);
 		if (methods != null)
 		{
-			System.Collections.Generic.HashSet<string> properties = Copyright_LorriVik_g3076._g3175<System.Collections.Generic.HashSet<string>>(fullName, overridablePropertiesByType);
+			System.Collections.Generic.HashSet<string> properties = TypeNameHelper.FindEntry<System.Collections.Generic.HashSet<string>>(fullName, overridablePropertiesByType);
 			if (properties != null)
 			{
 				System.Collections.Generic.HashSet<string> result = new System.Collections.Generic.HashSet<string>();
@@ -138,7 +138,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		{
 			foreach (EventEntry eventEntry in events)
 			{
-				if (Copyright_LorriVik_g3076._g3179(fullName, eventEntry.DeclaringTypeName))
+				if (TypeNameHelper.NamesMatch(fullName, eventEntry.DeclaringTypeName))
 				{
 					return eventEntry.TypeName + eventEntry.TypeArguments;
 				}
@@ -158,9 +158,9 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 				string arguments;
 				int start, end;
 				string rest;
-				if (method._added_to_dependent_delegate_group && _g2260._g2268(text, method.tokenized_identifier_name, position, method.parameters, out arguments, out start, out end, out rest))
+				if (method._added_to_dependent_delegate_group && MemberReferences.FindCallReference(text, method.tokenized_identifier_name, position, method.parameters, out arguments, out start, out end, out rest))
 				{
-					if (_g2260._g2272(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
+					if (MemberReferences.RefersToMethod(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
 					{
 						return true;
 					}
@@ -308,16 +308,16 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		{
 			foreach (Concrete_Function member in members)
 			{
-				if (member._g147 == Function_Type.Methods)
+				if (member.Kind == Function_Type.Methods)
 				{
 					string arguments;
 					int start, end;
 					string rest;
-					if (!_g2260._g2268(text, member.tokenized_identifier_name, position, member.parameters, out arguments, out start, out end, out rest))
+					if (!MemberReferences.FindCallReference(text, member.tokenized_identifier_name, position, member.parameters, out arguments, out start, out end, out rest))
 					{
 						continue;
 					}
-					if (!_g2260._g2272(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, arguments, qualifier, member.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, null, false, false, false, false))
+					if (!MemberReferences.RefersToMethod(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, arguments, qualifier, member.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, null, false, false, false, false))
 					{
 						continue;
 					}
@@ -327,9 +327,9 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 				{
 					string memberArguments;
 					int memberStart, memberEnd;
-					if (_g2260._g2267(text, member.tokenized_identifier_name, position, out memberArguments, out memberStart, out memberEnd))
+					if (MemberReferences.FindReference(text, member.tokenized_identifier_name, position, out memberArguments, out memberStart, out memberEnd))
 					{
-						if (_g2260._g2273(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, memberArguments, qualifier, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, false) && memberEnd == text.Length)
+						if (MemberReferences.RefersToFieldOrProperty(text, member.tokenized_identifier_name, position, Scope.Global, member.source_proprietary_code, member.string_comparison_modifier, member.parameters_count, null, memberArguments, qualifier, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, false) && memberEnd == text.Length)
 						{
 							return true;
 						}
@@ -438,7 +438,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 										eventHasReturn = eventInvoke.ReturnType.Name != "Void";
 									}
 								}
-								_g549 signature = new _g549(eventDefinition.Name, eventHasReturn, false, false, eventParameterCount, eventRequiredCount, false, false, false);
+								MemberSignature signature = new MemberSignature(eventDefinition.Name, eventHasReturn, false, false, eventParameterCount, eventRequiredCount, false, false, false);
 								EventEntry eventEntry = new EventEntry(eventDefinition.Name, fullName, eventTypeName, eventTypeArguments, signature);
 								AddEvent(name, eventEntry);
 								System.Collections.Generic.List<EventEntry> eventEntries;
@@ -494,7 +494,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 						CecilHelper.SplitTypeName(parameter.ParameterType, out parameterTypeName, out typeArguments, out arraySuffix);
 						int genericIndex = CecilHelper.GetInvokeTypeParameterIndex(parameter.ParameterType, invoke);
 						parameterEntries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(parameterTypeName), arraySuffix, typeArguments, "", false, false, new TypeReference(-1, genericIndex), false));
-						string declaration = "ByVal " + parameter.Name + " As " + parameterTypeName + GenericArguments.Copyright_LorriVik_g2176(typeArguments) + ExpressionHelper.Convert_Suffix(arraySuffix);
+						string declaration = "ByVal " + parameter.Name + " As " + parameterTypeName + GenericArguments.ConvertToVB(typeArguments) + ExpressionHelper.Convert_Suffix(arraySuffix);
 						if (hasPrevious)
 						{
 							parameterList = parameterList + ", " + declaration;
@@ -557,7 +557,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 						bool hasParamArray;
 						parameterEntries = CecilHelper.GetParameterEntries(parameters, typeGenericParameters, null, out requiredCount, out hasParamArray);
 						Concrete_Function constructor = new Concrete_Function(Function_Type.Methods, name, name, false, allMethods[index].IsStatic, type, name, fullName, arity, false, false, "", "", parameterEntries, requiredCount, null, false, isSharedAssembly, GetParameterTypeNames(parameters, false, typeGenericParameters, null), false, false, false, false);
-						constructor._g164(constructors);
+						constructor.MarkOverloads(constructors);
 						constructors.Add(constructor);
 						System.Collections.Generic.List<Concrete_Function> constructorEntries;
 						if (constructorsWithParametersByTypeName.TryGetValue(name, out constructorEntries))
@@ -774,7 +774,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 				CecilHelper.SplitTypeName(implementation.InterfaceType, out interfaceTypeName, out typeArguments, out arraySuffix);
 				if (typeArguments.Length > 0)
 				{
-					typeArgumentList = GenericArguments._g2178(typeArguments);
+					typeArgumentList = GenericArguments.GetListContents(typeArguments);
 				}
 				else
 				{
@@ -833,7 +833,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 							{
 								string parameterTypeName, parameterTypeArguments, parameterArraySuffix;
 								CecilHelper.SplitTypeName(parameters[index].ParameterType, out parameterTypeName, out parameterTypeArguments, out parameterArraySuffix);
-								string typeArgumentText = GenericArguments.Copyright_LorriVik_g2176(parameterTypeArguments);
+								string typeArgumentText = GenericArguments.ConvertToVB(parameterTypeArguments);
 								string arraySuffixText = ExpressionHelper.Convert_Suffix(parameterArraySuffix);
 								int first, second, third, fourth;
 								CecilHelper.UsesTypeParameter(parameters[index], parameterTypeName, parameterTypeArguments, parameterArraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth);
@@ -999,7 +999,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		TypeReference genericInfo;
 		if (hasReturn)
 		{
-			genericInfo = CSConvert.Converter._g138(typeGenericParameters, methodGenericParameters, returnTypeName, typeArguments, arraySuffix);
+			genericInfo = CSConvert.Converter.GetTypeParameterReference(typeGenericParameters, methodGenericParameters, returnTypeName, typeArguments, arraySuffix);
 		}
 		else
 		{
@@ -1031,7 +1031,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		System.Collections.Generic.List<Concrete_Function> typeMembers;
 		if (membersByType.TryGetValue(type, out typeMembers))
 		{
-			entry._g164(typeMembers);
+			entry.MarkOverloads(typeMembers);
 			typeMembers.Add(entry);
 		}
 		else
@@ -1176,11 +1176,11 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 				{
 					if (member.manual_conversion_enabled)
 					{
-						member._g163();
+						member.ClearOverloaded();
 					}
 					if (previous.Count > 0)
 					{
-						member._g164(previous);
+						member.MarkOverloads(previous);
 					}
 					previous.Add(member);
 				}
@@ -1311,7 +1311,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		return typeNames;
 	}
 
-	public bool TryConvertConstructorCall(ref string text, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, string name, System.Text.StringBuilder builder, string qualifier, int position, _g2537 state)
+	public bool TryConvertConstructorCall(ref string text, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, string name, System.Text.StringBuilder builder, string qualifier, int position, DirectiveState state)
 	{
 		System.Collections.Generic.List<Concrete_Function> constructors;
 		if (constructorsWithParametersByTypeName.TryGetValue(name, out constructors))
@@ -1328,7 +1328,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		return false;
 	}
 
-	public bool TryConvertMethodCall(ref string text, bool flag, string qualifier, string name, int position, System.Text.StringBuilder builder, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, _g2537 state)
+	public bool TryConvertMethodCall(ref string text, bool flag, string qualifier, string name, int position, System.Text.StringBuilder builder, System.Collections.Generic.List<string> namespaces, int depth, MainPass options, DirectiveState state)
 	{
 		System.Collections.Generic.List<Concrete_Function> methods;
 		if (methodsWithParametersByName.TryGetValue(name, out methods))
@@ -1353,9 +1353,9 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 			{
 				string arguments;
 				int start, end;
-				if (_g2260._g2267(text, name, position, out arguments, out start, out end))
+				if (MemberReferences.FindReference(text, name, position, out arguments, out start, out end))
 				{
-					if (_g2260._g2273(text, name, position, Scope.Global, false, eventEntry.DeclaringTypeName, 0, null, arguments, TypeScope.Instance.GetTypeName(), flag, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, false))
+					if (MemberReferences.RefersToFieldOrProperty(text, name, position, Scope.Global, false, eventEntry.DeclaringTypeName, 0, null, arguments, TypeScope.Instance.GetTypeName(), flag, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, false))
 					{
 						bool changed;
 						StatementsCS.ConvertInvocation(ref text, name, name, arguments, ref position, namespaces, depth, out changed);
@@ -1394,7 +1394,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 	public bool IsPublicType(string fullName, string name, int arity)
 	{
 		System.Collections.Generic.List<TypeEntry> entries;
-		return typeEntriesByName.TryGetValue(name, out entries) && Copyright_LorriVik_g3076._g3175<TypeEntry>(fullName, arity, entries) != null;
+		return typeEntriesByName.TryGetValue(name, out entries) && TypeNameHelper.FindEntry<TypeEntry>(fullName, arity, entries) != null;
 	}
 
 	public bool DeclaresPublicType(string fullName)
@@ -1419,9 +1419,9 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 				string arguments;
 				int start, end;
 				string rest;
-				if (method.method_parameters != null && method.method_parameters.Count > parameterIndex && TypeNameConversion.IsKnownMethod(method.method_parameters[parameterIndex].TypeName, GenericArguments.CountTypeArguments(method.method_parameters[parameterIndex].TypeArguments)) && _g2260._g2268(text, method.tokenized_identifier_name, position, method.parameters, out arguments, out start, out end, out rest))
+				if (method.method_parameters != null && method.method_parameters.Count > parameterIndex && TypeNameConversion.IsKnownMethod(method.method_parameters[parameterIndex].TypeName, GenericArguments.CountTypeArguments(method.method_parameters[parameterIndex].TypeArguments)) && MemberReferences.FindCallReference(text, method.tokenized_identifier_name, position, method.parameters, out arguments, out start, out end, out rest))
 				{
-					if (_g2260._g2272(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
+					if (MemberReferences.RefersToMethod(text, method.tokenized_identifier_name, position, Scope.Global, method.source_proprietary_code, method.string_comparison_modifier, method.parameters_count, null, arguments, qualifier, method.parameters, false, isSharedAssembly ? CodeOrigin.CSharp : CodeOrigin.VB, method.method_parameters, method.manual_conversion_enabled, false, false, false))
 					{
 						return true;
 					}
@@ -1449,7 +1449,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 		Concrete_Function member;
 		bool found;
 		member = FindMember(text, Function_Type.Fields, name, ref typeName, ref typeArguments, ref arraySuffix, qualifier, false, out found);
-		return member != null && (member._g147 == Function_Type.Fields && member._modifications_data.IsDelegate);
+		return member != null && (member.Kind == Function_Type.Fields && member._modifications_data.IsDelegate);
 	}
 
 	private sealed class TypeEntry : NamedEntry

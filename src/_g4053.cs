@@ -107,7 +107,7 @@ internal sealed class VariableConversionInfo {
 		return result;
 	}
 	public static VariableConversionInfo CreateFromMember(Concrete_Function symbol, string containerName, bool typeFlag) {
-		symbol.Copyright_LorriVik_g166(out string typeText, out string typeArgText, out string typeSuffix, out bool clearTypeFlag);
+		symbol.GetMemberType(out string typeText, out string typeArgText, out string typeSuffix, out bool clearTypeFlag);
 
 		if (clearTypeFlag) {
 			typeFlag = false;
@@ -115,7 +115,7 @@ internal sealed class VariableConversionInfo {
 
 		string typeArguments;
 		if (typeArgText.Length > 0) {
-			typeArguments = GenericArguments.Copyright_LorriVik_g2176(typeArgText);
+			typeArguments = GenericArguments.ConvertToVB(typeArgText);
 		}
 		else {
 			typeArguments = "";
@@ -123,7 +123,7 @@ internal sealed class VariableConversionInfo {
 
 		string typeName = TypeNameConversion.ConvertTypeName(typeText);
 
-		return new VariableConversionInfo(symbol.tokenized_identifier_name, true, containerName, TypeScope.Instance.CurrentNamespace, typeName, "", VariableKind.None, 0, false, symbol.source_proprietary_code, typeArguments, typeSuffix, false, symbol._g154, typeFlag, "", "")
+		return new VariableConversionInfo(symbol.tokenized_identifier_name, true, containerName, TypeScope.Instance.CurrentNamespace, typeName, "", VariableKind.None, 0, false, symbol.source_proprietary_code, typeArguments, typeSuffix, false, symbol.IsProtected, typeFlag, "", "")
 		{
 			QualifyingTypeNames = { symbol.string_comparison_modifier }
 		};
@@ -134,7 +134,7 @@ internal sealed class VariableConversionInfo {
 	}
 	public bool ConvertGlobalReference(ref string line, ref int position, bool allowChange, MainPass context) {
 		if (ClassName.Length > 0) {
-			if (_g2260._g2267(line, Name, position, out string scopeText, out int start, out int end) && _g2260._g2273(line, Name, position, Scope.Global, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
+			if (MemberReferences.FindReference(line, Name, position, out string scopeText, out int start, out int end) && MemberReferences.RefersToFieldOrProperty(line, Name, position, Scope.Global, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
 				ConvertOccurrence(ref line, Scope.Global, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref position, ref end);
 
 				return true;
@@ -148,12 +148,12 @@ internal sealed class VariableConversionInfo {
 	}
 	private bool ConvertDelegateInvocation(ref string line, MainPass context, Scope scope, string currentName, bool allowChange, ref int position) {
 		if (delegateMember != null) {
-			if (_g2260._g2268(line, Name + ".Invoke", position, delegateMember.Signature, out string scopeText, out int start, out int end, out string suffix) && _g2260._g2272(line, Name + ".Invoke", position, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
+			if (MemberReferences.FindCallReference(line, Name + ".Invoke", position, delegateMember.Signature, out string scopeText, out int start, out int end, out string suffix) && MemberReferences.RefersToMethod(line, Name + ".Invoke", position, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false)) {
 				if (delegateMember.ConvertCall(ref line, Name + ".Invoke", scopeText, suffix, scope, context, null, -1, null, currentName, ref start, ref position, ref end, null)) {
 					return true;
 				}
 			}
-			else if (_g2260._g2268(line, Name, position, delegateMember.Signature, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && _g2260._g2272(line, Name, position, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember.ConvertCall(ref line, Name, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
+			else if (MemberReferences.FindCallReference(line, Name, position, delegateMember.Signature, out scopeText, out int otherStart, out int otherEnd, out string otherSuffix) && MemberReferences.RefersToMethod(line, Name, position, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, currentName, delegateMember.Signature, allowChange, CodeOrigin.UserCode, null, false, false, false, false) && delegateMember.ConvertCall(ref line, Name, scopeText, otherSuffix, scope, context, null, -1, null, currentName, ref otherStart, ref position, ref otherEnd, null)) {
 				return true;
 			}
 		}
@@ -211,7 +211,7 @@ internal sealed class VariableConversionInfo {
 		string newScopeName1 = typeInfo.TypeArguments;
 		string newScopeName2 = typeInfo.ArraySuffix;
 
-		if (GenericArguments._g2167("", typeInfo.TypeParameterReference, scopeText, ref newName, ref newScopeName1, ref newScopeName2, false)) {
+		if (GenericArguments.SubstituteTypeParameter("", typeInfo.TypeParameterReference, scopeText, ref newName, ref newScopeName1, ref newScopeName2, false)) {
 			typeInfo = new TypeConversionInfo(newName, newScopeName1, newScopeName2, new TypeReference(), false);
 		}
 
@@ -247,7 +247,7 @@ internal sealed class VariableConversionInfo {
 				int start = index;
 				int newEnd = index + Name.Length;
 
-				if (_g2260._g2274(line, Name, index, allowChange, false)) {
+				if (MemberReferences.IsGlobalReference(line, Name, index, allowChange, false)) {
 					ConvertOccurrence(ref line, scope, context, TypeScope.Instance.GetTypeName(), "", ref start, ref index, ref newEnd);
 				}
 			}
@@ -258,8 +258,8 @@ internal sealed class VariableConversionInfo {
 					return;
 				}
 
-				if (_g2260._g2267(line, Name, index, out string scopeText, out int start, out int end)) {
-					if (_g2260._g2273(line, Name, index, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
+				if (MemberReferences.FindReference(line, Name, index, out string scopeText, out int start, out int end)) {
+					if (MemberReferences.RefersToFieldOrProperty(line, Name, index, scope, IsStatic, DeclaringTypeName, TypeParameterCount, QualifyingTypeNames, scopeText, TypeScope.Instance.GetTypeName(), allowChange, CodeOrigin.UserCode, false)) {
 						ConvertOccurrence(ref line, scope, context, TypeScope.Instance.GetTypeName(), scopeText, ref start, ref index, ref end);
 					}
 				}

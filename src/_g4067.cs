@@ -86,15 +86,15 @@ internal sealed class TypeConversionInfo
             }
             else if (dotNetTypeName.Length > 0)
             {
-                builtInType = Copyright_LorriVik_g3076._g3140(dotNetTypeName);
+                builtInType = TypeNameHelper.GetDataTypeFromDotNetName(dotNetTypeName);
             }
             else
             {
-                builtInType = Copyright_LorriVik_g3076._g3139(TypeName);
+                builtInType = TypeNameHelper.GetDataType(TypeName);
             }
             if (builtInType != DataType.None)
             {
-                _isNumericType = Copyright_LorriVik_g3076._g3130(builtInType);
+                _isNumericType = TypeNameHelper.IsNumericType(builtInType);
                 switch (builtInType)
                 {
                     case DataType.Char:
@@ -226,11 +226,11 @@ internal sealed class TypeConversionInfo
                     }
                     if (dotNetTypeName.Length > 0)
                     {
-                        Indexers = CSConvert.Converter._g125(dotNetTypeName, _genericArity);
+                        Indexers = CSConvert.Converter.GetFrameworkIndexers(dotNetTypeName, _genericArity);
                     }
                     else if (importedTypeName.Length > 0)
                     {
-                        Indexers = CSConvert.Converter.Copyright_LorriVik_g126(importedTypeName, _genericArity);
+                        Indexers = CSConvert.Converter.GetProjectIndexers(importedTypeName, _genericArity);
                     }
                     else if (projectType != null)
                     {
@@ -264,26 +264,26 @@ internal sealed class TypeConversionInfo
         if (isSystemType || StringHelper.StartsWith(typeName, "System."))
         {
             dotNetTypeName = typeName;
-            dotNetType = CSConvert.Converter._g113(dotNetTypeName, _genericArity);
+            dotNetType = CSConvert.Converter.FindFrameworkType(dotNetTypeName, _genericArity);
         }
         else
         {
-            string aliasedName = Copyright_LorriVik_g3076._g3132(typeName);
+            string aliasedName = TypeNameHelper.GetDotNetName(typeName);
             if (aliasedName.Length > 0)
             {
                 dotNetTypeName = aliasedName;
-                dotNetType = CSConvert.Converter._g113(dotNetTypeName, _genericArity);
+                dotNetType = CSConvert.Converter.FindFrameworkType(dotNetTypeName, _genericArity);
             }
             else if (!UserSymbolTracker.Instance.IsKnownType(typeName, _genericArity, out projectType))
             {
-                dotNetType = CSConvert.Converter._g115(typeName, _genericArity);
+                dotNetType = CSConvert.Converter.FindImportedProjectType(typeName, _genericArity);
                 if (dotNetType != null)
                 {
                     importedTypeName = dotNetType.FullName;
                 }
                 else
                 {
-                    dotNetType = CSConvert.Converter._g114(typeName, _genericArity);
+                    dotNetType = CSConvert.Converter.FindImportedFrameworkType(typeName, _genericArity);
                     if (dotNetType != null)
                     {
                         dotNetTypeName = dotNetType.FullName;
@@ -313,7 +313,7 @@ internal sealed class TypeConversionInfo
             string targetGenerics;
             string targetArray;
             ExpressionHelper.SplitTypeName(aliasTarget, out targetName, out targetGenerics, out targetArray);
-            if (targetGenerics.Length > 0 && TypeName == GenericArguments._g2178(targetGenerics))
+            if (targetGenerics.Length > 0 && TypeName == GenericArguments.GetListContents(targetGenerics))
             {
                 return false;
             }
@@ -322,7 +322,7 @@ internal sealed class TypeConversionInfo
                 TypeName = TypeNameConversion.ConvertTypeName(targetName);
                 if (targetGenerics.Length > 0)
                 {
-                    TypeArguments = GenericArguments.Copyright_LorriVik_g2176(targetGenerics);
+                    TypeArguments = GenericArguments.ConvertToVB(targetGenerics);
                 }
                 return true;
             }
@@ -359,7 +359,7 @@ internal sealed class TypeConversionInfo
                 }
                 else
                 {
-                    System.Collections.Generic.HashSet<ImplementedInterface> baseInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(baseType.BaseName, baseType.TypeArgumentCount);
+                    System.Collections.Generic.HashSet<ImplementedInterface> baseInterfaces = CSConvert.Converter.GetReferencedInterfaces(baseType.BaseName, baseType.TypeArgumentCount);
                     if (baseInterfaces != null)
                     {
                         foreach (ImplementedInterface baseInterface in baseInterfaces)
@@ -381,7 +381,7 @@ internal sealed class TypeConversionInfo
                 CheckEnumerable(implementedName, implementedType.TypeArgumentCount, false);
                 if (!StringHelper.StartsWith(implementedName, "System."))
                 {
-                    System.Collections.Generic.HashSet<ImplementedInterface> inheritedInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(implementedName, implementedType.TypeArgumentCount);
+                    System.Collections.Generic.HashSet<ImplementedInterface> inheritedInterfaces = CSConvert.Converter.GetReferencedInterfaces(implementedName, implementedType.TypeArgumentCount);
                     if (inheritedInterfaces != null)
                     {
                         foreach (ImplementedInterface inheritedInterface in inheritedInterfaces)
@@ -395,7 +395,7 @@ internal sealed class TypeConversionInfo
         }
         else if (!StringHelper.StartsWith(typeName, "System."))
         {
-            System.Collections.Generic.HashSet<ImplementedInterface> typeInterfaces = CSConvert.Converter.Copyright_LorriVik_g136(typeName, arity);
+            System.Collections.Generic.HashSet<ImplementedInterface> typeInterfaces = CSConvert.Converter.GetReferencedInterfaces(typeName, arity);
             if (typeInterfaces != null)
             {
                 foreach (ImplementedInterface typeInterface in typeInterfaces)
@@ -481,7 +481,7 @@ internal sealed class TypeConversionInfo
     {
         if (TypeArguments.Length > 0)
         {
-            _isIndexedCollection = ExpressionHelper._g2773(TypeName);
+            _isIndexedCollection = ExpressionHelper.IsIndexedCollection(TypeName);
             if (_isIndexedCollection)
             {
                 if (StringHelper.EndsWith(TypeArguments, ".Enumerator") || StringHelper.EndsWith(TypeArguments, ".KeyCollection") || StringHelper.EndsWith(TypeArguments, ".ValueCollection"))
@@ -489,7 +489,7 @@ internal sealed class TypeConversionInfo
                     _isIndexedCollection = false;
                     return;
                 }
-                string itemTypeText = GenericArguments._g2178(TypeArguments);
+                string itemTypeText = GenericArguments.GetListContents(TypeArguments);
                 if (itemTypeText.Length == 0)
                 {
                     _isIndexedCollection = false;
@@ -514,7 +514,7 @@ internal sealed class TypeConversionInfo
             string indexerGenerics;
             string indexerArray;
             ExpressionHelper.SplitTypeName(Indexers[0].TypeName, out indexerTypeName, out indexerGenerics, out indexerArray);
-            string shortName = ExpressionHelper._g2797(indexerTypeName);
+            string shortName = ExpressionHelper.RemoveAliasQualifier(indexerTypeName);
             _resolvingIndexer = TypeName == shortName || StringHelper.EndsWith(TypeName, '.' + shortName);
             try
             {
@@ -599,7 +599,7 @@ internal sealed class TypeConversionInfo
 
     public static void ConvertUsage(TypeConversionInfo type, ref string line, ref int start, ref int end, string context)
     {
-        bool isWrapped = ExpressionHelper.Copyright_LorriVik_g2786(line, start, end);
+        bool isWrapped = ExpressionHelper.IsWrappedInParentheses(line, start, end);
         if (isWrapped)
         {
             end = end + 1;
@@ -931,7 +931,7 @@ internal sealed class TypeConversionInfo
 
     private static void ConvertNullableComparison(ref string line, string expression, ref int start, ref int end)
     {
-        Copyright_LorriVik_g3076._g3184(line, start, end);
+        TypeNameHelper.NoteNullableOperator(line, start, end);
         if (end < line.Length && StringHelper.StartsWithAt(line, end, "!=", true, true))
         {
             int operatorIndex = StringHelper.IndexOf(line, "!=", end);
@@ -1095,7 +1095,7 @@ internal sealed class TypeConversionInfo
                 startingIndex = line.IndexOf('+', end);
                 isAssignment = false;
             }
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetFollowingExpression(line, startingIndex, ExpressionOptions.None).Trim()))
+            if (TypeNameHelper.IsStringExpression(ExpressionHelper.GetFollowingExpression(line, startingIndex, ExpressionOptions.None).Trim()))
             {
                 if (isAssignment)
                 {
@@ -1112,7 +1112,7 @@ internal sealed class TypeConversionInfo
         if (start > 0 && StringHelper.PreviousChar(line, start - 1) == '+')
         {
             int plusIndex = line.LastIndexOf('+', start);
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetPrecedingExpression(line, plusIndex, ExpressionOptions.None).Trim()))
+            if (TypeNameHelper.IsStringExpression(ExpressionHelper.GetPrecedingExpression(line, plusIndex, ExpressionOptions.None).Trim()))
             {
                 if (plusIndex > 0 && line[plusIndex - 1] != ' ')
                 {
@@ -1172,7 +1172,7 @@ internal sealed class TypeConversionInfo
                 }
                 startingIndex = line.IndexOf('+', end);
             }
-            if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetFollowingExpression(line, startingIndex, ExpressionOptions.None).Trim()))
+            if (TypeNameHelper.IsStringExpression(ExpressionHelper.GetFollowingExpression(line, startingIndex, ExpressionOptions.None).Trim()))
             {
                 line = line.Insert(end, ".ToString()");
             }
@@ -1182,7 +1182,7 @@ internal sealed class TypeConversionInfo
             if (end == line.Length || StringHelper.NextChar(line, end) != '.')
             {
                 int plusIndex = line.LastIndexOf('+', start);
-                if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(ExpressionHelper.GetPrecedingExpression(line, plusIndex, ExpressionOptions.None).Trim()))
+                if (TypeNameHelper.IsStringExpression(ExpressionHelper.GetPrecedingExpression(line, plusIndex, ExpressionOptions.None).Trim()))
                 {
                     if (plusIndex > 0 && line[plusIndex - 1] != ' ')
                     {

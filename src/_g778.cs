@@ -34,7 +34,7 @@ internal static partial class _g778
 			return false;
 		}
 
-		bool isKeywordType = Copyright_LorriVik_g3076._g3132(name).Length > 0;
+		bool isKeywordType = TypeNameHelper.GetDotNetName(name).Length > 0;
 		char next = StringHelper.NextChar(line, end + 1);
 		bool operandFollows = IdentifierHelper.IsIdentifierChar(next) || next == '(' || next == '"' || next == '\'' || next == '@' || next == '$';
 		if (!operandFollows && !(isKeywordType && (next == '-' || next == '+' || next == '!' || next == '~')))

@@ -2,24 +2,24 @@ using Mono.Cecil;
 using Mono.Collections.Generic;
 
 // the referenced assemblies of the conversion, in two sets: the project's own references (primary) and the framework's (secondary)
-public abstract class _g90
+public abstract class ReferencedAssemblies
 {
-	internal readonly AssemblyReferences _g91 = new AssemblyReferences();
-	internal readonly AssemblyReferences _g92 = new AssemblyReferences();
+	internal readonly AssemblyReferences PrimaryReferences = new AssemblyReferences();
+	internal readonly AssemblyReferences SecondaryReferences = new AssemblyReferences();
 
-	internal AssemblyReferences _g107 { get { return _g91; } }
-	internal AssemblyReferences _g108 { get { return _g92; } }
+	internal AssemblyReferences ProjectReferences { get { return PrimaryReferences; } }
+	internal AssemblyReferences FrameworkReferences { get { return SecondaryReferences; } }
 
 	// whether an assembly belongs to one of the sets
-	internal bool _g110(ReferencedAssembly assembly)
+	internal bool ContainsAssembly(ReferencedAssembly assembly)
 	{
-		return _g91.ContainsAssembly(assembly) || _g92.ContainsAssembly(assembly);
+		return PrimaryReferences.ContainsAssembly(assembly) || SecondaryReferences.ContainsAssembly(assembly);
 	}
 
 	// the framework type of this full name and type parameter count, null where none
-	internal ReferencedType _g113(string fullName, int arity)
+	internal ReferencedType FindFrameworkType(string fullName, int arity)
 	{
-		foreach (var item in _g92.Assemblies)
+		foreach (var item in SecondaryReferences.Assemblies)
 		{
 			ReferencedType type = item.FindType(fullName, arity);
 			if (type != null)
@@ -29,15 +29,15 @@ public abstract class _g90
 	}
 
 	// the framework type that a name means in the current file, null where none
-	internal ReferencedType _g114(string name, int arity)
+	internal ReferencedType FindImportedFrameworkType(string name, int arity)
 	{
-		return FindImportedType(_g92, name, arity);
+		return FindImportedType(SecondaryReferences, name, arity);
 	}
 
 	// the type of the project's own references that a name means in the current file, null where none
-	internal ReferencedType _g115(string name, int arity)
+	internal ReferencedType FindImportedProjectType(string name, int arity)
 	{
-		return FindImportedType(_g91, name, arity);
+		return FindImportedType(PrimaryReferences, name, arity);
 	}
 
 	private static ReferencedType FindImportedType(AssemblyReferences references, string name, int arity)
@@ -52,15 +52,15 @@ public abstract class _g90
 	}
 
 	// the indexers of the framework type of this full name, null where none
-	internal System.Collections.Generic.IReadOnlyList<IndexerEntry> _g125(string fullName, int arity)
+	internal System.Collections.Generic.IReadOnlyList<IndexerEntry> GetFrameworkIndexers(string fullName, int arity)
 	{
-		return FindIndexers(_g92, fullName, arity);
+		return FindIndexers(SecondaryReferences, fullName, arity);
 	}
 
 	// the indexers of the type of this full name of the project's own references, null where none
-	internal System.Collections.Generic.IReadOnlyList<IndexerEntry> Copyright_LorriVik_g126(string fullName, int arity)
+	internal System.Collections.Generic.IReadOnlyList<IndexerEntry> GetProjectIndexers(string fullName, int arity)
 	{
-		return FindIndexers(_g91, fullName, arity);
+		return FindIndexers(PrimaryReferences, fullName, arity);
 	}
 
 	private static System.Collections.Generic.IReadOnlyList<IndexerEntry> FindIndexers(AssemblyReferences references, string fullName, int arity)
@@ -75,9 +75,9 @@ public abstract class _g90
 	}
 
 	// the interfaces that the referenced type a name means implements, null where no referenced assembly declares it
-	internal System.Collections.Generic.HashSet<ImplementedInterface> Copyright_LorriVik_g136(string name, int arity)
+	internal System.Collections.Generic.HashSet<ImplementedInterface> GetReferencedInterfaces(string name, int arity)
 	{
-		foreach (AssemblyReferences references in new[] { _g91, _g92 })
+		foreach (AssemblyReferences references in new[] { PrimaryReferences, SecondaryReferences })
 		{
 			foreach (var item in references.Assemblies)
 			{
@@ -90,7 +90,7 @@ public abstract class _g90
 	}
 
 	// where a member's type is one of the type parameters: of the method (first, third) or of its type (second, fourth), as the type itself or as a type argument of it
-	internal TypeReference _g138(Collection<GenericParameter> typeGenericParameters, Collection<GenericParameter> methodGenericParameters, string typeName, string typeArguments, string arraySuffix)
+	internal TypeReference GetTypeParameterReference(Collection<GenericParameter> typeGenericParameters, Collection<GenericParameter> methodGenericParameters, string typeName, string typeArguments, string arraySuffix)
 	{
 		int first, second, third, fourth;
 		if (CecilHelper.UsesTypeParameter(null, typeName, typeArguments, arraySuffix, methodGenericParameters, typeGenericParameters, out first, out second, out third, out fourth))

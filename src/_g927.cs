@@ -391,7 +391,7 @@ internal static class CecilHelper
 				requiredCount++;
 			bool isByRef, isOut;
 			GetPassingMode(parameter, out isByRef, out isOut);
-			entries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(Copyright_LorriVik_g3076.GetTypeKeyword(typeName)), ExpressionHelper.Convert_Suffix(arraySuffix), GenericArguments.Copyright_LorriVik_g2176(typeArguments), parameter.IsOptional ? GetDefaultValueCode(parameter) : "", isByRef, isOut, new TypeReference(first, second, third, fourth), isParamArray));
+			entries.Add(new VariableInfo(parameter.Name, TypeNameConversion.ConvertTypeName(TypeNameHelper.GetTypeKeyword(typeName)), ExpressionHelper.Convert_Suffix(arraySuffix), GenericArguments.ConvertToVB(typeArguments), parameter.IsOptional ? GetDefaultValueCode(parameter) : "", isByRef, isOut, new TypeReference(first, second, third, fourth), isParamArray));
 		}
 		return entries;
 	}

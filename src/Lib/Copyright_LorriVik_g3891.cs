@@ -34,12 +34,12 @@ internal sealed partial class MainPass
                     case "E":
                     case "F":
 
-                        int literalLength = NumericHelper._g2432(line.Substring(hexIndex));
+                        int literalLength = NumericHelper.GetHexLiteralLength(line.Substring(hexIndex));
 
                         // 10 is the minimum length that the type needs to be other than int
                         if (literalLength >= 10)
                         {
-                            var literalType = NumericHelper._g2430(line.Substring(hexIndex, literalLength), out var invalid);
+                            var literalType = NumericHelper.GetHexLiteralType(line.Substring(hexIndex, literalLength), out var invalid);
 
                             if (!invalid)
                             {
@@ -192,7 +192,7 @@ internal sealed partial class MainPass
     }
 
     private static void _g3967(ref string line, StringBuilder output,
-        List<string> lines, int lineIndex, MainPass converter, out bool linesInserted, _g2537 context)
+        List<string> lines, int lineIndex, MainPass converter, out bool linesInserted, DirectiveState context)
     {
         linesInserted = false;
 
@@ -220,20 +220,20 @@ internal sealed partial class MainPass
                     if (line[operatorIndex - 1] != ' ')
                         line = line.Insert(operatorIndex, " ");
 
-                    string enclosedLeft = (ExpressionHelper._g2823(left)) ? 
+                    string enclosedLeft = (ExpressionHelper.NeedsParentheses(left)) ? 
                         "(" + left + ")" : left;
 
                     int leftIndex = StringHelper.LastIndexOf(line, left, operatorIndex);
                     var blockType = ExpressionHelper.Find_Statement_Position(line);
 
-                    if (!StringHelper.StartsWith(right, '(') || !ExpressionHelper._g2798(right))
+                    if (!StringHelper.StartsWith(right, '(') || !ExpressionHelper.IsMethodCall(right))
                     {
                         if (converter._isLambdaBody && blockType == _g2752.None &&
                             StringHelper.StartsWith(right, "throw ") && leftIndex > 0 && StringHelper.PreviousChar(line, leftIndex - 1) == '=')
                         {
                             int equalsIndex = line.LastIndexOf('=', leftIndex - 1);
 
-                            if (!ExpressionHelper._g683(StringHelper.PreviousChar(line, equalsIndex - 1)))
+                            if (!ExpressionHelper.IsCompoundOperatorChar(StringHelper.PreviousChar(line, equalsIndex - 1)))
                             {
                                 string label = line.Substring(0, equalsIndex).Trim();
 
@@ -298,16 +298,16 @@ internal sealed partial class MainPass
 
                             var convertedDeclaration = Convert(localVarDeclQuery, true, null, false);
 
-                            ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output,
+                            ExpressionHelper.InsertConvertedStatement(ref line, blockType, output,
                                 convertedDeclaration, lines, lineIndex, out var inserted, converter, assignment, context);
                         }
 
                         bool needsParentheses = (leftIndex > 0 && StringHelper.PreviousChar(line, leftIndex - 1) == ':');
 
                         string replacement;
-                        if (Copyright_LorriVik_g3076._g143(left, out var declaredType, out var suffix, out var rest, false, false) &&
+                        if (TypeNameHelper.TryGetExpressionType(left, out var declaredType, out var suffix, out var rest, false, false) &&
                             suffix.Length > 0 && TypeNameConversion.IsValueExpression(declaredType) &&
-                            Copyright_LorriVik_g3076._g3139(declaredType) != DataType.String)
+                            TypeNameHelper.GetDataType(declaredType) != DataType.String)
                         {
                             if (varName.Length > 0)
                                 replacement = varName + ".HasValue ? " + varName + " : " + right;
@@ -345,7 +345,7 @@ internal sealed partial class MainPass
         {
             if (App.IsCancelled) return;
 
-            int openBrace = ExpressionHelper._g2783(line, keywordIndex);
+            int openBrace = ExpressionHelper.FindInitializerBrace(line, keywordIndex);
 
             if (openBrace != -1)
             {
@@ -424,7 +424,7 @@ internal sealed partial class MainPass
                     {
                         if (genericPart.Length > 0)
                         {
-                            var typeArgumentList = GenericArguments.Copyright_LorriVik_g2171(genericPart);
+                            var typeArgumentList = GenericArguments.GetTypeArguments(genericPart);
 
                             if (typeArgumentList.Count == 1)
                                 _g624._g644(ref line, typeArgumentList[0], ElementKind.ListType, openBrace, ref closeBrace);
@@ -699,12 +699,12 @@ internal sealed partial class MainPass
                         string displayName;
                         if (isGeneric)
                         {
-                            displayName = ExpressionHelper._g2797(declaringType) + typeArguments;
+                            displayName = ExpressionHelper.RemoveAliasQualifier(declaringType) + typeArguments;
 
                             declaringType += typeArguments;
                         }
                         else
-                            displayName = ExpressionHelper._g2797(declaringType);
+                            displayName = ExpressionHelper.RemoveAliasQualifier(declaringType);
 
                         if (StringHelper.IndexOf(implementsClause, displayName + "." + eventName) == -1)
                         {
@@ -817,7 +817,7 @@ internal sealed partial class MainPass
 
                     string target = ExpressionHelper.GetPrecedingExpression(line, index, ExpressionOptions.None);
 
-                    if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(target))
+                    if (TypeNameHelper.IsStringExpression(target))
                     {
                         int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 

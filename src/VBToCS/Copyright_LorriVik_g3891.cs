@@ -137,7 +137,7 @@ internal sealed partial class MainPass
 
 
 		pendingText = "";
-		context.BlockStack.Push(new Copyright_LorriVik_g3656(objectType, StringHelper.GetIndent(line), null));
+		context.BlockStack.Push(new OpenBlock(objectType, StringHelper.GetIndent(line), null));
 	}
 
 	private static void _g3924(ref string line, List<string> lines, int lineIndex, out bool hasPendingAttribute, out string pendingAttribute, out string trailingText, out bool attributeOnly, out string extraText)
@@ -252,7 +252,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3927(ref string line, MainPass context, StringBuilder output, List<string> lines, int lineIndex, bool hasPendingAttribute, string pendingAttribute, ref string pendingText, out bool declarationFlag, out bool expanded, out bool removeLine, _g2537 blockInfo)
+	private static void _g3927(ref string line, MainPass context, StringBuilder output, List<string> lines, int lineIndex, bool hasPendingAttribute, string pendingAttribute, ref string pendingText, out bool declarationFlag, out bool expanded, out bool removeLine, DirectiveState blockInfo)
 	{
 		declarationFlag = false;
 		expanded = false;
@@ -424,7 +424,7 @@ internal sealed partial class MainPass
 
 		List<string> typeParameterNames;
 		Dictionary<string, List<string>> typeParameterStringsByName;
-		DeclarationAnalyzer.GetTypeParameters(GenericArguments._g2177(line), out typeParameterNames, out typeParameterStringsByName);
+		DeclarationAnalyzer.GetTypeParameters(GenericArguments.GetTypeParameterClause(line), out typeParameterNames, out typeParameterStringsByName);
 
 
 		List<_g3612> interfaceNames = new List<_g3612>();
@@ -454,12 +454,12 @@ internal sealed partial class MainPass
 			}
 
 			isPreviouslyAmbiguous = true;
-			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ModuleBlock, StringHelper.GetIndent(line), null);
+			OpenBlock blockType = new OpenBlock(BlockType.ModuleBlock, StringHelper.GetIndent(line), null);
 			context.BlockStack.Push(blockType);
 		}
 		else
 		{
-			Copyright_LorriVik_g3656 blockType = new Copyright_LorriVik_g3656(BlockType.ClassBlock, StringHelper.GetIndent(line), null);
+			OpenBlock blockType = new OpenBlock(BlockType.ClassBlock, StringHelper.GetIndent(line), null);
 			context.BlockStack.Push(blockType);
 		}
 
@@ -505,14 +505,14 @@ internal sealed partial class MainPass
 							string declarationArgs;
 							if (UserSymbolTracker.Instance.CountEventsNamed(eventName_Raw) == 0 && TryResolveMember(visibility, eventName_Raw, classDimensions, out implementedInterface, out declarationArgs))
 							{
-								string simpleInterfaceName = ExpressionHelper._g2797(interfaceName);
+								string simpleInterfaceName = ExpressionHelper.RemoveAliasQualifier(interfaceName);
 								if (implementedInterface.Length > 0)
 								{
 									if (implementedInterface == simpleInterfaceName || implementedInterface == interfaceName)
 									{
 										continue;
 									}
-									if (Copyright_LorriVik_g3076._g3179(implementedInterface, interfaceName))
+									if (TypeNameHelper.NamesMatch(implementedInterface, interfaceName))
 									{
 										continue;
 									}
@@ -527,7 +527,7 @@ internal sealed partial class MainPass
 								{
 									fullInterfaceName = interfaceName;
 								}
-								else if (Copyright_LorriVik_g3076._g3179(simpleInterfaceName, interfaceName))
+								else if (TypeNameHelper.NamesMatch(simpleInterfaceName, interfaceName))
 								{
 									fullInterfaceName = simpleInterfaceName;
 								}
@@ -575,14 +575,14 @@ internal sealed partial class MainPass
 							string implementedInterface;
 							if (UserSymbolTracker.Instance.TryGetMethod(visibility, eventName_Raw, out implementedInterface) || CSConvert.Converter.IsKnownMember(visibility, eventName_Raw, classDimensions))
 							{
-								string simpleInterfaceName = ExpressionHelper._g2797(interfaceName);
+								string simpleInterfaceName = ExpressionHelper.RemoveAliasQualifier(interfaceName);
 								if (implementedInterface.Length > 0)
 								{
 									if (implementedInterface == simpleInterfaceName || implementedInterface == interfaceName)
 									{
 										continue;
 									}
-									if (Copyright_LorriVik_g3076._g3179(implementedInterface, interfaceName))
+									if (TypeNameHelper.NamesMatch(implementedInterface, interfaceName))
 									{
 										continue;
 									}
@@ -597,7 +597,7 @@ internal sealed partial class MainPass
 								{
 									fullInterfaceName = interfaceName;
 								}
-								else if (Copyright_LorriVik_g3076._g3179(simpleInterfaceName, interfaceName))
+								else if (TypeNameHelper.NamesMatch(simpleInterfaceName, interfaceName))
 								{
 									fullInterfaceName = simpleInterfaceName;
 								}
@@ -767,21 +767,21 @@ internal sealed partial class MainPass
 
 		string rect;
 
-		Copyright_LorriVik_g3656 blockType;
+		OpenBlock blockType;
 		if (isWhileBlock)
 		{
-			blockType = new Copyright_LorriVik_g3656(BlockType.WhileBlock, StringHelper.GetIndent(line), null);
+			blockType = new OpenBlock(BlockType.WhileBlock, StringHelper.GetIndent(line), null);
 
 			LoopConverter.ConvertForToWhile(ref line, output, context, out rect);
 		}
 		else
 		{
 			rect = "";
-			blockType = new Copyright_LorriVik_g3656(BlockType.ForBlock, StringHelper.GetIndent(line), null);
+			blockType = new OpenBlock(BlockType.ForBlock, StringHelper.GetIndent(line), null);
 		}
 
 
-		blockType._g3669(trailingComment, forCommentIntro, rect);
+		blockType.SetLoopClosing(trailingComment, forCommentIntro, rect);
 		context.BlockStack.Push(blockType);
 	}
 }

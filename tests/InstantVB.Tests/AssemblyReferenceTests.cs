@@ -13,7 +13,7 @@ public class AssemblyReferenceTests
 	[Fact]
 	public void FrameworkAssemblyTypesMembersAndExtensionMethodsBecomeKnown()
 	{
-		AssemblyReferences shared = CSConvert.Converter._g108;
+		AssemblyReferences shared = CSConvert.Converter.FrameworkReferences;
 		// a project conversion keeps the framework set it read
 		shared.Clear();
 		try
@@ -31,7 +31,7 @@ public class AssemblyReferenceTests
 			Assert.True(CSConvert.Converter.MatchesSecondaryName("System.Linq.Enumerable"));
 			Assert.True(CSConvert.Converter.IsKnownType("Stream"));
 			Assert.False(CSConvert.Converter.IsKnownType("NoSuchTypeAnywhere"));
-			Assert.NotNull(CSConvert.Converter._g113("System.Collections.Generic.List", 1));
+			Assert.NotNull(CSConvert.Converter.FindFrameworkType("System.Collections.Generic.List", 1));
 
 			// an overridable method of a class that is not sealed
 			Assert.True(CSConvert.Converter.IsKnownMember("System.IO.Stream", "Read", 0));

@@ -182,7 +182,7 @@ namespace Demo
 	[Fact]
 	public void ImportsOfTheFileAreKnownInTheMainPass()
 	{
-		AssemblyReferences shared = CSConvert.Converter._g108;
+		AssemblyReferences shared = CSConvert.Converter.FrameworkReferences;
 		try
 		{
 			string error = "";

@@ -57,7 +57,7 @@ internal sealed partial class MainPass
 							typeArgs = "";
 						}
 
-						if (ExpressionHelper.Copyright_LorriVik_g2806(ref line, ref foundPosition, ref classPos2, out startPos, out setPos))
+						if (ExpressionHelper.FindObjectCreationExtent(ref line, ref foundPosition, ref classPos2, out startPos, out setPos))
 						{
 							TypeConversionInfo conversion = new TypeConversionInfo(TypeNameConversion.ConvertTypeName(expression), typeArgs, "", new TypeReference(), false);
 
@@ -134,12 +134,12 @@ internal sealed partial class MainPass
 							}
 						}
 
-						if (exprs.Length == 1 && exprs[0].Trim().IndexOf(' ') == -1 && !ExpressionHelper._g2777(exprs[0].Trim()))
+						if (exprs.Length == 1 && exprs[0].Trim().IndexOf(' ') == -1 && !ExpressionHelper.IsValueArgument(exprs[0].Trim()))
 						{
 							line = line.Insert(pos + 1, VBKeywords.AddressOf + " ");
 							invalidCodeFixed = true;
 						}
-						else if (exprs.Length == 2 && exprs[0].Trim().IndexOf(' ') == -1 && exprs[1].Trim().IndexOf(' ') == -1 && !ExpressionHelper._g2777(exprs[1].Trim()))
+						else if (exprs.Length == 2 && exprs[0].Trim().IndexOf(' ') == -1 && exprs[1].Trim().IndexOf(' ') == -1 && !ExpressionHelper.IsValueArgument(exprs[1].Trim()))
 						{
 							string secondParam = exprs[0].Trim() + ", " + VBKeywords.AddressOf + " " + exprs[1].Trim();
 							line = StringHelper.ReplaceRange(line, pos + 1, expressionInsideParentheses.Length, secondParam);
@@ -210,8 +210,8 @@ internal sealed partial class MainPass
 
 				if (expr.Length > 0)
 				{
-					DataType elementType = Copyright_LorriVik_g3076._g3139(expr);
-					if (Copyright_LorriVik_g3076._g3130(elementType) && elementType != DataType.Decimal || elementType == DataType.Char)
+					DataType elementType = TypeNameHelper.GetDataType(expr);
+					if (TypeNameHelper.IsNumericType(elementType) && elementType != DataType.Decimal || elementType == DataType.Char)
 					{
 						line = StringHelper.ReplaceRange(line, foundPosition, 1 + rightParenPos - foundPosition, "Len(New " + expr + "())");
 						noConversionAvailable = false;
@@ -251,7 +251,7 @@ internal sealed partial class MainPass
 							if (splitArgs.Length > 1)
 							{
 								string firstArg = splitArgs[0].Trim();
-								if (Copyright_LorriVik_g3076.Copyright_LorriVik_g3121(firstArg))
+								if (TypeNameHelper.IsStringExpression(firstArg))
 								{
 									if (firstArg[0] == '"' && StringHelper.EndsWith(firstArg, "Properties.Resources\""))
 									{
@@ -455,10 +455,10 @@ internal sealed partial class MainPass
 			isContinue = true;
 
 			string forLoopName = "";
-			Copyright_LorriVik_g3656 block = _g3993(converter.BlockStack);
+			OpenBlock block = _g3993(converter.BlockStack);
 			if (block != null)
 			{
-				switch (block._g3662)
+				switch (block.BlockType)
 				{
 					case BlockType.ForBlock:
 					case BlockType.ForEachBlock:
@@ -514,10 +514,10 @@ internal sealed partial class MainPass
 		else if (trimmedLine == CSharpKeywords.Break)
 		{
 			string forLoopName = "";
-			Copyright_LorriVik_g3656 block = _g3994(converter.BlockStack);
+			OpenBlock block = _g3994(converter.BlockStack);
 			if (block != null)
 			{
-				switch (block._g3662)
+				switch (block.BlockType)
 				{
 					case BlockType.ForBlock:
 					case BlockType.ForEachBlock:
@@ -650,7 +650,7 @@ internal sealed partial class MainPass
 			if (BracketHelper.FindOpeningAngle(line, foundPosition + 2) <= -1)
 			{
 				string variable = ExpressionHelper.GetPrecedingExpression(line, foundPosition, ExpressionOptions.None).Trim();
-				string type = Copyright_LorriVik_g3076._g2699(variable, false);
+				string type = TypeNameHelper.GetExpressionVBType(variable, false);
 				int leftPos = StringHelper.LastIndexOf(line, variable, foundPosition);
 				string expression;
 				string function;
@@ -759,7 +759,7 @@ internal sealed partial class MainPass
 						{
 							string name;
 							string dimension, range;
-							if (!Copyright_LorriVik_g3076._g143(StringHelper.Split(initializerContent, ',', false)[0].Trim(), out name, out dimension, out range, false, false))
+							if (!TypeNameHelper.TryGetExpressionType(StringHelper.Split(initializerContent, ',', false)[0].Trim(), out name, out dimension, out range, false, false))
 							{
 								// It's a generic list, so derive the type from the preceding type argument
 								if (StringHelper.EndsWith(StringHelper.RemoveWhitespace(line.Substring(0, foundPosition)), ">("))
@@ -768,7 +768,7 @@ internal sealed partial class MainPass
 									int argsStartPos = BracketHelper.FindOpeningBracket(line, argsEndPos);
 									if (argsStartPos > -1)
 									{
-										if (ExpressionHelper._g2773(IdentifierHelper.GetQualifiedWordBefore(line, argsStartPos - 1)))
+										if (ExpressionHelper.IsIndexedCollection(IdentifierHelper.GetQualifiedWordBefore(line, argsStartPos - 1)))
 										{
 											name = BracketHelper.GetTrimmedContents(line, argsStartPos, argsEndPos);
 										}
@@ -797,7 +797,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3990(ref string line, System.Text.StringBuilder builder, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, _g2537 context)
+	private static void _g3990(ref string line, System.Text.StringBuilder builder, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, DirectiveState context)
 	{
 		int foundPosition = -1;
 		while ((foundPosition = StringHelper.IndexOfCode(line, '(', foundPosition + 1)) > -1)
@@ -857,7 +857,7 @@ internal sealed partial class MainPass
 							_g2752 statementKind = ExpressionHelper.Find_Statement_Position(line);
 							bool handled;
 
-							ExpressionHelper.Copyright_LorriVik_g2831(ref line, statementKind, builder, lineStr, lines, lineIndex, out handled, converter, "", context);
+							ExpressionHelper.InsertConvertedStatement(ref line, statementKind, builder, lineStr, lines, lineIndex, out handled, converter, "", context);
 
 							foundPosition = line.LastIndexOf('(', foundPosition);
 							pos = BracketHelper.FindClosingBracket(line, foundPosition);

@@ -4,7 +4,7 @@ using System.Text;
 
 internal sealed partial class MainPass
 {
-	private static void _g3957(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int lineIndex, MainPass converter, _g2537 context)
+	private static void _g3957(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int lineIndex, MainPass converter, DirectiveState context)
 	{
 		bool reportUnconverted = false;
 		if (line.IndexOf('=') > -1 && StringHelper.StartsWithAt(line, 0, '(', true))
@@ -26,7 +26,7 @@ internal sealed partial class MainPass
 							string assignment = target + " = " + value;
 							_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 							assignment = Convert(assignment, true, null, false);
-							ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
+							ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
 							line = StringHelper.GetIndent(line) + value + line.Substring(closeParen + 1);
 							Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 							return;
@@ -137,7 +137,7 @@ internal sealed partial class MainPass
 								target = ExpressionHelper.GetPrecedingExpression(line, equalsPos, ExpressionOptions.None).Trim();
 								assignmentOperator = "=";
 							}
-							if (!ExpressionHelper._g2823(target))
+							if (!ExpressionHelper.NeedsParentheses(target))
 							{
 								string value = ExpressionHelper.GetFollowingExpression(line, equalsPos, ExpressionOptions.None).Trim();
 								int targetPos = StringHelper.LastIndexOf(line, target, equalsPos - 1);
@@ -188,7 +188,7 @@ internal sealed partial class MainPass
 									string trimmed = extractedLine.TrimEnd('\r');
 									if (trimmed.Length > 0)
 									{
-										ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, trimmed, lines, lineIndex, out var _, converter, extracted, context);
+										ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, trimmed, lines, lineIndex, out var _, converter, extracted, context);
 									}
 								}
 								if (App.IsCancelled)
@@ -207,12 +207,12 @@ internal sealed partial class MainPass
 				{
 					string switchExpression = line.Substring(0, equalsPos).Trim().Substring(VBKeywords.SelectCase.Length)
 						.Trim();
-					if (!ExpressionHelper._g2823(switchExpression))
+					if (!ExpressionHelper.NeedsParentheses(switchExpression))
 					{
 						string assignment = switchExpression + " = " + line.Substring(equalsPos + 1).TrimStart();
 						_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 						assignment = Convert(assignment, true, null, false);
-						ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
+						ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
 						line = StringHelper.GetIndent(line) + "Select Case " + switchExpression;
 						Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 						return;
@@ -240,7 +240,7 @@ internal sealed partial class MainPass
 									{
 										bool handled = false;
 										_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
-										ExpressionHelper._g2832(ref line, blockType, lines, lineIndex, firstAssignment, ref handled, true);
+										ExpressionHelper.InsertSourceStatement(ref line, blockType, lines, lineIndex, firstAssignment, ref handled, true);
 									}
 									Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 									return;
@@ -287,7 +287,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3958(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, _g2537 context)
+	private static void _g3958(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, DirectiveState context)
 	{
 		int isPos = line.Length;
 		while (isPos > 0 && (isPos = StringHelper.LastIndexOfWholeWord(line, "is", isPos - 1, true)) > -1)
@@ -377,7 +377,7 @@ internal sealed partial class MainPass
 									line = line.Remove(variablePos, variableName.Length);
 									string declaration = patternType + " " + variableName + " = (" + patternType + ")" + trimmedOperand + ";";
 									bool handled = false;
-									ExpressionHelper._g2832(ref line, blockType, lines, lineIndex, declaration, ref handled, false);
+									ExpressionHelper.InsertSourceStatement(ref line, blockType, lines, lineIndex, declaration, ref handled, false);
 									declared = true;
 								}
 								else
@@ -393,7 +393,7 @@ internal sealed partial class MainPass
 										testDeclaration = "bool " + tempName + " = " + operand.Trim() + " is " + patternType.Trim();
 									}
 									string convertedTest = Convert(testDeclaration, true, converter, false);
-									ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, convertedTest, lines, lineIndex, out var insertedIf, converter, "", context);
+									ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, convertedTest, lines, lineIndex, out var insertedIf, converter, "", context);
 									if (insertedIf)
 									{
 										blockType = _g2752.IfBlock;
@@ -408,14 +408,14 @@ internal sealed partial class MainPass
 										variableDeclaration = patternType + " " + variableName + " = " + tempName + " ? (" + patternType.Trim() + ")" + trimmedOperand + " : Nothing;";
 									}
 									string convertedDeclaration = Convert(variableDeclaration, true, converter, false);
-									ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, convertedDeclaration, lines, lineIndex, out insertedIf, converter, "", context);
+									ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, convertedDeclaration, lines, lineIndex, out insertedIf, converter, "", context);
 									int operandPos = StringHelper.LastIndexOf(line, operand.Trim(), isPos);
 									variablePos = StringHelper.IndexOf(line, variableName, afterType);
 									afterVariable = variablePos + variableName.Length;
 									line = StringHelper.ReplaceRange(line, operandPos, afterVariable - operandPos, tempName);
 									ExpressionHelper.SplitTypeName(patternType, out var typePart, out var boundsPart, out var extraPart);
 									string convertedType = TypeNameConversion.ConvertTypeName(typePart);
-									string lowerBoundLeftExpr = GenericArguments.Copyright_LorriVik_g2176(boundsPart);
+									string lowerBoundLeftExpr = GenericArguments.ConvertToVB(boundsPart);
 									UserSymbolTracker.Instance.TrackLocal(variableName, false, convertedType, converter.BlockStack.Count, false, lowerBoundLeftExpr, extraPart, true, converter.MemberName, converter.CurrentTypeName.Length > 0, false);
 									continue;
 								}
@@ -509,7 +509,7 @@ internal sealed partial class MainPass
 		converted = true;
 	}
 
-	private static void _g3960(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, _g2537 context)
+	private static void _g3960(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, DirectiveState context)
 	{
 		string[] operators = new string[2] { "+", "-" };
 		foreach (string op in operators)
@@ -614,7 +614,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3962(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, _g2537 context)
+	private static void _g3962(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, DirectiveState context)
 	{
 		if (operatorPos > 0)
 		{
@@ -678,7 +678,7 @@ internal sealed partial class MainPass
 				string statement = $"{operand} {op}= 1";
 				_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
 				statement = Convert(statement, true, null, false);
-				ExpressionHelper.Copyright_LorriVik_g2831(ref line, blockType, output, statement, lines, lineIndex, out var _, converter, statement, context);
+				ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, statement, lines, lineIndex, out var _, converter, statement, context);
 				Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 			}
 		}
@@ -746,7 +746,7 @@ internal sealed partial class MainPass
 				line = line.Remove(operatorPos, 2);
 				bool handled = false;
 				_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
-				ExpressionHelper._g2832(ref line, blockType, lines, lineIndex, $"{operand} {op}= 1;", ref handled, true);
+				ExpressionHelper.InsertSourceStatement(ref line, blockType, lines, lineIndex, $"{operand} {op}= 1;", ref handled, true);
 				Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 			}
 		}

@@ -5,7 +5,7 @@ using System.Text;
 
 internal sealed partial class MainPass
 {
-	private static void _g3930(ref string line, MainPass state, out bool isBraceLine, out bool skipLine, bool suppressFlush, StringBuilder output, List<string> lines, int lineIndex, ref int position, ref string pendingComment, ref bool modified, _g2537 context)
+	private static void _g3930(ref string line, MainPass state, out bool isBraceLine, out bool skipLine, bool suppressFlush, StringBuilder output, List<string> lines, int lineIndex, ref int position, ref string pendingComment, ref bool modified, DirectiveState context)
 	{
 		skipLine = false;
 		bool isTry, isCatch, isFinally, isGet, isSet, isElse, isDoWhile, isChecked, isUnchecked, isUnsafe, isOpeningBrace, isClosingBrace, needsKeywordRewrite, emitsPendingText, isEventAdd, isEventRemove;
@@ -18,36 +18,36 @@ internal sealed partial class MainPass
 		line = line.TrimEnd(new char[] {';', ' '});
 		if (isOpeningBrace)
 		{
-			Copyright_LorriVik_g3656 topBlock;
+			OpenBlock topBlock;
 			if (state.BlockStack.Count > 0)
 			{
 				topBlock = state.BlockStack.Peek();
 			}
 			else
 			{
-				topBlock = new Copyright_LorriVik_g3656(BlockType.UnknownBlock, "", null);
+				topBlock = new OpenBlock(BlockType.UnknownBlock, "", null);
 			}
 
-			if (state.BlockStack.Count > 0 && topBlock._g3663 != _g777.WaitingForClosingBrace && (topBlock._g3662 == BlockType.CheckedBlock || topBlock._g3662 == BlockType.UncheckedBlock || topBlock._g3662 == BlockType.FixedBlock))
+			if (state.BlockStack.Count > 0 && topBlock.State != _g777.WaitingForClosingBrace && (topBlock.BlockType == BlockType.CheckedBlock || topBlock.BlockType == BlockType.UncheckedBlock || topBlock.BlockType == BlockType.FixedBlock))
 			{
-				topBlock._g3665();
+				topBlock.SetWaitingForClosingBrace();
 			}
-			else if (state.BlockStack.Count == 0 || topBlock._g3663 != _g777.WaitingForOpeningBrace)
+			else if (state.BlockStack.Count == 0 || topBlock.State != _g777.WaitingForOpeningBrace)
 			{
-				if (!state._isLambdaBody || (state.BlockStack.Count > 0 && topBlock._g3662 == BlockType.SwitchBlock))
+				if (!state._isLambdaBody || (state.BlockStack.Count > 0 && topBlock.BlockType == BlockType.SwitchBlock))
 				{
-					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.UnknownBlock, _g777.WaitingForClosingBrace, StringHelper.GetIndent(line)));
+					state.BlockStack.Push(new OpenBlock(BlockType.UnknownBlock, _g777.WaitingForClosingBrace, StringHelper.GetIndent(line)));
 				}
 				else if (state._isLambdaBody)
 				{
 					string indent = StringHelper.GetIndent(line);
-					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, _g777.WaitingForClosingBrace, indent));
+					state.BlockStack.Push(new OpenBlock(BlockType.IfBlock, _g777.WaitingForClosingBrace, indent));
 					output.Append("\r\n" + indent + VBKeywords.If + " True " + VBKeywords.Then);
 				}
 			}
-			else if (topBlock._g3663 == _g777.WaitingForOpeningBrace)
+			else if (topBlock.State == _g777.WaitingForOpeningBrace)
 			{
-				topBlock._g3665();
+				topBlock.SetWaitingForClosingBrace();
 			}
 
 			if (pendingComment.Length > 0)
@@ -62,7 +62,7 @@ internal sealed partial class MainPass
 			if (state.BlockStack.Count > 0)
 			{
 				bool closedClass, closedStruct, closedModule, closedMember, closedInterface, closedEventBlock, closedNamespace, needsRaiseMethod;
-				Copyright_LorriVik_g3656 closedBlock = MainPass._g3992(state, lines, lineIndex, true, out closedClass, out closedStruct, out closedModule, out closedMember, out closedInterface, out closedEventBlock, out closedNamespace, out needsRaiseMethod);
+				OpenBlock closedBlock = MainPass._g3992(state, lines, lineIndex, true, out closedClass, out closedStruct, out closedModule, out closedMember, out closedInterface, out closedEventBlock, out closedNamespace, out needsRaiseMethod);
 				if (closedEventBlock)
 				{
 					MainPass._g3922(state);
@@ -225,7 +225,7 @@ internal sealed partial class MainPass
 
 				if (closedBlock != null)
 				{
-					closedBlock.Copyright_LorriVik_g3671(lines, lineIndex, output, context, ref pendingComment);
+					closedBlock.WriteClosingLine(lines, lineIndex, output, context, ref pendingComment);
 				}
 
 				UserSymbolTracker.Instance.TrimLocals(state.BlockStack.Count + 1);
@@ -242,10 +242,10 @@ internal sealed partial class MainPass
 			{
 				if (emitsPendingText)
 				{
-					Copyright_LorriVik_g3656 pendingBlock = _g3993(state.BlockStack);
-					if (pendingBlock != null && pendingBlock._g3664.Length > 0)
+					OpenBlock pendingBlock = _g3993(state.BlockStack);
+					if (pendingBlock != null && pendingBlock.WhileFooter.Length > 0)
 					{
-						output.Append("\r\n" + StringHelper.GetIndent(line) + pendingBlock._g3664.TrimStart());
+						output.Append("\r\n" + StringHelper.GetIndent(line) + pendingBlock.WhileFooter.TrimStart());
 					}
 				}
 
@@ -260,9 +260,9 @@ internal sealed partial class MainPass
 							return;
 						}
 
-						Copyright_LorriVik_g3656[] openBlocks = state.BlockStack.ToArray();
-						Copyright_LorriVik_g3656 innerBlock = openBlocks[0];
-						Copyright_LorriVik_g3656 outerBlock;
+						OpenBlock[] openBlocks = state.BlockStack.ToArray();
+						OpenBlock innerBlock = openBlocks[0];
+						OpenBlock outerBlock;
 						if (state.BlockStack.Count > 1)
 						{
 							outerBlock = openBlocks[1];
@@ -272,13 +272,13 @@ internal sealed partial class MainPass
 							outerBlock = null;
 						}
 
-						if (innerBlock._g3662 == BlockType.SwitchBlock && innerBlock._g3663 == _g777.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
+						if (innerBlock.BlockType == BlockType.SwitchBlock && innerBlock.State == _g777.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
 						{
 							skipLine = true;
 							return;
 						}
 
-						if (outerBlock != null && outerBlock._g3662 == BlockType.SwitchBlock && outerBlock._g3663 == _g777.WaitingForClosingBrace && innerBlock._g3662 == BlockType.UnknownBlock && innerBlock._g3663 == _g777.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
+						if (outerBlock != null && outerBlock.BlockType == BlockType.SwitchBlock && outerBlock.State == _g777.WaitingForClosingBrace && innerBlock.BlockType == BlockType.UnknownBlock && innerBlock.State == _g777.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
 						{
 							skipLine = true;
 							return;
@@ -295,34 +295,34 @@ internal sealed partial class MainPass
 				int previousIndex = ExpressionHelper.FindPreviousCodeLine(lines, lineIndex - 1);
 				if (previousIndex > -1 && StringHelper.StartsWithAt(lines[previousIndex], 0, "#If ", true, true))
 				{
-					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), null));
+					state.BlockStack.Push(new OpenBlock(BlockType.ElseBlock, StringHelper.GetIndent(line), null));
 					return;
 				}
 
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseBlock, StringHelper.GetIndent(line), context));
+				state.BlockStack.Push(new OpenBlock(BlockType.ElseBlock, StringHelper.GetIndent(line), context));
 			}
 			else if (isTry)
 			{
 				state._isLambdaBody = true;
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.TryBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new OpenBlock(BlockType.TryBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isCatch)
 			{
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.CatchBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new OpenBlock(BlockType.CatchBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isFinally)
 			{
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.FinallyBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new OpenBlock(BlockType.FinallyBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isGet)
 			{
 				state._isLambdaBody = true;
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.GetBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new OpenBlock(BlockType.GetBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isSet)
 			{
 				state._isLambdaBody = true;
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.SetBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new OpenBlock(BlockType.SetBlock, StringHelper.GetIndent(line), null));
 				string propertyType;
 				string arraySuffix = "";
 				if (StringHelper.EndsWith(state.CurrentTypeName, ']'))
@@ -377,19 +377,19 @@ internal sealed partial class MainPass
 			{
 				state._isLambdaBody = true;
 				Copyright_LorriVik_g816.Copyright_LorriVik_g831(lines, lineIndex);
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.DoWhileBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new OpenBlock(BlockType.DoWhileBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isChecked)
 			{
 				state._isLambdaBody = true;
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.CheckedBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new OpenBlock(BlockType.CheckedBlock, StringHelper.GetIndent(line), null));
 				Notes.Add(ControlFlags.CheckedBlock);
 				line = CodeComments.CommentOut(line);
 			}
 			else if (isUnchecked)
 			{
 				state._isLambdaBody = true;
-				state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.UncheckedBlock, StringHelper.GetIndent(line), null));
+				state.BlockStack.Push(new OpenBlock(BlockType.UncheckedBlock, StringHelper.GetIndent(line), null));
 				Notes.Add(ControlFlags.UncheckedBlock);
 				line = CodeComments.CommentOut(line);
 			}
@@ -423,12 +423,12 @@ internal sealed partial class MainPass
 				if (isEventAdd)
 				{
 					line = StringHelper.Replace(line, "add", VBKeywords.AddHandler + parameterClause, false, true);
-					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.EventAddHandlerBlock, StringHelper.GetIndent(line), null));
+					state.BlockStack.Push(new OpenBlock(BlockType.EventAddHandlerBlock, StringHelper.GetIndent(line), null));
 				}
 				else if (isEventRemove)
 				{
 					line = StringHelper.Replace(line, "remove", VBKeywords.RemoveHandler + parameterClause, false, true);
-					state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.EventRemoveHandlerBlock, StringHelper.GetIndent(line), null));
+					state.BlockStack.Push(new OpenBlock(BlockType.EventRemoveHandlerBlock, StringHelper.GetIndent(line), null));
 				}
 			}
 		}
@@ -456,7 +456,7 @@ internal sealed partial class MainPass
 		line = StringHelper.Replace(line, "namespace", "Namespace", false, true);
 		state._pendingText = line.Trim().Substring("namespace".Length).Trim();
 		TypeScope.Instance.OpenNamespace(state._pendingText);
-		state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.NamespaceBlock, StringHelper.GetIndent(line), null));
+		state.BlockStack.Push(new OpenBlock(BlockType.NamespaceBlock, StringHelper.GetIndent(line), null));
 		if (!Conversion.Session.IsWebConversion && state._isSingleLine && Options.ConversionOptions.RemoveXamlProjectClassNamespaces && SharedProjectFileConversion.Instance.XamlProjectClass.Length > 0)
 		{
 			output.Append("\r\nEnd Namespace\r\n");
@@ -600,7 +600,7 @@ internal sealed partial class MainPass
 
 		List<string> typeParameters;
 		Dictionary<string, List<string>> constraints;
-		DeclarationAnalyzer.GetTypeParameters(GenericArguments._g2177(line), out typeParameters, out constraints);
+		DeclarationAnalyzer.GetTypeParameters(GenericArguments.GetTypeParameterClause(line), out typeParameters, out constraints);
 
 		state._currentLine = DeclarationAnalyzer.GetInterfaceName(line);
 		ProjectType typeInfo = FindStructType(state._currentLine, typeParameters);
@@ -608,7 +608,7 @@ internal sealed partial class MainPass
 		string extraText;
 		_g1250._g1253(ref line, typeInfo, out extraText);
 
-		state.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.InterfaceBlock, StringHelper.GetIndent(line), null));
+		state.BlockStack.Push(new OpenBlock(BlockType.InterfaceBlock, StringHelper.GetIndent(line), null));
 		if (extraText.Length > 0)
 		{
 			trailingText = trailingText + "\r\n" + StringHelper.GetIndent(line) + Indentation.Unit + extraText;

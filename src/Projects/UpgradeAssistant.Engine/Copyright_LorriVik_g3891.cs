@@ -22,7 +22,7 @@ internal sealed partial class MainPass
 		Stack<TypeScope> Visiting = new Stack<TypeScope>();
 
 		List<string> Lines = new List<string>(StringHelper.SplitLines(code));
-		_g2537 CommentTracker = new _g2537();
+		DirectiveState CommentTracker = new DirectiveState();
 
 		bool TrackVariables;
 		int line;
@@ -157,7 +157,7 @@ internal sealed partial class MainPass
 							StatementsCS.GetPreprocessorStatements(ref theLine);
 						}
 
-						CommentTracker._g2548(theLine.TrimStart());
+						CommentTracker.ApplyDirective(theLine.TrimStart());
 						ProcessDirective(theLine.TrimStart(), CVMs, ref cvm, Visiting);
 						return true;
 					}
@@ -170,7 +170,7 @@ internal sealed partial class MainPass
 					if (theLine.IndexOf('(') > -1 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine), "fixed("))
 					{
 						cvm._isLambdaBody = true;
-						cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.FixedBlock, StringHelper.GetIndent(theLine), null));
+						cvm.BlockStack.Push(new OpenBlock(BlockType.FixedBlock, StringHelper.GetIndent(theLine), null));
 						Notes.Add(ControlFlags.FixedBlock);
 						theLine = CodeComments.CommentOut(theLine);
 						return true;
@@ -472,7 +472,7 @@ internal sealed partial class MainPass
 								cvm._hasPendingLine = true;
 								cvm._isContinuation = true;
 								_g1250._g1254(ref theLine);
-								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
+								cvm.BlockStack.Push(new OpenBlock(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
 								break;
 							case StatementType.EventDeclaration:
 								SplitEventDeclarators(ref theLine, Lines, line);
@@ -515,7 +515,7 @@ internal sealed partial class MainPass
 
 								_g3969(ref theLine, cvm, false, true, Lines, line);
 
-								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.CustomEventBlock, StringHelper.GetIndent(theLine), null));
+								cvm.BlockStack.Push(new OpenBlock(BlockType.CustomEventBlock, StringHelper.GetIndent(theLine), null));
 
 								break;
 							case StatementType.FieldDeclaration:
@@ -640,11 +640,11 @@ internal sealed partial class MainPass
 							int ifPos = ExpressionHelper.FindPreviousCodeLine(Lines, line - 1);
 							if (ifPos > -1 && StringHelper.StartsWithAt(Lines[ifPos], 0, "#Else", true, true))
 							{
-								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), null));
+								cvm.BlockStack.Push(new OpenBlock(BlockType.IfBlock, StringHelper.GetIndent(theLine), null));
 							}
 							else
 							{
-								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.IfBlock, StringHelper.GetIndent(theLine), CommentTracker));
+								cvm.BlockStack.Push(new OpenBlock(BlockType.IfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
 						else if (IsElseIf(theLine))
@@ -657,11 +657,11 @@ internal sealed partial class MainPass
 							int ifPos = ExpressionHelper.FindPreviousCodeLine(Lines, line - 1);
 							if (ifPos > -1 && StringHelper.StartsWithAt(Lines[ifPos], 0, "#If ", true, true))
 							{
-								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), null));
+								cvm.BlockStack.Push(new OpenBlock(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), null));
 							}
 							else
 							{
-								cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
+								cvm.BlockStack.Push(new OpenBlock(BlockType.ElseIfBlock, StringHelper.GetIndent(theLine), CommentTracker));
 							}
 						}
 						else if (IsFor(theLine))
@@ -680,9 +680,9 @@ internal sealed partial class MainPass
 							RemoveOpeningBrace(Lines, line);
 							LoopConverter.ConvertForEach(ref theLine, cvm.BlockStack.Count, out string GetKeyword, out string SetKeyword);
 
-							Copyright_LorriVik_g3656 cvmsc = new Copyright_LorriVik_g3656(BlockType.ForEachBlock, StringHelper.GetIndent(theLine), null);
+							OpenBlock cvmsc = new OpenBlock(BlockType.ForEachBlock, StringHelper.GetIndent(theLine), null);
 
-							cvmsc._g3670(SetKeyword, GetKeyword);
+							cvmsc.SetNextClosing(SetKeyword, GetKeyword);
 							cvm.BlockStack.Push(cvmsc);
 							if (awaitForEach)
 							{
@@ -704,16 +704,16 @@ internal sealed partial class MainPass
 								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + " (", rep, false, true);
 								theLine = StringHelper.Replace(theLine, CSharpKeywords.While + "(", rep, false, true);
 								theLine = theLine.Remove(theLine.Length - 1, 1);
-								Copyright_LorriVik_g3656 cvmsc = new Copyright_LorriVik_g3656(BlockType.WhileBlock, StringHelper.GetIndent(theLine), null);
+								OpenBlock cvmsc = new OpenBlock(BlockType.WhileBlock, StringHelper.GetIndent(theLine), null);
 								cvm.BlockStack.Push(cvmsc);
 							}
 							else if (isDoWhileEnd && cvm.BlockStack.Count > 0)
 							{
-								Copyright_LorriVik_g3656 MyCVMStackContainer = cvm.BlockStack.Peek();
-								if (MyCVMStackContainer._g3662 == BlockType.DoWhileBlock)
+								OpenBlock MyCVMStackContainer = cvm.BlockStack.Peek();
+								if (MyCVMStackContainer.BlockType == BlockType.DoWhileBlock)
 								{
 									changedToEndIf = true;
-									LoopConverter.ConvertLoopWhile(ref theLine, StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine.TrimStart()), "}while"), MyCVMStackContainer._g3664, Converted);
+									LoopConverter.ConvertLoopWhile(ref theLine, StringHelper.StartsWith(StringHelper.RemoveWhitespace(theLine.TrimStart()), "}while"), MyCVMStackContainer.WhileFooter, Converted);
 								}
 							}
 						}
@@ -737,7 +737,7 @@ internal sealed partial class MainPass
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Catch, true, true))
 						{
 							Copyright_LorriVik_g3976(ref theLine, cvm, Lines, line);
-							cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.CatchBlock, StringHelper.GetIndent(theLine), null));
+							cvm.BlockStack.Push(new OpenBlock(BlockType.CatchBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Finally, true, true))
 						{
@@ -765,7 +765,7 @@ internal sealed partial class MainPass
 							}
 
 							ConvertSwitch(ref theLine);
-							cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.SwitchBlock, StringHelper.GetIndent(theLine), null));
+							cvm.BlockStack.Push(new OpenBlock(BlockType.SwitchBlock, StringHelper.GetIndent(theLine), null));
 
 							CountCases(Lines, line, ref cvm._currentIndex);
 						}
@@ -801,7 +801,7 @@ internal sealed partial class MainPass
 						{
 							RemoveOpeningBrace(Lines, line);
 							Copyright_LorriVik_g3966(ref theLine);
-							cvm.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
+							cvm.BlockStack.Push(new OpenBlock(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Using, true, true))
 						{
@@ -832,7 +832,7 @@ internal sealed partial class MainPass
 									Converted.Append(usingPrefix);
 								}
 
-								Copyright_LorriVik_g3656 MyCVMStackContainer = new Copyright_LorriVik_g3656(BlockType.UsingBlock, StringHelper.GetIndent(theLine), null);
+								OpenBlock MyCVMStackContainer = new OpenBlock(BlockType.UsingBlock, StringHelper.GetIndent(theLine), null);
 								cvm.BlockStack.Push(MyCVMStackContainer);
 							}
 
@@ -949,7 +949,7 @@ internal sealed partial class MainPass
 						UserSymbolTracker.Instance.ConvertEventReferences(ref theLine, CSharpStatement == StatementType.EventDeclaration ? _g648.EventDeclaration : _g648.Statement, Lines, line);
 						if (theLine == "ignore")
 						{
-							if (cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek()._g3662 == BlockType.IfBlock)
+							if (cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek().BlockType == BlockType.IfBlock)
 							{
 								cvm.BlockStack.Pop();
 							}
@@ -1064,7 +1064,7 @@ internal sealed partial class MainPass
 
 					_g3988(ref theLine, CSharpStatement == StatementType.Other ? _g648.Subroutine : _g648.Statement);
 
-					bool inUnchecked = inUncheckedRange || cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek()._g3662 == BlockType.UncheckedBlock;
+					bool inUnchecked = inUncheckedRange || cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek().BlockType == BlockType.UncheckedBlock;
 
 					_g3964(ref theLine, inUnchecked);
 

@@ -321,7 +321,7 @@ internal sealed partial class MainPass
 		expression = StringHelper.NormalizeLine(expression);
 	}
 
-	private static Copyright_LorriVik_g3656 _g3992(MainPass converter, List<string> lines, int lineIndex, bool onlyIfWaitingForBrace, out bool closesClass, out bool closesModule, out bool closesStruct, out bool closesEnum, out bool closesInterface, out bool closesMethod, out bool closesNamespace, out bool closesCustomEvent)
+	private static OpenBlock _g3992(MainPass converter, List<string> lines, int lineIndex, bool onlyIfWaitingForBrace, out bool closesClass, out bool closesModule, out bool closesStruct, out bool closesEnum, out bool closesInterface, out bool closesMethod, out bool closesNamespace, out bool closesCustomEvent)
 	{
 		closesClass = false;
 		closesModule = false;
@@ -340,12 +340,12 @@ internal sealed partial class MainPass
 
 		bool writeEnd = true;
 
-		if (onlyIfWaitingForBrace && block._g3663 != _g777.WaitingForClosingBrace)
+		if (onlyIfWaitingForBrace && block.State != _g777.WaitingForClosingBrace)
 			return null;
 
 		converter.BlockStack.Pop();
 
-		switch (block._g3662)
+		switch (block.BlockType)
 		{
 			case BlockType.UnknownBlock:
 				if (onlyIfWaitingForBrace)
@@ -461,19 +461,19 @@ internal sealed partial class MainPass
 				break;
 		}
 
-		block._g3667(writeEnd);
+		block.SetIncludeClosingLine(writeEnd);
 
 		return block;
 	}
 
-	private static Copyright_LorriVik_g3656 _g3993(Stack<Copyright_LorriVik_g3656> blockStack)
+	private static OpenBlock _g3993(Stack<OpenBlock> blockStack)
 	{
 		if (blockStack != null && blockStack.Count > 0)
 		{
 			var blocks = blockStack.ToArray();
 			for (int i = 0; i < blocks.Length; i++)
 			{
-				switch (blocks[i]._g3662)
+				switch (blocks[i].BlockType)
 				{
 
 					case BlockType.ForBlock:
@@ -488,7 +488,7 @@ internal sealed partial class MainPass
 		return null;
 	}
 
-	private static Copyright_LorriVik_g3656 _g3994(Stack<Copyright_LorriVik_g3656> blockStack)
+	private static OpenBlock _g3994(Stack<OpenBlock> blockStack)
 	{
 		if (blockStack != null && blockStack.Count > 0)
 		{
@@ -496,7 +496,7 @@ internal sealed partial class MainPass
 
 			for (int i = 0; i < blocks.Length; i++)
 			{
-				switch (blocks[i]._g3662)
+				switch (blocks[i].BlockType)
 				{
 					case BlockType.SwitchBlock:
 					case BlockType.ForBlock:

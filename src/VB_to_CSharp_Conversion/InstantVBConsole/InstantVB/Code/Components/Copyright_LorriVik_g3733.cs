@@ -22,7 +22,7 @@ internal sealed partial class MainPass
         DeclarationAnalyzer.CheckPrimaryConstructor(line, typeName);
         ProjectType typeInfo = FindStructType(typeName, typeParameters);
         _g1250._g1252(ref line, typeInfo, implementedInterfaces, baseTypes);
-        converter.BlockStack.Push(new Copyright_LorriVik_g3656(BlockType.StructBlock, StringHelper.GetIndent(line), null));
+        converter.BlockStack.Push(new OpenBlock(BlockType.StructBlock, StringHelper.GetIndent(line), null));
         TypeScope.Instance.OpenType(typeName, typeParameters, constraints, TypeOrNamespaceType.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
         TypeScope.Instance.AddInterfaces(baseTypes);
         if (implementedInterfaces.Count > 0)
@@ -251,7 +251,7 @@ internal sealed partial class MainPass
         string baseTypeName = TypeScope.Instance.BaseClassName;
         if (baseTypeName == "Form" || StringHelper.EndsWith(baseTypeName, ".Form"))
         {
-            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance.IsMemberOfCurrentType("DialogResult") && !CSConvert.Converter._g120("DialogResult", 0))
+            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance.IsMemberOfCurrentType("DialogResult") && !CSConvert.Converter.IsKnownPrimaryType("DialogResult", 0))
             {
                 line = StringHelper.ReplaceWord(line, "DialogResult.", "System.Windows.Forms.DialogResult.", true, true);
             }
@@ -283,9 +283,9 @@ internal sealed partial class MainPass
                         string argumentType;
                         string genericArguments;
                         string extra;
-                        if (Copyright_LorriVik_g3076._g143(argument, out argumentType, out genericArguments, out extra, false, false))
+                        if (TypeNameHelper.TryGetExpressionType(argument, out argumentType, out genericArguments, out extra, false, false))
                         {
-                            if (Copyright_LorriVik_g3076._g3139(argumentType) == DataType.Char && extra.Length > 0)
+                            if (TypeNameHelper.GetDataType(argumentType) == DataType.Char && extra.Length > 0)
                             {
                                 line = StringHelper.ReplaceRange(line, position, 1 + closeParen - position, "(" + argument + ").ToString()");
                             }
@@ -492,9 +492,9 @@ internal sealed partial class MainPass
                 string leftType;
                 string leftGenericArguments;
                 string leftExtra;
-                if (Copyright_LorriVik_g3076._g143(leftOperand, out leftType, out leftGenericArguments, out leftExtra, false, false))
+                if (TypeNameHelper.TryGetExpressionType(leftOperand, out leftType, out leftGenericArguments, out leftExtra, false, false))
                 {
-                    if (!Copyright_LorriVik_g3076._g3190(leftType, leftGenericArguments))
+                    if (!TypeNameHelper.IsIntegralType(leftType, leftGenericArguments))
                     {
                         continue;
                     }
@@ -518,9 +518,9 @@ internal sealed partial class MainPass
                     string rightType;
                     string rightGenericArguments;
                     string rightExtra;
-                    if (Copyright_LorriVik_g3076._g143(rightOperand, out rightType, out rightGenericArguments, out rightExtra, false, false))
+                    if (TypeNameHelper.TryGetExpressionType(rightOperand, out rightType, out rightGenericArguments, out rightExtra, false, false))
                     {
-                        if (!Copyright_LorriVik_g3076._g3190(rightType, rightGenericArguments))
+                        if (!TypeNameHelper.IsIntegralType(rightType, rightGenericArguments))
                         {
                             continue;
                         }
@@ -582,7 +582,7 @@ internal sealed partial class MainPass
                     string targetType;
                     string genericArguments;
                     string extra;
-                    if (!Copyright_LorriVik_g3076._g143(target, out targetType, out genericArguments, out extra, false, false) || genericArguments.Length <= 0 || !StringHelper.StartsWith(genericArguments, "(Of Char") && !StringHelper.StartsWith(genericArguments, "(Of System.Char"))
+                    if (!TypeNameHelper.TryGetExpressionType(target, out targetType, out genericArguments, out extra, false, false) || genericArguments.Length <= 0 || !StringHelper.StartsWith(genericArguments, "(Of Char") && !StringHelper.StartsWith(genericArguments, "(Of System.Char"))
                     {
                         string[] parts = StringHelper.Split(contents, ',', false);
                         string converted = "";
@@ -828,7 +828,7 @@ internal sealed partial class MainPass
         }
     }
 
-    private static void ConvertExpressionLine(ref string line, StatementType lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, MainPass converter, _g2537 context)
+    private static void ConvertExpressionLine(ref string line, StatementType lineKind, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int index, MainPass converter, DirectiveState context)
     {
         if (!StringHelper.StartsWith(line, "foo = New "))
         {
