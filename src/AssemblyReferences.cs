@@ -47,7 +47,7 @@ internal sealed class AssemblyReferences
 		return false;
 	}
 
-	public void AddAssemblyFile(string path, string displayName, List<_g298> messages, out bool fileExists, bool isShared, ref string error, bool reportFailure = true)
+	public void AddAssemblyFile(string path, string displayName, List<ReferenceMessage> messages, out bool fileExists, bool isShared, ref string error, bool reportFailure = true)
 	{
 		if (File.Exists(path))
 		{
@@ -55,7 +55,7 @@ internal sealed class AssemblyReferences
 			if (!TryAddAssembly(path, isShared, ref error, true))
 			{
 				if (reportFailure && messages != null)
-					_g298._g303(messages, displayName, "", false);
+					ReferenceMessage.Add(messages, displayName, "", false);
 			}
 		}
 		else

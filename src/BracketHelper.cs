@@ -70,7 +70,7 @@ internal static class BracketHelper
 
 	// the close bracket of the bracket at openIndex and of the bracket groups of the same kind that follow it directly
 	// (a[1][2]), up to maxGroups groups in all; groupsFound is the number of groups matched; -1 where the first has no match
-	public static int _g399(string text, int openIndex, int maxGroups, out int groupsFound)
+	public static int FindClosingBracketGroups(string text, int openIndex, int maxGroups, out int groupsFound)
 	{
 		groupsFound = 0;
 		int close = FindClosingBracket(text, openIndex);

@@ -17,7 +17,7 @@ internal static class CodeComments
 	{
 		TypeScope.RestoreTypes(savedScopes);
 		savedScopes.Pop();
-		Notes._g2307();
+		Notes.ClearPending();
 	}
 
 	// the token that starts a line comment in the target language

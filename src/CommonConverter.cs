@@ -5,7 +5,7 @@ internal static class CommonConverter
 {
 	public static void AddErrorInfoFlags(Dictionary<ControlFlags, ErrorInfo> errorInfoFlagsForLanguage)
 	{
-		errorInfoFlagsForLanguage.Add(ControlFlags._g677,
+		errorInfoFlagsForLanguage.Add(ControlFlags.ConstantDeclarationNotConverted,
 			new ErrorInfo("The following constant declaration is not converted by " + App.ProductName + ":", ErrorType.Task, true));
 	}
 }

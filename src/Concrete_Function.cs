@@ -291,7 +291,7 @@ internal sealed class Concrete_Function : Function
 		bool has_named_arguments;
 		List<int> arguments_index_list;
 		bool cannot_reorder;
-		has_named_arguments = _g624.Copyright_LorriVik_g641(ref arguments_and_parenthetical, parameters.ParameterCount, method_parameters, out arguments_index_list, out cannot_reorder);
+		has_named_arguments = ArgumentHelper.ReorderNamedArguments(ref arguments_and_parenthetical, parameters.ParameterCount, method_parameters, out arguments_index_list, out cannot_reorder);
 		if (cannot_reorder)
 		{
 			return false;
@@ -334,7 +334,7 @@ internal sealed class Concrete_Function : Function
 						has_ref_arguments = true;
 						string argument_declaration_type = string_array[1].Trim();
 						string out_declaring_type, out_generic_arguments, out_suffix, argument_name;
-						_g2752 statement_position;
+						StatementPosition statement_position;
 						string replacement_out_declaration;
 						bool out_declaration_inserted;
 						if (argument_declaration_type == "var")

@@ -303,7 +303,7 @@ internal static class ConsoleConversion
 		}
 
 		int linesConverted, projsConverted, filesConverted;
-		Notes._g2303(out linesConverted, out projsConverted, out filesConverted);
+		Notes.GetTotals(out linesConverted, out projsConverted, out filesConverted);
 		FolderConversionLog.Record(sourceFolder, destinationFolder, linesConverted, projsConverted, filesConverted);
 
 		Console.WriteLine(Notes.StatusMessage);

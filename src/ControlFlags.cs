@@ -74,5 +74,5 @@ internal enum ControlFlags
 	PrimaryConstructors,
 	RefReadOnlyParameter,
 	ThrowExpression,
-	_g677
+	ConstantDeclarationNotConverted
 }

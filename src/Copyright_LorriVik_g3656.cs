@@ -3,7 +3,7 @@ sealed class OpenBlock
     private bool includeClosingLine;
     private DirectiveState directiveState;
     public BlockType BlockType { get; private set; }
-    public _g777 State { get; private set; }
+    public BlockState State { get; private set; }
     private readonly string leadingTrivia = "";
     private string customClosingLine = "";
     private string closingLine = "";
@@ -12,13 +12,13 @@ sealed class OpenBlock
         string leadingTrivia, DirectiveState directiveState)
     {
         BlockType = p;
-        State = _g777.HeaderState;
+        State = BlockState.HeaderState;
         this.leadingTrivia = leadingTrivia;
         if (directiveState != null)
             if (p == BlockType.IfBlock || p == BlockType.ElseIfBlock)
                 this.directiveState = directiveState.Clone;
     }
-    public OpenBlock(BlockType p, _g777 s, string leadingTrivia)
+    public OpenBlock(BlockType p, BlockState s, string leadingTrivia)
     {
         BlockType = p;
         State = s;
@@ -27,7 +27,7 @@ sealed class OpenBlock
 
     public void SetWaitingForClosingBrace()
     {
-        State = _g777.WaitingForClosingBrace;
+        State = BlockState.WaitingForClosingBrace;
     }
 
     public void ChangeElseIfToElse()

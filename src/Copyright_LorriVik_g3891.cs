@@ -8,7 +8,7 @@ internal sealed partial class MainPass
     public const string UnderscorePlaceholder = "TangibleTempUnderscore";
 
     // stands for the ':' of a conditional operator already looked at while the line's further ones are sought
-    private const string _g3892 = "TangibleTempConditionalColon";
+    private const string ConditionalColonPlaceholder = "TangibleTempConditionalColon";
 
     private int _currentIndex, _currentCount;
 
@@ -68,7 +68,7 @@ internal sealed partial class MainPass
 
     private string _memberName = "";
 
-    public bool _g3915 {get;set;}
+    public bool IsStaticMember {get;set;}
 
     // get_Item calls are kept (a custom rule), not made Item
     public bool KeepGetItem {get;set;}
@@ -87,15 +87,15 @@ internal sealed partial class MainPass
         {
             MainPass result = (MainPass)this.MemberwiseClone();
 
-            result.Replacements = _g412.Clone(Replacements);
-            result.TypeMappings = _g412.Clone(TypeMappings);
+            result.Replacements = CollectionCloner.Clone(Replacements);
+            result.TypeMappings = CollectionCloner.Clone(TypeMappings);
 
-            result.BlockStack = _g412.Clone(BlockStack, c => c.Clone);
+            result.BlockStack = CollectionCloner.Clone(BlockStack, c => c.Clone);
 
-            result.Aliases = _g412.Clone(Aliases);
+            result.Aliases = CollectionCloner.Clone(Aliases);
 
-            result._declaredNames = _g412.Clone(_declaredNames, (Func<string, string>)null);
-            result._outputLines = _g412.Clone(_outputLines, (Func<string, string>)null);
+            result._declaredNames = CollectionCloner.Clone(_declaredNames, (Func<string, string>)null);
+            result._outputLines = CollectionCloner.Clone(_outputLines, (Func<string, string>)null);
             return result;
         }
     }
@@ -132,11 +132,11 @@ internal sealed partial class MainPass
             _current._isLambdaBody = true;
             if (isFunction)
             {
-                _current.BlockStack.Push(new OpenBlock(BlockType.FunctionLambdaBlock, _g777.HeaderState, lambdaText));
+                _current.BlockStack.Push(new OpenBlock(BlockType.FunctionLambdaBlock, BlockState.HeaderState, lambdaText));
             }
             else
             {
-                _current.BlockStack.Push(new OpenBlock(BlockType.SubLambdaBlock, _g777.HeaderState, lambdaText));
+                _current.BlockStack.Push(new OpenBlock(BlockType.SubLambdaBlock, BlockState.HeaderState, lambdaText));
             }
             return Execute(source, true, true, true, "");
         }

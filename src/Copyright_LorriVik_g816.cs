@@ -2,18 +2,18 @@ using System.Collections.Generic;
 
 // the braces of a C# block that the main pass meets line by line: where it ends, commenting out a whole block,
 // and the locals that go out of scope with it
-internal static class Copyright_LorriVik_g816
+internal static class BlockBraces
 {
 	// the locals declared deeper than scopeDepth go out of scope
-	public static void _g817(int scopeDepth, List<VariableConversionInfo> locals)
+	public static void TrimLocals(int scopeDepth, List<VariableConversionInfo> locals)
 	{
 		locals.RemoveAll(local => local.ScopeDepth > scopeDepth);
 	}
 
 	// the line is commented out, and with it the block it opens (on its own line or the next one), to its closing brace
-	public static void _g819(ref string line, List<string> lines, int lineIndex)
+	public static void CommentOutBlock(ref string line, List<string> lines, int lineIndex)
 	{
-		int blockEnd = _g822(lines, lineIndex);
+		int blockEnd = FindBlockEnd(lines, lineIndex);
 		line = CodeComments.CommentOut(line);
 
 		for (int i = lineIndex + 1; i <= blockEnd; i++)
@@ -23,7 +23,7 @@ internal static class Copyright_LorriVik_g816
 	}
 
 	// the index of the line closing the block that the line at lineIndex opens, or -1 where it opens none
-	public static int _g822(List<string> lines, int lineIndex)
+	public static int FindBlockEnd(List<string> lines, int lineIndex)
 	{
 		int depth = CountBraces(lines[lineIndex]);
 		int i = lineIndex;
@@ -50,9 +50,9 @@ internal static class Copyright_LorriVik_g816
 
 	// the "while (condition);" that ends the do loop opened at lineIndex joins the closing brace's line, where the main
 	// pass reads the loop's end ("} while (condition);")
-	public static void Copyright_LorriVik_g831(List<string> lines, int lineIndex)
+	public static void JoinDoWhileEnd(List<string> lines, int lineIndex)
 	{
-		int blockEnd = _g822(lines, lineIndex);
+		int blockEnd = FindBlockEnd(lines, lineIndex);
 
 		if (blockEnd == -1)
 		{

@@ -409,7 +409,7 @@ internal static class DeclarationAnalyzer
 						continue;
 					}
 
-					Notes._g2307();
+					Notes.ClearPending();
 
 					CodeComments.SplitTrailingComment(ref line, out var linePostscript);
 
@@ -714,7 +714,7 @@ internal static class DeclarationAnalyzer
 						case StatementType.AutomaticProperty:
 							if (scanType == ScanType.Members)
 							{
-								UserSymbolTracker.Instance.TrackMethod(line, sourceLines, I, _g648.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
+								UserSymbolTracker.Instance.TrackMethod(line, sourceLines, I, TrackingMode.AutomaticProperty, currentInterfaceSource, isInterfaceType, false);
 							}
 							break;
 
@@ -1287,20 +1287,20 @@ internal static class DeclarationAnalyzer
 	}
 
 	// the kind of member declaration that UserSymbolTracker.TrackMethod records
-	private static _g648 ToTrackingMode(StatementType type)
+	private static TrackingMode ToTrackingMode(StatementType type)
 	{
 		switch (type)
 		{
 			case StatementType.MethodHeader:
-				return _g648.MethodHeader;
+				return TrackingMode.MethodHeader;
 			case StatementType.AbstractMethodHeader:
-				return _g648.AbstractMethodHeader;
+				return TrackingMode.AbstractMethodHeader;
 			case StatementType.AutomaticProperty:
-				return _g648.AutomaticProperty;
+				return TrackingMode.AutomaticProperty;
 			case StatementType.EventDeclaration:
-				return _g648.EventDeclaration;
+				return TrackingMode.EventDeclaration;
 			default:
-				return _g648.Statement;
+				return TrackingMode.Statement;
 		}
 	}
 

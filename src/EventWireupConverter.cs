@@ -31,7 +31,7 @@ internal static class EventWireupConverter
         StringBuilder notes, out bool handled)
     {
         handled = false;
-        if (context._g3917 && Options.ConversionOptions.AddHandlesClauses)
+        if (context.InInitializeComponent && Options.ConversionOptions.AddHandlesClauses)
         {
             Notes.Add(ControlFlags.InitializeComponentEventWireupsConvertedToHandles);
             Notes.AppendPending(notes);
@@ -204,7 +204,7 @@ internal static class EventWireupConverter
                     if (UserSymbolTracker.Instance.IsMethodInScope(handlerName) && !DeclarationAnalyzer.IsDelegateVariable(handlerName))
                         return true;
 
-                    if (notes != null && Notes._g2312(ControlFlags.PossibleButUnconfirmedEventWireup) && !UserSymbolTracker.Instance.IsDelegateVariable(handlerName))
+                    if (notes != null && Notes.IsReported(ControlFlags.PossibleButUnconfirmedEventWireup) && !UserSymbolTracker.Instance.IsDelegateVariable(handlerName))
                     {
                         string eventName = line.Substring(0, operatorIndex).Trim();
 

@@ -808,44 +808,44 @@ internal static class ExpressionHelper
 
 	// the kind of block the line opens, which tells where a statement drawn out of it can go: before an If or ElseIf
 	// line, a Select Case, a loop whose condition is tested at each pass, another block header, or a plain statement
-	public static _g2752 Find_Statement_Position(string line)
+	public static StatementPosition Find_Statement_Position(string line)
 	{
 		string trimmed = line.TrimStart();
 
 		if (StartsWithKeyword(trimmed, "If", "ElseIf", "if", "else if"))
 		{
-			return _g2752.IfBlock;
+			return StatementPosition.IfBlock;
 		}
 
 		if (StartsWithKeyword(trimmed, "Select Case", "switch"))
 		{
-			return _g2752.SwitchBlock;
+			return StatementPosition.SwitchBlock;
 		}
 
 		if (StartsWithKeyword(trimmed, "Do While", "Do Until", "Loop While", "Loop Until", "While", "while"))
 		{
-			return _g2752.DoWhileBlock;
+			return StatementPosition.DoWhileBlock;
 		}
 
 		if (StartsWithKeyword(trimmed, "For", "for", "foreach", "Using", "using", "SyncLock", "lock", "With", "Case", "case", "Catch", "catch", "Else", "else", "Do", "do"))
 		{
-			return _g2752.OtherBlock;
+			return StatementPosition.OtherBlock;
 		}
 
-		return _g2752.None;
+		return StatementPosition.None;
 	}
 
 	// puts the C# statement into the source lines, to be converted in its turn: after the current line (after), or
 	// before it, the current line then going after the statement to be converted again (line becomes "ignore");
 	// after a block header (position not None) the statement opens the block's body
-	public static void InsertSourceStatement(ref string line, _g2752 position, List<string> lines, int lineIndex, string statement, ref bool handled, bool after)
+	public static void InsertSourceStatement(ref string line, StatementPosition position, List<string> lines, int lineIndex, string statement, ref bool handled, bool after)
 	{
 		string indent = StringHelper.GetIndent(line);
 
 		if (after)
 		{
 			int insertAt = lineIndex + 1;
-			if (position != _g2752.None)
+			if (position != StatementPosition.None)
 			{
 				int next = FindNextCodeLine(lines, lineIndex + 1, true);
 				if (next > -1 && lines[next].Trim() == "{")
@@ -870,11 +870,11 @@ internal static class ExpressionHelper
 	// converted: among the statements the pass writes between the line's notes and the line, in the order put; without
 	// a pass, into the line itself ahead of it (inserted: the line's text moved on); before an ElseIf, into the output
 	// ahead of the If line that opens the block
-	public static void InsertConvertedStatement(ref string line, _g2752 position, System.Text.StringBuilder output, string declaration, List<string> lines, int lineIndex, out bool inserted, MainPass converter, string statement, DirectiveState directiveState)
+	public static void InsertConvertedStatement(ref string line, StatementPosition position, System.Text.StringBuilder output, string declaration, List<string> lines, int lineIndex, out bool inserted, MainPass converter, string statement, DirectiveState directiveState)
 	{
 		string indent = StringHelper.GetIndent(line);
 		inserted = false;
-		if (position == _g2752.IfBlock && StartsWithKeyword(line.TrimStart(), "ElseIf", "else if"))
+		if (position == StatementPosition.IfBlock && StartsWithKeyword(line.TrimStart(), "ElseIf", "else if"))
 		{
 			string text = output.ToString();
 			int ifLine = text.LastIndexOf("\n" + indent + "If ", StringComparison.Ordinal);

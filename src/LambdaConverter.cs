@@ -225,7 +225,7 @@ internal static class LambdaConverter
                                         {
                                             string handlerStatement = body.TrimEnd(')');
                                             string originalStatement = handlerStatement;
-                                            if (EventWireupConverter.IsEventWireup(handlerStatement, HandlerStatementType.AddHandlerStatement, converter._g3917, null))
+                                            if (EventWireupConverter.IsEventWireup(handlerStatement, HandlerStatementType.AddHandlerStatement, converter.InInitializeComponent, null))
                                             {
                                                 bool converted;
                                                 EventWireupConverter.ConvertAddHandler(ref handlerStatement, converter, null, out converted);
@@ -238,7 +238,7 @@ internal static class LambdaConverter
                                         {
                                             string removeStatement = body.TrimEnd(')');
                                             string originalRemove = removeStatement;
-                                            if (EventWireupConverter.IsEventWireup(removeStatement, HandlerStatementType.RemoveHandlerStatement, converter._g3917, null))
+                                            if (EventWireupConverter.IsEventWireup(removeStatement, HandlerStatementType.RemoveHandlerStatement, converter.InInitializeComponent, null))
                                             {
                                                 EventWireupConverter.ConvertRemoveHandler(ref removeStatement);
                                                 line = StringHelper.ReplaceWord(line, originalRemove, removeStatement, false, true);
@@ -590,7 +590,7 @@ internal static class LambdaConverter
             source += bodyLine;
         }
 
-        Notes._g2307();
+        Notes.ClearPending();
         string converted = MainPass.ConvertLambdaBody(source, converter, isFunction, indent);
         converted = converted.TrimEnd().TrimStart('\n', '\r');
 

@@ -538,7 +538,7 @@ internal static class LocalVariables
 				int openBrace = line.IndexOf('{', equalsIndex + 1);
 				int closeBrace = BracketHelper.FindClosingBracket(line, openBrace);
 
-				_g624._g644(ref line, typeName, ElementKind.ArrayType, openBrace, ref closeBrace);
+				ArgumentHelper.ConvertInitializerItems(ref line, typeName, ElementKind.ArrayType, openBrace, ref closeBrace);
 			}
 		}
 	}

@@ -2,5 +2,5 @@ internal sealed partial class MainPass
 {
 	// set while the lines of the designer's InitializeComponent method are converted (its event wireups can become
 	// Handles clauses); cleared at each member's end
-	public bool _g3917;
+	public bool InInitializeComponent;
 }

@@ -214,7 +214,7 @@ internal sealed partial class MainPass
 	// the number of case labels of the switch whose header is at lineIndex (its own labels, not nested switches')
 	private static void CountCases(List<string> lines, int lineIndex, ref int caseCount)
 	{
-		int end = Copyright_LorriVik_g816._g822(lines, lineIndex);
+		int end = BlockBraces.FindBlockEnd(lines, lineIndex);
 		int depth = 0;
 		caseCount = 0;
 
@@ -284,7 +284,7 @@ internal sealed partial class MainPass
 			return;
 		}
 
-		int end = Copyright_LorriVik_g816._g822(lines, next);
+		int end = BlockBraces.FindBlockEnd(lines, next);
 		if (end == -1)
 		{
 			end = next;
@@ -298,7 +298,7 @@ internal sealed partial class MainPass
 	// the block following the line (already commented out) is commented out too
 	private static void CommentOutFollowingBlock(List<string> lines, int lineIndex)
 	{
-		int end = Copyright_LorriVik_g816._g822(lines, lineIndex);
+		int end = BlockBraces.FindBlockEnd(lines, lineIndex);
 		for (int i = lineIndex + 1; i <= end; i++)
 		{
 			lines[i] = CodeComments.CommentOut(lines[i]);
@@ -398,7 +398,7 @@ internal sealed partial class MainPass
 	private static void ConvertTry(ref string line, MainPass converter, List<string> lines, int lineIndex, out bool tryHandled)
 	{
 		tryHandled = false;
-		int bodyEnd = Copyright_LorriVik_g816._g822(lines, lineIndex);
+		int bodyEnd = BlockBraces.FindBlockEnd(lines, lineIndex);
 		int bodyStart = ExpressionHelper.FindNextCodeLine(lines, lineIndex + 1, true);
 
 		if (bodyEnd > -1 && ExpressionHelper.FindNextCodeLine(lines, bodyStart + 1, true) == bodyEnd)
@@ -408,7 +408,7 @@ internal sealed partial class MainPass
 			bool onlyCatches = next > -1 && StringHelper.StartsWithAt(lines[next], 0, CSharpKeywords.Catch, true, true);
 			while (next > -1 && StringHelper.StartsWithAt(lines[next], 0, CSharpKeywords.Catch, true, true))
 			{
-				clauseEnd = Copyright_LorriVik_g816._g822(lines, next);
+				clauseEnd = BlockBraces.FindBlockEnd(lines, next);
 				next = clauseEnd == -1 ? -1 : ExpressionHelper.FindNextCodeLine(lines, clauseEnd + 1, true);
 			}
 
@@ -432,8 +432,8 @@ internal sealed partial class MainPass
 	// a ResourceManager of the C# project's resources those of My.Resources
 	private static void ConvertObjectCreationArguments(ref string line)
 	{
-		_g3978(ref line);
-		Copyright_LorriVik_g3981(ref line);
+		AddAddressOfToDelegateCreations(ref line);
+		ConvertResourceManagerCreation(ref line);
 	}
 
 	// "a ??= b" becomes "a = a ?? b" (the "??" is converted with the others)
@@ -481,8 +481,8 @@ internal sealed partial class MainPass
 	// statement "throw e" becomes "Throw e"
 	private static void ConvertStatementExpressions(ref string line)
 	{
-		_g3980(ref line);
-		_g3983(ref line);
+		ConvertSizeOf(ref line);
+		AddCallBeforeAwaitedResult(ref line);
 		if (StringHelper.StartsWithAt(line, 0, CSharpKeywords.Throw, true, true))
 		{
 			line = StringHelper.Replace(line, CSharpKeywords.Throw, VBKeywords.Throw, false, true);
@@ -519,10 +519,10 @@ internal sealed partial class MainPass
 			return;
 		}
 
-		Copyright_LorriVik_g3971(ref line);
-		_g3973(ref line);
-		_g3974(ref line);
-		_g3975(ref line);
+		UseTrimFunctions(ref line);
+		UseCaseFunctions(ref line);
+		UseCStrForToString(ref line);
+		UseLenForLength(ref line);
 	}
 	// "event T A, B;" declares several events: VB declares one in each Event statement, the others go on lines of
 	// their own after this one (each converted in its turn)

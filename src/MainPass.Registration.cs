@@ -131,7 +131,7 @@ internal sealed partial class MainPass
 	}
 
 	// "x is not T" patterns: the pattern's "not" is marked "@not" so that no later step takes it for a name; the
-	// is-operator conversion (_g3958) reads the mark and negates the test
+	// is-operator conversion (ConvertIsOperator) reads the mark and negates the test
 	private static void ConvertDeclarationPatterns(ref string line)
 	{
 		int isIndex = -1;

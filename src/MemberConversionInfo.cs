@@ -99,9 +99,9 @@ internal sealed class MemberConversionInfo
 		get
 		{
 			MemberConversionInfo copy = (MemberConversionInfo)MemberwiseClone();
-			copy.Parameters = _g412.Clone<VariableInfo>(Parameters, (VariableInfo c) => c.Clone);
-			copy.QualifyingTypeNames = _g412.Clone<string>(QualifyingTypeNames, (Func<string, string>)null);
-			copy.TypeParameters = _g412.Clone<string>(TypeParameters, (Func<string, string>)null);
+			copy.Parameters = CollectionCloner.Clone<VariableInfo>(Parameters, (VariableInfo c) => c.Clone);
+			copy.QualifyingTypeNames = CollectionCloner.Clone<string>(QualifyingTypeNames, (Func<string, string>)null);
+			copy.TypeParameters = CollectionCloner.Clone<string>(TypeParameters, (Func<string, string>)null);
 			return copy;
 		}
 	}
@@ -371,7 +371,7 @@ internal sealed class MemberConversionInfo
 			{
 				List<int> newArgIndexes;
 				bool nameColonMissing;
-				bool reordered = _g624.Copyright_LorriVik_g641(ref argumentList, Signature.ParameterCount, Parameters, out newArgIndexes, out nameColonMissing);
+				bool reordered = ArgumentHelper.ReorderNamedArguments(ref argumentList, Signature.ParameterCount, Parameters, out newArgIndexes, out nameColonMissing);
 				if (nameColonMissing)
 				{
 					return false;
@@ -442,7 +442,7 @@ internal sealed class MemberConversionInfo
 							string variableName = argumentParts[2].Trim();
 							argument = CSharpKeywords.Out + " " + variableName;
 							arguments[i] = argument;
-							_g2752 lineState = ExpressionHelper.Find_Statement_Position(text);
+							StatementPosition lineState = ExpressionHelper.Find_Statement_Position(text);
 							string insertText = MainPass.Convert(declaredType + " " + variableName + ";", true, pLoopParserInfo, false);
 							bool patternFoundMultipleTimes;
 							ExpressionHelper.InsertConvertedStatement(ref text, lineState, pTrailingComments, insertText, pSourceLines, pFullSourceLineNum, out patternFoundMultipleTimes, pLoopParserInfo, "", pCurrNodeScope);
@@ -507,7 +507,7 @@ internal sealed class MemberConversionInfo
 		if (!Signature.IsVariable && pLeftHandSide.Length == 0 && (pScope == Scope.ClassLevel || (ScopeName.Length > 0 && ScopeName == TypeScope.Instance.BaseClassName)))
 		{
 			string newLeftHandSide;
-			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && StatementsCS.AddMemberQualifier(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature.IsStatic, pLoopParserInfo._g3915, pTargetExpression, out newLeftHandSide))
+			if (pSearchStartPos < text.Length && StringHelper.StartsWithAt(text, pSearchStartPos, pSearchFor, false, true) && StatementsCS.AddMemberQualifier(ref text, pSearchFor, pLeftHandSide, ref pSearchStartPos, Signature.IsStatic, pLoopParserInfo.IsStaticMember, pTargetExpression, out newLeftHandSide))
 			{
 				pLeftHandSide = newLeftHandSide;
 			}

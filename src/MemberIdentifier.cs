@@ -37,8 +37,8 @@ internal sealed class MemberIdentifier // member or variable identifier
 		{
 			var copy = (MemberIdentifier)MemberwiseClone();
 
-			copy.RaiseEventLines = _g412.Clone(RaiseEventLines, null);
-			copy.Sources = _g412.Clone(Sources, null);
+			copy.RaiseEventLines = CollectionCloner.Clone(RaiseEventLines, null);
+			copy.Sources = CollectionCloner.Clone(Sources, null);
 
 			return copy;
 		}

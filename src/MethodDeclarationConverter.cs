@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 internal static class MethodDeclarationConverter {
-    public static void ConvertDeclaration(ref string line, List<string> lines, int lineIndex, StringBuilder output, out BlockType blockType, string className, bool hasInlineAccessors, bool isSingleLine, bool isLocalFunction, out string vbReturnType, string returnAttributes, IReadOnlyList<string> implementedInterfaces, string baseTypeName, int baseTypeArity, out bool isConstructor, bool renameParameters, List<string> renamedParameters, out string memberName, out bool isExtensionMethod, bool isDelegate, Dictionary<string, string> typeParameterMap, out string trailingText, out _g563 returnTypeInfo) {
+    public static void ConvertDeclaration(ref string line, List<string> lines, int lineIndex, StringBuilder output, out BlockType blockType, string className, bool hasInlineAccessors, bool isSingleLine, bool isLocalFunction, out string vbReturnType, string returnAttributes, IReadOnlyList<string> implementedInterfaces, string baseTypeName, int baseTypeArity, out bool isConstructor, bool renameParameters, List<string> renamedParameters, out string memberName, out bool isExtensionMethod, bool isDelegate, Dictionary<string, string> typeParameterMap, out string trailingText, out ReturnTypeInfo returnTypeInfo) {
         isConstructor = false;
         memberName = "";
         vbReturnType = "";
@@ -303,7 +303,7 @@ internal static class MethodDeclarationConverter {
                     vbType = convertedType + arraySuffix;
                     vbReturnType = convertedType + returnTypeArguments + arraySuffix;
 
-                    returnTypeInfo = new _g563(convertedType, returnTypeArguments, arraySuffix);
+                    returnTypeInfo = new ReturnTypeInfo(convertedType, returnTypeArguments, arraySuffix);
                 }
 
                 if (isOperator) {
@@ -407,7 +407,7 @@ internal static class MethodDeclarationConverter {
             string vbType = convertedType + arraySuffix;
             vbReturnType = convertedType + returnTypeArguments + arraySuffix;
 
-            returnTypeInfo = new _g563(convertedType, returnTypeArguments, arraySuffix);
+            returnTypeInfo = new ReturnTypeInfo(convertedType, returnTypeArguments, arraySuffix);
 
             if (hasInlineAccessors | isSingleLine | isLocalFunction) {
                 bool hasGetter, hasSetter;

@@ -72,7 +72,7 @@ internal static class Notes
 	}
 
 	// whether the target language reports issue
-	public static bool _g2312(ControlFlags issue)
+	public static bool IsReported(ControlFlags issue)
 	{
 		return Messages.ContainsKey(issue);
 	}
@@ -89,7 +89,7 @@ internal static class Notes
 	}
 
 	// drops the pending notes
-	public static void _g2307()
+	public static void ClearPending()
 	{
 		pending.Clear();
 	}
@@ -172,7 +172,7 @@ internal static class Notes
 	}
 
 	// the totals of the conversion run
-	public static void _g2303(out int linesConverted, out int projectsConverted, out int filesConverted)
+	public static void GetTotals(out int linesConverted, out int projectsConverted, out int filesConverted)
 	{
 		linesConverted = lineCount;
 		projectsConverted = projectCount;

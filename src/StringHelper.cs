@@ -59,7 +59,7 @@ internal static class StringHelper
 	}
 
 	// whether two names clash in VB only: the same ignoring case, yet not the same name (a member never clashes with itself)
-	public static bool _g2617(string first, string second)
+	public static bool DiffersOnlyInCase(string first, string second)
 	{
 		return EqualsIgnoreCase(first, second) && !string.Equals(first, second, StringComparison.Ordinal);
 	}

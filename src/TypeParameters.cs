@@ -36,7 +36,7 @@ internal static class TypeParameters
 
 	// a type header: the type parameter list after the type name takes the constraints of the header's 'where'
 	// clauses, which are removed; typeParameterMap (may be null) renames type parameters
-	public static void _g1233(ref string header, Dictionary<string, string> typeParameterMap)
+	public static void ConvertTypeHeader(ref string header, Dictionary<string, string> typeParameterMap)
 	{
 		string whereClauses = RemoveWhereClauses(ref header, 0);
 		int open = ListStart(header, 0);

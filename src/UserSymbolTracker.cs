@@ -52,7 +52,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 	public void TrimLocals(int scopeDepth)
 	{
-		Copyright_LorriVik_g816._g817(scopeDepth, Locals);
+		BlockBraces.TrimLocals(scopeDepth, Locals);
 	}
 
 	public void ClearLocals()
@@ -228,7 +228,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i].Signature.IsVariable && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
+				if (!methodSymbols[i].Signature.IsVariable && StringHelper.DiffersOnlyInCase(methodSymbols[i].Signature.Name, name))
 				{
 					return true;
 				}
@@ -248,7 +248,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (!methodSymbols[i].Signature.IsVariable && methodSymbols[i].Signature.ParameterCount == parameterCount && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
+				if (!methodSymbols[i].Signature.IsVariable && methodSymbols[i].Signature.ParameterCount == parameterCount && StringHelper.DiffersOnlyInCase(methodSymbols[i].Signature.Name, name))
 				{
 					return true;
 				}
@@ -268,7 +268,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			for (int i = 0; i < methodSymbols.Count; i++)
 			{
-				if (methodSymbols[i].Signature.IsProperty && StringHelper._g2617(methodSymbols[i].Signature.Name, name))
+				if (methodSymbols[i].Signature.IsProperty && StringHelper.DiffersOnlyInCase(methodSymbols[i].Signature.Name, name))
 				{
 					return true;
 				}
@@ -288,7 +288,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
-				if (StringHelper._g2617(typeSymbols[i].Name, name))
+				if (StringHelper.DiffersOnlyInCase(typeSymbols[i].Name, name))
 				{
 					field = typeSymbols[i];
 					return true;
@@ -310,7 +310,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			for (int i = 0; i < typeSymbols.Count; i++)
 			{
-				if (StringHelper._g2617(typeSymbols[i].Name, name))
+				if (StringHelper.DiffersOnlyInCase(typeSymbols[i].Name, name))
 				{
 					return true;
 				}
@@ -329,7 +329,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		for (int i = 0; i < Locals.Count; i++)
 		{
-			if (StringHelper._g2617(Locals[i].Name, name))
+			if (StringHelper.DiffersOnlyInCase(Locals[i].Name, name))
 			{
 				return true;
 			}
@@ -347,7 +347,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		for (int i = 0; i < Locals.Count; i++)
 		{
-			if (Locals[i].ScopeDepth == 0 && StringHelper._g2617(Locals[i].Name, name))
+			if (Locals[i].ScopeDepth == 0 && StringHelper.DiffersOnlyInCase(Locals[i].Name, name))
 			{
 				return true;
 			}
@@ -366,7 +366,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 			for (int i = 0; i < eventSymbols.Count; i++)
 			{
-				if (StringHelper._g2617(eventSymbols[i].Name, name))
+				if (StringHelper.DiffersOnlyInCase(eventSymbols[i].Name, name))
 				{
 					return true;
 				}
@@ -503,7 +503,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		if (IsLocalInScope(name))
 		{
-			_g778._g804(name, Locals);
+			CastHelper.RemoveLocalsNamed(name, Locals);
 		}
 
 		Locals.Add(symbol);
@@ -623,9 +623,9 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 	}
 
-	public MemberConversionInfo TrackMethod(string header, System.Collections.Generic.List<string> accessors, int accessorCount, _g648 mode, string declaringType, bool isExternal, bool isGenerated)
+	public MemberConversionInfo TrackMethod(string header, System.Collections.Generic.List<string> accessors, int accessorCount, TrackingMode mode, string declaringType, bool isExternal, bool isGenerated)
 	{
-		if (mode == _g648.MethodHeader && DeclarationAnalyzer.IsOperatorDeclaration(header))
+		if (mode == TrackingMode.MethodHeader && DeclarationAnalyzer.IsOperatorDeclaration(header))
 		{
 			if (StringHelper.IndexOfWord(header, CSharpKeywords.Operator + " ==", 0, true) > -1 && TypeScope.Instance.NestingDepth > 0)
 			{
@@ -637,7 +637,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		TypeParameters.ConvertArguments(ref header);
 
-		if (mode != _g648.AutomaticProperty)
+		if (mode != TrackingMode.AutomaticProperty)
 		{
 			header = StringHelper.Replace(header, "." + CSharpKeywords.This, "." + VBKeywords.Me, false, true);
 			int headerNameIndex = DeclarationAnalyzer.FindParameterListStart(header);
@@ -664,7 +664,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			isAbstract = false;
 		}
-		else if (mode == _g648.AutomaticProperty)
+		else if (mode == TrackingMode.AutomaticProperty)
 		{
 			isAbstract = StringHelper.IndexOfWord(header, CSharpKeywords.Abstract, 0, true) > -1;
 		}
@@ -674,7 +674,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 		else
 		{
-			isAbstract = mode == _g648.AbstractMethodHeader;
+			isAbstract = mode == TrackingMode.AbstractMethodHeader;
 		}
 
 		DeclarationAnalyzer.AnalyzeIndexer(header, out bool isProperty, out bool isIndexer);
@@ -687,7 +687,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 		else
 		{
-			hasInlineAccessors = mode == _g648.AutomaticProperty;
+			hasInlineAccessors = mode == TrackingMode.AutomaticProperty;
 		}
 
 		string receiverType = "";
@@ -855,7 +855,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			matchedTypeName = GetTypeNameForIdentifier(name, out pascalName);
 
-			if (StringHelper._g2617(matchedTypeName, currentNamespace + "." + name))
+			if (StringHelper.DiffersOnlyInCase(matchedTypeName, currentNamespace + "." + name))
 			{
 				matchesTypeName = true;
 				convertedName = Options.ConversionOptions.ApplyRenamingToken(name);
@@ -924,7 +924,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		if (TypeScope.Instance.CurrentNamespace.Length > 0)
 		{
-			if (mode == _g648.MethodHeader || mode == _g648.AutomaticProperty)
+			if (mode == TrackingMode.MethodHeader || mode == TrackingMode.AutomaticProperty)
 			{
 				ProjectType typeInfo = CurrentType;
 
@@ -2185,7 +2185,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		return false;
 	}
 
-	public void ConvertEventReferences(ref string line, _g648 mode, System.Collections.Generic.List<string> typeParameters, int scopeDepth)
+	public void ConvertEventReferences(ref string line, TrackingMode mode, System.Collections.Generic.List<string> typeParameters, int scopeDepth)
 	{
 		foreach (string nsKey in eventsByNamespace.Keys)
 		{
@@ -2203,7 +2203,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		}
 	}
 
-	private void ConvertEventReference(ref string line, _g648 mode, MemberIdentifier eventSymbol, Scope scope, System.Collections.Generic.List<string> typeParameters, int scopeDepth)
+	private void ConvertEventReference(ref string line, TrackingMode mode, MemberIdentifier eventSymbol, Scope scope, System.Collections.Generic.List<string> typeParameters, int scopeDepth)
 	{
 		bool bEventRenamed = false;
 
@@ -2211,7 +2211,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 		if (eventSymbol.IsUsed)
 		{
-			if (mode == _g648.EventDeclaration || mode == _g648.Statement)
+			if (mode == TrackingMode.EventDeclaration || mode == TrackingMode.Statement)
 			{
 				sChangeTo = Options.ConversionOptions.ApplyRenamingToken(eventSymbol.Name, RenameKind.None);
 
@@ -2269,7 +2269,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 					renamedQualified = sChangeTo;
 				}
 
-				if (mode == _g648.Statement)
+				if (mode == TrackingMode.Statement)
 				{
 					if (StringHelper.StartsWithAt(line, 0, renamedQualified + "(", true, true))
 					{
@@ -2348,7 +2348,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 					line = StringHelper.ReplaceRange(line, index, eventSymbol.Name.Length, sChangeTo);
 				}
 
-				if (mode == _g648.Statement)
+				if (mode == TrackingMode.Statement)
 				{
 					StatementsCS.ConvertInvocation(ref line, eventSymbol.Name, sChangeTo, fullReceiver, ref index, typeParameters, scopeDepth, out bool bInArgFiltered);
 
@@ -2695,7 +2695,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 				{
 					foreach (string typeParamName in typeParamNames)
 					{
-						if (StringHelper._g2617(name, typeParamName))
+						if (StringHelper.DiffersOnlyInCase(name, typeParamName))
 						{
 							reason = VariableKind.SameNameFieldAsClassGenericTypeParameter;
 
@@ -2732,7 +2732,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 					{
 						foreach (string sTypeParam in methodTypeParamNames)
 						{
-							if (StringHelper._g2617(name, sTypeParam))
+							if (StringHelper.DiffersOnlyInCase(name, sTypeParam))
 							{
 								reason = VariableKind.SameNameLocalAsMethodGenericTypeParameter;
 

@@ -49,19 +49,19 @@ internal static class UsingTracker
 	}
 
 	// whether the code being converted declares the namespace
-	public static bool _g772(string namespaceName)
+	public static bool IsDeclaredNamespace(string namespaceName)
 	{
 		return declaredNamespaces.ContainsKey(namespaceName);
 	}
 
 	// the file imports the namespace
-	public static void _g765(string namespaceName)
+	public static void AddImport(string namespaceName)
 	{
 		imports.Add(namespaceName);
 	}
 
 	// the file no longer imports the namespace (its import was qualified)
-	public static void _g774(string namespaceName)
+	public static void RemoveImport(string namespaceName)
 	{
 		imports.Remove(namespaceName);
 	}

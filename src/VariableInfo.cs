@@ -55,7 +55,7 @@ internal sealed class
         {
             VariableInfo copy = (VariableInfo)MemberwiseClone();
             if (Usages != null)
-                copy.Usages = _g412.Clone(Usages, null);
+                copy.Usages = CollectionCloner.Clone(Usages, null);
             if (Reference != null)
                 copy.Reference = Reference.Clone;
             return copy;

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-internal static class _g1203
+internal static class CastConversion
 {
-	public static void _g1204(ref string _p0, List<string> Copyright_LorriVik_p1, int _p2, bool _p3)
+	public static void ConvertCastExpressions(ref string _p0, List<string> Copyright_LorriVik_p1, int _p2, bool _p3)
 	{
 		int startParen = -1;
 		while ((startParen = StringHelper.IndexOfCode(_p0, '(', startParen + 1)) > -1)
@@ -13,7 +13,7 @@ internal static class _g1203
 
 			int endParen;
 			string objectStr, castType;
-			if (_g778._g805(ref _p0, startParen, out endParen, out objectStr, out castType))
+			if (CastHelper.IsCast(ref _p0, startParen, out endParen, out objectStr, out castType))
 			{
 				int endIndex = endParen + castType.Length;
 				castType = castType.Trim();
@@ -70,7 +70,7 @@ internal static class _g1203
 			}
 		}
 	}
-	public static void _g1207(ref string _p0)
+	public static void ConvertAsOperators(ref string _p0)
 	{
 		int which = -1;
 		while ((which = StringHelper.IndexOfWord(_p0, "as", which + 1, true)) > -1)
@@ -353,7 +353,7 @@ internal static class _g1203
 		}
 		return "";
 	}
-	public static void _g1208(ref string _p0, string Copyright_LorriVik_p1)
+	public static void ConvertCastResults(ref string _p0, string Copyright_LorriVik_p1)
 	{
 		if (_p0.IndexOf('(') == -1)
 			return;

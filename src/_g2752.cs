@@ -1,5 +1,5 @@
 // the block a VB line opens: If ... Then, Select Case, Do, another block, or none
-internal enum _g2752
+internal enum StatementPosition
 {
 	None,
 	IfBlock,

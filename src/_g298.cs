@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
 // a note on a project reference that could not be used (an assembly file that could not be read)
-internal sealed class _g298
+internal sealed class ReferenceMessage
 {
-	private _g298(string name, string detail, bool isWarning)
+	private ReferenceMessage(string name, string detail, bool isWarning)
 	{
 		Name = name;
 		Detail = detail;
@@ -14,8 +14,8 @@ internal sealed class _g298
 	public string Detail { get; }
 	public bool IsWarning { get; }
 
-	public static void _g303(List<_g298> messages, string name, string detail, bool isWarning)
+	public static void Add(List<ReferenceMessage> messages, string name, string detail, bool isWarning)
 	{
-		messages.Add(new _g298(name, detail, isWarning));
+		messages.Add(new ReferenceMessage(name, detail, isWarning));
 	}
 }

@@ -94,7 +94,7 @@ internal sealed class VariableConversionInfo {
 			if (delegateMember != null) {
 				clone.delegateMember = delegateMember.Copy;
 			}
-			clone.QualifyingTypeNames = _g412.Clone(QualifyingTypeNames, null);
+			clone.QualifyingTypeNames = CollectionCloner.Clone(QualifyingTypeNames, null);
 			return clone;
 		}
 	}
@@ -221,7 +221,7 @@ internal sealed class VariableConversionInfo {
 
 		if (scopeText.Length == 0) {
 			if (scope == Scope.ClassLevel || ClassName.Length > 0 && ClassName == TypeScope.Instance.BaseClassName) {
-				if (position < line.Length && StringHelper.StartsWithAt(line, position, Name, false, true) && StatementsCS.AddMemberQualifier(ref line, Name, scopeText, ref position, IsStatic, context._g3915, currentName, out string _rhsScopeText)) {
+				if (position < line.Length && StringHelper.StartsWithAt(line, position, Name, false, true) && StatementsCS.AddMemberQualifier(ref line, Name, scopeText, ref position, IsStatic, context.IsStaticMember, currentName, out string _rhsScopeText)) {
 					scopeText = _rhsScopeText;
 				}
 			}

@@ -529,9 +529,9 @@ internal sealed class TypeConversionInfo
         }
     }
 
-    private TypeConversionInfo GetIndexedType(ref string line, ref string expression, ref int index, out _g414 exprType)
+    private TypeConversionInfo GetIndexedType(ref string line, ref string expression, ref int index, out IndexingKind exprType)
     {
-        exprType = _g414.None;
+        exprType = IndexingKind.None;
         if (ArraySuffix.Length > 0)
         {
             if (index < line.Length && StringHelper.NextChar(line, index) == '[')
@@ -542,7 +542,7 @@ internal sealed class TypeConversionInfo
                 {
                     int closeBracketIndex;
                     int depthFound;
-                    closeBracketIndex = BracketHelper._g399(line, openBracketIndex, _arrayDepth, out depthFound);
+                    closeBracketIndex = BracketHelper.FindClosingBracketGroups(line, openBracketIndex, _arrayDepth, out depthFound);
                     if (closeBracketIndex > -1)
                     {
                         index = closeBracketIndex + 1;
@@ -551,7 +551,7 @@ internal sealed class TypeConversionInfo
                             expression = expression + line.Substring(openBracketIndex, 1 + closeBracketIndex - openBracketIndex);
                             if (_elementType != null)
                             {
-                                exprType = _g414.ArrayObjectType;
+                                exprType = IndexingKind.ArrayObjectType;
                                 return _elementType;
                             }
                             return null;
@@ -574,7 +574,7 @@ internal sealed class TypeConversionInfo
                 {
                     expression = expression + line.Substring(index, 1 + closeBracketIndex - index);
                     index = closeBracketIndex + 1;
-                    exprType = _g414._g2763;
+                    exprType = IndexingKind.IndexedCollectionType;
                     return _collectionItemType;
                 }
             }
@@ -589,7 +589,7 @@ internal sealed class TypeConversionInfo
                 {
                     expression = expression + line.Substring(index, 1 + closeBracketIndex - index);
                     index = closeBracketIndex + 1;
-                    exprType = _g414.NonGenericTypeWithIndexer;
+                    exprType = IndexingKind.NonGenericTypeWithIndexer;
                     return _indexerType;
                 }
             }
@@ -617,7 +617,7 @@ internal sealed class TypeConversionInfo
                 }
                 else
                 {
-                    _g414 exprType;
+                    IndexingKind exprType;
                     type = type.GetIndexedType(ref line, ref expression, ref end, out exprType);
                     if (type == null)
                     {

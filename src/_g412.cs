@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 // copies of collections, the items copied too where a copier is given (null: the same items)
-internal static class _g412
+internal static class CollectionCloner
 {
 	public static List<T> Clone<T>(IReadOnlyList<T> items, Func<T, T> copyItem)
 	{

@@ -1,8 +1,8 @@
 // how an indexed expression was indexed: array element, indexed collection item, indexer of a non-generic type, or not at all
-internal enum _g414
+internal enum IndexingKind
 {
 	None,
 	ArrayObjectType,
-	_g2763,	// an item of an indexed (generic) collection
+	IndexedCollectionType,	// an item of an indexed (generic) collection
 	NonGenericTypeWithIndexer
 }

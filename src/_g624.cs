@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 
 // the arguments of a call to a member of the code being converted, and C# modifiers and wrappers taken out of a line
-internal static class _g624
+internal static class ArgumentHelper
 {
 	// "unchecked(...)" taken out of a line, its contents kept; removed: whether there was one (a hex literal in it
 	// then keeps its Integer value)
-	public static void _g639(ref string line, out bool removed)
+	public static void RemoveUnchecked(ref string line, out bool removed)
 	{
 		removed = false;
 		int position = StringHelper.IndexOfWord(line, "unchecked", 0, true);
@@ -26,7 +26,7 @@ internal static class _g624
 	}
 
 	// the C# "readonly" modifier taken out of a member header (VB has none for members of a structure): whether there was one
-	public static bool _g640(ref string line)
+	public static bool RemoveReadOnlyModifier(ref string line)
 	{
 		if (StringHelper.IndexOfWord(line, CSharpKeywords.ReadOnly, 0, true) == -1)
 		{
@@ -40,7 +40,7 @@ internal static class _g624
 	// a call with named arguments ("f(1, y: 2)"): the arguments go to the positions of their parameters (omitted ones
 	// stay empty) so that each can be converted for its parameter; newArgumentIndexes holds, for each argument as
 	// written, the index of the parameter it names (-1 for a positional one); nameMissing where a name fits no parameter
-	public static bool Copyright_LorriVik_g641(ref string argumentList, int parameterCount, IReadOnlyList<VariableInfo> parameters, out List<int> newArgumentIndexes, out bool nameMissing)
+	public static bool ReorderNamedArguments(ref string argumentList, int parameterCount, IReadOnlyList<VariableInfo> parameters, out List<int> newArgumentIndexes, out bool nameMissing)
 	{
 		newArgumentIndexes = null;
 		nameMissing = false;
@@ -114,7 +114,7 @@ internal static class _g624
 	// the items of the collection initializer between openBrace and closeBrace, converted as values of elementType: the
 	// items of an array or a list, the values of a dictionary's "{key, value}" pairs; an item that is itself a braced
 	// list (a row of a multi-dimensional or jagged array) has its items converted; closeBrace follows the change
-	public static void _g644(ref string line, string elementType, ElementKind kind, int openBrace, ref int closeBrace)
+	public static void ConvertInitializerItems(ref string line, string elementType, ElementKind kind, int openBrace, ref int closeBrace)
 	{
 		ExpressionHelper.SplitTypeName(elementType, out string typeName, out string typeArguments, out string suffix);
 		ValueConverter converter = new ValueConverter(typeName, typeArguments, suffix);
@@ -140,7 +140,7 @@ internal static class _g624
 					}
 					else
 					{
-						_g644(ref item, elementType, kind, 0, ref itemClose);
+						ConvertInitializerItems(ref item, elementType, kind, 0, ref itemClose);
 					}
 				}
 			}

@@ -1,5 +1,5 @@
 // the kind of line the second pass is handling when it tracks methods and event references
-internal enum _g648
+internal enum TrackingMode
 {
 	Statement,
 	MethodHeader,

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 
-internal static partial class _g778
+internal static partial class CastHelper
 {
 	// a local declared again under a name that is in scope: the earlier declarations of that name leave the locals in scope
-	public static void _g804(string name, List<VariableConversionInfo> locals)
+	public static void RemoveLocalsNamed(string name, List<VariableConversionInfo> locals)
 	{
 		locals.RemoveAll(local => local.Name == name);
 	}

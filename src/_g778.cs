@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 
 // C# casts "(Type)operand" found in a line being converted
-internal static partial class _g778
+internal static partial class CastHelper
 {
 	// words after which a '(' opens an expression rather than an argument list
 	private static readonly HashSet<string> ExpressionKeywords = new HashSet<string>(StringComparer.Ordinal) { "return", "in", "case", "await", "yield", "throw", "else", "Return", "In", "Case", "Await", "Throw", "Else", "Not", "And", "Or", "AndAlso", "OrElse", "Xor", "Is", "IsNot", "Mod" };
 
 	// whether the '(' at start opens a cast "(Type)operand": end is its ')', typeName the type (spaces inside the
 	// parentheses taken out of line) and operand the text after ')' up to the operand's end
-	public static bool _g805(ref string line, int start, out int end, out string typeName, out string operand)
+	public static bool IsCast(ref string line, int start, out int end, out string typeName, out string operand)
 	{
 		typeName = "";
 		operand = "";
@@ -54,7 +54,7 @@ internal static partial class _g778
 	}
 
 	// whether a line holds only an exception filter in its pre-release C# form "if (condition)", standing after a catch
-	public static bool _g793(string line)
+	public static bool IsExceptionFilter(string line)
 	{
 		line = line.Trim();
 		if (!StringHelper.StartsWithAt(line, 0, "if (", false, true) && !StringHelper.StartsWithAt(line, 0, "if(", false, true))

@@ -8,7 +8,7 @@ using System.Text;
 internal sealed partial class MainPass
 {
 #region Event Handling Methods
-    private static void _g3964(ref string line, bool insideCInt)
+    private static void AddHexLiteralSuffixes(ref string line, bool insideCInt)
     {
         int hexIndex = -1;
 
@@ -75,7 +75,7 @@ internal sealed partial class MainPass
         }
     }
 
-    private static void _g3965(ref string line, string context)
+    private static void ConvertReferenceComparisons(ref string line, string context)
     {
         int keywordIndex = -1;
 
@@ -167,7 +167,7 @@ internal sealed partial class MainPass
         }
     }
 
-    private static void Copyright_LorriVik_g3966(ref string line)
+    private static void ConvertLock(ref string line)
     {
         line = StringHelper.ReplaceWord(line, "lock", VBKeywords.SyncLock, false);
 
@@ -191,7 +191,7 @@ internal sealed partial class MainPass
         }
     }
 
-    private static void _g3967(ref string line, StringBuilder output,
+    private static void ConvertNullCoalescingOperator(ref string line, StringBuilder output,
         List<string> lines, int lineIndex, MainPass converter, out bool linesInserted, DirectiveState context)
     {
         linesInserted = false;
@@ -228,7 +228,7 @@ internal sealed partial class MainPass
 
                     if (!StringHelper.StartsWith(right, '(') || !ExpressionHelper.IsMethodCall(right))
                     {
-                        if (converter._isLambdaBody && blockType == _g2752.None &&
+                        if (converter._isLambdaBody && blockType == StatementPosition.None &&
                             StringHelper.StartsWith(right, "throw ") && leftIndex > 0 && StringHelper.PreviousChar(line, leftIndex - 1) == '=')
                         {
                             int equalsIndex = line.LastIndexOf('=', leftIndex - 1);
@@ -279,8 +279,8 @@ internal sealed partial class MainPass
 
                         // Calling a method more than once unnecessarily can cause problems, so store the value in a temp variable
                         bool useTempVariable = (StringHelper.EndsWith(left, ')') && BracketHelper.FindOpeningBracket(left, left.Length - 1) > 0 &&
-                            output != null && blockType != _g2752.SwitchBlock && 
-                            blockType != _g2752.DoWhileBlock && blockType != _g2752.OtherBlock);
+                            output != null && blockType != StatementPosition.SwitchBlock && 
+                            blockType != StatementPosition.DoWhileBlock && blockType != StatementPosition.OtherBlock);
 
                         if (useTempVariable)
                         {
@@ -337,7 +337,7 @@ internal sealed partial class MainPass
         }
     }
 
-    private static void _g3968(ref string line)
+    private static void ConvertObjectInitializers(ref string line)
     {
         int keywordIndex = -1;
 
@@ -427,10 +427,10 @@ internal sealed partial class MainPass
                             var typeArgumentList = GenericArguments.GetTypeArguments(genericPart);
 
                             if (typeArgumentList.Count == 1)
-                                _g624._g644(ref line, typeArgumentList[0], ElementKind.ListType, openBrace, ref closeBrace);
+                                ArgumentHelper.ConvertInitializerItems(ref line, typeArgumentList[0], ElementKind.ListType, openBrace, ref closeBrace);
 
                             else if (typeArgumentList.Count == 2)
-                                _g624._g644(ref line, typeArgumentList[1], ElementKind.DictionaryType, openBrace, ref closeBrace);
+                                ArgumentHelper.ConvertInitializerItems(ref line, typeArgumentList[1], ElementKind.DictionaryType, openBrace, ref closeBrace);
                         }
 
                         string contents = BracketHelper.GetContents(line, openBrace, closeBrace);
@@ -539,10 +539,10 @@ internal sealed partial class MainPass
         }
     }
 
-    private static void _g3969(ref string line, MainPass converter, bool alreadyConverted,
+    private static void ConvertEventDeclaration(ref string line, MainPass converter, bool alreadyConverted,
         bool isCustomEvent, List<string> lines, int lineIndex)
     {
-        if (isCustomEvent && _g624._g640(ref line))
+        if (isCustomEvent && ArgumentHelper.RemoveReadOnlyModifier(ref line))
             Notes.Add(ControlFlags.NoEquivalentToReadOnlyStructMembers);
 
         if (!alreadyConverted)
@@ -621,7 +621,7 @@ internal sealed partial class MainPass
         {
             converter._prefixText = delegateType;
 
-            int blockEnd = Copyright_LorriVik_g816._g822(lines, lineIndex);
+            int blockEnd = BlockBraces.FindBlockEnd(lines, lineIndex);
 
             if (blockEnd > -1)
             {
@@ -735,9 +735,9 @@ internal sealed partial class MainPass
         return;
     }
 
-    private static void Copyright_LorriVik_g3971(ref string line)
+    private static void UseTrimFunctions(ref string line)
     {
-        foreach (string methodName in _g3970.Keys)
+        foreach (string methodName in TrimFunctions.Keys)
         {
             string call = "." + methodName + "()";
 
@@ -751,16 +751,16 @@ internal sealed partial class MainPass
 
                 int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
-                string replacement = _g3970[methodName];
+                string replacement = TrimFunctions[methodName];
 
                 line = StringHelper.ReplaceRange(line, targetIndex, target.Length + call.Length, replacement + "(" + target + ")");
             }
         }
     }
 
-    private static void _g3973(ref string line)
+    private static void UseCaseFunctions(ref string line)
     {
-        foreach (string methodName in _g3972.Keys)
+        foreach (string methodName in CaseFunctions.Keys)
         {
             string call = "." + methodName + "()";
 
@@ -774,14 +774,14 @@ internal sealed partial class MainPass
 
                 int targetIndex = StringHelper.LastIndexOfWholeWord(line, target, index);
 
-                string replacement = _g3972[methodName];
+                string replacement = CaseFunctions[methodName];
 
                 line = StringHelper.ReplaceRange(line, targetIndex, target.Length + call.Length, replacement + "(" + target + ")");
             }
         }
     }
 
-    private static void _g3974(ref string line)
+    private static void UseCStrForToString(ref string line)
     {
         string call = ".ToString()";
 
@@ -799,7 +799,7 @@ internal sealed partial class MainPass
         }
     }
 
-    private static void _g3975(ref string line)
+    private static void UseLenForLength(ref string line)
     {
         int index = -1;
 
@@ -829,7 +829,7 @@ internal sealed partial class MainPass
         }
     }
 
-    private static void Copyright_LorriVik_g3976(ref string line, MainPass converter,
+    private static void ConvertCatch(ref string line, MainPass converter,
         List<string> lines, int lineIndex)
     {
         line = StringHelper.ReplaceWord(line, CSharpKeywords.Catch, VBKeywords.Catch, false);
@@ -903,7 +903,7 @@ internal sealed partial class MainPass
                         lines[nextLineIndex] = "ignore";
                     }
 
-                    else if (_g778._g793(nextLine))
+                    else if (CastHelper.IsExceptionFilter(nextLine))
                     {
                         nextLine = StringHelper.ReplaceWord(nextLine, CSharpKeywords.If, "When", false);
 

@@ -5,11 +5,11 @@ using System.Text;
 
 internal sealed partial class MainPass
 {
-	private static void _g3922(MainPass context)
+	private static void EndMember(MainPass context)
 	{
 		context._isLambdaBody = false;
-		context._g3915 = false;
-		context._g3917 = false;
+		context.IsStaticMember = false;
+		context.InInitializeComponent = false;
 		context.MemberName = "";
 		context.CurrentTypeName = "";
 		context._helper = null;
@@ -19,7 +19,7 @@ internal sealed partial class MainPass
 		UserSymbolTracker.Instance.ClearLocals();
 	}
 
-	private static void _g3923(ref string line, MainPass context, bool keepOriginal, StringBuilder output, List<string> lines, int lineIndex, out bool declarationFlag, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool removeLine, out bool handled)
+	private static void BeginMember(ref string line, MainPass context, bool keepOriginal, StringBuilder output, List<string> lines, int lineIndex, out bool declarationFlag, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool removeLine, out bool handled)
 	{
 		removeLine = false;
 		handled = false;
@@ -29,27 +29,27 @@ internal sealed partial class MainPass
 		{
 			if (keepOriginal)
 			{
-				Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+				BlockBraces.CommentOutBlock(ref line, lines, lineIndex);
 			}
 			else
 			{
 				line = CodeComments.CommentOut(line);
 			}
 
-			Notes.Add(ControlFlags._g677);
+			Notes.Add(ControlFlags.ConstantDeclarationNotConverted);
 			handled = true;
 			return;
 		}
 		else if (DeclarationAnalyzer.IsUnsafe(line))
 		{
-			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			BlockBraces.CommentOutBlock(ref line, lines, lineIndex);
 			handled = true;
 			return;
 		}
 
 		line = StringHelper.ReplaceWord(line, CSharpKeywords.Extern + " ", "", false, true);
 		context._isLambdaBody = true;
-		context._g3915 = StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1;
+		context.IsStaticMember = StringHelper.IndexOfWord(line, CSharpKeywords.Static, 0, true) > -1;
 		context._currentCount = 0;
 		context._currentIndex = 0;
 
@@ -79,7 +79,7 @@ internal sealed partial class MainPass
 		string rowColumnExpressions;
 
 		string outCommentParams;
-		_g563 lastAttribute;
+		ReturnTypeInfo lastAttribute;
 
 		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, true, usedRemarkNames, out rowColumnExpressions, out declarationFlag, false, context.Aliases, out outCommentParams, out lastAttribute);
 
@@ -103,7 +103,7 @@ internal sealed partial class MainPass
 
 		if (lastAttribute != null)
 		{
-			context._helper = new ValueConverter(lastAttribute.TypeName, lastAttribute._g565, lastAttribute.ArraySuffix);
+			context._helper = new ValueConverter(lastAttribute.TypeName, lastAttribute.TypeArguments, lastAttribute.ArraySuffix);
 		}
 		else
 		{
@@ -116,11 +116,11 @@ internal sealed partial class MainPass
 		}
 
 
-		if (isArray && TypeScope.Instance.NestingDepth > 0 && TypeScope.Instance.IsModule && !context._g3915)
+		if (isArray && TypeScope.Instance.NestingDepth > 0 && TypeScope.Instance.IsModule && !context.IsStaticMember)
 		{
 			line = MainPass.CurrentLine;
 
-			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			BlockBraces.CommentOutBlock(ref line, lines, lineIndex);
 
 			pendingAttribute = "";
 			hasPendingAttribute = false;
@@ -132,7 +132,7 @@ internal sealed partial class MainPass
 		}
 		else if (StringHelper.EndsWithAt(line, line.Length - 1, "InitializeComponent()", true, true) && StringHelper.IndexOfWord(line.Trim(), VBKeywords.Sub, 0, true) > -1)
 		{
-			context._g3917 = true;
+			context.InInitializeComponent = true;
 		}
 
 
@@ -140,7 +140,7 @@ internal sealed partial class MainPass
 		context.BlockStack.Push(new OpenBlock(objectType, StringHelper.GetIndent(line), null));
 	}
 
-	private static void _g3924(ref string line, List<string> lines, int lineIndex, out bool hasPendingAttribute, out string pendingAttribute, out string trailingText, out bool attributeOnly, out string extraText)
+	private static void ExtractAttributes(ref string line, List<string> lines, int lineIndex, out bool hasPendingAttribute, out string pendingAttribute, out string trailingText, out bool attributeOnly, out string extraText)
 	{
 		attributeOnly = false;
 
@@ -170,7 +170,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3925(ref string line, MainPass context, List<string> lines, int lineIndex, StringBuilder output, ref string pendingText, out bool declarationFlag, out bool removeLine)
+	private static void ConvertDelegateDeclaration(ref string line, MainPass context, List<string> lines, int lineIndex, StringBuilder output, ref string pendingText, out bool declarationFlag, out bool removeLine)
 	{
 		declarationFlag = false;
 		removeLine = false;
@@ -195,7 +195,7 @@ internal sealed partial class MainPass
 		string rowColumnExpressions;
 
 		string outCommentParams;
-		_g563 lastAttribute;
+		ReturnTypeInfo lastAttribute;
 
 		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, true, null, out outCommentParams, out lastAttribute);
 
@@ -207,7 +207,7 @@ internal sealed partial class MainPass
 		line = StringHelper.ReplaceWord(line, VBKeywords.ParamArray, "<@ParamArray>", false, true);
 	}
 
-	private static void Copyright_LorriVik_g3926(ref string line, List<string> lines, int lineIndex, StringBuilder output, string prefix, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool declarationFlag, out string blockEnd, out bool removeLine)
+	private static void ConvertApiDeclaration(ref string line, List<string> lines, int lineIndex, StringBuilder output, string prefix, ref bool hasPendingAttribute, ref string pendingAttribute, ref string pendingText, out bool declarationFlag, out string blockEnd, out bool removeLine)
 	{
 		declarationFlag = false;
 		blockEnd = "";
@@ -230,7 +230,7 @@ internal sealed partial class MainPass
 		string rowColumnExpressions;
 
 		string outCommentParams;
-		_g563 lastAttribute;
+		ReturnTypeInfo lastAttribute;
 
 		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, false, false, out returnType, pendingText, null, "", 0, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
 
@@ -252,7 +252,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3927(ref string line, MainPass context, StringBuilder output, List<string> lines, int lineIndex, bool hasPendingAttribute, string pendingAttribute, ref string pendingText, out bool declarationFlag, out bool expanded, out bool removeLine, DirectiveState blockInfo)
+	private static void ConvertAutomaticProperty(ref string line, MainPass context, StringBuilder output, List<string> lines, int lineIndex, bool hasPendingAttribute, string pendingAttribute, ref string pendingText, out bool declarationFlag, out bool expanded, out bool removeLine, DirectiveState blockInfo)
 	{
 		declarationFlag = false;
 		expanded = false;
@@ -331,7 +331,7 @@ internal sealed partial class MainPass
 		string rowColumnExpressions;
 
 		string outCommentParams;
-		_g563 lastAttribute;
+		ReturnTypeInfo lastAttribute;
 
 		MethodDeclarationConverter.ConvertDeclaration(ref line, lines, lineIndex, output, out objectType, TypeScope.Instance.GetTypeName(), false, true, false, out returnType, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out isArray, false, null, out rowColumnExpressions, out declarationFlag, false, null, out outCommentParams, out lastAttribute);
 
@@ -405,7 +405,7 @@ internal sealed partial class MainPass
 		output.Append("\r\n" + newIndent + VBKeywords.EndProperty);
 	}
 
-	private static void _g3928(ref string line, MainPass context, List<string> lines, int lineIndex, ref string trailingDeclarations, ref bool typeStarted, out bool handled)
+	private static void ConvertClassHeader(ref string line, MainPass context, List<string> lines, int lineIndex, ref string trailingDeclarations, ref bool typeStarted, out bool handled)
 	{
 		handled = false;
 
@@ -415,7 +415,7 @@ internal sealed partial class MainPass
 
 		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
-			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			BlockBraces.CommentOutBlock(ref line, lines, lineIndex);
 			handled = true;
 			return;
 		}
@@ -427,7 +427,7 @@ internal sealed partial class MainPass
 		DeclarationAnalyzer.GetTypeParameters(GenericArguments.GetTypeParameterClause(line), out typeParameterNames, out typeParameterStringsByName);
 
 
-		List<_g3612> interfaceNames = new List<_g3612>();
+		List<BaseTypeEntry> interfaceNames = new List<BaseTypeEntry>();
 
 		List<string> usedRemarkNames = new List<string>();
 
@@ -441,7 +441,7 @@ internal sealed partial class MainPass
 		string visibility;
 		bool isPartialType;
 
-		_g1250.Copyright_LorriVik_g1251(ref line, className, baseDepth, usedRemarkNames, interfaceNames, baseInfo, out visibility, out rowColumnExpressions, out isPartialType);
+		TypeHeaderConverter.ConvertClassHeader(ref line, className, baseDepth, usedRemarkNames, interfaceNames, baseInfo, out visibility, out rowColumnExpressions, out isPartialType);
 
 		bool isPreviouslyAmbiguous = false;
 		if (TypeScope.Instance.NestingDepth == 0 && baseDepth == 0 && ((Options.ConversionOptions.ConvertStaticClassesToModules && baseInfo != null && baseInfo.IsStatic && !baseInfo.IsPartial) || (baseInfo != null && baseInfo.HasExtensionMethods)))
@@ -466,9 +466,9 @@ internal sealed partial class MainPass
 
 
 		List<string> interfaceNameStrings = new List<string>();
-		foreach (_g3612 interfaceNameAndTypeArg in interfaceNames)
+		foreach (BaseTypeEntry interfaceNameAndTypeArg in interfaceNames)
 		{
-			interfaceNameStrings.Add(interfaceNameAndTypeArg._g3613);
+			interfaceNameStrings.Add(interfaceNameAndTypeArg.Entry);
 		}
 
 		TypeScope.Instance.OpenType(className, typeParameterNames, typeParameterStringsByName, TypeOrNamespaceType.ClassType, isPartialType, interfaceNameStrings, false, StringHelper.GetIndent(line), isPreviouslyAmbiguous);
@@ -493,7 +493,7 @@ internal sealed partial class MainPass
 				HashSet<string> outputEvents = new HashSet<string>();
 				for (int interfaceNameIndex = 0; interfaceNameIndex < interfaceNames.Count; interfaceNameIndex++)
 				{
-					string interfaceName = interfaceNames[interfaceNameIndex]._g3614;
+					string interfaceName = interfaceNames[interfaceNameIndex].Name;
 					int interfaceTypeArgsCount = interfaceNames[interfaceNameIndex].Arity;
 
 					HashSet<string> interfaceEventNames = UserSymbolTracker.Instance.GetExternalMemberNames(interfaceName, interfaceTypeArgsCount);
@@ -736,7 +736,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3929(ref string line, MainPass context, StringBuilder output, List<string> lines, int lineIndex)
+	private static void ConvertForLoop(ref string line, MainPass context, StringBuilder output, List<string> lines, int lineIndex)
 	{
 		bool bracketOpen = false;
 		bool atEndOfStatement = false;

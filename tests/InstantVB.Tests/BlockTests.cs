@@ -15,10 +15,10 @@ public class BlockTests
 	[Fact]
 	public void OpenBlockYieldsItsVBClosingLine()
 	{
-		Assert.Equal("\r\n    End Try", Close(new OpenBlock(BlockType.CatchBlock, _g777.HeaderState, "    "), ""));
-		Assert.Equal("\r\nEnd Namespace ' done", Close(new OpenBlock(BlockType.NamespaceBlock, _g777.HeaderState, ""), " done"));
+		Assert.Equal("\r\n    End Try", Close(new OpenBlock(BlockType.CatchBlock, BlockState.HeaderState, "    "), ""));
+		Assert.Equal("\r\nEnd Namespace ' done", Close(new OpenBlock(BlockType.NamespaceBlock, BlockState.HeaderState, ""), " done"));
 
-		OpenBlock elseIf = new OpenBlock(BlockType.ElseIfBlock, _g777.HeaderState, "\t");
+		OpenBlock elseIf = new OpenBlock(BlockType.ElseIfBlock, BlockState.HeaderState, "\t");
 		elseIf.ChangeElseIfToElse();
 		Assert.Equal(BlockType.ElseBlock, elseIf.BlockType);
 		Assert.Equal("\r\n\tEnd If", Close(elseIf, ""));
@@ -27,11 +27,11 @@ public class BlockTests
 	[Fact]
 	public void LoopBlockClosesWithItsNextOrWhileFooter()
 	{
-		OpenBlock forBlock = new OpenBlock(BlockType.ForBlock, _g777.HeaderState, "");
+		OpenBlock forBlock = new OpenBlock(BlockType.ForBlock, BlockState.HeaderState, "");
 		forBlock.SetLoopClosing("i", "", "");
 		Assert.Equal("\r\nNext", Close(forBlock, ""));
 
-		OpenBlock whileBlock = new OpenBlock(BlockType.WhileBlock, _g777.HeaderState, "");
+		OpenBlock whileBlock = new OpenBlock(BlockType.WhileBlock, BlockState.HeaderState, "");
 		whileBlock.SetLoopClosing("", "", "\r\n    i += 1");
 		Assert.Equal("\r\n    i += 1\r\nLoop", Close(whileBlock, ""));
 	}
@@ -39,7 +39,7 @@ public class BlockTests
 	[Fact]
 	public void BlockWithoutClosingLineWritesNothing()
 	{
-		OpenBlock block = new OpenBlock(BlockType.ClassBlock, _g777.HeaderState, "");
+		OpenBlock block = new OpenBlock(BlockType.ClassBlock, BlockState.HeaderState, "");
 		StringBuilder output = new StringBuilder();
 		string trailing = "";
 		block.SetIncludeClosingLine(false);

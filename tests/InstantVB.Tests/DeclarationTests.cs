@@ -16,7 +16,7 @@ public class DeclarationTests
 	// as the main pass converts a class header: the header, the base class and the interfaces
 	private static string ConvertClassHeader(string line, string className, List<string> interfaces, out string baseClass, out bool staticRemoved)
 	{
-		_g1250.Copyright_LorriVik_g1251(ref line, className, 0, interfaces, new List<_g3612>(), null, out baseClass, out _, out staticRemoved);
+		TypeHeaderConverter.ConvertClassHeader(ref line, className, 0, interfaces, new List<BaseTypeEntry>(), null, out baseClass, out _, out staticRemoved);
 		return line;
 	}
 

@@ -9,7 +9,7 @@ public class StatementTests
 	private static string ConvertStatement(string code)
 	{
 		UserSymbolTracker.Instance.Reset();
-		Notes._g2307();
+		Notes.ClearPending();
 		return FinalPassConversionTransformation.Convert(MainPass.Convert(code, true, null, false), "", false).Trim();
 	}
 
@@ -87,7 +87,7 @@ public class StatementTests
 	public void CastsBecomeConversionFunctionsOrCType()
 	{
 		string line = "t = (string)o; f = (Foo)bar; d = (double)i;";
-		_g1203._g1204(ref line, new List<string> { line }, 0, false);
+		CastConversion.ConvertCastExpressions(ref line, new List<string> { line }, 0, false);
 		Assert.Equal("t = CStr(o); f = CType(bar, Foo); d = CDbl(i);", line);
 	}
 
@@ -118,7 +118,7 @@ public class StatementTests
 	private static string ConvertSnippet(string code)
 	{
 		UserSymbolTracker.Instance.Reset();
-		Notes._g2307();
+		Notes.ClearPending();
 		VBConvertIntermediateResult conversion = new VBConvertIntermediateResult(code, false, "");
 		conversion.Run();
 		return conversion.Result.Trim();

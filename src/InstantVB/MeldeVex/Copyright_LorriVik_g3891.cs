@@ -1,6 +1,6 @@
 internal sealed partial class MainPass
 {
-	private static void _g3977(ref string line, string context)
+	private static void ConvertNewObjectExpressions(ref string line, string context)
 	{
 		int foundPosition = -1;
 		while ((foundPosition = StringHelper.IndexOfWord(line, VBKeywords.New, foundPosition + 1, true)) > -1)
@@ -70,7 +70,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3978(ref string line)
+	private static void AddAddressOfToDelegateCreations(ref string line)
 	{
 		bool invalidCodeFixed = false;
 
@@ -170,7 +170,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3979(ref string line)
+	private static void UseCharsAfterToString(ref string line)
 	{
 		line = StringHelper.Replace(line, ".ToString() [", ".ToString()[", true, true);
 
@@ -190,7 +190,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3980(ref string line)
+	private static void ConvertSizeOf(ref string line)
 	{
 		int foundPosition = -1;
 		while ((foundPosition = StringHelper.IndexOfWord(line, "sizeof(", foundPosition + 1, true)) > -1)
@@ -226,7 +226,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void Copyright_LorriVik_g3981(ref string line)
+	private static void ConvertResourceManagerCreation(ref string line)
 	{
 		if (StringHelper.IndexOf(line, "ResourceManager") > -1)
 		{
@@ -273,7 +273,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3982(ref string line, MainPass converter)
+	private static void UseMyResourcesAndSettings(ref string line, MainPass converter)
 	{
 		if (line.IndexOf('.') > -1)
 		{
@@ -310,7 +310,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3983(ref string line)
+	private static void AddCallBeforeAwaitedResult(ref string line)
 	{
 		if (StringHelper.StartsWithAt(line, 0, "(await ", true, true))
 		{
@@ -326,7 +326,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3984(ref string line, MainPass converter, out bool isKeywordLine, out bool isBlockKeyword1, out bool isBlockKeyword2, out bool isBlockKeyword3, out bool isAccessorKeyword1, out bool isAccessorKeyword2, out bool isBlockKeyword4, out bool isBlockKeyword5, out bool isChecked, out bool isUnchecked, out bool isUnsafe, out bool isOpeningBrace, out bool isClosingBrace, out bool isSwitchBreak, out bool isContinue, out bool isAddAccessor, out bool isRemoveAccessor)
+	private static void ClassifyKeywordLine(ref string line, MainPass converter, out bool isKeywordLine, out bool isBlockKeyword1, out bool isBlockKeyword2, out bool isBlockKeyword3, out bool isAccessorKeyword1, out bool isAccessorKeyword2, out bool isBlockKeyword4, out bool isBlockKeyword5, out bool isChecked, out bool isUnchecked, out bool isUnsafe, out bool isOpeningBrace, out bool isClosingBrace, out bool isSwitchBreak, out bool isContinue, out bool isAddAccessor, out bool isRemoveAccessor)
 	{
 		string trimmedLine = line.TrimEnd(new char[] { ';', ' ' }).Trim();
 		isKeywordLine = true;
@@ -455,7 +455,7 @@ internal sealed partial class MainPass
 			isContinue = true;
 
 			string forLoopName = "";
-			OpenBlock block = _g3993(converter.BlockStack);
+			OpenBlock block = FindEnclosingLoop(converter.BlockStack);
 			if (block != null)
 			{
 				switch (block.BlockType)
@@ -514,7 +514,7 @@ internal sealed partial class MainPass
 		else if (trimmedLine == CSharpKeywords.Break)
 		{
 			string forLoopName = "";
-			OpenBlock block = _g3994(converter.BlockStack);
+			OpenBlock block = FindEnclosingLoopOrSwitch(converter.BlockStack);
 			if (block != null)
 			{
 				switch (block.BlockType)
@@ -575,7 +575,7 @@ internal sealed partial class MainPass
 		isKeywordLine = false;
 	}
 
-	private static void _g3985(ref string line)
+	private static void ConvertTypeOf(ref string line)
 	{
 		int foundPosition = -1;
 		while ((foundPosition = StringHelper.IndexOfWord(line, "typeof(", foundPosition + 1, true)) > -1)
@@ -603,7 +603,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void Copyright_LorriVik_g3986(ref string line)
+	private static void ConvertNamedArguments(ref string line)
 	{
 		if (line.IndexOf(':') == -1)
 		{
@@ -637,7 +637,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3987(ref string line)
+	private static void ConvertUnsignedRightShift(ref string line)
 	{
 		int foundPosition = -1;
 		while ((foundPosition = StringHelper.IndexOfCode(line, ">>>", foundPosition + 1, true)) > -1)
@@ -683,9 +683,9 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3988(ref string line, _g648 methodType)
+	private static void ConvertAwait(ref string line, TrackingMode methodType)
 	{
-		if (methodType != _g648.Subroutine)
+		if (methodType != TrackingMode.Subroutine)
 		{
 			return;
 		}
@@ -700,7 +700,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3989(ref string line)
+	private static void ConvertImplicitArrayCreation(ref string line)
 	{
 		line = StringHelper.ReplaceWord(line, LanguageKeywords.NewKeyword + " [", LanguageKeywords.NewKeyword + "[", true, true);
 
@@ -797,7 +797,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3990(ref string line, System.Text.StringBuilder builder, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, DirectiveState context)
+	private static void ExtractOutVariableDeclarations(ref string line, System.Text.StringBuilder builder, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, DirectiveState context)
 	{
 		int foundPosition = -1;
 		while ((foundPosition = StringHelper.IndexOfCode(line, '(', foundPosition + 1)) > -1)
@@ -854,7 +854,7 @@ internal sealed partial class MainPass
 							lineStr = Convert(lineStr, true, null, false);
 
 							UserSymbolTracker.Instance.TrackLocal(variable, false, variableType, lineNum, false, "", "", true, "", false, false);
-							_g2752 statementKind = ExpressionHelper.Find_Statement_Position(line);
+							StatementPosition statementKind = ExpressionHelper.Find_Statement_Position(line);
 							bool handled;
 
 							ExpressionHelper.InsertConvertedStatement(ref line, statementKind, builder, lineStr, lines, lineIndex, out handled, converter, "", context);

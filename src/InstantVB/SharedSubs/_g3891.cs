@@ -4,7 +4,7 @@ using System.Text;
 
 internal sealed partial class MainPass
 {
-	private static void _g3957(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int lineIndex, MainPass converter, DirectiveState context)
+	private static void ExtractAssignmentsWithinExpressions(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, ref int lineIndex, MainPass converter, DirectiveState context)
 	{
 		bool reportUnconverted = false;
 		if (line.IndexOf('=') > -1 && StringHelper.StartsWithAt(line, 0, '(', true))
@@ -24,7 +24,7 @@ internal sealed partial class MainPass
 						if (IdentifierHelper.IsIdentifier(target) && IdentifierHelper.IsIdentifier(value))
 						{
 							string assignment = target + " = " + value;
-							_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+							StatementPosition blockType = ExpressionHelper.Find_Statement_Position(line);
 							assignment = Convert(assignment, true, null, false);
 							ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
 							line = StringHelper.GetIndent(line) + value + line.Substring(closeParen + 1);
@@ -182,7 +182,7 @@ internal sealed partial class MainPass
 								}
 								string extracted = target + " " + assignmentOperator + " " + value + ";";
 								extracted = Convert(extracted, true, null, false);
-								_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+								StatementPosition blockType = ExpressionHelper.Find_Statement_Position(line);
 								foreach (string extractedLine in new System.Collections.Generic.List<string>(StringHelper.SplitLines(extracted)))
 								{
 									string trimmed = extractedLine.TrimEnd('\r');
@@ -195,7 +195,7 @@ internal sealed partial class MainPass
 								{
 									return;
 								}
-								_g3957(ref line, output, lines, ref lineIndex, converter, context);
+								ExtractAssignmentsWithinExpressions(ref line, output, lines, ref lineIndex, converter, context);
 								Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 								return;
 							}
@@ -210,7 +210,7 @@ internal sealed partial class MainPass
 					if (!ExpressionHelper.NeedsParentheses(switchExpression))
 					{
 						string assignment = switchExpression + " = " + line.Substring(equalsPos + 1).TrimStart();
-						_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+						StatementPosition blockType = ExpressionHelper.Find_Statement_Position(line);
 						assignment = Convert(assignment, true, null, false);
 						ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, assignment, lines, lineIndex, out var _, converter, assignment, context);
 						line = StringHelper.GetIndent(line) + "Select Case " + switchExpression;
@@ -239,7 +239,7 @@ internal sealed partial class MainPass
 									if (firstEquals > -1 && firstAssignment.Substring(0, firstEquals).Trim() != firstAssignment.Substring(firstEquals + 1).Trim())
 									{
 										bool handled = false;
-										_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+										StatementPosition blockType = ExpressionHelper.Find_Statement_Position(line);
 										ExpressionHelper.InsertSourceStatement(ref line, blockType, lines, lineIndex, firstAssignment, ref handled, true);
 									}
 									Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
@@ -287,7 +287,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3958(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, DirectiveState context)
+	private static void ConvertIsOperator(ref string line, System.Text.StringBuilder output, System.Collections.Generic.List<string> lines, int lineIndex, MainPass converter, DirectiveState context)
 	{
 		int isPos = line.Length;
 		while (isPos > 0 && (isPos = StringHelper.LastIndexOfWholeWord(line, "is", isPos - 1, true)) > -1)
@@ -369,10 +369,10 @@ internal sealed partial class MainPass
 							string trimmedOperand = ExpressionHelper.GetPrecedingExpression(line, isPos, ExpressionOptions.None).Trim();
 							if (trimmedOperand.Length > 0 && !StringHelper.StartsWithAt(line, 0, VBKeywords.DoWhile, true, true))
 							{
-								_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+								StatementPosition blockType = ExpressionHelper.Find_Statement_Position(line);
 								int variablePos = StringHelper.IndexOf(line, variableName, afterType);
 								int afterVariable = variablePos + variableName.Length;
-								if (blockType == _g2752.None && StringHelper.IndexOfWord(line, variableName, afterVariable, true) == -1 && !StringHelper.StartsWithAt(line, 0, "Return", true, true))
+								if (blockType == StatementPosition.None && StringHelper.IndexOfWord(line, variableName, afterVariable, true) == -1 && !StringHelper.StartsWithAt(line, 0, "Return", true, true))
 								{
 									line = line.Remove(variablePos, variableName.Length);
 									string declaration = patternType + " " + variableName + " = (" + patternType + ")" + trimmedOperand + ";";
@@ -396,7 +396,7 @@ internal sealed partial class MainPass
 									ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, convertedTest, lines, lineIndex, out var insertedIf, converter, "", context);
 									if (insertedIf)
 									{
-										blockType = _g2752.IfBlock;
+										blockType = StatementPosition.IfBlock;
 									}
 									string variableDeclaration;
 									if (negated)
@@ -440,7 +440,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3959(string line, System.Text.StringBuilder output, ref string pendingComment, bool writeHeader, string header, out bool converted)
+	private static void ConvertEnumMembers(string line, System.Text.StringBuilder output, ref string pendingComment, bool writeHeader, string header, out bool converted)
 	{
 		converted = false;
 		if (line.Trim().Length <= 0 || !(line.Trim() != "{") || !(line.Trim() != "}"))
@@ -459,8 +459,8 @@ internal sealed partial class MainPass
 				output.Append("\r\n" + indent + header + " _");
 			}
 		}
-		_g624._g639(ref line, out var lineFlag);
-		_g3964(ref line, lineFlag);
+		ArgumentHelper.RemoveUnchecked(ref line, out var lineFlag);
+		AddHexLiteralSuffixes(ref line, lineFlag);
 		string[] members = StringHelper.Split(line.TrimEnd(',', ' '), ',', false);
 		foreach (string member in members)
 		{
@@ -474,8 +474,8 @@ internal sealed partial class MainPass
 			{
 				attributes = "";
 			}
-			Copyright_LorriVik_g3991(ref memberText);
-			_g1203._g1204(ref memberText, null, -1, true);
+			ConvertLogicalOperators(ref memberText);
+			CastConversion.ConvertCastExpressions(ref memberText, null, -1, true);
 			int equalsPos = memberText.IndexOf('=');
 			string memberName;
 			if (equalsPos > -1)
@@ -509,7 +509,7 @@ internal sealed partial class MainPass
 		converted = true;
 	}
 
-	private static void _g3960(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, DirectiveState context)
+	private static void ConvertIncrementsWithinExpressions(ref string line, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, DirectiveState context)
 	{
 		string[] operators = new string[2] { "+", "-" };
 		foreach (string op in operators)
@@ -555,14 +555,14 @@ internal sealed partial class MainPass
 			{
 				return;
 			}
-			Copyright_LorriVik_g3961(line, incrementPos, out var isPrefix, out var isPostfix);
+			ClassifyIncrementOperator(line, incrementPos, out var isPrefix, out var isPostfix);
 			if (isPrefix)
 			{
-				_g3962(ref line, incrementPos, '+', lines, lineIndex, output, converter, context);
+				ConvertPrefixIncrement(ref line, incrementPos, '+', lines, lineIndex, output, converter, context);
 			}
 			else if (isPostfix)
 			{
-				_g3963(ref line, incrementPos, '+', lines, lineIndex);
+				ConvertPostfixIncrement(ref line, incrementPos, '+', lines, lineIndex);
 			}
 		}
 		line = StringHelper.Replace(line, "  += 1", " += 1", true, true);
@@ -573,19 +573,19 @@ internal sealed partial class MainPass
 			{
 				return;
 			}
-			Copyright_LorriVik_g3961(line, decrementPos, out var isPrefix, out var isPostfix);
+			ClassifyIncrementOperator(line, decrementPos, out var isPrefix, out var isPostfix);
 			if (isPrefix)
 			{
-				_g3962(ref line, decrementPos, '-', lines, lineIndex, output, converter, context);
+				ConvertPrefixIncrement(ref line, decrementPos, '-', lines, lineIndex, output, converter, context);
 			}
 			else if (isPostfix)
 			{
-				_g3963(ref line, decrementPos, '-', lines, lineIndex);
+				ConvertPostfixIncrement(ref line, decrementPos, '-', lines, lineIndex);
 			}
 		}
 		line = StringHelper.Replace(line, "  -= 1", " -= 1", true, true);
 	}
-	private static void Copyright_LorriVik_g3961(string line, int operatorPos, out bool isPrefix, out bool isPostfix)
+	private static void ClassifyIncrementOperator(string line, int operatorPos, out bool isPrefix, out bool isPostfix)
 	{
 		if (operatorPos + 2 >= line.Length)
 		{
@@ -614,7 +614,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3962(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, DirectiveState context)
+	private static void ConvertPrefixIncrement(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex, System.Text.StringBuilder output, MainPass converter, DirectiveState context)
 	{
 		if (operatorPos > 0)
 		{
@@ -676,14 +676,14 @@ internal sealed partial class MainPass
 			{
 				line = line.Remove(operatorPos, 2);
 				string statement = $"{operand} {op}= 1";
-				_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+				StatementPosition blockType = ExpressionHelper.Find_Statement_Position(line);
 				statement = Convert(statement, true, null, false);
 				ExpressionHelper.InsertConvertedStatement(ref line, blockType, output, statement, lines, lineIndex, out var _, converter, statement, context);
 				Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 			}
 		}
 	}
-	private static void _g3963(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex)
+	private static void ConvertPostfixIncrement(ref string line, int operatorPos, char op, System.Collections.Generic.List<string> lines, int lineIndex)
 	{
 		if (operatorPos > 0)
 		{
@@ -745,7 +745,7 @@ internal sealed partial class MainPass
 			{
 				line = line.Remove(operatorPos, 2);
 				bool handled = false;
-				_g2752 blockType = ExpressionHelper.Find_Statement_Position(line);
+				StatementPosition blockType = ExpressionHelper.Find_Statement_Position(line);
 				ExpressionHelper.InsertSourceStatement(ref line, blockType, lines, lineIndex, $"{operand} {op}= 1;", ref handled, true);
 				Notes.Add(ControlFlags.ExtractedAssignmentWithinExpression);
 			}

@@ -5,11 +5,11 @@ using System.Text;
 
 internal sealed partial class MainPass
 {
-	private static void _g3930(ref string line, MainPass state, out bool isBraceLine, out bool skipLine, bool suppressFlush, StringBuilder output, List<string> lines, int lineIndex, ref int position, ref string pendingComment, ref bool modified, DirectiveState context)
+	private static void ConvertKeywordLine(ref string line, MainPass state, out bool isBraceLine, out bool skipLine, bool suppressFlush, StringBuilder output, List<string> lines, int lineIndex, ref int position, ref string pendingComment, ref bool modified, DirectiveState context)
 	{
 		skipLine = false;
 		bool isTry, isCatch, isFinally, isGet, isSet, isElse, isDoWhile, isChecked, isUnchecked, isUnsafe, isOpeningBrace, isClosingBrace, needsKeywordRewrite, emitsPendingText, isEventAdd, isEventRemove;
-		_g3984(ref line, state, out isBraceLine, out isTry, out isCatch, out isFinally, out isGet, out isSet, out isElse, out isDoWhile, out isChecked, out isUnchecked, out isUnsafe, out isOpeningBrace, out isClosingBrace, out needsKeywordRewrite, out emitsPendingText, out isEventAdd, out isEventRemove);
+		ClassifyKeywordLine(ref line, state, out isBraceLine, out isTry, out isCatch, out isFinally, out isGet, out isSet, out isElse, out isDoWhile, out isChecked, out isUnchecked, out isUnsafe, out isOpeningBrace, out isClosingBrace, out needsKeywordRewrite, out emitsPendingText, out isEventAdd, out isEventRemove);
 		if (!(isBraceLine))
 		{
 			return;
@@ -28,24 +28,24 @@ internal sealed partial class MainPass
 				topBlock = new OpenBlock(BlockType.UnknownBlock, "", null);
 			}
 
-			if (state.BlockStack.Count > 0 && topBlock.State != _g777.WaitingForClosingBrace && (topBlock.BlockType == BlockType.CheckedBlock || topBlock.BlockType == BlockType.UncheckedBlock || topBlock.BlockType == BlockType.FixedBlock))
+			if (state.BlockStack.Count > 0 && topBlock.State != BlockState.WaitingForClosingBrace && (topBlock.BlockType == BlockType.CheckedBlock || topBlock.BlockType == BlockType.UncheckedBlock || topBlock.BlockType == BlockType.FixedBlock))
 			{
 				topBlock.SetWaitingForClosingBrace();
 			}
-			else if (state.BlockStack.Count == 0 || topBlock.State != _g777.WaitingForOpeningBrace)
+			else if (state.BlockStack.Count == 0 || topBlock.State != BlockState.WaitingForOpeningBrace)
 			{
 				if (!state._isLambdaBody || (state.BlockStack.Count > 0 && topBlock.BlockType == BlockType.SwitchBlock))
 				{
-					state.BlockStack.Push(new OpenBlock(BlockType.UnknownBlock, _g777.WaitingForClosingBrace, StringHelper.GetIndent(line)));
+					state.BlockStack.Push(new OpenBlock(BlockType.UnknownBlock, BlockState.WaitingForClosingBrace, StringHelper.GetIndent(line)));
 				}
 				else if (state._isLambdaBody)
 				{
 					string indent = StringHelper.GetIndent(line);
-					state.BlockStack.Push(new OpenBlock(BlockType.IfBlock, _g777.WaitingForClosingBrace, indent));
+					state.BlockStack.Push(new OpenBlock(BlockType.IfBlock, BlockState.WaitingForClosingBrace, indent));
 					output.Append("\r\n" + indent + VBKeywords.If + " True " + VBKeywords.Then);
 				}
 			}
-			else if (topBlock.State == _g777.WaitingForOpeningBrace)
+			else if (topBlock.State == BlockState.WaitingForOpeningBrace)
 			{
 				topBlock.SetWaitingForClosingBrace();
 			}
@@ -62,10 +62,10 @@ internal sealed partial class MainPass
 			if (state.BlockStack.Count > 0)
 			{
 				bool closedClass, closedStruct, closedModule, closedMember, closedInterface, closedEventBlock, closedNamespace, needsRaiseMethod;
-				OpenBlock closedBlock = MainPass._g3992(state, lines, lineIndex, true, out closedClass, out closedStruct, out closedModule, out closedMember, out closedInterface, out closedEventBlock, out closedNamespace, out needsRaiseMethod);
+				OpenBlock closedBlock = MainPass.CloseBlock(state, lines, lineIndex, true, out closedClass, out closedStruct, out closedModule, out closedMember, out closedInterface, out closedEventBlock, out closedNamespace, out needsRaiseMethod);
 				if (closedEventBlock)
 				{
-					MainPass._g3922(state);
+					MainPass.EndMember(state);
 
 					if (needsRaiseMethod)
 					{
@@ -242,7 +242,7 @@ internal sealed partial class MainPass
 			{
 				if (emitsPendingText)
 				{
-					OpenBlock pendingBlock = _g3993(state.BlockStack);
+					OpenBlock pendingBlock = FindEnclosingLoop(state.BlockStack);
 					if (pendingBlock != null && pendingBlock.WhileFooter.Length > 0)
 					{
 						output.Append("\r\n" + StringHelper.GetIndent(line) + pendingBlock.WhileFooter.TrimStart());
@@ -272,13 +272,13 @@ internal sealed partial class MainPass
 							outerBlock = null;
 						}
 
-						if (innerBlock.BlockType == BlockType.SwitchBlock && innerBlock.State == _g777.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
+						if (innerBlock.BlockType == BlockType.SwitchBlock && innerBlock.State == BlockState.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
 						{
 							skipLine = true;
 							return;
 						}
 
-						if (outerBlock != null && outerBlock.BlockType == BlockType.SwitchBlock && outerBlock.State == _g777.WaitingForClosingBrace && innerBlock.BlockType == BlockType.UnknownBlock && innerBlock.State == _g777.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
+						if (outerBlock != null && outerBlock.BlockType == BlockType.SwitchBlock && outerBlock.State == BlockState.WaitingForClosingBrace && innerBlock.BlockType == BlockType.UnknownBlock && innerBlock.State == BlockState.WaitingForClosingBrace && StringHelper.StartsWithAt(lines[nextIndex], 0, '}', true))
 						{
 							skipLine = true;
 							return;
@@ -376,7 +376,7 @@ internal sealed partial class MainPass
 			else if (isDoWhile)
 			{
 				state._isLambdaBody = true;
-				Copyright_LorriVik_g816.Copyright_LorriVik_g831(lines, lineIndex);
+				BlockBraces.JoinDoWhileEnd(lines, lineIndex);
 				state.BlockStack.Push(new OpenBlock(BlockType.DoWhileBlock, StringHelper.GetIndent(line), null));
 			}
 			else if (isChecked)
@@ -397,7 +397,7 @@ internal sealed partial class MainPass
 			{
 				state._isLambdaBody = true;
 				Notes.Add(ControlFlags.CSharpUnsafeCode);
-				Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+				BlockBraces.CommentOutBlock(ref line, lines, lineIndex);
 			}
 			else if (isEventAdd || isEventRemove)
 			{
@@ -449,7 +449,7 @@ internal sealed partial class MainPass
 		return null;
 	}
 
-	private static void Copyright_LorriVik_g3931(ref string line, MainPass state, StringBuilder output, out bool skipLine)
+	private static void ConvertNamespaceDeclaration(ref string line, MainPass state, StringBuilder output, out bool skipLine)
 	{
 		skipLine = false;
 		state._isStatementStart = true;
@@ -488,7 +488,7 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3932(ref string line, MainPass state, StringBuilder output, out bool skipLine)
+	private static void ConvertUsingDirective(ref string line, MainPass state, StringBuilder output, out bool skipLine)
 	{
 		skipLine = false;
 		int previousImportCount = state.Replacements.Count;
@@ -530,7 +530,7 @@ internal sealed partial class MainPass
 			}
 			else
 			{
-				if (!addedImport && !UsingTracker._g772(importedNamespace))
+				if (!addedImport && !UsingTracker.IsDeclaredNamespace(importedNamespace))
 				{
 					string currentNamespace = TypeScope.Instance.NamespaceName;
 					bool found = false;
@@ -543,11 +543,11 @@ internal sealed partial class MainPass
 						}
 
 						string qualifiedName = candidatePrefix + "." + importedNamespace;
-						if (UsingTracker._g772(qualifiedName))
+						if (UsingTracker.IsDeclaredNamespace(qualifiedName))
 						{
 							line = StringHelper.ReplaceWord(line, importedNamespace, qualifiedName, false, true);
-							UsingTracker._g774(importedNamespace);
-							UsingTracker._g765(qualifiedName);
+							UsingTracker.RemoveImport(importedNamespace);
+							UsingTracker.AddImport(qualifiedName);
 							found = true;
 						}
 						else
@@ -586,14 +586,14 @@ internal sealed partial class MainPass
 		}
 	}
 
-	private static void _g3933(ref string line, MainPass state, List<string> lines, int lineIndex, ref string trailingText, out bool skipLine)
+	private static void ConvertInterfaceHeader(ref string line, MainPass state, List<string> lines, int lineIndex, ref string trailingText, out bool skipLine)
 	{
 		skipLine = false;
 		state._isStatementStart = true;
 
 		if (DeclarationAnalyzer.IsUnsafe(line))
 		{
-			Copyright_LorriVik_g816._g819(ref line, lines, lineIndex);
+			BlockBraces.CommentOutBlock(ref line, lines, lineIndex);
 			skipLine = true;
 			return;
 		}
@@ -606,7 +606,7 @@ internal sealed partial class MainPass
 		ProjectType typeInfo = FindStructType(state._currentLine, typeParameters);
 
 		string extraText;
-		_g1250._g1253(ref line, typeInfo, out extraText);
+		TypeHeaderConverter.ConvertInterfaceHeader(ref line, typeInfo, out extraText);
 
 		state.BlockStack.Push(new OpenBlock(BlockType.InterfaceBlock, StringHelper.GetIndent(line), null));
 		if (extraText.Length > 0)

@@ -204,7 +204,7 @@ internal sealed partial class MainPass
 
 					if (theLine.IndexOf('[') > -1 && StringHelper.StartsWithAt(theLine, 0, '[', true))
 					{
-						_g3924(ref theLine, Lines, line, out hasAttributes, out attributeLines, out attribute, out bool doneStructToArray, out attributeComment);
+						ExtractAttributes(ref theLine, Lines, line, out hasAttributes, out attributeLines, out attribute, out bool doneStructToArray, out attributeComment);
 
 						if (doneStructToArray)
 						{
@@ -219,7 +219,7 @@ internal sealed partial class MainPass
 
 					PrepareLine(ref theLine);
 
-					_g3930(ref theLine, cvm, out bool handledMethod, out bool noReplacementCSharpCode, isNested, Converted, Lines, line, ref originalLine, ref TagPlusParams,
+					ConvertKeywordLine(ref theLine, cvm, out bool handledMethod, out bool noReplacementCSharpCode, isNested, Converted, Lines, line, ref originalLine, ref TagPlusParams,
 						ref changedToEndIf, CommentTracker);
 
 					if (noReplacementCSharpCode)
@@ -236,7 +236,7 @@ internal sealed partial class MainPass
 					bool isFunction = false;
 					if (cvm._isContinuation)
 					{
-						_g3959(theLine, Converted, ref TagPlusParams, hasAttributes, attributeLines, out bool enumHandled);
+						ConvertEnumMembers(theLine, Converted, ref TagPlusParams, hasAttributes, attributeLines, out bool enumHandled);
 
 						if (enumHandled)
 						{
@@ -259,7 +259,7 @@ internal sealed partial class MainPass
 						}
 						if (ACVMSC == StatementType.MethodHeader)
 						{
-							Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
+							BlockBraces.CommentOutBlock(ref theLine, Lines, line);
 							if (StringHelper.IndexOfWord(theLine, CSharpKeywords.Static, 0, true) > -1)
 							{
 								Notes.Add(ControlFlags.NoEquivalentToInterfaceStaticMethods);
@@ -281,7 +281,7 @@ internal sealed partial class MainPass
 						}
 						if (ACVMSC == StatementType.EventDeclaration)
 						{
-							_g3969(ref theLine, cvm, true, false, Lines, line);
+							ConvertEventDeclaration(ref theLine, cvm, true, false, Lines, line);
 							LinePreprocessor.ReplaceTrackedVariables(ref theLine, cvm.Replacements);
 							ConvertToVBFunctions(ref theLine);
 							return true;
@@ -381,7 +381,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.AutomaticProperty:
-								_g3927(ref theLine, cvm, Converted, Lines, line, hasAttributes, attributeLines, ref attribute, out inExtension, out bool propertyHandled, out bool propertyDone, CommentTracker);
+								ConvertAutomaticProperty(ref theLine, cvm, Converted, Lines, line, hasAttributes, attributeLines, ref attribute, out inExtension, out bool propertyHandled, out bool propertyDone, CommentTracker);
 
 								if (propertyDone)
 								{
@@ -396,7 +396,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.APIDeclaration:
-								Copyright_LorriVik_g3926(ref theLine, Lines, line, Converted, attributeComment, ref hasAttributes, ref attributeLines, ref attribute, out inExtension, out declareText, out bool declareDone);
+								ConvertApiDeclaration(ref theLine, Lines, line, Converted, attributeComment, ref hasAttributes, ref attributeLines, ref attribute, out inExtension, out declareText, out bool declareDone);
 
 								if (declareDone)
 								{
@@ -406,7 +406,7 @@ internal sealed partial class MainPass
 								break;
 							case StatementType.DelegateDeclaration:
 								BeginGlobalNamespace(ref theLine, cvm, Converted);
-								_g3925(ref theLine, cvm, Lines, line, Converted, ref attribute, out inExtension, out bool delegateDone);
+								ConvertDelegateDeclaration(ref theLine, cvm, Lines, line, Converted, ref attribute, out inExtension, out bool delegateDone);
 
 								if (delegateDone)
 								{
@@ -415,7 +415,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.MethodHeader:
-								_g3923(ref theLine, cvm, hasBody, Converted, Lines, line, out inExtension, ref hasAttributes, ref attributeLines, ref attribute, out bool methodSkipped, out bool methodDone);
+								BeginMember(ref theLine, cvm, hasBody, Converted, Lines, line, out inExtension, ref hasAttributes, ref attributeLines, ref attribute, out bool methodSkipped, out bool methodDone);
 
 								if (methodSkipped)
 								{
@@ -429,7 +429,7 @@ internal sealed partial class MainPass
 								break;
 							case StatementType.ClassHeader:
 								BeginGlobalNamespace(ref theLine, cvm, Converted);
-								_g3928(ref theLine, cvm, Lines, line, ref constraint, ref isClassLevel, out bool classDone);
+								ConvertClassHeader(ref theLine, cvm, Lines, line, ref constraint, ref isClassLevel, out bool classDone);
 
 								if (classDone)
 								{
@@ -449,7 +449,7 @@ internal sealed partial class MainPass
 								break;
 							case StatementType.InterfaceHeader:
 								BeginGlobalNamespace(ref theLine, cvm, Converted);
-								_g3933(ref theLine, cvm, Lines, line, ref constraint, out bool interfaceDone);
+								ConvertInterfaceHeader(ref theLine, cvm, Lines, line, ref constraint, out bool interfaceDone);
 
 								if (interfaceDone)
 								{
@@ -460,7 +460,7 @@ internal sealed partial class MainPass
 								Notes.Add(ControlFlags.RecordsNotConverted);
 								if (hasBody)
 								{
-									Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
+									BlockBraces.CommentOutBlock(ref theLine, Lines, line);
 								}
 								else
 								{
@@ -471,7 +471,7 @@ internal sealed partial class MainPass
 								BeginGlobalNamespace(ref theLine, cvm, Converted);
 								cvm._hasPendingLine = true;
 								cvm._isContinuation = true;
-								_g1250._g1254(ref theLine);
+								TypeHeaderConverter.ConvertEnumHeader(ref theLine);
 								cvm.BlockStack.Push(new OpenBlock(BlockType.EnumBlock, StringHelper.GetIndent(theLine), null));
 								break;
 							case StatementType.EventDeclaration:
@@ -487,7 +487,7 @@ internal sealed partial class MainPass
 									return true;
 								}
 
-								_g3969(ref theLine, cvm, false, false, Lines, line);
+								ConvertEventDeclaration(ref theLine, cvm, false, false, Lines, line);
 
 								RegisterIdentifiers(theLine);
 								isDeclaration = true;
@@ -505,7 +505,7 @@ internal sealed partial class MainPass
 
 								if (DeclarationAnalyzer.IsUnsafe(theLine))
 								{
-									Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
+									BlockBraces.CommentOutBlock(ref theLine, Lines, line);
 									return true;
 								}
 
@@ -513,7 +513,7 @@ internal sealed partial class MainPass
 								cvm._currentCount = 0;
 								cvm._currentIndex = 0;
 
-								_g3969(ref theLine, cvm, false, true, Lines, line);
+								ConvertEventDeclaration(ref theLine, cvm, false, true, Lines, line);
 
 								cvm.BlockStack.Push(new OpenBlock(BlockType.CustomEventBlock, StringHelper.GetIndent(theLine), null));
 
@@ -547,7 +547,7 @@ internal sealed partial class MainPass
 
 								break;
 							case StatementType.UsingDirective:
-								_g3932(ref theLine, cvm, Converted, out bool usingHandled);
+								ConvertUsingDirective(ref theLine, cvm, Converted, out bool usingHandled);
 
 								if (usingHandled == false)
 								{
@@ -556,7 +556,7 @@ internal sealed partial class MainPass
 
 								return false;
 							case StatementType.NamespaceStatement:
-								Copyright_LorriVik_g3931(ref theLine, cvm, Converted, out bool namespaceHandled);
+								ConvertNamespaceDeclaration(ref theLine, cvm, Converted, out bool namespaceHandled);
 
 								if (namespaceHandled == false)
 								{
@@ -574,7 +574,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other)
 					{
-						_g3968(ref theLine);
+						ConvertObjectInitializers(ref theLine);
 
 						if (StringHelper.IndexOfWord(theLine, "@with {", 0, true) > -1 || StringHelper.IndexOfWord(theLine, "@with{", 0, true) > -1)
 						{
@@ -667,7 +667,7 @@ internal sealed partial class MainPass
 						else if (IsFor(theLine))
 						{
 							RemoveOpeningBrace(Lines, line);
-							_g3929(ref theLine, cvm, Converted, Lines, line);
+							ConvertForLoop(ref theLine, cvm, Converted, Lines, line);
 						}
 						else if (IsForEach(theLine, out bool awaitForEach))
 						{
@@ -736,7 +736,7 @@ internal sealed partial class MainPass
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Catch, true, true))
 						{
-							Copyright_LorriVik_g3976(ref theLine, cvm, Lines, line);
+							ConvertCatch(ref theLine, cvm, Lines, line);
 							cvm.BlockStack.Push(new OpenBlock(BlockType.CatchBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Finally, true, true))
@@ -800,7 +800,7 @@ internal sealed partial class MainPass
 						else if (StringHelper.StartsWithAt(theLine, 0, "lock", true, true))
 						{
 							RemoveOpeningBrace(Lines, line);
-							Copyright_LorriVik_g3966(ref theLine);
+							ConvertLock(ref theLine);
 							cvm.BlockStack.Push(new OpenBlock(BlockType.LockBlock, StringHelper.GetIndent(theLine), null));
 						}
 						else if (StringHelper.StartsWithAt(theLine, 0, CSharpKeywords.Using, true, true))
@@ -814,7 +814,7 @@ internal sealed partial class MainPass
 								if (BlockScanner.IsBlockStart(theLine, Lines, line))
 								{
 									int pos = ExpressionHelper.FindNextCodeLine(Lines, line + 1, true);
-									int epos = Copyright_LorriVik_g816._g822(Lines, pos);
+									int epos = BlockBraces.FindBlockEnd(Lines, pos);
 									if (epos > -1)
 									{
 										Lines[pos] = "ignore";
@@ -848,7 +848,7 @@ internal sealed partial class MainPass
 						else if (BlockScanner.IsBlockStart(theLine, Lines, line) && DeclarationAnalyzer.IsMethodHeader(theLine, ""))
 						{
 							Notes.Add(ControlFlags.LocalFunction);
-							Copyright_LorriVik_g816._g819(ref theLine, Lines, line);
+							BlockBraces.CommentOutBlock(ref theLine, Lines, line);
 							processed = true;
 							return true;
 						}
@@ -858,7 +858,7 @@ internal sealed partial class MainPass
 							return true;
 						}
 
-						_g3960(ref theLine, Lines, line, Converted, cvm, CommentTracker);
+						ConvertIncrementsWithinExpressions(ref theLine, Lines, line, Converted, cvm, CommentTracker);
 
 						theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Beep + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Beep + "(", true, true);
 						theLine = StringHelper.ReplaceWord(theLine, VBKeywords.Shell + "(", VBKeywords.QualifierPrefix + "." + VBKeywords.Shell + "(", true, true);
@@ -871,7 +871,7 @@ internal sealed partial class MainPass
 							theLine = StringHelper.Replace(theLine, "get_Item", "Item", true, true);
 						}
 
-						_g3982(ref theLine, cvm);
+						UseMyResourcesAndSettings(ref theLine, cvm);
 
 						ConvertAssignments(ref theLine);
 
@@ -886,7 +886,7 @@ internal sealed partial class MainPass
 							}
 						}
 
-						if (EventWireupConverter.IsEventWireup(theLine, HandlerStatementType.AddHandlerStatement, cvm._g3917, Converted))
+						if (EventWireupConverter.IsEventWireup(theLine, HandlerStatementType.AddHandlerStatement, cvm.InInitializeComponent, Converted))
 						{
 							EventWireupConverter.ConvertAddHandler(ref theLine, cvm, Converted, out bool handlerDone);
 
@@ -917,7 +917,7 @@ internal sealed partial class MainPass
 						StatementsCS.ConvertHexLiterals(ref theLine);
 						StatementsCS.ConvertBinaryLiterals(ref theLine);
 						DeclarationAnalyzer.CheckThrowExpression(theLine);
-						_g3979(ref theLine);
+						UseCharsAfterToString(ref theLine);
 
 						ConvertIndexers(ref theLine);
 					}
@@ -946,7 +946,7 @@ internal sealed partial class MainPass
 					}
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.EventDeclaration)
 					{
-						UserSymbolTracker.Instance.ConvertEventReferences(ref theLine, CSharpStatement == StatementType.EventDeclaration ? _g648.EventDeclaration : _g648.Statement, Lines, line);
+						UserSymbolTracker.Instance.ConvertEventReferences(ref theLine, CSharpStatement == StatementType.EventDeclaration ? TrackingMode.EventDeclaration : TrackingMode.Statement, Lines, line);
 						if (theLine == "ignore")
 						{
 							if (cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek().BlockType == BlockType.IfBlock)
@@ -958,25 +958,25 @@ internal sealed partial class MainPass
 					}
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
-						_g3985(ref theLine);
+						ConvertTypeOf(ref theLine);
 
 						theLine = StringHelper.ReplaceWord(theLine, "GetType()", "Me.GetType()", true, true);
 
-						_g3958(ref theLine, Converted, Lines, line, cvm, CommentTracker);
+						ConvertIsOperator(ref theLine, Converted, Lines, line, cvm, CommentTracker);
 
 						ConvertObjectCreationArguments(ref theLine);
 
 						string Identifier = TypeScope.Instance.GetTypeName();
 						if (StringHelper.IndexOfCode(theLine, "==") > -1 || StringHelper.IndexOfCode(theLine, "!=") > -1)
 						{
-							_g3965(ref theLine, Identifier);
+							ConvertReferenceComparisons(ref theLine, Identifier);
 						}
 
 						ConvertCharToString(ref theLine);
 						StatementsCS.HandleCharacters(ref theLine);
 
-						_g1203._g1204(ref theLine, Lines, line, false);
-						_g1203._g1207(ref theLine);
+						CastConversion.ConvertCastExpressions(ref theLine, Lines, line, false);
+						CastConversion.ConvertAsOperators(ref theLine);
 
 						CSConvert.Converter.ConvertObjectCreations(ref theLine, Lines, line, Converted, cvm, CommentTracker);
 
@@ -984,14 +984,14 @@ internal sealed partial class MainPass
 
 						CSConvert.Converter.MemberAccess(ref theLine, Identifier, isDeclaration || isExpandableProp);
 
-						_g3977(ref theLine, Identifier);
+						ConvertNewObjectExpressions(ref theLine, Identifier);
 
 						ConvertNullCoalescingAssignment(ref theLine);
 					}
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
-						_g3967(ref theLine, Converted, Lines, line, cvm, out bool setPropertyDone, CommentTracker);
+						ConvertNullCoalescingOperator(ref theLine, Converted, Lines, line, cvm, out bool setPropertyDone, CommentTracker);
 						if (setPropertyDone)
 						{
 							return false;
@@ -1059,25 +1059,25 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
-						_g3989(ref theLine);
+						ConvertImplicitArrayCreation(ref theLine);
 					}
 
-					_g3988(ref theLine, CSharpStatement == StatementType.Other ? _g648.Subroutine : _g648.Statement);
+					ConvertAwait(ref theLine, CSharpStatement == StatementType.Other ? TrackingMode.Subroutine : TrackingMode.Statement);
 
 					bool inUnchecked = inUncheckedRange || cvm.BlockStack.Count > 0 && cvm.BlockStack.Peek().BlockType == BlockType.UncheckedBlock;
 
-					_g3964(ref theLine, inUnchecked);
+					AddHexLiteralSuffixes(ref theLine, inUnchecked);
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration)
 					{
 						ConvertIncrements(ref theLine);
 
-						_g3987(ref theLine);
+						ConvertUnsignedRightShift(ref theLine);
 					}
 
 					if (CSharpStatement == StatementType.Other || CSharpStatement == StatementType.FieldDeclaration || CSharpStatement == StatementType.AbstractMethodHeader || CSharpStatement == StatementType.MethodHeader || CSharpStatement == StatementType.DelegateDeclaration)
 					{
-						Copyright_LorriVik_g3986(ref theLine);
+						ConvertNamedArguments(ref theLine);
 					}
 
 					if (!isNested && CSharpStatement == StatementType.Other)
@@ -1087,7 +1087,7 @@ internal sealed partial class MainPass
 
 					if (CSharpStatement == StatementType.Other)
 					{
-						_g3990(ref theLine, Converted, Lines, line, cvm, CommentTracker);
+						ExtractOutVariableDeclarations(ref theLine, Converted, Lines, line, cvm, CommentTracker);
 						ConvertArgumentModifiers(ref theLine, false); // the "out x" left by the declarations taken out of calls
 					}
 
@@ -1213,7 +1213,7 @@ internal sealed partial class MainPass
 
 				if (changedToEndIf && cvm.BlockStack.Count > 0)
 				{
-					_g3992(cvm, Lines, line, false, out _, out _, out _, out _, out _, out _, out _, out _);
+					CloseBlock(cvm, Lines, line, false, out _, out _, out _, out _, out _, out _, out _, out _);
 					UserSymbolTracker.Instance.TrimLocals(cvm.BlockStack.Count + 1);
 				}
 

@@ -4,26 +4,26 @@ using System.Linq;
 
 internal sealed partial class MainPass
 {
-	private static readonly IReadOnlyList<string> _g3943 = new List<string>
+	private static readonly IReadOnlyList<string> ConvertToStringNames = new List<string>
 	{
 		"Convert.ToString", "System.Convert.ToString"
 	};
 
 
-	private static readonly Dictionary<string, string> _g3970 = new Dictionary<string, string>
+	private static readonly Dictionary<string, string> TrimFunctions = new Dictionary<string, string>
 	{
 		{ "Trim", "Microsoft.VisualBasic.Strings.Trim" },
 		{ "TrimStart", "Microsoft.VisualBasic.Strings.LTrim" },
 		{ "TrimEnd", "Microsoft.VisualBasic.Strings.RTrim" }
 	};
 
-	private static readonly Dictionary<string, string> _g3972 = new Dictionary<string, string>
+	private static readonly Dictionary<string, string> CaseFunctions = new Dictionary<string, string>
 	{
 		{ "ToUpper", "Microsoft.VisualBasic.Strings.UCase" },
 		{ "ToLower", "Microsoft.VisualBasic.Strings.LCase" }
 	};
 
-	private static void Copyright_LorriVik_g3991(ref string expression)
+	private static void ConvertLogicalOperators(ref string expression)
 	{
 		var caretIndex = -1;
 		while ((caretIndex = StringHelper.IndexOfCode(expression, '^', caretIndex + 1)) > -1)
@@ -321,7 +321,7 @@ internal sealed partial class MainPass
 		expression = StringHelper.NormalizeLine(expression);
 	}
 
-	private static OpenBlock _g3992(MainPass converter, List<string> lines, int lineIndex, bool onlyIfWaitingForBrace, out bool closesClass, out bool closesModule, out bool closesStruct, out bool closesEnum, out bool closesInterface, out bool closesMethod, out bool closesNamespace, out bool closesCustomEvent)
+	private static OpenBlock CloseBlock(MainPass converter, List<string> lines, int lineIndex, bool onlyIfWaitingForBrace, out bool closesClass, out bool closesModule, out bool closesStruct, out bool closesEnum, out bool closesInterface, out bool closesMethod, out bool closesNamespace, out bool closesCustomEvent)
 	{
 		closesClass = false;
 		closesModule = false;
@@ -340,7 +340,7 @@ internal sealed partial class MainPass
 
 		bool writeEnd = true;
 
-		if (onlyIfWaitingForBrace && block.State != _g777.WaitingForClosingBrace)
+		if (onlyIfWaitingForBrace && block.State != BlockState.WaitingForClosingBrace)
 			return null;
 
 		converter.BlockStack.Pop();
@@ -466,7 +466,7 @@ internal sealed partial class MainPass
 		return block;
 	}
 
-	private static OpenBlock _g3993(Stack<OpenBlock> blockStack)
+	private static OpenBlock FindEnclosingLoop(Stack<OpenBlock> blockStack)
 	{
 		if (blockStack != null && blockStack.Count > 0)
 		{
@@ -488,7 +488,7 @@ internal sealed partial class MainPass
 		return null;
 	}
 
-	private static OpenBlock _g3994(Stack<OpenBlock> blockStack)
+	private static OpenBlock FindEnclosingLoopOrSwitch(Stack<OpenBlock> blockStack)
 	{
 		if (blockStack != null && blockStack.Count > 0)
 		{

@@ -9,7 +9,7 @@ internal sealed partial class MainPass
         converter._isStatementStart = true;
         if (DeclarationAnalyzer.IsUnsafe(line))
         {
-            Copyright_LorriVik_g816._g819(ref line, lines, index);
+            BlockBraces.CommentOutBlock(ref line, lines, index);
             handled = true;
             return;
         }
@@ -21,7 +21,7 @@ internal sealed partial class MainPass
         string typeName = DeclarationAnalyzer.GetStructName(line);
         DeclarationAnalyzer.CheckPrimaryConstructor(line, typeName);
         ProjectType typeInfo = FindStructType(typeName, typeParameters);
-        _g1250._g1252(ref line, typeInfo, implementedInterfaces, baseTypes);
+        TypeHeaderConverter.ConvertStructHeader(ref line, typeInfo, implementedInterfaces, baseTypes);
         converter.BlockStack.Push(new OpenBlock(BlockType.StructBlock, StringHelper.GetIndent(line), null));
         TypeScope.Instance.OpenType(typeName, typeParameters, constraints, TypeOrNamespaceType.DotNetStructType, false, baseTypes, true, StringHelper.GetIndent(line), false);
         TypeScope.Instance.AddInterfaces(baseTypes);
@@ -101,7 +101,7 @@ internal sealed partial class MainPass
         bool headerFlag;
         string extraDeclarations;
         string returnTypeName;
-        _g563 details;
+        ReturnTypeInfo details;
         MethodDeclarationConverter.ConvertDeclaration(ref line, lines, index, output, out blockType, TypeScope.Instance.GetTypeName(), true, false, false, out headerName, pendingText, TypeScope.Instance.Interfaces, TypeScope.Instance.BaseTypeName, TypeScope.Instance.BaseTypeArity, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
         TypeScope.Instance.PopMember();
         pendingText = "";
@@ -131,7 +131,7 @@ internal sealed partial class MainPass
         bool headerFlag;
         string extraDeclarations;
         string returnTypeName;
-        _g563 details;
+        ReturnTypeInfo details;
         MethodDeclarationConverter.ConvertDeclaration(ref line, lines, index, output, out blockType, "", false, false, false, out headerName, pendingText, null, "", 0, out headerFlag, false, null, out extraDeclarations, out handled, false, null, out returnTypeName, out details);
         TypeScope.Instance.PopMember();
         pendingText = "";
@@ -264,7 +264,7 @@ internal sealed partial class MainPass
         {
             return;
         }
-        foreach (string conversion in _g3943)
+        foreach (string conversion in ConvertToStringNames)
         {
             int position = -1;
             while ((position = StringHelper.IndexOfWord(line, conversion, position + 1, true)) > -1)
@@ -453,8 +453,8 @@ internal sealed partial class MainPass
                             string falseLine = originalLine;
                             trueLine = StringHelper.ReplaceRange(trueLine, expressionStart, 1 + expressionEnd - expressionStart, trueText);
                             falseLine = StringHelper.ReplaceRange(falseLine, expressionStart, 1 + expressionEnd - expressionStart, falseText);
-                            trueLine = StringHelper.ReplaceWord(trueLine, _g3892, ":", true, true);
-                            falseLine = StringHelper.ReplaceWord(falseLine, _g3892, ":", true, true);
+                            trueLine = StringHelper.ReplaceWord(trueLine, ConditionalColonPlaceholder, ":", true, true);
+                            falseLine = StringHelper.ReplaceWord(falseLine, ConditionalColonPlaceholder, ":", true, true);
                             if (!StringHelper.EndsWith(falseLine, ';'))
                             {
                                 falseLine += ";";
@@ -470,7 +470,7 @@ internal sealed partial class MainPass
                             replacementLines.Insert(0, indent + CSharpKeywords.If + " (" + conditionText + ")");
                             return;
                         }
-                        originalLine = StringHelper.ReplaceRange(originalLine, colonPosition, 1, _g3892);
+                        originalLine = StringHelper.ReplaceRange(originalLine, colonPosition, 1, ConditionalColonPlaceholder);
                     }
                 }
             }
@@ -834,7 +834,7 @@ internal sealed partial class MainPass
         {
             if (lineKind != StatementType.MethodHeader && lineKind != StatementType.AbstractMethodHeader && lineKind != StatementType.DelegateDeclaration)
             {
-                _g3957(ref line, output, lines, ref index, converter, context);
+                ExtractAssignmentsWithinExpressions(ref line, output, lines, ref index, converter, context);
                 if (line == "ignore")
                 {
                     return;
@@ -843,6 +843,6 @@ internal sealed partial class MainPass
             line = StringHelper.Replace(line, "!=", "<>", true, true);
             line = StringHelper.Replace(line, "==", "=", true, true);
         }
-        Copyright_LorriVik_g3991(ref line);
+        ConvertLogicalOperators(ref line);
     }
 }
