@@ -13,7 +13,7 @@ public sealed class CSConvert : ReferencedAssemblies
     // a user type (dependentType) names the referenced type as its base class or an interface
     internal void AddTypeDependency(string name, string nameNoAlias, string dependentType, int arity)
     {
-        if (dependentType.Length == 0 || !IsKnownType(nameNoAlias))
+        if (dependentType.Length == 0 || !HasClassOrInterface(nameNoAlias))
         {
             return;
         }
@@ -31,7 +31,7 @@ public sealed class CSConvert : ReferencedAssemblies
         }
     }
 
-    internal bool IsKnownType(string typeName)
+    internal bool HasClassOrInterface(string typeName)
     {
         string source = ExpressionHelper.RemoveAliasQualifier(typeName);
         foreach (var item in PrimaryReferences.Assemblies)
@@ -45,7 +45,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool TryGetConvertedType(string name, string typeName, out string convertedType)
+    internal bool TryGetFieldType(string name, string typeName, out string convertedType)
     {
         string source = ExpressionHelper.RemoveAliasQualifier(typeName);
         foreach (var item in SecondaryReferences.Assemblies)
@@ -60,7 +60,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool TryGetPrimaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
+    internal bool TryFindPrimaryInterfaceDeclaringMember(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.TryFindInterfaceDeclaringMember(name, typeName, lineIndex, out typeInfo, exactMatch))
@@ -70,7 +70,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool TryGetSecondaryTypeInfo(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
+    internal bool TryFindSecondaryInterfaceDeclaringMember(string name, string typeName, int lineIndex, out string typeInfo, bool exactMatch)
     {
         foreach (var item in SecondaryReferences.Assemblies)
             if (item.TryFindInterfaceDeclaringMember(name, typeName, lineIndex, out typeInfo, exactMatch))
@@ -80,7 +80,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool IsKnownTypeAt(string typeName, int lineIndex)
+    internal bool IsPublicType(string typeName, int lineIndex)
     {
         string source = ExpressionHelper.RemoveAliasQualifier(typeName);
         foreach (var item in PrimaryReferences.Assemblies)
@@ -95,7 +95,7 @@ public sealed class CSConvert : ReferencedAssemblies
     }
 
     // whether the project's own references (not the framework's) declare a type of the name and arity
-    internal bool IsKnownPrimaryType(string typeName, int arity)
+    internal bool IsPrimaryPublicType(string typeName, int arity)
     {
         string source = ExpressionHelper.RemoveAliasQualifier(typeName);
         foreach (var item in PrimaryReferences.Assemblies)
@@ -138,7 +138,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal bool MatchesSecondaryName(string name)
+    internal bool SecondaryDeclaresPublicType(string name)
     {
         foreach (var item in SecondaryReferences.Assemblies)
             if (item.DeclaresPublicType(name))
@@ -147,7 +147,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool MatchesPrimaryName(string name)
+    internal bool PrimaryDeclaresPublicType(string name)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.DeclaresPublicType(name))
@@ -156,7 +156,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal HashSet<string> GetTypes(string name, int lineIndex)
+    internal HashSet<string> FindOverridableMethods(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
         {
@@ -175,7 +175,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal HashSet<string> GetSecondaryRelatedTypes(string name, int lineIndex)
+    internal HashSet<string> GetSecondaryOverridableMethods(string name, int lineIndex)
     {
         foreach (var item in SecondaryReferences.Assemblies)
         {
@@ -187,7 +187,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal HashSet<string> GetPrimaryRelatedTypes(string name, int lineIndex)
+    internal HashSet<string> GetPrimaryOverridableMethods(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
         {
@@ -199,7 +199,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal bool HasSecondaryMatch(string name, int lineIndex)
+    internal bool SecondaryHasEqualityOperator(string name, int lineIndex)
     {
         foreach (var item in SecondaryReferences.Assemblies)
             if (item.HasEqualityOperator(name))
@@ -208,7 +208,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool HasPrimaryMatch(string name, int lineIndex)
+    internal bool PrimaryHasEqualityOperator(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.HasEqualityOperator(name))
@@ -217,7 +217,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal DelegateEntry GetExtensionMethods(string name, int lineIndex)
+    internal DelegateEntry FindDelegate(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
         {
@@ -236,7 +236,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal DelegateEntry GetSecondaryExtensionMethods(string name, int lineIndex)
+    internal DelegateEntry FindSecondaryDelegate(string name, int lineIndex)
     {
         foreach (var item in SecondaryReferences.Assemblies)
         {
@@ -248,7 +248,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal DelegateEntry GetPrimaryExtensionMethods(string name, int lineIndex)
+    internal DelegateEntry FindPrimaryDelegate(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
         {
@@ -260,7 +260,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal bool HasExtensionMethod(string name, int lineIndex)
+    internal bool IsDelegateType(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsDelegateType(name, lineIndex))
@@ -273,7 +273,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool HasSecondaryExtension(string name)
+    internal bool SecondaryHasDelegateNamed(string name)
     {
         foreach (var item in SecondaryReferences.Assemblies)
             if (item.HasDelegateNamed(name))
@@ -282,7 +282,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool HasPrimaryExtension(string name)
+    internal bool PrimaryHasDelegateNamed(string name)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.HasDelegateNamed(name))
@@ -291,7 +291,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool HasIndexer(string name, int lineIndex)
+    internal bool IsSubDelegate(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsSubDelegate(name, lineIndex))
@@ -304,7 +304,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool HasMember(string name, int lineIndex, string memberName)
+    internal bool IsParameterDelegateType(string name, int lineIndex, string memberName)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsParameterDelegateType(name, lineIndex, memberName))
@@ -317,7 +317,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal string GetLookupKey(string name, int lineIndex)
+    internal string GetDelegateParameterList(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
         {
@@ -336,7 +336,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal bool IsSecondaryStaticMember(string name, int lineIndex)
+    internal bool IsSecondaryInterface(string name, int lineIndex)
     {
         foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsInterface(name, lineIndex))
@@ -345,7 +345,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool IsPrimaryStaticMember(string name, int lineIndex)
+    internal bool IsPrimaryInterface(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsInterface(name, lineIndex))
@@ -354,7 +354,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool HasSecondaryField(string name, int lineIndex)
+    internal bool IsSecondaryInterfaceByFullName(string name, int lineIndex)
     {
         foreach (var item in SecondaryReferences.Assemblies)
             if (item.IsInterfaceByFullName(name, lineIndex))
@@ -363,7 +363,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool HasPrimaryField(string name, int lineIndex)
+    internal bool IsPrimaryInterfaceByFullName(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
             if (item.IsInterfaceByFullName(name, lineIndex))
@@ -372,7 +372,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal IReadOnlyDictionary<string, InterfaceMember> GetMemberNames(string name, int lineIndex)
+    internal IReadOnlyDictionary<string, InterfaceMember> GetInterfaceMembers(string name, int lineIndex)
     {
         foreach (var item in PrimaryReferences.Assemblies)
         {
@@ -391,7 +391,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return null;
     }
 
-    internal bool TryResolveSecondaryIdentifier(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
+    internal bool TryFindSecondaryInterfaceDeclaringMethod(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
     {
         foreach (var item in SecondaryReferences.Assemblies)
         {
@@ -408,7 +408,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool TryResolvePrimaryIdentifier(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
+    internal bool TryFindPrimaryInterfaceDeclaringMethod(string identifier, string typeName, int identifierIndex, string expression, int lineIndex, IReadOnlyList<string> typeArguments, string containingType, out bool nameIsType, out string identifierConversion, out bool isProperty, out string equivalentTypeName, out List<string> arguments, out string heritageClauses, bool isDeclaration)
     {
         foreach (var item in PrimaryReferences.Assemblies)
         {
@@ -425,7 +425,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool IsKnownMemberAccess(string identifier)
+    internal bool IsDelegateField(string identifier)
     {
         MemberReferences.SplitAtLastDot(ref identifier, out string beforeDot, out string lastTryWord, out bool direct, out bool isConverted);
         if (!direct || "" == beforeDot)
@@ -445,7 +445,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool HasKnownMemberAfterDot(string expression, string typeName)
+    internal bool IsSimpleValueMemberAccess(string expression, string typeName)
     {
         int dotIndex = -1;
         while ((dotIndex = StringHelper.IndexOfCode(expression, '.', dotIndex + 1)) > -1)
@@ -473,7 +473,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool IsKnownMember(string name, string typeName, int lineIndex)
+    internal bool HasOverridableMember(string name, string typeName, int lineIndex)
     {
         foreach (var item in SecondaryReferences.Assemblies)
             if (item.HasOverridableMember(name, typeName, lineIndex))
@@ -486,7 +486,7 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal string GetTargetMember(string name, string typeName, int lineIndex)
+    internal string GetEventType(string name, string typeName, int lineIndex)
     {
         foreach (var item in SecondaryReferences.Assemblies)
         {

@@ -96,7 +96,7 @@ internal sealed class Concrete_Function : Function
 		string fixed_string;
 		if (parameters_count <= 0 || !(tokenized_identifier_name == "Count"))
 		{
-			if (!CSConvert.Converter.TryGetConvertedType(tokenized_identifier_name, string_comparison_modifier, out fixed_string) &&
+			if (!CSConvert.Converter.TryGetFieldType(tokenized_identifier_name, string_comparison_modifier, out fixed_string) &&
 				StatementsCS.ConvertParameterlessRef(ref output, ref end, tokenized_identifier_name, Scope.Global,
 					source_proprietary_code, string_comparison_modifier))
 			{

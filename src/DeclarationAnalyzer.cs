@@ -3531,12 +3531,12 @@ internal static class DeclarationAnalyzer
 			return false;
 		}
 
-		if (CSConvert.Converter.IsPrimaryStaticMember(typeName, typeArgumentCount))
+		if (CSConvert.Converter.IsPrimaryInterface(typeName, typeArgumentCount))
 		{
 			return true;
 		}
 
-		if (CSConvert.Converter.IsSecondaryStaticMember(typeName, typeArgumentCount))
+		if (CSConvert.Converter.IsSecondaryInterface(typeName, typeArgumentCount))
 		{
 			return true;
 		}

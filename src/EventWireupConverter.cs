@@ -50,7 +50,7 @@ internal static class EventWireupConverter
             return;
         }
 
-        if (!UserSymbolTracker.Instance.IsDelegateVariable(eventName) && !CSConvert.Converter.IsKnownMemberAccess(eventName))
+        if (!UserSymbolTracker.Instance.IsDelegateVariable(eventName) && !CSConvert.Converter.IsDelegateField(eventName))
         {
             if (UserSymbolTracker.Instance.IsDelegateVariable(handler) && !UserSymbolTracker.Instance.IsMethodOfCurrentType(handler))
             {

@@ -84,7 +84,7 @@ internal static class LambdaConverter
                                     }
                                 }
                                 if (argumentPosition != -1 && (UserSymbolTracker.Instance.IsParameterDelegateType(calleeName, argumentPosition) ||
-                                    CSConvert.Converter.HasMember(calleeName, argumentPosition, TypeScope.Instance.GetTypeName())))
+                                    CSConvert.Converter.IsParameterDelegateType(calleeName, argumentPosition, TypeScope.Instance.GetTypeName())))
                                 {
                                     lambdaKeyword = VBKeywords.Sub;
                                 }

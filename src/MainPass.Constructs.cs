@@ -470,7 +470,7 @@ internal sealed partial class MainPass
                                         if (typeName.Length > 0 && StringHelper.StartsWith(StringHelper.RemoveWhitespace(items[itemIndex]), "." + fieldName + "={"))
                                         {
                                             if (UserSymbolTracker.Instance.TryGetFieldType(fieldName, typeName, out var recordType) ||
-                                                CSConvert.Converter.TryGetConvertedType(fieldName, typeName, out recordType))
+                                                CSConvert.Converter.TryGetFieldType(fieldName, typeName, out recordType))
                                             {
                                                 int braceIndex = items[itemIndex].IndexOf('{');
                                                 items[itemIndex] = items[itemIndex].Insert(braceIndex, "New " + recordType + " ");
@@ -687,10 +687,10 @@ internal sealed partial class MainPass
 
                     if (UserSymbolTracker.Instance.IsExternalMethod(baseName, typeArgumentCount))
                         hasEvent = UserSymbolTracker.Instance.TryGetExternalProperty(baseName, eventName, typeArgumentCount, out declaringType, false);
-                    else if (CSConvert.Converter.IsPrimaryStaticMember(baseName, typeArgumentCount))
-                        hasEvent = CSConvert.Converter.TryGetPrimaryTypeInfo(baseName, eventName, typeArgumentCount, out declaringType, false);
-                    else if (CSConvert.Converter.IsSecondaryStaticMember(baseName, typeArgumentCount))
-                        hasEvent = CSConvert.Converter.TryGetSecondaryTypeInfo(baseName, eventName, typeArgumentCount, out declaringType, false);
+                    else if (CSConvert.Converter.IsPrimaryInterface(baseName, typeArgumentCount))
+                        hasEvent = CSConvert.Converter.TryFindPrimaryInterfaceDeclaringMember(baseName, eventName, typeArgumentCount, out declaringType, false);
+                    else if (CSConvert.Converter.IsSecondaryInterface(baseName, typeArgumentCount))
+                        hasEvent = CSConvert.Converter.TryFindSecondaryInterfaceDeclaringMember(baseName, eventName, typeArgumentCount, out declaringType, false);
                     else
                         hasEvent = false;
 

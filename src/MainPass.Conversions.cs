@@ -207,7 +207,7 @@ internal sealed partial class MainPass
             resolvedName = member.TypeName;
             return true;
         }
-        string referencedName = CSConvert.Converter.GetTargetMember(expression, memberName, position);
+        string referencedName = CSConvert.Converter.GetEventType(expression, memberName, position);
         if (referencedName.Length > 0)
         {
             resolvedName = referencedName;
@@ -251,7 +251,7 @@ internal sealed partial class MainPass
         string baseTypeName = TypeScope.Instance.BaseClassName;
         if (baseTypeName == "Form" || StringHelper.EndsWith(baseTypeName, ".Form"))
         {
-            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance.IsMemberOfCurrentType("DialogResult") && !CSConvert.Converter.IsKnownPrimaryType("DialogResult", 0))
+            if (line.Contains("DialogResult") && !UserSymbolTracker.Instance.IsMemberOfCurrentType("DialogResult") && !CSConvert.Converter.IsPrimaryPublicType("DialogResult", 0))
             {
                 line = StringHelper.ReplaceWord(line, "DialogResult.", "System.Windows.Forms.DialogResult.", true, true);
             }

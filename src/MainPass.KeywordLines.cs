@@ -441,9 +441,9 @@ internal sealed partial class MainPass
 			return UserSymbolTracker.Instance.GetDelegateParameters(delegateName, typeParameterCount);
 		}
 
-		if (CSConvert.Converter.HasExtensionMethod(delegateName, typeParameterCount))
+		if (CSConvert.Converter.IsDelegateType(delegateName, typeParameterCount))
 		{
-			return CSConvert.Converter.GetLookupKey(delegateName, typeParameterCount);
+			return CSConvert.Converter.GetDelegateParameterList(delegateName, typeParameterCount);
 		}
 
 		return null;

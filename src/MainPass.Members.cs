@@ -555,7 +555,7 @@ internal sealed partial class MainPass
 						}
 					}
 
-					IReadOnlyDictionary<string, InterfaceMember> interfaceMembersByName = CSConvert.Converter.GetMemberNames(interfaceName, interfaceTypeArgsCount);
+					IReadOnlyDictionary<string, InterfaceMember> interfaceMembersByName = CSConvert.Converter.GetInterfaceMembers(interfaceName, interfaceTypeArgsCount);
 					if (interfaceMembersByName == null)
 					{
 						interfaceMembersByName = UserSymbolTracker.Instance.GetExternalMethods(interfaceName, interfaceTypeArgsCount);
@@ -573,7 +573,7 @@ internal sealed partial class MainPass
 							}
 
 							string implementedInterface;
-							if (UserSymbolTracker.Instance.TryGetMethod(visibility, eventName_Raw, out implementedInterface) || CSConvert.Converter.IsKnownMember(visibility, eventName_Raw, classDimensions))
+							if (UserSymbolTracker.Instance.TryGetMethod(visibility, eventName_Raw, out implementedInterface) || CSConvert.Converter.HasOverridableMember(visibility, eventName_Raw, classDimensions))
 							{
 								string simpleInterfaceName = ExpressionHelper.RemoveAliasQualifier(interfaceName);
 								if (implementedInterface.Length > 0)

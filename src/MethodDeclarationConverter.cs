@@ -626,11 +626,11 @@ internal static class MethodDeclarationConverter {
                     if (UserSymbolTracker.Instance.IsExternalMethod(implementedType, interfaceArity)) {
                         found = UserSymbolTracker.Instance.TryGetExternalMethod(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
                     }
-                    else if (CSConvert.Converter.IsPrimaryStaticMember(implementedType, interfaceArity)) {
-                        found = CSConvert.Converter.TryResolvePrimaryIdentifier(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
+                    else if (CSConvert.Converter.IsPrimaryInterface(implementedType, interfaceArity)) {
+                        found = CSConvert.Converter.TryFindPrimaryInterfaceDeclaringMethod(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
                     }
-                    else if (CSConvert.Converter.IsSecondaryStaticMember(implementedType, interfaceArity)) {
-                        found = CSConvert.Converter.TryResolveSecondaryIdentifier(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
+                    else if (CSConvert.Converter.IsSecondaryInterface(implementedType, interfaceArity)) {
+                        found = CSConvert.Converter.TryFindSecondaryInterfaceDeclaringMethod(implementedType, interfaceArguments, interfaceArity, memberName, parameterCount, parameterTypes, returnSignature, out _, out _, out _, out _, out defaultValues, out renamedTypeParameters, false);
                     }
                     else {
                         found = false;
@@ -708,11 +708,11 @@ internal static class MethodDeclarationConverter {
                         if (UserSymbolTracker.Instance.IsExternalMethod(interfaceBaseName, interfaceArity)) {
                             found = UserSymbolTracker.Instance.TryGetExternalMethod(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
                         }
-                        else if (CSConvert.Converter.IsPrimaryStaticMember(interfaceBaseName, interfaceArity)) {
-                            found = CSConvert.Converter.TryResolvePrimaryIdentifier(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
+                        else if (CSConvert.Converter.IsPrimaryInterface(interfaceBaseName, interfaceArity)) {
+                            found = CSConvert.Converter.TryFindPrimaryInterfaceDeclaringMethod(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
                         }
-                        else if (CSConvert.Converter.IsSecondaryStaticMember(interfaceBaseName, interfaceArity)) {
-                            found = CSConvert.Converter.TryResolveSecondaryIdentifier(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
+                        else if (CSConvert.Converter.IsSecondaryInterface(interfaceBaseName, interfaceArity)) {
+                            found = CSConvert.Converter.TryFindSecondaryInterfaceDeclaringMethod(interfaceBaseName, interfaceArguments, interfaceArity, lookupName, parameterCount, parameterTypes, returnSignature, out isGenericMember, out foundInterface, out memberHasTypeParameters, out memberTypeParameters, out defaultValues, out _, false);
                         }
                         else {
                             found = false;
@@ -1015,7 +1015,7 @@ internal static class MethodDeclarationConverter {
                 needsOverloads = true;
             }
             else {
-                if (UserSymbolTracker.Instance.TryGetMethod(baseTypeName, memberName, out _) || CSConvert.Converter.IsKnownMember(baseTypeName, memberName, baseTypeArity))
+                if (UserSymbolTracker.Instance.TryGetMethod(baseTypeName, memberName, out _) || CSConvert.Converter.HasOverridableMember(baseTypeName, memberName, baseTypeArity))
                 {
                     needsOverloads = true;
                 }

@@ -232,7 +232,7 @@ sealed class NamespaceUsage
             IsSystem = name == "System";
             foreach (string definedName in definedNames)
             {
-                if (!UserSymbolTracker.Instance.IsKnownType(definedName, 0) && !CSConvert.Converter.IsKnownPrimaryType(definedName, 0))
+                if (!UserSymbolTracker.Instance.IsKnownType(definedName, 0) && !CSConvert.Converter.IsPrimaryPublicType(definedName, 0))
                 {
                     DefinedNames.Add(definedName);
                 }

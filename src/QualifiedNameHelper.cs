@@ -17,7 +17,7 @@ internal static class QualifiedNameHelper
 		int dot = typeName.LastIndexOf('.');
 		symbolName = dot > -1 ? typeName.Substring(dot + 1) : typeName;
 
-		isType = UserSymbolTracker.Instance.IsKnownType(typeName, GenericArguments.CountTypeArguments(typeArguments)) || CSConvert.Converter.IsKnownType(typeName);
+		isType = UserSymbolTracker.Instance.IsKnownType(typeName, GenericArguments.CountTypeArguments(typeArguments)) || CSConvert.Converter.HasClassOrInterface(typeName);
 		isNamespace = !isType && IdentifierHelper.IsQualifiedName(typeName);
 		validated = isType || isNamespace;
 	}

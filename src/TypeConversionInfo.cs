@@ -152,11 +152,11 @@ internal sealed class TypeConversionInfo
                     {
                         if (dotNetTypeName.Length > 0)
                         {
-                            _hasEqualityOperator = CSConvert.Converter.HasSecondaryMatch(dotNetTypeName, _genericArity);
+                            _hasEqualityOperator = CSConvert.Converter.SecondaryHasEqualityOperator(dotNetTypeName, _genericArity);
                         }
                         else if (importedTypeName.Length > 0)
                         {
-                            _hasEqualityOperator = CSConvert.Converter.HasPrimaryMatch(importedTypeName, _genericArity);
+                            _hasEqualityOperator = CSConvert.Converter.PrimaryHasEqualityOperator(importedTypeName, _genericArity);
                         }
                     }
                 }
@@ -214,15 +214,15 @@ internal sealed class TypeConversionInfo
                     _needsToStringInConcatenation = isStruct || TypeNameConversion.HasEqualityOperator(TypeName);
                     if (dotNetTypeName.Length > 0)
                     {
-                        _flaggedMemberNames = CSConvert.Converter.GetSecondaryRelatedTypes(dotNetTypeName, _genericArity);
+                        _flaggedMemberNames = CSConvert.Converter.GetSecondaryOverridableMethods(dotNetTypeName, _genericArity);
                     }
                     else if (importedTypeName.Length > 0)
                     {
-                        _flaggedMemberNames = CSConvert.Converter.GetPrimaryRelatedTypes(importedTypeName, _genericArity);
+                        _flaggedMemberNames = CSConvert.Converter.GetPrimaryOverridableMethods(importedTypeName, _genericArity);
                     }
                     else if (projectType == null)
                     {
-                        _flaggedMemberNames = CSConvert.Converter.GetTypes(TypeName, _genericArity);
+                        _flaggedMemberNames = CSConvert.Converter.FindOverridableMethods(TypeName, _genericArity);
                     }
                     if (dotNetTypeName.Length > 0)
                     {
@@ -419,18 +419,18 @@ internal sealed class TypeConversionInfo
                 }
                 else if (dotNetTypeName.Length > 0)
                 {
-                    _isEnumerable = (arity == 1 && dotNetTypeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && dotNetTypeName == "System.Collections.IEnumerable") || CSConvert.Converter.MatchesSecondaryName(dotNetTypeName));
+                    _isEnumerable = (arity == 1 && dotNetTypeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && dotNetTypeName == "System.Collections.IEnumerable") || CSConvert.Converter.SecondaryDeclaresPublicType(dotNetTypeName));
                 }
                 else if (importedTypeName.Length > 0)
                 {
-                    _isEnumerable = CSConvert.Converter.MatchesPrimaryName(importedTypeName);
+                    _isEnumerable = CSConvert.Converter.PrimaryDeclaresPublicType(importedTypeName);
                 }
                 else if (arity < 2 && typeName == "IEnumerable")
                 {
                     _isEnumerable = true;
                 }
             }
-            else if (arity == 1 && typeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && typeName == "System.Collections.IEnumerable") || (CSConvert.Converter.IsKnownTypeAt(typeName, arity) || UserSymbolTracker.Instance.ImplementsInterface(typeName, arity, "IEnumerable") || (arity < 2 && typeName == "IEnumerable")))
+            else if (arity == 1 && typeName == "System.Collections.Generic.IEnumerable" || (arity == 0 && typeName == "System.Collections.IEnumerable") || (CSConvert.Converter.IsPublicType(typeName, arity) || UserSymbolTracker.Instance.ImplementsInterface(typeName, arity, "IEnumerable") || (arity < 2 && typeName == "IEnumerable")))
             {
                 _isEnumerable = true;
             }

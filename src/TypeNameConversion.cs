@@ -75,7 +75,7 @@ internal static class TypeNameConversion
 				if (UserSymbolTracker.Instance.IsDelegateVariable(expression)) // an enum member
 					return true;
 
-				if (CSConvert.Converter.IsKnownMemberAccess(expression))
+				if (CSConvert.Converter.IsDelegateField(expression))
 					return true;
 
 				break;
@@ -99,7 +99,7 @@ internal static class TypeNameConversion
 				if (UserSymbolTracker.Instance.FindVariable(expression) != null || UserSymbolTracker.Instance.IsMemberOfCurrentType(expression)) // an out-of-order local declaration or a local method
 					return true;
 
-				if (CSConvert.Converter.HasKnownMemberAfterDot(expression, TypeScope.Instance.GetTypeName()))
+				if (CSConvert.Converter.IsSimpleValueMemberAccess(expression, TypeScope.Instance.GetTypeName()))
 					return true;
 
 				if (CSConvert.Converter.IsKnownQualifiedMember(expression, TypeScope.Instance.GetTypeName()))
@@ -153,7 +153,7 @@ internal static class TypeNameConversion
 		if (UserSymbolTracker.Instance.IsSubDelegate(name, arity)) // method in current file
 			return true;
 
-		if (CSConvert.Converter.HasIndexer(name, arity))
+		if (CSConvert.Converter.IsSubDelegate(name, arity))
 			return true;
 
 		return name == "Action" || name == "System.Action"; // framework Sub delegate when no references are loaded
@@ -162,7 +162,7 @@ internal static class TypeNameConversion
 	// a delegate type of the name, declared in the converted code or in a referenced assembly
 	public static bool IsDelegateType(string name, int arity)
 	{
-		return UserSymbolTracker.Instance.IsDelegateType(name, arity) || CSConvert.Converter.HasExtensionMethod(name, arity);
+		return UserSymbolTracker.Instance.IsDelegateType(name, arity) || CSConvert.Converter.IsDelegateType(name, arity);
 	}
 
 	public static bool IsKnownType(string name, int arity)
@@ -170,7 +170,7 @@ internal static class TypeNameConversion
 		if (UserSymbolTracker.Instance.IsKnownType(name, arity))
 			return true;
 
-		if (CSConvert.Converter.IsKnownTypeAt(name, arity))
+		if (CSConvert.Converter.IsPublicType(name, arity))
 			return true;
 
 		return false;
@@ -437,7 +437,7 @@ internal static class TypeNameConversion
 
 					return true;
 				}
-				else if (CSConvert.Converter.TryResolvePrimaryIdentifier(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true) || CSConvert.Converter.TryResolveSecondaryIdentifier(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true))
+				else if (CSConvert.Converter.TryFindPrimaryInterfaceDeclaringMethod(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true) || CSConvert.Converter.TryFindSecondaryInterfaceDeclaringMethod(overload.Name, targetTypeArguments, overload.Arity, containingType, parameterCount, parameterTypes, returnType, out foundOverload, out resolvedName, out isOverload, out resolvedTypeArguments, out substitutionParameters, out firstTypeArgument, true))
 				{
 					foundOverload = true;
 
@@ -499,7 +499,7 @@ internal static class TypeNameConversion
 				{
 					return true;
 				}
-				else if (CSConvert.Converter.TryGetPrimaryTypeInfo(method.Name, delegateType, method.Arity, out resolvedName, true) || CSConvert.Converter.TryGetSecondaryTypeInfo(method.Name, delegateType, method.Arity, out resolvedName, true))
+				else if (CSConvert.Converter.TryFindPrimaryInterfaceDeclaringMember(method.Name, delegateType, method.Arity, out resolvedName, true) || CSConvert.Converter.TryFindSecondaryInterfaceDeclaringMember(method.Name, delegateType, method.Arity, out resolvedName, true))
 					return true;
 			}
 		}

@@ -438,7 +438,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 		{
 			delegateInfo = new MemberSignature(eventName, delegateMapping.ReturnsValue, false, false, delegateMapping.ParameterCount, delegateMapping.RequiredParameterCount, false, isStatic, false);
 		}
-		else if (CSConvert.Converter.GetExtensionMethods(sReturnType, rank) is DelegateEntry libraryMapping)
+		else if (CSConvert.Converter.FindDelegate(sReturnType, rank) is DelegateEntry libraryMapping)
 		{
 			delegateInfo = new MemberSignature(eventName, libraryMapping.ReturnsValue, false, false, libraryMapping.ParameterCount, libraryMapping.RequiredParameterCount, false, isStatic, false);
 		}

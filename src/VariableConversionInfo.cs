@@ -79,7 +79,7 @@ internal sealed class VariableConversionInfo {
 				delegateMember = new MemberConversionInfo(Name, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, knownType.ReturnsValue, false, false, false, false, false, false, false, false, "", "", knownType.ParameterCount, knownType.ParameterCount, knownType.ParameterTypes, knownType.Parameters, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (knownType.Arity > 0));
 			}
 			else {
-				DelegateEntry libraryType = CSConvert.Converter.GetExtensionMethods(typeName, typeArgCount);
+				DelegateEntry libraryType = CSConvert.Converter.FindDelegate(typeName, typeArgCount);
 
 				if (libraryType != null) {
 					delegateMember = new MemberConversionInfo(Name, containerName, location, isGlobal, isShared, typeName, typeArguments, typeSuffix, libraryType.ReturnsValue, false, false, false, false, false, false, false, false, "", "", libraryType.ParameterCount, libraryType.ParameterCount, libraryType.ParameterTypes, libraryType.Parameters, false, typeFlag, false, "", "", replacementName, VariableKind.None, false, false, false, (libraryType.Arity > 0));

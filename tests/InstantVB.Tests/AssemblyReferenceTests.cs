@@ -28,15 +28,15 @@ public class AssemblyReferenceTests
 			Assert.True(shared.IsLoadingComplete());
 
 			// public types and their members
-			Assert.True(CSConvert.Converter.MatchesSecondaryName("System.Linq.Enumerable"));
-			Assert.True(CSConvert.Converter.IsKnownType("Stream"));
-			Assert.False(CSConvert.Converter.IsKnownType("NoSuchTypeAnywhere"));
+			Assert.True(CSConvert.Converter.SecondaryDeclaresPublicType("System.Linq.Enumerable"));
+			Assert.True(CSConvert.Converter.HasClassOrInterface("Stream"));
+			Assert.False(CSConvert.Converter.HasClassOrInterface("NoSuchTypeAnywhere"));
 			Assert.NotNull(CSConvert.Converter.FindFrameworkType("System.Collections.Generic.List", 1));
 
 			// an overridable method of a class that is not sealed
-			Assert.True(CSConvert.Converter.IsKnownMember("System.IO.Stream", "Read", 0));
-			Assert.Contains("Read", CSConvert.Converter.GetSecondaryRelatedTypes("System.IO.Stream", 0));
-			Assert.False(CSConvert.Converter.IsKnownMember("System.String", "Trim", 0));
+			Assert.True(CSConvert.Converter.HasOverridableMember("System.IO.Stream", "Read", 0));
+			Assert.Contains("Read", CSConvert.Converter.GetSecondaryOverridableMethods("System.IO.Stream", 0));
+			Assert.False(CSConvert.Converter.HasOverridableMember("System.String", "Trim", 0));
 
 			// Enumerable's extension methods are found for a type that implements the interface they extend (one that no
 			// earlier loading of the framework set has matched already)
