@@ -2659,9 +2659,7 @@ internal static class DeclarationAnalyzer
 
 			if (index > -1)
 			{
-				var parameterString = BracketHelper.GetContents(line, parenthesisPosition, index);
-
-				return parameterString;
+				return BracketHelper.GetContents(line, parenthesisPosition, index);
 			}
 		}
 
