@@ -248,7 +248,7 @@ internal static class DeclarationAnalyzer
 		}
 	}
 
-	public static bool IsUserBaseClassAt(string typeName, int position, IReadOnlyDictionary<string, List<InterfaceEntry>> userBaseClassPositions)
+	public static bool HasTypeOfArity(string typeName, int position, IReadOnlyDictionary<string, List<InterfaceEntry>> userBaseClassPositions)
 	{
 		var baseName = ExpressionHelper.RemoveAliasQualifier(typeName);
 

@@ -250,7 +250,7 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 
 	public bool TryFindInterfaceDeclaringMember(string interfaceName, string memberName, int arity, out string returnType, bool option)
 	{
-		return TypeNameConversion.TryResolveDelegateType(false, interfaceName, memberName, arity, out returnType, option, interfacesByName);
+		return TypeNameConversion.TryFindDeclaringType(false, interfaceName, memberName, arity, out returnType, option, interfacesByName);
 	}
 
 	public bool TryConvertMethodReference(ref string text, bool flag, string qualifier, string name, ref int position)
@@ -342,12 +342,12 @@ internal sealed class ReferencedAssembly : ReferencedAssemblyBase
 
 	public bool IsInterface(string name, int arity)
 	{
-		return DeclarationAnalyzer.IsUserBaseClassAt(name, arity, interfacesByName);
+		return DeclarationAnalyzer.HasTypeOfArity(name, arity, interfacesByName);
 	}
 
 	public bool IsInterfaceByFullName(string name, int arity)
 	{
-		return TypeNameConversion.ContainsMethod(name, arity, interfacesByName);
+		return TypeNameConversion.HasTypeWithFullName(name, arity, interfacesByName);
 	}
 
 	protected override void RegisterType(Mono.Cecil.TypeDefinition type, string name, string fullName, int arity)

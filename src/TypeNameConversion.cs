@@ -300,7 +300,7 @@ internal static class TypeNameConversion
 		return null;
 	}
 
-	public static bool ContainsMethod(string name, int arity, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
+	public static bool HasTypeWithFullName(string name, int arity, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
 	{
 		string key = ExpressionHelper.StripTypeArguments(name);
 
@@ -470,7 +470,7 @@ internal static class TypeNameConversion
 		return false;
 	}
 
-	public static bool TryResolveDelegateType(bool searchCurrentFile, string methodName, string delegateType, int arity, out string resolvedName, bool skipSelf, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
+	public static bool TryFindDeclaringType(bool searchCurrentFile, string methodName, string delegateType, int arity, out string resolvedName, bool skipSelf, IReadOnlyDictionary<string, List<InterfaceEntry>> methods)
 	{
 		var methodFound = FindMethodByArity(methodName, arity, methods);
 

@@ -971,7 +971,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 	public bool TryGetExternalProperty(string typeName, string memberName, int typeParameterCount, out string returnType, bool searchBaseTypes)
 	{
-		return TypeNameConversion.TryResolveDelegateType(true, typeName, memberName, typeParameterCount, out returnType, searchBaseTypes, externalTypesByName);
+		return TypeNameConversion.TryFindDeclaringType(true, typeName, memberName, typeParameterCount, out returnType, searchBaseTypes, externalTypesByName);
 	}
 
 	public bool HasAddHandlerStatements(string handlerKey)
@@ -1039,7 +1039,7 @@ internal sealed class UserSymbolTracker : UserSymbolTable
 
 	public bool IsExternalMethod(string name, int parameterCount)
 	{
-		return DeclarationAnalyzer.IsUserBaseClassAt(name, parameterCount, externalTypesByName);
+		return DeclarationAnalyzer.HasTypeOfArity(name, parameterCount, externalTypesByName);
 	}
 
 	public bool TryGetMethod(string namespaceName, string name, out string interfaceName)
