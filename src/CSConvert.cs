@@ -80,15 +80,15 @@ public sealed class CSConvert : ReferencedAssemblies
         return false;
     }
 
-    internal bool IsPublicType(string typeName, int lineIndex)
+    internal bool IsPublicType(string typeName, int arity)
     {
         string source = ExpressionHelper.RemoveAliasQualifier(typeName);
         foreach (var item in PrimaryReferences.Assemblies)
-            if (item.IsPublicType(typeName, source, lineIndex))
+            if (item.IsPublicType(typeName, source, arity))
                 return true;
 
         foreach (var item in SecondaryReferences.Assemblies)
-            if (item.IsPublicType(typeName, source, lineIndex))
+            if (item.IsPublicType(typeName, source, arity))
                 return true;
 
         return false;

@@ -268,6 +268,7 @@ public static class Find
                     DirectoryInfo di = new DirectoryInfo(sourceFolder);
                     DirectoryInfo newDirectory = new DirectoryInfo(destinationFolder);
                     script = script.Replace("localhost/" + di.Name + "/", "localhost/" + newDirectory.Name + "/");
+                    secondIndex = script.IndexOf('"', firstIndex + 1);
                     configFileName = script.Substring(firstIndex + 1, secondIndex - firstIndex - 1);
                 }
             }

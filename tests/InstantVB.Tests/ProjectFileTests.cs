@@ -24,6 +24,19 @@ public class ProjectFileTests
 	}
 
 	[Fact]
+	public void WebInfoFilePointsAtTheVBProjectInTheTargetFolder()
+	{
+		string script = "<VisualStudioUNCWeb>\r\n  <Web URLPath = \"http://localhost/WebApp/WebApp.csproj\" />\r\n</VisualStudioUNCWeb>";
+		string file = "WebApp.csproj.webinfo";
+
+		Find.ReplaceForConvertWebInfo(ref script, out string configFileName, ref file, "/src/WebApp", "/out/WebApp_VB");
+
+		Assert.Contains("\"http://localhost/WebApp_VB/WebApp.vbproj\"", script);
+		Assert.Equal("http://localhost/WebApp_VB/WebApp.vbproj", configFileName);
+		Assert.Equal("WebApp.vbproj.webinfo", file);
+	}
+
+	[Fact]
 	public void CSharpProjectTextBecomesVBProjectText()
 	{
 		string project = "<Project ToolsVersion=\"15.0\" xmlns=\"http://schemas.microsoft.com/developer/msbuild/2003\">\r\n"
