@@ -740,9 +740,9 @@ public sealed class SharedProjectFileConversion : ProjectConverterBase
 
 				if (IsWpfProject)
 				{
-					line = line.Replace("\"App.xaml", "\"Application.xaml");
 					line = line.Replace("\"App.xaml.cs", "\"Application.xaml.vb");
 					line = line.Replace("\"App.xaml.CS", "\"Application.xaml.vb");
+					line = line.Replace("\"App.xaml", "\"Application.xaml");
 					line = line.Replace(">App.xaml", ">Application.xaml");
 					line = line.Replace("> App.xaml", ">Application.xaml");
 				}

@@ -43,7 +43,7 @@ public class ProjectFileTests
 			+ "  <PropertyGroup>\r\n    <OutputType>Exe</OutputType>\r\n"
 			+ "    <ProjectTypeGuids>{60dc8134-eba5-43b8-bcc9-bb4bc16c2548};{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}</ProjectTypeGuids>\r\n"
 			+ "    <DefineConstants>DEBUG;TRACE</DefineConstants>\r\n  </PropertyGroup>\r\n"
-			+ "  <ItemGroup>\r\n    <Compile Include=\"Program.cs\" />\r\n    <ProjectReference Include=\"..\\Lib\\Lib.csproj\" />\r\n  </ItemGroup>\r\n"
+			+ "  <ItemGroup>\r\n    <Compile Include=\"Program.cs\" />\r\n    <Compile Include=\"App.xaml.CS\" />\r\n    <ProjectReference Include=\"..\\Lib\\Lib.csproj\" />\r\n  </ItemGroup>\r\n"
 			+ "  <Import Project=\"$(MSBuildToolsPath)\\Microsoft.CSharp.targets\" />\r\n</Project>";
 
 		Conversion.Session.ReadProjectSettings(project);
@@ -51,6 +51,7 @@ public class ProjectFileTests
 
 		Assert.Contains("{F184B08F-C81C-45F6-A57F-5ABD9991F28F}</ProjectTypeGuids>", project);
 		Assert.Contains("<Compile Include=\"Program.vb\" />", project);
+		Assert.Contains("<Compile Include=\"Application.xaml.vb\" />", project);
 		Assert.Contains("<ProjectReference Include=\"..\\Lib\\Lib.vbproj\" />", project);
 		Assert.Contains("<DefineDebug>true</DefineDebug>", project);
 		Assert.Contains("<DefineTrace>true</DefineTrace>", project);
